@@ -1,0 +1,17 @@
+using Newtonsoft.Json;
+
+using BRARIVIA.Bitmex.SystemMessages;
+
+namespace BRARIVIA.Bitmex.WebSocket.Common;
+
+/// <summary>
+/// Reply to a subscribe request. IsSucceed is false when "success" is missing.
+/// </summary>
+internal abstract class BaseWebSocketResponse : BaseResponse
+{
+    [JsonProperty("success", NullValueHandling = NullValueHandling.Ignore)]
+    public bool IsSucceed { get; set; }
+
+    [JsonProperty("subscribe", NullValueHandling = NullValueHandling.Ignore)]
+    public string Subscribe { get; set; }
+}

@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using BRARIVIA.Whitebit.WsMessages.Enums;
+using BRARIVIA.Whitebit.WsMessages.Pushes;
+using OBVENO.DataFeedsCore;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using BRARIVIA.Whitebit.RestMessages;
+using BRARIVIA.Whitebit.RestMessages.Enums;
+using BRARIVIA.Whitebit.RestMessages.Queries;
+using Utils.Common;
+using Action = System.Action;
+using System.Security.Cryptography;
+using WsBalance = BRARIVIA.Whitebit.WsMessages.Pushes.WsBalance<BRARIVIA.Whitebit.RestMessages.BalanceInfo>;
+using WsBalanceMargin = BRARIVIA.Whitebit.WsMessages.Pushes.WsBalance<string>;
+
+namespace BRARIVIA.Whitebit
+{
+  public partial class WhitebitConnector
+  {
+    /// <summary>
+    /// Routes one websocket push to its handler; any push or method not matched here throws
+    /// ArgumentOutOfRangeException, so a new subscription needs a case added.
+    /// </summary>
+    private async Task WsClientOnEvent(WsPush p)
+    {
+      switch (p)
+      {
+        case WsDefaultPush m:
+          string method = m.Method;
+          switch (method)
+          {
+            case "lastdeals_update" :
+              var market = (string) m.Params[0];
+              var dealsPack = (List<WsTrade>) m.Params[1];
+              // An empty trade pack is dropped; a null pack still passes this check and reaches
+              // ProcessTrades.
+              if(dealsPack is {Count: 0})
+                break;
+              if (market != null)
+              {
+                // Each handler runs only after switching to the connector thread, so the push
+                // parsing stays on the socket thread and the state changes happen on one thread.
+                await SwitchToConnectorThreadAsync();
+                ProcessTrades(dealsPack, market);
+              }
+              break;
+            case "depth_update":
+              var push = (WsDom) m.Params[1];
+              var marketName = (string) m.Params[2];
+              if(push==null)
+                break;
+              if (marketName != null)
+              {
+                await SwitchToConnectorThreadAsync();
+                ProcessDepthUpdate(push, marketName);
+              }
+              break;
+            case "ordersPending_update":
+              var state = (WsOrderState) m.Params[0];
+              var push1 = (WsOrder) m.Params[1];
+              await SwitchToConnectorThreadAsync();
+              ProcessOrderUpdate(state, push1);
+              break;
+            case "OCOpending_update":
+              var State = (WsOrderState) m.Params[0];
+              var push2 = (WsOcoOrder) m.Params[1];
+              await SwitchToConnectorThreadAsync();
+              // An OCO update is applied as two ordinary order updates with the same state,
+              // take-profit first.
+              ProcessOrderUpdate(State, push2.TakeProfit);
+              ProcessOrderUpdate(State, push2.StopLoss);
+              break;
+            case "deals_update":
+              var deal = WhitebitExtensions.ToDeal(m.Params);
+              // A deal push that cannot be converted is raised as an error instead of skipped, so
+              // no fill is lost without notice.
+              if(deal==null)
+                throw new TypeInitializationException(nameof(WsDeal), null);
+              await SwitchToConnectorThreadAsync();
+              OnDealPush(deal);
+              break;
+            default:
+              throw new ArgumentOutOfRangeException("WsPush|Method|Unknown " + m.Method);
+          }
+          break;
+        case WsBalance bl:
+          var pbl = bl.Params;
+          if(pbl == null)
+            break;
+          await SwitchToConnectorThreadAsync();
+          foreach (var cp in pbl)
+          foreach (var (key, value) in cp)
+            ProcessBalance(key, value);
+          break;
+        case WsBalanceMargin bm:
+          var pbm = bm.Params;
+          if(pbm == null)
+            break;
+          await SwitchToConnectorThreadAsync();
+          foreach (var cp in pbm)
+          foreach (var (key, value) in cp)
+          {
+            // Margin pushes carry strings per currency; each one sets the clearing fee of the
+            // matching "_margin" portfolio.
+            var margin = value.StrToDecimal();
+            var accId = $"{BuildPortfolioCode(key)}_margin";
+            ProcessPortfolio(accId, accId, portfolio => portfolio.ClearingFee = margin);
+          }
+          break;
+        default:
+          throw new ArgumentOutOfRangeException("WsPush|Method|Unknown " + p.Method);
+      }
+    }
+
+    /// <summary>
+    /// For a collateral market, positions are refreshed before the fill is recorded, so the margin
+    /// totals include the new deal.
+    /// </summary>
+    private async void OnDealPush(WsDeal p)
+    {
+      var instrument = (WhitebitInstrument) Securities
+        .FirstOrDefault(i=>i.Code == p.Market).Parent;
+      if(instrument.IsCollateral)
+      {
+        var items = await GetOpenPositionsAsync();
+        await SwitchToConnectorThreadAsync();
+        foreach (var data in items)
+          ProcessPositionUpdate(data);
+        var markets = items.Select(i => i.Market).ToList();
+        var positions = Positions.Where(i => markets.Contains(i.Security.Code));
+        foreach (var position in positions)
+        {
+          var security = Securities.First(i => i.Code == position.Security.Code);
+          var portfolio = OnGetPortfolios(security).FirstOrDefault(i => i.AccountID.EndsWith("_margin"))
+                          ?? throw new NullReferenceException("Portfolio for " + position.SecurityId + " not found");
+          var position1 = portfolio.AccountID;
+
+          ProcessPosition(position1, security.Code, (_, manager) =>
+          {
+            // Positions without a risk record get fresh margin settings; the margin is then reset
+            // to zero and the portfolio sum below is rebuilt from scratch.
+            var risk = (PositionRisk) manager.Position.Risk ?? CreateMarginSettings();
+            return manager.Update(0, null, null, null, null, null, risk with { Margin = 0 });
+          });
+          // Clearing fee = the summed portfolio-value margins for this account plus the margins of
+          // its positions, e.g. 40 + 12.5 + 7.5 = 60.
+          ProcessPortfolio(position1, position1, pf => pf.ClearingFee =
+              _portfolioValue.Where(i => i.Key.Item1 == position1)
+                .Sum(i => i.Value.Margin) +
+              (decimal) Positions.Where(s => s.Portfolio.AccountID == position1).Sum(k => k.Risk?.Margin ?? 0));
+        }
+      }
+      // The order id is the last part of the client id after Delim; when that is not a number, an
+      // id is generated from the exchange order id and market.
+      var id = p.ClientId.Split(Delim, StringSplitOptions.None).Last()
+        .ToInt64() ?? GenerateOrderId(p.OrderId.ToString(), p.Market);
+      ProcessMyTrade(id, p.Id.ToString(), mt =>
+      {
+        mt.Price = p.Price.StrToDecimal();
+        mt.Time = p.Time.SecondsToUnix();
+        mt.Volume = p.Amount.StrToDecimal();
+        // The fee is stored negated, so a fee of "0.1" becomes a commission of -0.1.
+        mt.Commission = -p.Fee.StrToDecimal();
+      });
+    }
+
+    private void ProcessInstrument(WhitebitInstrument v)
+    {
+      var p = v.Name;
+      var exchange = v.Market;
+      var type = v.Stock;
+      TryAddSecurity(p, p, exchange, IDLE, (_, isNew, instrument) =>
+      {
+        if (isNew)
+        {
+          instrument.Code = v.Name;
+          instrument.Instrument = v.Name;
+          instrument.Exchange = exchange;
+          // The security type is chosen by the base currency and is set only when the security is
+          // new; any other currency throws.
+          instrument.Type = type switch
+          {
+            BTC or USDP => SecType.Spot,
+            USDT => SecType.Future,
+            _ => throw new ArgumentException("Unknown instrument type " + type)
+          };
+        }
+
+        if (string.IsNullOrEmpty(v.MoneyPrec))
+          throw new ArgumentNullException(p + " " + nameof(v.MoneyPrec) + " or " + nameof(v.Money));
+        if (string.IsNullOrEmpty(v.StockPrec))
+          throw new ArgumentNullException(p + " " + nameof(v.StockPrec) + " or " + nameof(v.Stock));
+        // The precision is a count of decimal places: a value of "2" gives a tick of 0.01 and a
+        // value of "8" gives a lot of 0.00000001.
+        var tick = (decimal) Math.Pow(10, (double) -v.MoneyPrec.StrToDecimal());
+        var lot = (decimal) Math.Pow(10, (double) -v.StockPrec.StrToDecimal());
+        var min = v.MinAmount.StrToDecimal();
+        instrument.TickSize = tick;
+        instrument.LotSize = lot;
+        instrument.TickCost = instrument.TickSize;
+        instrument.LotMinSize = min;
+        instrument.BaseCurrency = v.Stock;
+        instrument.QuoteCurrency = v.Money == "PERP" ? PERP :  v.Money;
+
+        v.DecimalMaker = v.MakerFee.StrToDecimal();
+        v.DecimalTaker = v.TakerFee.StrToDecimal();
+        instrument.Parent = v;
+      });
+    }
+  }
+}

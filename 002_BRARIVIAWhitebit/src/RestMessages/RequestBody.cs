@@ -1,0 +1,47 @@
+using Newtonsoft.Json;
+
+namespace BRARIVIA.Whitebit.RestMessages;
+
+/// <summary>
+/// Base for signed request bodies; the serialized JSON carries the request path, nonce and nonce
+/// window flag.
+/// </summary>
+public class RequestBody
+{
+	private string requestUrl;
+
+	/// <summary>
+	/// Readonly with no assignment in this class, so the serialized nonce stays null unless a
+	/// subclass sets it some other way.
+	/// </summary>
+	private readonly string nonce;
+
+	private readonly bool nonceWindow;
+
+	[JsonProperty("request")]
+	public string RequestUrl
+	{
+		get
+		{
+			return requestUrl;
+		}
+		set
+		{
+			requestUrl = value;
+		}
+	}
+
+	[JsonProperty("nonce")]
+	public string Nonce => nonce;
+
+	[JsonProperty("nonceWindow")]
+	public bool NonceWindow => nonceWindow;
+
+	/// <summary>
+	/// Serializes the whole object, including fields that subclasses add.
+	/// </summary>
+	public string GetJson()
+	{
+		return JsonConvert.SerializeObject(this);
+	}
+}

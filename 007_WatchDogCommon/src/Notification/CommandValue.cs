@@ -1,0 +1,42 @@
+using ProtoBuf;
+using System;
+using System.Collections.Generic;
+
+namespace WatchDog.Common.Notification
+{
+    /// <summary>
+    /// Notification-side command contract; it has the same shape and contract name as the
+    /// Monitoring CommandValue but is a separate CLR type.
+    /// </summary>
+    [ProtoContract(Name = @"CommandValue")]
+    [Serializable]
+    public class CommandValue : IExtensible
+    {
+
+        private string _Name;
+        [ProtoMember(1, IsRequired = true, Name = @"Name", DataFormat = DataFormat.Default)]
+        public string Name
+        {
+            get { return _Name; }
+            set { _Name = value; }
+        }
+
+        /// <summary>
+        /// Read-only property with an initialised list: protobuf-net appends to the list on
+        /// deserialization, and it is never null.
+        /// </summary>
+        private readonly List<string> _Args = new List<string>();
+        [ProtoMember(2, Name = @"Args", DataFormat = DataFormat.Default)]
+        public List<string> Args
+        {
+            get { return _Args; }
+        }
+
+        private IExtension extensionObject;
+
+        IExtension IExtensible.GetExtensionObject(bool createIfMissing)
+        {
+            return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
+        }
+    }
+}

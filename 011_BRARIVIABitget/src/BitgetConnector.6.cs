@@ -1,0 +1,179 @@
+namespace BRARIVIA.Bitget;
+
+using OBVENO.DataFeedsCore;
+using Common;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using OrderType = OBVENO.DataFeedsCore.OrderType;
+using Utils.Common.Logging;
+using Utils.Common.Network;
+using Messages;
+using RestMessages;
+using BRARIVIA.Bitget.Localization;
+using Security = OBVENO.DataFeedsCore.Security;
+using Utils.Common;
+using System.Net.WebSockets;
+
+public partial class BitgetConnector 
+	: AsyncConnector<string, string>
+{
+	/// <summary>
+	/// Polls on a timer only for demo accounts; the delay is ApiSettings.StopOrdersRefresh minutes,
+	/// so a value of 5 waits five minutes between calls to hl.
+	/// </summary>
+	private async Task FundingGetter()
+	{
+		if (!ApiSettings.DemoAccount)
+			return;
+
+		try
+		{
+			while (!fu.Token.IsCancellationRequested)
+			{
+				await Task.Delay(TimeSpan.FromMinutes(ApiSettings.StopOrdersRefresh), fu.Token);
+				await hl();
+			}
+		}
+		catch (TaskCanceledException e)
+		{
+			LoggerHelper.LogInfo(this, App.ResString(BitgetKeys.TaskWasCanceled), e.Message);
+		}
+		catch (Exception e)
+		{
+			LoggerHelper.LogError(this, App.ResString(BitgetKeys.ErrorInLeverage), e.Message);
+			// Other failures are logged and rethrown as OperationCanceledException, so the caller
+			// sees one exception type for both a normal stop and a failure.
+			throw new OperationCanceledException(e.Message, e);
+		}
+	}
+
+	private async Task InitInstruments(Security security)
+	{
+		if (string.IsNullOrEmpty(ApiSettings.Key))
+			return;
+
+		try
+		{
+			ft.Add(security.Code);
+			// An existing entry is kept as is, so a repeat call does not wipe leverage values
+			// already stored for other margin coins.
+			fn.AddOrUpdate(security.Code, new BitgetInstrumentLeverageInfo(), (@string, instrumentLeverageInfo) => instrumentLeverageInfo);
+
+			var leverageRange = await hq(security.Code);
+
+			if (_disconnectToken.IsCancellationRequested)
+				return;
+
+			// With no leverage range, the limits fall back to 1..100. Each bound also falls back
+			// on its own when it cannot be converted.
+			if (leverageRange is null)
+			{
+				fn[security.Code].MaxLeverage = 100;
+				fn[security.Code].MinLeverage = 1;
+				LoggerHelper.LogWarn(this, $"{security.Code}:{App.ResString(BitgetKeys.GettingMaxmaxLeverage)}");
+			}
+			else
+			{
+				fn[security.Code].MaxLeverage = leverageRange.MaxLeverage.ToInt32() ?? 100;
+				fn[security.Code].MinLeverage = leverageRange.MinLeverage.ToInt32() ?? 1;
+			}
+
+			var bitgetMarket = (BitgetMarket)security.Parent;
+			foreach (var currency in bitgetMarket.SupportMarginCoins)
+			{
+				var instrument = await hr(security.Code, currency);
+
+				if (_disconnectToken.IsCancellationRequested)
+					return;
+
+				if (instrument is null)
+				{
+					LoggerHelper.LogWarn(this, $"{security.Code}:{App.ResString(BitgetKeys.GettingMaxmaxLeverage)}");
+				}
+
+				// With no instrument data, the default is cross margin at 20x. The stored leverage
+				// is the fixed long value only in isolated mode; otherwise it is the cross-margin
+				// value.
+				var marginMode = instrument?.MarginMode ?? "crossed";
+				var longLeverage = instrument?.FixedLongLeverage ?? 20;
+				var shortLeverage = instrument?.CrossMarginLeverage ?? 20;
+
+				fn[security.Code].LeverageValue.AddOrUpdate(
+					currency,
+					new BitgetCurrentLeverage { IsIsolated = marginMode == "isolated", CurrentLeverage = marginMode == "isolated" ? longLeverage : shortLeverage },
+					(_, _) => new BitgetCurrentLeverage { IsIsolated = marginMode == "isolated", CurrentLeverage = marginMode == "isolated" ? longLeverage : shortLeverage }
+				);
+			}
+			// The portfolio and position updates below run on the connector thread.
+			await SwitchToConnectorThreadAsync();
+
+			var instrumentLeverageInfo = fn[security.Code];
+			var suppordMarginCoins = bitgetMarket.SupportMarginCoins;
+			foreach (var currency in suppordMarginCoins)
+			{
+				var currency1 = currency;
+				var portfolioId = iy(currency1);
+
+				// When no portfolio exists for this margin coin, one is created whose id doubles
+				// as the account id.
+				var accountId = Portfolios.FirstOrDefault(portfolio => currency1.Equals(portfolio.Currency))?.AccountID;
+				if (accountId is null)
+				{
+					ProcessPortfolio(portfolioId, portfolioId, portfolio => portfolio.Currency = currency1);
+					accountId = portfolioId;
+				}
+
+				if (!instrumentLeverageInfo.LeverageValue.TryGetValue(currency, out var value))
+				{
+					if (_disconnectToken.IsCancellationRequested)
+						break;
+
+					LoggerHelper.LogError(this, $"{security.Code}--{App.ResString(BitgetKeys.HttpConnectQueryPositionMode)}{currency}{App.ResString(BitgetKeys.Fail)}");
+					continue;
+				}
+
+				ProcessPosition(accountId, security.Instrument, (isNew, position) =>
+				{
+					return true;
+				});
+			}
+		}
+		catch (TaskCanceledException e)
+		{
+			ft.Remove(security.Code);
+			fr = e;
+			hu(true);
+		}
+	}
+
+	internal async Task<AccountInstrument> hs(string code, string instrumentId)
+	{
+		BitgetAccountResponse message = null!;
+
+		for (int i = 1; i <= 5; i++)
+		{
+			message = await gv(code, instrumentId);
+
+			if (_disconnectToken.IsCancellationRequested)
+				return null;
+
+			// Any reply other than "success" ends the loop and returns null, so the loop makes one
+			// request at most.
+			if (message.Msg != "success")
+			{
+				if (message.Code == "40015")
+				{
+					LoggerHelper.LogWarn(this, $"{code} -> {instrumentId} | {App.ResString(BitgetKeys.NotExistAccount)} | {i}");
+				}
+				else
+				{
+					LoggerHelper.LogWarn(this, $"{code} -> {instrumentId} | {App.ResString(BitgetKeys.GetAccountError)}{message.Msg}");
+				}
+
+				return null;
+			}
+		}
+
+		return message?.Data;
+	}
+}

@@ -1,0 +1,42 @@
+namespace BRARIVIA.Docking.ViewModels
+{
+	/// <summary>
+	/// Причина закрытия панели.
+	/// </summary>
+	public enum CloseReason
+	{
+		/// <summary>
+		/// Просто закрывается панель.
+		/// </summary>
+		ClosePanel,
+
+		/// <summary>
+		/// Закрывается главное окно.
+		/// </summary>
+		CloseMainWindow,
+
+		/// <summary>
+		/// Изменяется активная рабочая область.
+		/// </summary>
+		ChangeActiveWorkspace,
+
+		/// <summary>
+		/// Закрывается группа панелей.
+		/// </summary>
+		CloseGroupPanels,
+
+		/// <summary>
+		/// Закрывается группа панелей на которой была создана текущая.
+		/// </summary>
+		RemoveParentLayout
+	}
+
+	/// <summary>
+	/// Lets a view model refuse or delay closing; OnClose runs after the close goes ahead.
+	/// </summary>
+	public interface IClosableViewModel
+	{
+		ClosingResponse RequestClose(CloseReason reason);
+		void OnClose(CloseReason reason);
+	}
+}

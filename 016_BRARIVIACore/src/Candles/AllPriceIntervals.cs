@@ -1,0 +1,17 @@
+namespace BRARIVIA.Core.Candles
+{
+	/// <summary>
+	/// Values are explicit and start at 1, so zero is not a defined interval.
+	/// </summary>
+	public enum AllPriceIntervals
+	{
+		Contract = 1,
+		CurrentMonth = 2,
+		CurrentWeek = 3,
+		CurrentDay = 4,
+		LastDay = 5,
+		LastWeek = 6,
+		LastMonth = 7,
+		Custom = 8,
+	}
+}

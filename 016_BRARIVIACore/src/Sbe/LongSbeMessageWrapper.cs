@@ -1,0 +1,36 @@
+using System;
+using BRARIVIA.Attributes;
+using BRARIVIA.DirectBuffer;
+
+namespace BRARIVIA.Core.Sbe
+{															  
+	public sealed class LongSbeMessageWrapper : BaseSbeMessageWrapper
+	{
+		public override int HeaderSize => 5;
+
+		public override ISbeMessageHeader Encode(ISbeMessage msg, DirectBuffer directBuffer, int offset)
+		{
+			var header = new LongMessageHeader();
+			// The header always goes at position 0 of the buffer, whatever offset is passed; only
+			// Decode honours offset.
+			header.Wrap(directBuffer, 0);
+			header.BlockLength = msg.BlockLength;
+			// Template, schema and version are cast to byte, so only their low eight bits are
+			// stored; 300 would be written as 44.
+			header.TemplateId = (byte) msg.TemplateId;
+			header.SchemaId = (byte) msg.SchemaId;
+			header.Version = (byte) msg.SchemaVersion;
+
+			return header;
+		}
+
+		public override ISbeMessageHeader Encode(ISbeMessage msg, int offset) => Encode(msg, msg.DirectBuffer, offset);
+
+		public override ISbeMessageHeader Decode(DirectBuffer directBuffer, int offset)
+		{
+			var header = new LongMessageHeader();
+			header.Wrap(directBuffer, offset);
+			return header;
+		}
+	}
+}

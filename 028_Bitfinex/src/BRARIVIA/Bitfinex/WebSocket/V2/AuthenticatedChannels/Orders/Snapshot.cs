@@ -1,0 +1,9 @@
+namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders;
+
+/// <summary>
+/// Order snapshot entry; only its status property name differs from Update.
+/// </summary>
+internal class Snapshot : OrderResponseBase
+{
+	public string OrderStatus { get; set; }
+}

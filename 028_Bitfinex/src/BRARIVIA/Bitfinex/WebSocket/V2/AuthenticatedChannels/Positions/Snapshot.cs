@@ -1,0 +1,9 @@
+namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Positions;
+
+/// <summary>
+/// Position snapshot; Flags is not filled by ConverterSnapshot.
+/// </summary>
+internal class Snapshot : PositionData
+{
+	public string Flags { get; set; }
+}

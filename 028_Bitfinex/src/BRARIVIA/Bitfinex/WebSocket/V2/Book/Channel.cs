@@ -1,0 +1,18 @@
+using BRARIVIA.Bitfinex.WebSocket.Common;
+
+namespace BRARIVIA.Bitfinex.WebSocket.V2.Book
+{
+    internal class Channel :
+      ChannelSubscriber<
+        RequestRaw,
+        ResponseRaw,
+        UpdateRaw,
+        Converter>
+    {
+        /// <summary>
+        /// Must be the same string the request passes as its channel value, or replies will not be
+        /// matched to this subscriber.
+        /// </summary>
+        public override string ChannelName => ResourceStrings.LookupString(106668495);
+    }
+}

@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+using BRARIVIA.Bitfinex.WebSocket.Common;
+
+namespace BRARIVIA.Bitfinex.WebSocket.V2;
+
+internal class UnsubscribeResponse : ChannelWebSocketResponse
+{
+    [JsonProperty(PropertyName = "status", NullValueHandling = NullValueHandling.Ignore)]
+    public string Status { get; set; }
+}

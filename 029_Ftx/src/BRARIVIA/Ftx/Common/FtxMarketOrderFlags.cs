@@ -1,0 +1,21 @@
+using BRARIVIA.Localization;
+using System.ComponentModel.DataAnnotations;
+
+namespace BRARIVIA.Ftx.Common {
+  /// <summary>
+  /// Flags object for plain market orders; it holds only reduce-only.
+  /// </summary>
+  public class FtxMarketOrderFlags {
+    private bool fs;
+
+    [Display(ResourceType = typeof (Strings), Name = "ReduceOnly", Description = "ReduceOnlyDescription")]
+    public bool ReduceOnly {
+      get {
+        return this.fs;
+      }
+      set {
+        this.fs = value;
+      }
+    }
+  }
+}

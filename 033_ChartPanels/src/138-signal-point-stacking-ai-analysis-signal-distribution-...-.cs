@@ -1,0 +1,31 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.ComponentModel;
+
+/// <summary>
+/// Observable store with an empty-state event and an optional cap on item count.
+/// </summary>
+public interface IStoreCollection : INotifyPropertyChanged, IDisposable, INotifyCollectionChanged, IEnumerable
+{
+	void AddEmptyChangedHandler(EventHandler? p0);
+
+	void RemoveEmptyChangedHandler(EventHandler? p0);
+
+	void AddItemsChangedHandler(EventHandler? p0);
+
+	void RemoveItemsChangedHandler(EventHandler? p0);
+
+	bool Empty { get; }
+
+	object? DataControl { get; set; }
+
+	bool AddAsFirst { get; set; }
+
+	/// <summary>
+	/// Null means no cap is set.
+	/// </summary>
+	int? MaxStoreCount { get; set; }
+
+	void Clear();
+}

@@ -1,0 +1,11 @@
+namespace ChartPanels;
+
+/// <summary>
+/// Change waiting on a profile entry until it is applied.
+/// </summary>
+internal enum PendingChange
+{
+	None,
+	Adding,
+	Deleting
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Windows;
+using DevExpress.Xpf.Editors;
+using DevExpress.Xpf.Editors.EditStrategy;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+
+namespace ChartPanels;
+
+internal sealed class StepPopupCalcEdit : PopupCalcEdit
+{
+	/// <summary>
+	/// Replaces the default strategy so the wheel and value coercion follow Increment and MinValue.
+	/// </summary>
+	private sealed class StepCalcEditStrategy : CalcEditStrategy
+	{
+		private readonly StepPopupCalcEdit owner;
+
+		public StepCalcEditStrategy(StepPopupCalcEdit editor)
+			: base(editor)
+		{
+			owner = editor;
+		}
+
+		public override void OnMouseWheel(MouseWheelEventArgs e)
+		{
+			// Math.Sign makes each wheel notch move exactly one Increment whatever the raw delta
+			// size, e.g. delta -120 with Increment 0.5 subtracts 0.5.
+			decimal num = owner.Increment * (decimal)Math.Sign(e.Delta);
+			owner.EditValue = owner.Value + num;
+		}
+
+		public override object CoerceEditValue(object value)
+		{
+			// A null MinValue means no lower bound; only decimal values are clamped, other types
+			// reach the base coercion untouched.
+			decimal? minValue = owner.MinValue;
+			if (minValue.HasValue)
+			{
+				decimal valueOrDefault = minValue.GetValueOrDefault();
+				if (value is decimal)
+				{
+					decimal val = (decimal)value;
+					value = Math.Max(val, valueOrDefault);
+				}
+			}
+			return base.CoerceEditValue(value);
+		}
+	}
+
+	private static readonly RoutedCommand closeCommand = new RoutedCommand();
+
+	private static readonly RoutedCommand resetCommand = new RoutedCommand();
+
+	private static readonly RoutedCommand stepCommand = new RoutedCommand();
+
+	/// <summary>
+	/// Defaults to zero, so values stay non-negative unless MinValue is cleared or lowered.
+	/// </summary>
+	public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(EmbeddedStringLoader.Lookup(1805329666), typeof(decimal?), typeof(StepPopupCalcEdit), new PropertyMetadata(0m));
+
+	public static readonly DependencyProperty IncrementProperty = DependencyProperty.Register(EmbeddedStringLoader.Lookup(1805329714), typeof(decimal), typeof(StepPopupCalcEdit), new PropertyMetadata(1.0m));
+
+	public static RoutedCommand CloseCommand => closeCommand;
+
+	public static RoutedCommand ResetCommand => resetCommand;
+
+	public static RoutedCommand StepCommand => stepCommand;
+
+	public decimal? MinValue
+	{
+		get
+		{
+			return (decimal?)GetValue(MinValueProperty);
+		}
+		set
+		{
+			SetValue(MinValueProperty, value);
+		}
+	}
+
+	public decimal Increment
+	{
+		get
+		{
+			return (decimal)GetValue(IncrementProperty);
+		}
+		set
+		{
+			SetValue(IncrementProperty, value);
+		}
+	}
+
+	private void OnClose(object sender, ExecutedRoutedEventArgs e)
+	{
+		ClosePopup(PopupCloseMode.Normal);
+	}
+
+	private void OnReset(object sender, ExecutedRoutedEventArgs e)
+	{
+		decimal? minValue = MinValue;
+		// Reset goes to the lower bound, or zero when there is none.
+		base.Value = minValue ?? default(decimal);
+	}
+
+	private void OnStep(object sender, ExecutedRoutedEventArgs e)
+	{
+		// A missing parameter steps by one Increment upward.
+		decimal? num = (decimal?)e.Parameter;
+		if (!num.HasValue)
+		{
+			decimal increment = Increment;
+			num = increment;
+		}
+		decimal? num2 = num;
+		// The most negative and most positive decimals act as markers meaning one step down or one
+		// step up.
+		decimal val = new decimal(-1, -1, -1, true, 0);
+		if (num2 == val)
+		{
+			num = -Increment;
+		}
+		num2 = num;
+		val = new decimal(-1, -1, -1, false, 0);
+		if (num2 == val)
+		{
+			num = Increment;
+		}
+		decimal d2 = base.Value + (num ?? default(decimal));
+		num2 = MinValue;
+		// When MinValue is null, the most negative decimal is used so the Max has no effect.
+		base.Value = Math.Max(d2, num2 ?? new decimal(-1, -1, -1, true, 0));
+	}
+
+	protected override EditStrategyBase CreateEditStrategy()
+	{
+		return new StepCalcEditStrategy(this);
+	}
+
+	protected override void BeforePopupOpened()
+	{
+		base.BeforePopupOpened();
+		((Popup)base.Popup).Placement = PlacementMode.Custom;
+		((Popup)base.Popup).CustomPopupPlacementCallback = PlacePopup;
+	}
+
+	private CustomPopupPlacement[] PlacePopup(Size popupSize, Size targetSize, Point _)
+	{
+		return new CustomPopupPlacement[1]
+		{
+			new CustomPopupPlacement(new Point(targetSize.Width + 5.0 - popupSize.Width, targetSize.Height), PopupPrimaryAxis.Vertical)
+		};
+	}
+}

@@ -1,0 +1,863 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using SyveFen;
+using SyveFen.Chartingg;
+using OBVENO.Indicators;
+using OBVENO.Types;
+using BRARIVIA.Controls.Chart.enums;
+using BRARIVIA.Rendering;
+using BRARIVIA.Rendering.Context;
+using BRARIVIA.Rendering.Helpers;
+using BRARIVIA.Rendering.Tools;
+
+public sealed partial class ChartRenderer
+{
+	/// <summary>
+	/// Builds the per-level draw state, paints this price level's background or bars immediately,
+	/// and returns the selection drawer for the caller to run later. drawState carries the previous
+	/// price and its Y across calls, so levels must be passed in consecutive price order for the
+	/// height fix-up to work.
+	/// </summary>
+	private Action CreateClusterDrawAction(RenderContext context, int price, int height, Candle candle, Color askEjectionColor, Color bidEjectionColor, Color ejectionBackground, Color ejectionForeground, RenderFont boldFont, RenderFont regularFont, uint maxTime, decimal maxVolume, decimal maxNegativeDelta, decimal maxPositiveDelta, decimal maxTicks, Color backgroundColor, int x, IClustersCoordinate coordinates, int width, bool drawContent, bool useBorder, List<PriceSelectionValue> selections, ClusterSettings settings, MultiColorsHistogramRender histogramRender, ClusterDrawState drawState)
+	{
+		var cell = new ClusterDrawState2();
+		cell.Canvas = context;
+		cell.Owner = this;
+		cell.Settings = settings;
+		cell.Column = price;
+		cell.Levels = selections;
+		int VertOffset = coordinates.GetYByPrice(cell.Column, true) + 1;
+		cell.Level = height;
+		// When this level sits one price above the previous one, its height is the gap down to the
+		// previous level's Y, so adjacent levels tile without gaps or overlap regardless of
+		// rounding in the passed height.
+		if (cell.Column == drawState.LastPrice + 1)
+		{
+			cell.Level = drawState.GetStep() - VertOffset;
+		}
+
+		// Record this level as the reference for the next call; this must happen after the height
+		// fix-up above, which reads the old values.
+		drawState.LastPrice = cell.Column;
+		drawState.SetStep(VertOffset);
+		// A level is never less than one pixel high, even when the Y gap is zero or negative.
+		if (cell.Level < 1)
+		{
+			cell.Level = 1;
+		}
+
+		// Levels under two pixels high are treated as thin and passed as such to every
+		// DrawPriceLevel call.
+		bool flag = cell.Level < 2;
+		// A price with no trades in the candle is drawn from an empty PriceInfo, so all later
+		// reads of PriceData are non-null.
+		cell.PriceData = candle[cell.Column] ?? new PriceInfo();
+		bool flag2 = false;
+		bool BidEjection = false;
+		bool AskEjection = false;
+		// Every matching filter runs in order, so when several match, the last one's ejection
+		// colours and foreground win. Eject flags only ever turn on here; a later filter never
+		// clears an earlier one's flag.
+		foreach (ClusterFilter clusterFilter in cell.Settings.Filters)
+		{
+			if (!clusterFilter.Check(cell.PriceData, maxVolume, maxTicks))
+			{
+				continue;
+			}
+
+			if (clusterFilter.EjectAsk)
+			{
+				AskEjection = true;
+				askEjectionColor = clusterFilter.EjectionAsk;
+			}
+
+			if (clusterFilter.EjectBid)
+			{
+				BidEjection = true;
+				bidEjectionColor = clusterFilter.EjectionBid;
+			}
+
+			ejectionBackground = clusterFilter.EjectionBackground;
+			ejectionForeground = clusterFilter.EjectionForeground;
+			flag2 = true;
+		}
+
+		// Highlights the level holding the candle's maximum for the chosen measure. Comparison is
+		// by value, so several levels tying the maximum are all highlighted.
+		cell.IsHighlighted = false;
+		if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.Ask)
+		{
+			if (cell.PriceData.Ask == candle.MaxAskLevel.Ask)
+			{
+				cell.IsHighlighted = true;
+			}
+		}
+		else if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.Bid)
+		{
+			if (cell.PriceData.Bid == candle.MaxBidLevel.Bid)
+			{
+				cell.IsHighlighted = true;
+			}
+		}
+		else if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.NegativeDelta)
+		{
+			if (cell.PriceData.Delta == candle.MaxNegativeDeltaLevel.Delta)
+			{
+				cell.IsHighlighted = true;
+			}
+		}
+		else if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.PositiveDelta)
+		{
+			if (cell.PriceData.Delta == candle.MaxPositiveDeltaLevel.Delta)
+			{
+				cell.IsHighlighted = true;
+			}
+		}
+		else if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.Ticks)
+		{
+			if (cell.PriceData.Ticks == candle.MaxTickLevel.Ticks)
+			{
+				cell.IsHighlighted = true;
+			}
+		}
+		else if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.Volume)
+		{
+			if (cell.PriceData.Vol == candle.MaxVolLevel.Vol)
+			{
+				cell.IsHighlighted = true;
+			}
+		}
+		else if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.Time && cell.PriceData.Time == candle.MaxTimeLevel.Time)
+		{
+			cell.IsHighlighted = true;
+		}
+
+		// Text colour and font are taken before the width check below, so a zero selection width
+		// still recolours the maximum level but stops the highlight flag.
+		cell.TextColor = (cell.IsHighlighted ? cell.Settings.MaxVolBrush : cell.Settings.ForegroundBrush);
+		cell.Font = ((cell.IsHighlighted && cell.Settings.MaxLevelBold) ? boldFont : regularFont);
+		cell.BoldFont = cell.Font;
+		cell.HighlightFont = cell.Font;
+		bool drawHistogram = false;
+		Color color = Color.Transparent;
+		Color color2 = cell.Settings.BidBrush;
+		Color color3 = cell.Settings.AskBrush;
+		if (cell.Settings.MaxVolSelectionWidth == 0)
+		{
+			cell.IsHighlighted = false;
+		}
+
+		// Picks the histogram fill colour. color is the shared fill, color2 the bid side and
+		// color3 the ask side; only DeltaColored keeps the sides distinct, all others collapse
+		// them to color below.
+		ClustersColorSchemes val = cell.Settings.ColorScheme;
+		if (val == ClustersColorSchemes.BackroundByDelta)
+		{
+			drawHistogram = true;
+			// Both delta signs are scaled against the larger magnitude, so equal-sized positive
+			// and negative deltas get the same intensity.
+			decimal num2 = Math.Max(maxNegativeDelta, maxPositiveDelta);
+			if (cell.PriceData.Delta < 0m && maxNegativeDelta != 0m)
+			{
+				double num3 = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Delta, -num2);
+				color = cell.Settings.BidBrush.GetGradientBrush(backgroundColor, num3);
+			}
+			else if (cell.PriceData.Delta >= 0m && maxPositiveDelta != 0m)
+			{
+				double num4 = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Delta, num2);
+				color = cell.Settings.AskBrush.GetGradientBrush(backgroundColor, num4);
+			}
+		}
+		else if (val == ClustersColorSchemes.BackroundByVolume)
+		{
+			drawHistogram = true;
+			// Volume background uses three fixed steps: the candle's maximum volume gets 100,
+			// above half of it 55, otherwise 30. With a maximum of 800, a level of 500 gets 55 and
+			// 300 gets 30. Delta sign only picks the bid or ask brush.
+			if (cell.PriceData.Delta < 0m && maxNegativeDelta != 0m)
+			{
+				decimal maxValueFactor = candle.MaxVolLevel.Vol;
+				double num6;
+				if (cell.PriceData.Vol == maxValueFactor)
+				{
+					num6 = 100d;
+				}
+				else if (cell.PriceData.Vol > maxValueFactor / 2)
+				{
+					num6 = 55d;
+				}
+				else
+				{
+					num6 = 30d;
+				}
+
+				double val3 = num6;
+				color = cell.Settings.BidBrush.GetGradientBrush(backgroundColor, val3);
+			}
+			else if (cell.PriceData.Delta >= 0m && maxPositiveDelta != 0m)
+			{
+				decimal maxValueFactor2 = candle.MaxVolLevel.Vol;
+				double num8;
+				if (cell.PriceData.Vol == maxValueFactor2)
+				{
+					num8 = 100d;
+				}
+				else if (cell.PriceData.Vol > maxValueFactor2 / 2)
+				{
+					num8 = 55d;
+				}
+				else
+				{
+					num8 = 30d;
+				}
+
+				double val4 = num8;
+				color = cell.Settings.AskBrush.GetGradientBrush(backgroundColor, val4);
+			}
+		}
+		else if (val == ClustersColorSchemes.DeltaColored)
+		{
+			drawHistogram = true;
+			color = cell.Settings.VolumeBrush;
+			color2 = cell.Settings.BidBrush;
+			color3 = cell.Settings.AskBrush;
+		}
+		else if (val == ClustersColorSchemes.Volume)
+		{
+			drawHistogram = true;
+			// A fully transparent volume brush turns the histogram off for this scheme instead of
+			// drawing an invisible fill.
+			if (cell.Settings.VolumeBrush.A != 0)
+			{
+				double num9 = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Vol, maxVolume);
+				color = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, num9);
+			}
+			else
+			{
+				drawHistogram = false;
+			}
+		}
+		else if (val == ClustersColorSchemes.Ticks)
+		{
+			drawHistogram = true;
+			if (cell.Settings.VolumeBrush.A != 0)
+			{
+				double num10 = ChartRenderExtensions.ComputeStep(Parameters, (decimal)cell.PriceData.Ticks, maxTicks);
+				color = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, num10);
+			}
+			else
+			{
+				drawHistogram = false;
+			}
+		}
+		else if (val == ClustersColorSchemes.Time)
+		{
+			drawHistogram = true;
+			if (cell.Settings.VolumeBrush.A != 0)
+			{
+				double num11 = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Time, maxTime);
+				color = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, num11);
+			}
+			else
+			{
+				drawHistogram = false;
+			}
+		}
+		else if (val == ClustersColorSchemes.FlatVolume)
+		{
+			drawHistogram = true;
+			Color color4 = GetHeatmapColor(0m, maxVolume, cell.PriceData.Vol, cell.Settings);
+			color3 = color4;
+			color2 = color4;
+			color = color4;
+		}
+		else if (val == ClustersColorSchemes.FlatTicks)
+		{
+			drawHistogram = true;
+			Color color5 = GetHeatmapColor(0m, maxTicks, (decimal)cell.PriceData.Ticks, cell.Settings);
+			color3 = color5;
+			color2 = color5;
+			color = color5;
+		}
+		else if (val == ClustersColorSchemes.FlatDelta)
+		{
+			drawHistogram = true;
+			Color color6 = GetCombinedHeatmapColor(0 - maxNegativeDelta, maxPositiveDelta, cell.PriceData.Delta, cell.Settings);
+			color3 = color6;
+			color2 = color6;
+			color = color6;
+		}
+		else if (val != ClustersColorSchemes.Disabled)
+		{
+			throw new ArgumentOutOfRangeException();
+		}
+
+		if (cell.Settings.ColorScheme != ClustersColorSchemes.DeltaColored)
+		{
+			color3 = (color2 = color);
+		}
+
+		// Keeps the scheme colour before ejection overrides, for the Vertically mode to fill the
+		// non-ejected side.
+		Color color7 = color;
+		if (flag2)
+		{
+			drawHistogram = true;
+			// A transparent ejection background leaves the scheme colour in place; the foreground
+			// always replaces the text colour.
+			if (ejectionBackground.A != 0)
+			{
+				color = ejectionBackground;
+			}
+
+			cell.TextColor = ejectionForeground;
+			// A transparent ejection colour counts as no ejection, so the normal side colour is
+			// drawn instead.
+			if (BidEjection && bidEjectionColor.A == 0)
+			{
+				BidEjection = false;
+			}
+
+			if (AskEjection && askEjectionColor.A == 0)
+			{
+				AskEjection = false;
+			}
+
+			// When both sides eject with different colours, the side with more volume picks the
+			// fill; equal bid and ask keep the background.
+			if (AskEjection && BidEjection && askEjectionColor != bidEjectionColor)
+			{
+				if (cell.PriceData.Ask > cell.PriceData.Bid && askEjectionColor.A != 0)
+				{
+					color = askEjectionColor;
+				}
+				else if (cell.PriceData.Bid > cell.PriceData.Ask && bidEjectionColor.A != 0)
+				{
+					color = bidEjectionColor;
+				}
+			}
+		}
+
+		// The bar starts one pixel right of the column edge and is at least one pixel wide.
+		cell.BarRect = new Rectangle(new Point(x + 1, VertOffset),
+			new Size(Math.Max(width - 1, 1),
+				cell.Level));
+		// Clips the level at the chart bottom, still keeping at least one pixel of height.
+		if (cell.BarRect.Y + cell.Level > GetCoordinates().ChartArea.Height)
+		{
+			cell.Level = Math.Max(1, GetCoordinates().ChartArea.Height - cell.BarRect.Y);
+			cell.BarRect.Height = cell.Level;
+		}
+
+		// Without imbalance checks, highlight, back and border colours all match the text colour.
+		cell.HighlightColor = cell.TextColor;
+		cell.BackColor = cell.HighlightColor;
+		cell.BorderColor = cell.HighlightColor;
+		if (cell.Settings.EnableBidAskImbalance && drawContent)
+		{
+			cell.HighlightColor = cell.Settings.ForegroundBrush.SetTransparency(4);
+			// Bid imbalance compares this level's bid with the ask one price higher, so it is
+			// skipped at the candle high, where no higher level exists. A zero divisor makes the
+			// ratio int.MaxValue, which passes any rate.
+			if (cell.Column < candle.High)
+			{
+				if (!cell.Settings.IgnoreZeroValues || !(cell.PriceData.Bid == 0m))
+				{
+					PriceInfo priceInfo = candle[cell.Column + 1] ?? new PriceInfo();
+					if (Math.Abs(priceInfo.Ask - cell.PriceData.Bid) > (decimal)GetClusterSettings().MinimumImbalanceDifference)
+					{
+						// The ratio is a percentage: ask 300 over bid 100 gives 300, compared with
+						// ImbalanceRate.
+						decimal num12 = ((cell.PriceData.Bid == 0m) ? int.MaxValue : (priceInfo.Ask * 100.0m / cell.PriceData.Bid));
+						if (num12 > (decimal)GetClusterSettings().ImbalanceRate && priceInfo.Ask >= (decimal)GetClusterSettings().ImbalanceVolumeFilter)
+						{
+							cell.BackColor = GetClusterSettings().ForegroundBrush;
+						}
+
+						if (!(cell.PriceData.Bid < (decimal)GetClusterSettings().ImbalanceVolumeFilter)
+						    && ((GetClusterSettings().IgnoreZeroValues && priceInfo.Ask != 0m) || !GetClusterSettings().IgnoreZeroValues))
+						{
+							decimal num13 = ((priceInfo.Ask == 0m) ? int.MaxValue : (cell.PriceData.Bid * 100.0m / priceInfo.Ask));
+							if (num13 > (decimal)GetClusterSettings().ImbalanceRate)
+							{
+								cell.BackColor = GetClusterSettings().BidImbalanceBrush;
+								if (cell.Settings.BoldFontForImbalances.Value)
+								{
+									cell.Font = cell.BoldFont = boldFont;
+								}
+							}
+						}
+					}
+				}
+			}
+
+			// Ask imbalance mirrors the bid check, comparing this level's ask with the bid one
+			// price lower; skipped at the candle low.
+			if (cell.Column > candle.Low)
+			{
+				if (!cell.Settings.IgnoreZeroValues || !(cell.PriceData.Ask == 0m))
+				{
+					PriceInfo priceInfo2 = candle[cell.Column - 1] ?? new PriceInfo();
+					if (Math.Abs(priceInfo2.Bid - cell.PriceData.Ask) > (decimal)cell.Settings.MinimumImbalanceDifference)
+					{
+						decimal num14 = ((cell.PriceData.Ask == 0m) ? int.MaxValue : (priceInfo2.Bid * 100.0m / cell.PriceData.Ask));
+						if (num14 > (decimal)cell.Settings.ImbalanceRate && priceInfo2.Bid >= (decimal)cell.Settings.ImbalanceVolumeFilter)
+						{
+							cell.BorderColor = cell.Settings.ForegroundBrush;
+						}
+
+						if (!(cell.PriceData.Ask < (decimal)cell.Settings.ImbalanceVolumeFilter)
+						    && ((cell.Settings.IgnoreZeroValues && priceInfo2.Bid != 0m) || !cell.Settings.IgnoreZeroValues))
+						{
+							decimal num15 = ((priceInfo2.Bid == 0m) ? int.MaxValue : (cell.PriceData.Ask * 100.0m / priceInfo2.Bid));
+							if (num15 > (decimal)cell.Settings.ImbalanceRate)
+							{
+								cell.BorderColor = cell.Settings.AskImbalanceBrush;
+								if (cell.Settings.BoldFontForImbalances.Value)
+								{
+									cell.Font = cell.HighlightFont = boldFont;
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		cell.DeltaItem = new ClusterItem(cell.Column, cell.BarRect);
+		cell.BidCluster = null;
+		cell.AskCluster = null;
+		// Splits the column into a left half for bid and a right half for ask, each (width - 1) /
+		// 2 wide; with an even width the odd pixel is dropped.
+		cell.CellBounds = new Rectangle(new Point(x + 1, cell.BarRect.Y),
+			new Size((width - 1) / 2,
+				cell.Level));
+		cell.DeltaRect = new Rectangle(new Point(x + 1 + cell.CellBounds.Width, cell.CellBounds.Y),
+			new Size((width - 1) / 2,
+				cell.Level));
+		switch (cell.Settings.ClustersMode)
+		{
+			case ClustersVisualModes.CenterHistogram:
+			{
+				if (cell.BarRect.Width == 0)
+				{
+					cell.BarRect.Width = 1;
+				}
+
+				cell.DeltaItem = new ClusterItem(cell.Column, cell.BarRect);
+				if (drawHistogram)
+				{
+					DrawPriceLevel(color, cell.BarRect, cell.Canvas, flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+				}
+
+				break;
+			}
+			case ClustersVisualModes.BidAsk:
+			{
+				// Bid/ask bars scale to the larger of the candle's max bid and max ask, floored at
+				// 1 to avoid dividing by zero, unless another proportional mode supplies the
+				// scale. A custom non-zero volume overrides both.
+				decimal val5 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
+					? Math.Max(1m, candle.MaxBidLevel.Bid)
+					: GetChartModel().lmc());
+				decimal val6 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
+					? Math.Max(1m, candle.MaxAskLevel.Ask)
+					: GetChartModel().lme());
+				decimal num = Math.Max(val5, val6);
+				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
+				    cell.Settings.CustomproportionVolume != 0m)
+				{
+					num = cell.Settings.CustomproportionVolume;
+				}
+
+				// Widths are capped at the half width; bid grows leftward from the centre, ask
+				// rightward. Bid 50 against a scale of 200 in a 40-pixel half gives 10 pixels.
+				int width1 = (int)Math.Min(cell.CellBounds.Width * cell.PriceData.Bid / num, cell.CellBounds.Width);
+				int width2 = (int)Math.Min(cell.DeltaRect.Width * cell.PriceData.Ask / num, cell.DeltaRect.Width);
+				Rectangle rectangle6 = new Rectangle(
+					new Point(cell.CellBounds.X + cell.CellBounds.Width - width1,
+						cell.CellBounds.Y), new Size(width1, cell.CellBounds.Height));
+				DrawPriceLevel(BidEjection ? bidEjectionColor : color2, rectangle6, cell.Canvas,
+					flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+				Rectangle clusterItemRectangle2 = new Rectangle(new Point(cell.DeltaRect.X, cell.DeltaRect.Y),
+					new Size(width2, cell.DeltaRect.Height));
+				cell.BidCluster = new ClusterItem(cell.Column, rectangle6);
+				cell.AskCluster = new ClusterItem(cell.Column, clusterItemRectangle2);
+				DrawPriceLevel(AskEjection ? askEjectionColor : color3, clusterItemRectangle2, cell.Canvas,
+					flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+				break;
+			}
+			case ClustersVisualModes.Delta:
+			{
+				decimal val7 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
+					? Math.Max(1m, candle.MaxNegativeDeltaLevel.Delta)
+					: GetChartModel().lmg());
+				decimal val8 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
+					? Math.Max(1m, candle.MaxPositiveDeltaLevel.Delta)
+					: GetChartModel().lmi());
+				decimal val9 = Math.Max(val7, val8);
+				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
+				    cell.Settings.CustomproportionVolume != 0m)
+				{
+					val9 = cell.Settings.CustomproportionVolume;
+				}
+
+				// Only one side is drawn per level, chosen by delta sign; zero delta draws nothing
+				// and leaves both clusters null.
+				if (cell.PriceData.Delta > 0m)
+				{
+					int width3 =
+						(int)Math.Min(cell.DeltaRect.Width * cell.PriceData.Delta / val9, cell.DeltaRect.Width);
+					Rectangle rectangle7 = new Rectangle(new Point(cell.DeltaRect.X, cell.DeltaRect.Y),
+						new Size(width3, cell.DeltaRect.Height));
+					cell.AskCluster = new ClusterItem(cell.Column, rectangle7);
+					DrawPriceLevel(AskEjection ? askEjectionColor : color3, rectangle7, cell.Canvas,
+						flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+				}
+				else if (cell.PriceData.Delta < 0m)
+				{
+					int width4 =
+						(int)Math.Min(cell.CellBounds.Width * (0m - cell.PriceData.Delta) / val9, cell.CellBounds.Width);
+					Rectangle rectangle8 =
+						new Rectangle(
+							new Point(cell.CellBounds.X + cell.CellBounds.Width - width4, cell.CellBounds.Y),
+							new Size(width4, cell.CellBounds.Height));
+					DrawPriceLevel(BidEjection ? bidEjectionColor : color2, rectangle8, cell.Canvas,
+						flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+					cell.BidCluster = new ClusterItem(cell.Column, rectangle8);
+				}
+
+				break;
+			}
+			case ClustersVisualModes.Volume:
+			{
+				decimal num = maxVolume;
+				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
+				    cell.Settings.CustomproportionVolume != 0m)
+				{
+					num = cell.Settings.CustomproportionVolume;
+				}
+
+				// Bar length is proportional to volume over the scale and capped at the full
+				// usable width; a zero-length bar is widened to one pixel so the level stays
+				// visible and hit-testable.
+				decimal num16 = Math.Min((width - 1) * cell.PriceData.Vol / num, width - 1);
+				Rectangle rectangle9 = new Rectangle(new Point(cell.BarRect.X, cell.BarRect.Y),
+					new Size((int)num16, cell.Level));
+				if (rectangle9.Width == 0)
+				{
+					rectangle9.Width = 1;
+				}
+
+				if (cell.BarRect.Width == 0)
+				{
+					cell.BarRect.Width = 1;
+				}
+
+				cell.DeltaItem = new ClusterItem(cell.Column, rectangle9);
+				// When a histogram renderer is supplied, the level is queued to it instead of
+				// painted at once.
+				if (histogramRender != null)
+				{
+					histogramRender.AddPrice(
+						rectangle9.X, rectangle9.X + rectangle9.Width,
+						rectangle9.Y + rectangle9.Height, rectangle9.Y, color);
+				}
+				else
+				{
+					DrawPriceLevel(color, rectangle9, cell.Canvas, flag, useBorder,
+						cell.Settings.ClustersContentBorderPen, cell.Settings);
+				}
+
+				break;
+			}
+			case ClustersVisualModes.Ticks:
+			{
+				decimal num17 = maxTicks;
+				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
+				    cell.Settings.CustomproportionVolume != 0m)
+				{
+					num17 = cell.Settings.CustomproportionVolume;
+				}
+
+				int width5 = Math.Min((int)((width - 1) * cell.PriceData.Ticks / num17), width - 1);
+				Rectangle rectangle10 = new Rectangle(new Point(x + 1, cell.BarRect.Y),
+					new Size(width5, cell.Level));
+				if (rectangle10.Width == 0)
+				{
+					rectangle10.Width = 1;
+				}
+
+				if (cell.BarRect.Width == 0)
+				{
+					cell.BarRect.Width = 1;
+				}
+
+				cell.DeltaItem = new ClusterItem(cell.Column, rectangle10);
+				if (histogramRender != null)
+				{
+					histogramRender.AddPrice(
+						rectangle10.X, rectangle10.X + rectangle10.Width,
+						rectangle10.Y + rectangle10.Height, rectangle10.Y, color);
+				}
+				else
+				{
+					DrawPriceLevel(color, rectangle10, cell.Canvas, flag, useBorder,
+						cell.Settings.ClustersContentBorderPen, cell.Settings);
+				}
+
+				break;
+			}
+			case ClustersVisualModes.Time:
+			{
+				decimal num18 = maxTime;
+				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
+				    cell.Settings.CustomproportionVolume != 0m)
+				{
+					num18 = cell.Settings.CustomproportionVolume;
+				}
+
+				decimal num19 = Math.Min((width - 1) * (cell.PriceData.Time / num18), width - 1);
+				Rectangle rectangle11 = new Rectangle(new Point(x + 1, cell.BarRect.Y),
+					new Size((int)num19, cell.Level));
+				if (rectangle11.Width == 0)
+				{
+					rectangle11.Width = 1;
+				}
+
+				if (cell.BarRect.Width == 0)
+				{
+					cell.BarRect.Width = 1;
+				}
+
+				cell.DeltaItem = new ClusterItem(cell.Column, rectangle11);
+				DrawPriceLevel(color, rectangle11, cell.Canvas, flag, useBorder,
+					cell.Settings.ClustersContentBorderPen, cell.Settings);
+				break;
+			}
+			case ClustersVisualModes.Delta_Volume:
+			{
+				decimal num = Math.Max(maxPositiveDelta, maxNegativeDelta);
+				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
+				    cell.Settings.CustomproportionVolume != 0m)
+				{
+					num = cell.Settings.CustomproportionVolume;
+				}
+
+				// Delta magnitude sets the length regardless of sign; zero delta keeps the default
+				// of one.
+				decimal num20 = 1m;
+				if (cell.PriceData.Delta > 0m)
+				{
+					num20 = Math.Min((width - 1) * cell.PriceData.Delta / num, width - 1);
+				}
+
+				if (cell.PriceData.Delta < 0m)
+				{
+					num20 = Math.Min((width - 1) * Math.Abs(cell.PriceData.Delta) / num, width - 1);
+				}
+
+				Rectangle rectangle12 = new Rectangle(new Point(cell.BarRect.X, cell.BarRect.Y),
+					new Size((int)num20, cell.Level));
+				if (rectangle12.Width == 0)
+				{
+					rectangle12.Width = 1;
+				}
+
+				if (cell.BarRect.Width == 0)
+				{
+					cell.BarRect.Width = 1;
+				}
+
+				if (histogramRender != null)
+				{
+					histogramRender.AddPrice(
+						rectangle12.X, rectangle12.X + rectangle12.Width,
+						rectangle12.Y + rectangle12.Height, rectangle12.Y, color);
+				}
+				else
+				{
+					DrawPriceLevel(color, rectangle12, cell.Canvas, flag, useBorder,
+						cell.Settings.ClustersContentBorderPen, cell.Settings);
+				}
+
+				cell.DeltaItem = new ClusterItem(cell.Column, rectangle12);
+				break;
+			}
+			case ClustersVisualModes.Vertically:
+				cell.BidCluster = new ClusterItem(cell.Column, cell.CellBounds);
+				cell.AskCluster = new ClusterItem(cell.Column, cell.DeltaRect);
+				// Only the dominant side is filled; equal bid and ask fill neither, and BarRect
+				// stays the full bar.
+				if (cell.PriceData.Bid > cell.PriceData.Ask)
+				{
+					cell.BarRect = cell.CellBounds;
+					if (flag2)
+					{
+						if (AskEjection)
+						{
+							DrawPriceLevel(askEjectionColor, cell.DeltaRect, cell.Canvas, flag, useBorder,
+								cell.Settings.ClustersContentBorderPen, cell.Settings);
+						}
+
+						DrawPriceLevel(BidEjection ? bidEjectionColor : color7, cell.CellBounds, cell.Canvas, flag, useBorder,
+							cell.Settings.ClustersContentBorderPen, cell.Settings);
+					}
+					else
+					{
+						DrawPriceLevel(color, cell.CellBounds, cell.Canvas, flag, useBorder,
+							cell.Settings.ClustersContentBorderPen, cell.Settings);
+					}
+				}
+
+				if (cell.PriceData.Bid < cell.PriceData.Ask)
+				{
+					cell.BarRect = cell.DeltaRect;
+					if (flag2)
+					{
+						if (BidEjection)
+						{
+							DrawPriceLevel(bidEjectionColor, cell.CellBounds, cell.Canvas, flag, useBorder,
+								cell.Settings.ClustersContentBorderPen, cell.Settings);
+						}
+
+						DrawPriceLevel(AskEjection ? askEjectionColor : color7, cell.DeltaRect, cell.Canvas, flag, useBorder,
+							cell.Settings.ClustersContentBorderPen, cell.Settings);
+					}
+					else
+					{
+						DrawPriceLevel(color, cell.DeltaRect, cell.Canvas, flag, useBorder,
+							cell.Settings.ClustersContentBorderPen, cell.Settings);
+					}
+				}
+
+				break;
+			default:
+				throw new ArgumentOutOfRangeException();
+		}
+
+		if (drawContent)
+		{
+			Action action = null;
+			ClustersContentModes clustersContentModes =
+				cell.Settings.ClustersContentMode;
+			// Vertically mode has no room for side-by-side bid/ask text, so those content modes
+			// fall back to BidAskByVolume here; the original mode is still read below to choose
+			// alignment.
+			if (cell.Settings.ClustersMode == ClustersVisualModes.Vertically
+			    && (clustersContentModes == ClustersContentModes.BidAskCentered ||
+			        clustersContentModes == ClustersContentModes.BidAsk))
+			{
+				clustersContentModes = ClustersContentModes.BidAskByVolume;
+			}
+
+			// BidAskByVolume text attaches to the bid and ask clusters, so they are created here
+			// when the visual mode left them null.
+			if (cell.Settings.ClustersContentMode == ClustersContentModes.BidAskByVolume && cell.BidCluster == null)
+			{
+				cell.BidCluster = new ClusterItem(cell.Column, cell.CellBounds);
+				cell.AskCluster = new ClusterItem(cell.Column, cell.DeltaRect);
+			}
+
+			if (cell.Settings.ClustersContentMode == ClustersContentModes.BidAskByVolume && cell.AskCluster == null)
+			{
+				cell.AskCluster = new ClusterItem(cell.Column, cell.DeltaRect);
+			}
+
+			switch (clustersContentModes)
+			{
+				case ClustersContentModes.Volume:
+					action = cell.DrawVolume;
+					break;
+				case ClustersContentModes.Ticks:
+					action = cell.DrawTicks;
+					break;
+				case ClustersContentModes.Time:
+					action = cell.DrawTime;
+					break;
+				case ClustersContentModes.Delta:
+					action = cell.DrawDelta;
+					break;
+				case ClustersContentModes.BidAsk:
+					action = cell.DrawBidAsk;
+					break;
+				case ClustersContentModes.BidAskCentered:
+					action = cell.DrawBidAskInverted;
+					break;
+				case ClustersContentModes.DeltaAndVolume:
+				{
+					var label = new ClusterLabelState();
+					label.State = cell;
+					label.Text = FormatVolumeValue(label.State.PriceData.Delta);
+					// In Vertically mode a zero delta draws no label.
+					if (label.State.Settings.ClustersMode == ClustersVisualModes.Vertically)
+					{
+						if (label.State.PriceData.Delta != 0m)
+						{
+							action = label.DrawText;
+						}
+					}
+					else
+					{
+						action = label.DrawTextLabel;
+					}
+
+					break;
+				}
+				case ClustersContentModes.VolumeText:
+					action = cell.DrawVolumeText;
+					break;
+				case ClustersContentModes.DeltaText:
+					action = cell.DrawDeltaText;
+					break;
+				case ClustersContentModes.BidAskByVolume:
+				{
+					var textState = new TextDrawState();
+					textState.Source = cell;
+					textState.BidFormat = textState.Source.Settings.StringFormat;
+					textState.AskFormat = textState.Source.Settings.StringFormat;
+					if (textState.Source.Settings.ClustersMode == ClustersVisualModes.Vertically)
+					{
+						if (textState.Source.Settings.ClustersContentMode == ClustersContentModes.BidAskCentered)
+						{
+							textState.BidFormat = textState.Source.Settings.StringCenterFormat;
+							textState.AskFormat = textState.Source.Settings.StringCenterFormat;
+						}
+						else if (textState.Source.Settings.ClustersContentMode == ClustersContentModes.BidAsk)
+						{
+							textState.BidFormat = textState.Source.Settings.StringRightFormat;
+							textState.AskFormat = textState.Source.Settings.StringLeftFormat;
+							// Nudges the bid text 5 pixels left and the ask text 5 right so right-
+							// and left-aligned numbers do not touch at the centre.
+							textState.Source.CellBounds = new Rectangle(textState.Source.CellBounds.X - 5, textState.Source.CellBounds.Y,
+								textState.Source.CellBounds.Width, textState.Source.CellBounds.Height);
+							textState.Source.DeltaRect = new Rectangle(textState.Source.DeltaRect.X + 5, textState.Source.DeltaRect.Y,
+								textState.Source.DeltaRect.Width, textState.Source.DeltaRect.Height);
+						}
+					}
+
+					// These actions hang on the bid and ask clusters, not on DeltaItem, which gets
+					// a null action in this mode.
+					textState.Source.BidCluster.DrawAction = textState.DrawBid;
+					textState.Source.AskCluster.DrawAction = textState.DrawAsk;
+					break;
+				}
+				default:
+					throw new ArgumentOutOfRangeException();
+				case ClustersContentModes.None:
+					break;
+			}
+
+			// DeltaItem is always set by now, so the content action attaches to it; it is run
+			// later, not here.
+			if (cell.DeltaItem != null)
+			{
+				cell.DeltaItem.DrawAction = action;
+			}
+		}
+
+		// The caller draws selections after all levels are painted, so they sit on top.
+		return cell.DrawSelections;
+	}
+}

@@ -1,0 +1,13 @@
+#nullable enable
+
+/// <summary>
+/// Display metadata for enum-like fields; Category reuses the BindingMode type.
+/// </summary>
+[AttributeUsage(AttributeTargets.Field)]
+internal sealed class FieldDescriptionAttribute : Attribute
+{
+    public bool IsEnabled { get; set; } 
+    public string? DisplayName { get; set; }
+    public string? Description { get; set; }
+    public BindingMode Category { get; set; }
+}

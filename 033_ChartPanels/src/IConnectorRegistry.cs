@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using OBVENO.DataFeedsCore;
+using BRARIVIA.Core;
+
+/// <summary>
+/// Lists connectors and their settings; settings and info may be null.
+/// </summary>
+internal interface IConnectorRegistry
+{
+	bool HasConnectors();
+
+	IReadOnlyCollection<IDataFeedConnector> GetConnectors();
+
+	IConnectorSettings? GetConnectorSettings(IDataFeedConnector p0);
+
+	ConnectionState2? GetConnectorInfo(InstrumentFeed p0);
+}

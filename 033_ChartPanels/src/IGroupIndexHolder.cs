@@ -1,0 +1,7 @@
+/// <summary>
+/// Shared group indexes as an array of ints.
+/// </summary>
+internal interface IGroupIndexHolder
+{
+	int[] SharedGroupIndexes { get; }
+}

@@ -1,0 +1,22 @@
+using System;
+
+/// <summary>
+/// Status provider that must be disposed when no longer used.
+/// </summary>
+internal interface IStatusSource : IDisposable
+{
+	int GetIndex();
+
+	string[] GetNames();
+
+	bool IsAvailable();
+
+	bool IsSelected();
+
+	string GetTitle();
+
+	/// <summary>
+	/// Returns false when there is no status, and then the out value is not to be used.
+	/// </summary>
+	bool TryGetStatus(out ILookupTable status);
+}

@@ -1,0 +1,9 @@
+using OBVENO.DataFeedsCore;
+
+/// <summary>
+/// Receives the user's own trades.
+/// </summary>
+public interface ITradeHandler
+{
+	void OnTrade(MyTrade trade);
+}

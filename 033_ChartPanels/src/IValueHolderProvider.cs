@@ -1,0 +1,7 @@
+/// <summary>
+/// Supplies a value holder.
+/// </summary>
+internal interface IValueHolderProvider
+{
+	IValueHolder GetValueHolder();
+}

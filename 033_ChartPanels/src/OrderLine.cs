@@ -1,0 +1,416 @@
+using SyveFen;
+using OBVENO.DataFeedsCore;
+using OBVENO.Indicators;
+using BRARIVIA.Platform.DrawingObjects;
+using BRARIVIA.Rendering;
+using BRARIVIA.Rendering.Context;
+using BRARIVIA.Rendering.Control;
+using BRARIVIA.Rendering.Tools;
+using Utils.Common.Logging;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Forms;
+
+/// <summary>
+/// Draws one group of linked pending orders as a single chart line with a side/type label, an
+/// open-quantity box and a cancel box, and lets the user drag it to a new price.
+/// </summary>
+public sealed class OrderLine : DrawingObject
+{
+	private readonly List<Order> _orders = new List<Order>();
+	private Rectangle _textRect;
+	private Rectangle _directionRect;
+	private readonly RenderStringFormat _textStringFormat = new RenderStringFormat
+	{
+		Alignment = StringAlignment.Center,
+		LineAlignment = StringAlignment.Center,
+		Trimming = StringTrimming.EllipsisCharacter
+	};
+	private double _price;
+	/// <summary>
+	/// Target price in price steps while dragging; zero means no drag is in progress, so a drag to
+	/// step zero cannot be told apart from none.
+	/// </summary>
+	private int _newPrice;
+	private bool _isHover;
+	private Rectangle _stopLossRect;
+	/// <summary>
+	/// Colours are pulled from the trading settings on the first Draw only, then again whenever
+	/// OnUpdated is called.
+	/// </summary>
+	private bool _drawFromCache = true;
+	private Color _textColor = Color.Black;
+	private Color _color = Color.SkyBlue;
+	private Color _pendingColor = Color.FromArgb(255, 255, 160, 162);
+	/// <summary>
+	/// Position of this line among the shown order lines; each step shifts the label block 120
+	/// pixels further left.
+	/// </summary>
+	private readonly int _index;
+	private readonly ChartTrader2 _chartTrader;
+	private readonly IDataFeedSession _session;
+
+	internal OrderLine(List<Order> orders, int index, ChartTrader2 chartTrader, ChartViewModel chart, IDataFeedSession session)
+		: base(chart)
+	{
+		_chartTrader = chartTrader;
+		_session = session;
+		_index = index;
+		_orders = orders;
+		base.IsUnderCursor = false;
+	}
+
+	public bool IsVirtualOCO { get; set; }
+
+	public override void OnUpdated()
+	{
+		_color = _chartTrader.TradingSettings.BuyOrdersColors.To();
+		_pendingColor = _chartTrader.TradingSettings.SellOrdersColor.To();
+		_textColor = _chartTrader.TradingSettings.OrderstextColor.To();
+	}
+
+	protected override void OnRender(RenderContext context)
+	{
+		Draw(context);
+	}
+
+	/// <summary>
+	/// Despite its name this is the hit test; it also updates _isHover and hitTolerance, so calling
+	/// it has side effects.
+	/// </summary>
+	public override bool IsDoubleClickHandled(RenderControlMouseEventArgs ec)
+	{
+		bool num = false;
+		try
+		{
+			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.None || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.ChartTraderOnly && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
+			{
+				return false;
+			}
+			// Pointer over the cancel box; ProcessMouseClick reads this flag rather than
+			// hit-testing again.
+			_isHover = ec.Y >= _directionRect.Y && ec.Y <= _directionRect.Y + _directionRect.Height && ec.X >= _directionRect.X && ec.X <= _directionRect.X + _directionRect.Width;
+			if (_isHover)
+			{
+				num = true;
+			}
+			if (Pressed)
+			{
+				num = true;
+			}
+			if (ec.Y >= _textRect.Y && ec.Y <= _textRect.Y + _textRect.Height && ec.X >= _textRect.X && ec.X <= _textRect.X + _textRect.Width)
+			{
+				num = true;
+			}
+			if (ec.Y >= _stopLossRect.Y && ec.Y <= _stopLossRect.Y + _stopLossRect.Height && ec.X >= _stopLossRect.X && ec.X <= _stopLossRect.X + _stopLossRect.Width)
+			{
+				num = true;
+			}
+			// A hit while tolerance is already 2 widens it to 3, so the grab area grows on
+			// repeated hits; a miss drops it back to 1.
+			if (num && Math.Abs(hitTolerance - 2.0) < 0.1)
+			{
+				hitTolerance = 3.0;
+			}
+			else
+			{
+				hitTolerance = ((!num) ? 1 : 2);
+			}
+			// A selected line keeps the widest tolerance whatever the hit result.
+			if (Selected)
+			{
+				hitTolerance = 4.0;
+			}
+		}
+		catch
+		{
+		}
+		return num;
+	}
+
+	public override bool ProcessMouseClick(RenderControlMouseEventArgs e)
+	{
+		try
+		{
+			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.None || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.ChartTraderOnly && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
+			{
+				return false;
+			}
+			// Only a left click inside the cancel box cancels; all orders in the group are
+			// cancelled together.
+			if (e.Button == MouseButtons.Left)
+			{
+				if (_isHover)
+				{
+					_chartTrader.CancelOrders(_orders);
+					return true;
+				}
+				return false;
+			}
+		}
+		catch
+		{
+		}
+		return false;
+	}
+
+	public override bool ProcessMouseDoubleClick(RenderControlMouseEventArgs ec)
+	{
+		return false;
+	}
+
+	public override StdCursor GetCursor(RenderControlMouseEventArgs ec)
+	{
+		if (_isHover || IsDoubleClickHandled(ec))
+		{
+			return StdCursor.Hand;
+		}
+		if (Selected && IsDoubleClickHandled(ec))
+		{
+			return StdCursor.SizeAll;
+		}
+		return base.GetCursor(ec);
+	}
+
+	public override bool ProcessMouseDown(RenderControlMouseEventArgs ec)
+	{
+		try
+		{
+			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.None || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.ChartTraderOnly && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
+			{
+				return false;
+			}
+			// The press is taken only when the pointer is over this line, so clicks elsewhere fall
+			// through to the base handler.
+			if (IsDoubleClickHandled(ec) && ec.Button == MouseButtons.Left)
+			{
+				if (GetChartContext().GetContainer() != null && GetChartContext().IsSelectionLocked())
+				{
+					isCreating = true;
+				}
+				Pressed = true;
+				return true;
+			}
+		}
+		catch
+		{
+		}
+		return base.ProcessMouseDown(ec);
+	}
+
+	public override bool ProcessMouseUp(RenderControlMouseEventArgs ec)
+	{
+		try
+		{
+			// Sends a modify only when the drag ended on a different step; the new price is the
+			// step count times the chart step, e.g. 4512 × 0.25 = 1128.
+			if (Convert.ToInt32((double)_orders[0].Price / GetChartParameters().Step) != _newPrice && _newPrice != 0 && ec.Button == MouseButtons.Left && !_chartTrader.ModifyPendingOrders(_orders, (decimal)(_newPrice * GetChartParameters().Step)))
+			{
+				// When the modify is refused the drag state is reset here and the event is
+				// consumed instead of reaching the base handler.
+				_newPrice = 0;
+				Pressed = false;
+				return true;
+			}
+		}
+		catch
+		{
+		}
+		_newPrice = 0;
+		Pressed = false;
+		return base.ProcessMouseUp(ec);
+	}
+
+	public override bool ProcessMouseMove(RenderControlMouseEventArgs ec)
+	{
+		try
+		{
+			// Called for its side effect of refreshing _isHover before the checks below.
+			IsDoubleClickHandled(ec);
+			if (_isHover)
+			{
+				return true;
+			}
+			if (Pressed)
+			{
+				// While pressed, follows the pointer in price steps; the order itself changes only
+				// on mouse up.
+				_newPrice = GetChartParameters().CurrentPriceBelowMouse;
+				return true;
+			}
+			if (IsDoubleClickHandled(ec))
+			{
+				return true;
+			}
+		}
+		catch
+		{
+		}
+		return base.ProcessMouseMove(ec);
+	}
+
+	public override void OnChartAttached(ChartViewModel chart)
+	{
+		try
+		{
+			base.OnChartAttached(chart);
+			if (Panel != null)
+			{
+				return;
+			}
+			if (_lastScale != GetChartParameters().ChartScale)
+			{
+				// Rescales the stored price when the chart scale changed while detached, e.g.
+				// scale 2 to 4 halves it.
+				double num = (double)_lastScale / (double)GetChartParameters().ChartScale;
+				_price *= num;
+				_lastScale = GetChartParameters().ChartScale;
+			}
+		}
+		catch
+		{
+		}
+	}
+
+	public override string ToString()
+	{
+		return "OSO";
+	}
+
+	private void Draw(RenderContext context)
+	{
+		try
+		{
+			// Hit rectangles are reset off-screen first so an early return leaves nothing
+			// clickable.
+			Rectangle rectangle = (_directionRect = (_textRect = new Rectangle(-1, -1, 0, 0)));
+			Rectangle rectangle2 = (_stopLossRect = new Rectangle(-1, -1, 0, 0));
+			if (_drawFromCache)
+			{
+				_drawFromCache = false;
+				OnUpdated();
+			}
+			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.None || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.ChartTraderOnly && !GetChartParameters().ChartTraderIsEnabled))
+			{
+				return;
+			}
+			Order val = _orders.FirstOrDefault((Order x) => x.State == OrderStates.Active);
+			// A virtual OCO group always shows its first order, active or not.
+			if (IsVirtualOCO)
+			{
+				val = _orders.First();
+			}
+			if (val == null)
+			{
+				return;
+			}
+			// Quantity is the unfilled total of all non-cancelled orders, or for a virtual OCO the
+			// single order's quantity to fill.
+			decimal num = (IsVirtualOCO ? val.QuantityToFill : _orders.Where((Order x) => x.State != OrderStates.Canceled).Sum((Order x) => x.Unfilled));
+			_price = (double)val.Price / GetChartParameters().Step;
+			if (val.Type == OrderTypes.Stop || val.Type == OrderTypes.StopLimit)
+			{
+				// Stop and stop-limit orders are placed at their trigger price, not the limit
+				// price.
+				_price = (double)val.TriggerPrice / GetChartParameters().Step;
+			}
+			// True while a drag points at a price more than a tenth of a step away from the
+			// current one.
+			bool num2 = Math.Abs(_newPrice - _price) > 0.1 && _newPrice != 0;
+			Color val2 = _color;
+			if (val.Direction != OrderDirections.Buy)
+			{
+				val2 = _pendingColor;
+			}
+			string text = "BUY ";
+			if (val.Direction == OrderDirections.Sell)
+			{
+				text = "SELL ";
+			}
+			// Every type other than Limit is labelled MARKET, stop types included.
+			text += (val.Type == OrderTypes.Limit) ? "LIMIT" : "MARKET";
+			if (IsVirtualOCO)
+			{
+				val2 = Color.Orange;
+			}
+			Color val3 = val2;
+			Color val4 = _textColor;
+			RenderPen val5 = new RenderPen(_textColor);
+			// During a drag the original line fades to alpha 100 so the preview at the new price
+			// stands out.
+			if (num2 || Pressed)
+			{
+				val3 = Color.FromArgb(100, val2);
+				val4 = Color.FromArgb(100, _textColor);
+				val5 = new RenderPen(val4);
+			}
+			string yAxisValue = FormatPrice(_price);
+			string yAxisValue2 = FormatPrice((double)_newPrice);
+			int yByPrice = GetChartCoordinates().GetYByPrice(Convert.ToInt32(_price), false);
+			int yByPrice2 = GetChartCoordinates().GetYByPrice(Convert.ToInt32(_newPrice), false);
+			// Below the chart area nothing is drawn, which also keeps the hit rectangles empty.
+			if (yByPrice > GetChartCoordinates().ChartArea.Height)
+			{
+				return;
+			}
+			int num3 = _chartTrader.TradingSettings.OrdersOffset;
+			int indexOffset = _index * 120;
+			num3 += indexOffset;
+			context.RenderRightAxisLabel(GetChartCoordinates().RightBottom.X, yByPrice, yAxisValue, val3, val4, GetChartParameters().Settings.Axisfont);
+			context.DrawLine(new RenderPen(val2), GetChartCoordinates().RightBottom.X, yByPrice, GetChartCoordinates().RightBottom.X - num3 + indexOffset, yByPrice);
+			// Thin 4-pixel hit strip along the line itself.
+			_stopLossRect = new Rectangle(GetChartCoordinates().RightBottom.X - num3 + indexOffset, yByPrice - 2, num3 + indexOffset, 4);
+			Size val6 = context.MeasureString(text, GetChartParameters().Settings.Axisfont);
+			int num4 = (val6.Height + 2) / 2;
+			int num5 = num4 * 2;
+			// Label box is at least 70 pixels wide, otherwise text width plus 20.
+			int num6 = Math.Max(70, val6.Width + 20);
+			int num7 = GetChartCoordinates().RightBottom.X - num3 - num6;
+			int num8 = yByPrice - num4;
+			Rectangle val7 = new Rectangle(num7 + 2, num8, num6, num5);
+			context.FillRectangle(val3, val7);
+			context.DrawString(text, GetChartParameters().Settings.Axisfont, val4, val7, _textStringFormat);
+			string text2 = num.ToString("0 ", CultureInfo.InvariantCulture);
+			int num9 = Math.Max(context.MeasureString(text2, GetChartParameters().Settings.Axisfont).Width + 5, 25);
+			int num10 = GetChartCoordinates().RightBottom.X - num3 - val7.Width - num9;
+			Rectangle val8 = new Rectangle(num10 + 1, num8, num9, num5);
+			context.FillRectangle(val3, val8);
+			context.DrawString(text2, GetChartParameters().Settings.Axisfont, val4, val8, _textStringFormat);
+			int num11 = GetChartCoordinates().RightBottom.X - num3 - val7.Width - num9 - num5;
+			_directionRect = new Rectangle(num11, num8, num5, num5);
+			context.FillRectangle(val3, _directionRect);
+			// On hover the cross is drawn larger, 2-pixel inset instead of 4.
+			if (_isHover)
+			{
+				context.DrawLine(val5, _directionRect.X + 2, _directionRect.Y + 2, _directionRect.X + _directionRect.Width - 2, _directionRect.Y + _directionRect.Height - 2);
+				context.DrawLine(val5, _directionRect.X + _directionRect.Width - 2, _directionRect.Y + 2, _directionRect.X + 2, _directionRect.Y + _directionRect.Height - 2);
+			}
+			else
+			{
+				context.DrawLine(val5, _directionRect.X + 4, _directionRect.Y + 4, _directionRect.X + _directionRect.Width - 4, _directionRect.Y + _directionRect.Height - 4);
+				context.DrawLine(val5, _directionRect.X + _directionRect.Width - 4, _directionRect.Y + 4, _directionRect.X + 4, _directionRect.Y + _directionRect.Height - 4);
+			}
+			// Text hit area spans from the cancel box to the right edge of the label, covering the
+			// quantity box too.
+			_textRect = new Rectangle(_directionRect.X, _directionRect.Y, val7.X + val7.Width - _directionRect.X, num5);
+			if (num2)
+			{
+				context.RenderRightAxisLabel(GetChartCoordinates().RightBottom.X, yByPrice2, yAxisValue2, val3, val4, GetChartParameters().Settings.Axisfont);
+				context.DrawLine(new RenderPen(val2), GetChartCoordinates().RightBottom.X, yByPrice2, GetChartCoordinates().RightBottom.X - 90, yByPrice2);
+				// The preview copies sit 7 pixels above the new price line.
+				val7.Y = (val8.Y = yByPrice2 - 7);
+				context.FillRectangle(val3, val7);
+				context.DrawString(text, GetChartParameters().Settings.Axisfont, val4, val7, _textStringFormat);
+				context.FillRectangle(val3, val8);
+				context.DrawString(text2, GetChartParameters().Settings.Axisfont, val4, val8, _textStringFormat);
+			}
+		}
+		catch (Exception ex)
+		{
+			LoggerHelper.LogError((object)this, "Oso Render Error", ex, true);
+		}
+	}
+}

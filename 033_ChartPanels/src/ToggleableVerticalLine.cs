@@ -1,0 +1,25 @@
+using BRARIVIA.Platform.DrawingObjects;
+using BRARIVIA.Rendering.Context;
+
+/// <summary>
+/// Вертикальная линия.
+/// </summary>
+public sealed class ToggleableVerticalLine : VerticalLine
+{
+    /// <summary>
+    /// Отображать на графике.
+    /// </summary>
+    public bool ShowOnChart;
+
+    /// <inheritdoc />
+    protected override void OnRender(RenderContext context)
+    {
+        // The line is hidden by default, because the field starts as false.
+        if (!this.ShowOnChart)
+        {
+            return;
+        }
+
+        base.OnRender(context);
+    }
+}

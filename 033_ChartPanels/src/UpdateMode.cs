@@ -1,0 +1,9 @@
+/// <summary>
+/// How often data updates are pushed.
+/// </summary>
+internal enum UpdateMode
+{
+	Full,
+	BestBidAsk,
+	Immediately
+}

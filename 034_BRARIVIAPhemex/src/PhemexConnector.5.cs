@@ -1,0 +1,201 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using OBVENO.DataFeedsCore;
+using BRARIVIA.Localization;
+using BRARIVIA.Phemex.Common;
+using BRARIVIA.Phemex.Messages.Common;
+using BRARIVIA.Phemex.RestMessages;
+using BRARIVIA.Phemex.WsMessages.Common;
+using BRARIVIA.Phemex.WsMessages.Pushes;
+using Utils.Common.Extensions;
+using Utils.Common.Logging;
+using Security = OBVENO.DataFeedsCore.Security;
+using MyTrade = OBVENO.DataFeedsCore.MyTrade;
+
+namespace BRARIVIA.Phemex
+{
+	public partial class PhemexConnector : AsyncConnector<string, string>
+	{
+		async Task HandleMarket24PushMessage(WsMarket24Push push)
+		{
+			var market24h = push.Market24h;
+			var s = market24h.Symbol;
+			await SwitchToConnectorThreadAsync();
+			ProcessSecurity(s, security =>
+				{
+					security.MinPriceIncrement = market24h.TickSize;
+				});
+		}
+		
+		async Task HandleMarket24HedgedPushMessage(WsMarket24HedgedPush push)
+		{
+			if (push.Data.Length == 0)
+				return;
+
+			await SwitchToConnectorThreadAsync();
+
+			for (var i = 0; i < push.Data.Length; i++)
+			{
+				var js = push.Data[i];
+				var s = (string)js[0];
+				ProcessSecurity(s, security =>
+				{
+					// The falls back to the security's current increment, then to 0.1, when the
+					// product has no tick size.
+					security.MinPriceIncrement = _productIds[s].tickSize ?? security.MinPriceIncrement ?? 0.1m;
+					Subscribe?.Invoke(security);
+				});
+			}
+		}
+
+		void HandleTradePush(ContractExecutionReport contractExecutionReport)
+		{
+			// Only fills are recorded; other execution reports such as cancels, amends or funding
+			// entries are ignored.
+			if (contractExecutionReport.ExecStatus != "Trade" || contractExecutionReport.ExecType != "Trade")
+				return;
+
+			var exec = contractExecutionReport;
+			// Looked up before RunSafe so an unknown symbol throws here, in the push handler,
+			// rather than inside the background task.
+			var instrumentScales = _productIds[exec.Symbol];
+			TaskHelper.RunSafe(() =>
+			{
+				var accountId = user_id;
+				var trade = new MyTrade
+				{
+					Portfolio = Portfolios.FirstOrDefault(x => ((Portfolio)x).AccountID == accountId),
+					Direction = exec.Side == "Buy" ? OrderDirections.Buy : OrderDirections.Sell,
+					Price = exec.ExecPriceEp * instrumentScales.priceScale,
+					SecurityCode = exec.Symbol,
+					Security = GetSecurity(exec.Symbol),
+					Time = DateTime.FromFileTimeUtc(exec.TransactTimeNs / 100),
+					Comment = exec.Stat.ToString(),
+					OrderId = exec.OrderId,
+					OrderTransactionId = exec.CurrOrderSeqNum,
+					TradeId = exec.ExecId,
+					Volume = exec.ExecQty * instrumentScales.contractScale,
+					Commission = exec.CumFeeRv * instrumentScales.quoteScale,
+					UserInfo = exec.PosSide
+				};
+
+				// With no portfolio for this account yet, one is created with zero balances so the
+				// trade still has an owner; wallet loading fills in real balances later.
+				if (trade.Portfolio == null)
+				{
+					ProcessPortfolio(accountId, exec.Currency, portfolio =>
+					{
+						portfolio.Balance = 0;
+						portfolio.BalanceAvailable = 0;
+						portfolio.DepoName = exec.Currency;
+						portfolio.Currency = GetCurrency(exec.Currency);
+						trade.Portfolio = portfolio;
+					}, out _);
+				}
+
+				// While _queuedTrades exists, trades are held back instead of being processed
+				// immediately.
+				if(_queuedTrades != null)
+					_queuedTrades.Enqueue(trade);
+				else
+					ProcessTrade(trade);
+			});
+		}
+
+		async Task HandleUserAccountPosition()
+		{
+			var restResponse = await _restService.GetTradeAccountWalletsAsync();
+			if (restResponse.Result == null)
+				return;
+
+			// Portfolio updates and the received notifications below run on the connector thread.
+			await SwitchToConnectorThreadAsync();
+			foreach (var perpSubaccount in restResponse.Result)
+			{
+				ProcessPortfolio(user_id, _currency, portfolio =>
+				{
+					portfolio.DepoName = _currency;
+					portfolio.Currency = _currency.ToCurrency();
+					portfolio.Balance = perpSubaccount.Balance;
+					portfolio.UnrealizedPnl = perpSubaccount.UnrealizedPnL;
+					portfolio.RealizedPnL = perpSubaccount.RealizedPnL;
+					portfolio.BlockedBalance = perpSubaccount.OrderCost;
+				}, out _);
+			}
+
+			OnPortfolioReceived();
+			OnPositionsReceived();
+			
+			Subscribe?.Invoke(CreateFakeSecurity().Strict());
+		}
+
+		protected override async void OnBeforeConnect()
+		{
+			_connectionError = null;
+			connection_status = BRARIVIA.Phemex.Common.PhemexConnectionStatus.Connecting;
+			var http = new HttpClient
+			{
+				Timeout = TimeSpan.FromSeconds(30),
+			};
+			http.BaseAddress = new Uri(UseTestnet ? _config.TestnetApiUrl : _config.ApiUrl);
+			httpClient = http;
+			prepare_websocket();
+
+			try
+			{
+				await LoadProductsAsync();
+				await SwitchToConnectorThreadAsync();
+
+				if (!HasNoCredentials())
+					await RequestAccountDataAsync();
+
+				// Websockets are only started when none is connected or connecting, so a repeated
+				// connect does not open duplicate connections.
+				if (_publicWebsockets.All(ws => !ws.IsConnected && !ws.IsConnecting)
+				    && !_privateWebsocket.IsConnected && !_privateWebsocket.IsConnecting)
+				{
+					// The first connect creates the public sockets; later connects reuse the
+					// existing ones.
+					if (_publicWebsockets.Count == 0)
+					{
+						await CreatePublicWebsocketsAsync();
+					}
+					else
+					{
+						foreach (var websocket in _publicWebsockets)
+							await ConnectWebsocketAsync(websocket);
+					}
+
+					if (!HasNoCredentials())
+					{
+						await ConnectWebsocketAsync(_privateWebsocket);
+						SubscribePrivateChannels();
+					}
+				}
+
+				connection_status = BRARIVIA.Phemex.Common.PhemexConnectionStatus.Working;
+				OnConnected();
+			}
+			catch (HttpRequestException e)
+			{
+				_connectionError = e;
+				// A 403 is not logged; the failure is reported after a one-second pause instead.
+				var forbidden = e.StatusCode == HttpStatusCode.Forbidden;
+				if (forbidden)
+					await Task.Delay(1000);
+				else
+					LoggerHelper.LogError(this, Locale.d(-679685830), e, true);
+				HandleConnectionFailed(forbidden);
+			}
+			catch (Exception ex)
+			{
+				_connectionError = ex;
+				HandleConnectionFailed(false);
+				LoggerHelper.LogError(this, Locale.d(-679685830), ex, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,71 @@
+namespace BRARIVIA.Phemex;
+
+using System;
+using System.Globalization;
+using System.Linq;
+using Utils.Common;
+
+public static class PhemexExtensions
+{
+    /// <summary>
+    /// Turns base64url into standard base64 and restores the padding. A length of 1 modulo 4 is
+    /// never valid, so it throws.
+    /// </summary>
+    public static byte[] Base64UrlDecode(this string arg)
+	{
+	    var s = arg;
+	    s = s.Replace('-', '+'); // 62nd char of encoding
+	    s = s.Replace('_', '/'); // 63rd char of encoding
+	    switch (s.Length % 4) // Pad with trailing '='s
+	    {
+		    case 0: break; // No pad chars in this case
+		    case 2:
+			    s += "==";
+			    break; // Two pad chars
+		    case 3:
+			    s += "=";
+			    break; // One pad char
+		    default:
+			    throw new Exception(
+				    "Illegal base64url string!");
+	    }
+
+	    return Convert.FromBase64String(s);
+
+	}
+
+	/// <summary>
+	/// Only the first space-separated token is parsed, so "12.5 USD" gives 12.5; unparsable text
+	/// gives 0 instead of throwing.
+	/// </summary>
+	public static decimal StrToDecimal(this string str)
+	{
+	    return str.Split(' ')
+	             .First()
+	             .ToDecimalInvariant(NumberStyles.Float)
+	             .GetValueOrDefault();
+	}
+
+	/// <summary>
+	/// Nanoseconds to milliseconds by integer division, so anything below one millisecond is
+	/// truncated.
+	/// </summary>
+	public static DateTime FromUnixNs(this long ts)
+	{
+		return (ts / 1000000L).FromUnixTimestampMs();
+	}
+
+	/// <summary>
+	/// Strings go through the lenient parser and yield 0 on failure; other types may throw from
+	/// Convert.ToDecimal.
+	/// </summary>
+	public static decimal ObjToDecimal(this object value)
+	{
+		if (value is string valStr)
+		{
+			return StrToDecimal(valStr);
+		}
+
+		return Convert.ToDecimal(value);
+	}
+}

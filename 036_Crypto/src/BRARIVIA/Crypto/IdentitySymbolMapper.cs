@@ -1,0 +1,17 @@
+namespace BRARIVIA.Crypto;
+
+/// <summary>
+/// Leaves the month and year groups as captured. Mappings and caching still apply.
+/// </summary>
+internal sealed class IdentitySymbolMapper : SymbolMapperBase
+{
+	protected override string LookupAlias(string value)
+	{
+		return value;
+	}
+
+	protected override string GetSecondCharacter(string value)
+	{
+		return value;
+	}
+}

@@ -1,0 +1,85 @@
+using System.Runtime.CompilerServices;
+using BRARIVIA.Localization;
+
+namespace BRARIVIA.Okx;
+
+public class OkxApiSettings
+{
+    private bool demoAccount = false;
+    
+    /// <summary>
+    /// Null until set, which differs from an empty name.
+    /// </summary>
+    private string portfolioName = (string) null;
+    
+    /// <summary>
+    /// Starts as the localized prompt text, not empty, so a blank key field is never shown.
+    /// </summary>
+    private string key = Strings.ApiKeyPrompt;
+    
+    /// <summary>
+    /// Secret and passphrase start empty rather than null.
+    /// </summary>
+    private string secret = "";
+    private string passPhrase = "";
+
+    public string Key
+    {
+      get
+      {
+        return this.key;
+      }
+      set
+      {
+        this.key = value;
+      }
+    }
+
+    public string Secret
+    {
+      get
+      {
+        return this.secret;
+      }
+      set
+      {
+        this.secret = value;
+      }
+    }
+
+    public string PassPhrase
+    {
+      get
+      {
+        return this.passPhrase;
+      }
+      set
+      {
+        this.passPhrase = value;
+      }
+    }
+
+    public bool DemoAccount
+    {
+      get
+      {
+        return this.demoAccount;
+      }
+      set
+      {
+        this.demoAccount = value;
+      }
+    }
+
+    public string PortfolioName
+    {
+      get
+      {
+        return this.portfolioName;
+      }
+      set
+      {
+        this.portfolioName = value;
+      }
+    }
+}
