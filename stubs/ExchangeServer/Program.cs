@@ -1,0 +1,353 @@
+// Stand-in: a plain loopback stand-in for an exchange's servers, used to run the connectors here, where no
+// exchange can be reached. It holds no exchange's data: every answer comes from the run folder given at its start.
+//
+// Usage: ExchangeServer <folder> <port> [tcp-port ...]
+//   Listens on 127.0.0.1 only: HTTP and WebSocket on <port>, plain TCP lines on each tcp-port.
+//   Writes every request and message it receives ("<-") and every answer it sends ("->") to stdout.
+//
+// Folder convention:
+//   http/<METHOD>/<url path>[.<ext>]  answer body for that method and path; the query is ignored. The file may carry any
+//                                     extension (.json → application/json, .xml → text/xml, else text/plain); "/" is
+//                                     http/<METHOD>/index[.<ext>]. If none, a file named "_" (+ ext) in the same folder
+//                                     stands for any last segment. No file → 404.
+//   ws/<url path>/rules.txt           rules for a WebSocket opened on that path; the nearest rules.txt going up the path
+//                                     counts (ws/rules.txt serves every path). No rules → messages are only logged.
+//   tcp/<tcp-port>/rules.txt          the same rules for a plain TCP client on that port, one message per line.
+// Rules file (plain text, '#' starts a comment line, blank lines are skipped):
+//   @connect          the answer lines that follow are sent when a client connects
+//   @when <text>      the answer lines that follow answer an incoming message that contains <text>
+//   @match <regex>    the same, for a message matching the .NET regex; its named groups fill placeholders
+//   Only the first rule that fits a message answers it. Each answer line is one message (a text frame, or one TCP line);
+//   a line "b64:<base64>" is sent as a binary frame of those bytes (on TCP: the bytes, no line end).
+// Placeholders {{name}} in answers are filled, in this order, from: the regex's named group; the first JSON property
+// "name" anywhere in the incoming message (or HTTP body); the query parameter or form field "name". Else left as is.
+// Incoming binary frames are logged as base64 and matched as Latin-1 text.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
+
+namespace ExchangeServer
+{
+	internal sealed class Rule
+	{
+		public string Contains;
+		public Regex Pattern;
+		public readonly List<string> Answers = new List<string>();
+	}
+
+	internal static class Program
+	{
+		private static string _folder;
+
+		private static int Main(string[] args)
+		{
+			if (args.Length < 2 || !Directory.Exists(args[0]) || !int.TryParse(args[1], out var port))
+			{
+				Console.Error.WriteLine("Usage: ExchangeServer <folder> <port> [tcp-port ...]");
+				return 2;
+			}
+			_folder = Path.GetFullPath(args[0]);
+			var tasks = new List<Task> { ServeHttp(port) };
+			foreach (var tcp in args.Skip(2))
+				tasks.Add(ServeTcp(int.Parse(tcp)));
+			Task.WaitAny(tasks.ToArray());
+			foreach (var t in tasks.Where(t => t.IsFaulted))
+				Console.Error.WriteLine(t.Exception.GetBaseException().Message);
+			return 1;
+		}
+
+		private static void Log(string where, string arrow, string text) =>
+			Console.WriteLine($"{DateTime.UtcNow:HH:mm:ss.fff} {where} {arrow} {text}");
+
+		// ---- HTTP and WebSocket ----
+
+		private static async Task ServeHttp(int port)
+		{
+			var listener = new HttpListener();
+			listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+			listener.Prefixes.Add($"http://localhost:{port}/");
+			listener.Start();
+			Console.WriteLine($"HTTP/WebSocket on 127.0.0.1:{port}, folder {_folder}");
+			while (true)
+			{
+				var context = await listener.GetContextAsync();
+				_ = Task.Run(() => context.Request.IsWebSocketRequest ? ServeWebSocket(context) : ServeRequest(context));
+			}
+		}
+
+		private static async Task ServeRequest(HttpListenerContext context)
+		{
+			var request = context.Request;
+			var response = context.Response;
+			var where = $"HTTP {request.HttpMethod} {request.Url.PathAndQuery}";
+			try
+			{
+				string body;
+				using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+					body = await reader.ReadToEndAsync();
+				Log(where, "<-", body);
+				var values = new NameValueCollection(request.QueryString);
+				if (!body.TrimStart().StartsWith("{") && !body.TrimStart().StartsWith("["))
+					values.Add(HttpUtility.ParseQueryString(body));
+				var file = FindHttpFile(request.HttpMethod, request.Url.AbsolutePath);
+				if (file == null)
+				{
+					Log(where, "->", "404 (no file)");
+					response.StatusCode = 404;
+				}
+				else
+				{
+					var answer = Fill(File.ReadAllText(file), null, body, values);
+					var ext = Path.GetExtension(file).ToLowerInvariant();
+					response.ContentType = ext == ".json" ? "application/json" : ext == ".xml" ? "text/xml" : "text/plain";
+					var bytes = Encoding.UTF8.GetBytes(answer);
+					Log(where, "->", answer);
+					await response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+				}
+			}
+			catch (Exception e)
+			{
+				Log(where, "!!", e.Message);
+			}
+			finally
+			{
+				response.Close();
+			}
+		}
+
+		private static string FindHttpFile(string method, string path)
+		{
+			var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+			if (segments.Any(s => s == ".." || s == "."))
+				return null;
+			var dir = Path.Combine(new[] { _folder, "http", method.ToUpperInvariant() }.Concat(segments.SkipLast(1)).ToArray());
+			var name = segments.Length == 0 ? "index" : segments[^1];
+			if (!Directory.Exists(dir))
+				return null;
+			foreach (var wanted in new[] { name, "_" })
+			{
+				var files = Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).ToList();
+				var file = files.FirstOrDefault(f => Path.GetFileName(f) == wanted)
+					?? files.FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == wanted);
+				if (file != null)
+					return file;
+			}
+			return null;
+		}
+
+		private static async Task ServeWebSocket(HttpListenerContext context)
+		{
+			var path = context.Request.Url.AbsolutePath;
+			var where = $"WS {context.Request.Url.PathAndQuery}";
+			try
+			{
+				var protocol = context.Request.Headers["Sec-WebSocket-Protocol"]?.Split(',')[0].Trim();
+				var socket = (await context.AcceptWebSocketAsync(protocol)).WebSocket;
+				Log(where, "<-", "(connected)");
+				var rules = LoadRules(FindRules(path));
+				var query = context.Request.QueryString;
+				async Task Send(string answer)
+				{
+					Log(where, "->", answer);
+					if (answer.StartsWith("b64:"))
+						await socket.SendAsync(Convert.FromBase64String(answer.Substring(4)), WebSocketMessageType.Binary, true, CancellationToken.None);
+					else
+						await socket.SendAsync(Encoding.UTF8.GetBytes(answer), WebSocketMessageType.Text, true, CancellationToken.None);
+				}
+				foreach (var answer in Answer(rules, null, "", query))
+					await Send(answer);
+				var buffer = new byte[64 * 1024];
+				while (socket.State == WebSocketState.Open)
+				{
+					var message = new MemoryStream();
+					WebSocketReceiveResult result;
+					do
+					{
+						result = await socket.ReceiveAsync(buffer, CancellationToken.None);
+						message.Write(buffer, 0, result.Count);
+					} while (!result.EndOfMessage);
+					if (result.MessageType == WebSocketMessageType.Close)
+					{
+						await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+						break;
+					}
+					var binary = result.MessageType == WebSocketMessageType.Binary;
+					var text = binary ? Encoding.Latin1.GetString(message.ToArray()) : Encoding.UTF8.GetString(message.ToArray());
+					Log(where, "<-", binary ? "b64:" + Convert.ToBase64String(message.ToArray()) : text);
+					foreach (var answer in Answer(rules, text, text, query))
+						await Send(answer);
+				}
+				Log(where, "<-", "(closed)");
+			}
+			catch (Exception e)
+			{
+				Log(where, "!!", e.Message);
+			}
+		}
+
+		private static string FindRules(string path)
+		{
+			var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries).Where(s => s != ".." && s != ".").ToList();
+			for (var n = segments.Count; n >= 0; n--)
+			{
+				var file = Path.Combine(new[] { _folder, "ws" }.Concat(segments.Take(n)).Append("rules.txt").ToArray());
+				if (File.Exists(file))
+					return file;
+			}
+			return null;
+		}
+
+		// ---- plain TCP lines ----
+
+		private static async Task ServeTcp(int port)
+		{
+			var listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Start();
+			Console.WriteLine($"TCP lines on 127.0.0.1:{port}");
+			while (true)
+			{
+				var client = await listener.AcceptTcpClientAsync();
+				_ = Task.Run(() => ServeTcpClient(client, port));
+			}
+		}
+
+		private static async Task ServeTcpClient(TcpClient client, int port)
+		{
+			var where = $"TCP {port} {client.Client.RemoteEndPoint}";
+			try
+			{
+				using (client)
+				{
+					var stream = client.GetStream();
+					var rules = LoadRules(Path.Combine(_folder, "tcp", port.ToString(), "rules.txt"));
+					var lineEnd = "\r\n";
+					async Task Send(string answer)
+					{
+						Log(where, "->", answer);
+						var bytes = answer.StartsWith("b64:") ? Convert.FromBase64String(answer.Substring(4)) : Encoding.UTF8.GetBytes(answer + lineEnd);
+						await stream.WriteAsync(bytes, 0, bytes.Length);
+					}
+					Log(where, "<-", "(connected)");
+					foreach (var answer in Answer(rules, null, "", null))
+						await Send(answer);
+					var pending = new StringBuilder();
+					var buffer = new byte[64 * 1024];
+					int count;
+					while ((count = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+					{
+						pending.Append(Encoding.UTF8.GetString(buffer, 0, count));
+						int end;
+						while ((end = pending.ToString().IndexOf('\n')) >= 0)
+						{
+							var line = pending.ToString(0, end);
+							pending.Remove(0, end + 1);
+							lineEnd = line.EndsWith("\r") ? "\r\n" : "\n";
+							line = line.TrimEnd('\r');
+							Log(where, "<-", line);
+							foreach (var answer in Answer(rules, line, line, null))
+								await Send(answer);
+						}
+					}
+					Log(where, "<-", "(closed)");
+				}
+			}
+			catch (Exception e)
+			{
+				Log(where, "!!", e.Message);
+			}
+		}
+
+		// ---- rules and placeholders ----
+
+		private static List<Rule> LoadRules(string file)
+		{
+			var rules = new List<Rule>();
+			if (file == null || !File.Exists(file))
+				return rules;
+			Rule current = null;
+			foreach (var line in File.ReadAllLines(file))
+			{
+				if (line.Trim().Length == 0 || line.StartsWith("#"))
+					continue;
+				if (line.StartsWith("@connect"))
+					rules.Add(current = new Rule());
+				else if (line.StartsWith("@when "))
+					rules.Add(current = new Rule { Contains = line.Substring(6) });
+				else if (line.StartsWith("@match "))
+					rules.Add(current = new Rule { Pattern = new Regex(line.Substring(7)) });
+				else
+					current?.Answers.Add(line);
+			}
+			return rules;
+		}
+
+		// message == null: the client has just connected.
+		private static IEnumerable<string> Answer(List<Rule> rules, string message, string body, NameValueCollection values)
+		{
+			if (message == null)
+				return rules.Where(r => r.Contains == null && r.Pattern == null)
+					.SelectMany(r => r.Answers).Select(a => Fill(a, null, body, values)).ToList();
+			foreach (var rule in rules)
+			{
+				var match = rule.Pattern?.Match(message);
+				if (rule.Contains != null ? message.Contains(rule.Contains) : match != null && match.Success)
+					return rule.Answers.Select(a => a.StartsWith("b64:") ? a : Fill(a, match, body, values)).ToList();
+			}
+			return Array.Empty<string>();
+		}
+
+		private static string Fill(string answer, Match match, string body, NameValueCollection values)
+		{
+			JsonElement? json = null;
+			try
+			{
+				if (body.TrimStart().StartsWith("{") || body.TrimStart().StartsWith("["))
+					json = JsonDocument.Parse(body).RootElement;
+			}
+			catch (JsonException)
+			{
+			}
+			return Regex.Replace(answer, @"\{\{(\w+)\}\}", m =>
+			{
+				var name = m.Groups[1].Value;
+				if (match != null && match.Groups[name].Success)
+					return match.Groups[name].Value;
+				var found = json.HasValue ? FindProperty(json.Value, name) : null;
+				if (found.HasValue)
+					return found.Value.ValueKind == JsonValueKind.String ? found.Value.GetString() : found.Value.GetRawText();
+				return values?[name] ?? m.Value;
+			});
+		}
+
+		private static JsonElement? FindProperty(JsonElement element, string name)
+		{
+			if (element.ValueKind == JsonValueKind.Object)
+			{
+				foreach (var property in element.EnumerateObject())
+					if (property.Name == name)
+						return property.Value;
+				foreach (var property in element.EnumerateObject())
+					if (FindProperty(property.Value, name) is JsonElement inner)
+						return inner;
+			}
+			else if (element.ValueKind == JsonValueKind.Array)
+			{
+				foreach (var item in element.EnumerateArray())
+					if (FindProperty(item, name) is JsonElement inner)
+						return inner;
+			}
+			return null;
+		}
+	}
+}
