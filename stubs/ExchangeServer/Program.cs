@@ -9,7 +9,7 @@
 //   http/<METHOD>/<url path>[.<ext>]  answer body for that method and path; the query is ignored. The file may carry any
 //                                     extension (.json → application/json, .xml → text/xml, else text/plain); "/" is
 //                                     http/<METHOD>/index[.<ext>]. If none, a file named "_" (+ ext) in the same folder
-//                                     stands for any last segment. No file → 404.
+//                                     stands for any last segment, which then fills {{_}}. No file → 404.
 //   ws/<url path>/rules.txt           rules for a WebSocket opened on that path; the nearest rules.txt going up the path
 //                                     counts (ws/rules.txt serves every path). No rules → messages are only logged.
 //   tcp/<tcp-port>/rules.txt          the same rules for a plain TCP client on that port, one message per line.
@@ -68,7 +68,7 @@ namespace ExchangeServer
 		}
 
 		private static void Log(string where, string arrow, string text) =>
-			Console.WriteLine($"{DateTime.UtcNow:HH:mm:ss.fff} {where} {arrow} {text}");
+			Console.WriteLine($"{DateTime.UtcNow:HH:mm:ss.fff} {where} {arrow} {text.TrimEnd()}");
 
 		// ---- HTTP and WebSocket ----
 
@@ -96,11 +96,15 @@ namespace ExchangeServer
 				string body;
 				using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
 					body = await reader.ReadToEndAsync();
-				Log(where, "<-", body);
+				Log(where, "<-", string.Join("; ", request.Headers.AllKeys.Select(k => k + ": " + request.Headers[k])));
+				if (body.Length > 0)
+					Log(where, "<-", body);
 				var values = new NameValueCollection(request.QueryString);
 				if (!body.TrimStart().StartsWith("{") && !body.TrimStart().StartsWith("["))
 					values.Add(HttpUtility.ParseQueryString(body));
 				var file = FindHttpFile(request.HttpMethod, request.Url.AbsolutePath);
+				if (file != null && Path.GetFileNameWithoutExtension(file) == "_")
+					values["_"] = Uri.UnescapeDataString(request.Url.Segments[^1].Trim('/'));
 				if (file == null)
 				{
 					Log(where, "->", "404 (no file)");
@@ -154,7 +158,7 @@ namespace ExchangeServer
 			{
 				var protocol = context.Request.Headers["Sec-WebSocket-Protocol"]?.Split(',')[0].Trim();
 				var socket = (await context.AcceptWebSocketAsync(protocol)).WebSocket;
-				Log(where, "<-", "(connected)");
+				Log(where, "<-", "(connected) " + string.Join("; ", context.Request.Headers.AllKeys.Select(k => k + ": " + context.Request.Headers[k])));
 				var rules = LoadRules(FindRules(path));
 				var query = context.Request.QueryString;
 				async Task Send(string answer)
