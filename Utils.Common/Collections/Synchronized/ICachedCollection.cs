@@ -1,0 +1,12 @@
+namespace Utils.Common.Collections.Synchronized
+{
+	using System.Collections.Generic;
+
+	/// <summary>
+	/// A collection that enumerates a cached copy of its items, so that it may change while it is
+	/// enumerated.
+	/// </summary>
+	public interface ICachedCollection<T> : ICollection<T>
+	{
+	}
+}

@@ -1,0 +1,127 @@
+namespace Utils.Common.Logging
+{
+	using System;
+	using System.Collections.Concurrent;
+	using System.Globalization;
+	using System.Text.RegularExpressions;
+
+	/// <summary>
+	/// Writes messages of a logger source: the message goes up the parent chain to the root
+	/// <see cref="Logger"/>, or to the console when the chain has none.
+	/// </summary>
+	public static class LoggerHelper
+	{
+		private static readonly TimeSpan FloodInterval = TimeSpan.FromSeconds(10);
+		private static readonly ConcurrentDictionary<ILoggerSource, DateTime> LastFloodWarnings = new ConcurrentDictionary<ILoggerSource, DateTime>();
+		private static readonly Regex Hole = new Regex(@"\{([^{}:,]+)([,:][^{}]*)?\}", RegexOptions.Compiled);
+
+		public static void LogTrace(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Trace, message, args, null, false);
+
+		public static void LogDebug(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Debug, message, args, null, false);
+
+		public static void LogInfo(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Info, message, args, null, false);
+
+		public static void LogWarn(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Warn, message, args, null, false);
+
+		public static void LogError(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Error, message, args, null, false);
+
+		/// <param name="forceShow">Write the error even where the source's level would leave it out.</param>
+		public static void LogError(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Error, message, null, exception, forceShow);
+
+		public static void LogFatal(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Fatal, message, null, exception, forceShow);
+
+		/// <summary>
+		/// Writes a warning, but at most one in a while for each source; the rest are dropped.
+		/// </summary>
+		public static void LogWarnWithFloodProtection(this ILoggerSource source, string message, Exception exception)
+		{
+			var now = DateTime.UtcNow;
+			if (LastFloodWarnings.TryGetValue(source, out var last) && now - last < FloodInterval)
+				return;
+
+			LastFloodWarnings[source] = now;
+			Write(source, LoggingLevel.Warn, message, null, exception, false);
+		}
+
+		/// <summary>
+		/// The level the source writes at: its own, or the first set one up the parent chain.
+		/// </summary>
+		public static LoggingLevel GetLoggingLevel(this ILoggerSource source)
+		{
+			for (var s = source; s != null; s = s.ParentLoggerSource)
+			{
+				if (s.LoggingLevel != LoggingLevel.Inherit)
+					return s.LoggingLevel;
+			}
+
+			return LoggingLevel.Info;
+		}
+
+		/// <summary>
+		/// Moves the source under a new parent in the logger tree.
+		/// </summary>
+		public static void SetParentLoggerSource(this ILoggerSource source, ILoggerSource parent)
+		{
+			var old = source.ParentLoggerSource;
+			if (old != null && old != parent)
+				old.ChildLoggerSources.Remove(source);
+
+			source.ParentLoggerSource = parent;
+
+			if (parent != null && !parent.ChildLoggerSources.Contains(source))
+				parent.ChildLoggerSources.Add(source);
+		}
+
+		/// <summary>
+		/// Takes the source out of the logger tree.
+		/// </summary>
+		public static void DisposeLogger(this ILoggerSource source)
+		{
+			if (source == null)
+				return;
+
+			SetParentLoggerSource(source, null);
+			LastFloodWarnings.TryRemove(source, out _);
+		}
+
+		private static void Write(ILoggerSource source, LoggingLevel level, string message, object[] args, Exception exception, bool forceShow)
+		{
+			if (!forceShow && level < GetLoggingLevel(source))
+				return;
+
+			var root = source;
+			while (root.ParentLoggerSource != null)
+				root = root.ParentLoggerSource;
+
+			var item = new LoggerItem
+			{
+				Time = DateTime.Now,
+				LogLevel = level,
+				Source = source.LoggerName,
+				Message = args == null || args.Length == 0 ? message : Format(message, args),
+				Exception = exception
+			};
+
+			if (root is Logger logger)
+				logger.Write(item);
+			else
+				Console.WriteLine(item);
+		}
+
+		/// <summary>
+		/// Fills the holes of the message: "{0}" by index, "{Name}" by position.
+		/// </summary>
+		private static string Format(string message, object[] args)
+		{
+			var next = 0;
+			return Hole.Replace(message ?? string.Empty, m =>
+			{
+				var index = int.TryParse(m.Groups[1].Value, NumberStyles.None, CultureInfo.InvariantCulture, out var i) ? i : next++;
+				if (index >= args.Length)
+					return m.Value;
+
+				return string.Format(CultureInfo.InvariantCulture, "{0" + m.Groups[2].Value + "}", args[index]);
+			});
+		}
+	}
+}
