@@ -8,5 +8,9 @@ namespace Utils.Common.Collections.Synchronized
 	/// </summary>
 	public interface ICachedCollection<T> : ICollection<T>
 	{
+		/// <summary>
+		/// The items as they stand, copied once after each change.
+		/// </summary>
+		T[] Cache { get; }
 	}
 }

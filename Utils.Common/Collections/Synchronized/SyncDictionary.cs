@@ -1,5 +1,6 @@
 namespace Utils.Common.Collections.Synchronized
 {
+	using System;
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Linq;
@@ -8,10 +9,11 @@ namespace Utils.Common.Collections.Synchronized
 	/// A dictionary whose members lock <see cref="SyncRoot"/>. Enumeration, Keys and Values go over
 	/// copies.
 	/// </summary>
-	public class SyncDictionary<TKey, TValue> : IDictionary<TKey, TValue>, ICachedCollection<KeyValuePair<TKey, TValue>>
+	public class SyncDictionary<TKey, TValue> : IDictionary<TKey, TValue>
 	{
 		private readonly Dictionary<TKey, TValue> items;
 		private KeyValuePair<TKey, TValue>[] cache;
+		private TValue[] valuesCache;
 
 		public SyncDictionary()
 		{
@@ -49,6 +51,7 @@ namespace Utils.Common.Collections.Synchronized
 				{
 					this.items[key] = value;
 					this.cache = null;
+					this.valuesCache = null;
 				}
 			}
 		}
@@ -77,6 +80,7 @@ namespace Utils.Common.Collections.Synchronized
 			{
 				this.items.Add(key, value);
 				this.cache = null;
+					this.valuesCache = null;
 			}
 		}
 
@@ -87,6 +91,7 @@ namespace Utils.Common.Collections.Synchronized
 			lock (SyncRoot)
 			{
 				this.cache = null;
+					this.valuesCache = null;
 				return this.items.Remove(key);
 			}
 		}
@@ -96,6 +101,7 @@ namespace Utils.Common.Collections.Synchronized
 			lock (SyncRoot)
 			{
 				this.cache = null;
+					this.valuesCache = null;
 				return ((ICollection<KeyValuePair<TKey, TValue>>)this.items).Remove(item);
 			}
 		}
@@ -106,6 +112,7 @@ namespace Utils.Common.Collections.Synchronized
 			{
 				this.items.Clear();
 				this.cache = null;
+					this.valuesCache = null;
 			}
 		}
 
@@ -131,6 +138,59 @@ namespace Utils.Common.Collections.Synchronized
 		{
 			lock (SyncRoot)
 				((ICollection<KeyValuePair<TKey, TValue>>)this.items).CopyTo(array, arrayIndex);
+		}
+
+		/// <summary>
+		/// The values as they stand, copied once after each change.
+		/// </summary>
+		public TValue[] Cache
+		{
+			get
+			{
+				lock (SyncRoot)
+					return this.valuesCache ??= this.items.Values.ToArray();
+			}
+		}
+
+		public TValue GetOrAdd(TKey key, Func<TKey, TValue> factory)
+		{
+			lock (SyncRoot)
+			{
+				if (!this.items.TryGetValue(key, out var value))
+				{
+					value = factory(key);
+					this.items.Add(key, value);
+					this.cache = null;
+					this.valuesCache = null;
+				}
+
+				return value;
+			}
+		}
+
+		/// <summary>
+		/// Removes the key and gives its value, or the default when the key is not there.
+		/// </summary>
+		public TValue TryGetAndRemove(TKey key)
+		{
+			lock (SyncRoot)
+			{
+				if (!this.items.Remove(key, out var value))
+					return default;
+
+				this.cache = null;
+				this.valuesCache = null;
+				return value;
+			}
+		}
+
+		/// <summary>
+		/// Runs the function on the dictionary under the lock.
+		/// </summary>
+		public TResult Sync<TResult>(Func<IDictionary<TKey, TValue>, TResult> func)
+		{
+			lock (SyncRoot)
+				return func(this.items);
 		}
 
 		public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()

@@ -65,22 +65,24 @@ namespace Utils.Common.Collections.Synchronized
 				this.items.CopyTo(array, arrayIndex);
 		}
 
-		public IEnumerator<T> GetEnumerator()
+		public T[] Cache
 		{
-			T[] copy;
-			lock (SyncRoot)
+			get
 			{
-				if (this.cache == null)
+				lock (SyncRoot)
 				{
-					this.cache = new T[this.items.Count];
-					this.items.CopyTo(this.cache);
+					if (this.cache == null)
+					{
+						this.cache = new T[this.items.Count];
+						this.items.CopyTo(this.cache);
+					}
+
+					return this.cache;
 				}
-
-				copy = this.cache;
 			}
-
-			return ((IEnumerable<T>)copy).GetEnumerator();
 		}
+
+		public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)Cache).GetEnumerator();
 
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 	}

@@ -1,5 +1,6 @@
 namespace Utils.Common.Collections.Synchronized
 {
+	using System;
 	using System.Collections;
 	using System.Collections.Generic;
 
@@ -115,14 +116,25 @@ namespace Utils.Common.Collections.Synchronized
 				this.items.CopyTo(array, arrayIndex);
 		}
 
-		public IEnumerator<T> GetEnumerator()
+		public T[] Cache
 		{
-			T[] copy;
-			lock (SyncRoot)
-				copy = this.cache ??= this.items.ToArray();
-
-			return ((IEnumerable<T>)copy).GetEnumerator();
+			get
+			{
+				lock (SyncRoot)
+					return this.cache ??= this.items.ToArray();
+			}
 		}
+
+		/// <summary>
+		/// Runs the function on the list under the lock.
+		/// </summary>
+		public TResult Sync<TResult>(Func<IList<T>, TResult> func)
+		{
+			lock (SyncRoot)
+				return func(this.items);
+		}
+
+		public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)Cache).GetEnumerator();
 
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 	}

@@ -1,0 +1,41 @@
+namespace Utils.Common.Collections
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Linq;
+
+	public static class CollectionExtensions
+	{
+		public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+		{
+			foreach (var item in items)
+				collection.Add(item);
+		}
+
+		public static void RemoveWhere<T>(this ICollection<T> collection, Func<T, bool> predicate)
+		{
+			foreach (var item in collection.Where(predicate).ToArray())
+				collection.Remove(item);
+		}
+
+		/// <summary>
+		/// The sequence as an array: itself where it is one, else a copy.
+		/// </summary>
+		public static T[] CastToArray<T>(this IEnumerable<T> items) => items as T[] ?? items.ToArray();
+
+		/// <summary>
+		/// A copy of the items, the collection being emptied.
+		/// </summary>
+		public static T[] CopyAndClear<T>(this ICollection<T> collection)
+		{
+			var items = collection.ToArray();
+			collection.Clear();
+			return items;
+		}
+
+		/// <summary>
+		/// The items in arrays of at most the given size.
+		/// </summary>
+		public static IEnumerable<T[]> Batch<T>(this IEnumerable<T> items, int size) => items.Chunk(size);
+	}
+}

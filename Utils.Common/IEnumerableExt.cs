@@ -1,0 +1,15 @@
+namespace Utils.Common
+{
+	using System.Collections.Generic;
+
+	public static class IEnumerableExt
+	{
+		/// <summary>
+		/// The item as a sequence of one.
+		/// </summary>
+		public static IEnumerable<T> Yield<T>(this T item)
+		{
+			yield return item;
+		}
+	}
+}

@@ -1,0 +1,19 @@
+namespace Utils.Common
+{
+	using System;
+	using System.ComponentModel;
+	using System.Reflection;
+
+	public static class ReflectionExtensions
+	{
+		/// <summary>
+		/// The name of the object's type, or "null".
+		/// </summary>
+		public static string GetTypeName(this object value) => value?.GetType().Name ?? "null";
+
+		/// <summary>
+		/// The type's <see cref="DisplayNameAttribute"/>, or its name.
+		/// </summary>
+		public static string GetDisplayName(this Type type) => type.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? type.Name;
+	}
+}
