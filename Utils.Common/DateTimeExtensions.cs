@@ -17,6 +17,8 @@ namespace Utils.Common
 		/// </summary>
 		public static long ToUnixTimestampMs(this DateTime time) => (long)(time - DateTime.UnixEpoch).TotalMilliseconds;
 
+		public static DateTime FromUnixTimestamp(this long seconds) => DateTime.UnixEpoch.AddSeconds(seconds);
+
 		public static DateTime FromUnixTimestampMs(this long milliseconds) => DateTime.UnixEpoch.AddMilliseconds(milliseconds);
 
 		public static DateTime RoundDown(this DateTime time, TimeSpan period) => new DateTime(time.Ticks - time.Ticks % period.Ticks, time.Kind);

@@ -23,6 +23,14 @@ namespace Utils.Common.Collections
 		}
 
 		/// <summary>
+		/// The key's value, or the default when the key is not there.
+		/// </summary>
+		public static TValue TryGetValue<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key)
+		{
+			return dictionary.TryGetValue(key, out var value) ? value : default;
+		}
+
+		/// <summary>
 		/// Removes the key and gives its value, or the default when the key is not there.
 		/// </summary>
 		public static TValue TryGetAndRemove<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key)

@@ -3,6 +3,7 @@ namespace Utils.Common.Logging
 	using System;
 	using System.Collections.Concurrent;
 	using System.Globalization;
+	using System.Runtime.CompilerServices;
 	using System.Text.RegularExpressions;
 
 	/// <summary>
@@ -17,7 +18,8 @@ namespace Utils.Common.Logging
 
 		public static void LogTrace(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Trace, message, args, null, false);
 
-		public static void LogDebug(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Debug, message, args, null, false);
+		/// <param name="message">The message; left out, the calling member's name.</param>
+		public static void LogDebug(this ILoggerSource source, [CallerMemberName] string message = "", params object[] args) => Write(source, LoggingLevel.Debug, message, args, null, false);
 
 		public static void LogInfo(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Info, message, args, null, false);
 
@@ -33,7 +35,7 @@ namespace Utils.Common.Logging
 		/// <summary>
 		/// Writes a warning, but at most one in a while for each source; the rest are dropped.
 		/// </summary>
-		public static void LogWarnWithFloodProtection(this ILoggerSource source, string message, Exception exception)
+		public static void LogWarnWithFloodProtection(this ILoggerSource source, string message, Exception exception = null)
 		{
 			var now = DateTime.UtcNow;
 			if (LastFloodWarnings.TryGetValue(source, out var last) && now - last < FloodInterval)

@@ -169,6 +169,15 @@ namespace Utils.Common.Collections.Synchronized
 		}
 
 		/// <summary>
+		/// The key's value, or the default when the key is not there.
+		/// </summary>
+		public TValue TryGetValue(TKey key)
+		{
+			lock (SyncRoot)
+				return this.items.TryGetValue(key, out var value) ? value : default;
+		}
+
+		/// <summary>
 		/// Removes the key and gives its value, or the default when the key is not there.
 		/// </summary>
 		public TValue TryGetAndRemove(TKey key)
