@@ -6,7 +6,7 @@ namespace Utils.Common.Queue
 	/// Base of a logger source that does its work on a queue: it registers itself there when it
 	/// is a processor.
 	/// </summary>
-	public abstract class QueueContainer : BaseLoggerSource
+	public abstract class QueueContainer : BaseLoggerSource, IQueueContainer
 	{
 		protected QueueContainer(IQueue queue)
 		{
@@ -18,5 +18,7 @@ namespace Utils.Common.Queue
 		}
 
 		protected IQueue Queue { get; }
+
+		public void Force() => (Queue as SingleThreadQueue)?.Flush();
 	}
 }

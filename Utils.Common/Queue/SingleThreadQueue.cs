@@ -16,9 +16,12 @@ namespace Utils.Common.Queue
 		private readonly BlockingCollection<(IQueueProcessor Processor, IQueueItem Item)> items = new BlockingCollection<(IQueueProcessor, IQueueItem)>();
 		private readonly Dictionary<IQueueProcessor, DateTime> processors = new Dictionary<IQueueProcessor, DateTime>();
 
+		private readonly Thread thread;
+
 		public SingleThreadQueue()
 		{
-			new Thread(Run) { IsBackground = true, Name = nameof(SingleThreadQueue) }.Start();
+			this.thread = new Thread(Run) { IsBackground = true, Name = nameof(SingleThreadQueue) };
+			this.thread.Start();
 		}
 
 		public void Register(IQueueProcessor processor)
@@ -35,11 +38,29 @@ namespace Utils.Common.Queue
 
 		public void Process(IQueueProcessor processor, IQueueItem item) => this.items.Add((processor, item));
 
+		/// <summary>
+		/// Waits until the items queued before the call have run; on the queue's own thread it
+		/// returns at once, those items running right after the current one.
+		/// </summary>
+		public void Flush()
+		{
+			if (Thread.CurrentThread == this.thread)
+				return;
+
+			using var done = new ManualResetEventSlim();
+			this.items.Add((null, new FlushItem(done)));
+			done.Wait();
+		}
+
 		private void Run()
 		{
 			while (true)
 			{
-				if (this.items.TryTake(out var entry, IdleWait))
+				if (this.items.TryTake(out var entry, IdleWait) && entry.Item is FlushItem flush)
+				{
+					flush.Done.Set();
+				}
+				else if (entry.Processor != null)
 				{
 					bool registered;
 					lock (this.processors)
@@ -72,6 +93,16 @@ namespace Utils.Common.Queue
 
 			foreach (var processor in due)
 				Run(processor.ProcessHeartbeat);
+		}
+
+		private sealed class FlushItem : IQueueItem
+		{
+			public FlushItem(ManualResetEventSlim done)
+			{
+				Done = done;
+			}
+
+			public ManualResetEventSlim Done { get; }
 		}
 
 		/// <summary>
