@@ -6,7 +6,7 @@ namespace Utils.Common
 	/// <summary>
 	/// Thread-safe sequence of ids, each one more than the last.
 	/// </summary>
-	public class IdGenerator
+	public class IdGenerator : IIdGenerator
 	{
 		private long current;
 
@@ -21,6 +21,8 @@ namespace Utils.Common
 		}
 
 		public long GetLong() => Interlocked.Increment(ref this.current);
+
+		public int GetInt() => (int)GetLong();
 
 		public uint GetUint() => (uint)GetLong();
 

@@ -42,5 +42,7 @@ namespace Utils.Common.Network
 
 		public static bool IsEqualTo(this EndPoint endPoint, EndPoint other) =>
 			other != null && string.Equals(endPoint.GetAddress(), other.GetAddress(), StringComparison.OrdinalIgnoreCase) && endPoint.GetPort() == other.GetPort();
+
+		public static bool IsEqualTo(this EndPoint endPoint, string other) => other != null && endPoint.IsEqualTo(other.ToEndPoint());
 	}
 }
