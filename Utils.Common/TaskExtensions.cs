@@ -13,5 +13,10 @@ namespace Utils.Common
 			task.ContinueWith(t => _ = t.Exception, TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
 			return task;
 		}
+
+		/// <summary>
+		/// Blocks until the task has ended, throwing its exception if it failed.
+		/// </summary>
+		public static void WaitAsyncTask(this Task task) => task.GetAwaiter().GetResult();
 	}
 }

@@ -1,0 +1,21 @@
+namespace Utils.Common.Serialization
+{
+	using Newtonsoft.Json;
+
+	/// <summary>
+	/// Values as JSON text and back.
+	/// </summary>
+	public static class JsonExtensions
+	{
+		/// <param name="withTypes">Write the .NET type names where the declared type does not tell.</param>
+		public static string Serialize<T>(this T value, bool withTypes) => JsonConvert.SerializeObject(value, Settings(withTypes));
+
+		/// <param name="withTypes">Read the .NET type names that <see cref="Serialize{T}"/> wrote.</param>
+		public static T Deserialize<T>(this string json, bool withTypes) => JsonConvert.DeserializeObject<T>(json, Settings(withTypes));
+
+		private static JsonSerializerSettings Settings(bool withTypes) => new JsonSerializerSettings
+		{
+			TypeNameHandling = withTypes ? TypeNameHandling.Auto : TypeNameHandling.None
+		};
+	}
+}
