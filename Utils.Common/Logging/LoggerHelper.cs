@@ -8,7 +8,9 @@ namespace Utils.Common.Logging
 
 	/// <summary>
 	/// Writes messages of a logger source: the message goes up the parent chain to the root
-	/// <see cref="Logger"/>, or to the console when the chain has none.
+	/// <see cref="Logger"/>, or to the console when the chain has none. The Log… methods are
+	/// plain static ones, so that a file may import them with "using static";
+	/// <see cref="LoggerExtensions"/> gives them as extension methods.
 	/// </summary>
 	public static class LoggerHelper
 	{
@@ -16,26 +18,26 @@ namespace Utils.Common.Logging
 		private static readonly ConcurrentDictionary<ILoggerSource, DateTime> LastFloodWarnings = new ConcurrentDictionary<ILoggerSource, DateTime>();
 		private static readonly Regex Hole = new Regex(@"\{([^{}:,]+)([,:][^{}]*)?\}", RegexOptions.Compiled);
 
-		public static void LogTrace(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Trace, message, args, null, false);
+		public static void LogTrace(ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Trace, message, args, null, false);
 
 		/// <param name="message">The message; left out, the calling member's name.</param>
-		public static void LogDebug(this ILoggerSource source, [CallerMemberName] string message = "", params object[] args) => Write(source, LoggingLevel.Debug, message, args, null, false);
+		public static void LogDebug(ILoggerSource source, [CallerMemberName] string message = "", params object[] args) => Write(source, LoggingLevel.Debug, message, args, null, false);
 
-		public static void LogInfo(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Info, message, args, null, false);
+		public static void LogInfo(ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Info, message, args, null, false);
 
-		public static void LogWarn(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Warn, message, args, null, false);
+		public static void LogWarn(ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Warn, message, args, null, false);
 
-		public static void LogError(this ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Error, message, args, null, false);
+		public static void LogError(ILoggerSource source, string message, params object[] args) => Write(source, LoggingLevel.Error, message, args, null, false);
 
 		/// <param name="forceShow">Write the error even where the source's level would leave it out.</param>
-		public static void LogError(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Error, message, null, exception, forceShow);
+		public static void LogError(ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Error, message, null, exception, forceShow);
 
-		public static void LogFatal(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Fatal, message, null, exception, forceShow);
+		public static void LogFatal(ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Fatal, message, null, exception, forceShow);
 
 		/// <summary>
 		/// Writes a warning, but at most one in a while for each source; the rest are dropped.
 		/// </summary>
-		public static void LogWarnWithFloodProtection(this ILoggerSource source, string message, Exception exception = null)
+		public static void LogWarnWithFloodProtection(ILoggerSource source, string message, Exception exception = null)
 		{
 			var now = DateTime.UtcNow;
 			if (LastFloodWarnings.TryGetValue(source, out var last) && now - last < FloodInterval)
