@@ -16,6 +16,8 @@ namespace Utils.Common.Logging
 
 		public static void LogWarn(this ILoggerSource source, string message, params object[] args) => LoggerHelper.LogWarn(source, message, args);
 
+		public static void LogWarnWithFloodProtection(this ILoggerSource source, string message, Exception exception = null) => LoggerHelper.LogWarnWithFloodProtection(source, message, exception);
+
 		public static void LogError(this ILoggerSource source, string message, params object[] args) => LoggerHelper.LogError(source, message, args);
 
 		public static void LogError(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => LoggerHelper.LogError(source, message, exception, forceShow);
