@@ -7,14 +7,14 @@ namespace Utils.Common.Logging
 	/// Logger source that keeps its place in the logger tree: setting the parent moves it into the
 	/// parent's children. Messages go through <see cref="LoggerHelper"/>.
 	/// </summary>
-	public abstract class BaseLoggerSource : ILoggerSource
+	public class BaseLoggerSource : ILoggerSource
 	{
 		private readonly SyncList<ILoggerSource> childLoggerSources = new SyncList<ILoggerSource>();
 		private string loggerName;
 		private LoggingLevel loggingLevel;
 		private ILoggerSource parentLoggerSource;
 
-		protected BaseLoggerSource()
+		public BaseLoggerSource()
 		{
 			this.loggerName = GetType().Name;
 		}
