@@ -3448,6 +3448,15 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Cum ticks mode warning.
+        /// </summary>
+        public static string CumTicksModeWarning {
+            get {
+                return ResourceManager.GetString("CumTicksModeWarning");
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Cumulative asks.
         /// </summary>
         public static string CumulativeAsks {
@@ -3471,6 +3480,15 @@ namespace BRARIVIA.Localization {
         public static string CumulativeMode {
             get {
                 return ResourceManager.GetString("CumulativeMode");
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Cumulative trade.
+        /// </summary>
+        public static string CumulativeTrade {
+            get {
+                return ResourceManager.GetString("CumulativeTrade");
             }
         }
 
@@ -6306,6 +6324,24 @@ namespace BRARIVIA.Localization {
         public static string Header {
             get {
                 return ResourceManager.GetString("Header");
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Header color.
+        /// </summary>
+        public static string HeaderColor {
+            get {
+                return ResourceManager.GetString("HeaderColor");
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Header text color.
+        /// </summary>
+        public static string HeaderTextColor {
+            get {
+                return ResourceManager.GetString("HeaderTextColor");
             }
         }
 
@@ -10513,6 +10549,15 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Proportion volume.
+        /// </summary>
+        public static string ProportionVolume {
+            get {
+                return ResourceManager.GetString("ProportionVolume");
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Proportoin gradient rate.
         /// </summary>
         public static string ProportoinGradientRate {
@@ -12097,6 +12142,15 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Show cum ticks.
+        /// </summary>
+        public static string ShowCumTicks {
+            get {
+                return ResourceManager.GetString("ShowCumTicks");
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Show cumulative.
         /// </summary>
         public static string ShowCumulative {
@@ -13029,6 +13083,15 @@ namespace BRARIVIA.Localization {
         public static string SpeedColor {
             get {
                 return ResourceManager.GetString("SpeedColor");
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Speed interval.
+        /// </summary>
+        public static string SpeedInterval {
+            get {
+                return ResourceManager.GetString("SpeedInterval");
             }
         }
 
