@@ -532,11 +532,11 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Alternative back ground color.
+        ///   Looks up a localized string similar to Alternative background color.
         /// </summary>
         public static string AlternativeBackGroundColor {
             get {
-                return ResourceManager.GetString("AlternativeBackGroundColor");
+                return ResourceManager.GetString("AlternativeBackgroundColor");
             }
         }
 
@@ -1288,11 +1288,11 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Betweencolor.
+        ///   Looks up a localized string similar to Between color.
         /// </summary>
         public static string Betweencolor {
             get {
-                return ResourceManager.GetString("Betweencolor");
+                return ResourceManager.GetString("BetweenColor");
             }
         }
 
@@ -1693,11 +1693,11 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to BUY.
+        ///   Looks up a localized string similar to Buy.
         /// </summary>
         public static string BUY {
             get {
-                return ResourceManager.GetString("BUY");
+                return ResourceManager.GetString("Buy");
             }
         }
 
@@ -11782,11 +11782,11 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to SELL.
+        ///   Looks up a localized string similar to Sell.
         /// </summary>
         public static string SELL {
             get {
-                return ResourceManager.GetString("SELL");
+                return ResourceManager.GetString("Sell");
             }
         }
 
