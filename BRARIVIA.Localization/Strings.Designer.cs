@@ -4231,7 +4231,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Designer fixed x.
+        ///   Looks up a localized string similar to Designer fixed X.
         /// </summary>
         public static string DesignerFixedX {
             get {
@@ -4240,7 +4240,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Designer fixed y.
+        ///   Looks up a localized string similar to Designer fixed Y.
         /// </summary>
         public static string DesignerFixedY {
             get {
@@ -4357,7 +4357,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Designer x.
+        ///   Looks up a localized string similar to Designer X.
         /// </summary>
         public static string DesignerX {
             get {
@@ -4366,7 +4366,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Designer y.
+        ///   Looks up a localized string similar to Designer Y.
         /// </summary>
         public static string DesignerY {
             get {
@@ -4762,7 +4762,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to DX feed main w indow t itle format.
+        ///   Looks up a localized string similar to DX feed main W indow T itle format.
         /// </summary>
         public static string DXFeedMainWIndowTItleFormat {
             get {
@@ -6535,7 +6535,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Highlight x.
+        ///   Looks up a localized string similar to Highlight X.
         /// </summary>
         public static string HighlightX {
             get {
@@ -6544,7 +6544,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Highlight y.
+        ///   Looks up a localized string similar to Highlight Y.
         /// </summary>
         public static string HighlightY {
             get {
@@ -7363,7 +7363,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to L buy r sell.
+        ///   Looks up a localized string similar to L buy R sell.
         /// </summary>
         public static string LBuyRSell {
             get {
@@ -9361,7 +9361,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Offset x.
+        ///   Looks up a localized string similar to Offset X.
         /// </summary>
         public static string OffsetX {
             get {
@@ -9370,7 +9370,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Offset y.
+        ///   Looks up a localized string similar to Offset Y.
         /// </summary>
         public static string OffsetY {
             get {
@@ -9991,7 +9991,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Pn l.
+        ///   Looks up a localized string similar to PnL.
         /// </summary>
         public static string PnL {
             get {
@@ -10009,7 +10009,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Pn l section.
+        ///   Looks up a localized string similar to PnL section.
         /// </summary>
         public static string PnLSection {
             get {
@@ -10396,7 +10396,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Price pn l.
+        ///   Looks up a localized string similar to Price PnL.
         /// </summary>
         public static string PricePnL {
             get {
@@ -13987,7 +13987,7 @@ namespace BRARIVIA.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Ticks pn l.
+        ///   Looks up a localized string similar to Ticks PnL.
         /// </summary>
         public static string TicksPnL {
             get {
