@@ -32,6 +32,15 @@ namespace Utils.Common.Logging
 		/// <param name="forceShow">Write the error even where the source's level would leave it out.</param>
 		public static void LogError(ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Error, message, null, exception, forceShow);
 
+		/// <summary>
+		/// Writes for a source outside the logger tree, under its name (or its type's name).
+		/// </summary>
+		public static void LogError(object source, string message, params object[] args) => Write(Named(source), LoggingLevel.Error, message, args, null, false);
+
+		public static void LogError(string source, string message, Exception exception, bool forceShow) => Write(Named(source), LoggingLevel.Error, message, null, exception, forceShow);
+
+		public static void LogDebug(string source, string message) => Write(Named(source), LoggingLevel.Debug, message, null, null, false);
+
 		public static void LogFatal(ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Fatal, message, null, exception, forceShow);
 
 		/// <summary>
@@ -87,6 +96,8 @@ namespace Utils.Common.Logging
 			SetParentLoggerSource(source, null);
 			LastFloodWarnings.TryRemove(source, out _);
 		}
+
+		private static ILoggerSource Named(object source) => source as ILoggerSource ?? new BaseLoggerSource { LoggerName = source as string ?? source?.GetType().Name };
 
 		private static void Write(ILoggerSource source, LoggingLevel level, string message, object[] args, Exception exception, bool forceShow)
 		{
