@@ -1,0 +1,118 @@
+using System.Drawing;
+using BRARIVIA.Rendering.Heatmap;
+using BRARIVIA.Rendering.Tools;
+
+namespace BRARIVIA.Rendering.Context
+{
+    /// <summary>
+    /// Draws through the render surface it was made for. Each back-end derives from it; the methods
+    /// return 0 when they drew, and another number when they could not.
+    /// </summary>
+    public abstract class RenderContext
+    {
+        /// <summary>
+        /// The name of the back-end.
+        /// </summary>
+        protected abstract string Name { get; }
+
+        /// <summary>
+        /// The area drawing is kept to.
+        /// </summary>
+        public abstract Rectangle ClipBounds { get; }
+
+        /// <summary>
+        /// How text is smoothed from now on.
+        /// </summary>
+        public RenderTextRenderingHint TextRenderingHint { get; private set; }
+
+        public virtual int SetTextRenderingHint(RenderTextRenderingHint textRenderingHint)
+        {
+            TextRenderingHint = textRenderingHint;
+            return 0;
+        }
+
+        public abstract int SetInterpolationMode(RenderInterpolationModes interpolationMode);
+
+        public abstract int SetSmoothingMode(RenderSmoothingModes smoothingMode);
+
+        public abstract int DrawLine(RenderPen pen, int x0, int y0, int x1, int y1);
+
+        /// <summary>
+        /// Draws a line between each pair of points: 0-1, 2-3, …
+        /// </summary>
+        public abstract int DrawLines(RenderPen pen, Point[] points);
+
+        public abstract int DrawRectangle(RenderPen pen, Rectangle rect);
+
+        public abstract int DrawEllipse(RenderPen pen, Rectangle rect);
+
+        public abstract int DrawPolygon(RenderPen pen, Point[] points);
+
+        public abstract int Clear(Color backColor);
+
+        public abstract int FillRectangle(Color color, Rectangle rect);
+
+        /// <summary>
+        /// Fills with a gradient from <paramref name="backColor"/> to <paramref name="darkColor"/>,
+        /// top to bottom when <paramref name="vertical"/>, else left to right.
+        /// </summary>
+        public abstract int FillRectangle(Color backColor, Color darkColor, Rectangle rect, bool vertical);
+
+        public abstract int FillPolygon(Color color, Point[] points);
+
+        public abstract int FillPolygon(Color backColor, Color darkColor, Point[] points, bool vertical);
+
+        public abstract int FillEllipse(Color fillColor, Rectangle rect);
+
+        /// <summary>
+        /// Fills the slice of the ellipse in <paramref name="rect"/> that starts at
+        /// <paramref name="startAngle"/> degrees and sweeps <paramref name="sweepAngle"/> degrees.
+        /// </summary>
+        public abstract int FillPie(Color fillColor, Rectangle rect, float startAngle, float sweepAngle);
+
+        /// <summary>
+        /// Draws the text with its top left corner at (x0, y0).
+        /// </summary>
+        public abstract int DrawString(string text, RenderFont font, Color fontColor, int x0, int y0);
+
+        /// <summary>
+        /// Draws the text aligned to (x0, y0) as the format says.
+        /// </summary>
+        public abstract int DrawString(string text, RenderFont font, Color fontColor, int x0, int y0, RenderStringFormat stringFormat);
+
+        public abstract int DrawString(string text, RenderFont font, Color fontColor, Rectangle rect);
+
+        public abstract int DrawString(string text, RenderFont font, Color fontColor, Rectangle rect, RenderStringFormat format);
+
+        public abstract Size MeasureString(string text, RenderFont font);
+
+        public abstract Rectangle MeasureStringWithOverhang(string text, RenderFont font);
+
+        public abstract int DrawStaticImage(Image img, Rectangle r);
+
+        /// <summary>
+        /// Copies what the layout holds, its top left corner at <paramref name="position"/>.
+        /// </summary>
+        public abstract int DrawLayout(DrawingLayout layout, Point position = default);
+
+        /// <summary>
+        /// Gives a context that draws into the layout instead of into this surface.
+        /// </summary>
+        public abstract RenderContext CreateLayoutRenderContext(DrawingLayout layout);
+
+        /// <summary>
+        /// Keeps drawing to <paramref name="r"/>; a new clip replaces the one before.
+        /// </summary>
+        public abstract int SetClip(Rectangle r);
+
+        public abstract int ResetClip();
+
+        public abstract int TranslateTransform(int x, int y);
+
+        public abstract int DrawHeatmap(HeatmapControl heatmap, Rectangle region);
+
+        public abstract int PrepareCachedHeatmap(HeatmapControl heatmap, Rectangle region);
+
+        public abstract int DrawCachedHeatmap(HeatmapControl heatmap, Rectangle region);
+    }
+}
