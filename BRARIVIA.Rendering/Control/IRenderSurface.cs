@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using BRARIVIA.Rendering.Context;
-using BRARIVIA.Rendering.Tools;
+using BRARIVIA.Rendering.Context.GDIPlus;
 
 namespace BRARIVIA.Rendering.Control
 {

@@ -16,7 +16,7 @@ using System.Drawing;
 using OpenTK.WinForms;
 using Buffer = System.Buffer;
 using Color = System.Drawing.Color;
-using Image = BRARIVIA.Rendering.Context.GDIPlus.Image;
+using Image = System.Drawing.Image;
 using Rectangle = System.Drawing.Rectangle;
 using Size = System.Drawing.Size;
 using Version = System.Version;
@@ -26,14 +26,14 @@ namespace BRARIVIA.Rendering.OpenGL;
 /// <summary>
 /// This render surface must be created and used in the same thread!
 /// </summary>
-public class OpenGLSkiaRenderSurface : IRenderSurface
+public partial class OpenGLSkiaRenderSurface : IRenderSurface
 {
-    private readonly GDIPlusTextRendererAdapter _textRenderer;
+    private readonly TextRendererAdapter _textRenderer;
     private readonly SkiaImagePainter _imagePainter;
 
     public OpenGLSkiaRenderSurface()
     {
-        _textRenderer = new GDIPlusTextRendererAdapter(this);
+        _textRenderer = new TextRendererAdapter(this);
         _imagePainter = new SkiaImagePainter(this);
         ResourceCache = new SkiaResourceCache(this);
     }
@@ -341,7 +341,7 @@ public class OpenGLSkiaRenderSurface : IRenderSurface
         
         var tuple = heatmapRenderers.GetOrAdd(heatmapControl, static kv =>
         {
-            return (new SkiaHeatmapRenderer(), new OffscreenTexture());
+            return (new SkiaHeatmapRenderer(kv.PriceStep), new OffscreenTexture());
         });
         SkiaHeatmapRenderer skiaHeatmapRenderer = tuple.heatmapRenderer;
         OffscreenTexture offscreenTexture = tuple.offscreenTexture;

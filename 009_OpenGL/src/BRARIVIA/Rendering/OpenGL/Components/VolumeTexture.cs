@@ -7,7 +7,7 @@ namespace BRARIVIA.Rendering.OpenGL.Components;
 /// A single-channel float texture. Nearest filtering makes sampling return stored values exactly,
 /// never blended between neighbours.
 /// </summary>
-public class VolumeTexture : Texture {
+public partial class VolumeTexture : Texture {
     public VolumeTexture(int chunkSize) {
         Size = new Size(chunkSize, chunkSize);
         Handle = GL.GenTexture();

@@ -20,7 +20,7 @@ using Size = System.Drawing.Size;
 
 namespace BRARIVIA.Rendering.OpenGL.Heatmap;
 
-public class SkiaHeatmapRenderer : Renderers.IRenderer, IDisposable
+public partial class SkiaHeatmapRenderer : Renderers.IRenderer, IDisposable
 {
     #region Debugger Hility
 

@@ -1,6 +1,7 @@
 using System.Drawing;
+using BRARIVIA.Rendering.Tools;
 
-namespace BRARIVIA.Rendering.Tools
+namespace BRARIVIA.Rendering.Context.GDIPlus
 {
     /// <summary>
     /// Measures text the way a render surface will draw it.
