@@ -79,6 +79,8 @@ internal sealed partial class SkiaRenderContext
         p.IsAntialias = TextRenderingHint != RenderTextRenderingHint.Aliased;
         textFont.Typeface = surface != null ? surface.ResourceCache.GetTypeface(font) : SkiaResourceCache.CreateTypeface(font);
         textFont.Size = font.SizeInPixels;
+        // MeasureStringWithOverhang reads the size from the paint.
+        p.TextSize = textFont.Size;
         textFont.Edging = p.IsAntialias ? SKFontEdging.Antialias : SKFontEdging.Alias;
         return p;
     }
