@@ -1,3 +1,4 @@
+using System;
 using BRARIVIA.Rendering;
 using SkiaSharp;
 

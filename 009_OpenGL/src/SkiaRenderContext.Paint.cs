@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using BRARIVIA.Rendering.OpenGL;

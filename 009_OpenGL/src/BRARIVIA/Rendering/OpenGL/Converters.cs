@@ -1,3 +1,4 @@
+using System.Linq;
 using SkiaSharp;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing.Imaging;
 using BRARIVIA.Rendering.OpenGL;
 using SkiaSharp;

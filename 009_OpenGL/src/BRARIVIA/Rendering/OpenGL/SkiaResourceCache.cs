@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using BRARIVIA.Rendering.Tools;
 using SkiaSharp;
 using FontStyle = System.Drawing.FontStyle;
