@@ -21,6 +21,20 @@ namespace BRARIVIA.Rendering.Context
         public abstract Rectangle ClipBounds { get; }
 
         /// <summary>
+        /// Called when a frame (of a surface or a layout) starts being drawn through this context.
+        /// </summary>
+        protected internal virtual void OnBeginRender()
+        {
+        }
+
+        /// <summary>
+        /// Called when the frame is drawn, before it is shown or copied.
+        /// </summary>
+        protected internal virtual void OnEndRender()
+        {
+        }
+
+        /// <summary>
         /// How text is smoothed from now on.
         /// </summary>
         public RenderTextRenderingHint TextRenderingHint { get; private set; }

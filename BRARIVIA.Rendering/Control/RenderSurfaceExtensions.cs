@@ -9,6 +9,7 @@ namespace BRARIVIA.Rendering.Control
         /// </summary>
         public static void RenderContextBeginRender(this IRenderSurface surface, RenderContext context)
         {
+            context.OnBeginRender();
             context.ResetClip();
         }
 
@@ -18,6 +19,7 @@ namespace BRARIVIA.Rendering.Control
         public static void RenderContextEndRender(this IRenderSurface surface, RenderContext context)
         {
             context.ResetClip();
+            context.OnEndRender();
         }
     }
 }

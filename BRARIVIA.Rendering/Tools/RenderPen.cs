@@ -14,6 +14,11 @@ namespace BRARIVIA.Rendering.Tools
             Width = width;
         }
 
+        public RenderPen(Color color, float width, DashStyle dashStyle) : this(color, width)
+        {
+            DashStyle = dashStyle;
+        }
+
         public Color Color { get; set; }
 
         public float Width { get; set; }
