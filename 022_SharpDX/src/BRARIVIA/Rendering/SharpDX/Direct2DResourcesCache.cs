@@ -24,7 +24,7 @@ namespace BRARIVIA.Rendering.SharpDX
     /// bound to the render target are dropped when the target changes; untouched brushes and custom
     /// stroke styles are dropped by CleanUnusedResources.
     /// </summary>
-    public sealed class Direct2DResourcesCache : IDisposable
+    public sealed partial class Direct2DResourcesCache : IDisposable
     {
         #region Fields
 
