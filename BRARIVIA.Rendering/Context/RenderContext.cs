@@ -72,6 +72,15 @@ namespace BRARIVIA.Rendering.Context
         /// </summary>
         public abstract int FillRectangle(Color backColor, Color darkColor, Rectangle rect, bool vertical);
 
+        /// <summary>
+        /// Fills the rectangle, then outlines it with the pen.
+        /// </summary>
+        public int DrawFillRectangle(RenderPen pen, Color fillColor, Rectangle rect)
+        {
+            FillRectangle(fillColor, rect);
+            return DrawRectangle(pen, rect);
+        }
+
         public abstract int FillPolygon(Color color, Point[] points);
 
         public abstract int FillPolygon(Color backColor, Color darkColor, Point[] points, bool vertical);

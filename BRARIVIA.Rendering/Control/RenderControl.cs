@@ -1,14 +1,33 @@
+using System;
+using System.Windows.Forms.Integration;
+using System.Windows.Media;
+using System.Windows.Threading;
 using BRARIVIA.Rendering.Context;
+using Cursors = System.Windows.Forms.Cursors;
 
 namespace BRARIVIA.Rendering.Control
 {
     /// <summary>
-    /// A Windows Forms control that draws through a render surface of one back-end.
+    /// A WPF control that draws through a render surface of the back-end chosen by
+    /// <see cref="DefaultRenderContextType"/>. The surface draws into a Windows Forms control
+    /// hosted as the content; its mouse events are passed on as render control events. A derived
+    /// control draws in <see cref="OnRender(RenderContext)"/>, on the UI thread, after
+    /// <see cref="DrawNow"/> asks for a frame.
     /// </summary>
-    public class RenderControl : System.Windows.Forms.Control
+    public class RenderControl : System.Windows.Controls.ContentControl
     {
+        private IRenderSurface surface;
+        private System.Windows.Forms.Control hostControl;
+        private bool drawRequested;
+
+        public RenderControl()
+        {
+            Focusable = true;
+            Loaded += (_, _) => InitializeSurface();
+        }
+
         /// <summary>
-        /// The back-end that new controls draw through.
+        /// The back-end that render controls draw through, when it has added its factory.
         /// </summary>
         public static RenderContextType DefaultRenderContextType { get; set; } = RenderContextType.Default;
 
@@ -16,5 +35,159 @@ namespace BRARIVIA.Rendering.Control
         /// Text smaller than this, in pixels, is drawn without antialiasing.
         /// </summary>
         public static float DefaultFontAntiAliasingMinSize { get; set; }
+
+        public event RenderControlMouseEventHandler RenderControlMouseDown;
+        public event RenderControlMouseEventHandler RenderControlMouseUp;
+        public event RenderControlMouseEventHandler RenderControlMouseMove;
+        public event RenderControlMouseEventHandler RenderControlMouseClick;
+        public event RenderControlMouseEventHandler RenderControlMouseDoubleClick;
+        public event RenderControlMouseEventHandler RenderControlMouseWheel;
+        public event EventHandler RenderControlMouseEnter;
+        public event EventHandler RenderControlMouseLeave;
+        public event EventHandler RenderControlResize;
+        public event EventHandler<RenderControlMouseCaptureEventArgs> RenderControlMouseCaptureChanged;
+
+        public ExceptionCollector ErrorCollector { get; set; }
+
+        /// <summary>
+        /// The size, in pixels, that frames are drawn at.
+        /// </summary>
+        public int CanvasWidth => hostControl?.ClientSize.Width ?? 0;
+
+        public int CanvasHeight => hostControl?.ClientSize.Height ?? 0;
+
+        /// <summary>
+        /// Asks for a frame; requests made before it is drawn make one frame.
+        /// </summary>
+        public void DrawNow()
+        {
+            if (drawRequested)
+                return;
+            drawRequested = true;
+            InvalidateAsync();
+        }
+
+        /// <summary>
+        /// Draws a frame on the UI thread, when it gets to rendering.
+        /// </summary>
+        public void InvalidateAsync()
+        {
+            Dispatcher.BeginInvoke(new Action(Render), DispatcherPriority.Render);
+        }
+
+        /// <summary>
+        /// Draws a frame now: the surface gives a context, <see cref="OnRender(RenderContext)"/>
+        /// draws through it, and the surface shows it.
+        /// </summary>
+        public void Render()
+        {
+            drawRequested = false;
+            if (surface == null || CanvasWidth <= 0 || CanvasHeight <= 0)
+                return;
+
+            RenderContext context = surface.BeginRender(CanvasWidth, CanvasHeight);
+            try
+            {
+                OnRender(context);
+            }
+            finally
+            {
+                surface.EndRender(context);
+            }
+        }
+
+        protected virtual void OnRender(RenderContext renderContext)
+        {
+        }
+
+        /// <summary>
+        /// Frees the surface; a later load makes a new one.
+        /// </summary>
+        public void DeInit()
+        {
+            surface?.DeInit();
+            surface = null;
+        }
+
+        public void SetCursor(StdCursor cursor)
+        {
+            if (hostControl == null)
+                return;
+            hostControl.Cursor = cursor switch
+            {
+                StdCursor.Cross or StdCursor.CrossCursor or StdCursor.DRAW or StdCursor.Crapplet => Cursors.Cross,
+                StdCursor.Hand or StdCursor.Pin => Cursors.Hand,
+                StdCursor.IBeam => Cursors.IBeam,
+                StdCursor.SizeAll or StdCursor.MoveAll => Cursors.SizeAll,
+                StdCursor.SizeNS or StdCursor.HLineCursor or StdCursor.HLineMovingCursor => Cursors.SizeNS,
+                StdCursor.SizeWE or StdCursor.VLineCur or StdCursor.MoveHorizontal => Cursors.SizeWE,
+                StdCursor.SizeNESW => Cursors.SizeNESW,
+                StdCursor.HSplit => Cursors.HSplit,
+                StdCursor.NoMove2D => Cursors.NoMove2D,
+                StdCursor.PanWest => Cursors.PanWest,
+                StdCursor.Defer => Cursors.WaitCursor,
+                _ => Cursors.Default
+            };
+        }
+
+        public void SetFocus()
+        {
+            Focus();
+            hostControl?.Focus();
+        }
+
+        public bool TryCaptureMouse()
+        {
+            if (hostControl == null)
+                return false;
+            hostControl.Capture = true;
+            return hostControl.Capture;
+        }
+
+        public void TryReleaseCaptureMouse()
+        {
+            if (hostControl != null)
+                hostControl.Capture = false;
+        }
+
+        /// <summary>
+        /// Makes the surface once the control is loaded: the back-end's own control, or a plain one,
+        /// is hosted as the content and the surface bound to its window.
+        /// </summary>
+        private void InitializeSurface()
+        {
+            if (surface != null)
+                return;
+            surface = RenderSurfaceFactory.Create(DefaultRenderContextType);
+            if (surface == null)
+                return;
+
+            surface.ErrorCollector = ErrorCollector;
+            hostControl = surface.CreateCustomControl() ?? new System.Windows.Forms.Control();
+            Content = new WindowsFormsHost { Child = hostControl };
+
+            hostControl.MouseDown += (_, e) => RenderControlMouseDown?.Invoke(this, ToRender(e));
+            hostControl.MouseUp += (_, e) => RenderControlMouseUp?.Invoke(this, ToRender(e));
+            hostControl.MouseMove += (_, e) => RenderControlMouseMove?.Invoke(this, ToRender(e));
+            hostControl.MouseClick += (_, e) => RenderControlMouseClick?.Invoke(this, ToRender(e));
+            hostControl.MouseDoubleClick += (_, e) => RenderControlMouseDoubleClick?.Invoke(this, ToRender(e));
+            hostControl.MouseWheel += (_, e) => RenderControlMouseWheel?.Invoke(this, ToRender(e));
+            hostControl.MouseEnter += (_, e) => RenderControlMouseEnter?.Invoke(this, e);
+            hostControl.MouseLeave += (_, e) => RenderControlMouseLeave?.Invoke(this, e);
+            hostControl.MouseCaptureChanged += (_, _) => RenderControlMouseCaptureChanged?.Invoke(this, new RenderControlMouseCaptureEventArgs(hostControl.Capture, true));
+            hostControl.Resize += (_, e) =>
+            {
+                RenderControlResize?.Invoke(this, e);
+                DrawNow();
+            };
+
+            surface.SetWindowsFormsHandle(hostControl.Handle);
+            System.Windows.DpiScale dpi = VisualTreeHelper.GetDpi(this);
+            surface.Initialize(this, dpi.DpiScaleX, dpi.DpiScaleY);
+            DrawNow();
+        }
+
+        private static RenderControlMouseEventArgs ToRender(System.Windows.Forms.MouseEventArgs e) =>
+            new RenderControlMouseEventArgs(e.Button, e.Button, e.Clicks, e.X, e.Y, e.Delta);
     }
 }

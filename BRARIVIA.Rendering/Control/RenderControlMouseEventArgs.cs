@@ -69,11 +69,17 @@ namespace BRARIVIA.Rendering.Control
     /// </summary>
     public class RenderControlMouseCaptureEventArgs : EventArgs
     {
-        public RenderControlMouseCaptureEventArgs(bool captured)
+        public RenderControlMouseCaptureEventArgs(bool captured, bool winForms)
         {
             Captured = captured;
+            WinForms = winForms;
         }
 
         public bool Captured { get; }
+
+        /// <summary>
+        /// True when the change came from the Windows Forms control the surface draws into.
+        /// </summary>
+        public bool WinForms { get; }
     }
 }
