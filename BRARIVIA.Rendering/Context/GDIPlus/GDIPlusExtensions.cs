@@ -1,0 +1,24 @@
+using System.Drawing;
+using BRARIVIA.Rendering.Tools;
+
+namespace BRARIVIA.Rendering.Context.GDIPlus
+{
+    public static class GDIPlusExtensions
+    {
+        /// <summary>
+        /// The render format that places text as the GDI+ format does.
+        /// </summary>
+        public static RenderStringFormat ToRender(this StringFormat format)
+        {
+            if (format == null)
+                return null;
+            return new RenderStringFormat
+            {
+                Alignment = format.Alignment,
+                LineAlignment = format.LineAlignment,
+                Trimming = format.Trimming,
+                FormatFlags = format.FormatFlags
+            };
+        }
+    }
+}
