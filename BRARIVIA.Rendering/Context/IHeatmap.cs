@@ -1,4 +1,6 @@
-namespace BRARIVIA.Rendering.Heatmap
+using BRARIVIA.Rendering.Heatmap;
+
+namespace BRARIVIA.Rendering.Context
 {
     /// <summary>
     /// Something that shows a heatmap, and with which colour scale.
