@@ -11,6 +11,11 @@ namespace BRARIVIA.Rendering.Context
     public abstract class RenderContext
     {
         /// <summary>
+        /// When set, render controls make their surfaces with a profiler.
+        /// </summary>
+        public static bool UseTestFramework { get; set; }
+
+        /// <summary>
         /// The name of the back-end.
         /// </summary>
         protected abstract string Name { get; }

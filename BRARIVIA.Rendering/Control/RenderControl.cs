@@ -8,20 +8,27 @@ using Cursors = System.Windows.Forms.Cursors;
 namespace BRARIVIA.Rendering.Control
 {
     /// <summary>
-    /// A WPF control that draws through a render surface of the back-end chosen by
-    /// <see cref="DefaultRenderContextType"/>. The surface draws into a Windows Forms control
+    /// A WPF control that draws through a render surface of the back-end it is made for, by
+    /// default <see cref="DefaultRenderContextType"/>. The surface draws into a Windows Forms control
     /// hosted as the content; its mouse events are passed on as render control events. A derived
     /// control draws in <see cref="OnRender(RenderContext)"/>, on the UI thread, after
     /// <see cref="DrawNow"/> asks for a frame.
     /// </summary>
     public class RenderControl : System.Windows.Controls.ContentControl
     {
+        private readonly RenderContextType renderContextType;
         private IRenderSurface surface;
         private System.Windows.Forms.Control hostControl;
         private bool drawRequested;
 
-        public RenderControl()
+        public RenderControl() : this(DefaultRenderContextType)
         {
+        }
+
+        /// <param name="renderContextType">The back-end this control draws through.</param>
+        public RenderControl(RenderContextType renderContextType)
+        {
+            this.renderContextType = renderContextType;
             Focusable = true;
             Loaded += (_, _) => InitializeSurface();
         }
@@ -158,7 +165,7 @@ namespace BRARIVIA.Rendering.Control
         {
             if (surface != null)
                 return;
-            surface = RenderSurfaceFactory.Create(DefaultRenderContextType);
+            surface = RenderSurfaceFactory.Create(renderContextType, RenderContext.UseTestFramework ? new Profiler() : null);
             if (surface == null)
                 return;
 

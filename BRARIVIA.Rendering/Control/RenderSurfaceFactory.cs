@@ -14,11 +14,28 @@ namespace BRARIVIA.Rendering.Control
         protected abstract IRenderSurface CreateRenderSurface(Profiler profiler = null);
 
         /// <summary>
-        /// A new surface of the back-end added for <paramref name="type"/>, or null when none is.
+        /// A new surface of the back-end that <paramref name="type"/> names, or null when that
+        /// back-end has added no factory. The settings' names map onto the back-ends: DirectX 11
+        /// onto Direct2D, the DX12/OpenGL choice and the Skia layouts onto OpenGL with Skia; the
+        /// default takes Direct2D, else OpenGL.
         /// </summary>
         public static IRenderSurface Create(RenderContextType type, Profiler profiler = null)
         {
-            return Factories.TryGetValue(type, out var factory) ? factory.CreateRenderSurface(profiler) : null;
+            RenderContextType[] candidates = type switch
+            {
+                RenderContextType.DXv11 or RenderContextType.Direct2D => new[] { RenderContextType.Direct2D1 },
+                RenderContextType.DXv12OpenGLv11 or RenderContextType.OpenGLSkia or RenderContextType.SkiaSharpDrawingLayout => new[] { RenderContextType.SkiaSharp },
+                RenderContextType.Default => new[] { RenderContextType.Direct2D1, RenderContextType.SkiaSharp },
+                _ => new[] { type }
+            };
+
+            foreach (RenderContextType candidate in candidates)
+            {
+                if (Factories.TryGetValue(candidate, out var factory))
+                    return factory.CreateRenderSurface(profiler);
+            }
+
+            return null;
         }
     }
 }

@@ -31,7 +31,9 @@ namespace BRARIVIA.Rendering.SharpDX
         /// <param name="surface">The surface the context was made for.</param>
         public Direct2DRenderContext(RenderTarget renderTarget, Direct2DResourcesCache cache, IDirect2DRenderSurface surface)
         {
-            this.renderTarget = renderTarget ?? throw new ArgumentNullException(nameof(renderTarget));
+            // A surface bound to no window has no target yet: such a context begins and ends frames
+            // without drawing, and must not be drawn through.
+            this.renderTarget = renderTarget;
             this.surface = surface;
             this.cache = cache ?? surface?.ResourcesCache ?? throw new ArgumentNullException(nameof(cache));
         }
@@ -44,11 +46,13 @@ namespace BRARIVIA.Rendering.SharpDX
 
         protected override void OnBeginRender()
         {
-            renderTarget.BeginDraw();
+            renderTarget?.BeginDraw();
         }
 
         protected override void OnEndRender()
         {
+            if (renderTarget == null)
+                return;
             renderTarget.EndDraw();
             cache.CleanUnusedResources();
         }

@@ -6,7 +6,7 @@ using SharpDX.Mathematics.Interop;
 
 namespace BRARIVIA.Rendering.SharpDX
 {
-    public static class DirectXHelper
+    public static partial class DirectXHelper
     {
         #region Methods
 
