@@ -157,6 +157,18 @@ namespace BRARIVIA.Rendering.Control
                 hostControl.Capture = false;
         }
 
+        protected override void OnGotMouseCapture(System.Windows.Input.MouseEventArgs e)
+        {
+            base.OnGotMouseCapture(e);
+            RenderControlMouseCaptureChanged?.Invoke(this, new RenderControlMouseCaptureEventArgs(true, false));
+        }
+
+        protected override void OnLostMouseCapture(System.Windows.Input.MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
+            RenderControlMouseCaptureChanged?.Invoke(this, new RenderControlMouseCaptureEventArgs(false, false));
+        }
+
         /// <summary>
         /// Makes the surface once the control is loaded: the back-end's own control, or a plain one,
         /// is hosted as the content and the surface bound to its window.
