@@ -7,12 +7,12 @@ namespace BRARIVIA.Rendering.Settings
 {
     /// <summary>
     /// A font as the settings editors show it; <see cref="RenderObject"/> is the font the render
-    /// contexts draw with, made anew when a setting changes.
+    /// contexts draw with, made anew when a setting changes (which is then reported as a change of RenderObject too).
     /// </summary>
     public class FontSetting : INotifyPropertyChanged
     {
         private string fontFamily = "Arial";
-        private int size = 8;
+        private float size = 8;
         private bool bold, italic, underline, strikeout;
         private RenderFont renderObject;
 
@@ -20,7 +20,7 @@ namespace BRARIVIA.Rendering.Settings
         {
         }
 
-        public FontSetting(string fontFamily, int size)
+        public FontSetting(string fontFamily, float size)
         {
             this.fontFamily = fontFamily;
             this.size = size;
@@ -33,7 +33,7 @@ namespace BRARIVIA.Rendering.Settings
         /// <summary>
         /// The size in points.
         /// </summary>
-        public int Size { get => size; set => Set(ref size, value); }
+        public float Size { get => size; set => Set(ref size, value); }
 
         public bool Bold { get => bold; set => Set(ref bold, value); }
 
@@ -53,6 +53,7 @@ namespace BRARIVIA.Rendering.Settings
             field = value;
             renderObject = null;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RenderObject)));
         }
     }
 }

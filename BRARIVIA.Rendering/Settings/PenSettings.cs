@@ -7,7 +7,7 @@ namespace BRARIVIA.Rendering.Settings
 {
     /// <summary>
     /// A pen as the settings editors show it; <see cref="RenderObject"/> is the pen the render
-    /// contexts draw with, made anew when a setting changes.
+    /// contexts draw with, made anew when a setting changes (which is then reported as a change of RenderObject too).
     /// </summary>
     public class PenSettings : INotifyPropertyChanged
     {
@@ -57,6 +57,7 @@ namespace BRARIVIA.Rendering.Settings
             field = value;
             renderObject = null;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RenderObject)));
         }
     }
 }
