@@ -7,7 +7,7 @@ namespace BRARIVIA.Rendering.Settings
 {
     /// <summary>
     /// A pen as the settings editors show it; <see cref="RenderObject"/> is the pen the render
-    /// contexts draw with, made anew when a setting changes (which is then reported as a change of RenderObject too).
+    /// contexts draw with, made anew when a setting changes (which is then reported as a change of all properties).
     /// </summary>
     public class PenSettings : INotifyPropertyChanged
     {
@@ -57,7 +57,8 @@ namespace BRARIVIA.Rendering.Settings
             field = value;
             renderObject = null;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RenderObject)));
+            // An empty name: every property, the render pen too, may have changed.
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
     }
 }
