@@ -10,16 +10,16 @@ namespace BRARIVIA.Rendering.Control
     /// <summary>
     /// A WPF control that draws through a render surface of the back-end it is made for, by
     /// default <see cref="DefaultRenderContextType"/>. The surface draws into a Windows Forms control
-    /// hosted as the content; its mouse events are passed on as render control events. A derived
-    /// control draws in <see cref="OnRender(RenderContext)"/>, on the UI thread, after
-    /// <see cref="DrawNow"/> asks for a frame.
+    /// hosted as the content; its mouse events are passed on as render control events. A frame is
+    /// drawn on the UI thread after <see cref="InvalidateAsync"/> asks for one: by a derived control
+    /// in <see cref="OnRender(RenderContext)"/>, and by the <see cref="Render"/> handlers.
     /// </summary>
     public class RenderControl : System.Windows.Controls.ContentControl
     {
         private readonly RenderContextType renderContextType;
         private IRenderSurface surface;
         private System.Windows.Forms.Control hostControl;
-        private bool drawRequested;
+        private bool frameRequested;
 
         public RenderControl() : this(DefaultRenderContextType)
         {
@@ -49,6 +49,17 @@ namespace BRARIVIA.Rendering.Control
         public event RenderControlMouseEventHandler RenderControlMouseClick;
         public event RenderControlMouseEventHandler RenderControlMouseDoubleClick;
         public event RenderControlMouseEventHandler RenderControlMouseWheel;
+
+        /// <summary>
+        /// Raised when the right button is released over the control, where a context menu opens.
+        /// </summary>
+        public event RenderControlMouseEventHandler RenderControlShowContextMenu;
+
+        /// <summary>
+        /// Raised for each frame, after <see cref="OnRender(RenderContext)"/>, with the context to
+        /// draw through.
+        /// </summary>
+        public event Action<RenderContext> Render;
         public event EventHandler RenderControlMouseEnter;
         public event EventHandler RenderControlMouseLeave;
         public event EventHandler RenderControlResize;
@@ -64,31 +75,24 @@ namespace BRARIVIA.Rendering.Control
         public int CanvasHeight => hostControl?.ClientSize.Height ?? 0;
 
         /// <summary>
-        /// Asks for a frame; requests made before it is drawn make one frame.
-        /// </summary>
-        public void DrawNow()
-        {
-            if (drawRequested)
-                return;
-            drawRequested = true;
-            InvalidateAsync();
-        }
-
-        /// <summary>
-        /// Draws a frame on the UI thread, when it gets to rendering.
+        /// Asks for a frame, drawn on the UI thread when it gets to rendering; requests made before
+        /// it is drawn make one frame.
         /// </summary>
         public void InvalidateAsync()
         {
-            Dispatcher.BeginInvoke(new Action(Render), DispatcherPriority.Render);
+            if (frameRequested)
+                return;
+            frameRequested = true;
+            Dispatcher.BeginInvoke(new Action(DrawFrame), DispatcherPriority.Render);
         }
 
         /// <summary>
-        /// Draws a frame now: the surface gives a context, <see cref="OnRender(RenderContext)"/>
-        /// draws through it, and the surface shows it.
+        /// Draws a frame: the surface gives a context, <see cref="OnRender(RenderContext)"/> and
+        /// then the <see cref="Render"/> handlers draw through it, and the surface shows it.
         /// </summary>
-        public void Render()
+        private void DrawFrame()
         {
-            drawRequested = false;
+            frameRequested = false;
             if (surface == null || CanvasWidth <= 0 || CanvasHeight <= 0)
                 return;
 
@@ -96,6 +100,7 @@ namespace BRARIVIA.Rendering.Control
             try
             {
                 OnRender(context);
+                Render?.Invoke(context);
             }
             finally
             {
@@ -186,7 +191,12 @@ namespace BRARIVIA.Rendering.Control
             Content = new WindowsFormsHost { Child = hostControl };
 
             hostControl.MouseDown += (_, e) => RenderControlMouseDown?.Invoke(this, ToRender(e));
-            hostControl.MouseUp += (_, e) => RenderControlMouseUp?.Invoke(this, ToRender(e));
+            hostControl.MouseUp += (_, e) =>
+            {
+                RenderControlMouseUp?.Invoke(this, ToRender(e));
+                if (e.Button == System.Windows.Forms.MouseButtons.Right)
+                    RenderControlShowContextMenu?.Invoke(this, ToRender(e));
+            };
             hostControl.MouseMove += (_, e) => RenderControlMouseMove?.Invoke(this, ToRender(e));
             hostControl.MouseClick += (_, e) => RenderControlMouseClick?.Invoke(this, ToRender(e));
             hostControl.MouseDoubleClick += (_, e) => RenderControlMouseDoubleClick?.Invoke(this, ToRender(e));
@@ -197,13 +207,13 @@ namespace BRARIVIA.Rendering.Control
             hostControl.Resize += (_, e) =>
             {
                 RenderControlResize?.Invoke(this, e);
-                DrawNow();
+                InvalidateAsync();
             };
 
             surface.SetWindowsFormsHandle(hostControl.Handle);
             System.Windows.DpiScale dpi = VisualTreeHelper.GetDpi(this);
             surface.Initialize(this, dpi.DpiScaleX, dpi.DpiScaleY);
-            DrawNow();
+            InvalidateAsync();
         }
 
         private static RenderControlMouseEventArgs ToRender(System.Windows.Forms.MouseEventArgs e) =>
