@@ -65,7 +65,10 @@ namespace BRARIVIA.Rendering.Control
         public event EventHandler RenderControlResize;
         public event EventHandler<RenderControlMouseCaptureEventArgs> RenderControlMouseCaptureChanged;
 
-        public ExceptionCollector ErrorCollector { get; set; }
+        /// <summary>
+        /// Where errors met while drawing a frame go.
+        /// </summary>
+        public ExceptionCollector ErrorCollector { get; set; } = new ExceptionCollector();
 
         /// <summary>
         /// The size, in pixels, that frames are drawn at.
@@ -101,6 +104,12 @@ namespace BRARIVIA.Rendering.Control
             {
                 OnRender(context);
                 Render?.Invoke(context);
+            }
+            catch (Exception ex)
+            {
+                // A frame that fails to draw is shown as far as it got; the error is kept for the
+                // owner to report.
+                ErrorCollector?.Add(ex);
             }
             finally
             {
