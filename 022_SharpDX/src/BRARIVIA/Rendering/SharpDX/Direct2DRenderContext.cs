@@ -224,6 +224,9 @@ namespace BRARIVIA.Rendering.SharpDX
         {
             if (string.IsNullOrWhiteSpace(text))
                 return -1;
+            // A transparent colour has no brush, and draws nothing.
+            if (fontColor.A == 0)
+                return 0;
             return cache.DrawString(this, TextRenderingHint, text, font, fontColor, x0, y0) ? 0 : -1;
         }
 
@@ -231,6 +234,9 @@ namespace BRARIVIA.Rendering.SharpDX
         {
             if (string.IsNullOrWhiteSpace(text))
                 return -1;
+            // A transparent colour has no brush, and draws nothing.
+            if (fontColor.A == 0)
+                return 0;
             return cache.DrawString(this, TextRenderingHint, text, font, fontColor, x0, y0, stringFormat) ? 0 : -1;
         }
 
@@ -238,6 +244,9 @@ namespace BRARIVIA.Rendering.SharpDX
         {
             if (string.IsNullOrWhiteSpace(text))
                 return -1;
+            // A transparent colour has no brush, and draws nothing.
+            if (fontColor.A == 0)
+                return 0;
             return cache.DrawString(this, TextRenderingHint, text, font, fontColor, rect) ? 0 : -1;
         }
 
@@ -245,6 +254,9 @@ namespace BRARIVIA.Rendering.SharpDX
         {
             if (string.IsNullOrWhiteSpace(text))
                 return -1;
+            // A transparent colour has no brush, and draws nothing.
+            if (fontColor.A == 0)
+                return 0;
             return cache.DrawString(this, TextRenderingHint, text, font, fontColor, rect, format) ? 0 : -1;
         }
 
