@@ -9,7 +9,6 @@ namespace OpenTK.Windowing.Common
     [Flags]
     public enum ContextFlags
     {
-        Default = 0,
         Offscreen = 8,
     }
 
