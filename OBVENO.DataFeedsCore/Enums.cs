@@ -1,0 +1,209 @@
+using System;
+
+namespace OBVENO.DataFeedsCore
+{
+    /// <summary>
+    /// Market data a connector can be subscribed to; the values combine as flags. The connectors
+    /// name the same three streams in several ways, so the other names stand for the same flags.
+    /// </summary>
+    [Flags]
+    public enum SubscriptionType
+    {
+        None = 0,
+        /// <summary>Trades (time and sales).</summary>
+        Ticks = 1,
+        /// <summary>Best bid and ask.</summary>
+        Level1 = 2,
+        /// <summary>Order book.</summary>
+        MarketDepth = 4,
+        /// <summary>Liquidation orders.</summary>
+        Liquidation = 8,
+        /// <summary>Mark price.</summary>
+        MarkPrice = 16,
+        /// <summary>News.</summary>
+        News = 32,
+
+        Trades = Ticks,
+        Tick = Ticks,
+        Trade = Ticks,
+        TimeAndSales = Ticks,
+        LastTrade = Ticks,
+        AggregatedTrades = Ticks,
+        BestBidOffer = Level1,
+        BestBidAsk = Level1,
+        BidAsk = Level1,
+        BestQuotes = Level1,
+        Bba = Level1,
+        BookTicker = Level1,
+        Level1s = Level1,
+        Depth = MarketDepth,
+        Dom = MarketDepth,
+        Books = MarketDepth,
+        OrderBook = MarketDepth,
+        LevelTwo = MarketDepth,
+        PriceLevel2 = MarketDepth,
+        DiffItemsBook = MarketDepth,
+        DepthOfMarket = MarketDepth,
+        MarketData = Ticks | Level1 | MarketDepth,
+        All = Ticks | Level1 | MarketDepth,
+    }
+
+    /// <summary>
+    /// What a connector offers; the platform reads it from the connector settings.
+    /// </summary>
+    [Flags]
+    public enum ConnectorFeatures
+    {
+        None = 0,
+        Connection = 1,
+        Portfolio = 2,
+        History = 4,
+        MarketData = 8,
+        Trading = 16,
+        Level2 = 32,
+        Position = 64,
+        StopOrders = 128,
+        Rebate = 256,
+        AcceptCustomTickers = 512,
+        HistoricalOrders = 1024,
+
+        Portfolios = Portfolio,
+        Historical = History,
+        MarketDepth = Level2,
+        OrderBook = Level2,
+        Level1 = MarketData,
+        Trades = MarketData,
+        Tick = MarketData,
+        Ticks = MarketData,
+        RealtimeTrading = Trading,
+        Orders = Trading,
+    }
+
+    public enum OrderDirections
+    {
+        Buy,
+        Sell
+    }
+
+    public enum OrderTypes
+    {
+        Market,
+        Limit,
+        Stop,
+        StopLimit,
+        Unknown,
+    }
+
+    public enum OrderStates
+    {
+        None,
+        Active,
+        Done,
+        Failed,
+        Pending,
+    }
+
+    /// <summary>
+    /// Aggressor side of a trade.
+    /// </summary>
+    public enum TradeDirection
+    {
+        Between,
+        Buy,
+        Sell,
+    }
+
+    /// <summary>
+    /// Side of the book a market-depth level is on.
+    /// </summary>
+    public enum MarketDataType
+    {
+        Bid,
+        Ask,
+    }
+
+    /// <summary>
+    /// How long an order stays in the book; a connector's trading options combine the values it
+    /// supports as flags.
+    /// </summary>
+    [Flags]
+    public enum TimeInForce
+    {
+        Day = 1,
+        GTC = 2,
+        IOC = 4,
+        FOK = 8,
+
+        UntilCancelled = GTC,
+        GoodTillCancel = GTC,
+        GoodTillCancelled = GTC,
+        ImmediateOrCancel = IOC,
+        FillOrKill = FOK,
+    }
+
+    /// <summary>
+    /// Price a stop order is triggered by; a connector's trading options combine the values it
+    /// supports as flags.
+    /// </summary>
+    [Flags]
+    public enum TriggerPriceType
+    {
+        None = 0,
+        Last = 1,
+        Mark = 2,
+        Index = 4,
+        Bid = 8,
+        Ask = 16,
+    }
+
+    public enum Currencies
+    {
+        None,
+        USD,
+        EUR,
+        RUB,
+        USDT,
+        BTC,
+    }
+
+    /// <summary>
+    /// Settlement limit (T+) a portfolio or position is held under.
+    /// </summary>
+    public enum TPlusLimits
+    {
+        No,
+        Yes,
+        Net,
+        Outgoing,
+        Limit0,
+    }
+
+    public enum SecType
+    {
+        Unspecified,
+        Stock,
+        Future,
+        Option,
+        Forex,
+        Index,
+        Bond,
+        CFD,
+        Crypto,
+        CryptoFutures,
+
+        Futures = Future,
+        Fut = Future,
+    }
+
+    /// <summary>
+    /// How the average price of a position is shown.
+    /// </summary>
+    public enum PositionAveragePriceValueTypes
+    {
+        Price,
+        Percent,
+        Points,
+        Tick,
+        Currency,
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+
+namespace OBVENO.DataFeedsCore
+{
+    /// <summary>
+    /// One price level of the order book, or the best bid or ask.
+    /// </summary>
+    public class MarketDepth
+    {
+        public Security Security { get; set; }
+
+        public DateTime Time { get; set; }
+
+        public MarketDataType Type { get; set; }
+
+        public decimal Price { get; set; }
+
+        /// <summary>Volume at the level; zero removes the level.</summary>
+        public decimal Volume { get; set; }
+
+        public int OrdersCount { get; set; }
+
+        public string ECN { get; set; }
+
+        /// <summary>Keeps the level out of the platform's depth limit.</summary>
+        public bool IgnoreLimit { get; set; }
+
+        public override string ToString()
+        {
+            return $"{Security}:{Time:HH-mm-ss-fff}:{Type}:{Price}:{Volume}";
+        }
+    }
+
+    /// <summary>
+    /// A trade on the market.
+    /// </summary>
+    public class Trade
+    {
+        public long Id { get; set; }
+
+        public Security Security { get; set; }
+
+        public DateTime Time { get; set; }
+
+        public decimal Price { get; set; }
+
+        public decimal Volume { get; set; }
+
+        public TradeDirection OrderDirection { get; set; }
+
+        public decimal OpenInterest { get; set; }
+
+        public string ECN { get; set; }
+
+        public override string ToString()
+        {
+            return $"{Id} {Security} {Time:yyyy-MM-dd HH:mm:ss.fff} {OrderDirection} {Price} {Volume}";
+        }
+    }
+
+    public class News
+    {
+        public string Id { get; set; }
+
+        public DateTime Time { get; set; }
+
+        public string Source { get; set; }
+
+        public string Title { get; set; }
+
+        public string Text { get; set; }
+
+        public string Type { get; set; }
+    }
+}

@@ -1,0 +1,122 @@
+using System;
+
+namespace OBVENO.DataFeedsCore
+{
+    /// <summary>
+    /// A traded instrument as a connector knows it.
+    /// </summary>
+    public class Security
+    {
+        /// <summary>Code shown to the user and used to subscribe.</summary>
+        public string Code { get; set; }
+
+        /// <summary>Identifier of the security on the connector's side.</summary>
+        public string SecurityId { get; set; }
+
+        public string Id { get; set; }
+
+        /// <summary>Code the connector itself sends to its server, where it differs from <see cref="Code"/>.</summary>
+        public string ConnectorId { get; set; }
+
+        public string Name { get; set; }
+
+        public string Instrument { get; set; }
+
+        public string Exchange { get; set; }
+
+        public SecType Type { get; set; }
+
+        public decimal TickSize { get; set; }
+
+        /// <summary>Money value of one tick for one lot.</summary>
+        public decimal TickCost { get; set; }
+
+        public decimal LotSize { get; set; }
+
+        public decimal? LotMinSize { get; set; }
+
+        public decimal? LotMaxSize { get; set; }
+
+        public decimal VolumeMultiplier { get; set; } = 1;
+
+        public decimal MinPrice { get; set; }
+
+        public decimal MaxPrice { get; set; }
+
+        public decimal OpenInterest { get; set; }
+
+        public DateTime Expiration { get; set; }
+
+        public string BaseCurrency { get; set; }
+
+        public string QuoteCurrency { get; set; }
+
+        public int? QuoteCurrencyPrecision { get; set; }
+
+        public decimal BestBidPrice { get; set; }
+
+        public decimal BestAskPrice { get; set; }
+
+        public decimal BestBidVolume { get; set; }
+
+        public decimal BestAskVolume { get; set; }
+
+        public decimal? LastTradePrice { get; set; }
+
+        public decimal? MarkPrice { get; set; }
+
+        public decimal? FundingRate { get; set; }
+
+        public DateTime? NextFundingTime { get; set; }
+
+        public string TradingHours { get; set; }
+
+        /// <summary>The connector's own object behind this security.</summary>
+        public object Parent { get; set; }
+
+        /// <summary>
+        /// Price a market order would be filled at: the last trade price, else the middle of the best
+        /// bid and ask, else the side that is known; null when nothing is known.
+        /// </summary>
+        public decimal? GetMarketPrice()
+        {
+            if (LastTradePrice is > 0)
+                return LastTradePrice;
+
+            if (BestBidPrice > 0 && BestAskPrice > 0)
+                return (BestBidPrice + BestAskPrice) / 2;
+
+            if (BestBidPrice > 0)
+                return BestBidPrice;
+
+            if (BestAskPrice > 0)
+                return BestAskPrice;
+
+            return null;
+        }
+
+        public override string ToString()
+        {
+            return string.IsNullOrEmpty(Exchange) ? Code : $"{Code}@{Exchange}";
+        }
+    }
+
+    /// <summary>
+    /// What to look for when searching securities.
+    /// </summary>
+    public class SecurityFilter
+    {
+        public string Id { get; set; }
+
+        public string Code { get; set; }
+
+        public string Exchange { get; set; }
+
+        public SecType? Type { get; set; }
+
+        public override string ToString()
+        {
+            return $"{Code} {Exchange} {Type}".Trim();
+        }
+    }
+}
