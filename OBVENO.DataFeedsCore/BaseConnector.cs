@@ -38,6 +38,7 @@ namespace OBVENO.DataFeedsCore
         private readonly object _sync = new object();
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
         private Thread _thread;
+        private SynchronizationContext _context;
         private Timer _heartbeatTimer;
         private Timer _reconnectTimer;
         private bool _disconnectRequested;
@@ -770,6 +771,16 @@ namespace OBVENO.DataFeedsCore
             });
         }
 
+        /// <summary>Context that runs what is posted to it on the connector's worker thread.</summary>
+        protected SynchronizationContext ConnectorContext
+        {
+            get
+            {
+                EnsureThread();
+                return _context;
+            }
+        }
+
         /// <summary>Whether the calling code runs on the connector's worker thread.</summary>
         protected bool IsConnectorThread => Thread.CurrentThread == _thread;
 
@@ -790,6 +801,7 @@ namespace OBVENO.DataFeedsCore
                 if (_thread != null)
                     return;
 
+                _context = new ConnectorSynchronizationContext(this);
                 _thread = new Thread(Run)
                 {
                     IsBackground = true,
@@ -801,7 +813,7 @@ namespace OBVENO.DataFeedsCore
 
         private void Run()
         {
-            SynchronizationContext.SetSynchronizationContext(new ConnectorSynchronizationContext(this));
+            SynchronizationContext.SetSynchronizationContext(_context);
 
             foreach (var action in _queue.GetConsumingEnumerable())
             {
@@ -1203,6 +1215,52 @@ namespace OBVENO.DataFeedsCore
         }
 
         /// <summary>
+        /// Adds or updates the connector's order of this ExtId (a new one when there is none). The
+        /// handler fills it in (the flag tells whether it is new); then the platform hears of it.
+        /// </summary>
+        protected Order ProcessOrder(string accountId, TSecurityId securityId, long extId, Action<bool, Order> handler)
+        {
+            Order order;
+            bool isNew;
+
+            lock (_sync)
+            {
+                isNew = !_ordersByExtId.TryGetValue(extId, out order);
+                if (isNew)
+                {
+                    order = new Order
+                    {
+                        ExtId = extId,
+                        AccountID = accountId,
+                        SecurityId = Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture),
+                        Time = DateTime.UtcNow,
+                    };
+                }
+
+                order.Portfolio ??= GetPortfolio(accountId);
+                order.Security ??= GetSecurityLocked(securityId);
+            }
+
+            handler?.Invoke(isNew, order);
+
+            lock (_sync)
+            {
+                _ordersByExtId[extId] = order;
+                if (!_orders.Contains(order))
+                    _orders.Add(order);
+            }
+
+            AfterOrderChanged(order);
+
+            if (isNew)
+                NewOrders?.Invoke(new[] { order });
+            else
+                OrderChanged?.Invoke(order);
+
+            return order;
+        }
+
+        /// <summary>
         /// A request about the order failed: a new order fails, and the platform hears why.
         /// </summary>
         protected void ProcessOrderError(long extId, string message, bool isNewOrder = true)
@@ -1269,6 +1327,14 @@ namespace OBVENO.DataFeedsCore
             }
 
             return AddMyTrade(order.AccountID ?? order.Portfolio?.AccountID, order.Security, order, tradeId, data, handler);
+        }
+
+        /// <summary>
+        /// Adds a trade of the connector's order of this ExtId; a trade id seen before is left alone.
+        /// </summary>
+        protected MyTrade ProcessMyTrade(long extId, string tradeId, Action<MyTrade> handler)
+        {
+            return ProcessMyTrade<object>(extId, tradeId, null, (_, trade) => handler(trade));
         }
 
         /// <summary>
@@ -1364,6 +1430,15 @@ namespace OBVENO.DataFeedsCore
         }
 
         /// <summary>
+        /// Adds or updates the portfolio of <paramref name="accountId"/>; a new one is named
+        /// <paramref name="name"/>.
+        /// </summary>
+        protected Portfolio ProcessPortfolio(string accountId, string name, Action<Portfolio> handler)
+        {
+            return ProcessPortfolio<object>(accountId, name, null, (_, portfolio) => handler(portfolio), true);
+        }
+
+        /// <summary>
         /// Updates the portfolio of <paramref name="accountId"/>; without
         /// <paramref name="createIfNotExists"/> an unknown one is left alone.
         /// </summary>
@@ -1454,6 +1529,15 @@ namespace OBVENO.DataFeedsCore
             }
 
             return manager.Position;
+        }
+
+        /// <summary>
+        /// Adds or updates the position of the account in the security; the handler updates it
+        /// through its manager and tells whether it changed.
+        /// </summary>
+        protected Position ProcessPosition(string accountId, TSecurityId securityId, Func<bool, TPositionManager, bool> handler)
+        {
+            return ProcessPosition<object>(accountId, securityId, null, (_, isNew, manager) => handler(isNew, manager));
         }
 
         private Portfolio GetPortfolio(string accountId)
