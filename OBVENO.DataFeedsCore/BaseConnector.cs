@@ -40,7 +40,6 @@ namespace OBVENO.DataFeedsCore
         private Thread _thread;
         private SynchronizationContext _context;
         private Timer _heartbeatTimer;
-        private Timer _reconnectTimer;
         private bool _disconnectRequested;
         private int _heartbeatQueued;
 
@@ -56,6 +55,7 @@ namespace OBVENO.DataFeedsCore
         protected BaseConnector()
         {
             IdGenerator = new IdGenerator(DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond);
+            ReconnectionTimer = new ReconnectionTimer(this, () => IsConnected || IsConnecting, Connect);
         }
 
         #region Events
@@ -138,9 +138,9 @@ namespace OBVENO.DataFeedsCore
         public TimeSpan HeartbeatTimeout { get; set; }
 
         /// <summary>
-        /// How long after an unexpected disconnection the connector connects again.
+        /// Connects again after an unexpected disconnection, until the connector is in.
         /// </summary>
-        public TimeSpan ReconnectTimeout { get; set; } = TimeSpan.FromSeconds(5);
+        public ReconnectionTimer ReconnectionTimer { get; }
 
         /// <summary>Gives the connector's ids, orders' ExtId among them.</summary>
         public IdGenerator IdGenerator { get; }
@@ -214,7 +214,6 @@ namespace OBVENO.DataFeedsCore
                 _disconnectRequested = false;
             }
 
-            StartReconnectTimer(Timeout.InfiniteTimeSpan);
             Post(DoConnect);
         }
 
@@ -230,7 +229,7 @@ namespace OBVENO.DataFeedsCore
                 IsDisconnecting = true;
             }
 
-            StartReconnectTimer(Timeout.InfiniteTimeSpan);
+            ReconnectionTimer.Stop();
             Post(() =>
             {
                 try
@@ -650,14 +649,15 @@ namespace OBVENO.DataFeedsCore
             }
 
             this.LogInfo("Connected");
+            ReconnectionTimer.Stop();
             StartHeartbeat();
             Connected?.Invoke();
         }
 
         /// <summary>
         /// The connector is out. With <paramref name="reconnect"/> (an unexpected loss of the
-        /// connection) it connects again after <see cref="ReconnectTimeout"/>, unless the platform
-        /// asked it to disconnect.
+        /// connection) <see cref="ReconnectionTimer"/> connects it again, unless the platform asked
+        /// it to disconnect.
         /// </summary>
         protected virtual void OnDisconnected(bool reconnect)
         {
@@ -681,7 +681,7 @@ namespace OBVENO.DataFeedsCore
             }
 
             if (reconnect)
-                StartReconnectTimer(ReconnectTimeout);
+                ReconnectionTimer.Start();
         }
 
         private void DoConnect()
@@ -739,15 +739,6 @@ namespace OBVENO.DataFeedsCore
             {
                 _heartbeatTimer?.Dispose();
                 _heartbeatTimer = null;
-            }
-        }
-
-        private void StartReconnectTimer(TimeSpan dueTime)
-        {
-            lock (_sync)
-            {
-                _reconnectTimer?.Dispose();
-                _reconnectTimer = dueTime == Timeout.InfiniteTimeSpan ? null : new Timer(_ => Connect(), null, dueTime, Timeout.InfiniteTimeSpan);
             }
         }
 
