@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace OBVENO.DataFeedsCore
 {
@@ -44,6 +46,63 @@ namespace OBVENO.DataFeedsCore
 
                 return true;
             });
+        }
+    
+        private static readonly Regex FuturesCode = new Regex("^(.+?)([FGHJKMNQUVXZ])(\\d{1,2})$", RegexOptions.Compiled);
+
+        /// <summary>Stop and stop-limit orders.</summary>
+        public static bool IsStopOrder(this Order order)
+        {
+            return order.Type == OrderTypes.Stop || order.Type == OrderTypes.StopLimit;
+        }
+
+        /// <summary>The single kinds of market data the value combines.</summary>
+        public static IEnumerable<SubscriptionType> GetFlags(this SubscriptionType types)
+        {
+            // Each value once: the other names of a kind share its value.
+            foreach (var type in Enum.GetValues(typeof(SubscriptionType)).Cast<SubscriptionType>().Distinct())
+            {
+                var value = (int)type;
+
+                // Single bits only.
+                if (value == 0 || (value & (value - 1)) != 0)
+                    continue;
+
+                if ((types & type) == type)
+                    yield return type;
+            }
+        }
+
+        /// <summary>Whether the security trades on the FORTS derivatives market.</summary>
+        public static bool IsForts(this Security security)
+        {
+            return string.Equals(security?.Exchange, "FORTS", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Splits a futures code into its root, month letter and year digits ("ESZ4" gives "ES",
+        /// "Z", "4"); a code of another form gives the code and two nulls.
+        /// </summary>
+        public static (string root, string month, string year) ToSecurityCodeInfo(this string code)
+        {
+            var match = code == null ? null : FuturesCode.Match(code);
+            if (match == null || !match.Success)
+                return (code, null, null);
+
+            return (match.Groups[1].Value, match.Groups[2].Value, match.Groups[3].Value);
+        }
+
+        /// <summary>Number of digits after the decimal point of the value, trailing zeros aside.</summary>
+        public static int GetDecimalDigits(this decimal value)
+        {
+            var normalized = value / 1.000000000000000000000000000000000m;
+            return (decimal.GetBits(normalized)[3] >> 16) & 0xFF;
+        }
+
+        /// <summary>Format string showing a number with the given number of decimals.</summary>
+        public static string ToDisplayFormat(this int precision)
+        {
+            return precision <= 0 ? "0" : "0." + new string('0', precision);
         }
     }
 }

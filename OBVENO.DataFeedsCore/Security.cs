@@ -51,7 +51,14 @@ namespace OBVENO.DataFeedsCore
 
         public string QuoteCurrency { get; set; }
 
-        public int? QuoteCurrencyPrecision { get; set; }
+        /// <summary>Smallest step of an amount in the quote currency.</summary>
+        public decimal? QuoteCurrencyPrecision { get; set; }
+
+        /// <summary>Server prices are multiplied by it to give the platform's prices.</summary>
+        public decimal PriceMultiplier { get; set; } = 1;
+
+        /// <summary>Numeric id of the instrument on exchanges that number them.</summary>
+        public long IsinId { get; set; }
 
         public decimal BestBidPrice { get; set; }
 
