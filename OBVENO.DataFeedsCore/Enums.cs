@@ -193,6 +193,8 @@ namespace OBVENO.DataFeedsCore
 
         Futures = Future,
         Fut = Future,
+        FORTS = Future,
+        CryptoDerivative = CryptoFutures,
     }
 
     /// <summary>

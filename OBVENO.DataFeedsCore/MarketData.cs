@@ -5,7 +5,7 @@ namespace OBVENO.DataFeedsCore
     /// <summary>
     /// One price level of the order book, or the best bid or ask.
     /// </summary>
-    public class MarketDepth
+    public class MarketDepth : IMarketDepth
     {
         public Security Security { get; set; }
 
@@ -24,6 +24,14 @@ namespace OBVENO.DataFeedsCore
 
         /// <summary>Keeps the level out of the platform's depth limit.</summary>
         public bool IgnoreLimit { get; set; }
+
+        int IMarketDepth.Type
+        {
+            get => (int)Type;
+            set => Type = (MarketDataType)value;
+        }
+
+        IMarketDepth IMarketDepth.Clone() => (MarketDepth)MemberwiseClone();
 
         public override string ToString()
         {
