@@ -488,11 +488,27 @@ namespace OBVENO.DataFeedsCore
 
         #region What the connector implements
 
-        /// <summary>Starts connecting; the connector calls <see cref="OnConnected"/> once it is in.</summary>
-        protected abstract void OnConnect();
+        /// <summary>
+        /// Starts connecting; the connector calls <see cref="OnConnected"/> once it is in. The
+        /// connector calls the base when its transport is open and the session begins.
+        /// </summary>
+        protected virtual void OnConnect()
+        {
+            lock (_sync)
+            {
+                if (!IsConnected)
+                    IsConnecting = true;
+            }
+        }
 
-        /// <summary>Starts disconnecting; the connector calls <see cref="OnDisconnected"/> when it is out.</summary>
-        protected abstract void OnDisconnect();
+        /// <summary>
+        /// Starts disconnecting; the connector calls <see cref="OnDisconnected"/> when it is out. By
+        /// default it is out at once.
+        /// </summary>
+        protected virtual void OnDisconnect()
+        {
+            OnDisconnected(false);
+        }
 
         /// <summary>Handles a message put in with <see cref="Enqueue"/>.</summary>
         protected virtual void OnProcess(TMessage message)
