@@ -1,6 +1,5 @@
 using System;
 using BRARIVIA.Attributes;
-using BRARIVIA.DirectBuffer;
 
 namespace BRARIVIA.Core.Sbe
 {															  
