@@ -196,7 +196,7 @@ internal abstract class DateKeyedStorage<T> : BaseLoggerSource, IMetaDataStorage
 			{
 				foreach (var item in dataEntry.ReadData())
 				{
-					var dataBatch = DeserializeData(item);
+					var dataBatch = Deserialize(item);
 					lock (_sync)
 					{
 						foreach (var dayValue in dataBatch)
@@ -260,5 +260,5 @@ internal abstract class DateKeyedStorage<T> : BaseLoggerSource, IMetaDataStorage
 
 	protected abstract byte[] Serialize(IEnumerable<KeyValuePair<DateTime, T>> values);
 
-	protected abstract IEnumerable<KeyValuePair<DateTime, T>> DeserializeData(byte[] data);
+	protected abstract IEnumerable<KeyValuePair<DateTime, T>> Deserialize(byte[] data);
 }
