@@ -4,8 +4,9 @@ namespace BRARIVIA.Core.Sbe;
 
 /// <summary>
 /// A byte array that the SBE messages read and write their fields in, at absolute positions.
+/// It holds nothing to release: disposing it does nothing, and its array stays readable.
 /// </summary>
-public sealed class DirectBuffer
+public sealed class DirectBuffer : IDisposable
 {
 	public DirectBuffer(int capacity)
 		: this(new byte[capacity])
@@ -77,5 +78,9 @@ public sealed class DirectBuffer
 		var count = Math.Min(length, Buffer.Length - index);
 		Array.Copy(src, offset, Buffer, index, count);
 		return count;
+	}
+
+	public void Dispose()
+	{
 	}
 }
