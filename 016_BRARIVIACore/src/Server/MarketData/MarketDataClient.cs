@@ -14,7 +14,6 @@ using Utils.Common.Logging;
 using Utils.Common.Network.Client;
 using Utils.Common.Network.Sessions;
 using Utils.Common.Queue;
-using Contract = BRARIVIA.Core.Models.Instruments.Contract;
 
 namespace BRARIVIA.Core.Server.MarketData;
 
