@@ -1,0 +1,7 @@
+internal abstract partial class SerializedStorage<T>
+{
+    /// <summary>
+    /// Ends the storage name in its keys, so that one name is never the start of another.
+    /// </summary>
+    private const string Separator = "_";
+}
