@@ -26,4 +26,16 @@ public static class SecurityCodeExtensions
 
 		return (code[..(yearStart - 1)], code[yearStart - 1].ToString(), code[yearStart..]);
 	}
+
+	/// <summary>
+	/// The month (1 to 12) that a futures month letter stands for: "F" is 1, "Z" is 12.
+	/// </summary>
+	public static int ToMonth(this string monthCode)
+	{
+		var index = string.IsNullOrEmpty(monthCode) ? -1 : MonthCodes.IndexOf(monthCode[0]);
+		if (index < 0)
+			throw new ArgumentOutOfRangeException(nameof(monthCode), monthCode, null);
+
+		return index + 1;
+	}
 }

@@ -7,7 +7,7 @@ namespace BRARIVIA.Core.Candles
 	/// </summary>
 	public class PriceInfo
 	{
-		private uint _time;
+		private int _time;
 		private double _timeMs;
 
 		public decimal Price { get; set; }
@@ -20,7 +20,7 @@ namespace BRARIVIA.Core.Candles
 
 		public int Ticks { get; set; }
 
-		public uint Time
+		public int Time
 		{
 			get => _time;
 			set
@@ -36,7 +36,7 @@ namespace BRARIVIA.Core.Candles
 			set
 			{
 				_timeMs = value;
-				_time = (uint)(value / 1000);
+				_time = (int)(value / 1000);
 			}
 		}
 

@@ -17,4 +17,13 @@ public static class DataConnectionExtensions
         else
             connection.Update(entity);
     }
+
+    /// <summary>
+    /// As above, then hands the saved row to <paramref name="onSaved"/>.
+    /// </summary>
+    public static void InsertWithIdentityOrUpdate<T>(this DataConnection connection, T entity, Action<T> onSaved) where T : class, IDatabaseEntity
+    {
+        connection.InsertWithIdentityOrUpdate(entity);
+        onSaved?.Invoke(entity);
+    }
 }

@@ -96,7 +96,7 @@ namespace BRARIVIA.Core.Models
             return null;
         }
 
-        public static IEnumerable<(DateTime sessionStart, DateTime sessionEnd)> GetSessionWorkingTimes(this Exchange exchange, DateTime from, DateTime to)
+        public static IEnumerable<(DateTime begin, DateTime end)> GetSessionWorkingTimes(this Exchange exchange, DateTime from, DateTime to)
         {
             Tuple<DateTime, DateTime> prevItem = null;
             // Walks backward from "from" down to "to", so "from" must not be earlier than "to", or
