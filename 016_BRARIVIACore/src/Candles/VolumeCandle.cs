@@ -67,7 +67,7 @@ namespace BRARIVIA.Core.Candles
         /// <see cref="VolumeCandle"/>
         /// </summary>
         /// <param name="capacity">Первоначальное количество данных в свече, нужно для первоначального выделения памяти.</param>
-        public VolumeCandle(int capacity)
+        public VolumeCandle(int capacity = 0)
         {
             // Prices key the per-level map, so a candle never holds two entries for the same
             // price; the capacity only presizes the table and does not cap how many levels can be

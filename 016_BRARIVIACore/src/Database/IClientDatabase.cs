@@ -17,7 +17,7 @@ public interface IClientDatabase<TConnection> : ILoggerSource
 
     void Update(Action<TConnection> action, Action onUpdated);
 
-    void InsertWithIdentityOrUpdate<T>(T entity, Action<T> onSaved) where T : class, IDatabaseEntity;
+    void InsertWithIdentityOrUpdate<T>(T entity, Action<T> onSaved) where T : class;
 
-    void InsertOrUpdate<T>(IEnumerable<T> entities, Action<IEnumerable<T>> onSaved) where T : class, IDatabaseEntity;
+    void InsertOrUpdate<T>(IEnumerable<T> entities, Action<IEnumerable<T>> onSaved) where T : class;
 }

@@ -37,7 +37,7 @@ public abstract class SimpleDatabase<TConnection> : BaseLoggerSource, IClientDat
         onUpdated?.Invoke();
     }
 
-    public void InsertWithIdentityOrUpdate<T>(T entity, Action<T> onSaved) where T : class, IDatabaseEntity
+    public void InsertWithIdentityOrUpdate<T>(T entity, Action<T> onSaved) where T : class
     {
         using (var connection = CreateConnection())
             connection.InsertWithIdentityOrUpdate(entity);
@@ -45,7 +45,7 @@ public abstract class SimpleDatabase<TConnection> : BaseLoggerSource, IClientDat
         onSaved?.Invoke(entity);
     }
 
-    public void InsertOrUpdate<T>(IEnumerable<T> entities, Action<IEnumerable<T>> onSaved) where T : class, IDatabaseEntity
+    public void InsertOrUpdate<T>(IEnumerable<T> entities, Action<IEnumerable<T>> onSaved) where T : class
     {
         var items = entities.ToArray();
 

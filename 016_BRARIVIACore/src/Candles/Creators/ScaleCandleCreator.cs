@@ -9,6 +9,8 @@ namespace BRARIVIA.Core.Candles.Creators
 	/// </summary>
 	public class ScaleCandleCreator : CandleCreator, ICandleCreator<VolumeCandle>, ICandleCreator
 	{
+		public ScaleCandleCreator(Contract contract) : base(contract) { }
+
 		public void Process(VolumeCandle candle)
 		{
 			if (candle == null)
