@@ -15,7 +15,7 @@ public interface IClientDatabase<TConnection> : ILoggerSource
 
     void Init(Action<TConnection> action);
 
-    void Update(Action<TConnection> action, Action onUpdated);
+    void Update(Action<TConnection> action, Action onUpdated = null);
 
     void InsertWithIdentityOrUpdate<T>(T entity, Action<T> onSaved) where T : class;
 

@@ -25,7 +25,7 @@ public abstract class SimpleDatabase<TConnection> : BaseLoggerSource, IClientDat
         action(connection);
     }
 
-    public void Update(Action<TConnection> action, Action onUpdated)
+    public void Update(Action<TConnection> action, Action onUpdated = null)
     {
         using (var connection = CreateConnection())
         {

@@ -16,11 +16,21 @@ namespace BRARIVIA.Core.Candles.Creators
 		{
 		}
 
+		/// <summary>
+		/// When set, trades outside the exchange's working time are left out of the candles.
+		/// </summary>
+		public bool CheckWorkingTime { get; set; }
+
 		public void Process(Trade trade)
 		{
 			if (trade == null)
 			{
 				throw new ArgumentNullException(nameof(trade));
+			}
+
+			if (CheckWorkingTime && !Exchange.IsWorkingTime(trade.Time))
+			{
+				return;
 			}
 
 			OnProcess(trade);
