@@ -192,7 +192,7 @@ internal abstract class DateKeyedStorage<T> : BaseLoggerSource, IMetaDataStorage
 			// Set before reading so that a failure below can reset it; an entry that does not
 			// exist leaves the storage uninitialized.
 			SetInitialized(true);
-			using (var dataEntry = DataStorage.OpenRead(key))
+			using (var dataEntry = DataStorage.OpenRead(key, 0))
 			{
 				foreach (var item in dataEntry.ReadData())
 				{
