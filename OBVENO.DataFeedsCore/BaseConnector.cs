@@ -985,6 +985,13 @@ namespace OBVENO.DataFeedsCore
             }
 
             depth.Security = security;
+            ProcessBestBidAsk(depth);
+        }
+
+        /// <summary>Passes on the best bid or ask of the security the level names.</summary>
+        protected void ProcessBestBidAsk(MarketDepth depth)
+        {
+            var security = depth.Security;
 
             if (depth.Type == MarketDataType.Bid)
             {
@@ -1015,6 +1022,12 @@ namespace OBVENO.DataFeedsCore
                 return;
             }
 
+            ProcessMarketDepths(security, handler);
+        }
+
+        /// <summary>Passes on order-book changes of the security: the handler gives them.</summary>
+        protected void ProcessMarketDepths(Security security, Func<Security, IEnumerable<MarketDepth>> handler)
+        {
             var depths = handler(security)?.ToArray();
             if (depths == null || depths.Length == 0)
                 return;
@@ -1064,7 +1077,13 @@ namespace OBVENO.DataFeedsCore
             ProcessTick(security, trade);
         }
 
-        private void ProcessTick(Security security, Trade trade)
+        /// <summary>Passes on a trade of the security the trade names.</summary>
+        protected void ProcessTick(Trade trade)
+        {
+            ProcessTick(trade.Security, trade);
+        }
+
+        protected void ProcessTick(Security security, Trade trade)
         {
             trade.Security = security;
             security.LastTradePrice = trade.Price;
@@ -1265,6 +1284,15 @@ namespace OBVENO.DataFeedsCore
                 OrderChanged?.Invoke(order);
 
             return order;
+        }
+
+        /// <summary>
+        /// Adds or updates the order the server knows by <paramref name="orderId"/>. The handler fills
+        /// it in (the flag tells whether it is new); then the platform hears of it.
+        /// </summary>
+        protected Order ProcessOrder(string accountId, TSecurityId securityId, TOrderId orderId, Action<bool, Order> handler)
+        {
+            return ProcessOrder<object>(accountId, securityId, orderId, null, (_, isNew, order) => handler(isNew, order));
         }
 
         /// <summary>

@@ -156,6 +156,9 @@ namespace OBVENO.DataFeedsCore
         Ask = 16,
     }
 
+    /// <summary>
+    /// Currency a portfolio's money is counted in.
+    /// </summary>
     public enum Currencies
     {
         None,
@@ -164,6 +167,8 @@ namespace OBVENO.DataFeedsCore
         RUB,
         USDT,
         BTC,
+
+        Rubles = RUB,
     }
 
     /// <summary>
