@@ -47,7 +47,7 @@ namespace OBVENO.DataFeedsCore
         private readonly Dictionary<string, Portfolio> _portfolios = new Dictionary<string, Portfolio>();
         private readonly Dictionary<(string, TSecurityId), TPositionManager> _positions = new Dictionary<(string, TSecurityId), TPositionManager>();
         private readonly Dictionary<long, Order> _ordersByExtId = new Dictionary<long, Order>();
-        private readonly Dictionary<TOrderId, Order> _ordersById = new Dictionary<TOrderId, Order>();
+        private readonly Dictionary<string, Order> _ordersById = new Dictionary<string, Order>();
         private readonly List<Order> _orders = new List<Order>();
         private readonly Dictionary<string, MyTrade> _myTrades = new Dictionary<string, MyTrade>();
         private readonly Dictionary<Security, SubscriptionType> _subscriptions = new Dictionary<Security, SubscriptionType>();
@@ -1187,57 +1187,12 @@ namespace OBVENO.DataFeedsCore
         }
 
         /// <summary>
-        /// Adds or updates the order the server knows by <paramref name="orderId"/> (or, with a
-        /// numeric id, the connector's order of that ExtId). The handler fills it in (the flag tells
-        /// whether it is new); then the platform hears of it.
+        /// Adds or updates the connector's order of this ExtId (a new one when there is none). The
+        /// handler fills it in (the flag tells whether it is new); then the platform hears of it.
         /// </summary>
-        protected Order ProcessOrder<T>(string accountId, TSecurityId securityId, TOrderId orderId, T data, Action<T, bool, Order> handler)
+        protected Order ProcessOrder<T>(string accountId, TSecurityId securityId, long extId, T data, Action<T, bool, Order> handler)
         {
-            Order order;
-            bool isNew;
-
-            lock (_sync)
-            {
-                if (!_ordersById.TryGetValue(orderId, out order) && orderId is long extId)
-                    _ordersByExtId.TryGetValue(extId, out order);
-
-                isNew = order == null;
-                if (isNew)
-                {
-                    order = new Order
-                    {
-                        Id = Convert.ToString(orderId, System.Globalization.CultureInfo.InvariantCulture),
-                        ExtId = orderId is long id ? id : IdGenerator.GetLong(),
-                        AccountID = accountId,
-                        SecurityId = Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture),
-                        Time = DateTime.UtcNow,
-                    };
-                }
-
-                order.Portfolio ??= GetPortfolio(accountId);
-                order.Security ??= GetSecurityLocked(securityId);
-                _ordersById[orderId] = order;
-            }
-
-            handler?.Invoke(data, isNew, order);
-
-            lock (_sync)
-            {
-                if (!_ordersByExtId.ContainsKey(order.ExtId))
-                    _ordersByExtId[order.ExtId] = order;
-
-                if (!_orders.Contains(order))
-                    _orders.Add(order);
-            }
-
-            AfterOrderChanged(order);
-
-            if (isNew)
-                NewOrders?.Invoke(new[] { order });
-            else
-                OrderChanged?.Invoke(order);
-
-            return order;
+            return ProcessOrderCore(accountId, securityId, extId, null, data, handler);
         }
 
         /// <summary>
@@ -1246,17 +1201,39 @@ namespace OBVENO.DataFeedsCore
         /// </summary>
         protected Order ProcessOrder(string accountId, TSecurityId securityId, long extId, Action<bool, Order> handler)
         {
-            Order order;
+            return ProcessOrderCore<object>(accountId, securityId, extId, null, null, (_, isNew, order) => handler(isNew, order));
+        }
+
+        /// <summary>
+        /// Adds or updates the order the server knows by <paramref name="orderId"/>. The handler fills
+        /// it in (the flag tells whether it is new); then the platform hears of it.
+        /// </summary>
+        protected Order ProcessOrder(string accountId, TSecurityId securityId, TOrderId orderId, Action<bool, Order> handler)
+        {
+            var id = Convert.ToString(orderId, System.Globalization.CultureInfo.InvariantCulture);
+            return ProcessOrderCore<object>(accountId, securityId, 0, id, null, (_, isNew, order) => handler(isNew, order));
+        }
+
+        private Order ProcessOrderCore<T>(string accountId, TSecurityId securityId, long extId, string id, T data, Action<T, bool, Order> handler)
+        {
+            Order order = null;
             bool isNew;
 
             lock (_sync)
             {
-                isNew = !_ordersByExtId.TryGetValue(extId, out order);
+                if (extId != 0)
+                    _ordersByExtId.TryGetValue(extId, out order);
+
+                if (order == null && id != null)
+                    _ordersById.TryGetValue(id, out order);
+
+                isNew = order == null;
                 if (isNew)
                 {
                     order = new Order
                     {
-                        ExtId = extId,
+                        Id = id,
+                        ExtId = extId != 0 ? extId : IdGenerator.GetLong(),
                         AccountID = accountId,
                         SecurityId = Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture),
                         Time = DateTime.UtcNow,
@@ -1267,11 +1244,15 @@ namespace OBVENO.DataFeedsCore
                 order.Security ??= GetSecurityLocked(securityId);
             }
 
-            handler?.Invoke(isNew, order);
+            handler?.Invoke(data, isNew, order);
 
             lock (_sync)
             {
-                _ordersByExtId[extId] = order;
+                _ordersByExtId[order.ExtId] = order;
+
+                if (order.Id != null)
+                    _ordersById[order.Id] = order;
+
                 if (!_orders.Contains(order))
                     _orders.Add(order);
             }
@@ -1284,15 +1265,6 @@ namespace OBVENO.DataFeedsCore
                 OrderChanged?.Invoke(order);
 
             return order;
-        }
-
-        /// <summary>
-        /// Adds or updates the order the server knows by <paramref name="orderId"/>. The handler fills
-        /// it in (the flag tells whether it is new); then the platform hears of it.
-        /// </summary>
-        protected Order ProcessOrder(string accountId, TSecurityId securityId, TOrderId orderId, Action<bool, Order> handler)
-        {
-            return ProcessOrder<object>(accountId, securityId, orderId, null, (_, isNew, order) => handler(isNew, order));
         }
 
         /// <summary>
@@ -1387,7 +1359,7 @@ namespace OBVENO.DataFeedsCore
                     _ordersByExtId.TryGetValue(extId, out order);
 
                 if (order == null && orderId != null)
-                    _ordersById.TryGetValue(orderId, out order);
+                    _ordersById.TryGetValue(Convert.ToString(orderId, System.Globalization.CultureInfo.InvariantCulture), out order);
 
                 security = order?.Security ?? GetSecurityLocked(securityId);
             }
