@@ -99,6 +99,12 @@ namespace OBVENO.DataFeedsCore
             return (decimal.GetBits(normalized)[3] >> 16) & 0xFF;
         }
 
+        /// <summary>An amount in the security's quote currency.</summary>
+        public static Money ToQuoteMoney(this Security security, decimal value)
+        {
+            return new Money(security.QuoteCurrency, value, security.QuoteCurrencyPrecision?.GetDecimalDigits());
+        }
+
         /// <summary>Format string showing a number with the given number of decimals.</summary>
         public static string ToDisplayFormat(this int precision)
         {
