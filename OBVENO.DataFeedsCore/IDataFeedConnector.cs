@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Utils.Common.Logging;
 
 namespace OBVENO.DataFeedsCore
 {
@@ -8,7 +9,7 @@ namespace OBVENO.DataFeedsCore
     /// What the platform asks of a connection to an exchange or broker: connection, securities,
     /// market data, orders, portfolios and positions, and the events it reports them with.
     /// </summary>
-    public interface IDataFeedConnector
+    public interface IDataFeedConnector : ILoggerSource
     {
         event Action Connected;
 
