@@ -95,8 +95,8 @@ namespace OBVENO.DataFeedsCore
                     IsThrottling = true;
                 }
 
-                if (delay < TimeSpan.Zero)
-                    delay = TimeSpan.Zero;
+                // Whole milliseconds: a shorter wait would not wait at all.
+                delay = TimeSpan.FromMilliseconds(Math.Max(1, Math.Ceiling(delay.TotalMilliseconds)));
 
                 Throttle?.Invoke(this, (int)delay.TotalMilliseconds);
                 await Task.Delay(delay, token).ConfigureAwait(false);
