@@ -106,14 +106,16 @@ namespace OBVENO.DataFeedsCore
 
             lock (_sync)
             {
-                if (IsConnected || IsConnecting)
-                    throw new InvalidOperationException($"Web socket to {Url} is already open.");
-
-                Url = url;
-                IsConnecting = true;
-                _closeReported = false;
+                // A socket still open or closing is dropped: the new one takes its place.
+                _cancellation?.Cancel();
+                _socket?.Abort();
                 _socket?.Dispose();
                 _cancellation?.Dispose();
+
+                Url = url;
+                IsConnected = false;
+                IsConnecting = true;
+                _closeReported = false;
                 socket = _socket = new ClientWebSocket();
                 cancellation = _cancellation = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
             }
