@@ -51,6 +51,7 @@ namespace OBVENO.DataFeedsCore
         private readonly List<Order> _orders = new List<Order>();
         private readonly Dictionary<string, MyTrade> _myTrades = new Dictionary<string, MyTrade>();
         private readonly Dictionary<Security, SubscriptionType> _subscriptions = new Dictionary<Security, SubscriptionType>();
+        private readonly Dictionary<TSecurityId, (Security Security, SubscriptionType Types)> _pendingSubscriptions = new Dictionary<TSecurityId, (Security, SubscriptionType)>();
 
         protected BaseConnector()
         {
@@ -552,6 +553,13 @@ namespace OBVENO.DataFeedsCore
             {
                 if (!IsKnown(security, out var securityId))
                 {
+                    // The subscription waits until the server describes the security.
+                    lock (_sync)
+                    {
+                        _pendingSubscriptions.TryGetValue(securityId, out var pending);
+                        _pendingSubscriptions[securityId] = (security, pending.Types | subscription);
+                    }
+
                     OnSearchSecurities(securityId);
                     continue;
                 }
@@ -918,17 +926,27 @@ namespace OBVENO.DataFeedsCore
         {
             Security security;
             bool isNew;
+            var pending = SubscriptionType.None;
 
             lock (_sync)
             {
                 isNew = !_securities.TryGetValue(securityId, out security);
                 if (isNew)
                 {
-                    security = new Security
+                    // A security the platform waits for is filled in as the platform's object.
+                    if (securityId != null && _pendingSubscriptions.TryGetValue(securityId, out var waiting))
                     {
-                        Code = code,
-                        SecurityId = Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture),
-                    };
+                        _pendingSubscriptions.Remove(securityId);
+                        security = waiting.Security;
+                        pending = waiting.Types;
+                    }
+                    else
+                    {
+                        security = new Security();
+                    }
+
+                    security.Code ??= code;
+                    security.SecurityId ??= Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
@@ -940,6 +958,12 @@ namespace OBVENO.DataFeedsCore
                     _securities[securityId] = security;
 
                 NewSecurities?.Invoke(new[] { security });
+
+                if (pending != SubscriptionType.None)
+                {
+                    RaiseRegisterSecurityResult(security, pending, null);
+                    Post(() => OnSubscribeMarketData(security, pending));
+                }
             }
             else
             {
@@ -1152,13 +1176,33 @@ namespace OBVENO.DataFeedsCore
             return true;
         }
 
+        /// <summary>What the connector knows of a security, onto the platform's object for it.</summary>
         private static void CopySecurity(Security from, Security to)
         {
             to.SecurityId ??= from.SecurityId;
+            to.Id ??= from.Id;
             to.Code ??= from.Code;
-            to.Exchange ??= from.Exchange;
-            to.Parent ??= from.Parent;
             to.ConnectorId ??= from.ConnectorId;
+            to.Name ??= from.Name;
+            to.Instrument ??= from.Instrument;
+            to.Exchange ??= from.Exchange;
+            to.Type = from.Type;
+            to.TickSize = from.TickSize;
+            to.TickCost = from.TickCost;
+            to.LotSize = from.LotSize;
+            to.LotMinSize = from.LotMinSize;
+            to.LotMaxSize = from.LotMaxSize;
+            to.VolumeMultiplier = from.VolumeMultiplier;
+            to.PriceMultiplier = from.PriceMultiplier;
+            to.IsinId = from.IsinId;
+            to.MinPrice = from.MinPrice;
+            to.MaxPrice = from.MaxPrice;
+            to.Expiration = from.Expiration;
+            to.BaseCurrency ??= from.BaseCurrency;
+            to.QuoteCurrency ??= from.QuoteCurrency;
+            to.QuoteCurrencyPrecision ??= from.QuoteCurrencyPrecision;
+            to.TradingHours ??= from.TradingHours;
+            to.Parent ??= from.Parent;
         }
 
         #endregion
