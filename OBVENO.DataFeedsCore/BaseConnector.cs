@@ -1180,7 +1180,8 @@ namespace OBVENO.DataFeedsCore
         private static void CopySecurity(Security from, Security to)
         {
             to.SecurityId ??= from.SecurityId;
-            to.Id ??= from.Id;
+            if (to.Id == 0)
+                to.Id = from.Id;
             to.Code ??= from.Code;
             to.ConnectorId ??= from.ConnectorId;
             to.Name ??= from.Name;

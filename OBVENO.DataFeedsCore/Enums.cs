@@ -22,6 +22,10 @@ namespace OBVENO.DataFeedsCore
         MarkPrice = 16,
         /// <summary>News.</summary>
         News = 32,
+        /// <summary>Candles.</summary>
+        Candles = 64,
+        /// <summary>Candles updated within the bar.</summary>
+        Intrabar = 128,
 
         Trades = Ticks,
         Tick = Ticks,

@@ -24,7 +24,7 @@ namespace OBVENO.DataFeedsCore
 
             return securities.Where(security =>
             {
-                if (!string.IsNullOrEmpty(filter.Id) && !string.Equals(security.SecurityId, filter.Id, comparison) && !string.Equals(security.Id, filter.Id, comparison))
+                if (!string.IsNullOrEmpty(filter.Id) && !string.Equals(security.SecurityId, filter.Id, comparison) && !string.Equals(security.Id.ToString(CultureInfo.InvariantCulture), filter.Id, comparison))
                     return false;
 
                 if (!string.IsNullOrEmpty(filter.Code))

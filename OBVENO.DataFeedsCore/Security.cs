@@ -13,7 +13,8 @@ namespace OBVENO.DataFeedsCore
         /// <summary>Identifier of the security on the connector's side.</summary>
         public string SecurityId { get; set; }
 
-        public string Id { get; set; }
+        /// <summary>Numeric id of the platform's contract behind the security.</summary>
+        public long Id { get; set; }
 
         /// <summary>Code the connector itself sends to its server, where it differs from <see cref="Code"/>.</summary>
         public string ConnectorId { get; set; }
@@ -120,6 +121,15 @@ namespace OBVENO.DataFeedsCore
         public string Exchange { get; set; }
 
         public SecType? Type { get; set; }
+
+        /// <summary>Id of the platform's contract to look up; zero for none.</summary>
+        public long ContractId { get; set; }
+
+        /// <summary>Code of the platform's contract to look up.</summary>
+        public string ContractCode { get; set; }
+
+        /// <summary>Exchange of the platform's contract to look up.</summary>
+        public string ContractExchange { get; set; }
 
         public override string ToString()
         {
