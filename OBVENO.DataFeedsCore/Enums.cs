@@ -207,14 +207,23 @@ namespace OBVENO.DataFeedsCore
     }
 
     /// <summary>
-    /// How the average price of a position is shown.
+    /// Where the average price of a position comes from.
     /// </summary>
     public enum PositionAveragePriceValueTypes
     {
-        Price,
-        Percent,
-        Points,
-        Tick,
-        Currency,
+        /// <summary>Not known.</summary>
+        NotSet,
+        /// <summary>Reported by the server.</summary>
+        Server,
+        /// <summary>Worked out from all the position's trades.</summary>
+        CalculatedByTrades,
+        /// <summary>Worked out from only some of the position's trades.</summary>
+        CalculatedByPartTrades,
+        /// <summary>The trades known do not give it.</summary>
+        CannotBeCalculatedByTrades,
+
+        Undefined = NotSet,
+        AveragePriceCalculatedByPartTrades = CalculatedByPartTrades,
+        AveragePriceCannotBeCalculatedByTrades = CannotBeCalculatedByTrades,
     }
 }

@@ -75,6 +75,9 @@ namespace OBVENO.DataFeedsCore
                 changed = true;
             }
 
+            if (averagePrice.HasValue)
+                Position.AveragePriceValueType = PositionAveragePriceValueTypes.Server;
+
             if (openPnL.HasValue && Position.UnrealizedPnL != openPnL.Value)
             {
                 Position.UnrealizedPnL = openPnL.Value;
@@ -160,10 +163,15 @@ namespace OBVENO.DataFeedsCore
                 changed = true;
             }
 
-            if (CalculateAveragePrice && Position.AveragePrice != newAveragePrice)
+            if (CalculateAveragePrice)
             {
-                Position.AveragePrice = newAveragePrice;
-                changed = true;
+                Position.AveragePriceValueType = PositionAveragePriceValueTypes.CalculatedByTrades;
+
+                if (Position.AveragePrice != newAveragePrice)
+                {
+                    Position.AveragePrice = newAveragePrice;
+                    changed = true;
+                }
             }
 
             if (CalculateClosedPnL && closed != 0)
