@@ -52,37 +52,6 @@ namespace OBVENO.DataFeedsCore
         All = Ticks | Level1 | MarketDepth,
     }
 
-    /// <summary>
-    /// What a connector offers; the platform reads it from the connector settings.
-    /// </summary>
-    [Flags]
-    public enum ConnectorFeatures
-    {
-        None = 0,
-        Connection = 1,
-        Portfolio = 2,
-        History = 4,
-        MarketData = 8,
-        Trading = 16,
-        Level2 = 32,
-        Position = 64,
-        StopOrders = 128,
-        Rebate = 256,
-        AcceptCustomTickers = 512,
-        HistoricalOrders = 1024,
-
-        Portfolios = Portfolio,
-        Historical = History,
-        MarketDepth = Level2,
-        OrderBook = Level2,
-        Level1 = MarketData,
-        Trades = MarketData,
-        Tick = MarketData,
-        Ticks = MarketData,
-        RealtimeTrading = Trading,
-        Orders = Trading,
-    }
-
     public enum OrderDirections
     {
         Buy,
