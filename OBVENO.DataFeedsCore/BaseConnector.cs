@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Utils.Common;
 using Utils.Common.Logging;
+using Utils.Common.Network;
 
 namespace OBVENO.DataFeedsCore
 {
