@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Reflection;
-using BRARIVIA.Attributes;
+using Utils.Common;
 using OBVENO.DataFeedsCore;
 using Utils.Common.Logging;
 
@@ -21,11 +21,11 @@ public abstract class BaseConnectorSettings : BaseLoggerSource, IConnectorSettin
 
 	public virtual string Name { get; set; }
 
-	public string Type => GetType().GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? GetType().Name;
+	public string Type => GetType().GetDisplayName();
 
 	public string Description => GetType().GetCustomAttribute<DescriptionAttribute>()?.Description;
 
-	public string HelpLink => GetType().GetCustomAttribute<HelpLinkAttribute>()?.Url;
+	public string HelpLink => BRARIVIA.Attributes.Extensions.GetHelpLink(GetType());
 
 	public virtual bool IsDemo => false;
 
