@@ -221,6 +221,8 @@ namespace OBVENO.DataFeedsCore
 
         public void Disconnect()
         {
+            ReconnectionTimer.Stop();
+
             lock (_sync)
             {
                 _disconnectRequested = true;
@@ -230,8 +232,6 @@ namespace OBVENO.DataFeedsCore
 
                 IsDisconnecting = true;
             }
-
-            ReconnectionTimer.Stop();
             Post(() =>
             {
                 try
