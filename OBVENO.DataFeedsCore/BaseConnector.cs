@@ -43,6 +43,7 @@ namespace OBVENO.DataFeedsCore
         private Timer _heartbeatTimer;
         private bool _disconnectRequested;
         private int _heartbeatQueued;
+        private volatile bool _subscriptionsMade;
 
         private readonly Dictionary<TSecurityId, Security> _securities = new Dictionary<TSecurityId, Security>();
         private readonly Dictionary<string, Portfolio> _portfolios = new Dictionary<string, Portfolio>();
@@ -273,7 +274,7 @@ namespace OBVENO.DataFeedsCore
 
             Post(() =>
             {
-                var added = new List<Security>();
+                var added = new List<(Security Security, SubscriptionType Types)>();
 
                 lock (_sync)
                 {
@@ -285,21 +286,28 @@ namespace OBVENO.DataFeedsCore
                             continue;
 
                         _subscriptions[security] = current | subscriptionTypes;
-                        added.Add(security);
+                        added.Add((security, types));
                     }
                 }
 
-                if (added.Count == 0)
+                // Out of connection the subscription is kept and made when the connector is in.
+                if (added.Count == 0 || !_subscriptionsMade)
                     return;
 
-                try
+                // Only the kinds a security was not subscribed to yet go to the server.
+                foreach (var group in added.GroupBy(a => a.Types))
                 {
-                    OnSubscribeMarketData(added, subscriptionTypes);
-                }
-                catch (Exception ex)
-                {
-                    this.LogError($"Subscription to {string.Join(", ", added)} {subscriptionTypes} failed", ex);
-                    RaiseError(ex);
+                    var securities = group.Select(a => a.Security).ToArray();
+
+                    try
+                    {
+                        OnSubscribeMarketData(securities, group.Key);
+                    }
+                    catch (Exception ex)
+                    {
+                        this.LogError($"Subscription to {string.Join(", ", securities.AsEnumerable())} {group.Key} failed", ex);
+                        RaiseError(ex);
+                    }
                 }
             });
         }
@@ -315,7 +323,7 @@ namespace OBVENO.DataFeedsCore
 
             Post(() =>
             {
-                var removed = new List<Security>();
+                var removed = new List<(Security Security, SubscriptionType Types)>();
 
                 lock (_sync)
                 {
@@ -330,20 +338,26 @@ namespace OBVENO.DataFeedsCore
                         else
                             _subscriptions[security] = rest;
 
-                        removed.Add(security);
+                        removed.Add((security, current & subscriptionTypes));
                     }
                 }
 
-                if (removed.Count == 0)
+                if (removed.Count == 0 || !_subscriptionsMade)
                     return;
 
-                try
+                // Only the kinds a security was subscribed to go to the server.
+                foreach (var group in removed.GroupBy(r => r.Types))
                 {
-                    OnUnsubscribeFromMarketData(removed, subscriptionTypes);
-                }
-                catch (Exception ex)
-                {
-                    this.LogError($"Unsubscription from {string.Join(", ", removed)} {subscriptionTypes} failed", ex);
+                    var securities = group.Select(r => r.Security).ToArray();
+
+                    try
+                    {
+                        OnUnsubscribeFromMarketData(securities, group.Key);
+                    }
+                    catch (Exception ex)
+                    {
+                        this.LogError($"Unsubscription from {string.Join(", ", securities.AsEnumerable())} {group.Key} failed", ex);
+                    }
                 }
             });
         }
@@ -677,6 +691,39 @@ namespace OBVENO.DataFeedsCore
             ReconnectionTimer.Stop();
             StartHeartbeat();
             Connected?.Invoke();
+            Post(Resubscribe);
+        }
+
+        /// <summary>
+        /// Makes the subscriptions the platform holds, after a (re)connection: the server has
+        /// none of them.
+        /// </summary>
+        private void Resubscribe()
+        {
+            KeyValuePair<Security, SubscriptionType>[] subscriptions;
+
+            lock (_sync)
+            {
+                if (!IsConnected)
+                    return;
+
+                // From here on the platform's requests go to the server at once.
+                _subscriptionsMade = true;
+                subscriptions = _subscriptions.ToArray();
+            }
+
+            foreach (var group in subscriptions.GroupBy(p => p.Value))
+            {
+                try
+                {
+                    OnSubscribeMarketData(group.Select(p => p.Key).ToArray(), group.Key);
+                }
+                catch (Exception ex)
+                {
+                    this.LogError($"Subscription to {string.Join(", ", group.Select(p => p.Key))} {group.Key} failed", ex);
+                    RaiseError(ex);
+                }
+            }
         }
 
         /// <summary>
@@ -687,6 +734,8 @@ namespace OBVENO.DataFeedsCore
         protected virtual void OnDisconnected(bool reconnect)
         {
             bool wasOnline;
+
+            _subscriptionsMade = false;
 
             lock (_sync)
             {
