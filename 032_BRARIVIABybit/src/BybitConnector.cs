@@ -16,7 +16,6 @@ using Utils.Common.Logging;
 using Utils.Common.Network;
 using OBVENO.DataFeedsCore;
 using OBVENO.DataFeedsCore.Dom;
-using OBVENO.DataFeedsCore.Options;
 using OBVENO.DataFeedsCore.Rebate;
 using BRARIVIA.Attributes;
 using BRARIVIA.Attributes.Editors;

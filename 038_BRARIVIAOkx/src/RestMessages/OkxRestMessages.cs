@@ -1,7 +1,6 @@
 using System.Linq;
 using OBVENO.DataFeedsCore;
 using Newtonsoft.Json.Linq;
-using OBVENO.DataFeedsCore.Futures.OKX.Messages;
 
 namespace BRARIVIA.Okx.RestMessages
 {
