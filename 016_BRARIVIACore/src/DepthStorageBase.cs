@@ -5,16 +5,11 @@ using BRARIVIA.Core.Storage.Serialization;
 
 /// <summary>
 /// Entity storage kept by date in a data storage; the subclass sets how many entities are written
-/// in one batch. Built without a data storage, it keeps its data in memory.
+/// in one batch.
 /// </summary>
 internal abstract class DepthStorageBase<T> : SerializedStorage<T>, IEntityStorage<T>
 	where T : IEntity
 {
-	protected DepthStorageBase(Contract contract, IByteSerializer<T> serializer)
-		: this(contract, new InMemoryDataStorage(), serializer, new DataStorageKeyCreator(), typeof(T).Name)
-	{
-	}
-
 	protected DepthStorageBase(Contract contract, IDataStorage dataStorage, IByteSerializer<T> serializer, IDataStorageKeyCreator keyCreator, string storageName)
 		: base(contract, dataStorage, serializer, keyCreator, storageName)
 	{
