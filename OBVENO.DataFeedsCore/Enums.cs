@@ -93,6 +93,12 @@ namespace OBVENO.DataFeedsCore
     {
         Bid,
         Ask,
+        /// <summary>A trade, where a stream mixes trades with quotes.</summary>
+        Trade,
+        /// <summary>Not known yet.</summary>
+        Unknown,
+
+        Offer = Ask,
     }
 
     /// <summary>
