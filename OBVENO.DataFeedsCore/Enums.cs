@@ -64,6 +64,7 @@ namespace OBVENO.DataFeedsCore
         Limit,
         Stop,
         StopLimit,
+        TrailingStop,
         Unknown,
     }
 
@@ -73,7 +74,17 @@ namespace OBVENO.DataFeedsCore
         Active,
         Done,
         Failed,
+        /// <summary>Sent, not yet accepted.</summary>
         Pending,
+        /// <summary>A request to register the order, not yet handled.</summary>
+        New,
+        /// <summary>A request to change the order, not yet handled.</summary>
+        Modified,
+        /// <summary>A request to cancel the order, not yet handled.</summary>
+        Cancelled,
+
+        Initialized = Pending,
+        Canceled = Cancelled,
     }
 
     /// <summary>
@@ -179,6 +190,7 @@ namespace OBVENO.DataFeedsCore
         Fut = Future,
         FORTS = Future,
         CryptoDerivative = CryptoFutures,
+        Spot = Forex,
     }
 
     /// <summary>
