@@ -1181,6 +1181,12 @@ namespace OBVENO.DataFeedsCore
             RegisterSecurityResult?.Invoke(security, error);
         }
 
+        /// <summary>Tells the platform a security's values changed.</summary>
+        protected void RaiseSecurityChanged(Security security)
+        {
+            SecurityChanged?.Invoke(security);
+        }
+
         protected void RaiseNews(News news)
         {
             NewNews?.Invoke(news);

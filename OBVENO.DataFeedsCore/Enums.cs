@@ -92,9 +92,12 @@ namespace OBVENO.DataFeedsCore
     /// </summary>
     public enum TradeDirection
     {
+        /// <summary>Neither side is known to have taken the other's price.</summary>
         Between,
         Buy,
         Sell,
+
+        Unknown = Between,
     }
 
     /// <summary>
