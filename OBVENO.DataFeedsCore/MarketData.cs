@@ -68,7 +68,7 @@ namespace OBVENO.DataFeedsCore
 
     public class News
     {
-        public string Id { get; set; }
+        public long Id { get; set; }
 
         public DateTime Time { get; set; }
 
@@ -78,6 +78,18 @@ namespace OBVENO.DataFeedsCore
 
         public string Text { get; set; }
 
-        public string Type { get; set; }
+        public NewsType Type { get; set; }
+    }
+
+    /// <summary>
+    /// Kind of a news item: ordinary news or an alert.
+    /// </summary>
+    public enum NewsType
+    {
+        News,
+        Alert,
+
+        Important = News,
+        Secondary = Alert,
     }
 }
