@@ -9,45 +9,45 @@ namespace OBVENO.DataFeedsCore
     public static class Extensions
     {
         /// <summary>
-        /// The securities that match the filter: by id, by code (whole, or its start with
-        /// <paramref name="codeStartsWith"/>), by exchange and by type where the filter gives them.
+        /// The securities that match the filter: the filter's code found (without regard to case) in
+        /// the security's name (<paramref name="checkName"/>) or code (<paramref name="checkLocalName"/>),
+        /// its id equal to the security's ids (<paramref name="checkIsin"/>), and its exchange and
+        /// type where it gives them.
         /// </summary>
-        /// <param name="ignoreCase">Codes and exchanges compare without case.</param>
-        /// <param name="codeStartsWith">A code matches when it starts with the filter's code.</param>
-        /// <param name="checkType">The filter's type must match where it gives one.</param>
-        public static IEnumerable<Security> Filter(this IEnumerable<Security> securities, SecurityFilter filter, bool ignoreCase, bool codeStartsWith, bool checkType)
+        public static IEnumerable<Security> Filter(this IEnumerable<Security> securities, SecurityFilter filter, bool checkName, bool checkLocalName, bool checkIsin)
         {
             if (filter == null)
                 return securities;
 
-            var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+            const StringComparison comparison = StringComparison.OrdinalIgnoreCase;
 
             return securities.Where(security =>
             {
-                if (!string.IsNullOrEmpty(filter.Id) && !string.Equals(security.SecurityId, filter.Id, comparison) && !string.Equals(security.Id.ToString(CultureInfo.InvariantCulture), filter.Id, comparison))
-                    return false;
-
-                if (!string.IsNullOrEmpty(filter.Code))
+                if (!string.IsNullOrEmpty(filter.Code) && (checkName || checkLocalName))
                 {
-                    var code = security.Code ?? string.Empty;
-                    var match = codeStartsWith
-                        ? code.StartsWith(filter.Code, comparison)
-                        : string.Equals(code, filter.Code, comparison);
+                    var match = checkLocalName && (security.Code ?? string.Empty).Contains(filter.Code, comparison)
+                                || checkName && (security.Name ?? string.Empty).Contains(filter.Code, comparison);
 
                     if (!match)
                         return false;
                 }
 
+                if (!string.IsNullOrEmpty(filter.Id) && checkIsin
+                    && !string.Equals(security.SecurityId, filter.Id, comparison)
+                    && security.Id.ToString(CultureInfo.InvariantCulture) != filter.Id
+                    && security.IsinId.ToString(CultureInfo.InvariantCulture) != filter.Id)
+                    return false;
+
                 if (!string.IsNullOrEmpty(filter.Exchange) && !string.Equals(security.Exchange, filter.Exchange, comparison))
                     return false;
 
-                if (checkType && filter.Type.HasValue && security.Type != filter.Type.Value)
+                if (filter.Type.HasValue && security.Type != filter.Type.Value)
                     return false;
 
                 return true;
             });
         }
-    
+
         private static readonly Regex FuturesCode = new Regex("^(.+?)([FGHJKMNQUVXZ])(\\d{1,2})$", RegexOptions.Compiled);
 
         /// <summary>Stop and stop-limit orders.</summary>
