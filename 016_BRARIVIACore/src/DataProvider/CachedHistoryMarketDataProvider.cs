@@ -135,7 +135,7 @@ namespace BRARIVIA.Core.DataProvider
         {
             // Time candles with a period above 1440 bypass storage and are fetched in one piece.
             // All other candles are cached under a key built from the request.
-            if (request.CandleType == CandleType.Time && request.Period > 1440)
+            if (request.CandleType == CandleTypes.TimeFrame && request.Period > 1440)
             {
                 var requestInfo = new CandlesRequestState(request, (g, d) => this.RaiseNewCandles(g, d));
 
