@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace OBVENO.DataFeedsCore
+{
+    public static class Extensions
+    {
+        /// <summary>
+        /// The securities that match the filter: the filter's code found (without regard to case) in
+        /// the security's name (<paramref name="checkName"/>) or code (<paramref name="checkLocalName"/>),
+        /// its id equal to the security's ids (<paramref name="checkIsin"/>), and its exchange and
+        /// type where it gives them.
+        /// </summary>
+        public static IEnumerable<Security> Filter(this IEnumerable<Security> securities, SecurityFilter filter, bool checkName, bool checkLocalName, bool checkIsin)
+        {
+            if (filter == null)
+                return securities;
+
+            const StringComparison comparison = StringComparison.OrdinalIgnoreCase;
+
+            return securities.Where(security =>
+            {
+                if (!string.IsNullOrEmpty(filter.Code) && (checkName || checkLocalName))
+                {
+                    var match = checkLocalName && (security.Code ?? string.Empty).Contains(filter.Code, comparison)
+                                || checkName && (security.Name ?? string.Empty).Contains(filter.Code, comparison);
+
+                    if (!match)
+                        return false;
+                }
+
+                if (!string.IsNullOrEmpty(filter.Id) && checkIsin
+                    && !string.Equals(security.SecurityId, filter.Id, comparison)
+                    && security.Id.ToString(CultureInfo.InvariantCulture) != filter.Id
+                    && security.IsinId.ToString(CultureInfo.InvariantCulture) != filter.Id)
+                    return false;
+
+                if (!string.IsNullOrEmpty(filter.Exchange) && !string.Equals(security.Exchange, filter.Exchange, comparison))
+                    return false;
+
+                if (filter.Type.HasValue && security.Type != filter.Type.Value)
+                    return false;
+
+                return true;
+            });
+        }
+
+        private static readonly Regex FuturesCode = new Regex("^(.+?)([FGHJKMNQUVXZ])(\\d{1,2})$", RegexOptions.Compiled);
+
+        /// <summary>Stop and stop-limit orders.</summary>
+        public static bool IsStopOrder(this Order order)
+        {
+            return order.Type == OrderTypes.Stop || order.Type == OrderTypes.StopLimit;
+        }
+
+        /// <summary>The single kinds of market data the value combines.</summary>
+        public static IEnumerable<SubscriptionType> GetFlags(this SubscriptionType types)
+        {
+            // Each value once: the other names of a kind share its value.
+            foreach (var type in Enum.GetValues(typeof(SubscriptionType)).Cast<SubscriptionType>().Distinct())
+            {
+                var value = (int)type;
+
+                // Single bits only.
+                if (value == 0 || (value & (value - 1)) != 0)
+                    continue;
+
+                if ((types & type) == type)
+                    yield return type;
+            }
+        }
+
+        /// <summary>Whether the security trades on the FORTS derivatives market.</summary>
+        public static bool IsForts(this Security security)
+        {
+            return string.Equals(security?.Exchange, "FORTS", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Splits a futures code into its root, month letter and year digits ("ESZ4" gives "ES",
+        /// "Z", "4"); a code of another form gives the code and two nulls.
+        /// </summary>
+        public static (string root, string month, string year) ToSecurityCodeInfo(this string code)
+        {
+            var match = code == null ? null : FuturesCode.Match(code);
+            if (match == null || !match.Success)
+                return (code, null, null);
+
+            return (match.Groups[1].Value, match.Groups[2].Value, match.Groups[3].Value);
+        }
+
+        /// <summary>Number of digits after the decimal point of the value, trailing zeros aside.</summary>
+        public static int GetDecimalDigits(this decimal value)
+        {
+            var normalized = value / 1.000000000000000000000000000000000m;
+            return (decimal.GetBits(normalized)[3] >> 16) & 0xFF;
+        }
+
+        /// <summary>An amount in the security's quote currency.</summary>
+        public static Money ToQuoteMoney(this Security security, decimal value)
+        {
+            return new Money(security.QuoteCurrency, value, security.QuoteCurrencyPrecision?.GetDecimalDigits());
+        }
+
+        /// <summary>Format string showing a number with the given number of decimals.</summary>
+        public static string ToDisplayFormat(this int precision)
+        {
+            return precision <= 0 ? "0" : "0." + new string('0', precision);
+        }
+    }
+}
