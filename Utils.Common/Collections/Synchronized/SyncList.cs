@@ -62,6 +62,15 @@ namespace Utils.Common.Collections.Synchronized
 			}
 		}
 
+		public void Sort(IComparer<T> comparer)
+		{
+			lock (SyncRoot)
+			{
+				this.items.Sort(comparer);
+				this.cache = null;
+			}
+		}
+
 		public void Insert(int index, T item)
 		{
 			lock (SyncRoot)
