@@ -67,7 +67,7 @@ public sealed class TradesDirectionCorrector
 			throw new ArgumentNullException(nameof(trade));
 
 		// нужно корректировать только простые сделки
-		if (trade.Direction != TradeDirections.Unknown)
+		if (trade.Direction != TradeDirections.Between)
 			return;
 
 		var shift = _dict.GetOrAdd(trade.Contract);
