@@ -1,0 +1,255 @@
+// Stand-in for DevExpress.Xpf.Bars (DevExpress WPF menus and toolbars): bar items are content elements held by
+// toolbars, menus and sub-items; each keeps what is set on it and raises ItemClick when clicked.
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Markup;
+
+namespace DevExpress.Xpf.Bars
+{
+    public class ItemClickEventArgs : RoutedEventArgs
+    {
+        public ItemClickEventArgs(BarItem item, object link)
+            : base(BarItem.ItemClickEvent, item)
+        {
+            Item = item;
+            Link = link;
+        }
+
+        public BarItem Item { get; }
+
+        public object Link { get; }
+    }
+
+    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
+
+    public abstract class BarItem : FrameworkContentElement, ICommandSource
+    {
+        public static readonly RoutedEvent ItemClickEvent = EventManager.RegisterRoutedEvent(
+            "ItemClick", RoutingStrategy.Bubble, typeof(ItemClickEventHandler), typeof(BarItem));
+
+        public static readonly DependencyProperty ContentProperty = DependencyProperty.Register(
+            nameof(Content), typeof(object), typeof(BarItem), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty GlyphProperty = DependencyProperty.Register(
+            nameof(Glyph), typeof(System.Windows.Media.ImageSource), typeof(BarItem), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(
+            nameof(Command), typeof(ICommand), typeof(BarItem), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register(
+            nameof(CommandParameter), typeof(object), typeof(BarItem), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register(
+            nameof(IsVisible), typeof(bool), typeof(BarItem), new PropertyMetadata(true));
+
+        public static readonly DependencyProperty HintProperty = DependencyProperty.Register(
+            nameof(Hint), typeof(object), typeof(BarItem), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty SuperTipProperty = DependencyProperty.Register(
+            nameof(SuperTip), typeof(DevExpress.Xpf.Core.SuperTip), typeof(BarItem), new PropertyMetadata(null));
+
+        public event ItemClickEventHandler ItemClick
+        {
+            add => AddHandler(ItemClickEvent, value);
+            remove => RemoveHandler(ItemClickEvent, value);
+        }
+
+        public object Content
+        {
+            get => GetValue(ContentProperty);
+            set => SetValue(ContentProperty, value);
+        }
+
+        public System.Windows.Media.ImageSource Glyph
+        {
+            get => (System.Windows.Media.ImageSource)GetValue(GlyphProperty);
+            set => SetValue(GlyphProperty, value);
+        }
+
+        public ICommand Command
+        {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public object CommandParameter
+        {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
+        IInputElement ICommandSource.CommandTarget => null;
+
+        public bool IsVisible
+        {
+            get => (bool)GetValue(IsVisibleProperty);
+            set => SetValue(IsVisibleProperty, value);
+        }
+
+        public object Hint
+        {
+            get => GetValue(HintProperty);
+            set => SetValue(HintProperty, value);
+        }
+
+        public DevExpress.Xpf.Core.SuperTip SuperTip
+        {
+            get => (DevExpress.Xpf.Core.SuperTip)GetValue(SuperTipProperty);
+            set => SetValue(SuperTipProperty, value);
+        }
+
+        public void PerformClick()
+        {
+            RaiseEvent(new ItemClickEventArgs(this, null));
+            if (Command != null && Command.CanExecute(CommandParameter))
+                Command.Execute(CommandParameter);
+        }
+    }
+
+    public class BarButtonItem : BarItem
+    {
+    }
+
+    public class BarCheckItem : BarButtonItem
+    {
+        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register(
+            nameof(IsChecked), typeof(bool?), typeof(BarCheckItem), new PropertyMetadata(false));
+
+        public bool? IsChecked
+        {
+            get => (bool?)GetValue(IsCheckedProperty);
+            set => SetValue(IsCheckedProperty, value);
+        }
+    }
+
+    public class BarStaticItem : BarItem
+    {
+    }
+
+    public class BarItemSeparator : BarItem
+    {
+    }
+
+    [ContentProperty(nameof(Items))]
+    public class BarSubItem : BarItem
+    {
+        public ObservableCollection<object> Items { get; } = new ObservableCollection<object>();
+
+        public static readonly DependencyProperty ItemLinksSourceProperty = DependencyProperty.Register(
+            nameof(ItemLinksSource), typeof(System.Collections.IEnumerable), typeof(BarSubItem), new PropertyMetadata(null));
+
+        public System.Collections.IEnumerable ItemLinksSource
+        {
+            get => (System.Collections.IEnumerable)GetValue(ItemLinksSourceProperty);
+            set => SetValue(ItemLinksSourceProperty, value);
+        }
+    }
+
+    public class BarSplitButtonItem : BarButtonItem
+    {
+        public static readonly DependencyProperty PopupControlProperty = DependencyProperty.Register(
+            nameof(PopupControl), typeof(IPopupControl), typeof(BarSplitButtonItem), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty ActAsDropDownProperty = DependencyProperty.Register(
+            nameof(ActAsDropDown), typeof(bool), typeof(BarSplitButtonItem), new PropertyMetadata(false));
+
+        public IPopupControl PopupControl
+        {
+            get => (IPopupControl)GetValue(PopupControlProperty);
+            set => SetValue(PopupControlProperty, value);
+        }
+
+        public bool ActAsDropDown
+        {
+            get => (bool)GetValue(ActAsDropDownProperty);
+            set => SetValue(ActAsDropDownProperty, value);
+        }
+    }
+
+    public interface IPopupControl
+    {
+        void ShowPopup(UIElement control);
+        void ClosePopup();
+        bool IsPopupOpen { get; }
+    }
+
+    public class PopupControlContainer : ContentControl, IPopupControl
+    {
+        public event CancelEventHandler Opening;
+        public event EventHandler Opened;
+        public event EventHandler Closed;
+
+        public bool IsPopupOpen { get; private set; }
+
+        public void ShowPopup(UIElement control)
+        {
+            var args = new CancelEventArgs();
+            Opening?.Invoke(this, args);
+            if (args.Cancel)
+                return;
+            IsPopupOpen = true;
+            Opened?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void ClosePopup()
+        {
+            if (!IsPopupOpen)
+                return;
+            IsPopupOpen = false;
+            Closed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    [ContentProperty(nameof(Items))]
+    public class PopupMenu : ContextMenu, IPopupControl
+    {
+        public bool IsPopupOpen => IsOpen;
+
+        public void ShowPopup(UIElement control)
+        {
+            PlacementTarget = control;
+            IsOpen = true;
+        }
+
+        public void ClosePopup()
+        {
+            IsOpen = false;
+        }
+    }
+
+    [ContentProperty(nameof(Items))]
+    public class ToolBarControl : ItemsControl
+    {
+        public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register(
+            nameof(Caption), typeof(string), typeof(ToolBarControl), new PropertyMetadata(null));
+
+        public string Caption
+        {
+            get => (string)GetValue(CaptionProperty);
+            set => SetValue(CaptionProperty, value);
+        }
+    }
+
+    public class MainMenuControl : ToolBarControl
+    {
+    }
+
+    public class StatusBarControl : ToolBarControl
+    {
+    }
+
+    public static class BarManager
+    {
+        public static readonly DependencyProperty DXContextMenuProperty = DependencyProperty.RegisterAttached(
+            "DXContextMenu", typeof(IPopupControl), typeof(BarManager), new PropertyMetadata(null));
+
+        public static IPopupControl GetDXContextMenu(DependencyObject d) => (IPopupControl)d.GetValue(DXContextMenuProperty);
+
+        public static void SetDXContextMenu(DependencyObject d, IPopupControl value) => d.SetValue(DXContextMenuProperty, value);
+    }
+}

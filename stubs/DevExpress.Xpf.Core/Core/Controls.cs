@@ -1,0 +1,104 @@
+// Stand-in for DevExpress.Xpf.Core controls (DevExpress WPF): each derives from the nearest WPF class and keeps what is set on it.
+using System;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace DevExpress.Xpf.Core
+{
+    public class BackgroundPanel : ContentControl
+    {
+    }
+
+    public class LoadingDecorator : Decorator
+    {
+        public static readonly DependencyProperty IsSplashScreenShownProperty = DependencyProperty.Register(
+            nameof(IsSplashScreenShown), typeof(bool?), typeof(LoadingDecorator), new PropertyMetadata(null));
+
+        public bool? IsSplashScreenShown
+        {
+            get => (bool?)GetValue(IsSplashScreenShownProperty);
+            set => SetValue(IsSplashScreenShownProperty, value);
+        }
+    }
+
+    public class SplitButton : Button
+    {
+    }
+
+    public class TabControlSelectionChangedEventArgs : RoutedEventArgs
+    {
+        public TabControlSelectionChangedEventArgs(RoutedEvent routedEvent, int oldSelectedIndex, int newSelectedIndex, object oldSelectedItem, object newSelectedItem)
+            : base(routedEvent)
+        {
+            OldSelectedIndex = oldSelectedIndex;
+            NewSelectedIndex = newSelectedIndex;
+            OldSelectedItem = oldSelectedItem;
+            NewSelectedItem = newSelectedItem;
+        }
+
+        public int OldSelectedIndex { get; }
+
+        public int NewSelectedIndex { get; }
+
+        public object OldSelectedItem { get; }
+
+        public object NewSelectedItem { get; }
+    }
+
+    public delegate void TabControlSelectionChangedEventHandler(object sender, TabControlSelectionChangedEventArgs e);
+
+    public class DXTabItem : TabItem
+    {
+    }
+
+    public class DXTabControl : TabControl
+    {
+        public static readonly DependencyProperty ItemHeaderTemplateProperty = DependencyProperty.Register(
+            nameof(ItemHeaderTemplate), typeof(DataTemplate), typeof(DXTabControl), new PropertyMetadata(null));
+
+        public static readonly RoutedEvent TabSelectionChangedEvent = EventManager.RegisterRoutedEvent(
+            "SelectionChanged", RoutingStrategy.Direct, typeof(TabControlSelectionChangedEventHandler), typeof(DXTabControl));
+
+        public DataTemplate ItemHeaderTemplate
+        {
+            get => (DataTemplate)GetValue(ItemHeaderTemplateProperty);
+            set => SetValue(ItemHeaderTemplateProperty, value);
+        }
+
+        public new event TabControlSelectionChangedEventHandler SelectionChanged
+        {
+            add => AddHandler(TabSelectionChangedEvent, value);
+            remove => RemoveHandler(TabSelectionChangedEvent, value);
+        }
+
+        protected override DependencyObject GetContainerForItemOverride() => new DXTabItem();
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            object oldItem = e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null;
+            object newItem = e.AddedItems.Count > 0 ? e.AddedItems[0] : null;
+            RaiseEvent(new TabControlSelectionChangedEventArgs(TabSelectionChangedEvent, Items.IndexOf(oldItem), SelectedIndex, oldItem, newItem));
+        }
+    }
+
+    [ContentProperty(nameof(Items))]
+    public class SuperTip : ItemsControl
+    {
+    }
+
+    public class SuperTipHeaderItem : ContentControl
+    {
+    }
+
+    public class ThemedWindow : Window
+    {
+    }
+
+    public class DXWindow : Window
+    {
+    }
+
+}

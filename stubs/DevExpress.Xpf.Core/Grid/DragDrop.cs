@@ -1,0 +1,40 @@
+// Stand-in for DevExpress.Xpf.Grid drag-and-drop managers (DevExpress WPF data grid): behaviors that raise StartDrag
+// and Dropped for rows dragged in the grid they are attached to.
+using System.Collections;
+using System.Windows;
+using DevExpress.Mvvm.UI.Interactivity;
+
+namespace DevExpress.Xpf.Grid
+{
+    public class GridStartDragEventArgs : RoutedEventArgs
+    {
+        public IList DraggedRows { get; set; }
+
+        public bool CanDrag { get; set; } = true;
+    }
+
+    public delegate void GridStartDragEventHandler(object sender, GridStartDragEventArgs e);
+
+    public class GridDroppedEventArgs : RoutedEventArgs
+    {
+        public IList DraggedRows { get; set; }
+
+        public object TargetRow { get; set; }
+    }
+
+    public delegate void GridDroppedEventHandler(object sender, GridDroppedEventArgs e);
+
+    public class GridDragDropManager : Behavior<FrameworkElement>
+    {
+        public event GridStartDragEventHandler StartDrag;
+        public event GridDroppedEventHandler Dropped;
+
+        protected void OnStartDrag(GridStartDragEventArgs e) => StartDrag?.Invoke(this, e);
+
+        protected void OnDropped(GridDroppedEventArgs e) => Dropped?.Invoke(this, e);
+    }
+
+    public class TreeListDragDropManager : Behavior<FrameworkElement>
+    {
+    }
+}
