@@ -1,9 +1,12 @@
-// Stand-in for DevExpress.Xpf.PropertyGrid (DevExpress WPF property grid): the grid and the brush editor derive from
-// the nearest WPF classes and keep what is set on them.
+// Stand-in for DevExpress.Xpf.PropertyGrid (DevExpress WPF property grid): the grid, its rows, cell editors, property
+// definitions and the brush editor derive from the nearest WPF classes and keep what is set on them.
+using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using DevExpress.Xpf.Editors;
+using DevExpress.Xpf.Editors.Settings;
 
 namespace DevExpress.Xpf.PropertyGrid
 {
@@ -16,6 +19,103 @@ namespace DevExpress.Xpf.PropertyGrid
         {
             get => GetValue(SelectedObjectProperty);
             set => SetValue(SelectedObjectProperty, value);
+        }
+
+        public SearchControl SearchControl => GetTemplateChild("PART_SearchControl") as SearchControl;
+
+        public object GetRowValueByRowPath(string path)
+        {
+            object value = SelectedObject;
+            if (string.IsNullOrEmpty(path))
+                return value;
+            foreach (string name in path.Split('.'))
+            {
+                if (value == null)
+                    return null;
+                value = TypeDescriptor.GetProperties(value)[name]?.GetValue(value);
+            }
+            return value;
+        }
+    }
+
+    public class RowData : DependencyObject
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
+            nameof(Value), typeof(object), typeof(RowData), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty IsExpandedProperty = DependencyProperty.Register(
+            nameof(IsExpanded), typeof(bool), typeof(RowData), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
+            nameof(IsReadOnly), typeof(bool), typeof(RowData), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty EditSettingsProperty = DependencyProperty.Register(
+            nameof(EditSettings), typeof(BaseEditSettings), typeof(RowData), new PropertyMetadata(null));
+
+        public string FullPath { get; set; }
+
+        public RowData Parent { get; set; }
+
+        public int Level => Parent == null ? 0 : Parent.Level + 1;
+
+        public bool IsCategory { get; set; }
+
+        public bool IsCollectionRow { get; set; }
+
+        public bool IsModifiableCollectionItem { get; set; }
+
+        public bool CanExpand { get; set; }
+
+        public object Value
+        {
+            get => GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
+
+        public bool IsExpanded
+        {
+            get => (bool)GetValue(IsExpandedProperty);
+            set => SetValue(IsExpandedProperty, value);
+        }
+
+        public bool IsReadOnly
+        {
+            get => (bool)GetValue(IsReadOnlyProperty);
+            set => SetValue(IsReadOnlyProperty, value);
+        }
+
+        public BaseEditSettings EditSettings
+        {
+            get => (BaseEditSettings)GetValue(EditSettingsProperty);
+            set => SetValue(EditSettingsProperty, value);
+        }
+    }
+
+    public class CellEditor : ContentControl
+    {
+        public static readonly DependencyProperty ValidationErrorProperty = DependencyProperty.Register(
+            nameof(ValidationError), typeof(Editors.Validation.BaseValidationError), typeof(CellEditor), new PropertyMetadata(null));
+
+        public Editors.Validation.BaseValidationError ValidationError
+        {
+            get => (Editors.Validation.BaseValidationError)GetValue(ValidationErrorProperty);
+            set => SetValue(ValidationErrorProperty, value);
+        }
+    }
+
+    public class PropertyDefinitionBase : FrameworkContentElement
+    {
+    }
+
+    public class PropertyDefinition : PropertyDefinitionBase
+    {
+        public static readonly DependencyProperty PathProperty = DependencyProperty.Register(
+            nameof(Path), typeof(string), typeof(PropertyDefinition), new PropertyMetadata(null));
+
+        public string Path
+        {
+            get => (string)GetValue(PathProperty);
+            set => SetValue(PathProperty, value);
         }
     }
 

@@ -174,3 +174,29 @@ namespace DevExpress.Mvvm.UI
         public static MessageResult ToMessageResult(MessageBoxResult result) => MessageBoxServiceExtensions.ToMessageResult(result);
     }
 }
+
+namespace DevExpress.Mvvm.UI
+{
+    using System.Collections.Generic;
+    using System.Windows.Media;
+
+    public static class LayoutTreeHelper
+    {
+        public static IEnumerable<DependencyObject> GetVisualParents(DependencyObject child, DependencyObject stopNode = null)
+        {
+            DependencyObject current = child == null ? null : Parent(child);
+            while (current != null && !ReferenceEquals(current, stopNode))
+            {
+                yield return current;
+                current = Parent(current);
+            }
+        }
+
+        private static DependencyObject Parent(DependencyObject d)
+        {
+            if (d is Visual || d is System.Windows.Media.Media3D.Visual3D)
+                return VisualTreeHelper.GetParent(d) ?? LogicalTreeHelper.GetParent(d);
+            return LogicalTreeHelper.GetParent(d);
+        }
+    }
+}

@@ -27,7 +27,7 @@ namespace DevExpress.Xpf.Bars
 
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
 
-    public abstract class BarItem : FrameworkContentElement, ICommandSource
+    public abstract class BarItem : FrameworkContentElement, ICommandSource, IBarItem
     {
         public static readonly RoutedEvent ItemClickEvent = EventManager.RegisterRoutedEvent(
             "ItemClick", RoutingStrategy.Bubble, typeof(ItemClickEventHandler), typeof(BarItem));
@@ -173,9 +173,28 @@ namespace DevExpress.Xpf.Bars
 
     public interface IPopupControl
     {
+        event EventHandler Closed;
+        UIElement PlacementTarget { get; set; }
+        bool IsPopupOpen { get; }
         void ShowPopup(UIElement control);
         void ClosePopup();
-        bool IsPopupOpen { get; }
+    }
+
+    public interface IBarItem
+    {
+    }
+
+    public class BarItemLink : FrameworkContentElement, IBarItem
+    {
+        public BarItem Item { get; set; }
+    }
+
+    public static class NavigationTree
+    {
+        public static IDisposable DisableMouseEventsProcessing()
+        {
+            return null;
+        }
     }
 
     public class PopupControlContainer : ContentControl, IPopupControl
@@ -186,8 +205,11 @@ namespace DevExpress.Xpf.Bars
 
         public bool IsPopupOpen { get; private set; }
 
+        public UIElement PlacementTarget { get; set; }
+
         public void ShowPopup(UIElement control)
         {
+            PlacementTarget = control;
             var args = new CancelEventArgs();
             Opening?.Invoke(this, args);
             if (args.Cancel)
@@ -208,6 +230,19 @@ namespace DevExpress.Xpf.Bars
     [ContentProperty(nameof(Items))]
     public class PopupMenu : ContextMenu, IPopupControl
     {
+        private EventHandler closed;
+
+        public PopupMenu()
+        {
+            base.Closed += (s, e) => closed?.Invoke(this, EventArgs.Empty);
+        }
+
+        event EventHandler IPopupControl.Closed
+        {
+            add => closed += value;
+            remove => closed -= value;
+        }
+
         public bool IsPopupOpen => IsOpen;
 
         public void ShowPopup(UIElement control)

@@ -53,6 +53,21 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty DisplayFormatStringProperty = DependencyProperty.Register(
             nameof(DisplayFormatString), typeof(string), typeof(BaseEdit), new PropertyMetadata(null));
 
+        public static readonly DependencyProperty ValidationErrorProperty = DependencyProperty.Register(
+            nameof(ValidationError), typeof(Validation.BaseValidationError), typeof(BaseEdit), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty NullTextProperty = DependencyProperty.Register(
+            nameof(NullText), typeof(string), typeof(BaseEdit), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty EditValuePostDelayProperty = DependencyProperty.Register(
+            nameof(EditValuePostDelay), typeof(int), typeof(BaseEdit), new PropertyMetadata(0));
+
+        public static readonly DependencyProperty EditValuePostModeProperty = DependencyProperty.Register(
+            nameof(EditValuePostMode), typeof(PostMode), typeof(BaseEdit), new PropertyMetadata(PostMode.Immediate));
+
+        public static readonly DependencyProperty EditModeProperty = DependencyProperty.Register(
+            nameof(EditMode), typeof(EditMode), typeof(BaseEdit), new PropertyMetadata(EditMode.Standalone));
+
         public static readonly RoutedEvent EditValueChangedEvent = EventManager.RegisterRoutedEvent(
             nameof(EditValueChanged), RoutingStrategy.Direct, typeof(EditValueChangedEventHandler), typeof(BaseEdit));
 
@@ -81,6 +96,36 @@ namespace DevExpress.Xpf.Editors
         {
             get => (bool)GetValue(IsReadOnlyProperty);
             set => SetValue(IsReadOnlyProperty, value);
+        }
+
+        public Validation.BaseValidationError ValidationError
+        {
+            get => (Validation.BaseValidationError)GetValue(ValidationErrorProperty);
+            internal set => SetValue(ValidationErrorProperty, value);
+        }
+
+        public string NullText
+        {
+            get => (string)GetValue(NullTextProperty);
+            set => SetValue(NullTextProperty, value);
+        }
+
+        public int EditValuePostDelay
+        {
+            get => (int)GetValue(EditValuePostDelayProperty);
+            set => SetValue(EditValuePostDelayProperty, value);
+        }
+
+        public PostMode EditValuePostMode
+        {
+            get => (PostMode)GetValue(EditValuePostModeProperty);
+            set => SetValue(EditValuePostModeProperty, value);
+        }
+
+        public EditMode EditMode
+        {
+            get => (EditMode)GetValue(EditModeProperty);
+            set => SetValue(EditModeProperty, value);
         }
 
         public bool ShowBorder
@@ -115,8 +160,53 @@ namespace DevExpress.Xpf.Editors
         }
     }
 
+    public enum EditMode
+    {
+        Standalone,
+        InplaceInactive,
+        InplaceActive,
+    }
+
+    public enum MaskType
+    {
+        None,
+        DateTime,
+        DateTimeAdvancingCaret,
+        Numeric,
+        RegEx,
+        Regular,
+        Simple,
+    }
+
     public class TextEditBase : BaseEdit
     {
+        public static readonly DependencyProperty MaxLengthProperty = DependencyProperty.Register(
+            nameof(MaxLength), typeof(int), typeof(TextEditBase), new PropertyMetadata(0));
+
+        public static readonly DependencyProperty SelectAllOnGotFocusProperty = DependencyProperty.Register(
+            nameof(SelectAllOnGotFocus), typeof(bool), typeof(TextEditBase), new PropertyMetadata(true));
+
+        public static readonly DependencyProperty SelectAllOnMouseUpProperty = DependencyProperty.Register(
+            nameof(SelectAllOnMouseUp), typeof(bool), typeof(TextEditBase), new PropertyMetadata(false));
+
+        public int MaxLength
+        {
+            get => (int)GetValue(MaxLengthProperty);
+            set => SetValue(MaxLengthProperty, value);
+        }
+
+        public bool SelectAllOnGotFocus
+        {
+            get => (bool)GetValue(SelectAllOnGotFocusProperty);
+            set => SetValue(SelectAllOnGotFocusProperty, value);
+        }
+
+        public bool SelectAllOnMouseUp
+        {
+            get => (bool)GetValue(SelectAllOnMouseUpProperty);
+            set => SetValue(SelectAllOnMouseUpProperty, value);
+        }
+
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
             nameof(Text), typeof(string), typeof(TextEditBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
@@ -129,6 +219,32 @@ namespace DevExpress.Xpf.Editors
 
     public class TextEdit : TextEditBase
     {
+        public static readonly DependencyProperty MaskProperty = DependencyProperty.Register(
+            nameof(Mask), typeof(string), typeof(TextEdit), new PropertyMetadata(string.Empty));
+
+        public static readonly DependencyProperty MaskTypeProperty = DependencyProperty.Register(
+            nameof(MaskType), typeof(MaskType), typeof(TextEdit), new PropertyMetadata(MaskType.None));
+
+        public static readonly DependencyProperty MaskUseAsDisplayFormatProperty = DependencyProperty.Register(
+            nameof(MaskUseAsDisplayFormat), typeof(bool), typeof(TextEdit), new PropertyMetadata(false));
+
+        public string Mask
+        {
+            get => (string)GetValue(MaskProperty);
+            set => SetValue(MaskProperty, value);
+        }
+
+        public MaskType MaskType
+        {
+            get => (MaskType)GetValue(MaskTypeProperty);
+            set => SetValue(MaskTypeProperty, value);
+        }
+
+        public bool MaskUseAsDisplayFormat
+        {
+            get => (bool)GetValue(MaskUseAsDisplayFormatProperty);
+            set => SetValue(MaskUseAsDisplayFormatProperty, value);
+        }
     }
 
     public class ButtonEdit : TextEdit
@@ -148,19 +264,60 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty IsPopupOpenProperty = DependencyProperty.Register(
             nameof(IsPopupOpen), typeof(bool), typeof(PopupBaseEdit), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
+        public event OpenPopupEventHandler PopupOpening;
+
         public bool IsPopupOpen
         {
             get => (bool)GetValue(IsPopupOpenProperty);
             set => SetValue(IsPopupOpenProperty, value);
         }
 
-        public void ShowPopup() => IsPopupOpen = true;
+        public void ShowPopup()
+        {
+            var args = new OpenPopupEventArgs();
+            PopupOpening?.Invoke(this, args);
+            if (!args.Cancel)
+                IsPopupOpen = true;
+        }
 
         public void ClosePopup() => IsPopupOpen = false;
     }
 
+    public class OpenPopupEventArgs : System.ComponentModel.CancelEventArgs
+    {
+    }
+
+    public delegate void OpenPopupEventHandler(object sender, OpenPopupEventArgs e);
+
     public class LookUpEditBase : PopupBaseEdit
     {
+        public static readonly DependencyProperty IsTextEditableProperty = DependencyProperty.Register(
+            nameof(IsTextEditable), typeof(bool?), typeof(LookUpEditBase), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty AutoCompleteProperty = DependencyProperty.Register(
+            nameof(AutoComplete), typeof(bool), typeof(LookUpEditBase), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty ImmediatePopupProperty = DependencyProperty.Register(
+            nameof(ImmediatePopup), typeof(bool), typeof(LookUpEditBase), new PropertyMetadata(false));
+
+        public bool? IsTextEditable
+        {
+            get => (bool?)GetValue(IsTextEditableProperty);
+            set => SetValue(IsTextEditableProperty, value);
+        }
+
+        public bool AutoComplete
+        {
+            get => (bool)GetValue(AutoCompleteProperty);
+            set => SetValue(AutoCompleteProperty, value);
+        }
+
+        public bool ImmediatePopup
+        {
+            get => (bool)GetValue(ImmediatePopupProperty);
+            set => SetValue(ImmediatePopupProperty, value);
+        }
+
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             nameof(ItemsSource), typeof(object), typeof(LookUpEditBase), new PropertyMetadata(null));
 
@@ -457,7 +614,37 @@ namespace DevExpress.Xpf.Editors.Settings
     {
     }
 
-    public class ComboBoxEditSettings : TextEditSettings
+    public class LookUpEditSettingsBase : TextEditSettings
+    {
+        public static readonly DependencyProperty DisplayMemberProperty = DependencyProperty.Register(
+            nameof(DisplayMember), typeof(string), typeof(LookUpEditSettingsBase), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty ValueMemberProperty = DependencyProperty.Register(
+            nameof(ValueMember), typeof(string), typeof(LookUpEditSettingsBase), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty IsTextEditableProperty = DependencyProperty.Register(
+            nameof(IsTextEditable), typeof(bool?), typeof(LookUpEditSettingsBase), new PropertyMetadata(null));
+
+        public string DisplayMember
+        {
+            get => (string)GetValue(DisplayMemberProperty);
+            set => SetValue(DisplayMemberProperty, value);
+        }
+
+        public string ValueMember
+        {
+            get => (string)GetValue(ValueMemberProperty);
+            set => SetValue(ValueMemberProperty, value);
+        }
+
+        public bool? IsTextEditable
+        {
+            get => (bool?)GetValue(IsTextEditableProperty);
+            set => SetValue(IsTextEditableProperty, value);
+        }
+    }
+
+    public class ComboBoxEditSettings : LookUpEditSettingsBase
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             nameof(ItemsSource), typeof(object), typeof(ComboBoxEditSettings), new PropertyMetadata(null));

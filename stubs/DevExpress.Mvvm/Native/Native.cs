@@ -1,0 +1,59 @@
+// Stand-in for DevExpress.Mvvm.Native helpers (DevExpress MVVM framework): string serialization through a stream,
+// a few LINQ extensions and an observable collection built from a sequence.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Text;
+
+namespace DevExpress.Mvvm.Native
+{
+    public static class SerializationHelper
+    {
+        public static string SerializeToString(Action<Stream> serializeMethod)
+        {
+            using var stream = new MemoryStream();
+            serializeMethod(stream);
+            return Encoding.UTF8.GetString(stream.ToArray());
+        }
+
+        public static void DeserializeFromString(string state, Action<Stream> deserializeMethod)
+        {
+            using var stream = new MemoryStream(Encoding.UTF8.GetBytes(state ?? string.Empty));
+            deserializeMethod(stream);
+        }
+    }
+
+    public static class LinqExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (T item in source)
+                action(item);
+        }
+
+        public static int IndexOf<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+        {
+            int index = 0;
+            foreach (T item in source)
+            {
+                if (predicate(item))
+                    return index;
+                index++;
+            }
+            return -1;
+        }
+    }
+
+    public class DXObservableCollection<T> : ObservableCollection<T>
+    {
+        public DXObservableCollection()
+        {
+        }
+
+        public DXObservableCollection(IEnumerable<T> collection)
+            : base(collection)
+        {
+        }
+    }
+}

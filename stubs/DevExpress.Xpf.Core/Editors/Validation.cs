@@ -1,0 +1,27 @@
+// Stand-in for DevExpress.Xpf.Editors.Validation and Editors.Helpers (DevExpress WPF editors): a validation error and
+// the helper that sets it on an editor.
+namespace DevExpress.Xpf.Editors.Validation
+{
+    public class BaseValidationError
+    {
+        public BaseValidationError(object errorContent)
+        {
+            ErrorContent = errorContent;
+        }
+
+        public object ErrorContent { get; }
+    }
+}
+
+namespace DevExpress.Xpf.Editors.Helpers
+{
+    using DevExpress.Xpf.Editors.Validation;
+
+    public static class BaseEditHelper
+    {
+        public static void SetValidationError(BaseEdit edit, BaseValidationError error)
+        {
+            edit.ValidationError = error;
+        }
+    }
+}
