@@ -26,6 +26,16 @@ namespace DevExpress.Mvvm
         private object parameter;
         private IServiceContainer serviceContainer;
 
+        protected ViewModelBase()
+        {
+            if (!IsInDesignMode)
+                OnInitializeInRuntime();
+        }
+
+        protected virtual void OnInitializeInRuntime()
+        {
+        }
+
         public static bool IsInDesignMode
         {
             get

@@ -200,3 +200,10 @@ namespace DevExpress.Mvvm.UI
         }
     }
 }
+
+namespace DevExpress.Mvvm.UI
+{
+    public class CurrentWindowSerializationBehavior : ServiceBase
+    {
+    }
+}

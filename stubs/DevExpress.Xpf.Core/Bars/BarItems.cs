@@ -103,6 +103,8 @@ namespace DevExpress.Xpf.Bars
             set => SetValue(SuperTipProperty, value);
         }
 
+        public BarItemLink CreateLink() => new BarItemLink { Item = this };
+
         public void PerformClick()
         {
             RaiseEvent(new ItemClickEventArgs(this, null));
@@ -184,9 +186,45 @@ namespace DevExpress.Xpf.Bars
     {
     }
 
-    public class BarItemLink : FrameworkContentElement, IBarItem
+    public abstract class BarItemLinkBase : FrameworkContentElement, IBarItem
+    {
+    }
+
+    public class BarItemLink : BarItemLinkBase
     {
         public BarItem Item { get; set; }
+    }
+
+    public class BarItemLinkCollection : ObservableCollection<BarItemLinkBase>
+    {
+        private int updateCount;
+
+        public bool IsUpdating => updateCount > 0;
+
+        public void BeginUpdate() => updateCount++;
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0)
+                updateCount--;
+        }
+
+        public void AddRange(System.Collections.Generic.IEnumerable<BarItemLinkBase> links)
+        {
+            foreach (BarItemLinkBase link in links)
+                Add(link);
+        }
+    }
+
+    [ContentProperty(nameof(ItemLinks))]
+    public class Bar : FrameworkContentElement
+    {
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+    }
+
+    public class LinkListItem : BarItem
+    {
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
     }
 
     public static class NavigationTree

@@ -89,7 +89,11 @@ namespace DevExpress.Xpf.Core
     {
     }
 
-    public class SuperTipHeaderItem : ContentControl
+    public class SuperTipItem : ContentControl
+    {
+    }
+
+    public class SuperTipHeaderItem : SuperTipItem
     {
     }
 

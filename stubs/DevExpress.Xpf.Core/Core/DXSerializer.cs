@@ -43,14 +43,27 @@ namespace DevExpress.Xpf.Core.Serialization
 
     public delegate void BeforeLoadLayoutEventHandler(object sender, BeforeLoadLayoutEventArgs e);
 
-    public class StartDeserializingEventArgs : RoutedEventArgs
+    public class LayoutAllowEventArgs : EventArgs
     {
-        public StartDeserializingEventArgs(RoutedEvent routedEvent)
-            : base(routedEvent)
+        public LayoutAllowEventArgs(string previousVersion)
         {
+            PreviousVersion = previousVersion;
         }
 
+        public string PreviousVersion { get; }
+
         public bool Allow { get; set; } = true;
+    }
+
+    public class StartDeserializingEventArgs : RoutedEventArgs
+    {
+        public StartDeserializingEventArgs(RoutedEvent routedEvent, LayoutAllowEventArgs args)
+            : base(routedEvent)
+        {
+            Args = args;
+        }
+
+        public LayoutAllowEventArgs Args { get; }
     }
 
     public delegate void StartDeserializingEventHandler(object sender, StartDeserializingEventArgs e);
@@ -209,9 +222,9 @@ namespace DevExpress.Xpf.Core
             Raise(d, before);
             if (!before.Allow)
                 return;
-            var start = new StartDeserializingEventArgs(StartDeserializingEvent);
+            var start = new StartDeserializingEventArgs(StartDeserializingEvent, new LayoutAllowEventArgs((string)root.Attribute("version")));
             Raise(d, start);
-            if (!start.Allow)
+            if (!start.Args.Allow)
                 return;
             PropertyInfo[] properties = SerializableProperties(d);
             foreach (XElement element in root.Elements("property"))

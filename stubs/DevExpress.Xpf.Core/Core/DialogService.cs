@@ -30,6 +30,15 @@ namespace DevExpress.Xpf.Core
 
         private DialogButtonsControl footer;
 
+        public DXDialogWindow()
+        {
+        }
+
+        public DXDialogWindow(string title)
+        {
+            Title = title;
+        }
+
         public IEnumerable<UICommand> CommandsSource
         {
             get => (IEnumerable<UICommand>)GetValue(CommandsSourceProperty);
@@ -81,6 +90,18 @@ namespace DevExpress.Xpf.Core
             ShowDialog();
             return DialogResultCommand ?? CommandsSource?.FirstOrDefault(c => c.IsCancel);
         }
+    }
+
+    public class DXDialogWindowMessageBoxButtonLocalizer : IMessageBoxButtonLocalizer
+    {
+        public string Localize(MessageBoxResult button) => button switch
+        {
+            MessageBoxResult.OK => "OK",
+            MessageBoxResult.Cancel => "Cancel",
+            MessageBoxResult.Yes => "Yes",
+            MessageBoxResult.No => "No",
+            _ => button.ToString(),
+        };
     }
 
     public class DialogService : ViewServiceBase, IDialogService

@@ -73,7 +73,7 @@ namespace DevExpress.Xpf.Docking
             nameof(ParentName), typeof(string), typeof(BaseLayoutItem), new PropertyMetadata(null));
 
         public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register(
-            nameof(IsActive), typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(false));
+            nameof(IsActive), typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(false, (d, e) => ((BaseLayoutItem)d).OnIsActiveChanged((bool)e.NewValue)));
 
         public static readonly DependencyProperty IsCloseButtonVisibleProperty = DependencyProperty.Register(
             "IsCloseButtonVisible", typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(true));
@@ -149,9 +149,68 @@ namespace DevExpress.Xpf.Docking
             set => SetValue(ClosingBehaviorProperty, value);
         }
 
-        public new LayoutGroup Parent { get; internal set; }
+        private LayoutGroup parent;
+
+        static BaseLayoutItem()
+        {
+            VisibilityProperty.OverrideMetadata(typeof(BaseLayoutItem), new FrameworkPropertyMetadata(Visibility.Visible,
+                (d, e) => ((BaseLayoutItem)d).OnVisibilityChanged((Visibility)e.OldValue, (Visibility)e.NewValue)));
+        }
+
+        protected BaseLayoutItem()
+        {
+            Loaded += (s, e) => OnLoaded();
+            IsVisibleChanged += (s, e) => OnIsVisibleChanged((bool)e.NewValue);
+            OnCreate();
+        }
+
+        public new LayoutGroup Parent
+        {
+            get => parent;
+            internal set
+            {
+                if (ReferenceEquals(parent, value))
+                    return;
+                if (parent != null)
+                    parent.Loaded -= OnParentLoadedHandler;
+                parent = value;
+                if (parent != null)
+                    parent.Loaded += OnParentLoadedHandler;
+                OnParentChanged();
+            }
+        }
 
         public UIChildrenCollection UIElements { get; } = new UIChildrenCollection();
+
+        private void OnParentLoadedHandler(object sender, RoutedEventArgs e) => OnParentLoaded();
+
+        protected virtual void OnParentChanged()
+        {
+        }
+
+        protected internal virtual void OnParentItemsChanged()
+        {
+        }
+
+        protected virtual void OnParentLoaded()
+        {
+        }
+
+        protected virtual void OnLoaded()
+        {
+        }
+
+        protected virtual void OnVisibilityChanged(Visibility oldVisibility, Visibility newVisibility)
+        {
+        }
+
+        protected virtual void OnIsVisibleChanged(bool isVisible)
+        {
+        }
+
+        protected virtual void OnIsActiveChanged(bool value)
+        {
+        }
 
         private static void OnCaptionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -207,12 +266,20 @@ namespace DevExpress.Xpf.Docking
         {
             base.InsertItem(index, item);
             item.Parent = owner;
+            NotifyItemsChanged();
         }
 
         protected override void RemoveItem(int index)
         {
             this[index].Parent = null;
             base.RemoveItem(index);
+            NotifyItemsChanged();
+        }
+
+        private void NotifyItemsChanged()
+        {
+            foreach (BaseLayoutItem child in this)
+                child.OnParentItemsChanged();
         }
     }
 
@@ -307,6 +374,11 @@ namespace DevExpress.Xpf.Docking
 
     public class ClosedPanelCollection : ObservableCollection<LayoutPanel>
     {
+    }
+
+    public interface IMVVMDockingProperties
+    {
+        string TargetName { get; set; }
     }
 
     public interface ILayoutAdapter

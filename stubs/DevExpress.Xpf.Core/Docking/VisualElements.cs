@@ -25,6 +25,41 @@ namespace DevExpress.Xpf.Docking.VisualElements
 
     public class BaseControlBoxControl : Control
     {
+        public static readonly DependencyProperty LayoutItemProperty = DependencyProperty.Register(
+            nameof(LayoutItem), typeof(BaseLayoutItem), typeof(BaseControlBoxControl), new PropertyMetadata(null));
+
+        public BaseLayoutItem LayoutItem
+        {
+            get => (BaseLayoutItem)GetValue(LayoutItemProperty);
+            set => SetValue(LayoutItemProperty, value);
+        }
+
+        protected ContentPresenter PartCustomContent { get; private set; }
+
+        protected ControlBoxButton PartCloseButton { get; private set; }
+
+        protected virtual bool AllowCustomContent => false;
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            PartCustomContent = GetTemplateChild("PART_CustomContent") as ContentPresenter;
+            PartCloseButton = GetTemplateChild("PART_CloseButton") as ControlBoxButton;
+            SetControlBoxBindings();
+        }
+
+        protected virtual void SetControlBoxBindings()
+        {
+        }
+    }
+
+    public static class BindingHelper
+    {
+        public static void SetBinding(DependencyObject target, DependencyProperty targetProperty, object source, DependencyProperty sourceProperty, System.Windows.Data.IValueConverter converter = null)
+        {
+            System.Windows.Data.BindingOperations.SetBinding(target, targetProperty,
+                new System.Windows.Data.Binding { Source = source, Path = new PropertyPath(sourceProperty), Converter = converter });
+        }
     }
 
     public class ControlBoxButton : Button, IWeakEventListener
@@ -74,6 +109,22 @@ namespace DevExpress.Xpf.Docking.Platform
         public FloatingPaneWindow(BaseFloatingContainer container)
         {
             Container = container;
+        }
+
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            if (PresentationSource.FromVisual(this) is System.Windows.Interop.HwndSource source)
+                source.AddHook(HwndSourceHookHandler);
+        }
+
+        protected virtual IntPtr HwndSourceHookHandler(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+        {
+            return IntPtr.Zero;
+        }
+
+        protected virtual void OnFloatStateChanged(FloatState oldState, FloatState newState)
+        {
         }
 
         public BaseFloatingContainer Container { get; }

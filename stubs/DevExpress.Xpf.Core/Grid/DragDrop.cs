@@ -4,7 +4,7 @@ using System.Collections;
 using System.Windows;
 using DevExpress.Mvvm.UI.Interactivity;
 
-namespace DevExpress.Xpf.Grid
+namespace DevExpress.Xpf.Grid.DragDrop
 {
     public class GridStartDragEventArgs : RoutedEventArgs
     {
@@ -23,6 +23,11 @@ namespace DevExpress.Xpf.Grid
     }
 
     public delegate void GridDroppedEventHandler(object sender, GridDroppedEventArgs e);
+}
+
+namespace DevExpress.Xpf.Grid
+{
+    using DevExpress.Xpf.Grid.DragDrop;
 
     public class GridDragDropManager : Behavior<FrameworkElement>
     {

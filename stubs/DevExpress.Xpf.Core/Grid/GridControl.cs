@@ -84,16 +84,67 @@ namespace DevExpress.Xpf.Grid
     {
     }
 
-    public abstract class DataViewBase : Control
+    public abstract partial class DataViewBase : Control
     {
+        public DataControlBase DataControl { get; internal set; }
     }
 
     public abstract class GridDataViewBase : DataViewBase
     {
     }
 
+    public interface IColumnChooser
+    {
+        void Show();
+        void Hide();
+    }
+
+    public interface IColumnChooserFactory
+    {
+        IColumnChooser Create(Control owner);
+    }
+
+    public class DefaultColumnChooser : IColumnChooser
+    {
+        public DefaultColumnChooser(DataViewBase view)
+        {
+            View = view;
+        }
+
+        public DataViewBase View { get; }
+
+        public Control Container { get; protected set; }
+
+        public virtual void Show()
+        {
+            (Container as Window)?.Show();
+        }
+
+        public virtual void Hide()
+        {
+            (Container as Window)?.Hide();
+        }
+    }
+
     public class TableView : GridDataViewBase
     {
+        public static readonly DependencyProperty ColumnChooserFactoryProperty = DependencyProperty.Register(
+            nameof(ColumnChooserFactory), typeof(IColumnChooserFactory), typeof(TableView), new PropertyMetadata(null));
+
+        private Native.DataViewBehavior viewBehavior;
+
+        public IColumnChooserFactory ColumnChooserFactory
+        {
+            get => (IColumnChooserFactory)GetValue(ColumnChooserFactoryProperty);
+            set => SetValue(ColumnChooserFactoryProperty, value);
+        }
+
+        protected Native.DataViewBehavior ViewBehavior => viewBehavior ??= CreateViewBehavior();
+
+        protected virtual Native.DataViewBehavior CreateViewBehavior()
+        {
+            return new Native.GridTableViewBehavior(this);
+        }
     }
 
     public class TreeListView : DataViewBase
@@ -145,10 +196,11 @@ namespace DevExpress.Xpf.Grid
         }
     }
 
+    [ContentProperty(nameof(Columns))]
     public class GridControl : DataControlBase
     {
         public static readonly DependencyProperty ViewProperty = DependencyProperty.Register(
-            nameof(View), typeof(DataViewBase), typeof(GridControl), new PropertyMetadata(null));
+            nameof(View), typeof(DataViewBase), typeof(GridControl), new PropertyMetadata(null, OnViewChanged));
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
@@ -156,6 +208,12 @@ namespace DevExpress.Xpf.Grid
         {
             get => (DataViewBase)GetValue(ViewProperty);
             set => SetValue(ViewProperty, value);
+        }
+
+        private static void OnViewChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.NewValue is DataViewBase view)
+                view.DataControl = (GridControl)d;
         }
     }
 }
