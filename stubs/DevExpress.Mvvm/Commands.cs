@@ -13,6 +13,12 @@ namespace DevExpress.Mvvm
         void RaiseCanExecuteChanged();
     }
 
+    public interface ICommand<T> : ICommand
+    {
+        bool CanExecute(T parameter);
+        void Execute(T parameter);
+    }
+
     public interface IAsyncCommand : IDelegateCommand
     {
         bool IsExecuting { get; }
@@ -22,7 +28,7 @@ namespace DevExpress.Mvvm
         Task ExecuteAsync(object parameter);
     }
 
-    public abstract class CommandBase<T> : IDelegateCommand
+    public abstract class CommandBase<T> : IDelegateCommand, ICommand<T>
     {
         private readonly bool useCommandManager;
         private EventHandler canExecuteChanged;

@@ -40,8 +40,20 @@ namespace DevExpress.Mvvm
         No,
     }
 
+    public enum DialogButtonAlignment
+    {
+        Right,
+        Center,
+        Left,
+        Stretch,
+    }
+
     public class UICommand : BindableBase
     {
+        private bool allowCloseWindow = true;
+        private System.Windows.Controls.Dock placement = System.Windows.Controls.Dock.Right;
+        private DialogButtonAlignment alignment = DialogButtonAlignment.Right;
+
         private object id;
         private object caption;
         private ICommand command;
@@ -62,6 +74,20 @@ namespace DevExpress.Mvvm
             this.isCancel = isCancel;
             this.tag = tag;
         }
+
+        public UICommand(object id, object caption, ICommand command, bool isDefault, bool isCancel, object tag, bool allowCloseWindow, System.Windows.Controls.Dock placement, DialogButtonAlignment alignment)
+            : this(id, caption, command, isDefault, isCancel, tag)
+        {
+            this.allowCloseWindow = allowCloseWindow;
+            this.placement = placement;
+            this.alignment = alignment;
+        }
+
+        public bool AllowCloseWindow { get => allowCloseWindow; set => SetProperty(ref allowCloseWindow, value); }
+
+        public System.Windows.Controls.Dock Placement { get => placement; set => SetProperty(ref placement, value); }
+
+        public DialogButtonAlignment Alignment { get => alignment; set => SetProperty(ref alignment, value); }
 
         public object Id { get => id; set => SetProperty(ref id, value); }
 

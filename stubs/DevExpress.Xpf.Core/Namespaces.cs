@@ -4,16 +4,11 @@ namespace DevExpress.Xpf.Layout.Core { internal static class NamespaceMarker { }
 namespace DevExpress.XtraRichEdit.Model { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Docking.Internal { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Grid.Hierarchy { internal static class NamespaceMarker { } }
-namespace DevExpress.Data { internal static class NamespaceMarker { } }
 namespace DevExpress.Data.Helpers { internal static class NamespaceMarker { } }
-namespace DevExpress.Data.Filtering { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Utils { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Utils.Themes { internal static class NamespaceMarker { } }
 namespace DevExpress.Spreadsheet { internal static class NamespaceMarker { } }
-namespace DevExpress.Xpf.Controls { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Internal { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Popups { internal static class NamespaceMarker { } }
-namespace DevExpress.Xpf.Editors.EditStrategy { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Flyout.Native { internal static class NamespaceMarker { } }
-namespace DevExpress.Xpf.Grid.TreeList { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraEditors.DXErrorProvider { internal static class NamespaceMarker { } }

@@ -207,3 +207,11 @@ namespace DevExpress.Mvvm.UI
     {
     }
 }
+
+namespace DevExpress.Mvvm.UI
+{
+    public interface IEventArgsConverter
+    {
+        object Convert(object sender, object args);
+    }
+}

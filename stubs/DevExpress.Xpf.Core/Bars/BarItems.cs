@@ -103,7 +103,14 @@ namespace DevExpress.Xpf.Bars
             set => SetValue(SuperTipProperty, value);
         }
 
-        public BarItemLink CreateLink() => new BarItemLink { Item = this };
+        public System.Collections.Generic.List<BarItemLinkBase> Links { get; } = new System.Collections.Generic.List<BarItemLinkBase>();
+
+        public BarItemLink CreateLink()
+        {
+            var link = new BarItemLink { Item = this };
+            Links.Add(link);
+            return link;
+        }
 
         public void PerformClick()
         {
@@ -186,8 +193,19 @@ namespace DevExpress.Xpf.Bars
     {
     }
 
+    public interface IBarItemLinkControl
+    {
+        BarItemLinkBase Link { get; }
+    }
+
+    public class BarItemLinkControl : Control, IBarItemLinkControl
+    {
+        public BarItemLinkBase Link { get; internal set; }
+    }
+
     public abstract class BarItemLinkBase : FrameworkContentElement, IBarItem
     {
+        public IBarItemLinkControl LinkControl { get; internal set; }
     }
 
     public class BarItemLink : BarItemLinkBase
@@ -235,8 +253,26 @@ namespace DevExpress.Xpf.Bars
         }
     }
 
+    public class PopupContainer : ContentControl
+    {
+    }
+
     public class PopupControlContainer : ContentControl, IPopupControl
     {
+        private PopupContainer container;
+
+        protected PopupContainer Container
+        {
+            get => container;
+            set => container = value;
+        }
+
+        protected virtual object CreatePopupContent()
+        {
+            Container ??= new PopupContainer { Content = Content };
+            return Container;
+        }
+
         public event CancelEventHandler Opening;
         public event EventHandler Opened;
         public event EventHandler Closed;
@@ -252,6 +288,7 @@ namespace DevExpress.Xpf.Bars
             Opening?.Invoke(this, args);
             if (args.Cancel)
                 return;
+            CreatePopupContent();
             IsPopupOpen = true;
             Opened?.Invoke(this, EventArgs.Empty);
         }

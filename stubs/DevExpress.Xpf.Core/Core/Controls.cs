@@ -27,6 +27,10 @@ namespace DevExpress.Xpf.Core
     {
     }
 
+    public class HeaderItemControl : Button
+    {
+    }
+
     public class TabControlSelectionChangedEventArgs : RoutedEventArgs
     {
         public TabControlSelectionChangedEventArgs(RoutedEvent routedEvent, int oldSelectedIndex, int newSelectedIndex, object oldSelectedItem, object newSelectedItem)

@@ -51,6 +51,15 @@ namespace DevExpress.Xpf.Core
             set => SetValue(CommandButtonsPanelProperty, value);
         }
 
+        public static readonly DependencyProperty ShowIconProperty = DependencyProperty.Register(
+            nameof(ShowIcon), typeof(bool), typeof(DXDialogWindow), new PropertyMetadata(true));
+
+        public bool ShowIcon
+        {
+            get => (bool)GetValue(ShowIconProperty);
+            set => SetValue(ShowIconProperty, value);
+        }
+
         public UICommand DialogResultCommand { get; private set; }
 
         public DialogButtonsControl ActualFooter => footer ??= CreateDefaultFooter();
@@ -81,7 +90,8 @@ namespace DevExpress.Xpf.Core
                     return;
             }
             DialogResultCommand = command;
-            Close();
+            if (command.AllowCloseWindow)
+                Close();
         }
 
         public UICommand ShowDialogWindow()

@@ -38,11 +38,79 @@ namespace DevExpress.Xpf.Editors
 
     public delegate void EditValueChangingEventHandler(object sender, EditValueChangingEventArgs e);
 
-    public class BaseEdit : Control
+    public interface IBaseEdit : IInputElement
     {
+        object EditValue { get; set; }
+        bool IsReadOnly { get; set; }
+    }
+
+    public enum InvalidValueBehavior
+    {
+        Default,
+        AllowLeaveEditor,
+        WaitForValidValue,
+    }
+
+    public enum EditorOptimizationMode
+    {
+        Disabled,
+        Simple,
+        Enabled,
+    }
+
+    public class BaseEdit : Control, IBaseEdit
+    {
+        public static readonly DependencyProperty EditValueConverterProperty = DependencyProperty.Register(
+            nameof(EditValueConverter), typeof(System.Windows.Data.IValueConverter), typeof(BaseEdit),
+            new PropertyMetadata(null, (d, e) => ((BaseEdit)d).EditValueConverterChanged((System.Windows.Data.IValueConverter)e.NewValue)));
+
+        public static readonly DependencyProperty InvalidValueBehaviorProperty = DependencyProperty.Register(
+            nameof(InvalidValueBehavior), typeof(InvalidValueBehavior), typeof(BaseEdit), new PropertyMetadata(InvalidValueBehavior.Default));
+
+        private static readonly DependencyPropertyKey DisplayTextPropertyKey = DependencyProperty.RegisterReadOnly(
+            nameof(DisplayText), typeof(string), typeof(BaseEdit), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty DisplayTextProperty = DisplayTextPropertyKey.DependencyProperty;
+
+        private EditStrategyBase editStrategy;
+
+        public System.Windows.Data.IValueConverter EditValueConverter
+        {
+            get => (System.Windows.Data.IValueConverter)GetValue(EditValueConverterProperty);
+            set => SetValue(EditValueConverterProperty, value);
+        }
+
+        public InvalidValueBehavior InvalidValueBehavior
+        {
+            get => (InvalidValueBehavior)GetValue(InvalidValueBehaviorProperty);
+            set => SetValue(InvalidValueBehaviorProperty, value);
+        }
+
+        public string DisplayText => (string)GetValue(DisplayTextProperty);
+
+        protected internal EditStrategyBase EditStrategy => editStrategy ??= CreateEditStrategy();
+
+        protected virtual EditStrategyBase CreateEditStrategy() => new EditStrategyBase(this);
+
+        protected virtual void EditValueConverterChanged(System.Windows.Data.IValueConverter converter)
+        {
+        }
+
+        protected virtual object CoerceEditValue(DependencyObject element, object value)
+        {
+            return EditStrategy.CoerceEditValue(value);
+        }
+
+        protected override void OnMouseWheel(System.Windows.Input.MouseWheelEventArgs e)
+        {
+            base.OnMouseWheel(e);
+            if (!e.Handled)
+                EditStrategy.OnMouseWheel(e);
+        }
+
         public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register(
             nameof(EditValue), typeof(object), typeof(BaseEdit),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnEditValueChanged, CoerceEditValue));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnEditValueChanged, CoerceEditValueCallback));
 
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
             nameof(IsReadOnly), typeof(bool), typeof(BaseEdit), new PropertyMetadata(false));
@@ -140,9 +208,10 @@ namespace DevExpress.Xpf.Editors
             set => SetValue(DisplayFormatStringProperty, value);
         }
 
-        private static object CoerceEditValue(DependencyObject d, object value)
+        private static object CoerceEditValueCallback(DependencyObject d, object value)
         {
             var edit = (BaseEdit)d;
+            value = edit.CoerceEditValue(d, value);
             var args = new EditValueChangingEventArgs(edit.EditValue, value) { RoutedEvent = EditValueChangingEvent };
             edit.RaiseEvent(args);
             return args.IsCancel ? edit.EditValue : args.NewValue;
@@ -151,6 +220,9 @@ namespace DevExpress.Xpf.Editors
         private static void OnEditValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var edit = (BaseEdit)d;
+            edit.SetValue(DisplayTextPropertyKey, e.NewValue is IFormattable f && edit.DisplayFormatString != null
+                ? f.ToString(edit.DisplayFormatString, null)
+                : Convert.ToString(e.NewValue));
             edit.OnEditValueChanged(e.OldValue, e.NewValue);
             edit.RaiseEvent(new EditValueChangedEventArgs(e.OldValue, e.NewValue) { RoutedEvent = EditValueChangedEvent });
         }
@@ -188,6 +260,11 @@ namespace DevExpress.Xpf.Editors
 
         public static readonly DependencyProperty SelectAllOnMouseUpProperty = DependencyProperty.Register(
             nameof(SelectAllOnMouseUp), typeof(bool), typeof(TextEditBase), new PropertyMetadata(false));
+
+        public void SelectAll()
+        {
+            (GetTemplateChild("PART_Editor") as TextBox)?.SelectAll();
+        }
 
         public int MaxLength
         {
@@ -257,6 +334,115 @@ namespace DevExpress.Xpf.Editors
             get => (bool?)GetValue(AllowDefaultButtonProperty);
             set => SetValue(AllowDefaultButtonProperty, value);
         }
+
+        public ButtonInfoCollection Buttons { get; } = new ButtonInfoCollection();
+    }
+
+    public enum GlyphKind
+    {
+        None,
+        User,
+        Apply,
+        Minus,
+        Plus,
+    }
+
+    public abstract class ButtonInfoBase : FrameworkContentElement
+    {
+        public static readonly DependencyProperty IsLeftProperty = DependencyProperty.Register(
+            nameof(IsLeft), typeof(bool), typeof(ButtonInfoBase), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register(
+            nameof(Visibility), typeof(Visibility), typeof(ButtonInfoBase), new PropertyMetadata(Visibility.Visible));
+
+        public static readonly DependencyProperty TemplateProperty = DependencyProperty.Register(
+            nameof(Template), typeof(ControlTemplate), typeof(ButtonInfoBase), new PropertyMetadata(null));
+
+        public bool IsLeft
+        {
+            get => (bool)GetValue(IsLeftProperty);
+            set => SetValue(IsLeftProperty, value);
+        }
+
+        public Visibility Visibility
+        {
+            get => (Visibility)GetValue(VisibilityProperty);
+            set => SetValue(VisibilityProperty, value);
+        }
+
+        public ControlTemplate Template
+        {
+            get => (ControlTemplate)GetValue(TemplateProperty);
+            set => SetValue(TemplateProperty, value);
+        }
+    }
+
+    public class ButtonInfo : ButtonInfoBase
+    {
+        public static readonly DependencyProperty GlyphKindProperty = DependencyProperty.Register(
+            nameof(GlyphKind), typeof(GlyphKind), typeof(ButtonInfo), new PropertyMetadata(GlyphKind.User));
+
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(
+            nameof(Command), typeof(System.Windows.Input.ICommand), typeof(ButtonInfo), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register(
+            nameof(CommandParameter), typeof(object), typeof(ButtonInfo), new PropertyMetadata(null));
+
+        public event RoutedEventHandler Click;
+
+        public GlyphKind GlyphKind
+        {
+            get => (GlyphKind)GetValue(GlyphKindProperty);
+            set => SetValue(GlyphKindProperty, value);
+        }
+
+        public System.Windows.Input.ICommand Command
+        {
+            get => (System.Windows.Input.ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public object CommandParameter
+        {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
+        public void RaiseClick()
+        {
+            Click?.Invoke(this, new RoutedEventArgs());
+            if (Command != null && Command.CanExecute(CommandParameter))
+                Command.Execute(CommandParameter);
+        }
+    }
+
+    public class ButtonInfoCollection : System.Collections.ObjectModel.ObservableCollection<ButtonInfoBase>
+    {
+    }
+
+    public enum PopupCloseMode
+    {
+        Normal,
+        Cancel,
+    }
+
+    public class EditStrategyBase
+    {
+        public EditStrategyBase(BaseEdit editor)
+        {
+            Editor = editor;
+        }
+
+        protected BaseEdit Editor { get; }
+
+        public virtual void OnMouseWheel(System.Windows.Input.MouseWheelEventArgs e)
+        {
+        }
+
+        public virtual object CoerceEditValue(object value)
+        {
+            return value;
+        }
     }
 
     public class PopupBaseEdit : ButtonEdit
@@ -276,11 +462,21 @@ namespace DevExpress.Xpf.Editors
         {
             var args = new OpenPopupEventArgs();
             PopupOpening?.Invoke(this, args);
-            if (!args.Cancel)
-                IsPopupOpen = true;
+            if (args.Cancel)
+                return;
+            BeforePopupOpened();
+            IsPopupOpen = true;
         }
 
-        public void ClosePopup() => IsPopupOpen = false;
+        public void ClosePopup() => ClosePopup(PopupCloseMode.Normal);
+
+        public void ClosePopup(PopupCloseMode mode) => IsPopupOpen = false;
+
+        protected System.Windows.Controls.Primitives.Popup Popup { get; } = new System.Windows.Controls.Primitives.Popup();
+
+        protected virtual void BeforePopupOpened()
+        {
+        }
     }
 
     public class OpenPopupEventArgs : System.ComponentModel.CancelEventArgs
@@ -485,6 +681,120 @@ namespace DevExpress.Xpf.Editors
             get => (decimal)GetValue(IncrementProperty);
             set => SetValue(IncrementProperty, value);
         }
+
+        public void SpinUp() => Value = Clamp(Value + Increment);
+
+        public void SpinDown() => Value = Clamp(Value - Increment);
+
+        private decimal Clamp(decimal value)
+        {
+            if (MinValue.HasValue && value < MinValue.Value)
+                return MinValue.Value;
+            if (MaxValue.HasValue && value > MaxValue.Value)
+                return MaxValue.Value;
+            return value;
+        }
+    }
+
+    public class PopupCalcEdit : PopupBaseEdit
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
+            nameof(Value), typeof(decimal), typeof(PopupCalcEdit), new FrameworkPropertyMetadata(0m, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public static readonly DependencyProperty PrecisionProperty = DependencyProperty.Register(
+            nameof(Precision), typeof(int), typeof(PopupCalcEdit), new PropertyMetadata(6));
+
+        public decimal Value
+        {
+            get => (decimal)GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
+
+        public int Precision
+        {
+            get => (int)GetValue(PrecisionProperty);
+            set => SetValue(PrecisionProperty, value);
+        }
+
+        protected override EditStrategyBase CreateEditStrategy() => new EditStrategy.CalcEditStrategy(this);
+    }
+
+    public abstract class CalculatorStrategyBase
+    {
+        protected CalculatorStrategyBase()
+        {
+        }
+
+        protected CalculatorStrategyBase(CalculatorViewBase view)
+        {
+            View = view;
+        }
+
+        public CalculatorViewBase View { get; internal set; }
+
+        public virtual void ProcessButtonClick(object button)
+        {
+        }
+    }
+
+    public class CalculatorStandardStrategy : CalculatorStrategyBase
+    {
+        public CalculatorStandardStrategy()
+        {
+        }
+
+        public CalculatorStandardStrategy(CalculatorViewBase view)
+            : base(view)
+        {
+        }
+    }
+
+    public abstract class CalculatorViewBase : Control
+    {
+        public static readonly DependencyProperty PrecisionProperty = DependencyProperty.Register(
+            nameof(Precision), typeof(int), typeof(CalculatorViewBase), new PropertyMetadata(6));
+
+        private CalculatorStrategyBase strategy;
+
+        public int Precision
+        {
+            get => (int)GetValue(PrecisionProperty);
+            set => SetValue(PrecisionProperty, value);
+        }
+
+        protected CalculatorStrategyBase Strategy
+        {
+            get
+            {
+                if (strategy == null)
+                {
+                    strategy = CreateStrategy();
+                    strategy.View ??= this;
+                }
+                return strategy;
+            }
+        }
+
+        protected abstract CalculatorStrategyBase CreateStrategy();
+    }
+
+    public class CalculatorStandardView : CalculatorViewBase
+    {
+        public enum ButtonType
+        {
+            Dot,
+        }
+
+        protected override CalculatorStrategyBase CreateStrategy() => new CalculatorStandardStrategy(this);
+    }
+
+    public class PopupCalcEditCalculator : Control
+    {
+        private CalculatorViewBase view;
+
+        public CalculatorViewBase View => view ??= CreateView();
+
+        protected virtual CalculatorViewBase CreateView() => new CalculatorStandardView();
     }
 
     public class RangeBaseEdit : BaseEdit
@@ -538,7 +848,7 @@ namespace DevExpress.Xpf.Editors
         }
     }
 
-    public class PasswordBoxEdit : TextEdit
+    public class PasswordBoxEdit : TextEditBase
     {
     }
 
@@ -605,9 +915,23 @@ namespace DevExpress.Xpf.Editors.Settings
 {
     using DevExpress.Xpf.Editors;
 
+    public interface IDefaultEditorViewInfo
+    {
+    }
+
     public class BaseEditSettings : Freezable
     {
+        protected IBaseEdit Editor { get; private set; }
+
         protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
+
+        protected virtual BaseEdit CreateEditorInstance() => new TextEdit();
+
+        public virtual IBaseEdit CreateEditor(bool assignEditorSettings, IDefaultEditorViewInfo defaultViewInfo, EditorOptimizationMode optimizationMode)
+        {
+            Editor = CreateEditorInstance();
+            return Editor;
+        }
     }
 
     public class TextEditSettings : BaseEditSettings
@@ -646,6 +970,8 @@ namespace DevExpress.Xpf.Editors.Settings
 
     public class ComboBoxEditSettings : LookUpEditSettingsBase
     {
+        protected override BaseEdit CreateEditorInstance() => new ComboBoxEdit { ItemsSource = ItemsSource, DisplayMember = DisplayMember, ValueMember = ValueMember };
+
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             nameof(ItemsSource), typeof(object), typeof(ComboBoxEditSettings), new PropertyMetadata(null));
 
@@ -657,10 +983,57 @@ namespace DevExpress.Xpf.Editors.Settings
     }
 }
 
+namespace DevExpress.Xpf.Editors.EditStrategy
+{
+    public class CalcEditStrategy : EditStrategyBase
+    {
+        public CalcEditStrategy(PopupCalcEdit editor)
+            : base(editor)
+        {
+        }
+    }
+}
+
 namespace DevExpress.Xpf.Editors.Flyout
 {
+    public enum FlyoutPlacement
+    {
+        Left,
+        Top,
+        Right,
+        Bottom,
+    }
+
+    public class FlyoutSettings : Freezable
+    {
+        public static readonly DependencyProperty PlacementProperty = DependencyProperty.Register(
+            nameof(Placement), typeof(FlyoutPlacement), typeof(FlyoutSettings), new PropertyMetadata(FlyoutPlacement.Top));
+
+        public FlyoutPlacement Placement
+        {
+            get => (FlyoutPlacement)GetValue(PlacementProperty);
+            set => SetValue(PlacementProperty, value);
+        }
+
+        protected override Freezable CreateInstanceCore() => new FlyoutSettings();
+    }
+
     public class FlyoutControl : ContentControl
     {
+        public static readonly DependencyProperty SettingsProperty = DependencyProperty.Register(
+            nameof(Settings), typeof(FlyoutSettings), typeof(FlyoutControl), new PropertyMetadata(null));
+
+        public FlyoutSettings Settings
+        {
+            get => (FlyoutSettings)GetValue(SettingsProperty);
+            set => SetValue(SettingsProperty, value);
+        }
+
+        public void UpdatePopupPlacement()
+        {
+            InvalidateArrange();
+        }
+
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(
             nameof(IsOpen), typeof(bool), typeof(FlyoutControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 

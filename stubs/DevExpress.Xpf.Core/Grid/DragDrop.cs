@@ -23,6 +23,44 @@ namespace DevExpress.Xpf.Grid.DragDrop
     }
 
     public delegate void GridDroppedEventHandler(object sender, GridDroppedEventArgs e);
+
+    public class TreeListStartDragEventArgs : RoutedEventArgs
+    {
+        public TreeListStartDragEventArgs(TreeListDragDropManager manager)
+        {
+            Manager = manager;
+        }
+
+        public TreeListDragDropManager Manager { get; }
+
+        public bool CanDrag { get; set; } = true;
+    }
+
+    public delegate void TreeListStartDragEventHandler(object sender, TreeListStartDragEventArgs e);
+
+    public class TreeListDragOverEventArgs : RoutedEventArgs
+    {
+        public TreeListNode TargetNode { get; set; }
+
+        public IList DraggedRows { get; set; }
+
+        public DropTargetType DropTargetType { get; set; }
+
+        public bool AllowDrop { get; set; }
+    }
+
+    public delegate void TreeListDragOverEventHandler(object sender, TreeListDragOverEventArgs e);
+
+    public class TreeListDropEventArgs : RoutedEventArgs
+    {
+        public TreeListNode TargetNode { get; set; }
+
+        public IList DraggedRows { get; set; }
+
+        public DropTargetType DropTargetType { get; set; }
+    }
+
+    public delegate void TreeListDropEventHandler(object sender, TreeListDropEventArgs e);
 }
 
 namespace DevExpress.Xpf.Grid
@@ -41,5 +79,20 @@ namespace DevExpress.Xpf.Grid
 
     public class TreeListDragDropManager : Behavior<FrameworkElement>
     {
+        public bool AllowDrag { get; set; }
+
+        public bool AllowDrop { get; set; }
+
+        public IList DraggingRows { get; } = new ArrayList();
+
+        public event TreeListStartDragEventHandler StartDrag;
+        public event TreeListDragOverEventHandler DragOver;
+        public event TreeListDropEventHandler Drop;
+
+        protected void OnStartDrag(TreeListStartDragEventArgs e) => StartDrag?.Invoke(this, e);
+
+        protected void OnDragOver(TreeListDragOverEventArgs e) => DragOver?.Invoke(this, e);
+
+        protected void OnDrop(TreeListDropEventArgs e) => Drop?.Invoke(this, e);
     }
 }

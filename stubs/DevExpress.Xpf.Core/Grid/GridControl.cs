@@ -24,15 +24,30 @@ namespace DevExpress.Xpf.Grid
 
     public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
 
-    public class RowDoubleClickEventArgs : RoutedEventArgs
+    public class GridViewHitInfoBase
     {
-        public RowDoubleClickEventArgs(RoutedEvent routedEvent, object source, int rowHandle)
-            : base(routedEvent, source)
+        public GridViewHitInfoBase(int rowHandle)
         {
             RowHandle = rowHandle;
         }
 
         public int RowHandle { get; }
+    }
+
+    public class RowDoubleClickEventArgs : RoutedEventArgs
+    {
+        public RowDoubleClickEventArgs(RoutedEvent routedEvent, DataViewBase source, GridViewHitInfoBase hitInfo, System.Windows.Input.MouseButton changedButton)
+            : base(routedEvent, source)
+        {
+            HitInfo = hitInfo;
+            ChangedButton = changedButton;
+        }
+
+        public new DataViewBase Source => (DataViewBase)base.Source;
+
+        public GridViewHitInfoBase HitInfo { get; }
+
+        public System.Windows.Input.MouseButton ChangedButton { get; }
     }
 
     public delegate void RowDoubleClickEventHandler(object sender, RowDoubleClickEventArgs e);
@@ -80,6 +95,76 @@ namespace DevExpress.Xpf.Grid
     {
     }
 
+    public enum DropTargetType
+    {
+        None,
+        InsertRowsBefore,
+        InsertRowsAfter,
+        InsertRowsIntoNode,
+    }
+
+    public class BaseGridHeader : Control
+    {
+    }
+
+    public class RowData : DependencyObject
+    {
+        public object Row { get; set; }
+
+        public DataViewBase View { get; set; }
+
+        public int RowHandle { get; set; }
+    }
+
+    public class GridCellData : DependencyObject
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
+            nameof(Value), typeof(object), typeof(GridCellData), new PropertyMetadata(null));
+
+        public object Value
+        {
+            get => GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
+
+        public RowData RowData { get; set; }
+
+        public ColumnBase Column { get; set; }
+    }
+
+    public class EditGridCellData : GridCellData
+    {
+    }
+
+    public class TreeListNode
+    {
+        public object Content { get; set; }
+
+        public TreeListNode ParentNode { get; set; }
+
+        public System.Collections.Generic.List<TreeListNode> Nodes { get; } = new System.Collections.Generic.List<TreeListNode>();
+
+        public bool IsExpanded { get; set; }
+    }
+
+    public class TreeListNodeImageSelector
+    {
+        public virtual System.Windows.Media.ImageSource Select(TreeList.TreeListRowData rowData)
+        {
+            return null;
+        }
+    }
+
+    public class GridSelectionChangedEventArgs : RoutedEventArgs
+    {
+        public GridSelectionChangedEventArgs(RoutedEvent routedEvent, object source)
+            : base(routedEvent, source)
+        {
+        }
+    }
+
+    public delegate void GridSelectionChangedEventHandler(object sender, GridSelectionChangedEventArgs e);
+
     public class GridColumnCollection : ObservableCollection<GridColumn>
     {
     }
@@ -87,6 +172,8 @@ namespace DevExpress.Xpf.Grid
     public abstract partial class DataViewBase : Control
     {
         public DataControlBase DataControl { get; internal set; }
+
+        public FrameworkElement GetRowElementByRowHandle(int rowHandle) => null;
     }
 
     public abstract class GridDataViewBase : DataViewBase
@@ -128,6 +215,13 @@ namespace DevExpress.Xpf.Grid
 
     public class TableView : GridDataViewBase
     {
+        public void BestFitColumns()
+        {
+            if (DataControl is GridControl grid)
+                foreach (GridColumn column in grid.Columns)
+                    column.Width = double.NaN;
+        }
+
         public static readonly DependencyProperty ColumnChooserFactoryProperty = DependencyProperty.Register(
             nameof(ColumnChooserFactory), typeof(IColumnChooserFactory), typeof(TableView), new PropertyMetadata(null));
 
@@ -149,6 +243,10 @@ namespace DevExpress.Xpf.Grid
 
     public class TreeListView : DataViewBase
     {
+        private readonly System.Collections.Generic.Dictionary<int, TreeListNode> nodes = new System.Collections.Generic.Dictionary<int, TreeListNode>();
+
+        public TreeListNode GetNodeByRowHandle(int rowHandle) => nodes.TryGetValue(rowHandle, out TreeListNode node) ? node : null;
+
         public static readonly RoutedEvent RowDoubleClickEvent = EventManager.RegisterRoutedEvent(
             nameof(RowDoubleClick), RoutingStrategy.Direct, typeof(RowDoubleClickEventHandler), typeof(TreeListView));
 
@@ -183,16 +281,51 @@ namespace DevExpress.Xpf.Grid
             set => SetValue(ItemsSourceProperty, value);
         }
 
+        public static readonly DependencyProperty FilterCriteriaProperty = DependencyProperty.Register(
+            nameof(FilterCriteria), typeof(DevExpress.Data.Filtering.CriteriaOperator), typeof(DataControlBase), new PropertyMetadata(null));
+
+        public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
+            nameof(SelectionChanged), RoutingStrategy.Direct, typeof(GridSelectionChangedEventHandler), typeof(DataControlBase));
+
+        private int dataUpdateCount;
+
+        public event GridSelectionChangedEventHandler SelectionChanged
+        {
+            add => AddHandler(SelectionChangedEvent, value);
+            remove => RemoveHandler(SelectionChangedEvent, value);
+        }
+
         public object SelectedItem
         {
             get => GetValue(SelectedItemProperty);
             set => SetValue(SelectedItemProperty, value);
         }
 
+        public DevExpress.Data.Filtering.CriteriaOperator FilterCriteria
+        {
+            get => (DevExpress.Data.Filtering.CriteriaOperator)GetValue(FilterCriteriaProperty);
+            set => SetValue(FilterCriteriaProperty, value);
+        }
+
+        public bool IsUpdateLocked => dataUpdateCount > 0;
+
+        public void BeginDataUpdate() => dataUpdateCount++;
+
+        public void EndDataUpdate()
+        {
+            if (dataUpdateCount > 0)
+                dataUpdateCount--;
+        }
+
+        public void SaveLayoutToStream(System.IO.Stream stream) => DevExpress.Xpf.Core.DXSerializer.Serialize(this, stream, GetType().Name, null);
+
+        public void RestoreLayoutFromStream(System.IO.Stream stream) => DevExpress.Xpf.Core.DXSerializer.Deserialize(this, stream, GetType().Name, null);
+
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var control = (DataControlBase)d;
             control.RaiseEvent(new SelectedItemChangedEventArgs(SelectedItemChangedEvent, control, e.OldValue, e.NewValue));
+            control.RaiseEvent(new GridSelectionChangedEventArgs(SelectionChangedEvent, control));
         }
     }
 
@@ -203,6 +336,8 @@ namespace DevExpress.Xpf.Grid
             nameof(View), typeof(DataViewBase), typeof(GridControl), new PropertyMetadata(null, OnViewChanged));
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
+
+        public int GetRowHandleByVisibleIndex(int visibleIndex) => visibleIndex;
 
         public DataViewBase View
         {
