@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
+using IDefaultEditorViewInfo = DevExpress.Xpf.Editors.Settings.IDefaultEditorViewInfo;
 
 namespace DevExpress.Xpf.PropertyGrid
 {
@@ -53,6 +54,10 @@ namespace DevExpress.Xpf.PropertyGrid
             nameof(EditSettings), typeof(BaseEditSettings), typeof(RowData), new PropertyMetadata(null));
 
         public string FullPath { get; set; }
+
+        public Type ValueType { get; set; }
+
+        public PropertyDefinitionBase Definition { get; set; }
 
         public RowData Parent { get; set; }
 
@@ -103,8 +108,18 @@ namespace DevExpress.Xpf.PropertyGrid
         }
     }
 
-    public class PropertyDefinitionBase : FrameworkContentElement
+    public class PropertyDefinitionBase : FrameworkElement
     {
+    }
+
+    public class EditorColumn : IDefaultEditorViewInfo
+    {
+        public EditorColumn(RowData owner)
+        {
+            Owner = owner;
+        }
+
+        public RowData Owner { get; }
     }
 
     public class PropertyDefinition : PropertyDefinitionBase
