@@ -110,10 +110,8 @@ namespace DevExpress.Xpf.Core.Serialization
     public delegate void CustomGetSerializablePropertiesEventHandler(object sender, CustomGetSerializablePropertiesEventArgs e);
 }
 
-namespace DevExpress.Xpf.Core
+namespace DevExpress.Xpf.Core.Serialization
 {
-    using DevExpress.Xpf.Core.Serialization;
-
     public static class DXSerializer
     {
         public static readonly RoutedEvent StartSerializingEvent = EventManager.RegisterRoutedEvent(

@@ -249,3 +249,11 @@ namespace DevExpress.Xpf.Core
 
     public delegate void RoutedValueChangedEventHandler<T>(object sender, RoutedValueChangedEventArgs<T> e);
 }
+
+namespace DevExpress.Xpf.Core.Native
+{
+    public static class DependencyObjectExtensions
+    {
+        public static T FindParentObject<T>(this DependencyObject d) where T : class => LayoutHelper.FindParentObject<T>(d);
+    }
+}

@@ -482,9 +482,9 @@ namespace DevExpress.Xpf.Docking
 
         public BaseLayoutItem GetItem(string name) => AllItems().FirstOrDefault(i => i.Name == name);
 
-        public void SaveLayoutToStream(Stream stream) => DevExpress.Xpf.Core.DXSerializer.Serialize(this, stream, GetType().Name, null);
+        public void SaveLayoutToStream(Stream stream) => DevExpress.Xpf.Core.Serialization.DXSerializer.Serialize(this, stream, GetType().Name, null);
 
-        public void RestoreLayoutFromStream(Stream stream) => DevExpress.Xpf.Core.DXSerializer.Deserialize(this, stream, GetType().Name, null);
+        public void RestoreLayoutFromStream(Stream stream) => DevExpress.Xpf.Core.Serialization.DXSerializer.Deserialize(this, stream, GetType().Name, null);
 
         private static void OnActiveDockItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

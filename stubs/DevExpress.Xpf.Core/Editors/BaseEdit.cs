@@ -684,6 +684,18 @@ namespace DevExpress.Xpf.Editors
 
         public void SpinUp() => Value = Clamp(Value + Increment);
 
+        public void Minimize()
+        {
+            if (MinValue.HasValue)
+                Value = MinValue.Value;
+        }
+
+        public void Maximize()
+        {
+            if (MaxValue.HasValue)
+                Value = MaxValue.Value;
+        }
+
         public void SpinDown() => Value = Clamp(Value - Increment);
 
         private decimal Clamp(decimal value)
@@ -1029,13 +1041,30 @@ namespace DevExpress.Xpf.Editors.Flyout
             set => SetValue(SettingsProperty, value);
         }
 
+        protected virtual void OnOpened(EventArgs e)
+        {
+        }
+
+        protected virtual void OnClosed(EventArgs e)
+        {
+        }
+
         public void UpdatePopupPlacement()
         {
             InvalidateArrange();
         }
 
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(
-            nameof(IsOpen), typeof(bool), typeof(FlyoutControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            nameof(IsOpen), typeof(bool), typeof(FlyoutControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsOpenChanged));
+
+        private static void OnIsOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var flyout = (FlyoutControl)d;
+            if ((bool)e.NewValue)
+                flyout.OnOpened(EventArgs.Empty);
+            else
+                flyout.OnClosed(EventArgs.Empty);
+        }
 
         public static readonly DependencyProperty PlacementTargetProperty = DependencyProperty.Register(
             nameof(PlacementTarget), typeof(UIElement), typeof(FlyoutControl), new PropertyMetadata(null));

@@ -174,6 +174,12 @@ namespace DevExpress.Xpf.Grid
         public DataControlBase DataControl { get; internal set; }
 
         public FrameworkElement GetRowElementByRowHandle(int rowHandle) => null;
+
+        public void ChangeVerticalScrollOffsetBy(double offset)
+        {
+            (GetTemplateChild("PART_ScrollViewer") as ScrollViewer)?.ScrollToVerticalOffset(
+                ((GetTemplateChild("PART_ScrollViewer") as ScrollViewer)?.VerticalOffset ?? 0) + offset);
+        }
     }
 
     public abstract class GridDataViewBase : DataViewBase
@@ -317,9 +323,9 @@ namespace DevExpress.Xpf.Grid
                 dataUpdateCount--;
         }
 
-        public void SaveLayoutToStream(System.IO.Stream stream) => DevExpress.Xpf.Core.DXSerializer.Serialize(this, stream, GetType().Name, null);
+        public void SaveLayoutToStream(System.IO.Stream stream) => DevExpress.Xpf.Core.Serialization.DXSerializer.Serialize(this, stream, GetType().Name, null);
 
-        public void RestoreLayoutFromStream(System.IO.Stream stream) => DevExpress.Xpf.Core.DXSerializer.Deserialize(this, stream, GetType().Name, null);
+        public void RestoreLayoutFromStream(System.IO.Stream stream) => DevExpress.Xpf.Core.Serialization.DXSerializer.Deserialize(this, stream, GetType().Name, null);
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -338,6 +344,12 @@ namespace DevExpress.Xpf.Grid
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
         public int GetRowHandleByVisibleIndex(int visibleIndex) => visibleIndex;
+
+        public void SelectItem(int rowHandle)
+        {
+            if (ItemsSource is System.Collections.IList list && rowHandle >= 0 && rowHandle < list.Count)
+                SelectedItem = list[rowHandle];
+        }
 
         public DataViewBase View
         {
