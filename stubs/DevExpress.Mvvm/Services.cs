@@ -295,6 +295,8 @@ namespace DevExpress.Mvvm
 
     public interface ICurrentDialogService
     {
+        IEnumerable<UICommand> UICommands { get; }
+
         void Close(UICommand dialogResult = null);
         void Close(MessageResult dialogResult);
     }

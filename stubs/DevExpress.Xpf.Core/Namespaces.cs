@@ -6,8 +6,6 @@ namespace DevExpress.Xpf.Docking.Internal { internal static class NamespaceMarke
 namespace DevExpress.Xpf.Grid.Hierarchy { internal static class NamespaceMarker { } }
 namespace DevExpress.Data.Helpers { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Utils { internal static class NamespaceMarker { } }
-namespace DevExpress.Xpf.Utils.Themes { internal static class NamespaceMarker { } }
-namespace DevExpress.Spreadsheet { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Internal { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Popups { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Flyout.Native { internal static class NamespaceMarker { } }

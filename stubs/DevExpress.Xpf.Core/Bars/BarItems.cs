@@ -353,6 +353,31 @@ namespace DevExpress.Xpf.Bars
     {
     }
 
+    public enum SplitTextMode
+    {
+        Default,
+    }
+
+    public static class TextSplitterHelper
+    {
+        public static void SplitText(string text, out string firstLine, out string secondLine, SplitTextMode mode)
+        {
+            text ??= string.Empty;
+            int middle = text.Length / 2;
+            int before = text.LastIndexOf(' ', middle);
+            int after = text.IndexOf(' ', middle);
+            int split = before < 0 ? after : after < 0 ? before : (middle - before <= after - middle ? before : after);
+            if (split < 0)
+            {
+                firstLine = text;
+                secondLine = string.Empty;
+                return;
+            }
+            firstLine = text.Substring(0, split);
+            secondLine = text.Substring(split + 1);
+        }
+    }
+
     public static class BarManager
     {
         public static readonly DependencyProperty DXContextMenuProperty = DependencyProperty.RegisterAttached(

@@ -137,6 +137,8 @@ namespace DevExpress.Xpf.Docking
 
         public bool IsClosed { get; internal set; }
 
+        public bool IsAutoHidden { get; internal set; }
+
         public ImageSource Image
         {
             get => (ImageSource)GetValue(ImageProperty);

@@ -38,6 +38,21 @@ namespace DevExpress.Xpf.Editors
 
     public delegate void EditValueChangingEventHandler(object sender, EditValueChangingEventArgs e);
 
+    public class CustomDisplayTextEventArgs : RoutedEventArgs
+    {
+        public CustomDisplayTextEventArgs(object editValue, string displayText)
+        {
+            EditValue = editValue;
+            DisplayText = displayText;
+        }
+
+        public object EditValue { get; }
+
+        public string DisplayText { get; set; }
+    }
+
+    public delegate void CustomDisplayTextEventHandler(object sender, CustomDisplayTextEventArgs e);
+
     public interface IBaseEdit : IInputElement
     {
         object EditValue { get; set; }
@@ -142,6 +157,8 @@ namespace DevExpress.Xpf.Editors
         public static readonly RoutedEvent EditValueChangingEvent = EventManager.RegisterRoutedEvent(
             nameof(EditValueChanging), RoutingStrategy.Direct, typeof(EditValueChangingEventHandler), typeof(BaseEdit));
 
+        public event CustomDisplayTextEventHandler CustomDisplayText;
+
         public event EditValueChangedEventHandler EditValueChanged
         {
             add => AddHandler(EditValueChangedEvent, value);
@@ -220,9 +237,11 @@ namespace DevExpress.Xpf.Editors
         private static void OnEditValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var edit = (BaseEdit)d;
-            edit.SetValue(DisplayTextPropertyKey, e.NewValue is IFormattable f && edit.DisplayFormatString != null
+            var display = new CustomDisplayTextEventArgs(e.NewValue, e.NewValue is IFormattable f && edit.DisplayFormatString != null
                 ? f.ToString(edit.DisplayFormatString, null)
                 : Convert.ToString(e.NewValue));
+            edit.CustomDisplayText?.Invoke(edit, display);
+            edit.SetValue(DisplayTextPropertyKey, display.DisplayText);
             edit.OnEditValueChanged(e.OldValue, e.NewValue);
             edit.RaiseEvent(new EditValueChangedEventArgs(e.OldValue, e.NewValue) { RoutedEvent = EditValueChangedEvent });
         }
@@ -336,6 +355,10 @@ namespace DevExpress.Xpf.Editors
         }
 
         public ButtonInfoCollection Buttons { get; } = new ButtonInfoCollection();
+
+        public event RoutedEventHandler DefaultButtonClick;
+
+        protected void OnDefaultButtonClick() => DefaultButtonClick?.Invoke(this, new RoutedEventArgs());
     }
 
     public enum GlyphKind
@@ -802,6 +825,8 @@ namespace DevExpress.Xpf.Editors
 
     public class PopupCalcEditCalculator : Control
     {
+        public PopupCalcEdit OwnerEdit { get; set; }
+
         private CalculatorViewBase view;
 
         public CalculatorViewBase View => view ??= CreateView();
@@ -843,8 +868,37 @@ namespace DevExpress.Xpf.Editors
     {
     }
 
+    public class BaseEditStyleSettings : Freezable
+    {
+        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
+    }
+
+    public class ProgressBarStyleSettings : BaseEditStyleSettings
+    {
+    }
+
+    public class ProgressBarMarqueeStyleSettings : ProgressBarStyleSettings
+    {
+        public static readonly DependencyProperty AccelerateRatioProperty = DependencyProperty.Register(
+            nameof(AccelerateRatio), typeof(double), typeof(ProgressBarMarqueeStyleSettings), new PropertyMetadata(1d));
+
+        public double AccelerateRatio
+        {
+            get => (double)GetValue(AccelerateRatioProperty);
+            set => SetValue(AccelerateRatioProperty, value);
+        }
+    }
+
     public class ProgressBarEdit : RangeBaseEdit
     {
+        public static readonly DependencyProperty StyleSettingsProperty = DependencyProperty.Register(
+            nameof(StyleSettings), typeof(BaseEditStyleSettings), typeof(ProgressBarEdit), new PropertyMetadata(null));
+
+        public BaseEditStyleSettings StyleSettings
+        {
+            get => (BaseEditStyleSettings)GetValue(StyleSettingsProperty);
+            set => SetValue(StyleSettingsProperty, value);
+        }
     }
 
     public class PopupColorEdit : PopupBaseEdit
@@ -1048,6 +1102,8 @@ namespace DevExpress.Xpf.Editors.Flyout
         protected virtual void OnClosed(EventArgs e)
         {
         }
+
+        public bool ActualIsOpen => IsOpen && IsVisible;
 
         public void UpdatePopupPlacement()
         {

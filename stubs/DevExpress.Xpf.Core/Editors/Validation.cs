@@ -25,3 +25,19 @@ namespace DevExpress.Xpf.Editors.Helpers
         }
     }
 }
+
+namespace DevExpress.Xpf.Editors.Helpers
+{
+    using System.Windows.Input;
+
+    public static class CommandExtensions
+    {
+        public static bool TryExecute(this ICommand command, object parameter)
+        {
+            if (command == null || !command.CanExecute(parameter))
+                return false;
+            command.Execute(parameter);
+            return true;
+        }
+    }
+}

@@ -34,6 +34,17 @@ namespace DevExpress.Xpf.Grid
         public int RowHandle { get; }
     }
 
+    public class TreeListViewHitInfo : GridViewHitInfoBase
+    {
+        public TreeListViewHitInfo(int rowHandle, bool inRowCell)
+            : base(rowHandle)
+        {
+            InRowCell = inRowCell;
+        }
+
+        public bool InRowCell { get; }
+    }
+
     public class RowDoubleClickEventArgs : RoutedEventArgs
     {
         public RowDoubleClickEventArgs(RoutedEvent routedEvent, DataViewBase source, GridViewHitInfoBase hitInfo, System.Windows.Input.MouseButton changedButton)

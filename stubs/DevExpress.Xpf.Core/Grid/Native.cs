@@ -5,6 +5,22 @@ namespace DevExpress.Xpf.Grid.Native
     using DevExpress.Xpf.Core.ConditionalFormatting;
     using DevExpress.Xpf.Core.ConditionalFormattingManager;
 
+    public class AnonymousEqualityComparer<T> : System.Collections.Generic.IEqualityComparer<T>
+    {
+        private readonly System.Func<T, T, bool> equals;
+        private readonly System.Func<T, int> getHashCode;
+
+        public AnonymousEqualityComparer(System.Func<T, T, bool> equals, System.Func<T, int> getHashCode)
+        {
+            this.equals = equals;
+            this.getHashCode = getHashCode;
+        }
+
+        public bool Equals(T x, T y) => equals(x, y);
+
+        public int GetHashCode(T obj) => getHashCode(obj);
+    }
+
     public abstract class DataViewBehavior
     {
         protected DataViewBehavior(DataViewBase view)
