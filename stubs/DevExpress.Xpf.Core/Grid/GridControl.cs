@@ -188,8 +188,14 @@ namespace DevExpress.Xpf.Grid
 
         public void ChangeVerticalScrollOffsetBy(double offset)
         {
-            (GetTemplateChild("PART_ScrollViewer") as ScrollViewer)?.ScrollToVerticalOffset(
-                ((GetTemplateChild("PART_ScrollViewer") as ScrollViewer)?.VerticalOffset ?? 0) + offset);
+            if (GetTemplateChild("PART_ScrollViewer") is ScrollViewer viewer)
+                viewer.ScrollToVerticalOffset(viewer.VerticalOffset + offset);
+        }
+
+        public void ChangeHorizontalScrollOffsetBy(double offset)
+        {
+            if (GetTemplateChild("PART_ScrollViewer") is ScrollViewer viewer)
+                viewer.ScrollToHorizontalOffset(viewer.HorizontalOffset + offset);
         }
     }
 
