@@ -9,4 +9,3 @@ namespace DevExpress.Xpf.Utils { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Internal { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Popups { internal static class NamespaceMarker { } }
 namespace DevExpress.Xpf.Editors.Flyout.Native { internal static class NamespaceMarker { } }
-namespace DevExpress.XtraEditors.DXErrorProvider { internal static class NamespaceMarker { } }

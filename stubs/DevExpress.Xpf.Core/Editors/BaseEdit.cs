@@ -159,6 +159,23 @@ namespace DevExpress.Xpf.Editors
 
         public event CustomDisplayTextEventHandler CustomDisplayText;
 
+        public static readonly RoutedEvent ValidateEvent = EventManager.RegisterRoutedEvent(
+            nameof(Validate), RoutingStrategy.Direct, typeof(ValidationEventHandler), typeof(BaseEdit));
+
+        public event ValidationEventHandler Validate
+        {
+            add => AddHandler(ValidateEvent, value);
+            remove => RemoveHandler(ValidateEvent, value);
+        }
+
+        public bool DoValidate()
+        {
+            var args = new ValidationEventArgs(ValidateEvent, this, EditValue);
+            RaiseEvent(args);
+            ValidationError = args.IsValid ? null : new Validation.BaseValidationError(args.ErrorContent, args.ErrorType);
+            return args.IsValid;
+        }
+
         public event EditValueChangedEventHandler EditValueChanged
         {
             add => AddHandler(EditValueChangedEvent, value);
@@ -243,6 +260,7 @@ namespace DevExpress.Xpf.Editors
             edit.CustomDisplayText?.Invoke(edit, display);
             edit.SetValue(DisplayTextPropertyKey, display.DisplayText);
             edit.OnEditValueChanged(e.OldValue, e.NewValue);
+            edit.DoValidate();
             edit.RaiseEvent(new EditValueChangedEventArgs(e.OldValue, e.NewValue) { RoutedEvent = EditValueChangedEvent });
         }
 
