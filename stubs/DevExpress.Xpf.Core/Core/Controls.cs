@@ -11,15 +11,56 @@ namespace DevExpress.Xpf.Core
     {
     }
 
+    public enum SplashScreenLock
+    {
+        None,
+        InputOnly,
+        Full,
+        LoadingContent,
+    }
+
     public class LoadingDecorator : Decorator
     {
         public static readonly DependencyProperty IsSplashScreenShownProperty = DependencyProperty.Register(
             nameof(IsSplashScreenShown), typeof(bool?), typeof(LoadingDecorator), new PropertyMetadata(null));
 
+        public static readonly DependencyProperty OwnerLockProperty = DependencyProperty.Register(
+            nameof(OwnerLock), typeof(SplashScreenLock), typeof(LoadingDecorator), new PropertyMetadata(SplashScreenLock.Full));
+
+        public static readonly DependencyProperty UseFadeEffectProperty = DependencyProperty.Register(
+            nameof(UseFadeEffect), typeof(bool), typeof(LoadingDecorator), new PropertyMetadata(true));
+
+        public static readonly DependencyProperty UseSplashScreenProperty = DependencyProperty.Register(
+            nameof(UseSplashScreen), typeof(bool), typeof(LoadingDecorator), new PropertyMetadata(true));
+
         public bool? IsSplashScreenShown
         {
             get => (bool?)GetValue(IsSplashScreenShownProperty);
             set => SetValue(IsSplashScreenShownProperty, value);
+        }
+
+        public SplashScreenLock OwnerLock
+        {
+            get => (SplashScreenLock)GetValue(OwnerLockProperty);
+            set => SetValue(OwnerLockProperty, value);
+        }
+
+        public bool UseFadeEffect
+        {
+            get => (bool)GetValue(UseFadeEffectProperty);
+            set => SetValue(UseFadeEffectProperty, value);
+        }
+
+        public bool UseSplashScreen
+        {
+            get => (bool)GetValue(UseSplashScreenProperty);
+            set => SetValue(UseSplashScreenProperty, value);
+        }
+
+        public UIElement LoadingChild
+        {
+            get => Child;
+            set => Child = value;
         }
     }
 
@@ -76,6 +117,10 @@ namespace DevExpress.Xpf.Core
             add => AddHandler(TabSelectionChangedEvent, value);
             remove => RemoveHandler(TabSelectionChangedEvent, value);
         }
+
+        public object SelectedItemContent => SelectedContent;
+
+        public DXTabItem GetTabItem(object item) => item as DXTabItem ?? ItemContainerGenerator.ContainerFromItem(item) as DXTabItem;
 
         protected override DependencyObject GetContainerForItemOverride() => new DXTabItem();
 

@@ -63,7 +63,39 @@ namespace DevExpress.Xpf.Grid
 
     public delegate void RowDoubleClickEventHandler(object sender, RowDoubleClickEventArgs e);
 
-    public abstract class ColumnBase : ContentControl
+    public class ColumnContentChangedEventArgs : EventArgs
+    {
+        public ColumnContentChangedEventArgs(DependencyProperty property)
+        {
+            Property = property;
+        }
+
+        public DependencyProperty Property { get; }
+    }
+
+    public delegate void ColumnContentChangedEventHandler(object sender, ColumnContentChangedEventArgs e);
+
+    public abstract class BaseColumn : ContentControl
+    {
+        public static readonly DependencyProperty ActualHeaderWidthProperty = DependencyProperty.Register(
+            nameof(ActualHeaderWidth), typeof(double), typeof(BaseColumn), new PropertyMetadata(double.NaN));
+
+        public event ColumnContentChangedEventHandler ContentChanged;
+
+        public double ActualHeaderWidth
+        {
+            get => (double)GetValue(ActualHeaderWidthProperty);
+            set => SetValue(ActualHeaderWidthProperty, value);
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            ContentChanged?.Invoke(this, new ColumnContentChangedEventArgs(e.Property));
+        }
+    }
+
+    public abstract class ColumnBase : BaseColumn
     {
         public static readonly DependencyProperty FieldNameProperty = DependencyProperty.Register(
             nameof(FieldName), typeof(string), typeof(ColumnBase), new PropertyMetadata(null));
@@ -182,6 +214,15 @@ namespace DevExpress.Xpf.Grid
 
     public abstract partial class DataViewBase : Control
     {
+        public static readonly DependencyProperty TopRowIndexProperty = DependencyProperty.Register(
+            nameof(TopRowIndex), typeof(int), typeof(DataViewBase), new PropertyMetadata(0));
+
+        public int TopRowIndex
+        {
+            get => (int)GetValue(TopRowIndexProperty);
+            set => SetValue(TopRowIndexProperty, value);
+        }
+
         public DataControlBase DataControl { get; internal set; }
 
         public FrameworkElement GetRowElementByRowHandle(int rowHandle) => null;
@@ -282,6 +323,8 @@ namespace DevExpress.Xpf.Grid
 
     public abstract class DataControlBase : Control
     {
+        public static bool AllowInfiniteGridSize { get; set; }
+
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             nameof(ItemsSource), typeof(object), typeof(DataControlBase), new PropertyMetadata(null));
 
