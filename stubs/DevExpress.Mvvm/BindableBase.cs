@@ -81,6 +81,21 @@ namespace DevExpress.Mvvm
             return SetProperty(ref storage, value, propertyName, null);
         }
 
+        protected bool SetProperty<T>(ref T storage, T value, Action changedCallback, [CallerMemberName] string propertyName = null)
+        {
+            return SetProperty(ref storage, value, propertyName, changedCallback);
+        }
+
+        protected bool SetValue<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        {
+            return SetProperty(ref storage, value, propertyName, null);
+        }
+
+        protected bool SetValue<T>(ref T storage, T value, Action changedCallback, [CallerMemberName] string propertyName = null)
+        {
+            return SetProperty(ref storage, value, propertyName, changedCallback);
+        }
+
         protected bool SetProperty<T>(ref T storage, T value, string propertyName, Action changedCallback)
         {
             if (EqualityComparer<T>.Default.Equals(storage, value))
