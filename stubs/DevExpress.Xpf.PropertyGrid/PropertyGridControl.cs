@@ -14,7 +14,12 @@ namespace DevExpress.Xpf.PropertyGrid
     public class PropertyGridControl : Control
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(
-            nameof(SelectedObject), typeof(object), typeof(PropertyGridControl), new PropertyMetadata(null));
+            nameof(SelectedObject), typeof(object), typeof(PropertyGridControl),
+            new PropertyMetadata(null, (d, e) => ((PropertyGridControl)d).OnSelectedObjectChanged(e.OldValue, e.NewValue)));
+
+        protected virtual void OnSelectedObjectChanged(object oldValue, object newValue)
+        {
+        }
 
         public object SelectedObject
         {

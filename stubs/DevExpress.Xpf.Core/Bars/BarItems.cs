@@ -332,9 +332,20 @@ namespace DevExpress.Xpf.Bars
         }
     }
 
+    public class BarItemCollection : ObservableCollection<IBarItem>
+    {
+    }
+
     [ContentProperty(nameof(Items))]
     public class ToolBarControl : ItemsControl
     {
+        public ToolBarControl()
+        {
+            ItemsSource = Items;
+        }
+
+        public new BarItemCollection Items { get; } = new BarItemCollection();
+
         public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register(
             nameof(Caption), typeof(string), typeof(ToolBarControl), new PropertyMetadata(null));
 

@@ -1,5 +1,6 @@
 // Stand-in for DevExpress.Xpf.Core theming and message box (DevExpress WPF): themes by name, the application theme and
-// its change event, theme palettes, SVG palettes, compatibility switches, and a message box shown through WPF's.
+// its change event, theme palettes, SVG palettes (the stand-in loads the image at the URI as a bitmap and does not
+// render SVG), compatibility switches, and a message box shown through WPF's.
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -227,6 +227,12 @@ namespace DevExpress.Xpf.Grid
 
         public FrameworkElement GetRowElementByRowHandle(int rowHandle) => null;
 
+        public void ScrollIntoView(object row)
+        {
+            if (DataControl?.ItemsSource is System.Collections.IList list && list.IndexOf(row) is int index and >= 0)
+                TopRowIndex = index;
+        }
+
         public void ChangeVerticalScrollOffsetBy(double offset)
         {
             if (GetTemplateChild("PART_ScrollViewer") is ScrollViewer viewer)
