@@ -72,6 +72,18 @@ namespace DevExpress.Xpf.Core
     {
     }
 
+    public class DropDownButton : Button
+    {
+        public static readonly DependencyProperty PopupContentProperty = DependencyProperty.Register(
+            nameof(PopupContent), typeof(object), typeof(DropDownButton), new PropertyMetadata(null));
+
+        public object PopupContent
+        {
+            get => GetValue(PopupContentProperty);
+            set => SetValue(PopupContentProperty, value);
+        }
+    }
+
     public class TabControlSelectionChangedEventArgs : RoutedEventArgs
     {
         public TabControlSelectionChangedEventArgs(RoutedEvent routedEvent, int oldSelectedIndex, int newSelectedIndex, object oldSelectedItem, object newSelectedItem)

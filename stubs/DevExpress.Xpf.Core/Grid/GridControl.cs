@@ -303,7 +303,18 @@ namespace DevExpress.Xpf.Grid
             set => SetValue(ColumnChooserFactoryProperty, value);
         }
 
-        protected Native.DataViewBehavior ViewBehavior => viewBehavior ??= CreateViewBehavior();
+        protected Native.DataViewBehavior ViewBehavior
+        {
+            get
+            {
+                if (viewBehavior == null)
+                {
+                    viewBehavior = CreateViewBehavior();
+                    viewBehavior.View ??= this;
+                }
+                return viewBehavior;
+            }
+        }
 
         protected virtual Native.DataViewBehavior CreateViewBehavior()
         {

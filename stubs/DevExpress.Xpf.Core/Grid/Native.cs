@@ -23,18 +23,26 @@ namespace DevExpress.Xpf.Grid.Native
 
     public abstract class DataViewBehavior
     {
+        protected DataViewBehavior()
+        {
+        }
+
         protected DataViewBehavior(DataViewBase view)
         {
             View = view;
         }
 
-        public DataViewBase View { get; }
+        public DataViewBase View { get; internal set; }
 
         public DataControlBase DataControl => View.DataControl;
     }
 
     public class GridTableViewBehavior : DataViewBehavior
     {
+        protected GridTableViewBehavior()
+        {
+        }
+
         public GridTableViewBehavior(TableView view)
             : base(view)
         {
