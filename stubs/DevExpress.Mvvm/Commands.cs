@@ -163,8 +163,6 @@ namespace DevExpress.Mvvm
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public bool AllowMultipleExecution { get; set; }
-
         public bool IsExecuting
         {
             get => isExecuting;
@@ -201,7 +199,7 @@ namespace DevExpress.Mvvm
 
         public override bool CanExecute(T parameter)
         {
-            if (!AllowMultipleExecution && IsExecuting)
+            if (IsExecuting)
                 return false;
             return canExecuteMethod == null || canExecuteMethod(parameter);
         }

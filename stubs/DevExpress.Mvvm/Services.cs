@@ -101,19 +101,6 @@ namespace DevExpress.Mvvm
 
         public object Tag { get => tag; set => SetProperty(ref tag, value); }
 
-        public static List<UICommand> GenerateFromMessageButton(MessageButton button, IMessageButtonLocalizer localizer, MessageResult? defaultButton = null, MessageResult? cancelButton = null)
-        {
-            MessageResult[] results = button switch
-            {
-                MessageButton.OK => new[] { MessageResult.OK },
-                MessageButton.OKCancel => new[] { MessageResult.OK, MessageResult.Cancel },
-                MessageButton.YesNo => new[] { MessageResult.Yes, MessageResult.No },
-                _ => new[] { MessageResult.Yes, MessageResult.No, MessageResult.Cancel },
-            };
-            MessageResult def = defaultButton ?? results[0];
-            MessageResult cancel = cancelButton ?? (results.Contains(MessageResult.Cancel) ? MessageResult.Cancel : results.Last());
-            return results.Select(r => new UICommand(r, localizer?.Localize(r) ?? r.ToString(), null, r == def, r == cancel, r)).ToList();
-        }
 
         public static List<UICommand> GenerateFromMessageBoxButton(MessageBoxButton button, IMessageBoxButtonLocalizer localizer, MessageBoxResult? defaultButton = null, MessageBoxResult? cancelButton = null)
         {
@@ -130,10 +117,6 @@ namespace DevExpress.Mvvm
         }
     }
 
-    public interface IMessageButtonLocalizer
-    {
-        string Localize(MessageResult button);
-    }
 
     public interface IMessageBoxButtonLocalizer
     {
@@ -162,21 +145,8 @@ namespace DevExpress.Mvvm
             return service.ShowDialog(dialogCommands, title, documentType, viewModel, null, null);
         }
 
-        public static MessageResult ShowDialog(this IDialogService service, MessageButton dialogButtons, string title, object viewModel)
-        {
-            return ShowDialog(service, dialogButtons, title, null, viewModel, null, null);
-        }
 
-        public static MessageResult ShowDialog(this IDialogService service, MessageButton dialogButtons, string title, string documentType, object viewModel)
-        {
-            return ShowDialog(service, dialogButtons, title, documentType, viewModel, null, null);
-        }
 
-        public static MessageResult ShowDialog(this IDialogService service, MessageButton dialogButtons, string title, string documentType, object viewModel, object parameter, object parentViewModel)
-        {
-            UICommand result = service.ShowDialog(UICommand.GenerateFromMessageButton(dialogButtons, null), title, documentType, viewModel, parameter, parentViewModel);
-            return result?.Id is MessageResult r ? r : MessageResult.None;
-        }
 
         public static MessageBoxResult ShowDialog(this IDialogService service, MessageBoxButton dialogButtons, string title, string documentType, object viewModel, object parameter, object parentViewModel)
         {
@@ -197,55 +167,15 @@ namespace DevExpress.Mvvm
 
     public static class MessageBoxServiceExtensions
     {
-        public static MessageBoxResult Show(this IMessageBoxService service, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult)
-        {
-            MessageResult result = service.Show(messageBoxText, caption, ToMessageButton(button), ToMessageIcon(icon), ToMessageResult(defaultResult));
-            return ToMessageBoxResult(result);
-        }
-
         public static MessageBoxResult Show(this IMessageBoxService service, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
-            return Show(service, messageBoxText, caption, button, icon, MessageBoxResult.None);
-        }
-
-        public static MessageBoxResult Show(this IMessageBoxService service, string messageBoxText, string caption, MessageBoxButton button)
-        {
-            return Show(service, messageBoxText, caption, button, MessageBoxImage.None, MessageBoxResult.None);
-        }
-
-        public static MessageBoxResult Show(this IMessageBoxService service, string messageBoxText, string caption)
-        {
-            return Show(service, messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
-        }
-
-        public static MessageBoxResult Show(this IMessageBoxService service, string messageBoxText)
-        {
-            return Show(service, messageBoxText, string.Empty);
-        }
-
-        public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
-        {
-            return service.Show(messageBoxText, caption, button, icon, defaultResult);
+            MessageResult result = service.Show(messageBoxText, caption, ToMessageButton(button), ToMessageIcon(icon), MessageResult.None);
+            return ToMessageBoxResult(result);
         }
 
         public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText, string caption, MessageButton button, MessageIcon icon)
         {
             return service.Show(messageBoxText, caption, button, icon, MessageResult.None);
-        }
-
-        public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText, string caption, MessageButton button)
-        {
-            return service.Show(messageBoxText, caption, button, MessageIcon.None, MessageResult.None);
-        }
-
-        public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText, string caption)
-        {
-            return service.Show(messageBoxText, caption, MessageButton.OK, MessageIcon.None, MessageResult.None);
-        }
-
-        public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText)
-        {
-            return service.Show(messageBoxText, string.Empty, MessageButton.OK, MessageIcon.None, MessageResult.None);
         }
 
         internal static MessageButton ToMessageButton(MessageBoxButton button) => button switch
@@ -287,10 +217,6 @@ namespace DevExpress.Mvvm
     public interface ICurrentWindowService
     {
         void Close();
-        void Activate();
-        void Hide();
-        void Show();
-        void SetWindowState(WindowState state);
     }
 
     public interface ICurrentDialogService
@@ -321,25 +247,9 @@ namespace DevExpress.Mvvm
     public interface IDocumentManagerService
     {
         IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel);
-        IDocument ActiveDocument { get; set; }
         IEnumerable<IDocument> Documents { get; }
-        event ActiveDocumentChangedEventHandler ActiveDocumentChanged;
     }
 
-    public class ActiveDocumentChangedEventArgs : EventArgs
-    {
-        public ActiveDocumentChangedEventArgs(IDocument oldDocument, IDocument newDocument)
-        {
-            OldDocument = oldDocument;
-            NewDocument = newDocument;
-        }
-
-        public IDocument OldDocument { get; }
-
-        public IDocument NewDocument { get; }
-    }
-
-    public delegate void ActiveDocumentChangedEventHandler(object sender, ActiveDocumentChangedEventArgs e);
 
     public static class DocumentManagerServiceExtensions
     {
@@ -353,14 +263,9 @@ namespace DevExpress.Mvvm
             return service.CreateDocument(documentType, viewModel, null, null);
         }
 
-        public static IDocument FindDocumentById(this IDocumentManagerService service, object id)
-        {
-            return service.Documents.FirstOrDefault(d => Equals(d.Id, id));
-        }
-
         public static IDocument FindDocumentByIdOrCreate(this IDocumentManagerService service, object id, Func<IDocumentManagerService, IDocument> createDocumentCallback)
         {
-            IDocument document = service.FindDocumentById(id);
+            IDocument document = service.Documents.FirstOrDefault(d => Equals(d.Id, id));
             if (document == null)
             {
                 document = createDocumentCallback(service);
@@ -454,7 +359,6 @@ namespace DevExpress.Mvvm
     {
         double ProgressValue { get; set; }
         System.Windows.Shell.TaskbarItemProgressState ProgressState { get; set; }
-        string Description { get; set; }
     }
 
     public interface ILayoutSerializationService
@@ -465,11 +369,9 @@ namespace DevExpress.Mvvm
 
     public interface ISplashScreenService
     {
-        bool IsSplashScreenActive { get; }
-        void ShowSplashScreen(string documentType);
+        void ShowSplashScreen(string documentType = null);
         void HideSplashScreen();
         void SetSplashScreenProgress(double progress, double maxProgress);
-        void SetSplashScreenState(object state);
     }
 
     public interface INotification
@@ -489,7 +391,6 @@ namespace DevExpress.Mvvm
 
     public interface INotificationService
     {
-        INotification CreatePredefinedNotification(string text1, string text2, string text3, System.Windows.Media.ImageSource image = null);
         INotification CreateCustomNotification(object viewModel);
     }
 }

@@ -7,19 +7,10 @@ namespace DevExpress.Mvvm.UI
 {
     public abstract class ServiceBase : Behavior<FrameworkElement>
     {
-        public static readonly DependencyProperty ServiceClientProperty = DependencyProperty.Register(
-            nameof(ServiceClient), typeof(object), typeof(ServiceBase), new PropertyMetadata(null));
-
         public static readonly DependencyProperty YieldToParentProperty = DependencyProperty.Register(
             nameof(YieldToParent), typeof(bool), typeof(ServiceBase), new PropertyMetadata(false));
 
         private ISupportServices registeredIn;
-
-        public object ServiceClient
-        {
-            get => GetValue(ServiceClientProperty);
-            set => SetValue(ServiceClientProperty, value);
-        }
 
         public bool YieldToParent
         {
@@ -49,7 +40,6 @@ namespace DevExpress.Mvvm.UI
 
         private void Register(object dataContext)
         {
-            ServiceClient = dataContext;
             if (dataContext is ISupportServices client)
             {
                 client.ServiceContainer.RegisterService(Name(), this, YieldToParent);

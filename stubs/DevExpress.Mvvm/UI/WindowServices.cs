@@ -77,18 +77,6 @@ namespace DevExpress.Mvvm.UI
         }
 
         public void Close() => ActualWindow?.Close();
-
-        public void Activate() => ActualWindow?.Activate();
-
-        public void Hide() => ActualWindow?.Hide();
-
-        public void Show() => ActualWindow?.Show();
-
-        public void SetWindowState(WindowState state)
-        {
-            if (ActualWindow != null)
-                ActualWindow.WindowState = state;
-        }
     }
 
     public class ViewLocator : IViewLocator
@@ -129,24 +117,15 @@ namespace DevExpress.Mvvm.UI
         public static readonly DependencyProperty ViewLocatorProperty = DependencyProperty.Register(
             nameof(ViewLocator), typeof(IViewLocator), typeof(ViewServiceBase), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty ViewTemplateProperty = DependencyProperty.Register(
-            nameof(ViewTemplate), typeof(DataTemplate), typeof(ViewServiceBase), new PropertyMetadata(null));
-
         public IViewLocator ViewLocator
         {
             get => (IViewLocator)GetValue(ViewLocatorProperty);
             set => SetValue(ViewLocatorProperty, value);
         }
 
-        public DataTemplate ViewTemplate
-        {
-            get => (DataTemplate)GetValue(ViewTemplateProperty);
-            set => SetValue(ViewTemplateProperty, value);
-        }
-
         protected object CreateAndInitializeView(string documentType, object viewModel, object parameter, object parentViewModel)
         {
-            return ViewHelper.CreateAndInitializeView(ViewLocator ?? UI.ViewLocator.Default, documentType, viewModel, parameter, parentViewModel, ViewTemplate);
+            return ViewHelper.CreateAndInitializeView(ViewLocator ?? UI.ViewLocator.Default, documentType, viewModel, parameter, parentViewModel);
         }
     }
 

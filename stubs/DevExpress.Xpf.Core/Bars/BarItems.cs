@@ -47,9 +47,6 @@ namespace DevExpress.Xpf.Bars
         public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register(
             nameof(IsVisible), typeof(bool), typeof(BarItem), new PropertyMetadata(true));
 
-        public static readonly DependencyProperty HintProperty = DependencyProperty.Register(
-            nameof(Hint), typeof(object), typeof(BarItem), new PropertyMetadata(null));
-
         public static readonly DependencyProperty SuperTipProperty = DependencyProperty.Register(
             nameof(SuperTip), typeof(DevExpress.Xpf.Core.SuperTip), typeof(BarItem), new PropertyMetadata(null));
 
@@ -89,12 +86,6 @@ namespace DevExpress.Xpf.Bars
         {
             get => (bool)GetValue(IsVisibleProperty);
             set => SetValue(IsVisibleProperty, value);
-        }
-
-        public object Hint
-        {
-            get => GetValue(HintProperty);
-            set => SetValue(HintProperty, value);
         }
 
         public DevExpress.Xpf.Core.SuperTip SuperTip
@@ -148,15 +139,6 @@ namespace DevExpress.Xpf.Bars
     public class BarSubItem : BarItem
     {
         public ObservableCollection<object> Items { get; } = new ObservableCollection<object>();
-
-        public static readonly DependencyProperty ItemLinksSourceProperty = DependencyProperty.Register(
-            nameof(ItemLinksSource), typeof(System.Collections.IEnumerable), typeof(BarSubItem), new PropertyMetadata(null));
-
-        public System.Collections.IEnumerable ItemLinksSource
-        {
-            get => (System.Collections.IEnumerable)GetValue(ItemLinksSourceProperty);
-            set => SetValue(ItemLinksSourceProperty, value);
-        }
     }
 
     public class BarSplitButtonItem : BarButtonItem
@@ -164,20 +146,12 @@ namespace DevExpress.Xpf.Bars
         public static readonly DependencyProperty PopupControlProperty = DependencyProperty.Register(
             nameof(PopupControl), typeof(IPopupControl), typeof(BarSplitButtonItem), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty ActAsDropDownProperty = DependencyProperty.Register(
-            nameof(ActAsDropDown), typeof(bool), typeof(BarSplitButtonItem), new PropertyMetadata(false));
-
         public IPopupControl PopupControl
         {
             get => (IPopupControl)GetValue(PopupControlProperty);
             set => SetValue(PopupControlProperty, value);
         }
 
-        public bool ActAsDropDown
-        {
-            get => (bool)GetValue(ActAsDropDownProperty);
-            set => SetValue(ActAsDropDownProperty, value);
-        }
     }
 
     public interface IPopupControl

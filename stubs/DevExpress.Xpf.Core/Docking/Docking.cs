@@ -235,14 +235,6 @@ namespace DevExpress.Xpf.Docking
 
     public class LayoutPanel : ContentItem
     {
-        public static readonly DependencyProperty ShowCloseButtonProperty = DependencyProperty.Register(
-            nameof(ShowCloseButton), typeof(bool), typeof(LayoutPanel), new PropertyMetadata(true));
-
-        public bool ShowCloseButton
-        {
-            get => (bool)GetValue(ShowCloseButtonProperty);
-            set => SetValue(ShowCloseButtonProperty, value);
-        }
     }
 
     public class DocumentPanel : LayoutPanel

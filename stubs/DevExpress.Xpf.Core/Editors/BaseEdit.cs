@@ -133,9 +133,6 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty ShowBorderProperty = DependencyProperty.Register(
             nameof(ShowBorder), typeof(bool), typeof(BaseEdit), new PropertyMetadata(true));
 
-        public static readonly DependencyProperty DisplayFormatStringProperty = DependencyProperty.Register(
-            nameof(DisplayFormatString), typeof(string), typeof(BaseEdit), new PropertyMetadata(null));
-
         public static readonly DependencyProperty ValidationErrorProperty = DependencyProperty.Register(
             nameof(ValidationError), typeof(Validation.BaseValidationError), typeof(BaseEdit), new PropertyMetadata(null));
 
@@ -236,12 +233,6 @@ namespace DevExpress.Xpf.Editors
             set => SetValue(ShowBorderProperty, value);
         }
 
-        public string DisplayFormatString
-        {
-            get => (string)GetValue(DisplayFormatStringProperty);
-            set => SetValue(DisplayFormatStringProperty, value);
-        }
-
         private static object CoerceEditValueCallback(DependencyObject d, object value)
         {
             var edit = (BaseEdit)d;
@@ -254,9 +245,7 @@ namespace DevExpress.Xpf.Editors
         private static void OnEditValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var edit = (BaseEdit)d;
-            var display = new CustomDisplayTextEventArgs(e.NewValue, e.NewValue is IFormattable f && edit.DisplayFormatString != null
-                ? f.ToString(edit.DisplayFormatString, null)
-                : Convert.ToString(e.NewValue));
+            var display = new CustomDisplayTextEventArgs(e.NewValue, Convert.ToString(e.NewValue));
             edit.CustomDisplayText?.Invoke(edit, display);
             edit.SetValue(DisplayTextPropertyKey, display.DisplayText);
             edit.OnEditValueChanged(e.OldValue, e.NewValue);
@@ -938,32 +927,11 @@ namespace DevExpress.Xpf.Editors
 
     public class SearchControl : Control
     {
-        public static readonly DependencyProperty SearchTextProperty = DependencyProperty.Register(
-            nameof(SearchText), typeof(string), typeof(SearchControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-        public static readonly DependencyProperty FilterCriteriaProperty = DependencyProperty.Register(
-            "FilterCriteria", typeof(object), typeof(SearchControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-        public static readonly DependencyProperty FilterControlProperty = DependencyProperty.Register(
-            nameof(FilterControl), typeof(object), typeof(SearchControl), new PropertyMetadata(null));
-
         public static readonly DependencyProperty SearchTextPostDelayProperty = DependencyProperty.Register(
             nameof(SearchTextPostDelay), typeof(int), typeof(SearchControl), new PropertyMetadata(0));
 
         public static readonly DependencyProperty PostModeProperty = DependencyProperty.Register(
             nameof(PostMode), typeof(PostMode?), typeof(SearchControl), new PropertyMetadata(null));
-
-        public string SearchText
-        {
-            get => (string)GetValue(SearchTextProperty);
-            set => SetValue(SearchTextProperty, value);
-        }
-
-        public object FilterControl
-        {
-            get => GetValue(FilterControlProperty);
-            set => SetValue(FilterControlProperty, value);
-        }
 
         public int SearchTextPostDelay
         {
