@@ -25,6 +25,23 @@ namespace DevExpress.Mvvm.POCO
             return (viewModel as ISupportParentViewModel)?.ParentViewModel as T;
         }
 
+        public static T GetService<T>(this object viewModel) where T : class
+        {
+            return ServiceContainerOf(viewModel).GetService<T>();
+        }
+
+        public static T GetService<T>(this object viewModel, string key) where T : class
+        {
+            return ServiceContainerOf(viewModel).GetService<T>(key);
+        }
+
+        private static IServiceContainer ServiceContainerOf(object viewModel)
+        {
+            if (viewModel is not ISupportServices services)
+                throw new InvalidOperationException("The object does not support services.");
+            return services.ServiceContainer;
+        }
+
         public static void RaisePropertyChanged(this object viewModel, string propertyName)
         {
             if (viewModel is not IPOCOViewModel poco)

@@ -326,7 +326,17 @@ namespace DevExpress.Xpf.Grid
     {
         private readonly System.Collections.Generic.Dictionary<int, TreeListNode> nodes = new System.Collections.Generic.Dictionary<int, TreeListNode>();
 
+        private readonly System.Collections.Generic.Dictionary<object, bool> savedNodesState = new System.Collections.Generic.Dictionary<object, bool>();
+
         public TreeListNode GetNodeByRowHandle(int rowHandle) => nodes.TryGetValue(rowHandle, out TreeListNode node) ? node : null;
+
+        public void SaveNodesState()
+        {
+            savedNodesState.Clear();
+            foreach (TreeListNode node in nodes.Values)
+                if (node.Content != null)
+                    savedNodesState[node.Content] = node.IsExpanded;
+        }
 
         public static readonly RoutedEvent RowDoubleClickEvent = EventManager.RegisterRoutedEvent(
             nameof(RowDoubleClick), RoutingStrategy.Direct, typeof(RowDoubleClickEventHandler), typeof(TreeListView));
