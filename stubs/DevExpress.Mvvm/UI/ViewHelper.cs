@@ -36,6 +36,11 @@ namespace DevExpress.Mvvm.UI
             return view;
         }
 
+        public static object GetViewModelFromView(object view)
+        {
+            return (view as FrameworkElement)?.DataContext ?? (view as FrameworkContentElement)?.DataContext;
+        }
+
         public static void InitializeView(object view, object viewModel, object parameter, object parentViewModel)
         {
             if (view is FrameworkElement element)
