@@ -84,6 +84,9 @@ namespace DevExpress.Xpf.Docking
         public static readonly DependencyProperty ImageProperty = DependencyProperty.Register(
             nameof(Image), typeof(ImageSource), typeof(BaseLayoutItem), new PropertyMetadata(null));
 
+        public static readonly DependencyProperty AllowCloseProperty = DependencyProperty.Register(
+            nameof(AllowClose), typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(true));
+
         public static readonly DependencyProperty ClosingBehaviorProperty = DependencyProperty.Register(
             nameof(ClosingBehavior), typeof(ClosingBehavior), typeof(BaseLayoutItem), new PropertyMetadata(ClosingBehavior.Default));
 
@@ -143,6 +146,12 @@ namespace DevExpress.Xpf.Docking
         {
             get => (ImageSource)GetValue(ImageProperty);
             set => SetValue(ImageProperty, value);
+        }
+
+        public bool AllowClose
+        {
+            get => (bool)GetValue(AllowCloseProperty);
+            set => SetValue(AllowCloseProperty, value);
         }
 
         public ClosingBehavior ClosingBehavior
