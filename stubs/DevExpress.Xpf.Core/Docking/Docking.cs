@@ -140,6 +140,12 @@ namespace DevExpress.Xpf.Docking
 
         public bool IsClosed { get; internal set; }
 
+        public bool Closed
+        {
+            get => IsClosed;
+            set => IsClosed = value;
+        }
+
         public bool IsAutoHidden { get; internal set; }
 
         public ImageSource Image
@@ -306,6 +312,26 @@ namespace DevExpress.Xpf.Docking
         }
 
         public void Add(BaseLayoutItem item) => Items.Add(item);
+
+        public BaseLayoutItem[] GetItems() => LayoutItemsHelper.GetItems(this);
+    }
+
+    public static class LayoutItemsHelper
+    {
+        public static BaseLayoutItem[] GetItems(LayoutGroup group)
+        {
+            var items = new List<BaseLayoutItem>();
+            var stack = new Stack<BaseLayoutItem>(group.Items.Reverse());
+            while (stack.Count > 0)
+            {
+                BaseLayoutItem item = stack.Pop();
+                items.Add(item);
+                if (item is LayoutGroup child)
+                    foreach (BaseLayoutItem grandChild in child.Items.Reverse())
+                        stack.Push(grandChild);
+            }
+            return items.ToArray();
+        }
     }
 
     public class TabbedGroup : LayoutGroup
@@ -416,6 +442,7 @@ namespace DevExpress.Xpf.Docking
             nameof(ActiveDockItem), typeof(BaseLayoutItem), typeof(DockLayoutManager), new PropertyMetadata(null, OnActiveDockItemChanged));
 
         private ISerializationController serializationController;
+        private int updateCount;
 
         public DockLayoutManager()
         {
@@ -484,6 +511,26 @@ namespace DevExpress.Xpf.Docking
         }
 
         public BaseLayoutItem GetItem(string name) => AllItems().FirstOrDefault(i => i.Name == name);
+
+        public BaseLayoutItem[] GetItems() => AllItems().ToArray();
+
+        public bool OwnsFloatWindows { get; set; } = true;
+
+        public bool IsUpdateLocked => updateCount > 0;
+
+        public void BeginUpdate() => updateCount++;
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0)
+                updateCount--;
+        }
+
+        public void HideView(BaseLayoutItem item)
+        {
+            if (item != null)
+                item.Visibility = Visibility.Collapsed;
+        }
 
         public void SaveLayoutToStream(Stream stream) => DevExpress.Xpf.Core.Serialization.DXSerializer.Serialize(this, stream, GetType().Name, null);
 
