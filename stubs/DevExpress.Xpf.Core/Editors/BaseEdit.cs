@@ -1061,10 +1061,28 @@ namespace DevExpress.Xpf.Editors.Flyout
         public static readonly DependencyProperty PlacementProperty = DependencyProperty.Register(
             nameof(Placement), typeof(FlyoutPlacement), typeof(FlyoutSettings), new PropertyMetadata(FlyoutPlacement.Top));
 
+        public static readonly DependencyProperty IndicatorHorizontalAlignmentProperty = DependencyProperty.Register(
+            nameof(IndicatorHorizontalAlignment), typeof(HorizontalAlignment), typeof(FlyoutSettings), new PropertyMetadata(HorizontalAlignment.Center));
+
         public FlyoutPlacement Placement
         {
             get => (FlyoutPlacement)GetValue(PlacementProperty);
             set => SetValue(PlacementProperty, value);
+        }
+
+        public static readonly DependencyProperty IndicatorVerticalAlignmentProperty = DependencyProperty.Register(
+            nameof(IndicatorVerticalAlignment), typeof(VerticalAlignment), typeof(FlyoutSettings), new PropertyMetadata(VerticalAlignment.Center));
+
+        public VerticalAlignment IndicatorVerticalAlignment
+        {
+            get => (VerticalAlignment)GetValue(IndicatorVerticalAlignmentProperty);
+            set => SetValue(IndicatorVerticalAlignmentProperty, value);
+        }
+
+        public HorizontalAlignment IndicatorHorizontalAlignment
+        {
+            get => (HorizontalAlignment)GetValue(IndicatorHorizontalAlignmentProperty);
+            set => SetValue(IndicatorHorizontalAlignmentProperty, value);
         }
 
         protected override Freezable CreateInstanceCore() => new FlyoutSettings();
@@ -1095,6 +1113,8 @@ namespace DevExpress.Xpf.Editors.Flyout
         {
             InvalidateArrange();
         }
+
+        public void UpdateLocation() => UpdatePopupPlacement();
 
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(
             nameof(IsOpen), typeof(bool), typeof(FlyoutControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsOpenChanged));
