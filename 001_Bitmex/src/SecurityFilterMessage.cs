@@ -6,6 +6,7 @@ using BRARIVIA.Bitmex.SystemMessages;
 /// </summary>
 internal sealed class SecurityFilterMessage : BaseResponse
 {
+	public SecurityFilterMessage() : base(MessageChannelTypes.SecurityFilter) { } // mended: the constructor that the base class requires was missing
 	private SecurityFilter _filter;
 
 	/// <summary>

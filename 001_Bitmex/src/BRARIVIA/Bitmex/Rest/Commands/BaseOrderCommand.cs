@@ -9,6 +9,7 @@ namespace BRARIVIA.Bitmex.Rest.Commands
 	/// </summary>
 	internal class BaseOrderCommand<TResponse> : BaseCommand<TResponse> where TResponse : BaseRestResponse, new()
 	{
+		protected BaseOrderCommand(string commandName, System.Net.Http.HttpMethod httpMethod) : base(commandName, Bitmex.Rest.Enums.ApiVersions.V1, httpMethod, true) { } // mended: the constructor that the base class requires was missing
 		public string ClOrdId
 		{
 			set => this.Parameters[StringLookup.Get(-770917250)] = value;
@@ -44,6 +45,7 @@ namespace BRARIVIA.Bitmex.Rest.Commands
 	/// </summary>
 	internal class DeleteOrder : BaseCommand<DeleteOrderResult>
 	{
+		public DeleteOrder() : base("order", Bitmex.Rest.Enums.ApiVersions.V1, System.Net.Http.HttpMethod.Delete, true) { } // mended: the constructor was missing (the public REST path of orders)
 		public string OrderId
 		{
 			set => this.Parameters[StringLookup.Get(-770919513)] = value;
@@ -80,6 +82,7 @@ namespace BRARIVIA.Bitmex.Rest.Commands
 
 	internal class PostOrder : BaseOrderCommand<PostOrderResult>
 	{
+		public PostOrder() : base("order", System.Net.Http.HttpMethod.Post) { } // mended: the constructor was missing (the public REST path of orders)
 		public string Symbol
 		{
 			set => this.Parameters[StringLookup.Get(-770919434)] = value;
@@ -148,6 +151,7 @@ namespace BRARIVIA.Bitmex.Rest.Commands
 	/// </summary>
 	internal class PutOrder : BaseOrderCommand<PutOrderResult>
 	{
+		public PutOrder() : base("order", System.Net.Http.HttpMethod.Put) { } // mended: the constructor was missing (the public REST path of orders)
 		public string OrderId
 		{
 			set => this.Parameters[StringLookup.Get(-770919513)] = value;

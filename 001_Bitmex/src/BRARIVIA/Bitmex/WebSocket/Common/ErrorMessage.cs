@@ -7,8 +7,9 @@ namespace BRARIVIA.Bitmex.WebSocket.Common;
 /// <summary>
 /// Stream error reply. Status is 0 when "status" is absent.
 /// </summary>
-internal class ErrorMessage : BaseResponse
+internal partial class ErrorMessage : BaseResponse
 {
+    public ErrorMessage() : base(MessageChannelTypes.Error) { } // mended: the constructor that the base class requires was missing
     [JsonProperty("status", NullValueHandling = NullValueHandling.Ignore)]
     public int Status { get; set; }
 

@@ -1,0 +1,14 @@
+using BRARIVIA.Bitmex.SystemMessages;
+using BRARIVIA.Bitmex.WebSocket.Common;
+
+namespace BRARIVIA.Bitmex.WebSocket.V1.Trade;
+
+/// <summary>
+/// Message of the channel's table: how its rows change (partial, insert, update, delete) and the rows.
+/// </summary>
+internal class Update : BaseUpdate<Data>
+{
+	public Update() : base(MessageChannelTypes.TradeUpdate)
+	{
+	}
+}
