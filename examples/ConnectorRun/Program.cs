@@ -1,0 +1,206 @@
+// Does the platform's part for one connector and no more: finds the connector's settings class by name among
+// the dlls beside this program (as the platform's ConnectorLoader does), sets the settings given as Name=Value
+// (as the settings grid would), creates the connector through the settings and applies them (as ConnectorManager
+// does once its licence check has passed; that check is not part of this run), connects, and prints what the
+// connector reports: connection state, securities, trades and depth of one security, portfolios and positions,
+// an order's states and trades, its cancellation; then disconnects.
+//
+// Usage: ConnectorRun <SettingsClass> [Name=Value ...] [--security CODE] [--order Direction:Type:Quantity[:Price]]
+//                     [--wait SECONDS]
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security;
+using System.Threading;
+using BRARIVIA.Core;
+using OBVENO.DataFeedsCore;
+
+internal static class Program
+{
+	private static readonly DateTime Start = DateTime.UtcNow;
+
+	private static void Print(string text) => Console.WriteLine($"[{(DateTime.UtcNow - Start).TotalSeconds,6:0.000}] {text}");
+
+	private static int Main(string[] args)
+	{
+		if (args.Length == 0)
+		{
+			Console.Error.WriteLine("Usage: ConnectorRun <SettingsClass> [Name=Value ...] [--security CODE] [--order Direction:Type:Quantity[:Price]] [--wait SECONDS]");
+			return 2;
+		}
+
+		string securityCode = null, orderText = null;
+		var wait = TimeSpan.FromSeconds(5);
+		var values = new List<(string Name, string Value)>();
+		for (var i = 1; i < args.Length; i++)
+		{
+			switch (args[i])
+			{
+				case "--security": securityCode = args[++i]; break;
+				case "--order": orderText = args[++i]; break;
+				case "--wait": wait = TimeSpan.FromSeconds(double.Parse(args[++i])); break;
+				default:
+					var eq = args[i].IndexOf('=');
+					values.Add((args[i][..eq], args[i][(eq + 1)..]));
+					break;
+			}
+		}
+
+		// The settings class, found the way the platform finds connectors.
+		var type = FindSettingsTypes().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
+		if (type == null)
+		{
+			Console.Error.WriteLine($"No connector settings class {args[0]} beside the program; there are: {string.Join(", ", FindSettingsTypes().Select(t => t.FullName))}");
+			return 2;
+		}
+
+		var settings = (IConnectorSettings)Activator.CreateInstance(type);
+		foreach (var (name, value) in values)
+			SetProperty(settings, name, value);
+		Print($"settings {type.FullName} ({settings.Type}): {string.Join(", ", values.Select(v => v.Name + "=" + (v.Name is "Key" or "Secret" ? "***" : v.Value)))}");
+
+		var dataPath = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "data", settings.Type)).FullName;
+		var connector = settings.CreateConnector(dataPath);
+		settings.ApplySettings(connector);
+
+		var connected = new ManualResetEventSlim();
+		var disconnected = new ManualResetEventSlim();
+		var searched = new ManualResetEventSlim();
+		connector.Connected += () => { Print("Connected"); connected.Set(); };
+		connector.Disconnected += () => { Print("Disconnected"); disconnected.Set(); };
+		connector.Error += e => Print($"Error: {e.GetType().Name}: {e.Message}");
+		connector.NewSecurities += s => Print($"new securities: {s.Count()}");
+		connector.SearchSecuritiesResult += (f, e, s) =>
+		{
+			Print($"search {f}: {(e != null ? "error " + e.Message : "")} found {string.Join(", ", s.Select(x => x.Code))}");
+			searched.Set();
+		};
+		connector.NewTrades += ts => { foreach (var t in ts) Print($"trade {t.Security?.Code} {t.Time:O} {t.OrderDirection} {t.Volume}@{t.Price} oi={t.OpenInterest}"); };
+		connector.MarketDepthsUpdate += ds => Print($"depth {string.Join("; ", ds.Select(d => $"{d.Security?.Code} {d.Type} {d.Volume}@{d.Price}"))}");
+		connector.BestBidAskUpdates += d => Print($"best {d.Security?.Code} {d.Type} {d.Volume}@{d.Price}");
+		connector.NewPortfolios += ps => { foreach (var p in ps) Print($"new portfolio {Portfolio(p)}"); };
+		connector.PortfoliosChanged += ps => { foreach (var p in ps) Print($"portfolio {Portfolio(p)}"); };
+		connector.NewPositions += ps => { foreach (var p in ps) Print($"new position {Position(p)}"); };
+		connector.PositionsChanged += ps => { foreach (var p in ps) Print($"position {Position(p)}"); };
+		connector.NewOrders += os => { foreach (var o in os) Print($"new order {Order(o)}"); };
+		connector.OrderChanged += o => Print($"order {Order(o)}");
+		connector.OrdersRegisterFailed += (m, o) => Print($"order register failed: {m} | {Order(o)}");
+		connector.OrdersCancelFailed += (m, o) => Print($"order cancel failed: {m} | {Order(o)}");
+		connector.NewMyTrades += ts => { foreach (var t in ts) Print($"my trade {t.Id} order {t.OrderId} {t.Security?.Code} {t.OrderDirection} {t.Volume}@{t.Price}"); };
+
+		Print("Connect");
+		connector.Connect();
+		WaitHandle.WaitAny(new[] { connected.WaitHandle, disconnected.WaitHandle }, wait);
+		Print($"state: IsConnected={connector.IsConnected} IsConnecting={connector.IsConnecting}");
+
+		var securities = connector.Securities.ToArray();
+		Print($"securities ({securities.Length}): {string.Join(", ", securities.Select(s => $"{s.Code} tick={s.TickSize} lot={s.LotSize}{(s.Expiration != default ? " exp=" + s.Expiration.ToString("yyyy-MM-dd") : "")}"))}");
+
+		Security security = null;
+		if (securityCode != null)
+		{
+			security = securities.FirstOrDefault(s => s.Code == securityCode);
+			if (security == null)
+			{
+				// The platform asks the connector for a security it does not list.
+				Print($"SearchSecurities {securityCode}");
+				connector.SearchSecurities(new SecurityFilter { Code = securityCode });
+				searched.Wait(wait);
+				security = connector.Securities.FirstOrDefault(s => s.Code == securityCode);
+			}
+		}
+
+		if (security != null)
+		{
+			Print($"Subscribe {security.Code}: trades and depth");
+			connector.SubscribeToMarketData(security, SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
+			Thread.Sleep(wait);
+		}
+
+		Print($"portfolios: {string.Join("; ", connector.Portfolios.Select(Portfolio))}");
+		Print($"positions: {string.Join("; ", connector.Positions.Select(Position))}");
+
+		if (security != null && orderText != null)
+		{
+			var parts = orderText.Split(':');
+			var order = new Order
+			{
+				Security = security,
+				Portfolio = connector.Portfolios.FirstOrDefault(),
+				Direction = Enum.Parse<OrderDirections>(parts[0], true),
+				Type = Enum.Parse<OrderTypes>(parts[1], true),
+				QuantityToFill = decimal.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture),
+				Price = parts.Length > 3 ? decimal.Parse(parts[3], System.Globalization.CultureInfo.InvariantCulture) : 0,
+			};
+			Print($"RegisterOrder {Order(order)}");
+			connector.RegisterOrder(order);
+			Thread.Sleep(wait);
+			Print($"my trades: {string.Join("; ", connector.MyTrades.Select(t => $"{t.Id} {t.Volume}@{t.Price}"))}");
+
+			Print($"CancelOrder {Order(order)}");
+			connector.CancelOrder(order);
+			Thread.Sleep(wait);
+			Print($"orders: {string.Join("; ", connector.Orders.Select(Order))}");
+		}
+
+		Print("Disconnect");
+		disconnected.Reset();
+		connector.Disconnect();
+		disconnected.Wait(wait);
+		Print($"state: IsConnected={connector.IsConnected}");
+		return 0;
+	}
+
+	/// <summary>Concrete connector-settings classes in the dlls beside the program, as the platform's loader scans them.</summary>
+	private static IEnumerable<Type> FindSettingsTypes()
+	{
+		foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+		{
+			Type[] types;
+			try
+			{
+				types = Assembly.LoadFrom(file).GetTypes();
+			}
+			catch (ReflectionTypeLoadException ex)
+			{
+				types = ex.Types.Where(t => t != null).ToArray();
+			}
+			catch (BadImageFormatException)
+			{
+				continue;
+			}
+
+			foreach (var type in types.Where(t => typeof(IConnectorSettings).IsAssignableFrom(t) && !t.IsAbstract))
+				yield return type;
+		}
+	}
+
+	/// <summary>Sets one settings property from its text, as the settings grid would.</summary>
+	private static void SetProperty(object settings, string name, string text)
+	{
+		var property = settings.GetType().GetProperty(name) ?? throw new ArgumentException($"No setting {name}");
+		object value;
+		if (property.PropertyType == typeof(SecureString))
+		{
+			var secure = new SecureString();
+			foreach (var c in text)
+				secure.AppendChar(c);
+			value = secure;
+		}
+		else
+		{
+			value = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(text);
+		}
+
+		property.SetValue(settings, value);
+	}
+
+	private static string Portfolio(Portfolio p) => $"{p.AccountID} '{p.Name}' balance={p.Balance} openPnL={p.OpenPnL} closedPnL={p.ClosedPnL}";
+
+	private static string Position(Position p) => $"{p.AccountID} {p.Security?.Code} volume={p.Volume} avg={p.AveragePrice} unrealized={p.UnrealizedPnL} realized={p.RealizedPnL}";
+
+	private static string Order(Order o) => $"ext={o.ExtId} id={o.Id} {o.Security?.Code} {o.Direction} {o.Type} {o.QuantityToFill}@{o.Price} unfilled={o.Unfilled} {o.State}";
+}
