@@ -15,9 +15,9 @@ public interface IClientDatabase<TConnection> : ILoggerSource
 
     void Init(Action<TConnection> action);
 
-    void Update(Action<TConnection> action, Action onUpdated);
+    void Update(Action<TConnection> action, Action onUpdated = null);
 
-    void InsertWithIdentityOrUpdate<T>(T entity, Action<T> onSaved) where T : class, IDatabaseEntity;
+    void InsertWithIdentityOrUpdate<T>(T entity, Action<T> onSaved) where T : class;
 
-    void InsertOrUpdate<T>(IEnumerable<T> entities, Action<IEnumerable<T>> onSaved) where T : class, IDatabaseEntity;
+    void InsertOrUpdate<T>(IEnumerable<T> entities, Action<IEnumerable<T>> onSaved) where T : class;
 }
