@@ -75,7 +75,7 @@ internal static class Program
 		connector.NewSecurities += s => Print($"new securities: {s.Count()}");
 		connector.SearchSecuritiesResult += (f, e, s) =>
 		{
-			Print($"search {f}: {(e != null ? "error " + e.Message : "")} found {string.Join(", ", s.Select(x => x.Code))}");
+			Print($"search {f}: {(e != null ? $"error '{e.Message}', " : "")}found ({s.Count()}) {string.Join(", ", s.Select(x => x.Code))}");
 			searched.Set();
 		};
 		connector.NewTrades += ts => { foreach (var t in ts) Print($"trade {t.Security?.Code} {t.Time:O} {t.OrderDirection} {t.Volume}@{t.Price} oi={t.OpenInterest}"); };
