@@ -16,7 +16,8 @@ internal sealed class RateLimitManager {
   private readonly RateLimiter _ms200BtcEthLimiter;
   private readonly RateLimiter _ms200TotalLimiter;
 
-  public event t? Throttled;
+  // the delegate type is RateLimitChangedHandler (the file named it 't')
+  public event RateLimitChangedHandler? Throttled;
 
   public RateLimitManager(RateLimitInfo rli) {
     this._secondTotalLimiter = new RateLimiter((Decimal)rli.SecondTotalLimit);
@@ -59,7 +60,7 @@ internal sealed class RateLimitManager {
   /// is dropped.
   /// </summary>
   private void OnThrottle(RateLimiter limiter, int count) {
-    t? handler = this.Throttled;
+    RateLimitChangedHandler? handler = this.Throttled;
     if (handler == null)
       return;
     handler(limiter, count);
