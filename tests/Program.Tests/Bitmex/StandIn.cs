@@ -66,6 +66,16 @@ internal sealed class StandIn : IDisposable
 		}
 	}
 
+	/// <summary>The HTTP requests the stand-in received, as "METHOD /path &lt;- headers" and "METHOD /path &lt;- body".</summary>
+	public string[] ReceivedHttp
+	{
+		get
+		{
+			lock (_lines)
+				return _lines.Where(l => l.Contains(" HTTP ") && l.Contains(" <- ")).Select(l => l.Substring(l.IndexOf(" HTTP ") + 6)).ToArray();
+		}
+	}
+
 	public void Dispose()
 	{
 		try

@@ -23,8 +23,8 @@ namespace BRARIVIA.Ftx
 		private static readonly TimeSpan AccountRefreshPeriod = TimeSpan.FromSeconds(10);
 
 		/// <summary>
-		/// Opens the websocket (login, orders and fills channels), then loads markets, futures, funding rates, the
-		/// account, balances, positions and orders over REST, and starts the refresh tasks.
+		/// Loads markets, futures and funding rates, opens the websocket (login, orders and fills channels), then
+		/// loads the account, balances, positions and orders, and starts the refresh tasks.
 		/// </summary>
 		protected override async void OnConnect()
 		{
@@ -39,9 +39,6 @@ namespace BRARIVIA.Ftx
 				ValidateApiSettings(ApiSettings);
 				_connectionStatus = FtxConnectionStatus.Connecting;
 
-				await StartWebsocketConnection("private", true);
-				await SwitchToConnectorThreadAsync();
-
 				var markets = await SendRequestAsync<FtxMarketsResponse>(HttpMethod.Get, "markets", false);
 				ProcessMarkets(markets.Markets);
 
@@ -49,7 +46,10 @@ namespace BRARIVIA.Ftx
 				ProcessFuturesInfo(futures.Futures);
 
 				var rates = await SendRequestAsync<FtxFundingRatesResponse>(HttpMethod.Get, "funding_rates", false);
-				ProcessFundingRates(rates.Rates.Where(r => _markets.ContainsKey(r.Future)));
+				ProcessFundingRates(rates.Rates);
+
+				await StartWebsocketConnection("private", true);
+				await SwitchToConnectorThreadAsync();
 
 				var account = await SendGetAccountInfoAsync();
 				if (account.Success)
