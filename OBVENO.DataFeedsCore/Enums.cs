@@ -52,37 +52,6 @@ namespace OBVENO.DataFeedsCore
         All = Ticks | Level1 | MarketDepth,
     }
 
-    /// <summary>
-    /// What a connector offers; the platform reads it from the connector settings.
-    /// </summary>
-    [Flags]
-    public enum ConnectorFeatures
-    {
-        None = 0,
-        Connection = 1,
-        Portfolio = 2,
-        History = 4,
-        MarketData = 8,
-        Trading = 16,
-        Level2 = 32,
-        Position = 64,
-        StopOrders = 128,
-        Rebate = 256,
-        AcceptCustomTickers = 512,
-        HistoricalOrders = 1024,
-
-        Portfolios = Portfolio,
-        Historical = History,
-        MarketDepth = Level2,
-        OrderBook = Level2,
-        Level1 = MarketData,
-        Trades = MarketData,
-        Tick = MarketData,
-        Ticks = MarketData,
-        RealtimeTrading = Trading,
-        Orders = Trading,
-    }
-
     public enum OrderDirections
     {
         Buy,
@@ -95,6 +64,7 @@ namespace OBVENO.DataFeedsCore
         Limit,
         Stop,
         StopLimit,
+        TrailingStop,
         Unknown,
     }
 
@@ -104,7 +74,17 @@ namespace OBVENO.DataFeedsCore
         Active,
         Done,
         Failed,
+        /// <summary>Sent, not yet accepted.</summary>
         Pending,
+        /// <summary>A request to register the order, not yet handled.</summary>
+        New,
+        /// <summary>A request to change the order, not yet handled.</summary>
+        Modified,
+        /// <summary>A request to cancel the order, not yet handled.</summary>
+        Cancelled,
+
+        Initialized = Pending,
+        Canceled = Cancelled,
     }
 
     /// <summary>
@@ -112,9 +92,12 @@ namespace OBVENO.DataFeedsCore
     /// </summary>
     public enum TradeDirection
     {
+        /// <summary>Neither side is known to have taken the other's price.</summary>
         Between,
         Buy,
         Sell,
+
+        Unknown = Between,
     }
 
     /// <summary>
@@ -124,6 +107,12 @@ namespace OBVENO.DataFeedsCore
     {
         Bid,
         Ask,
+        /// <summary>A trade, where a stream mixes trades with quotes.</summary>
+        Trade,
+        /// <summary>Not known yet.</summary>
+        Unknown,
+
+        Offer = Ask,
     }
 
     /// <summary>
@@ -204,6 +193,7 @@ namespace OBVENO.DataFeedsCore
         Fut = Future,
         FORTS = Future,
         CryptoDerivative = CryptoFutures,
+        Spot = Forex,
     }
 
     /// <summary>
