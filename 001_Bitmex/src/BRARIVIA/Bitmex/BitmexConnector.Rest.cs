@@ -1,7 +1,5 @@
 using System;
 
-using Utils.Common;
-
 namespace BRARIVIA.Bitmex;
 
 public partial class BitmexConnector
