@@ -114,8 +114,8 @@ public sealed class FtxConnectorTests
 		Assert.Equal((20004.5m + 20001m + 19999m) / 3, perp.MarkPrice);
 		Assert.Equal(new[]
 		{
-			"Ask 3@20001.5, Ask 1@20001, Bid 1.5@20000, Bid 2@19999.5",
-			"Ask 0.4@20000.5, Bid 0@20000, Bid 2.5@19999.5",
+			"Bid 1.5@20000, Bid 2@19999.5, Ask 3@20001.5, Ask 1@20001",
+			"Bid 0@20000, Bid 2.5@19999.5, Ask 0.4@20000.5",
 		}, depths);
 		Assert.Equal(new[] { "Bid 1.5@20000", "Ask 1@20001", "Bid 2.5@19999.5", "Ask 0.4@20000.5" }, best);
 		connector.Disconnect();
@@ -127,7 +127,7 @@ public sealed class FtxConnectorTests
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
 		var states = new ConcurrentQueue<string>();
-		connector.OrderChanged += o => states.Enqueue($"{o.Id} {o.Type} {o.State} {o.TriggerPrice} {o.Unfilled}");
+		connector.OrderChanged += o => states.Enqueue($"{o.Id} {o.Type} {o.State} {o.TriggerPrice:0.##} {o.Unfilled}");
 		var order = new Order
 		{
 			Security = connector.Securities.Single(s => s.Code == "BTC-PERP"),
@@ -186,7 +186,7 @@ public sealed class FtxConnectorTests
 		var closed = connector.Orders.Single(o => o.Id == "404");
 		Assert.Equal((OrderTypes.Market, OrderDirections.Sell, 0m, 0.1m, OrderStates.Done), (closed.Type, closed.Direction, closed.Price, closed.Unfilled, closed.State));
 		var trade = connector.MyTrades.Single();
-		Assert.Equal(("909", closed.ExtId, 20010m, 0.1m, 0.7m, "USD"), (trade.Id, trade.OrderExtId, trade.Price, trade.Volume, trade.Commission, trade.CommissionCurrency));
+		Assert.Equal(("909", closed, 20010m, 0.1m, 0.7m, "USD"), (trade.Id, trade.Order, trade.Price, trade.Volume, trade.Commission, trade.CommissionCurrency));
 
 		// the exchange says the open order is already closed: the cancellation ends it as done, not failed
 		connector.CancelOrder(open);
