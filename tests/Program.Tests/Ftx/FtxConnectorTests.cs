@@ -188,10 +188,17 @@ public sealed class FtxConnectorTests
 		var trade = connector.MyTrades.Single();
 		Assert.Equal(("909", closed, 20010m, 0.1m, 0.7m, "USD"), (trade.Id, trade.Order, trade.Price, trade.Volume, trade.Commission, trade.CommissionCurrency));
 
+		// a client id with other text: its ext id is the number after the last dash
+		var other = connector.Orders.Single(o => o.Id == "102");
+		Assert.Equal((7002L, OrderStates.Active, 0.3m), (other.ExtId, other.State, other.Unfilled));
+
 		// the exchange says the open order is already closed: the cancellation ends it as done, not failed
 		connector.CancelOrder(open);
 		WaitUntil(() => open.State == OrderStates.Done);
 		Assert.Contains(server.ReceivedHttp, l => l.StartsWith("DELETE /orders/101 <- "));
+		// any other refusal of a cancellation fails the order
+		connector.CancelOrder(other);
+		WaitUntil(() => other.State == OrderStates.Failed);
 		connector.Disconnect();
 	}
 
