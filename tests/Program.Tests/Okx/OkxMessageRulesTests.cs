@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using BRARIVIA.Okx;
+using BRARIVIA.Okx.RestMessages;
 using BRARIVIA.Okx.WsMessages;
 using BRARIVIA.Okx.WsMessages.Pushes;
 using BRARIVIA.Okx.WsMessages.Requests;
@@ -72,5 +73,17 @@ public sealed class OkxMessageRulesTests
 		Assert.Equal(expected, login.Sign);
 		Assert.Equal("""{"op":"login","args":[{"apiKey":"key-1","passphrase":"pass-1","timestamp":"%T","sign":"%S"}]}""".Replace("%T", login.Timestamp).Replace("%S", login.Sign),
 			JsonConvert.SerializeObject(new OkxWsRequestWrapper<OkxLogin> { Operation = "login", Args = new[] { login } }));
+	}
+	[Fact]
+	public void Largest_order_of_an_instrument_is_its_smallest_given_limit()
+	{
+		var instrument = JsonConvert.DeserializeObject<InstrumentRestResponse>("""
+			{"code":"0","msg":"","data":[
+			 {"instType":"SWAP","instId":"BTC-USDT-SWAP","maxLmtSz":"100000000","maxMktSz":"10000","maxTwapSz":"","maxIcebergSz":"1000000","maxTriggerSz":"5000","maxStopSz":"0"},
+			 {"instType":"SPOT","instId":"BTC-USDT","maxLmtSz":"","maxMktSz":"","maxTwapSz":"","maxIcebergSz":"","maxTriggerSz":"","maxStopSz":""}]}
+			""").Instruments;
+
+		Assert.Equal(5000m, instrument[0].MaxLotSize());
+		Assert.Equal(decimal.MaxValue, instrument[1].MaxLotSize());
 	}
 }

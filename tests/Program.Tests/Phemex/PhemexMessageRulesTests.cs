@@ -1,0 +1,50 @@
+using BRARIVIA.Phemex;
+using BRARIVIA.Phemex.WsMessages.Pushes;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace Program.Tests.Phemex;
+
+/// <summary>
+/// The rules the Phemex connector's stream handling rests on: its converter turns each stream message into the
+/// message class the connector's handler switches on, by the fields it finds. The connector class itself does not
+/// build yet (see the part's project), so its jobs cannot run here.
+/// </summary>
+public sealed class PhemexMessageRulesTests
+{
+	private static IConvertibleData Read(string json) => JsonConvert.DeserializeObject<IConvertibleData>(json, new PhemexJsonConverter());
+
+	[Fact]
+	public void Book_push_becomes_a_depth_push_with_its_levels()
+	{
+		var push = Assert.IsType<WsDepthPush>(Read("""
+			{"book":{"asks":[[87705000,1000000]],"bids":[[87700000,2000000]]},"depth":30,"sequence":79,"symbol":"sBTCUSDT","timestamp":1700000000000000000,"type":"incremental"}
+			"""));
+
+		Assert.Equal("sBTCUSDT", push.Symbol);
+		Assert.Equal("incremental", push.Type);
+		Assert.Equal(87700000, push.Book.Bids[0][0]);
+		Assert.Equal(1000000, push.Book.Asks[0][1]);
+	}
+
+	[Fact]
+	public void Trades_push_is_told_from_the_book_by_its_key()
+	{
+		var push = Assert.IsType<WsContractPush>(Read("""{"sequence":1,"symbol":"BTCUSD","trades":[[1700000000000000000,"Buy",87700000,10]],"type":"incremental"}"""));
+
+		Assert.Equal("BTCUSD", push.Symbol);
+	}
+
+	[Fact]
+	public void Hedged_24h_push_is_told_from_the_plain_one_by_its_value()
+	{
+		Assert.IsType<WsMarket24HedgedPush>(Read("""{"spot_p_market24h":"spot_p_market24h.hedged.update","timestamp":1}"""));
+		Assert.Throws<JsonException>(() => Read("""{"spot_p_market24h":"spot_p_market24h.other","timestamp":1}"""));
+	}
+
+	[Fact]
+	public void Message_of_no_known_shape_is_refused()
+	{
+		Assert.Throws<JsonException>(() => Read("""{"id":1}"""));
+	}
+}
