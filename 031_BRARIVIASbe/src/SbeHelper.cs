@@ -6,6 +6,7 @@ using System.Linq;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Sbe.Base;
 using BRARIVIA.Sbe.Messages;
+using TimeInForce = BRARIVIA.Sbe.Messages.TimeInForce;
 using Utils.Common;
 using Utils.Common.Collections;
 

@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+
+namespace OBVENO.DataFeedsCore
+{
+	/// <summary>
+	/// A connector that can put a portfolio back to its starting state (a simulated account); the task ends when
+	/// the reset is done.
+	/// </summary>
+	public interface ISupportResetPortfolio
+	{
+		Task ResetPortfolio(Portfolio portfolio);
+	}
+}
