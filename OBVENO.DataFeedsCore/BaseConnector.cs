@@ -202,6 +202,20 @@ namespace OBVENO.DataFeedsCore
             }
         }
 
+        /// <summary>
+        /// Forgets the orders and own trades of a portfolio (a reset account starts without them); its positions
+        /// stay, for their managers to clear.
+        /// </summary>
+        protected void ClearDataForPortfolio(Portfolio portfolio)
+        {
+            lock (_sync)
+            {
+                _orders.RemoveAll(o => o.Portfolio == portfolio);
+                foreach (var key in _myTrades.Where(t => t.Value.Portfolio == portfolio || t.Value.Order?.Portfolio == portfolio).Select(t => t.Key).ToArray())
+                    _myTrades.Remove(key);
+            }
+        }
+
         #endregion
 
         #region Platform requests

@@ -15,7 +15,7 @@ using Utils.Common.Collections;
 /// between internal and wire forms. Every sender writes the message body first and the header
 /// second, because the header's TotalLength comes from the body's Size after encoding.
 /// </summary>
-public static class SbeHelper
+public static partial class SbeHelper
 {
     /// <summary>
     /// Powers of ten indexed by exponent: Multiplayers[k] == 10^k for k in 0..24. 10^24 still fits

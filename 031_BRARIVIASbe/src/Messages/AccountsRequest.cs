@@ -21,6 +21,7 @@ namespace BRARIVIA.Sbe.Messages
 
         public const ushort BlockLength = (ushort)13;
         public const ushort TemplateId = (ushort)26;
+        public const ushort BLOCK_LENGTH = BlockLength, TEMPLATE_ID = TemplateId; // the names the connector reads them by
         public const ushort SchemaId = (ushort)1;
         public const ushort Schema_Version = (ushort)6;
         public const string SemanticType = "";

@@ -1,5 +1,5 @@
-// The four-byte header of a repeated group (entry block length, entry count): the same as 016's
-// BRARIVIA.Core.Sbe.Messages.GroupSizeEncoding, over this part's DirectBuffer.
+// The header of a repeated group: the entry block length (two bytes), then the entry count in one byte (the groups
+// beside it write NumInGroup as a byte and reserve three bytes for it); 016's has the same fields over two bytes each.
 namespace BRARIVIA.Sbe.Messages
 {
     using BRARIVIA.Sbe.Base;
@@ -23,10 +23,10 @@ namespace BRARIVIA.Sbe.Messages
             set => _buffer.Uint16PutLittleEndian(_offset + 0, value);
         }
 
-        public ushort NumInGroup
+        public byte NumInGroup
         {
-            get => _buffer.Uint16GetLittleEndian(_offset + 2);
-            set => _buffer.Uint16PutLittleEndian(_offset + 2, value);
+            get => _buffer.Uint8Get(_offset + 2);
+            set => _buffer.Uint8Put(_offset + 2, value);
         }
     }
 }

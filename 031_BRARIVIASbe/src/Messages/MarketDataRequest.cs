@@ -15,6 +15,7 @@ namespace BRARIVIA.Sbe.Messages
         /// </summary>
         public const System.UInt16 BlockLength = (System.UInt16)18;
         public const System.UInt16 TemplateId = (System.UInt16)23;
+        public const ushort BLOCK_LENGTH = BlockLength, TEMPLATE_ID = TemplateId; // the names the connector reads them by
         public const System.UInt16 SchemaId = (System.UInt16)1;
         public const System.UInt16 Schema_Version = (System.UInt16)6;
         public const System.String SemanticType = "";

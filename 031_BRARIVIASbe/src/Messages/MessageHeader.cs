@@ -6,6 +6,8 @@ namespace BRARIVIA.Sbe.Messages;
 
 public sealed class MessageHeader
 {
+    public const int Size = 10;
+
     private DirectBuffer _buffer;
     private int _offset;
     private int _actingVersion;

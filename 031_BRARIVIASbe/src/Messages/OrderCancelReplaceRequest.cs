@@ -213,6 +213,8 @@ namespace BRARIVIA.Sbe.Messages
         /// </summary>
         public const ushort BlockLength = (ushort)66;
         public const ushort TemplateId = (ushort)47;
+        public const ushort BLOCK_LENGTH = BlockLength, TEMPLATE_ID = TemplateId; // the names the connector reads them by
+        public static class GroupSizeEncoding { public const int DecodeLength = OCOGroupHeaderSize; } // the texts' length prefix, as the connector names it
         public const ushort SchemaId = (ushort)1;
         public const ushort Schema_Version = (ushort)6;
         public const string SemanticType = "";

@@ -11,6 +11,7 @@ namespace BRARIVIA.Sbe.Messages
         /// </summary>
         public const ushort BlockLength = (ushort)50;
         public const ushort TemplateId = (ushort)44;
+        public const ushort BLOCK_LENGTH = BlockLength, TEMPLATE_ID = TemplateId; // the names the connector reads them by
         public const ushort SchemaId = (ushort)1;
         public const ushort Schema_Version = (ushort)6;
         public const string SemanticType = "";

@@ -1,0 +1,74 @@
+// This part's codec of the simulation server's message OrderReject (template 43), laid out from what its callers
+// read and write (SbeConnector, SbeHelper, SbeSession) and the buffer sizes they give it.
+namespace BRARIVIA.Sbe.Messages
+{
+    using BRARIVIA.Sbe.Base;
+
+    /// <summary>
+    /// An order the server refused, with its reason as a length-prefixed text.
+    /// </summary>
+    public sealed class OrderReject
+    {
+        public const ushort BLOCK_LENGTH = 8;
+        public const ushort TEMPLATE_ID = 43;
+
+        private DirectBuffer _buffer;
+        private int _offset;
+        private int _limit;
+        private int _actingVersion;
+
+        public void WrapForEncode(DirectBuffer buffer, int offset)
+        {
+            _buffer = buffer;
+            _offset = offset;
+            _actingVersion = SbeHelper.VERSION;
+            Limit = offset + BLOCK_LENGTH;
+        }
+
+        public void WrapForDecode(DirectBuffer buffer, int offset, int actingBlockLength, int actingVersion)
+        {
+            _buffer = buffer;
+            _offset = offset;
+            _actingVersion = actingVersion;
+            Limit = offset + actingBlockLength;
+        }
+
+        public int Size => _limit - _offset;
+
+        public int Limit
+        {
+            get => _limit;
+            set
+            {
+                _buffer.CheckLimit(value);
+                _limit = value;
+            }
+        }
+
+        public long ExtId
+        {
+            get => _buffer.Int64GetLittleEndian(_offset + 0);
+            set => _buffer.Int64PutLittleEndian(_offset + 0, value);
+        }
+
+        public int GetText(byte[] dst, int dstOffset, int length)
+        {
+            var limit = Limit;
+            _buffer.CheckLimit(limit + 1);
+            int dataLength = _buffer.Uint8Get(limit);
+            var bytesCopied = System.Math.Min(length, dataLength);
+            Limit = limit + 1 + dataLength;
+            _buffer.GetBytes(limit + 1, dst, dstOffset, bytesCopied);
+            return bytesCopied;
+        }
+
+        public int SetText(byte[] src, int srcOffset, int length)
+        {
+            var limit = Limit;
+            Limit = limit + 1 + length;
+            _buffer.Uint8Put(limit, (byte)length);
+            _buffer.SetBytes(limit + 1, src, srcOffset, length);
+            return length;
+        }
+    }
+}

@@ -1,0 +1,79 @@
+// This part's codec of the simulation server's message ResetAccountResponse (template 49), laid out from what its callers
+// read and write (SbeConnector, SbeHelper, SbeSession) and the buffer sizes they give it.
+namespace BRARIVIA.Sbe.Messages
+{
+    using BRARIVIA.Sbe.Base;
+
+    /// <summary>
+    /// The answer to a reset request, with the reason of a refusal.
+    /// </summary>
+    public sealed class ResetAccountResponse
+    {
+        public const ushort BLOCK_LENGTH = 193;
+        public const ushort TEMPLATE_ID = 49;
+
+        private DirectBuffer _buffer;
+        private int _offset;
+        private int _limit;
+        private int _actingVersion;
+
+        public void WrapForEncode(DirectBuffer buffer, int offset)
+        {
+            _buffer = buffer;
+            _offset = offset;
+            _actingVersion = SbeHelper.VERSION;
+            Limit = offset + BLOCK_LENGTH;
+        }
+
+        public void WrapForDecode(DirectBuffer buffer, int offset, int actingBlockLength, int actingVersion)
+        {
+            _buffer = buffer;
+            _offset = offset;
+            _actingVersion = actingVersion;
+            Limit = offset + actingBlockLength;
+        }
+
+        public int Size => _limit - _offset;
+
+        public int Limit
+        {
+            get => _limit;
+            set
+            {
+                _buffer.CheckLimit(value);
+                _limit = value;
+            }
+        }
+
+        public ulong RequestId
+        {
+            get => _buffer.Uint64GetLittleEndian(_offset + 0);
+            set => _buffer.Uint64PutLittleEndian(_offset + 0, value);
+        }
+
+        public int AccountId
+        {
+            get => _buffer.Int32GetLittleEndian(_offset + 8);
+            set => _buffer.Int32PutLittleEndian(_offset + 8, value);
+        }
+
+        public BooleanType IsSuccess
+        {
+            get => (BooleanType)_buffer.Uint8Get(_offset + 12);
+            set => _buffer.Uint8Put(_offset + 12, (byte)value);
+        }
+
+        public const int TextLength = 180;
+
+        public int GetText(byte[] dst, int dstOffset = 0)
+        {
+            return _buffer.GetBytes(_offset + 13, dst, dstOffset, TextLength);
+        }
+
+        public void SetText(byte[] src, int srcOffset = 0)
+        {
+            _buffer.SetBytes(_offset + 13, src, srcOffset, System.Math.Min(TextLength, src.Length - srcOffset));
+        }
+
+    }
+}
