@@ -1662,6 +1662,52 @@ namespace OBVENO.DataFeedsCore
             return ProcessPosition<object>(accountId, securityId, null, (_, isNew, manager) => handler(isNew, manager));
         }
 
+        /// <summary>
+        /// Adds or updates the portfolio the server numbers <paramref name="obvenoId"/>, kept under its account
+        /// <paramref name="accountId"/>.
+        /// </summary>
+        protected Portfolio ProcessPortfolio<T>(long obvenoId, string accountId, T data, Action<T, Portfolio> handler)
+        {
+            return ProcessPortfolio(accountId, accountId, data, handler, true);
+        }
+
+        /// <summary>
+        /// Updates the portfolio the server numbers <paramref name="obvenoId"/>; without
+        /// <paramref name="createIfNotExists"/> an unknown one is left alone.
+        /// </summary>
+        protected Portfolio ProcessPortfolio<T>(long obvenoId, T data, Action<T, Portfolio> handler, bool createIfNotExists)
+        {
+            return ProcessPortfolio(GetAccountId(obvenoId), data, handler, createIfNotExists);
+        }
+
+        /// <summary>
+        /// Adds or updates the position in the security of the portfolio the server numbers <paramref name="obvenoId"/>.
+        /// </summary>
+        protected Position ProcessPosition<T>(long obvenoId, TSecurityId securityId, T data, Func<T, bool, TPositionManager, bool> handler)
+        {
+            return ProcessPosition(GetAccountId(obvenoId), securityId, data, handler);
+        }
+
+        /// <summary>
+        /// Adds or updates the connector's order of this ExtId in the portfolio the server numbers
+        /// <paramref name="obvenoId"/>.
+        /// </summary>
+        protected Order ProcessOrder<T>(long obvenoId, TSecurityId securityId, long extId, T data, Action<T, bool, Order> handler)
+        {
+            return ProcessOrder(GetAccountId(obvenoId), securityId, extId, data, handler);
+        }
+
+        /// <summary>
+        /// The account of the portfolio the server numbers <paramref name="obvenoId"/>; the number as text while no
+        /// portfolio has it.
+        /// </summary>
+        private string GetAccountId(long obvenoId)
+        {
+            lock (_sync)
+                return _portfolios.Values.FirstOrDefault(p => p.ObvenoId == obvenoId)?.AccountID
+                    ?? obvenoId.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         private Portfolio GetPortfolio(string accountId)
         {
             if (accountId == null)

@@ -194,6 +194,7 @@ namespace OBVENO.DataFeedsCore
         FORTS = Future,
         CryptoDerivative = CryptoFutures,
         Spot = Forex,
+        Currency = Forex,
     }
 
     /// <summary>

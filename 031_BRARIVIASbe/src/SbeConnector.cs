@@ -12,6 +12,7 @@ namespace BRARIVIA.Sbe
 	using Utils.Common.Collections;
 	using Utils.Common.Collections.Synchronized;
 	using Utils.Common.Logging;
+	using SecType = OBVENO.DataFeedsCore.SecType; // mended: the platform's security type, not the message's
 
 	public sealed class SbeConnector : BaseConnector<Base.DirectBuffer, int, long>, ISupportResetPortfolio
 	{
@@ -511,7 +512,7 @@ namespace BRARIVIA.Sbe
 				ProcessPortfolio(account.Id, accountNumber, message, (e, p) =>
 				{
 					p.ObvenoId = account.Id;
-					p.Currency = account.Currency;
+					p.Currency = (Currencies)account.Currency; // mended: the wire number as the platform's currency
 				});
 			}
 		}
@@ -710,7 +711,7 @@ namespace BRARIVIA.Sbe
 					break;
 				case MDEntryType.TRADE:
 					// Trades from this message carry no open interest, so zero is passed.
-					ProcessTick(refresh.SecurityId, refresh.TradeId, time, refresh.Side, price, (decimal)refresh.Volume, ecn, 0m);
+					ProcessTick(refresh.SecurityId, refresh.TradeId, time, (TradeDirection)refresh.Side, price, (decimal)refresh.Volume, ecn, 0m);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -729,7 +730,7 @@ namespace BRARIVIA.Sbe
 			var openInterest = (decimal)refresh.OpenInterest;
 
 			// Open interest ticks carry no route, so an empty ECN is passed.
-			ProcessTick(refresh.SecurityId, refresh.TradeId, time, side, price, volume, string.Empty, openInterest);
+			ProcessTick(refresh.SecurityId, refresh.TradeId, time, (TradeDirection)side, price, volume, string.Empty, openInterest);
 		}
 
 		private void OnOrderReport(Base.DirectBuffer message)
@@ -741,13 +742,13 @@ namespace BRARIVIA.Sbe
 			{
 				o.Time = new DateTime((Int64)report.Time);
 				o.Id = report.OrderId.ToInvariantString();
-				o.Direction = report.Side;
-				o.Type = report.OrdType;
+				o.Direction = (OrderDirections)report.Side;
+				o.Type = (OrderTypes)report.OrdType;
 				o.Price = (decimal)report.Price;
 				o.TriggerPrice = (decimal)report.StopPx;
 				o.QuantityToFill = (decimal)report.OrderQty;
 				o.Unfilled = (decimal)report.LeavesQty;
-				o.State = report.State;
+				o.State = (OrderStates)report.State;
 				o.Route = ((EcnId)report.Ecn).ToEcn();
 
 				var buffer = new byte[128];
@@ -767,7 +768,7 @@ namespace BRARIVIA.Sbe
 			{
 				o.Id = refresh.OrderId.ToInvariantString();
 				o.Unfilled = (decimal)refresh.LeavesQty;
-				o.State = refresh.State;
+				o.State = (OrderStates)refresh.State;
 			});
 		}
 
@@ -994,7 +995,7 @@ namespace BRARIVIA.Sbe
 			var newOrder = new NewOrder();
 			newOrder.WrapForEncode(buffer, SbeHelper.HEADER_LENGTH);
 			newOrder.SecurityId = order.Security.Id;
-			newOrder.AccountId = order.Portfolio.ObvenoId;
+			newOrder.AccountId = (int)order.Portfolio.ObvenoId;
 			newOrder.ExtId = order.ExtId;
 			newOrder.Side = (Side)(byte)order.Direction;
 			newOrder.OrdType = (OrdType)(byte)order.Type;
@@ -1031,7 +1032,7 @@ namespace BRARIVIA.Sbe
 			var change = new OrderCancelReplaceRequest();
 			change.WrapForEncode(buffer, SbeHelper.HEADER_LENGTH);
 			change.SecurityId = neworder.Security.Id;
-			change.AccountId = neworder.Portfolio.ObvenoId;
+			change.AccountId = (int)neworder.Portfolio.ObvenoId;
 			change.ExtId = neworder.ExtId;
 			change.OldExtId = order.ExtId;
 			// An order id that does not parse as a number is sent as zero.
@@ -1065,7 +1066,7 @@ namespace BRARIVIA.Sbe
 			var newOrderCancelRequest = new OrderCancelRequest();
 			newOrderCancelRequest.WrapForEncode(buffer, SbeHelper.HEADER_LENGTH);
 			newOrderCancelRequest.SecurityId = order.Security.Id;
-			newOrderCancelRequest.AccountId = order.Portfolio.ObvenoId;
+			newOrderCancelRequest.AccountId = (int)order.Portfolio.ObvenoId;
 			newOrderCancelRequest.ExtId = order.ExtId;
 			newOrderCancelRequest.OrderId = order.Id.ToInt64Invariant() ?? 0;
 			newOrderCancelRequest.OrdType = (OrdType)(byte)order.Type;
@@ -1101,7 +1102,7 @@ namespace BRARIVIA.Sbe
 			var request = new ResetAccountRequest();
 			request.WrapForEncode(buffer, SbeHelper.HEADER_LENGTH);
 			request.RequestId = requestId;
-			request.AccountId = portfolio.ObvenoId;
+			request.AccountId = (int)portfolio.ObvenoId;
 			// Every reset asks for a starting balance of 100000.
 			request.Balance = 100000;
 

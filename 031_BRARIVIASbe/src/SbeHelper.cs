@@ -491,7 +491,7 @@ public static partial class SbeHelper
                     throw new InvalidOperationException($"ObvenoId {portfolio.AccountID} not filled!");
 
                 var item = count.Next();
-                item.Id = portfolio.ObvenoId;
+                item.Id = (int)portfolio.ObvenoId;
                 item.SetAccount(portfolio.AccountID.ToBytes(50), 0);
                 // Currency is cast numerically, so the internal currency values must line up with
                 // CurrencyType.
@@ -543,7 +543,7 @@ public static partial class SbeHelper
         {
             account = new AccountReport();
             account.WrapForEncode(buffer, MessageHeader.Size);
-            account.AccountId = portfolio.ObvenoId;
+            account.AccountId = (int)portfolio.ObvenoId;
 
             // The count of 6 must match the number of Next calls below and the 6 used in the size
             // calculation.
@@ -616,7 +616,7 @@ public static partial class SbeHelper
         {
             positionReport = new PositionReport();
             positionReport.WrapForEncode(buffer, MessageHeader.Size);
-            positionReport.AccountId = position.Portfolio.ObvenoId;
+            positionReport.AccountId = (int)position.Portfolio.ObvenoId;
             positionReport.SecurityId = position.Security.Id;
 
             // The count of 4 must match the Next calls and the 4 used in the size calculation.
@@ -684,7 +684,7 @@ public static partial class SbeHelper
         {
             orderReport = new OrderReport();
             orderReport.WrapForEncode(buffer, MessageHeader.Size);
-            orderReport.AccountId = order.Portfolio.ObvenoId;
+            orderReport.AccountId = (int)order.Portfolio.ObvenoId;
             orderReport.SecurityId = order.Security.Id;
             orderReport.Time = (ulong)order.Time.Ticks;
             orderReport.ExtId = order.UserExtId;

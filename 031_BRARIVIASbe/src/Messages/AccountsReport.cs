@@ -12,6 +12,8 @@ namespace BRARIVIA.Sbe.Messages
         public const ushort BLOCK_LENGTH = 8;
         public const ushort TEMPLATE_ID = 27;
 
+        public const int AccountLength = EntriesGroup.AccountLength;
+
         private DirectBuffer _buffer;
         private int _offset;
         private int _limit;

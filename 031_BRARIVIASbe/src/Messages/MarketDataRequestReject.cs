@@ -186,7 +186,7 @@ namespace BRARIVIA.Sbe.Messages
             buffer.CharPut(offset + 9 + (index * 1), value);
         }
 
-        public int GetText(byte[] dst, int dstOffset)
+        public int GetText(byte[] dst, int dstOffset = 0)
         {
             // The destination needs 180 bytes free from dstOffset; a 200-byte array accepts
             // dstOffset 0 to 20.
