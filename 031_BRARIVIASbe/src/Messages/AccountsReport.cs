@@ -132,7 +132,10 @@ namespace BRARIVIA.Sbe.Messages
 
             public int GetAccount(byte[] dst, int dstOffset = 0)
             {
-                return _buffer.GetBytes(_offset + 4, dst, dstOffset, AccountLength);
+                // The text is padded with zero bytes to its field's size; the count is of the text's own bytes.
+                var count = _buffer.GetBytes(_offset + 4, dst, dstOffset, AccountLength);
+                var end = System.Array.IndexOf(dst, (byte)0, dstOffset, count);
+                return end < 0 ? count : end - dstOffset;
             }
 
             public void SetAccount(byte[] src, int srcOffset = 0)

@@ -49,7 +49,10 @@ namespace BRARIVIA.Sbe.Messages
 
         public int GetLogin(byte[] dst, int dstOffset = 0)
         {
-            return _buffer.GetBytes(_offset + 0, dst, dstOffset, LoginLength);
+            // The text is padded with zero bytes to its field's size; the count is of the text's own bytes.
+            var count = _buffer.GetBytes(_offset + 0, dst, dstOffset, LoginLength);
+            var end = System.Array.IndexOf(dst, (byte)0, dstOffset, count);
+            return end < 0 ? count : end - dstOffset;
         }
 
         public void SetLogin(byte[] src, int srcOffset = 0)
@@ -61,7 +64,10 @@ namespace BRARIVIA.Sbe.Messages
 
         public int GetPassword(byte[] dst, int dstOffset = 0)
         {
-            return _buffer.GetBytes(_offset + 180, dst, dstOffset, PasswordLength);
+            // The text is padded with zero bytes to its field's size; the count is of the text's own bytes.
+            var count = _buffer.GetBytes(_offset + 180, dst, dstOffset, PasswordLength);
+            var end = System.Array.IndexOf(dst, (byte)0, dstOffset, count);
+            return end < 0 ? count : end - dstOffset;
         }
 
         public void SetPassword(byte[] src, int srcOffset = 0)

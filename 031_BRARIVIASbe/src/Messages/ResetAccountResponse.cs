@@ -67,7 +67,10 @@ namespace BRARIVIA.Sbe.Messages
 
         public int GetText(byte[] dst, int dstOffset = 0)
         {
-            return _buffer.GetBytes(_offset + 13, dst, dstOffset, TextLength);
+            // The text is padded with zero bytes to its field's size; the count is of the text's own bytes.
+            var count = _buffer.GetBytes(_offset + 13, dst, dstOffset, TextLength);
+            var end = System.Array.IndexOf(dst, (byte)0, dstOffset, count);
+            return end < 0 ? count : end - dstOffset;
         }
 
         public void SetText(byte[] src, int srcOffset = 0)

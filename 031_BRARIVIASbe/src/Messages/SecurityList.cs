@@ -130,7 +130,10 @@ namespace BRARIVIA.Sbe.Messages
 
             public int GetCode(byte[] dst, int dstOffset = 0)
             {
-                return _buffer.GetBytes(_offset + 8, dst, dstOffset, CodeLength);
+                // The text is padded with zero bytes to its field's size; the count is of the text's own bytes.
+                var count = _buffer.GetBytes(_offset + 8, dst, dstOffset, CodeLength);
+                var end = System.Array.IndexOf(dst, (byte)0, dstOffset, count);
+                return end < 0 ? count : end - dstOffset;
             }
 
             public void SetCode(byte[] src, int srcOffset = 0)
@@ -142,7 +145,10 @@ namespace BRARIVIA.Sbe.Messages
 
             public int GetExchange(byte[] dst, int dstOffset = 0)
             {
-                return _buffer.GetBytes(_offset + 24, dst, dstOffset, ExchangeLength);
+                // The text is padded with zero bytes to its field's size; the count is of the text's own bytes.
+                var count = _buffer.GetBytes(_offset + 24, dst, dstOffset, ExchangeLength);
+                var end = System.Array.IndexOf(dst, (byte)0, dstOffset, count);
+                return end < 0 ? count : end - dstOffset;
             }
 
             public void SetExchange(byte[] src, int srcOffset = 0)
@@ -154,7 +160,10 @@ namespace BRARIVIA.Sbe.Messages
 
             public int GetName(byte[] dst, int dstOffset = 0)
             {
-                return _buffer.GetBytes(_offset + 40, dst, dstOffset, NameLength);
+                // The text is padded with zero bytes to its field's size; the count is of the text's own bytes.
+                var count = _buffer.GetBytes(_offset + 40, dst, dstOffset, NameLength);
+                var end = System.Array.IndexOf(dst, (byte)0, dstOffset, count);
+                return end < 0 ? count : end - dstOffset;
             }
 
             public void SetName(byte[] src, int srcOffset = 0)
