@@ -135,8 +135,13 @@ void Answer(SbeSession session, DirectBuffer message, State state)
 				return;
 			}
 
+			var text = new byte[256];
+			var ocoGroup = text.GetString(request.GetOCOGroup(text, 0, text.Length));
+			var comment = text.GetString(request.GetComment(text, 0, text.Length));
 			var order = new Order
 			{
+				OCOGroup = ocoGroup,
+				Comment = comment,
 				Id = (++state.OrderIds).ToString(System.Globalization.CultureInfo.InvariantCulture),
 				UserExtId = request.ExtId,
 				ExtId = request.ExtId,
