@@ -150,6 +150,26 @@ public sealed class SbeConnectorTests : IDisposable
 		Assert.Equal(("Quantity 0 is not positive", OrderStates.Failed), (reason, order.State));
 	}
 
+	[Fact]
+	public void A_portfolio_reset_ends_when_the_server_has_reset_it_and_forgets_its_orders()
+	{
+		var connector = Create("test-pass");
+		Connect(connector);
+		var portfolio = connector.Portfolios.Single();
+		var security = Find(connector, "GC");
+		var order = new Order { Security = security, Portfolio = portfolio, Type = OrderTypes.Limit, Price = 1900, QuantityToFill = 1, OCOGroup = "", Comment = "" };
+		connector.RegisterOrder(order);
+		Assert.True(SpinWait.SpinUntil(() => order.State == OrderStates.Active, Wait));
+		Portfolio reset = null;
+		connector.PortfolioReseted += p => reset = p;
+
+		Assert.True(connector.ResetPortfolio(portfolio).Wait(Wait));
+
+		Assert.Same(portfolio, reset);
+		Assert.Empty(connector.Orders);
+		Assert.Contains(_server.Received, r => r.StartsWith("<- ResetAccountRequest") && r.EndsWith("account=1 balance=100000"));
+	}
+
 	public void Dispose()
 	{
 		foreach (var connector in _connectors)
