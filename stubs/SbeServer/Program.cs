@@ -2,7 +2,8 @@
 // speaks the SBE messages of part 031 through that part's own codecs and its server-side helper (SbeHelper's Send*),
 // and answers each request from what it carries:
 //   Logon            -> Logon, or Logout with the reason when the password is empty
-//   AccountsRequest  -> the one account named by the login (number 1, USD), then its values
+//   AccountsRequest  -> the one account named by the login (number 1, USD), then its values (the currency as the
+//                       platform numbers it: the helper and the connector carry the platform's enums' numbers)
 //   OrdersRequest    -> nothing (no orders yet)
 //   SecurityListRequest -> the security of the code and exchange asked for (an id of its own), or a reject without a code
 //   MarketDataRequest (subscribe) -> the security's book (one bid, one ask) and one trade, around 100
@@ -73,7 +74,7 @@ void Answer(SbeSession session, DirectBuffer message, State state)
 			var request = new AccountsRequest();
 			Wrap(request);
 			Console.WriteLine($"<- AccountsRequest {request.RequestId}");
-			state.Portfolio = new Portfolio { AccountID = state.Login, ObvenoId = 1, Currency = (Currencies)(byte)CurrencyType.USD, Balance = 100000, BalancePower = 100000, BlockedMargin = 0, Leverage = 1, OpenPnL = 0, ClosedPnL = 0 };
+			state.Portfolio = new Portfolio { AccountID = state.Login, ObvenoId = 1, Currency = Currencies.USD, Balance = 100000, BalancePower = 100000, BlockedMargin = 0, Leverage = 1, OpenPnL = 0, ClosedPnL = 0 };
 			Send($"AccountsReport {state.Login}", () => session.SendPortfolios(request.RequestId, new[] { state.Portfolio }));
 			Send($"AccountReport balance={state.Portfolio.Balance}", () => session.SendPortfolioValue(state.Portfolio));
 			break;
