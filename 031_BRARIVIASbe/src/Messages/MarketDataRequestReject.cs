@@ -11,6 +11,7 @@ namespace BRARIVIA.Sbe.Messages
         /// </summary>
         public const ushort BlockLength = (ushort)189;
         public const ushort TemplateId = (ushort)24;
+        public const ushort BLOCK_LENGTH = BlockLength, TEMPLATE_ID = TemplateId; // the names the connector reads them by
         public const ushort SchemaId = (ushort)1;
         public const ushort Schema_Version = (ushort)6;
         public const string SemanticType = "";
@@ -185,7 +186,7 @@ namespace BRARIVIA.Sbe.Messages
             buffer.CharPut(offset + 9 + (index * 1), value);
         }
 
-        public int GetText(byte[] dst, int dstOffset)
+        public int GetText(byte[] dst, int dstOffset = 0)
         {
             // The destination needs 180 bytes free from dstOffset; a 200-byte array accepts
             // dstOffset 0 to 20.
