@@ -268,6 +268,13 @@ namespace OBVENO.DataFeedsCore
             SubscribeToMarketData(new[] { security }, subscriptionTypes);
         }
 
+        /// <summary>The kinds of market data the platform has the security subscribed to now.</summary>
+        protected SubscriptionType GetCurrentSubscription(Security security)
+        {
+            lock (_sync)
+                return _subscriptions.TryGetValue(security, out var types) ? types : SubscriptionType.None;
+        }
+
         public void SubscribeToMarketData(IEnumerable<Security> securities, SubscriptionType subscriptionTypes)
         {
             var list = securities.ToArray();
@@ -1049,6 +1056,20 @@ namespace OBVENO.DataFeedsCore
             });
         }
 
+        /// <summary>Passes on the best bid or ask of the security.</summary>
+        protected void ProcessBestBidAsk(Security security, DateTime time, MarketDataType type, decimal price, decimal volume, string ecn)
+        {
+            ProcessBestBidAsk(new MarketDepth
+            {
+                Security = security,
+                Time = time,
+                Type = type,
+                Price = price,
+                Volume = volume,
+                ECN = ecn,
+            });
+        }
+
         protected void ProcessBestBidAsk(TSecurityId securityId, MarketDepth depth)
         {
             var security = GetSecurity(securityId);
@@ -1294,6 +1315,59 @@ namespace OBVENO.DataFeedsCore
         protected Order ProcessOrder<T>(string accountId, TSecurityId securityId, long extId, T data, Action<T, bool, Order> handler)
         {
             return ProcessOrderCore(accountId, securityId, extId, null, data, handler);
+        }
+
+        /// <summary>
+        /// Adds or updates the connector's order of this ExtId (a new one when there is none). The
+        /// handler fills it in (the flag tells whether it is new) and tells how the platform hears of
+        /// it: true as a new order, false as a changed one, null not at all.
+        /// </summary>
+        protected Order ProcessOrder<T>(string accountId, TSecurityId securityId, long extId, T data, Func<T, bool, Order, bool?> handler)
+        {
+            Order order = null;
+            bool isNew;
+
+            lock (_sync)
+            {
+                _ordersByExtId.TryGetValue(extId, out order);
+
+                isNew = order == null;
+                if (isNew)
+                {
+                    order = new Order
+                    {
+                        ExtId = extId != 0 ? extId : IdGenerator.GetLong(),
+                        AccountID = accountId,
+                        SecurityId = Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture),
+                        Time = DateTime.UtcNow,
+                    };
+                }
+
+                order.Portfolio ??= GetPortfolio(accountId);
+                order.Security ??= GetSecurityLocked(securityId);
+            }
+
+            var raise = handler(data, isNew, order);
+
+            lock (_sync)
+            {
+                _ordersByExtId[order.ExtId] = order;
+
+                if (order.Id != null)
+                    _ordersById[order.Id] = order;
+
+                if (!_orders.Contains(order))
+                    _orders.Add(order);
+            }
+
+            AfterOrderChanged(order);
+
+            if (raise == true)
+                NewOrders?.Invoke(new[] { order });
+            else if (raise == false)
+                OrderChanged?.Invoke(order);
+
+            return order;
         }
 
         /// <summary>

@@ -13,5 +13,15 @@ namespace Utils.Common
 			using var stream = new MemoryStream(data);
 			return Serializer.Deserialize<T>(stream);
 		}
+
+		/// <summary>
+		/// The message as protobuf bytes.
+		/// </summary>
+		public static byte[] SerializeProto<T>(this T message)
+		{
+			using var stream = new MemoryStream();
+			Serializer.Serialize(stream, message);
+			return stream.ToArray();
+		}
 	}
 }

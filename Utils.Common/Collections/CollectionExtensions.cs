@@ -34,6 +34,16 @@ namespace Utils.Common.Collections
 		}
 
 		/// <summary>
+		/// A copy of the queue's items in their order, the queue being emptied.
+		/// </summary>
+		public static T[] CopyAndClear<T>(this Queue<T> queue)
+		{
+			var items = queue.ToArray();
+			queue.Clear();
+			return items;
+		}
+
+		/// <summary>
 		/// The items in arrays of at most the given size.
 		/// </summary>
 		public static IEnumerable<T[]> Batch<T>(this IEnumerable<T> items, int size) => items.Chunk(size);

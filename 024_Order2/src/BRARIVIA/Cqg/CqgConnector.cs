@@ -891,7 +891,7 @@ public class CqgConnector : BaseConnector<ServerMsg, string, string, CqgPosition
 
             switch (statusCode)
             {
-                case MarketDataSubscriptionStatus.StatusCode.StatusCodeSubscribed:
+                case MarketDataSubscriptionStatus.StatusCode.StatusCodeSuccess:
 
                     var level = (MarketDataSubscription.Level)response.Level;
 
@@ -1343,7 +1343,7 @@ public class CqgConnector : BaseConnector<ServerMsg, string, string, CqgPosition
                     {
                         CompoundOrder = new CompoundOrder
                         {
-                            type = (uint)CompoundOrder.Type.CompoundOrderTypeOco,
+                            type = (uint)CompoundOrder.Type.TypeOco,
                             ClCompoundId = waitingTicket.ExtId.ToInvariantString(),
                             CompoundOrderEntries =
                             {
