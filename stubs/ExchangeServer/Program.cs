@@ -1,8 +1,10 @@
 // Stand-in: a plain loopback stand-in for an exchange's servers, used to run the connectors here, where no
 // exchange can be reached. It holds no exchange's data: every answer comes from the run folder given at its start.
 //
-// Usage: ExchangeServer <folder> <port> [tcp-port ...]
+// Usage: ExchangeServer <folder> <port> [tcp-port ...] [--tls]
 //   Listens on 127.0.0.1 only: HTTP and WebSocket on <port>, plain TCP lines on each tcp-port.
+//   With --tls, <port> serves WebSocket over TLS (wss://) instead, with a self-signed certificate for 127.0.0.1
+//   and localhost made at start; the same ws/ rules answer.
 //   Writes every request and message it receives ("<-") and every answer it sends ("->") to stdout.
 //
 // Folder convention:
@@ -18,7 +20,9 @@
 //   @when <text>      the answer lines that follow answer an incoming message that contains <text>
 //   @match <regex>    the same, for a message matching the .NET regex; its named groups fill placeholders
 //   Only the first rule that fits a message answers it. Each answer line is one message (a text frame, or one TCP line);
-//   a line "b64:<base64>" is sent as a binary frame of those bytes (on TCP: the bytes, no line end).
+//   a line "b64:<base64>" is sent as a binary frame of those bytes (on TCP: the bytes, no line end); a line
+//   "bin:<text>" too, its text read as Latin-1 bytes with "\xNN" for the byte NN and "\\" for a backslash, after
+//   its placeholders are filled (so a regex group can echo bytes of a binary message, e.g. an id).
 // Placeholders {{name}} in answers are filled, in this order, from: the regex's named group; the first JSON property
 // "name" anywhere in the incoming message (or HTTP body); the query parameter or form field "name". Else left as is.
 // Incoming binary frames are logged as base64 and matched as Latin-1 text.
@@ -54,12 +58,13 @@ namespace ExchangeServer
 		{
 			if (args.Length < 2 || !Directory.Exists(args[0]) || !int.TryParse(args[1], out var port))
 			{
-				Console.Error.WriteLine("Usage: ExchangeServer <folder> <port> [tcp-port ...]");
+				Console.Error.WriteLine("Usage: ExchangeServer <folder> <port> [tcp-port ...] [--tls]");
 				return 2;
 			}
 			_folder = Path.GetFullPath(args[0]);
-			var tasks = new List<Task> { ServeHttp(port) };
-			foreach (var tcp in args.Skip(2))
+			var tls = args.Contains("--tls");
+			var tasks = new List<Task> { tls ? ServeTls(port) : ServeHttp(port) };
+			foreach (var tcp in args.Skip(2).Where(a => a != "--tls"))
 				tasks.Add(ServeTcp(int.Parse(tcp)));
 			Task.WaitAny(tasks.ToArray());
 			foreach (var t in tasks.Where(t => t.IsFaulted))
@@ -159,13 +164,27 @@ namespace ExchangeServer
 				var protocol = context.Request.Headers["Sec-WebSocket-Protocol"]?.Split(',')[0].Trim();
 				var socket = (await context.AcceptWebSocketAsync(protocol)).WebSocket;
 				Log(where, "<-", "(connected) " + string.Join("; ", context.Request.Headers.AllKeys.Select(k => k + ": " + context.Request.Headers[k])));
+				await Converse(socket, where, path, context.Request.QueryString);
+			}
+			catch (Exception e)
+			{
+				Log(where, "!!", e.Message);
+			}
+		}
+
+		/// <summary>Answers an open WebSocket by the rules of its path until it closes.</summary>
+		private static async Task Converse(WebSocket socket, string where, string path, NameValueCollection query)
+		{
+			try
+			{
 				var rules = LoadRules(FindRules(path));
-				var query = context.Request.QueryString;
 				async Task Send(string answer)
 				{
 					Log(where, "->", answer);
 					if (answer.StartsWith("b64:"))
 						await socket.SendAsync(Convert.FromBase64String(answer.Substring(4)), WebSocketMessageType.Binary, true, CancellationToken.None);
+					else if (answer.StartsWith("bin:"))
+						await socket.SendAsync(Encoding.Latin1.GetBytes(answer.Substring(4)), WebSocketMessageType.Binary, true, CancellationToken.None);
 					else
 						await socket.SendAsync(Encoding.UTF8.GetBytes(answer), WebSocketMessageType.Text, true, CancellationToken.None);
 				}
@@ -193,6 +212,68 @@ namespace ExchangeServer
 						await Send(answer);
 				}
 				Log(where, "<-", "(closed)");
+			}
+			catch (Exception e)
+			{
+				Log(where, "!!", e.Message);
+			}
+		}
+
+		// ---- WebSocket over TLS ----
+
+		private static async Task ServeTls(int port)
+		{
+			using var key = System.Security.Cryptography.RSA.Create(2048);
+			var request = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=127.0.0.1", key,
+				System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+			var names = new System.Security.Cryptography.X509Certificates.SubjectAlternativeNameBuilder();
+			names.AddIpAddress(IPAddress.Loopback);
+			names.AddDnsName("localhost");
+			request.CertificateExtensions.Add(names.Build());
+			using var made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(7));
+			// exported and loaded again: SslStream on Linux needs a certificate whose key it can use
+			var certificate = System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12(made.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx), null);
+
+			var listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Start();
+			Console.WriteLine($"HTTP/WebSocket on 127.0.0.1:{port} (TLS), folder {_folder}");
+			while (true)
+			{
+				var client = await listener.AcceptTcpClientAsync();
+				_ = Task.Run(() => ServeTlsClient(client, certificate));
+			}
+		}
+
+		private static async Task ServeTlsClient(TcpClient client, System.Security.Cryptography.X509Certificates.X509Certificate2 certificate)
+		{
+			var where = $"WS (TLS) {client.Client.RemoteEndPoint}";
+			try
+			{
+				using (client)
+				using (var stream = new System.Net.Security.SslStream(client.GetStream()))
+				{
+					await stream.AuthenticateAsServerAsync(certificate);
+					// the upgrade request, up to its blank line
+					var head = new StringBuilder();
+					var one = new byte[1];
+					while (!head.ToString().EndsWith("\r\n\r\n") && await stream.ReadAsync(one, 0, 1) == 1)
+						head.Append((char)one[0]);
+					var lines = head.ToString().Split("\r\n", StringSplitOptions.RemoveEmptyEntries);
+					var target = new Uri(new Uri("https://127.0.0.1/"), lines[0].Split(' ')[1]);
+					var headers = lines.Skip(1).Select(l => l.Split(':', 2)).ToDictionary(h => h[0].Trim(), h => h[1].Trim(), StringComparer.OrdinalIgnoreCase);
+					where = $"WS {target.PathAndQuery}";
+					if (!headers.TryGetValue("Sec-WebSocket-Key", out var wsKey))
+					{
+						Log(where, "->", "404 (not a WebSocket request)");
+						await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\n\r\n"));
+						return;
+					}
+					var accept = Convert.ToBase64String(System.Security.Cryptography.SHA1.HashData(Encoding.ASCII.GetBytes(wsKey + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
+					await stream.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: {accept}\r\n\r\n"));
+					Log(where, "<-", "(connected) " + string.Join("; ", headers.Select(h => h.Key + ": " + h.Value)));
+					var socket = WebSocket.CreateFromStream(stream, new WebSocketCreationOptions { IsServer = true });
+					await Converse(socket, where, target.AbsolutePath, HttpUtility.ParseQueryString(target.Query));
+				}
 			}
 			catch (Exception e)
 			{
@@ -301,15 +382,21 @@ namespace ExchangeServer
 		{
 			if (message == null)
 				return rules.Where(r => r.Contains == null && r.Pattern == null)
-					.SelectMany(r => r.Answers).Select(a => Fill(a, null, body, values)).ToList();
+					.SelectMany(r => r.Answers).Select(a => a.StartsWith("bin:") ? "bin:" + Fill(Unescape(a.Substring(4)), null, body, values) : Fill(a, null, body, values)).ToList();
 			foreach (var rule in rules)
 			{
 				var match = rule.Pattern?.Match(message);
 				if (rule.Contains != null ? message.Contains(rule.Contains) : match != null && match.Success)
-					return rule.Answers.Select(a => a.StartsWith("b64:") ? a : Fill(a, match, body, values)).ToList();
+					return rule.Answers.Select(a => a.StartsWith("b64:") ? a
+						: a.StartsWith("bin:") ? "bin:" + Fill(Unescape(a.Substring(4)), match, body, values)
+						: Fill(a, match, body, values)).ToList();
 			}
 			return Array.Empty<string>();
 		}
+
+		// "\xNN" is the byte NN, "\\" a backslash; every other character stands for itself (Latin-1).
+		private static string Unescape(string text) =>
+			Regex.Replace(text, @"\\(x[0-9A-Fa-f]{2}|\\)", m => m.Value == @"\\" ? @"\" : ((char)Convert.ToByte(m.Value.Substring(2), 16)).ToString());
 
 		private static string Fill(string answer, Match match, string body, NameValueCollection values)
 		{
