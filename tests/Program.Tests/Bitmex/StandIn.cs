@@ -18,7 +18,8 @@ internal sealed class StandIn : IDisposable
 	private readonly Process _process;
 	private readonly List<string> _lines = new List<string>();
 
-	public StandIn(string folder)
+	/// <param name="options">further arguments of the stand-in, e.g. "--tls"</param>
+	public StandIn(string folder, params string[] options)
 	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
@@ -33,6 +34,8 @@ internal sealed class StandIn : IDisposable
 		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "ExchangeServer.dll"));
 		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, folder));
 		start.ArgumentList.Add(Port.ToString());
+		foreach (var option in options)
+			start.ArgumentList.Add(option);
 
 		var ready = new ManualResetEventSlim();
 		_process = new Process { StartInfo = start };
