@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Security;
 using System.Threading;
+using System.Threading.Tasks;
 using BRARIVIA.Cqg;
 using OBVENO.DataFeedsCore;
 using Program.Tests.Bitmex;
@@ -217,5 +218,23 @@ public sealed class CqgConnectorTests : IDisposable
 		Assert.Equal(Currencies.USD, order.Portfolio.Currency);
 		var cancel = _server.Received.Last(m => m.StartsWith("b64:")).Substring(4);
 		Assert.Contains(order.ExtId.ToString(), System.Text.Encoding.Latin1.GetString(Convert.FromBase64String(cancel)));
+	}
+
+	[Fact]
+	public void Demo_credentials_come_on_a_socket_of_their_own_and_a_refusal_or_a_missing_name_fails_the_request()
+	{
+		var obtained = _connector.ObtainDemoCredentials(new DemoCredentials { FirstName = "Ann", LastName = "Lee", Email = "ann@example.org" });
+		Assert.True(obtained.Wait(Wait));
+		Assert.Equal(("demo-user", "demo-pass", "Ann"), (obtained.Result.Login, obtained.Result.Password, obtained.Result.FirstName));
+
+		var refused = _connector.ObtainDemoCredentials(new DemoCredentials { FirstName = "Bob", LastName = "Roe", Email = CqgFrames.TakenEmail });
+		var error = Assert.Throws<AggregateException>(() => refused.Wait(Wait));
+		Assert.Equal("E-mail already used", error.InnerException.Message);
+
+		Task<DemoCredentials> unnamed = null;
+		var missing = Record.Exception(() => { unnamed = _connector.ObtainDemoCredentials(new DemoCredentials { LastName = "Roe", Email = "bob@example.org" }); });
+		Assert.Equal("First name is empty (Parameter 'FirstName')", Assert.IsType<ArgumentNullException>(missing).Message);
+		Assert.Null(unnamed);
+		Assert.False(_connector.IsConnected);
 	}
 }

@@ -18,7 +18,7 @@ namespace Program.Tests.Cqg;
 /// The test-side encoder: the stand-in's answers to the CQG connector, built from the part's own message classes
 /// as rules-file lines ("bin:", Latin-1 with \xNN escapes), and the rules of one conversation. The requests are
 /// matched by their protobuf bytes (ClientMsg: 1 information requests, 2 trade subscriptions, 3 order requests,
-/// 4 market data subscriptions, 100 logon, 102 logoff).
+/// 4 market data subscriptions, 100 logon, 102 logoff, 105 demo credentials).
 /// </summary>
 internal static class CqgFrames
 {
@@ -27,6 +27,7 @@ internal static class CqgFrames
 	public const int AccountId = 101;
 	public const uint ContractId = 1;
 	public const string BaseTime = "2026-12-13 00:00:00";
+	public const string TakenEmail = "taken@example.org";
 
 	/// <summary>Stands in the frames for the 14-digit client order id the connector sends (its ExtId, counted from
 	/// the milliseconds since the year 1).</summary>
@@ -78,7 +79,7 @@ internal static class CqgFrames
 
 	/// <summary>The rules of the conversation: logon (refused for <see cref="RefusedLogin"/>), accounts, balance,
 	/// the position snapshot with its contract, market data of the contract, an order working and partly filled,
-	/// its cancellation, logoff.</summary>
+	/// its cancellation, demo credentials, logoff.</summary>
 	public static string Rules()
 	{
 		var lines = new List<string> { "# the CQG connector's conversation (made by tests/Program.Tests/Cqg/CqgFrames.cs)" };
@@ -204,6 +205,14 @@ internal static class CqgFrames
 		var cancelledMsg = new ServerMsg();
 		cancelledMsg.OrderStatuses.Add(cancelled);
 		Rule(@"@match (?s)^\x1a.{1,2}\x08[\x80-\xff]*[\x00-\x7f]\x22.*\x1a\x0e(?<orig>\d{14})\x22\x0e(?<cl>\d{14})", cancelledMsg);
+
+		// demo credentials (ClientMsg 105, on a socket of their own): refused for a taken e-mail, else given
+		var taken = new ServerMsg();
+		taken.ObtainDemoCredentialsResults.Add(new ObtainDemoCredentialsResult { result_code = (uint)ObtainDemoCredentialsResult.ResultCode.ResultCodeFailure, TextMessage = "E-mail already used" });
+		Rule("@when " + TakenEmail, taken);
+		var demo = new ServerMsg();
+		demo.ObtainDemoCredentialsResults.Add(new ObtainDemoCredentialsResult { UserName = "demo-user", Password = "demo-pass", TextMessage = "created" });
+		Rule(@"@match (?s)^\xca\x06", demo);
 
 		Rule(@"@match (?s)^\xb2\x06", new ServerMsg { LoggedOff = new LoggedOff { logoff_reason = (uint)LoggedOff.LogoffReason.LogoffReasonByRequest } });
 
