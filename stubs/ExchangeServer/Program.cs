@@ -180,7 +180,8 @@ namespace ExchangeServer
 				var rules = LoadRules(FindRules(path));
 				async Task Send(string answer)
 				{
-					Log(where, "->", answer);
+					// a bin: answer is logged as the base64 of its bytes, as incoming binary frames are
+					Log(where, "->", answer.StartsWith("bin:") ? "b64:" + Convert.ToBase64String(Encoding.Latin1.GetBytes(answer.Substring(4))) : answer);
 					if (answer.StartsWith("b64:"))
 						await socket.SendAsync(Convert.FromBase64String(answer.Substring(4)), WebSocketMessageType.Binary, true, CancellationToken.None);
 					else if (answer.StartsWith("bin:"))
