@@ -190,6 +190,7 @@ namespace OBVENO.DataFeedsCore
         CryptoFutures,
 
         Futures = Future,
+        Options = Option,
         Fut = Future,
         FORTS = Future,
         CryptoDerivative = CryptoFutures,

@@ -29,6 +29,9 @@ namespace OBVENO.DataFeedsCore
 
         public decimal TickSize { get; set; }
 
+        /// <summary>Decimal places of a price: those of <see cref="TickSize"/>.</summary>
+        public int Digits => TickSize.GetDecimalDigits();
+
         /// <summary>Money value of one tick for one lot.</summary>
         public decimal TickCost { get; set; }
 

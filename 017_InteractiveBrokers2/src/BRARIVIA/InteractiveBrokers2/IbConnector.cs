@@ -598,7 +598,7 @@ namespace BRARIVIA.InteractiveBrokers2
 					{
 						p.AccountID = message.GetAccount();
 						p.Balance = Convert.ToDecimal(
-							message.GetTag(),
+							message.GetValue(),
 							CultureInfo.InvariantCulture);
 					});
 		}

@@ -1,0 +1,9 @@
+// A file of 017 (XmlHelper) imports this namespace and uses nothing from it; a marker keeps the namespace in the
+// assembly so that its using resolves.
+
+namespace OBVENO.DataFeedsCore.DataProtocol
+{
+	internal static class Namespace
+	{
+	}
+}
