@@ -69,6 +69,7 @@ internal static class Program
 		var connected = new ManualResetEventSlim();
 		var disconnected = new ManualResetEventSlim();
 		var searched = new ManualResetEventSlim();
+		var found = new List<Security>();
 		connector.Connected += () => { Print("Connected"); connected.Set(); };
 		connector.Disconnected += () => { Print("Disconnected"); disconnected.Set(); };
 		connector.Error += e => Print($"Error: {e.GetType().Name}: {e.Message}");
@@ -76,6 +77,7 @@ internal static class Program
 		connector.SearchSecuritiesResult += (f, e, s) =>
 		{
 			Print($"search {f}: {(e != null ? $"error '{e.Message}', " : "")}found ({s.Count()}) {string.Join(", ", s.Select(x => x.Code))}");
+			found.AddRange(s);
 			searched.Set();
 		};
 		connector.NewTrades += ts => { foreach (var t in ts) Print($"trade {t.Security?.Code} {t.Time:O} {t.OrderDirection} {t.Volume}@{t.Price} oi={t.OpenInterest}"); };
@@ -109,7 +111,8 @@ internal static class Program
 				Print($"SearchSecurities {securityCode}");
 				connector.SearchSecurities(new SecurityFilter { Code = securityCode });
 				searched.Wait(wait);
-				security = connector.Securities.FirstOrDefault(s => s.Code == securityCode);
+				// A connector may report the search before it lists the security: the platform takes the search's result.
+				security = connector.Securities.FirstOrDefault(s => s.Code == securityCode) ?? found.FirstOrDefault(s => s.Code == securityCode);
 			}
 		}
 
