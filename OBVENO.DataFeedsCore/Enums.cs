@@ -162,6 +162,7 @@ namespace OBVENO.DataFeedsCore
         BTC,
 
         Rubles = RUB,
+        Rub = RUB,
     }
 
     /// <summary>

@@ -110,5 +110,27 @@ namespace OBVENO.DataFeedsCore
         {
             return precision <= 0 ? "0" : "0." + new string('0', precision);
         }
-    }
+    
+        /// <summary>
+        /// An entity a connector queues for itself, of a kind it can tell without casting. Nested here, where a
+        /// connector imports it with <c>using static OBVENO.DataFeedsCore.Extensions</c>: the platform's own
+        /// <c>BRARIVIA.Core.Models.IEntity</c> stays the only one where both namespaces are imported.
+        /// </summary>
+        public interface IEntity
+        {
+            EntityType EntityType { get; }
+        }
+
+        /// <summary>The kinds of the core's entities; a connector casts its own kinds from numbers past them.</summary>
+        public enum EntityType
+        {
+            Security,
+            Portfolio,
+            Position,
+            MarketDepth,
+            Trade,
+            Order,
+            MyTrade,
+        }
+}
 }

@@ -5,8 +5,10 @@ namespace OBVENO.DataFeedsCore
     /// <summary>
     /// One price level of the order book, or the best bid or ask.
     /// </summary>
-    public class MarketDepth : IMarketDepth
+    public class MarketDepth : IMarketDepth, Extensions.IEntity
     {
+        Extensions.EntityType Extensions.IEntity.EntityType => Extensions.EntityType.MarketDepth;
+
         public Security Security { get; set; }
 
         public DateTime Time { get; set; }
@@ -42,8 +44,10 @@ namespace OBVENO.DataFeedsCore
     /// <summary>
     /// A trade on the market.
     /// </summary>
-    public class Trade
+    public class Trade : Extensions.IEntity
     {
+        Extensions.EntityType Extensions.IEntity.EntityType => Extensions.EntityType.Trade;
+
         public long Id { get; set; }
 
         public Security Security { get; set; }

@@ -5,8 +5,10 @@ namespace OBVENO.DataFeedsCore
     /// <summary>
     /// A traded instrument as a connector knows it.
     /// </summary>
-    public class Security
+    public class Security : Extensions.IEntity
     {
+        Extensions.EntityType Extensions.IEntity.EntityType => Extensions.EntityType.Security;
+
         /// <summary>Code shown to the user and used to subscribe.</summary>
         public string Code { get; set; }
 
