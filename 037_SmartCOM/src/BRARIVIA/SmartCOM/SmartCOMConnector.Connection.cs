@@ -16,6 +16,11 @@ namespace BRARIVIA.SmartCOM
 			this.realDisconnect = false;
 			this.conn = false;
 
+			// The server carries an order's number as an int (PlaceOrder's last argument, the client number of its
+			// reports): the numbers start from the seconds of the Unix time, which an int holds, and grow past the
+			// numbers of earlier sessions.
+			this.IdGenerator.Reset(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+
 			this.connector = new StServerClass();
 			this.connector.ConfirmConnect += this.c_ConfirmConnectEvent;
 			this.connector.Disconnect += this.c_DisconnectEvent;
