@@ -162,6 +162,7 @@ namespace OBVENO.DataFeedsCore
         BTC,
 
         Rubles = RUB,
+        Rub = RUB,
     }
 
     /// <summary>
@@ -190,6 +191,7 @@ namespace OBVENO.DataFeedsCore
         CryptoFutures,
 
         Futures = Future,
+        Options = Option,
         Fut = Future,
         FORTS = Future,
         CryptoDerivative = CryptoFutures,
