@@ -9,6 +9,12 @@ namespace OBVENO.Types
 		
 		private double _milliseconds;
 		
+		// Mended: Candle creates empty levels (new PriceInfo(), new() { ... }), but the file had
+		// only the reader constructor.
+		public PriceInfo()
+		{
+		}
+
 		/// <summary>
 		/// Reads record number `number` from a packed buffer of 24-byte records: price, ticks, bid,
 		/// ask, between and time, each 4 bytes; e.g. record 2 starts at byte 48.

@@ -1,0 +1,10 @@
+namespace OBVENO.Types
+{
+    /// <summary>
+    /// Base shape for JSON requests; the reply's JsonBaseResponse.id pairs it with this id.
+    /// </summary>
+    public class JsonBaseRequest
+    {
+        public int id;
+    }
+}
