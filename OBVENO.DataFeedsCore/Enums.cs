@@ -22,6 +22,10 @@ namespace OBVENO.DataFeedsCore
         MarkPrice = 16,
         /// <summary>News.</summary>
         News = 32,
+        /// <summary>Candles.</summary>
+        Candles = 64,
+        /// <summary>Candles updated within the bar.</summary>
+        Intrabar = 128,
 
         Trades = Ticks,
         Tick = Ticks,
@@ -46,37 +50,6 @@ namespace OBVENO.DataFeedsCore
         DepthOfMarket = MarketDepth,
         MarketData = Ticks | Level1 | MarketDepth,
         All = Ticks | Level1 | MarketDepth,
-    }
-
-    /// <summary>
-    /// What a connector offers; the platform reads it from the connector settings.
-    /// </summary>
-    [Flags]
-    public enum ConnectorFeatures
-    {
-        None = 0,
-        Connection = 1,
-        Portfolio = 2,
-        History = 4,
-        MarketData = 8,
-        Trading = 16,
-        Level2 = 32,
-        Position = 64,
-        StopOrders = 128,
-        Rebate = 256,
-        AcceptCustomTickers = 512,
-        HistoricalOrders = 1024,
-
-        Portfolios = Portfolio,
-        Historical = History,
-        MarketDepth = Level2,
-        OrderBook = Level2,
-        Level1 = MarketData,
-        Trades = MarketData,
-        Tick = MarketData,
-        Ticks = MarketData,
-        RealtimeTrading = Trading,
-        Orders = Trading,
     }
 
     public enum OrderDirections
@@ -156,6 +129,9 @@ namespace OBVENO.DataFeedsCore
         Ask = 16,
     }
 
+    /// <summary>
+    /// Currency a portfolio's money is counted in.
+    /// </summary>
     public enum Currencies
     {
         None,
@@ -164,6 +140,8 @@ namespace OBVENO.DataFeedsCore
         RUB,
         USDT,
         BTC,
+
+        Rubles = RUB,
     }
 
     /// <summary>
@@ -193,17 +171,28 @@ namespace OBVENO.DataFeedsCore
 
         Futures = Future,
         Fut = Future,
+        FORTS = Future,
+        CryptoDerivative = CryptoFutures,
     }
 
     /// <summary>
-    /// How the average price of a position is shown.
+    /// Where the average price of a position comes from.
     /// </summary>
     public enum PositionAveragePriceValueTypes
     {
-        Price,
-        Percent,
-        Points,
-        Tick,
-        Currency,
+        /// <summary>Not known.</summary>
+        NotSet,
+        /// <summary>Reported by the server.</summary>
+        Server,
+        /// <summary>Worked out from all the position's trades.</summary>
+        CalculatedByTrades,
+        /// <summary>Worked out from only some of the position's trades.</summary>
+        CalculatedByPartTrades,
+        /// <summary>The trades known do not give it.</summary>
+        CannotBeCalculatedByTrades,
+
+        Undefined = NotSet,
+        AveragePriceCalculatedByPartTrades = CalculatedByPartTrades,
+        AveragePriceCannotBeCalculatedByTrades = CannotBeCalculatedByTrades,
     }
 }

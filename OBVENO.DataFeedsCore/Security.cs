@@ -13,7 +13,8 @@ namespace OBVENO.DataFeedsCore
         /// <summary>Identifier of the security on the connector's side.</summary>
         public string SecurityId { get; set; }
 
-        public string Id { get; set; }
+        /// <summary>Numeric id of the platform's contract behind the security.</summary>
+        public long Id { get; set; }
 
         /// <summary>Code the connector itself sends to its server, where it differs from <see cref="Code"/>.</summary>
         public string ConnectorId { get; set; }
@@ -51,7 +52,14 @@ namespace OBVENO.DataFeedsCore
 
         public string QuoteCurrency { get; set; }
 
-        public int? QuoteCurrencyPrecision { get; set; }
+        /// <summary>Smallest step of an amount in the quote currency.</summary>
+        public decimal? QuoteCurrencyPrecision { get; set; }
+
+        /// <summary>Server prices are multiplied by it to give the platform's prices.</summary>
+        public decimal PriceMultiplier { get; set; } = 1;
+
+        /// <summary>Numeric id of the instrument on exchanges that number them.</summary>
+        public long IsinId { get; set; }
 
         public decimal BestBidPrice { get; set; }
 
@@ -113,6 +121,15 @@ namespace OBVENO.DataFeedsCore
         public string Exchange { get; set; }
 
         public SecType? Type { get; set; }
+
+        /// <summary>Id of the platform's contract to look up; zero for none.</summary>
+        public long ContractId { get; set; }
+
+        /// <summary>Code of the platform's contract to look up.</summary>
+        public string ContractCode { get; set; }
+
+        /// <summary>Exchange of the platform's contract to look up.</summary>
+        public string ContractExchange { get; set; }
 
         public override string ToString()
         {
