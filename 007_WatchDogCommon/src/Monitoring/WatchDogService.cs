@@ -9,7 +9,7 @@ namespace WatchDog.Common.Monitoring
     /// <summary>
     /// The WatchDog service reached through a WatchDogClient: each metric value, and each log item
     /// the logger hands it, goes out at once as one Message with this process's id. Dates travel
-    /// as Unix milliseconds, durations as milliseconds. While the client is not connected, values
+    /// as Unix milliseconds (UTC), durations as milliseconds. While the client is not connected, values
     /// are dropped; the reporter sends them again every period.
     /// </summary>
     public class WatchDogService : IWatchDogService, ILoggerListener
@@ -33,7 +33,7 @@ namespace WatchDog.Common.Monitoring
             SendMetric(new MetricValue { Name = name, StringValue = new StringMetricValue { Value = value } });
 
         public void SetValue(string name, DateTime value) =>
-            SendMetric(new MetricValue { Name = name, DateValue = new DateTimeMetricValue { Value = value.ToUnixTimestampMs() } });
+            SendMetric(new MetricValue { Name = name, DateValue = new DateTimeMetricValue { Value = value.ToUniversalTime().ToUnixTimestampMs() } });
 
         public void SetValue(string name, bool value) =>
             SendMetric(new MetricValue { Name = name, BooleanValue = new BooleanMetricValue { Value = value } });
@@ -49,7 +49,7 @@ namespace WatchDog.Common.Monitoring
             var message = new Message();
             message.Logs.Add(new LogItem
             {
-                Time = item.Time.ToUnixTimestampMs(),
+                Time = item.Time.ToUniversalTime().ToUnixTimestampMs(),
                 Level = (int)item.LogLevel,
                 Source = item.Source,
                 Message = item.Message
