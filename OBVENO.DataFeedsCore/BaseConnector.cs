@@ -202,6 +202,20 @@ namespace OBVENO.DataFeedsCore
             }
         }
 
+        /// <summary>
+        /// Forgets the orders and own trades of a portfolio (a reset account starts without them); its positions
+        /// stay, for their managers to clear.
+        /// </summary>
+        protected void ClearDataForPortfolio(Portfolio portfolio)
+        {
+            lock (_sync)
+            {
+                _orders.RemoveAll(o => o.Portfolio == portfolio);
+                foreach (var key in _myTrades.Where(t => t.Value.Portfolio == portfolio || t.Value.Order?.Portfolio == portfolio).Select(t => t.Key).ToArray())
+                    _myTrades.Remove(key);
+            }
+        }
+
         #endregion
 
         #region Platform requests
@@ -266,6 +280,13 @@ namespace OBVENO.DataFeedsCore
         public void SubscribeToMarketData(Security security, SubscriptionType subscriptionTypes)
         {
             SubscribeToMarketData(new[] { security }, subscriptionTypes);
+        }
+
+        /// <summary>The kinds of market data the platform has the security subscribed to now.</summary>
+        protected SubscriptionType GetCurrentSubscription(Security security)
+        {
+            lock (_sync)
+                return _subscriptions.TryGetValue(security, out var types) ? types : SubscriptionType.None;
         }
 
         public void SubscribeToMarketData(IEnumerable<Security> securities, SubscriptionType subscriptionTypes)
@@ -1049,6 +1070,20 @@ namespace OBVENO.DataFeedsCore
             });
         }
 
+        /// <summary>Passes on the best bid or ask of the security.</summary>
+        protected void ProcessBestBidAsk(Security security, DateTime time, MarketDataType type, decimal price, decimal volume, string ecn)
+        {
+            ProcessBestBidAsk(new MarketDepth
+            {
+                Security = security,
+                Time = time,
+                Type = type,
+                Price = price,
+                Volume = volume,
+                ECN = ecn,
+            });
+        }
+
         protected void ProcessBestBidAsk(TSecurityId securityId, MarketDepth depth)
         {
             var security = GetSecurity(securityId);
@@ -1294,6 +1329,59 @@ namespace OBVENO.DataFeedsCore
         protected Order ProcessOrder<T>(string accountId, TSecurityId securityId, long extId, T data, Action<T, bool, Order> handler)
         {
             return ProcessOrderCore(accountId, securityId, extId, null, data, handler);
+        }
+
+        /// <summary>
+        /// Adds or updates the connector's order of this ExtId (a new one when there is none). The
+        /// handler fills it in (the flag tells whether it is new) and tells how the platform hears of
+        /// it: true as a new order, false as a changed one, null not at all.
+        /// </summary>
+        protected Order ProcessOrder<T>(string accountId, TSecurityId securityId, long extId, T data, Func<T, bool, Order, bool?> handler)
+        {
+            Order order = null;
+            bool isNew;
+
+            lock (_sync)
+            {
+                _ordersByExtId.TryGetValue(extId, out order);
+
+                isNew = order == null;
+                if (isNew)
+                {
+                    order = new Order
+                    {
+                        ExtId = extId != 0 ? extId : IdGenerator.GetLong(),
+                        AccountID = accountId,
+                        SecurityId = Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture),
+                        Time = DateTime.UtcNow,
+                    };
+                }
+
+                order.Portfolio ??= GetPortfolio(accountId);
+                order.Security ??= GetSecurityLocked(securityId);
+            }
+
+            var raise = handler(data, isNew, order);
+
+            lock (_sync)
+            {
+                _ordersByExtId[order.ExtId] = order;
+
+                if (order.Id != null)
+                    _ordersById[order.Id] = order;
+
+                if (!_orders.Contains(order))
+                    _orders.Add(order);
+            }
+
+            AfterOrderChanged(order);
+
+            if (raise == true)
+                NewOrders?.Invoke(new[] { order });
+            else if (raise == false)
+                OrderChanged?.Invoke(order);
+
+            return order;
         }
 
         /// <summary>
@@ -1646,6 +1734,52 @@ namespace OBVENO.DataFeedsCore
         protected Position ProcessPosition(string accountId, TSecurityId securityId, Func<bool, TPositionManager, bool> handler)
         {
             return ProcessPosition<object>(accountId, securityId, null, (_, isNew, manager) => handler(isNew, manager));
+        }
+
+        /// <summary>
+        /// Adds or updates the portfolio the server numbers <paramref name="obvenoId"/>, kept under its account
+        /// <paramref name="accountId"/>.
+        /// </summary>
+        protected Portfolio ProcessPortfolio<T>(long obvenoId, string accountId, T data, Action<T, Portfolio> handler)
+        {
+            return ProcessPortfolio(accountId, accountId, data, handler, true);
+        }
+
+        /// <summary>
+        /// Updates the portfolio the server numbers <paramref name="obvenoId"/>; without
+        /// <paramref name="createIfNotExists"/> an unknown one is left alone.
+        /// </summary>
+        protected Portfolio ProcessPortfolio<T>(long obvenoId, T data, Action<T, Portfolio> handler, bool createIfNotExists)
+        {
+            return ProcessPortfolio(GetAccountId(obvenoId), data, handler, createIfNotExists);
+        }
+
+        /// <summary>
+        /// Adds or updates the position in the security of the portfolio the server numbers <paramref name="obvenoId"/>.
+        /// </summary>
+        protected Position ProcessPosition<T>(long obvenoId, TSecurityId securityId, T data, Func<T, bool, TPositionManager, bool> handler)
+        {
+            return ProcessPosition(GetAccountId(obvenoId), securityId, data, handler);
+        }
+
+        /// <summary>
+        /// Adds or updates the connector's order of this ExtId in the portfolio the server numbers
+        /// <paramref name="obvenoId"/>.
+        /// </summary>
+        protected Order ProcessOrder<T>(long obvenoId, TSecurityId securityId, long extId, T data, Action<T, bool, Order> handler)
+        {
+            return ProcessOrder(GetAccountId(obvenoId), securityId, extId, data, handler);
+        }
+
+        /// <summary>
+        /// The account of the portfolio the server numbers <paramref name="obvenoId"/>; the number as text while no
+        /// portfolio has it.
+        /// </summary>
+        private string GetAccountId(long obvenoId)
+        {
+            lock (_sync)
+                return _portfolios.Values.FirstOrDefault(p => p.ObvenoId == obvenoId)?.AccountID
+                    ?? obvenoId.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private Portfolio GetPortfolio(string accountId)

@@ -162,6 +162,7 @@ namespace OBVENO.DataFeedsCore
         BTC,
 
         Rubles = RUB,
+        Rub = RUB,
     }
 
     /// <summary>
@@ -190,10 +191,12 @@ namespace OBVENO.DataFeedsCore
         CryptoFutures,
 
         Futures = Future,
+        Options = Option,
         Fut = Future,
         FORTS = Future,
         CryptoDerivative = CryptoFutures,
         Spot = Forex,
+        Currency = Forex,
     }
 
     /// <summary>

@@ -5,8 +5,10 @@ namespace OBVENO.DataFeedsCore
     /// <summary>
     /// A traded instrument as a connector knows it.
     /// </summary>
-    public class Security
+    public class Security : Extensions.IEntity
     {
+        Extensions.EntityType Extensions.IEntity.EntityType => Extensions.EntityType.Security;
+
         /// <summary>Code shown to the user and used to subscribe.</summary>
         public string Code { get; set; }
 
@@ -28,6 +30,9 @@ namespace OBVENO.DataFeedsCore
         public SecType Type { get; set; }
 
         public decimal TickSize { get; set; }
+
+        /// <summary>Decimal places of a price: those of <see cref="TickSize"/>.</summary>
+        public int Digits => TickSize.GetDecimalDigits();
 
         /// <summary>Money value of one tick for one lot.</summary>
         public decimal TickCost { get; set; }

@@ -6,6 +6,7 @@ using System.Linq;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Sbe.Base;
 using BRARIVIA.Sbe.Messages;
+using TimeInForce = BRARIVIA.Sbe.Messages.TimeInForce;
 using Utils.Common;
 using Utils.Common.Collections;
 
@@ -14,7 +15,7 @@ using Utils.Common.Collections;
 /// between internal and wire forms. Every sender writes the message body first and the header
 /// second, because the header's TotalLength comes from the body's Size after encoding.
 /// </summary>
-public static class SbeHelper
+public static partial class SbeHelper
 {
     /// <summary>
     /// Powers of ten indexed by exponent: Multiplayers[k] == 10^k for k in 0..24. 10^24 still fits
@@ -490,7 +491,7 @@ public static class SbeHelper
                     throw new InvalidOperationException($"ObvenoId {portfolio.AccountID} not filled!");
 
                 var item = count.Next();
-                item.Id = portfolio.ObvenoId;
+                item.Id = (int)portfolio.ObvenoId;
                 item.SetAccount(portfolio.AccountID.ToBytes(50), 0);
                 // Currency is cast numerically, so the internal currency values must line up with
                 // CurrencyType.
@@ -542,7 +543,7 @@ public static class SbeHelper
         {
             account = new AccountReport();
             account.WrapForEncode(buffer, MessageHeader.Size);
-            account.AccountId = portfolio.ObvenoId;
+            account.AccountId = (int)portfolio.ObvenoId;
 
             // The count of 6 must match the number of Next calls below and the 6 used in the size
             // calculation.
@@ -615,7 +616,7 @@ public static class SbeHelper
         {
             positionReport = new PositionReport();
             positionReport.WrapForEncode(buffer, MessageHeader.Size);
-            positionReport.AccountId = position.Portfolio.ObvenoId;
+            positionReport.AccountId = (int)position.Portfolio.ObvenoId;
             positionReport.SecurityId = position.Security.Id;
 
             // The count of 4 must match the Next calls and the 4 used in the size calculation.
@@ -683,7 +684,7 @@ public static class SbeHelper
         {
             orderReport = new OrderReport();
             orderReport.WrapForEncode(buffer, MessageHeader.Size);
-            orderReport.AccountId = order.Portfolio.ObvenoId;
+            orderReport.AccountId = (int)order.Portfolio.ObvenoId;
             orderReport.SecurityId = order.Security.Id;
             orderReport.Time = (ulong)order.Time.Ticks;
             orderReport.ExtId = order.UserExtId;
