@@ -192,11 +192,11 @@ internal abstract class DateKeyedStorage<T> : BaseLoggerSource, IMetaDataStorage
 			// Set before reading so that a failure below can reset it; an entry that does not
 			// exist leaves the storage uninitialized.
 			SetInitialized(true);
-			using (var dataEntry = DataStorage.OpenRead(key))
+			using (var dataEntry = DataStorage.OpenRead(key, 0))
 			{
 				foreach (var item in dataEntry.ReadData())
 				{
-					var dataBatch = DeserializeData(item);
+					var dataBatch = Deserialize(item);
 					lock (_sync)
 					{
 						foreach (var dayValue in dataBatch)
@@ -260,5 +260,5 @@ internal abstract class DateKeyedStorage<T> : BaseLoggerSource, IMetaDataStorage
 
 	protected abstract byte[] Serialize(IEnumerable<KeyValuePair<DateTime, T>> values);
 
-	protected abstract IEnumerable<KeyValuePair<DateTime, T>> DeserializeData(byte[] data);
+	protected abstract IEnumerable<KeyValuePair<DateTime, T>> Deserialize(byte[] data);
 }
