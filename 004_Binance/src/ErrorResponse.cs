@@ -11,6 +11,9 @@ using BRARIVIA.Binance.SystemMessages;
 /// </summary>
 internal sealed class ErrorResponse : BaseResponse
 {
+    // Constructor missing from the first commit: names the channel.
+    public ErrorResponse() : base(MessageChannelTypes.Error) { }
+
     /// <summary>
     /// If "code" is missing or null, Code stays 0.
     /// </summary>

@@ -10,6 +10,9 @@ namespace BRARIVIA.Binance.Rest.Commands
   /// </summary>
   internal class ChangeInitialLeverageResponse : BaseRestResponse
   {
+    // Constructor missing from the first commit: names the channel.
+    public ChangeInitialLeverageResponse() : base(SystemMessages.MessageChannelTypes.ChangeInitialLeverage) { }
+
     /// <summary>
     /// Decimal rather than int, so a fractional leverage value can be read without a conversion
     /// error.

@@ -29,6 +29,9 @@ namespace BRARIVIA.Binance.Rest.Commands
 
 	internal class GetCurrentOpenOrdersResponse : BaseRestResponse
 	{
+		// Constructor missing from the first commit: names the channel and the type the body is read into.
+		public GetCurrentOpenOrdersResponse() : base(SystemMessages.MessageChannelTypes.OrderSnapshot, typeof(OrderData[])) { }
+
 		/// <summary>
 		/// Typed view over base.Data; the cast throws if base.Data holds something other than an
 		/// OrderData array.

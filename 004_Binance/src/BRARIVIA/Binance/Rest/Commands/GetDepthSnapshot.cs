@@ -1,8 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using BRARIVIA.Binance.Common;
-using BRARIVIA.Binance.MarketDepth;
-using BRARIVIA.Binance.MarketDepth.Model;
+// usings of BRARIVIA.Binance.MarketDepth(.Model) dropped: a namespace of that name would hide the MarketDepth type from the part's other files.
 using BRARIVIA.Binance.Rest.Common;
 
 namespace BRARIVIA.Binance.Rest.Commands

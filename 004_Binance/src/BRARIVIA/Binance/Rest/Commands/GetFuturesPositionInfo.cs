@@ -25,6 +25,9 @@ namespace BRARIVIA.Binance.Rest.Commands
 
     internal class GetFuturesPositionInfoResponse : BaseRestResponse
     {
+        // Constructor missing from the first commit: names the channel and the type the body is read into.
+        public GetFuturesPositionInfoResponse() : base(SystemMessages.MessageChannelTypes.FuturesPosition, typeof(FuturesPositionData[])) { }
+
         /// <summary>
         /// Typed view over base.Data; the cast throws if base.Data holds something other than a
         /// FuturesPositionData array.

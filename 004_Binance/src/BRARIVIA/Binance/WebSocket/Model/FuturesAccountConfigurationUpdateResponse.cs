@@ -13,6 +13,9 @@ namespace BRARIVIA.Binance.WebSocket.Model
     /// </summary>
     internal class FuturesAccountConfigurationUpdateResponse : WebSocketResponse
     {
+        // Constructor missing from the first commit: names the channel.
+        public FuturesAccountConfigurationUpdateResponse() => ChannelType = SystemMessages.MessageChannelTypes.FuturesAccountConfigurationUpdate;
+
         private string _eventType;
         private DateTime _eventTime;
         private DateTime _timeStamp;

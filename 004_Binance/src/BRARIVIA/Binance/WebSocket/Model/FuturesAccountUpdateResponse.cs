@@ -12,6 +12,9 @@ namespace BRARIVIA.Binance.WebSocket.Model
     /// </summary>
     internal class FuturesAccountUpdateResponse : WebSocketResponse<FuturesAccountUpdate>
     {
+        // Constructor missing from the first commit: names the channel.
+        public FuturesAccountUpdateResponse() => ChannelType = SystemMessages.MessageChannelTypes.FuturesAccountUpdate;
+
         private string _eventType;
         private DateTime _eventTime;
         private DateTime _timeStamp;

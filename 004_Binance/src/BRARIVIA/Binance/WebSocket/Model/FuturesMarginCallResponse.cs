@@ -12,6 +12,9 @@ namespace BRARIVIA.Binance.WebSocket.Model
     /// </summary>
     internal class FuturesMarginCallResponse : WebSocketResponse
     {
+        // Constructor missing from the first commit: names the channel.
+        public FuturesMarginCallResponse() => ChannelType = SystemMessages.MessageChannelTypes.FuturesMarginCall;
+
         private string _eventType;
         private DateTime _eventTime;
         private decimal? _crossWalletBalance;

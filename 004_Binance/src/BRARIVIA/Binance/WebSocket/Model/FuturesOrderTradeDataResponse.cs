@@ -10,6 +10,9 @@ namespace BRARIVIA.Binance.WebSocket.Model
 	/// </summary>
 	internal class FuturesOrderTradeDataResponse : BaseResponse
 	{
+		// Constructor missing from the first commit: names the channel.
+		public FuturesOrderTradeDataResponse() : base(MessageChannelTypes.FuturesOrder) { }
+
 		/// <summary>
 		/// Type of the websocket event
 		/// </summary>

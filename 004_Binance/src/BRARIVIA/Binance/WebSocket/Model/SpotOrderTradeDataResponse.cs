@@ -47,6 +47,9 @@ using Utils.Common.Serialization;
 
 internal class SpotOrderTradeDataResponse : BaseResponse, IOrderTradeData
 {
+    // Constructor missing from the first commit: names the channel.
+    public SpotOrderTradeDataResponse() : base(MessageChannelTypes.SpotOrder) { }
+
     #region Properties
 
     [JsonProperty(PropertyName = "e", NullValueHandling = NullValueHandling.Ignore)]
