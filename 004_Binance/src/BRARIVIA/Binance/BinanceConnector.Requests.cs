@@ -31,14 +31,19 @@ public partial class BinanceConnector
     }
 
     /// <summary>
-    /// Asks a listen key for each enabled account; its answer opens the user data stream.
+    /// Asks, for each enabled account, its exchange information (rate limits and securities) and
+    /// then a listen key, whose answer opens the user data stream: the securities are known before
+    /// the stream's reports come.
     /// </summary>
     private void InitUserDataStreamChannel()
     {
         foreach (var (apiType, apiSettings) in _apiSettings)
         {
-            if (apiSettings.IsEnabled)
-                _commandDispatcher.CreateCommand<GetUserDataStreamId>(apiType, null);
+            if (!apiSettings.IsEnabled)
+                continue;
+
+            _commandDispatcher.CreateCommand<GetExchangeInfo>(apiType, null);
+            _commandDispatcher.CreateCommand<GetUserDataStreamId>(apiType, null);
         }
     }
 
@@ -56,13 +61,11 @@ public partial class BinanceConnector
     }
 
     /// <summary>
-    /// The account's user data stream is open: its securities and rate limits, balances,
-    /// positions, open orders and referral state are asked for.
+    /// The account's user data stream is open: its balances, positions, open orders and referral
+    /// state are asked for.
     /// </summary>
     private void ProcessSocketConnected(ApiTypes apiType)
     {
-        _commandDispatcher.CreateCommand<GetExchangeInfo>(apiType, null);
-
         switch (apiType)
         {
             case ApiTypes.Spot:

@@ -11,6 +11,13 @@ namespace BRARIVIA.Binance.WebSocket.Model
     /// </summary>
     internal class DepthData
     {
+        /// <summary>
+        /// The event type ("e"); declared so that the key is not taken for "E", which the reader
+        /// would match without regard to case.
+        /// </summary>
+        [JsonProperty(PropertyName = "e")]
+        public string EventType { get; set; }
+
         [JsonProperty(PropertyName = "E")]
         [JsonConverter(typeof(EpochTimeConverter))]
         public DateTime EventTime { get; set; }
@@ -23,6 +30,12 @@ namespace BRARIVIA.Binance.WebSocket.Model
         /// </summary>
         [JsonProperty(PropertyName = "u")]
         public long UpdateId { get; set; }
+
+        /// <summary>
+        /// The first update id of the event ("U"); declared so that it does not land in UpdateId.
+        /// </summary>
+        [JsonProperty(PropertyName = "U")]
+        public long FirstUpdateId { get; set; }
 
         [JsonProperty(PropertyName = "b")]
         [JsonConverter(typeof(DepthDeltaConverter))]

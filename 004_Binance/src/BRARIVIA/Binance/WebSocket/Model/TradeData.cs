@@ -33,5 +33,12 @@ namespace BRARIVIA.Binance.WebSocket.Model
 
         [JsonProperty(PropertyName = "m")]
         public bool IsTheBuyerTheMarketMaker { get; set; }
+
+        /// <summary>
+        /// "Ignore" flag of the spot stream ("M"); declared so that it does not land in
+        /// IsTheBuyerTheMarketMaker, which the reader would match without regard to case.
+        /// </summary>
+        [JsonProperty(PropertyName = "M")]
+        public bool IsIgnored { get; set; }
     }
 }
