@@ -66,6 +66,16 @@ internal sealed class StandIn : IDisposable
 		}
 	}
 
+	/// <summary>The HTTP requests the stand-in received: method, path and query.</summary>
+	public string[] HttpRequests
+	{
+		get
+		{
+			lock (_lines)
+				return _lines.Where(l => l.Contains(" HTTP ") && l.Contains(" <- ")).Select(l => l.Substring(l.IndexOf(" HTTP ") + 6, l.IndexOf(" <- ") - l.IndexOf(" HTTP ") - 6)).Distinct().ToArray();
+		}
+	}
+
 	public void Dispose()
 	{
 		try
