@@ -19,10 +19,10 @@ namespace BRARIVIA.Binance.WebSocket.Model
         /// The stream's balance carries no margin balance and no unrealized profit; both read 0.
         /// </summary>
         [JsonIgnore]
-        public decimal MarginBalance { get; set; }
+        public decimal MarginBalance { get; }
 
         [JsonIgnore]
-        public decimal UnrealizedProfit { get; set; }
+        public decimal UnrealizedProfit { get; }
     }
 
     /// <summary>
