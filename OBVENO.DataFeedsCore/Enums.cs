@@ -64,6 +64,7 @@ namespace OBVENO.DataFeedsCore
         Limit,
         Stop,
         StopLimit,
+        TrailingStop,
         Unknown,
     }
 
@@ -73,7 +74,17 @@ namespace OBVENO.DataFeedsCore
         Active,
         Done,
         Failed,
+        /// <summary>Sent, not yet accepted.</summary>
         Pending,
+        /// <summary>A request to register the order, not yet handled.</summary>
+        New,
+        /// <summary>A request to change the order, not yet handled.</summary>
+        Modified,
+        /// <summary>A request to cancel the order, not yet handled.</summary>
+        Cancelled,
+
+        Initialized = Pending,
+        Canceled = Cancelled,
     }
 
     /// <summary>
@@ -81,9 +92,12 @@ namespace OBVENO.DataFeedsCore
     /// </summary>
     public enum TradeDirection
     {
+        /// <summary>Neither side is known to have taken the other's price.</summary>
         Between,
         Buy,
         Sell,
+
+        Unknown = Between,
     }
 
     /// <summary>
@@ -93,6 +107,12 @@ namespace OBVENO.DataFeedsCore
     {
         Bid,
         Ask,
+        /// <summary>A trade, where a stream mixes trades with quotes.</summary>
+        Trade,
+        /// <summary>Not known yet.</summary>
+        Unknown,
+
+        Offer = Ask,
     }
 
     /// <summary>
@@ -173,6 +193,7 @@ namespace OBVENO.DataFeedsCore
         Fut = Future,
         FORTS = Future,
         CryptoDerivative = CryptoFutures,
+        Spot = Forex,
     }
 
     /// <summary>
