@@ -135,7 +135,7 @@ public sealed class BinanceConnectorTests
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
 
-		WaitUntil(() => connector.Positions.Any(p => p.Volume == 0.010m));
+		WaitUntil(() => connector.Positions.Any(p => p.Volume == 0.010m && p.Risk?.Leverage == 20m));
 		var portfolio = connector.Portfolios.Single();
 		Assert.Equal((1000m, 1012m, 12m, 982m), ((decimal)portfolio.Balance, (decimal)portfolio.BalancePower, portfolio.OpenPnL, (decimal)portfolio.BalanceAvailable));
 		var position = connector.Positions.Single();

@@ -130,8 +130,10 @@ public sealed class BinanceRulesTests
 
 		connector.Answer(UserStream("""{"e":"ACCOUNT_UPDATE","E":1765620006000,"T":1765620006000,"a":{"m":"ORDER","P":[{"s":"BTCUSDT","pa":"-0.100","ep":"60000.0","cr":"0","up":"0","mt":"isolated","iw":"400.0","ps":"BOTH"},{"s":"BTCUSDT","pa":"1","ep":"1","mt":"cross","iw":"0","ps":"LONG"}]}}"""));
 
-		BinanceConnectorTests.WaitUntil(() => connector.Positions.Single().Volume == -0.100m);
-		var risk = connector.Positions.Single().Risk;
+		BinanceConnectorTests.WaitUntil(() => connector.Positions.Single().Risk?.IsIsolated == true);
+		var position = connector.Positions.Single();
+		var risk = position.Risk;
+		Assert.Equal((-0.100m, 60000m), (position.Volume, position.AveragePrice));
 		// Notional 6000 falls in the first bracket (cap 50000, ratio 0.004, cum 0): maintenance 24; at 20x the
 		// initial margin is 300; isolated, so the liquidation price is (400 - (-0.1 × 60000)) / (0.1 × 0.004 + 0.1).
 		Assert.Equal((true, 400m, 300m, 24m), ((bool)risk.IsIsolated, (decimal)risk.Margin, (decimal)risk.InitialMargin, (decimal)risk.MaintenanceMargin));
