@@ -99,10 +99,10 @@ public partial class BinanceConnector
 
         _rateLimitManager.RemoveLimiters(response.ApiType);
 
-        foreach (var rateLimit in data.RateLimits ?? Array.Empty<Rest.Model.TradingRules.RateLimit>())
+        foreach (var rateLimit in data.RateLimits)
             _rateLimitManager.AddLimiter(response.ApiType, rateLimit);
 
-        foreach (var symbol in data.Symbols ?? Array.Empty<Rest.Model.TradingRules.Symbol>())
+        foreach (var symbol in data.Symbols)
             ProcessCryptoSecurity(response.ApiType, symbol);
     }
 
