@@ -60,8 +60,8 @@ namespace BRARIVIA.Binance
     }
 
     /// <summary>
-    /// Kind of a trade print ("X"): only market trades are shown, insurance-fund and
-    /// auto-deleverage prints are left out; prints without a kind are market trades.
+    /// Kind of a trade print ("X"): prints of another kind than a market trade are left out; prints
+    /// that name no kind (the aggregate trade stream's) pass.
     /// </summary>
     internal static class SubType
     {
