@@ -184,6 +184,17 @@ namespace OBVENO.DataFeedsCore
             }
         }
 
+        /// <summary>
+        /// The position of the order's portfolio in the order's security, where the connector has one.
+        /// </summary>
+        protected bool TryGetPosition(Order order, out Position position)
+        {
+            lock (_sync)
+                position = _positions.Values.Select(m => m.Position).FirstOrDefault(p => p.Portfolio == order.Portfolio && p.Security == order.Security);
+
+            return position != null;
+        }
+
         public IEnumerable<TPositionManager> PositionManagers
         {
             get

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using OBVENO.DataFeedsCore;
+using Utils.Common.Network;
 using BRARIVIA.Ftx.Messages;
 using BRARIVIA.Ftx.Messages.RestMessages;
 using Utils.Common.Logging;

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Utils.Common.Logging;
 
-namespace OBVENO.DataFeedsCore
+namespace Utils.Common.Network
 {
     /// <summary>
     /// WebSocket client of the connectors: connects in the background, reads messages in a loop
