@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+
+namespace OBVENO.Indicators
+{
+    /// <summary>
+    /// Base of the indicators: computes one value per bar from the candles of its data provider
+    /// (or from another series), and keeps what it computes in its data series, the first of which
+    /// holds its main value.
+    /// </summary>
+    public abstract class Indicator
+    {
+        private readonly List<Indicator> _indicators = new List<Indicator>();
+        private IIndicatorDataProvider _dataProvider;
+
+        protected Indicator()
+            : this(false)
+        {
+        }
+
+        protected Indicator(bool useCandles)
+        {
+            UseCandles = useCandles;
+            DataSeries = new List<IDataSeries> { new ValueDataSeries("Values") };
+        }
+
+        public bool UseCandles { get; }
+
+        public IList<IDataSeries> DataSeries { get; }
+
+        /// <summary>
+        /// The series the values come from when the indicator does not read candles; without one
+        /// the candles' close is used.
+        /// </summary>
+        public IDataSeries SourceDataSeries { get; set; }
+
+        public IIndicatorDataProvider DataProvider
+        {
+            get => _dataProvider;
+            set
+            {
+                _dataProvider = value;
+                foreach (var indicator in _indicators)
+                    indicator.DataProvider = value;
+                RecalculateValues();
+            }
+        }
+
+        public decimal this[int bar]
+        {
+            get => DataSeries[0][bar];
+            set => DataSeries[0][bar] = value;
+        }
+
+        /// <summary>
+        /// The number of candles there are; the last one, still forming, is CurrentBar - 1.
+        /// </summary>
+        protected int CurrentBar => _dataProvider?.CandlesCount ?? 0;
+
+        protected decimal TickSize => _dataProvider?.TickSize ?? 0;
+
+        protected IndicatorCandle GetCandle(int bar) => _dataProvider.GetCandle(bar);
+
+        /// <summary>
+        /// Computes the bar, the indicators added to this one first, as this one reads them.
+        /// </summary>
+        public void Calculate(int bar, decimal value)
+        {
+            foreach (var indicator in _indicators)
+                indicator.Calculate(bar, indicator.GetSourceValue(bar));
+            OnCalculate(bar, value);
+        }
+
+        protected abstract void OnCalculate(int bar, decimal value);
+
+        /// <summary>
+        /// Clears every series and computes all bars again from the first.
+        /// </summary>
+        protected void RecalculateValues()
+        {
+            foreach (var series in DataSeries)
+                series.Clear();
+            foreach (var indicator in _indicators)
+                foreach (var series in indicator.DataSeries)
+                    series.Clear();
+
+            for (var bar = 0; bar < CurrentBar; bar++)
+                Calculate(bar, GetSourceValue(bar));
+        }
+
+        protected void Add(Indicator indicator)
+        {
+            indicator.DataProvider = _dataProvider;
+            _indicators.Add(indicator);
+        }
+
+        private decimal GetSourceValue(int bar)
+        {
+            if (!UseCandles && SourceDataSeries != null)
+                return SourceDataSeries[bar];
+            return GetCandle(bar).Close;
+        }
+    }
+}

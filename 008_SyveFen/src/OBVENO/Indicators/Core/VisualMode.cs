@@ -1,0 +1,15 @@
+namespace OBVENO.Indicators
+{
+    /// <summary>
+    /// How a value series is drawn on the chart.
+    /// </summary>
+    public enum VisualMode
+    {
+        Line,
+        Dots,
+        UpArrow,
+        DownArrow,
+        OnlyValueOnAxis,
+        Hide,
+    }
+}
