@@ -1,0 +1,22 @@
+namespace OBVENO.Indicators
+{
+    /// <summary>
+    /// A range of integers that can be switched on and off.
+    /// </summary>
+    public class FilterRangeInt : FilterBase<FilterRangeInt, FilterRangeValue<int>>
+    {
+        public FilterRangeInt()
+        {
+        }
+
+        public FilterRangeInt(bool isEnabled, bool hideEnabled)
+            : base(isEnabled, hideEnabled)
+        {
+        }
+
+        public FilterRangeInt(string name, bool hideEnabled)
+            : base(name, hideEnabled)
+        {
+        }
+    }
+}
