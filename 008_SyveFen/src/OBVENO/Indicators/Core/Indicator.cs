@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using OBVENO.Indicators.Drawing;
 
 namespace OBVENO.Indicators
 {
@@ -45,6 +46,11 @@ namespace OBVENO.Indicators
             }
         }
 
+        /// <summary>
+        /// Levels drawn until price touches them; each is drawn on as bars are computed.
+        /// </summary>
+        public List<LineTillTouch> HorizontalLinesTillTouch { get; } = new List<LineTillTouch>();
+
         public decimal this[int bar]
         {
             get => DataSeries[0][bar];
@@ -68,9 +74,36 @@ namespace OBVENO.Indicators
             foreach (var indicator in _indicators)
                 indicator.Calculate(bar, indicator.GetSourceValue(bar));
             OnCalculate(bar, value);
+
+            if (HorizontalLinesTillTouch.Count > 0)
+            {
+                var candle = GetCandle(bar);
+                foreach (var line in HorizontalLinesTillTouch)
+                    line.Extend(bar, candle.High, candle.Low);
+            }
         }
 
         protected abstract void OnCalculate(int bar, decimal value);
+
+        /// <summary>
+        /// A trade has come in.
+        /// </summary>
+        protected virtual void OnNewTrade(MarketDataArg arg)
+        {
+        }
+
+        /// <summary>
+        /// An aggressive order's trades have come in together.
+        /// </summary>
+        protected virtual void OnCumulativeTrade(CumulativeTrade trade)
+        {
+        }
+
+        public void Dispose() => OnDispose();
+
+        protected virtual void OnDispose()
+        {
+        }
 
         /// <summary>
         /// Clears every series and computes all bars again from the first.

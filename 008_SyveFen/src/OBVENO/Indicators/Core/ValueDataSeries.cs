@@ -18,6 +18,8 @@ namespace OBVENO.Indicators
 
         public VisualMode VisualType { get; set; }
 
+        public int Width { get; set; } = 1;
+
         public int Count => _values.Count;
 
         public decimal this[int bar]

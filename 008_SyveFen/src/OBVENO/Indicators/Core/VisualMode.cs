@@ -11,5 +11,6 @@ namespace OBVENO.Indicators
         DownArrow,
         OnlyValueOnAxis,
         Hide,
+        Hash,
     }
 }

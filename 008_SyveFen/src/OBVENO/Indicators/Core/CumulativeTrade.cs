@@ -1,0 +1,21 @@
+namespace OBVENO.Indicators
+{
+    /// <summary>
+    /// The trades of one aggressive order taken together, with the best bid and ask before and
+    /// after it.
+    /// </summary>
+    public class CumulativeTrade
+    {
+        public decimal Lastprice { get; set; }
+
+        public decimal Volume { get; set; }
+
+        public MarketDataArg PreviousBid { get; set; }
+
+        public MarketDataArg NewBid { get; set; }
+
+        public MarketDataArg PreviousAsk { get; set; }
+
+        public MarketDataArg NewAsk { get; set; }
+    }
+}

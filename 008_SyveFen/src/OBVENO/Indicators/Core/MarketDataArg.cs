@@ -1,0 +1,18 @@
+using OBVENO.DataFeedsCore;
+
+namespace OBVENO.Indicators
+{
+    /// <summary>
+    /// A trade or a book level as indicators receive it.
+    /// </summary>
+    public class MarketDataArg
+    {
+        public decimal Price { get; set; }
+
+        public decimal Volume { get; set; }
+
+        public MarketDataType DataType { get; set; }
+
+        public TradeDirection Direction { get; set; }
+    }
+}
