@@ -42,6 +42,12 @@ public class IndicatorTests
         public PriceVolumeInfo MaxNegativeDeltaPriceInfo => null;
     }
 
+    private sealed class TestInstrument : IInstrumentInfo
+    {
+        public string Instrument => "TEST";
+        public decimal TickSize => 0.5m;
+    }
+
     private sealed class TestProvider : IIndicatorDataProvider
     {
         private readonly List<TestCandle> _candles = new();
@@ -53,8 +59,8 @@ public class IndicatorTests
         }
 
         public int CandlesCount => _candles.Count;
-        public decimal TickSize => 0.5m;
-        public IndicatorCandle GetCandle(int bar) => new(_candles[bar], _candles[bar], TickSize);
+        public IInstrumentInfo InstrumentInfo { get; } = new TestInstrument();
+        public IndicatorCandle GetCandle(int bar) => new(_candles[bar], _candles[bar], InstrumentInfo.TickSize);
     }
 
     [Fact]

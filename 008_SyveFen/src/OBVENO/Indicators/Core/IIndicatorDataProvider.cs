@@ -1,13 +1,13 @@
 namespace OBVENO.Indicators
 {
     /// <summary>
-    /// What an indicator reads its candles from.
+    /// What an indicator reads its candles and instrument from.
     /// </summary>
-    public interface IIndicatorDataProvider
+    public partial interface IIndicatorDataProvider
     {
-        int CandlesCount { get; }
+        IInstrumentInfo InstrumentInfo { get; }
 
-        decimal TickSize { get; }
+        int CandlesCount { get; }
 
         IndicatorCandle GetCandle(int bar);
     }

@@ -8,7 +8,7 @@ namespace OBVENO.Indicators
     /// (or from another series), and keeps what it computes in its data series, the first of which
     /// holds its main value.
     /// </summary>
-    public abstract class Indicator
+    public abstract partial class Indicator
     {
         private readonly List<Indicator> _indicators = new List<Indicator>();
         private IIndicatorDataProvider _dataProvider;
@@ -62,7 +62,11 @@ namespace OBVENO.Indicators
         /// </summary>
         protected int CurrentBar => _dataProvider?.CandlesCount ?? 0;
 
-        protected decimal TickSize => _dataProvider?.TickSize ?? 0;
+        protected IInstrumentInfo InstrumentInfo => _dataProvider?.InstrumentInfo;
+
+        protected string Instrument => InstrumentInfo?.Instrument;
+
+        protected decimal TickSize => InstrumentInfo?.TickSize ?? 0;
 
         protected IndicatorCandle GetCandle(int bar) => _dataProvider.GetCandle(bar);
 

@@ -14,7 +14,7 @@ namespace OBVENO.Indicators
             Name = name;
         }
 
-        public string Name { get; }
+        public string Name { get; set; }
 
         public VisualMode VisualType { get; set; }
 
