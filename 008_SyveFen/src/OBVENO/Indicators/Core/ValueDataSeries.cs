@@ -20,6 +20,11 @@ namespace OBVENO.Indicators
 
         public int Width { get; set; } = 1;
 
+        /// <summary>
+        /// Bars whose value is 0 are drawn too.
+        /// </summary>
+        public bool ShowZeroValue { get; set; }
+
         public int Count => _values.Count;
 
         public decimal this[int bar]

@@ -12,5 +12,7 @@ namespace OBVENO.Indicators
         OnlyValueOnAxis,
         Hide,
         Hash,
+        Square,
+        Histogram,
     }
 }
