@@ -22,6 +22,11 @@ namespace Utils.Common.Logging
 
 		public static void LogError(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => LoggerHelper.LogError(source, message, exception, forceShow);
 
+		/// <summary>
+		/// Writes an error for a source outside the logger tree, under its type's name.
+		/// </summary>
+		public static void LogError(this object source, string message, Exception exception) => LoggerHelper.LogError(source, message, exception);
+
 		public static void LogFatal(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => LoggerHelper.LogFatal(source, message, exception, forceShow);
 	}
 }

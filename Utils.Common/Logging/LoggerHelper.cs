@@ -37,6 +37,8 @@ namespace Utils.Common.Logging
 		/// </summary>
 		public static void LogError(object source, string message, params object[] args) => Write(Named(source), LoggingLevel.Error, message, args, null, false);
 
+		public static void LogError(object source, string message, Exception exception) => Write(Named(source), LoggingLevel.Error, message, null, exception, false);
+
 		public static void LogWarn(object source, string message, params object[] args) => Write(Named(source), LoggingLevel.Warn, message, args, null, false);
 
 		public static void LogError(string source, string message, Exception exception, bool forceShow) => Write(Named(source), LoggingLevel.Error, message, null, exception, forceShow);

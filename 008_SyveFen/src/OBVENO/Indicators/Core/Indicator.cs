@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BRARIVIA.Rendering.Context;
 using OBVENO.Indicators.Drawing;
 
 namespace OBVENO.Indicators
@@ -12,6 +13,7 @@ namespace OBVENO.Indicators
     {
         private readonly List<Indicator> _indicators = new List<Indicator>();
         private IIndicatorDataProvider _dataProvider;
+        private DrawingLayouts _drawingLayouts;
 
         protected Indicator()
             : this(false)
@@ -42,6 +44,7 @@ namespace OBVENO.Indicators
                 _dataProvider = value;
                 foreach (var indicator in _indicators)
                     indicator.DataProvider = value;
+                OnInitialize();
                 RecalculateValues();
             }
         }
@@ -90,9 +93,34 @@ namespace OBVENO.Indicators
         protected abstract void OnCalculate(int bar, decimal value);
 
         /// <summary>
+        /// The data provider is set, before the bars are computed.
+        /// </summary>
+        protected virtual void OnInitialize()
+        {
+        }
+
+        /// <summary>
+        /// All bars are about to be computed again, the series cleared.
+        /// </summary>
+        protected virtual void OnRecalculate()
+        {
+        }
+
+        /// <summary>
         /// A trade has come in.
         /// </summary>
         protected virtual void OnNewTrade(MarketDataArg arg)
+        {
+        }
+
+        protected virtual void OnNewTrades(IEnumerable<MarketDataArg> trades)
+        {
+        }
+
+        /// <summary>
+        /// A book level has changed.
+        /// </summary>
+        protected virtual void MarketDepthChanged(MarketDataArg arg)
         {
         }
 
@@ -102,6 +130,21 @@ namespace OBVENO.Indicators
         protected virtual void OnCumulativeTrade(CumulativeTrade trade)
         {
         }
+
+        /// <summary>
+        /// Draws the indicator's own drawing in the layouts it subscribed to.
+        /// </summary>
+        public void Render(RenderContext context, DrawingLayouts layout)
+        {
+            if ((_drawingLayouts & layout) != 0)
+                OnRender(context, layout);
+        }
+
+        protected virtual void OnRender(RenderContext context, DrawingLayouts layout)
+        {
+        }
+
+        protected void SubscribeToDrawingEvents(DrawingLayouts layouts) => _drawingLayouts |= layouts;
 
         public void Dispose() => OnDispose();
 
@@ -119,6 +162,7 @@ namespace OBVENO.Indicators
             foreach (var indicator in _indicators)
                 foreach (var series in indicator.DataSeries)
                     series.Clear();
+            OnRecalculate();
 
             for (var bar = 0; bar < CurrentBar; bar++)
                 Calculate(bar, GetSourceValue(bar));
