@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using OBVENO.Indicators;
+using OBVENO.Indicators.Drawing;
 using OBVENO.Indicators.Technical;
 using Xunit;
 
@@ -100,5 +101,32 @@ public class IndicatorTests
         // Bar 2 closes at 4 under the kept lower band 7: down trend on the kept upper band 11.
         Assert.Equal(0m, superTrend.DataSeries[0][2]);
         Assert.Equal(11m, superTrend.DataSeries[1][2]);
+    }
+
+    private sealed class LevelAtFirstClose : Indicator
+    {
+        public LevelAtFirstClose()
+            : base(true)
+        {
+        }
+
+        protected override void OnCalculate(int bar, decimal value)
+        {
+            if (bar == 0)
+                HorizontalLinesTillTouch.Add(new LineTillTouch(bar, value, null));
+        }
+    }
+
+    [Fact]
+    public void LevelIsDrawnOnUntilABarTouchesIt()
+    {
+        var indicator = new LevelAtFirstClose();
+        // Level at 9; bars 1 and 2 stay above it, bar 3 reaches down to it, bar 4 is past it.
+        indicator.DataProvider = new TestProvider((20, 16, 18), (26, 20, 24), (28, 22, 26), (24, 18, 20), (30, 10, 12));
+
+        var line = Assert.Single(indicator.HorizontalLinesTillTouch);
+        Assert.Equal(9m, line.FirstPrice);
+        Assert.True(line.Finished);
+        Assert.Equal(3, line.SecondBar);
     }
 }
