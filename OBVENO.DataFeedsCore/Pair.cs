@@ -1,0 +1,22 @@
+namespace OBVENO.DataFeedsCore
+{
+    /// <summary>
+    /// Two values kept together, each of which may be changed in place.
+    /// </summary>
+    public class Pair<TFirst, TSecond>
+    {
+        public Pair()
+        {
+        }
+
+        public Pair(TFirst first, TSecond second)
+        {
+            First = first;
+            Second = second;
+        }
+
+        public TFirst First { get; set; }
+
+        public TSecond Second { get; set; }
+    }
+}
