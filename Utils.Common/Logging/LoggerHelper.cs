@@ -43,6 +43,8 @@ namespace Utils.Common.Logging
 
 		public static void LogError(string source, string message, Exception exception, bool forceShow) => Write(Named(source), LoggingLevel.Error, message, null, exception, forceShow);
 
+		public static void LogDebug(object source, string message) => Write(Named(source), LoggingLevel.Debug, message, null, null, false);
+
 		public static void LogDebug(string source, string message) => Write(Named(source), LoggingLevel.Debug, message, null, null, false);
 
 		public static void LogFatal(ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Fatal, message, null, exception, forceShow);

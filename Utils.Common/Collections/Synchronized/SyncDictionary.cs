@@ -20,6 +20,11 @@ namespace Utils.Common.Collections.Synchronized
 			this.items = new Dictionary<TKey, TValue>();
 		}
 
+		public SyncDictionary(int capacity)
+		{
+			this.items = new Dictionary<TKey, TValue>(capacity);
+		}
+
 		public SyncDictionary(IEqualityComparer<TKey> comparer)
 		{
 			this.items = new Dictionary<TKey, TValue>(comparer);
