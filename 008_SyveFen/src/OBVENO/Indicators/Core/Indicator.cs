@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using BRARIVIA.Rendering.Context;
 using OBVENO.Indicators.Drawing;
 
@@ -9,7 +10,7 @@ namespace OBVENO.Indicators
     /// (or from another series), and keeps what it computes in its data series, the first of which
     /// holds its main value.
     /// </summary>
-    public abstract partial class Indicator
+    public abstract partial class Indicator : INotifyPropertyChanged
     {
         private readonly List<Indicator> _indicators = new List<Indicator>();
         private IIndicatorDataProvider _dataProvider;
@@ -26,7 +27,14 @@ namespace OBVENO.Indicators
             DataSeries = new List<IDataSeries> { new ValueDataSeries("Values") };
         }
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public bool UseCandles { get; }
+
+        /// <summary>
+        /// The indicator stays on the panel it is made for.
+        /// </summary>
+        public bool DenyToChangePanel { get; protected set; }
 
         public IList<IDataSeries> DataSeries { get; }
 
@@ -166,6 +174,11 @@ namespace OBVENO.Indicators
 
             for (var bar = 0; bar < CurrentBar; bar++)
                 Calculate(bar, GetSourceValue(bar));
+        }
+
+        protected void RaisePropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         protected void Add(Indicator indicator)

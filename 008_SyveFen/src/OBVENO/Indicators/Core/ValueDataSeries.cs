@@ -20,6 +20,8 @@ namespace OBVENO.Indicators
 
         public int Width { get; set; } = 1;
 
+        public LineDashStyle LineDashStyle { get; set; }
+
         /// <summary>
         /// Bars whose value is 0 are drawn too.
         /// </summary>

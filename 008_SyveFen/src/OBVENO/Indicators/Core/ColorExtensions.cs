@@ -1,0 +1,11 @@
+namespace OBVENO.Indicators
+{
+    public static class ColorExtensions
+    {
+        /// <summary>
+        /// The same colour as a WPF colour.
+        /// </summary>
+        public static System.Windows.Media.Color Convert(this System.Drawing.Color color)
+            => System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B);
+    }
+}
