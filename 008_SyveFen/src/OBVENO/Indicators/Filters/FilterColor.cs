@@ -16,11 +16,6 @@ namespace OBVENO.Indicators
         {
         }
 
-        public FilterColor(string name, bool hideEnabled)
-            : base(name, hideEnabled)
-        {
-        }
-
         /// <summary>
         /// Starts with the colour the text names, e.g. "#FFFFFF".
         /// </summary>

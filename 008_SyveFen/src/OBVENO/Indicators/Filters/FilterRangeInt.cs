@@ -5,17 +5,8 @@ namespace OBVENO.Indicators
     /// </summary>
     public class FilterRangeInt : FilterBase<FilterRangeInt, FilterRangeValue<int>>
     {
-        public FilterRangeInt()
-        {
-        }
-
         public FilterRangeInt(bool isEnabled, bool hideEnabled)
             : base(isEnabled, hideEnabled)
-        {
-        }
-
-        public FilterRangeInt(string name, bool hideEnabled)
-            : base(name, hideEnabled)
         {
         }
     }

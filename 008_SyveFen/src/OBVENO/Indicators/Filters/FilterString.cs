@@ -5,17 +5,8 @@ namespace OBVENO.Indicators
     /// </summary>
     public class FilterString : FilterBase<FilterString, string>
     {
-        public FilterString()
-        {
-        }
-
         public FilterString(bool isEnabled, bool hideEnabled)
             : base(isEnabled, hideEnabled)
-        {
-        }
-
-        public FilterString(string name, bool hideEnabled)
-            : base(name, hideEnabled)
         {
         }
     }
