@@ -1782,6 +1782,11 @@ namespace OBVENO.DataFeedsCore
             return ProcessOrder(GetAccountId(obvenoId), securityId, extId, data, handler);
         }
 
+        protected Order ProcessOrder<T>(long obvenoId, TSecurityId securityId, long extId, T data, Func<T, bool, Order, bool?> handler)
+        {
+            return ProcessOrder(GetAccountId(obvenoId), securityId, extId, data, handler);
+        }
+
         /// <summary>
         /// The account of the portfolio the server numbers <paramref name="obvenoId"/>; the number as text while no
         /// portfolio has it.

@@ -6,5 +6,12 @@ namespace Utils.Common
 		/// The whole part of the number as an unsigned integer (an overflow for a negative or too large number).
 		/// </summary>
 		public static uint ToUint(this decimal value) => decimal.ToUInt32(value);
+
+		public static decimal Abs(this decimal value) => System.Math.Abs(value);
+
+		/// <summary>
+		/// The same number without trailing zeros (1.2500 gives 1.25).
+		/// </summary>
+		public static decimal Normalize(this decimal value) => value / 1.000000000000000000000000000000000m;
 	}
 }
