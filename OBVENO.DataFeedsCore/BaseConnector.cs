@@ -184,6 +184,17 @@ namespace OBVENO.DataFeedsCore
             }
         }
 
+        /// <summary>
+        /// The position of the order's portfolio in the order's security, where the connector has one.
+        /// </summary>
+        protected bool TryGetPosition(Order order, out Position position)
+        {
+            lock (_sync)
+                position = _positions.Values.Select(m => m.Position).FirstOrDefault(p => p.Portfolio == order.Portfolio && p.Security == order.Security);
+
+            return position != null;
+        }
+
         public IEnumerable<TPositionManager> PositionManagers
         {
             get
@@ -1767,6 +1778,11 @@ namespace OBVENO.DataFeedsCore
         /// <paramref name="obvenoId"/>.
         /// </summary>
         protected Order ProcessOrder<T>(long obvenoId, TSecurityId securityId, long extId, T data, Action<T, bool, Order> handler)
+        {
+            return ProcessOrder(GetAccountId(obvenoId), securityId, extId, data, handler);
+        }
+
+        protected Order ProcessOrder<T>(long obvenoId, TSecurityId securityId, long extId, T data, Func<T, bool, Order, bool?> handler)
         {
             return ProcessOrder(GetAccountId(obvenoId), securityId, extId, data, handler);
         }
