@@ -9,6 +9,7 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.PropertyGrid;
 using BRARIVIA.Attributes.Editors;
+using BRARIVIA.Core;
 using Utils.Common;
 using Utils.Common.Linq;
 

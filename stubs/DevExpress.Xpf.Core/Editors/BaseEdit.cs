@@ -274,6 +274,7 @@ namespace DevExpress.Xpf.Editors
         RegEx,
         Regular,
         Simple,
+        TimeSpan,
     }
 
     public class TextEditBase : BaseEdit
