@@ -29,6 +29,23 @@ namespace Utils.Common.Logging
 
 		public void AddListener(ILoggerListener listener) => this.listeners.Add(listener);
 
+		/// <summary>
+		/// Applies stored settings to a source and, by id, to its children.
+		/// </summary>
+		public static void SetSettings(ILoggerSource source, LoggerSourceSettings settings)
+		{
+			source.LoggingLevel = settings.LoggingLevel;
+			if (settings.ChildLoggerSources == null)
+				return;
+
+			foreach (var child in source.ChildLoggerSources.Cache)
+			{
+				var childSettings = settings.ChildLoggerSources.Find(s => s.LoggerId == child.LoggerId);
+				if (childSettings != null)
+					SetSettings(child, childSettings);
+			}
+		}
+
 		internal void Write(LoggerItem item)
 		{
 			lock (this.fileSync)

@@ -3,6 +3,7 @@ using BRARIVIA.Core;
 using BRARIVIA.Docking.Settings;
 using BRARIVIA.Docking.ViewModels.Panels;
 using System.Windows;
+using JetBrains.Annotations;
 
 namespace BRARIVIA.Docking.ViewModels.Workspaces
 {

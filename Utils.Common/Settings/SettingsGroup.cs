@@ -1,0 +1,80 @@
+namespace Utils.Common.Settings
+{
+	using System;
+	using System.Collections.Generic;
+	using System.IO;
+	using System.Linq;
+	using Utils.Common.Serialization;
+
+	/// <summary>
+	/// A folder of settings: each value is one file, named after it, with the group's extension,
+	/// written by the group's serializer.
+	/// </summary>
+	public class SettingsGroup
+	{
+		private readonly string path;
+		private readonly string extension;
+
+		/// <param name="path">Folder of the group's files.</param>
+		/// <param name="extension">Extension of the files, with its dot (".json").</param>
+		public SettingsGroup(string path, string extension, ISerializer serializer)
+		{
+			this.path = path;
+			this.extension = extension;
+			Serializer = serializer;
+		}
+
+		public ISerializer Serializer { get; }
+
+		/// <summary>
+		/// The group in the subfolder <paramref name="name"/>; its files take
+		/// <paramref name="extension"/>, or this group's extension when none is given.
+		/// </summary>
+		public SettingsGroup GetSubGroup(string name, string extension = null)
+			=> new SettingsGroup(Path.Combine(this.path, name), extension ?? this.extension, Serializer);
+
+		/// <summary>
+		/// The names of the values stored, without the extension.
+		/// </summary>
+		public IEnumerable<string> GetNames()
+			=> Directory.Exists(this.path)
+				? Directory.GetFiles(this.path, "*" + this.extension).Select(Path.GetFileNameWithoutExtension).ToList()
+				: Enumerable.Empty<string>();
+
+		/// <summary>
+		/// Reads a value. A missing one gives <paramref name="defaultValue"/>'s result, or throws
+		/// <see cref="FileNotFoundException"/> without it. <paramref name="prepareData"/> is given the
+		/// stored text before it is deserialized.
+		/// </summary>
+		public T Load<T>(string name, Func<T> defaultValue = null, Func<string, string> prepareData = null)
+		{
+			var file = GetFileName(name);
+			if (!File.Exists(file))
+			{
+				if (defaultValue != null)
+					return defaultValue();
+				throw new FileNotFoundException($"Settings '{name}' not found.", file);
+			}
+
+			var data = File.ReadAllBytes(file);
+			if (prepareData != null)
+				data = prepareData(data.GetString()).ToBytes();
+			return Serializer.Deserialize<T>(data);
+		}
+
+		public void Save<T>(string name, T value)
+		{
+			Directory.CreateDirectory(this.path);
+			File.WriteAllBytes(GetFileName(name), Serializer.Serialize(value));
+		}
+
+		public void Delete(string name)
+		{
+			var file = GetFileName(name);
+			if (File.Exists(file))
+				File.Delete(file);
+		}
+
+		private string GetFileName(string name) => Path.Combine(this.path, name + this.extension);
+	}
+}
