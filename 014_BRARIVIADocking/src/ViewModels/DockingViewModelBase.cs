@@ -22,6 +22,7 @@ using BRARIVIA.Localization;
 using Utils.Common;
 using Utils.Common.Logging;
 using Utils.Xaml.Localization;
+using LocalizationProvider = Utils.Xaml.Localization.LocalizationProvider;
 
 namespace BRARIVIA.Docking.ViewModels;
 
