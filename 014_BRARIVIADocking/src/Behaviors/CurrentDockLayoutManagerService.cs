@@ -19,7 +19,7 @@ namespace BRARIVIA.Docking.Behaviors;
 /// Exposes the docking manager it is attached to as a service, so view models can change the layout
 /// without referencing controls.
 /// </summary>
-public class CurrentDockLayoutManagerService : ServiceBaseGeneric<DockLayoutManager>, ICurrentDockLayoutManagerService
+public partial class CurrentDockLayoutManagerService : ServiceBaseGeneric<DockLayoutManager>, ICurrentDockLayoutManagerService
 {
     public static readonly DependencyProperty LayoutVersionProperty = DependencyProperty.Register(
         nameof(LayoutVersion), typeof(string), typeof(CurrentDockLayoutManagerService),

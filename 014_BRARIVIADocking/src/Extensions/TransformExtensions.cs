@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Utils.Xaml.Win32;
+using OBVENO.View;
 using Rectangle = System.Windows.Rect;
 using Point = System.Windows.Point;
 using wf = System.Windows.Forms;

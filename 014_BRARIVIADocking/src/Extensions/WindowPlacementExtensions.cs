@@ -7,6 +7,7 @@ namespace BRARIVIA.Docking.Extensions
     using global::System.Windows.Forms;
     using global::System.Windows.Interop;
     using global::Utils.Xaml.Win32;
+    using global::OBVENO.View;
 
     /// <summary>
     /// Window placement position holder.
