@@ -1,20 +1,6 @@
 // Files import these namespaces; a marker keeps each namespace in the assembly while it holds no
 // other type, so that the usings resolve.
 
-namespace Utils.Xaml
-{
-	internal static class Namespace
-	{
-	}
-}
-
-namespace Utils.Xaml.Win32
-{
-	internal static class Namespace
-	{
-	}
-}
-
 namespace Utils.Xaml.Behaviors.Key
 {
 	internal static class Namespace

@@ -43,13 +43,6 @@ namespace BRARIVIA.Docking.ViewModels.Panels.Settings
 	}
 }
 
-namespace BRARIVIA.Docking.Views.Settings
-{
-	internal static class Namespace
-	{
-	}
-}
-
 namespace BRARIVIA.Admin
 {
 	internal static class Namespace

@@ -39,6 +39,8 @@ namespace Utils.Common.Logging
 
 		public static void LogWarn(object source, string message, params object[] args) => Write(Named(source), LoggingLevel.Warn, message, args, null, false);
 
+		public static void LogInfo(object source, string message, params object[] args) => Write(Named(source), LoggingLevel.Info, message, args, null, false);
+
 		public static void LogError(string source, string message, Exception exception, bool forceShow) => Write(Named(source), LoggingLevel.Error, message, null, exception, forceShow);
 
 		public static void LogDebug(string source, string message) => Write(Named(source), LoggingLevel.Debug, message, null, null, false);

@@ -3,11 +3,27 @@ namespace Utils.Common.Logging
 	using System;
 
 	/// <summary>
-	/// Logging for a source outside the logger tree, under its name (or its type's name).
+	/// Logging for a source outside the logger tree, under its name (or its type's name). A source in
+	/// the tree takes <see cref="LoggerExtensions"/>' overloads instead, being the closer match.
 	/// </summary>
 	public static class ObjectLoggerExtensions
 	{
 		public static void LogError(this object source, string message, Exception exception, bool forceShow = false)
 			=> LoggerHelper.LogError(source as string ?? source?.GetType().Name, message, exception, forceShow);
+
+		public static void LogInfo(this object source, string message, params object[] args) => LoggerHelper.LogInfo(source, message, args);
+
+		public static void LogWarn(this object source, string message, params object[] args) => LoggerHelper.LogWarn(source, message, args);
+
+		/// <summary>
+		/// Writes the exception under its own message; a source in the logger tree writes it there.
+		/// </summary>
+		public static void LogError(this object source, Exception exception)
+		{
+			if (source is ILoggerSource loggerSource)
+				LoggerHelper.LogError(loggerSource, exception.Message, exception);
+			else
+				LoggerHelper.LogError(source as string ?? source?.GetType().Name, exception.Message, exception, false);
+		}
 	}
 }

@@ -75,6 +75,11 @@ namespace DevExpress.Mvvm
             this.tag = tag;
         }
 
+        public UICommand(object id, object caption, ICommand command, bool isDefault, bool isCancel, object tag, bool allowCloseWindow, System.Windows.Controls.Dock placement)
+            : this(id, caption, command, isDefault, isCancel, tag, allowCloseWindow, placement, DialogButtonAlignment.Right)
+        {
+        }
+
         public UICommand(object id, object caption, ICommand command, bool isDefault, bool isCancel, object tag, bool allowCloseWindow, System.Windows.Controls.Dock placement, DialogButtonAlignment alignment)
             : this(id, caption, command, isDefault, isCancel, tag)
         {

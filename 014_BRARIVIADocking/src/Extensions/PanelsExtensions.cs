@@ -184,7 +184,7 @@ public static class PanelsExtensions
         /// restored with the layout.
         /// </summary>
         [XtraSerializableProperty]
-        public static void SetActivatedLayoutItemName( DependencyObject    element,
+        public static void SetActivatedLayoutItemName( this DependencyObject element,
                                                        string value )
         {
             element.SetValue( ActivatedLayoutItemNameProperty,
@@ -192,7 +192,7 @@ public static class PanelsExtensions
         }
 
         [XtraSerializableProperty]
-        public static string GetActivatedLayoutItemName( DependencyObject element )
+        public static string GetActivatedLayoutItemName( this DependencyObject element )
         {
             return ( string )element.GetValue( ActivatedLayoutItemNameProperty );
         }
@@ -202,14 +202,14 @@ public static class PanelsExtensions
         /// is null; callers must create the dictionary before adding to it.
         /// </summary>
         [XtraSerializableProperty]
-        public static void SetSelectedItemByLayout( DependencyObject                        element,
+        public static void SetSelectedItemByLayout( this DependencyObject                   element,
                                                     Dictionary<string, string> value)
         {
             element.SetValue( SelectedItemByLayoutProperty, value );
         }
  
         [XtraSerializableProperty]
-        public static Dictionary<string, string> GetSelectedItemByLayout( DependencyObject                        element )
+        public static Dictionary<string, string> GetSelectedItemByLayout( this DependencyObject                      element )
         {
             return ( Dictionary<string, string> )element.GetValue(SelectedItemByLayoutProperty);
         }
@@ -218,14 +218,14 @@ public static class PanelsExtensions
         /// Same rules as SelectedItemByLayout: serialized with the layout, null until assigned.
         /// </summary>
         [XtraSerializableProperty]
-        public static void SetActivePanelByLayout( DependencyObject                        element,
+        public static void SetActivePanelByLayout( this DependencyObject                   element,
                                                     Dictionary<string, string> value)
         {
             element.SetValue( ActivePanelByLayoutProperty, value );
         }
  
         [XtraSerializableProperty]
-        public static Dictionary<string, string> GetActivePanelByLayout( DependencyObject                        element )
+        public static Dictionary<string, string> GetActivePanelByLayout( this DependencyObject                      element )
         {
             return ( Dictionary<string, string> )element.GetValue(ActivePanelByLayoutProperty);
         }

@@ -11,6 +11,7 @@ using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.PropertyGrid;
 
 using BRARIVIA.Attributes.Editors;
+using BRARIVIA.Core;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Editors;
 using BRARIVIA.Editors.Behaviors;

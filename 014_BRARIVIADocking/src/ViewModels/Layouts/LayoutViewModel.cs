@@ -33,7 +33,7 @@ namespace BRARIVIA.Docking.ViewModels.Layouts
         public string Id
         {
             get => _id;
-            set => SetValue(ref _id, value, ConnectionSettings.NotEditableError);
+            set => SetValue(ref _id, value);
         }
 
         public string Name
@@ -45,7 +45,7 @@ namespace BRARIVIA.Docking.ViewModels.Layouts
         public bool IsActive
         {
             get => _isActive;
-            set => SetValue(ref _isActive, value, ConnectionSettings.NotEditableError);
+            set => SetValue(ref _isActive, value);
         }
 
         public LayoutSettings Model
@@ -55,20 +55,20 @@ namespace BRARIVIA.Docking.ViewModels.Layouts
             {
                 // ModelOnChanged runs only when the stored reference changes, so assigning the
                 // same settings object again does not re-copy its values.
-                SetValue(ref _model, value, () => ModelOnChanged(value), ConnectionSettings.NotEditableError);
+                SetValue(ref _model, value, () => ModelOnChanged(value));
             }
         }
 
         public string ActivePanelId
         {
             get => _activePanelId;
-            set => SetValue(ref _activePanelId, value, ConnectionSettings.NotEditableError);
+            set => SetValue(ref _activePanelId, value);
         }
 
         public bool IsMain
         {
             get => _isMain;
-            set => SetValue(ref _isMain, value, ConnectionSettings.NotEditableError);
+            set => SetValue(ref _isMain, value);
         }
 
         /// <summary>

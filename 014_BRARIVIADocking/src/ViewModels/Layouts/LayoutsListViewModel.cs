@@ -83,13 +83,13 @@ namespace BRARIVIA.Docking.ViewModels.Layouts
         public ObservableCollection<LayoutViewModel> ItemsSource
         {
             get => _itemsSource;
-            set => SetValue(ref _itemsSource, value, ConnectionSettings.NotEditableError);
+            set => SetValue(ref _itemsSource, value);
         }
 
         public LayoutViewModel SelectedItem
         {
             get => _selectedItem;
-            set => SetValue(ref _selectedItem, value, () => SelectedItemOnChanged(value), ConnectionSettings.NotEditableError);
+            set => SetValue(ref _selectedItem, value, () => SelectedItemOnChanged(value));
         }
 
         public WorkspaceViewModel ActiveWorkspace

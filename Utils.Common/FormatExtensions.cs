@@ -1,0 +1,21 @@
+namespace Utils.Common
+{
+	using System;
+	using System.ComponentModel.DataAnnotations;
+	using System.Reflection;
+
+	public static class FormatExtensions
+	{
+		/// <summary>
+		/// Puts the arguments into the format's placeholders.
+		/// </summary>
+		public static string Put(this string format, params object[] args) => string.Format(format, args);
+
+		/// <summary>
+		/// The name that the enum value's <see cref="DisplayAttribute"/> gives, localized where it names a
+		/// resource; else the value's own name.
+		/// </summary>
+		public static string GetDisplayName(this Enum value)
+			=> value.GetType().GetField(value.ToString())?.GetCustomAttribute<DisplayAttribute>()?.GetName() ?? value.ToString();
+	}
+}
