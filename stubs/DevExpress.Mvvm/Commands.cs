@@ -128,6 +128,11 @@ namespace DevExpress.Mvvm
         {
         }
 
+        public DelegateCommand(Action execute, Func<bool> canExecute)
+            : this(execute, canExecute, null)
+        {
+        }
+
         public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod, bool? useCommandManager = null)
             : base(_ => executeMethod(), canExecuteMethod == null ? null : _ => canExecuteMethod(), useCommandManager)
         {

@@ -36,9 +36,10 @@ namespace BRARIVIA.Docking.Providers
         }
         #endregion
         public Func<IShowPanelConfig, TParameter, bool> EditFirstParameter { get => _editFirstParameter; set => this._editFirstParameter = value; }
-        public void SetDefaultParameterFactory(Func<TParameter> factory)
+        public ParameterizedViewModelParameterPanelWrapper<TParameter> SetDefaultParameterFactory(Func<TParameter> factory)
         {
             this._defaultParameterFactory = factory;
+            return this;
         }
         #region Private Method
         /// <summary>

@@ -23,6 +23,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Utils.Common;
+using Utils.Common.Collections;
 using Utils.Common.Logging;
 
 namespace BRARIVIA.Docking.ViewModels.Workspaces
