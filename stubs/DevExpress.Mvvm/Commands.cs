@@ -255,6 +255,11 @@ namespace DevExpress.Mvvm
         {
         }
 
+        public AsyncCommand(Func<Task> execute, Func<bool> canExecute)
+            : this(execute, canExecute, null)
+        {
+        }
+
         public AsyncCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod, bool? useCommandManager = null)
             : base(_ => executeMethod(), canExecuteMethod == null ? null : _ => canExecuteMethod(), useCommandManager)
         {
