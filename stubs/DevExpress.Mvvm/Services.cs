@@ -253,6 +253,7 @@ namespace DevExpress.Mvvm
     {
         IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel);
         IEnumerable<IDocument> Documents { get; }
+        IDocument ActiveDocument { get; set; }
     }
 
 

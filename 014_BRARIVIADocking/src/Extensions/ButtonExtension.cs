@@ -15,5 +15,5 @@ public static class ButtonExtension
     
     public static void SetIsChecked(DependencyObject element, bool value) => element.SetValue(IsCheckedProperty, value);
     
-    public static bool GetIsChecked(DependencyObject element) => (bool)element.GetValue(IsCheckedProperty);
+    public static bool GetIsChecked(this DependencyObject element) => (bool)element.GetValue(IsCheckedProperty);
 }

@@ -14,7 +14,7 @@ namespace BRARIVIA.Docking.Extensions;
 /// Attached properties and lookups for docked panels: finding panels and float groups, asking view
 /// models whether they may close, and keeping per-layout selection state.
 /// </summary>
-public static class PanelsExtensions
+public static partial class PanelsExtensions
 {
     public static readonly DependencyProperty StartDockingOperationProperty = DependencyProperty.RegisterAttached( "StartDockingOperation",
                                                                                                                     typeof( bool ),
