@@ -101,14 +101,14 @@ namespace BRARIVIA.Docking.Extensions
             {
                 throw new ArgumentNullException(nameof(configure));
             }
-            var config = new InputTextConfig();
+            var config = new InputTextFieldConfig();
             configure.Invoke(config);
             var viewModel = new InputTextViewModel
             {
                 Text = config.Text?.Invoke(),
                 Label = config.Label?.Invoke(),
                 IsMultiline = config.IsMultiline,
-                ValidateText = config.GetValidateText(),
+                ValidateText = config.ValidateText(),
                 DefaultDialogSize = config.IsMultiline
                         ? new Size(320, 250)
                         : new Size(320, 150)
@@ -117,8 +117,8 @@ namespace BRARIVIA.Docking.Extensions
             // while the optional CanAcceptText check returns false. A missing check (null) does
             // not block OK, since only an explicit false disables the button.
             var result = dialogService.ShowDialog(new[] {
-                    new UICommand(MessageBoxResult.OK, config.GetOkButtonTitle(), new DelegateCommand(() => { }, () => !viewModel.HasErrors && config.GetCanAcceptText()?.Invoke(viewModel.Text) != false), isDefault: true, isCancel: false),
-                    new UICommand(MessageBoxResult.Cancel, config.GetCancelButtonTitle(), null, isDefault: false, isCancel: true)
+                    new UICommand(MessageBoxResult.OK, config.OkButtonTitle(), new DelegateCommand(() => { }, () => !viewModel.HasErrors && config.CanOk()?.Invoke(viewModel.Text) != false), isDefault: true, isCancel: false),
+                    new UICommand(MessageBoxResult.Cancel, config.CancelButtonTitle(), null, isDefault: false, isCancel: true)
                 },
                 config.Title?.Invoke(), DockingNames.InputTextView, viewModel, null, parentViewModel);
             // Any result other than OK, including closing the window, gives a response with IsOk
