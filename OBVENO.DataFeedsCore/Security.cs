@@ -87,6 +87,19 @@ namespace OBVENO.DataFeedsCore
         /// <summary>The connector's own object behind this security.</summary>
         public object Parent { get; set; }
 
+        /// <summary>Decimals of the prices shown, as the connector sets them.</summary>
+        public int Decimals { get; set; }
+
+        /// <summary>The kind of instrument (the same value as <see cref="Type"/>).</summary>
+        public SecType SecurityType
+        {
+            get => Type;
+            set => Type = value;
+        }
+
+        /// <summary>Currency the security is quoted and settled in.</summary>
+        public string Currency { get; set; }
+
         /// <summary>
         /// Price a market order would be filled at: the last trade price, else the middle of the best
         /// bid and ask, else the side that is known; null when nothing is known.

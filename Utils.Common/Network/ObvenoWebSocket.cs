@@ -229,6 +229,33 @@ namespace Utils.Common.Network
             }
         }
 
+        /// <summary>Sends a binary message; the bytes are copied before the call returns.</summary>
+        public Task SendAsync(ReadOnlySpan<byte> data)
+            => SendBinaryAsync(data.ToArray());
+
+        private async Task SendBinaryAsync(byte[] bytes)
+        {
+            var socket = _socket;
+            if (socket == null || socket.State != WebSocketState.Open)
+                throw new InvalidOperationException($"Web socket to {Url} is not open.");
+
+            await _sendLock.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                await socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Binary, true, _cancellation?.Token ?? CancellationToken.None).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                _logger?.LogError($"Web socket {Url} send failed", ex);
+                Error?.Invoke(this, ex);
+                throw;
+            }
+            finally
+            {
+                _sendLock.Release();
+            }
+        }
+
         /// <summary>Sends a text message (as <see cref="SendAsync"/>).</summary>
         public Task SendTextAsync(string message) => SendAsync(message);
 

@@ -21,7 +21,7 @@ namespace BRARIVIA.RenvaTia
     /// <summary>
     /// Represents the connector class for RenvaTia integration.
     /// </summary>
-    public class RenvaTiaConnector : OBVENO.DataFeedsCore.AsyncConnector<string, string>
+    public partial class RenvaTiaConnector : OBVENO.DataFeedsCore.AsyncConnector<string, string>
     {
         #region Properties
 
@@ -801,7 +801,8 @@ namespace BRARIVIA.RenvaTia
 
         private void ProcessSecurityInfo(PropTradingProtocol.SymbolLookupInfo info)
         {
-            var code = GetPlatformName(info.Symbol).TrimContractName();
+            // Mended: "using static" does not bring extension methods in as plain calls, so the class is named.
+            var code = RenvaTiaExtensions.GetPlatformName(info.Symbol).TrimContractName();
             var exchange = info.Exchange;
 
             ProcessSecurity(code, $"{code}-{exchange}", info, (arg1, _, security) =>
@@ -820,10 +821,11 @@ namespace BRARIVIA.RenvaTia
 
         private void ProcessOrderInfo(PropTradingProtocol.OrderInfoMsg info, bool isBeginPosition)
         {
-            var securityId = GetPlatformName(info.FeedSymbol);
+            var securityId = RenvaTiaExtensions.GetPlatformName(info.FeedSymbol);
 
             // ReSharper disable once UnusedVariable
-            var security = Securities.FirstOrDefault(i => i.Id == securityId);
+            // Mended: the platform's Security.Id is a number; the connector's string id is SecurityId.
+            var security = Securities.FirstOrDefault(i => i.SecurityId == securityId);
 
             var portfolioId = Portfolios.FirstOrDefault(p => p.Name == GetPortfolioName(info.AccNumber))?.AccountID;
 
@@ -863,7 +865,7 @@ namespace BRARIVIA.RenvaTia
 
         private (string securityId, string portfolioId) ProcessFeedSymbol(string feedSymbol, long accountNumber)
         {
-            var securityId = GetPlatformName(feedSymbol);
+            var securityId = RenvaTiaExtensions.GetPlatformName(feedSymbol);
 
             var portfolioId = Portfolios.FirstOrDefault(p => p.Name == GetPortfolioName(accountNumber))?.AccountID;
 
