@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security;
+using System.Threading;
+using System.Threading.Tasks;
+using BRARIVIA.RenvaTia;
+using OBVENO.DataFeedsCore;
+using Program.Tests.Bitmex;
+using Xunit;
+
+namespace Program.Tests.RenvaTia;
+
+/// <summary>
+/// The RenvaTia connector run as the platform runs it: its settings create it and apply themselves, then
+/// Connect, against the loopback stand-in. Its login address is fixed in the connector (a name that does not
+/// resolve here), so the test hands its HTTP client a handler that sends the request to the stand-in instead,
+/// with the stand-in's port in the query, which the stand-in's answer names as the socket's address.
+/// </summary>
+public sealed class RenvaTiaConnectorTests
+{
+	private const string Folder = "RenvaTia/stand-in";
+
+	private static readonly TimeSpan Wait = TimeSpan.FromSeconds(15);
+
+	private sealed class ToStandIn(int port) : DelegatingHandler(new HttpClientHandler())
+	{
+		protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+		{
+			request.RequestUri = new Uri($"http://127.0.0.1:{port}{request.RequestUri.AbsolutePath}?port={port}");
+			return base.SendAsync(request, cancellationToken);
+		}
+	}
+
+	private static RenvaTiaConnector Connected(StandIn server)
+	{
+		var settings = new RenvaTiaConnectorSettings { Login = "run-login", Password = Secure("run-pass") };
+		var connector = (RenvaTiaConnector)settings.CreateConnector(Path.GetTempPath());
+		settings.ApplySettings(connector);
+		typeof(RenvaTiaConnector).GetField("_httpClient", BindingFlags.NonPublic | BindingFlags.Instance)
+			.SetValue(connector, new HttpClient(new ToStandIn(server.Port)));
+		var connected = new ManualResetEventSlim();
+		connector.Connected += connected.Set;
+		connector.Connect();
+		Assert.True(connected.Wait(Wait));
+		return connector;
+	}
+
+	[Fact]
+	public void Connect_logs_in_with_the_token_and_loads_symbols_contracts_and_the_working_orders()
+	{
+		using var server = new StandIn(Folder);
+
+		var connector = Connected(server);
+
+		Assert.Contains(server.ReceivedHttp, l => l.StartsWith("POST /authentication/token?port=") && l.Contains(" <- {") && l.Contains("\"login\":\"run-login\"") && l.Contains("\"environment\":0"));
+		Assert.Equal(new[] { "ESZ4-CME", "NQH5-CME" }, connector.Securities.Select(s => s.Code).OrderBy(c => c));
+		WaitUntil(() => connector.Orders.Any());
+		var order = connector.Orders.Single();
+		Assert.Equal(("500", OrderDirections.Sell, 3m, 5010.25m, OrderStates.Active, "Julia_7"),
+			(order.Id, order.Direction, order.QuantityToFill, order.Price, order.State, order.AccountID));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void A_limit_order_goes_out_with_the_contract_id_and_a_signed_quantity_and_a_cancel_of_the_working_order_ends_it()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		WaitUntil(() => connector.Orders.Any());
+		var order = new Order
+		{
+			Security = connector.Securities.Single(s => s.Code == "ESZ4-CME"),
+			Portfolio = connector.Portfolios.First(),
+			Direction = OrderDirections.Buy,
+			Type = OrderTypes.Limit,
+			QuantityToFill = 2m,
+			Price = 5000.5m,
+		};
+
+		connector.RegisterOrder(order);
+		WaitUntil(() => server.Received.Any(m => m.StartsWith("b64:M")));
+		// the insert: Order (6) / OrderInsert (1): price 5000.5, account 0, contract 55, limit, quantity +2
+		var insert = server.Received.Where(m => m.StartsWith("b64:")).Select(m => Convert.FromBase64String(m.Substring(4))).Single(b => b[0] == 0x32);
+		var sent = ProtoBuf.Serializer.Deserialize<PropTradingProtocol.ClientRequestMsg>(new MemoryStream(insert)).Orders.Single().OrderInsert;
+		Assert.Equal((5000.5, 55L, PropTradingProtocol.OrderTypeEnum.Limit, 2, (int)order.ExtId), (sent.Price, sent.ContractId, sent.OrderType, sent.Quantity, sent.SeqClientId));
+
+		var working = connector.Orders.Single(o => o.Id == "500");
+		connector.CancelOrder(working);
+		WaitUntil(() => working.State == OrderStates.Done);
+		var remove = server.Received.Where(m => m.StartsWith("b64:")).Select(m => Convert.FromBase64String(m.Substring(4))).Last(b => b[0] == 0x32);
+		Assert.Equal(500L, ProtoBuf.Serializer.Deserialize<PropTradingProtocol.ClientRequestMsg>(new MemoryStream(remove)).Orders.Single().OrderRemove.OrgServerId);
+		connector.Disconnect();
+	}
+
+	private static SecureString Secure(string text)
+	{
+		var secure = new SecureString();
+		foreach (var c in text)
+			secure.AppendChar(c);
+		return secure;
+	}
+
+	private static void WaitUntil(Func<bool> condition)
+	{
+		var until = DateTime.UtcNow + Wait;
+		while (!condition())
+		{
+			Assert.True(DateTime.UtcNow < until, "timed out");
+			Thread.Sleep(20);
+		}
+	}
+}
