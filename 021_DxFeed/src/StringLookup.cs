@@ -1,0 +1,10 @@
+using System.Globalization;
+
+/// <summary>
+/// The assembly's string hider: the files ask it for their strings by number. Only its called
+/// signature is here; it hands back the number as text and decodes nothing.
+/// </summary>
+internal static class StringLookup
+{
+	internal static string GetString(int id) => id.ToString(CultureInfo.InvariantCulture);
+}
