@@ -95,6 +95,30 @@ public sealed class RenvaTiaConnectorTests
 		connector.Disconnect();
 	}
 
+	[Fact]
+	public void An_order_for_a_symbol_without_a_contract_id_fails_before_anything_is_sent()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		var failed = new System.Collections.Concurrent.BlockingCollection<string>();
+		connector.OrdersRegisterFailed += (error, _) => failed.Add(error);
+		var order = new Order
+		{
+			Security = connector.Securities.Single(s => s.Code == "NQH5-CME"),
+			Portfolio = connector.Portfolios.First(),
+			Direction = OrderDirections.Sell,
+			Type = OrderTypes.Market,
+			QuantityToFill = 1m,
+		};
+
+		connector.RegisterOrder(order);
+
+		Assert.True(failed.TryTake(out var error, Wait));
+		Assert.Contains("Failed to retrieve the contract ID data from server for subscription to trading events for NQH5-CME", error);
+		Assert.DoesNotContain(server.Received, m => m.StartsWith("b64:M"));
+		connector.Disconnect();
+	}
+
 	private static SecureString Secure(string text)
 	{
 		var secure = new SecureString();
