@@ -70,7 +70,8 @@ internal sealed class RemoteTokenAuthenticator : IDxFeedAuthenticator
         _origin = origin;
     }
 
-    public (string Token, ICollection<string> Details) GetToken()
+    // Mended: the tuple names are the interface's (the compiler requires them to match).
+    public (string sessionToken, ICollection<string> entitlements) GetToken()
     {
         LoggerHelper.LogInfo(_loggerSource, "Looking for Dxfeed token for login: {Login}", GetLogin());
 
