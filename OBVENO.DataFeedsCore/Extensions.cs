@@ -79,6 +79,12 @@ namespace OBVENO.DataFeedsCore
             return string.Equals(security?.Exchange, "FORTS", StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>Whether the exchange code names the FORTS derivatives market.</summary>
+        public static bool IsFortsExchange(this string exchange)
+        {
+            return string.Equals(exchange, "FORTS", StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>
         /// Splits a futures code into its root, month letter and year digits ("ESZ4" gives "ES",
         /// "Z", "4"); a code of another form gives the code and two nulls.
