@@ -54,6 +54,20 @@ public sealed class TransaqConnectorTests
 		Assert.Equal(OrderStates.Failed, changed.Last());
 	}
 
+	[Fact]
+	public void An_accepted_transaction_binds_the_servers_reports_to_the_order()
+	{
+		var connector = new FedConnector();
+		var orders = new List<Order>();
+		connector.NewOrders += o => orders.AddRange(o);
+		connector.Feed("<securities><security secid=\"7\"><seccode>SBER</seccode><board>TQBR</board></security></securities>");
+		connector.Feed("<processed transactionid=\"880\" extid=\"31\" />");
+		connector.Feed("<orders><order transactionid=\"880\"><orderno>2</orderno><secid>7</secid><client>C1</client><status>matched</status><price>1</price><quantity>1</quantity></order></orders>");
+
+		var order = Assert.Single(orders);
+		Assert.Equal((31L, OrderStates.None), (order.ExtId, order.State));
+	}
+
 	[Theory]
 	[InlineData("active", OrderStates.Active)]
 	[InlineData("matched", OrderStates.None)]

@@ -41,7 +41,7 @@ public partial class TransaqConnector
 			{
 				string? transaction = FeedExtensions.GetAttributeValue(result, "transactionid");
 				if (command.Item2 != 0 && transaction != null)
-					this._strTransactionToExtIdDict[transaction] = command.Item2;
+					this.CreateProcessedMessage(FeedExtensions.ParseValue<long>(transaction), command.Item2, null);
 				if (command.Item3)
 					this.PasswordChangedSuccessfully?.Invoke();
 				continue;
@@ -66,19 +66,31 @@ public partial class TransaqConnector
 	}
 
 	/// <summary>
-	/// The answer to a sent order: an error fails the order, else the order stays pending its
-	/// report in "orders". Either way it is no longer monitored.
+	/// The answer to a sent order. Accepted, it binds the server's transaction to the order's ExtId;
+	/// refused, it names the order by its ExtId and fails it. Either way the order is no longer
+	/// monitored.
 	/// </summary>
 	private void ProcessTransactionResult(XElement element)
 	{
 		long transactionId = FeedExtensions.ParseValue<long>(FeedExtensions.GetAttributeValue(element, "transactionid"));
 		string? error = FeedExtensions.GetAttributeValue(element, "error");
-		this._monitoredOrders.Remove(transactionId);
-		if (error == null)
+		if (error != null)
+		{
+			this._monitoredOrders.Remove(transactionId);
+			LoggerHelper.LogError(this, "Ошибка транзакции {id}: {error}", transactionId, error);
+			base.ProcessOrder(transactionId, order => order.State = OrderStates.Failed);
+
+			return;
+		}
+
+		string? extIdText = FeedExtensions.GetAttributeValue(element, "extid");
+		if (extIdText == null)
 			return;
 
-		LoggerHelper.LogError(this, "Ошибка транзакции {id}: {error}", transactionId, error);
-		base.ProcessOrder(transactionId, order => order.State = OrderStates.Failed);
+		long extId = FeedExtensions.ParseValue<long>(extIdText);
+		this._transactionToExtIdDict[transactionId] = extId;
+		this._extIdToTransactionDict[extId] = transactionId;
+		this._monitoredOrders.Remove(extId);
 	}
 
 	private void ProcessAnonymousSupport(XElement element)
