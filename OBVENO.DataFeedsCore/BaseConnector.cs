@@ -1739,6 +1739,20 @@ namespace OBVENO.DataFeedsCore
         }
 
         /// <summary>
+        /// Adds or updates the position of the account in the security under the T+ limit kind the
+        /// report names (null where it names none); the handler updates it as above.
+        /// </summary>
+        protected Position ProcessPosition<T>(string accountId, TSecurityId securityId, TPlusLimits? limit, T data, Func<T, bool, TPositionManager, bool> handler)
+        {
+            return ProcessPosition(accountId, securityId, data, (d, isNew, manager) =>
+            {
+                var changed = manager.Position.TPlusLimit != limit;
+                manager.Position.TPlusLimit = limit;
+                return handler(d, isNew, manager) | changed;
+            });
+        }
+
+        /// <summary>
         /// Adds or updates the position of the account in the security; the handler updates it
         /// through its manager and tells whether it changed.
         /// </summary>

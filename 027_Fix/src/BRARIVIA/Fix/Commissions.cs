@@ -6,7 +6,7 @@ namespace BRARIVIA.Fix
     /// Custom FIX tag numbers; they must not clash with any other tag used in the same FIX
     /// dictionary.
     /// </summary>
-    public class TPlusLimitField : IntField
+    public partial class TPlusLimitField : IntField
     {
         /// <summary>
         /// new hides the base Id so the field is looked up by this tag number.
@@ -14,12 +14,12 @@ namespace BRARIVIA.Fix
         public new const int Id = 992;
     }
 
-    public class LongDateTimeField : StringField
+    public partial class LongDateTimeField : StringField
     {
         public new const int Id = 990;
     }
 
-    public class OpenInterestField : DecimalField
+    public partial class OpenInterestField : DecimalField
     {
         public new const int Id = 991;
     }

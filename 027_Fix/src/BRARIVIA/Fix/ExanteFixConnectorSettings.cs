@@ -113,7 +113,7 @@ namespace BRARIVIA.Fix
 
             // Only REAL connects straight to the broker; every other account type, including Demo
             // and any type added later, is routed through the local tunnel.
-            if (AccountType == ExanteAccountTypes.REAL)
+            if (AccountType == ExanteAccountTypes.Live)
             {
                 connector.UseStunnel = false;
 

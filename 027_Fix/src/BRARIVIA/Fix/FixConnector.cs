@@ -334,7 +334,7 @@ public class FixConnector : OBVENO.DataFeedsCore.BaseConnector<QuickFix.Message,
                 {
                     // CTS carries the demo or live account name in RawData. RawDataLength must
                     // equal its length.
-                    var acc = CtsAccountType == CtsAccountTypes.Demo ? _ctsDemo : _ctsReal;
+                    var acc = CtsAccountType == CtsAccountTypes.Sim ? _ctsDemo : _ctsReal;
 
                     message.SetField(new StringField(Tags.RawData, acc));
                     message.SetField(new IntField(Tags.RawDataLength, acc.Length));
@@ -858,11 +858,11 @@ public class FixConnector : OBVENO.DataFeedsCore.BaseConnector<QuickFix.Message,
         {
             // A resend request is answered with a reset to the next outgoing number, with GapFill
             // false, instead of replaying messages.
-            _fixExecutor.Send(new SequenceReset(new NewSeqNo(_fixExecutor.NextMsgSeqNum)) {GapFillFlag = new GapFillFlag(false)});
+            _fixExecutor.Send(new SequenceReset(new NewSeqNo((ulong) _fixExecutor.NextMsgSeqNum)) {GapFillFlag = new GapFillFlag(false)});
         }
         else if (sender == TargetMarketData)
         {
-            _fixMarketData.Send(new SequenceReset(new NewSeqNo(_fixMarketData.NextMsgSeqNum)) {GapFillFlag = new GapFillFlag(false)});
+            _fixMarketData.Send(new SequenceReset(new NewSeqNo((ulong) _fixMarketData.NextMsgSeqNum)) {GapFillFlag = new GapFillFlag(false)});
         }
     }
 

@@ -169,7 +169,7 @@ public class FixSession : BaseLoggerSource
         lock (buffSyncObj)
         {
             message.Header.SetField(new QuickFix.Fields.SendingTime(DateTime.UtcNow));
-            message.Header.SetField(new QuickFix.Fields.MsgSeqNum(GetNextSendSeqNum()));
+            message.Header.SetField(new QuickFix.Fields.MsgSeqNum((ulong) GetNextSendSeqNum()));
 
             sendMsgQueue.Enqueue(message);
             if (isAsyncSending)
@@ -189,7 +189,7 @@ public class FixSession : BaseLoggerSource
         lock (buffSyncObj)
             msg = sendMsgQueue.Dequeue();
 
-        var msgType = msg.Header.GetField(MsgType.FIELD);
+        var msgType = msg.Header.GetField(Tags.MsgType);
         // A sent logout marks the session as ending, so the disconnect that follows is not
         // reported as a connection error.
         if (msgType == MsgType.LOGOUT)
@@ -278,7 +278,7 @@ public class FixSession : BaseLoggerSource
                 {
                     this.LogDebug("Receiving message:\n{0}", curMsg);
 
-                    if (curMsg.Header.GetField(MsgType.FIELD) == MsgType.LOGOUT)
+                    if (curMsg.Header.GetField(Tags.MsgType) == MsgType.LOGOUT)
                         wasLogon = true;
 
                     lastRecvMsg = curTime;
