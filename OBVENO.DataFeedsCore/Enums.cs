@@ -163,6 +163,7 @@ namespace OBVENO.DataFeedsCore
 
         Rubles = RUB,
         Rub = RUB,
+        Russian = RUB,
     }
 
     /// <summary>

@@ -16,9 +16,6 @@ namespace BRARIVIA.Fix
 
         #region Fields by tag
 
-        /// <summary>The text value of a tag, as FieldMap.GetString gives it.</summary>
-        public static string GetField(this FieldMap map, int tag) => map.GetString(tag);
-
         private static string StringOrNull(this FieldMap map, int tag) => map.IsSetField(tag) ? map.GetString(tag) : null;
 
         private static decimal DecimalOrZero(this FieldMap map, int tag) => map.IsSetField(tag) ? map.GetDecimal(tag) : decimal.Zero;

@@ -51,6 +51,7 @@ public partial class FixParser
             {
                 case FixConnecionType.Obveno:
                 case FixConnecionType.Quik:
+                case FixConnecionType.Server:
                     resource = Encoding.UTF8.GetBytes(Properties.Resources.FIX44);
                     break;
                 case FixConnecionType.Cts:

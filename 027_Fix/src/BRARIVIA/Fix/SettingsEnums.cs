@@ -27,6 +27,8 @@ namespace BRARIVIA.Fix
         TradingTechnologies = 2,
         Quik = 3,
         Exante = 4,
+        /// <summary>The platform's own FIX server (019) reading its clients' messages, with the FIX 4.4 dictionary.</summary>
+        Server = 5,
     }
 
     public enum FuturesAveragePriceTypes
