@@ -193,6 +193,11 @@ internal static class Program
 				secure.AppendChar(c);
 			value = secure;
 		}
+		else if (property.PropertyType == typeof(System.Net.EndPoint))
+		{
+			// the grid's end point editor: address:port
+			value = System.Net.IPEndPoint.Parse(text);
+		}
 		else
 		{
 			value = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(text);

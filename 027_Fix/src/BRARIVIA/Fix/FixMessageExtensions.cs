@@ -187,7 +187,7 @@ namespace BRARIVIA.Fix
             return entry.GetChar(Tags.Side) == Side.BUY ? TradeDirection.Buy : TradeDirection.Sell;
         }
 
-        public static long GetIncrementalQuoteEntryId(this Group entry) => ToNumber(entry.StringOrNull(Tags.MDEntryID));
+        public static long GetIncrementalQuoteEntryId(this Group entry) => ToNumber(entry.StringOrNull(Tags.QuoteEntryID));
 
         #endregion
 
