@@ -15,7 +15,7 @@ using QuickFix.FIX44;
 
 namespace BRARIVIA.Fix;
 
-public class FixConnector : OBVENO.DataFeedsCore.BaseConnector<QuickFix.Message, string, string>, ISupportTPlusLimits
+public partial class FixConnector : OBVENO.DataFeedsCore.BaseConnector<QuickFix.Message, string, string>, ISupportTPlusLimits
 {
     private const string PortfolioReportMsgType = "UASR";
     private const string PortfolioRejectMsgType = "UASJ";
