@@ -23,7 +23,8 @@ public sealed class Counterparty : MessageCracker, IApplication, IDisposable
     /// <summary>Every message received, in order.</summary>
     public List<Message> Received { get; } = new();
 
-    public static Counterparty Start(int port, string sender, string target, TextWriter log)
+    /// <summary>Listens on 127.0.0.1:port for the sessions given as (our CompID, the connector's CompID).</summary>
+    public static Counterparty Start(int port, IEnumerable<(string Sender, string Target)> sessions, TextWriter log)
     {
         var dictionary = Path.Combine(AppContext.BaseDirectory, "FIX44.xml");
         var config = $"""
@@ -41,11 +42,13 @@ public sealed class Counterparty : MessageCracker, IApplication, IDisposable
             AllowUnknownMsgFields=Y
             ValidateFieldsOutOfOrder=N
             ValidateFieldsHaveValues=N
+            """ + string.Concat(sessions.Select(session => $"""
+
             [SESSION]
             BeginString=FIX.4.4
-            SenderCompID={sender}
-            TargetCompID={target}
-            """;
+            SenderCompID={session.Sender}
+            TargetCompID={session.Target}
+            """));
         var settings = new SessionSettings(new StringReader(config));
         var counterparty = new Counterparty(log);
         counterparty._acceptor = new ThreadedSocketAcceptor(counterparty, new MemoryStoreFactory(), settings, new NullLogFactory());
