@@ -51,7 +51,7 @@ public sealed class Counterparty : MessageCracker, IApplication, IDisposable
             """));
         var settings = new SessionSettings(new StringReader(config));
         var counterparty = new Counterparty(log);
-        counterparty._acceptor = new ThreadedSocketAcceptor(counterparty, new MemoryStoreFactory(), settings, new NullLogFactory());
+        counterparty._acceptor = new ThreadedSocketAcceptor(counterparty, new MemoryStoreFactory(), settings, new ScreenLogFactory(true, true, true));
         counterparty._acceptor.Start();
         return counterparty;
     }
