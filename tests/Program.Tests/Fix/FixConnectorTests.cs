@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using BRARIVIA.Fix;
 using FixCounterparty;
 using OBVENO.DataFeedsCore;
