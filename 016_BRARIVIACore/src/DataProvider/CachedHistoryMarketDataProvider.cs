@@ -81,7 +81,7 @@ namespace BRARIVIA.Core.DataProvider
             // Crypto requests keep their full period. Other requests are trimmed to what the
             // account type and expiry date allow, before any caching split.
             if (request.Contract.IsCrypto() == false)
-                ConvertExtensions.TrimRequestPeriod(this, request, this._accountInfoProvider.AccountType, this._accountInfoProvider.ExpiryDate);
+                BRARIVIA.Core.ConvertExtensions.TrimRequestPeriod(this, request, this._accountInfoProvider.AccountType, this._accountInfoProvider.ExpiryDate);
 
             switch (request)
             {

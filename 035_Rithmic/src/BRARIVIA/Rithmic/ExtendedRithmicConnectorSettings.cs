@@ -3,7 +3,7 @@ namespace BRARIVIA.Rithmic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Security;
-using DataFeedsCore;
+using OBVENO.DataFeedsCore;
 
 using BRARIVIA.Attributes;
 using BRARIVIA.Attributes.Editors;
