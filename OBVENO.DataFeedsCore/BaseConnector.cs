@@ -23,6 +23,16 @@ namespace OBVENO.DataFeedsCore
     /// <typeparam name="TSecurityId">Security identifier on the server.</typeparam>
     public abstract class BaseConnector<TMessage, TOrderId, TSecurityId> : BaseConnector<TMessage, TOrderId, TSecurityId, ISecurityPositionManager>
     {
+        protected BaseConnector()
+        {
+        }
+
+        /// <inheritdoc cref="BaseConnector{TMessage, TOrderId, TSecurityId, TPositionManager}(bool)"/>
+        protected BaseConnector(bool rememberPendingOrders)
+            : base(rememberPendingOrders)
+        {
+        }
+
         protected override ISecurityPositionManager CreatePositionManager(Position position)
         {
             return new SecurityPositionManager(this, position);
@@ -59,6 +69,35 @@ namespace OBVENO.DataFeedsCore
         {
             IdGenerator = new IdGenerator(DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond);
             ReconnectionTimer = new ReconnectionTimer(this, () => IsConnected || IsConnecting, Connect);
+        }
+
+        /// <param name="rememberPendingOrders">
+        /// Whether <see cref="RememberPendingOrders"/> keeps the orders still pending when the connector's link is
+        /// suspended: they fail if the connection then ends without reconnecting.
+        /// </param>
+        protected BaseConnector(bool rememberPendingOrders)
+            : this()
+        {
+            _rememberPendingOrders = rememberPendingOrders;
+        }
+
+        private readonly bool _rememberPendingOrders;
+        private readonly List<Order> _rememberedOrders = new List<Order>();
+
+        /// <summary>
+        /// Keeps the orders sent and not yet answered (Pending), when the connector's link is suspended; a
+        /// connection made again forgets them, one ended for good fails those still pending.
+        /// </summary>
+        protected void RememberPendingOrders()
+        {
+            lock (_sync)
+            {
+                if (!_rememberPendingOrders)
+                    return;
+
+                _rememberedOrders.Clear();
+                _rememberedOrders.AddRange(_orders.Where(o => o.State == OrderStates.Pending));
+            }
         }
 
         #region Events
@@ -719,6 +758,9 @@ namespace OBVENO.DataFeedsCore
                 IsDisconnecting = false;
             }
 
+            lock (_sync)
+                _rememberedOrders.Clear();
+
             this.LogInfo("Connected");
             ReconnectionTimer.Stop();
             StartHeartbeat();
@@ -787,7 +829,20 @@ namespace OBVENO.DataFeedsCore
             }
 
             if (reconnect)
+            {
                 ReconnectionTimer.Start();
+                return;
+            }
+
+            Order[] remembered;
+            lock (_sync)
+            {
+                remembered = _rememberedOrders.Where(o => o.State == OrderStates.Pending).ToArray();
+                _rememberedOrders.Clear();
+            }
+
+            foreach (var order in remembered)
+                ProcessOrderError(order, "Connection lost", true);
         }
 
         private void DoConnect()

@@ -154,3 +154,11 @@ internal sealed class PnlMessage : PayloadMessage<PnlInfo>
 	{
 	}
 }
+
+/// <summary>A login check has ended and its session is logged out: the connector checks the next one.</summary>
+internal sealed class SessionLoggedOutMessage : RithmicMessage
+{
+	public SessionLoggedOutMessage() : base(MessageTypes.CheckLoginComplete)
+	{
+	}
+}

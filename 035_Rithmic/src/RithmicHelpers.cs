@@ -11,7 +11,7 @@ using Utils.Common;
 using Utils.Common.Logging;
 using com.omnesys.rapi;
 
-internal static class RithmicHelpers
+internal static partial class RithmicHelpers
 {
 	/// <summary>
 	/// A Tag that parses as an invariant integer is preferred, since order requests put ExtId

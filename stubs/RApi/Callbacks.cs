@@ -1,4 +1,7 @@
 // Stand-in for the R API (com.omnesys.rapi), which wraps a native library: only the members the Rithmic connector calls.
+using System.Collections.Generic;
+using System.Text;
+
 namespace com.omnesys.rapi;
 
 public abstract class RCallbacks
@@ -71,18 +74,37 @@ public abstract class AdmCallbacks
 
 public class AccountListInfo
 {
+	public List<AccountInfo> Accounts = new List<AccountInfo>();
 }
 
 public class AlertInfo
 {
+	public AlertType AlertType;
+	public ConnectionId ConnectionId;
+	public string Message;
+	public int RpCode;
 }
 
 public class AskInfo
 {
+	public CallbackType CallbackType;
+	public object Context;
+	public int NumOrders;
+	public double Price;
+	public int Size;
+	public int Ssboe;
+	public int Usecs;
 }
 
 public class BidInfo
 {
+	public CallbackType CallbackType;
+	public object Context;
+	public int NumOrders;
+	public double Price;
+	public int Size;
+	public int Ssboe;
+	public int Usecs;
 }
 
 public class BinaryContractListInfo
@@ -119,6 +141,8 @@ public class ExchangeListInfo
 
 public class ExecutionReplayInfo
 {
+	public List<OrderFillReport> Executions = new List<OrderFillReport>();
+	public int RpCode;
 }
 
 public class HighPriceInfo
@@ -131,6 +155,24 @@ public class InstrumentByUnderlyingInfo
 
 public class LineInfo
 {
+	public AccountInfo Account;
+	public string BuySellType;
+	public string EntryType;
+	public string Exchange;
+	public int Filled;
+	public string OrderDuration;
+	public string OrderNum;
+	public string OrderType;
+	public double PriceToFill;
+	public int QuantityToFill;
+	public int ReleasePendingSize;
+	public int Ssboe;
+	public string Status;
+	public string Symbol;
+	public string Tag;
+	public double TriggerPrice;
+	public int Usecs;
+	public string UserMsg;
 }
 
 public class LowPriceInfo
@@ -159,61 +201,85 @@ public class OptionListInfo
 
 public class OrderBookInfo
 {
+	public List<AskInfo> Asks = new List<AskInfo>();
+	public List<BidInfo> Bids = new List<BidInfo>();
+	public object Context;
 }
 
-public class OrderBustReport
+public class OrderBustReport : OrderReport
 {
 }
 
-public class OrderCancelReport
+public class OrderCancelReport : OrderReport
 {
 }
 
-public class OrderFailureReport
+public class OrderFailureReport : OrderReport
 {
 }
 
-public class OrderFillReport
+public class OrderFillReport : OrderReport
+{
+	public string BuySellType;
+	public string ExchOrdId;
+	public double FillPrice;
+	public int FillSize;
+	public string ReportId;
+	public int Ssboe;
+	public int Usecs;
+}
+
+public class OrderModifyReport : OrderReport
 {
 }
 
-public class OrderModifyReport
+public class OrderNotCancelledReport : OrderReport
 {
 }
 
-public class OrderNotCancelledReport
+public class OrderNotModifiedReport : OrderReport
 {
 }
 
-public class OrderNotModifiedReport
-{
-}
-
-public class OrderRejectReport
+public class OrderRejectReport : OrderReport
 {
 }
 
 public class OrderReplayInfo
 {
+	public List<LineInfo> Orders = new List<LineInfo>();
 }
 
 public class OrderReport
 {
+	public AccountInfo Account;
+	public string Exchange;
+	public string OrderNum;
+	public string Symbol;
+	public string Tag;
+	public string Text;
+
+	/// <summary>Writes the report's fields as "name = value" lines.</summary>
+	public void Dump(StringBuilder builder)
+	{
+		foreach (var field in GetType().GetFields())
+			builder.Append(field.Name).Append(" = ").Append(field.GetValue(this) is AccountInfo account ? account.AccountId : field.GetValue(this)).Append('\n');
+	}
 }
 
-public class OrderStatusReport
+public class OrderStatusReport : OrderReport
 {
 }
 
-public class OrderTradeCorrectReport
+public class OrderTradeCorrectReport : OrderReport
 {
 }
 
-public class OrderTriggerPulledReport
+public class OrderTriggerPulledReport : OrderReport
 {
 }
 
-public class OrderTriggerReport
+public class OrderTriggerReport : OrderReport
 {
 }
 
@@ -223,18 +289,35 @@ public class PasswordChangeInfo
 
 public class PnlInfo
 {
+	public AccountInfo Account;
+	public Ignorable<double> AccountBalance;
+	public Ignorable<double> AvgOpenFillPrice;
+	public Ignorable<double> ClosedPnl;
+	public string Exchange;
+	public Ignorable<double> MarginBalance;
+	public Ignorable<double> OpenPnl;
+	public Ignorable<int> Position;
+	public string Symbol;
 }
 
 public class PnlReplayInfo
 {
+	public List<PnlInfo> PnlInfoList = new List<PnlInfo>();
 }
 
 public class PositionExitInfo
 {
+	public AccountInfo Account;
+	public string Exchange;
+	public int RpCode;
+	public string Symbol;
 }
 
 public class PriceIncrInfo
 {
+	public object Context;
+	public List<PriceIncrRow> Rows = new List<PriceIncrRow>();
+	public int RpCode;
 }
 
 public class ProductRmsListInfo
@@ -243,6 +326,12 @@ public class ProductRmsListInfo
 
 public class RefDataInfo
 {
+	public object Context;
+	public string Description;
+	public string Expiration;
+	public string ExpirationTime;
+	public int RpCode;
+	public double SinglePointValue;
 }
 
 public class SettlementPriceInfo
@@ -267,6 +356,13 @@ public class StrategyListInfo
 
 public class TradeInfo
 {
+	public string AggressorSide;
+	public CallbackType CallbackType;
+	public object Context;
+	public double Price;
+	public int Size;
+	public int Ssboe;
+	public int Usecs;
 }
 
 public class TradeReplayInfo
@@ -275,12 +371,51 @@ public class TradeReplayInfo
 
 public class TradeRouteInfo
 {
+	public string Exchange;
+	public string Status;
+	public string TradeRoute;
 }
 
 public class TradeRouteListInfo
 {
+	public List<TradeRouteInfo> TradeRoutes = new List<TradeRouteInfo>();
 }
 
 public class TradeVolumeInfo
 {
+}
+
+public class AccountInfo
+{
+	public string AccountId;
+	public string FcmId;
+	public string IbId;
+}
+
+public class PriceIncrRow
+{
+	public double PriceIncr;
+}
+
+public enum AlertType
+{
+	LoginComplete,
+	LoginFailed,
+	ConnectionBroken,
+	ConnectionClosed,
+	ForcedLogout,
+	QuietHeartbeat,
+	ServiceError,
+	ShutdownSignal,
+	TradingDisabled,
+	TradingEnabled
+}
+
+public enum ConnectionId
+{
+	MarketData,
+	TradingSystem,
+	PnL,
+	History,
+	Repository
 }

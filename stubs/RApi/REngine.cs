@@ -47,9 +47,48 @@ public class REngine
 	public void rebuildBook(string symbol, string exchange, object userData) { }
 }
 
-public class AccountInfo { }
-public class OrderParams { }
-public class LimitOrderParams : OrderParams { }
+public class OrderParams
+{
+	public AccountInfo Account;
+	public string BuySellType;
+	public string Duration;
+	public string EntryType;
+	public string Exchange;
+	public int Qty;
+	public string Symbol;
+	public string Tag;
+	public string TradeRoute;
+	public string UserMsg;
+}
+public class LimitOrderParams : OrderParams
+{
+	public double Price;
+}
 public class MarketOrderParams : OrderParams { }
-public class StopLimitOrderParams : OrderParams { }
-public class StopMarketOrderParams : OrderParams { }
+public class StopLimitOrderParams : OrderParams
+{
+	public double Price;
+	public double TriggerPrice;
+}
+public class StopMarketOrderParams : OrderParams
+{
+	public double TriggerPrice;
+}
+
+public static class Constants
+{
+	public const string ORDER_ENTRY_TYPE_MANUAL = "manual";
+	public const string ORDER_DURATION_DAY = "day";
+	public const string ORDER_DURATION_GTC = "gtc";
+	public const string ORDER_TYPE_LIMIT = "limit";
+	public const string ORDER_TYPE_MARKET = "market";
+	public const string ORDER_TYPE_MKT_IF_TOUCHED = "market if touched";
+	public const string ORDER_TYPE_STOP_MARKET = "stop market";
+	public const string ORDER_TYPE_STOP_LIMIT = "stop limit";
+	public const string LINE_STATUS_OPEN = "open";
+	public const string LINE_STATUS_PARTIAL = "partial";
+	public const string LINE_STATUS_COMPLETE = "complete";
+	public const string LINE_STATUS_TRIGGER_PENDING = "trigger pending";
+	public const string LINE_STATUS_CANCELLED = "cancelled";
+	public const string TRADE_ROUTE_STATUS_UP = "UP";
+}

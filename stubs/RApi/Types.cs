@@ -31,4 +31,6 @@ public struct Ignorable<T>
 	public T Value { get; }
 
 	public bool Use { get; }
+
+	public bool Ignore => !Use;
 }

@@ -52,8 +52,14 @@ public abstract class BaseConnectorSettings : BaseLoggerSource, IConnectorSettin
 	{
 		var connector = OnCreateConnector(dataPath);
 		ApplySettings(connector);
+		_connector = connector;
 		return connector;
 	}
+
+	private IDataFeedConnector _connector;
+
+	/// <summary>Whether the connector these settings made last is connected.</summary>
+	protected bool Connected => _connector?.IsConnected == true;
 
 	public void ApplySettings(IDataFeedConnector connector)
 	{
