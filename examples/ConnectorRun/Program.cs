@@ -5,8 +5,10 @@
 // connector reports: connection state, securities, trades and depth of one security, portfolios and positions,
 // an order's states and trades, its cancellation; then disconnects.
 //
-// Usage: ConnectorRun <SettingsClass> [Name=Value ...] [--security CODE] [--order Direction:Type:Quantity[:Price]]
+// Usage: ConnectorRun <SettingsClass> [Name=Value ...] [--security CODE] [--exchange EXCHANGE] [--data DIR] [--order Direction:Type:Quantity[:Price]]
 //                     [--wait SECONDS]
+// --exchange: the exchange the platform names in its search for the security; --data: the connector's data folder
+// (else data/<settings type> beside the program).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -28,11 +30,11 @@ internal static class Program
 	{
 		if (args.Length == 0)
 		{
-			Console.Error.WriteLine("Usage: ConnectorRun <SettingsClass> [Name=Value ...] [--security CODE] [--order Direction:Type:Quantity[:Price]] [--wait SECONDS]");
+			Console.Error.WriteLine("Usage: ConnectorRun <SettingsClass> [Name=Value ...] [--security CODE] [--exchange EXCHANGE] [--data DIR] [--order Direction:Type:Quantity[:Price]] [--wait SECONDS]");
 			return 2;
 		}
 
-		string securityCode = null, orderText = null;
+		string securityCode = null, orderText = null, exchange = null, dataDir = null;
 		var wait = TimeSpan.FromSeconds(5);
 		var values = new List<(string Name, string Value)>();
 		for (var i = 1; i < args.Length; i++)
@@ -41,6 +43,8 @@ internal static class Program
 			{
 				case "--security": securityCode = args[++i]; break;
 				case "--order": orderText = args[++i]; break;
+				case "--exchange": exchange = args[++i]; break;
+				case "--data": dataDir = args[++i]; break;
 				case "--wait": wait = TimeSpan.FromSeconds(double.Parse(args[++i])); break;
 				default:
 					var eq = args[i].IndexOf('=');
@@ -62,7 +66,7 @@ internal static class Program
 			SetProperty(settings, name, value);
 		Print($"settings {type.FullName} ({settings.Type}): {string.Join(", ", values.Select(v => v.Name + "=" + (v.Name is "Key" or "Secret" ? "***" : v.Value)))}");
 
-		var dataPath = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "data", settings.Type)).FullName;
+		var dataPath = Directory.CreateDirectory(dataDir ?? Path.Combine(AppContext.BaseDirectory, "data", settings.Type)).FullName;
 		var connector = settings.CreateConnector(dataPath);
 		settings.ApplySettings(connector);
 
@@ -109,7 +113,7 @@ internal static class Program
 			{
 				// The platform asks the connector for a security it does not list.
 				Print($"SearchSecurities {securityCode}");
-				connector.SearchSecurities(new SecurityFilter { Code = securityCode });
+				connector.SearchSecurities(new SecurityFilter { Code = securityCode, Exchange = exchange });
 				searched.Wait(wait);
 				// A connector may report the search before it lists the security: the platform takes the search's result.
 				security = connector.Securities.FirstOrDefault(s => s.Code == securityCode) ?? found.FirstOrDefault(s => s.Code == securityCode);

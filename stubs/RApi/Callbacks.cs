@@ -155,6 +155,8 @@ public class InstrumentByUnderlyingInfo
 
 public class LineInfo
 {
+	internal LineInfo Copy() => (LineInfo)MemberwiseClone();
+
 	public AccountInfo Account;
 	public string BuySellType;
 	public string EntryType;

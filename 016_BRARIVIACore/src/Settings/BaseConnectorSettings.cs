@@ -51,6 +51,8 @@ public abstract class BaseConnectorSettings : BaseLoggerSource, IConnectorSettin
 	public IDataFeedConnector CreateConnector(string dataPath)
 	{
 		var connector = OnCreateConnector(dataPath);
+		// The folder the platform gives the connection for its files (maps, logs, caches).
+		connector.DataPath = dataPath;
 		ApplySettings(connector);
 		_connector = connector;
 		return connector;
