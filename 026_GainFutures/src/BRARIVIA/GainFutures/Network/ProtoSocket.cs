@@ -32,7 +32,7 @@ internal sealed class ProtoSocket : IProtoSocket
     private static readonly MethodInfo s_close = typeof(PacketSocket).GetMethod("Close",
         BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
 
-    private static readonly MethodInfo s_beginRead = typeof(PacketSocket).GetMethod("BeginWrite",
+    private static readonly MethodInfo s_beginRead = typeof(PacketSocket).GetMethod("BeginRead",
         BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, new[] { typeof(AsyncCallback) }, null);
 
     private readonly PacketSocket _packetSocket;
