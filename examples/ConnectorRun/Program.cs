@@ -197,6 +197,11 @@ internal static class Program
 				secure.AppendChar(c);
 			value = secure;
 		}
+		else if (property.PropertyType == typeof(System.Net.EndPoint))
+		{
+			// "host:port", as the settings' server editor gives an address
+			value = Utils.Common.Network.NetworkExtensions.ToEndPoint(text);
+		}
 		else
 		{
 			value = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(text);
