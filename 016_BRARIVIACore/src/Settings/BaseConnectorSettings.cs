@@ -51,9 +51,17 @@ public abstract class BaseConnectorSettings : BaseLoggerSource, IConnectorSettin
 	public IDataFeedConnector CreateConnector(string dataPath)
 	{
 		var connector = OnCreateConnector(dataPath);
+		// The folder the platform gives the connection for its files (maps, logs, caches).
+		connector.DataPath = dataPath;
 		ApplySettings(connector);
+		_connector = connector;
 		return connector;
 	}
+
+	private IDataFeedConnector _connector;
+
+	/// <summary>Whether the connector these settings made last is connected.</summary>
+	protected bool Connected => _connector?.IsConnected == true;
 
 	public void ApplySettings(IDataFeedConnector connector)
 	{
