@@ -75,7 +75,7 @@ public sealed class SbeConnectorTests : IDisposable
 
 		Assert.True(traded.Wait(Wait));
 		var portfolio = connector.Portfolios.Single();
-		Assert.Equal(("test-login", 1L, 100000m), (portfolio.AccountID, portfolio.ObvenoId, portfolio.Balance.GetValueOrDefault()));
+		Assert.Equal(("test-login", 1L, 100000m), (portfolio.AccountID, portfolio.ObvenoId, portfolio.Balance));
 		Assert.Equal(("ES-CME", "CME", 0.25m, 12.5m), (security.SecurityId, security.Exchange, security.TickSize, security.TickCost));
 		lock (depths)
 			Assert.Equal(new[] { "Bid 7@99.75", "Ask 5@100.25" }, depths.Select(d => $"{d.Type} {d.Volume}@{d.Price}"));

@@ -8,6 +8,7 @@ using BRARIVIA.Sbe.Messages;
 using BRARIVIA.Sbe.OTF;
 using OBVENO.DataFeedsCore;
 using Utils.Common;
+using SbeOrderReport = BRARIVIA.Sbe.Messages.OrderReport;
 using Xunit;
 using SecType = BRARIVIA.Sbe.Messages.SecType;
 using TimeInForce = BRARIVIA.Sbe.Messages.TimeInForce;
@@ -38,8 +39,8 @@ public sealed class SbeMessageRulesTests
 	{
 		var oco = "oco-7".ToBytes();
 		var comment = "by test".ToBytes();
-		var buffer = new DirectBuffer(MessageHeader.Size + OrderReport.BLOCK_LENGTH + 2 + oco.Length + comment.Length);
-		var report = new OrderReport();
+		var buffer = new DirectBuffer(MessageHeader.Size + SbeOrderReport.BLOCK_LENGTH + 2 + oco.Length + comment.Length);
+		var report = new SbeOrderReport();
 		report.WrapForEncode(buffer, MessageHeader.Size);
 		report.AccountId = 3;
 		report.SecurityId = 42;
@@ -51,11 +52,11 @@ public sealed class SbeMessageRulesTests
 		report.LeavesQty = 4;
 		report.SetOCOGroup(oco, 0, oco.Length);
 		report.SetComment(comment, 0, comment.Length);
-		Header(buffer, OrderReport.BLOCK_LENGTH, OrderReport.TEMPLATE_ID, report.Size);
+		Header(buffer, SbeOrderReport.BLOCK_LENGTH, SbeOrderReport.TEMPLATE_ID, report.Size);
 
 		var header = new MessageHeader();
 		header.Wrap(buffer, 0, 0);
-		var decoded = new OrderReport();
+		var decoded = new SbeOrderReport();
 		decoded.WrapForDecode(buffer, SbeHelper.HEADER_LENGTH, header.BlockLength, header.Version);
 		var text = new byte[128];
 		var ocoText = text.GetString(decoded.GetOCOGroup(text, 0, text.Length));

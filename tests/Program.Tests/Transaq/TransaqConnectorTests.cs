@@ -76,7 +76,7 @@ public sealed class TransaqConnectorTests
 	[InlineData("rejected", OrderStates.Failed)]
 	[InlineData("reject_cancel", OrderStates.Active)]
 	public void Order_status_maps_to_the_platforms_state(string status, OrderStates expected)
-		=> Assert.Equal(expected, status.ToOrderState());
+		=> Assert.Equal(expected, FeedExtensions.ToOrderState(status));
 
 	[Fact]
 	public void A_moved_level_clears_its_old_side_and_a_minus_one_deletes_it()
