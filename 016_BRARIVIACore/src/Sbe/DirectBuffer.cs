@@ -6,7 +6,7 @@ namespace BRARIVIA.Core.Sbe;
 /// A byte array that the SBE messages read and write their fields in, at absolute positions.
 /// It holds nothing to release: disposing it does nothing, and its array stays readable.
 /// </summary>
-public sealed class DirectBuffer : IDisposable
+public class DirectBuffer : IDisposable
 {
 	public DirectBuffer(int capacity)
 		: this(new byte[capacity])
