@@ -20,16 +20,5 @@ namespace Utils.Common.Database
 
 			saved?.Invoke(entity);
 		}
-
-		/// <summary>
-		/// <see cref="InsertWithIdentityOrUpdate{T}(DataConnection, T, Action{T})"/> on a connection of
-		/// its own.
-		/// </summary>
-		public static void InsertWithIdentityOrUpdate<TConnection, T>(this IClientDatabase<TConnection> database, T entity, Action<T> saved = null)
-			where TConnection : DataConnection
-			where T : class, IDatabaseEntity
-		{
-			database.Init(connection => connection.InsertWithIdentityOrUpdate(entity, saved));
-		}
 	}
 }
