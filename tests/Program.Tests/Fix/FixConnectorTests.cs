@@ -60,7 +60,9 @@ public sealed class FixConnectorTests : IDisposable
     {
         Connect();
         Assert.True(_connector.IsConnected);
-        var logon = _counterparty.Received.OfType<QuickFix.FIX44.Logon>().Single();
+        QuickFix.FIX44.Logon logon;
+        lock (_counterparty.Received)
+            logon = _counterparty.Received.OfType<QuickFix.FIX44.Logon>().Single();
         Assert.Equal("run-login", logon.Username.Obj);
         Assert.Equal("run-pass", logon.Password.Obj);
     }
@@ -71,7 +73,8 @@ public sealed class FixConnectorTests : IDisposable
         _connector.Login = "";
         _connector.Connect();
         Assert.Equal("error Login is invalid", Next());
-        Assert.Empty(_counterparty.Received);
+        lock (_counterparty.Received)
+            Assert.Empty(_counterparty.Received);
     }
 
     private Security FindSber()
@@ -123,7 +126,9 @@ public sealed class FixConnectorTests : IDisposable
         _connector.RegisterOrder(order);
         Assert.True(states.TryTake(out var active, Wait));
         Assert.Equal((OrderStates.Active, 1m), active);
-        var sent = _counterparty.Received.OfType<QuickFix.FIX44.NewOrderSingle>().Single();
+        QuickFix.FIX44.NewOrderSingle sent;
+        lock (_counterparty.Received)
+            sent = _counterparty.Received.OfType<QuickFix.FIX44.NewOrderSingle>().Single();
         Assert.Equal((QuickFix.Fields.Side.BUY, QuickFix.Fields.OrdType.LIMIT, 300m, 1m), (sent.Side.Obj, sent.OrdType.Obj, sent.Price.Obj, sent.OrderQty.Obj));
 
         _connector.CancelOrder(order);

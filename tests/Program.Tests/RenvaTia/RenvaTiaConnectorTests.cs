@@ -56,6 +56,7 @@ public sealed class RenvaTiaConnectorTests
 		var connector = Connected(server);
 
 		Assert.Contains(server.ReceivedHttp, l => l.StartsWith("POST /authentication/token?port=") && l.Contains(" <- {") && l.Contains("\"login\":\"run-login\"") && l.Contains("\"environment\":0"));
+		WaitUntil(() => connector.Securities.Count() == 2);
 		Assert.Equal(new[] { "ESZ4-CME", "NQH5-CME" }, connector.Securities.Select(s => s.Code).OrderBy(c => c));
 		WaitUntil(() => connector.Orders.Any());
 		var order = connector.Orders.Single();
@@ -69,7 +70,7 @@ public sealed class RenvaTiaConnectorTests
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
-		WaitUntil(() => connector.Orders.Any());
+		WaitUntil(() => connector.Orders.Any() && connector.Securities.Any(s => s.Code == "ESZ4-CME") && connector.Portfolios.Any());
 		var order = new Order
 		{
 			Security = connector.Securities.Single(s => s.Code == "ESZ4-CME"),
@@ -102,6 +103,7 @@ public sealed class RenvaTiaConnectorTests
 		var connector = Connected(server);
 		var failed = new System.Collections.Concurrent.BlockingCollection<string>();
 		connector.OrdersRegisterFailed += (error, _) => failed.Add(error);
+		WaitUntil(() => connector.Securities.Any(s => s.Code == "NQH5-CME") && connector.Portfolios.Any());
 		var order = new Order
 		{
 			Security = connector.Securities.Single(s => s.Code == "NQH5-CME"),
