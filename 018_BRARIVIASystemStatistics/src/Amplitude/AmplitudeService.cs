@@ -5,7 +5,7 @@ using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
-using BRARIVIA.Core.Extensions.ComputerInformation;
+using static BRARIVIA.Core.Extensions.ComputerInformation;
 using BRARIVIA.SystemStatistics.Amplitude.Models;
 using Utils.Common;
 using Utils.Common.Logging;

@@ -86,5 +86,23 @@ namespace Program.Tests.SystemStatistics
             Assert.Equal("rejected", (string)item["Data"]["ShortMessage"]);
             Assert.Equal("connection", (string)item["Data"]["ConnectionToken"]);
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task An_event_is_posted_with_the_account_in_its_user_properties_and_no_null_fields()
+        {
+            using var service = new StatisticsServiceStandIn();
+            // The program initializes this at its start; its display query needs Windows Forms, which may be missing, after the OS is read.
+            Record.Exception(() => BRARIVIA.Core.Extensions.ComputerInformation.Initialize(new Logger(Path.Combine(Path.GetTempPath(), "amplitude-test-" + Guid.NewGuid()), 1)));
+            var amplitude = new BRARIVIA.SystemStatistics.Amplitude.AmplitudeService(new SessionStore()) { ApiKey = "key", Uri = service.Uri.ToString() };
+
+            await amplitude.SendAsync("connect");
+
+            var request = JObject.Parse(Assert.Single(service.Received).Body);
+            Assert.Equal("key", (string)request["api_key"]);
+            var item = (JObject)Assert.Single((JArray)request["events"]);
+            Assert.Equal("connect", (string)item["event_type"]);
+            Assert.Equal("Demo", (string)item["user_properties"]["account_type"]);
+            Assert.False(item.ContainsKey("event_properties"));
+        }
     }
 }
