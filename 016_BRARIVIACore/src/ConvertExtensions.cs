@@ -24,6 +24,15 @@ namespace BRARIVIA.Core
     public static class ConvertExtensions
     {
         /// <summary>
+        /// Runs <paramref name="set"/> on the value (to fill what an initializer can't) and gives the value back.
+        /// </summary>
+        public static T Set<T>(this T value, Action<T> set)
+        {
+            set(value);
+            return value;
+        }
+
+        /// <summary>
         /// Преобразовать в тип инструмента.
         /// </summary>
         /// <param name="security">Бумага.</param>

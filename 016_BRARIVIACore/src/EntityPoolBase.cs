@@ -1,11 +1,15 @@
+using BRARIVIA.Core.Storage;
+using BRARIVIA.Core.Storage.DataStorage;
+using BRARIVIA.Core.Storage.Serialization;
 using BRARIVIA.Core.Models;
 
-internal sealed class EntityPoolBase : DepthStorageBase<IEntity>
+internal sealed class EntityPoolBase(Contract contract, IDataStorage storage, IByteSerializer<IEntity> serializer, IDataStorageKeyCreator keyCreator, string instanceId)
+	: DepthStorageBase<IEntity>(contract, storage, serializer, keyCreator, instanceId)
 {
     /// <summary>
-    /// Fixed capacity of 100000 entities for this pool.
+    /// Entities are written in batches of up to 100000.
     /// </summary>
-    protected override int GetCapacity()
+    protected override int GetBatchSize()
     {
         return 100000;
     }

@@ -1,9 +1,13 @@
+using BRARIVIA.Core.Storage;
+using BRARIVIA.Core.Storage.DataStorage;
+using BRARIVIA.Core.Storage.Serialization;
 using BRARIVIA.Core.Models;
 
-internal sealed class MarketDepthStorage : DepthStorageBase<MarketDepth>
+internal sealed class MarketDepthStorage(Contract contract, IDataStorage storage, IByteSerializer<MarketDepth> serializer, IDataStorageKeyCreator keyCreator, string instanceId)
+	: DepthStorageBase<MarketDepth>(contract, storage, serializer, keyCreator, instanceId)
 {
 	/// <summary>
-	/// Caps how many entries one order-book snapshot keeps in storage.
+	/// Depth snapshots are written in batches of up to 100000.
 	/// </summary>
-	protected override int DepthLimit => 100000;
+	protected override int GetBatchSize() => 100000;
 }

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using Utils.Common;
 
-internal static class SerializationContextProvider
+internal static partial class SerializationContextProvider
 {
     private static SerializationContextFactory _streamSerializationTable;
 

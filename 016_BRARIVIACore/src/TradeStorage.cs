@@ -1,11 +1,15 @@
+using BRARIVIA.Core.Storage;
+using BRARIVIA.Core.Storage.DataStorage;
+using BRARIVIA.Core.Storage.Serialization;
 using BRARIVIA.Core.Models;
 
-internal sealed class TradeStorage : DepthStorageBase<Trade>
+internal sealed class TradeStorage(Contract contract, IDataStorage storage, IByteSerializer<Trade> serializer, IDataStorageKeyCreator keyCreator, string instanceId)
+	: DepthStorageBase<Trade>(contract, storage, serializer, keyCreator, instanceId)
 {
 	/// <summary>
-	/// Upper bound on the number of trade entries held by this storage.
+	/// Trades are written in batches of up to 100000.
 	/// </summary>
-	protected override int MaxEntries()
+	protected override int GetBatchSize()
 	{
 		return 100000;
 	}

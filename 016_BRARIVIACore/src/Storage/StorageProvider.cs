@@ -4,6 +4,7 @@ using System.Globalization;
 
 using BRARIVIA.Core.Candles;
 using BRARIVIA.Core.Models;
+using BRARIVIA.Core.Sbe;
 using BRARIVIA.Core.Storage.DataStorage;
 using BRARIVIA.Core.Storage.MetaData;
 using BRARIVIA.Core.Storage.Serialization;
@@ -67,6 +68,14 @@ public partial class StorageProvider : BaseLoggerSource, IStorageProvider
 	}
 
 	/// <summary>
+	/// The platform's files under <paramref name="path"/>: entities in SBE with the one-byte header, keys per contract.
+	/// </summary>
+	public StorageProvider(string path)
+		: this(new FileDataStorage(path), new SbeEntitySerializerFactory(new ShortSbeMessageWrapper()), new DataStorageKeyCreator())
+	{
+	}
+
+	/// <summary>
 	/// Хранилище данных.
 	/// </summary>
 	public IDataStorage DataStorage => _dataStorage;
@@ -114,7 +123,7 @@ public partial class StorageProvider : BaseLoggerSource, IStorageProvider
 		{
 			// Top-level sub-keys come from the backing store as strings and are turned into keys
 			// before the filter sees them.
-			var dataStorageKey = StorageExtensions.ToDataStorageKey(storageKey);
+			var dataStorageKey = StorageExtensions.ToDataStorageKey(new[] { storageKey });
 
 			if (canDelete(dataStorageKey))
 				Delete(dataStorageKey, fromDate, toDate);

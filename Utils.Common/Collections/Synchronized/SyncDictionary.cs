@@ -157,13 +157,13 @@ namespace Utils.Common.Collections.Synchronized
 			}
 		}
 
-		public TValue GetOrAdd(TKey key, Func<TKey, TValue> factory)
+		public TValue GetOrAdd(TKey key, Func<TKey, TValue> valueFactory)
 		{
 			lock (SyncRoot)
 			{
 				if (!this.items.TryGetValue(key, out var value))
 				{
-					value = factory(key);
+					value = valueFactory(key);
 					this.items.Add(key, value);
 					this.cache = null;
 					this.valuesCache = null;

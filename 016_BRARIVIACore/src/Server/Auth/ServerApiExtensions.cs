@@ -121,7 +121,7 @@ public static class ServerApiExtensions
 	/// Copies the server description and converts each supported market-data type into its wire
 	/// form; InstrumentTypes is left empty here.
 	/// </summary>
-	public static ServerResponse Convert(this ServerDescription msg) => new()
+	public static ServerResponse Convert(this ServerDescription msg) => new ServerResponse()
 	{
 		Id = msg.Id,
 		Type = (ServerResponse.ServerTypes)msg.Type,
@@ -135,7 +135,7 @@ public static class ServerApiExtensions
 	/// Include and exclude lists are copied into the message's read-only repeated fields, which can
 	/// only be filled through AddRange.
 	/// </summary>
-	public static SupportedMarketDataTypeValue Convert(this SupportedMarketDataType type) => new()
+	public static SupportedMarketDataTypeValue Convert(this SupportedMarketDataType type) => new SupportedMarketDataTypeValue()
 	{
 		InstrumentType = (InstrumentResponse.InstrumentTypes)type.InstrumentType,
 		MarketDataType = (SupportedMarketDataTypeValue.MarketDataTypes)type.MarketDataType,
@@ -157,7 +157,7 @@ public static class ServerApiExtensions
 	public static SupportedMarketDataType Convert(this SupportedMarketDataTypeValue type) => new()
 	{
 		InstrumentType = (InstrumentTypes)type.InstrumentType,
-		MarketDataType = type.MarketDataTypeSpecified ? (SubscriptionTypes)type.MarketDataType : SubscriptionTypes.Lv2,
+		MarketDataType = type.MarketDataTypeSpecified ? (SubscriptionTypes)type.MarketDataType : SubscriptionTypes.Level2,
 
 		Exchanges = type.Exchanges.ToArray(),
 		Instruments = type.Instruments.ToArray(),
@@ -172,7 +172,7 @@ public static class ServerApiExtensions
 	/// Day-of-week values travel as ints and times of day as TimeSpan ticks, e.g. 09:30 becomes
 	/// 342000000000.
 	/// </summary>
-	public static ExchangeResponse Convert(this Exchange msg) => new()
+	public static ExchangeResponse Convert(this Exchange msg) => new ExchangeResponse()
 	{
 		Id = msg.Id,
 		Code = msg.Code,
@@ -193,7 +193,7 @@ public static class ServerApiExtensions
 	/// <summary>
 	/// A group without a parent is sent with ParentId 0.
 	/// </summary>
-	public static InstrumentGroupResponse Convert(this InstrumentGroup msg) => new()
+	public static InstrumentGroupResponse Convert(this InstrumentGroup msg) => new InstrumentGroupResponse()
 	{
 		Id = msg.Id,
 		ParentId = msg.ParentGroupId ?? default,
@@ -227,7 +227,7 @@ public static class ServerApiExtensions
 	/// Decimal sizes and costs are narrowed to double for the wire, which may lose precision on
 	/// very fine tick sizes.
 	/// </summary>
-	public static ContractResponse Convert(this Contract msg) => new()
+	public static ContractResponse Convert(this Contract msg) => new ContractResponse()
 	{
 		Id = msg.Id,
 		InstrumentId = msg.InstrumentId,

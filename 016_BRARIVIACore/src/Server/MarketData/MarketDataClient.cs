@@ -30,7 +30,7 @@ public sealed class MarketDataClient : Client<DirectBuffer, DirectBuffer>, IMark
     /// One factory for the client's lifetime; each data message asks it for a serializer built
     /// against the same header wrapper used for decoding.
     /// </summary>
-    private readonly IDirectBufferSerializerFactory _serializerFactory = new SbeEntitySerializerFactory();
+    private readonly IDirectBufferSerializerFactory _serializerFactory;
     private ISerializationContext _serializationContext;
     private MarketDataRequest _request;
     private string _sessionToken;
@@ -55,6 +55,7 @@ public sealed class MarketDataClient : Client<DirectBuffer, DirectBuffer>, IMark
         ReconnectOnConnecting = true;
 
         _headerWrapper = headerWrapper;
+        _serializerFactory = new SbeEntitySerializerFactory(headerWrapper);
         _requestSerializer = requestSerializer;
         _responseSerializer = responseSerializer;
     }
@@ -162,7 +163,7 @@ public sealed class MarketDataClient : Client<DirectBuffer, DirectBuffer>, IMark
     /// </summary>
     protected override void OnProcess(DirectBuffer message)
     {
-        var header = _headerWrapper.Decode(message);
+        var header = _headerWrapper.Decode(message, 0);
 
         switch (header.TemplateId)
         {
@@ -226,7 +227,7 @@ public sealed class MarketDataClient : Client<DirectBuffer, DirectBuffer>, IMark
 
         // A logout carrying no error is ignored and leaves the state unchanged; only an error code
         // moves the client to LoginFailed.
-        if ((ResultCode)logout.ResultCode == ResultCode.NoError)
+        if (logout.ResultCode == LogoutResultCodes.Success)
         {
             return;
         }

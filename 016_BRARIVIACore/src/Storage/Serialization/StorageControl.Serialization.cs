@@ -58,6 +58,14 @@ namespace BRARIVIA.Core.Storage.Serialization
         /// </summary>
         public IDictionary<Type, object> SerializerStrategies => this.serializerStrategies;
 
+        public IByteSerializer<T> CreateSerializer<T>() where T : IEntity => CreateSerializer<T>(this.headerWrapper, typeof(T));
+
+        public IByteSerializer<T> CreateSerializer<T>(Type type) where T : IEntity => CreateSerializer<T>(this.headerWrapper, type);
+
+        public IDirectBufferSerializer<T> CreateSerializer<T>(ISbeMessageHeaderWrapper headerWrapper) where T : IEntity => CreateSerializer<T>(headerWrapper, typeof(T));
+
+        IDirectBufferSerializer<T> IDirectBufferSerializerFactory.CreateSerializer<T>(ISbeMessageHeaderWrapper headerWrapper, Type type) => CreateSerializer<T>(headerWrapper, type);
+
         /// <summary>
         /// Gets an <see cref="SbeEntitySerializer{T}"/> for the specified type.
         /// </summary>
