@@ -97,16 +97,21 @@ public sealed class Counterparty : MessageCracker, IApplication, IDisposable
             SecurityRequestResult = new SecurityRequestResult(SecurityRequestResult.VALID_REQUEST),
             TotNoRelatedSym = new TotNoRelatedSym(1),
         };
-        list.AddGroup(new SecurityList.NoRelatedSymGroup
+        var instrument = new SecurityList.NoRelatedSymGroup
         {
             Symbol = new QuickFix.Fields.Symbol(Symbol),
             SecurityID = new SecurityID(Symbol),
+            SecurityIDSource = new SecurityIDSource(SecurityIDSource.EXCHANGE_SYMBOL),
             SecurityExchange = new SecurityExchange(Exchange),
             SecurityDesc = new SecurityDesc("Sberbank"),
             SecurityType = new SecurityType(SecurityType.COMMON_STOCK),
             CFICode = new CFICode("ESXXXX"),
             RoundLot = new RoundLot(0.01m),
-        });
+        };
+        // Exante's dialect: tick size (500) and lot size (504) as instrument attributes.
+        foreach (var (type, value) in new[] { (500, "0.01"), (504, "1") })
+            instrument.AddGroup(new SecurityList.NoRelatedSymGroup.NoInstrAttribGroup { InstrAttribType = new InstrAttribType(type), InstrAttribValue = new InstrAttribValue(value) });
+        list.AddGroup(instrument);
         Session.SendToTarget(list, session);
     }
 

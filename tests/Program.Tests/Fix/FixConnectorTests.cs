@@ -6,14 +6,15 @@ using System.Threading;
 using BRARIVIA.Fix;
 using FixCounterparty;
 using OBVENO.DataFeedsCore;
+using Utils.Common;
+using Utils.Common.Network;
 using Xunit;
 
 namespace Program.Tests.Fix;
 
 /// <summary>
-/// The FIX connector's jobs against the FIX 4.4 counterparty stand-in (stubs/FixCounterparty) on loopback, as the
-/// OBVENO connection type: the venue types' own dictionaries (FIX_CTS, FIX_TT, FIX_Exante) are not to be had, and
-/// the QUIK settings never give the connector a login.
+/// The FIX connector's jobs against the FIX 4.4 counterparty stand-in (stubs/FixCounterparty) on loopback, the
+/// connector made by the QUIK settings as the platform makes it.
 /// </summary>
 public sealed class FixConnectorTests : IDisposable
 {
@@ -27,15 +28,9 @@ public sealed class FixConnectorTests : IDisposable
     public FixConnectorTests()
     {
         var port = Interlocked.Increment(ref _port);
-        _counterparty = Counterparty.Start(port, new[] { ("SERVER", "run-login") }, TextWriter.Null);
-        _connector = new FixConnector
-        {
-            ConnecionType = FixConnecionType.Obveno,
-            Address = "127.0.0.1",
-            Port = port,
-            Login = "run-login",
-            Password = "run-pass",
-        };
+        _counterparty = Counterparty.Start(port, new[] { ("INET", "run-login") }, TextWriter.Null);
+        var settings = new QuikFixConnectorSettings { EndPoint = $"127.0.0.1:{port}".ToEndPoint(), Login = "run-login", Password = "run-pass".ToSecureString(), IsMarketDataEnabled = true };
+        _connector = (FixConnector)settings.CreateConnector(Path.GetTempPath());
         _connector.Connected += () => _events.Add("connected");
         _connector.Disconnected += () => _events.Add("disconnected");
         _connector.Error += e => _events.Add("error " + e.Message);

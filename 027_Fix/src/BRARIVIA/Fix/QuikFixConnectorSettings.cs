@@ -176,6 +176,9 @@ namespace BRARIVIA.Fix
             // The password leaves SecureString form here, because the connector takes a plain
             // string; a null Password would fail here.
             connector.QuikPassword = Password.ToSimpleString();
+            // The terminal's login is also the FIX session's (its SenderCompID) and password.
+            connector.Login = Login;
+            connector.Password = connector.QuikPassword;
             connector.QuikPath = QuikPath;
             connector.TPlusLimit = TPlusLimit;
             // IsMarketDataEnabled comes from the base settings class, not from this one.
