@@ -101,7 +101,7 @@ namespace BRARIVIA.Phemex
 			// not run, a fresh empty Portfolio is returned.
 			ProcessPortfolio(text, text, delegate (Portfolio p)
 			{
-				p.ExchangeBalance = 0m;
+				p.Balance = 0m;
 				result = p;
 			});
 			return result;
@@ -213,7 +213,7 @@ namespace BRARIVIA.Phemex
 					// instrument.
 					Price = PhemexExtensions.ObjToDecimal(r[0]) * scales.Item1,
 					Volume = PhemexExtensions.ObjToDecimal(r[1]) * scales.Item2,
-					DataType = type,
+					Type = type,
 					Time = time
 				}).ToList();
 		}
@@ -250,8 +250,8 @@ namespace BRARIVIA.Phemex
 			{
 				// The exchange balance is free plus locked. For example, balance 100 and locked 20
 				// give 120.
-				p.ExchangeBalance = balance + locked;
-				p.LockedBalance = locked;
+				p.Balance = balance + locked;
+				p.BlockedMargin = locked;
 			});
 		}
 
@@ -296,16 +296,16 @@ namespace BRARIVIA.Phemex
 			var scales = gp(trade.Symbol);
 			ProcessMyTrade(value, trade.ExecID, delegate(MyTrade v)
 			{
-				v.AccountId = SpotAccountID;
+				v.AccountID = SpotAccountID;
 				v.Commission = 0m;
-				v.CommissionSecurity = "USDT";
+				v.CommissionCurrency = "USDT";
 				// The spot quantity and price use the instrument scales. The value is taken as
 				// sent.
 				decimal quantity = PhemexExtensions.ObjToDecimal(trade.ExecBaseQtyRq) * scales.Er;
-				v.Date = trade.TransactTimeNs.FromUnixNs();
-				v.OrderSide = trade.Side;
-				v.Portfolio = SpotAccountID;
-				v.Position = quantity;
+				v.Time = trade.TransactTimeNs.FromUnixNs();
+				v.OrderDirection = trade.Side == "Sell" ? OrderDirections.Sell : OrderDirections.Buy;
+				v.Portfolio = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == SpotAccountID);
+				v.Volume = quantity;
 				v.Price = PhemexExtensions.ObjToDecimal(trade.ExecPriceRp) * scales.Ep;
 				v.Value = PhemexExtensions.ObjToDecimal(trade.ExecValueRv);
 			});
@@ -319,16 +319,16 @@ namespace BRARIVIA.Phemex
 			ProcessMyTrade(value, data.ExecID, delegate(MyTrade v)
 			{
 				string portfolioId = gs(data.Currency, false);
-				v.AccountId = portfolioId;
+				v.AccountID = portfolioId;
 				v.Commission = 0m;
-				v.CommissionSecurity = "USDT";
-				v.Date = data.CreatedAt.FromUnixNs();
-				v.OrderSide = data.Side;
-				v.Portfolio = portfolioId;
-				v.Position = PhemexExtensions.ObjToDecimal(data.CumQty);
+				v.CommissionCurrency = "USDT";
+				v.Time = data.TransactTimeNs.FromUnixNs();
+				v.OrderDirection = data.Side == "Sell" ? OrderDirections.Sell : OrderDirections.Buy;
+				v.Portfolio = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == portfolioId);
+				v.Volume = PhemexExtensions.ObjToDecimal(data.CumQty);
 				v.Price = (decimal)data.PriceEp * scales.Ep;
 				// The value is derived as position times price, for example 2 × 30000 = 60000.
-				v.Value = v.Position * v.Price;
+				v.Value = v.Volume * v.Price;
 			});
 		}
 
@@ -339,22 +339,22 @@ namespace BRARIVIA.Phemex
 			ProcessMyTrade(value, data.ExecID, delegate(MyTrade v)
 			{
 				string portfolioId = gs(data.Currency, false);
-				v.AccountId = portfolioId;
+				v.AccountID = portfolioId;
 				v.Commission = 0m;
-				v.CommissionSecurity = "USDT";
-				v.Date = data.ActionTimeNs.FromUnixNs();
-				v.OrderSide = data.Side;
-				v.Portfolio = portfolioId;
-				v.Position = PhemexExtensions.ObjToDecimal(data.CumQty);
+				v.CommissionCurrency = "USDT";
+				v.Time = data.ActionTimeNs.FromUnixNs();
+				v.OrderDirection = data.Side == "Sell" ? OrderDirections.Sell : OrderDirections.Buy;
+				v.Portfolio = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == portfolioId);
+				v.Volume = PhemexExtensions.ObjToDecimal(data.CumQty);
 				// Hedged prices already arrive as real values, so no scale is applied.
 				v.Price = PhemexExtensions.ObjToDecimal(data.PriceRp);
-				v.Value = v.Position * v.Price;
+				v.Value = v.Volume * v.Price;
 			});
 		}
 
 		private void ProcessContractPosition(ContractPosition position)
 		{
-			Security? security = Securities.FirstOrDefault((Security p) => p.Id == position.Symbol);
+			Security? security = Securities.FirstOrDefault((Security p) => p.SecurityId == position.Symbol);
 			if (security == null)
 			{
 				LoggerHelper.LogInfo(this, "Security '" + position.Symbol + "' does not existed");
@@ -375,18 +375,15 @@ namespace BRARIVIA.Phemex
 			decimal pnl = (decimal)position.CurTermRealisedPnlEv * scales.Ev;
 			ProcessPosition(accountId, security.Instrument, delegate(bool _, ISecurityPositionManager al)
 			{
-				// Linear slots are: 0 signed size, 1 entry price, 2 liquidation price.
-				al.Linear[0] = linear;
-				al.Linear[1] = entryPrice;
-				al.Linear[2] = liquidationPrice;
-				al.PnL = pnl;
+				// The signed size, the entry price, the realised profit and the liquidation price.
+				al.Update(volume: linear, averagePrice: entryPrice, closedPnL: pnl, riskInfo: new RiskInfo { LiquidationPrice = liquidationPrice });
 				return true;
 			});
 		}
 
 		private void ProcessHedgedPosition(PositionP position)
 		{
-			Security? security = Securities.FirstOrDefault((Security p) => p.Id == position.Symbol);
+			Security? security = Securities.FirstOrDefault((Security p) => p.SecurityId == position.Symbol);
 			if (security == null)
 			{
 				LoggerHelper.LogInfo(this, "Security '" + position.Symbol + "' does not existed");
@@ -408,10 +405,7 @@ namespace BRARIVIA.Phemex
 			decimal pnl = PhemexExtensions.StrToDecimal(position.CurTermRealisedPnlRv);
 			ProcessPosition(accountId, security.Instrument, delegate(bool _, ISecurityPositionManager al)
 			{
-				al.Linear[0] = size;
-				al.Linear[1] = entryPrice;
-				al.Linear[2] = liquidationPrice;
-				al.PnL = pnl;
+				al.Update(volume: size, averagePrice: entryPrice, closedPnL: pnl, riskInfo: new RiskInfo { LiquidationPrice = liquidationPrice });
 				return true;
 			});
 		}
@@ -426,7 +420,7 @@ namespace BRARIVIA.Phemex
 			// and its id is used directly.
 			if (text == null)
 			{
-				Security? security = Securities.FirstOrDefault((Security p) => p.Id == symbol);
+				Security? security = Securities.FirstOrDefault((Security p) => p.SecurityId == symbol);
 				CreatePortfolio(security, true);
 				text = portfolioId;
 			}
@@ -435,16 +429,16 @@ namespace BRARIVIA.Phemex
 			long id = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(orderId, symbol) : num;
 			ProcessOrder(text, symbol, id, delegate(bool isPartial, Order order)
 			{
-				order.Balance = (PhemexExtensions.ObjToDecimal(data.OrderQty) - PhemexExtensions.ObjToDecimal(data.CumQty)) * scales.Ep;
+				order.Unfilled = (PhemexExtensions.ObjToDecimal(data.OrderQty) - PhemexExtensions.ObjToDecimal(data.CumQty)) * scales.Ep;
 				order.Commission = (decimal)data.CumValueEv * scales.Er;
 				order.CommissionCurrency = portfolioId;
-				order.State = OrderState.Active;
+				order.State = OrderStates.Active;
 				order.Price = (decimal)data.PriceEp * scales.Ep;
-				order.QuantityToFill = new DecimalQuantity(PhemexExtensions.ObjToDecimal(data.OrderQty));
-				order.ExecutedQuantity = new DecimalQuantity(PhemexExtensions.ObjToDecimal(data.CumQty));
+				order.QuantityToFill = PhemexExtensions.ObjToDecimal(data.OrderQty);
+				order.Unfilled = order.QuantityToFill - PhemexExtensions.ObjToDecimal(data.CumQty);
 				if (isPartial)
 				{
-					order.PartialTime = data.UpdateTimeNs.FromUnixNs();
+					order.Time = data.TransactTimeNs.FromUnixNs();
 				}
 			});
 		}
@@ -467,23 +461,23 @@ namespace BRARIVIA.Phemex
 			{
 				decimal num2 = PhemexExtensions.ObjToDecimal(data.OrderQtyRq) - PhemexExtensions.ObjToDecimal(data.CumQtyRq);
 				decimal num3 = PhemexExtensions.ObjToDecimal(data.CumValueRv);
-				DateTime updateTimeNs = data.UpdateTimeNs;
+				DateTime updateTimeNs = data.TransactTimeNs.FromUnixNs();
 				decimal num4 = PhemexExtensions.ObjToDecimal(data.OrderQtyRq);
 				decimal num5 = PhemexExtensions.ObjToDecimal(data.PriceRp);
 				decimal executedQuantity = PhemexExtensions.ObjToDecimal(data.CumQtyRq);
 				// The spot remaining amount is OrderQtyRq minus CumQtyRq, scaled by Er. For
 				// example, 5 − 2 leaves 3 before scaling.
-				order.Balance = num2 * scales.Er;
+				order.Unfilled = num2 * scales.Er;
 				order.Commission = num3 * scales.Er;
 				order.CommissionCurrency = data.QuoteCurrency;
-				order.State = OrderState.Active;
+				order.State = OrderStates.Active;
 				order.Price = num5 * scales.Ep;
-				order.QuantityToFill = new DecimalQuantity(num4);
-				order.ExecutedQuantity = new DecimalQuantity(executedQuantity);
+				order.QuantityToFill = num4;
+				order.Unfilled = order.QuantityToFill - executedQuantity;
 				if (isPartial)
 				{
 					// The partial time is set only when ProcessOrder reports a partial update.
-					order.PartialTime = updateTimeNs;
+					order.Time = updateTimeNs;
 				}
 			});
 		}
@@ -503,16 +497,16 @@ namespace BRARIVIA.Phemex
 			ProcessOrder(asset, symbol, id, delegate(bool isPartial, Order order)
 			{
 				// Hedged quantities and prices are used without scaling.
-				order.Balance = PhemexExtensions.ObjToDecimal(data.OrderQty) - PhemexExtensions.ObjToDecimal(data.CumQty);
+				order.Unfilled = PhemexExtensions.ObjToDecimal(data.OrderQty) - PhemexExtensions.ObjToDecimal(data.CumQty);
 				order.Commission = PhemexExtensions.ObjToDecimal(data.CumValueRv);
 				order.CommissionCurrency = portfolioId;
-				order.State = OrderState.Active;
+				order.State = OrderStates.Active;
 				order.Price = PhemexExtensions.ObjToDecimal(data.PriceRp);
-				order.QuantityToFill = new DecimalQuantity(PhemexExtensions.ObjToDecimal(data.OrderQty));
-				order.ExecutedQuantity = new DecimalQuantity(PhemexExtensions.ObjToDecimal(data.CumQty));
+				order.QuantityToFill = PhemexExtensions.ObjToDecimal(data.OrderQty);
+				order.Unfilled = order.QuantityToFill - PhemexExtensions.ObjToDecimal(data.CumQty);
 				if (isPartial)
 				{
-					order.PartialTime = data.UpdateTimeNs.FromUnixNs();
+					order.Time = data.TransactTimeNs.FromUnixNs();
 				}
 			});
 		}

@@ -133,12 +133,12 @@ namespace BRARIVIA.Phemex
                     continue;
                 }
 
-                this.ProcessOrder(orderPush);
+                this.ProcessHedgedOrder(orderPush);
 
                 // A trade is reported only when executed quantity is not the string "0".
                 if (orderPush.ExecQty != "0")
                 {
-                    this.ProcessMyTrade(orderPush);
+                    this.ProcessHedgedTrade(orderPush);
                 }
             }
 
@@ -190,7 +190,7 @@ namespace BRARIVIA.Phemex
                 return;
             }
 
-            this.ProcessSecurity(sec, ch => ch.SkipFields = false);
+            this.RaiseSecurityChanged(sec);
         }
 
         private void ProcessContractPush(ContractAccount contractPush)

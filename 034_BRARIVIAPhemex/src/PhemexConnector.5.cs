@@ -26,7 +26,7 @@ namespace BRARIVIA.Phemex
 			await SwitchToConnectorThreadAsync();
 			ProcessSecurity(s, security =>
 				{
-					security.MinPriceIncrement = market24h.TickSize;
+					security.TickSize = market24h.TickSize ?? security.TickSize;
 				});
 		}
 		
@@ -43,9 +43,9 @@ namespace BRARIVIA.Phemex
 				var s = (string)js[0];
 				ProcessSecurity(s, security =>
 				{
-					// The falls back to the security's current increment, then to 0.1, when the
+					// The tick size falls back to the security's current one when the
 					// product has no tick size.
-					security.MinPriceIncrement = _productIds[s].tickSize ?? security.MinPriceIncrement ?? 0.1m;
+					security.TickSize = _productIds[s].tickSize ?? security.TickSize;
 					Subscribe?.Invoke(security);
 				});
 			}
@@ -68,15 +68,15 @@ namespace BRARIVIA.Phemex
 				var trade = new MyTrade
 				{
 					Portfolio = Portfolios.FirstOrDefault(x => ((Portfolio)x).AccountID == accountId),
-					Direction = exec.Side == "Buy" ? OrderDirections.Buy : OrderDirections.Sell,
+					OrderDirection = exec.Side == "Buy" ? OrderDirections.Buy : OrderDirections.Sell,
 					Price = exec.ExecPriceEp * instrumentScales.priceScale,
-					SecurityCode = exec.Symbol,
+					SecurityId = exec.Symbol,
 					Security = GetSecurity(exec.Symbol),
 					Time = DateTime.FromFileTimeUtc(exec.TransactTimeNs / 100),
 					Comment = exec.Stat.ToString(),
 					OrderId = exec.OrderId,
 					OrderTransactionId = exec.CurrOrderSeqNum,
-					TradeId = exec.ExecId,
+					Id = exec.ExecId,
 					Volume = exec.ExecQty * instrumentScales.contractScale,
 					Commission = exec.CumFeeRv * instrumentScales.quoteScale,
 					UserInfo = exec.PosSide
@@ -108,31 +108,31 @@ namespace BRARIVIA.Phemex
 		async Task HandleUserAccountPosition()
 		{
 			var restResponse = await _restService.GetTradeAccountWalletsAsync();
-			if (restResponse.Result == null)
+			if (restResponse.Data == null)
 				return;
 
 			// Portfolio updates and the received notifications below run on the connector thread.
 			await SwitchToConnectorThreadAsync();
-			foreach (var perpSubaccount in restResponse.Result)
+			foreach (var perpSubaccount in restResponse.Data)
 			{
 				ProcessPortfolio(user_id, _currency, portfolio =>
 				{
 					portfolio.DepoName = _currency;
-					portfolio.Currency = _currency.ToCurrency();
+					portfolio.Currency = ParseCurrency(_currency);
 					portfolio.Balance = perpSubaccount.Balance;
-					portfolio.UnrealizedPnl = perpSubaccount.UnrealizedPnL;
-					portfolio.RealizedPnL = perpSubaccount.RealizedPnL;
-					portfolio.BlockedBalance = perpSubaccount.OrderCost;
+					portfolio.OpenPnL = perpSubaccount.UnrealizedPnL;
+					portfolio.ClosedPnL = perpSubaccount.RealizedPnL;
+					portfolio.BlockedMargin = perpSubaccount.OrderCost;
 				}, out _);
 			}
 
 			OnPortfolioReceived();
 			OnPositionsReceived();
 			
-			Subscribe?.Invoke(CreateFakeSecurity().Strict());
+			Subscribe?.Invoke(CreateFakeSecurity());
 		}
 
-		protected override async void OnBeforeConnect()
+		protected override async void OnConnect()
 		{
 			_connectionError = null;
 			connection_status = BRARIVIA.Phemex.Common.PhemexConnectionStatus.Connecting;

@@ -64,8 +64,8 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			security.Exchange = product.Type;
 			security.Type = product.Type switch
 			{
-			SymbolTypes.Spot => SecType.CryptoCurrency,
-			SymbolTypes.Contract or SymbolTypes.Perp => SecType.Crypto,
+			SymbolTypes.Spot => SecType.Crypto,
+			SymbolTypes.Contract or SymbolTypes.Perp => SecType.CryptoFutures,
 			_ => throw new ArgumentException(ExceptionMessages.UnknownSymbolType + product.Type)
 			};
 			}
@@ -117,7 +117,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
             security.QuoteCurrency = product.Type == SymbolTypes.Contract
                                         ? product.SettleCurrency
                                         : product.QuoteCurrency;
-            Currencies.TryGetValue(security.QuoteCurrency, out var ccy);
+            _knownCurrencies.TryGetValue(security.QuoteCurrency, out var ccy);
             security.QuoteCurrencyPrecision = ccy;
 
             security.Parent = product;
@@ -174,30 +174,21 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			// Throws if the symbol has no scales registered; prices are scaled by Ep and fees by
 			// Ev.
 			var instrumentScales = _instrumentScales[v.Symbol];
-			this.LogDebug(MessageTemplates.USDContractActiveOrdersFrom, v.Symbol, v.OrderID, (decimal)(v.PriceEp ?? 0) * instrumentScales.Ep, (decimal)(v.ActionBy ?? 0), v.Side);
+			this.LogDebug(MessageTemplates.USDContractActiveOrdersFrom, v.Symbol, v.OrderID, v.PriceEp * instrumentScales.Ep, v.ActionBy, v.Side);
 
 			// Every push type except Trade becomes an order update, and Trade pushes become fills.
 			if (v.TradeType != PushResultType.Trade)
 			{
-				OrderChanged(new MyOrder
+				ProcessOrder(GetPortfolioName(v.Currency, false), v.Symbol, v.OrderID, (isNew, order) =>
 				{
-					SecurityId = new() { SecurityCode = v.Symbol, Bloomberg = "", Cusip = "", Isin = "", Sedol = "" },
-					Id = v.OrderID,
-					ClientId = v.OrderID,
-					Status = v.OrderStatus.ToOrderStatus(),
-					ExecutionType = v.ExecStatus.ToExecutionType(),
-					Price = v.Price != null ? (decimal)v.Price : (decimal)(v.PriceRp ?? 0),
-					Volume = (decimal)(v.Qty ?? 0),
-					CommissionCurrency = v.Currency,
-					OrderCondition = v.Side.ToOrderCondition(),
-					ActivationTime = v.TransactTimeNs?.FromUnixNs(),
-					Time = v.TransactTimeNs?.FromUnixNs(),
-					Comment = v.ActionDescription,
-					Portfolio = new Portfolio() { Name = v.AccountId.ToString() },
-					AvgPrice = (decimal)(v.AvgTransactPriceEp ?? 0) * instrumentScales.Ep,
-					TriggerPrice = (decimal)(v.StopPxEp ?? -1) * instrumentScales.Ep,
-					Balance = (decimal)(v.LeavesQty ?? 0),
-					Commission = (decimal)(v.CumFeeEv ?? 0) * instrumentScales.Ev,
+					order.Price = v.PriceEp * instrumentScales.Ep;
+					order.QuantityToFill = v.OrderQty;
+					order.Unfilled = v.LeavesQty;
+					order.TriggerPrice = v.StopPxEp * instrumentScales.Ep;
+					order.Time = v.TransactTimeNs.FromUnixNs();
+					order.Comment = v.ExecStatus;
+					order.Commission = v.CumValueEv * instrumentScales.Ev;
+					order.CommissionCurrency = v.Currency;
 				});
 
 				return Task.CompletedTask;
@@ -206,10 +197,8 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			{
 				var trade = new MyTrade
 				{
-					SecurityId = new() { SecurityCode = v.Symbol, Bloomberg = "", Cusip = "", Isin = "", Sedol = "" },
+					SecurityId = v.Symbol,
 					OrderId = v.OrderID,
-					ClientId = v.OrderID,
-					TradeTypes = TradeTypes.Regular,
 				};
 
 				trade.Price = (decimal)v.ExecPriceEp * instrumentScales.Ep;
@@ -304,23 +293,14 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			var isPerp = ((PhemexProductBase)security.Parent).Type == SymbolTypes.Perp;
 			foreach (SubscriptionType subType in subTypes.GetFlags())
 			{
-				// When both Books and Trades are requested, Books is skipped because both map to
-				// the same order-book subscription; without this the same channel would be
-				// subscribed twice.
-				if (subType == SubscriptionType.Books && ((int)subTypes & (int)SubscriptionType.Trades) == (int)SubscriptionType.Trades)
-				{
-					continue;
-				}
-
 				WsReqTypes reqCode;
 				switch (subType)
 				{
 					case SubscriptionType.Tick:
-						reqCode = WsReqTypes.SubscribeTick;
+						reqCode = WsReqTypes.Ticks;
 						break;
 					case SubscriptionType.Books:
-					case SubscriptionType.Trades:
-						reqCode = WsReqTypes.SubscribeBooks;
+						reqCode = WsReqTypes.Depth;
 						break;
 					default:
 						throw new ArgumentOutOfRangeException(nameof(subType), subType, null);

@@ -206,8 +206,8 @@ public partial class PhemexConnector
         {
             // Current PnL is the portfolio's own PnL plus the unrealized PnL of every security's
             // position. For example, 10 + (3 + -1) gives 12.
-            var portfolioValue = portfolio.Securities.Sum(s => p.GetPositionOf(s)?.UnrealizedPnL ?? 0);
-            p.CurrentPnL    = portfolio.CurrentPnL + portfolioValue ?? 0;
+            var portfolioValue = Positions.Where(x => x.Portfolio == portfolio).Sum(x => x.UnrealizedPnL);
+            p.OpenPnL       = portfolio.OpenPnL + portfolioValue;
             p.BlockedMargin = portfolio.BlockedMargin;
         });
     }
@@ -230,7 +230,7 @@ public partial class PhemexConnector
 
             ProcessPortfolio(name, name, portfolio => {
                 portfolio.Balance      = exch.RvToUsdAmount(portfolio, account.BalanceRv);
-                portfolio.CurrentPnL   = exch.RvToUsdAmount(portfolio, account.CumRealisedPnlRv, account.CumTransactFeeRv, account.CumFundingFeeRv);
+                portfolio.ClosedPnL    = exch.RvToUsdAmount(portfolio, account.CumRealisedPnlRv, account.CumTransactFeeRv, account.CumFundingFeeRv);
                 portfolio.BlockedMargin= exch.RvToUsdAmount(portfolio, account.LockedTradingBalanceRv, account.LockedWithdrawalBalanceRv);
                 portfolio.Commission   = exch.RvToUsdAmount(portfolio, account.CumTransactFeeRv);
             });

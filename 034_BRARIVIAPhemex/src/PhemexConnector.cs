@@ -101,11 +101,11 @@ public partial class PhemexConnector : Connector
             string url;
             if (socket is OWS)
             {
-                url = UseTestnet ? "wss://testnet.example/ws" : "wss://public.example/ws";
+                url = UseTestnet ? _config.TestnetPublicWsUrl : _config.PublicWsUrl;
             }
             else
             {
-                url = UseTestnet ? "wss://testnet.example/ws" : "wss://private.example/ws";
+                url = UseTestnet ? _config.TestnetPrivateWsUrl : _config.PrivateWsUrl;
             }
 
             socket.StartClient(url, null);
@@ -124,7 +124,7 @@ public partial class PhemexConnector : Connector
     private (decimal priceDeltas, decimal lotSizeDeltas) GetTicks(string securityCode)
     {
         // The security must already be loaded. A missing one throws an exception.
-        var security = Securities.FirstOrDefault(s => s.SecCode == securityCode)
+        var security = Securities.FirstOrDefault(s => s.Code == securityCode)
             ?? throw new ArgumentNullException("Security not found: " + securityCode);
 
         // Contracts on the Phemex exchange tick by whole units. Example: with PriceScale 4 on

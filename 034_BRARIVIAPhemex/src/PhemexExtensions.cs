@@ -68,4 +68,13 @@ public static class PhemexExtensions
 
 		return Convert.ToDecimal(value);
 	}
+
+	/// <summary>
+	/// Sum of real-value amounts (Rv, given as text) of a portfolio's currency; the currency's
+	/// value scale applies to Ev amounts only, so it leaves these as they are.
+	/// </summary>
+	public static decimal RvToUsdAmount(this decimal valueScale, OBVENO.DataFeedsCore.Portfolio portfolio, params string[] amounts)
+	{
+		return amounts.Sum(a => string.IsNullOrEmpty(a) ? 0m : StrToDecimal(a));
+	}
 }

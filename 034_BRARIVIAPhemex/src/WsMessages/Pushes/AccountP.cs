@@ -8,6 +8,12 @@ namespace BRARIVIA.Phemex.WsMessages.Pushes
     /// </summary>
     public class AccountP
     {
+        [JsonProperty("accountBalanceEv")]
+        public long AccountBalanceEv { get; set; }
+
+        [JsonProperty("totalUsedBalanceEv")]
+        public long TotalUsedBalanceEv { get; set; }
+
         [JsonProperty("accountBalanceRv")]
         public string AccountBalanceRv { get; set; }
         

@@ -8,6 +8,24 @@ namespace BRARIVIA.Phemex.WsMessages.Pushes
     /// </summary>
     public class ContractAccount
     {
+        [JsonProperty("balanceRv")]
+        public string BalanceRv { get; set; }
+
+        [JsonProperty("cumRealisedPnlRv")]
+        public string CumRealisedPnlRv { get; set; }
+
+        [JsonProperty("cumTransactFeeRv")]
+        public string CumTransactFeeRv { get; set; }
+
+        [JsonProperty("cumFundingFeeRv")]
+        public string CumFundingFeeRv { get; set; }
+
+        [JsonProperty("lockedTradingBalanceRv")]
+        public string LockedTradingBalanceRv { get; set; }
+
+        [JsonProperty("lockedWithdrawalBalanceRv")]
+        public string LockedWithdrawalBalanceRv { get; set; }
+
 		/// <summary>
 		/// Kept as a long integer as sent.
 		/// </summary>

@@ -9,6 +9,9 @@ namespace BRARIVIA.Phemex.WsMessages.Pushes
     /// </summary>
     public class Market24h
     {
+        [JsonProperty("tickSize")]
+        public decimal? TickSize { get; set; }
+
         /// <summary>
         /// Prices, volumes and turnover are stored as 64-bit integers, not decimals, so any
         /// fractional JSON value fails to deserialize rather than being rounded.

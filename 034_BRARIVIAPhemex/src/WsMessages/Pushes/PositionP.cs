@@ -9,6 +9,9 @@ namespace BRARIVIA.Phemex.WsMessages.Pushes;
 /// </summary>
 public class PositionP
 {
+    [JsonProperty("business")]
+    public string Business { get; set; }
+
     [JsonProperty("accountID")]
     public long AccountID { get; set; }
 

@@ -8,6 +8,18 @@ namespace BRARIVIA.Phemex.WsMessages.Pushes
     /// </summary>
     public class SpotOrder
     {
+        [JsonProperty("orderQtyRq")]
+        public string OrderQtyRq { get; set; }
+
+        [JsonProperty("cumQtyRq")]
+        public string CumQtyRq { get; set; }
+
+        [JsonProperty("cumValueRv")]
+        public string CumValueRv { get; set; }
+
+        [JsonProperty("priceRp")]
+        public string PriceRp { get; set; }
+
         [JsonProperty("action")]
         public string Action { get; set; }
 

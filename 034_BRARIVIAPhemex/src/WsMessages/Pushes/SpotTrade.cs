@@ -8,6 +8,15 @@ namespace BRARIVIA.Phemex.WsMessages.Pushes
     /// </summary>
     public class SpotTrade
     {
+        [JsonProperty("execBaseQtyRq")]
+        public string ExecBaseQtyRq { get; set; }
+
+        [JsonProperty("execPriceRp")]
+        public string ExecPriceRp { get; set; }
+
+        [JsonProperty("execValueRv")]
+        public string ExecValueRv { get; set; }
+
         [JsonProperty("activity_id")]
         public int ActivityId { get; set; }
         [JsonProperty("avgPriceEp")]

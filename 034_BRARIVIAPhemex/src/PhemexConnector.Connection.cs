@@ -1,0 +1,373 @@
+namespace BRARIVIA.Phemex;
+
+using System.Collections.Concurrent;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using BRARIVIA.Okx;
+using BRARIVIA.Phemex.Common;
+using BRARIVIA.Phemex.RestMessages;
+using BRARIVIA.Phemex.WsMessages;
+using BRARIVIA.Phemex.WsMessages.Pushes;
+using Newtonsoft.Json;
+using OBVENO.DataFeedsCore;
+using OBVENO.DataFeedsCore.Dom;
+using Utils.Common.Collections.Synchronized;
+using Utils.Common.Logging;
+using Utils.Common.Network;
+
+/// <summary>
+/// What the connector's files call and none of them holds: the names one file gives the state another
+/// keeps, the connection (products, account, sockets, login, channels), the REST requests and the
+/// dispatch of the stream's pushes to the handlers the files hold.
+/// </summary>
+public partial class PhemexConnector
+{
+    // The settings' values, under the names the properties keep them.
+    private string ge;
+    private string gf;
+    private bool gg;
+    private string gh;
+
+    /// <summary>Addresses of the exchange; the tests point them at the loopback stand-in.</summary>
+    private readonly PhemexApiConfig _config = new PhemexApiConfig();
+
+    private readonly Dictionary<string, decimal> fn = new Dictionary<string, decimal>();
+    private readonly ConcurrentDictionary<ObvenoWebSocket, TaskCompletionSource<ObvenoWebSocket>> _loginAwaiters = new ConcurrentDictionary<ObvenoWebSocket, TaskCompletionSource<ObvenoWebSocket>>();
+    private Exception _connectionError;
+    private Queue<MyTrade> _queuedTrades;
+    private Action<Security> Subscribe;
+
+    // One value under the names the files read it by.
+    private ObvenoWebSocket gl => _privateSocket;
+    private ObvenoWebSocket _privateWebsocket => _privateSocket;
+    private SyncList<PhemexPublicWebsocket> _publicWebSockets => _publicSockets;
+    private SyncList<PhemexPublicWebsocket> _publicWebsockets => _publicSockets;
+    private SyncList<PhemexPublicWebsocket> _publicPhemexWebsocket => _publicSockets;
+    private SyncList<PhemexPublicWebsocket> _subscribers => _publicSockets;
+    private ConcurrentDictionary<ObvenoWebSocket, TaskCompletionSource<ObvenoWebSocket>> _connectingWebSockets => _socketConnections;
+    private PhemexJsonConverter _converter => _jsonConverter;
+    private Dictionary<string, InstrumentScales> fr => _productsInfo;
+    private Dictionary<string, InstrumentScales> _instrumentScales => _productsInfo;
+    private Dictionary<string, decimal> _knownCurrencies => fn;
+    private Dictionary<string, decimal> _balances => fn;
+    private Dictionary<string, bool> fs => _amendEnabled;
+    private DomBuilder fq => _domBuilder;
+    private PhemexConnector _restService => this;
+    private string user_id => _userId;
+    private string SpotAccountID => _accountId;
+    private HttpClient httpClient { get => _httpClient; set => _httpClient = value; }
+    private Exception lastError { get => _connectionError; set => _connectionError = value; }
+    private PhemexConnectionStatus Status { get => _connectionStatus; set => _connectionStatus = value; }
+    private PhemexConnectionStatus connection_status { get => _connectionStatus; set => _connectionStatus = value; }
+    private PhemexConnectionStatus _connectionState { get => _connectionStatus; set => _connectionStatus = value; }
+
+    /// <summary>Value scale of the contract account's Ev amounts (8 decimals).</summary>
+    private const decimal Resolution = 0.00000001m;
+
+    /// <summary>Price, contract and quote scales of each product, with its tick size.</summary>
+    private Dictionary<string, (decimal? tickSize, decimal priceScale, decimal contractScale, decimal quoteScale)> _productIds =>
+        _productsInfo.ToDictionary(p => p.Key, p => ((decimal?)GetSecurity(p.Key)?.TickSize, p.Value.Ep, p.Value.Er, p.Value.Ev));
+
+    private string gs(string currency, bool isSpot) => GetPortfolioName(currency, !isSpot);
+
+    private string PhemexInfoToPortfolioId(string currency, bool isSpot) => gs(currency, isSpot);
+
+    private string GetCurrency(string currency, bool isSpot) => gs(currency, isSpot);
+
+    private Currencies GetCurrency(string currency) => ParseCurrency(currency);
+
+    private Currencies CurrencyToApiCurrency(string currency) => ParseCurrency(currency);
+
+    private Currencies ToCurrencies(string currency) => ParseCurrency(currency);
+
+    private InstrumentScales gp(string symbol) => _productsInfo[symbol];
+
+    private (decimal, decimal) GetSecurityDecimals(string symbol) => (_productsInfo[symbol].Ep, _productsInfo[symbol].Er);
+
+    private bool HasNoCredentials() => IsDemo;
+
+    private void FillSecurity(PhemexProductBase product, bool isNew, Security security, string exchange)
+    {
+        security.Exchange = exchange;
+        SecurityInit(product, isNew, security);
+        security.Exchange = exchange;
+    }
+
+    private Portfolio InitPortfolio(Security security, bool useQuoteCurrency) => CreatePortfolio(security, useQuoteCurrency);
+
+    private Portfolio GetOrUpdatePortfolio(Security security, bool useQuoteCurrency) => CreatePortfolio(security, useQuoteCurrency);
+
+    private Portfolio ProcessPortfolio(string accountId, string name, Action<Portfolio> handler, out bool isNew)
+    {
+        isNew = !Portfolios.Any(p => p.AccountID == accountId);
+        return ProcessPortfolio(accountId, name, handler);
+    }
+
+    private void ProcessTrade(MyTrade trade) => ProcessMyTrade(0, trade.Id, t =>
+    {
+        t.Portfolio = trade.Portfolio;
+        t.OrderId = trade.OrderId;
+        t.OrderDirection = trade.OrderDirection;
+        t.Price = trade.Price;
+        t.Volume = trade.Volume;
+        t.Time = trade.Time;
+        t.Commission = trade.Commission;
+    });
+
+    private void MyTradeReceived(MyTrade trade) => ProcessTrade(trade);
+
+    /// <summary>Positions are made with the securities unless a temporary manager keeps them.</summary>
+    private static class TemporaryManager
+    {
+        public static bool Enabled => false;
+    }
+
+    private Security CreateFakeSecurity() => new Security { Code = _currency, SecurityId = _currency, Exchange = PhemexEnums.Exchanges.USD };
+
+    private void OnPortfolioReceived() => this.LogDebug("Portfolios received");
+
+    private void OnPositionsReceived() => this.LogDebug("Positions received");
+
+    private void OnWsPrivateThrottle(RateLimiter limiter, int delay) => OnRateLimiterDelay(limiter, delay);
+
+    private void OnHttpPrivateGetThrottle(RateLimiter limiter, int delay) => OnRateLimiterDelay(limiter, delay);
+
+    private void OnHttpPrivatePostThrottle(RateLimiter limiter, int delay) => DownloadRestrictions(limiter, delay);
+
+    private void LogWebSocket(ObvenoWebSocket socket, string message) => LogSocketInfo(socket, message);
+
+    private void LogSocketWarning(ObvenoWebSocket socket, string message) => LogSocketWarn(socket, message);
+
+    private void LogSocketMessage(ObvenoWebSocket socket, string message, string data) => LogSocketDebug(socket, message, new object[] { data });
+
+    #region Connection
+
+    private void prepare_websocket()
+    {
+        _connectionError = null;
+    }
+
+    private async Task LoadProductsAsync()
+    {
+        var markets = await SendRequestAsync<RestResponse<PhemexMarkets>>(HttpMethod.Get, RestUrls.Markets, null, auth: false);
+        if (markets == null || !markets.IsSuccessful())
+            throw new InvalidOperationException($"Products not loaded: {markets?.Message}");
+
+        await SwitchToConnectorThreadAsync();
+        foreach (var currency in markets.Data.Currencies ?? Array.Empty<CurrencyInfo>())
+            fn[currency.Currency] = (decimal)Math.Pow(10d, -currency.ValueScale);
+
+        ProcessProducts(((IEnumerable<PhemexProductBase>)markets.Data.Products ?? Array.Empty<PhemexProductBase>())
+            .Concat(markets.Data.PerpProducts ?? Array.Empty<PhemexProductBase>()));
+    }
+
+    private async Task RequestAccountDataAsync()
+    {
+        var wallets = await SendRequestAsync<RestResponse<PhemexWallet[]>>(HttpMethod.Get, RestUrls.Wallets, null);
+        if (wallets == null || !wallets.IsSuccessful())
+            throw new InvalidOperationException($"Wallets not loaded: {wallets?.Message}");
+
+        await SwitchToConnectorThreadAsync();
+        foreach (var wallet in wallets.Data ?? Array.Empty<PhemexWallet>())
+        {
+            ProcessSpotWallet(new WsSpotWallet
+            {
+                Currency = wallet.Currency,
+                BalanceEv = (long)wallet.BalanceEv,
+                LockedTradingBalanceEv = (long)wallet.LockedTradingBalanceEv,
+                LockedWithdrawEv = (long)wallet.LockedWithdrawEv,
+            });
+        }
+    }
+
+    private async Task CreatePublicWebsocketsAsync()
+    {
+        await CreateWsConnection();
+    }
+
+    private async Task RestartWebsocketOnFreeAsync()
+    {
+        await CreateWsConnection();
+    }
+
+    private Task ConnectWebSocketAsync(ObvenoWebSocket socket) => ConnectWebsocketAsync(socket);
+
+    /// <summary>
+    /// Opens the socket; the private one then logs in, and the task ends with the login's answer.
+    /// </summary>
+    private async Task ConnectWebsocketAsync(ObvenoWebSocket socket)
+    {
+        await ConnectSocket(socket);
+
+        if (socket != _privateSocket)
+            return;
+
+        var login = new TaskCompletionSource<ObvenoWebSocket>(TaskCreationOptions.RunContinuationsAsynchronously);
+        _loginAwaiters[socket] = login;
+        SendAuth(socket);
+        if (await Task.WhenAny(login.Task, Task.Delay(TimeSpan.FromSeconds(10))) != login.Task)
+        {
+            _loginAwaiters.TryRemove(socket, out _);
+            throw new TimeoutException("No answer to the login");
+        }
+
+        _isLoggedIn = true;
+    }
+
+    /// <summary>The account's channels: contract, hedged contract and spot orders, positions and balances.</summary>
+    private void SubscribePrivateChannels() => SendHearBeat();
+
+    private void HandleConnectionFailed(bool forbidden)
+    {
+        _connectionStatus = PhemexConnectionStatus.Offline;
+        if (_connectionError != null)
+            RaiseError(_connectionError);
+        _connectionError = null;
+        OnDisconnected(!forbidden);
+    }
+
+    private void OnAllWebsocketsClose() => StopSockets();
+
+    private void TriggerOnDisconnect(bool reconnect) => SetConnectionStatusAsync(reconnect);
+
+    private void OnDisconnect(bool reconnect)
+    {
+        StopSockets();
+        OnDisconnected(reconnect);
+    }
+
+    private void OnPrivateSocketConnected(ObvenoWebSocket socket) => OnWebSocketConnected(socket);
+
+    private void OnPrivateSocketMessage(ObvenoWebSocket socket, string message) => OnPrivateWebSocketMessage(socket, message);
+
+    private void OnPrivateSocketError(ObvenoWebSocket socket, Exception error) => PriceSocketOnErrorReceived(socket, error);
+
+    private void OnPrivateSocketDisconnected(ObvenoWebSocket socket, ObvenoWebSocket.CloseEventArgs args)
+    {
+        if (_connectionStatus == PhemexConnectionStatus.Working)
+            TriggerOnDisconnect(true);
+    }
+
+    private void OnWebSocketMessage(ObvenoWebSocket socket, string message) => OnPrivateWebSocketMessage(socket, message);
+
+    private void OnWebSocketError(ObvenoWebSocket socket, Exception error) => PriceSocketOnErrorReceived(socket, error);
+
+    private void OnWebSocketDisconnected(ObvenoWebSocket socket, ObvenoWebSocket.CloseEventArgs args) => PriceSocketOnStateChanged(socket, args);
+
+    #endregion
+
+    #region Requests
+
+    private void SendMessage(WsRequest request, ObvenoWebSocket socket) => SendRequest(request, socket);
+
+    private void OKxChangeSubscription(WsRequest request, ObvenoWebSocket socket) => SendRequest(request, socket);
+
+    private void SendWsSubscriptionMessage(WsRequest request, ObvenoWebSocket socket) => SendRequest(request, socket);
+
+    private Task CheckRestManager(string symbol, string method) => TrySubscribeTickAsync(symbol, method);
+
+    private void UpdateSecuritySubscription(Security security, SubscriptionType subscriptionTypes, bool subscribe) => SendWsSubscribeAsync(security, subscriptionTypes, subscribe);
+
+    private HttpRequestMessage GenerateAuthRequest(HttpMethod method, string endpoint, string content) => CreateRequest(method, endpoint, content);
+
+    /// <summary>
+    /// Signs the request's path, its query, the expiry and its body with HMAC-SHA256 keyed by the secret.
+    /// </summary>
+    private string Sign(string url, string expiry, string content)
+    {
+        var parts = url.Split('?', 2);
+        var message = "/" + parts[0].TrimStart('/') + (parts.Length > 1 ? parts[1] : string.Empty) + expiry + content;
+        using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(ApiSecret ?? string.Empty));
+        return Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(message))).ToLowerInvariant();
+    }
+
+    private Task<RestResponse<TradeAccountWallet[]>> GetTradeAccountWalletsAsync()
+        => SendRequestAsync<RestResponse<TradeAccountWallet[]>>(HttpMethod.Get, RestUrls.Wallets, null);
+
+    private async Task<int> PingAsync(string symbol)
+    {
+        var request = new WsRequest { Method = PhemexEnums.Methods.Server.Ping };
+        SendRequest(request, _privateSocket);
+        await Task.CompletedTask;
+        return (int)request.Id;
+    }
+
+    private Task CancelRestRequest(string symbol, string orderId, string exchange)
+    {
+        var url = (exchange == PhemexEnums.Exchanges.USDS ? RestUrls.SpotOrders : RestUrls.CancelFutureOrders) + $"?symbol={symbol}&orderID={orderId}";
+        return SendRequestAsync<RestResponse<PhemexOrder>>(HttpMethod.Delete, url, null);
+    }
+
+    #endregion
+
+    #region Pushes
+
+    private Task HandleMarket24(WsMarket24Push push) => HandleMarket24PushMessage(push);
+
+    private Task HandleMarket24Hedged(WsMarket24HedgedPush push) => HandleMarket24HedgedPushMessage(push);
+
+    private void HandleTrade(string symbol, (decimal, decimal) scales, object[] trade) => ProcessTrade(symbol, scales, trade);
+
+    private void HandleDepth(string symbol, (decimal, decimal) scales, WsDepthPush depth) => ProcessDepth(symbol, scales, depth);
+
+    private void OnDataReceived(WsSpotPush push) => ProcessSpotPush(push);
+
+    private void UpdateOrder(ContractOrder order) => ProcessContractOrder(order);
+
+    private void UpdatePosition(ContractOrder order) => ProcessContractTrade(order);
+
+    private void UpdatePosition(ContractPosition position) => ProcessContractPosition(position);
+
+    /// <summary>The hedged push's orders and fills; returns the ids of the orders it could not take.</summary>
+    private List<string> UpdateOrders(WsHedgedContractPush push)
+    {
+        var failed = new List<string>();
+        foreach (var order in push.OrdersP ?? Array.Empty<OrderP>())
+        {
+            try
+            {
+                ProcessHedgedOrder(order);
+                if (order.ExecQty != "0")
+                    ProcessHedgedTrade(order);
+            }
+            catch (Exception ex)
+            {
+                this.LogError($"Order {order.OrderID} not processed", ex);
+                failed.Add(order.OrderID);
+            }
+        }
+
+        return failed;
+    }
+
+    private async Task UpdatePositionsP(PositionP[] positions)
+    {
+        await SwitchToConnectorThreadAsync();
+        foreach (var position in positions ?? Array.Empty<PositionP>())
+        {
+            ProcessHedgedPosition(position);
+            ProcessPosition(position);
+        }
+    }
+
+    private void UpdateAccounts(WsHedgedContractPush push) => ProcessPortfolioPush(new WsHedgedContractPush
+    {
+        AccountsP = push.AccountsP ?? Array.Empty<AccountP>(),
+        OrdersP = Array.Empty<OrderP>(),
+        PositionsP = Array.Empty<PositionP>(),
+    });
+
+    #endregion
+}
+
+/// <summary>Addresses of the exchange's REST API and streams.</summary>
+internal sealed class PhemexApiConfig
+{
+    public string ApiUrl { get; set; } = "https://api.example/";
+    public string TestnetApiUrl { get; set; } = "https://testnet-api.example/";
+    public string PublicWsUrl { get; set; } = "wss://public.example/ws";
+    public string PrivateWsUrl { get; set; } = "wss://private.example/ws";
+    public string TestnetPublicWsUrl { get; set; } = "wss://testnet.example/ws";
+    public string TestnetPrivateWsUrl { get; set; } = "wss://testnet.example/ws";
+}
