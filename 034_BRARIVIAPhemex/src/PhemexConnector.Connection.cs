@@ -94,7 +94,17 @@ public partial class PhemexConnector
         security.Exchange = exchange;
     }
 
-    private Portfolio InitPortfolio(Security security, bool useQuoteCurrency) => CreatePortfolio(security, useQuoteCurrency);
+    /// <summary>
+    /// The first portfolio of a security; a contract's is kept for it (OnGetPortfolios finds it so), a spot
+    /// one is shared by the spot securities.
+    /// </summary>
+    private Portfolio InitPortfolio(Security security, bool useQuoteCurrency)
+    {
+        var portfolio = CreatePortfolio(security, useQuoteCurrency);
+        if (security.Type != SecType.Crypto)
+            portfolio.Security ??= security;
+        return portfolio;
+    }
 
     private Portfolio GetOrUpdatePortfolio(Security security, bool useQuoteCurrency) => CreatePortfolio(security, useQuoteCurrency);
 
@@ -206,7 +216,7 @@ public partial class PhemexConnector
         var login = new TaskCompletionSource<ObvenoWebSocket>(TaskCreationOptions.RunContinuationsAsynchronously);
         _loginAwaiters[socket] = login;
         SendAuth(socket);
-        if (await Task.WhenAny(login.Task, Task.Delay(TimeSpan.FromSeconds(10))) != login.Task)
+        if (await Task.WhenAny(login.Task, Task.Delay(TimeSpan.FromSeconds(5))) != login.Task)
         {
             _loginAwaiters.TryRemove(socket, out _);
             throw new TimeoutException("No answer to the login");

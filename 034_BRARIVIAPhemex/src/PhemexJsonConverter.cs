@@ -34,7 +34,7 @@ public class PhemexJsonConverter : JsonConverter
 		var error = token.Children().FirstOrDefault(tk => tk.Path == "error");
 		// Any message with an "error" field counts as a response and not a push, whatever the code
 		// value.
-		long? errorCode = error == null ? null : (long?)error.Values<long>().First();
+		long? errorCode = error == null ? null : ((token["error"] as JObject)?["code"]?.Value<long>() ?? 0);
 
 			if(errorCode != null)
 			{
@@ -52,7 +52,7 @@ public class PhemexJsonConverter : JsonConverter
 			else
 			{
 				// tick push
-				if (token["last"] != null || token["close"] != null)
+				if (token["last"] != null || token["close"] != null || token["trades"] != null || token["trades_p"] != null)
 				{
 					// Order matters: a message is matched by the first key it contains, so the
 					// checks run from the most specific keys down.
@@ -62,15 +62,15 @@ public class PhemexJsonConverter : JsonConverter
 				{
 					return new WsDepthPush();
 				}
-				else if (token["trades_p"] != null)
+				else if (token["wallets"] != null)
 				{
 					return new WsSpotPush();
 				}
-				else if (token["trades"] != null)
+				else if (token["accounts"] != null)
 				{
 					return new WsContractPush();
 				}
-				else if (token["trades_p_p"] != null)
+				else if (token["accounts_p"] != null)
 				{
 					return new WsHedgedContractPush();
 				}
