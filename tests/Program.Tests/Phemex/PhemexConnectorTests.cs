@@ -69,8 +69,72 @@ public sealed class PhemexConnectorTests
 		Assert.Equal(new[] { "BTCUSD", "BTCUSDT", "sBTCUSDT" }, connector.Securities.Select(s => s.Code).OrderBy(c => c, StringComparer.Ordinal));
 		var login = server.Received.Single(m => m.Contains("user.auth"));
 		Assert.Contains("\"test-key\"", login);
-		Assert.Contains(server.Received, m => m.Contains("aop.subscribe"));
+		WaitUntil(() => server.Received.Any(m => m.Contains("aop.subscribe")));
 		Assert.Contains(server.HttpRequests, r => r.StartsWith("GET /spot/wallets"));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void Products_become_the_securities_and_an_unknown_security_is_not_found()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, null);
+		var results = new BlockingCollection<(Exception, Security[])>();
+		connector.SearchSecuritiesResult += (f, e, s) => results.Add((e, s.ToArray()));
+
+		connector.SearchSecurities(new SecurityFilter { Code = "sBTCUSDT" });
+
+		Assert.True(results.TryTake(out var found, Wait));
+		var spot = Assert.Single(found.Item2);
+		Assert.Equal(("PhemexSpot", SecType.Crypto, 0.01m, 0.000001m, "BTC", "USDT"), (spot.Exchange, spot.Type, spot.TickSize, spot.LotSize, spot.BaseCurrency, spot.QuoteCurrency));
+		var contract = connector.Securities.Single(s => s.Code == "BTCUSD");
+		Assert.Equal(("PhemexInverse", SecType.CryptoFutures, 0.5m, 1m, 1m, "USD", "BTC"),
+			(contract.Exchange, contract.Type, contract.TickSize, contract.LotSize, contract.TickCost, contract.BaseCurrency, contract.QuoteCurrency));
+		Assert.DoesNotContain(server.HttpRequests, r => r.Contains("wallets"));
+
+		connector.SearchSecurities(new SecurityFilter { Code = "ETHUSD" });
+		Assert.True(results.TryTake(out var unknown, Wait));
+		Assert.Equal("No securities found for expression: ETHUSD", unknown.Item1.Message);
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void Trades_and_depth_of_a_subscribed_security()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, null);
+		var trades = new ConcurrentQueue<Trade>();
+		var depths = new ConcurrentQueue<string>();
+		connector.NewTrades += t => { foreach (var x in t) trades.Enqueue(x); };
+		connector.MarketDepthsUpdate += d => depths.Enqueue(string.Join(", ", d.Select(x => $"{x.Type} {x.Volume:0.#########}@{x.Price:0.##}")));
+
+		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTCUSD"), SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
+
+		WaitUntil(() => trades.Count == 2 && depths.Count == 2);
+		Assert.Equal(new[] { (TradeDirection.Buy, 35000.5m, 0.0000001m), (TradeDirection.Sell, 34999.5m, 0.00000005m) },
+			trades.Select(t => (t.OrderDirection, t.Price, t.Volume)));
+		Assert.Equal(new[]
+		{
+			"Bid 0.000002@35000, Bid 0.0000005@34999, Ask 0.000001@35001, Ask 0.000003@35002",
+			"Bid 0.0000007@35000.5, Ask 0@35001",
+		}, depths);
+		Assert.Contains(server.Received, m => m.Contains("\"method\":\"orderbook.subscribe\"") && m.Contains("[\"BTCUSD\",true]"));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void The_account_push_gives_the_portfolio_and_the_position()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, "test-key");
+
+		WaitUntil(() => connector.Positions.Any(p => p.Volume != 0));
+		var position = connector.Positions.Single(p => p.Volume != 0);
+		Assert.Equal(("BTCUSD", "BTC-C", 100m, 35000m, 0.0001m), (position.Security.Code, position.Portfolio.AccountID, position.Volume, position.AveragePrice, position.RealizedPnL));
+		var contract = connector.Portfolios.Single(p => p.AccountID == "BTC-C");
+		Assert.Equal((1m, 0.02m, 0.009m), (contract.Balance, contract.BlockedMargin, contract.ClosedPnL));
+		var spot = connector.Portfolios.Single(p => p.AccountID == "USDT-S");
+		Assert.Equal((1520m, 20m), (spot.Balance, spot.BlockedMargin));
 		connector.Disconnect();
 	}
 }
