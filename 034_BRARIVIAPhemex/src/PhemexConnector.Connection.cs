@@ -303,6 +303,41 @@ public partial class PhemexConnector
         return (int)request.Id;
     }
 
+    /// <summary>
+    /// Places a contract order under its ExtId as client order id; the account's stream then reports its states.
+    /// </summary>
+    protected override async Task OnRegisterOrderAsync(Order order)
+    {
+        var scales = _productsInfo[order.Security.SecurityId];
+        var request = new PhemexPlaceContractOrderReq
+        {
+            Symbol = order.Security.SecurityId,
+            ClOrdID = order.ExtId.ToString(),
+            Side = order.Direction == OrderDirections.Buy ? "Buy" : "Sell",
+            OrdType = order.Type == OrderTypes.Market ? "Market" : "Limit",
+            OrderQty = (long)order.QuantityToFill,
+            PriceEp = order.Type == OrderTypes.Market ? null : (long)(order.Price / scales.Ep),
+            TimeInForce = "GoodTillCancel",
+        };
+        var answer = await SendRequestAsync<RestResponse<PhemexOrder>>(HttpMethod.Post, RestUrls.PlaceFutureOrder, JsonConvert.SerializeObject(request));
+        if (answer == null || !answer.IsSuccessful())
+            throw new InvalidOperationException(answer?.Message ?? "No answer");
+
+        await SwitchToConnectorThreadAsync();
+        ProcessOrder(order.Portfolio?.AccountID, order.Security.SecurityId, order.ExtId, (isNew, o) =>
+        {
+            o.Id = answer.Data.orderID;
+            o.State = OrderStates.Active;
+        });
+    }
+
+    protected override async Task OnCancelOrderAsync(Order order, long extId)
+    {
+        await CancelLimitOrder(order);
+        await SwitchToConnectorThreadAsync();
+        ProcessOrder(order.Portfolio?.AccountID, order.Security.SecurityId, extId, (isNew, o) => o.State = OrderStates.Done);
+    }
+
     private Task CancelRestRequest(string symbol, string orderId, string exchange)
     {
         var url = (exchange == PhemexEnums.Exchanges.USDS ? RestUrls.SpotOrders : RestUrls.CancelFutureOrders) + $"?symbol={symbol}&orderID={orderId}";

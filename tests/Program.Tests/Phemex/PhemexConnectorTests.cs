@@ -137,4 +137,32 @@ public sealed class PhemexConnectorTests
 		Assert.Equal((1520m, 20m), (spot.Balance, spot.BlockedMargin));
 		connector.Disconnect();
 	}
+
+	[Fact]
+	public void A_limit_order_is_placed_under_its_ext_id_and_cancelled_by_the_exchanges_id()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, "test-key");
+		var security = connector.Securities.Single(s => s.Code == "BTCUSD");
+		var order = new Order
+		{
+			Security = security,
+			Portfolio = connector.GetPortfolios(security).Single(),
+			Direction = OrderDirections.Buy,
+			Type = OrderTypes.Limit,
+			QuantityToFill = 10m,
+			Price = 34000.5m,
+		};
+
+		connector.RegisterOrder(order);
+		WaitUntil(() => order.State == OrderStates.Active);
+		connector.CancelOrder(order);
+		WaitUntil(() => order.State == OrderStates.Done);
+
+		var body = Newtonsoft.Json.Linq.JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /orders/create <- {")).Split(" <- ")[1]);
+		Assert.Equal(("BTCUSD", order.ExtId.ToString(), "Buy", "Limit", 340005000L, 10L), ((string)body["symbol"], (string)body["clOrdID"], (string)body["side"], (string)body["ordType"], (long)body["priceEp"], (long)body["orderQty"]));
+		Assert.Equal("ord-" + order.ExtId, order.Id);
+		Assert.Contains(server.HttpRequests, r => r == $"DELETE /orders/cancel?symbol=BTCUSD&orderID=ord-{order.ExtId}");
+		connector.Disconnect();
+	}
 }

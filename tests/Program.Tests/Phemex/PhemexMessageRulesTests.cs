@@ -1,4 +1,5 @@
 using BRARIVIA.Phemex;
+using BRARIVIA.Phemex.WsMessages;
 using BRARIVIA.Phemex.WsMessages.Pushes;
 using Newtonsoft.Json;
 using Xunit;
@@ -7,8 +8,7 @@ namespace Program.Tests.Phemex;
 
 /// <summary>
 /// The rules the Phemex connector's stream handling rests on: its converter turns each stream message into the
-/// message class the connector's handler switches on, by the fields it finds. The connector class itself does not
-/// build yet (see the part's project), so its jobs cannot run here.
+/// message class the connector's handler switches on, by the fields it finds.
 /// </summary>
 public sealed class PhemexMessageRulesTests
 {
@@ -28,11 +28,22 @@ public sealed class PhemexMessageRulesTests
 	}
 
 	[Fact]
-	public void Trades_push_is_told_from_the_book_by_its_key()
+	public void Trades_push_is_told_from_the_account_pushes_by_its_key()
 	{
-		var push = Assert.IsType<WsContractPush>(Read("""{"sequence":1,"symbol":"BTCUSD","trades":[[1700000000000000000,"Buy",87700000,10]],"type":"incremental"}"""));
+		var push = Assert.IsType<WsTickPush>(Read("""{"sequence":1,"symbol":"BTCUSD","trades":[[1700000000000000000,"Buy",87700000,10]],"type":"incremental"}"""));
 
 		Assert.Equal("BTCUSD", push.Symbol);
+		Assert.IsType<WsContractPush>(Read("""{"accounts":[],"orders":[],"positions":[],"sequence":1,"type":"snapshot"}"""));
+		Assert.IsType<WsHedgedContractPush>(Read("""{"accounts_p":[],"orders_p":[],"positions_p":[],"sequence":1,"type":"snapshot"}"""));
+		Assert.IsType<WsSpotPush>(Read("""{"wallets":[],"orders":{"open":[],"closed":[],"fills":[]},"sequence":1,"type":"snapshot"}"""));
+	}
+
+	[Fact]
+	public void Answer_with_no_error_is_a_subscription_result()
+	{
+		var answer = Assert.IsType<WsResponse<SubscriptionResult>>(Read("""{"error":null,"id":1000,"result":{"status":"success"}}"""));
+
+		Assert.Equal((1000L, "success"), (answer.Id, answer.Result.Status));
 	}
 
 	[Fact]
