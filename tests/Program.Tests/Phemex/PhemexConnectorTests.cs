@@ -123,7 +123,7 @@ public sealed class PhemexConnectorTests
 	}
 
 	[Fact]
-	public void The_account_push_gives_the_portfolio_and_the_position()
+	public void The_account_push_gives_the_portfolios_the_position_and_the_orders_states()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server, "test-key");
@@ -135,6 +135,12 @@ public sealed class PhemexConnectorTests
 		Assert.Equal((1m, 0.02m, 0.009m), (contract.Balance, contract.BlockedMargin, contract.ClosedPnL));
 		var spot = connector.Portfolios.Single(p => p.AccountID == "USDT-S");
 		Assert.Equal((1520m, 20m), (spot.Balance, spot.BlockedMargin));
+		// an order of the push: its state, price and what is left of it, and its fill
+		WaitUntil(() => connector.MyTrades.Any());
+		var order = connector.Orders.Single(o => o.ExtId == 77);
+		Assert.Equal((OrderStates.Active, 34000m, 20m, 15m, "BTC-C"), (order.State, order.Price, order.QuantityToFill, order.Unfilled, order.Portfolio.AccountID));
+		var trade = connector.MyTrades.Single();
+		Assert.Equal(("exec-1", order, OrderDirections.Buy, 5m, 34000m), (trade.Id, trade.Order, trade.OrderDirection, trade.Volume, trade.Price));
 		connector.Disconnect();
 	}
 
@@ -163,6 +169,27 @@ public sealed class PhemexConnectorTests
 		Assert.Equal(("BTCUSD", order.ExtId.ToString(), "Buy", "Limit", 340005000L, 10L), ((string)body["symbol"], (string)body["clOrdID"], (string)body["side"], (string)body["ordType"], (long)body["priceEp"], (long)body["orderQty"]));
 		Assert.Equal("ord-" + order.ExtId, order.Id);
 		Assert.Contains(server.HttpRequests, r => r == $"DELETE /orders/cancel?symbol=BTCUSD&orderID=ord-{order.ExtId}");
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void A_refused_login_fails_the_connection_before_the_account_channels()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Create(server, "refused-key");
+		var errors = new BlockingCollection<Exception>();
+		var disconnected = new ManualResetEventSlim();
+		connector.Error += errors.Add;
+		connector.Disconnected += disconnected.Set;
+
+		connector.Connect();
+
+		Assert.True(errors.TryTake(out var error, Wait));
+		Assert.IsType<TimeoutException>(error);
+		Assert.True(disconnected.Wait(Wait));
+		Assert.False(connector.IsConnected);
+		Assert.Contains(server.Received, m => m.Contains("user.auth"));
+		Assert.DoesNotContain(server.Received, m => m.Contains("aop.subscribe"));
 		connector.Disconnect();
 	}
 }
