@@ -61,7 +61,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			if (correct)
 			{
 			security.Code = security.Instrument = product.Symbol;
-			security.Exchange = product.Type;
+			security.Exchange ??= product.Type;
 			security.Type = product.Type switch
 			{
 			SymbolTypes.Spot => SecType.Crypto,
@@ -187,7 +187,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 					order.TriggerPrice = v.StopPxEp * instrumentScales.Ep;
 					order.Time = v.TransactTimeNs.FromUnixNs();
 					order.Comment = v.ExecStatus;
-					order.Commission = v.CumValueEv * instrumentScales.Ev;
+					order.Commission = v.CumFeeEv * instrumentScales.Ev;
 					order.CommissionCurrency = v.Currency;
 				});
 

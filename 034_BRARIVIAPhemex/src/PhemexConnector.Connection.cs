@@ -1,6 +1,7 @@
 namespace BRARIVIA.Phemex;
 
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
@@ -87,11 +88,11 @@ public partial class PhemexConnector
 
     private bool HasNoCredentials() => IsDemo;
 
+    /// <summary>The product's security, in the market ProcessProducts names for its type.</summary>
     private void FillSecurity(PhemexProductBase product, bool isNew, Security security, string exchange)
     {
         security.Exchange = exchange;
         SecurityInit(product, isNew, security);
-        security.Exchange = exchange;
     }
 
     /// <summary>
@@ -101,7 +102,7 @@ public partial class PhemexConnector
     private Portfolio InitPortfolio(Security security, bool useQuoteCurrency)
     {
         var portfolio = CreatePortfolio(security, useQuoteCurrency);
-        if (security.Type != SecType.Crypto)
+        if (security.Exchange != PhemexEnums.Exchanges.USDS)
             portfolio.Security ??= security;
         return portfolio;
     }
@@ -114,15 +115,15 @@ public partial class PhemexConnector
         return ProcessPortfolio(accountId, name, handler);
     }
 
-    private void ProcessTrade(MyTrade trade) => ProcessMyTrade(0, trade.Id, t =>
+    /// <summary>Adds a trade made outside the base's handlers, to the order the exchange knows by its id.</summary>
+    private void ProcessTrade(MyTrade trade) => ProcessMyTrade<MyTrade>(trade.Portfolio?.AccountID, trade.SecurityId, 0, trade.OrderId, trade.Id, trade, (made, t) =>
     {
-        t.Portfolio = trade.Portfolio;
-        t.OrderId = trade.OrderId;
-        t.OrderDirection = trade.OrderDirection;
-        t.Price = trade.Price;
-        t.Volume = trade.Volume;
-        t.Time = trade.Time;
-        t.Commission = trade.Commission;
+        t.OrderDirection = made.OrderDirection;
+        t.Price = made.Price;
+        t.Volume = made.Volume;
+        t.Time = made.Time;
+        t.Commission = made.Commission;
+        t.CommissionCurrency = made.CommissionCurrency;
     });
 
     private void MyTradeReceived(MyTrade trade) => ProcessTrade(trade);
@@ -304,22 +305,47 @@ public partial class PhemexConnector
     }
 
     /// <summary>
-    /// Places a contract order under its ExtId as client order id; the account's stream then reports its states.
+    /// Places a contract (inverse or perpetual) order under its ExtId as client order id; the account's stream
+    /// then reports its states.
     /// </summary>
     protected override async Task OnRegisterOrderAsync(Order order)
     {
-        var scales = _productsInfo[order.Security.SecurityId];
-        var request = new PhemexPlaceContractOrderReq
+        var symbol = order.Security.SecurityId;
+        var side = order.Direction == OrderDirections.Buy ? "Buy" : "Sell";
+        var type = order.Type == OrderTypes.Market ? "Market" : "Limit";
+        RestResponse<PhemexOrder> answer;
+        switch (order.Security.Exchange)
         {
-            Symbol = order.Security.SecurityId,
-            ClOrdID = order.ExtId.ToString(),
-            Side = order.Direction == OrderDirections.Buy ? "Buy" : "Sell",
-            OrdType = order.Type == OrderTypes.Market ? "Market" : "Limit",
-            OrderQty = (long)order.QuantityToFill,
-            PriceEp = order.Type == OrderTypes.Market ? null : (long)(order.Price / scales.Ep),
-            TimeInForce = "GoodTillCancel",
-        };
-        var answer = await SendRequestAsync<RestResponse<PhemexOrder>>(HttpMethod.Post, RestUrls.PlaceFutureOrder, JsonConvert.SerializeObject(request));
+            case PhemexEnums.Exchanges.USD:
+                var scales = _productsInfo[symbol];
+                answer = await SendRequestAsync<RestResponse<PhemexOrder>>(HttpMethod.Post, RestUrls.PlaceFutureOrder, JsonConvert.SerializeObject(new PhemexPlaceContractOrderReq
+                {
+                    Symbol = symbol,
+                    ClOrdID = order.ExtId.ToString(),
+                    Side = side,
+                    OrdType = type,
+                    OrderQty = (long)order.QuantityToFill,
+                    PriceEp = order.Type == OrderTypes.Market ? null : (long)(order.Price / scales.Ep),
+                    TimeInForce = "GoodTillCancel",
+                }));
+                break;
+            case PhemexEnums.Exchanges.Phemex:
+                answer = await SendRequestAsync<RestResponse<PhemexOrder>>(HttpMethod.Post, RestUrls.PlaceHedgeFutureOrder, JsonConvert.SerializeObject(new PhemexPlaceHedgeOrderReq
+                {
+                    Symbol = symbol,
+                    ClOrdID = order.ExtId.ToString(),
+                    Side = side,
+                    OrdType = type,
+                    OrderQtyRq = order.QuantityToFill.ToString(CultureInfo.InvariantCulture),
+                    PriceRp = order.Type == OrderTypes.Market ? null : order.Price.ToString(CultureInfo.InvariantCulture),
+                    PosSide = "Merged",
+                    TimeInForce = "GoodTillCancel",
+                }));
+                break;
+            default:
+                throw new NotSupportedException($"Orders of {order.Security.Exchange} are not supported");
+        }
+
         if (answer == null || !answer.IsSuccessful())
             throw new InvalidOperationException(answer?.Message ?? "No answer");
 

@@ -8,6 +8,9 @@ namespace BRARIVIA.Phemex.WsMessages.Pushes;
 /// </summary>
 public class ContractOrder
 {
+    [JsonProperty("cumFeeEv")]
+    public long CumFeeEv { get; set; }
+
     [JsonProperty("accountID")]
     public long AccountId { get; set; }
 
