@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security;
+using System.Security.Cryptography;
+using System.Text;
+using Newtonsoft.Json.Linq;
 using System.Threading;
 using BRARIVIA.Phemex;
 using OBVENO.DataFeedsCore;
@@ -23,7 +26,7 @@ public sealed class PhemexConnectorTests
 
 	private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
-	internal static PhemexConnector Create(StandIn server, string key)
+	private static PhemexConnector Create(StandIn server, string key)
 	{
 		var secret = new SecureString();
 		foreach (var c in "test-secret")
@@ -42,12 +45,13 @@ public sealed class PhemexConnectorTests
 		var connector = Create(server, key);
 		var connected = new ManualResetEventSlim();
 		connector.Connected += connected.Set;
-		var errors = new ConcurrentQueue<string>();
-		connector.Error += e => errors.Enqueue(e.ToString());
 		connector.Connect();
-		Assert.True(connected.Wait(Wait), string.Join("\n", errors) + "\n" + string.Join("\n", server.Received) + string.Join("\n", server.ReceivedHttp));
+		Assert.True(connected.Wait(Wait));
 		return connector;
 	}
+
+	private static string Sign(string text) =>
+		Convert.ToHexString(new HMACSHA256(Encoding.UTF8.GetBytes("test-secret")).ComputeHash(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
 
 	private static void WaitUntil(Func<bool> condition)
 	{
@@ -67,10 +71,15 @@ public sealed class PhemexConnectorTests
 		var connector = Connected(server, "test-key");
 
 		Assert.Equal(new[] { "BTCUSD", "BTCUSDT", "sBTCUSDT" }, connector.Securities.Select(s => s.Code).OrderBy(c => c, StringComparer.Ordinal));
-		var login = server.Received.Single(m => m.Contains("user.auth"));
-		Assert.Contains("\"test-key\"", login);
+		// the login signs the key and its expiry, a private request its path, query, expiry and body
+		var login = JObject.Parse(server.Received.Single(m => m.Contains("user.auth")))["params"];
+		Assert.Equal(("API_KEY", "test-key"), ((string)login[0], (string)login[1]));
+		Assert.Equal(Sign("test-key" + (long)login[3]), (string)login[2]);
+		var headers = server.ReceivedHttp.Single(l => l.StartsWith("GET /spot/wallets <- ")).Split("; ");
+		string Header(string name) => headers.Single(h => h.Contains(name + ": ")).Split(": ")[1];
+		Assert.Equal(Sign("/spot/wallets" + Header("x-phemex-request-expiry")), Header("x-phemex-request-signature"));
+		Assert.DoesNotContain("x-phemex-access-token", server.ReceivedHttp.Single(l => l.StartsWith("GET /public/products <- ")));
 		WaitUntil(() => server.Received.Any(m => m.Contains("aop.subscribe")));
-		Assert.Contains(server.HttpRequests, r => r.StartsWith("GET /spot/wallets"));
 		connector.Disconnect();
 	}
 
@@ -165,7 +174,7 @@ public sealed class PhemexConnectorTests
 		connector.CancelOrder(order);
 		WaitUntil(() => order.State == OrderStates.Done);
 
-		var body = Newtonsoft.Json.Linq.JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /orders/create <- {")).Split(" <- ")[1]);
+		var body = JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /orders/create <- {")).Split(" <- ")[1]);
 		Assert.Equal(("BTCUSD", order.ExtId.ToString(), "Buy", "Limit", 340005000L, 10L), ((string)body["symbol"], (string)body["clOrdID"], (string)body["side"], (string)body["ordType"], (long)body["priceEp"], (long)body["orderQty"]));
 		Assert.Equal("ord-" + order.ExtId, order.Id);
 		Assert.Contains(server.HttpRequests, r => r == $"DELETE /orders/cancel?symbol=BTCUSD&orderID=ord-{order.ExtId}");
