@@ -364,10 +364,12 @@ public partial class PhemexConnector
         ProcessOrder(order.Portfolio?.AccountID, order.Security.SecurityId, extId, (isNew, o) => o.State = OrderStates.Done);
     }
 
-    private Task CancelRestRequest(string symbol, string orderId, string exchange)
+    private async Task CancelRestRequest(string symbol, string orderId, string exchange)
     {
         var url = (exchange == PhemexEnums.Exchanges.USDS ? RestUrls.SpotOrders : RestUrls.CancelFutureOrders) + $"?symbol={symbol}&orderID={orderId}";
-        return SendRequestAsync<RestResponse<PhemexOrder>>(HttpMethod.Delete, url, null);
+        var answer = await SendRequestAsync<RestResponse<PhemexOrder>>(HttpMethod.Delete, url, null);
+        if (answer == null || !answer.IsSuccessful())
+            throw new InvalidOperationException(answer?.Message ?? "No answer");
     }
 
     #endregion
