@@ -296,12 +296,12 @@ public partial class PhemexConnector
     private Task<RestResponse<TradeAccountWallet[]>> GetTradeAccountWalletsAsync()
         => SendRequestAsync<RestResponse<TradeAccountWallet[]>>(HttpMethod.Get, RestUrls.Wallets, null);
 
-    private async Task<int> PingAsync(string symbol)
+    /// <summary>Pings the account's stream for a position's symbol; the task gives the request's id.</summary>
+    private Task<int> PingAsync(string symbol)
     {
         var request = new WsRequest { Method = PhemexEnums.Methods.Server.Ping };
         SendRequest(request, _privateSocket);
-        await Task.CompletedTask;
-        return (int)request.Id;
+        return Task.FromResult((int)request.Id);
     }
 
     /// <summary>
