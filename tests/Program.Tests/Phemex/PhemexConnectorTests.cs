@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security;
+using System.Security.Cryptography;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using System.Threading;
+using BRARIVIA.Phemex;
+using OBVENO.DataFeedsCore;
+using Program.Tests.Bitmex;
+using Xunit;
+
+namespace Program.Tests.Phemex;
+
+/// <summary>
+/// The Phemex connector run as the platform (and examples/ConnectorRun) runs it: its settings create it and apply
+/// themselves, then Connect, against the loopback stand-in with the run's folder (examples/ConnectorRun/runs/phemex).
+/// Its addresses are no setting: the test points the connector's own address table at the stand-in.
+/// </summary>
+public sealed class PhemexConnectorTests
+{
+	private const string Folder = "Phemex/stand-in";
+
+	private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+	private static PhemexConnector Create(StandIn server, string key)
+	{
+		var secret = new SecureString();
+		foreach (var c in "test-secret")
+			secret.AppendChar(c);
+		var settings = new PhemexConnectorSettings { Key = key, Secret = secret };
+		var connector = (PhemexConnector)settings.CreateConnector(Path.GetTempPath());
+		settings.ApplySettings(connector);
+		var config = typeof(PhemexConnector).GetField("_config", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connector);
+		foreach (var property in config.GetType().GetProperties())
+			property.SetValue(config, property.Name.Contains("Api") ? $"http://127.0.0.1:{server.Port}/" : $"ws://127.0.0.1:{server.Port}/ws");
+		return connector;
+	}
+
+	private static PhemexConnector Connected(StandIn server, string key)
+	{
+		var connector = Create(server, key);
+		var connected = new ManualResetEventSlim();
+		connector.Connected += connected.Set;
+		connector.Connect();
+		Assert.True(connected.Wait(Wait));
+		return connector;
+	}
+
+	private static string Sign(string text) =>
+		Convert.ToHexString(new HMACSHA256(Encoding.UTF8.GetBytes("test-secret")).ComputeHash(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+
+	private static void WaitUntil(Func<bool> condition)
+	{
+		var end = DateTime.UtcNow + Wait;
+		while (!condition())
+		{
+			Assert.True(DateTime.UtcNow < end, "timed out");
+			Thread.Sleep(50);
+		}
+	}
+
+	[Fact]
+	public void Connect_loads_the_products_logs_in_and_subscribes_the_account_channels()
+	{
+		using var server = new StandIn(Folder);
+
+		var connector = Connected(server, "test-key");
+
+		Assert.Equal(new[] { "BTCUSD", "BTCUSDT", "sBTCUSDT" }, connector.Securities.Select(s => s.Code).OrderBy(c => c, StringComparer.Ordinal));
+		// the login signs the key and its expiry, a private request its path, query, expiry and body
+		var login = JObject.Parse(server.Received.Single(m => m.Contains("user.auth")))["params"];
+		Assert.Equal(("API_KEY", "test-key"), ((string)login[0], (string)login[1]));
+		Assert.Equal(Sign("test-key" + (long)login[3]), (string)login[2]);
+		var headers = server.ReceivedHttp.Single(l => l.StartsWith("GET /spot/wallets <- ")).Split("; ");
+		string Header(string name) => headers.Single(h => h.Contains(name + ": ")).Split(": ")[1];
+		Assert.Equal(Sign("/spot/wallets" + Header("x-phemex-request-expiry")), Header("x-phemex-request-signature"));
+		Assert.DoesNotContain("x-phemex-access-token", server.ReceivedHttp.Single(l => l.StartsWith("GET /public/products <- ")));
+		WaitUntil(() => server.Received.Any(m => m.Contains("aop.subscribe")));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void Products_become_the_securities_and_an_unknown_security_is_not_found()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, null);
+		var results = new BlockingCollection<(Exception, Security[])>();
+		connector.SearchSecuritiesResult += (f, e, s) => results.Add((e, s.ToArray()));
+
+		connector.SearchSecurities(new SecurityFilter { Code = "sBTCUSDT" });
+
+		Assert.True(results.TryTake(out var found, Wait));
+		var spot = Assert.Single(found.Item2);
+		Assert.Equal(("PhemexSpot", SecType.Crypto, 0.01m, 0.000001m, "BTC", "USDT"), (spot.Exchange, spot.Type, spot.TickSize, spot.LotSize, spot.BaseCurrency, spot.QuoteCurrency));
+		var contract = connector.Securities.Single(s => s.Code == "BTCUSD");
+		Assert.Equal(("PhemexInverse", SecType.CryptoFutures, 0.5m, 1m, 1m, "USD", "BTC"),
+			(contract.Exchange, contract.Type, contract.TickSize, contract.LotSize, contract.TickCost, contract.BaseCurrency, contract.QuoteCurrency));
+		Assert.DoesNotContain(server.HttpRequests, r => r.Contains("wallets"));
+
+		connector.SearchSecurities(new SecurityFilter { Code = "ETHUSD" });
+		Assert.True(results.TryTake(out var unknown, Wait));
+		Assert.Equal("No securities found for expression: ETHUSD", unknown.Item1.Message);
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void Trades_and_depth_of_a_subscribed_security()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, null);
+		var trades = new ConcurrentQueue<Trade>();
+		var depths = new ConcurrentQueue<string>();
+		connector.NewTrades += t => { foreach (var x in t) trades.Enqueue(x); };
+		connector.MarketDepthsUpdate += d => depths.Enqueue(string.Join(", ", d.Select(x => $"{x.Type} {x.Volume:0.#########}@{x.Price:0.##}")));
+
+		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTCUSD"), SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
+
+		WaitUntil(() => trades.Count == 2 && depths.Count == 2);
+		Assert.Equal(new[] { (TradeDirection.Buy, 35000.5m, 0.0000001m), (TradeDirection.Sell, 34999.5m, 0.00000005m) },
+			trades.Select(t => (t.OrderDirection, t.Price, t.Volume)));
+		Assert.Equal(new[]
+		{
+			"Bid 0.000002@35000, Bid 0.0000005@34999, Ask 0.000001@35001, Ask 0.000003@35002",
+			"Bid 0.0000007@35000.5, Ask 0@35001",
+		}, depths);
+		Assert.Contains(server.Received, m => m.Contains("\"method\":\"orderbook.subscribe\"") && m.Contains("[\"BTCUSD\",true]"));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void The_account_push_gives_the_portfolios_the_position_and_the_orders_states()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, "test-key");
+
+		WaitUntil(() => connector.Positions.Any(p => p.Volume != 0));
+		var position = connector.Positions.Single(p => p.Volume != 0);
+		Assert.Equal(("BTCUSD", "BTC-C", 100m, 35000m, 0.0001m), (position.Security.Code, position.Portfolio.AccountID, position.Volume, position.AveragePrice, position.RealizedPnL));
+		var contract = connector.Portfolios.Single(p => p.AccountID == "BTC-C");
+		Assert.Equal((1m, 0.02m, 0.009m), (contract.Balance, contract.BlockedMargin, contract.ClosedPnL));
+		var spot = connector.Portfolios.Single(p => p.AccountID == "USDT-S");
+		Assert.Equal((1520m, 20m), (spot.Balance, spot.BlockedMargin));
+		// an order of the push: its state, price and what is left of it, and its fill
+		WaitUntil(() => connector.MyTrades.Any());
+		var order = connector.Orders.Single(o => o.ExtId == 77);
+		Assert.Equal((OrderStates.Active, 34000m, 20m, 15m, "BTC-C"), (order.State, order.Price, order.QuantityToFill, order.Unfilled, order.Portfolio.AccountID));
+		var trade = connector.MyTrades.Single();
+		Assert.Equal(("exec-1", order, OrderDirections.Buy, 5m, 34000m), (trade.Id, trade.Order, trade.OrderDirection, trade.Volume, trade.Price));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void A_limit_order_is_placed_under_its_ext_id_and_cancelled_by_the_exchanges_id()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, "test-key");
+		var security = connector.Securities.Single(s => s.Code == "BTCUSD");
+		var order = new Order
+		{
+			Security = security,
+			Portfolio = connector.GetPortfolios(security).Single(),
+			Direction = OrderDirections.Buy,
+			Type = OrderTypes.Limit,
+			QuantityToFill = 10m,
+			Price = 34000.5m,
+		};
+
+		connector.RegisterOrder(order);
+		WaitUntil(() => order.State == OrderStates.Active);
+		connector.CancelOrder(order);
+		WaitUntil(() => order.State == OrderStates.Done);
+
+		var body = JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /orders/create <- {")).Split(" <- ")[1]);
+		Assert.Equal(("BTCUSD", order.ExtId.ToString(), "Buy", "Limit", 340005000L, 10L), ((string)body["symbol"], (string)body["clOrdID"], (string)body["side"], (string)body["ordType"], (long)body["priceEp"], (long)body["orderQty"]));
+		Assert.Equal("ord-" + order.ExtId, order.Id);
+		Assert.Contains(server.HttpRequests, r => r == $"DELETE /orders/cancel?symbol=BTCUSD&orderID=ord-{order.ExtId}");
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void A_refused_login_fails_the_connection_before_the_account_channels()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Create(server, "refused-key");
+		var errors = new BlockingCollection<Exception>();
+		var disconnected = new ManualResetEventSlim();
+		connector.Error += errors.Add;
+		connector.Disconnected += disconnected.Set;
+
+		connector.Connect();
+
+		Assert.True(errors.TryTake(out var error, Wait));
+		Assert.IsType<TimeoutException>(error);
+		Assert.True(disconnected.Wait(Wait));
+		Assert.False(connector.IsConnected);
+		Assert.Contains(server.Received, m => m.Contains("user.auth"));
+		Assert.DoesNotContain(server.Received, m => m.Contains("aop.subscribe"));
+		connector.Disconnect();
+	}
+}
