@@ -85,6 +85,7 @@ namespace OBVENO.DataFeedsCore
 
         Initialized = Pending,
         Canceled = Cancelled,
+        Filled = Done,
     }
 
     /// <summary>

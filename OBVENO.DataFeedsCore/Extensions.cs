@@ -48,6 +48,10 @@ namespace OBVENO.DataFeedsCore
             });
         }
 
+        /// <summary>The securities whose name or code holds the filter's code, or whose id is the filter's id.</summary>
+        public static IEnumerable<Security> Filter(this IEnumerable<Security> securities, SecurityFilter filter)
+            => Filter(securities, filter, true, true, true);
+
         private static readonly Regex FuturesCode = new Regex("^(.+?)([FGHJKMNQUVXZ])(\\d{1,2})$", RegexOptions.Compiled);
 
         /// <summary>Stop and stop-limit orders.</summary>

@@ -7,3 +7,11 @@ namespace OBVENO.DataFeedsCore.DataProtocol
 	{
 	}
 }
+
+// 032's connector imports this namespace and the members of OrderDepth statically, and uses none of them.
+namespace OBVENO.DataFeedsCore.Futures
+{
+	public static class OrderDepth
+	{
+	}
+}

@@ -90,6 +90,20 @@ namespace OBVENO.DataFeedsCore
         /// <summary>Decimals of the prices shown, as the connector sets them.</summary>
         public int Decimals { get; set; }
 
+        /// <summary>The names the exchange knows the security by: its symbol (the security's id) and code.</summary>
+        public (string Name, string Code) Info => (SecurityId, Code);
+
+        /// <summary>Decimals and price step of the security.</summary>
+        public SecurityPrecision Precision
+        {
+            get => new SecurityPrecision { Digits = Decimals, PipSize = TickSize };
+            set
+            {
+                Decimals = value.Digits;
+                TickSize = value.PipSize;
+            }
+        }
+
         /// <summary>The kind of instrument (the same value as <see cref="Type"/>).</summary>
         public SecType SecurityType
         {
@@ -130,6 +144,14 @@ namespace OBVENO.DataFeedsCore
     /// <summary>
     /// What to look for when searching securities.
     /// </summary>
+    /// <summary>Decimals and price step of a security.</summary>
+    public class SecurityPrecision
+    {
+        public int Digits { get; set; }
+
+        public decimal PipSize { get; set; }
+    }
+
     public class SecurityFilter
     {
         public string Id { get; set; }

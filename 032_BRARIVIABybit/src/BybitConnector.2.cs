@@ -12,7 +12,6 @@ using BRARIVIA.Attributes;
 using BRARIVIA.Bybit.Messages;
 using BRARIVIA.Bybit.Models;
 using BRARIVIA.Bybit.Rest;
-using BRARIVIA.Bybit.Utils;
 using BRARIVIA.Localization;
 
 using Utils.Common;
@@ -21,8 +20,7 @@ using Utils.Common.Network;
 
 using static OBVENO.DataFeedsCore.Futures.OrderDepth;
 
-using Connector = OBVENO.DataFeedsCore.Connector;
-using SecurityType = OBVENO.DataFeedsCore.SecurityType;
+using SecurityType = OBVENO.DataFeedsCore.SecType;
 
 namespace BRARIVIA.Bybit
 {
@@ -52,7 +50,7 @@ namespace BRARIVIA.Bybit
 
 		private void SendSubscribe(string codeName)
 		{
-			if (domLength == BybitDomLength.DepthDom25)
+			if (domLength == BybitDomLength.Dom25)
 			{
 				SendSubscription(BybitWsSubscribe.Dom25(codeName, true));
 			}
@@ -64,7 +62,7 @@ namespace BRARIVIA.Bybit
 
 		private void SendUnsubscribe(string codeName)
 		{
-			if (domLength == BybitDomLength.DepthDom25)
+			if (domLength == BybitDomLength.Dom25)
 			{
 				SendSubscription(BybitWsSubscribe.Dom25(codeName, false));
 			}
@@ -250,7 +248,7 @@ namespace BRARIVIA.Bybit
 			return position.Volume < 0 ? CalcSellPrice(position, marginDiff, leverageRatio, info) : (decimal?)null;
 		}
 
-		public override (decimal? Min, decimal? Max) CalcIsolatedMarginChangeRange(Position position)
+		public override (decimal? min, decimal? max) CalcIsolatedMarginChangeRange(Position position)
 		{
 			if (position.Risk is not BybitRiskInfo info)
 			{

@@ -349,11 +349,11 @@ namespace BRARIVIA.Bybit
             }
             if (message is BybitWsResponse response)
             {
-                // A pending connect completes on the first response for its socket. Only a reply
-                // to "subscribe" counts as success; any other op faults the connect task.
+                // A pending connect completes on the first response for its socket: the reply to
+                // the "auth" sent when it opened. Any other op faults the connect task.
                 if (pendingSocketConnects.TryRemove(ws, out var taskCompletionSource))
                 {
-                    if (response.Request.Value<string>("op") == "subscribe")
+                    if (response.Request.Value<string>("op") == "auth")
                     {
                         taskCompletionSource.SetResult(ws);
                     }

@@ -27,7 +27,7 @@ public partial class BybitConnector : AsyncConnector<string, string>, ILiquidati
             UpdatePositions(task.Result);
     }
 
-    private async void CloseAndClearAsync(bool? reconnect = null)
+    private async void CloseConnectionsAsync(bool? reconnect = null)
     {
         if (connectionStatus == BybitConnectionStatus.Offline)
             return;
@@ -57,7 +57,7 @@ public partial class BybitConnector : AsyncConnector<string, string>, ILiquidati
         OnDisconnected(needReconnect);
     }
 
-    private async void WsOnReceive(ObvenoWebSocket socket, string message)
+    private async void OnSocketMessage(ObvenoWebSocket socket, string message)
     {
         // Logging, parsing and routing all run on the connector thread, so handlers need no extra
         // locking.

@@ -40,7 +40,7 @@ namespace BRARIVIA.Bybit
 			}
 			return orders.ToArray();
 		}
-		protected override async void Connect()
+		protected override async void OnConnect()
 		{
 			ApplyEndpoints();
 			lastError = null;

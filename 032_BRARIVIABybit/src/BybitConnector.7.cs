@@ -21,8 +21,8 @@ namespace BRARIVIA.Bybit
     using System.Threading.Tasks;
 
     using Utils.Common;
+    using Utils.Common.Collections;
     using Utils.Common.Logging;
-    using Candle = OBVENO.DataFeedsCore.Candle;
     using Trade = OBVENO.DataFeedsCore.Trade;
 
     public partial class BybitConnector : AsyncConnector<string, string>, ILiquidationFeed, IRebateProvider
@@ -75,6 +75,31 @@ namespace BRARIVIA.Bybit
             {
                 created = value;
             }
+
+            public BybitRebateInfo(BybitConnector connector, BybitApiKeyInfo[] keys)
+            {
+                var key = keys?.FirstOrDefault();
+                if (key == null)
+                {
+                    connector.LogWarn("No api key info");
+                    return;
+                }
+
+                SetInviterId(key.InviterId);
+                SetAffiliateId(key.AffiliateId);
+                SetUserId(key.UserId);
+                SetVipLevel(key.VipLevel);
+                SetCreated(key.CreatedAt);
+            }
+
+            // The api key info tells no broker program beyond the affiliate and the inviter.
+            public bool IfNewUser => false;
+
+            public bool RebateWorking => IsAffiliatedWithObveno;
+
+            public string BrokerId => IsAffiliated ? AffiliateId.ToString() : null;
+
+            public long? ReferrerId => InviterId != 0L ? InviterId : null;
         }
 
         /// <summary>
@@ -113,7 +138,7 @@ namespace BRARIVIA.Bybit
             }
         }
 
-        protected override async Task OnSubscribeExecutionsAsync(SubscriptionType subscriptionType, Security security)
+        protected async Task OnSubscribeExecutionsAsync(SubscriptionType subscriptionType, Security security)
         {
             await WaitConnectorQueueAsync();
 
@@ -128,7 +153,6 @@ namespace BRARIVIA.Bybit
                         break;
 
                     case SubscriptionType.MarketDepth:
-                    case SubscriptionType.PriceLevel2:
                         // Depth is counted per security; the unsubscribe goes out only when Remove
                         // returns non-zero, and PriceLevel2 shares the MarketDepth counter.
                         if (subscriptionCounter.Remove(security.Code, SubscriptionType.MarketDepth) != 0)
@@ -146,7 +170,7 @@ namespace BRARIVIA.Bybit
             }
         }
 
-        public override async Task SearchSecuritiesAsync(SecurityFilter filter)
+        protected override async Task OnSearchSecuritiesAsync(SecurityFilter filter)
         {
             await WaitConnectorQueueAsync();
 

@@ -96,6 +96,8 @@ internal static partial class EmbeddedResourceReader {
 
           // The stream is looked up by name in the executing assembly's manifest.
           Stream stream = executing.GetManifestResourceStream(name.ToString());
+          // The resource is not in this build: the id is given back as text, nothing is decoded.
+          if (stream == null) return id.ToString();
           reader = new ResourceStreamReader(stream);
 
           // The header key length decides the key mode. A nonzero length means one shared key read

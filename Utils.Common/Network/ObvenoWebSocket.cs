@@ -256,6 +256,12 @@ namespace Utils.Common.Network
             }
         }
 
+        /// <summary>Sends a message without waiting: text as it is, any other object as its JSON.</summary>
+        public void Send(object message)
+        {
+            _ = SendAsync(message as string ?? Newtonsoft.Json.JsonConvert.SerializeObject(message));
+        }
+
         /// <summary>Sends a text message (as <see cref="SendAsync"/>).</summary>
         public Task SendTextAsync(string message) => SendAsync(message);
 

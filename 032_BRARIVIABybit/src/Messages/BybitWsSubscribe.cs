@@ -143,6 +143,19 @@ namespace BRARIVIA.Bybit.Messages
         }
 
         /// <summary>
+        /// Liquidations of one symbol. Example: "liquidation.BTCUSD".
+        /// </summary>
+        public static BybitWsSubscribe LiquidationSubscribe(string symbol, bool subscribe = true)
+        {
+            return new BybitWsSubscribe
+            {
+                Args = new[] { $"liquidation.{symbol}" },
+                Subscribe = subscribe,
+                IsPublic = true
+            };
+        }
+
+        /// <summary>
         /// Takes no symbol but is public, so it needs no login.
         /// </summary>
         public static BybitWsSubscribe Liquidations(bool subscribe = true)

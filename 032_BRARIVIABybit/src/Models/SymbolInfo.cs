@@ -70,6 +70,18 @@ public class SymbolInfo
   [JsonProperty("lot_size_filter")]
   public LotSizeFilter LotSizeFilter { get; set; }
 
+  /// <summary>
+  /// Decimals of the price, from its scale
+  /// </summary>
+  [JsonIgnore]
+  public int Digits => (int)PriceScale;
+
+  /// <summary>
+  /// Price step, from the price filter
+  /// </summary>
+  [JsonIgnore]
+  public decimal PipSize => PriceFilter?.TickSize ?? 0;
+
   /// <inheritdoc />
   public override string ToString()
   {

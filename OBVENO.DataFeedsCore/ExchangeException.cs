@@ -1,0 +1,15 @@
+using System;
+
+namespace OBVENO.DataFeedsCore
+{
+	/// <summary>
+	/// An error the exchange answered a request with, passed on to the platform; the exchange's own error is inside.
+	/// </summary>
+	public class ExchangeException : Exception
+	{
+		public ExchangeException(Exception innerException)
+			: base(innerException.Message, innerException)
+		{
+		}
+	}
+}
