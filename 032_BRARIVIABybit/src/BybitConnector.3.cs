@@ -186,10 +186,9 @@ namespace BRARIVIA.Bybit
                 InstrumentContext context = new InstrumentContext();
                 string symbol = item.Symbol;
 
-                // The indexer result is tested for null, so this relies on instrumentInfos
-                // yielding null for an unknown symbol instead of throwing. The first message
-                // stores the full object, and later ones are merged into it by IncrementUpdate.
-                context.InstrumentInfo = instrumentInfos[symbol];
+                // An unknown symbol gives null: the first message stores the full object, and
+                // later ones are merged into it by IncrementUpdate.
+                context.InstrumentInfo = instrumentInfos.GetValueOrDefault(symbol);
                 if (context.InstrumentInfo is null)
                 {
                     instrumentInfos[symbol] = item;

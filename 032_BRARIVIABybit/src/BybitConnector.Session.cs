@@ -86,7 +86,7 @@ public partial class BybitConnector
             parameters["recv_window"] = RecvWindow.ToString(CultureInfo.InvariantCulture);
 
         var query = string.Join("&", parameters.AllKeys.OrderBy(k => k, StringComparer.Ordinal).Select(k => $"{k}={Uri.EscapeDataString(parameters[k])}"));
-        var uri = new UriBuilder(request.RequestUri) { Query = query + "&sign=" + ComputeSignature(Secret, query).ToLowerInvariant() };
+        var uri = new UriBuilder(request.RequestUri) { Query = query + "&sign=" + ComputeSignature(Secret, query) };
         request.RequestUri = uri.Uri;
     }
 
@@ -209,7 +209,7 @@ public partial class BybitConnector
             }, true, true);
             return cancelled != null;
         }
-        catch (BybitRestApiException ex) when (ex.ErrorCode is 20001 or 130010)
+        catch (BybitRestApiException ex) when (ex.ErrorCode == 20001)
         {
             throw new NoSuchOrderException(ex.Message);
         }
