@@ -78,7 +78,7 @@ public class BybitJsonConverter : JsonConverter
             { } op when op.StartsWith("trade") => new BybitWsMessage<BybitTick[]>(),
             { } op when op.StartsWith("orderBookL2") => jObject["type"]?.ToObject<string>() switch
             {
-                "snapshot" => jObject["data"]?.First?.Path == "order_book" 
+                "snapshot" => jObject["data"]?.First?.Path == "data.order_book" 
                     ? new BybitWsMessage<BybitDomWrap>() 
                     : new BybitWsMessage<BybitDomLevel[]>(),
                 "delta" => new BybitWsMessage<BybitDelta<BybitDomLevel>>(),
