@@ -22,10 +22,12 @@ public partial class BybitConnector
 {
     #region Addresses
 
-    internal static string WebsocketProtocol = "wss://";
-    internal static string RestProtocol = "https://";
-    internal static string MainnetDomain = "stream.bybit.com";
-    internal static string BybitLegacy = "stream.bytick.com";
+    // The main network's addresses: the protocol with the host's own name, then the domain (the main one or
+    // the alternate one), then the path.
+    internal static string WebsocketProtocol = "wss://stream.";
+    internal static string RestProtocol = "https://api.";
+    internal static string MainnetDomain = "bybit.com";
+    internal static string BybitLegacy = "bytick.com";
     internal static string WsMainnetUrl = "/realtime";
     internal static string WsUsdtPublicUrl = "/realtime_public";
     internal static string WsUsdtPrivateUrl = "/realtime_private";
