@@ -462,11 +462,11 @@ namespace BRARIVIA.Bybit
 		{
 			foreach (var security in securities ?? Securities)
 			{
-				var topic = $"liquidation.{security.Name}";
+				var topic = $"liquidation.{security.Info.Name}";
 
 				AddSubscirber(SubscriptionType.Liquidation, security, topic);
 
-				dataWebSocket?.Send(BybitWsSubscribe.LiquidationSubscribe(security.Name, true));
+				dataWebSocket?.Send(BybitWsSubscribe.LiquidationSubscribe(security.Info.Name, true));
 
 				await Task.Delay(100);
 			}
@@ -476,11 +476,11 @@ namespace BRARIVIA.Bybit
 		{
 			foreach (var security in securities ?? Securities)
 			{
-				var topic = $"liquidation.{security.Name}";
+				var topic = $"liquidation.{security.Info.Name}";
 
 				RemoveSubscriber(SubscriptionType.Liquidation, security, topic);
 
-				dataWebSocket?.Send(BybitWsSubscribe.LiquidationSubscribe(security.Name, false));
+				dataWebSocket?.Send(BybitWsSubscribe.LiquidationSubscribe(security.Info.Name, false));
 
 				await Task.Delay(100);
 			}

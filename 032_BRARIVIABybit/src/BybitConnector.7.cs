@@ -124,7 +124,7 @@ namespace BRARIVIA.Bybit
                 // map and position updates on the thread that owns them.
                 await SwitchToConnectorThreadAsync();
                 foreach (var riskLimit in riskLimits)
-                    this.riskLimits.Add($"{riskLimit.Symbol}_{riskLimit.Id}", riskLimit);
+                    this.riskLimits.Add($"{riskLimit.Symbol}-{riskLimit.Id}", riskLimit);
 
                 var baseCurrency = GetBaseCurrency(portfolio);
                 ProcessPosition(

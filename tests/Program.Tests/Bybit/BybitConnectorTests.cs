@@ -147,6 +147,23 @@ public sealed class BybitConnectorTests
 	}
 
 	[Fact]
+	public void Liquidations_of_a_security_come_as_done_market_orders()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		var liquidations = new BlockingCollection<Order>();
+		connector.NewLiquidations += os => { foreach (var o in os) liquidations.Add(o); };
+
+		connector.SubscribeToLiquidationData(connector.Securities.Where(s => s.SecurityId == "ETHUSD"));
+
+		Assert.True(liquidations.TryTake(out var order, Wait));
+		Assert.Contains("{\"op\":\"subscribe\",\"args\":[\"liquidation.ETHUSD\"]}", server.Received);
+		Assert.Equal(("ETHUSD", OrderDirections.Sell, 95.5m, 300m, OrderStates.Done, OrderTypes.Market, new DateTime(2023, 11, 14, 22, 13, 20)),
+			(order.Security.SecurityId, order.Direction, order.Price, order.QuantityToFill, order.State, order.Type, order.Time));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void A_missing_key_an_unknown_security_and_a_refused_stop_order_are_reported()
 	{
 		using var server = new StandIn(Folder);
