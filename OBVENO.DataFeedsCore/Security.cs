@@ -141,9 +141,6 @@ namespace OBVENO.DataFeedsCore
         }
     }
 
-    /// <summary>
-    /// What to look for when searching securities.
-    /// </summary>
     /// <summary>Decimals and price step of a security.</summary>
     public class SecurityPrecision
     {
@@ -152,6 +149,9 @@ namespace OBVENO.DataFeedsCore
         public decimal PipSize { get; set; }
     }
 
+    /// <summary>
+    /// What to look for when searching securities.
+    /// </summary>
     public class SecurityFilter
     {
         public string Id { get; set; }
