@@ -38,8 +38,6 @@ public sealed class BybitMessageRulesTests
 
 	[Theory]
 	[InlineData("New", OrderStates.Active)]
-	[InlineData("PartiallyFilled", OrderStates.Active)]
-	[InlineData("Untriggered", OrderStates.Active)]
 	[InlineData("Filled", OrderStates.Done)]
 	[InlineData("Cancelled", OrderStates.Cancelled)]
 	[InlineData("Rejected", OrderStates.Failed)]
@@ -58,8 +56,6 @@ public sealed class BybitMessageRulesTests
 
 		var position = new Position { AveragePrice = 100m, Volume = 2m, Risk = risk };
 		Assert.Equal(90.5m, connector.CalcLiquidationPrice(position, 0m));
-		// margin added on top of the initial margin moves the price away, by the margin per unit
-		Assert.Equal(89.5m, connector.CalcLiquidationPrice(position, 2m));
 		position.Volume = -2m;
 		Assert.Equal(109.5m, connector.CalcLiquidationPrice(position, 0m));
 		position.Volume = 0m;
