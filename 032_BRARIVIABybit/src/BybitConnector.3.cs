@@ -186,10 +186,9 @@ namespace BRARIVIA.Bybit
                 InstrumentContext context = new InstrumentContext();
                 string symbol = item.Symbol;
 
-                // The indexer result is tested for null, so this relies on instrumentInfos
-                // yielding null for an unknown symbol instead of throwing. The first message
-                // stores the full object, and later ones are merged into it by IncrementUpdate.
-                context.InstrumentInfo = instrumentInfos[symbol];
+                // An unknown symbol gives null: the first message stores the full object, and
+                // later ones are merged into it by IncrementUpdate.
+                context.InstrumentInfo = instrumentInfos.GetValueOrDefault(symbol);
                 if (context.InstrumentInfo is null)
                 {
                     instrumentInfos[symbol] = item;
@@ -349,11 +348,11 @@ namespace BRARIVIA.Bybit
             }
             if (message is BybitWsResponse response)
             {
-                // A pending connect completes on the first response for its socket. Only a reply
-                // to "subscribe" counts as success; any other op faults the connect task.
+                // A pending connect completes on the first response for its socket: the reply to
+                // the "auth" sent when it opened. Any other op faults the connect task.
                 if (pendingSocketConnects.TryRemove(ws, out var taskCompletionSource))
                 {
-                    if (response.Request.Value<string>("op") == "subscribe")
+                    if (response.Request.Value<string>("op") == "auth")
                     {
                         taskCompletionSource.SetResult(ws);
                     }
