@@ -26,6 +26,8 @@ namespace OBVENO.DataFeedsCore
         Candles = 64,
         /// <summary>Candles updated within the bar.</summary>
         Intrabar = 128,
+        /// <summary>The security's exchange information (funding, open interest, limits).</summary>
+        ExchangeInfo = 256,
 
         Trades = Ticks,
         Tick = Ticks,
@@ -98,6 +100,8 @@ namespace OBVENO.DataFeedsCore
         Sell,
 
         Unknown = Between,
+        Long = Buy,
+        Short = Sell,
     }
 
     /// <summary>
@@ -132,6 +136,8 @@ namespace OBVENO.DataFeedsCore
         GoodTillCancelled = GTC,
         ImmediateOrCancel = IOC,
         FillOrKill = FOK,
+        IoC = IOC,
+        PutOrCancel = FOK,
     }
 
     /// <summary>

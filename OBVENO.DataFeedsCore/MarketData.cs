@@ -20,6 +20,12 @@ namespace OBVENO.DataFeedsCore
         /// <summary>Volume at the level; zero removes the level.</summary>
         public decimal Volume { get; set; }
 
+        /// <summary>The level's volume (<see cref="Volume"/>).</summary>
+        public decimal Size { get => Volume; set => Volume = value; }
+
+        /// <summary>The book side (<see cref="Type"/>).</summary>
+        public MarketDataType MarketDataType { get => Type; set => Type = value; }
+
         public int OrdersCount { get; set; }
 
         public string ECN { get; set; }

@@ -90,6 +90,9 @@ namespace OBVENO.DataFeedsCore
         /// <summary>Decimals of the prices shown, as the connector sets them.</summary>
         public int Decimals { get; set; }
 
+        /// <summary>The smallest price change (<see cref="TickSize"/>).</summary>
+        public decimal MinPriceStep { get => TickSize; set => TickSize = value; }
+
         /// <summary>The kind of instrument (the same value as <see cref="Type"/>).</summary>
         public SecType SecurityType
         {
@@ -139,6 +142,9 @@ namespace OBVENO.DataFeedsCore
         public string Exchange { get; set; }
 
         public SecType? Type { get; set; }
+
+        /// <summary>Text to find in the securities' codes and names.</summary>
+        public string Text { get; set; }
 
         /// <summary>Id of the platform's contract to look up; zero for none.</summary>
         public long ContractId { get; set; }

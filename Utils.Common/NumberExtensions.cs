@@ -13,5 +13,16 @@ namespace Utils.Common
 		/// The same number without trailing zeros (1.2500 gives 1.25).
 		/// </summary>
 		public static decimal Normalize(this decimal value) => value / 1.000000000000000000000000000000000m;
+
+		/// <summary>
+		/// The number raised to a whole power (a missing or negative power counts as zero).
+		/// </summary>
+		public static decimal Pow(this decimal value, int? power)
+		{
+			var result = 1m;
+			for (var i = 0; i < power.GetValueOrDefault(); i++)
+				result *= value;
+			return result;
+		}
 	}
 }

@@ -22,7 +22,11 @@ public class BitgetApiSettings
     /// <summary>Minutes between portfolio requests.</summary>
     public int PortfolioRefresh { get; set; }
 
-    public string WebSocketUrl { get; set; }
+    /// <summary>The private stream's address.</summary>
+    public string WebSocketUrl { get; set; } = BitgetConstants.PrivateStreamUrl;
+
+    /// <summary>The REST API's address.</summary>
+    public string RestUrl { get; set; } = BitgetConstants.DefaultRestUrl;
 
     public string BaseWebsocketAddress { get; set; }
 

@@ -13,6 +13,10 @@ namespace BRARIVIA.Bitget
 
         Working = 3,
 
-        Disconnecting = 4
+        Disconnecting = 4,
+
+        Connected = Working,
+
+        Disconnected = Offline
     }
 }

@@ -3,8 +3,6 @@ using OBVENO.DataFeedsCore.Dom;
 
 using BRARIVIA.Attributes.Editors;
 using BRARIVIA.Bitget.EnumMessages;
-using BRARIVIA.Bitget.MessageConverters;
-using BRARIVIA.Bitget.RequestMessages;
 using BRARIVIA.Bitget.RestMessages;
 using BRARIVIA.Bitget.WsMessages;
 using BRARIVIA.Localization;
@@ -166,13 +164,9 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
         ProcessPosition(portfolioId, securityName, (isClosed, portfolioPosition) =>
         {
-            portfolioPosition.Quantity = quantity;
-            portfolioPosition.AveragePrice = price;
-            portfolioPosition.ProfitLoss = profit;
-            // Notional value uses the signed quantity. Price 100 and quantity -5 give -500.
-            portfolioPosition.CurrentValue = price * quantity;
-            portfolioPosition.FloatingProfitLoss = floatProfit;
-            portfolioPosition.LiquidationPrice = liquidationPrice;
+            // The platform's position takes quantity, price, profits and liquidation price through Update.
+            portfolioPosition.Update(volume: quantity, averagePrice: price, closedPnL: profit, openPnL: floatProfit,
+                riskInfo: (portfolioPosition.Position.Risk ?? new RiskInfo()) with { LiquidationPrice = liquidationPrice });
 
             return PositionIsOpened(portfolioPosition, isClosed);
         });
@@ -248,7 +242,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
         ProcessPosition(portfolioId, securityName, (isClosed, portfolioPosition) =>
         {
             // The quantity is added to the current position, so a negative value reduces it.
-            portfolioPosition.Quantity += quantity;
+            portfolioPosition.Update(volume: portfolioPosition.Position.Volume + quantity);
 
             return PositionIsOpened(portfolioPosition, isClosed);
         });
@@ -318,7 +312,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
         ProcessPortfolio(portfolioId, portfolioId, portfolio =>
         {
-            portfolio.Currency = data.MarginCoin;
+            portfolio.Currency = Enum.TryParse(data.MarginCoin, true, out Currencies currency) ? currency : null;
         });
     }
 
@@ -367,7 +361,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             // PricePlace is a count of decimals. A value of 2 gives a step of 1 / 10^2 = 0.01.
             security.MinPriceStep = 1M / (10M.Pow(data.PricePlace.ToInt32()));
             // Decimals is taken from VolumePlace, not from PricePlace.
-            security.Decimals = data.VolumePlace.ToInt32();
+            security.Decimals = data.VolumePlace.ToInt32() ?? 0;
         });
 
     private void ProcessWsSubTradesResponse(WsSubTradesResponse response)

@@ -151,9 +151,10 @@ public partial class BitgetConnector : AsyncConnector<string, string>
     {
         this.LogInfo($"Attempting to connect to Bitget OM ${ApiSettings.WebSocketUrl}");
         BitgetStatus = BitgetConnectionStatus.Connecting;
-        var Uri = BitgetConstants.PrivateStreamUrl;
+        var Uri = new Uri(ApiSettings.WebSocketUrl);
 
         _ws = new ObvenoWebSocket(Uri);
+        OnSubscribeSocket(true);
         _disconnectToken = new CancellationTokenSource();
 
         // Cancels the previous session token so that work tied to an earlier connection stops
@@ -265,27 +266,22 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             // four characters would throw.
             var finalName = item.Key.ToUpper().Insert(item.Key.Length - 4, displayName);
             var marginCoin = item.Value.SupportMarginCoins.FirstOrDefault();
+            // The platform's security holds these values under its own names (id, lot, tick, best prices,
+            // quote currency, exchange); the dates, board and daily info have no place in it.
             var secItem = new Security
             {
-                UpdatedDate = DateTime.Now.ToUniversalTime(),
-                Id = GetSecurityIdFromInstData(item.Key, marginCoin),
+                SecurityId = GetSecurityIdFromInstData(item.Key, marginCoin),
                 Code = item.Key.ToUpper().Insert(item.Key.Length - 4, $"{PerpFuturesIndicator}{marginCoin}"),
                 Decimals = item.Value.PricePlace,
-                Currency = (Currency)Enum.Parse(typeof(Currency), marginCoin, true),
+                Currency = marginCoin,
                 Name = $"{finalName} {PerpFuturesIndicator}",
-                RoundLot = item.Value.QuantityMultiplier,
-                MinStep = 1 / (decimal)Math.Pow(10, item.Value.PricePlace),
-                Bid = item.Value.ClosingPrice,
-                Ask = item.Value.ClosingPrice,
-                PriceStep = 1 / (decimal)Math.Pow(10, item.Value.PricePlace),
-                CreatedDate = DateTime.Now.ToUniversalTime(),
-                OriginalCurrency = Currency.USDT,
-                ExtendedTradeDailyInfo = new ExtendedTradeDailyInfo(),
-                Exchange = new OBVENO.DataFeedsCore.Exchange
-                    { Country = "US", Id = FeedName, Rank = 100, RealName = "BITGET" },
-                ExpirationDate = null,
-                Board = Board.MOEX,
-                PaperLotVolume = Convert.ToInt32(item.Value.QuantityMultiplier),
+                LotSize = item.Value.QuantityMultiplier,
+                TickSize = 1 / (decimal)Math.Pow(10, item.Value.PricePlace),
+                BestBidPrice = item.Value.ClosingPrice,
+                BestAskPrice = item.Value.ClosingPrice,
+                QuoteCurrency = "USDT",
+                Exchange = FeedName,
+                Type = SecType.Crypto,
             };
 
             securities.Add(secItem);
@@ -531,19 +527,19 @@ public partial class BitgetConnector : AsyncConnector<string, string>
         }
     }
 
-    private async Task<AccountInstrument> GetAccountInstrument(string marginCoin, string symbol)
+    private async Task<BitgetAccountResponse> GetAccountInstrument(string marginCoin, string symbol)
     {
         // Each try uses a 3000 timeout argument on top of the accounts rate limiter.
-        async Task<AccountInstrument> SendWsRequest() => await SendWsAccountRequest<AccountInstrument>(HttpMethod.Get,
+        async Task<BitgetAccountResponse> SendWsRequest() => await SendWsAccountRequest<BitgetAccountResponse>(HttpMethod.Get,
             $"{BitgetConstants.HttpAccount}?symbol={symbol}&marginCoin={marginCoin}",
             _rateGateAccounts, 3000);
 
         // Retries until the response carries Data, waiting one second between tries. After
         // maxAttempts the last result is returned even if its Data is still null, so callers must
         // check Data themselves.
-        async Task<AccountInstrument> SendWsRequestRetriable(Func<Task<AccountInstrument>> sendWsRequest, int maxAttempts) 
+        async Task<BitgetAccountResponse> SendWsRequestRetriable(Func<Task<BitgetAccountResponse>> sendWsRequest, int maxAttempts) 
         {
-            AccountInstrument result = null;
+            BitgetAccountResponse result = null;
             for (int i = 0; i < maxAttempts; i++)
             {
                 result = await sendWsRequest();
@@ -556,15 +552,15 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             return result;
         } 
 
-        AccountInstrument accountInstrument =
+        BitgetAccountResponse accountInstrument =
             await SendWsRequestRetriable(SendWsRequest, 3);
         return accountInstrument;
     }
 
     private async Task UpdatePositions()
     {
-        var portfolios = Portfolios;
-        var positions = new List<Position>();
+        var portfolios = Portfolios.ToArray();
+        var positions = new List<SymbolPosition>();
 
         for (int i = 0; i < portfolios.Length; i++)
         {
@@ -579,7 +575,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
                 PortfolioRequestSemaphore.Wait();
                 var pos = await GetPositions(portfolio.AccountID, portfolio.AccountID);
                 PortfolioRequestSemaphore.Release();
-                positions.AddRange(pos);
+                positions.AddRange(pos?.Data ?? Array.Empty<SymbolPosition>());
             }
             else
             {
@@ -589,14 +585,14 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
         foreach (var pb in positions)
         {
-            ProcessPosition(pb);
+            ProcessMyPosition(pb.ToWsPosition());
         }
     }
 
     private async Task GetOrdersOnInit()
     {
         var orders = await GetOrders();
-        var tradableInstruments = Portfolios;
+        var tradableInstruments = Portfolios.ToArray();
 
         if (tradableInstruments.Length == 0)
         {

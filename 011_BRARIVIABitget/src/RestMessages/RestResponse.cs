@@ -5,7 +5,7 @@ namespace BRARIVIA.Bitget.RestMessages;
 /// <summary>
 /// Base of every REST reply: its code ("00000" when it succeeded) and message; the derived replies carry "data".
 /// </summary>
-public class RestResponse
+public class RestResponse : IResponse
 {
     [JsonProperty("code")]
     public string Code { get; set; }

@@ -243,4 +243,12 @@ public class TickerInfo
 			_quoteVolume = value;
 		}
 	}
+
+	/// <summary>Decimal places of the price.</summary>
+	[JsonProperty("pricePlace")]
+	public string PricePlace { get; set; }
+
+	/// <summary>Decimal places of the size.</summary>
+	[JsonProperty("volumePlace")]
+	public string VolumePlace { get; set; }
 }
