@@ -197,7 +197,7 @@ public partial class BitgetConnector
         foreach (var market in markets)
         {
             _symbolsToMarginCoinsMap[market.Symbol] = market.SupportMarginCoins;
-            BitgetConstants.Instruments[market.Symbol.ToLowerInvariant()] = market;
+            BitgetConstants.Instruments[market.Symbol] = market;
         }
 
         await SwitchToConnectorThreadAsync();
@@ -222,7 +222,7 @@ public partial class BitgetConnector
         return markets;
     }
 
-    /// <summary>Answers a search with the securities found and lists the new ones.</summary>
+    /// <summary>Answers a search (the last batch) with the securities found and lists the new ones.</summary>
     private void ProcessSecurities(SecurityFilter filter, List<Security> securities, bool isFinal)
     {
         foreach (var security in securities)
@@ -244,7 +244,7 @@ public partial class BitgetConnector
             });
         }
 
-        if (filter is not null && isFinal)
+        if (isFinal)
             RaiseSearchSecuritiesResult(filter, securities.Count == 0 ? new InvalidOperationException($"Securities not found: {filter}") : null, securities);
     }
 
@@ -258,7 +258,7 @@ public partial class BitgetConnector
     private string GetCoinFromSecId(string code)
     {
         var symbol = GetRawSecurityFromCode(code);
-        return BitgetConstants.Instruments.TryGetValue(symbol.ToLowerInvariant(), out var market)
+        return BitgetConstants.Instruments.TryGetValue(symbol, out var market)
             ? market.SupportMarginCoins?.FirstOrDefault()
             : null;
     }
@@ -490,7 +490,7 @@ public static class BitgetConstants
 
     public const string HttpChangeMargin = "/api/v2/mix/account/set-leverage";
 
-    /// <summary>The exchange's contracts by lower-case symbol, as the market list gave them.</summary>
+    /// <summary>The exchange's contracts by symbol, as the market list gave them.</summary>
     public static readonly ConcurrentDictionary<string, BitgetMarket> Instruments = new();
 }
 

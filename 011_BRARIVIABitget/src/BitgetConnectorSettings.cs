@@ -31,6 +31,9 @@ public class BitgetConnectorSettings : BaseConnectorSettings<BitgetConnector>
     private int _stopOrdersRefresh = 10;
     private int _portfolioRefresh = 10;
 
+    private string _webSocketAddress = BitgetConstants.PrivateStreamUrl;
+    private string _restAddress = BitgetConstants.DefaultRestUrl;
+
     /// <summary>
     /// Initializes new instance of <see cref="BitgetConnectorSettings"/>
     /// </summary>
@@ -71,6 +74,22 @@ public class BitgetConnectorSettings : BaseConnectorSettings<BitgetConnector>
         ResourceType = typeof(Strings))]
     [Required(ErrorMessageResourceType = typeof(Strings), ErrorMessageResourceName = "NotSpecified")]
     public string Passphrase { get => _passphrase; set => _passphrase = value; }
+
+    /// <summary>The private stream's address (the connector reads it as its WebSocketUrl).</summary>
+    [Display(
+        Order = 5,
+        GroupName = "Connection",
+        Name = "Address",
+        ResourceType = typeof(Strings))]
+    public string WebSocketAddress { get => _webSocketAddress; set => _webSocketAddress = value; }
+
+    /// <summary>The REST API's address.</summary>
+    [Display(
+        Order = 6,
+        GroupName = "Connection",
+        Name = "Address",
+        ResourceType = typeof(Strings))]
+    public string RestAddress { get => _restAddress; set => _restAddress = value; }
 
     /// <summary>Demo Account</summary>
     [Display(
@@ -151,5 +170,7 @@ public class BitgetConnectorSettings : BaseConnectorSettings<BitgetConnector>
         // Read as minutes by the portfolio loop; Range keeps it between 1 and 1000, and the
         // default is 10.
         connector.ApiSettings.PortfolioRefresh = PortfolioRefresh;
+        connector.ApiSettings.WebSocketUrl = WebSocketAddress;
+        connector.ApiSettings.RestUrl = RestAddress;
     }
 }
