@@ -43,6 +43,18 @@ public partial class BitgetConnector
 
     private HttpClient _httpClient => http;
 
+    /// <summary>The connection's state (<see cref="BitgetStatus"/>).</summary>
+    private BitgetConnectionStatus _status { get => BitgetStatus; set => BitgetStatus = value; }
+
+    /// <summary>The error that ended the connection, raised when it is out.</summary>
+    private Exception _err;
+
+    /// <summary>The authenticated stream of the disconnection steps.</summary>
+    private BitgetWebSocket _authWs = new(null);
+
+    /// <summary>The securities whose details were asked for.</summary>
+    private HashSet<string> _requestedSecurities = new();
+
     private ObvenoWebSocket Socket => _ws;
 
     public BitgetConnector()
@@ -322,16 +334,54 @@ public partial class BitgetConnector
 
     private void ProcessMyTrade(long extId, string tradeId, BitgetOrder order)
     {
-        ProcessMyTrade(extId, tradeId, order, UpdateFill);
+        ProcessMyTrade(extId, tradeId, order, UpdateTrade);
     }
 
-    private static void UpdateFill(BitgetOrder fill, MyTrade trade)
+    private void ProcessPosition(BitgetPosition position) => ProcessMyPosition(position);
+
+    private Task InitPositions() => UpdatePositions();
+
+    private async Task<AllPositionsResponse> GetProductPositions(string symbol, string marginCoin)
+        => await SendWsAccountRequest<AllPositionsResponse>(HttpMethod.Get,
+            $"{BitgetConstants.HttpSinglePosition}?symbol={symbol}&marginCoin={marginCoin}&productType={BitgetConstants.ProductType}",
+            _rateGatePositions);
+
+    /// <summary>Asks once for the security's details (its leverage).</summary>
+    private async Task RequestSecurityAsync(Security security)
     {
-        trade.Price = fill.FillPx.StrToDecimal();
-        trade.Volume = fill.FillSz.StrToDecimal();
-        trade.Time = fill.FillTime.ToInt64().GetValueOrDefault().FromUnixTimestampMs();
-        trade.Commission = fill.FillFee.StrToDecimal();
-        trade.CommissionCurrency = fill.FillFeeCcy;
+        _requestedSecurities.Add(security.Code);
+        await GetSecurityLeverage(security);
+    }
+
+    /// <summary>Demo contracts are margined in the demo coins, whose names start with 'S' (SUSDT).</summary>
+    private static bool IsDemoSecurity(Security security) => security.Currency?.StartsWith('S') == true;
+
+    private void ProcessSubscription(Security security, SubscriptionType type, bool isSubscribed)
+    {
+        if (!isSubscribed)
+            DestroyConnection(security, type, false);
+        else if (type.HasFlag(SubscriptionType.MarketDepth))
+            _ = DomBuilder.StartDom(security);
+    }
+
+    private static bool HasPosition(Position position) => position.IsInPosition;
+
+    /// <summary>What the connector knew of the account is void once it is out.</summary>
+    private static void ResetPortfolio(Portfolio portfolio)
+    {
+        portfolio.Balance = 0;
+    }
+
+    private static bool ResetPosition(bool isNew, ISecurityPositionManager position)
+    {
+        position.Clear();
+        return true;
+    }
+
+    private static void ResetOrder(bool isNew, Order order)
+    {
+        if (order.State is OrderStates.Active or OrderStates.Pending)
+            order.State = OrderStates.Failed;
     }
 
     /// <summary>Maps an order message of the exchange onto the platform's order.</summary>
@@ -482,6 +532,8 @@ public static class BitgetConstants
 
     public const string HttpAllPositions = "/api/v2/mix/position/all-position";
 
+    public const string HttpSinglePosition = "/api/v2/mix/position/single-position";
+
     public const string HttpSymbolLeverage = "/api/v2/mix/market/query-position-lever";
 
     public const string HttpMaxOpenOrders = "/api/v2/mix/account/open-count";
@@ -492,6 +544,14 @@ public static class BitgetConstants
 
     /// <summary>The exchange's contracts by symbol, as the market list gave them.</summary>
     public static readonly ConcurrentDictionary<string, BitgetMarket> Instruments = new();
+}
+
+/// <summary>The connector's authenticated stream (a <see cref="ObvenoWebSocket"/> made with the connector's logger).</summary>
+public class BitgetWebSocket : ObvenoWebSocket
+{
+    public BitgetWebSocket(ILoggerSource logger) : base(logger)
+    {
+    }
 }
 
 /// <summary>The conversions of the platform's order values into the exchange's texts.</summary>
