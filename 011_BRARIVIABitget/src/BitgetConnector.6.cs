@@ -4,10 +4,8 @@ using OBVENO.DataFeedsCore;
 using Common;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using OrderType = OBVENO.DataFeedsCore.OrderType;
 using Utils.Common.Logging;
 using Utils.Common.Network;
-using Messages;
 using RestMessages;
 using BRARIVIA.Bitget.Localization;
 using Security = OBVENO.DataFeedsCore.Security;
@@ -19,7 +17,7 @@ public partial class BitgetConnector
 {
 	/// <summary>
 	/// Polls on a timer only for demo accounts; the delay is ApiSettings.StopOrdersRefresh minutes,
-	/// so a value of 5 waits five minutes between calls to hl.
+	/// so a value of 5 waits five minutes between calls to RefreshAllOrders.
 	/// </summary>
 	private async Task FundingGetter()
 	{
@@ -28,10 +26,10 @@ public partial class BitgetConnector
 
 		try
 		{
-			while (!fu.Token.IsCancellationRequested)
+			while (!_tokenSource.Token.IsCancellationRequested)
 			{
-				await Task.Delay(TimeSpan.FromMinutes(ApiSettings.StopOrdersRefresh), fu.Token);
-				await hl();
+				await Task.Delay(TimeSpan.FromMinutes(ApiSettings.StopOrdersRefresh), _tokenSource.Token);
+				await RefreshAllOrders();
 			}
 		}
 		catch (TaskCanceledException e)
@@ -54,12 +52,12 @@ public partial class BitgetConnector
 
 		try
 		{
-			ft.Add(security.Code);
+			_requestedSecurities.Add(security.Code);
 			// An existing entry is kept as is, so a repeat call does not wipe leverage values
 			// already stored for other margin coins.
-			fn.AddOrUpdate(security.Code, new BitgetInstrumentLeverageInfo(), (@string, instrumentLeverageInfo) => instrumentLeverageInfo);
+			_leverages.AddOrUpdate(security.Code, new BitgetInstrumentLeverageInfo(), (@string, instrumentLeverageInfo) => instrumentLeverageInfo);
 
-			var leverageRange = await hq(security.Code);
+			var leverageRange = await GetLeverage(security.Code);
 
 			if (_disconnectToken.IsCancellationRequested)
 				return;
@@ -68,20 +66,20 @@ public partial class BitgetConnector
 			// on its own when it cannot be converted.
 			if (leverageRange is null)
 			{
-				fn[security.Code].MaxLeverage = 100;
-				fn[security.Code].MinLeverage = 1;
+				_leverages[security.Code].MaxLeverage = 100;
+				_leverages[security.Code].MinLeverage = 1;
 				LoggerHelper.LogWarn(this, $"{security.Code}:{App.ResString(BitgetKeys.GettingMaxmaxLeverage)}");
 			}
 			else
 			{
-				fn[security.Code].MaxLeverage = leverageRange.MaxLeverage.ToInt32() ?? 100;
-				fn[security.Code].MinLeverage = leverageRange.MinLeverage.ToInt32() ?? 1;
+				_leverages[security.Code].MaxLeverage = leverageRange.MaxLeverage.ToInt32() ?? 100;
+				_leverages[security.Code].MinLeverage = leverageRange.MinLeverage.ToInt32() ?? 1;
 			}
 
 			var bitgetMarket = (BitgetMarket)security.Parent;
 			foreach (var currency in bitgetMarket.SupportMarginCoins)
 			{
-				var instrument = await hr(security.Code, currency);
+				var instrument = await hs(security.Code, currency);
 
 				if (_disconnectToken.IsCancellationRequested)
 					return;
@@ -98,7 +96,7 @@ public partial class BitgetConnector
 				var longLeverage = instrument?.FixedLongLeverage ?? 20;
 				var shortLeverage = instrument?.CrossMarginLeverage ?? 20;
 
-				fn[security.Code].LeverageValue.AddOrUpdate(
+				_leverages[security.Code].LeverageValue.AddOrUpdate(
 					currency,
 					new BitgetCurrentLeverage { IsIsolated = marginMode == "isolated", CurrentLeverage = marginMode == "isolated" ? longLeverage : shortLeverage },
 					(_, _) => new BitgetCurrentLeverage { IsIsolated = marginMode == "isolated", CurrentLeverage = marginMode == "isolated" ? longLeverage : shortLeverage }
@@ -107,19 +105,19 @@ public partial class BitgetConnector
 			// The portfolio and position updates below run on the connector thread.
 			await SwitchToConnectorThreadAsync();
 
-			var instrumentLeverageInfo = fn[security.Code];
+			var instrumentLeverageInfo = _leverages[security.Code];
 			var suppordMarginCoins = bitgetMarket.SupportMarginCoins;
 			foreach (var currency in suppordMarginCoins)
 			{
 				var currency1 = currency;
-				var portfolioId = iy(currency1);
+				var portfolioId = GeneratePortflioKey(currency1);
 
 				// When no portfolio exists for this margin coin, one is created whose id doubles
 				// as the account id.
 				var accountId = Portfolios.FirstOrDefault(portfolio => currency1.Equals(portfolio.Currency))?.AccountID;
 				if (accountId is null)
 				{
-					ProcessPortfolio(portfolioId, portfolioId, portfolio => portfolio.Currency = currency1);
+					ProcessPortfolio(portfolioId, portfolioId, portfolio => portfolio.Currency = Enum.TryParse(currency1, true, out Currencies c) ? c : null);
 					accountId = portfolioId;
 				}
 
@@ -140,9 +138,9 @@ public partial class BitgetConnector
 		}
 		catch (TaskCanceledException e)
 		{
-			ft.Remove(security.Code);
-			fr = e;
-			hu(true);
+			_requestedSecurities.Remove(security.Code);
+			_err = e;
+			Disconnect(true);
 		}
 	}
 
@@ -152,7 +150,7 @@ public partial class BitgetConnector
 
 		for (int i = 1; i <= 5; i++)
 		{
-			message = await gv(code, instrumentId);
+			message = await GetAccountInstrument(instrumentId, code);
 
 			if (_disconnectToken.IsCancellationRequested)
 				return null;
