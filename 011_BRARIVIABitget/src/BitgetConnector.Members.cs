@@ -35,7 +35,7 @@ public partial class BitgetConnector
 
     private readonly Dictionary<string, string[]> _symbolsToMarginCoinsMap = new();
 
-    private (decimal, decimal) _instrumentLeverage = (1, 125);
+    private (decimal, decimal) _instrumentLeverage;
 
     private TaskCompletionSource<ObvenoWebSocket> _connectionCompletionTaskSource;
 
@@ -81,7 +81,6 @@ public partial class BitgetConnector
         _rateGateMaxOpen = new RateLimiter(20, TimeSpan.FromSeconds(1));
         _rateGateHistoryFills = new RateLimiter(20, TimeSpan.FromSeconds(1));
         _rateGatePortfolio = new RateLimiter(20, TimeSpan.FromSeconds(1));
-        _comissionRange = (0.0002m, 0.0006m);
         _jsonConverter = new BitgetJsonConverter();
         _cts = new CancellationTokenSource();
         _disconnectToken = new CancellationTokenSource();
@@ -454,12 +453,7 @@ public partial class BitgetConnector
     {
         await limiter.WaitAsync();
         var body = request is null ? null : JsonConvert.SerializeObject(request);
-        var response = await HttpRequestAsync<T>(method, $"{ApiSettings.RestUrl}{path}", body);
-
-        if (response is not null && response.Code != BitgetConstants.OkCode)
-            throw new InvalidOperationException($"{response.Code}: {response.Msg}");
-
-        return response;
+        return await HttpRequestAsync<T>(method, $"{ApiSettings.RestUrl}{path}", body);
     }
 
     private Task<BitgetPlaceOrderResponse> PlaceOrderAsync(string body)
@@ -505,8 +499,6 @@ public static class BitgetConstants
     public const string Pong = "pong";
 
     public const string Ok = "success";
-
-    public const string OkCode = "00000";
 
     public const string ProductType = "USDT-FUTURES";
 
