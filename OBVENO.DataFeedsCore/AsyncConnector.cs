@@ -61,12 +61,6 @@ namespace OBVENO.DataFeedsCore
             throw new NotSupportedException("Trading is not supported by this connection.");
         }
 
-        /// <summary>Sets a position's margin mode and leverage on the exchange.</summary>
-        protected virtual Task ChangeLeverageAndMarginMode(Position position, bool? isHedge = null, decimal? leverage = null)
-        {
-            return OnChangeMarginParametersAsync(position, isHedge, leverage);
-        }
-
         /// <summary>Periodic work of a connector (values it asks the exchange for again).</summary>
         public virtual void OnCalculateValues()
         {
