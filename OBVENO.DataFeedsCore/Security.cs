@@ -103,6 +103,8 @@ namespace OBVENO.DataFeedsCore
                 TickSize = value.PipSize;
             }
         }
+        /// <summary>The smallest price change (<see cref="TickSize"/>).</summary>
+        public decimal MinPriceStep { get => TickSize; set => TickSize = value; }
 
         /// <summary>The kind of instrument (the same value as <see cref="Type"/>).</summary>
         public SecType SecurityType
@@ -161,6 +163,9 @@ namespace OBVENO.DataFeedsCore
         public string Exchange { get; set; }
 
         public SecType? Type { get; set; }
+
+        /// <summary>Text to find in the securities' codes and names.</summary>
+        public string Text { get; set; }
 
         /// <summary>Id of the platform's contract to look up; zero for none.</summary>
         public long ContractId { get; set; }
