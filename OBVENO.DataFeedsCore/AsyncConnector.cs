@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Utils.Common.Logging;
+using Utils.Common.Network;
 
 namespace OBVENO.DataFeedsCore
 {
@@ -47,7 +48,19 @@ namespace OBVENO.DataFeedsCore
 
         protected virtual Task OnRegisterOrderAsync(Order order)
         {
+            return PlaceOrder(order);
+        }
+
+        /// <summary>Sends a new order to the server; <see cref="OnRegisterOrderAsync"/> calls it.</summary>
+        public virtual Task PlaceOrder(Order order)
+        {
             throw new NotSupportedException("Trading is not supported by this connection.");
+        }
+
+        /// <summary>A web socket of the connector failed; by default the error is logged.</summary>
+        public virtual void OnError(ObvenoWebSocket client, Exception exception)
+        {
+            this.LogError($"Web socket {client?.Url} error", exception);
         }
 
         protected virtual Task OnCancelOrderAsync(Order order, long extId)

@@ -85,6 +85,10 @@ namespace OBVENO.DataFeedsCore
 
         Initialized = Pending,
         Canceled = Cancelled,
+        /// <summary>Filled in part: still working.</summary>
+        Partially = Active,
+        /// <summary>Filled in full: done.</summary>
+        Filled = Done,
     }
 
     /// <summary>
@@ -131,6 +135,7 @@ namespace OBVENO.DataFeedsCore
         GoodTillCancel = GTC,
         GoodTillCancelled = GTC,
         ImmediateOrCancel = IOC,
+        FillAndKill = IOC,
         FillOrKill = FOK,
     }
 

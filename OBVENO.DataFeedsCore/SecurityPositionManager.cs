@@ -12,6 +12,13 @@ namespace OBVENO.DataFeedsCore
     {
         Position Position { get; }
 
+        /// <summary>The position's risk (leverage, margin mode), as the manager keeps it.</summary>
+        RiskInfo RiskInfo
+        {
+            get => Position.Risk;
+            set => Position.Risk = value;
+        }
+
         /// <summary>
         /// Sets the values that are given (null leaves a value as it is) and returns whether the
         /// position changed.

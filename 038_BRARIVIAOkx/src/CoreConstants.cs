@@ -6,4 +6,9 @@ namespace BRARIVIA.Okx;
 internal static class CoreConstants
 {
     public const string ExchangeRestApi = "https://www.okx.com";
+
+    /// <summary>The exchange's public and private stream addresses.</summary>
+    public const string ExchangePublicWs = "wss://ws.okx.com:8443/ws/v5/public";
+
+    public const string ExchangePrivateWs = "wss://ws.okx.com:8443/ws/v5/private";
 }

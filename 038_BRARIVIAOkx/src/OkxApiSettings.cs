@@ -82,4 +82,18 @@ public class OkxApiSettings
         this.portfolioName = value;
       }
     }
+
+    /// <summary>
+    /// The REST address the requests' paths resolve against.
+    /// </summary>
+    public string RestUrl { get; set; } = CoreConstants.ExchangeRestApi;
+
+    public string PublicWsUrl { get; set; } = CoreConstants.ExchangePublicWs;
+
+    public string PrivateWsUrl { get; set; } = CoreConstants.ExchangePrivateWs;
+
+    /// <summary>
+    /// When a signed request expires (Unix milliseconds): 15 seconds from now, the REST client's timeout.
+    /// </summary>
+    public string ExpTime => DateTimeOffset.UtcNow.AddSeconds(15).ToUnixTimeMilliseconds().ToString();
 }

@@ -29,4 +29,9 @@ public enum OkxConnectionStatus
     /// Соединение закрывается
     /// </summary>
     Disconnecting = 4,
+
+    /// <summary>
+    /// Соединение восстанавливается
+    /// </summary>
+    Reconnecting = 5,
 }

@@ -27,7 +27,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
 		case "60009":
 			// TryRemove means the pending connect is faulted at most once, even if several error
 			// replies arrive for the same socket.
-			if (ConnectingWebsockets.TryRemove(sender, out var value2))
+			if (_socketTasks.TryRemove(sender, out var value2))
 			{
 				value2.SetException(new WebException("Connect to websocket error because:" + message.Message));
 			}
@@ -60,7 +60,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
 		TaskCompletionSource<Utils.Common.Network.ObvenoWebSocket> taskCompletionSource = new TaskCompletionSource<Utils.Common.Network.ObvenoWebSocket>();
 		// Registered before ConnectAsync starts, so a login error reply arriving early still finds
 		// this pending task to fault.
-		ConnectingWebsockets.TryAdd(currentWebSocket, taskCompletionSource);
+		_socketTasks.TryAdd(currentWebSocket, taskCompletionSource);
 		LoggerHelper.LogInfo(this, "Connecting websocket {0} ...", currentWebSocket.GetHashCode(), url);
 		await Task.Factory.StartNew(delegate
 		{
@@ -151,12 +151,12 @@ public partial class OkxConnector : AsyncConnector<string, string>
 	{
 		// The isMargin argument is not used; only risk info is passed, with zero and nulls for the
 		// other values.
-		return securityPositionManager.Update(0m, null, null, null, null, null, GetRiskInfo());
+		return securityPositionManager.Update(0m, null, null, null, null, null, GetDefaultRisk());
 	}
 
 	private async Task<T> RestRequestAsync<T>(bool isPrivate, HttpMethod httpMethod, string url, string content = null)
 	{
-		HttpRequestMessage request = (isPrivate ? CreatePrivateRequest(httpMethod, url, content) : new HttpRequestMessage(httpMethod, url));
+		HttpRequestMessage request = (isPrivate ? CreateHttpRequest(httpMethod, url, content) : new HttpRequestMessage(httpMethod, url));
 		bool demoAccount = ApiSettings.DemoAccount;
 		if (demoAccount)
 		{
@@ -173,7 +173,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
 		try
 		{
 			Stopwatch stopwatch = Stopwatch.StartNew();
-			HttpResponseMessage httpResponseMessage = await BaseClient.SendAsync(request).ConfigureAwait(continueOnCapturedContext: false);
+			HttpResponseMessage httpResponseMessage = await _httpClient.SendAsync(request).ConfigureAwait(continueOnCapturedContext: false);
 			stopwatch.Stop();
 			// Thrown inside the try so that the UnauthorizedAccessException handler below rethrows
 			// it unwrapped instead of the generic catch wrapping it.
@@ -211,21 +211,21 @@ public partial class OkxConnector : AsyncConnector<string, string>
 	{
 		// Returns early when already offline, so repeated error replies do not raise the
 		// disconnect twice.
-		if (connectionStatus == OkxConnectionStatus.Offline)
+		if (_connectionStatus == OkxConnectionStatus.Offline)
 		{
 			return;
 		}
 		// Counts as forced when the connector was working, or when the caller asks for it.
-		bool wasForced = connectionStatus == OkxConnectionStatus.Working | isForced;
-		connectionStatus = OkxConnectionStatus.Disconnecting;
+		bool wasForced = _connectionStatus == OkxConnectionStatus.Working | isForced;
+		_connectionStatus = OkxConnectionStatus.Disconnecting;
 		await SwitchToConnectorThreadAsync();
 		if (LastError != null)
 		{
-			connectionStatus = OkxConnectionStatus.Offline;
+			_connectionStatus = OkxConnectionStatus.Offline;
 			RaiseError(LastError);
 			LastError = null;
 		}
-		await SendHeartbeatStatus();
+		await StopWebSocketsAsync();
 		OnDisconnected(wasForced);
 	}
 }

@@ -33,9 +33,9 @@ public partial class OkxConnector : AsyncConnector<string, string>
 
         try
         {
-            LogInfo(client, "Connecting to " + path);
+            LogWarn(client, "Connecting to " + path);
 
-            _wsClients.TryAdd(client, connectTcs);
+            _socketTasks.TryAdd(client, connectTcs);
 
             client.StartClient(path);
 
@@ -78,7 +78,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
                 // Reconnect if requires
                 case IOException:
                 case HttpRequestException:
-                    Reconnect(true);
+                    HandleDisconnect(true);
                     break;
             }
     }
@@ -93,7 +93,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
     {
         o.Id = okxOrder.OrdId;
         // A CTime that does not parse becomes 0, which is the Unix epoch.
-        o.Time = okxOrder.CTime.ToInt64(NumberStyles.Integer).GetValueOrDefault().FromUnixTimestampMs();
+        o.Time = okxOrder.CTime.ToInt64(NumberStyles.Integer, null).GetValueOrDefault().FromUnixTimestampMs();
         o.Direction = okxOrder.Side switch
         {
             "buy" => OrderDirections.Buy,
@@ -167,7 +167,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
                 });
             }
 
-            if (!IsDemoUrl() && security.Type == SecType.Crypto)
+            if (!ApiSettings.DemoAccount && security.Type == SecType.Crypto)
             {
                 request.Args.Add(new WsInstrumentSubscription
                 {
@@ -176,15 +176,15 @@ public partial class OkxConnector : AsyncConnector<string, string>
                 });
             }
 
-            await Subscribe(request.Args);
+            await OpenSubscensions(request.Args);
 
             // The response is awaited on the newest public socket, so this assumes Subscribe used
             // or created the last one in the list.
-            var publicWebsocket = _publicWebsockets[_publicWebsockets.Count - 1];
+            var publicWebsocket = _websockets[_websockets.Count - 1];
 
             await publicWebsocket.WaitWsRequestAsync(false);
 
-            OnSubscribedResponse(request, publicWebsocket);
+            SendMessage(request, publicWebsocket);
         }
     }
 
@@ -202,7 +202,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
         // A null result also counts as success, so the log may print an empty result.
         var isSuccess = reqResult is { sCode: "0", sMsg: "" } or null;
 
-        LogInfo(isSuccess
+        this.LogInfo(isSuccess
             ? $"Order submitted successfully {reqResult}"
             : $"Sending order {order.Security.Code} failure {reqResult?.sCode}/{reqResult?.sMsg}");
     }

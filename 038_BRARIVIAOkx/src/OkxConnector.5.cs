@@ -204,15 +204,15 @@ public partial class OkxConnector : AsyncConnector<string, string>
     {
         // New subscriptions go to the most recently opened socket; when it refuses them a new
         // socket is opened and the same messages are added there.
-        var lastSocket = feeds.Last();
+        var lastSocket = _websockets.Last();
 
         if (lastSocket.TryAddSubscription(messages))
             return;
 
-        await OpenSocket();
+        await InitPublicWs();
 
         // The result of this second add is not checked.
-        feeds.Last().TryAddSubscription(messages);
+        _websockets.Last().TryAddSubscription(messages);
     }
 
     private sealed class StopOrderFilter

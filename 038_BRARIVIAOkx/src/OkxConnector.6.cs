@@ -115,10 +115,10 @@ namespace BRARIVIA.Okx
         {
             // The status stays Disconnecting until the reconnection wait ends and the disconnect
             // is raised.
-            status = OkxConnectionStatus.Disconnecting;
-            await WaitReconnection();
+            _connectionStatus = OkxConnectionStatus.Disconnecting;
+            await StopWebSocketsAsync();
             OnDisconnected(false);
-            status = OkxConnectionStatus.Offline;
+            _connectionStatus = OkxConnectionStatus.Offline;
         }
 
         private async void OnWebSocketConnected(ObvenoWebSocket wsSub)
@@ -127,7 +127,7 @@ namespace BRARIVIA.Okx
 
             // A pending subscription wait for this socket is completed once, and removing it first
             // stops a second completion.
-            if (_subscriptionTokens.TryRemove(wsSub, out var value))
+            if (_socketTasks.TryRemove(wsSub, out var value))
                 value.SetResult(wsSub);
 
             var publicSocket = wsSub as OkxPublicWebsocket;
@@ -151,7 +151,7 @@ namespace BRARIVIA.Okx
                 // Each resubscribe waits for the socket to accept a request, so channels are sent
                 // one at a time in order.
                 await publicSocket.WaitWsRequestAsync(false);
-                SendWsSubscription(subscribe, publicSocket);
+                SendMessage(subscribe, publicSocket);
             }
         }
 
@@ -192,7 +192,7 @@ namespace BRARIVIA.Okx
             portfolio.BlockedMargin = balance.FrozenBal.StrToDecimal();
             portfolio.DepoName = balance.Ccy;
             portfolio.OpenPnL = balance.Upl.StrToDecimal();
-            portfolio.Currency = AsCurrency(balance.Ccy);
+            portfolio.Currency = GetCurrencyFromString(balance.Ccy);
         }
 
         private void UpdateOpenInterest(Security security, OiData data)

@@ -29,7 +29,7 @@ namespace BRARIVIA.Okx
 		/// </summary>
 		private async void OnWsMessage(ObvenoWebSocket socket, string text)
 		{
-			LogWsMessage(socket, "Message: {0}", new object[] { text });
+			LogCommand(socket, "Message: {0}", new object[] { text });
 
 			// Plain-text keepalive replies are not JSON and would fail deserialization.
 			if (text == "pong")
@@ -38,16 +38,16 @@ namespace BRARIVIA.Okx
 			object msg;            
 			try
 			{				
-				msg = JsonConvert.DeserializeObject<object>(text, _converter);
+				msg = JsonConvert.DeserializeObject<object>(text, _okxConverter);
 				if (text == null)
 				{
-					LogWsInfo(socket, "null");
+					LogWarn(socket, "null");
 					return;
 				}
 			}
 			catch (Exception ex)
 			{
-				LogWsError(socket, "Deserialization error", ex);
+				LogError(socket, "Deserialization error", ex);
 				return;
 			}
 
@@ -68,7 +68,7 @@ namespace BRARIVIA.Okx
 					}
 					else if (infoResponse.Event == "error")
 					{
-						OnWsInfoResponse(socket, infoResponse);
+						MessageSerializer(socket, infoResponse);
 					}
 					break;
 				case WsInfoEventResponse _:
@@ -97,7 +97,7 @@ namespace BRARIVIA.Okx
 					await SwitchToConnectorThreadAsync();
 					foreach (var item in data)
 					{
-						this.ProcessSecurity(item.InstId, s => s.MarkPrice = item.MarkPrice);
+						this.ProcessSecurity(item.InstId, s => s.MarkPrice = item.MarkPx.StrToDecimal());
 					}
 					break;
 				case WsDomPush dom:
@@ -113,7 +113,7 @@ namespace BRARIVIA.Okx
 						break;
 					await SwitchToConnectorThreadAsync();
 					foreach (var b in details)
-						OnBalancePush(b);
+						ApplyBalance(b);
 					break;
 				case WsPositionPush position:
 					if (position.Positions.Length == 0)
@@ -133,7 +133,7 @@ namespace BRARIVIA.Okx
 						this.LogError("Mode off");
 
 						lock (_disconnectionLocker)
-							Disconnect(false);
+							Disconnect();
 					}
 
 					// Positions are still forwarded after a disconnect starts.
@@ -183,7 +183,7 @@ namespace BRARIVIA.Okx
 					}
 					break;
 				default:
-					LogWsError(socket, "Unhandled message type: " + msg.GetType().Name, null);
+					LogError(socket, "Unhandled message type: " + msg.GetType().Name, null);
 					throw new TypeLoadException("Unhandled message type");
 			}
 		}
@@ -223,7 +223,7 @@ namespace BRARIVIA.Okx
 			// The private queue is waited on first so the subscription counts against the private
 			// request limit.
 			await _privateRequestLimiter.WaitAsync(1);
-			SendJson(sub, _privateWs);
+			SendMessage(sub, _privateWebsocket);
 		}
 
 		#endregion
@@ -234,36 +234,36 @@ namespace BRARIVIA.Okx
 		/// </summary>
 		private async void WaitWsRequestsAsync()
 		{
-			var sockets = _wsPool.Cache;
+			var sockets = _websockets.Cache;
 			foreach (var item in sockets)            
 			{
 				if (item.IsConnected)
 				{						
 					await item.WaitWsRequestAsync(true);
-					SendJson("ping", item);
+					SendMessage("ping", item);
 				}
 			}
             
-			if (!IsDisconnecting() && _privateWs.IsConnected)
+			if (!IsDisconnecting && _privateWebsocket.IsConnected)
 			{
 				_privateRequestLimiter.FillQueue(1);
-				SendJson("ping", _privateWs);
+				SendMessage("ping", _privateWebsocket);
 			}
 		}
 
 		private async Task InitPublicWs()
 		{
 			// The new socket is added last, so the last index in the pool is this one.
-			_wsPool.Add(new OkxPublicWebsocket(this, 240));
+			_websockets.Add(new OkxPublicWebsocket(this, 240));
 
-            var publicWs = _wsPool[_wsPool.Count - 1];
-			publicWs.Connected += OnPublicWsConnected;
+            var publicWs = _websockets[_websockets.Count - 1];
+			publicWs.Connected += OnWebSocketConnected;
 			publicWs.Message += OnWsMessage;
 			publicWs.Disconnected += OnWsDisconnected;
 			publicWs.Error += OnError;
 			// Connections are throttled by the public request limiter.
 			await _publicRequestLimiter.WaitAsync(1);
-			await ConnectWsAsync(publicWs, GetWsUrl("Public"));
+			await ConnectWsAsync(publicWs, GetWsUrl(ApiSettings.PublicWsUrl));
 		}
 	}
 }

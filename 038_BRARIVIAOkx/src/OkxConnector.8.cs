@@ -15,17 +15,17 @@ public partial class OkxConnector : AsyncConnector<string, string>
 	{
 		// Connects only while the link is up, not disconnecting and in Working status; otherwise
 		// the call does nothing.
-		if (!this.IsConnected || this.IsDisconnecting || this.Status != OkxConnectionStatus.Working)
+		if (!this.IsConnected || this.IsDisconnecting || this._connectionStatus != OkxConnectionStatus.Working)
 			return;
-		await ConnectWs(websocket, websocket.Url);
+		await ConnectWsAsync(websocket, websocket.Url);
 	}
 
 	private async Task StopWebSocketsAsync()
 	{
 		// Public sockets are stopped one after another, then the private socket.
-		foreach (var item in this.PublicSockets.Cache)
+		foreach (var item in this._websockets.Cache)
 			await item.StopAsync();
-		await this.PrivateSocket.StopAsync();
+		await this._privateWebsocket.StopAsync();
 	}
 
 	private async void ProcessBalances(IEnumerable<BalanceInfo> balances)
@@ -45,7 +45,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
 
 		this.LogDebug($"Login successful: url={socket.Url}");
 
-		var login = GetLoginSignature(this.ApiSettings.Secret);
+		var login = CreateSignature(this.ApiSettings.Secret);
 		var ws = new WsLoginRequest();
 		ws.Accounts = [new AccountData { 
 					ApiKey = this.ApiSettings.Key, 
@@ -61,8 +61,8 @@ public partial class OkxConnector : AsyncConnector<string, string>
 	public IEnumerable<ObvenoWebSocket> GetWebSockets()
 	{
 		// The private socket always comes first, then each public one.
-		yield return this.PrivateSocket;
-		foreach (var s in this.PublicSockets)
+		yield return this._privateWebsocket;
+		foreach (var s in this._websockets)
 			yield return s;
 	}
 }

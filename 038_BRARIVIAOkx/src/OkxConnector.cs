@@ -301,8 +301,8 @@ namespace BRARIVIA.Okx
             if (_connectionStatus is OkxConnectionStatus.Reconnecting or OkxConnectionStatus.Reconnecting)
                 return;
 
-            Portfolios.Clear();
-            Positions.Clear();
+            foreach (var portfolio in Portfolios)
+                ClearDataForPortfolio(portfolio);
 
             foreach (var okxPublicWebsocket in _websockets)
             {
@@ -316,7 +316,7 @@ namespace BRARIVIA.Okx
 
             // Retries every five seconds until the base connector reports online; ConnectAsync is
             // awaited first, so the delay only separates attempts.
-            while (!IsOnline)
+            while (!IsConnected)
             {
                 await ConnectAsync().ConfigureAwait(false);
                 await Task.Delay(5000).ConfigureAwait(false);

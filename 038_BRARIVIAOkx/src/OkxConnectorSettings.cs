@@ -76,6 +76,18 @@ namespace BRARIVIA.Okx
             set => _portfolio = value;
         }
 
+        /// <summary>
+        /// The exchange's addresses; not shown in the settings form.
+        /// </summary>
+        [Browsable(false)]
+        public string RestAddress { get; set; } = CoreConstants.ExchangeRestApi;
+
+        [Browsable(false)]
+        public string PublicWebsocketAddress { get; set; } = CoreConstants.ExchangePublicWs;
+
+        [Browsable(false)]
+        public string PrivateWebsocketAddress { get; set; } = CoreConstants.ExchangePrivateWs;
+
         #endregion
 
         #region BaseConnectorSettings
@@ -91,6 +103,9 @@ namespace BRARIVIA.Okx
             // Unlike the credential fields, the portfolio name is passed through as is and may be
             // null.
             connector.ApiSettings.PortfolioName = PortfolioName;
+            connector.ApiSettings.RestUrl = RestAddress;
+            connector.ApiSettings.PublicWsUrl = PublicWebsocketAddress;
+            connector.ApiSettings.PrivateWsUrl = PrivateWebsocketAddress;
         }
 
         #endregion

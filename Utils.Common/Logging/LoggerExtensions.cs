@@ -16,6 +16,9 @@ namespace Utils.Common.Logging
 
 		public static void LogWarn(this ILoggerSource source, string message, params object[] args) => LoggerHelper.LogWarn(source, message, args);
 
+		/// <summary>Writes an information message (as <see cref="LogInfo"/>).</summary>
+		public static void AddInformationLog(this ILoggerSource source, string message) => LoggerHelper.LogInfo(source, message);
+
 		public static void LogWarnWithFloodProtection(this ILoggerSource source, string message, Exception exception = null) => LoggerHelper.LogWarnWithFloodProtection(source, message, exception);
 
 		public static void LogError(this ILoggerSource source, string message, params object[] args) => LoggerHelper.LogError(source, message, args);

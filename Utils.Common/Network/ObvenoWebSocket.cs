@@ -77,6 +77,12 @@ namespace Utils.Common.Network
         /// <summary>The socket underneath.</summary>
         public WebSocket WebSocket => _socket;
 
+        /// <summary>Called with each text message (and the socket and the time it came) before <see cref="Message"/>.</summary>
+        public Action<string, ObvenoWebSocket, DateTime> ResponseAction { get; set; }
+
+        /// <summary>Whether the connection asks for a second factor; kept for the connector that sets it.</summary>
+        public bool EnableTwoFactorAuthorization { get; set; }
+
         /// <summary>
         /// Starts connecting to <paramref name="url"/> in the background; <see cref="Connected"/> or
         /// <see cref="Error"/> and <see cref="Disconnected"/> tell how it went.
@@ -178,7 +184,11 @@ namespace Utils.Common.Network
                     try
                     {
                         if (result.MessageType == WebSocketMessageType.Text)
-                            Message?.Invoke(this, Encoding.UTF8.GetString(data.Span));
+                        {
+                            var text = Encoding.UTF8.GetString(data.Span);
+                            ResponseAction?.Invoke(text, this, DateTime.UtcNow);
+                            Message?.Invoke(this, text);
+                        }
                         else
                             BytesMessage?.Invoke(this, data.ToArray());
                     }
@@ -258,6 +268,50 @@ namespace Utils.Common.Network
 
         /// <summary>Sends a text message (as <see cref="SendAsync"/>).</summary>
         public Task SendTextAsync(string message) => SendAsync(message);
+
+        /// <summary>
+        /// Connects to <paramref name="url"/>; the task ends when the socket is open or connecting
+        /// failed (reported by <see cref="Error"/>), so <see cref="WebSocket"/>'s state tells which.
+        /// </summary>
+        public async Task Connect(string url)
+        {
+            try
+            {
+                await ConnectAsync(url).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                // Logged and reported by ConnectAsync.
+            }
+        }
+
+        /// <summary>
+        /// Sends a message without waiting; a failure is logged. <paramref name="binary"/> sends it as a
+        /// binary frame, <paramref name="log"/> logs it first.
+        /// </summary>
+        public async void SendPacketToSocket(string packet, CancellationToken cancellationToken, bool binary = false, bool log = false)
+        {
+            if (cancellationToken.IsCancellationRequested)
+                return;
+
+            if (log)
+                _logger?.LogDebug($"Web socket {Url} sends {packet}");
+
+            try
+            {
+                if (binary)
+                    await SendBinaryAsync(Encoding.UTF8.GetBytes(packet)).ConfigureAwait(false);
+                else
+                    await SendAsync(packet).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                _logger?.LogError($"Web socket {Url} could not send {packet}", ex);
+            }
+        }
+
+        /// <summary>Closes the socket without waiting (as <see cref="Stop"/>).</summary>
+        public void Disconnect() => Stop();
 
         /// <summary>Closes the socket without waiting; <see cref="Disconnected"/> follows.</summary>
         public void Stop()
