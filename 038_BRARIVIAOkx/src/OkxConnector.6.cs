@@ -235,9 +235,9 @@ namespace BRARIVIA.Okx
                 ? await SendCancelAlgoOrders(JsonConvert.SerializeObject(new object[] { cancelRequestObject }))
                 : await SendCancelOrder(JsonConvert.SerializeObject(cancelRequestObject));
 
-            // The cancel counts as failed for every response code except "50117"; any other code,
-            // including a success code, throws with the exchange message and the order.
-            if (orderReqResponse.Code != "50117")
+            // The cancel counts as failed for every response code but success and "50117"; any other
+            // code throws with the exchange message and the order.
+            if (orderReqResponse.Code is not (Resources.SuccessCode or "50117"))
                 throw new HttpRequestException($"Cancel order error: {orderReqResponse.Message}, order: {order}");
         }
 

@@ -154,7 +154,7 @@ public partial class OkxConnector
                 {
                     Info = info,
                     Exchange = "OKX",
-                    InstType = instType,
+                    InstType = info.InstType,
                     ErrorPrefix = info.InstId + ": ",
                     Connector = this,
                 };

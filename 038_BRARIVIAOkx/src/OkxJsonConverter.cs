@@ -75,10 +75,12 @@ namespace BRARIVIA.Okx
                 switch (chanel)
                 {
                     case "tickers":
+                    case "trades":
                         return new WsTickPush();
                     case "bbo-tbt":
                         return new WsBestPush();
                     case "books-l2-tbt":
+                    case "books5":
                         return new WsDomPush();
                     case "open-interest":
                         return new WsOiPush();
