@@ -13,8 +13,8 @@ namespace Program.Tests.Okx;
 
 /// <summary>
 /// The rules the OKX connector's stream handling rests on: its converter turns each message of the stream into
-/// the message class the connector's handler switches on, by the message's event or channel. The connector class
-/// itself does not build yet (see the part's project), so its jobs cannot run here.
+/// the message class the connector's handler switches on, by the message's event or channel. The connector's jobs
+/// run in OkxConnectorTests.
 /// </summary>
 public sealed class OkxMessageRulesTests
 {
