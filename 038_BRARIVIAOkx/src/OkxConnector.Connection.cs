@@ -184,6 +184,9 @@ public partial class OkxConnector
 
     protected override Task OnCancelOrderAsync(Order order, long extId) => CancelOrderAsync(order);
 
+    protected override Task OnChangeMarginParametersAsync(Position position, bool? isolated, decimal? leverage)
+        => SetLeverageInfo(position, isolated, leverage);
+
     private static void MarkCanceling(Order order, Order updated)
     {
         updated.State = OrderStates.Cancelled;

@@ -164,6 +164,22 @@ public sealed class OkxConnectorTests
 	}
 
 	[Fact]
+	public void Leverage_and_margin_mode_of_a_position_are_set_on_the_exchange()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		WaitUntil(() => connector.Positions.Any());
+		var position = connector.Positions.Single();
+
+		Assert.True(connector.ChangeMarginParametersAsync(position, true, 5m).Wait(Wait));
+
+		var body = JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /api/v5/account/set-leverage <- {")).Split(" <- ")[1]);
+		Assert.Equal(("BTC-USDT-SWAP", "5", "isolated"), ((string)body["instId"], (string)body["lever"], (string)body["mgnMode"]));
+		Assert.Equal(((decimal?)5m, (bool?)true), (position.Risk.Leverage, position.Risk.IsIsolated));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void Connect_without_a_key_fails_before_any_request()
 	{
 		using var server = new StandIn(Folder);
