@@ -74,9 +74,9 @@ namespace BRARIVIA.Okx
                 // added here.
                 switch (chanel)
                 {
-                    case "tickers":
                     case "trades":
                         return new WsTickPush();
+                    case "tickers":
                     case "bbo-tbt":
                         return new WsBestPush();
                     case "books-l2-tbt":

@@ -101,6 +101,8 @@ public sealed class OkxConnectorTests
 		var depths = new ConcurrentQueue<string>();
 		connector.NewTrades += t => { foreach (var x in t) trades.Enqueue(x); };
 		connector.MarketDepthsUpdate += d => depths.Enqueue(Depth(d));
+		var best = new ConcurrentQueue<string>();
+		connector.BestBidAskUpdates += d => best.Enqueue($"{d.Type} {d.Volume}@{d.Price}");
 
 		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTC-USDT-SWAP"), SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
 
@@ -110,6 +112,8 @@ public sealed class OkxConnectorTests
 		Assert.Equal(new DateTime(2025, 12, 13, 10, 0, 2), trades.First().Time.ToUniversalTime());
 		// books5 sends whole snapshots: the level the second leaves out goes with volume 0
 		Assert.Equal(new[] { "Bid 4@59999.5, Bid 6@59999, Ask 7@60001, Ask 3@60000.5", "Bid 0@59999.5, Ask 1@60000.5" }, depths);
+		// the ticker gives the best bid and ask
+		WaitUntil(() => best.Contains("Bid 3@59998.5"));
 		connector.Disconnect();
 	}
 
