@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Globalization;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using OBVENO.DataFeedsCore;
 using Newtonsoft.Json;
 using BRARIVIA.Okx.RestMessages;
