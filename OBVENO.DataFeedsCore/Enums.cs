@@ -87,6 +87,9 @@ namespace OBVENO.DataFeedsCore
 
         Initialized = Pending,
         Canceled = Cancelled,
+        /// <summary>Filled in part: still working.</summary>
+        Partially = Active,
+        /// <summary>Filled in full: done.</summary>
         Filled = Done,
     }
 
@@ -136,6 +139,7 @@ namespace OBVENO.DataFeedsCore
         GoodTillCancel = GTC,
         GoodTillCancelled = GTC,
         ImmediateOrCancel = IOC,
+        FillAndKill = IOC,
         FillOrKill = FOK,
         IoC = IOC,
         PutOrCancel = FOK,

@@ -74,11 +74,13 @@ namespace BRARIVIA.Okx
                 // added here.
                 switch (chanel)
                 {
-                    case "tickers":
+                    case "trades":
                         return new WsTickPush();
+                    case "tickers":
                     case "bbo-tbt":
                         return new WsBestPush();
                     case "books-l2-tbt":
+                    case "books5":
                         return new WsDomPush();
                     case "open-interest":
                         return new WsOiPush();
