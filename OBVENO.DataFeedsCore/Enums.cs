@@ -190,6 +190,7 @@ namespace OBVENO.DataFeedsCore
         CFD,
         Crypto,
         CryptoFutures,
+        FutureOption,
 
         Futures = Future,
         Options = Option,
@@ -198,6 +199,7 @@ namespace OBVENO.DataFeedsCore
         CryptoDerivative = CryptoFutures,
         Spot = Forex,
         Currency = Forex,
+        STK = Stock,
     }
 
     /// <summary>

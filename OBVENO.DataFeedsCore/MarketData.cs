@@ -35,6 +35,9 @@ namespace OBVENO.DataFeedsCore
 
         IMarketDepth IMarketDepth.Clone() => (MarketDepth)MemberwiseClone();
 
+        /// <summary>A shallow copy of the level.</summary>
+        public new MarketDepth MemberwiseClone() => (MarketDepth)base.MemberwiseClone();
+
         public override string ToString()
         {
             return $"{Security}:{Time:HH-mm-ss-fff}:{Type}:{Price}:{Volume}";

@@ -150,7 +150,7 @@ internal static class CandleExtensions2
                 DayOfWeek.Sunday => DayOfWeek.Saturday,
                 _ => (DayOfWeek)((int)d - 1),
             },
-            ScheduleDayOffset.SameDay => d,
+            ScheduleDayOffset.CurrentDay => d,
             _ => throw new ArgumentOutOfRangeException()
         };
 

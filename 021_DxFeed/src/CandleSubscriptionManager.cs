@@ -131,7 +131,7 @@ internal sealed partial class CandleSubscriptionManager : BaseLoggerSource
                 var minTime = DateTime.UtcNow.AddMinutes(-1);
 
                 foreach (var candle in bundledSubscriptions.GetCandleQueue().Where(bar => bar.Time > minTime))
-                    _connector.OnCandle(new CandleUpdate(request, candle));
+                    _connector.EnqueueMarketEvent(new CandleUpdate(request, candle));
 
                 // From now on this request also receives live bars from the shared subscription.
                 bundledSubscriptions.GetRequests().Add(request);
@@ -221,7 +221,7 @@ internal sealed partial class CandleSubscriptionManager : BaseLoggerSource
 
                 foreach (var subsequentRequest in bundledSubscriptions.GetRequests()) // отдача свечей по подпискам
                 {
-                    _connector.OnCandle(new CandleUpdate(subsequentRequest, candle));
+                    _connector.EnqueueMarketEvent(new CandleUpdate(subsequentRequest, candle));
                 }
             }
         }

@@ -10,7 +10,7 @@ using Utils.Common.Logging;
 /// <summary>
 /// Слушатель событий DXFeed
 /// </summary>
-internal sealed class MarketEventRelay : BaseLoggerSource, IDxQuoteListener, IDxEventListener, IDxOrderListener, IDxTimeAndSaleListener, IDxIncOrderSnapshotListener, IDxSnapshotListener, IDxOnNewPriceLevelBookHandler, IDxOnPriceLevelBookUpdateHandler, IDxOnPriceLevelBookIncChangeHandler, IDxSummaryListener
+internal sealed partial class MarketEventRelay : BaseLoggerSource, IDxQuoteListener, IDxEventListener, IDxOrderListener, IDxTimeAndSaleListener, IDxIncOrderSnapshotListener, IDxSnapshotListener, IDxOnNewPriceLevelBookHandler, IDxOnPriceLevelBookUpdateHandler, IDxOnPriceLevelBookIncChangeHandler, IDxSummaryListener
 {
 	#region Fields
 

@@ -24,6 +24,11 @@ internal sealed class OrderBookView : MarketEventBase
 		this.originBook = originBook;
 	}
 
+	/// <summary>A new book: all its levels are additions.</summary>
+	public OrderBookView(string symbol, DxPriceLevelBook book) : this(symbol, book, default, default)
+	{
+	}
+
 	public string GetName()
 	{
 		return this.symbol;

@@ -85,7 +85,7 @@ internal static partial class ProfileExtensions
 	/// Returns a month code only for futures on the listed exchanges; suffix rules, Bitstamp and
 	/// power_energy are checked first and give null.
 	/// </summary>
-	public static char? GetSettlementCode(Security security, ICollection<string> codes)
+	public static char? GetSettlementCode(this Security security, ICollection<string> codes)
 	{
 		if (security.Type != SecType.Future)
 			return null;

@@ -118,7 +118,7 @@ internal sealed class RemoteTokenAuthenticator : IDxFeedAuthenticator
             var binaryData = serializer.Serialize(authData);
 
             // The password is masked before the request body is logged.
-            LoggerHelper.LogDebug(this, "Authorization POST REQUEST {Url}. Data: {Data}", url, Censorer.Censor(password, binaryData.GetString()));
+            LoggerHelper.LogDebug(_loggerSource, "Authorization POST REQUEST {Url}. Data: {Data}", url, Censorer.Censor(password, binaryData.GetString()));
 
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = WebRequestMethods.Http.Post;
@@ -146,7 +146,7 @@ internal sealed class RemoteTokenAuthenticator : IDxFeedAuthenticator
 
             // A "null" JSON body leaves result null, and this line then throws; the catch below
             // turns that into an "ERROR" response.
-            LoggerHelper.LogDebug(this, "Authorization POST REQUEST result: {Data}", Censorer.CensorHalf(result.Token, data));
+            LoggerHelper.LogDebug(_loggerSource, "Authorization POST REQUEST result: {Data}", Censorer.CensorHalf(result.Token, data));
 
             return result;
         }

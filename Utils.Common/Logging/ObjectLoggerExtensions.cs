@@ -15,6 +15,8 @@ namespace Utils.Common.Logging
 
 		public static void LogWarn(this object source, string message, params object[] args) => LoggerHelper.LogWarn(source, message, args);
 
+		public static void LogDebug(this object source, string message, params object[] args) => LoggerHelper.LogDebug(source, message, args);
+
 		/// <summary>
 		/// Writes the exception under its own message; a source in the logger tree writes it there.
 		/// </summary>

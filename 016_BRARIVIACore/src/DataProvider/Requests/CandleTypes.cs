@@ -19,5 +19,21 @@ public enum CandleTypes
     RangeXV,
     RangeUS,
     BTK,
-    Renko
+    Renko,
+
+    // The dxFeed connector's (021) names: its price candles are time-frame candles, its trades candles are the
+    // seconds candles the platform asks volume profiles with; the rest it names but the platform does not ask.
+    Quotes,
+    GroupQuotes,
+    TradesByMagicHandler,
+    MarketDepth,
+    Momentum,
+    RenkoUsingRange,
+    Custom,
+    Unknown,
+    HighLowLast = TimeFrame,
+    Time = TimeFrame,
+    Minutes = TimeFrame,
+    Trades = Seconds,
+    RenkoUsingTick = Renko,
 }

@@ -253,7 +253,7 @@ public class DxFeedConnector : BaseConnector<IDxMarketEvent, string, string>, IC
 		if (computerInformation is
 		    {
 			    IsVcRedist2015Installed: false,
-			    IsVcRedist2019BundleInstalled: false
+			    IsVcRedist2019Installed: false
 		    })
 		{
 			var newException = new Exception(

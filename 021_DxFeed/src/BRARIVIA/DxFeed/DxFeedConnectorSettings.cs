@@ -26,7 +26,7 @@ namespace BRARIVIA.DxFeed
 		public DxFeedConnectorSettings()
 		{
 			AuthEndPoint = AppSettings.StreamAuthUri;
-			EndPoint = QuoteUri.ToEndPoint();
+			EndPoint = AppSettings.QuoteUri.ToEndPoint();
 			// Zero update period here, while the no-auth variant refreshes instruments weekly.
 			InstrumentsUpdatePeriod = TimeSpan.Zero;
 		}

@@ -53,9 +53,9 @@ namespace BRARIVIA.DxFeed
 		protected override IDxFeedAuthenticator CreateAuthenticator(DxFeedConnector connector)
 		{
 			var authenticator = new RmAuthenticator(connector);
-			authenticator.From(_rmUri);
-			authenticator.WithLogin(Login);
-			authenticator.WithPassword(Password.ToSimpleString());
+			authenticator.SetAuthServer(_rmUri);
+			authenticator.SetLogin(Login);
+			authenticator.SetPassword(Password.ToSimpleString());
 
 			return authenticator;
 		}
