@@ -119,8 +119,16 @@ namespace ExchangeServer
 				{
 					var answer = Fill(File.ReadAllText(file), null, body, values);
 					var ext = Path.GetExtension(file).ToLowerInvariant();
-					response.ContentType = ext == ".json" ? "application/json" : ext == ".xml" ? "text/xml" : "text/plain";
+					response.ContentType = ext == ".json" ? "application/json" : ext == ".xml" ? "text/xml" : ext == ".gz" ? "application/gzip" : "text/plain";
 					var bytes = Encoding.UTF8.GetBytes(answer);
+					if (ext == ".gz")
+					{
+						// a .gz file's text goes out gzip-compressed
+						using var packed = new MemoryStream();
+						using (var gzip = new System.IO.Compression.GZipStream(packed, System.IO.Compression.CompressionLevel.Fastest, leaveOpen: true))
+							gzip.Write(bytes, 0, bytes.Length);
+						bytes = packed.ToArray();
+					}
 					Log(where, "->", answer);
 					await response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
 				}

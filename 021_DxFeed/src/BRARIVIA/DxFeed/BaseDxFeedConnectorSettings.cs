@@ -206,6 +206,16 @@ namespace BRARIVIA.DxFeed
 		}
 
 		/// <summary>
+		/// Where the instrument profiles and the candle history are downloaded from; when empty the connector
+		/// takes its provider's addresses from the data server's name.
+		/// </summary>
+		[Browsable(false)]
+		public string IpfEndPoint { get; set; }
+
+		[Browsable(false)]
+		public string CandleDataEndPoint { get; set; }
+
+		/// <summary>
 		/// Non-browsable defaults are set here because the user cannot edit them in the grid.
 		/// </summary>
 		protected BaseDxFeedConnectorSettings()
@@ -221,6 +231,8 @@ namespace BRARIVIA.DxFeed
 		protected override void OnApplySettings(DxFeedConnector connector)
 		{
 			connector.DataEndPoint = EndPoint;
+			connector.IpfEndPoint = IpfEndPoint;
+			connector.CandleDataEndPoint = CandleDataEndPoint;
 			connector.Authenticator = CreateAuthenticator(connector);
 			connector.BidAskQueueSize = BidAskQueueSize;
 			connector.CheckExchangeOnSearchSecurities = CheckExchangeOnSearchSecurities;

@@ -93,6 +93,25 @@ public class DxFeedConnector : BaseConnector<IDxMarketEvent, string, string>, IC
 
 	private int _daysBackWithFullVolume;
 
+	public DxFeedConnector()
+	{
+		LoggerName = "DxFeed";
+		_subscriptions = new SyncDictionary<Tuple<SecType, string?>, IDxSubscription>();
+		_priceLevelBooks = new SyncDictionary<Security, List<IPriceLevelBook>>();
+		_instrumentProfilesManager = new InstrumentProfileLoader { ParentLoggerSource = this };
+		_marketDepthProvider = new MarketDepthProvider { ParentLoggerSource = this };
+		_quoteHistory = new QuoteHistory();
+		_marketEventRelay = new MarketEventRelay(_quoteHistory, EnqueueMarketEvent) { ParentLoggerSource = this };
+		_requests = new ConcurrentDictionary<OuterCandlesRequest, VolumeCandleAggregator>();
+		_exchanges = new Dictionary<Security, Exchange>();
+		_candleSubscriptionManager = new CandleSubscriptionManager(this) { ParentLoggerSource = this };
+		_candleTasks = new ConcurrentQueue<(OuterCandlesRequest, TaskCompletionSource<CandleCsvReader>)>();
+		// Candle downloads go one at a time, at most one a second.
+		_rateLimiter = new RateLimiter(1);
+		_candleLoggerSource = new BaseLoggerSource { LoggerName = "DxFeedCandles", ParentLoggerSource = this };
+		DaysBackWithFullVolume = 1;
+	}
+
 	public override bool IsSupportedServerOCO => false;
 
 	public override bool IsSupportedStopOrders => false;
