@@ -6,9 +6,10 @@
 // an order's states and trades, its cancellation; then disconnects.
 //
 // Usage: ConnectorRun <SettingsClass> [Name=Value ...] [--security CODE] [--exchange EXCHANGE] [--data DIR] [--order Direction:Type:Quantity[:Price]]
-//                     [--wait SECONDS]
+//                     [--candles Type:Period[:PriceLevel]] [--wait SECONDS]
 // --exchange: the exchange the platform names in its search for the security; --data: the connector's data folder
-// (else data/<settings type> beside the program).
+// (else data/<settings type> beside the program); --candles: a connector that builds candles itself (ICandleProvider) is
+// asked for the security's candles of the last day, as the platform's history provider asks it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -34,7 +35,7 @@ internal static class Program
 			return 2;
 		}
 
-		string securityCode = null, orderText = null, exchange = null, dataDir = null;
+		string securityCode = null, orderText = null, exchange = null, dataDir = null, candlesText = null;
 		var wait = TimeSpan.FromSeconds(5);
 		var values = new List<(string Name, string Value)>();
 		for (var i = 1; i < args.Length; i++)
@@ -45,6 +46,7 @@ internal static class Program
 				case "--order": orderText = args[++i]; break;
 				case "--exchange": exchange = args[++i]; break;
 				case "--data": dataDir = args[++i]; break;
+				case "--candles": candlesText = args[++i]; break;
 				case "--wait": wait = TimeSpan.FromSeconds(double.Parse(args[++i])); break;
 				default:
 					var eq = args[i].IndexOf('=');
@@ -127,6 +129,9 @@ internal static class Program
 			Thread.Sleep(wait);
 		}
 
+		if (security != null && candlesText != null && connector is BRARIVIA.Core.Candles.ICandleProvider provider)
+			RunCandles(provider, security, candlesText, wait);
+
 		Print($"portfolios: {string.Join("; ", connector.Portfolios.Select(Portfolio))}");
 		Print($"positions: {string.Join("; ", connector.Positions.Select(Position))}");
 
@@ -160,6 +165,38 @@ internal static class Program
 		Print($"state: IsConnected={connector.IsConnected}");
 		return 0;
 	}
+
+	/// <summary>
+	/// Candles as the platform's history provider asks a candle provider for them: its contracts (the instruments it
+	/// offers), then a request of the last day; it prints the snapshot, the live candles and errors, then unsubscribes.
+	/// </summary>
+	private static void RunCandles(BRARIVIA.Core.Candles.ICandleProvider provider, Security security, string text, TimeSpan wait)
+	{
+		var parts = text.Split(':');
+		var request = new BRARIVIA.Core.Candles.OuterCandlesRequest(DateTime.UtcNow.AddDays(-1), security,
+			parts.Length > 2 ? decimal.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) : 0,
+			Enum.Parse<BRARIVIA.Core.DataProvider.Requests.CandleTypes>(parts[0], true),
+			decimal.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), 1);
+		provider.CandlesSnapshot += (_, c) => Print($"candles snapshot ({c.Candles.Count}) {string.Join("; ", c.Candles.Select(Candle))}");
+		provider.NewCandles += (_, c) => Print($"new candles {string.Join("; ", c.Candles.Select(Candle))}");
+		provider.CandlesError += (_, _, e) => Print($"candles error: {e?.GetType().Name}: {e?.Message}");
+		try
+		{
+			Print($"contracts: {string.Join(", ", provider.Contracts.Select(c => $"{c.Code} {c.Instrument?.Exchange?.Code} tz={c.Instrument?.Exchange?.TimeZone}"))}");
+			Print($"RequestCandles {request}");
+			provider.RequestCandles(request);
+			Thread.Sleep(wait);
+			Print("UnsubscribeCandles");
+			provider.UnsubscribeCandles(request);
+		}
+		catch (Exception e)
+		{
+			Print($"candles: {e.GetType().Name}: {e.Message}");
+		}
+	}
+
+	private static string Candle(BRARIVIA.Core.Candles.VolumeCandle c) =>
+		$"{c.OpenTime:O} {c.OpenPrice}/{c.HighPrice}/{c.LowPrice}/{c.ClosePrice} bid={c.BidVolume} ask={c.AskVolume} ticks={c.Ticks}";
 
 	/// <summary>Concrete connector-settings classes in the dlls beside the program, as the platform's loader scans them.</summary>
 	private static IEnumerable<Type> FindSettingsTypes()
