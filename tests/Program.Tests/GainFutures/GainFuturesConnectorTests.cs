@@ -17,6 +17,9 @@ using Xunit;
 
 namespace Program.Tests.GainFutures;
 
+// 021 shows its own global LoginRequest to the tests; this one is the GF API's
+using LoginRequest = GF.Api.Impl.LoginRequest;
+
 /// <summary>
 /// The Gain Futures connector run as the platform (and examples/ConnectorRun) runs it: its settings create it and
 /// apply themselves (127.0.0.1), then Connect, through the GF API stand-in to a loopback server in the test that
