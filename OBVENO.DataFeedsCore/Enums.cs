@@ -199,7 +199,6 @@ namespace OBVENO.DataFeedsCore
         CryptoDerivative = CryptoFutures,
         Spot = Forex,
         Currency = Forex,
-        STK = Stock,
     }
 
     /// <summary>

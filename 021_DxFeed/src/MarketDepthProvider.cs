@@ -496,7 +496,7 @@ internal sealed class MarketDepthProvider : BaseLoggerSource
 				default:
 				throw new ArgumentOutOfRangeException(nameof(security.Type), security.Type, null);
 				
-				case SecType.STK:
+				case SecType.Stock:
 				if (security.Exchange == "CBOE")
 				{
 					return scope == Scope.Composite;

@@ -109,7 +109,6 @@ public class DxFeedConnector : BaseConnector<IDxMarketEvent, string, string>, IC
 		// Candle downloads go one at a time, at most one a second.
 		_rateLimiter = new RateLimiter(1);
 		_candleLoggerSource = new BaseLoggerSource { LoggerName = "DxFeedCandles", ParentLoggerSource = this };
-		DaysBackWithFullVolume = 1;
 	}
 
 	public override bool IsSupportedServerOCO => false;
