@@ -201,6 +201,7 @@ namespace OBVENO.DataFeedsCore
         CFD,
         Crypto,
         CryptoFutures,
+        FutureOption,
 
         Futures = Future,
         Options = Option,
