@@ -4,6 +4,7 @@ using System.Threading;
 using OBVENO.DataFeedsCore;
 using Utils.Common.Logging;
 using Utils.Common;
+using BRARIVIA.Plaza2;
 using ru.micexrts.cgate;
 using ru.micexrts.cgate.message;
 using Schemas = BRARIVIA.Plaza2.Schemas;
@@ -66,7 +67,7 @@ internal sealed class
 	/// <summary>
 	/// Состояние соединения с плазой 2 для внешних классов.
 	/// </summary>
-	public State CurrentState => _connectionState;
+	public State CurrentState() => _connectionState;
 
 	/// <summary>
 	/// Устанавливает состояние соединения и сообщает о его изменении.
@@ -82,7 +83,7 @@ internal sealed class
 	/// <summary>
 	/// Состояние соединения с плазой 2 для внешних классов.
 	/// </summary>
-	public bool IsOpen => CurrentState == State.Active;
+	public bool IsOpen() => CurrentState() == State.Active;
 
 	/// <summary>
 	/// Устанавливает параметры коннектора, авторизации, имя канала репликации, инициализирует настройки клиента.
@@ -277,7 +278,7 @@ internal sealed class
 				// published only when the value differs.
 				SetCurrentState(_conn.State);
 
-				switch (CurrentState)
+				switch (CurrentState())
 				{
 					// A connection in error is closed here and reopened on a later pass through
 					// the Closed branch.

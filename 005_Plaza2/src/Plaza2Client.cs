@@ -40,9 +40,9 @@ internal sealed class Plaza2Client : BaseLoggerSource, IStateSource
 
     public void SetReconnectDelay(TimeSpan value) => _reconnectInterval = value;
 
-    public State CurrentState => _state;
+    public State CurrentState() => _state;
 
-    public bool IsOpen => _isOnline;
+    public bool IsOpen() => _isOnline;
 
     private void SetState(State state)
     {

@@ -1041,7 +1041,7 @@ namespace BRARIVIA.Plaza2
             // last one session only.
             switch (state)
             {
-                case SessionState.Online:
+                case SessionState.Active:
                     usedMarginPerIsinId.Clear();
 
                     foreach (var position in Positions)

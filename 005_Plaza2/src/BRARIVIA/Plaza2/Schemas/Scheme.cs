@@ -12,6 +12,12 @@ namespace BRARIVIA.Plaza2.Schemas
         public static readonly Field ReplAct = new Field("replAct", "i9");
 
         /// <summary>
+        /// Type codes of the whole-number fields of the deals and aggregated-book tables: long and short.
+        /// </summary>
+        protected const string LongFieldSize = "i9";
+        protected const string ShortFieldSize = "i4";
+
+        /// <summary>
         /// Those three replication fields are always added first, so subclass fields follow them in
         /// list order.
         /// </summary>

@@ -37,5 +37,17 @@ namespace BRARIVIA.Plaza2.Schemas
         /// </summary>
         FutAggrNone = 24,
         OptSessContents = 25,
+        // The connector's own messages, put in its queue beside the tables' records (PlazaConnector's message-type
+        // constants): negative, apart from the tables' types.
+        EnsureMarketDepthReplScheme = -1,
+        Null = -2,
+        EnsureMarketDepthSubscriber = -3,
+        EnsureMarketDepthProcessorScemaSubscriptionRequest = -4,
+        EnsureMarketDepthSubscriptionScema = -5,
+        StreamData = -6,
+        OnlineChanged = -7,
+        EnsureMarketDepthReplYAMLScheme = -8,
+        RouterError = -9,
+        OrderError = -10,
     }
 }

@@ -1,6 +1,5 @@
 namespace BRARIVIA.Plaza2.Schemas.FORTS
 {
-	using System.IO;
 	using Utils.Common;
 
 	public abstract class BaseTradesTable : Scheme
@@ -12,10 +11,10 @@ namespace BRARIVIA.Plaza2.Schemas.FORTS
 		public static readonly Field Id = new Field("id_deal", ShortFieldSize);
 		public static readonly Field IdSell = new Field("id_deal_sell", ShortFieldSize);
 		public static readonly Field IdBuy = new Field("id_deal_buy", ShortFieldSize);
-		public static readonly Field Time = new Field("moment", "N22");
-		public static readonly Field Price = new Field("price", "i8");
+		public static readonly Field Time = new Field("moment", "t");
+		public static readonly Field Price = new Field("price", "d19.5");
 		public static readonly Field Volume = new Field("xamount", ShortFieldSize);
-		public static readonly Field NoSystem = new Field("nosystem", "i1");
+		public static readonly Field NoSystem = new Field("nosystem", "b");
 
 		/// <summary>
 		/// Every trades table shares the DEALS replication stream; only the table name differs.

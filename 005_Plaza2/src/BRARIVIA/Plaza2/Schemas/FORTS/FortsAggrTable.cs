@@ -1,6 +1,5 @@
 namespace BRARIVIA.Plaza2.Schemas.FORTS
 {
-	using System.IO;
 	using Utils.Common;
 
 	public abstract class FortsAggrTable : Scheme
@@ -9,8 +8,8 @@ namespace BRARIVIA.Plaza2.Schemas.FORTS
 		/// Sized one above LongFieldSize, matching the id field of the trades tables.
 		/// </summary>
 		public static readonly Field IsinId = new Field("isin_id", $"{LongFieldSize + 1}b");
-		public static readonly Field Time = new Field("moment", "N22");
-		public static readonly Field Price = new Field("price", "i8");
+		public static readonly Field Time = new Field("moment", "t");
+		public static readonly Field Price = new Field("price", "d19.5");
 		public static readonly Field Volume = new Field("quantity", ShortFieldSize);
 		public static readonly Field Direction = new Field("dir", "i2");
 
