@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using BRARIVIA.Plaza2;
+using BRARIVIA.Plaza2.Schemas;
+using OBVENO.DataFeedsCore;
+using Utils.Common.Network;
+using Xunit;
+
+namespace Program.Tests.Plaza2;
+
+/// <summary>
+/// The Plaza2 connector's jobs against the CGate stand-in and the run's input (examples/ConnectorRun/runs/plaza2).
+/// The platform's way in stops before the connector: the settings' constructor parses its default router address
+/// ("EN-US") and throws, and PlazaConnector.Init, which OnCreateConnector calls first, calls kernel32's
+/// SetDllDirectory. So the test does the rest of what CreateConnector does: the connector as OnCreateConnector
+/// makes it, the settings' values applied by the settings themselves.
+/// </summary>
+public sealed class PlazaConnectorTests
+{
+	private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+	static PlazaConnectorTests()
+		=> Environment.SetEnvironmentVariable("CGATE_INPUT", Path.Combine(AppContext.BaseDirectory, "Plaza2", "stand-in", "cgate-input.json"));
+
+	internal static PlazaConnector Create(Action<PlazaConnectorSettings> change = null)
+	{
+		var settings = (PlazaConnectorSettings)RuntimeHelpers.GetUninitializedObject(typeof(PlazaConnectorSettings));
+		settings.AppName = "run";
+		settings.UseTransactions = true;
+		settings.AggrScheme = MarketDepthAggrSchemes.FutAggr5;
+		settings.OnlySystemTrades = true;
+		settings.UseMicex = true;
+		settings.UseTradesSnapshot = true;
+		settings.RouterAddress = "127.0.0.1:4001".ToEndPoint();
+		settings.Servers = new PlazaConnectorSettings.ServersList { "127.0.0.1:4001" };
+		change?.Invoke(settings);
+
+		var connector = new PlazaConnector { SaveRevisions = { [SchemeType.FutDeals] = true, [SchemeType.McxCcTrades] = true, [SchemeType.McxTrades] = true } };
+		connector.DataPath = Directory.CreateTempSubdirectory("plaza2-").FullName;
+		settings.ApplySettings(connector);
+		// The order's ExtId travels in the exchange's 4-byte fields (ext_id, the message's user id): ids start low.
+		connector.IdGenerator.Reset(1000);
+		return connector;
+	}
+
+	internal static PlazaConnector Connected(Action<PlazaConnectorSettings> change = null)
+	{
+		var connector = Create(change);
+		var connected = new ManualResetEventSlim();
+		connector.Connected += connected.Set;
+		connector.Connect();
+		Assert.True(connected.Wait(Wait));
+		WaitUntil(() => connector.IsOnline && connector.Securities.Count() == 2);
+		return connector;
+	}
+
+	internal static void WaitUntil(Func<bool> condition)
+	{
+		var end = DateTime.UtcNow + Wait;
+		while (!condition())
+		{
+			Assert.True(DateTime.UtcNow < end, "timed out");
+			Thread.Sleep(10);
+		}
+	}
+
+	private static Security Security(IDataFeedConnector connector, string code) => connector.Securities.SingleOrDefault(s => s.Code == code) ?? throw new Exception(string.Join(",", connector.Securities.Select(s => s.Code + "/" + s.SecurityId + "/" + s.Instrument)));
+
+	[Fact]
+	public void Connect_lists_the_plain_futures_with_their_limits_and_leaves_out_spreads_and_options()
+	{
+		var connector = Connected();
+
+		var security = Security(connector, "RIH7");
+		Assert.Equal(new[] { "RIH7", "SiH7" }, connector.Securities.Select(s => s.Code).OrderBy(c => c));
+		Assert.Equal((101L, "RTS-3.27", SecType.Fut, 10m, 13.5m, 95000m, 105000m, new DateTime(2027, 3, 18, 18, 50, 0)),
+			(security.IsinId, security.Instrument, security.Type, security.TickSize, security.TickCost, security.MinPrice, security.MaxPrice, security.Expiration));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void The_deals_come_as_trades_without_the_off_system_ones()
+	{
+		var connector = Connected();
+		var security = Security(connector, "RIH7");
+
+		WaitUntil(() => security.LastTradePrice == 100500m);
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void Subscribing_gives_the_book_then_its_online_changes()
+	{
+		var connector = Connected();
+		var depths = new BlockingCollection<MarketDepth[]>();
+		connector.MarketDepthsUpdate += d => depths.Add(d.ToArray());
+
+		connector.SubscribeToMarketData(Security(connector, "RIH7"), SubscriptionType.MarketDepth);
+
+		Assert.True(depths.TryTake(out var snapshot, Wait));
+		Assert.Equal(new[] { "Ask 100500 3", "Ask 100510 7", "Bid 100480 10", "Bid 100490 5" }, snapshot.Select(Text).OrderBy(t => t));
+		Assert.True(depths.TryTake(out var update, Wait));
+		Assert.Equal(new[] { "Bid 100490 8" }, update.Select(Text));
+		Assert.True(depths.TryTake(out var removal, Wait));
+		Assert.Equal(new[] { "Ask 100500 0" }, removal.Select(Text));
+		connector.Disconnect();
+	}
+
+	private static string Text(MarketDepth d) => FormattableString.Invariant($"{d.Type} {d.Price} {d.Volume}");
+
+	[Fact]
+	public void The_account_comes_with_its_money_variation_margin_and_position()
+	{
+		var connector = Connected();
+
+		WaitUntil(() => connector.Portfolios.Any(p => p.OpenPnL == 1250.5m) && connector.Positions.Any());
+		var portfolio = connector.Portfolios.Single();
+		Assert.Equal(("AB12001", 1012500m, 2500m), (portfolio.AccountID, portfolio.Balance, portfolio.ClosedPnL));
+		var position = connector.Positions.Single();
+		Assert.Equal(("AB12001", "RIH7", 2m), (position.AccountID, position.Security.Code, position.Volume));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void An_order_is_registered_then_cancelled()
+	{
+		var connector = Connected();
+		WaitUntil(() => connector.Portfolios.Any());
+		// The session opens its publisher one reconnect delay (3 s) after its reply listener; a post before is lost.
+		Thread.Sleep(3500);
+		var order = new Order { Security = Security(connector, "RIH7"), Portfolio = connector.Portfolios.Single(), Direction = OrderDirections.Buy, Type = OrderTypes.Limit, QuantityToFill = 2, Price = 100400 };
+
+		connector.RegisterOrder(order);
+		WaitUntil(() => order.State == OrderStates.Active);
+		Assert.Equal(("1", 2m), (order.Id, order.Unfilled));
+
+		connector.CancelOrder(order);
+		WaitUntil(() => order.State == OrderStates.Done);
+		Assert.Equal(2m, order.Unfilled);
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void An_order_placed_before_fills_in_two_parts()
+	{
+		var connector = Connected();
+
+		WaitUntil(() => connector.Orders.Any(o => o.ExtId == 5 && o.State == OrderStates.Done));
+		var order = connector.Orders.Single(o => o.ExtId == 5);
+		Assert.Equal(("500", "SiH7", OrderDirections.Sell, 92010m, 3m, 0m), (order.Id, order.Security.Code, order.Direction, order.Price, order.QuantityToFill, order.Unfilled));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void Disconnect_reports_the_connector_out()
+	{
+		var connector = Connected();
+		var disconnected = new ManualResetEventSlim();
+		connector.Disconnected += disconnected.Set;
+
+		connector.Disconnect();
+
+		Assert.True(disconnected.Wait(Wait));
+		Assert.False(connector.IsConnected);
+	}
+}
