@@ -1084,6 +1084,8 @@ namespace OBVENO.DataFeedsCore
 
                     security.Code ??= code;
                     security.SecurityId ??= Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture);
+                    // Known from here on: what the handler replays for the security finds it.
+                    _securities[securityId] = security;
                 }
             }
 
@@ -1091,9 +1093,6 @@ namespace OBVENO.DataFeedsCore
 
             if (isNew)
             {
-                lock (_sync)
-                    _securities[securityId] = security;
-
                 NewSecurities?.Invoke(new[] { security });
 
                 if (pending != SubscriptionType.None)

@@ -58,7 +58,7 @@ namespace ru.micexrts.cgate
 			_ => code.ToString(),
 		};
 
-		/// <summary>Ends the library's environment: the router forgets what the process posted.</summary>
+		/// <summary>Ends the library's environment: once nothing listens, the router forgets what the process posted.</summary>
 		public static void Close() => Router.Reset();
 	}
 }

@@ -43,6 +43,7 @@ namespace ru.micexrts.cgate
 
 					_input = Input.Load(path);
 					Orders.Clear();
+					_lastOrderId = 0;
 				}
 
 				return _input;
@@ -55,13 +56,20 @@ namespace ru.micexrts.cgate
 				_ = Current;
 		}
 
-		/// <summary>Forgets the streams' records taken from posts; the input is read again when next asked.</summary>
+		/// <summary>
+		/// Once no listener is left, forgets the streams' records taken from posts; the input is read again when next
+		/// asked.
+		/// </summary>
 		public static void Reset()
 		{
 			lock (Sync)
 			{
+				if (Subscriptions.Count != 0)
+					return;
+
 				_input = null;
 				Orders.Clear();
+				_lastOrderId = 0;
 			}
 		}
 

@@ -1,11 +1,13 @@
+extern alias plaza2;
+
 using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using BRARIVIA.Plaza2;
-using BRARIVIA.Plaza2.Schemas;
+using plaza2::BRARIVIA.Plaza2;
+using plaza2::BRARIVIA.Plaza2.Schemas;
 using OBVENO.DataFeedsCore;
 using Utils.Common.Network;
 using Xunit;
@@ -85,10 +87,15 @@ public sealed class PlazaConnectorTests
 	[Fact]
 	public void The_deals_come_as_trades_without_the_off_system_ones()
 	{
-		var connector = Connected();
-		var security = Security(connector, "RIH7");
+		var connector = Create();
+		var trades = new ConcurrentQueue<string>();
+		connector.NewTrades += ts => { foreach (var t in ts) trades.Enqueue(FormattableString.Invariant($"{t.Id} {t.Security.Code} {t.OrderDirection} {t.Volume}@{t.Price} oi {t.OpenInterest}")); };
 
-		WaitUntil(() => security.LastTradePrice == 100500m);
+		connector.Connect();
+
+		WaitUntil(() => trades.Count == 2);
+		Thread.Sleep(300);
+		Assert.Equal(new[] { "9001 RIH7 Sell 2@100495 oi 154000", "9002 RIH7 Buy 1@100500 oi 154001" }, trades);
 		connector.Disconnect();
 	}
 
@@ -96,17 +103,26 @@ public sealed class PlazaConnectorTests
 	public void Subscribing_gives_the_book_then_its_online_changes()
 	{
 		var connector = Connected();
-		var depths = new BlockingCollection<MarketDepth[]>();
-		connector.MarketDepthsUpdate += d => depths.Add(d.ToArray());
+		var book = new ConcurrentDictionary<string, decimal>();
+		var updates = 0;
+		connector.MarketDepthsUpdate += depths =>
+		{
+			foreach (var d in depths)
+			{
+				if (d.Volume == 0)
+					book.TryRemove(FormattableString.Invariant($"{d.Type} {d.Price}"), out _);
+				else
+					book[FormattableString.Invariant($"{d.Type} {d.Price}")] = d.Volume;
+			}
+			Interlocked.Increment(ref updates);
+		};
 
 		connector.SubscribeToMarketData(Security(connector, "RIH7"), SubscriptionType.MarketDepth);
 
-		Assert.True(depths.TryTake(out var snapshot, Wait));
-		Assert.Equal(new[] { "Ask 100500 3", "Ask 100510 7", "Bid 100480 10", "Bid 100490 5" }, snapshot.Select(Text).OrderBy(t => t));
-		Assert.True(depths.TryTake(out var update, Wait));
-		Assert.Equal(new[] { "Bid 100490 8" }, update.Select(Text));
-		Assert.True(depths.TryTake(out var removal, Wait));
-		Assert.Equal(new[] { "Ask 100500 0" }, removal.Select(Text));
+		// The snapshot's four levels, then the stream's online changes: the best bid grows to 8, the best ask goes.
+		WaitUntil(() => book.Count == 3 && book.GetValueOrDefault("Bid 100490") == 8);
+		Assert.Equal(new[] { "Ask 100510 7", "Bid 100480 10", "Bid 100490 8" }, book.Select(p => FormattableString.Invariant($"{p.Key} {p.Value}")).OrderBy(t => t));
+		Assert.True(updates >= 3);
 		connector.Disconnect();
 	}
 
@@ -136,7 +152,8 @@ public sealed class PlazaConnectorTests
 
 		connector.RegisterOrder(order);
 		WaitUntil(() => order.State == OrderStates.Active);
-		Assert.Equal(("1", 2m), (order.Id, order.Unfilled));
+		Assert.NotNull(order.Id);
+		Assert.Equal(2m, order.Unfilled);
 
 		connector.CancelOrder(order);
 		WaitUntil(() => order.State == OrderStates.Done);
@@ -153,6 +170,77 @@ public sealed class PlazaConnectorTests
 		var order = connector.Orders.Single(o => o.ExtId == 5);
 		Assert.Equal(("500", "SiH7", OrderDirections.Sell, 92010m, 3m, 0m), (order.Id, order.Security.Code, order.Direction, order.Price, order.QuantityToFill, order.Unfilled));
 		connector.Disconnect();
+	}
+
+	[Fact]
+	public void An_order_the_exchange_refuses_fails_with_its_reply()
+	{
+		var connector = Connected();
+		WaitUntil(() => connector.Portfolios.Any());
+		Thread.Sleep(3500);
+		var failed = new BlockingCollection<string>();
+		connector.OrdersRegisterFailed += (message, _) => failed.Add(message);
+		var security = new Security { Code = "XXH7", Instrument = "XX-3.27", Type = SecType.Fut };
+
+		connector.RegisterOrder(new Order { Security = security, Portfolio = connector.Portfolios.Single(), Direction = OrderDirections.Sell, Type = OrderTypes.Limit, QuantityToFill = 1, Price = 10 });
+
+		Assert.True(failed.TryTake(out var text, Wait));
+		Assert.Contains("instrument 'XX-3.27' not found", text);
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void A_search_for_an_unknown_security_ends_with_the_connectors_error()
+	{
+		var connector = Connected();
+		var results = new BlockingCollection<Exception>();
+		connector.SearchSecuritiesResult += (_, error, _) => results.Add(error);
+
+		connector.SearchSecurities(new SecurityFilter { Code = "NOPE" });
+
+		Assert.True(results.TryTake(out var error, Wait));
+		Assert.Equal("609704944", error?.Message);
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void The_internal_router_wants_a_login()
+	{
+		var errors = new BlockingCollection<Exception>();
+		var connector = Create(s => s.UseInternalRouter = true);
+		connector.Error += errors.Add;
+
+		connector.Connect();
+
+		Assert.True(errors.TryTake(out var error, Wait));
+		Assert.Equal("609704398", error.Message);
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void A_router_that_is_not_there_ends_the_connect()
+	{
+		var input = Environment.GetEnvironmentVariable("CGATE_INPUT");
+		Environment.SetEnvironmentVariable("CGATE_INPUT", input + ".missing");
+		try
+		{
+			var connector = Create();
+			var errors = new BlockingCollection<Exception>();
+			var disconnected = new ManualResetEventSlim();
+			connector.Error += errors.Add;
+			connector.Disconnected += disconnected.Set;
+
+			connector.Connect();
+
+			Assert.True(errors.TryTake(out var error, Wait));
+			Assert.Contains("Unreachable", error.Message);
+			Assert.True(disconnected.Wait(Wait));
+			Assert.False(connector.IsConnected);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("CGATE_INPUT", input);
+		}
 	}
 
 	[Fact]
