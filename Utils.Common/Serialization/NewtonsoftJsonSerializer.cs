@@ -55,7 +55,6 @@ namespace Utils.Common.Serialization
 			public override SecureString ReadJson(JsonReader reader, Type objectType, SecureString existingValue, bool hasExistingValue, JsonSerializer serializer) =>
 				reader.Value is string text ? text.ToSecureString() : null;
 		}
-		public T Deserialize<T>(byte[] data) => JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(data));
 
 		/// <summary>JSON text; with <paramref name="withTypes"/> it carries the .NET type names.</summary>
 		public T Deserialize<T>(string json, bool withTypes) => json.Deserialize<T>(withTypes);
