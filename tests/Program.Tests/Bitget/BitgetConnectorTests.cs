@@ -50,13 +50,13 @@ public sealed class BitgetConnectorTests
 		using var server = new StandIn(Folder);
 
 		var connector = Connected(server);
+		Assert.True(SpinWait.SpinUntil(() => connector.Securities.Count() == 2 && server.Received.Any(m => m.Contains("\"op\":\"login\"")), Wait));
 
 		var login = (JObject)JObject.Parse(server.Received.Single(m => m.Contains("\"op\":\"login\"")))["args"][0];
 		Assert.Equal(("test-key", "test-pass"), ((string)login["apiKey"], (string)login["passphrase"]));
 		Assert.False(string.IsNullOrEmpty((string)login["sign"]));
 		var btc = connector.Securities.Single(s => s.Code == "BTCUSDT");
 		Assert.Equal((0.1m, 0.001m, "USDT", SecType.Crypto), (btc.TickSize, btc.LotSize, btc.Currency, btc.Type));
-		Assert.Equal(2, connector.Securities.Count());
 		connector.Disconnect();
 	}
 

@@ -313,7 +313,7 @@ public sealed class OkxConnectorTests
 		const string position = """{"instType":"SWAP","instId":"BTC-USDT-SWAP","mgnMode":"isolated","posSide":"net","pos":"3","ccy":"USDT","avgPx":"60500","upl":"-2","liqPx":"40000","lever":"","margin":"20","mmr":"0.9","imr":"20"}""";
 
 		Push(connector, """{"arg":{"channel":"positions","instType":"ANY"},"data":[%P]}""".Replace("%P", position));
-		WaitUntil(() => connector.Positions.Single().Volume == 3m);
+		WaitUntil(() => connector.Positions.Single() is { Volume: 3m, Risk.LiquidationPrice: 40000m });
 		var risk = connector.Positions.Single().Risk;
 		Assert.Equal(((decimal?)10m, (bool?)true, (decimal?)40000m), (risk.Leverage, risk.IsIsolated, risk.LiquidationPrice));
 
