@@ -30,7 +30,8 @@ namespace GF.Api.Values.Orders
 		Rejected,
 		PartlyFilled,
 		Filled,
-		Replaced
+		Replaced,
+		Cancelled
 	}
 
 	[Flags]
@@ -52,10 +53,15 @@ namespace GF.Api.Values.Orders
 
 namespace GF.Api.Orders
 {
+	using System.Collections.Generic;
 	using GF.Api.Values.Orders;
 
 	public interface IOrder
 	{
+		int ID { get; }
+
+		OrderSide Side { get; }
+
 		OrderType Type { get; }
 
 		double? Price { get; }
@@ -69,9 +75,21 @@ namespace GF.Api.Orders
 		IFills Fills { get; }
 	}
 
-	public interface IFills
+	/// <summary>An order's fills so far.</summary>
+	public interface IFills : IEnumerable<IFill>
 	{
 		int TotalQuantity { get; }
+	}
+
+	public interface IFill
+	{
+		int ID { get; }
+
+		DateTime Timestamp { get; }
+
+		double Price { get; }
+
+		int Quantity { get; }
 	}
 }
 
@@ -79,9 +97,39 @@ namespace GF.Api.Orders.Drafts
 {
 	using GF.Api.Values.Orders;
 
-	/// <summary>Gathers a new order's type, prices, flags and end time.</summary>
+	/// <summary>A new order as it goes to the server.</summary>
+	public sealed class OrderDraft
+	{
+		public int AccountID { get; set; }
+
+		public int ContractID { get; set; }
+
+		public OrderSide Side { get; set; }
+
+		public int Quantity { get; set; }
+
+		public OrderType Type { get; set; }
+
+		public double? Price { get; set; }
+
+		public double? Price2 { get; set; }
+
+		public OrderFlags Flags { get; set; }
+
+		public DateTime? End { get; set; }
+	}
+
+	/// <summary>Gathers a new order's account, contract, side, quantity, type, prices, flags and end time.</summary>
 	public sealed class OrderDraftBuilder
 	{
+		public int AccountID { get; private set; }
+
+		public int ContractID { get; private set; }
+
+		public OrderSide Side { get; private set; }
+
+		public int Quantity { get; private set; }
+
 		public OrderType Type { get; private set; }
 
 		public double? Price { get; private set; }
@@ -121,6 +169,43 @@ namespace GF.Api.Orders.Drafts
 			End = end;
 			return this;
 		}
+
+		public OrderDraftBuilder WithAccountID(int accountID)
+		{
+			AccountID = accountID;
+			return this;
+		}
+
+		public OrderDraftBuilder WithContractID(int contractID)
+		{
+			ContractID = contractID;
+			return this;
+		}
+
+		public OrderDraftBuilder WithSide(OrderSide side)
+		{
+			Side = side;
+			return this;
+		}
+
+		public OrderDraftBuilder WithQuantity(int quantity)
+		{
+			Quantity = quantity;
+			return this;
+		}
+
+		public OrderDraft Build() => new OrderDraft
+		{
+			AccountID = AccountID,
+			ContractID = ContractID,
+			Side = Side,
+			Quantity = Quantity,
+			Type = Type,
+			Price = Price,
+			Price2 = Price2,
+			Flags = Flags,
+			End = End,
+		};
 	}
 }
 
