@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security;
-using System.Text.Json;
 using System.Threading;
-using System.Threading.Tasks;
 using BRARIVIA.GainFutures;
-using GF.Api.Impl;
-using GF.Net;
-using GF.ProtoSharp;
+using GFServer;
 using OBVENO.DataFeedsCore;
 using Xunit;
 
@@ -19,52 +15,18 @@ namespace Program.Tests.GainFutures;
 
 /// <summary>
 /// The Gain Futures connector run as the platform (and examples/ConnectorRun) runs it: its settings create it and
-/// apply themselves (127.0.0.1), then Connect, through the GF API stand-in to a loopback server in the test that
-/// answers the login as the GFServer stand-in does.
+/// apply themselves (127.0.0.1), then Connect, through the GF API stand-in to the GFServer stand-in started in the
+/// test on the run's input (examples/ConnectorRun/runs/gainfutures).
 /// </summary>
 public sealed class GainFuturesConnectorTests : IDisposable
 {
 	private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-	private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-	private readonly ConcurrentQueue<LoginRequest> _logins = new ConcurrentQueue<LoginRequest>();
+	private readonly Server _server = new Server(Path.Combine(AppContext.BaseDirectory, "GainFutures", "stand-in"));
+	private readonly int _port;
 
-	public GainFuturesConnectorTests()
-	{
-		_listener.Start();
-		Task.Run(async () =>
-		{
-			while (true)
-			{
-				Socket socket;
-				try
-				{
-					socket = await _listener.AcceptSocketAsync();
-				}
-				catch (Exception)
-				{
-					return;
-				}
+	public GainFuturesConnectorTests() => _port = _server.Start(0);
 
-				_ = Task.Run(() => Serve(socket));
-			}
-		});
-	}
-
-	public void Dispose() => _listener.Stop();
-
-	private void Serve(Socket socket)
-	{
-		using var packets = new PacketSocket(socket);
-		var login = JsonSerializer.Deserialize<LoginRequest>(packets.Read().AsSpan(4));
-		_logins.Enqueue(login);
-		var response = login.Password == "run-pass"
-			? new LoginResponse { Success = true, Accounts = { new AccountData { Id = 1001, Spec = "RUN-GF-1" }, new AccountData { Id = 1002, Spec = "RUN-GF-2" } } }
-			: new LoginResponse { Success = false, Error = "Invalid user name or password" };
-		packets.Write(SerializeMsg<LoginResponse>.Serialize(response));
-		while (packets.Read() != null)
-		{
-		}
-	}
+	public void Dispose() => _server.Stop();
 
 	private IDataFeedConnector Create(string password, int? port = null)
 	{
@@ -73,27 +35,55 @@ public sealed class GainFuturesConnectorTests : IDisposable
 			secure.AppendChar(c);
 		var settings = new GainFuturesConnectorSettings
 		{
-			EndPoint = new IPEndPoint(IPAddress.Loopback, port ?? ((IPEndPoint)_listener.LocalEndpoint).Port),
+			EndPoint = new IPEndPoint(IPAddress.Loopback, port ?? _port),
 			Login = "run-user",
 			Password = secure,
 		};
-		var connector = settings.CreateConnector(System.IO.Path.GetTempPath());
+		var connector = settings.CreateConnector(Path.GetTempPath());
 		settings.ApplySettings(connector);
 		return connector;
+	}
+
+	private IDataFeedConnector Connect()
+	{
+		var connector = Create("run-pass");
+		var connected = new ManualResetEventSlim();
+		connector.Connected += connected.Set;
+		connector.Connect();
+		Assert.True(connected.Wait(Wait));
+		return connector;
+	}
+
+	private static (Exception Error, Security[] Found) Search(IDataFeedConnector connector, string code)
+	{
+		var results = new BlockingCollection<(Exception, Security[])>();
+		connector.SearchSecuritiesResult += (_, e, s) => results.Add((e, s.ToArray()));
+		connector.SearchSecurities(new SecurityFilter { Code = code });
+		Assert.True(results.TryTake(out var result, Wait));
+		return result;
+	}
+
+	private static Order Order(IDataFeedConnector connector, Security security, decimal quantity, decimal price) => new Order
+	{
+		Security = security,
+		Portfolio = connector.Portfolios.Single(p => p.AccountID == "RUN-GF-1"),
+		Direction = OrderDirections.Buy,
+		Type = OrderTypes.Limit,
+		QuantityToFill = quantity,
+		Price = price,
+	};
+
+	private static T Take<T>(BlockingCollection<T> items)
+	{
+		Assert.True(items.TryTake(out var item, Wait));
+		return item;
 	}
 
 	[Fact]
 	public void Connect_logs_in_with_the_settings_and_the_users_accounts_become_portfolios()
 	{
-		var connector = Create("run-pass");
-		var connected = new ManualResetEventSlim();
-		connector.Connected += connected.Set;
+		var connector = Connect();
 
-		connector.Connect();
-
-		Assert.True(connected.Wait(Wait));
-		var login = Assert.Single(_logins);
-		Assert.Equal(("run-user", "run-pass"), (login.UserName, login.Password));
 		Assert.Equal(new[] { "RUN-GF-1", "RUN-GF-2" }, connector.Portfolios.Select(p => p.AccountID).OrderBy(a => a));
 		Assert.Equal(1001, ((GF.Api.IAccount)connector.Portfolios.Single(p => p.AccountID == "RUN-GF-1").Data).Id);
 
@@ -121,11 +111,114 @@ public sealed class GainFuturesConnectorTests : IDisposable
 
 			connector.Connect();
 
-			Assert.True(errors.TryTake(out var error, Wait));
-			Assert.StartsWith(expected, error.Message);
+			Assert.StartsWith(expected, Take(errors).Message);
 			Assert.True(disconnected.Wait(Wait));
 			Assert.False(connector.IsConnected);
 			Assert.Empty(connector.Portfolios);
 		}
+	}
+
+	[Fact]
+	public void A_search_looks_the_contract_up_on_the_server_and_it_becomes_a_security()
+	{
+		var connector = Connect();
+
+		var (error, found) = Search(connector, "ESZ6");
+
+		Assert.Null(error);
+		var security = Assert.Single(found);
+		Assert.Equal(("ESZ6", "ESZ6", "CME", 0.25m, 12.5m, new DateTime(2026, 12, 18)), (security.Code, security.SecurityId, security.Exchange, security.TickSize, security.TickCost, security.Expiration.Date));
+		Assert.Same(security, Assert.Single(connector.Securities));
+	}
+
+	[Fact]
+	public void An_unknown_contract_ends_the_search_with_an_error()
+	{
+		var connector = Connect();
+
+		var (error, found) = Search(connector, "CLF7");
+
+		Assert.Equal("Contract not found: CLF7", error?.Message);
+		Assert.Empty(found);
+		Assert.Empty(connector.Securities);
+	}
+
+	[Fact]
+	public void A_subscription_streams_the_contracts_trades_and_its_book()
+	{
+		var connector = Connect();
+		var security = Search(connector, "ESZ6").Found.Single();
+		var trades = new BlockingCollection<Trade>();
+		var depths = new BlockingCollection<MarketDepth[]>();
+		connector.NewTrades += ts => ts.ToList().ForEach(trades.Add);
+		connector.MarketDepthsUpdate += ds => depths.Add(ds.ToArray());
+
+		connector.SubscribeToMarketData(security, SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
+
+		Assert.Equal((new DateTime(2026, 12, 13, 12, 0, 1, DateTimeKind.Utc), 6001m, 2m), Take(trades) is var t ? (t.Time, t.Price, t.Volume) : default);
+		Assert.Equal((6001.25m, 1m), Take(trades) is var u ? (u.Price, u.Volume) : default);
+		var book = Take(depths);
+		Assert.Equal(new[] { (MarketDataType.Bid, 6001m, 12m), (MarketDataType.Bid, 6000.75m, 20m), (MarketDataType.Ask, 6001.25m, 3m), (MarketDataType.Ask, 6001.5m, 9m) }, book.Select(d => (d.Type, d.Price, d.Volume)));
+		Assert.All(book, d => Assert.Same(security, d.Security));
+	}
+
+	[Fact]
+	public void An_order_that_crosses_the_book_is_followed_through_its_fills_to_done()
+	{
+		var connector = Connect();
+		var security = Search(connector, "ESZ6").Found.Single();
+		var changes = new BlockingCollection<(OrderStates, decimal)>();
+		var trades = new BlockingCollection<MyTrade>();
+		connector.OrderChanged += o => changes.Add((o.State, o.Unfilled));
+		connector.NewMyTrades += ts => ts.ToList().ForEach(trades.Add);
+		var order = Order(connector, security, 5, 6001.5m);
+
+		connector.RegisterOrder(order);
+
+		// Placed (reported as None), partly filled 3 of 5 at the best ask, filled.
+		Assert.Equal(new[] { (OrderStates.None, 0m), (OrderStates.Active, 2m), (OrderStates.Done, 0m) }, new[] { Take(changes), Take(changes), Take(changes) });
+		Assert.Equal(new[] { (6001.25m, 3m), (6001.5m, 2m) }, new[] { Take(trades), Take(trades) }.Select(t => (t.Price, t.Volume)));
+		Assert.All(connector.MyTrades, t => Assert.Same(order, t.Order));
+		Assert.Equal("1", order.Id);
+	}
+
+	[Fact]
+	public void A_resting_order_shows_in_the_book_and_a_cancel_takes_it_out()
+	{
+		var connector = Connect();
+		var security = Search(connector, "ESZ6").Found.Single();
+		var depths = new BlockingCollection<MarketDepth[]>();
+		var changes = new BlockingCollection<OrderStates>();
+		connector.MarketDepthsUpdate += ds => depths.Add(ds.ToArray());
+		connector.OrderChanged += o => changes.Add(o.State);
+		connector.SubscribeToMarketData(security, SubscriptionType.MarketDepth);
+		Take(depths);
+		var order = Order(connector, security, 2, 6000.5m);
+
+		connector.RegisterOrder(order);
+		Assert.Equal(OrderStates.None, Take(changes));
+		Assert.Equal((MarketDataType.Bid, 6000.5m, 2m), Assert.Single(Take(depths)) is var d ? (d.Type, d.Price, d.Volume) : default);
+
+		connector.CancelOrder(order);
+		Assert.Equal(OrderStates.Cancelled, Take(changes));
+		Assert.Equal((6000.5m, 0m), Assert.Single(Take(depths)) is var z ? (z.Price, z.Volume) : default);
+	}
+
+	[Fact]
+	public void An_order_of_a_security_not_looked_up_fails_and_so_does_cancelling_it()
+	{
+		var connector = Connect();
+		var registerFailed = new BlockingCollection<string>();
+		var cancelFailed = new BlockingCollection<string>();
+		connector.OrdersRegisterFailed += (m, _) => registerFailed.Add(m);
+		connector.OrdersCancelFailed += (m, _) => cancelFailed.Add(m);
+		var order = Order(connector, new Security { Code = "CLF7" }, 1, 70m);
+
+		connector.RegisterOrder(order);
+		Assert.Equal("Contract of CLF7 was not looked up", Take(registerFailed));
+		Assert.Equal(OrderStates.Failed, order.State);
+
+		connector.CancelOrder(order);
+		Assert.Equal($"Order {order.ExtId} was not sent", Take(cancelFailed));
 	}
 }

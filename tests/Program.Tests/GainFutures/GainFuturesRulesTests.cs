@@ -20,9 +20,19 @@ public sealed class GainFuturesRulesTests
 {
 	private sealed record Dom(DateTime LastUpdate, IReadOnlyList<float> BidLevels, IReadOnlyList<uint> BidSizes, IReadOnlyList<float> AskLevels, IReadOnlyList<uint> AskSizes) : IDom;
 
-	private sealed record Fills(int TotalQuantity) : IFills;
+	private sealed record Fills(int TotalQuantity) : IFills
+	{
+		public IEnumerator<IFill> GetEnumerator() => Enumerable.Empty<IFill>().GetEnumerator();
 
-	private sealed record GfOrder(OrderType Type, double? Price, double? Price2, OrderState CurrentState, int Quantity, IFills Fills) : IOrder;
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+	}
+
+	private sealed record GfOrder(OrderType Type, double? Price, double? Price2, OrderState CurrentState, int Quantity, IFills Fills) : IOrder
+	{
+		public int ID => 1;
+
+		public OrderSide Side => OrderSide.Buy;
+	}
 
 	[Fact]
 	public void The_book_sends_new_and_changed_levels_and_zeroes_the_ones_gone()
