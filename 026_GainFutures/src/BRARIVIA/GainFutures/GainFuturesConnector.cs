@@ -10,7 +10,6 @@ namespace BRARIVIA.GainFutures
 	using GF.Api.Contracts;
 	using GF.Api.Orders;
 	using GF.Api.Orders.Drafts;
-	using GF.Api.Subscriptions.Doms;
 	using GF.Api.Subscriptions.Price;
 	using GF.Api.Values.Orders;
 
