@@ -12,6 +12,8 @@ using System.ComponentModel;
 using System.Windows;
 
 internal sealed class FloatingPaneTableViewBehavior : GridTableViewBehavior {
+    public FloatingPaneTableViewBehavior(TableView view) : base(view) { }
+
     protected override void ShowConditionalFormattingManagerCore(ColumnBase column) { 
         var grid = (GridControl)this.DataControl;
         // Without a column, the first grid column is used, or the data control alone when the grid

@@ -14,6 +14,13 @@ namespace Utils.Common.Logging
 	/// </summary>
 	public static class LoggerHelper
 	{
+		/// <summary>Messages of the dialog service's log lines (014's dialog extensions).</summary>
+		public const string TryShowingMoreThanOneDialogMessage = "A dialog is already shown; another one is not shown";
+		public const string LoadingDialogViewModelBackgroundMessage = "Loading the view model of dialog {0} in the background";
+		public const string PreShowingDialogViewMessage = "Showing dialog {0}";
+		public const string PostShowingDialogViewMessage = "Dialog {0} closed";
+		public const string SomeExceptionDuringShowingDialogViewMessage = "Error while showing a dialog";
+
 		private static readonly TimeSpan FloodInterval = TimeSpan.FromSeconds(10);
 		private static readonly ConcurrentDictionary<ILoggerSource, DateTime> LastFloodWarnings = new ConcurrentDictionary<ILoggerSource, DateTime>();
 		private static readonly Regex Hole = new Regex(@"\{([^{}:,]+)([,:][^{}]*)?\}", RegexOptions.Compiled);
@@ -46,6 +53,8 @@ namespace Utils.Common.Logging
 		public static void LogError(string source, string message, Exception exception, bool forceShow) => Write(Named(source), LoggingLevel.Error, message, null, exception, forceShow);
 
 		public static void LogDebug(object source, [CallerMemberName] string message = "") => Write(Named(source), LoggingLevel.Debug, message, null, null, false);
+
+		public static void LogDebug(object source, string message, params object[] args) => Write(Named(source), LoggingLevel.Debug, message, args, null, false);
 
 		public static void LogDebug(string source, string message) => Write(Named(source), LoggingLevel.Debug, message, null, null, false);
 

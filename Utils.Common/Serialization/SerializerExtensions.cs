@@ -8,5 +8,34 @@ namespace Utils.Common.Serialization
 		public static string Serialize<T>(T value, bool withTypes) => value.Serialize(withTypes);
 
 		public static T Deserialize<T>(string json, bool withTypes) => json.Deserialize<T>(withTypes);
+
+		/// <summary>
+		/// Writes a value as the given type, for callers that know the type only at run time.
+		/// </summary>
+		public static byte[] Serialize(this ISerializer serializer, object value, System.Type type) =>
+			(byte[])SerializeMethod.MakeGenericMethod(type).Invoke(serializer, new[] { value });
+
+		/// <summary>
+		/// Reads a value of the given type; with no data the default value is returned, and with an error handler a
+		/// failure is reported to it and gives the default value too.
+		/// </summary>
+		public static object Deserialize(this ISerializer serializer, byte[] data, System.Type type, object defaultValue = null, System.Action<System.Exception> onError = null)
+		{
+			if (data == null || data.Length == 0)
+				return defaultValue;
+			try
+			{
+				return DeserializeMethod.MakeGenericMethod(type).Invoke(serializer, new object[] { data });
+			}
+			catch (System.Reflection.TargetInvocationException e) when (onError != null)
+			{
+				onError(e.InnerException ?? e);
+				return defaultValue;
+			}
+		}
+
+		private static readonly System.Reflection.MethodInfo SerializeMethod = typeof(ISerializer).GetMethod(nameof(ISerializer.Serialize));
+
+		private static readonly System.Reflection.MethodInfo DeserializeMethod = typeof(ISerializer).GetMethod(nameof(ISerializer.Deserialize));
 	}
 }

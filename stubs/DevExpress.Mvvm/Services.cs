@@ -65,6 +65,11 @@ namespace DevExpress.Mvvm
         {
         }
 
+        public UICommand(object id, object caption, ICommand command)
+            : this(id, caption, command, false, false)
+        {
+        }
+
         public UICommand(object id, object caption, ICommand command, bool isDefault, bool isCancel, object tag = null)
         {
             this.id = id;

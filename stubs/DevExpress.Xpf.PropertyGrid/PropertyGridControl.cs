@@ -115,6 +115,32 @@ namespace DevExpress.Xpf.PropertyGrid
 
     public class PropertyDefinitionBase : FrameworkElement
     {
+        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
+            nameof(IsReadOnly), typeof(bool?), typeof(PropertyDefinitionBase), new PropertyMetadata(null));
+
+        public bool? IsReadOnly
+        {
+            get => (bool?)GetValue(IsReadOnlyProperty);
+            set => SetValue(IsReadOnlyProperty, value);
+        }
+    }
+
+    public static class PropertyGridHelper
+    {
+        /// <summary>
+        /// The property grid that holds the element: its nearest logical or visual ancestor of that type.
+        /// </summary>
+        public static PropertyGridControl GetPropertyGrid(DependencyObject element)
+        {
+            for (var current = element; current != null;
+                 current = LogicalTreeHelper.GetParent(current) ?? (current is Visual ? VisualTreeHelper.GetParent(current) : null))
+            {
+                if (current is PropertyGridControl grid)
+                    return grid;
+            }
+
+            return null;
+        }
     }
 
     public class EditorColumn : IDefaultEditorViewInfo

@@ -15,6 +15,7 @@ using BRARIVIA.Docking.ViewModels;
 using Utils.Common.Collections.Synchronized;
 using Utils.Common.Logging;
 using Utils.Xaml.Win32;
+using NativeMethods = Utils.Xaml.Win32.NativeMethods;
 
 namespace BRARIVIA.Docking.Controls
 {

@@ -11,22 +11,22 @@ public static class PanelToolBarProperties
     /// <summary>
     /// Содержимое для выведения в верхней панели.
     /// </summary>
-    public static readonly DependencyProperty ContentProperty = DependencyProperty.RegisterAttached(nameof(Content), typeof(object), typeof(PanelToolBarProperties), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsParentArrange | FrameworkPropertyMetadataOptions.AffectsParentMeasure));
+    public static readonly DependencyProperty ContentProperty = DependencyProperty.RegisterAttached("Content", typeof(object), typeof(PanelToolBarProperties), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsParentArrange | FrameworkPropertyMetadataOptions.AffectsParentMeasure));
 
     /// <summary>
     /// Шаблон содержимого для выведения в верхней панели.
     /// </summary>
-    public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.RegisterAttached(nameof(ContentTemplate), typeof(DataTemplate), typeof(PanelToolBarProperties), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsParentArrange | FrameworkPropertyMetadataOptions.AffectsParentMeasure));
+    public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.RegisterAttached("ContentTemplate", typeof(DataTemplate), typeof(PanelToolBarProperties), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsParentArrange | FrameworkPropertyMetadataOptions.AffectsParentMeasure));
 
     /// <summary>
     /// Иконка для выведения в нижней панели.
     /// </summary>
-    public static readonly DependencyProperty IconProperty = DependencyProperty.RegisterAttached(nameof(Icon), typeof(object), typeof(PanelToolBarProperties), new PropertyMetadata(null));
+    public static readonly DependencyProperty IconProperty = DependencyProperty.RegisterAttached("Icon", typeof(object), typeof(PanelToolBarProperties), new PropertyMetadata(null));
 
     /// <summary>
     /// Возможность отображения иконки для выведения в нижней панели.
     /// </summary>
-    public static readonly DependencyProperty IconVisibilityProperty = DependencyProperty.RegisterAttached(nameof(IconVisibility), typeof(Visibility), typeof(PanelToolBarProperties), new PropertyMetadata(Visibility.Visible));
+    public static readonly DependencyProperty IconVisibilityProperty = DependencyProperty.RegisterAttached("IconVisibility", typeof(Visibility), typeof(PanelToolBarProperties), new PropertyMetadata(Visibility.Visible));
 
     /// <summary>
     /// The accessors follow the Get/Set naming that XAML needs to recognise these as attached

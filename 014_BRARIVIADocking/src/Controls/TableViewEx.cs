@@ -10,6 +10,6 @@ public class TableViewEx : TableView
 {
     protected override DataViewBehavior CreateViewBehavior()
     {
-        return new TableViewExBehavior(this);
+        return new FloatingPaneTableViewBehavior(this);
     }
 }

@@ -146,11 +146,11 @@ namespace BRARIVIA.Docking.Extensions
             configure.Invoke(config);
             var viewModel = new CustomMessageBoxViewModel()
             {
-                Icon = config.GetImage(),
-                Message = config.GetMessage(),
-                Commands = config.GetCommands(),
-                Title = config.GetCaption(),
-                SchemaActions = config.GetSchemaActions()
+                Icon = config.Icon(),
+                Message = config.Message(),
+                Commands = config.Commands(),
+                Title = config.Caption(),
+                SchemaActions = config.UrlHandlers()
             };
             return dialogService.ShowDialog(viewModel.Commands, viewModel.Title, DockingNames.MessageBoxView, viewModel, null, parentViewModel);
         }
@@ -260,7 +260,7 @@ namespace BRARIVIA.Docking.Extensions
             {
                 Initilaize(dialog, view, ownerWindow, title, parameter, parentViewModel, commandsFactory, onInitialize, backTask);
                 LoggerHelper.LogInfo(nameof(CommonDialogsExtensions), LoggerHelper.PreShowingDialogViewMessage, documentType);
-                dialogService.PreShowCommand?.TryExecute();
+                dialogService.PreShowCommand?.TryExecute(null);
                 return dialog.ShowDialogWindow();
             }
             finally
@@ -268,7 +268,7 @@ namespace BRARIVIA.Docking.Extensions
                 LoggerHelper.LogInfo(nameof(CommonDialogsExtensions), LoggerHelper.PostShowingDialogViewMessage, documentType);
                 dialog.Content = null;
                 dialog.Owner = null;
-                dialogService.PostShowCommand?.TryExecute();
+                dialogService.PostShowCommand?.TryExecute(null);
                 Interlocked.Exchange(ref isShowingDialog, 0);
             }
         }

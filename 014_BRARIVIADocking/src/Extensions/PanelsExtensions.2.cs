@@ -12,6 +12,12 @@ public static partial class PanelsExtensions
     /// <summary>
     /// The window that shows the item: its floating window when it floats, else the window it is in.
     /// </summary>
+    /// <summary>
+    /// The item's visual element of the given type (its presenter or control), or null while it has none.
+    /// </summary>
+    public static T GetUIElement<T>(this DevExpress.Xpf.Docking.BaseLayoutItem item) where T : class
+        => item.UIElements.GetElement<T>();
+
     public static Window GetParentWindow(this DependencyObject item)
     {
         if (item == null)

@@ -82,7 +82,7 @@ namespace BRARIVIA.Docking.Extensions
 		/// Validate layout name.
 		/// </summary>
 		public static ValidationResult ValidateLayoutName(
-			this WorkspaceViewModel workspace, string name, string layoutId)
+			this WorkspaceViewModel workspace, string name, string layoutId = null)
 		{
 			var maxNameLength = 128;
 
@@ -192,9 +192,8 @@ namespace BRARIVIA.Docking.Extensions
 			var result = property;
 			while (result is not null)
 			{
-				// The ObjectName entry is used as the parent's object name, walking up one level
-				// on each pass.
-				var parentName = result[nameof(property.ObjectName)]!;
+				// The owner's name leads to the parent, walking up one level on each pass.
+				var parentName = result[global::BRARIVIA.Rosetta.Repository.MAssemblyRepository.OWNER_NAME]!;
 				if (parentName.IsNullOrWhiteSpace()) break;
 				result = parser.FindPropertyByObjectName(document, parentName);
 				// The loop stops at the first ancestor whose view info names the layout control;

@@ -19,6 +19,66 @@ namespace BRARIVIA.Docking.Helpers
 		private static readonly HashSet<Key> modifierKeySet;
 		private static readonly Lazy<Key[]> availableKeys;
 
+		static KeyboardHelper ()
+		{
+			keyToStringDictionary = new Dictionary<Key, string>
+			{
+				[Key.LeftCtrl] = "Ctrl", [Key.RightCtrl] = "Ctrl",
+				[Key.LeftAlt] = "Alt", [Key.RightAlt] = "Alt", [Key.System] = "Alt",
+				[Key.LeftShift] = "Shift", [Key.RightShift] = "Shift",
+				[Key.LWin] = "Win", [Key.RWin] = "Win",
+				[Key.D0] = "0", [Key.D1] = "1", [Key.D2] = "2", [Key.D3] = "3", [Key.D4] = "4",
+				[Key.D5] = "5", [Key.D6] = "6", [Key.D7] = "7", [Key.D8] = "8", [Key.D9] = "9",
+				[Key.Add] = "+", [Key.OemPlus] = "+", [Key.Subtract] = "-", [Key.OemMinus] = "-",
+				[Key.Multiply] = "*", [Key.Divide] = "/", [Key.OemComma] = ",", [Key.OemPeriod] = ".",
+				[Key.Return] = "Enter", [Key.Escape] = "Esc", [Key.Prior] = "PageUp", [Key.Next] = "PageDown",
+			};
+
+			// Text is read without regard to case or surrounding blanks; the first key of a shared name wins.
+			stringToKeyDictionary = new Dictionary<string, Key>(new KeyTextComparer());
+			foreach (var pair in keyToStringDictionary)
+				stringToKeyDictionary.TryAdd(pair.Value, pair.Key);
+
+			// Keys that only tell how other input was processed, never part of a gesture.
+			modifierKeySet = new HashSet<Key> { Key.None, Key.ImeProcessed, Key.DeadCharProcessed };
+
+			availableKeys = new Lazy<Key[]>(() => Enum.GetValues(typeof(Key)).Cast<Key>()
+				.Where(k => !modifierKeySet.Contains(k) && k != Key.System).Distinct().ToArray());
+		}
+
+		/// <summary>
+		/// Keys that the keyboard device holds down now.
+		/// </summary>
+		public static Key[] GetDownKeys (KeyboardDevice keyboardDevice)
+		{
+			if (keyboardDevice == null) return Array.Empty<Key>();
+
+			return availableKeys.Value.Where(keyboardDevice.IsKeyDown).ToArray();
+		}
+
+		/// <summary>
+		/// Mouse buttons that the mouse device holds down now.
+		/// </summary>
+		public static HotKeyMouseButtons[] GetDownButtons (MouseDevice mouseDevice)
+		{
+			if (mouseDevice == null) return Array.Empty<HotKeyMouseButtons>();
+
+			var buttons = new List<HotKeyMouseButtons>();
+			if (mouseDevice.LeftButton == MouseButtonState.Pressed) buttons.Add(HotKeyMouseButtons.LeftButton);
+			if (mouseDevice.RightButton == MouseButtonState.Pressed) buttons.Add(HotKeyMouseButtons.RightButton);
+			if (mouseDevice.MiddleButton == MouseButtonState.Pressed) buttons.Add(HotKeyMouseButtons.MiddleButton);
+			if (mouseDevice.XButton1 == MouseButtonState.Pressed) buttons.Add(HotKeyMouseButtons.X1Button);
+			if (mouseDevice.XButton2 == MouseButtonState.Pressed) buttons.Add(HotKeyMouseButtons.X2Button);
+			return buttons.ToArray();
+		}
+
+		private sealed class KeyTextComparer : IEqualityComparer<string>
+		{
+			public bool Equals (string x, string y) => string.Equals(x?.Trim(), y?.Trim(), StringComparison.OrdinalIgnoreCase);
+
+			public int GetHashCode (string text) => StringComparer.OrdinalIgnoreCase.GetHashCode(text.Trim());
+		}
+
 		public readonly struct NativeKeyInfo
 		{
 			private readonly Key key;

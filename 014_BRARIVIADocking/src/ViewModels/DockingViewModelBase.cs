@@ -601,7 +601,7 @@ public abstract partial class DockingViewModelBase<TSettings> : LoggerSourceView
     private void CommitClosingWorkspaceResponse(ClosingWorkspaceResponse response)
     {
         //Получить настроки закрываемой рабочей области до закрытия окон
-        var model = ActiveWorkspace.GetCommitedModel(updateLayoutName: false);
+        var model = ActiveWorkspace.GetCommitedModel(false);
         // Copied to an array because closing a panel can remove it from the source collection
         // during the loop.
         foreach (var panelViewModel in ActiveWorkspace.ActualPanelsSource.ToArray())

@@ -35,7 +35,17 @@ namespace BRARIVIA.Docking.ViewModels
 		/// <summary>
 		/// Параметры для шаблона.
 		/// </summary>
-		Template
+		Template,
+
+		/// <summary>
+		/// Parameters for the model behind the panel, kept apart from the panel's own instance.
+		/// </summary>
+		BackingModel,
+
+		/// <summary>
+		/// Parameters the platform reads for itself.
+		/// </summary>
+		System
 	}
 
 	/// <summary>

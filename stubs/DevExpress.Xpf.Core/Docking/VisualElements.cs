@@ -91,7 +91,8 @@ namespace DevExpress.Xpf.Docking.VisualElements
     {
         private Platform.FloatingPaneWindow window;
 
-        public Platform.FloatingPaneWindow Window => window ??= CreateWindow();
+        // Internal: a public member named Window would hide the Window type inside derived presenters.
+        internal Platform.FloatingPaneWindow Window => window ??= CreateWindow();
 
         protected virtual Platform.FloatingPaneWindow CreateWindow()
         {
@@ -114,6 +115,7 @@ namespace DevExpress.Xpf.Docking.Platform
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);
+            interopHelperCore = new System.Windows.Interop.WindowInteropHelper(this);
             if (PresentationSource.FromVisual(this) is System.Windows.Interop.HwndSource source)
                 source.AddHook(HwndSourceHookHandler);
         }
@@ -128,6 +130,8 @@ namespace DevExpress.Xpf.Docking.Platform
         }
 
         public BaseFloatingContainer Container { get; }
+
+        protected System.Windows.Interop.WindowInteropHelper interopHelperCore;
 
         public FloatGroup FloatGroup => DockLayoutManager.GetLayoutItem(Container) as FloatGroup;
     }

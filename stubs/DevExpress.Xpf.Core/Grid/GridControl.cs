@@ -263,6 +263,10 @@ namespace DevExpress.Xpf.Grid
 
     public class DefaultColumnChooser : IColumnChooser
     {
+        protected DefaultColumnChooser()
+        {
+        }
+
         public DefaultColumnChooser(DataViewBase view)
         {
             View = view;

@@ -25,13 +25,13 @@ namespace BRARIVIA.Docking.ViewModels.Grouping
         public Color Color
         {
             get => _color;
-            set => SetProperty(ref _color, value, LocalizationKeys.Panels.GroupsEditor.ColorCell);
+            set => SetProperty(ref _color, value);
         }
 
         public string Name
         {
             get => _name;
-            set => SetProperty(ref _name, value, LocalizationKeys.Panels.GroupsEditor.NameCell);
+            set => SetProperty(ref _name, value);
         }
     }
 }

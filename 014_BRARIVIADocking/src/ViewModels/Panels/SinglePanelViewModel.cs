@@ -3,6 +3,10 @@ using BRARIVIA.Docking.Behaviors;
 namespace BRARIVIA.Docking.ViewModels.Panels;
 public class SinglePanelViewModel : PanelViewModelBase, ISinglePanelViewModel
 {
+    public SinglePanelViewModel(string viewModelKey) : base(viewModelKey)
+    {
+    }
+
     /// <summary>
     /// Showing the panel also activates it and re-measures its layout; hiding it deactivates it.
     /// </summary>

@@ -285,6 +285,12 @@ namespace BRARIVIA.Docking.ViewModels.Workspaces
                 }
             }
         }
+        void DeserializeDockManager()
+        {
+            // The saved layout places the panels just loaded; an empty one leaves the dock manager's default.
+            if(!Model.LayoutString.IsNullOrWhiteSpace())
+                _dockLayoutManagerService.SetLayoutString(Model.LayoutString.PrepareLayout());
+        }
         void ApplyLayoutString(string layoutString)
         {
             var map = new Dictionary<string, bool>();
@@ -805,7 +811,7 @@ namespace BRARIVIA.Docking.ViewModels.Workspaces
                 var sw = Stopwatch.StartNew();
                 if(CurrentLayout == null)
                     this.LogWarn("{Name}, CurrentLayout is null", Name);
-                var panel = this._panelViewModelFactory.CreatePanel(config, this, clearMaster: false);
+                var panel = this._panelViewModelFactory.CreatePanel(config, this, initializeView: false);
                 this.LogInfo("Panel created by type=[{config.ViewModelType}] elapsed=[{elapsed}]", config.ViewModelType, sw.Elapsed);
                 if(!string.IsNullOrWhiteSpace(targetName))
                     panel.TargetName = targetName;
@@ -937,7 +943,7 @@ namespace BRARIVIA.Docking.ViewModels.Workspaces
                 #region create clone panel
                 var restoreTilte = panel.Title;
                 var panelConfig = this.Resolve<PanelConfig>(panel.ViewModelKey);
-                var newPanel = _panelViewModelFactory.CreatePanel(panelConfig, this, clearMaster: true);
+                var newPanel = _panelViewModelFactory.CreatePanel(panelConfig, this, initializeView: true);
                 newPanel.IsRestored = true;
                 // The copied layout entry takes the new panel's name so applying the layout string
                 // places the new panel in the copied position.

@@ -9,6 +9,10 @@ namespace BRARIVIA.Docking.Views.Panels;
 
 public class ExtendedSerializationController : SerializationController
 {
+    public ExtendedSerializationController(DockLayoutManager container) : base(container)
+    {
+    }
+
     /// <summary>
     /// Restores the float location, size and restore bounds of a <see cref="CustomFloatGroup" /> from its normal position.
     /// </summary>
