@@ -4,6 +4,7 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using System.Drawing;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 
 namespace BRARIVIA.Editors.Converters;
 
