@@ -8,24 +8,24 @@ namespace BRARIVIA.Docking.Extensions
 		private static class Constants
 		{
 			/// <summary>
-			/// Layouts saved by older versions name the document group type, which the dock manager now reads as a
-			/// tabbed group.
+			/// Layouts saved by older versions hold document managers, which the dock manager now reads as tabbed
+			/// groups.
 			/// </summary>
-			public const string DocumentManagerReplacement = "DevExpress.Xpf.Docking.DocumentGroup";
+			public const string DocumentManagerReplacement = "DocumentManager";
 
-			public const string TabbedGroupReplacement = "DevExpress.Xpf.Docking.TabbedGroup";
+			public const string TabbedGroupReplacement = "TabbedGroup";
 
-			public const string Pattern = @"DevExpress\.Xpf\.Docking\.DocumentGroup";
+			public const string Pattern = @"\bDocumentManager\b";
 		}
 
 		private static class ViewInfoConstants
 		{
 			/// <summary>
-			/// The item's type name in the layout, and the part of it that marks a layout group.
+			/// The item's type in the layout, and the part of it that marks a layout group.
 			/// </summary>
 			public const string Property = global::BRARIVIA.Rosetta.Repository.MAssemblyRepository.TYPE;
 
-			public const string LayoutControlName = "LayoutGroup";
+			public const string LayoutControlName = "XtraGroup";
 		}
 	}
 }

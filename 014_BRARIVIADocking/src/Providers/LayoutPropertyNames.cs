@@ -31,13 +31,15 @@ namespace BRARIVIA.Docking.Providers
     internal static class PropertyValues
     {
         /// <summary>
-        /// The type name of a layout group, where the walk up from a panel stops.
+        /// The type of a layout group, where the walk up from a panel stops (as the workspace's clone of a layout
+        /// stops at it).
         /// </summary>
-        public const string DevExpressXtraLayout = "LayoutGroup";
+        public const string DevExpressXtraLayout = "XtraGroup";
 
         /// <summary>
-        /// The prefix of a panel's object name, followed by its id (as the panel factory names panels).
+        /// The prefix of a panel's object name, followed by its id (the workspace editor takes items whose name holds
+        /// it for panels).
         /// </summary>
-        public const string DevExpressXtraDockXtraPanel = "panel";
+        public const string DevExpressXtraDockXtraPanel = "XtraPanel";
     }
 }

@@ -21,9 +21,9 @@ namespace Program.Tests.Docking
 
         private static string Item(string name, string type, string objectName, string ownerName)
             => $"<TagPropertyItem Name=\"{name}\" IsKey=\"true\" Value=\"3\">" +
-               $"<TagPropertyItem Name=\"TypeName\">{type}</TagPropertyItem>" +
+               $"<TagPropertyItem Name=\"ObjectType\">{type}</TagPropertyItem>" +
                $"<TagPropertyItem Name=\"Name\">{objectName}</TagPropertyItem>" +
-               $"<TagPropertyItem Name=\"ParentName\">{ownerName}</TagPropertyItem>" +
+               $"<TagPropertyItem Name=\"TargetName\">{ownerName}</TagPropertyItem>" +
                "</TagPropertyItem>";
 
         [Fact]
@@ -34,16 +34,16 @@ namespace Program.Tests.Docking
 
             Assert.Equal("22.1", document.Version);
             XtraProperty chart = parser.FindPropertyByObjectName(document, "Chart");
-            Assert.Equal("LayoutPanel", chart["TypeName"]);
+            Assert.Equal("LayoutPanel", chart["ObjectType"]);
 
             XtraPropertySearchResult root = parser.FindParentByType(document, chart, "LayoutGroup");
             Assert.True(root.Exists);
             Assert.Equal("Root", root.TargetProperty["Name"]);
             Assert.Null(parser.FindParentByType(document, chart, "FloatGroup").TargetProperty);
 
-            chart["ParentName"] = "Root";
+            chart["TargetName"] = "Root";
             XtraDocument again = parser.FromString(parser.ConvertToString(document));
-            Assert.Equal("Root", parser.FindPropertyByObjectName(again, "Chart")["ParentName"]);
+            Assert.Equal("Root", parser.FindPropertyByObjectName(again, "Chart")["TargetName"]);
             Assert.Equal(3, again.Children.Single().Children.Count);
         }
     }

@@ -11,13 +11,13 @@ namespace BRARIVIA.Rosetta.Repository
         public const string NAME = "Name";
 
         /// <summary>
-        /// The item's type.
+        /// The item's type (the workspace's clone of a layout reads it under this name too).
         /// </summary>
-        public const string TYPE = "TypeName";
+        public const string TYPE = "ObjectType";
 
         /// <summary>
-        /// The name of the group that holds the item.
+        /// The name of the group that holds the item (a panel's target name).
         /// </summary>
-        public const string OWNER_NAME = "ParentName";
+        public const string OWNER_NAME = "TargetName";
     }
 }
