@@ -190,7 +190,10 @@ namespace OBVENO.DataFeedsCore
         CFD,
         Crypto,
         CryptoFutures,
+        /// <summary>A continuous contract: the root of a future's months.</summary>
+        Continuous,
 
+        Stocks = Stock,
         Futures = Future,
         Options = Option,
         Fut = Future,

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Utils.Common.Collections;
+using BRARIVIA.Crypto;
 
 /// <summary>
 /// Maps exchange pair codes to standard form; the base class applies the pattern and consults the

@@ -93,7 +93,7 @@ namespace BRARIVIA.Crypto
         /// </summary>
         private void SecurityMarketDataChanged(Security security, SubscriptionType subscriptionType, bool subscribe)
         {
-            foreach (var type in subscriptionType.GetSubscriptionTypes())
+            foreach (var type in subscriptionType.GetFlags())
             {
                 var message = new MarketDataMessage
                 {
@@ -138,7 +138,7 @@ namespace BRARIVIA.Crypto
         private IMessageAdapter _adapter;
         private MessageChannelForwarder _adapterWrapper;
         private bool _isHistoryOnline;
-        private readonly IDepthProvider _marketDepths;
+        private readonly IDepthProvider _marketDepths = new DepthBookStore();
         private readonly List<SecurityFilterMessage> _searchSecurities = new List<SecurityFilterMessage>();
         private readonly SyncDictionary<long, ISubscriptionMessage> _transactionIdSubscriptionMessage = new SyncDictionary<long, ISubscriptionMessage>();
 

@@ -5,6 +5,11 @@ namespace BRARIVIA.Crypto;
 /// </summary>
 internal sealed class IdentitySymbolMapper : SymbolMapperBase
 {
+	public IdentitySymbolMapper(System.Text.RegularExpressions.Regex regex)
+		: base(regex)
+	{
+	}
+
 	protected override string LookupAlias(string value)
 	{
 		return value;

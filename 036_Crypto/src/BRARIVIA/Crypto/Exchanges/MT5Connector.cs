@@ -14,6 +14,8 @@ using Utils.Common.Logging;
 using StockSharp.Fix;
 using StockSharp.Messages;
 
+using OrderTypes = OBVENO.DataFeedsCore.OrderTypes;
+
 /// <summary>
 /// Connector to MetaTrader 5 brokers over FIX, where each connection type has its own symbol mapper
 /// and server-time offset.
@@ -146,7 +148,7 @@ public class MT5Connector : BaseConnector
 
         // The mapper is set up before base.OnConnect so that symbol conversion is ready when
         // messages start to come in.
-        _pm.Init(inputFile, serializer);
+        _pm.LoadMappings(inputFile, serializer);
 
         base.OnConnect();
     }
