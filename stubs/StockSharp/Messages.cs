@@ -54,7 +54,7 @@ namespace StockSharp.Messages
 		public override string ToString()
 		{
 			var text = new StringBuilder(GetType().Name);
-			foreach (var property in GetType().GetProperties())
+			foreach (var property in GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
 			{
 				if (property.Name is nameof(Type) or nameof(LocalTime) || property.GetIndexParameters().Length > 0)
 					continue;
