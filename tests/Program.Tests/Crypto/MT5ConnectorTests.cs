@@ -148,6 +148,17 @@ public sealed class MT5ConnectorTests : IDisposable
     }
 
     [Fact]
+    public void MarketData_ForBcs_TheServerTimeIsThreeHoursOn()
+    {
+        _connector.ConnectionType = MT5ConnectionTypes.BCS;
+        Connect();
+        var trades = new BlockingCollection<Trade>();
+        _connector.NewTrades += ts => { foreach (var t in ts) trades.Add(t); };
+        _connector.SubscribeToMarketData(Search("EURUSD").Found.Single(), SubscriptionType.TimeAndSales);
+        Assert.Equal(new DateTime(2026, 12, 1, 3, 0, 0), Take(trades).Time);
+    }
+
+    [Fact]
     public void PortfolioAndPositions_FromTheAccountAndTheTerminalsPositions()
     {
         var positions = new BlockingCollection<Position>();
