@@ -1,8 +1,6 @@
 // Stand-in for StockSharp.Logging: the log levels and messages a message adapter reports.
 namespace StockSharp.Logging
 {
-	using System;
-
 	public enum LogLevels
 	{
 		Inherit,
@@ -20,14 +18,11 @@ namespace StockSharp.Logging
 		{
 			Level = level;
 			Message = message;
-			Time = DateTimeOffset.UtcNow;
 		}
 
 		public LogLevels Level { get; }
 
 		public string Message { get; }
-
-		public DateTimeOffset Time { get; }
 
 		public override string ToString() => $"{Level}: {Message}";
 	}

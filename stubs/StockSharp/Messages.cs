@@ -47,8 +47,6 @@ namespace StockSharp.Messages
 
 		public MessageTypes Type { get; }
 
-		public DateTimeOffset LocalTime { get; set; } = DateTimeOffset.UtcNow;
-
 		public virtual Message Clone() => (Message)MemberwiseClone();
 
 		public override string ToString()
@@ -56,7 +54,7 @@ namespace StockSharp.Messages
 			var text = new StringBuilder(GetType().Name);
 			foreach (var property in GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
 			{
-				if (property.Name is nameof(Type) or nameof(LocalTime) || property.GetIndexParameters().Length > 0)
+				if (property.Name == nameof(Type) || property.GetIndexParameters().Length > 0)
 					continue;
 				var value = property.GetValue(this);
 				if (value == null || (value is long l && l == 0) || (value is bool b && !b))
@@ -79,11 +77,6 @@ namespace StockSharp.Messages
 	public interface ISecurityIdMessage
 	{
 		SecurityId SecurityId { get; set; }
-	}
-
-	public interface IOriginalTransactionIdMessage
-	{
-		long OriginalTransactionId { get; set; }
 	}
 
 	/// <summary>A request answered by a response and a result under its transaction id.</summary>
@@ -126,9 +119,9 @@ namespace StockSharp.Messages
 
 	public enum OrderStates { None, Pending, Failed, Active, Done }
 
-	public enum TimeInForce { PutInQueue, MatchOrCancel, CancelBalance }
+	public enum TimeInForce { PutInQueue }
 
-	public enum ExecutionTypes { Tick, Transaction, OrderLog }
+	public enum ExecutionTypes { Tick, Transaction }
 
 	public enum MarketDataTypes { Level1, MarketDepth, Trades, CandleTimeFrame }
 
@@ -139,12 +132,12 @@ namespace StockSharp.Messages
 	public enum Level1Fields
 	{
 		BestBidPrice, BestBidVolume, BestBidTime, BestAskPrice, BestAskVolume, BestAskTime,
-		PriceStep, StepPrice, VolumeStep, MinPrice, MaxPrice, OpenInterest, LastTradePrice,
+		PriceStep, StepPrice, VolumeStep, MinPrice, MaxPrice, OpenInterest,
 	}
 
 	public enum PositionChangeTypes
 	{
-		BeginValue, CurrentValue, BlockedValue, CurrentPrice, AveragePrice, UnrealizedPnL, RealizedPnL,
+		BeginValue, CurrentValue, BlockedValue, AveragePrice, UnrealizedPnL, RealizedPnL,
 		Leverage, Commission, State,
 	}
 
@@ -198,11 +191,9 @@ namespace StockSharp.Messages
 	public class BoardMessage : Message
 	{
 		public BoardMessage() : base(MessageTypes.Board) { }
-
-		public string Code { get; set; }
 	}
 
-	public class SubscriptionResponseMessage : Message, IOriginalTransactionIdMessage
+	public class SubscriptionResponseMessage : Message
 	{
 		public SubscriptionResponseMessage() : base(MessageTypes.SubscriptionResponse) { }
 
@@ -214,14 +205,14 @@ namespace StockSharp.Messages
 		public Exception Error { get; set; }
 	}
 
-	public class SubscriptionFinishedMessage : Message, IOriginalTransactionIdMessage
+	public class SubscriptionFinishedMessage : Message
 	{
 		public SubscriptionFinishedMessage() : base(MessageTypes.SubscriptionFinished) { }
 
 		public long OriginalTransactionId { get; set; }
 	}
 
-	public class SubscriptionOnlineMessage : Message, IOriginalTransactionIdMessage
+	public class SubscriptionOnlineMessage : Message
 	{
 		public SubscriptionOnlineMessage() : base(MessageTypes.SubscriptionOnline) { }
 
@@ -264,7 +255,7 @@ namespace StockSharp.Messages
 		public bool IsSubscribe { get; set; } = true;
 	}
 
-	public class TimeFrameInfoMessage : Message, IOriginalTransactionIdMessage
+	public class TimeFrameInfoMessage : Message
 	{
 		public TimeFrameInfoMessage() : base(MessageTypes.TimeFrameInfo) { }
 
@@ -295,7 +286,7 @@ namespace StockSharp.Messages
 		public DateTimeOffset? To { get; set; }
 	}
 
-	public class SecurityMessage : Message, ISecurityIdMessage, IOriginalTransactionIdMessage
+	public class SecurityMessage : Message, ISecurityIdMessage
 	{
 		public SecurityMessage() : base(MessageTypes.Security) { }
 
@@ -353,7 +344,7 @@ namespace StockSharp.Messages
 		public bool IsSorted { get; set; }
 	}
 
-	public class PortfolioMessage : Message, IOriginalTransactionIdMessage
+	public class PortfolioMessage : Message
 	{
 		public PortfolioMessage() : base(MessageTypes.Portfolio) { }
 
@@ -381,7 +372,7 @@ namespace StockSharp.Messages
 		public IDictionary<PositionChangeTypes, object> Changes { get; set; } = new Dictionary<PositionChangeTypes, object>();
 	}
 
-	public class ExecutionMessage : Message, ISecurityIdMessage, IServerTimeMessage, IOriginalTransactionIdMessage
+	public class ExecutionMessage : Message, ISecurityIdMessage, IServerTimeMessage
 	{
 		public ExecutionMessage() : base(MessageTypes.Execution) { }
 
@@ -434,7 +425,7 @@ namespace StockSharp.Messages
 		public Exception Error { get; set; }
 	}
 
-	public abstract class CandleMessage : Message, ISecurityIdMessage, IOriginalTransactionIdMessage
+	public abstract class CandleMessage : Message, ISecurityIdMessage
 	{
 		protected CandleMessage(MessageTypes type) : base(type) { }
 
