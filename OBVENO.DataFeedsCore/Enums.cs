@@ -202,7 +202,10 @@ namespace OBVENO.DataFeedsCore
         Crypto,
         CryptoFutures,
         FutureOption,
+        /// <summary>A continuous contract: the root of a future's months.</summary>
+        Continuous,
 
+        Stocks = Stock,
         Futures = Future,
         Options = Option,
         Fut = Future,
