@@ -13,5 +13,10 @@ namespace Utils.Common
 		/// The same number without trailing zeros (1.2500 gives 1.25).
 		/// </summary>
 		public static decimal Normalize(this decimal value) => value / 1.000000000000000000000000000000000m;
+
+		/// <summary>
+		/// The number of digits after the decimal point as the number is written (0.0010 gives 4, 0.001 gives 3).
+		/// </summary>
+		public static int GetDigits(this decimal value) => (decimal.GetBits(value)[3] >> 16) & 0xFF;
 	}
 }

@@ -6,6 +6,7 @@ using OBVENO.DataFeedsCore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using BRARIVIA.Bitfinex;
+using BRARIVIA.Bitfinex.SharedApi;
 using BRARIVIA.Bitfinex.SystemMessages;
 using BRARIVIA.Bitfinex.WebSocket.Common.Raw;
 using BRARIVIA.Bitfinex.WebSocket.V2;

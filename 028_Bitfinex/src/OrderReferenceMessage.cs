@@ -2,6 +2,10 @@ using Newtonsoft.Json;
 
 internal sealed partial class OrderReferenceMessage : TypedMessage<OrderResponse>
 {
+    public OrderReferenceMessage() : base(true, "1/order/status", ChannelDescriptor.V1, HttpMethod.Post)
+    {
+    }
+
     private long? orderId;
 
     /// <summary>

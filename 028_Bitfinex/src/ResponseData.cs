@@ -5,6 +5,10 @@ using Utils.Common;
 /// </summary>
 internal class ResponseData : BRARIVIA.Bitfinex.SystemMessages.BaseResponse
 {
+    public ResponseData() : base(BRARIVIA.Bitfinex.SystemMessages.MessageChannelTypes.Rest)
+    {
+    }
+
     private string _message;
 
     private string _additionalInformation;

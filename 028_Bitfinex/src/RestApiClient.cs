@@ -8,6 +8,10 @@ using System.Linq;
 /// </summary>
 internal sealed class SymbolRequest : TypedMessage<ResponseParser>
 {
+    public SymbolRequest() : base(false, "2/tickers", ChannelDescriptor.V2, HttpMethod.Get)
+    {
+    }
+
     private string[] _symbols;
 
     public string[] GetSymbols()

@@ -6,6 +6,10 @@ using BRARIVIA.Bitfinex.SystemMessages;
 /// </summary>
 internal sealed class SecurityFilterResponse : BaseResponse
 {
+    public SecurityFilterResponse() : base(MessageChannelTypes.SecurityFilter)
+    {
+    }
+
     private SecurityFilter securityFilter;
 
     public SecurityFilter GetFilter()

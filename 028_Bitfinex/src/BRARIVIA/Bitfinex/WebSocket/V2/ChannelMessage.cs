@@ -8,6 +8,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2
     /// </summary>
     internal class ChannelMessage : ChannelWebSocketResponse
     {
+        public ChannelMessage() : base(SystemMessages.MessageChannelTypes.ChannelMessage)
+        {
+        }
+
         private string _channelName;
 
         public string ChannelName

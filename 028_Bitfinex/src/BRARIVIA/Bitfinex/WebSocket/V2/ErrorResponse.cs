@@ -9,6 +9,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2
     /// </summary>
     internal class ErrorResponse : BaseWebSocketResponse
     {
+        public ErrorResponse() : base(SystemMessages.MessageChannelTypes.ChannelError)
+        {
+        }
+
         private string _message;
 
         [JsonProperty(PropertyName = "msg", NullValueHandling = NullValueHandling.Ignore)]

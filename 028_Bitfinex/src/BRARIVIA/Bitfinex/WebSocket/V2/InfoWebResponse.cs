@@ -8,6 +8,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2
     /// </summary>
     internal class InfoWebResponse : BaseWebSocketResponse
     {
+        public InfoWebResponse() : base(SystemMessages.MessageChannelTypes.Info)
+        {
+        }
+
         private string _version;
 
         [JsonProperty(PropertyName = "version", NullValueHandling = NullValueHandling.Ignore)]

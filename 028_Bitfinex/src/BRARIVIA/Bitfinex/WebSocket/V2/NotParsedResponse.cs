@@ -8,6 +8,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2
     /// </summary>
     internal class NotParsedResponse : BaseWebSocketResponse
     {
+        public NotParsedResponse() : base(SystemMessages.MessageChannelTypes.NotParsedResponse)
+        {
+        }
+
         private string _response;
 
         public string Response

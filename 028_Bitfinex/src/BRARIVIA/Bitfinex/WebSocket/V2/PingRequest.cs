@@ -8,6 +8,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2
     /// </summary>
     internal class PingRequest : BaseWebSocketRequest
     {
+        public PingRequest() : base("ping")
+        {
+        }
+
         private int _cid;
 
         /// <summary>

@@ -9,6 +9,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2
     /// </summary>
     internal class PongResponse : BaseWebSocketResponse
     {
+        public PongResponse() : base(SystemMessages.MessageChannelTypes.Pong)
+        {
+        }
+
         private int _cid;
 
         [JsonProperty(PropertyName = "cid", NullValueHandling = NullValueHandling.Ignore)]

@@ -50,6 +50,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels
 
     internal class AuthOkResponse : AuthResponseBase
     {
+        public AuthOkResponse() : this(MessageChannelTypes.AuthOk)
+        {
+        }
+
         public AuthOkResponse(MessageChannelTypes channelType) : base(channelType)
         {
         }
@@ -66,6 +70,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels
 
     internal class AuthFailureResponse : AuthResponseBase
     {
+        public AuthFailureResponse() : this(MessageChannelTypes.AuthFail)
+        {
+        }
+
         public AuthFailureResponse(MessageChannelTypes channelType) : base(channelType)
         {
         }

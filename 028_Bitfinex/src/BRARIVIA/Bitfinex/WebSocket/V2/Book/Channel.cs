@@ -9,6 +9,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.Book
         UpdateRaw,
         Converter>
     {
+        public Channel() : base(SystemMessages.MessageChannelTypes.BookSnapshot, SystemMessages.MessageChannelTypes.BookUpdate)
+        {
+        }
+
         /// <summary>
         /// Must be the same string the request passes as its channel value, or replies will not be
         /// matched to this subscriber.

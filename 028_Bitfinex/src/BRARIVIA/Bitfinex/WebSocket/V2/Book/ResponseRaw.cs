@@ -9,6 +9,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.Book
     /// </summary>
     internal class ResponseRaw : BaseResponseRaw
     {
+        public ResponseRaw() : base(SystemMessages.MessageChannelTypes.BookResponse)
+        {
+        }
+
         #region [ WebSocket Response Fields ]
 
         private string _symbol;

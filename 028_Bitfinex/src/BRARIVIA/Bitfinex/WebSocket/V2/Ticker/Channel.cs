@@ -9,6 +9,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.Ticker
         UpdateRaw,
         Converter>
     {
+        public Channel() : base(SystemMessages.MessageChannelTypes.TickerSnapshot, SystemMessages.MessageChannelTypes.TickerUpdate)
+        {
+        }
+
         /// <summary>
         /// Must match the channel name that the ticker request sends.
         /// </summary>

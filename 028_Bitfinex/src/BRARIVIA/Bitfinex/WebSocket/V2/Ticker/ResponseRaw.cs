@@ -6,6 +6,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.Ticker;
 
 internal class ResponseRaw : BaseResponseRaw
 {
+    public ResponseRaw() : base(SystemMessages.MessageChannelTypes.TickerResponse)
+    {
+    }
+
     [JsonProperty(PropertyName = "pair", NullValueHandling = NullValueHandling.Ignore)]
     public string Pair { get; set; }
 

@@ -6,6 +6,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.Trade;
 
 internal class ResponseRaw : BaseResponseRaw
 {
+    public ResponseRaw() : base(SystemMessages.MessageChannelTypes.TradeResponse)
+    {
+    }
+
     [JsonProperty(PropertyName = "symbol", NullValueHandling = NullValueHandling.Ignore)]
     public string Symbol { get; set; }
 

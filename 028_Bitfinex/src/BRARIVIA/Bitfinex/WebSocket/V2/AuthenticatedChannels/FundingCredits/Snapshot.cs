@@ -9,6 +9,14 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.FundingCredits
     /// </summary>
     internal class Snapshot: BaseResponse
     {
+        public Snapshot() : this(MessageChannelTypes.FundingCreditsSnapshot)
+        {
+        }
+
+        protected Snapshot(MessageChannelTypes channelType) : base(channelType)
+        {
+        }
+
         #region Private Stuff
 
         private long id;

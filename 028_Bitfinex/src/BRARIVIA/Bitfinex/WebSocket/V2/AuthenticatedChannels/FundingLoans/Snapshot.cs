@@ -8,6 +8,14 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.FundingLoans
     /// </summary>
     internal class Snapshot: BaseResponse
     {
+        public Snapshot() : this(MessageChannelTypes.FundingLoansSnapshot)
+        {
+        }
+
+        protected Snapshot(MessageChannelTypes channelType) : base(channelType)
+        {
+        }
+
         #region Private Stuff
 
         private long id;

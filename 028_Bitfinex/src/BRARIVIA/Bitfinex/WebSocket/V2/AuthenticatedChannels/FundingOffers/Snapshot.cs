@@ -8,6 +8,14 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.FundingOffers
     /// </summary>
     class Snapshot : BaseResponse
     {
+        public Snapshot() : this(MessageChannelTypes.FundingOffersSnapshot)
+        {
+        }
+
+        protected Snapshot(MessageChannelTypes channelType) : base(channelType)
+        {
+        }
+
         /// <summary>
         /// Offer id, the only required identifier in this record.
         /// </summary>

@@ -8,6 +8,14 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.FundingTrades
     /// </summary>
     class Snapshot : BaseResponse
     {
+        public Snapshot() : this(MessageChannelTypes.FundingTradesSnapshot)
+        {
+        }
+
+        protected Snapshot(MessageChannelTypes channelType) : base(channelType)
+        {
+        }
+
         /// <summary>
         /// Trade database id
         /// </summary>

@@ -8,6 +8,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders
     /// </summary>
     class CancelOrderRequest : OrderRequestBase
     {
+        public CancelOrderRequest() : base("oc")
+        {
+        }
+
         /// <summary>
         ///     `null` to cancel by  order_cid (Optional)
         /// </summary>

@@ -5,6 +5,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders
 {
     class Channel : PrivateDataChannel<Update, Snapshot, ConverterUpdate, ConverterSnapshot>
     {
+        public Channel() : base(MessageChannelTypes.OrdersSnapshot, MessageChannelTypes.OrderUpdate, "os", "on", "ou", "oc")
+        {
+        }
+
         /// <summary>
         /// The filler runs on a fresh request, so nothing carries over between calls. A null filler
         /// throws before any request is built.

@@ -9,6 +9,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders
     /// </summary>
     class NewOrderRequestRaw : OrderRequestBase
     {
+        public NewOrderRequestRaw() : base("on")
+        {
+        }
+
         /// <summary>
         ///     Group order ID (Optional)
         /// </summary>

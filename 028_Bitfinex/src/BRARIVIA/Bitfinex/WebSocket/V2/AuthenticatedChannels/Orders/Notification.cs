@@ -8,6 +8,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders;
 /// </summary>
 internal class Notification : BaseResponse
 {
+	public Notification() : base(MessageChannelTypes.OrderNotification)
+	{
+	}
+
 	private string _status;
 
 	public long? Id { get; set; }

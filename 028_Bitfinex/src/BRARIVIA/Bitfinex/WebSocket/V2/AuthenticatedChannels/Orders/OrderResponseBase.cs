@@ -8,6 +8,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders;
 /// </summary>
 internal class OrderResponseBase : BaseResponse
 {
+	protected OrderResponseBase(MessageChannelTypes channelType) : base(channelType)
+	{
+	}
+
 	public long OrderId { get; set; }
 
 	public long? GroupId { get; set; }

@@ -5,5 +5,9 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders;
 /// </summary>
 internal class Snapshot : OrderResponseBase
 {
+	public Snapshot() : base(SystemMessages.MessageChannelTypes.OrdersSnapshotSingle)
+	{
+	}
+
 	public string OrderStatus { get; set; }
 }

@@ -5,6 +5,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders;
 /// </summary>
 internal class Update : OrderResponseBase
 {
+	public Update() : base(SystemMessages.MessageChannelTypes.OrderUpdate)
+	{
+	}
+
 	public string Status { get; set; }
 
 	public string Hidden { get; set; }

@@ -7,6 +7,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Positions;
 /// </summary>
 internal class PositionData : BaseResponse
 {
+	protected PositionData(MessageChannelTypes channelType) : base(channelType)
+	{
+	}
+
 	public string Symbol { get; set; }
 
 	public string Status { get; set; }

@@ -5,5 +5,9 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Positions;
 /// </summary>
 internal class Snapshot : PositionData
 {
+	public Snapshot() : base(SystemMessages.MessageChannelTypes.PositionSnapshot)
+	{
+	}
+
 	public string Flags { get; set; }
 }

@@ -9,6 +9,14 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Trade
     /// </summary>
     internal class UpdateTe : BaseResponse
     {
+        public UpdateTe() : this(MessageChannelTypes.MyTradeTe)
+        {
+        }
+
+        protected UpdateTe(MessageChannelTypes channelType) : base(channelType)
+        {
+        }
+
         private long _id;
 
         private string _symbol;

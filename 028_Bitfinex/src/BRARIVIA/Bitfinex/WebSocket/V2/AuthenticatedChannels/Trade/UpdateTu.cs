@@ -5,6 +5,10 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Trade
     /// </summary>
     internal class UpdateTu : UpdateTe
     {
+        public UpdateTu() : base(SystemMessages.MessageChannelTypes.MyTradeTu)
+        {
+        }
+
         /// <summary>
         /// Null when no fee was reported, which differs from a fee of zero.
         /// </summary>
