@@ -194,6 +194,7 @@ namespace OBVENO.DataFeedsCore
         Futures = Future,
         Options = Option,
         Fut = Future,
+        FUT = Future,
         FORTS = Future,
         CryptoDerivative = CryptoFutures,
         Spot = Forex,

@@ -19,4 +19,12 @@ namespace Utils.Common
 		/// </summary>
 		public static int GetDigits(this decimal value) => (decimal.GetBits(value)[3] >> 16) & 0xFF;
 	}
+
+	public static class MathExtensions
+	{
+		/// <summary>
+		/// The number of digits after the decimal point as the number is written (0.0010 gives 4).
+		/// </summary>
+		public static int GetDigits(decimal value) => value.GetDigits();
+	}
 }

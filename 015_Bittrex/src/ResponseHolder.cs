@@ -3,6 +3,10 @@
 /// </summary>
 internal class ResponseHolder<T> : BRARIVIA.Bittrex.SystemMessages.BaseResponse
 {
+	protected ResponseHolder(BRARIVIA.Bittrex.SystemMessages.MessageChanelTypes chanelType) : base(chanelType)
+	{
+	}
+
 	private T m_result;
 
 	public T GetValue()

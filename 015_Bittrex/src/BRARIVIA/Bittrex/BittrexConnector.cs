@@ -164,7 +164,7 @@ namespace BRARIVIA.Bittrex
         {
             // If the uuid is the unknown marker, the response message is appended to it.
             var message = uuid.CompareInvariant(Constants.UnknownUuid)
-                ? $"{uuid} {response?.ResponseMesage}"
+                ? $"{uuid} {(response as BaseRestResponse)?.Message}"
                 : uuid;
 
             // When the message is still blank, the whole response text is used instead.

@@ -8,6 +8,10 @@ namespace BRARIVIA.Bittrex.Rest.Base;
 /// </summary>
 internal class BaseRestResponse : SystemMessages.BaseResponse
 {
+    protected BaseRestResponse(SystemMessages.MessageChanelTypes chanelType) : base(chanelType)
+    {
+    }
+
     /// <summary>
     /// Null values in the JSON are skipped, so Success keeps its default of false when absent.
     /// </summary>
@@ -24,6 +28,10 @@ internal class BaseRestResponse : SystemMessages.BaseResponse
 /// <typeparam name="TResultType">Response data type.</typeparam>
 internal class BaseRestResponse<TResultType> : BaseRestResponse
 {
+    protected BaseRestResponse(SystemMessages.MessageChanelTypes chanelType) : base(chanelType)
+    {
+    }
+
     /// <summary>
     /// Response data.
     /// </summary>

@@ -83,6 +83,16 @@ internal abstract class CommandBase
 /// <typeparam name="TResponseType">Response data type.</typeparam>
 internal abstract class CommandBase<TResponseType> : CommandBase
 {
+    protected CommandBase(string commandName, ApiVersionKind apiVersion, ApiSection section)
+        : this(false, commandName, apiVersion, section)
+    {
+    }
+
+    protected CommandBase(bool useApiKey, string commandName, ApiVersionKind apiVersion, ApiSection section)
+        : base(typeof(TResponseType), useApiKey, commandName, apiVersion, section)
+    {
+    }
+
     /// <summary>
     /// Builds the parameter dictionary only to print it, so a command with invalid parameters
     /// throws from ToString as well.

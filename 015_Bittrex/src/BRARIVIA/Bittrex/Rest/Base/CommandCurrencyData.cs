@@ -10,6 +10,11 @@ namespace BRARIVIA.Bittrex.Rest.Base;
 /// <typeparam name="TResult">Type of the JSON response.</typeparam>
 internal class CommandCurrencyData<TResult> : CommandBase<TResult>
 {
+    public CommandCurrencyData(bool useApiKey, string commandName, ApiSection section)
+        : base(useApiKey, commandName, ApiVersionKind.Version1_1, section)
+    {
+    }
+
     public string Currency { get; set; }
 
     /// <summary>

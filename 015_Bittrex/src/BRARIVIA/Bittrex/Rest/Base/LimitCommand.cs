@@ -7,6 +7,10 @@ namespace BRARIVIA.Bittrex.Rest.Base;
 
 internal class LimitCommand : SectionMarketCommandMarketData<RegisterOrderResponse>
 {
+    protected LimitCommand(string commandName) : base(commandName)
+    {
+    }
+
     public decimal Quantity { get; set; }
 
     public decimal Rate { get; set; }

@@ -8,6 +8,10 @@ namespace BRARIVIA.Bittrex.SignalR.Model
     /// </summary>
     internal class AllMarketsSummariesResponse : SystemMessages.BaseResponse
     {
+        public AllMarketsSummariesResponse() : base(SystemMessages.MessageChanelTypes.AllBittrexMarketsSummaries)
+        {
+        }
+
         /// <summary>
         /// Ignoring null keeps the default 0 when the feed sends no sequence number.
         /// </summary>

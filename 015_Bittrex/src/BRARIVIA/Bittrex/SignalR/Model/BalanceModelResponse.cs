@@ -8,6 +8,10 @@ namespace BRARIVIA.Bittrex.SignalR.Model;
 /// </summary>
 internal class BalanceModelResponse : BaseResponse
 {
+    public BalanceModelResponse() : base(MessageChanelTypes.BalanceModel)
+    {
+    }
+
     [JsonProperty(PropertyName = "N", NullValueHandling = NullValueHandling.Ignore)]
     public int Nounce { get; set; }
 

@@ -8,6 +8,10 @@ namespace BRARIVIA.Bittrex.SignalR.Model;
 /// </summary>
 internal class ExchangeStateResponse : BaseResponse
 {
+    public ExchangeStateResponse() : base(MessageChanelTypes.ExchangeState)
+    {
+    }
+
     [JsonProperty(PropertyName = "M", NullValueHandling = NullValueHandling.Ignore)]
     public string MarketName { get; set; }
 

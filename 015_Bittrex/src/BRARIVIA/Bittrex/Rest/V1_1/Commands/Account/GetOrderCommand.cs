@@ -8,6 +8,10 @@ namespace BRARIVIA.Bittrex.Rest.V1_1.Commands.Account;
 
 internal class GetOrderCommand : CommandBase<OrderDataForGetOrderResponse>
 {
+    public GetOrderCommand() : base(true, "getorder", ApiVersionKind.Version1_1, ApiSection.Account)
+    {
+    }
+
     public string Uuid { get; set; }
 
     /// <summary>

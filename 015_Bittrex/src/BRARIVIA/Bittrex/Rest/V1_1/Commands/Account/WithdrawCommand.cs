@@ -11,6 +11,10 @@ namespace BRARIVIA.Bittrex.Rest.V1_1.Commands.Account;
 /// </summary>
 internal class WithdrawCommand : SectionAccountCommandCurrencyData<Model.OrderUuidResult>
 {
+    public WithdrawCommand() : base("withdraw")
+    {
+    }
+
     /// <summary>
     /// The amount to withdraw in <see cref="CommandCurrencyData{TResult}.Currency"/>.
     /// </summary>

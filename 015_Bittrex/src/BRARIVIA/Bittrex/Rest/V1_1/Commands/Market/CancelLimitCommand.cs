@@ -10,6 +10,10 @@ namespace BRARIVIA.Bittrex.Rest.V1_1.Commands.Market;
 /// </summary>
 internal class CancelLimitCommand : CommandBase<CancelOrderResponse>
 {
+    public CancelLimitCommand() : base(true, "cancel", ApiVersionKind.Version1_1, ApiSection.Market)
+    {
+    }
+
     public string Uuid { get; set; }
 
     /// <summary>

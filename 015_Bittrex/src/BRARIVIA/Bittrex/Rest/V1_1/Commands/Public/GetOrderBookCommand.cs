@@ -6,6 +6,10 @@ namespace BRARIVIA.Bittrex.Rest.V1_1.Commands.Public;
 
 internal class GetOrderBookCommand : SectionPublicCommandMarketData<OrderBook>
 {
+    public GetOrderBookCommand() : base("getorderbook")
+    {
+    }
+
     public string Type { get; set; }
 
     /// <summary>

@@ -1,0 +1,25 @@
+namespace BRARIVIA.Bittrex
+{
+    /// <summary>
+    /// The connector's fixed names and default addresses.
+    /// </summary>
+    internal static class Constants
+    {
+        /// <summary>The REST API's address (the version, section and command follow it).</summary>
+        public const string ApiUrl = "https://bittrex.com/api";
+
+        /// <summary>The SignalR hub's address.</summary>
+        public const string FeedUrl = "https://socket.bittrex.com/signalr";
+
+        public const string ConnectorName = "BITTREX";
+
+        /// <summary>The one portfolio all balances, positions and orders belong to.</summary>
+        public const string DefaultPortfolioName = "BITTREX";
+
+        /// <summary>Prefix of the positions' ids (one position per currency).</summary>
+        public const string PortfolioName = "BITTREX";
+
+        /// <summary>The REST API's answer to a request naming an order it does not know.</summary>
+        public const string UnknownUuid = "UUID_INVALID";
+    }
+}
