@@ -8,8 +8,8 @@ namespace BRARIVIA.Bittrex
         /// <summary>The REST API's address (the version, section and command follow it).</summary>
         public const string ApiUrl = "https://bittrex.com/api";
 
-        /// <summary>The SignalR hub's address.</summary>
-        public const string FeedUrl = "https://socket.bittrex.com/signalr";
+        /// <summary>The SignalR hub's address (the hub connection adds its "/signalr").</summary>
+        public const string FeedUrl = "https://socket.bittrex.com";
 
         public const string ConnectorName = "BITTREX";
 
