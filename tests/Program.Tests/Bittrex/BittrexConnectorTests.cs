@@ -203,12 +203,14 @@ public sealed class BittrexConnectorTests
 		Assert.Contains(errors, e => e is System.Security.Authentication.AuthenticationException);
 		Assert.False(refused.IsConnected);
 
+		int Negotiations() => server.ReceivedHttp.Count(r => r.StartsWith("GET /signalr/negotiate"));
+		var negotiations = Negotiations();
 		var missing = Create(server, null);
 		var missingErrors = new ConcurrentQueue<Exception>();
 		missing.Error += missingErrors.Enqueue;
 		missing.Connect();
 		WaitUntil(() => missingErrors.Any());
 		Assert.Equal("apiKey", ((ArgumentNullException)missingErrors.Single()).ParamName);
-		Assert.Single(server.ReceivedHttp, r => r.StartsWith("GET /signalr/negotiate"));
+		Assert.Equal(negotiations, Negotiations());
 	}
 }
