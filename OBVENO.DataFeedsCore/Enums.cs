@@ -68,6 +68,8 @@ namespace OBVENO.DataFeedsCore
         StopLimit,
         TrailingStop,
         Unknown,
+        MarketAmount,
+        MarketToLimit,
     }
 
     public enum OrderStates

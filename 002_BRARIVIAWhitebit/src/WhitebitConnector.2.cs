@@ -300,11 +300,11 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 				this.LogWarn(ResourceStrings.GetString(-1222489307));
 
 				ordersSocket.Dispose();
-				ordersSocket = new ObvenoWebSocket(null);
+				ordersSocket = new ObvenoWebSocket((ILoggerSource)null);
 				marketDataSocket.Dispose();
-				marketDataSocket = new ObvenoWebSocket(null);
+				marketDataSocket = new ObvenoWebSocket((ILoggerSource)null);
 				privateSocket.Dispose();
-				privateSocket = new ObvenoWebSocket(null);
+				privateSocket = new ObvenoWebSocket((ILoggerSource)null);
 			}
 		}
 	}

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Whitebit.RestMessages;
 using BRARIVIA.Whitebit.WsMessages;
+using AsyncConnectorMessage = object;
 
 namespace BRARIVIA.Whitebit
 {
@@ -56,7 +57,7 @@ namespace BRARIVIA.Whitebit
             await SwitchToConnectorThreadAsync();
             // Positions are synced before any are reprocessed, so the risk settings are applied to
             // current data.
-            await SyncPositionsAsync();
+            await ProcessPositionsAsync();
             foreach (var security in ((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Securities)
             {
                 // Assumes every security's Parent is a WhitebitInstrument; any other parent type
@@ -106,7 +107,7 @@ namespace BRARIVIA.Whitebit
             // The field is updated only after the exchange accepts the change, and before the new
             // value is applied locally.
             leverage = value;
-            await ApplyLeverageAsync(value);
+            await UpdateCollateralAsync(value);
         }
 
         [Serializable]

@@ -51,23 +51,23 @@ namespace BRARIVIA.Whitebit
 
 				if (ApiSettings.Key != ResourceStrings.GetString(-1222491686))
 				{
-					await RefreshStateAsync();
+					await OnAuthenticate();
 
 					var balances = await GetBalancesAsync(ResourceStrings.GetString(-1222491680));
-					await UpdateBalancesAsync(balances);
+					await UpdatePortfolioBalancesAsync(balances);
 
 					var prices = await GetMarketPricesAsync();
 					// Prices pass through the same update as balances, after them.
-					await UpdateBalancesAsync(prices);
+					await UpdatePortfolioBalancesAsync(prices);
 
 					await LoadInstrumentsAsync();
-					await ProcessQueueAsync();
-					await ApplyLeverageAsync(leverage);
-					await SyncPositionsAsync();
+					await FetchOrdersAsync();
+					await UpdateCollateralAsync(leverage);
+					await ProcessPositionsAsync();
 
 					RunReconnectLoop();
 					await CloseSessionAsync();
-					RetryConnectAsync();
+					SendSubscriptionRequests();
 				}
 
 				connectionStatus = WhitebitConnectionStatus.Working;
@@ -129,7 +129,7 @@ namespace BRARIVIA.Whitebit
 				}
 				else if (msg is WsPush push)
 				{
-					await HandlePushAsync(push);
+					await WsClientOnEvent(push);
 				}
 			}
 			catch (NotSupportedException e)

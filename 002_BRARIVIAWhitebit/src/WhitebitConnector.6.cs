@@ -68,7 +68,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
         }
     }
 
-    private async void CloseConnectionAsync(bool connectionFailed)
+    private async void ScheduleReconnectAsync(bool connectionFailed)
     {
         // Repeated close calls return here, so sockets are closed and disconnection is reported
         // only once per connection.
@@ -127,7 +127,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
                     // margins 150 and 50 leaves 800.
                     if (posForId(portfolio) is { Length: >0 } positions)
                     {
-                        portfolio.BlockedMargin = positions.Sum(p => p.BlockedMargin);
+                        portfolio.BlockedMargin = positions.Sum(p => p.Risk?.Margin ?? 0);
                         portfolio.BalanceAvailable = portfolio.Balance - portfolio.BlockedMargin;
                     }
                     else
@@ -166,26 +166,26 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
         // the platform never shows a stale exchange price for them.
         destOrder.Price = destOrder.Type switch
         {
-            OrderTypes.Limit or OrderTypes.StopLimit => StrToDecimal(srcOrder.Price),
+            OrderTypes.Limit or OrderTypes.StopLimit => WhitebitExtensions.StrToDecimal(srcOrder.Price),
             _ => 0.0m
         };
 
-        destOrder.TriggerPrice = StrToDecimal(srcOrder.ActivationPrice);
+        destOrder.TriggerPrice = WhitebitExtensions.StrToDecimal(srcOrder.ActivationPrice);
         // On non-spot boards a buy stop order's amount and remainder are read as quote currency
         // and converted to base at the trigger price, e.g. 100 quote at trigger 50 becomes 2 base.
         if (destOrder.Type == OrderTypes.Stop && destOrder.Direction == OrderDirections.Buy &&
             security.Exchange != WhitebitConstants.Boards.Spot)
         {
             destOrder.QuantityToFill = OnConvertCurrency(security, security.QuoteCurrency,
-                security.BaseCurrency, StrToDecimal(srcOrder.Amount), destOrder.TriggerPrice);
+                security.BaseCurrency, WhitebitExtensions.StrToDecimal(srcOrder.Amount), destOrder.TriggerPrice);
 
             destOrder.Unfilled = OnConvertCurrency(security, security.QuoteCurrency,
-                security.BaseCurrency, StrToDecimal(srcOrder.Left), destOrder.TriggerPrice);
+                security.BaseCurrency, WhitebitExtensions.StrToDecimal(srcOrder.Left), destOrder.TriggerPrice);
         }
         else
         {
-            destOrder.QuantityToFill = StrToDecimal(srcOrder.Amount);
-            destOrder.Unfilled = StrToDecimal(srcOrder.Left);
+            destOrder.QuantityToFill = WhitebitExtensions.StrToDecimal(srcOrder.Amount);
+            destOrder.Unfilled = WhitebitExtensions.StrToDecimal(srcOrder.Left);
         }
 
         // Pending and Executed both stay Active because a partially executed order is still

@@ -13,7 +13,7 @@ namespace BRARIVIA.Whitebit;
 
 public partial class WhitebitConnector : AsyncConnector<string, string>
 {
-	protected override async Task CancelOrder(Order order)
+	protected override async Task OnCancelOrderAsync(Order order, long extId)
 	{
 		if (order.Security == null)
 			throw new NullReferenceException($"Order security is null: {order}");
@@ -26,7 +26,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 
 		// CloseOrder runs as the continuation of a 1 ms delay, so the request is sent on a
 		// thread-pool thread instead of the caller's context. The returned task is then awaited.
-		var response = await Task.Delay(1).ContinueWith(_ => CloseOrder(request)).Result;
+		var response = await Task.Delay(1).ContinueWith(_ => CancelOrderAsync(request)).Result;
 
 		if (response.Code != null)
 		{
@@ -99,7 +99,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		}, privateSocket);
 	}
 
-	protected override async Task CreateOrder(Order order)
+	public override async Task PlaceOrder(Order order)
 	{
 		// Any account whose id does not contain "Spot" is sent as a margin order, and the check is
 		// case-sensitive.

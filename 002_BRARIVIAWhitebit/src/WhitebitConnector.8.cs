@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Whitebit.RestMessages;
+using BRARIVIA.Whitebit.RestMessages.Queries;
 using BRARIVIA.Whitebit.WsMessages.Enums;
 
 namespace BRARIVIA.Whitebit
@@ -52,6 +53,8 @@ namespace BRARIVIA.Whitebit
             public string Key { get; set; } = ResourceStrings.GetString(-1222491686);
             public string Secret { get; set; } = ResourceStrings.GetString(-1222488575);
             public string PortfolioName { get; set; } = string.Empty;
+            public string RestUrl { get; set; } = RestUrls.BaseRestAddress;
+            public string WsUrl { get; set; } = "wss://api.whitebit.com/ws";
         }
 
         private async Task FetchOrdersAsync()

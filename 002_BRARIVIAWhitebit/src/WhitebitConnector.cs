@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 
 using BRARIVIA.Whitebit.Common;
 using BRARIVIA.Whitebit.RestMessages;
+using BRARIVIA.Whitebit.RestMessages.Enums;
 using BRARIVIA.Whitebit.WsMessages;
 using BRARIVIA.Whitebit.WsMessages.Pushes;
 
@@ -100,11 +101,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
     /// <returns>Ответ биржи с новым значением кредитного плеча.</returns>
     private async Task<SetLeverageResponse?> SetLeverageAsync(decimal leverage)
     {
-        RequestBody body = new()
-        {
-            Market   = $"{leverage.ToString().Replace(',', '.')}",
-            Collateral = (int)(leverage * 1000000000),
-        };
+        SetLeverageRequest body = new((int)leverage);
         return await SendHttpRequestAsync<SetLeverageResponse?>(HttpMethod.Post, body.Request, true, body.StringBody);
     }
     
@@ -239,7 +236,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
     /// <returns>Ответ биржи или <c>null</c> при ошибке.</returns>
     private async Task<HttpResponseMessage?> SendWhitebitRequestAsync(RequestBody body)
     {
-        var myHttp = new HttpClient { BaseAddress = new Uri("https://whitebit.com/"), Timeout = TimeSpan.FromSeconds(15) };
+        var myHttp = new HttpClient { BaseAddress = new Uri(ApiSettings.RestUrl + "/"), Timeout = TimeSpan.FromSeconds(15) };
         var requestMessage = CreateSignedRequest(HttpMethod.Post, body.Request, body.StringBody);
         return await LogHandler.LogHandler.WhitebitHttp.HandleAsync(() => myHttp.SendAsync(requestMessage), $"{body.Request}: {requestMessage.Content}");
     }
@@ -304,7 +301,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
     /// <returns>Десериализованный ответ биржи или <c>null</c> при ошибке.</returns>
     private async Task<T?> SendHttpRequestAsync<T>(HttpMethod method, string endpoint, bool isSilent, string body)
     {
-        var myHttp = new HttpClient { BaseAddress = new Uri("https://whitebit.com/"), Timeout = TimeSpan.FromSeconds(15) };
+        var myHttp = new HttpClient { BaseAddress = new Uri(ApiSettings.RestUrl + "/"), Timeout = TimeSpan.FromSeconds(15) };
         var request = CreateSignedRequest(method, endpoint, body);
 
         // A failed send yields "{}" and not an exception. The caller then gets an object with
@@ -341,7 +338,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
             // Only one authorization can be pending at a time. A second start replaces the source
             // the first one was waiting on.
             authTaskSource = tcs;
-            ws.StartClient("wss://api.whitebit.com/ws");
+            ws.StartClient(ApiSettings.WsUrl);
             return tcs.Task;
         }
         catch (Exception ex)
@@ -477,7 +474,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
         // With a callback the snapshot goes into a throwaway builder, and only its outcome is
         // reported: DO_NOTHING when both best prices are 0. Without one it updates the shared book
         // and publishes it.
-        var marketState = addActionOnResult is not null
+        Func<Task> marketState = addActionOnResult is not null
             ? async () =>
             {
                 try
@@ -498,7 +495,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
                 catch (Exception e)
                 {
                     addActionOnResult(Process.ERROR);
-                    Error(e);
+                    RaiseError(e);
                 }
             }
             : async () =>
@@ -516,7 +513,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
                 }
                 catch (Exception e)
                 {
-                    Error(e);
+                    RaiseError(e);
                 }
             };
             
@@ -528,7 +525,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
         // match or more than one.
         var position = isSpot ?
             response.ticker[security.Code.ToLower()].bid :
-            response.Single(x => x.market == security.Code).funding_rate;
+            ((IEnumerable<dynamic>)response).Single(x => x.market == security.Code).funding_rate;
         
         NewMarketData(security, new MarketDataArg() { Timestamp = DateTime.Now, LastTradePrice = position });
         
@@ -645,7 +642,7 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
     }
 
     /// <inheritdoc />
-    protected override async void OnConnect() => await WhitebitConnect();
+    protected override void OnConnect() => StartConnection();
 
     /// <inheritdoc />
     protected override void OnDisconnect()
@@ -673,9 +670,10 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
             // one market matches.
             var market = markets!.Single(x => x.Name.Replace("_", string.Empty) == filter.Code);
             // The fee from the feed is divided by 100, which treats it as a percentage.
-            var security = new WhitebitInstrument(market, leverage) { PriceType = PriceTypes.Last, Currency = OBVENO.DataFeedsCore.Currencies.USDT, DecimalTaker = fees[market.Name] / 100 };
-            Log($"OnSearchSecuritiesAsync DecimalTaker {security.DecimalTaker} {market.Name}  .");
-            NewSecurities([security]);
+            var security = new WhitebitInstrument(market, leverage) { DecimalTaker = fees[market.Name] / 100 };
+            this.LogInfo($"OnSearchSecuritiesAsync DecimalTaker {security.DecimalTaker} {market.Name}  .");
+            ProcessInstrument(security);
+            await RaiseSearchResultAsync(filter);
             return;
         }
 

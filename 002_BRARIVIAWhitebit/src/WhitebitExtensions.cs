@@ -148,5 +148,13 @@ namespace BRARIVIA.Whitebit
             // be parsed becomes 0 instead of throwing, so "1.5" gives 1.5 and "abc" gives 0.
             return strNum.ToDecimalInvariant(NumberStyles.Float).GetValueOrDefault();
         }
+
+        public static PositionRisk Clone(this PositionRisk risk) => risk with { };
+
+        /// <summary>A portfolio of the spot account: its id has no mark of the collateral account.</summary>
+        public static bool IsSpot(this OBVENO.DataFeedsCore.Portfolio portfolio)
+        {
+            return !portfolio.AccountID.Contains(ResourceStrings.GetString(-1222490602));
+        }
     }
 }

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using BRARIVIA.Whitebit.RestMessages.Enums;
 
 namespace BRARIVIA.Whitebit.RestMessages;
 
@@ -44,4 +45,32 @@ public class RequestBody
 	{
 		return JsonConvert.SerializeObject(this);
 	}
+
+	private string stringBody;
+
+	/// <summary>The request's path, as the connector signs and sends it.</summary>
+	[JsonIgnore]
+	public string Request
+	{
+		get => RequestUrl;
+		set => RequestUrl = value;
+	}
+
+	/// <summary>The body sent: the text set, else the object's JSON.</summary>
+	[JsonIgnore]
+	public string StringBody
+	{
+		get => stringBody ?? GetJson();
+		set => stringBody = value;
+	}
+
+	[JsonIgnore]
+	public RequestBody Body => this;
+
+	/// <summary>The trigger price of a new order; above zero it goes as a stop order.</summary>
+	[JsonIgnore]
+	public decimal StopPrice { get; set; }
+
+	[JsonIgnore]
+	public OrderType Type { get; set; }
 }

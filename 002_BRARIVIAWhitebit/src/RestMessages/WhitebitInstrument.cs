@@ -9,6 +9,40 @@ namespace BRARIVIA.Whitebit.RestMessages;
 /// </summary>
 public class WhitebitInstrument
 {
+	public WhitebitInstrument()
+	{
+	}
+
+	/// <summary>
+	/// A market of the exchange's list; a futures market carries the leverage it allows in <see cref="Info"/>.
+	/// </summary>
+	public WhitebitInstrument(MarketInfo market, decimal? leverage)
+	{
+		name = market.Name;
+		stock = market.stock;
+		money = market.money;
+		stockPrec = market.stockPrec;
+		moneyPrec = market.moneyPrec;
+		feePrec = market.feePrec;
+		makerFee = market.makerFee;
+		takerFee = market.takerFee;
+		minAmount = market.minAmount;
+		minTotal = market.minTotal;
+		tradesEnabled = market.tradesEnabled;
+		type = market.Type;
+		isCollateral = market.isCollateral;
+		if (leverage is not null)
+			Info["leverage"] = leverage.Value;
+	}
+
+	/// <summary>What the market's list tells besides its fields.</summary>
+	[JsonIgnore]
+	public Dictionary<string, object> Info { get; } = new();
+
+	/// <summary>The board the market trades on: its type.</summary>
+	[JsonIgnore]
+	public string Market => Type;
+
 	private string name;
 
 	private string stock;

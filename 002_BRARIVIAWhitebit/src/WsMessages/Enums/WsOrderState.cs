@@ -11,4 +11,9 @@ public enum WsOrderState
     New = 1,
     Update = 2,
     Finished = 3,
+
+    /// <summary>A new order, working (as the order's mapping names it).</summary>
+    Pending = New,
+    /// <summary>An order partly executed.</summary>
+    Executed = Update,
 }
