@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using OBVENO.DataFeedsCore;
 using Newtonsoft.Json;
@@ -266,11 +267,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 
 		// authTaskSource is completed once and then cleared, so later connects of any socket do
 		// not touch it.
-		if (authTaskSource == null)
-			return;
-
-		authTaskSource.SetResult(socket);
-		authTaskSource = null;
+		// Cleared before it is completed: the completion resumes the connect on the connector's thread,
+		// which may already wait on the next socket's source.
+		Interlocked.Exchange(ref authTaskSource, null)?.SetResult(socket);
 	}
 
 	private void CloseSockets()

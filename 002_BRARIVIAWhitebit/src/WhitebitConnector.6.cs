@@ -117,6 +117,8 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
                 portfolioId,
                 portfolio =>
                 {
+                    portfolio.Balance = amount;
+
                     Position[] posForId(Portfolio para)
                     {
                         return Positions.Where(p => p.Portfolio.AccountID == para.AccountID).ToArray();

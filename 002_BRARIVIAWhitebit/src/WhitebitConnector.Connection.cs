@@ -39,6 +39,7 @@ public partial class WhitebitConnector
 
         if (httpClient.BaseAddress?.OriginalString != ApiSettings.RestUrl + "/api/")
             httpClient.BaseAddress = new Uri(ApiSettings.RestUrl + "/api/");
+        WhitebitRequests.BaseAddress = ApiSettings.RestUrl;
     }
 
     private Security TryAddSecurity<T>(string securityId, string code, string exchange, T data, Action<T, bool, Security> handler)
@@ -86,7 +87,7 @@ public partial class WhitebitConnector
     /// <summary>The exchange's markets, each as a security.</summary>
     private async Task LoadInstrumentsAsync()
     {
-        var instruments = await RequestAsync<WhitebitInstrument[]>(HttpMethod.Get, RestUrls.UrlMarkets, isSigned: false);
+        var instruments = await RequestAsync<WhitebitInstrument[]>(HttpMethod.Get, "/" + RestUrls.UrlMarkets, isSigned: false);
         await SwitchToConnectorThreadAsync();
 
         foreach (var instrument in instruments ?? [])
@@ -98,7 +99,7 @@ public partial class WhitebitConnector
             .ContinueWith(task => task.Result ?? []);
 
     private Task<FuturesResponse> GetFuturesAsync()
-        => RequestAsync<FuturesResponse>(HttpMethod.Get, RestUrls.UrlFutures, isSigned: false);
+        => RequestAsync<FuturesResponse>(HttpMethod.Get, "/" + RestUrls.UrlFutures, isSigned: false);
 
     /// <summary>Asks the cancellation of an order again, by its exchange id.</summary>
     private void SendCancelOrder(string orderId, bool retry)

@@ -38,6 +38,14 @@ namespace BRARIVIA.Whitebit
         [Display(ResourceType = typeof(Strings), Name = "PortfolioName", Description = "PortfolioNameDescription", GroupName = "Common", Order = 15)]
         public string PortfolioName { get; set; }
 
+        /// <summary>The REST API's address.</summary>
+        [Display(ResourceType = typeof(Strings), Name = "Address", GroupName = "Connection", Order = 20)]
+        public string RestAddress { get; set; } = RestMessages.RestUrls.BaseRestAddress;
+
+        /// <summary>The stream's address.</summary>
+        [Display(ResourceType = typeof(Strings), Name = "Address", GroupName = "Connection", Order = 21)]
+        public string WebSocketAddress { get; set; } = "wss://api.whitebit.com/ws";
+
         /// <summary>
         /// This value is a flag combination cast from an integer.
         /// </summary>
@@ -51,6 +59,8 @@ namespace BRARIVIA.Whitebit
             connector.ApiSettings.Secret = ((Secret == null) ? null : Secret.ToSimpleString()) ?? ResourceStrings.GetString(-1222488575);
             // The portfolio name is passed as it is, so it may be null.
             connector.ApiSettings.PortfolioName = PortfolioName;
+            connector.ApiSettings.RestUrl = RestAddress;
+            connector.ApiSettings.WsUrl = WebSocketAddress;
         }
     }
 }
