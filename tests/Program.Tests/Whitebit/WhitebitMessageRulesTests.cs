@@ -8,7 +8,7 @@ using Xunit;
 namespace Program.Tests.Whitebit;
 
 /// <summary>
-/// The rules the WhiteBIT connector's stream rests on (its connector itself is still left out): which message a
+/// The rules the WhiteBIT connector's stream rests on: which message a
 /// frame is read into, and a deal's fields from the push's array.
 /// </summary>
 public sealed class WhitebitMessageRulesTests
