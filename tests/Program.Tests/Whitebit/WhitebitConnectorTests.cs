@@ -187,6 +187,33 @@ public sealed class WhitebitConnectorTests
 		connector.Disconnect();
 	}
 
+	private static void Push(WhitebitConnector connector, WsPush push)
+		=> ((System.Threading.Tasks.Task)typeof(WhitebitConnector).GetMethod("WsClientOnEvent", BindingFlags.Instance | BindingFlags.NonPublic)!
+			.Invoke(connector, new object[] { push })).Wait(Wait);
+
+	[Fact]
+	public void The_streams_book_changes_and_balances_reach_the_depth_and_the_portfolios()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		var depths = new ConcurrentQueue<MarketDepth>();
+		var best = new ConcurrentQueue<MarketDepth>();
+		connector.MarketDepthsUpdate += changes => { foreach (var d in changes) depths.Enqueue(d); };
+		connector.BestBidAskUpdates += best.Enqueue;
+
+		Push(connector, new WsDefaultPush { Method = "depth_update", Params = new object[] { true, new WsDom { Asks = new[] { new[] { "90001.5", "1" }, new[] { "90002", "3" } }, Bids = new[] { new[] { "90000", "2" } } }, "BTC_USDT" } });
+		Push(connector, new WsDefaultPush { Method = "depth_update", Params = new object[] { false, new WsDom { Asks = new[] { new[] { "90001.5", "0" } } }, "BTC_USDT" } });
+		Push(connector, new WsBalance<BRARIVIA.Whitebit.RestMessages.BalanceInfo> { Params = new[] { new System.Collections.Generic.Dictionary<string, BRARIVIA.Whitebit.RestMessages.BalanceInfo> { ["BTC"] = new() { Available = "0.4", Freeze = "0.2" } } } });
+
+		WaitUntil(() => connector.Portfolios.Any(p => p.AccountID == "BTC"));
+		Assert.Equal(new[] { (MarketDataType.Ask, 90002m, 3m), (MarketDataType.Ask, 90001.5m, 1m), (MarketDataType.Bid, 90000m, 2m), (MarketDataType.Ask, 90001.5m, 0m) },
+			depths.Select(d => (d.Type, d.Price, d.Volume)));
+		Assert.Equal(new[] { (MarketDataType.Bid, 90000m), (MarketDataType.Ask, 90001.5m), (MarketDataType.Ask, 90002m) }, best.Select(d => (d.Type, d.Price)));
+		var btc = connector.Portfolios.Single(p => p.AccountID == "BTC");
+		Assert.Equal((0.6m, 0.4m, 0.2m, "BTC", (Currencies?)Currencies.BTC), (btc.Balance, btc.BalanceAvailable, btc.BlockedMargin, btc.DepoName, btc.Currency));
+		connector.Disconnect();
+	}
+
 	/// <summary>The connector's mapping of a stream order onto the platform's order.</summary>
 	private static Order Map(WsOrder source, WsOrderState state, string board = "spot")
 	{
