@@ -28,6 +28,8 @@ namespace OBVENO.DataFeedsCore
         Intrabar = 128,
         /// <summary>The security's exchange information (funding, open interest, limits).</summary>
         ExchangeInfo = 256,
+        /// <summary>The account's leverage and margins.</summary>
+        LeverageMargins = 512,
 
         Trades = Ticks,
         Tick = Ticks,

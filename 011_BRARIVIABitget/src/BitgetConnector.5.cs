@@ -45,7 +45,7 @@ namespace BRARIVIA.Bitget
                 return;
             }
 
-            ProcessSubscription(security, type, true);
+            LinkSecurity(security, type, true);
         }
 
         private async void Disconnect(bool reconnect)

@@ -22,6 +22,8 @@ using WebSocketState = System.Net.WebSockets.WebSocketState;
 namespace BRARIVIA.Bitget {
     public partial class BitgetConnector : AsyncConnector<string, string> {
         #region Service methods
+#if BITGET_PART7_CONNECT // one form built: the main file's UpdatePositions (called by the session's steps) and OnConnect
+        // (the base names the connection's start OnConnect); this form's steps call members under names no file holds
         /// <summary>
         /// Declared async void, so the caller cannot await this method, and any exception after the
         /// first await is not returned to the caller.
@@ -121,7 +123,9 @@ namespace BRARIVIA.Bitget {
             }
         }
 
-        public async override void LinkSecurity(Security security, SubscriptionType type, bool isSubscribed) {
+#endif
+
+        public async void LinkSecurity(Security security, SubscriptionType type, bool isSubscribed) {
             await this.SwitchToConnectorThreadAsync();
 
             // Only the text before the first '_' in the security code is used as the instId. A
@@ -156,13 +160,13 @@ namespace BRARIVIA.Bitget {
                             InstType = "SPOT"
                         }
                     };
-                await this.gk.WaitAsync();
-                this.jq(request, this.go);
+                await this._rateLimiter.WaitAsync();
+                this.SendRequest(JsonConvert.SerializeObject(request), this._ws);
             }
         }
 
         public async Task<LeverageRange?> GetSymbolLeverageRange(string symbolName) {
-            SymbolLeverageResponce leverage = await this.gu(symbolName);
+            SymbolLeverageResponce leverage = await this.GetSymbolLeverage(symbolName);
 
             if (this._disconnectToken.IsCancellationRequested)
                 return null;
@@ -174,7 +178,7 @@ namespace BRARIVIA.Bitget {
                 return null;
             }
 
-            return leverage.Data;
+            return leverage.Data?.FirstOrDefault();
         }
         #endregion
     }

@@ -64,7 +64,7 @@ public partial class BitgetConnector
         http = new HttpClient();
         SubscriptionPairMapping = new Dictionary<string, string>();
         IMsgProcessingMapping = new Dictionary<string, string[]>();
-        DomBuilder = _domBuilder = new DomBuilder(request => Socket.SendAsync(request));
+        DomBuilder = _domBuilder = new DomBuilder();
         _leverages = new ConcurrentDictionary<string, BitgetInstrumentLeverageInfo>();
         logger = this;
         _rateGateOrder = new RateLimiter(10, TimeSpan.FromSeconds(1));
@@ -181,16 +181,6 @@ public partial class BitgetConnector
                     break;
             }
         });
-    }
-
-    private void DestroyConnection(Security security, SubscriptionType subscriptionTypes, bool isSubscribed)
-    {
-        if (subscriptionTypes.HasFlag(SubscriptionType.MarketDepth) && Socket.IsOpen())
-            _ = Socket.SendAsync(new WsRequest
-            {
-                Operation = "unsubscribe",
-                Args = new object[] { new ChannelInfo(BitgetConstants.ProductType, BitgetWsSocketClient.WsDepth, security.Code) }
-            });
     }
 
     #endregion
@@ -354,14 +344,6 @@ public partial class BitgetConnector
 
     /// <summary>Demo contracts are margined in the demo coins, whose names start with 'S' (SUSDT).</summary>
     private static bool IsDemoSecurity(Security security) => security.Currency?.StartsWith('S') == true;
-
-    private void ProcessSubscription(Security security, SubscriptionType type, bool isSubscribed)
-    {
-        if (!isSubscribed)
-            DestroyConnection(security, type, false);
-        else if (type.HasFlag(SubscriptionType.MarketDepth))
-            _ = DomBuilder.StartDom(security);
-    }
 
     private static bool HasPosition(Position position) => position.IsInPosition;
 

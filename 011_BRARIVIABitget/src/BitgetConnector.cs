@@ -293,14 +293,13 @@ public partial class BitgetConnector : AsyncConnector<string, string>
     protected override async Task OnSubscribeMarketDataAsync(Security security,
         SubscriptionType subscriptionTypes)
     {
-        if (subscriptionTypes.HasFlag(SubscriptionType.MarketDepth))
-            await DomBuilder.StartDom(security);
+        await SubscribeSecurityAsync(security, subscriptionTypes);
     }
 
     protected override Task OnUnsubscribeMarketDataAsync(Security security,
         SubscriptionType subscriptionTypes)
     {
-        DestroyConnection(security, subscriptionTypes, false);
+        LinkSecurity(security, subscriptionTypes, false);
         return Task.CompletedTask;
     }
 
