@@ -76,28 +76,47 @@ public sealed class BitgetConnectorTests
 	}
 
 	[Fact]
-	public void The_depth_subscription_builds_the_book_and_the_streams_trades_and_account_pushes_become_trades_portfolio_position_and_order()
+	public void A_trades_subscription_subscribes_the_trade_channel_and_its_pushes_reach_the_platform_as_trades()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		var trades = new ConcurrentQueue<Trade>();
+		connector.NewTrades += t => { foreach (var x in t) trades.Enqueue(x); };
+		var btc = connector.Securities.Single(s => s.Code == "BTCUSDT");
+
+		connector.SubscribeToMarketData(btc, SubscriptionType.TimeAndSales);
+
+		WaitUntil(() => trades.Count == 2);
+		Assert.Contains("{\"op\":\"subscribe\",\"args\":[{\"instType\":\"SPOT\",\"channel\":\"trade\",\"instId\":\"BTCUSDT\"}]}", server.Received);
+		Assert.DoesNotContain(server.Received, m => m.Contains("\"channel\":\"books\""));
+		// a trade message's entries come oldest last: they are taken from the end
+		Assert.Equal(new[] { (TradeDirection.Sell, 0.2m, 90000.0m, 1765600000300L), (TradeDirection.Buy, 0.3m, 90000.5m, 1765600000400L) },
+			trades.Select(t => (t.OrderDirection, t.Volume, t.Price, new DateTimeOffset(t.Time, TimeSpan.Zero).ToUnixTimeMilliseconds())));
+		Assert.All(trades, t => Assert.Same(btc, t.Security));
+
+		connector.UnsubscribeFromMarketData(btc, SubscriptionType.TimeAndSales);
+		WaitUntil(() => server.Received.Contains("{\"op\":\"unsubscribe\",\"args\":[{\"instType\":\"SPOT\",\"channel\":\"trade\",\"instId\":\"BTCUSDT\"}]}"));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void The_depth_subscription_builds_the_book_and_the_streams_account_pushes_become_portfolio_position_and_order()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
 		var depths = new ConcurrentQueue<string>();
 		var best = new ConcurrentQueue<string>();
 		var orders = new ConcurrentQueue<Order>();
-		var trades = new ConcurrentQueue<Trade>();
-		connector.NewTrades += t => { foreach (var x in t) trades.Enqueue(x); };
 		connector.MarketDepthsUpdate += d => depths.Enqueue(string.Join(", ", d.OrderBy(x => x.Type).ThenByDescending(x => x.Price).Select(x => $"{x.Type} {x.Volume}@{x.Price}")));
 		connector.BestBidAskUpdates += d => best.Enqueue($"{d.Type} {d.Volume}@{d.Price}");
 		connector.NewOrders += o => { foreach (var x in o) orders.Enqueue(x); };
 
-		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTCUSDT"), SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
+		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTCUSDT"), SubscriptionType.MarketDepth);
 
-		WaitUntil(() => depths.Count == 2 && trades.Count == 2 && !orders.IsEmpty);
+		WaitUntil(() => depths.Count == 2 && !orders.IsEmpty);
 		Assert.Contains(server.Received, m => m.Contains("\"op\":\"subscribe\"") && m.Contains("\"channel\":\"books\",\"instId\":\"BTCUSDT\""));
 		Assert.Equal(new[] { "Bid 2@90000.0, Bid 4.25@89999.5, Ask 3@90002.5, Ask 1.5@90001.0", "Bid 1@90000.5, Ask 0@90001.0" }, depths);
 		Assert.Equal(new[] { "Bid 2@90000.0", "Ask 1.5@90001.0", "Bid 1@90000.5", "Ask 3@90002.5" }, best);
-		// a trade message's entries come oldest last: they are taken from the end
-		Assert.Equal(new[] { (TradeDirection.Sell, 0.2m, 90000.0m, 1765600000300L), (TradeDirection.Buy, 0.3m, 90000.5m, 1765600000400L) },
-			trades.Select(t => (t.OrderDirection, t.Volume, t.Price, new DateTimeOffset(t.Time, TimeSpan.Zero).ToUnixTimeMilliseconds())));
 		Assert.Equal(Currencies.USDT, connector.Portfolios.Single(p => p.AccountID == "USDT").Currency);
 		// a short position is held with a negative volume; a negative liquidation price counts as none
 		var position = connector.Positions.Single();
