@@ -15,5 +15,20 @@ namespace Utils.Common
 		/// The type's <see cref="DisplayNameAttribute"/>, or its name.
 		/// </summary>
 		public static string GetDisplayName(this Type type) => type.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? type.Name;
+
+		/// <summary>
+		/// The type's <see cref="DescriptionAttribute"/> text, or null.
+		/// </summary>
+		public static string GetDescription(this Type type) => type.GetCustomAttribute<DescriptionAttribute>()?.Description;
+
+		/// <summary>
+		/// The type's <see cref="CategoryAttribute"/> text, or null.
+		/// </summary>
+		public static string GetCategory(this Type type) => type.GetCustomAttribute<CategoryAttribute>()?.Category;
+
+		/// <summary>
+		/// The folder the assembly was loaded from.
+		/// </summary>
+		public static string GetPath(this Assembly assembly) => System.IO.Path.GetDirectoryName(assembly.Location);
 	}
 }

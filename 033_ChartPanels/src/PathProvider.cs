@@ -1,0 +1,8 @@
+/// <summary>
+/// The platform's path provider as its callers take it: they cast it to
+/// IAppDataPathProvider&lt;PlatformPaths&gt; or IApplicationPathsProvider for the folder they ask for
+/// (PlatformPathExtensions); PlatformPathProvider implements it.
+/// </summary>
+internal interface PathProvider
+{
+}
