@@ -42,3 +42,10 @@ namespace Utils.Common.TypeConverters
 	{
 	}
 }
+
+namespace Utils.ValidationAttributes
+{
+	internal static class Namespace
+	{
+	}
+}

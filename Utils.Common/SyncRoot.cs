@@ -26,6 +26,11 @@ namespace Utils.Common
 		}
 
 		/// <summary>
+		/// Sets the signal with no state.
+		/// </summary>
+		public void Pulse() => this.Pulse(null);
+
+		/// <summary>
 		/// Waits for the signal. Throws <see cref="TimeoutException"/> when it does not come in
 		/// time, and the exception it was set with, if any.
 		/// </summary>

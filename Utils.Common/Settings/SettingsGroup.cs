@@ -62,6 +62,27 @@ namespace Utils.Common.Settings
 			return Serializer.Deserialize<T>(data);
 		}
 
+		/// <summary>
+		/// Reads a value as <see cref="Load{T}(string, Func{T}, Func{string, string})"/> does; a stored
+		/// value that cannot be read goes to <paramref name="onError"/>: handled, it gives
+		/// <paramref name="defaultValue"/>'s result, else the error is thrown.
+		/// </summary>
+		public T Load<T>(string name, Func<T> defaultValue, Action<SettingsErrorEventArgs> onError)
+		{
+			try
+			{
+				return Load(name, defaultValue);
+			}
+			catch (Exception exception) when (!(exception is FileNotFoundException))
+			{
+				var args = new SettingsErrorEventArgs(exception);
+				onError(args);
+				if (!args.Handled)
+					throw;
+				return defaultValue != null ? defaultValue() : default;
+			}
+		}
+
 		public void Save<T>(string name, T value)
 		{
 			Directory.CreateDirectory(this.path);
