@@ -24,6 +24,12 @@ namespace Utils.Common.Settings
 			Serializer = serializer;
 		}
 
+		/// <param name="storage">Folder and extension of the group's files.</param>
+		public SettingsGroup(FileSettingsStorage storage, ISerializer serializer)
+			: this(storage.Path, storage.Extension, serializer)
+		{
+		}
+
 		public ISerializer Serializer { get; }
 
 		/// <summary>
@@ -63,25 +69,29 @@ namespace Utils.Common.Settings
 		}
 
 		/// <summary>
-		/// Reads a value as <see cref="Load{T}(string, Func{T}, Func{string, string})"/> does; a stored
-		/// value that cannot be read goes to <paramref name="onError"/>: handled, it gives
-		/// <paramref name="defaultValue"/>'s result, else the error is thrown.
+		/// Reads a value as <see cref="Load{T}(string, Func{T}, Func{string, string})"/> does; stored
+		/// data that cannot be read goes to <paramref name="onError"/>: handled, it gives
+		/// <paramref name="defaultValue"/>'s result, else (or with no handler) the error is thrown.
 		/// </summary>
-		public T Load<T>(string name, Func<T> defaultValue, Action<SettingsErrorEventArgs> onError)
+		public T Load<T>(string name, Func<T> defaultValue, DeserializeErrorEventHandler onError, PrepareDataEventHandler prepareData)
 		{
 			try
 			{
-				return Load(name, defaultValue);
+				return Load(name, defaultValue, prepareData == null ? null : new Func<string, string>(prepareData));
 			}
-			catch (Exception exception) when (!(exception is FileNotFoundException))
+			catch (Exception exception) when (!(exception is FileNotFoundException) && onError != null)
 			{
-				var args = new SettingsErrorEventArgs(exception);
+				var args = new DeserializeErrorEventArgs(exception);
 				onError(args);
 				if (!args.Handled)
 					throw;
 				return defaultValue != null ? defaultValue() : default;
 			}
 		}
+
+		public T Load<T>(string name, Func<T> defaultValue, DeserializeErrorEventHandler onError) => Load(name, defaultValue, onError, null);
+
+		public T Load<T>(string name, DeserializeErrorEventHandler onError, PrepareDataEventHandler prepareData) => Load<T>(name, null, onError, prepareData);
 
 		public void Save<T>(string name, T value)
 		{
