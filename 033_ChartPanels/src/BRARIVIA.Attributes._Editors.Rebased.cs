@@ -330,7 +330,7 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
             stream = fileStream;
             reader = new RecordReader(stream);
             reader.ReadHeader();
-            if (reader.IsEmpty)
+            if (reader.IsEmpty())
                 return;
             Func<ILookupTable, string[], T0> parser = this.ReadItem;
             int version = reader.GetIndex();
@@ -346,7 +346,7 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
             // Numbering restarts so that reloaded items get sequence 1, 2, 3 and so on in file
             // order. Items then lists them in the order they were stored.
             this.sequence = 0;
-            while (!reader.IsAtEnd())
+            while (!reader.IsEndOfData())
             {
                 ILookupTable record;
                 if (reader.TryGetStatus(out record))

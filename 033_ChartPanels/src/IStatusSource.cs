@@ -9,11 +9,11 @@ internal interface IStatusSource : IDisposable
 
 	string[] GetNames();
 
-	bool IsAvailable();
+	bool IsEmpty();
 
-	bool IsSelected();
+	bool IsEndOfData();
 
-	string GetTitle();
+	string GetKey();
 
 	/// <summary>
 	/// Returns false when there is no status, and then the out value is not to be used.
