@@ -27,6 +27,9 @@ namespace OBVENO.DataFeedsCore
         /// <summary>Keeps the level out of the platform's depth limit.</summary>
         public bool IgnoreLimit { get; set; }
 
+        /// <summary>The level is on the ask side.</summary>
+        public bool IsAsk => Type == MarketDataType.Ask;
+
         int IMarketDepth.Type
         {
             get => (int)Type;

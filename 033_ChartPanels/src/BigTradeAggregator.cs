@@ -8,6 +8,9 @@ using OBVENO.Types;
 using BRARIVIA.Core.Models;
 
 using Utils.Common;
+using BigTrade = OBVENO.Types.BigTrade;
+using MarketDepth = OBVENO.DataFeedsCore.MarketDepth;
+using Trade = OBVENO.DataFeedsCore.Trade;
 
 /// <summary>
 /// Merges consecutive trades into one BigTrade and records the best bid and ask seen before and

@@ -20,6 +20,7 @@ using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Collections.Synchronized;
 using Utils.Common.Logging;
+using BigTrade = OBVENO.Types.BigTrade;
 using Candle = OBVENO.Types.Candle;
 using Contract = BRARIVIA.Core.Models.Contract;
 using Exchange = OBVENO.DataFeedsCore.Exchange;
@@ -1131,6 +1132,12 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
 
         return Exchange.IsNewMonth(previous, current);
     }
+
+    public bool IsNewDefaultSession(DateTime previous, DateTime current) => previous.Day != current.Day;
+
+    public bool IsNewDefaultWeek(DateTime previous, DateTime current) => TimeHelper.WeekNumber(previous) != TimeHelper.WeekNumber(current);
+
+    public bool IsNewDefaultMonth(DateTime previous, DateTime current) => previous.Month != current.Month;
 
     /// <summary>
     /// The order matters. Entities feed trades to the aggregator, which produces the ticks and big

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using OBVENO.DataFeedsCore;
 using OBVENO.Types;
 using BRARIVIA.Core.Models;
+using BigTrade = OBVENO.Types.BigTrade;
 
 namespace SyveFen
 {
