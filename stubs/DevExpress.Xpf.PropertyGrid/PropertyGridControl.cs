@@ -29,6 +29,11 @@ namespace DevExpress.Xpf.PropertyGrid
 
         public SearchControl SearchControl => GetTemplateChild("PART_SearchControl") as SearchControl;
 
+        /// <summary>Asks, for a row about to be shown, whether it starts expanded.</summary>
+        public event CustomExpandEventHandler CustomExpand;
+
+        protected virtual void OnCustomExpand(CustomExpandEventArgs e) => CustomExpand?.Invoke(this, e);
+
         public object GetRowValueByRowPath(string path)
         {
             object value = SelectedObject;
@@ -42,6 +47,23 @@ namespace DevExpress.Xpf.PropertyGrid
             }
             return value;
         }
+    }
+
+    public delegate void CustomExpandEventHandler(object sender, CustomExpandEventArgs e);
+
+    public class CustomExpandEventArgs : EventArgs
+    {
+        public CustomExpandEventArgs(RowData row)
+        {
+            Row = row;
+            IsExpanded = row.IsExpanded;
+        }
+
+        public RowData Row { get; }
+
+        public bool IsExpanded { get; set; }
+
+        public bool Handled { get; set; }
     }
 
     public class RowData : DependencyObject
