@@ -39,6 +39,14 @@ namespace BRARIVIA.Controls
         }
 
         /// <summary>
+        /// Sets property named by an expression such as () => Property
+        /// </summary>
+        protected void SetProperty<TProperty>(ref TProperty storage, TProperty value, System.Linq.Expressions.Expression<System.Func<TProperty>> property, System.Action onChanged = null)
+        {
+            SetProperty(ref storage, value, ((System.Linq.Expressions.MemberExpression)property.Body).Member.Name, onChanged);
+        }
+
+        /// <summary>
         /// Event invoke
         /// </summary>
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
