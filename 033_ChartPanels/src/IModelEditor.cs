@@ -2,7 +2,7 @@
 /// A view model that edits a copy of a model (EditableViewModel): load the model, apply the
 /// pending changes, and the model it shows.
 /// </summary>
-internal interface IModelEditor<TModel>
+public interface IModelEditor<TModel>
 {
 	TModel Model { get; }
 
