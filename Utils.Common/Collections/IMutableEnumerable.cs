@@ -7,7 +7,7 @@ namespace Utils.Common.Collections
 	/// A sequence that tells when an item is added, changed or removed, and when it is cleared
 	/// (the program's log buffer, its portfolios, orders and trades as views watch them).
 	/// </summary>
-	public interface IMutableEnumerable<T> : IEnumerable<T>
+	public interface IMutableEnumerable<out T> : IEnumerable<T>
 	{
 		event Action<T> Added;
 
