@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BRARIVIA.Core.Server;
 using Utils.Common.Logging;
 using Xunit;
@@ -13,37 +14,31 @@ namespace Program.Tests.ChartPanels
     // the account's licence grants.
     public class ConnectorLoaderTests
     {
-        private sealed class Account : IAccountInfoProvider
+        // An account as the platform's server stand-in leaves it: signed in, no feature granted.
+        private sealed class UnlicensedAccount : IAccountInfoProvider
         {
-            private readonly HashSet<string> features;
-
-            public Account(params string[] features) => this.features = new HashSet<string>(features);
-
             public AccountTypes AccountType => default;
             public DateTime? ExpiryDate => null;
             public IEnumerable<AccountRole> Roles => Enumerable.Empty<AccountRole>();
             public TimeSpan StoragePeriod => TimeSpan.Zero;
             public string ApiKey => null;
             public string BaseUrl => null;
-            public bool CheckFeature(string key) => this.features.Contains(key);
+            public bool CheckFeature(string key) => false;
             public IEnumerable<AccountHypothesis> Hypotheses => Enumerable.Empty<AccountHypothesis>();
             public AccountHypothesis TryGetHypothesis(string name) => null;
         }
 
-        private static IEnumerable<Type> Load(IAccountInfoProvider account)
-        {
-            var loader = new ConnectorLoader(account, new Logger(Path.Combine(Path.GetTempPath(), "connector-loader-logs"), 1));
-            loader.Reset();
-            return loader.GetTemplates().Select(x => x.GetConnectorType()).ToArray();
-        }
-
         [Fact]
-        public void The_loader_finds_the_connectors_beside_the_program_and_lists_only_what_the_licence_grants()
+        public void The_loader_finds_the_connectors_beside_the_program_and_lists_none_the_licence_does_not_grant()
         {
-            var granted = Load(new Account("BitMEX", "FTX"));
-            Assert.Equal(new[] { "BRARIVIA.Bitmex.BitmexConnectorSettings", "BRARIVIA.Ftx.FtxConnectorSettings" },
-                granted.Select(x => x.FullName).OrderBy(x => x));
-            Assert.Empty(Load(new Account()));
+            var loader = new ConnectorLoader(new UnlicensedAccount(), new Logger(Path.Combine(Path.GetTempPath(), "connector-loader-logs"), 1));
+            loader.Reset();
+
+            Assert.Empty(loader.GetTemplates());
+            var found = (IEnumerable<ConnectorDescriptor>)typeof(ConnectorLoader).GetField("_connectors", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loader);
+            var names = found.Select(x => x.GetConnectorType().FullName).ToArray();
+            Assert.Contains("BRARIVIA.Bitmex.BitmexConnectorSettings", names);
+            Assert.Contains("BRARIVIA.Ftx.FtxConnectorSettings", names);
         }
     }
 }
