@@ -62,6 +62,10 @@ public class IndicatorTests
         public int CandlesCount => _candles.Count;
         public IInstrumentInfo InstrumentInfo { get; } = new TestInstrument();
         public IndicatorCandle GetCandle(int bar) => new(_candles[bar], _candles[bar], InstrumentInfo.TickSize);
+        public IChart ChartInfo => null;
+        public IOnlineDataProvider OnlineDataProvider => null;
+        public bool IsNewSession(DateTime time, DateTime prevBarDate) => time.Date != prevBarDate.Date;
+        public void DoActionInGuiThread(Action action) => action();
     }
 
     [Fact]

@@ -9,6 +9,11 @@ namespace OBVENO.Indicators
 
         int Count { get; }
 
+        /// <summary>
+        /// The series is computed but not drawn.
+        /// </summary>
+        bool IsHidden { get; set; }
+
         decimal this[int bar] { get; set; }
 
         void Clear();

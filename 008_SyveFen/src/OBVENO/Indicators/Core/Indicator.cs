@@ -154,7 +154,11 @@ namespace OBVENO.Indicators
 
         protected void SubscribeToDrawingEvents(DrawingLayouts layouts) => _drawingLayouts |= layouts;
 
-        public void Dispose() => OnDispose();
+        public void Dispose()
+        {
+            IsDisposed = true;
+            OnDispose();
+        }
 
         protected virtual void OnDispose()
         {

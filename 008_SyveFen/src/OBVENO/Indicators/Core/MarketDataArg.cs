@@ -1,3 +1,4 @@
+using System;
 using OBVENO.DataFeedsCore;
 
 namespace OBVENO.Indicators
@@ -7,6 +8,8 @@ namespace OBVENO.Indicators
     /// </summary>
     public class MarketDataArg
     {
+        public DateTime Time { get; set; }
+
         public decimal Price { get; set; }
 
         public decimal Volume { get; set; }

@@ -8,6 +8,7 @@ namespace OBVENO.Indicators
     public partial class ValueDataSeries : IDataSeries
     {
         private readonly List<decimal> _values = new List<decimal>();
+        private readonly HashSet<int> _pointsOfEndLine = new HashSet<int>();
 
         public ValueDataSeries(string name)
         {
@@ -19,6 +20,8 @@ namespace OBVENO.Indicators
         public VisualMode VisualType { get; set; }
 
         public int Width { get; set; } = 1;
+
+        public bool IsHidden { get; set; }
 
         public LineDashStyle LineDashStyle { get; set; }
 
@@ -40,6 +43,17 @@ namespace OBVENO.Indicators
             }
         }
 
-        public void Clear() => _values.Clear();
+        /// <summary>
+        /// The line ends at the bar: it is not drawn on to the next one.
+        /// </summary>
+        public void SetPointOfEndLine(int bar) => _pointsOfEndLine.Add(bar);
+
+        public bool IsPointOfEndLine(int bar) => _pointsOfEndLine.Contains(bar);
+
+        public void Clear()
+        {
+            _values.Clear();
+            _pointsOfEndLine.Clear();
+        }
     }
 }

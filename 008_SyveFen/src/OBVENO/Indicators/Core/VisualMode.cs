@@ -14,5 +14,6 @@ namespace OBVENO.Indicators
         Hash,
         Square,
         Histogram,
+        Dash,
     }
 }

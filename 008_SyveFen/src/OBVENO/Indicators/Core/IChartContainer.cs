@@ -1,0 +1,18 @@
+using System.Drawing;
+
+namespace OBVENO.Indicators
+{
+    /// <summary>
+    /// A chart panel: its region and the price range it shows.
+    /// </summary>
+    public interface IChartContainer
+    {
+        Rectangle Region { get; }
+
+        decimal High { get; }
+
+        decimal Low { get; }
+
+        int GetYByPrice(decimal price, bool isStartOfPriceLevel);
+    }
+}
