@@ -42,3 +42,10 @@ namespace Utils.Common.TypeConverters
 	{
 	}
 }
+
+namespace Utils.Common.Logger
+{
+	internal static class Namespace
+	{
+	}
+}
