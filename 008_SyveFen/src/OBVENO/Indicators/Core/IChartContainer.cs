@@ -1,14 +1,10 @@
-using System.Drawing;
-
 namespace OBVENO.Indicators
 {
     /// <summary>
     /// A chart panel: its region and the price range it shows.
     /// </summary>
-    public interface IChartContainer
+    public interface IChartContainer : IContainer
     {
-        Rectangle Region { get; }
-
         decimal High { get; }
 
         decimal Low { get; }

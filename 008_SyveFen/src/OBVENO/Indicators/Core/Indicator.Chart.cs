@@ -36,7 +36,7 @@ namespace OBVENO.Indicators
         /// <summary>
         /// The panel the indicator is drawn in, set by the chart.
         /// </summary>
-        public IChartContainer Container { get; set; }
+        public IIndicatorContainer Container { get; set; }
 
         public event Action<int> BarValueChanged;
 
