@@ -52,6 +52,14 @@ namespace BRARIVIA.Rendering.Settings
             DashPattern = customDashStyleArray
         };
 
+        /// <summary>
+        /// A copy that later edits of this pen leave as it is.
+        /// </summary>
+        public PenSettings Clone() => new PenSettings
+        {
+            color = color, width = width, dashStyle = dashStyle, customDashStyleArray = customDashStyleArray
+        };
+
         private void Set<T>(ref T field, T value, [CallerMemberName] string name = null)
         {
             field = value;

@@ -29,6 +29,8 @@ namespace Utils.Common.Logging
 
 		public static void LogError(this object source, string message) => LoggerHelper.LogError(source, message);
 
+		public static void LogDebug(this object source, string message) => LoggerHelper.LogDebug(source, message);
+
 		public static void LogFatal(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => LoggerHelper.LogFatal(source, message, exception, forceShow);
 	}
 }

@@ -13,6 +13,13 @@ namespace Utils.Common.Serialization
 		/// <param name="withTypes">Read the .NET type names that <see cref="Serialize{T}"/> wrote.</param>
 		public static T Deserialize<T>(this string json, bool withTypes) => JsonConvert.DeserializeObject<T>(json, Settings(withTypes));
 
+		/// <summary>
+		/// As JSON text without type names.
+		/// </summary>
+		public static string Serialize<T>(this T value) => value.Serialize(false);
+
+		public static T Deserialize<T>(this string json) => json.Deserialize<T>(false);
+
 		private static JsonSerializerSettings Settings(bool withTypes) => new JsonSerializerSettings
 		{
 			TypeNameHandling = withTypes ? TypeNameHandling.Auto : TypeNameHandling.None

@@ -1283,7 +1283,7 @@ namespace SyveFen.Chartingg
 			Period = ChartPeriod.TimeFrame,
 			PeriodParameters = new MinuteTimeFrame
 			{
-				TimeFrame = TF.Min5,
+				TimeFrame = TF.M5,
 				DefaultDaysToLoad = 4
 			}
 		};
@@ -1356,9 +1356,9 @@ namespace SyveFen.Chartingg
 
 		private int bottomAxisHeight = 21;
 
-		private AllPriceInterval defaultAllPriceInterval = AllPriceInterval.All;
+		private AllPriceInterval defaultAllPriceInterval = AllPriceInterval.Contract;
 
-		private ClusterType typeHistogram = ClusterType.BidXAsk;
+		private ClusterType typeHistogram = ClusterType.BidAsk;
 
 		private bool showHistogram = true;
 

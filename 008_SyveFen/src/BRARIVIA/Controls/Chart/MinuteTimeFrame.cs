@@ -13,7 +13,7 @@ namespace BRARIVIA.Controls.Chart;
 /// </summary>
 public class MinuteTimeFrame : BaseTimeFrameValue
 {
-    private TF _tf = TF.Minute1;
+    private TF _tf = TF.M1;
     private int _customTf = 1;
 
     public MinuteTimeFrame()
@@ -61,23 +61,23 @@ public class MinuteTimeFrame : BaseTimeFrameValue
     {
         switch (TimeFrame)
         {
-            case TF.Minute1:
+            case TF.M1:
                 return "1m";
-            case TF.Minute5:
+            case TF.M5:
                 return "5m";
-            case TF.Minute10:
+            case TF.M10:
                 return "10m";
-            case TF.Minute15:
+            case TF.M15:
                 return "15m";
-            case TF.Minute30:
+            case TF.M30:
                 return "30m";
-            case TF.Hour1:
+            case TF.M60:
                 return "1h";
-            case TF.Hour4:
+            case TF.H4:
                 return "4h";
-            case TF.Day1:
+            case TF.Daily:
                 return "1d";
-            case TF.Week1:
+            case TF.Weekly:
                 return "1w";
             case TF.Custom:
                 return $"m{CustomTimeFrame}";

@@ -278,12 +278,12 @@ namespace BRARIVIA.Controls.Chart
                     // Within a group, periods are listed from shortest to longest. Longer periods
                     // load more days; for example, the 1-minute period loads 1 day and the
                     // 10080-minute period loads 700.
-                    TimeFrame = TF.Min1,
+                    TimeFrame = TF.M1,
                     DefaultDaysToLoad = 1,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min5,
+                    TimeFrame = TF.M5,
                     DefaultDaysToLoad = 4,
                 },
                 new MinuteTimeFrame

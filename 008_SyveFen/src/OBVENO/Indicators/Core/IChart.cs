@@ -9,5 +9,25 @@ namespace OBVENO.Indicators
         /// The panel of the price bars.
         /// </summary>
         IChartContainer PriceChartContainer { get; }
+
+        IChartColorsStore ColorsStore { get; }
+
+        IMouseLocationInfo MouseLocationInfo { get; }
+
+        IKeyboardInfo KeyboardInfo { get; }
+
+        IChartCoordinatesManager CoordinatesManager { get; }
+
+        /// <summary>
+        /// The chart's price format.
+        /// </summary>
+        string StringFormat { get; }
+
+        decimal DpiY { get; }
+
+        /// <summary>
+        /// A volume as the chart shows it, shortened (K, M) where the chart is set to.
+        /// </summary>
+        string TryGetMinimizedVolumeString(decimal value);
     }
 }

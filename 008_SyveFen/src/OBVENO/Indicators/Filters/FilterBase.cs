@@ -68,6 +68,12 @@ namespace OBVENO.Indicators
             }
         }
 
+        public TFilter SetEnabled(bool enabled)
+        {
+            Enabled = enabled;
+            return (TFilter)this;
+        }
+
         public TFilter ValueOnChanging(Func<(TValue OldValue, TValue NewValue), TValue> handler)
         {
             _valueOnChanging = handler;

@@ -1,0 +1,16 @@
+namespace SyveFen.Chartingg
+{
+    /// <summary>
+    /// Where the clusters' bars and price rows are on the chart.
+    /// </summary>
+    public interface IClustersCoordinate
+    {
+        int FirstVisibleBarNumber { get; }
+
+        int LastVisibleBarNumber { get; }
+
+        int GetXByBarNumber(int i);
+
+        int GetYByPrice(int price, bool isStartOfPriceLevel);
+    }
+}
