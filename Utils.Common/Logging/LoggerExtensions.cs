@@ -27,10 +27,6 @@ namespace Utils.Common.Logging
 		/// </summary>
 		public static void LogError(this object source, string message, Exception exception) => LoggerHelper.LogError(source, message, exception);
 
-		public static void LogError(this object source, string message) => LoggerHelper.LogError(source, message);
-
-		public static void LogDebug(this object source, string message) => LoggerHelper.LogDebug(source, message);
-
 		public static void LogFatal(this ILoggerSource source, string message, Exception exception, bool forceShow = false) => LoggerHelper.LogFatal(source, message, exception, forceShow);
 	}
 }

@@ -15,6 +15,10 @@ namespace Utils.Common.Logging
 
 		public static void LogWarn(this object source, string message, params object[] args) => LoggerHelper.LogWarn(source, message, args);
 
+		public static void LogError(this object source, string message, params object[] args) => LoggerHelper.LogError(source, message, args);
+
+		public static void LogDebug(this object source, string message) => LoggerHelper.LogDebug(source, message);
+
 		/// <summary>
 		/// Writes the exception under its own message; a source in the logger tree writes it there.
 		/// </summary>

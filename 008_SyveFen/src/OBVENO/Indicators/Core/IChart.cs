@@ -3,7 +3,7 @@ namespace OBVENO.Indicators
     /// <summary>
     /// The chart an indicator is drawn on.
     /// </summary>
-    public interface IChart
+    public partial interface IChart
     {
         /// <summary>
         /// The panel of the price bars.
@@ -13,8 +13,6 @@ namespace OBVENO.Indicators
         IChartColorsStore ColorsStore { get; }
 
         IMouseLocationInfo MouseLocationInfo { get; }
-
-        IKeyboardInfo KeyboardInfo { get; }
 
         IChartCoordinatesManager CoordinatesManager { get; }
 
