@@ -7,3 +7,59 @@ namespace OBVENO.Indicators.Filters
 	{
 	}
 }
+
+namespace OBVENO.Indicators.Painter
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace OBVENO.Indicators.Properties
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace SyveFen.Indicators.Technical
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace SyveFen.Drawing
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace Plazas.Market.Footprint.Settings
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace Plazas.Market.Footprint.Headmaps.Properties
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace Plazas.Market.Footprint.HeadMaps.Panel
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace Utils.Windows.Input
+{
+	internal static class Namespace
+	{
+	}
+}

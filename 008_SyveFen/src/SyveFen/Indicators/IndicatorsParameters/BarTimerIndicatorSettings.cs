@@ -5,7 +5,7 @@ using Chartingg;
 using BRARIVIA.Attributes;
 using System.ComponentModel.DataAnnotations;
 using Indicators.other;
-using Localization;
+using BRARIVIA.Localization;
 
 [HelpLink("https://support.vendor.example/knowledge-bases/2/articles/9196-bar-timer")]
 public class BarTimerIndicatorSettings : IndicatorSettings

@@ -2,9 +2,9 @@ namespace SyveFen.Indicators.IndicatorsParameters;
 
 using BRARIVIA.Rendering.Tools;
 using Indicators.other;
-using Attributes;
+using BRARIVIA.Attributes;
 using Chartingg;
-using Localization;
+using BRARIVIA.Localization;
 using OBVENO.Indicators;
 using DevExpress.Xpf.Core;
 

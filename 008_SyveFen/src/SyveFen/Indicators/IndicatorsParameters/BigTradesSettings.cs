@@ -10,9 +10,9 @@ using Utils;
 using Utils.Windows.Input;
 using Color = System.Drawing.Color;
 using Indicators.other;
-using Attributes;
+using BRARIVIA.Attributes;
 using Chartingg;
-using Localization;
+using BRARIVIA.Localization;
 using OBVENO.Indicators;
 using System.ComponentModel.DataAnnotations;
 

@@ -1,3 +1,8 @@
+using BRARIVIA.Attributes;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
 namespace SyveFen.Indicators.IndicatorsParameters;
 
 [HelpLink("https://support.trading-docs.example/knowledge-bases/2/articles/347-external-chart")]

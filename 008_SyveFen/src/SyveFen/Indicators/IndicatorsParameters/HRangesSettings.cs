@@ -1,3 +1,7 @@
+using BRARIVIA.Attributes;
+using System.Drawing;
+using Media = System.Windows.Media;
+
 namespace SyveFen.Indicators.IndicatorsParameters;
 
 [HelpLink("https://support.trading-docs.example/knowledge-bases/2/articles/3113-hranges")]

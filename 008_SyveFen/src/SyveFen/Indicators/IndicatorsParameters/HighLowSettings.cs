@@ -1,3 +1,6 @@
+using System.Drawing;
+using Media = System.Windows.Media;
+
 namespace SyveFen.Indicators.IndicatorsParameters;
 
 /// <summary>

@@ -1,3 +1,6 @@
+using BRARIVIA.Attributes;
+using System.Drawing;
+
 namespace SyveFen.Indicators.IndicatorsParameters;
 
 [HelpLink("https://support.trading-docs.example/knowledge-bases/2/articles/382-market-power")]

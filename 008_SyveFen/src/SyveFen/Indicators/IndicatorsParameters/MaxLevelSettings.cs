@@ -18,7 +18,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
     {
         #region Fields
 
-        private APInterval _interval;
+        private OBVENO.Types.AllPriceInterval _interval;
         private bool _showText = false;
         private WideClusterType _type = WideClusterType.Volume;
         private System.Drawing.Color _color = System.Drawing.Color.Aqua;
@@ -64,7 +64,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
         #region Properties
 
         [Display(ResourceType = typeof(Strings), Name = nameof(Strings.Interval), GroupName = nameof(Strings.CategoryMain))]
-        public APInterval Interval
+        public OBVENO.Types.AllPriceInterval Interval
         {
             get => _interval;
             set

@@ -12,7 +12,6 @@ using BRARIVIA.Rendering.Tools;
 using OBVENO.Indicators;
 using SyveFen.Indicators.other;
 using Color = System.Windows.Media.Color;
-using Pen = BRARIVIA.Rendering.Settings.Pen;
 
 namespace SyveFen.Indicators.IndicatorsParameters
 {

@@ -29,7 +29,7 @@ public interface IPanel : IIndicatorContainer
     /// <summary>
     ///     Collection Indicators.
     /// </summary>
-    IEnumerable<Indicator> Indicators { get; }
+    IEnumerable<OBVENO.Indicators.Indicator> Indicators { get; }
 
     /// <summary>
     ///     Collection Strategies.
@@ -39,7 +39,7 @@ public interface IPanel : IIndicatorContainer
     /// <summary>
     ///     Event for creating/deleting indicator.
     /// </summary>
-    event Action<Indicator> OnChangingPanel;
+    event Action<OBVENO.Indicators.Indicator> OnChangingPanel;
 
     /// <summary>
     ///     Max value indicator.
@@ -232,7 +232,7 @@ public interface IPanel : IIndicatorContainer
     /// <summary>
     /// Panels where IsSupportedMultiIndicators is false accept only one indicator.
     /// </summary>
-    void AddIndicator(Indicator indicator);
+    void AddIndicator(OBVENO.Indicators.Indicator indicator);
 
     /// <summary>
     /// Takes object so strategies and indicators go through one call; returns whether anything was
