@@ -1,5 +1,6 @@
 namespace Utils.Common.Serialization
 {
+	using System;
 	using Newtonsoft.Json;
 
 	/// <summary>
@@ -19,6 +20,13 @@ namespace Utils.Common.Serialization
 		public static string Serialize<T>(this T value) => value.Serialize(false);
 
 		public static T Deserialize<T>(this string json) => json.Deserialize<T>(false);
+
+		/// <summary>
+		/// As JSON text of the given type, the value's runtime type where it is a derived one.
+		/// </summary>
+		public static string Serialize<T>(this T value, Type type, bool withTypes) => JsonConvert.SerializeObject(value, type, Settings(withTypes));
+
+		public static T Deserialize<T>(this string json, Type type, bool withTypes) => (T)JsonConvert.DeserializeObject(json, type, Settings(withTypes));
 
 		private static JsonSerializerSettings Settings(bool withTypes) => new JsonSerializerSettings
 		{

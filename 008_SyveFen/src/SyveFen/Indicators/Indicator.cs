@@ -20,7 +20,7 @@ namespace SyveFen.Indicators
     /// Base indicator: computes every stored candle once in Init, then recalculates the last bar as
     /// candles arrive or change.
     /// </summary>
-    public class Indicator
+    public partial class Indicator
     {
         private readonly IObvenoCandleCreator _cc;
         protected readonly CandlesStore Candles;

@@ -1,61 +1,59 @@
 using System;
 using System.Collections.Generic;
+using BRARIVIA.Rendering.Context;
 using OBVENO.Types;
 
 namespace BRARIVIA.Controls.Chart
 {
     /// <summary>
-    /// MarketProfiles interface.
-    /// Allows interaction with market profiles from strategy.
+    /// One market profile drawn on the chart: the bars and prices it spans and the volume it has
+    /// gathered from its candles and ticks.
     /// </summary>
-    public interface IMarketProfilesElement : IExternalChartElement
+    public interface IMarketProfilesElement
     {
-        /// <summary>
-        ///     Add's tick to profile.
-        /// </summary>
-        /// <param name="list">List of ticks</param>
-        void AddTick(List<Tick> list);
+        int FirstPos { get; }
 
-        /// <summary>
-        /// Deletes the profile.
-        /// </summary>
-        void Delete();
+        int SecondPos { get; set; }
 
-        /// <summary>
-        /// Requests profile update.
-        /// </summary>
+        double FirstPrice { get; set; }
+
+        double SecondPrice { get; set; }
+
+        DateTime _firstTime { get; }
+
+        DateTime _secondTime { get; }
+
+        decimal PercentComplete { get; set; }
+
+        decimal MaxVolume { get; }
+
+        decimal CustomProportion { get; set; }
+
+        bool UseAdditionalProportion { get; set; }
+
+        void AddTick(List<Tick> ticks);
+
         void UpdateCandle();
 
         /// <summary>
-        /// Gets the maximum volume of profile
+        /// Ends the profile's bars at the candle the function gives for its first bar.
         /// </summary>
-        decimal MaxVolume { get; }
+        void UpdateFinishBars(Func<int, int> nearestCandleFunc);
 
         /// <summary>
-        /// Proportion of highest volume for profile of building
+        /// Splits the profile's period at the point, where the point is on it.
         /// </summary>
-        decimal CustomProportion { get; set; }
+        bool TrySplitPeriod(int x, int y);
+
         /// <summary>
-        /// Is true when DateTime Now is near of one of lines.
+        /// Price has touched the profile's extended line, which then ends.
         /// </summary>
         bool CheckTouchOfLine();
 
-        /// <summary>
-        ///     Update finish bars.
-        /// </summary>
-        /// <param name="searchBarFunc"></param>
-        void UpdateFinishBars(Func<int, int> searchBarFunc);
+        void Render(RenderContext context);
 
-        /// <summary>
-        /// Rebuilds the drawn layout without adding ticks.
-        /// </summary>
         void RedrawLayout();
 
-        /// <summary>
-        /// Create new profile
-        /// </summary>
-        /// <param name="x">X position where user clicked</param>
-        /// <param name="y">Y position where user clicked</param>
-        bool TrySplitPeriod(int x, int y);
+        void Delete();
     }
 }

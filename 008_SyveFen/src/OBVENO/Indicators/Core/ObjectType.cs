@@ -9,5 +9,7 @@ namespace OBVENO.Indicators
         Diamond,
         Rectangle,
         Triangle,
+        Point,
+        Square,
     }
 }

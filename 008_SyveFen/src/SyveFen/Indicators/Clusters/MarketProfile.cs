@@ -23,6 +23,7 @@
     using SyveFen.Indicators.other;
 
     using Color = System.Drawing.Color;
+    using Candle = OBVENO.Types.Candle;
     using Colors = System.Windows.Media.Colors;
     using Font = BRARIVIA.Rendering.Tools.RenderFont;
     using Math = System.Math;

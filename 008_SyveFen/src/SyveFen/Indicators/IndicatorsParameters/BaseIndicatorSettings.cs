@@ -48,7 +48,7 @@ using Newtonsoft.Json;
 [KnownType(typeof(MaxLevelSettings))]
 [KnownType(typeof(TapePatternsSettings))]
 [KnownType(typeof(SessionColorSettings))]
-public class BaseIndicatorSettings
+public partial class BaseIndicatorSettings
 {
     // All three flags default to true; derived constructors switch off what an indicator cannot
     // handle.

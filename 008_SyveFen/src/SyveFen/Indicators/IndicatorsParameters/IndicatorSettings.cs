@@ -1,3 +1,5 @@
+using Utils.Common.Serialization;
+
 namespace SyveFen.Indicators.IndicatorsParameters;
 
 /// <summary>

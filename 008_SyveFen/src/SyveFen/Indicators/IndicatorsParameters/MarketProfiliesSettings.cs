@@ -1442,7 +1442,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
 		{
 			OverlayOnPrice = true,
 			CustomDrawing = true,
-			Indicator = new MarketProfiliesChartingg.MarketProfile(this, chartBox)
+			Indicator = new Clusters.MarketProfile(this, chartBox)
 		};
 
 		/// <summary>
