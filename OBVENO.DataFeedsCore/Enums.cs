@@ -220,5 +220,8 @@ namespace OBVENO.DataFeedsCore
         Undefined = NotSet,
         AveragePriceCalculatedByPartTrades = CalculatedByPartTrades,
         AveragePriceCannotBeCalculatedByTrades = CannotBeCalculatedByTrades,
+
+        /// <summary>Gross: the fees are in it.</summary>
+        Gross = CannotBeCalculatedByTrades + 1,
     }
 }

@@ -63,3 +63,31 @@ namespace Utils.Windows.Input
 	{
 	}
 }
+
+namespace SyveFen.Misc
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace SyveFen.Infrastructure
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace OBVENO.Types.DataProvider
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace BRARIVIA.Rendering.ControlButtons
+{
+	internal static class Namespace
+	{
+	}
+}

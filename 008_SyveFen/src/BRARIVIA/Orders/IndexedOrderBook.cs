@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using OBVENO.DataFeedsCore;
 using OBVENO.Types;
+using MarketDataType = OBVENO.Types.MarketDataType;
 using BRARIVIA.Core;
 using Utils.Common.Collections;
 using Utils.Common.Collections.Synchronized;

@@ -202,7 +202,7 @@ public class BothLimits : BaseColumn
         // The bid-side lookup is tried first. Only when it returns null is the row treated as
         // ask-side. A price with no bid row is always drawn and clicked as an ask, even when no
         // ask row exists either.
-        var row = Dombox.GetRowByPrice(price);
+        var row = Dombox.GetRowByPrice(price, false);
         bool isAsk = false;
         var bHistogramColor = _histogramBidColor;
         if (row == null)

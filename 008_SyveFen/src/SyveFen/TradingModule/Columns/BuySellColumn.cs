@@ -11,6 +11,7 @@ using OBVENO.Indicators;
 using Color = System.Drawing.Color;
 using Point = System.Windows.Point;
 using OBVENO.Types;
+using MarketDataType = OBVENO.Types.MarketDataType;
 using BRARIVIA.Localization;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Settings;

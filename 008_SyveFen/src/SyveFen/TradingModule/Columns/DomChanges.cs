@@ -601,7 +601,7 @@ namespace SyveFen.TradingModule.Columns
         {
             // A left click inside the button rectangle from the last DrawButton does the same
             // reset as ClearValues.
-            if (arg.ChangedButton == RenderControlMouseButton.Left && _button.IsPointInRectangle(e))
+            if (arg.ChangedButton == RenderControlMouseButtons.Left && _button.IsPointInRectangle(e))
             {
                 _dictionary.Clear();
                 _maxLevelOfChanges = new Data();

@@ -52,7 +52,7 @@ namespace SyveFen.TradingModule.Columns
 		private Color _negativebarBrush;
 		private Color _positivebarBrush;
 		private RenderStringFormat _format = ColorHelper.StringCenterFormat;
-		private readonly LatestTradeQuantityColumn.LtqLevel _ltqLevel = new LatestTradeQuantityColumn.LtqLevel(decimal.Zero, decimal.Zero, LatestTradeQuantityColumn.LtqLevel.TickDirection.None);
+		private readonly LatestTradeQuantityColumn.TradeLevel _ltqLevel = new LatestTradeQuantityColumn.TradeLevel(decimal.Zero, decimal.Zero, LatestTradeQuantityColumn.TradeLevel.TickDirection.Same);
 
 		private Color _vaBrush;
 		private decimal _vah;
@@ -442,7 +442,7 @@ namespace SyveFen.TradingModule.Columns
 
 			// This must run before the early return below, so last-trade quantities keep updating
 			// even when the histogram period is fixed.
-			_ltqLevel.AddTicks(ticks, Dombox.TickSize, CumulativeMode);
+			_ltqLevel.ProcessTicks(ticks, Dombox.TickSize, CumulativeMode);
 
 			// Trades are always fed into the last-trade levels, but the fixed past periods are
 			// never updated from live ticks. Only the current-period histograms grow here.

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using OBVENO.DataFeedsCore;
 using OBVENO.Types;
+using MarketDataType = OBVENO.Types.MarketDataType;
 using BRARIVIA.Localization;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Control;
@@ -14,6 +15,7 @@ using BRARIVIA.Rendering.Tools;
 using Utils.Common.Collections.Synchronized;
 using Pen = BRARIVIA.Rendering.Tools.RenderPen;
 using Point = System.Windows.Point;
+using MouseButtons = System.Windows.Forms.MouseButtons;
 
 using Color = System.Windows.Media.Color;
 
@@ -43,7 +45,7 @@ namespace SyveFen.TradingModule.Columns
 
         #region Variables
 
-        private BestPriceType _bestPricetype = BestPriceType.None;
+        private BestPriceType _bestPricetype = BestPriceType.Hide;
         private FontSetting _buttonFont;
         private System.Drawing.Color _flashColor = System.Drawing.Color.LightBlue,
             _bestpricebrush = System.Drawing.Color.DarkGray,

@@ -207,7 +207,7 @@ public class Orders : BaseColumn
     /// <summary>
     /// Отрисовка ордеров по цене
     /// </summary>
-    public override void Draw(RenderContext g, in decimal price, int x, int y, int width)
+    public override void Draw(RenderContext g, decimal price, int x, int y, int width)
     {
         // Draw records the column's horizontal extent on every frame so MouseMove can tell when
         // the pointer has left the column and clear the hovered price.
@@ -384,7 +384,7 @@ public class Orders : BaseColumn
     /// <summary>
     /// Движение мыши по колонке
     /// </summary>
-    public override void MouseMove(in Point point)
+    public override void MouseMove(Point point)
     {
         _lastMousePosition = point;
 
@@ -397,7 +397,7 @@ public class Orders : BaseColumn
     /// <summary>
     /// Клик по колонке
     /// </summary>
-    public override void MouseClick(in Point point, RenderControlMouseEventArgs mouseButtonEventArgs)
+    public override void MouseClick(Point point, RenderControlMouseEventArgs mouseButtonEventArgs)
     {
         // A right click cancels only this side's orders on the hovered row, and marks the event
         // handled only when something was cancelled.
@@ -443,7 +443,7 @@ public class Orders : BaseColumn
     /// <summary>
     /// Нажатие кнопки в случае, если включен режим перемещения заявок по drag'n'drop
     /// </summary>
-    public override void MouseDown(in Point point)
+    public override void MouseDown(Point point)
     {
         // When drag-and-drop is off, the press goes to the base handling and the click path above
         // does the move.
@@ -459,7 +459,7 @@ public class Orders : BaseColumn
     /// <summary>
     /// Отпускание кнопки в случае, если включен режим перемещения заявок по drag'n'drop
     /// </summary>
-    public override void MouseUp(in Point point)
+    public override void MouseUp(Point point)
     {
         if (!_dragndropMode)
         {

@@ -36,7 +36,7 @@ public class PnL : BaseColumn
         }
     }
 
-    public override void Draw(RenderContext g, in decimal price, int x, int y, int width)
+    public override void Draw(RenderContext g, decimal price, int x, int y, int width)
     {
         var rect = new Rectangle(x, y, width - 1, Dombox.ActualRowHeight - 1);
 

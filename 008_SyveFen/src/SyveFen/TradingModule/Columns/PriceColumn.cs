@@ -312,7 +312,7 @@ namespace SyveFen.TradingModule.Columns
             if (Dombox.CurrentPosition.Volume != decimal.Zero)
             {
                 // рисуем pnl в портфеле, в валюте
-                if (PnlType == PnlType.Currency)
+                if (PnlType == PnlType.Money)
                 {
                     decimal money = Dombox.CurrentPosition.UnrealizedPnL;
                     // Unlike the other units, this format uses the current culture, so the decimal
