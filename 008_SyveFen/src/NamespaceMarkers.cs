@@ -91,3 +91,10 @@ namespace BRARIVIA.Rendering.ControlButtons
 	{
 	}
 }
+
+namespace BRARIVIA.Controls.Chart.Elements
+{
+	internal static class Namespace
+	{
+	}
+}

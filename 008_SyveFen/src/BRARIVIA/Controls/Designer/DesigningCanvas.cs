@@ -331,7 +331,7 @@ public class DesigningCanvas : Canvas
                                 Height = element.Height,
                                 Visibility = element.Visibility == Visibility.Visible
                                     ? ElementVisibility.Visible
-                                    : ElementVisibility.Collapsed
+                                    : ElementVisibility.Hidden
                             };
 
         if (GetShowButtonSettings(element))

@@ -26,6 +26,6 @@ internal sealed class VisibilityConverter : IValueConverter
         object? parameter,
         System.Globalization.CultureInfo? culture)
     {
-        return value != null && (Visibility)value == Visibility.Visible ? ElementVisibility.Visible : ElementVisibility.Collapsed;
+        return value != null && (Visibility)value == Visibility.Visible ? ElementVisibility.Visible : ElementVisibility.Hidden;
     }
 }
