@@ -288,37 +288,37 @@ namespace BRARIVIA.Controls.Chart
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min10,
+                    TimeFrame = TF.M10,
                     DefaultDaysToLoad = 7,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min15,
+                    TimeFrame = TF.M15,
                     DefaultDaysToLoad = 10,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min30,
+                    TimeFrame = TF.M30,
                     DefaultDaysToLoad = 10,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min60,
+                    TimeFrame = TF.M60,
                     DefaultDaysToLoad = 10,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min240,
+                    TimeFrame = TF.H4,
                     DefaultDaysToLoad = 30
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min1440,
+                    TimeFrame = TF.Daily,
                     DefaultDaysToLoad = 200,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min10080,
+                    TimeFrame = TF.Weekly,
                     DefaultDaysToLoad = 700,
                 },
             });
