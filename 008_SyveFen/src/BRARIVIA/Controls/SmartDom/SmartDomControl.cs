@@ -9,6 +9,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using OBVENO.Types;
+using BRARIVIA.Orders;
+using OBVENO.DataFeedsCore;
 using DevExpress.Xpf.Editors.Helpers;
 using BRARIVIA.Controls.Drawing;
 using BRARIVIA.Rendering;
@@ -36,8 +38,8 @@ namespace BRARIVIA.Controls.SmartDom
         private bool destroyed;
         private int renderScrollOffset;
         private DrawingLayout? renderBuffer;
-        private readonly OrdersCache ordersCache;
-        private readonly OrdersCache ocoOrdersCache;
+        private readonly IndexedOrderBook ordersCache;
+        private readonly IndexedOrderBook ocoOrdersCache;
         private Dictionary<decimal, int> priceRowPositions = new Dictionary<decimal, int>();
         private bool needToAutoCenter;
         private bool firstCentering;
@@ -103,8 +105,8 @@ namespace BRARIVIA.Controls.SmartDom
             LastTrade = new OBVENO.Types.Tick();
             Security = new OBVENO.DataFeedsCore.Security() {TickSize = 1};
             isTodayExpiration = false;
-            ordersCache = new OrdersCache(bidDepths, askDepths);
-            ocoOrdersCache = new OrdersCache(bidDepths, askDepths);
+            ordersCache = new IndexedOrderBook(bidDepths, askDepths);
+            ocoOrdersCache = new IndexedOrderBook(bidDepths, askDepths);
             _activeOrdersBorderPen = new PenSettings { Color = System.Windows.Media.Colors.Black };
             _activeOrdersBorderPen.PropertyChanged += ActiveOrdersBorderPen_PropertyChanged;
         }
@@ -338,8 +340,8 @@ namespace BRARIVIA.Controls.SmartDom
             var newValue = (decimal)e.NewValue;
             control.TickSizeCache = newValue;
             // invalidate markets
-            control.ordersCache.InvalidatePrices(newValue);
-            control.ocoOrdersCache.InvalidatePrices(newValue);
+            control.ordersCache.SetPriceStep(newValue);
+            control.ocoOrdersCache.SetPriceStep(newValue);
         }
         public decimal TickSize
         {
@@ -371,8 +373,8 @@ namespace BRARIVIA.Controls.SmartDom
             var control = (SmartDOMControl)d;
             var newValue = (int)e.NewValue;
             control.scaleCache = newValue;
-            control.ordersCache.InvalidateScale(newValue);
-            control.ocoOrdersCache.InvalidateScale(newValue);
+            control.ordersCache.SetScaleDecimals(newValue);
+            control.ocoOrdersCache.SetScaleDecimals(newValue);
             await Task.Delay(50);
             control.OnReceivingAllPrice();
             control.RefreshInvalidators();
@@ -768,17 +770,17 @@ namespace BRARIVIA.Controls.SmartDom
 
         public IEnumerable<OBVENO.DataFeedsCore.Order> GetOrdersBytPrice(decimal price)
         {
-            return ordersCache.GetOrders(price);
+            return ordersCache.GetOrderByPriceLevel(price);
         }
 
         public IEnumerable<OBVENO.DataFeedsCore.Order> GetOcoOrdersByPrice(decimal price)
         {
-            return ocoOrdersCache.GetOrders(price);
+            return ocoOrdersCache.GetOrderByPriceLevel(price);
         }
 
         public decimal GetVolumeBefore(decimal price, OBVENO.DataFeedsCore.OrderDirections direction)
         {
-            return ordersCache.GetVolume(price, direction);
+            return ordersCache.GetMinOrderVolumeByPriceLevel(price, direction);
         }
         /// <summary>
         /// Unsubscribes first, then stops the loops. Both loops exit on their next iteration after
@@ -792,8 +794,8 @@ namespace BRARIVIA.Controls.SmartDom
         }
         private void RefreshInvalidators()
         {
-            ordersCache.Refresh();
-            ocoOrdersCache.Refresh();
+            ordersCache.Update();
+            ocoOrdersCache.Update();
         }
         private void OnMouseEnter(object sender, EventArgs e) => WFMouseEnter?.Invoke();
 
@@ -1375,7 +1377,7 @@ namespace BRARIVIA.Controls.SmartDom
                             }
 
                             if (Security != null)
-                                ordersCache.UpdateDepth(arg);
+                                ordersCache.SetMarketBid(arg);
 
                             // The cloned dictionaries record the last non-zero volume seen at each
                             // price. Zero updates are not applied to them. GetUnvailableRowByPrice
@@ -1538,7 +1540,7 @@ namespace BRARIVIA.Controls.SmartDom
         public void ReceiveOCOOrders(IReadOnlyCollection<OBVENO.DataFeedsCore.Order> newOrders)
         {
             var orders = FilterOrders(newOrders);
-            ocoOrdersCache.Add(orders);
+            ocoOrdersCache.Update(orders);
             DrawNow();
         }
         /// <summary>
@@ -1549,7 +1551,7 @@ namespace BRARIVIA.Controls.SmartDom
         {
             if (order.State == OBVENO.DataFeedsCore.OrderStates.Done ||
                 order.State == OBVENO.DataFeedsCore.OrderStates.Failed)
-                ordersCache.Delete(order);
+                ordersCache.RemoveOrder(order);
 
             DrawNow();
         }
@@ -1564,7 +1566,7 @@ namespace BRARIVIA.Controls.SmartDom
                 return;
 
             var filteredOrders = FilterOrders(orders);
-            ordersCache.Add(filteredOrders);
+            ordersCache.Update(filteredOrders);
             DrawNow();
         }
         public void ReceivePnL(OBVENO.DataFeedsCore.Position position)
