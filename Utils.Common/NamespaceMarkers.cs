@@ -44,6 +44,7 @@ namespace Utils.Common.TypeConverters
 }
 
 namespace Utils.ValidationAttributes
+namespace Utils.Common.Logger
 {
 	internal static class Namespace
 	{
