@@ -1,4 +1,4 @@
-// Stand-in for StockSharp.Localization: the texts 036 calls, in English, and the languages added from .loc streams.
+// Stand-in for StockSharp.Localization: the texts 036 calls (each its own name, no library text), and the languages added from .loc streams.
 namespace StockSharp.Localization
 {
 	using System;
@@ -11,9 +11,9 @@ namespace StockSharp.Localization
 		{
 			["en"] = new Dictionary<string, string>
 			{
-				[nameof(Str2959Params1)] = "Connection error.",
-				[nameof(Str2967)] = "Securities not found.",
-				[nameof(Str724)] = "Error searching securities.",
+				[nameof(Str2959Params1)] = nameof(Str2959Params1),
+				[nameof(Str2967)] = nameof(Str2967),
+				[nameof(Str724)] = nameof(Str724),
 			}
 		};
 

@@ -127,7 +127,7 @@ public sealed class MT5ConnectorTests : IDisposable
     {
         Connect();
         var (error, found) = Search("XAUUSD");
-        Assert.Equal("Securities not found.", error?.Message);
+        Assert.Equal("Str2967", error?.Message);
         Assert.Empty(found);
     }
 

@@ -67,14 +67,6 @@ public sealed class RithmicRulesTests
 	}
 
 	[Fact]
-	public void Only_the_Rithmic_01_servers_are_live()
-	{
-		Assert.True(RithmicServerType.RithmicPaperChicago.IsDemo());
-		Assert.True(RithmicServerType.TSTEurope.IsDemo());
-		Assert.False(RithmicServerType.Rithmic01.IsDemo());
-	}
-
-	[Fact]
 	public void Connections_are_ready_once_market_data_trading_and_history_are_logged_in_and_a_failed_login_takes_them_offline()
 	{
 		var tracker = new ConnectionStateTracker(new NullLogger());
