@@ -56,3 +56,10 @@ namespace Utils.Common.Logger
 	{
 	}
 }
+
+namespace Utils.Common.Extension
+{
+	internal static class Namespace
+	{
+	}
+}

@@ -35,5 +35,15 @@ namespace Utils.Common
 		/// The number of digits after the decimal point as the number is written (0.0010 gives 4).
 		/// </summary>
 		public static int GetDigits(decimal value) => value.GetDigits();
+
+		/// <summary>
+		/// The number moved from one range onto another along a power curve (power 1: straight;
+		/// 2: 50 of 0..100 gives 5 of 0..20). Values outside the first range are kept to its ends.
+		/// </summary>
+		public static float ConvertRange(this int value, int originalStart, int originalEnd, int newStart, int newEnd, float power = 1F)
+		{
+			var scale = (float)(System.Math.Clamp(value, System.Math.Min(originalStart, originalEnd), System.Math.Max(originalStart, originalEnd)) - originalStart) / (originalEnd - originalStart);
+			return newStart + (newEnd - newStart) * (float)System.Math.Pow(scale, power);
+		}
 	}
 }

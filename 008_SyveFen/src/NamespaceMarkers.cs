@@ -98,3 +98,10 @@ namespace BRARIVIA.Controls.Chart.Elements
 	{
 	}
 }
+
+namespace OBVENO.Indicators.DataAnnotations
+{
+	internal static class Namespace
+	{
+	}
+}

@@ -434,8 +434,8 @@ namespace OBVENO.Indicators.Technical
 				// panel while the panel is shown.
 				if ((!_isPositionPanelVisible) || (_lastMousePosition.Y < _positionPanelRectangle.Y))
 				{
-					var upperY = ChartInfo.PriceChartContainer.GetYByPrice(ChartInfo.MouseLocationInfo.PriceBelowMouse, inPriceRows: true);
-					var lowerY = ChartInfo.PriceChartContainer.GetYByPrice(ChartInfo.MouseLocationInfo.PriceBelowMouse - ChartInfo.PriceChartContainer.Step, inPriceRows: true);
+					var upperY = ChartInfo.PriceChartContainer.GetYByPrice(ChartInfo.MouseLocationInfo.PriceBelowMouse, isStartOfPriceLevel: true);
+					var lowerY = ChartInfo.PriceChartContainer.GetYByPrice(ChartInfo.MouseLocationInfo.PriceBelowMouse - ChartInfo.PriceChartContainer.Step, isStartOfPriceLevel: true);
 					// With no calbevan visual, the hover band reaches 100 pixels further left.
 					var overlayOffset = CalbeVanVisualType == CalbeVanVisualTypes.None ? 100 : 0;
 					// During a drag the band also covers the orders column.

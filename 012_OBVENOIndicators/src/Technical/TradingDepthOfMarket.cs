@@ -21,6 +21,7 @@ namespace OBVENO.Indicators.Technical
     using BRARIVIA.Rendering.Tools;
     using Color = System.Windows.Media.Color;
     using Rectangle = System.Drawing.Rectangle;
+    using IContainer = OBVENO.Indicators.IContainer;
 
     [HelpLink("https://help.example/knowledge-bases/2/articles/35996-scalping-dom")]
     [Category("Trading modules")]
@@ -219,7 +220,7 @@ namespace OBVENO.Indicators.Technical
 
         private FilterHeatmapTypes _heatmapTypes = new(nameof(HeatmapType))
         {
-            Value = FilterHeatmapTypes.Curve
+            Value = HeatmapTypes.Curve
         };
 
         /// <summary>
@@ -228,7 +229,7 @@ namespace OBVENO.Indicators.Technical
         /// </summary>
         private FilterColor _histogramColor = new("HistogramColor", false)
         {
-            Value = System.Drawing.Color.FromArgb(150, System.Drawing.Color.LightBlue)
+            Value = System.Drawing.Color.FromArgb(150, System.Drawing.Color.LightBlue).Convert()
         };
 
         /// <summary>

@@ -13,5 +13,11 @@ namespace OBVENO.Indicators
         /// </summary>
         public static System.Drawing.Color Convert(this System.Windows.Media.Color color)
             => System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+
+        /// <summary>
+        /// The colour made see-through by the share given (0: opaque, 0.8: alpha 51, 1: invisible).
+        /// </summary>
+        public static System.Drawing.Color SetTransparency(this System.Drawing.Color color, decimal transparency)
+            => System.Drawing.Color.FromArgb((int)(255 * (1 - System.Math.Clamp(transparency, 0m, 1m))), color.R, color.G, color.B);
     }
 }

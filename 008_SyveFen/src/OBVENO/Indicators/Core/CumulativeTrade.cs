@@ -1,3 +1,5 @@
+using OBVENO.DataFeedsCore;
+
 namespace OBVENO.Indicators
 {
     /// <summary>
@@ -6,7 +8,11 @@ namespace OBVENO.Indicators
     /// </summary>
     public class CumulativeTrade
     {
+        public decimal FirstPrice { get; set; }
+
         public decimal Lastprice { get; set; }
+
+        public TradeDirection Direction { get; set; }
 
         public decimal Volume { get; set; }
 

@@ -10,5 +10,10 @@ namespace OBVENO.Indicators
         void SetChartWindow(IChart chartInfo);
 
         void SetRenderingRegion(Rectangle region);
+
+        /// <summary>
+        /// The region in the container's own coordinates (its top left at 0, 0).
+        /// </summary>
+        Rectangle RelativeRegion => new Rectangle(Point.Empty, Region.Size);
     }
 }

@@ -3,7 +3,7 @@ namespace OBVENO.Indicators
     /// <summary>
     /// The chart's live side as an indicator reaches it.
     /// </summary>
-    public interface IOnlineDataProvider
+    public partial interface IOnlineDataProvider
     {
         void RedrawChart(RedrawArg arg);
     }

@@ -17,5 +17,7 @@ namespace OBVENO.Indicators
         public MarketDataType DataType { get; set; }
 
         public TradeDirection Direction { get; set; }
+
+        public bool IsAsk => DataType == MarketDataType.Ask;
     }
 }

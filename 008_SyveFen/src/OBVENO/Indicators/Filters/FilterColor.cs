@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Media;
 
 namespace OBVENO.Indicators
@@ -16,12 +17,33 @@ namespace OBVENO.Indicators
         {
         }
 
+        public FilterColor(string name, bool hideEnabled)
+            : base(name, hideEnabled)
+        {
+        }
+
         /// <summary>
-        /// Starts with the colour the text names, e.g. "#FFFFFF".
+        /// Starts with the colour the text names, e.g. "#FFFFFF"; a text that names no colour
+        /// ("TextNegativeColor") is the setting's name, its colour left to the chart's scheme.
         /// </summary>
         public FilterColor(string color)
+            : base(IsColor(color) ? null : color, false)
         {
-            Value = (Color)ColorConverter.ConvertFromString(color);
+            if (Name == null)
+                Value = (Color)ColorConverter.ConvertFromString(color);
+        }
+
+        private static bool IsColor(string text)
+        {
+            try
+            {
+                ColorConverter.ConvertFromString(text);
+                return true;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
         }
     }
 }

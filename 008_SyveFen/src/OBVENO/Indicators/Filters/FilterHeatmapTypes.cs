@@ -16,6 +16,11 @@ namespace OBVENO.Indicators
         {
         }
 
+        public FilterHeatmapTypes(string name)
+            : this(name, false)
+        {
+        }
+
         public FilterHeatmapTypes(string name, bool hideEnabled)
             : base(name, hideEnabled)
         {
