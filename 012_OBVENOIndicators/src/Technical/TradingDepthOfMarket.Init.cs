@@ -17,7 +17,6 @@ namespace OBVENO.Indicators.Technical
     {
         public TradingDepthOfMarket()
         {
-            DenyToChangePanel = true;
             EnableCustomDrawing = true;
             SubscribeToDrawingEvents(DrawingLayouts.Historical | DrawingLayouts.LatestBar | DrawingLayouts.Final);
 
