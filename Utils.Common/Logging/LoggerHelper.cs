@@ -60,7 +60,6 @@ namespace Utils.Common.Logging
 
 		public static void LogDebug(string source, string message) => Write(Named(source), LoggingLevel.Debug, message, null, null, false);
 
-		public static void LogDebug(object source, string message, params object[] args) => Write(Named(source), LoggingLevel.Debug, message, args, null, false);
 
 		public static void LogFatal(ILoggerSource source, string message, Exception exception, bool forceShow = false) => Write(source, LoggingLevel.Fatal, message, null, exception, forceShow);
 
