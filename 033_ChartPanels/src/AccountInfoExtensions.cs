@@ -39,10 +39,10 @@ internal static class AccountInfoExtensions
 
     public static bool IsOnline(this ServerConnectorStates self)
     {
-        // Connecting already counts as online, so callers may see true before the connection is
-        // usable. Every other state is offline.
-        if (self == ServerConnectorStates.Connecting ||
-            self == ServerConnectorStates.Connected)
+        // A lost connection that the connector is restoring already counts as online, so callers
+        // may see true before the connection is usable. Every other state is offline.
+        if (self == ServerConnectorStates.ConnectionLost ||
+            self == ServerConnectorStates.LoggedIn)
             return true;
 
         return false;

@@ -136,7 +136,7 @@ public sealed class ChangePasswordViewModel : NotifyDataErrorInfoViewModel,
         }
         catch (Exception ex)
         {
-            this.LogError(nameof(this.Change), ex, extraInfo: true);
+            this.LogError(nameof(this.Change), ex, true);
             this.GetService<IMessageBoxService>().Show(ex.Message, this.DisplayTitle, MessageBoxButton.OK, MessageBoxImage.Error);
         }
     }

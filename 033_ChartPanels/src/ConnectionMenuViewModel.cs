@@ -46,7 +46,7 @@ sealed class ConnectionMenuViewModel : ViewModelBase
 
     public TitledViewModel SelectedItem
     {
-        [return: CanBeNull]
+        [CanBeNull]
         get { return selectedItem; }
         [param: CanBeNull]
         set { SetValue( ref selectedItem, value, OnSelectedItemChanged, EmbeddedStringLoader.Lookup( 1805382274 ) ); }

@@ -177,7 +177,7 @@ internal sealed class ConnectorSelectionViewModel : ViewModelBase, IWithDefaultD
     /// </summary>
     private bool CheckServer(ServerDescription serverDescription)
     {
-        if (serverDescription.Type != ServerTypes.ObvenoSim)
+        if (serverDescription.Type != ServerTypes.Emulation)
             return false;
 
         return _accountInfoProvider.CheckFeature(serverDescription.Name);

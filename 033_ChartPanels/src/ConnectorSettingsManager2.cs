@@ -84,7 +84,7 @@ internal sealed class ConnectorSettingsManager2 : BaseLoggerSource, IConnectorSe
             if (settings is ObvenoSimConnectorSettings obvenoSimSettings)
             {
                 var serverDescription = this.m_serverDescriptionProvider.ServerDescriptions
-                    .FirstOrDefault(o => o.Type == ServerTypes.ObvenoSimulator && o.Id == obvenoSimSettings.ServerDescriptionId);
+                    .FirstOrDefault(o => o.Type == ServerTypes.Emulation && o.Id == obvenoSimSettings.ServerDescriptionId);
 
                 if (serverDescription == null)
                 {
@@ -172,7 +172,7 @@ internal sealed class ConnectorSettingsManager2 : BaseLoggerSource, IConnectorSe
     /// </summary>
     private void CreateDefaultConnectorSettings(Func<ServerDescription, bool> isServerRequired, Func<ConnectorDescriptor, bool> isTemplateRequired)
     {
-        foreach (var serverDescription in this.m_serverDescriptionProvider.ServerDescriptions.Where(o => o.Type == ServerTypes.ObvenoSimulator))
+        foreach (var serverDescription in this.m_serverDescriptionProvider.ServerDescriptions.Where(o => o.Type == ServerTypes.Emulation))
         {
             if (!isServerRequired(serverDescription))
             {

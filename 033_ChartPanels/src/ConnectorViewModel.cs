@@ -63,11 +63,11 @@ internal sealed class ConnectorViewModel : ModelViewModelBase<IConnectorSettings
         }
 
         // Setting Model fills Name, Type and the flags through OnModelChanged. A null connector
-        // leaves the state at NotConnected.
+        // leaves the state at Disconnected.
         this.Model = settings;
         this.ConnectionState = this.connector?.IsConnected == true
             ? ConnectionState.Connected
-            : ConnectionState.NotConnected;
+            : ConnectionState.Disconnected;
     }
 
     public Guid ConnectorId
@@ -192,7 +192,7 @@ internal sealed class ConnectorViewModel : ModelViewModelBase<IConnectorSettings
 
             this.ConnectionState = ConnectionState.Connecting;
             var connected = await DataFeedConnectorExtensions.DisconnectAndConnectAsync(newConnector, null);
-            this.ConnectionState =  connected ? ConnectionState.Connected :  ConnectionState.NotConnected;
+            this.ConnectionState =  connected ? ConnectionState.Connected :  ConnectionState.Disconnected;
         }
         finally
         {
@@ -202,7 +202,7 @@ internal sealed class ConnectorViewModel : ModelViewModelBase<IConnectorSettings
 
     public async void ConnectCommandExecute()
     {
-        // Only Connected and NotConnected are handled. CanExecuteConnectCommand allows the command
+        // Only Connected and Disconnected are handled. CanExecuteConnectCommand allows the command
         // only in those two states, so any other state throws here.
         switch (this.ConnectionState)
         {
@@ -210,11 +210,11 @@ internal sealed class ConnectorViewModel : ModelViewModelBase<IConnectorSettings
                 TraceExtensions.TraceAction(this.connectorsManager, "Disconnect from connector", this.Model, null);
                 this.ConnectionState = ConnectionState.Disconnecting;
                 // Disconnecting is done by removing the settings from the connection manager. The
-                // state is left at Disconnecting and is not moved to NotConnected here.
+                // state is left at Disconnecting and is not moved to Disconnected here.
                 this.connectionManager.RemoveConnectorSettings(this.Model);
                 break;
 
-            case ConnectionState.NotConnected:
+            case ConnectionState.Disconnected:
                 TraceExtensions.TraceAction(this.connectorsManager, "Connect to connector", this.Model, null);
                 this.amplitudeService.СlickedConnectConnector(new ConnectorPropertiesDto(this.Model));
                 this.ConnectionState = ConnectionState.Connecting;
@@ -307,7 +307,7 @@ internal sealed class ConnectorViewModel : ModelViewModelBase<IConnectorSettings
         {
             switch (this.ConnectionState)
             {
-                case ConnectionState.NotConnected:
+                case ConnectionState.Disconnected:
                 case ConnectionState.Connected:
                     return true;
                 default:

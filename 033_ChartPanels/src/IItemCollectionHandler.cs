@@ -1,5 +1,5 @@
 /// <summary>
-/// Adds and removes keyed items; RemoveItem reports whether it removed anything.
+/// Adds and removes keyed items; Contains reports whether a key is held.
 /// </summary>
 internal interface IItemCollectionHandler
 {
@@ -7,5 +7,5 @@ internal interface IItemCollectionHandler
 
 	void AddItem(ValueKey p0);
 
-	bool RemoveItem(ValueKey p0);
+	bool Contains(ValueKey p0);
 }

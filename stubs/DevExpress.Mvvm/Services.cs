@@ -227,6 +227,7 @@ namespace DevExpress.Mvvm
     public interface ICurrentWindowService
     {
         void Close();
+        void Hide();
     }
 
     public interface ICurrentDialogService

@@ -15,5 +15,6 @@ public enum EntityTypes
     User,
     UserGroup,
     UserRole,
-    NodeServer
+    NodeServer,
+    Order
 }

@@ -21,11 +21,22 @@ public abstract class BaseConnectorSettings : BaseLoggerSource, IConnectorSettin
 
 	public virtual string Name { get; set; }
 
-	public string Type => GetType().GetDisplayName();
+	private string _type;
+
+	/// <summary>
+	/// The class's display name unless set (a simulator's settings take their server's name).
+	/// </summary>
+	public string Type
+	{
+		get => _type ?? GetType().GetDisplayName();
+		set => _type = value;
+	}
 
 	public string Description => GetType().GetCustomAttribute<DescriptionAttribute>()?.Description;
 
 	public string HelpLink => BRARIVIA.Attributes.Extensions.GetHelpLink(GetType());
+
+	public Uri Logo => BRARIVIA.Attributes.Extensions.GetLogoUri(GetType());
 
 	public virtual bool IsDemo => false;
 

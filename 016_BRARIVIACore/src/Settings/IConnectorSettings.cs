@@ -21,6 +21,8 @@ public interface IConnectorSettings : ILoggerSource
 
 	string HelpLink { get; }
 
+	Uri Logo { get; }
+
 	bool IsDemo { get; }
 
 	bool IsAutoConnectEnabled { get; set; }

@@ -15,11 +15,11 @@ internal interface IConnectorInfo
 	string Description { get; }
 
 	/// <summary>
-	/// When false, Logo2 may be null and no logo is shown.
+	/// When false, Logo may be null and no logo is shown.
 	/// </summary>
 	bool HasLogo { get; }
 
-	ImageSource? Logo2 { get; }
+	ImageSource? Logo { get; }
 
 	bool SettingsActionVisible { get; }
 

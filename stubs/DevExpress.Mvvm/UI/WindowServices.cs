@@ -77,6 +77,8 @@ namespace DevExpress.Mvvm.UI
         }
 
         public void Close() => ActualWindow?.Close();
+
+        public void Hide() => ActualWindow?.Hide();
     }
 
     public class ViewLocator : IViewLocator

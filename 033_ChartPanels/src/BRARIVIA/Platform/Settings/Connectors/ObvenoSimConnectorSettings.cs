@@ -71,38 +71,39 @@ public sealed partial class ObvenoSimConnectorSettings : BaseConnectorSettings<S
 	}
 
 	/// <summary>
-	/// Folds each instrument kind into one of four flags; FX also covers energy, metals and crypto,
-	/// indices also covers bonds. Kinds not listed set nothing.
+	/// Folds each instrument kind into one of the connector's four markets: US futures, US (and EU)
+	/// stocks, the Russian market, crypto. Kinds not listed set nothing.
 	/// </summary>
 	private static void SetSupportedFeatures(SbeConnector connector, ServerDescription serverDescription)
 	{
-		bool stocks = false;
 		bool futures = false;
-		bool fx = false;
-		bool indices = false;
+		bool stocks = false;
+		bool russian = false;
+		bool crypto = false;
 		foreach (SupportedMarketDataType item in serverDescription.SupportedMarketDataTypes)
 		{
 			switch (item.InstrumentType)
 			{
-			case InstrumentTypes.Stocks:
-				stocks = true;
-				break;
-			case InstrumentTypes.Futures:
+			case InstrumentTypes.UsFutures:
 				futures = true;
 				break;
-			case InstrumentTypes.FX:
-			case InstrumentTypes.Energy:
-			case InstrumentTypes.Metals:
-			case InstrumentTypes.Crypto:
-				fx = true;
+			case InstrumentTypes.UsStocks:
+			case InstrumentTypes.EuStocks:
+				stocks = true;
 				break;
-			case InstrumentTypes.Indices:
-			case InstrumentTypes.Bonds:
-				indices = true;
+			case InstrumentTypes.RusFutures:
+			case InstrumentTypes.RusStocks:
+			case InstrumentTypes.RusCurrency:
+			case InstrumentTypes.RusPerpetualFutures:
+				russian = true;
+				break;
+			case InstrumentTypes.Crypto:
+			case InstrumentTypes.CryptoFutures:
+				crypto = true;
 				break;
 			}
 		}
 
-		connector.SetSupportedFeatures(stocks, futures, fx, indices);
+		connector.SetSupportedFeatures(futures, stocks, russian, crypto);
 	}
 }
