@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BRARIVIA.Core.Server;
+using BRARIVIA.Platform.Settings.Connectors;
+using Utils.Common.Serialization;
+using Utils.Common.Settings;
+using Xunit;
+
+namespace Program.Tests.Platform
+{
+    // The program's connector settings (033's ConnectorSettingsManager2): it loads the saved
+    // connections, adds a simulator connection for each simulator server the licence grants on the
+    // first run, and saves the list back.
+    public class ConnectorSettingsTests
+    {
+        private sealed class Account : IAccountInfoProvider
+        {
+            private readonly HashSet<string> features;
+
+            public Account(params string[] features) => this.features = new HashSet<string>(features);
+
+            public AccountTypes AccountType => default;
+            public DateTime? ExpiryDate => null;
+            public IEnumerable<AccountRole> Roles => Enumerable.Empty<AccountRole>();
+            public TimeSpan StoragePeriod => TimeSpan.Zero;
+            public string ApiKey => null;
+            public string BaseUrl => null;
+            public bool CheckFeature(string key) => this.features.Contains(key);
+            public IEnumerable<AccountHypothesis> Hypotheses => Enumerable.Empty<AccountHypothesis>();
+            public AccountHypothesis TryGetHypothesis(string name) => null;
+        }
+
+        private sealed class Servers : IServerDescriptionProvider
+        {
+            public Servers(params ServerDescription[] servers) => ServerDescriptions = servers;
+
+            public IEnumerable<ServerDescription> ServerDescriptions { get; }
+
+            public event Action<ServerDescription> ServerDescriptionChanged { add { } remove { } }
+
+            public ServerDescription GetServerDescription(ServerTypes type) => ServerDescriptions.FirstOrDefault(x => x.Type == type);
+        }
+
+        private sealed class NoTemplates : IRecommendedTemplateSource
+        {
+            public IEnumerable<ConnectorDescriptor> GetTemplates() => Enumerable.Empty<ConnectorDescriptor>();
+
+            public void Reset()
+            {
+            }
+        }
+
+        private static ConnectorSettingsManager2 Load(SettingsGroup group, IAccountInfoProvider account, IServerDescriptionProvider servers)
+        {
+            var manager = new ConnectorSettingsManager2(group, account, servers, new NoTemplates());
+            manager.Reset();
+            return manager;
+        }
+
+        [Fact]
+        public void A_granted_simulator_is_added_on_the_first_run_saved_loaded_back_and_dropped_with_its_server()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "connector-settings-" + Guid.NewGuid().ToString("N"));
+            var group = new SettingsGroup(dir, ".json", new NewtonsoftJsonSerializer { IncludeTypeName = true });
+            var sim = new Servers(new ServerDescription { Id = 7, Name = "Sim", Type = ServerTypes.Emulation, EndPoint = "127.0.0.1:1" },
+                new ServerDescription { Id = 8, Name = "Other", Type = ServerTypes.Emulation, EndPoint = "127.0.0.1:2" });
+
+            var first = Load(group, new Account("Sim.Available"), sim);
+            var added = Assert.IsType<ObvenoSimConnectorSettings>(Assert.Single(first.Settings));
+            Assert.Equal((7L, "Sim", true), (added.ServerDescriptionId, added.Type, added.IsAutoConnectEnabled));
+
+            added.Name = "My simulator";
+            first.SetSettings(added);
+
+            var loaded = Assert.IsType<ObvenoSimConnectorSettings>(Assert.Single(Load(group, new Account(), sim).Settings));
+            Assert.Equal((7L, "Sim", "My simulator"), (loaded.ServerDescriptionId, loaded.Type, loaded.Name));
+
+            Assert.Empty(Load(group, new Account(), new Servers()).Settings);
+            Directory.Delete(dir, true);
+        }
+    }
+}
