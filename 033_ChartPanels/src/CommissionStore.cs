@@ -88,7 +88,7 @@ internal sealed class CommissionStore : ICommissionStore
         return this.cache.Values;
     }
 
-    public void Set(IEnumerable<CommissionDataSettings> profileInstruments)
+    public void SaveCommissions(IEnumerable<CommissionDataSettings> profileInstruments)
     {
         foreach (var item in profileInstruments)
         {

@@ -38,15 +38,15 @@ internal sealed class ExchangeRepository : IExchangeLookup, IRepository<Exchange
     /// </summary>
     public void Update(Exchange obj) => _exchanges.AddItem(obj);
 
-    public void Remove(Exchange obj) => _exchanges.RemoveItem(obj);
+    public void Delete(Exchange obj) => _exchanges.RemoveItem(obj);
 
     public Exchange FindExchange(Exchange t)
     {
-        var result = t.MemberwiseClone();
+        var result = t.Clone();
 
         // The working times are copied one by one, so changing the copy's trading hours leaves the
         // stored exchange untouched.
-        result.WorkingTimes = t.WorkingTimes.Select(wt => wt.MemberwiseClone()).ToList();
+        result.WorkingTimes = t.WorkingTimes.Select(wt => wt.Clone()).ToList();
 
         return result;
     }

@@ -75,7 +75,7 @@ internal sealed class InstrumentExchangeStore : IInstrumentExchangeRepository, I
         ChangeInstrumentInitedExchange(item);
     }
 
-    public void Remove(InstrumentExchange item)
+    public void Delete(InstrumentExchange item)
     {
         if (item == null)
             throw new ArgumentNullException(nameof(item));
