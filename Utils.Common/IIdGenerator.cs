@@ -8,5 +8,7 @@ namespace Utils.Common
 		long GetLong();
 
 		int GetInt();
+
+		string GetString();
 	}
 }

@@ -6,6 +6,10 @@ using BRARIVIA.Core.Models;
 using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
+using Exchange = BRARIVIA.Core.Models.Exchange;
+using MarketDepth = BRARIVIA.Core.Models.MarketDepth;
+using Trade = BRARIVIA.Core.Models.Trade;
+using WorkingTime = BRARIVIA.Core.Models.WorkingTime;
 
 internal sealed class OrderSimulator : BaseLoggerSource
 {
@@ -581,9 +585,9 @@ internal sealed class OrderSimulator : BaseLoggerSource
 
 		void ExpireOrder(Order order)
 		{
-			// Only SimpleGtc orders are expired at a session change; orders with any other time in
+			// Only day orders are expired at a session change; orders with any other time in
 			// force stay active.
-			if (order.TimeInForce != TimeInForce.SimpleGtc)
+			if (order.TimeInForce != TimeInForce.Day)
 			{
 				return;
 			}
@@ -765,7 +769,7 @@ internal sealed class OrderSimulator : BaseLoggerSource
 		{
 			// A fill-or-kill order is closed without any trade when a single fill amount is
 			// smaller than its full QuantityToFill.
-			if (order.TimeInForce == TimeInForce.Fok && order.QuantityToFill > amount)
+			if (order.TimeInForce == TimeInForce.FOK && order.QuantityToFill > amount)
 			{
 				this.LogInfo("FOK order is closed {0} due to not enough amount", new object[]
 				{

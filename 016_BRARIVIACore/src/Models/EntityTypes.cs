@@ -16,5 +16,27 @@ public enum EntityTypes
     UserGroup,
     UserRole,
     NodeServer,
-    Order
+
+    // The platform's own entities: orders, accounts and the messages of its replay and simulator.
+    Order,
+    Account,
+    Pair,
+    MarketDepthSnapshot,
+    Reset,
+    SecurityFilter,
+    ConnectMessage,
+    DisconnectMessage,
+    SubscribeMarketDataMessage,
+    RegisterOrderMessage,
+    ModifyOrderMessage,
+    CancelOrderMessage,
+    OrderErrorMessage,
+    PortfolioMessage,
+    FillContractsMessage,
+    FillHistoryMessage,
+    ReplayLog,
+    ReplayProgress,
+    ReplayStateMessage,
+    SimulatorInitialTradeMessage,
+    SimulatorProgressMessage
 }
