@@ -91,6 +91,10 @@ namespace Utils.Common.Collections.Synchronized
 
 		void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item) => Add(item.Key, item.Value);
 
+		public void Add(KeyValuePair<TKey, TValue> item) => Add(item.Key, item.Value);
+
+		public bool Remove(KeyValuePair<TKey, TValue> item) => ((ICollection<KeyValuePair<TKey, TValue>>)this).Remove(item);
+
 		public bool Remove(TKey key)
 		{
 			lock (SyncRoot)
