@@ -34,12 +34,12 @@ public sealed class PositionTracker
             }
 
             // Trades for a security with no position yet are parked with their per-unit commission
-            // and replayed by AddPosition.
+            // and replayed by AddPosition; a trade sent again is parked once.
             if (posNet == null)
             {
                 lock (calculatedTrades)
                 {
-                    calculatedTrades.Add(trade, commissionPerUnit);
+                    calculatedTrades[trade] = commissionPerUnit;
                 }
             }
 
