@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 using DevExpress.Mvvm;
@@ -19,6 +21,29 @@ internal sealed class ConnectorSetupViewModel2 : InterviewHandlerBase, IPageRecy
     private IConnectorSettings connectorSettings;
     private ConnectorDescriptor selectedType;
     private bool hasConnector;
+
+    public ConnectorSetupViewModel2(MarketTypes marketType, IRecommendedTemplateSource templateSource,
+        IConnectorSettingsCollection connectorSettingsCollection, IConnectorManager connectorManager,
+        IItemCollectionHandler itemCollectionHandler, IAmplitudeService amplitudeService)
+    {
+        if (templateSource == null)
+            throw new ArgumentNullException(nameof(templateSource));
+
+        this.connectorSettingsCollection = connectorSettingsCollection ?? throw new ArgumentNullException(nameof(connectorSettingsCollection));
+        this.connectorManager = connectorManager ?? throw new ArgumentNullException(nameof(connectorManager));
+        this.itemCollectionHandler = itemCollectionHandler ?? throw new ArgumentNullException(nameof(itemCollectionHandler));
+        this.amplitudeService = amplitudeService;
+        comparer = new CaseInsensitiveStringComparer();
+        MarketType = marketType;
+
+        // The connectors offered for the market, best ranked first; the first is preselected.
+        var filter = GetCorrectMarketFilter(marketType);
+        ConnectorTypesSource = templateSource.GetTemplates()
+            .Where(x => filter.ContainsKey(x.Name))
+            .OrderBy(x => filter[x.Name])
+            .ToArray();
+        SelectedType = ConnectorTypesSource.FirstOrDefault();
+    }
 
     public bool HasConnector
     {
