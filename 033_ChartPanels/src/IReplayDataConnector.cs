@@ -39,7 +39,7 @@ internal interface IReplayDataConnector : IDataFeedConnector, ILoggerSource
 
 	Task PauseAsync();
 
-	Task StopAsync();
+	Task ContinueAsync();
 
 	/// <summary>
 	/// Loading and trade listing honor the cancellation token.

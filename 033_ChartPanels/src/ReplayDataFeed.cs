@@ -13,6 +13,7 @@ using BRARIVIA.Platform.DataFeedManager.Replay;
 using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
+using Trade = BRARIVIA.Core.Models.Trade;
 
 internal sealed class ReplayDataFeed : BaseLoggerSource
 {

@@ -84,6 +84,14 @@ internal sealed class ReplayDataFeedConnector
 
     public event Action<ReplaySteps, int>? StepChanged;
 
+    public void AddStateChangedHandler(Action<ReplayStates> handler) => StateChanged += handler;
+
+    public void RemoveStateChangedHandler(Action<ReplayStates> handler) => StateChanged -= handler;
+
+    public void AddStepHandler(Action<ReplaySteps, int> handler) => StepChanged += handler;
+
+    public void RemoveStepHandler(Action<ReplaySteps, int> handler) => StepChanged -= handler;
+
     public Task StartAsync(CancellationToken cancellationToken)
     {
         // StartAsync is valid only after initialization completed, meaning GetTrades has run
@@ -106,7 +114,7 @@ internal sealed class ReplayDataFeedConnector
         return _replayDataFeed.PauseAsync();
     }
 
-    public Task ResumeAsync()
+    public Task ContinueAsync()
     {
         if (State != ReplayStates.Paused)
             throw new InvalidOperationException($"Invalid state '{State}' for resuming");
