@@ -181,9 +181,9 @@ internal sealed class LicenseViewModel : ViewModelBase, IEventListener
         // A missing expiry date becomes DateTime.MinValue, which UpdatePromotionCampaign then
         // treats as already expired.
         Expiration = accountInfoProvider.ExpiryDate.GetValueOrDefault().ToLocalTime();
-        // Both demo and trial accounts count as demo, and only those start on the NewYear
-        // promotion.
-        var accountIsDemo = _accountInfoProvider.AccountType is AccountTypes.Demo or AccountTypes.Trial;
+        // Both demo and trial (extended demo) accounts count as demo, and only those start on the
+        // NewYear promotion.
+        var accountIsDemo = _accountInfoProvider.AccountType is AccountTypes.Demo or AccountTypes.ExtendedDemo;
         _isDemo = accountIsDemo;
         _currentPromotion = IsDemo ? PromotionType.NewYear : PromotionType.None;
         _promotionCache = new TemplateQuery(_currentPromotion, null, null);
@@ -301,9 +301,9 @@ internal sealed class LicenseViewModel : ViewModelBase, IEventListener
         var daysLeft = (edDate - currentDate.Date).Days;
         Outcome<bool, bool, string> outcome;
 
-        // A lost connection is checked first, so it outranks every expiry warning and is never
+        // A limited connection is checked first, so it outranks every expiry warning and is never
         // reported as expired.
-        if (_serverConnector.State == ServerConnectorStates.StateDisconnected)
+        if (_serverConnector.State == ServerConnectorStates.LimitedConnection)
         {
             outcome = new Outcome<bool, bool, string>(false, true, Strings.LimitedConnectionMessage);
         }
