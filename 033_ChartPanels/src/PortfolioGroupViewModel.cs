@@ -85,7 +85,7 @@ internal sealed class PortfolioGroupViewModel : ItemFactoryBase<OBVENO.DataFeeds
     protected override void OnModelChanged(OBVENO.DataFeedsCore.PortfolioGroup model)
     {
         AccountId = model.AccountId;
-        Ratio = model.Ratio;
+        Ratio = (int)model.Ratio;
         ParentAccountId = model.ParentAccountId;
     }
 
