@@ -3,7 +3,7 @@ using OBVENO.DataFeedsCore;
 using BRARIVIA.Core;
 
 /// <summary>
-/// Lists connectors and their settings; settings and info may be null.
+/// Lists connectors and their settings; settings may be null.
 /// </summary>
 internal interface IConnectorRegistry
 {
@@ -13,5 +13,5 @@ internal interface IConnectorRegistry
 
 	IConnectorSettings? GetConnectorSettings(IDataFeedConnector p0);
 
-	ConnectionState2? GetConnectorInfo(InstrumentFeed p0);
+	ConnectionState2 GetConnectorInfo(InstrumentFeed p0);
 }
