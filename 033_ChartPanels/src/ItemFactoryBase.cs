@@ -1,6 +1,6 @@
 /// <summary>
-/// A view model that edits a settings model and builds a new model from what was edited
-/// (the settings panels' editors).
+/// A view model over a model that also makes the model from its edits (CreateItem): the rows of the
+/// settings and edit dialogs.
 /// </summary>
 internal abstract class ItemFactoryBase<TModel> : ModelViewModelBase<TModel>
 	where TModel : class

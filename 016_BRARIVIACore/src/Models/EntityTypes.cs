@@ -15,5 +15,28 @@ public enum EntityTypes
     User,
     UserGroup,
     UserRole,
-    NodeServer
+    NodeServer,
+
+    // The platform's own entities: orders, accounts and the messages of its replay and simulator.
+    Order,
+    Account,
+    Pair,
+    MarketDepthSnapshot,
+    Reset,
+    SecurityFilter,
+    ConnectMessage,
+    DisconnectMessage,
+    SubscribeMarketDataMessage,
+    RegisterOrderMessage,
+    ModifyOrderMessage,
+    CancelOrderMessage,
+    OrderErrorMessage,
+    PortfolioMessage,
+    FillContractsMessage,
+    FillHistoryMessage,
+    ReplayLog,
+    ReplayProgress,
+    ReplayStateMessage,
+    SimulatorInitialTradeMessage,
+    SimulatorProgressMessage
 }

@@ -5,8 +5,8 @@ using OBVENO.DataFeedsCore;
 namespace OBVENO.Indicators
 {
     /// <summary>
-    /// The chart's trading: its instrument and account, their orders, own trades and position,
-    /// and the order actions an indicator may take.
+    /// Trading of one chart: its instrument, account and position, the orders and own trades on
+    /// them, and order placing (the platform's chart trader; an indicator trades through it).
     /// </summary>
     public interface ITradingManager
     {
