@@ -12,6 +12,11 @@ namespace Utils.Common
 		public static string GetTypeName(this object value) => value?.GetType().Name ?? "null";
 
 		/// <summary>
+		/// The type's name, or its full name.
+		/// </summary>
+		public static string GetTypeName(this Type type, bool fullName) => fullName ? type.FullName : type.Name;
+
+		/// <summary>
 		/// The type's <see cref="DisplayNameAttribute"/>, or its name.
 		/// </summary>
 		public static string GetDisplayName(this Type type) => type.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? type.Name;

@@ -1,3 +1,5 @@
+using BindingMode = FieldDescriptionAttribute.BindingMode;
+
 /// <summary>
 /// Base for grid panels: creates the data source once on first Initialize, clears it when a
 /// subscribed event is raised, and disposes it with the view model.

@@ -10,4 +10,13 @@ internal sealed class FieldDescriptionAttribute : Attribute
     public string? DisplayName { get; set; }
     public string? Description { get; set; }
     public BindingMode Category { get; set; }
+
+    /// <summary>
+    /// How the property made for the field is written: with a public setter, or a private one.
+    /// </summary>
+    public enum BindingMode
+    {
+        Default,
+        PrivateSetter
+    }
 }

@@ -17,6 +17,7 @@ using BRARIVIA.Docking.Extensions;
 using Utils.Xaml.Localization;
 using Utils.Common;
 using ChartPanels;
+using LocalizationProvider = Utils.Xaml.Localization.LocalizationProvider;
 
 internal sealed partial class HotKeySettingsViewModel : ViewModelBase, IWithDefaultDialogSize, IDisposable
 {
@@ -62,7 +63,7 @@ internal sealed partial class HotKeySettingsViewModel : ViewModelBase, IWithDefa
             // Loads before subscribing, so the initial load never passes through the duplicate
             // check.
             st.ReloadHotKeys();
-            st.AddStateChanged(OnKeyModified);
+            st.HotKeysChanged += OnKeyModified;
 
             ItemsSource.Add(st);
         }
@@ -82,7 +83,7 @@ internal sealed partial class HotKeySettingsViewModel : ViewModelBase, IWithDefa
 
             if (!TryGetHotkeysInCollections(selectedPropertyGroup, out var hotkeys))
             {
-                selectedPropertyGroup.ExecuteResetAll();
+                selectedPropertyGroup.RestoreDefault();
                 return;
             }
 
@@ -287,7 +288,7 @@ internal sealed partial class HotKeySettingsViewModel : ViewModelBase, IWithDefa
     private void ExecuteResetAll()
     {
         foreach (var item in ItemsSource)
-            item.ExecuteResetAll();
+            item.RestoreDefault();
     }
 
     public ICommand ResetKeyCommand => _resetKey;
@@ -317,7 +318,7 @@ internal sealed partial class HotKeySettingsViewModel : ViewModelBase, IWithDefa
     {
         foreach (var item in ItemsSource)
         {
-            item.RemoveStateChanged(OnKeyModified);
+            item.HotKeysChanged -= OnKeyModified;
         }
 
         localization.CultureChanged -= OnCultureChanged;

@@ -53,4 +53,21 @@ internal sealed partial class ValidationMessage
     {
         _permissionType = permissionType;
     }
+
+    /// <summary>
+    /// How an alert is shown: as a popup, or which part of a tape row it highlights.
+    /// </summary>
+    public enum Severity
+    {
+        TypePopup,
+        Bid1,
+        BidBestBid2,
+        AskBestAsk4,
+        Bid_AskBestBid_Ask_9,
+        FullRow,
+        Volume,
+        SizesLeft,
+        SizesRight,
+        Sizes
+    }
 }

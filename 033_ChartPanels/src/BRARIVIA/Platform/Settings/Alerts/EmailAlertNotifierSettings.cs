@@ -3,7 +3,6 @@ using System.Net;
 using System.Security;
 using BRARIVIA.Attributes;
 using Utils.Common.Network;
-using Utils.Common.Security;
 using DC = System.ComponentModel.DataAnnotations;
 using Strings = BRARIVIA.Localization.Strings;
 

@@ -1,0 +1,6 @@
+using System;
+
+internal partial interface IHotKeyGroup
+{
+    event EventHandler<HotKeyEventArgs>? HotKeysChanged;
+}
