@@ -32,6 +32,20 @@ namespace Utils.Common
 		public static string GetCategory(this Type type) => type.GetCustomAttribute<CategoryAttribute>()?.Category;
 
 		/// <summary>
+		/// The member's display name: its Display attribute's (localized) name, else its DisplayName, else its name.
+		/// </summary>
+		public static string GetDisplayName(this MemberInfo member) =>
+			member.GetCustomAttribute<System.ComponentModel.DataAnnotations.DisplayAttribute>()?.GetName()
+			?? member.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? member.Name;
+
+		/// <summary>
+		/// The member's category: its Display attribute's (localized) group name, else its Category text, else null.
+		/// </summary>
+		public static string GetCategory(this MemberInfo member) =>
+			member.GetCustomAttribute<System.ComponentModel.DataAnnotations.DisplayAttribute>()?.GetGroupName()
+			?? member.GetCustomAttribute<CategoryAttribute>()?.Category;
+
+		/// <summary>
 		/// The folder the assembly was loaded from.
 		/// </summary>
 		public static string GetPath(this Assembly assembly) => System.IO.Path.GetDirectoryName(assembly.Location);

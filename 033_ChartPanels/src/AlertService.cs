@@ -158,7 +158,7 @@ internal sealed class AlertService : BaseLoggerSource, IAlertsSettingsProvider, 
                 return;
 
         if(IsEnabledSounds && createDockIndicatorAlert)
-            FPlayer.Play(notification.Key, false).ObserveException();
+            FPlayer.PlaySoundByNameAsync(notification.Key, false).ObserveException();
 
         if (IsEnabledNotification)
             FSignalExecutor.ShowConfirmation(notification.Instrument, notification.Message, false, notification.GetCallback());

@@ -25,6 +25,11 @@ internal sealed partial class CustomPageGroupItemsPanel : DevExpress.Xpf.Ribbon.
 
     sealed private partial class ColumnLayoutCalculator : DefaultRibbonPageGroupLayoutCalculator
     {
+        public ColumnLayoutCalculator(RibbonPageGroupItemsPanel panel)
+            : base(panel)
+        {
+        }
+
         protected override Size UpdateLayout(Size constraint)
         {
             int i = 0;

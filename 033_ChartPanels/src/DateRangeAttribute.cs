@@ -5,6 +5,14 @@ using System.ComponentModel.DataAnnotations;
 public sealed partial class DateRangeAttribute : RangeAttribute 
 {
 	/// <summary>
+	/// A date range given as invariant-culture strings, checked against the current culture's text.
+	/// </summary>
+	public DateRangeAttribute(string minimum, string maximum)
+		: base(typeof(DateTime), ToLocalizeDatetime(minimum), ToLocalizeDatetime(maximum))
+	{
+	}
+
+	/// <summary>
 	/// Converts an invariant-culture date string into current-culture text. Unparseable input gives
 	/// the current local time instead of an error.
 	/// </summary>

@@ -5,4 +5,8 @@ using ChartPanels;
 /// </summary>
 internal sealed class EmptyStringSource : TitledViewModel
 {
+    public EmptyStringSource(string id, Func<string> titleGetter)
+        : base(id, titleGetter)
+    {
+    }
 }

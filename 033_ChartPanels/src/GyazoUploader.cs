@@ -17,9 +17,9 @@ public sealed class GyazoUploader : IAsyncTextService
     /// The null checks run inside Task.Run, so the ArgumentNullException shows up through the
     /// returned task rather than being thrown at the call.
     /// </summary>
-    public Task<string> TakeScreenshot(string comment, byte[] jpegData)
+    public Task<string?> SendAsync(string comment, byte[] jpegData)
     {
-        return Task.Run(() =>
+        return Task.Run<string?>(() =>
         {
             if (comment == null)
                 throw new ArgumentNullException(nameof(comment));

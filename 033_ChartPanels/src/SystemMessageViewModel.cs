@@ -153,7 +153,7 @@ public sealed class SystemMessageViewModel : ViewModelBase
             _amplitude.ClickedPush(Model.PromotionId);
 
         // Runs only after a successful open, so a message with no usable link is never marked
-        // done.
-        _serverConnector.MarkMessage(Model, SystemMessageStates.Done);
+        // as opened.
+        _serverConnector.MarkMessage(Model, SystemMessageStates.LinkOpened);
     }
 }

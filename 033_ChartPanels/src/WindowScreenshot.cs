@@ -69,7 +69,7 @@ internal static class WindowScreenshot
 										var url = await ServiceLocator
 																.Current
 																	.GetInstance<IAsyncTextService>()
-																		.PostAsync(comment,image);
+																		.SendAsync(comment,image);
 																		
 										// Only absolute http or https links are opened, so any
 										// other text returned by the service is ignored.

@@ -31,6 +31,17 @@ namespace Utils.Common.Collections
 		}
 
 		/// <summary>
+		/// Adds the amount to the key's count (a missing key counts from zero) and gives the new count.
+		/// </summary>
+		public static int IncrementValue<TKey>(this IDictionary<TKey, int> dictionary, TKey key, int amount)
+		{
+			dictionary.TryGetValue(key, out var value);
+			value += amount;
+			dictionary[key] = value;
+			return value;
+		}
+
+		/// <summary>
 		/// Removes the key and gives its value, or the default when the key is not there.
 		/// </summary>
 		public static TValue TryGetAndRemove<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key)

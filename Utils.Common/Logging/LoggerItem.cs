@@ -20,6 +20,11 @@ namespace Utils.Common.Logging
 
 		public Exception Exception { get; set; }
 
+		/// <summary>
+		/// Whether the log views show the message.
+		/// </summary>
+		public bool IsVisible { get; set; } = true;
+
 		public override string ToString()
 		{
 			var text = $"{Time:yyyy-MM-dd HH:mm:ss.fff} [{LogLevel}] {Source}: {Message}";
