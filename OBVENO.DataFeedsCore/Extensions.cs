@@ -120,6 +120,12 @@ namespace OBVENO.DataFeedsCore
         {
             return precision <= 0 ? "0" : "0." + new string('0', precision);
         }
+
+        /// <summary>Format string for editing a number with the given number of decimals.</summary>
+        public static string ToEditFormat(this int precision)
+        {
+            return "F" + Math.Max(precision, 0);
+        }
     
         /// <summary>
         /// An entity a connector queues for itself, of a kind it can tell without casting. Nested here, where a

@@ -9,7 +9,7 @@ using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.Localization;
 using BRARIVIA.Platform.Settings.Alerts;
 
-internal sealed class AlertNotifierSettingsViewModel : ViewModelBase, IWithDefaultDialogSize
+internal sealed partial class AlertNotifierSettingsViewModel : ViewModelBase, IWithDefaultDialogSize
 {
     private IAlertNotifierSettings selectedItem;
     private bool waitIndicatorVisibility;

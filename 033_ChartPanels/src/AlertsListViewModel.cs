@@ -234,9 +234,9 @@ internal sealed class AlertsListViewModel : LoggerSourceViewModelBase, IClosable
 
     void IClosableViewModel.OnClose(CloseReason reason)
     {
-        // Handlers are detached only on an explicit close button; any other close reason keeps
+        // Handlers are detached only when the panel itself is closed; any other close reason keeps
         // this view model subscribed.
-        if (reason != CloseReason.CloseButton)
+        if (reason != CloseReason.ClosePanel)
         {
             return;
         }

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Validation error for one column: Column names the field and GetMessage gives the text.
 /// </summary>
-internal sealed class ColumnValidationException : Exception
+internal sealed partial class ColumnValidationException : Exception
 {
     private readonly string _message;
     private readonly string _column;
