@@ -30,7 +30,7 @@ internal sealed class NewsFeedReader : INewsFeed
 
     public NewsFeedSettings Settings => _settings;
 
-    public async Task<IEnumerable<Notification>> ParseAsync()
+    public async Task<IEnumerable<Notification>> LoadAsync()
     {
         string content = await LoadContentAsync(Settings.Url);
         if (content.IsNullOrWhiteSpace())
