@@ -47,5 +47,15 @@ namespace Utils.Common.Collections
 		/// The items in arrays of at most the given size.
 		/// </summary>
 		public static IEnumerable<T[]> Batch<T>(this IEnumerable<T> items, int size) => items.Chunk(size);
+
+		/// <summary>
+		/// Takes out and drops every item still in the collection.
+		/// </summary>
+		public static void Clear<T>(this System.Collections.Concurrent.BlockingCollection<T> collection)
+		{
+			while (collection.TryTake(out _))
+			{
+			}
+		}
 	}
 }
