@@ -10,7 +10,7 @@ internal interface INewsFeedSettingsRepository : IRepository<NewsFeedSettings, G
 {
 	Task RemoveAsync(IEnumerable<Guid> ids);
 
-	Task ResetAsync(IEnumerable<Guid> ids);
+	Task EnableAsync(IEnumerable<Guid> ids);
 
 	/// <summary>
 	/// Saving returns the resulting visibility of the item.

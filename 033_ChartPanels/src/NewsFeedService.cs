@@ -99,7 +99,7 @@ internal sealed class NewsFeedService : IServerSession, IDisposable, INewsFeedSe
     /// </summary>
     public Task StartAsync() => Task.Run(InternalInitialize);
 
-    public async Task ConnectAsync()
+    public async Task StopAsync()
     {
         try
         {
@@ -114,7 +114,7 @@ internal sealed class NewsFeedService : IServerSession, IDisposable, INewsFeedSe
             {
                 try
                 {
-                    var itemResults = await feed.ConnectAsync();
+                    var itemResults = await feed.LoadAsync();
                     foreach (var item in itemResults)
                     {
                         if (existingItems.Count > 0 && existingItems.ContainsKey(item.Id))
@@ -178,7 +178,7 @@ internal sealed class NewsFeedService : IServerSession, IDisposable, INewsFeedSe
                 viewModel.Settings.IsEnabled = true;
                 // All feeds start connecting before the settings are saved and before any result
                 // is awaited.
-                tasks.AddLast(viewModel.ConnectAsync());
+                tasks.AddLast(viewModel.LoadAsync());
             }
             SaveSettings();
 
@@ -232,7 +232,7 @@ internal sealed class NewsFeedService : IServerSession, IDisposable, INewsFeedSe
         try
         {
             var reader = new NewsFeedReader(settings);
-            var itemResults = await reader.ConnectAsync();
+            var itemResults = await reader.LoadAsync();
             var result = new ItemVisibility();
             result.SetIsVisible(true);
             result.SetChildren(itemResults);
@@ -284,7 +284,7 @@ internal sealed class NewsFeedService : IServerSession, IDisposable, INewsFeedSe
         SaveSettings();
     }
 
-    void IRepository<NewsFeedSettings, Guid>.Remove(
+    void IRepository<NewsFeedSettings, Guid>.Delete(
         NewsFeedSettings settings)
     {
         if (!feedViewModels.Remove(settings.Id))

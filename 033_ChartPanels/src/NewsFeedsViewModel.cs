@@ -46,14 +46,14 @@ internal sealed class NewsFeedsViewModel : CrudViewModel<NewsFeedSettings, NewsF
 
     #region Protected methods
 
-    public override async Task LoadSettingsAsync()
+    public override async Task LoadAsync()
     {
         // Handlers on the old items are removed before the base reload replaces them, since
         // ToViewModel attaches a new one to each loaded item.
         foreach (var viewModel in ItemsSource)
             viewModel.PropertyChanged -= ViewModel_PropertyChanged;
 
-        await base.LoadSettingsAsync();
+        await base.LoadAsync();
 
         // Set through the field so loading does not push the computed state back to the
         // repository.
@@ -181,7 +181,7 @@ internal sealed class NewsFeedsViewModel : CrudViewModel<NewsFeedSettings, NewsF
     {
         try
         {
-            await _repository.AddAsync(newsFeedIds);
+            await _repository.EnableAsync(newsFeedIds);
         }
         catch (Exception e)
         {

@@ -129,7 +129,7 @@ internal sealed class NewsListViewModel : LoggerSourceViewModelBase, IClosableVi
         try
         {
             HasError = false;
-            await _newsSource.Refresh();
+            await _newsSource.StopAsync();
         }
         catch (Exception exception)
         {

@@ -49,6 +49,18 @@ namespace Utils.Common.Collections
 		public static IEnumerable<T[]> Batch<T>(this IEnumerable<T> items, int size) => items.Chunk(size);
 
 		/// <summary>
+		/// Hands on each item after running the action on it, as the sequence is read.
+		/// </summary>
+		public static IEnumerable<T> DoForEach<T>(this IEnumerable<T> items, Action<T> action)
+		{
+			foreach (var item in items)
+			{
+				action(item);
+				yield return item;
+			}
+		}
+
+		/// <summary>
 		/// Takes out and drops every item still in the collection.
 		/// </summary>
 		public static void Clear<T>(this System.Collections.Concurrent.BlockingCollection<T> collection)
