@@ -1,4 +1,6 @@
+using System;
 using System.ComponentModel;
+using Utils.Common.Settings;
 using System.ComponentModel.DataAnnotations;
 using BRARIVIA.Docking.Behaviors.Keys;
 using BRARIVIA.Localization;
@@ -10,12 +12,18 @@ using BRARIVIA.Platform.Settings.HotKeys;
 /// </summary>
 internal sealed class GlobalHotKeysSettings : HotKeysViewModelBase<GlobalHotKeysManagerSettings>, IGroupIndexHolder, IWorkspaceHotKeys
 {
-    /// <summary>
-    /// Never assigned in the shown code, so GroupName and SharedGroupIndexes stay null unless set
-    /// elsewhere.
-    /// </summary>
     private readonly string groupName;
     private readonly int[] sharedGroupIndexes;
+
+    /// <summary>
+    /// The workspace-wide keys share no group index with the panels' keys.
+    /// </summary>
+    public GlobalHotKeysSettings(SettingsGroup settingsGroup)
+        : base(settingsGroup)
+    {
+        groupName = Strings.GlobalHotKeys;
+        sharedGroupIndexes = Array.Empty<int>();
+    }
 
     [Display(ResourceType = typeof(Strings), Name = nameof(Strings.ChartMenu),
         Description = nameof(Strings.ChartMenuDescription), GroupName = nameof(Strings.OpeningModules))]

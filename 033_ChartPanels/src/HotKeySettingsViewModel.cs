@@ -123,6 +123,12 @@ internal sealed partial class HotKeySettingsViewModel : ViewModelBase, IWithDefa
     /// Precondition: arr must not be null, since arr.Length is read before resizing. Each call
     /// copies the whole array, e.g. a 3-element array becomes a new 4-element one.
     /// </summary>
+    private void StorePropertyGroupInGroupCollection(IHotKeyGroup group, IGroupIndexHolder holder)
+    {
+        foreach (var index in holder.SharedGroupIndexes)
+            _groups[index] = AddToArray(_groups.TryGetValue(index, out var groups) ? groups : Array.Empty<IHotKeyGroup>(), group);
+    }
+
     private static T[] AddToArray<T>(T[]? arr, T value)
     {
         Array.Resize(ref arr, arr.Length + 1);

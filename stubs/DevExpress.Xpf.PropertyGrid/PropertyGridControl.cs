@@ -11,6 +11,11 @@ using IDefaultEditorViewInfo = DevExpress.Xpf.Editors.Settings.IDefaultEditorVie
 
 namespace DevExpress.Xpf.PropertyGrid
 {
+    /// <summary>The grid's view of its rows, inside the grid's template (it holds the scroll viewer).</summary>
+    public class PropertyGridView : Control
+    {
+    }
+
     public class PropertyGridControl : Control
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(
