@@ -23,6 +23,11 @@ namespace Utils.Common
 
 		public void Reset() => this.timer.Change(Period, Timeout.InfiniteTimeSpan);
 
+		/// <summary>
+		/// Raises <see cref="Activated"/> now instead of when the period runs out.
+		/// </summary>
+		public void Flush() => this.timer.Change(TimeSpan.Zero, Timeout.InfiniteTimeSpan);
+
 		public void Dispose() => this.timer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
 	}
 }

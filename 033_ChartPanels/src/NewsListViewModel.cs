@@ -230,7 +230,7 @@ internal sealed class NewsListViewModel : LoggerSourceViewModelBase, IClosableVi
     {
         // Handlers and the timer are released only on application shutdown; any other close leaves
         // the subscriptions in place.
-        if (reason != CloseReason.ApplicationShutdown)
+        if (reason != CloseReason.CloseMainWindow)
             return;
 
         _newsSource.RemoveChangedHandler(OnNewsReceived);

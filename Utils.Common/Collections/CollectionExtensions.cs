@@ -49,6 +49,18 @@ namespace Utils.Common.Collections
 		public static IEnumerable<T[]> Batch<T>(this IEnumerable<T> items, int size) => items.Chunk(size);
 
 		/// <summary>
+		/// Inserts the item after the ones that do not sort after it, so a list kept in the comparer's
+		/// order stays in it.
+		/// </summary>
+		public static void AddSorted<T>(this IList<T> list, T item, IComparer<T> comparer)
+		{
+			var index = 0;
+			while (index < list.Count && comparer.Compare(list[index], item) <= 0)
+				index++;
+			list.Insert(index, item);
+		}
+
+		/// <summary>
 		/// Hands on each item after running the action on it, as the sequence is read.
 		/// </summary>
 		public static IEnumerable<T> DoForEach<T>(this IEnumerable<T> items, Action<T> action)
