@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that writes its current state to its settings store.
+/// </summary>
+internal interface ISaveable
+{
+    void Save();
+}
