@@ -12,6 +12,11 @@ namespace Utils.Common
 		public static string GetTypeName(this object value) => value?.GetType().Name ?? "null";
 
 		/// <summary>
+		/// The type's name, or its full name.
+		/// </summary>
+		public static string GetTypeName(this Type type, bool fullName) => fullName ? type.FullName : type.Name;
+
+		/// <summary>
 		/// The type's <see cref="DisplayNameAttribute"/>, or its name.
 		/// </summary>
 		public static string GetDisplayName(this Type type) => type.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? type.Name;
@@ -25,6 +30,20 @@ namespace Utils.Common
 		/// The type's <see cref="CategoryAttribute"/> text, or null.
 		/// </summary>
 		public static string GetCategory(this Type type) => type.GetCustomAttribute<CategoryAttribute>()?.Category;
+
+		/// <summary>
+		/// The member's display name: its Display attribute's (localized) name, else its DisplayName, else its name.
+		/// </summary>
+		public static string GetDisplayName(this MemberInfo member) =>
+			member.GetCustomAttribute<System.ComponentModel.DataAnnotations.DisplayAttribute>()?.GetName()
+			?? member.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? member.Name;
+
+		/// <summary>
+		/// The member's category: its Display attribute's (localized) group name, else its Category text, else null.
+		/// </summary>
+		public static string GetCategory(this MemberInfo member) =>
+			member.GetCustomAttribute<System.ComponentModel.DataAnnotations.DisplayAttribute>()?.GetGroupName()
+			?? member.GetCustomAttribute<CategoryAttribute>()?.Category;
 
 		/// <summary>
 		/// The folder the assembly was loaded from.

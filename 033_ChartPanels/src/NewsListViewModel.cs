@@ -129,7 +129,7 @@ internal sealed class NewsListViewModel : LoggerSourceViewModelBase, IClosableVi
         try
         {
             HasError = false;
-            await _newsSource.Refresh();
+            await _newsSource.StopAsync();
         }
         catch (Exception exception)
         {
@@ -230,7 +230,7 @@ internal sealed class NewsListViewModel : LoggerSourceViewModelBase, IClosableVi
     {
         // Handlers and the timer are released only on application shutdown; any other close leaves
         // the subscriptions in place.
-        if (reason != CloseReason.ApplicationShutdown)
+        if (reason != CloseReason.CloseMainWindow)
             return;
 
         _newsSource.RemoveChangedHandler(OnNewsReceived);
