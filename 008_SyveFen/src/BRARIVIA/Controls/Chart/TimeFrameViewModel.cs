@@ -278,47 +278,47 @@ namespace BRARIVIA.Controls.Chart
                     // Within a group, periods are listed from shortest to longest. Longer periods
                     // load more days; for example, the 1-minute period loads 1 day and the
                     // 10080-minute period loads 700.
-                    TimeFrame = TF.Min1,
+                    TimeFrame = TF.M1,
                     DefaultDaysToLoad = 1,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min5,
+                    TimeFrame = TF.M5,
                     DefaultDaysToLoad = 4,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min10,
+                    TimeFrame = TF.M10,
                     DefaultDaysToLoad = 7,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min15,
+                    TimeFrame = TF.M15,
                     DefaultDaysToLoad = 10,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min30,
+                    TimeFrame = TF.M30,
                     DefaultDaysToLoad = 10,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min60,
+                    TimeFrame = TF.M60,
                     DefaultDaysToLoad = 10,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min240,
+                    TimeFrame = TF.H4,
                     DefaultDaysToLoad = 30
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min1440,
+                    TimeFrame = TF.Daily,
                     DefaultDaysToLoad = 200,
                 },
                 new MinuteTimeFrame
                 {
-                    TimeFrame = TF.Min10080,
+                    TimeFrame = TF.Weekly,
                     DefaultDaysToLoad = 700,
                 },
             });
