@@ -44,6 +44,12 @@ namespace Utils.Common.TypeConverters
 }
 
 namespace Utils.ValidationAttributes
+{
+	internal static class Namespace
+	{
+	}
+}
+
 namespace Utils.Common.Logger
 {
 	internal static class Namespace
