@@ -9,6 +9,7 @@ using BRARIVIA.Core.Models;
 
 using Utils.Common;
 using BigTrade = OBVENO.Types.BigTrade;
+using MarketDataType = OBVENO.DataFeedsCore.MarketDataType;
 using MarketDepth = OBVENO.DataFeedsCore.MarketDepth;
 using Trade = OBVENO.DataFeedsCore.Trade;
 

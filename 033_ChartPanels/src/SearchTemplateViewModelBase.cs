@@ -24,4 +24,9 @@ internal sealed partial class CollectionToVisibilityConverter : IValueConverter
         // space; only a sequence with at least one element is shown.
         return enumerable == null || !enumerable.OfType<object>().Any() ? Visibility.Hidden : Visibility.Visible;
     }
+
+    public object ConvertBack(object value, System.Type type, object parameter, System.Globalization.CultureInfo culture)
+    {
+        throw new System.NotSupportedException();
+    }
 }

@@ -4,6 +4,8 @@ using System.Globalization;
 internal static class EmbeddedStringLoader
 {
 	internal static string Lookup(int id) => id.ToString(CultureInfo.InvariantCulture);
+
+	internal static string Lookup2(int id) => id.ToString(CultureInfo.InvariantCulture);
 }
 
 internal static class LocalizationHelper

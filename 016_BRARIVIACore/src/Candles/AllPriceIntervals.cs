@@ -13,5 +13,6 @@ namespace BRARIVIA.Core.Candles
 		LastWeek = 6,
 		LastMonth = 7,
 		Custom = 8,
+		OneMonth = 9,
 	}
 }

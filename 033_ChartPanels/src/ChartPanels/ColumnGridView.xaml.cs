@@ -13,6 +13,9 @@ namespace ChartPanels
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) 
             => value is CultureInfo info ? ResourceHelpers.GetLanguageDisplayName(info) : value;
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+            => throw new NotSupportedException();
     }
 
     [Guid("46F96CFE-0F29-4146-B2F0-3835F4A02EAD")]

@@ -13,5 +13,9 @@ public sealed partial class IntervalVisibilityConverter : global::System.Windows
         }
         return global::System.Windows.Visibility.Visible;
     }
+
+    public object ConvertBack(object value, global::System.Type targetType, object parameter, global::System.Globalization.CultureInfo culture) {
+        throw new global::System.NotSupportedException();
+    }
 }
 }

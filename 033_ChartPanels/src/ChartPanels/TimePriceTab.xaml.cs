@@ -47,6 +47,11 @@ namespace ChartPanels
 			return false;
 		}
 
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			throw new NotSupportedException();
+		}
+
 		#endregion
 	}
 }

@@ -16,6 +16,11 @@ namespace ChartPanels
                        ? Visibility.Visible
                        : Visibility.Collapsed;
         }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
         #endregion
     }
 }
