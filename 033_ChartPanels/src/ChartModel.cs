@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading;
 using SyveFen;
 using SyveFen.Chartingg;
-using SyveFen.Chartingg.ChartControl;
+using static SyveFen.Chartingg.ChartControl;
 using OBVENO.DataFeedsCore.Statistics;
 using OBVENO.Indicators;
 using OBVENO.Types;

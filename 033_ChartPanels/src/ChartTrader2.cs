@@ -8,7 +8,7 @@ using ChartPanels;
 using BRARIVIA.Platform.DrawingObjects;
 using Utils.Common;
 using Utils.Common.Logging;
-using SyveFen.Chartingg.ChartControl;
+using static SyveFen.Chartingg.ChartControl;
 
 internal sealed class ChartTrader2 : TradingViewModelBase, ITradingManager
 {

@@ -2,7 +2,7 @@ using OBVENO.Types;
 using SyveFen;
 using SyveFen.Alerts;
 using SyveFen.Chartingg;
-using SyveFen.Chartingg.ChartControl;
+using static SyveFen.Chartingg.ChartControl;
 using SyveFen.Indicators;
 using SyveFen.Indicators.other;
 using ChartPanels;

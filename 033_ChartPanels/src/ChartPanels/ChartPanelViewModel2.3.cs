@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using SyveFen.Chartingg.ChartControl;
+using static SyveFen.Chartingg.ChartControl;
 using OBVENO.DataFeedsCore;
 using DevExpress.Mvvm;
 using BRARIVIA.Docking.Extensions;

@@ -12,7 +12,7 @@ using BRARIVIA.Platform.Settings.SmartTape;
 using Utils.Common.Logging;
 using BRARIVIA.Controls.Chart;
 using SyveFen;
-using SyveFen.Chartingg.ChartControl;
+using static SyveFen.Chartingg.ChartControl;
 
 namespace ChartPanels
 {

@@ -132,6 +132,24 @@ namespace DevExpress.Xpf.Grid
             get => (bool)GetValue(VisibleProperty);
             set => SetValue(VisibleProperty, value);
         }
+
+        public static readonly DependencyProperty VisibleIndexProperty = DependencyProperty.Register(
+            nameof(VisibleIndex), typeof(int), typeof(ColumnBase), new PropertyMetadata(-1));
+
+        public int VisibleIndex
+        {
+            get => (int)GetValue(VisibleIndexProperty);
+            set => SetValue(VisibleIndexProperty, value);
+        }
+
+        public static readonly DependencyProperty WidthProperty = DependencyProperty.Register(
+            nameof(Width), typeof(double), typeof(ColumnBase), new PropertyMetadata(double.NaN));
+
+        public double Width
+        {
+            get => (double)GetValue(WidthProperty);
+            set => SetValue(WidthProperty, value);
+        }
     }
 
     public class GridColumn : ColumnBase

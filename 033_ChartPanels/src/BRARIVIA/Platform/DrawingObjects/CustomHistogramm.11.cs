@@ -9,7 +9,7 @@ using BRARIVIA.Controls.Chart;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Tools;
 using Utils.Common.Logging;
-using SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
 
 namespace BRARIVIA.Platform.DrawingObjects;
 

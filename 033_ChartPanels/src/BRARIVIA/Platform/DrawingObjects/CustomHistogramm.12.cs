@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
 using OBVENO.Indicators;
 using OBVENO.Types;
 using BRARIVIA.Controls.Chart;

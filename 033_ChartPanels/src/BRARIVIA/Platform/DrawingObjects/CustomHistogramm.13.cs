@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
 using OBVENO.Indicators;
 using OBVENO.Types;
 using BRARIVIA.Core;

@@ -7,7 +7,7 @@ using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Settings;
 using BRARIVIA.Rendering.Tools;
 using SyveFen.Indicators.IndicatorsParameters;
-using SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;

@@ -5,7 +5,7 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
-using SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
 
 
 namespace BRARIVIA.Platform.DrawingObjects

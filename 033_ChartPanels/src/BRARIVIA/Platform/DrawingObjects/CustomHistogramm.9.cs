@@ -4,7 +4,7 @@ using BRARIVIA.Localization;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Windows.Media;
-using SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
 
 namespace BRARIVIA.Platform.DrawingObjects;
 

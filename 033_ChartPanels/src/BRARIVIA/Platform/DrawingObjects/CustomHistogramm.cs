@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 
 using OBVENO.Indicators;
 using OBVENO.Types;
-using SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
 using BRARIVIA.Controls.Chart;
 using BRARIVIA.Rendering;
 using BRARIVIA.Rendering.Control;
