@@ -12,7 +12,7 @@ public static class Extensions
     /// <summary>
     /// The URL of the type's <see cref="HelpLinkAttribute"/>, or null.
     /// </summary>
-    public static string GetHelpLink(Type type) => type.GetCustomAttribute<HelpLinkAttribute>(true)?.Url;
+    public static string GetHelpLink(this Type type) => type.GetCustomAttribute<HelpLinkAttribute>(true)?.Url;
 
     /// <summary>
     /// The text of the type's <see cref="HelpLinkAttribute"/>, or null.

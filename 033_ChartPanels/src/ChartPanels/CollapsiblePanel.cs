@@ -162,6 +162,28 @@ namespace ChartPanels
         }
 
         /// <summary>
+        /// Animates the content column from its current width to the stored width (expanding) or to
+        /// nothing (collapsing); at the end the thumb and the content are shown or hidden and the
+        /// column follows the content again. Before the template is applied there is nothing to
+        /// animate: OnApplyTemplate sets the state.
+        /// </summary>
+        private void OnIsExpandedChanged(bool isExpanded)
+        {
+            if (contentPresenter == null || contentColumn == null)
+            {
+                return;
+            }
+            double targetWidth = isExpanded ? CollapsableContentWidth : 0d;
+            contentPresenter.Width = targetWidth;
+            contentPresenter.Visibility = System.Windows.Visibility.Visible;
+            VisibilityUpdater updater = new VisibilityUpdater { panel = this, isVisible = isExpanded };
+            System.Windows.Media.Animation.DoubleAnimation animation = new System.Windows.Media.Animation.DoubleAnimation(
+                contentColumn.ActualWidth, targetWidth, new System.Windows.Duration(System.TimeSpan.FromMilliseconds(200)));
+            animation.Completed += (sender, e) => updater.ApplyVisibility();
+            BeginAnimation(AnimatedWidthProperty, animation);
+        }
+
+        /// <summary>
         /// Sets the column to a fixed pixel width on each animation tick; it does nothing while the
         /// template has not yet supplied the column.
         /// </summary>

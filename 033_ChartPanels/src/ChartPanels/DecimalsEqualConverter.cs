@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using DevExpress.Mvvm.Native;
+using BRARIVIA.Docking;
 
 namespace ChartPanels
 {

@@ -1,0 +1,10 @@
+/// <summary>
+/// Checks on arrays that callers make before reading their items.
+/// </summary>
+internal static partial class ArrayValidator
+{
+	/// <summary>
+	/// Whether the array is there and holds at least one item.
+	/// </summary>
+	internal static bool mfp<T>(T[] array) => array != null && array.Length > 0;
+}
