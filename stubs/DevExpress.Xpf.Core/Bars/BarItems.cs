@@ -47,6 +47,15 @@ namespace DevExpress.Xpf.Bars
         public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register(
             nameof(IsVisible), typeof(bool), typeof(BarItem), new PropertyMetadata(true));
 
+        public static readonly DependencyProperty CommandTargetProperty = DependencyProperty.Register(
+            nameof(CommandTarget), typeof(IInputElement), typeof(BarItem), new PropertyMetadata(null));
+
+        public IInputElement CommandTarget
+        {
+            get => (IInputElement)GetValue(CommandTargetProperty);
+            set => SetValue(CommandTargetProperty, value);
+        }
+
         public static readonly DependencyProperty SuperTipProperty = DependencyProperty.Register(
             nameof(SuperTip), typeof(DevExpress.Xpf.Core.SuperTip), typeof(BarItem), new PropertyMetadata(null));
 
@@ -156,6 +165,7 @@ namespace DevExpress.Xpf.Bars
 
     public interface IPopupControl
     {
+        event EventHandler Opened;
         event EventHandler Closed;
         UIElement PlacementTarget { get; set; }
         bool IsPopupOpen { get; }
@@ -281,9 +291,18 @@ namespace DevExpress.Xpf.Bars
     {
         private EventHandler closed;
 
+        private EventHandler opened;
+
         public PopupMenu()
         {
             base.Closed += (s, e) => closed?.Invoke(this, EventArgs.Empty);
+            base.Opened += (s, e) => opened?.Invoke(this, EventArgs.Empty);
+        }
+
+        event EventHandler IPopupControl.Opened
+        {
+            add => opened += value;
+            remove => opened -= value;
         }
 
         event EventHandler IPopupControl.Closed

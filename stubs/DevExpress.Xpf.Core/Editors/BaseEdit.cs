@@ -661,6 +661,15 @@ namespace DevExpress.Xpf.Editors
             get => (bool?)GetValue(IsCheckedProperty);
             set => SetValue(IsCheckedProperty, value);
         }
+
+        public static readonly DependencyProperty ContentProperty = DependencyProperty.Register(
+            nameof(Content), typeof(object), typeof(CheckEdit), new PropertyMetadata(null));
+
+        public object Content
+        {
+            get => GetValue(ContentProperty);
+            set => SetValue(ContentProperty, value);
+        }
     }
 
     public class DateEdit : PopupBaseEdit
@@ -1124,9 +1133,28 @@ namespace DevExpress.Xpf.Editors.Flyout
         {
             var flyout = (FlyoutControl)d;
             if ((bool)e.NewValue)
+            {
                 flyout.OnOpened(EventArgs.Empty);
+                flyout.Opened?.Invoke(flyout, EventArgs.Empty);
+            }
             else
+            {
                 flyout.OnClosed(EventArgs.Empty);
+                flyout.Closed?.Invoke(flyout, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler Opened;
+
+        public event EventHandler Closed;
+
+        public static readonly DependencyProperty StaysOpenProperty = DependencyProperty.Register(
+            nameof(StaysOpen), typeof(bool), typeof(FlyoutControl), new PropertyMetadata(false));
+
+        public bool StaysOpen
+        {
+            get => (bool)GetValue(StaysOpenProperty);
+            set => SetValue(StaysOpenProperty, value);
         }
 
         public static readonly DependencyProperty PlacementTargetProperty = DependencyProperty.Register(

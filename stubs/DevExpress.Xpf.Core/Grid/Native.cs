@@ -85,6 +85,16 @@ namespace DevExpress.Xpf.Core.ConditionalFormatting
 
         public DataControlBase DataControl { get; }
     }
+
+    /// <summary>
+    /// The look a format condition gives a grid cell; an unset brush keeps the grid's own.
+    /// </summary>
+    public class Format
+    {
+        public System.Windows.Media.Brush Background { get; set; }
+
+        public System.Windows.Media.Brush Foreground { get; set; }
+    }
 }
 
 namespace DevExpress.Xpf.Core.ConditionalFormattingManager
