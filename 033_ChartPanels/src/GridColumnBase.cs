@@ -269,4 +269,12 @@ internal abstract class GridColumnBase : ViewModelBase, ILayoutElement
 		// column's current unit.
 		settings.Width = Width.Value;
 	}
+
+	/// <summary>
+	/// Stores the value and notifies the change when it differs.
+	/// </summary>
+	protected bool SetField<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string? propertyName = null)
+	{
+		return SetProperty(ref field, value, propertyName);
+	}
 }

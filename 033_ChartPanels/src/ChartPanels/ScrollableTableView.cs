@@ -4,6 +4,7 @@ namespace ChartPanels
     /// A grid table view with extra bindable slots. Nothing in this class writes them, so their
     /// values come only from bindings or setters elsewhere; all default to 0 or null.
     /// </summary>
+    [System.Windows.Markup.ContentProperty(nameof(Content))]
     internal sealed class ScrollableTableView : DevExpress.Xpf.Grid.TableView
     {
         /// <summary>

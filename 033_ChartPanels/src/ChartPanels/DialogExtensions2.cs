@@ -1,0 +1,18 @@
+using System.Windows;
+using DevExpress.Xpf.Bars;
+
+namespace ChartPanels;
+
+/// <summary>
+/// Opens a context menu for a control.
+/// </summary>
+internal static class DialogExtensions2
+{
+    /// <summary>
+    /// Shows the menu with the control as its placement target.
+    /// </summary>
+    public static void OpenPopupFor(IPopupControl popup, UIElement target)
+    {
+        popup.ShowPopup(target);
+    }
+}
