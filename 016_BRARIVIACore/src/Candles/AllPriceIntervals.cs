@@ -14,5 +14,6 @@ namespace BRARIVIA.Core.Candles
 		LastMonth = 7,
 		Custom = 8,
 		OneMonth = 9,
+		PriceIntervalWithIndicatorData = 10,
 	}
 }
