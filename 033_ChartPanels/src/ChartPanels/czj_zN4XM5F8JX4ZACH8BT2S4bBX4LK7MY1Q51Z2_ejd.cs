@@ -1,6 +1,7 @@
 namespace ChartPanels
 {
     using System;
+    using System.Windows.Media.Imaging;
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
