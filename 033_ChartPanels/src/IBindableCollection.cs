@@ -9,7 +9,7 @@ using Utils.Common.Collections;
 /// Observable collection of TItem built from a mutable TSource sequence and released through
 /// Dispose.
 /// </summary>
-public interface IBindableCollection<TItem, out TSource> : IStoreCollection, INotifyPropertyChanged, IDisposable, INotifyCollectionChanged, IEnumerable, IReadOnlyCollection<TItem>, IEnumerable<TItem>
+public interface IBindableCollection<TItem, TSource> : IStoreCollection, INotifyPropertyChanged, IDisposable, INotifyCollectionChanged, IEnumerable, IReadOnlyCollection<TItem>, IEnumerable<TItem>
 {
 	IMutableEnumerable<TSource> Source { get; }
 }

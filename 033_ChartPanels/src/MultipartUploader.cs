@@ -18,7 +18,7 @@ public sealed class MultipartUploader : IAsyncTextService
                         nameof(settings));
     }
 
-    public Task<string?> Upload(string fileName, byte[] fileBytes)
+    public Task<string?> SendAsync(string fileName, byte[] fileBytes)
     {
         // The argument checks run inside the task, so null arguments surface as a faulted task
         // rather than a synchronous throw.

@@ -179,12 +179,12 @@ internal sealed class ReplayPanelViewModel : ViewModelBase, IReplayPlayer, IDisp
     /// Caller must dispose the returned scope; playback stays paused until every open scope is
     /// disposed.
     /// </summary>
-    public IDisposable SubscribeMessages()
+    public IDisposable BeginUpdate()
     {
         var lockObject = new ReplayPlaybackScope(this, __messenger);
 
         return lockObject;
-    } // SubscribeMessages
+    } // BeginUpdate
 
     protected void Dispose3(bool disposing)
     {

@@ -45,7 +45,7 @@ internal sealed class ServerItemSynchronizer : IServerSettingsProvider
 	/// Runs the reconciliation on a thread-pool thread, so callers must not expect it to finish
 	/// before the task completes.
 	/// </summary>
-	public Task UpdateServers()
+	public Task LoadServersAsync()
 	{
 		return Task.Run(ResetServers);
 	}

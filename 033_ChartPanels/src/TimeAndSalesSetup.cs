@@ -9,7 +9,7 @@ public sealed class TimeAndSalesSetup
     private readonly Logger logger;
     private readonly PathProvider pathProvider;
 
-    public TimeAndSalesSetup(Logger logger, PathProvider pathProvider)
+    internal TimeAndSalesSetup(Logger logger, PathProvider pathProvider)
     {
         if (pathProvider == null)
             throw new ArgumentNullException(nameof(pathProvider));

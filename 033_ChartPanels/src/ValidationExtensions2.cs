@@ -1,6 +1,6 @@
 using System.Text.RegularExpressions;
 
-internal static class ValidationExtensions2
+internal static partial class ValidationExtensions2
 {
 	/// <summary>
 	/// Digits only, at least one; an empty string fails. A null value throws rather than returning

@@ -53,6 +53,11 @@ internal sealed class ZipArchiveService : IFileStore
             return archive.Entries.Select(d => d.FullName).ToArray();
     }
 
+    IEnumerable<string> IFileStore.GetFiles(string fileName) => GetEntries(fileName);
+
+    void IFileStore.CopyFile(string sourcePath, string destinationPath, string filters, bool includeSubFolders)
+        => CreateZipFile(sourcePath, destinationPath, filters, includeSubFolders);
+
     public void CreateZipFile(string sourcePath, string destinationPath, string filters, Boolean includeSubFolders = false)
     {
         if (sourcePath == null)

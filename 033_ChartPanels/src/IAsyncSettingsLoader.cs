@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+/// <summary>
+/// Loads the remote campaign settings shown beside the licence.
+/// </summary>
+internal interface IAsyncSettingsLoader
+{
+	Task<TemplateQuery> LoadSettingsAsync();
+}

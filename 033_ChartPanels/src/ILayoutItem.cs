@@ -1,0 +1,11 @@
+using System.Windows.Input;
+
+/// <summary>
+/// Layout node in the workspace tree that can be deleted.
+/// </summary>
+internal interface ILayoutItem
+{
+	void Delete();
+
+	ICommand DeleteCommand { get; }
+}
