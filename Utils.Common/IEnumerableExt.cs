@@ -11,5 +11,13 @@ namespace Utils.Common
 		{
 			yield return item;
 		}
+
+		/// <summary>
+		/// The distinct items as a set.
+		/// </summary>
+		public static HashSet<T> ToSet<T>(this IEnumerable<T> items)
+		{
+			return new HashSet<T>(items);
+		}
 	}
 }

@@ -17,6 +17,11 @@ namespace Utils.Common
 		public static string GetDisplayName(this Type type) => type.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? type.Name;
 
 		/// <summary>
+		/// The enum value's display name, as <see cref="FormatExtensions.GetDisplayName(Enum)"/> gives it.
+		/// </summary>
+		public static string GetDisplayName(Enum value) => FormatExtensions.GetDisplayName(value);
+
+		/// <summary>
 		/// The type's <see cref="DescriptionAttribute"/> text, or null.
 		/// </summary>
 		public static string GetDescription(this Type type) => type.GetCustomAttribute<DescriptionAttribute>()?.Description;

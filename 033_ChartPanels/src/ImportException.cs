@@ -1,10 +1,9 @@
 using System;
 
 /// <summary>
-/// Carries the import location as file, detail, line and column. No shown code ever assigns these
-/// fields, so they keep their defaults.
+/// Carries the import location as file, detail, line and column.
 /// </summary>
-internal sealed class ImportException : Exception
+internal sealed partial class ImportException : Exception
 {
 	private readonly string fileName;
 

@@ -259,7 +259,7 @@ public sealed class PriceLevelViewModel : ViewModelBase
         // fraction 160.
         double num2 = Math.Truncate(num);
         double num3 = Math.Truncate((num - num2) * 320.0);
-        return Math.Truncate(num).ToInvariantString() + EmbeddedStringLoader.Lookup(1805322054) + num3.ToInvariantString(EmbeddedStringLoader.Lookup(1805322062));
+        return Math.Truncate(num).ToInvariantString() + EmbeddedStringLoader.Lookup(1805322054) + num3.ToString(EmbeddedStringLoader.Lookup(1805322062), System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override string ToString()

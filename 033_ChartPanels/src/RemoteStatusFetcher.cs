@@ -33,7 +33,7 @@ internal sealed class RemoteStatusFetcher : IAsyncSettingsLoader
                 var date = DateTime.UtcNow.Year;
                 // The window runs from 19 December 09:00 to 29 December 18:00 UTC, shown in local
                 // time.
-                return new TemplateQuery(PromotionType.Christmas, new DateTime(date, 12, 19, 9, 0, 0, DateTimeKind.Utc).ToLocalTime(),
+                return new TemplateQuery(PromotionType.NewYear, new DateTime(date, 12, 19, 9, 0, 0, DateTimeKind.Utc).ToLocalTime(),
                     new DateTime(date, 12, 29, 18, 0, 0, DateTimeKind.Utc).ToLocalTime());
             }
 

@@ -91,9 +91,9 @@ internal sealed class ReplayPanelViewModel : ViewModelBase, IReplayPlayer, IDisp
         LoggerHelper.LogInfo(this, "lplp {0}", reason);
 
         // Other close reasons are logged but send no closed-module event.
-        if (reason == CloseReason.WindowClosing
-            || reason == CloseReason.CloseButton
-            || reason == CloseReason.FloatingPanelClosed)
+        if (reason == CloseReason.CloseMainWindow
+            || reason == CloseReason.ClosePanel
+            || reason == CloseReason.CloseGroupPanels)
         {
             // The closed-module event is sent only for a connected replay that has not reached the
             // Died state.

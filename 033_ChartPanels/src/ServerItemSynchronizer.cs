@@ -27,7 +27,7 @@ internal sealed class ServerItemSynchronizer : IServerSettingsProvider
 	/// </summary>
 	public IEnumerable<ServerItem> GetServers() 
 	{
-		var servers = _project.Load(SettingKeys.ServerSettingsKey, new List<ServerItem>
+		var servers = _project.Load(SettingKeys.ServerSettingsKey, () => new List<ServerItem>
 		{
 			new ServerItem(true) { Type = ServerItemTypes.Gate, Name = Strings.LanNetworkGate, EndPoint = LocalPointsSourcesInfo.GateLocalEndPoint, ConnectionsActive = false },
 			new ServerItem(true) { Type = ServerItemTypes.RecorderService, Name = Strings.LocalDataFeed, EndPoint = LocalPointsSourcesInfo.RecorderLocalEndPoint, ConnectionsActive = true }

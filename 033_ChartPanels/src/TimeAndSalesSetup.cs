@@ -44,15 +44,15 @@ public sealed class TimeAndSalesSetup
         // minutes.
         var period = timeFrame switch
         {
-            OBVENO.Types.TF.OneMinute      => TimeSpan.FromMinutes(1),
-            OBVENO.Types.TF.FiveMinutes    => TimeSpan.FromMinutes(5),
-            OBVENO.Types.TF.TenMinutes     => TimeSpan.FromMinutes(10),
-            OBVENO.Types.TF.FifteenMinutes => TimeSpan.FromMinutes(15),
-            OBVENO.Types.TF.ThirtyMinutes  => TimeSpan.FromMinutes(30),
-            OBVENO.Types.TF.OneHour        => TimeSpan.FromHours(1),
-            OBVENO.Types.TF.OneDay         => TimeSpan.FromDays(1),
-            OBVENO.Types.TF.FourHours      => TimeSpan.FromHours(4),
-            OBVENO.Types.TF.OneWeek        => TimeSpan.FromDays(7),
+            OBVENO.Types.TF.M1      => TimeSpan.FromMinutes(1),
+            OBVENO.Types.TF.M5    => TimeSpan.FromMinutes(5),
+            OBVENO.Types.TF.M10     => TimeSpan.FromMinutes(10),
+            OBVENO.Types.TF.M15 => TimeSpan.FromMinutes(15),
+            OBVENO.Types.TF.M30  => TimeSpan.FromMinutes(30),
+            OBVENO.Types.TF.M60        => TimeSpan.FromHours(1),
+            OBVENO.Types.TF.Daily         => TimeSpan.FromDays(1),
+            OBVENO.Types.TF.H4      => TimeSpan.FromHours(4),
+            OBVENO.Types.TF.Weekly        => TimeSpan.FromDays(7),
             _                            => TimeSpan.FromMinutes((int)timeFrame)
         };
         // The exchange of the feed's instrument decides where candles start, so the same time and

@@ -22,7 +22,7 @@ internal sealed class TradeGenerator
         // Cloning lets BuildTrade decrement ticks and volumes without touching the candle's own
         // PriceInfos. Sorting by price is needed for the binary searches and for stepping between
         // neighbouring levels.
-        PriceInfo[] ordered = candle.PriceInfos.OrderBy(x => x.Price).Select(x => x.MemberwiseClone()).ToArray();
+        PriceInfo[] ordered = candle.PriceInfos.OrderBy(x => x.Price).Select(x => x.Clone()).ToArray();
         // Example: a volume with 2 digits gives a step of 0.01.
         decimal minVolume = (decimal) Math.Pow(10, -candle.Volume.GetDigits());
         int startIndex = ordered.BinarySearchIndexOfKey(x => x.Price, candle.OpenPrice, Comparer<decimal>.Default);

@@ -43,5 +43,10 @@ namespace BRARIVIA.Core.Candles
 		public decimal Volume => BidVolume + AskVolume + BetweenVolume;
 
 		public decimal Delta => AskVolume - BidVolume;
+
+		/// <summary>
+		/// A copy of this level's values.
+		/// </summary>
+		public PriceInfo Clone() => (PriceInfo)MemberwiseClone();
 	}
 }

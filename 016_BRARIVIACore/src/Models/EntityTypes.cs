@@ -15,5 +15,27 @@ public enum EntityTypes
     User,
     UserGroup,
     UserRole,
-    NodeServer
+    NodeServer,
+    // the platform's own entities (033)
+    Account,
+    CancelOrderMessage,
+    ConnectMessage,
+    DisconnectMessage,
+    FillContractsMessage,
+    FillHistoryMessage,
+    MarketDepthSnapshot,
+    ModifyOrderMessage,
+    Order,
+    OrderErrorMessage,
+    Pair,
+    PortfolioMessage,
+    RegisterOrderMessage,
+    ReplayLog,
+    ReplayProgress,
+    ReplayStateMessage,
+    Reset,
+    SecurityFilter,
+    SimulatorInitialTradeMessage,
+    SimulatorProgressMessage,
+    SubscribeMarketDataMessage
 }

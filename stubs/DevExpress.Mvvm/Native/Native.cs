@@ -55,5 +55,11 @@ namespace DevExpress.Mvvm.Native
             : base(collection)
         {
         }
+
+        public void AddRange(IEnumerable<T> items)
+        {
+            foreach (var item in items)
+                Add(item);
+        }
     }
 }

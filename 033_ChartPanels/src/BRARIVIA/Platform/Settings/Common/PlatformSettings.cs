@@ -357,6 +357,6 @@ public class PlatformSettings : DockingViewModelSettingsBase
 		MaxCandlesPerChart = 100000;
 		// Created here so Rendering is non-null on a fresh instance.
 		Rendering = new RenderingSettings();
-		ContinuousProfileSource = ContinuousProfileSources.Binance;
+		ContinuousProfileSource = ContinuousProfileSources.ContinuousContract;
 	}
 }
