@@ -7,7 +7,7 @@ namespace BRARIVIA.Platform.Settings.Connectors;
 /// A saved server entry; ServerDescriptionId is null when the entry is not tied to a server
 /// description.
 /// </summary>
-public class ServerItem
+public partial class ServerItem
 {
 	private string? id;
 

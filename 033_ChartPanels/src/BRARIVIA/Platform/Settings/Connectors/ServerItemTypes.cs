@@ -6,6 +6,8 @@ namespace BRARIVIA.Platform.Settings.Connectors
     public enum ServerItemTypes
     {
         Auth,
-        Router
+        Router,
+        Gate,
+        RecorderService
     }
 }
