@@ -38,7 +38,7 @@ internal sealed class ServerItemSynchronizer : IServerSettingsProvider
 
 	public void SetServers(IEnumerable<ServerItem> servers)
 	{
-		_project.Save(SettingKeys.ServerSettingsKey, servers);
+		_project.Save(SettingKeys.ServerSettingsKey, servers.ToList());
 	}
 
 	/// <summary>

@@ -39,6 +39,7 @@ public partial class ServerItem
 		set => name = value;
 	}
 
+	[Newtonsoft.Json.JsonConverter(typeof(EndPointJsonConverter))]
 	public EndPoint? EndPoint
 	{
 		get => endPoint;
