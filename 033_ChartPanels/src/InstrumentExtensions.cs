@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Utils.Common;
 
 using BRARIVIA.Core;
 using BRARIVIA.Core.Server;

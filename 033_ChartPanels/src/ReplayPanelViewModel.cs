@@ -96,8 +96,8 @@ internal sealed class ReplayPanelViewModel : ViewModelBase, IReplayPlayer, IDisp
             || reason == CloseReason.CloseGroupPanels)
         {
             // The closed-module event is sent only for a connected replay that has not reached the
-            // Died state.
-            if (IsConnected && ReplayState != ReplayPlayerStates.Died)
+            // Stopped state.
+            if (IsConnected && ReplayState != ReplayPlayerStates.Stopped)
             {
                 LoggerHelper.LogInfo(this, "lpwu");
 

@@ -12,6 +12,28 @@ namespace Utils.Common.Collections
 				collection.Add(item);
 		}
 
+		/// <summary>
+		/// Index of the item whose key equals <paramref name="key"/> in a list sorted by that key; when
+		/// none does, the bitwise complement of the index where it would be inserted (as
+		/// <see cref="Array.BinarySearch(Array, object)"/> gives it).
+		/// </summary>
+		public static int BinarySearchIndexOfKey<T, TKey>(this IList<T> items, Func<T, TKey> getKey, TKey key, IComparer<TKey> comparer)
+		{
+			int low = 0, high = items.Count - 1;
+			while (low <= high)
+			{
+				int middle = low + (high - low) / 2;
+				int order = comparer.Compare(getKey(items[middle]), key);
+				if (order == 0)
+					return middle;
+				if (order < 0)
+					low = middle + 1;
+				else
+					high = middle - 1;
+			}
+			return ~low;
+		}
+
 		public static void RemoveWhere<T>(this ICollection<T> collection, Func<T, bool> predicate)
 		{
 			foreach (var item in collection.Where(predicate).ToArray())
