@@ -80,9 +80,9 @@ internal class LayoutPanelViewModel
     UpdateLayout();
   }
 
-  protected override void OnLoaded()
+  protected override void GenerateDisplayParameter()
   {
-    base.OnLoaded();
+    base.GenerateDisplayParameter();
     UpdateLayout();
   }
 

@@ -22,7 +22,7 @@ internal sealed class PanelLayoutTreeItem : WorkspaceLayoutViewModel2
         this.IsExpanded = ItemsSource.Any() ? true : null;
     }
 
-    protected override bool IsPanelIncluded(BRARIVIA.Docking.ViewModels.Panels.IPanelViewModel panel, BRARIVIA.Docking.ViewModels.Layouts.LayoutViewModel layout)
+    protected override bool IsCurrentLayoutContainsChild(BRARIVIA.Docking.ViewModels.Panels.IPanelViewModel panel, BRARIVIA.Docking.ViewModels.Layouts.LayoutViewModel layout)
     {
         // Single-panel view models are never listed. Other panels are included only when they are
         // not assigned to any layout.

@@ -26,7 +26,7 @@ internal sealed class SkippedLoadPanel : WorkspaceItemViewModel
         };
     }
 
-    protected override bool IsValidFloatingWindowSettings(WorkspaceSettings workspaceSettings, LayoutSettings layoutSettings, PanelSettings panelSettings)
+    protected override bool IsAllowedLayoutItem(WorkspaceSettings workspaceSettings, LayoutSettings layoutSettings, PanelSettings panelSettings)
     {
         // Panels without a layout id never belong here.
         if (panelSettings.LayoutId.IsNullOrWhiteSpace())

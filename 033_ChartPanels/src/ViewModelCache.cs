@@ -126,6 +126,14 @@ public abstract class ViewModelCache<[UsedImplicitly(ImplicitUseTargetFlags.With
     /// </summary>
     public event EventHandler Refreshed;
 
+    void IStoreCollection.AddEmptyChangedHandler(EventHandler? handler) => Refreshing += handler;
+
+    void IStoreCollection.RemoveEmptyChangedHandler(EventHandler? handler) => Refreshing -= handler;
+
+    void IStoreCollection.AddItemsChangedHandler(EventHandler? handler) => Refreshed += handler;
+
+    void IStoreCollection.RemoveItemsChangedHandler(EventHandler? handler) => Refreshed -= handler;
+
     protected void RaiseRefreshing()
     {
         Refreshing?.Invoke(this, EventArgs.Empty);

@@ -38,7 +38,7 @@ internal sealed class WorkspaceLayoutViewModel : WorkspaceItemViewModel
         IsExpanded =  !ItemsSource.Any() ? null : true;
     }
 
-    protected override bool IsWrapperPanelSettings(
+    protected override bool IsAllowedLayoutItem(
         WorkspaceSettings rootWrapperSettings,
         LayoutSettings layoutSettings, PanelSettings panel)
     {

@@ -51,6 +51,22 @@ namespace BRARIVIA.Platform.Providers.Interfaces
         [Column("PositionsLocalTemplatesFolder")]
         PositionsLocalTemplates,
         [Column("SmartTapeLocalTemplatesFolder")]
-        SmartTapeLocalTemplates
+        SmartTapeLocalTemplates,
+        [Column("AccountFolder")]
+        Account,
+        [Column("AccountsFolder")]
+        Accounts,
+        [Column("ChartPanelTemplatesFolder")]
+        ChartPanelTemplates,
+        [Column("DomPanelTemplatesFolder")]
+        DomPanelTemplates,
+        [Column("HeatmapPanelTemplatesFolder")]
+        HeatmapPanelTemplates,
+        [Column("TimeAndSalesPanelTemplatesFolder")]
+        TimeAndSalesPanelTemplates,
+        [Column("VolumeAnalysisPanelTemplatesFolder")]
+        VolumeAnalysisPanelTemplates,
+        [Column("LegacyLayoutsFolder")]
+        LegacyLayouts
     }
 }
