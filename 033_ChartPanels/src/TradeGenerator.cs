@@ -157,7 +157,7 @@ internal sealed class TradeGenerator
 
     private Trade BuildTrade(Contract contract, DateTime createTime, PriceInfo tmp, decimal minVolume)
     {
-        TradeDirections direction = TradeDirections.Neutral;
+        TradeDirections direction = TradeDirections.Between;
         int s = tmp.Ticks;
         int ele = 0;
         if (tmp.AskVolume > decimal.Zero)
@@ -177,19 +177,19 @@ internal sealed class TradeGenerator
         decimal maxVolume = o > int.MaxValue ? int.MaxValue : o;
         decimal volume = _rnd.Next(1, (int)maxVolume) * minVolume;
 
-        // The trade takes the side with the most remaining volume. Ties go to neutral or down.
+        // The trade takes the side with the most remaining volume. Ties go to between or sell.
         if (tmp.AskVolume > tmp.BidVolume)
         {
             if (tmp.AskVolume > tmp.BetweenVolume)
             {
-                direction = TradeDirections.Up;
+                direction = TradeDirections.Buy;
                 if (volume > tmp.AskVolume || sorl)
                     volume = tmp.AskVolume;
                 tmp.AskVolume -= volume;
             }
             else
             {
-                direction = TradeDirections.Neutral;
+                direction = TradeDirections.Between;
                 if (volume > tmp.BetweenVolume || sorl)
                     volume = tmp.BetweenVolume;
                 tmp.BetweenVolume -= volume;
@@ -197,14 +197,14 @@ internal sealed class TradeGenerator
         }
         else if (tmp.BidVolume > tmp.BetweenVolume)
         {
-            direction = TradeDirections.Down;
+            direction = TradeDirections.Sell;
             if (volume > tmp.BidVolume || sorl)
                 volume = tmp.BidVolume;
             tmp.BidVolume -= volume;
         }
         else
         {
-            direction = TradeDirections.Neutral;
+            direction = TradeDirections.Between;
             if (volume > tmp.BetweenVolume || sorl)
                 volume = tmp.BetweenVolume;
             tmp.BetweenVolume -= volume;
