@@ -49,3 +49,10 @@ namespace Utils.ValidationAttributes
 	{
 	}
 }
+
+namespace Utils.Common.ViewModels
+{
+	internal static class Namespace
+	{
+	}
+}

@@ -76,6 +76,8 @@ internal sealed class TradeSelectionViewModel : ViewModelBase, IWithDisplayTitle
             _formatter.GetSessionRanges().Select(UpdateSubscriptions));
     }
 
+    void IAdditionalButtonsPanel.ShowButtons() => Reset();
+
     public IEnumerable<MyTrade> CheckedTrades => ItemsSource.Where(d => d.IsChecked).Select(d => d.CreateItem());
 
     public bool ValidateTrades(bool showQuantityMessages)
