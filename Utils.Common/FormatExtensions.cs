@@ -17,5 +17,12 @@ namespace Utils.Common
 		/// </summary>
 		public static string GetDisplayName(this Enum value)
 			=> value.GetType().GetField(value.ToString())?.GetCustomAttribute<DisplayAttribute>()?.GetName() ?? value.ToString();
+
+		/// <summary>
+		/// The name that the property's <see cref="DisplayAttribute"/> gives, localized where it names a
+		/// resource; else the property's own name.
+		/// </summary>
+		public static string GetDisplayName(this PropertyInfo property)
+			=> property.GetCustomAttribute<DisplayAttribute>()?.GetName() ?? property.Name;
 	}
 }
