@@ -24,5 +24,11 @@ namespace Utils.Common
 		/// </summary>
 		public static string GetDisplayName(this PropertyInfo property)
 			=> property.GetCustomAttribute<DisplayAttribute>()?.GetName() ?? property.Name;
+
+		/// <summary>
+		/// The group that the property's <see cref="DisplayAttribute"/> puts it in, or null.
+		/// </summary>
+		public static string GetCategory(this PropertyInfo property)
+			=> property.GetCustomAttribute<DisplayAttribute>()?.GetGroupName();
 	}
 }
