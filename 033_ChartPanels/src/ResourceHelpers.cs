@@ -309,6 +309,14 @@ internal static partial class ResourceHelpers
         /// The begin action runs as soon as the scope is constructed. The end action runs on
         /// Dispose, so callers wrap the update in a using block.
         /// </summary>
+        /// <summary>
+        /// A scope that does nothing, for a host without a grid to update.
+        /// </summary>
+        public DisposableScope()
+            : this(null, null)
+        {
+        }
+
         public DisposableScope(Action? beginAction, Action? endAction)
         {
             _endAction = endAction;
