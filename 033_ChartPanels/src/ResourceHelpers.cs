@@ -75,7 +75,7 @@ internal static partial class ResourceHelpers
         if (contractHolder is null) { throw new ArgumentNullException(nameof(contractHolder)); }
         // The holder must also implement ISupportServices, or the cast throws
         // InvalidCastException.
-        var result = ((ISupportServices)contractHolder).ServiceContainer.GetService<IDialogServiceEx>(DialogService.ServiceName)
+        var result = ((ISupportServices)contractHolder).ServiceContainer.GetService<IDialogServiceEx>(EmbeddedStringLoader.Lookup(1805349171))
                                        .SelectContracts(
                                                         contractHolder,
                                                         null,
