@@ -63,3 +63,10 @@ namespace Utils.Common.Extension
 	{
 	}
 }
+
+namespace Utils.Common.ViewModels
+{
+	internal static class Namespace
+	{
+	}
+}

@@ -1,18 +1,28 @@
+using System.Windows.Input;
 using BRARIVIA.Core.Models;
 
 /// <summary>
-/// A contract's node in the instrument selection tree (FavoriteInstrumentBase): the contract, and
-/// whether and in which place it is among the favourites.
+/// Contract node in the instrument tree that can be checked and kept in favourites.
 /// </summary>
-internal interface IInstrumentItem : ISearchableTreeItem
+internal interface IInstrumentItem
 {
-	Contract Contract { get; }
+	string Name { get; }
 
-	string InstrumentName { get; }
+	string GroupName { get; }
 
-	string Code { get; }
+	string ShortName { get; }
+
+	bool? IsChecked { get; set; }
 
 	bool IsFavorite { get; set; }
 
+	string InstrumentName { get; set; }
+
+	string Code { get; }
+
+	Contract Contract { get; set; }
+
 	int Order { get; set; }
+
+	ICommand FavoriteCommand { get; }
 }

@@ -1,9 +1,13 @@
+using System.Collections.ObjectModel;
+using ChartPanels;
 using DevExpress.Mvvm.Native;
 
 /// <summary>
-/// A node of a problems tree (drawings, workspaces, panels) with its child items.
+/// Tree node that holds child items and the problems found in its own settings.
 /// </summary>
-internal interface IItemsHost<TItem> : IProblemTreeNode
+internal interface IItemsHost<TItem>
 {
+	ObservableCollection<FixItemViewModel> Problems { get; }
+
 	DXObservableCollection<TItem> ItemsSource { get; }
 }

@@ -1,7 +1,7 @@
 using BRARIVIA.SystemStatistics.Models;
 
 /// <summary>
-/// A page of the rating wizard that fills in its part of the rating sent.
+/// Wizard page that writes what the user entered into the rating being sent.
 /// </summary>
 internal interface IRateDataReceiver
 {

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Marks an attribute class as a plain marker; nothing reads it.
+/// Marks an attribute class whose only use is to tag other types.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 internal sealed class MarkerAttribute : Attribute

@@ -91,13 +91,13 @@ internal sealed class ReplayPanelViewModel : ViewModelBase, IReplayPlayer, IDisp
         LoggerHelper.LogInfo(this, "lplp {0}", reason);
 
         // Other close reasons are logged but send no closed-module event.
-        if (reason == CloseReason.WindowClosing
-            || reason == CloseReason.CloseButton
-            || reason == CloseReason.FloatingPanelClosed)
+        if (reason == CloseReason.CloseMainWindow
+            || reason == CloseReason.ClosePanel
+            || reason == CloseReason.CloseGroupPanels)
         {
             // The closed-module event is sent only for a connected replay that has not reached the
-            // Died state.
-            if (IsConnected && ReplayState != ReplayPlayerStates.Died)
+            // Stopped state.
+            if (IsConnected && ReplayState != ReplayPlayerStates.Stopped)
             {
                 LoggerHelper.LogInfo(this, "lpwu");
 
@@ -179,12 +179,12 @@ internal sealed class ReplayPanelViewModel : ViewModelBase, IReplayPlayer, IDisp
     /// Caller must dispose the returned scope; playback stays paused until every open scope is
     /// disposed.
     /// </summary>
-    public IDisposable SubscribeMessages()
+    public IDisposable BeginUpdate()
     {
         var lockObject = new ReplayPlaybackScope(this, __messenger);
 
         return lockObject;
-    } // SubscribeMessages
+    } // BeginUpdate
 
     protected void Dispose3(bool disposing)
     {

@@ -27,7 +27,7 @@ internal sealed class ServerItemSynchronizer : IServerSettingsProvider
 	/// </summary>
 	public IEnumerable<ServerItem> GetServers() 
 	{
-		var servers = _project.Load(SettingKeys.ServerSettingsKey, new List<ServerItem>
+		var servers = _project.Load(SettingKeys.ServerSettingsKey, () => new List<ServerItem>
 		{
 			new ServerItem(true) { Type = ServerItemTypes.Gate, Name = Strings.LanNetworkGate, EndPoint = LocalPointsSourcesInfo.GateLocalEndPoint, ConnectionsActive = false },
 			new ServerItem(true) { Type = ServerItemTypes.RecorderService, Name = Strings.LocalDataFeed, EndPoint = LocalPointsSourcesInfo.RecorderLocalEndPoint, ConnectionsActive = true }
@@ -38,14 +38,14 @@ internal sealed class ServerItemSynchronizer : IServerSettingsProvider
 
 	public void SetServers(IEnumerable<ServerItem> servers)
 	{
-		_project.Save(SettingKeys.ServerSettingsKey, servers);
+		_project.Save(SettingKeys.ServerSettingsKey, servers.ToList());
 	}
 
 	/// <summary>
 	/// Runs the reconciliation on a thread-pool thread, so callers must not expect it to finish
 	/// before the task completes.
 	/// </summary>
-	public Task UpdateServers()
+	public Task LoadServersAsync()
 	{
 		return Task.Run(ResetServers);
 	}

@@ -39,4 +39,26 @@ public enum EntityTypes
     ReplayStateMessage,
     SimulatorInitialTradeMessage,
     SimulatorProgressMessage
+    // the platform's own entities (033)
+    Account,
+    CancelOrderMessage,
+    ConnectMessage,
+    DisconnectMessage,
+    FillContractsMessage,
+    FillHistoryMessage,
+    MarketDepthSnapshot,
+    ModifyOrderMessage,
+    Order,
+    OrderErrorMessage,
+    Pair,
+    PortfolioMessage,
+    RegisterOrderMessage,
+    ReplayLog,
+    ReplayProgress,
+    ReplayStateMessage,
+    Reset,
+    SecurityFilter,
+    SimulatorInitialTradeMessage,
+    SimulatorProgressMessage,
+    SubscribeMarketDataMessage
 }
