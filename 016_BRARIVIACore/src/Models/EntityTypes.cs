@@ -16,8 +16,6 @@ public enum EntityTypes
     UserGroup,
     UserRole,
     NodeServer,
-
-    // The platform's own entities: orders, accounts and the messages of its replay and simulator.
     Order,
     Account,
     Pair,
@@ -39,26 +37,4 @@ public enum EntityTypes
     ReplayStateMessage,
     SimulatorInitialTradeMessage,
     SimulatorProgressMessage
-    // the platform's own entities (033)
-    Account,
-    CancelOrderMessage,
-    ConnectMessage,
-    DisconnectMessage,
-    FillContractsMessage,
-    FillHistoryMessage,
-    MarketDepthSnapshot,
-    ModifyOrderMessage,
-    Order,
-    OrderErrorMessage,
-    Pair,
-    PortfolioMessage,
-    RegisterOrderMessage,
-    ReplayLog,
-    ReplayProgress,
-    ReplayStateMessage,
-    Reset,
-    SecurityFilter,
-    SimulatorInitialTradeMessage,
-    SimulatorProgressMessage,
-    SubscribeMarketDataMessage
 }
