@@ -1,59 +1,61 @@
 using System;
 using System.Collections.Generic;
-using BRARIVIA.Rendering.Context;
 using OBVENO.Types;
 
 namespace BRARIVIA.Controls.Chart
 {
     /// <summary>
-    /// One market profile drawn on the chart: the bars and prices it spans and the volume it has
-    /// gathered from its candles and ticks.
+    /// MarketProfiles interface.
+    /// Allows interaction with market profiles from strategy.
     /// </summary>
-    public interface IMarketProfilesElement
+    public interface IMarketProfilesElement : IExternalChartElement
     {
-        int FirstPos { get; }
+        /// <summary>
+        ///     Add's tick to profile.
+        /// </summary>
+        /// <param name="list">List of ticks</param>
+        void AddTick(List<Tick> list);
 
-        int SecondPos { get; set; }
+        /// <summary>
+        /// Deletes the profile.
+        /// </summary>
+        void Delete();
 
-        double FirstPrice { get; set; }
-
-        double SecondPrice { get; set; }
-
-        DateTime _firstTime { get; }
-
-        DateTime _secondTime { get; }
-
-        decimal PercentComplete { get; set; }
-
-        decimal MaxVolume { get; }
-
-        decimal CustomProportion { get; set; }
-
-        bool UseAdditionalProportion { get; set; }
-
-        void AddTick(List<Tick> ticks);
-
+        /// <summary>
+        /// Requests profile update.
+        /// </summary>
         void UpdateCandle();
 
         /// <summary>
-        /// Ends the profile's bars at the candle the function gives for its first bar.
+        /// Gets the maximum volume of profile
         /// </summary>
-        void UpdateFinishBars(Func<int, int> nearestCandleFunc);
+        decimal MaxVolume { get; }
 
         /// <summary>
-        /// Splits the profile's period at the point, where the point is on it.
+        /// Proportion of highest volume for profile of building
         /// </summary>
-        bool TrySplitPeriod(int x, int y);
-
+        decimal CustomProportion { get; set; }
         /// <summary>
-        /// Price has touched the profile's extended line, which then ends.
+        /// Is true when DateTime Now is near of one of lines.
         /// </summary>
         bool CheckTouchOfLine();
 
-        void Render(RenderContext context);
+        /// <summary>
+        ///     Update finish bars.
+        /// </summary>
+        /// <param name="searchBarFunc"></param>
+        void UpdateFinishBars(Func<int, int> searchBarFunc);
 
+        /// <summary>
+        /// Rebuilds the drawn layout without adding ticks.
+        /// </summary>
         void RedrawLayout();
 
-        void Delete();
+        /// <summary>
+        /// Create new profile
+        /// </summary>
+        /// <param name="x">X position where user clicked</param>
+        /// <param name="y">Y position where user clicked</param>
+        bool TrySplitPeriod(int x, int y);
     }
 }
