@@ -1,0 +1,16 @@
+namespace OBVENO.Indicators
+{
+    /// <summary>
+    /// One candle an indicator computes, in price units.
+    /// </summary>
+    public class CandleValue
+    {
+        public decimal Open { get; set; }
+
+        public decimal High { get; set; }
+
+        public decimal Low { get; set; }
+
+        public decimal Close { get; set; }
+    }
+}
