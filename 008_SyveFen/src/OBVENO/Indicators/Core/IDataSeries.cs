@@ -14,6 +14,11 @@ namespace OBVENO.Indicators
         /// </summary>
         bool IsHidden { get; set; }
 
+        /// <summary>
+        /// The series is drawn over the price bars rather than under them.
+        /// </summary>
+        bool DrawAbovePrice { get; set; }
+
         decimal this[int bar] { get; set; }
 
         void Clear();

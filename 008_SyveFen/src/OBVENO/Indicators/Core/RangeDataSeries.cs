@@ -19,6 +19,8 @@ namespace OBVENO.Indicators
 
         public bool IsHidden { get; set; }
 
+        public bool DrawAbovePrice { get; set; }
+
         public bool Visible { get; set; } = true;
 
         /// <summary>

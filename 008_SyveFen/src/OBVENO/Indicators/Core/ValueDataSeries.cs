@@ -23,6 +23,8 @@ namespace OBVENO.Indicators
 
         public bool IsHidden { get; set; }
 
+        public bool DrawAbovePrice { get; set; }
+
         public LineDashStyle LineDashStyle { get; set; }
 
         /// <summary>
