@@ -38,7 +38,7 @@ namespace ChartPanels
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// Values of any other type, including null, convert to false.
-			if (value is ReplayPlayer.ReplayPlayerStates state)
+			if (value is BRARIVIA.Platform.ViewModels.ReplayPlayer.ReplayPlayerStates state)
 			{
 				// XOR with IsInverted: true gives "not stopped", false gives "stopped".
 				return this.IsInverted ^ ReplayStateRules.IsStopped(state);
