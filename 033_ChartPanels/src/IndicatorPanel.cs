@@ -922,7 +922,7 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 					}
 					else if (dataSeries is CandleDataSeries { ScaleIt: not false, Visible: not false } candleDataSeries)
 					{
-						CandleValue candle = candleDataSeries[bar];
+						Candle candle = candleDataSeries[bar];
 						if (candleDataSeries[bar].High > num || !flag)
 						{
 							num = candle.High;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using OBVENO.Indicators.Other;
 
 namespace OBVENO.Indicators
 {
@@ -8,7 +9,7 @@ namespace OBVENO.Indicators
     /// </summary>
     public partial class CandleDataSeries : IDataSeries
     {
-        private readonly List<CandleValue> _values = new List<CandleValue>();
+        private readonly List<Candle> _values = new List<Candle>();
 
         public CandleDataSeries(string name)
         {
@@ -41,12 +42,12 @@ namespace OBVENO.Indicators
 
         public int Count => _values.Count;
 
-        public CandleValue this[int bar]
+        public Candle this[int bar]
         {
             get
             {
                 while (_values.Count <= bar)
-                    _values.Add(new CandleValue());
+                    _values.Add(new Candle());
                 return _values[bar];
             }
         }

@@ -1,9 +1,9 @@
-namespace OBVENO.Indicators
+namespace OBVENO.Indicators.Other
 {
     /// <summary>
     /// One candle an indicator computes, in price units.
     /// </summary>
-    public class CandleValue
+    public class Candle
     {
         public decimal Open { get; set; }
 
