@@ -2,7 +2,7 @@ using OBVENO.DataFeedsCore.Statistics;
 using ChartPanels;
 
 [ClassFeature]
-internal sealed class EquityStatisticsPanel : StatisticsPanelBase, IEventListener
+internal sealed class EquityStatisticsPanel : StatisticsHeaderViewModelBase, IEventListener
 {
     private readonly ActivatorFactory<EquityValueViewModel, EquityValue> _dataSource = new ActivatorFactory<EquityValueViewModel, EquityValue>();
 

@@ -16,7 +16,7 @@ using Utils.Common.Collections;
 /// View model of the executions statistics panel.
 /// </summary>
 [ClassFeature]
-internal sealed class ExecutionsViewModel : ChartPanels.ExportedPanelViewModel
+internal sealed class ExecutionsViewModel : ChartPanels.StatisticsHeaderViewModelBase
     , IStatisticsSettingsSink
     , GridControlStoreHost
     , IEventListener

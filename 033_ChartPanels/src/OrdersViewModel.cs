@@ -5,7 +5,7 @@ using BRARIVIA.Localization;
 using BRARIVIA.Platform.Settings.Common;
 
 [ ClassFeature]
-sealed class OrdersViewModel : StyledObject, IStatisticsSettingsSink, GridControlStoreHost, IEventListener
+sealed class OrdersViewModel : ChartPanels.StatisticsHeaderViewModelBase, IStatisticsSettingsSink, GridControlStoreHost, IEventListener
 {
 	readonly ActivatorFactory<OrderSnapshot, Order> _source;
 	[ FieldDescription]

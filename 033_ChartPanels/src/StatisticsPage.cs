@@ -9,7 +9,7 @@ using BRARIVIA.Platform;
 using BRARIVIA.Platform.Settings.Common;
 
 [ClassFeature]
-internal sealed class StatisticsPage : ObvenoPanel, IStatisticsSettingsSink, GridControlStoreHost, IEventListener
+internal sealed class StatisticsPage : StatisticsHeaderViewModelBase, IStatisticsSettingsSink, GridControlStoreHost, IEventListener
 {
     [FieldDescription]
     private string gridControlSettings;

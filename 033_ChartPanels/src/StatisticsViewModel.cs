@@ -84,7 +84,7 @@ internal sealed class StatisticsViewModel : LoggerSourceViewModelBase, IParamete
     private bool showEqualizeLabel;
 
     [FieldDescription]
-    private StatisticsTabViewModelBase[]? tabsSource;
+    private StatisticsHeaderViewModelBase[]? tabsSource;
 
     [FieldDescription]
     private bool allowImportOldStatistics;
@@ -283,12 +283,12 @@ internal sealed class StatisticsViewModel : LoggerSourceViewModelBase, IParamete
         }
     }
 
-    public StatisticsTabViewModelBase[]? TabsSource
+    public StatisticsHeaderViewModelBase[]? TabsSource
     {
         get => tabsSource;
         set
         {
-            if (EqualityComparer<StatisticsTabViewModelBase[]?>.Default.Equals(tabsSource, value)) return;
+            if (EqualityComparer<StatisticsHeaderViewModelBase[]?>.Default.Equals(tabsSource, value)) return;
             tabsSource = value;
             RaisePropertyChanged(EmbeddedStringLoader.Lookup(1805370883));
         }
@@ -382,7 +382,7 @@ internal sealed class StatisticsViewModel : LoggerSourceViewModelBase, IParamete
         InstrumentsSource = CreateInstrumentsSource();
         PortfoliosSource = CreatePortfoliosSource();
 
-        TabsSource = new StatisticsTabViewModelBase[]
+        TabsSource = new StatisticsHeaderViewModelBase[]
         {
             new StatisticsPage().SetParentViewModel(this),
             new TradeJournalViewModel(historyTradeProvider).SetParentViewModel(this),
@@ -514,7 +514,7 @@ internal sealed class StatisticsViewModel : LoggerSourceViewModelBase, IParamete
 
     private void RefreshHeaders()
     {
-        foreach (var tab in TabsSource ?? Array.Empty<StatisticsTabViewModelBase>())
+        foreach (var tab in TabsSource ?? Array.Empty<StatisticsHeaderViewModelBase>())
             tab.RefreshHeader();
     }
 

@@ -16,7 +16,7 @@ using BRARIVIA.Localization;
 /// Journal panel listing trade history records and letting the user edit each trade's comment.
 /// </summary>
 [ClassFeature]
-internal sealed class TradeJournalViewModel : PanelViewModelBase,
+internal sealed class TradeJournalViewModel : ChartPanels.StatisticsHeaderViewModelBase,
 	GridControlStoreHost,
 	IStatisticsSettingsSink,
 	IEventListener

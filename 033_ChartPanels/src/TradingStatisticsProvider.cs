@@ -36,7 +36,7 @@ internal sealed class TradingStatisticsProvider : ITradeStatisticsRecorder, ITra
 
     public ITradingStatistics Realtime => _collection;
 
-    public async Task ProcessTradesAsync() =>
+    public async Task ClearAllStoredAsync() =>
         await Task.Run(LoadMyTrades);
 
     public async Task LoadStatisticsAsync()

@@ -21,12 +21,12 @@ internal sealed partial class TradingSystemDiagram : UserControl
 		{
 			// Unhooking the old panel's source keeps it from refreshing this chart after the
 			// context has moved on.
-			oldContext.DataSource.aafg -= OnDataSourceChanged;
+			oldContext.DataSource.Refreshed -= OnDataSourceChanged;
 		}
 		EquityStatisticsPanel newContext = e.NewValue as EquityStatisticsPanel;
 		if (null != newContext)
 		{
-			newContext.DataSource.aafg += OnDataSourceChanged;
+			newContext.DataSource.Refreshed += OnDataSourceChanged;
 		}
 	}
 

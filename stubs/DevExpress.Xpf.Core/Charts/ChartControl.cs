@@ -5,5 +5,7 @@ namespace DevExpress.Xpf.Charts
 {
     public class ChartControl : ContentControl
     {
+        /// <summary>Reads its data source again and redraws.</summary>
+        public void UpdateData() => InvalidateVisual();
     }
 }
