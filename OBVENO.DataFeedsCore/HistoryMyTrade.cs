@@ -41,7 +41,7 @@ namespace OBVENO.DataFeedsCore
 		/// <summary>Price difference in ticks of the security times the volume.</summary>
 		public decimal TicksPnL { get; set; }
 
-		/// <summary>Money result, net of commission.</summary>
+		/// <summary>Money result with the commission added (a charged commission is negative).</summary>
 		public decimal PnL { get; set; }
 
 		public decimal? Commission { get; set; }

@@ -147,7 +147,7 @@ namespace OBVENO.DataFeedsCore.Statistics
 			var difference = sign * (exit.Price - enter.Price);
 			var ticks = security != null && security.TickSize > 0 ? difference / security.TickSize * volume : 0m;
 			var gross = security != null && security.TickSize > 0 && security.TickCost > 0 ? ticks * security.TickCost : difference * volume;
-			var commission = Share(enter, volume) + Share(exit, volume);
+			var commission = enter.Commission == null && exit.Commission == null ? (decimal?)null : (Share(enter, volume) ?? 0m) + (Share(exit, volume) ?? 0m);
 
 			return new HistoryMyTrade
 			{
@@ -165,7 +165,7 @@ namespace OBVENO.DataFeedsCore.Statistics
 				CloseVolume = volume,
 				PricePnL = difference * volume,
 				TicksPnL = ticks,
-				PnL = gross - (commission ?? 0m),
+				PnL = gross + (commission ?? 0m),
 				Commission = commission,
 				Comment = enter.Comment,
 				EnterTrade = enter,
@@ -173,7 +173,7 @@ namespace OBVENO.DataFeedsCore.Statistics
 			};
 		}
 
-		/// <summary>The part of the fill's commission that falls on the paired volume.</summary>
+		/// <summary>The part of the fill's commission (negative where charged) that falls on the paired volume.</summary>
 		private static decimal? Share(MyTrade trade, decimal volume) =>
 			trade.Commission == null || trade.Volume == 0 ? null : trade.Commission * volume / trade.Volume;
 
