@@ -32,6 +32,11 @@ namespace Utils.Common
 		public static string GetDescription(this Type type) => type.GetCustomAttribute<DescriptionAttribute>()?.Description;
 
 		/// <summary>
+		/// The type's attribute of that kind (inherited ones included), or null.
+		/// </summary>
+		public static T GetAttribute<T>(this Type type) where T : Attribute => type.GetCustomAttribute<T>(true);
+
+		/// <summary>
 		/// The type's <see cref="CategoryAttribute"/> text, or null.
 		/// </summary>
 		public static string GetCategory(this Type type) => type.GetCustomAttribute<CategoryAttribute>()?.Category;

@@ -24,7 +24,7 @@ internal sealed class StrategyDescriptor : IDescribedItem
 		_name = type.GetDisplayName();
 		_description = type.GetDescription();
 		// Null when the type has no FeatureIdAttribute; GetSourceLabel then returns null.
-		_featureId = type.GetAttribute<FeatureIdAttribute>()?.Id;
+		_featureId = type.GetAttribute<BRARIVIA.Attributes.FeatureIdAttribute>()?.Id;
 
 		// The checks run in order, so a type deriving from both bases ends up as Chart; a type
 		// deriving from neither keeps the default kind.

@@ -47,7 +47,7 @@ internal abstract partial class StrategyViewModel : EditableViewModel<IStrategy>
 		// marked with the parameter attribute are listed; a null value throws here before the
 		// null-safe reads below.
 		this.StrategyProperties = value.GetType().GetProperties()
-						.Where(x => x.GetCustomAttribute<Utils.Common.Attributes.ParameterAttribute>() != null)
+						.Where(x => x.GetCustomAttribute<BRARIVIA.Attributes.ParameterAttribute>() != null)
 						.ToDictionary(
 							x => x.Name,
 							x => x);

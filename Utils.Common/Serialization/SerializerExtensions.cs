@@ -10,6 +10,18 @@ namespace Utils.Common.Serialization
 		public static T Deserialize<T>(string json, bool withTypes) => json.Deserialize<T>(withTypes);
 
 		/// <summary>
+		/// The value as the serializer writes it, read as UTF-8 text.
+		/// </summary>
+		public static string SerializeAsString<T>(this ISerializer serializer, T value) =>
+			System.Text.Encoding.UTF8.GetString(serializer.Serialize(value));
+
+		/// <summary>
+		/// Reads a value from text that <see cref="SerializeAsString{T}"/> wrote.
+		/// </summary>
+		public static T Deserialize<T>(this ISerializer serializer, string data) =>
+			serializer.Deserialize<T>(System.Text.Encoding.UTF8.GetBytes(data));
+
+		/// <summary>
 		/// Writes a value as the given type, for callers that know the type only at run time.
 		/// </summary>
 		public static byte[] Serialize(this ISerializer serializer, object value, System.Type type) =>

@@ -14,5 +14,17 @@ namespace Utils.Common.Settings
 		public string Path { get; }
 
 		public string Extension { get; }
+
+		/// <summary>Whether a value of that name is stored.</summary>
+		public bool Exists(string name) => System.IO.File.Exists(GetFileName(name));
+
+		public void Delete(string name)
+		{
+			var file = GetFileName(name);
+			if (System.IO.File.Exists(file))
+				System.IO.File.Delete(file);
+		}
+
+		private string GetFileName(string name) => System.IO.Path.Combine(Path, name + Extension);
 	}
 }

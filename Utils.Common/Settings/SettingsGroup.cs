@@ -32,6 +32,9 @@ namespace Utils.Common.Settings
 
 		public ISerializer Serializer { get; }
 
+		/// <summary>The folder and extension of the group's files.</summary>
+		public FileSettingsStorage Storage => new FileSettingsStorage(this.path, this.extension);
+
 		/// <summary>
 		/// The group in the subfolder <paramref name="name"/>; its files take
 		/// <paramref name="extension"/>, or this group's extension when none is given.

@@ -196,9 +196,9 @@ namespace ChartPanels
 			// Subscriptions made here are removed in OnDockItemClosed with the same handler pairs,
 			// and both lists must stay in step. Without the removal the services would keep closed
 			// panels alive.
-			_settingsService.AddTemplateAdded(this.SettingsServiceOnTemplateCreated);
-			_settingsService.AddTemplateDeleted(this.SettingsServiceOnTemplateChanged);
-			_settingsService.AddTemplateChanged(this.SettingsServiceOnTemplateRemoved);
+			_settingsService.TemplateAdded += this.SettingsServiceOnTemplateCreated;
+			_settingsService.TemplateDeleted += this.SettingsServiceOnTemplateChanged;
+			_settingsService.TemplateChanged += this.SettingsServiceOnTemplateRemoved;
 			_strategyCollection.AddPositionOpenedHandler(this.StrategiesOnStrategyChanged);
 
 			// Registered last, after the list and subscriptions exist.
@@ -359,9 +359,9 @@ namespace ChartPanels
 
 			manager.DockItemClosed -= this.OnDockItemClosed;
 			
-			_settingsService.RemoveTemplateAdded(this.SettingsServiceOnTemplateCreated);
-			_settingsService.RemoveTemplateDeleted(this.SettingsServiceOnTemplateChanged);
-			_settingsService.RemoveTemplateChanged(this.SettingsServiceOnTemplateRemoved);
+			_settingsService.TemplateAdded -= this.SettingsServiceOnTemplateCreated;
+			_settingsService.TemplateDeleted -= this.SettingsServiceOnTemplateChanged;
+			_settingsService.TemplateChanged -= this.SettingsServiceOnTemplateRemoved;
 			_strategyCollection.RemovePositionOpenedHandler(this.StrategiesOnStrategyChanged);
 			
 			// Take this panel out of the shared list before saving. Otherwise the check in
