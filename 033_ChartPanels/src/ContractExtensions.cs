@@ -4,6 +4,7 @@ using Utils.Common.Logging;
 using BRARIVIA.Core.Models;
 using BRARIVIA.Localization;
 using ChartPanels;
+using Money = ChartPanels.Money;
 
 internal static class ContractExtensions
 {

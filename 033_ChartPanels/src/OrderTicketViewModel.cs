@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using OBVENO.DataFeedsCore;
 using ChartPanels;
+using Money = ChartPanels.Money;
 using DevExpress.Mvvm;
 using BRARIVIA.Localization;
 
