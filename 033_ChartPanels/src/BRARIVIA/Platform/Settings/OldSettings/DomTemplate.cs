@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using SyveFen.TradingModule.Columns;
 using BRARIVIA.Controls.Designer;
+using BRARIVIA.Platform.Settings.SmartDOM;
 
 namespace BRARIVIA.Platform.Settings.OldSettings
 {
@@ -14,7 +15,7 @@ namespace BRARIVIA.Platform.Settings.OldSettings
     [KnownType(typeof(IColumn))]
     [KnownType(typeof(Limits))]
     [KnownType(typeof(InformationalColumn))]
-    [KnownType(typeof(Orders))]
+    [KnownType(typeof(SyveFen.TradingModule.Columns.Orders))]
     [KnownType(typeof(BothOrders))]
     [KnownType(typeof(PriceColumn))]
     [KnownType(typeof(BuySellColumn))]
