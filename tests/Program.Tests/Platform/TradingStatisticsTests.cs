@@ -72,5 +72,28 @@ namespace Program.Tests.Platform
             Assert.Equal(new[] { 196m, 176m }, statistics.Equity.Select(e => e.TotalEquity));
             Assert.Equal(20m, statistics.Statistics.Single(p => p.Name == "Max drawdown").Total);
         }
+
+        [Fact]
+        public void Only_opposite_fills_of_one_account_and_security_pair_and_a_period_load_pairs_nothing()
+        {
+            var provider = new TradingStatisticsProvider(Create<IOrderRepository>(out _), Create<ITradeStore>(out var trades), Create<IHistoryTradeProvider>(out var history));
+            var time = new DateTime(2026, 3, 2, 10, 0, 0);
+            MyTrade Fill(string id, string account, string security, OrderDirections side) =>
+                new MyTrade { Id = id, AccountID = account, SecurityId = security, OrderDirection = side, Price = 10m, Volume = 1m, OpenVolume = 1m, Time = time = time.AddMinutes(1) };
+
+            provider.RecordTrade(Fill("1", "A", "X", OrderDirections.Buy));
+            provider.RecordTrade(Fill("2", "A", "X", OrderDirections.Buy));
+            provider.RecordTrade(Fill("3", "B", "X", OrderDirections.Sell));
+            provider.RecordTrade(Fill("4", "A", "Y", OrderDirections.Sell));
+            Assert.Empty(history.Items);
+            Assert.Equal(0, provider.Realtime.Statistics.First().Total);
+
+            // A stored closing fill is listed by a period load but not paired with the open ones.
+            trades.Items.Add(Fill("5", "A", "X", OrderDirections.Sell));
+            var loaded = provider.LoadAsync(DateTime.MinValue, DateTime.MaxValue).Result;
+            Assert.Equal(5, loaded.MyTrades.Count());
+            Assert.Empty(loaded.HistoryMyTrades);
+            Assert.All(trades.Items.Cast<MyTrade>(), t => Assert.Equal(1m, t.OpenVolume));
+        }
     }
 }
