@@ -56,6 +56,14 @@ namespace OBVENO.DataFeedsCore
         All = Ticks | Level1 | MarketDepth,
     }
 
+    /// <summary>
+    /// The kind of an execution. The program names it only in a using alias (033's chart renderer)
+    /// and reads none of its values, so it holds none yet.
+    /// </summary>
+    public enum ExecutionType
+    {
+    }
+
     public enum OrderDirections
     {
         Buy,
