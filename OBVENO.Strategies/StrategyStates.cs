@@ -2,8 +2,8 @@ namespace OBVENO.Strategies
 {
 	/// <summary>
 	/// Where a strategy stands: a chart strategy is not initialized, running or stopped; an ATM
-	/// strategy is started, activated for the next position (pending, then active while it manages
-	/// one), suspended or stopped.
+	/// strategy is started (and may be activated for the next position), active while it manages a
+	/// position, suspended or stopped; an activation may wait (pending).
 	/// </summary>
 	public enum StrategyStates
 	{

@@ -5,14 +5,15 @@ namespace OBVENO.Strategies.ATM
 	using System.ComponentModel;
 	using System.Linq;
 	using System.Runtime.CompilerServices;
+	using System.Runtime.Serialization;
 	using BRARIVIA.Localization;
 	using OBVENO.DataFeedsCore;
 
 	/// <summary>
 	/// Base of the ATM strategies. It follows the own trades of its account and security that
 	/// come through its connector: the position, its average price and the closed and open
-	/// result. Activated, it takes the next position opened there as its own (Active) until the
-	/// position is flat again, when it goes back to Started and waits to be activated anew.
+	/// result. Activated (still Started), it takes the next position opened there as its own
+	/// (Active) until the position is flat again, when it is Started and waits to be activated anew.
 	/// </summary>
 	public abstract class ATMStrategy : IATMStrategy
 	{
@@ -76,6 +77,8 @@ namespace OBVENO.Strategies.ATM
 			private set => Set(ref _closedPnL, value);
 		}
 
+		/// <summary>Not saved with the strategy: the platform attaches the session on each start.</summary>
+		[IgnoreDataMember]
 		public IDataFeedConnector Connector
 		{
 			get => _connector;
@@ -125,8 +128,9 @@ namespace OBVENO.Strategies.ATM
 			if (_connector != null && _connector.Orders.Any(o => IsOwn(o.AccountID, o.SecurityId) && o.State == OrderStates.Active))
 				Notify(Name, Strings.StrategyActivateWithActiveOrdersWarning, false);
 
+			// An activated strategy stays Started until a position opens; then it is Active.
 			IsActivated = true;
-			State = CurrentPosition != 0 ? StrategyStates.Active : StrategyStates.ActivationPending;
+			State = CurrentPosition != 0 ? StrategyStates.Active : StrategyStates.Started;
 		}
 
 		/// <summary>Lets go of the position: trades are still followed, the position is not managed.</summary>
@@ -177,7 +181,7 @@ namespace OBVENO.Strategies.ATM
 				var wasFlat = CurrentPosition == 0;
 				Apply(trade);
 
-				if (wasFlat && CurrentPosition != 0 && State == StrategyStates.ActivationPending)
+				if (wasFlat && CurrentPosition != 0 && IsActivated && State == StrategyStates.Started)
 				{
 					State = StrategyStates.Active;
 					OnPositionOpened(trade);
