@@ -8,6 +8,7 @@ namespace OBVENO.Strategies.ATM
 	using System.Runtime.Serialization;
 	using BRARIVIA.Localization;
 	using OBVENO.DataFeedsCore;
+	using Utils.Common;
 
 	/// <summary>
 	/// Base of the ATM strategies. It follows the own trades of its account and security that
@@ -32,6 +33,8 @@ namespace OBVENO.Strategies.ATM
 			get => _name ?? GetType().Name;
 			set => Set(ref _name, value);
 		}
+
+		public string DisplayName => GetType().GetDisplayName();
 
 		public Portfolio Portfolio { get; set; }
 

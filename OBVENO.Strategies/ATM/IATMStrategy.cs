@@ -11,6 +11,9 @@ namespace OBVENO.Strategies.ATM
 		/// <summary>The name it is listed under (a template's name).</summary>
 		new string Name { get; set; }
 
+		/// <summary>The strategy type's display name.</summary>
+		string DisplayName { get; }
+
 		/// <summary>A copy with the same settings, attached to no connector.</summary>
 		IATMStrategy Clone();
 

@@ -5,8 +5,12 @@ using BRARIVIA.Docking.Extensions;
 
 namespace ChartPanels;
 
-internal sealed class StrategyItemViewModel : ViewModelBase2
+internal sealed class StrategyItemViewModel : ListItemViewModelBase
 {
+	public StrategyItemViewModel() : base(EditorMode.Default)
+	{
+	}
+
 	private string name;
 
 	private IATMStrategy strategy;
