@@ -11,6 +11,12 @@ namespace OBVENO.Strategies.ATM
 		/// <summary>The name it is listed under (a template's name).</summary>
 		new string Name { get; set; }
 
+		/// <summary>The account it trades; the platform links it.</summary>
+		new Portfolio Portfolio { get; set; }
+
+		/// <summary>The security it trades.</summary>
+		new Security Security { get; set; }
+
 		/// <summary>The strategy type's display name.</summary>
 		string DisplayName { get; }
 
