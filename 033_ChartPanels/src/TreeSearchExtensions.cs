@@ -163,7 +163,7 @@ internal static class TreeSearchExtensions
     public static string GetFullName(this IInstrumentItem item) => string.Join(
         "|",
         Enumerable.Select<InstrumentGroupItem, string>(
-            GetAncestors(item).OfType<InstrumentGroupItem>().Reverse<InstrumentGroupItem>(),
+            GetAncestors((ISearchableTreeItem)item).OfType<InstrumentGroupItem>().Reverse<InstrumentGroupItem>(),
             group => group.Name
         )
     );

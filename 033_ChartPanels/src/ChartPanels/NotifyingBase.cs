@@ -7,6 +7,10 @@ namespace ChartPanels
     {
         private EventHandler<ExchangeChangedEventArgs> _changed;
 
+        public NotifyingBase(ITimeZoneStore store) : base(store)
+        {
+        }
+
         /// <summary>
         /// Lock-free subscribe: rebuilds the delegate and retries if another thread changed
         /// _changed between the read and the swap.
