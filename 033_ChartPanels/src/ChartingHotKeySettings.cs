@@ -13,6 +13,11 @@ using BRARIVIA.Platform.Settings.HotKeys;
 /// </summary>
 internal sealed class ChartingHotKeySettings : HotKeysViewModelBase<ChartingHotKeysManagerSettings>, IHotKeys, IVolumeHotKeys, INotifyPropertyChanged, IGroupIndexHolder
 {
+    public ChartingHotKeySettings(Utils.Common.Settings.SettingsGroup settingsGroup)
+        : base(settingsGroup)
+    {
+    }
+
     /// <summary>
     /// Order values within Common run 0 to 6. Later groups start at 25, 36, 80 and 90, which leaves
     /// gaps so a row can be added to a group without renumbering the next one.

@@ -13,6 +13,11 @@ using BRARIVIA.Platform.Settings.HotKeys;
 /// </summary>
 internal sealed class TradingHotKeysViewModel : HotKeysViewModelBase<TradingHotKeysManagerSettings>, IHotKeyService, System.ComponentModel.INotifyPropertyChanged, IGroupIndexHolder
 {
+    public TradingHotKeysViewModel(Utils.Common.Settings.SettingsGroup settingsGroup)
+        : base(settingsGroup)
+    {
+    }
+
     /// <summary>
     /// Order values control display order within each group and run across groups, with Common
     /// first, then Orders and then Positions. The gaps between values leave room for new entries.

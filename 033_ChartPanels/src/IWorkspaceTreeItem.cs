@@ -1,0 +1,6 @@
+/// <summary>
+/// Panel node of the workspace tree (DockPanelItem); its members come from IActivatableItem.
+/// </summary>
+internal interface IWorkspaceTreeItem
+{
+}

@@ -1,0 +1,16 @@
+// Files import these namespaces and use nothing from them; a marker keeps each namespace in the
+// assembly so that the usings resolve.
+
+namespace CustomControls
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace _21.CustomControls
+{
+	internal static class Namespace
+	{
+	}
+}
