@@ -70,3 +70,10 @@ namespace Utils.Common.ViewModels
 	{
 	}
 }
+
+namespace Utils.Common.Ui.Interfaces
+{
+	internal static class Namespace
+	{
+	}
+}

@@ -7,3 +7,10 @@ namespace Utils.Xaml.Behaviors.Key
 	{
 	}
 }
+
+namespace Utils.Xaml.Collections
+{
+	internal static class Namespace
+	{
+	}
+}
