@@ -87,6 +87,12 @@ sealed class HostAppConfig : IProductInfo, IDockingHostAppConfig {
 
   string IDockingHostAppConfig.ApplicationName => this.ProgramName!;
   string IDockingHostAppConfig.ApplicationShortName => this.ShortName!;
+
+  // What the program's dialogs and paths read through IProductInfo: captions take the program
+  // name, the path variable and the connectors' descriptions the short name.
+  public string GetProductName() => this.ProgramName!;
+  public string GetApplicationName() => this.ProgramName!;
+  string IProductInfo.__n1508e6bc9c6c7a4237392f83() => this.ShortName!;
 }
 
 #endregion
