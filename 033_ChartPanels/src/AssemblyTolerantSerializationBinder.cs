@@ -19,7 +19,9 @@ internal sealed class AssemblyTolerantSerializationBinder : DefaultSerialization
     /// </summary>
     public AssemblyTolerantSerializationBinder()
     {
-        executingAssembly = new Lazy<Assembly>(Assembly.GetExecutingAssembly);
+        // Called from a lambda of this assembly: given as a method group, Lazy itself would call it and
+        // get the runtime's core library.
+        executingAssembly = new Lazy<Assembly>(() => Assembly.GetExecutingAssembly());
     }
 
     /// <summary>
