@@ -31,8 +31,8 @@ public sealed class ViewModelStatus : ViewModelBase
 
 		// Subscribing before the first call means later changes reach the logo flag; the direct
 		// call sets the current state.
-		settings.ShowDXFeedLogoChanged += OnShowDXFeedLogoChanged;
-		OnShowDXFeedLogoChanged(settings.ShowDXFeedLogo);
+		settings.AddEnabledChanged(OnShowDXFeedLogoChanged);
+		OnShowDXFeedLogoChanged(settings.IsEnabled());
 
 		companyUrlCommand = new DelegateCommand(OnCompanyUrlCommand);
 		dxFeedCommand = new DelegateCommand(OnDxFeedCommand);
@@ -114,6 +114,6 @@ public sealed class ViewModelStatus : ViewModelBase
     /// </summary>
     private void OnClose()
 	{
-		settings.ShowDXFeedLogoChanged -= OnShowDXFeedLogoChanged;
+		settings.RemoveEnabledChanged(OnShowDXFeedLogoChanged);
 	}
 }
