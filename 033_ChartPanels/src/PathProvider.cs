@@ -3,6 +3,6 @@
 /// IAppDataPathProvider&lt;PlatformPaths&gt; or IApplicationPathsProvider for the folder they ask for
 /// (PlatformPathExtensions); PlatformPathProvider implements it.
 /// </summary>
-internal interface PathProvider : BRARIVIA.Docking.Providers.IAppDataPathProvider<BRARIVIA.Platform.Providers.Interfaces.PlatformPaths>
+public interface PathProvider : BRARIVIA.Docking.Providers.IAppDataPathProvider<BRARIVIA.Platform.Providers.Interfaces.PlatformPaths>
 {
 }

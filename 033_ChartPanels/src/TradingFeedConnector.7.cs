@@ -171,9 +171,37 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
 
   }
 
+  public void SubscribeToMarketData(IEnumerable<Security> securities, SubscriptionType type)
+  {
+
+  }
+
   public void UnsubscribeFromMarketData(IEnumerable<Security> securities, SubscriptionType type)
   {
 
+  }
+
+  public void SearchSecurities(SecurityFilter filter)
+  {
+
+  }
+
+  public IEnumerable<Portfolio> GetPortfolios(Security security)
+  {
+    return GetConnectorBySecurity(security)?.GetPortfolios(security) ?? Array.Empty<Portfolio>();
+  }
+
+  public IEnumerable<string> GetRoutes(Security security)
+  {
+    return GetConnectorBySecurity(security)?.GetRoutes(security) ?? Array.Empty<string>();
+  }
+
+  public Order TryGetOrder(long extId)
+  {
+    lock (orderBook)
+    {
+      return orderBook.FirstOrDefault(o => o.ExtId == extId);
+    }
   }
 
   public void UnsubscribeFromMarketData(Security security, SubscriptionType type)

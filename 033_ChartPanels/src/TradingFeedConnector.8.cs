@@ -15,7 +15,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
 	/// Resets through whichever connector owns the portfolio. That connector must implement
 	/// ISupportResetPortfolio or the cast throws InvalidCastException.
 	/// </summary>
-	private async Task ResetPortfolio(Portfolio portfolio)
+	public async Task RefreshPortfolioAsync(Portfolio portfolio)
 	{
 		if (portfolio == null)
 			throw new ArgumentNullException("portfolio");
