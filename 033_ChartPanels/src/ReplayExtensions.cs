@@ -15,6 +15,26 @@ internal static partial class ReplayExtensions
         return Array.BinarySearch(ar, d);
     }
 
+    /// <summary>
+    /// The replay speeds in 1-2-5 steps across the range ReplayDataFeed clamps Speed to, 0.1 to 1000,
+    /// ascending.
+    /// </summary>
+    private static double[] CalcScaling()
+    {
+        var values = new System.Collections.Generic.List<double>();
+        for (var power = -1; power <= 3; power++)
+        {
+            foreach (var step in new[] { 1d, 2d, 5d })
+            {
+                var value = step * Math.Pow(10, power);
+                if (value <= 1000d)
+                    values.Add(value);
+            }
+        }
+
+        return values.ToArray();
+    }
+
     public static double LookupValue(this int d)
     {
         // An index outside the table yields 0 instead of throwing.
