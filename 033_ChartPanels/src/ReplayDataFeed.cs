@@ -336,9 +336,9 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 
 				      var subscriptionEntity = request switch
 					  {
-					      TradesRequest            => SubscriptionTypes.Trades,
-					      MarketDepthsRequest      => SubscriptionTypes.MarketDepth,
-					      CandlesMarketDataRequest => SubscriptionTypes.Candles,
+					      TradesRequest            => SubscriptionType.Trades,
+					      MarketDepthsRequest      => SubscriptionType.MarketDepth,
+					      CandlesMarketDataRequest => SubscriptionType.Candles,
 					      _                        => throw new ArgumentOutOfRangeException(nameof(request), request.GetTypeName(), null)
 					  };
 
@@ -375,7 +375,7 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 		    SubscriptionType.Trade => MarketDataType switch
 		    {
 			ReplayMarketDataTypes.TradesAndDepths or ReplayMarketDataTypes.TradesAndGeneratedBestPrices => new TradesRequest(),
-			ReplayMarketDataTypes.OnlyVolumeCandles => new CandlesMarketDataRequest()
+			ReplayMarketDataTypes.CandlesAndGeneratedBestPrices => new CandlesMarketDataRequest()
 			    { CandleType = CandleTypes.Volume, Period = 1 },
 			_                               => null
 		    },
