@@ -34,6 +34,24 @@ internal sealed class ReplayDataFeedConnector
     private ReplayStates _state;
     private bool _isActive;
 
+    /// <summary>
+    /// Recorded data flows from the replay feed through the depth generator (best prices made up
+    /// from trades until real depth arrives) and the per-contract throttle onto the dispatcher
+    /// queue, where OnProcess handles it; the order simulator reports back through
+    /// ProcessTradingEntity.
+    /// </summary>
+    public ReplayDataFeedConnector(ISecurityProvider securityProvider, IHistoryMarketDataProvider historyMarketDataProvider)
+    {
+        _contractService = securityProvider ?? throw new ArgumentNullException(nameof(securityProvider));
+        _historyMarketDataProvider = historyMarketDataProvider ?? throw new ArgumentNullException(nameof(historyMarketDataProvider));
+        _entityDispatcher = new EntityDispatcher();
+        _orderSimulator = new OrderSimulator(ProcessTradingEntity);
+        _contractThrottle = new ContractThrottle(ProcessMessage, TimeSpan.FromSeconds(1));
+        _depthGenerator = new MarketDepthGenerator(_contractThrottle.Process);
+        _replayDataFeed = new ReplayDataFeed(historyMarketDataProvider, _orderSimulator.GetIdGenerator(), _depthGenerator.ProcessEntity);
+        _entityDispatcher.Start(this, OnProcess);
+    }
+
     public override bool IsSupportedServerOCO => false;
 
     public override bool IsSupportedStopOrders => false;
@@ -385,7 +403,7 @@ internal sealed class ReplayDataFeedConnector
             trade.Contract.Id,
             trade.Id,
             trade.Time,
-            trade.Direction,
+            (TradeDirection)trade.Direction,
             trade.Price,
             trade.Volume,
             string.Empty,
@@ -404,7 +422,7 @@ internal sealed class ReplayDataFeedConnector
         ProcessBestBidAsk(
             depth.Contract.Id,
             depth.Time,
-            depth.Type,
+            (OBVENO.DataFeedsCore.MarketDataType)depth.Type,
             depth.Price,
             depth.Volume,
             string.Empty);
@@ -435,7 +453,7 @@ internal sealed class ReplayDataFeedConnector
                 .Select(depth => new OBVENO.DataFeedsCore.MarketDepth
                 {
                     Security = security,
-                    Type = depth.Type,
+                    Type = (OBVENO.DataFeedsCore.MarketDataType)depth.Type,
                     Time = depth.Time,
                     Price = depth.Price,
                     Volume = depth.Volume

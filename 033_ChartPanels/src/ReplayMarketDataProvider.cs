@@ -73,10 +73,7 @@ internal sealed class ReplayMarketDataProvider : ProxyMarketDataProvider, IRepla
         }
     }
 
-    public IReplayDataConnector GetFeed()
-    {
-        return _dataFeed;
-    }
+    public IReplayDataConnector ReplayConnector => _dataFeed;
 
     public void ClearCache(MarketDataRequest request)
     {
@@ -254,7 +251,7 @@ internal sealed class ReplayMarketDataProvider : ProxyMarketDataProvider, IRepla
             var contract = request.Contract;
             var exchange = contract.Instrument.Exchange;
             var feed = _contractManager.GetSecurity(contract);
-            var sessionTime = exchange.GetSessionWorkingTime(feed.GetLastTradeTime(), true);
+            var sessionTime = exchange.GetSessionWorkingTime(feed.GetCurrentTime(), true);
             var (from, to) = WorkingTimeExtensions.GetWorkingPeriod(exchange, _currentTime.GetValueOrDefault(), request.Interval);
 
             // If the period starts after the last trade's session ends, or equals that whole
