@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 
 namespace OBVENO.DataFeedsCore
@@ -9,5 +10,8 @@ namespace OBVENO.DataFeedsCore
 	public interface ISupportResetPortfolio
 	{
 		Task ResetPortfolio(Portfolio portfolio);
+
+		/// <summary>Raised with the portfolio once its reset is done.</summary>
+		event Action<Portfolio> PortfolioReseted;
 	}
 }

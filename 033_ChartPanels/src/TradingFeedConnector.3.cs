@@ -200,7 +200,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
             if (inFeed != null)
             {
                 searchSecuritiesResult?.Invoke(filter, null, new List<Security>() { inFeed });
-                feed.SubscribeToMarketData(inFeed);
+                feed.SubscribeToMarketData(inFeed, SubscriptionType.All);
                 return;
             }
 

@@ -406,12 +406,12 @@ internal sealed partial class TradingFeedConnector
 
 		lock (orderBook)
 		{
-			orderBook.RemoveWhere(o => o.Portfolio == portfolio.AccountID);
+			orderBook.RemoveWhere(o => o.AccountID == portfolio.AccountID);
 		}
 
 		lock (myTrades)
 		{
-			myTrades.RemoveWhere(t => t.Portfolio == portfolio.AccountID);
+			myTrades.RemoveWhere(t => t.AccountID == portfolio.AccountID);
 		}
 
 		portfolioAddedHandlers?.Invoke(portfolio);
