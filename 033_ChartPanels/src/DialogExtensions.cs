@@ -20,7 +20,7 @@ internal static class DialogExtensions
         if (string.IsNullOrWhiteSpace(subscriptionError))
             return true;
 
-        var message = StringExtensions.Put(Strings.RithmicErrorQuestion, subscriptionError);
+        var message = Strings.RithmicErrorQuestion.Put(subscriptionError);
         // A dialog closed without a button choice is treated as No.
         var dialogResult = dialogService.ShowMessageBox(owner, config => config.Message(message)
             .Caption(Strings.Areyousure)

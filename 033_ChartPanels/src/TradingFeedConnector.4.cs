@@ -227,7 +227,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
         }
 
         var connector = GetConnectorForPortfolio(portfolio);
-        return connectorNamer.GetName(connector);
+        return connectorNamer.GetDisplayName(connector);
     }
 
     public void CancelOrder(Order order)

@@ -467,7 +467,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
         // reuses the first tracker.
         var tracker = accountSecurityTrackers.GetOrAdd(
             new Tuple<string, string>(position.AccountID, position.SecurityId),
-            _ => new PositionTracker2(portfolio, position));
+            _ => new PositionTracker2(headlessMode, idGenerator, position));
 
         // Registers the concatenated "account id + security id" key for each account in the
         // portfolio. ProcessPositionUpdate matches incoming balances against these keys.

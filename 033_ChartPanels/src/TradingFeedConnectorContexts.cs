@@ -11,6 +11,22 @@ internal sealed partial class TradingFeedConnector
 		public Portfolio TargetPortfolio;
 	}
 
+	private sealed partial class OrderMatchFilter
+	{
+		public Order TargetOrder;
+	}
+
+	/// <summary>
+	/// Matches an order id list against the OCO group of one order.
+	/// </summary>
+	private sealed class OcoGroupMatcher
+	{
+		public Order TargetOrder;
+
+		internal bool MatchesOcoGroup(string id)
+			=> id == TargetOrder.OCOGroup;
+	}
+
 	/// <summary>
 	/// The session and the filter of a security search.
 	/// </summary>

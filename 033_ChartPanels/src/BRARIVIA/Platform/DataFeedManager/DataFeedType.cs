@@ -7,5 +7,6 @@ public enum DataFeedType
 {
 	ClientDataFeed,
 	OurFeedFromServer,
-	Both
+	Both,
+	CQGContinuum
 }
