@@ -1635,7 +1635,7 @@ internal sealed class SmartDomViewModel :
         }
 
         this.ShowRithmicLogo = this.connectorNameProvider.IsAvailable();
-        this.ShowDXFeedLogo = this.marketDepthGate.IsAvailable();
+        this.ShowDXFeedLogo = this.marketDepthGate.IsEnabled();
         this.OnNewPortfolios();
         this.DataFeedsConnector_PositionsChanged(((IDataFeedConnector)this.instrumentManager).Positions);
         this.UpdatePanelData(false);

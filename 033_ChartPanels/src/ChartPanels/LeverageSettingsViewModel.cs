@@ -25,7 +25,7 @@ internal sealed class LeverageSettingsViewModel : ViewModelBase, IWithDefaultDia
     private decimal maxLeverage;
     private decimal leverage;
     private bool isIsolated;
-    private readonly ConnectorProxy account;
+    private readonly IDataFeedSession account;
     private decimal actualLeverage;
     private decimal increment;
     private readonly Size defaultDialogSize = new Size(400, 465);
@@ -41,7 +41,7 @@ internal sealed class LeverageSettingsViewModel : ViewModelBase, IWithDefaultDia
     private readonly ICommand editCommand;
     private readonly IAsyncCommand okCommand;
 
-    public LeverageSettingsViewModel(ConnectorProxy account)
+    public LeverageSettingsViewModel(IDataFeedSession account)
     {
         this.account = account ?? throw new ArgumentNullException(nameof(account));
 
