@@ -57,7 +57,7 @@ internal sealed class IndicatorGroupViewModel : TreeNodeViewModel3
 	/// </summary>
 	protected override IEnumerable<object> GetChildItems()
 	{
-		return _dataUpdater.GetIndicators()
+		return _dataUpdater.GetItems()
 			.Where(IsAvailable)
 			.OrderBy(descriptor => descriptor.Name)
 			.Select(CreateItem);
