@@ -171,9 +171,37 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
 
   }
 
+  public void SubscribeToMarketData(IEnumerable<Security> securities, SubscriptionType type)
+  {
+
+  }
+
   public void UnsubscribeFromMarketData(IEnumerable<Security> securities, SubscriptionType type)
   {
 
+  }
+
+  public void SearchSecurities(SecurityFilter filter)
+  {
+
+  }
+
+  public IEnumerable<Portfolio> GetPortfolios(Security security)
+  {
+    return GetConnectorBySecurity(security)?.GetPortfolios(security) ?? Array.Empty<Portfolio>();
+  }
+
+  public IEnumerable<string> GetRoutes(Security security)
+  {
+    return GetConnectorBySecurity(security)?.GetRoutes(security) ?? Array.Empty<string>();
+  }
+
+  public Order TryGetOrder(long extId)
+  {
+    lock (orderBook)
+    {
+      return orderBook.FirstOrDefault(o => o.ExtId == extId);
+    }
   }
 
   public void UnsubscribeFromMarketData(Security security, SubscriptionType type)
@@ -439,7 +467,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
         // reuses the first tracker.
         var tracker = accountSecurityTrackers.GetOrAdd(
             new Tuple<string, string>(position.AccountID, position.SecurityId),
-            _ => new PositionTracker2(portfolio, position));
+            _ => new PositionTracker2(headlessMode, idGenerator, position));
 
         // Registers the concatenated "account id + security id" key for each account in the
         // portfolio. ProcessPositionUpdate matches incoming balances against these keys.
