@@ -134,7 +134,7 @@ public class CandleCreator : ICandleCreator, IObvenoCandleCreator
 
     #region Virtual Market data functions
 
-    public virtual void HistoryItem(BigTrade trade)
+    public virtual void AddNewTrade(BigTrade trade)
     {
     }
 

@@ -1330,7 +1330,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			foreach (BigTrade item in trades)
 			{
 				BigTrade scaled = ScaleBigTrade(item, true);
-				Series.__na4dd6d3becb9d99dd1bd1cf4(scaled);
+				Series.AddNewTrade(scaled);
 			}
 			cumulativeTrades?.OnBigTrades(trades);
 		}

@@ -5,8 +5,8 @@ using OBVENO.Indicators;
 using OBVENO.Types;
 using Utils.Common.Collections.Synchronized;
 using Utils.Common.Logging;
-using MarketDataType = OBVENO.Indicators.MarketDataType;
-using TradeDirection = OBVENO.Indicators.TradeDirection;
+using MarketDataType = OBVENO.DataFeedsCore.MarketDataType;
+using TradeDirection = OBVENO.DataFeedsCore.TradeDirection;
 
 internal sealed class CumulativeTradeProvider
 {

@@ -8,7 +8,7 @@ using BRARIVIA.Platform.Settings.Instruments;
 /// <summary>
 /// The platform's instruments with the feed of each contract and the user's favourites.
 /// </summary>
-internal interface ISecurityProvider : IInstrumentsProvider
+public interface ISecurityProvider : IInstrumentsProvider
 {
 	void AddSecurityLoaded(Action<InstrumentFeed> handler);
 
