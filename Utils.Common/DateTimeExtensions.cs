@@ -29,6 +29,25 @@ namespace Utils.Common
 
 		public static DateTime GetStartOfWeek(this DateTime time, DayOfWeek firstDay) => time.Date.AddDays(-(((int)time.DayOfWeek - (int)firstDay + 7) % 7));
 
+		/// <summary>
+		/// True when both times fall in the same millisecond.
+		/// </summary>
+		public static bool CompareByMilliseconds(this DateTime time, DateTime other) => time.Ticks / TimeSpan.TicksPerMillisecond == other.Ticks / TimeSpan.TicksPerMillisecond;
+
+		/// <summary>
+		/// True when both times fall in the same second.
+		/// </summary>
+		public static bool CompareBySeconds(this DateTime time, DateTime other) => time.Ticks / TimeSpan.TicksPerSecond == other.Ticks / TimeSpan.TicksPerSecond;
+
+		/// <summary>
+		/// The given weekday's n-th occurrence (1 for the first) in the time's month, e.g. the third Thursday.
+		/// </summary>
+		public static DateTime GetDayInMonth(this DateTime time, DayOfWeek dayOfWeek, int number)
+		{
+			var first = new DateTime(time.Year, time.Month, 1, 0, 0, 0, time.Kind);
+			return first.AddDays(((int)dayOfWeek - (int)first.DayOfWeek + 7) % 7 + (number - 1) * 7);
+		}
+
 		public static int GetWeekOfYear(this DateTime time) => CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(time, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
 
 		/// <summary>

@@ -226,8 +226,8 @@ public sealed class BigTradeAggregator
 	/// </summary>
 	bool AreTimesEqual(DateTime tickTime, DateTime otherTickTime) => instrument.Type switch
 	{
-		SymbolType.Futures => tickTime.CompareByMilliseconds(otherTickTime),
-		SymbolType.Stocks => tickTime.CompareBySeconds(otherTickTime),
+		SymbolType.USFutures => tickTime.CompareByMilliseconds(otherTickTime),
+		SymbolType.USStocks => tickTime.CompareBySeconds(otherTickTime),
 		SymbolType.Currency or SymbolType.CFD => throw new ArgumentOutOfRangeException(nameof(instrument.Type), instrument.Type, $"Not implemented for {instrument.Type} symbol type"),
 		_ => tickTime.CompareByMilliseconds(otherTickTime),
 	};
@@ -251,10 +251,10 @@ public sealed class BigTradeAggregator
 				if (!isBid) return CreateTickForMarketDataType(tickTime, type, price, market);
 				// Cloned so that later changes to the group's copy, such as the volume adjustment,
 				// leave lastBid alone.
-				return lastBid.MemberwiseClone();
+				return lastBid.Clone();
 			case MarketDataTypes.Ask:
 				if (!isAsk) return CreateTickForMarketDataType(tickTime, type, price, market);
-				return lastAsk.MemberwiseClone();
+				return lastAsk.Clone();
 			default:
 				throw new ArgumentOutOfRangeException(nameof(type), type, null);
 		}
@@ -314,6 +314,6 @@ public sealed class BigTradeAggregator
 		// An empty exchange string leaves Market at its default. An unrecognized name maps to
 		// Unknown.
 		if (!string.IsNullOrWhiteSpace(exchangeString))
-			tick.Market = Enum.TryParse<Markets>(exchangeString, true, out var exchange) ? exchange : Markets.Unknown;
+			tick.Market = Enum.TryParse<Markets>(exchangeString, true, out var exchange) ? exchange : Markets.UNKNOWN;
 	}
 }

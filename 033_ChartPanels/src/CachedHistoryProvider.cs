@@ -120,7 +120,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 			// instruments get it converted to UTC, and all other types keep exchange-local time.
 			DateTime localTime = time.AddHours(-1.0);
 			DateTime utcTime = feed.CoreExchange.ToUtcTime(localTime);
-			switch (feed.cuj().Type)
+			switch (feed.GetContract().Type)
 			{
 			default:
 				time = localTime;
@@ -132,7 +132,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 			}
 			Trade trade = new Trade
 			{
-				Contract = feed.cuj(),
+				Contract = feed.GetContract(),
 				Time = time
 			};
 			RaiseLastTradeAsync(request, trade);

@@ -105,18 +105,18 @@ public sealed class HistoryMarketDataSource : BaseLoggerSource
             return;
         }
 
-        var symbol = instrument.GetBRARIVIAInstrument();
+        var symbol = instrument.GetContract();
         // This Guid constructor needs exactly 8 bytes in its last argument, so symbol.Id must
         // convert to 8 bytes. Any other length throws ArgumentException. Two instruments with
         // equal Id values get the same LoggerId.
         instrument.LoggerId = new System.Guid(848015652, 2328, 20416, System.BitConverter.GetBytes(symbol.Id));
-        LoggerSourceExtensions.SetParentLoggerSource(instrument, this);
+        LoggerHelper.SetParentLoggerSource(instrument, this);
 
         // Инициализируем рыночные данные, с последними значениями для быстрого добавления графиков.
         var lastTradeMarketDataRequest = new LastTradeMarketDataRequest();
         // Asks for the last trade right away so that charts added later can show a current price
         // without waiting.
-        lastTradeMarketDataRequest.Contract = instrument.GetBRARIVIAInstrument();
+        lastTradeMarketDataRequest.Contract = instrument.GetContract();
         RequestMarketData2(lastTradeMarketDataRequest);
     }
 
@@ -133,7 +133,7 @@ public sealed class HistoryMarketDataSource : BaseLoggerSource
             {
                 // Инициализируем рыночные данные, с последними значениями для быстрого добавления графиков.
                 var lastTradeMarketDataRequest = new LastTradeMarketDataRequest();
-                lastTradeMarketDataRequest.Contract = instrument.GetBRARIVIAInstrument();
+                lastTradeMarketDataRequest.Contract = instrument.GetContract();
                 RequestMarketData2(lastTradeMarketDataRequest);
             }
         }
@@ -241,9 +241,9 @@ public sealed class HistoryMarketDataSource : BaseLoggerSource
         var result = TradeDataConverters.ToCandle(candle, instrument, null);
         var apRequest = (AllPricesMarketDataRequest)request;
 
-        // Only one-second intervals carry the request id. Every other interval is passed with id
+        // Only custom-range requests carry the request id. Every other interval is passed with id
         // 0.
-        int id = apRequest.Interval == AllPriceIntervals.one_seconds ? (int)request.RequestId : 0;
+        int id = apRequest.Interval == AllPriceIntervals.Custom ? (int)request.RequestId : 0;
         instrument.ProcessCandle(result, id, (byte)apRequest.Interval);
     }
 
@@ -260,7 +260,7 @@ public sealed class HistoryMarketDataSource : BaseLoggerSource
         // Big trades are forwarded only for BigTradesMarketDataRequest, but the progress call
         // after it runs for every request type.
         if (request is BigTradesMarketDataRequest)
-            instrument.SendBigTrade(results, (int)request.RequestId);
+            instrument.QueueBigTrades(results, (int)request.RequestId);
         instrument.RaiseIntermediateResult(new System.DateTime(), (int)request.RequestId);
         
     }

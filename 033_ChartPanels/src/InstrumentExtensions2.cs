@@ -85,9 +85,9 @@ internal static class InstrumentExtensions2
             Code = instrument.GetBaseCode(),
             Exchange = instrument.GetBaseExchange(),
             Type = instrument.SecurityType,
-            ContractId = instrument.GetCurrentContract().Id,
-            ContractCode = instrument.GetCurrentContract().Code,
-            ContractExchange = instrument.GetCurrentContract().Instrument.Exchange.Code
+            ContractId = instrument.GetContract().Id,
+            ContractCode = instrument.GetContract().Code,
+            ContractExchange = instrument.GetContract().Instrument.Exchange.Code
         };
         return filter;
     }
@@ -104,7 +104,7 @@ internal static class InstrumentExtensions2
         {
             // Symbols containing " :: " and all currency or crypto symbols take the else branch,
             // which only strips the separator; the month-code parsing applies to everything else.
-            if (source.IndexOf(" :: ", StringComparison.Ordinal) == -1 && type != SymbolType.Currency && type != SymbolType.Crypto)
+            if (source.IndexOf(" :: ", StringComparison.Ordinal) == -1 && type != SymbolType.Currency && type != SymbolType.Bitcoins)
             {
                 string str = string.Empty;
                 // "-20" marks the long form ending in "-MM-Y" or similar, six characters from the
@@ -194,7 +194,7 @@ internal static class InstrumentExtensions2
 
                     // For futures dated after 1 June 2018, the expiry moves to the third Thursday
                     // of that month.
-                    if (type == SymbolType.Future && resultDate > new DateTime(2018, 6, 1))
+                    if (type == SymbolType.USFutures && resultDate > new DateTime(2018, 6, 1))
                     {
                         resultDate = resultDate.GetDayInMonth(DayOfWeek.Thursday, 3);
                     }
@@ -266,7 +266,7 @@ internal static class InstrumentExtensions2
         if (!instrument.IsRussianInstrument)
             return instrument.ExchangeCodeMapped();
 
-        if (instrument.Type == SymbolType.Future || instrument.Type == SymbolType.Option)
+        if (instrument.Type == SymbolType.USFutures || instrument.Type == SymbolType.Option)
             return EmbeddedStringLoader.Lookup(1805348909);
 
         if (instrument.Type == SymbolType.Currency || instrument.Name == "EURUSD" || instrument.Name == "GBPUSD"
@@ -287,14 +287,14 @@ internal static class InstrumentExtensions2
         if (instrument.IsCrypto)
             return code;
 
-        if (instrument.Type == SymbolType.Stock || instrument.Type == SymbolType.Future)
+        if (instrument.Type == SymbolType.USStocks || instrument.Type == SymbolType.USFutures)
         {
             if (instrument.IsUniqueNameEnabled())
             {
                 // With unique names enabled, the provider's contract code overrides the name for
                 // stocks and futures. If the lookup fails, it is logged and the code falls back to
                 // the name.
-                var contract = instrument.Resolve<IInstrumentsProvider>().TryGetCurrentContract(instrument.GetCurrentContract().Identifier);
+                var contract = instrument.Resolve<IInstrumentsProvider>().TryGetCurrentContract(instrument.GetContract().Identifier);
                 if (contract != null)
                     return contract.Code;
 
@@ -387,14 +387,14 @@ internal static class InstrumentExtensions2
             if (instrument is null)
             {
                 panel.SkipOnLoad = true;
-                panel.SkipLoadType = SkipLoadTypes.NotFoundConnector;
+                panel.SkipLoadType = SkipLoadTypes.MissingInstrument;
                 return Enumerable.Empty<Tuple<InstrumentFeed, PanelSettings>>();
             }
 
             return new[] {new Tuple<InstrumentFeed, PanelSettings>(instrument, panel)};
         }).Distinct(new AnonymousEqualityComparer<Tuple<InstrumentFeed, PanelSettings>>(
-            (first, next) => first.Item1.GetCurrentContract().Id == next.Item1.GetCurrentContract().Id,
-            x => x.Item1.GetCurrentContract().Id.GetHashCode()
+            (first, next) => first.Item1.GetContract().Id == next.Item1.GetContract().Id,
+            x => x.Item1.GetContract().Id.GetHashCode()
         )).ToArray();
 
         // SkipOnLoad may already be set from before. The callback gets true when every collected
@@ -414,7 +414,7 @@ internal static class InstrumentExtensions2
 
     public static InstrumentFeed FindInstrumentByContractId(this HistoryMarketDataSource source, long contractId)
     {
-        return source.Instruments.FirstOrDefault(instrument => instrument.GetCurrentContract().Id == contractId);
+        return source.Instruments.FirstOrDefault(instrument => instrument.GetContract().Id == contractId);
     }
 
     #endregion
@@ -457,7 +457,7 @@ internal static class InstrumentExtensions2
 
     public static bool IsOuterContract(this InstrumentFeed instrument)
     {
-        return instrument.GetCurrentContract().Identifier.IsOuter();
+        return instrument.GetContract().Identifier.IsOuter();
     }
 
     #endregion

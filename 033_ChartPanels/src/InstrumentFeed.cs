@@ -24,6 +24,7 @@ using BigTrade = OBVENO.Types.BigTrade;
 using Candle = OBVENO.Types.Candle;
 using Contract = BRARIVIA.Core.Models.Contract;
 using Exchange = OBVENO.DataFeedsCore.Exchange;
+using IEntity = OBVENO.DataFeedsCore.Extensions.IEntity;
 using InstrumentType = SyveFen.InstrumentType;
 using MarketDepth = OBVENO.DataFeedsCore.MarketDepth;
 using Security = OBVENO.DataFeedsCore.Security;
@@ -131,7 +132,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
     private readonly SyncRoot _syncRoot = new();
     private readonly List<MarketDataRequest> _cachedRequestsL = new();
 
-    private InstrumentType _instrumentType = InstrumentType.FullInfo;
+    private InstrumentType _instrumentType = InstrumentType.America;
 
     /// <summary>
     /// Type is set before SetDefaultMode and SetInstrumentType because both read it, and its setter
@@ -155,7 +156,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
         SetContinuous(contract.IsContinuos);
         SetRegistered(false);
         Type = ConvertSymbolType(contract);
-        SetDefaultMode(Type == SymbolType.Futures && InstrumentExtensions2.IsRollingContractSymbol(instrument.Code));
+        SetDefaultMode(Type == SymbolType.USFutures && InstrumentExtensions2.IsRollingContractSymbol(instrument.Code));
         SecurityType = contract.Type.ToSecType();
         SetExpirationDate(contract.Expiration ?? DateTime.MinValue);
         Digits = digits;
@@ -163,7 +164,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
         TickCost = contract.TickCost;
         InstrumentId = (int)contract.Id;
         SetCurrentTime(DateTime.MinValue);
-        SetInstrumentType(IsRussianInstrument ? InstrumentType.Empty : InstrumentType.FullInfo);
+        SetInstrumentType(IsRussianInstrument ? InstrumentType.Russia : InstrumentType.America);
         // For example, SecurityCode ABC on exchange XYZ gives ABC.XYZ, and a continuous contract
         // drops the first character, giving BC.XYZ.
         _basicInstrumentInfo = $"{GetContract().SecurityCode}.{GetContract().Instrument.ExchangeCode}";
@@ -466,7 +467,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
     private bool IsServerUnavailable()
     {
         var connector = ServerConnector;
-        return connector.State == ServerConnectorStates.Reconnecting || connector.State == ServerConnectorStates.Disconnected;
+        return connector.State == ServerConnectorStates.ConnectionLost || connector.State == ServerConnectorStates.LoggedOut;
     }
 
     public InstrumentType InstrumentType => _instrumentType;
@@ -525,7 +526,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
             if (!_currDayRequested)
             {
                 _currDayRequested = true;
-                UpdateTimeframe(AllPriceInterval.Day);
+                UpdateTimeframe(AllPriceInterval.CurrentDay);
             }
 
             return _currDay ??= new Candle(0);
@@ -564,7 +565,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
             if (!_currMonthRequested)
             {
                 _currMonthRequested = true;
-                UpdateTimeframe(AllPriceInterval.Month);
+                UpdateTimeframe(AllPriceInterval.CurrentMonth);
             }
 
             return _currMonth ??= new Candle(0);
@@ -582,7 +583,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
             if (!_currWeekRequested)
             {
                 _currWeekRequested = true;
-                UpdateTimeframe(AllPriceInterval.Week);
+                UpdateTimeframe(AllPriceInterval.CurrentWeek);
             }
 
             return _currWeek ??= new Candle(0);
@@ -698,7 +699,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
     /// </summary>
     public DomManager Dom =>
         LazyInitializer.EnsureInitialized(ref _dom, ref _domInitialized, ref _domLock,
-            () => new DomManager(Type != SymbolType.Stock));
+            () => new DomManager(Type != SymbolType.USStocks));
 
     public SecType SecurityType { get; private set; }
 
@@ -759,9 +760,9 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
     }
 
     public bool IsRussianInstrument =>
-        Type is SymbolType.MoexFutures or SymbolType.MoexStock or SymbolType.MoexCurrency or SymbolType.MoexOption;
+        Type is SymbolType.RUSFutures or SymbolType.RUSStocks or SymbolType.RUSCurrency or SymbolType.MoexOption;
 
-    public bool IsCrypto => Type is SymbolType.Crypto or SymbolType.CryptoFutures;
+    public bool IsCrypto => Type is SymbolType.Bitcoins or SymbolType.CryptoFutures;
 
     public string ExchangeCodeMapped() => MapExchangeCode(Exchange.ExchangeCode);
 
@@ -1021,7 +1022,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
                 LoggerHelper.LogInfo(this, EmbeddedStringLoader.Lookup(1805338442));
             }
 
-            if (period == AllPriceInterval.Month)
+            if (period == AllPriceInterval.CurrentMonth)
             {
                 SetCurrMonthReady(true);
                 CurrMonth.InsertCandle(candle);
@@ -1029,7 +1030,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
                 LoggerHelper.LogInfo(this, EmbeddedStringLoader.Lookup(1805338402));
             }
 
-            if (period == AllPriceInterval.Week)
+            if (period == AllPriceInterval.CurrentWeek)
             {
                 SetCurrWeekReady(true);
                 CurrWeek.InsertCandle(candle);
@@ -1037,7 +1038,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
                 LoggerHelper.LogInfo(this, EmbeddedStringLoader.Lookup(1805338431));
             }
 
-            if (period == AllPriceInterval.Day)
+            if (period == AllPriceInterval.CurrentDay)
             {
                 SetTodayReady(true);
                 CurrDay.InsertCandle(candle);
@@ -1507,22 +1508,22 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
 
         switch (Type)
         {
-            case SymbolType.Futures:
+            case SymbolType.USFutures:
                 if (!connector.IsSupportedAmericanFutures)
                     return;
                 break;
-            case SymbolType.Stock:
+            case SymbolType.USStocks:
                 if (!connector.IsSupportedAmericanStocks)
                     return;
                 break;
-            case SymbolType.MoexFutures:
-            case SymbolType.MoexStock:
-            case SymbolType.MoexCurrency:
+            case SymbolType.RUSFutures:
+            case SymbolType.RUSStocks:
+            case SymbolType.RUSCurrency:
             case SymbolType.MoexOption:
                 if (!connector.IsSupportedRussianMarket)
                     return;
                 break;
-            case SymbolType.Crypto:
+            case SymbolType.Bitcoins:
             case SymbolType.CryptoFutures:
                 if (!connector.IsSupportedCrypto)
                     return;
@@ -1774,16 +1775,16 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
         return contract.Type switch
         {
             InstrumentTypes.Unknown => SymbolType.Unknown,
-            InstrumentTypes.Futures => SymbolType.Futures,
-            InstrumentTypes.Stock => SymbolType.Stock,
-            InstrumentTypes.MoexFutures => SymbolType.MoexFutures,
-            InstrumentTypes.MoexStock => SymbolType.MoexStock,
-            InstrumentTypes.MoexCurrency => SymbolType.MoexCurrency,
+            InstrumentTypes.UsFutures => SymbolType.USFutures,
+            InstrumentTypes.UsStocks => SymbolType.USStocks,
+            InstrumentTypes.RusFutures => SymbolType.RUSFutures,
+            InstrumentTypes.RusStocks => SymbolType.RUSStocks,
+            InstrumentTypes.RusCurrency => SymbolType.RUSCurrency,
             InstrumentTypes.Forex => SymbolType.Forex,
-            InstrumentTypes.Crypto => SymbolType.Crypto,
+            InstrumentTypes.Crypto => SymbolType.Bitcoins,
             InstrumentTypes.CryptoFutures => SymbolType.CryptoFutures,
             InstrumentTypes.Option => SymbolType.Option,
-            InstrumentTypes.Index => SymbolType.Index,
+            InstrumentTypes.Indexes => SymbolType.Indexes,
             InstrumentTypes.MoexOption => SymbolType.MoexOption,
             _ => throw new ArgumentOutOfRangeException(EmbeddedStringLoader.Lookup(1805321271), contract.Type, null)
         };

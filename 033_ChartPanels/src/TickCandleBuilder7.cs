@@ -1,6 +1,7 @@
 using System;
 using OBVENO.Types;
 using BRARIVIA.Core.Candles;
+using Candle = OBVENO.Types.Candle;
 
 #nullable enable
 
@@ -81,7 +82,7 @@ public sealed class TickCandleBuilder7 : CandleCreator
     {
         // The exchange is looked up again on every call, so the open time follows the current
         // instrument.
-        BRARIVIA.Core.Models.Exchange exchange = Instrument.GetActualInstrument().Instrument.Exchange;
+        BRARIVIA.Core.Models.Exchange exchange = Instrument.GetContract().Instrument.Exchange;
 
         var openTime = exchange.GetCandleOpenTime(time, _timeFrame);
 

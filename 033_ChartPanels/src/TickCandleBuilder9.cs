@@ -21,9 +21,9 @@ public sealed class TickCandleBuilder9 : CandleCreator
 		try
 		{
 			Monitor.Enter(thisLock, ref lockTaken);
-			decimal open;
-			decimal close;
-			decimal low;
+			int open;
+			int close;
+			int low;
 			// The first tick ever seeds a candle with all four prices set to the tick price.
 			if (!OBVENOCandles.HasCandles)
 			{

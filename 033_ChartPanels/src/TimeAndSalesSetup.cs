@@ -57,7 +57,7 @@ public sealed class TimeAndSalesSetup
         };
         // The exchange of the feed's instrument decides where candles start, so the same time and
         // period can give different open times on different exchanges.
-        return feed.cuj().Instrument.Exchange.GetCandleOpenTime(time, period);
+        return feed.GetContract().Instrument.Exchange.GetCandleOpenTime(time, period);
     }
     
     public void CreateColorSchemePresets()

@@ -97,7 +97,7 @@ internal static class TradeDataConverters
 	{
 		var result = new OBVENO.Types.BigTrade
 		{
-			Direction = trade.Direction,
+			Direction = (OBVENO.DataFeedsCore.TradeDirection)trade.Direction,
 			Time = trade.Time
 		};
 
@@ -105,7 +105,7 @@ internal static class TradeDataConverters
 
 		// Exchange ids are matched to Markets by name, ignoring case; unknown names become
 		// Unknown, and an Unknown id leaves Market at its default.
-		if (trade.Ecn != EcnId.Unknown)
+		if (trade.Ecn != EcnId.NONE)
 		{
 			if (Enum.TryParse(trade.Ecn.ToString(), true, out OBVENO.Types.Markets market))
 			{
@@ -113,7 +113,7 @@ internal static class TradeDataConverters
 			}
 			else
 			{
-				result.Market = OBVENO.Types.Markets.Unknown;
+				result.Market = OBVENO.Types.Markets.UNKNOWN;
 			}
 		}
 
@@ -177,7 +177,7 @@ internal static class TradeDataConverters
 
 	private static int ToTicksInt32(this InstrumentFeed instrument, decimal x)
 	{
-		return BRARIVIA.Core.PriceExtensions.ToTicksInt32(x, instrument.GetInstrument().TickSize);
+		return BRARIVIA.Core.PriceExtensions.ToTicksInt32(x, instrument.GetContract().TickSize);
 	}
 
 	#endregion

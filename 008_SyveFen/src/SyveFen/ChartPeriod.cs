@@ -20,5 +20,21 @@ namespace SyveFen
         CalbeVan,
         CumulativeTrades,
         BTK,
+
+        // Time frames by their length, as the platform converts them to candle types.
+        S5,
+        S10,
+        S15,
+        S30,
+        M1,
+        M3,
+        M5,
+        M15,
+        M30,
+        H1,
+        H2,
+        H4,
+        D1,
+        W1,
     }
 }

@@ -17,5 +17,7 @@ public enum InstrumentTypes
     CryptoFutures,
     EuStocks,
     Indexes,
-    RusPerpetualFutures
+    RusPerpetualFutures,
+    Option,
+    MoexOption
 }

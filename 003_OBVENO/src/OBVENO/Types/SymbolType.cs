@@ -16,6 +16,10 @@ namespace OBVENO.Types
         CryptoFutures,
         EuStocks,
         Indexes,
-        RusPerpetualFutures
+        RusPerpetualFutures,
+        Option,
+        MoexOption,
+        Currency,
+        CFD
     }
 }

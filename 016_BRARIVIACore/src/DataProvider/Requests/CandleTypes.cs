@@ -31,6 +31,23 @@ public enum CandleTypes
     RenkoUsingRange,
     Custom,
     Unknown,
+
+    // Time-frame candles by their length, as the platform's chart periods name them.
+    S5,
+    S10,
+    S15,
+    S30,
+    M1,
+    M3,
+    M5,
+    M15,
+    M30,
+    H1,
+    H2,
+    H4,
+    D1,
+    W1,
+
     HighLowLast = TimeFrame,
     Time = TimeFrame,
     Minutes = TimeFrame,
