@@ -16,6 +16,7 @@ using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
 using Utils.Common.Queue;
+using Trade = BRARIVIA.Core.Models.Trade;
 
 internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCandlesSource, ICachedHistoryMarketDataProvider
 {
@@ -143,7 +144,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 
 	private async Task RequestCandlesAsync(InstrumentFeed feed, ICandleProvider provider, CandlesMarketDataRequest marketDataRequest)
 	{
-		Security security = await feed.crv(provider);
+		Security security = await feed.RequestSecurity(provider);
 		if ((object)security == null)
 		{
 			LoggerHelper.LogError(this, $"{EmbeddedStringLoader.Lookup(1805364446)}{provider}");
@@ -197,7 +198,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 		// candle. Volumes and tick counts at the same price are added together.
 		foreach (VolumeCandle item in outerCandles.Candles.Where((VolumeCandle candle) => candle.OpenTime >= tuple.Item2 && candle.OpenTime <= tuple.Item3))
 		{
-			PriceInfo[] priceInfos = item.PriceInfos;
+			var priceInfos = item.PriceInfos;
 			foreach (PriceInfo priceInfo in priceInfos)
 			{
 				PriceInfo priceInfo2 = volumeCandle.TryGetPriceInfo(priceInfo.Price);
@@ -280,7 +281,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 			LoggerHelper.LogWarn(this, $"{EmbeddedStringLoader.Lookup(1805364317)}{allPricesMarketDataRequest.Contract}");
 			return;
 		}
-		Security security = await feed.crv(provider);
+		Security security = await feed.RequestSecurity(provider);
 		if ((object)security == null)
 		{
 			LoggerHelper.LogWarn(this, $"{EmbeddedStringLoader.Lookup(1805364233)}{allPricesMarketDataRequest.Contract}");

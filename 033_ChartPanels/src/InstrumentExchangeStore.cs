@@ -97,7 +97,7 @@ internal sealed class InstrumentExchangeStore : IInstrumentExchangeRepository, I
             if (bindings.TryGetValue(instrument.ContractKey(), out var exchange))
                 instrument.Exchange = exchange;
             if (instrument.Exchange == null)
-                instrument.Exchange = _exchangeInstrumentProvider.ResolveExchange(instrument.Class, instrument.AliasExchange());
+                instrument.Exchange = _exchangeInstrumentProvider.ResolveExchange(instrument.Class, instrument.GetContract().Instrument.ExchangeCode);
         }
     }
 

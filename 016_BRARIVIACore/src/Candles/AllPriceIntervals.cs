@@ -15,5 +15,6 @@ namespace BRARIVIA.Core.Candles
 		Custom = 8,
 		OneMonth = 9,
 		PriceIntervalWithIndicatorData = 10,
+		Less1Min = 11,
 	}
 }

@@ -19,5 +19,6 @@ public enum InstrumentTypes
     Indexes,
     RusPerpetualFutures,
     Option,
-    MoexOption
+    MoexOption,
+    Spot
 }
