@@ -338,7 +338,7 @@ internal sealed class CumulativeTradeProvider
 
         var marketDataArg = new MarketDataArg
         {
-            DataType = update.type,
+            DataType = (MarketDataType)update.type,
             Time = update.time,
             Price = update.price * (Decimal) _area.TickSize,
             Volume = update.Volume

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using OBVENO.DataFeedsCore;
 
 namespace OBVENO.Indicators
@@ -23,5 +25,12 @@ namespace OBVENO.Indicators
         public MarketDataArg PreviousAsk { get; set; }
 
         public MarketDataArg NewAsk { get; set; }
+
+        public DateTime Time { get; set; }
+
+        /// <summary>
+        /// The trade's prints, oldest first.
+        /// </summary>
+        public List<MarketDataArg> Ticks { get; set; }
     }
 }

@@ -18,6 +18,8 @@ namespace OBVENO.Indicators
 
         public TradeDirection Direction { get; set; }
 
+        public decimal OpenInterest { get; set; }
+
         public bool IsAsk => DataType == MarketDataType.Ask;
     }
 }
