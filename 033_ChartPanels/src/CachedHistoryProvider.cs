@@ -16,6 +16,7 @@ using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
 using Utils.Common.Queue;
+using Trade = BRARIVIA.Core.Models.Trade;
 
 internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCandlesSource, ICachedHistoryMarketDataProvider
 {
@@ -120,7 +121,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 			// instruments get it converted to UTC, and all other types keep exchange-local time.
 			DateTime localTime = time.AddHours(-1.0);
 			DateTime utcTime = feed.CoreExchange.ToUtcTime(localTime);
-			switch (feed.cuj().Type)
+			switch (feed.GetContract().Type)
 			{
 			default:
 				time = localTime;
@@ -132,7 +133,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 			}
 			Trade trade = new Trade
 			{
-				Contract = feed.cuj(),
+				Contract = feed.GetContract(),
 				Time = time
 			};
 			RaiseLastTradeAsync(request, trade);
@@ -143,7 +144,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 
 	private async Task RequestCandlesAsync(InstrumentFeed feed, ICandleProvider provider, CandlesMarketDataRequest marketDataRequest)
 	{
-		Security security = await feed.crv(provider);
+		Security security = await feed.RequestSecurity(provider);
 		if ((object)security == null)
 		{
 			LoggerHelper.LogError(this, $"{EmbeddedStringLoader.Lookup(1805364446)}{provider}");
@@ -197,7 +198,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 		// candle. Volumes and tick counts at the same price are added together.
 		foreach (VolumeCandle item in outerCandles.Candles.Where((VolumeCandle candle) => candle.OpenTime >= tuple.Item2 && candle.OpenTime <= tuple.Item3))
 		{
-			PriceInfo[] priceInfos = item.PriceInfos;
+			var priceInfos = item.PriceInfos;
 			foreach (PriceInfo priceInfo in priceInfos)
 			{
 				PriceInfo priceInfo2 = volumeCandle.TryGetPriceInfo(priceInfo.Price);
@@ -280,7 +281,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 			LoggerHelper.LogWarn(this, $"{EmbeddedStringLoader.Lookup(1805364317)}{allPricesMarketDataRequest.Contract}");
 			return;
 		}
-		Security security = await feed.crv(provider);
+		Security security = await feed.RequestSecurity(provider);
 		if ((object)security == null)
 		{
 			LoggerHelper.LogWarn(this, $"{EmbeddedStringLoader.Lookup(1805364233)}{allPricesMarketDataRequest.Contract}");

@@ -5,8 +5,8 @@ using OBVENO.Indicators;
 using OBVENO.Types;
 using Utils.Common.Collections.Synchronized;
 using Utils.Common.Logging;
-using MarketDataType = OBVENO.Indicators.MarketDataType;
-using TradeDirection = OBVENO.Indicators.TradeDirection;
+using MarketDataType = OBVENO.DataFeedsCore.MarketDataType;
+using TradeDirection = OBVENO.DataFeedsCore.TradeDirection;
 
 internal sealed class CumulativeTradeProvider
 {
@@ -338,7 +338,7 @@ internal sealed class CumulativeTradeProvider
 
         var marketDataArg = new MarketDataArg
         {
-            DataType = update.type,
+            DataType = (MarketDataType)update.type,
             Time = update.time,
             Price = update.price * (Decimal) _area.TickSize,
             Volume = update.Volume

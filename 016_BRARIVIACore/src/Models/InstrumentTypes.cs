@@ -17,5 +17,8 @@ public enum InstrumentTypes
     CryptoFutures,
     EuStocks,
     Indexes,
-    RusPerpetualFutures
+    RusPerpetualFutures,
+    Option,
+    MoexOption,
+    Spot
 }
