@@ -5,6 +5,7 @@ using SyveFen.Chartingg;
 using static SyveFen.Chartingg.ChartControl;
 using SyveFen.Indicators;
 using SyveFen.Indicators.other;
+using IndicatorsParameters = SyveFen.Indicators.IndicatorsParameters;
 using ChartPanels;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;

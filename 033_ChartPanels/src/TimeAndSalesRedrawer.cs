@@ -1,5 +1,5 @@
 using System;
-using SyveFen.Chartingg.ChartControl;
+using static SyveFen.Chartingg.ChartControl;
 using DevExpress.Mvvm;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Control;

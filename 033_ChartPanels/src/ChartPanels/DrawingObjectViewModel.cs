@@ -1,6 +1,6 @@
 namespace ChartPanels 
 {
-    using SyveFen.Chartingg.ChartControl;
+    using static SyveFen.Chartingg.ChartControl;
     using DevExpress.Mvvm.POCO;
     using BRARIVIA.Docking.Behaviors;
     using BRARIVIA.Platform.DrawingObjects;

@@ -3,7 +3,7 @@ namespace BRARIVIA.Platform.DrawingObjects
   using System.ComponentModel;
   using System.ComponentModel.DataAnnotations;
   using System.Runtime.Serialization;
-  using SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+  using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
   using OBVENO.Indicators;
   using BRARIVIA.Controls.Chart;
   using BRARIVIA.Localization;

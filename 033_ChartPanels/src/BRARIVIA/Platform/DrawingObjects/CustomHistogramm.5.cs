@@ -9,7 +9,7 @@ namespace BRARIVIA.Platform.DrawingObjects
     using System.Drawing;
     using System.Linq;
     using OBVENO.Types;
-    using Utils.Common.Collections;
+    using global::Utils.Common.Collections;
     using BRARIVIA.Controls.Chart;
     using SyveFen;
     using SyveFen.Indicators.IndicatorsParameters;

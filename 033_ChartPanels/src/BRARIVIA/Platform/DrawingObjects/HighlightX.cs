@@ -11,7 +11,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 	using BRARIVIA.Rendering.Context;
 	using BRARIVIA.Rendering.Control;
 	using BRARIVIA.Rendering.Tools;
-	using Utils.Common.Logging;
+	using global::Utils.Common.Logging;
 
 	[DataContract]
 	[ChartKind(1)]

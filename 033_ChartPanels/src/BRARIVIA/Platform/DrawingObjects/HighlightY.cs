@@ -5,7 +5,7 @@ using BRARIVIA.Rendering.Tools;
 using Color = System.Drawing.Color;
 using DashStyle = System.Drawing.Drawing2D.DashStyle;
 using MediaColor = System.Windows.Media.Color;
-using MouseButtons = BRARIVIA.Rendering.Control.MouseButtons;
+using MouseButtons = System.Windows.Forms.MouseButtons;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using System;

@@ -3,7 +3,7 @@ using System;
 using System.Runtime.Serialization;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Control;
-using MouseButtons = BRARIVIA.Rendering.Control.MouseButtons;
+using MouseButtons = System.Windows.Forms.MouseButtons;
 
 namespace BRARIVIA.Platform.DrawingObjects;
 

@@ -10,7 +10,7 @@ using Rendering;
 using Rendering.Control;
 using Rendering.Context;
 using Rendering.Tools;
-using Utils.Common.Logging;
+using global::Utils.Common.Logging;
 
 [DataContract]
 [ChartKind(1)]

@@ -1,0 +1,36 @@
+/// <summary>
+/// What a chart's clusters show. The chart's cluster menu names its items by the numeric value.
+/// </summary>
+public enum ClusterVisualizationType
+{
+    Two,
+    Volume,
+    Delta,
+    Bid,
+    Ask,
+    DeltaVsVolume,
+    MaxDeltaVsMaxVolume,
+    MaxVolume,
+    MaxDelta,
+    CumulativeDelta,
+    CumulativeDeltaGradient,
+    Open,
+    Close,
+    High,
+    Low,
+    CandleDeltaPercentage,
+    Trades,
+    Time,
+    BidAskDelta,
+    BidAskImbalance,
+    VolumeProfile,
+    DeltaProfile,
+    TradesVolume,
+    BidAskHistogram,
+    BidAskLadder,
+    VolumeDeltaProfile,
+    Tick,
+    VolumeMap,
+    BidAskComparisonWitMaxLevel,
+    BidAskComparisonWitMaxVolume,
+}
