@@ -237,4 +237,12 @@ internal sealed class ChartStrategyManager : IndicatorSerializerBase, IChartStra
     public event Action<IChartCore, ChartStrategy> StrategyDetached;
 
     public event Action<IChartCore, ChartStrategy> StrategyAttached;
+
+    event Action<IChartCore, ChartStrategy> IChartStrategyManager.StrategyAdded
+    {
+        add => StrategyAttached += value;
+        remove => StrategyAttached -= value;
+    }
+
+    void IChartStrategyManager.AddStrategyDetached(Action<IChartCore, ChartStrategy> handler) => StrategyDetached += handler;
 }
