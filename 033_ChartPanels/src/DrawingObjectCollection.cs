@@ -38,7 +38,7 @@ public sealed class DrawingObjectCollection : IDrawingObjectStore
         _drawings.AddRange(drawings);
     }
 
-    public void DeleteInstrument(string instrument)
+    public void Delete(string instrument)
     {
         // Each matching drawing gets Delete before it is removed from the list; removing first
         // would leave none to call it on.
@@ -98,7 +98,7 @@ public sealed class DrawingObjectCollection : IDrawingObjectStore
         _drawings.AddRange(_savedDrawings);
     }
 
-    public void DeleteDrawingObject(DrawingObject drawingObject) =>
+    public void Delete(DrawingObject drawingObject) =>
         _ = _drawings.Remove(drawingObject);
 
     public void SetReadOnly(bool isSelected) =>

@@ -234,9 +234,6 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
 
         #region Properties
 
-        public int Open { get; set; }
-
-        public int Scale { get; set; }
 
         #endregion
 

@@ -6,6 +6,7 @@ using OBVENO.Indicators;
 using OBVENO.Types;
 using BRARIVIA.Core;
 using BRARIVIA.Core.Candles;
+using PriceInfo = OBVENO.Types.PriceInfo;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Tools;
 using Color = System.Drawing.Color;

@@ -4,8 +4,6 @@ namespace BRARIVIA.Platform.DrawingObjects
 {
 	public sealed partial class CustomHistogramm : RectangleObj, BRARIVIA.Controls.Chart.IMarketProfilesElement, BRARIVIA.Controls.Chart.IExternalChartElement, System.ComponentModel.ICustomTypeDescriptor
 	{
-		public OBVENO.Indicators.FilterColor HighlightColorFilter { get; set; }
-		public OBVENO.Indicators.FilterColor HighlightCloseColorFilter { get; set; }
 		/// <summary>
 		/// Fixed mode and free mode hide different settings. Each branch removes the properties its
 		/// predicate matches, so the grid shows a different set depending on IsFixedMode.
@@ -46,7 +44,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			var o =   (DrawingObject)  System.Activator.CreateInstance(GetType(),   ChartCore, IsFixedMode);
 			return   o;
 		}
-		protected override void __nbed81c375c86ef871ef12ed8()
+		protected override void MergeProperties()
 		{
 			// Any link in the chain may be null, for example before the chart is attached. In that
 			// case nothing is subscribed and the profile is not refreshed on candle updates.

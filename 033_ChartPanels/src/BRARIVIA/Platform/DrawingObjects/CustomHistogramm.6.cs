@@ -8,6 +8,7 @@ using BRARIVIA.Rendering.Settings;
 using BRARIVIA.Rendering.Tools;
 using SyveFen.Indicators.IndicatorsParameters;
 using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using VisualMode = SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings.VisualMode;
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;

@@ -8,6 +8,7 @@ using System.Runtime.Serialization;
 using OBVENO.Indicators;
 using OBVENO.Types;
 using static SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings;
+using VisualMode = SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings.VisualMode;
 using BRARIVIA.Controls.Chart;
 using BRARIVIA.Rendering;
 using BRARIVIA.Rendering.Control;
@@ -103,8 +104,6 @@ namespace BRARIVIA.Platform.DrawingObjects
 		private FilterInt ScaleFilter;
 
 		private FilterColor AreaColorFilter;
-
-		private FilterInt InitialBalanceRangeFilter;
 
 		private FilterInt InitialBalanceStartFilter;
 

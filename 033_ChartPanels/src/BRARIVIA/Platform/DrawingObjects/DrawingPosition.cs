@@ -9,6 +9,7 @@ using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using OBVENO.Indicators;
+using BRARIVIA.Attributes.Editors;
 using BRARIVIA.Localization;
 using BRARIVIA.Rendering;
 using BRARIVIA.Rendering.Context;

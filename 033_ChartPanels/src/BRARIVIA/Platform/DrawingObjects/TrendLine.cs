@@ -184,7 +184,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             _firstTime = GetBarTime(FirstPos, false);
         }
 
-        protected override void CopyFrom()
+        protected override void MergeProperties()
         {
             _isNew = FirstPos == -1;
         }
