@@ -212,7 +212,7 @@ public sealed class Angle : DrawingObject
             _x1 = e.X;
             _y1 = e.Y;
             var bar = GetChartParameters().CurrentCandle;
-            var price = GetChartParameters().CurrentPriceBelowMouse;
+            double price = GetChartParameters().CurrentPriceBelowMouse;
             // Snapping may change the bar and price, so pixels are recomputed from them instead of
             // from the raw cursor.
             FindNearestPoint(ref price, ref bar);
@@ -248,7 +248,7 @@ public sealed class Angle : DrawingObject
             _x3 = e.X;
             _y3 = e.Y;
             var bar = GetChartParameters().CurrentCandle;
-            var price = GetChartParameters().CurrentPriceBelowMouse;
+            double price = GetChartParameters().CurrentPriceBelowMouse;
             FindNearestPoint(ref price, ref bar);
             _x3 = GetChartCoordinates().GetXByBar(bar, false);
             _y3 = GetChartCoordinates().GetYByPrice(Convert.ToInt32(price), false);

@@ -151,7 +151,7 @@ sealed class FiboExtensions : FiboRetracement
             if (_pressedElement == Selection.FirstRect)
             {
                 var secondPos = GetChartParameters().CurrentCandle;
-                var secondPrice = GetChartParameters().CurrentPriceBelowMouse;
+                double secondPrice = GetChartParameters().CurrentPriceBelowMouse;
                 // Snaps the dragged anchor to a nearby point before applying it.
                 FindNearestPoint(ref secondPrice, ref secondPos);
                 FirstPos = secondPos;
@@ -162,7 +162,7 @@ sealed class FiboExtensions : FiboRetracement
             else if (_pressedElement == Selection.SecondRect)
             {
                 var secnondPos = GetChartParameters().CurrentCandle;
-                var secondPrice = GetChartParameters().CurrentPriceBelowMouse;
+                double secondPrice = GetChartParameters().CurrentPriceBelowMouse;
                 FindNearestPoint(ref secondPrice, ref secnondPos);
                 SecondPos = secnondPos;
                 _secondTime = GetBarTime(SecondPos, false);
@@ -172,7 +172,7 @@ sealed class FiboExtensions : FiboRetracement
             else if (_pressedElement == Selection.ThirdRect)
             {
                 var thirdPos = GetChartParameters().CurrentCandle;
-                var thirdPrice = GetChartParameters().CurrentPriceBelowMouse;
+                double thirdPrice = GetChartParameters().CurrentPriceBelowMouse;
                 FindNearestPoint(ref thirdPrice, ref thirdPos);
                 ThirdPos = thirdPos;
                 ThirdTime = GetBarTime(ThirdPos, false);

@@ -320,7 +320,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 if (_pressedElement == Selection.FirstRect)
                 {
                     var newBar1 = GetChartParameters().CurrentCandle;
-                    var newPointPrice = GetChartParameters().CurrentPriceBelowMouse;
+                    double newPointPrice = GetChartParameters().CurrentPriceBelowMouse;
                     // The new location may snap to a nearby point before it is stored. The time is
                     // stored with the bar so the position can be restored on reload.
                     FindNearestPoint(ref newPointPrice, ref newBar1);
@@ -348,7 +348,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 if (_pressedElement == Selection.SecondRect)
                 {
                     var newBar1 = GetChartParameters().CurrentCandle;
-                    var newPointPrice = GetChartParameters().CurrentPriceBelowMouse;
+                    double newPointPrice = GetChartParameters().CurrentPriceBelowMouse;
                     FindNearestPoint(ref newPointPrice, ref newBar1);
 
                     SecondPos = newBar1;
@@ -373,7 +373,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 if (_pressedElement == Selection.ThirdRect)
                 {
                     var newBar1 = GetChartParameters().CurrentCandle;
-                    var newPointPrice = GetChartParameters().CurrentPriceBelowMouse;
+                    double newPointPrice = GetChartParameters().CurrentPriceBelowMouse;
                     FindNearestPoint(ref newPointPrice, ref newBar1);
 
                     ThirdPos = newBar1;

@@ -12,6 +12,7 @@ using BRARIVIA.Rendering;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Control;
 using BRARIVIA.Rendering.Tools;
+using RenderMouseButtons = BRARIVIA.Rendering.Control.RenderControlMouseButtons;
 using Color = System.Windows.Media.Color;
 using Strings = BRARIVIA.Localization.Strings;
 
