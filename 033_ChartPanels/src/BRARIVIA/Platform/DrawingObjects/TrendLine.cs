@@ -12,6 +12,7 @@ using BRARIVIA.Rendering;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Control;
 using BRARIVIA.Rendering.Tools;
+using RenderMouseButtons = BRARIVIA.Rendering.Control.RenderControlMouseButtons;
 using Color = System.Windows.Media.Color;
 using Strings = BRARIVIA.Localization.Strings;
 
@@ -184,7 +185,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             _firstTime = GetBarTime(FirstPos, false);
         }
 
-        protected override void CopyFrom()
+        protected override void MergeProperties()
         {
             _isNew = FirstPos == -1;
         }
