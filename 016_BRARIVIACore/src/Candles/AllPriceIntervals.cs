@@ -16,6 +16,6 @@ namespace BRARIVIA.Core.Candles
 		OneMonth = 9,
 		PriceIntervalWithIndicatorData = 10,
 		OneMinute = 11,
-		Less1Min = 11,
+		Less1Min = 12,
 	}
 }
