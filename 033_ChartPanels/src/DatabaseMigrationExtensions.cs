@@ -14,7 +14,7 @@ internal static class DatabaseMigrationExtensions {
 
     public static bool MigrateDatabase(this IDataStorage storage, PathProvider store)
     {
-        var oldPath = store.GetRootSettingsPath();
+        var oldPath = GetRootSettingsPath(store);
         // Nothing to migrate when the old file is absent, which still counts as success.
         if (!File.Exists(oldPath))
             return true;

@@ -1,7 +1,7 @@
 using Utils.Common;
 using Utils.Common.Logging;
 
-public sealed class GyazoUploader : IAsyncTextService
+internal sealed class GyazoUploader : IAsyncTextService
 {
     private readonly IProductInfo _productInfo;
 

@@ -5,6 +5,10 @@
 abstract class PassThroughBase<TModel, TParameter> : CrudViewModel<TModel, TModel, TParameter>
 	where TModel : class
 {
+	protected PassThroughBase(IRepository<TModel, TParameter> repository) : base(repository)
+	{
+	}
+
 	protected override TModel ToViewModel(TModel model)
 	{
 		return model;
