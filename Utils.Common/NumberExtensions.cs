@@ -9,6 +9,8 @@ namespace Utils.Common
 
 		public static decimal Abs(this decimal value) => System.Math.Abs(value);
 
+		public static int Abs(this int value) => System.Math.Abs(value);
+
 		/// <summary>
 		/// The same number without trailing zeros (1.2500 gives 1.25).
 		/// </summary>

@@ -26,6 +26,7 @@ internal sealed class LogsViewModel : DataSourceViewModel<LogEntry, LoggerItem>,
 {
     private readonly IMutableEnumerable<LoggerItem> _loggerItems;
     private readonly ISession _session;
+    private BRARIVIA.Docking.ViewModels.Workspaces.WorkspaceViewModel? ActiveWorkspace => _session.ActiveWorkspace;
     private readonly PathProvider _appDataPathProvider;
     private bool _isGridVisibilityFromAutoScrollEnabled;
     private LogSettingsViewModel _commonSettings;

@@ -16,7 +16,7 @@ namespace ChartPanels
         /// </summary>
         private void RootGrid_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            ViewCommands.ShowImageCommand.Execute(sender, this);
+            TemplateItemsView.ShowImageCommand.Execute(sender, this);
         }
     }
 }
