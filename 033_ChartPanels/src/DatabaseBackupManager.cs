@@ -743,6 +743,25 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 		LoggerHelper.LogInfo(this, EmbeddedStringLoader.Lookup(1805345325), new object[] { string.Join(EmbeddedStringLoader.Lookup(1805331792), fileNames) });
 	}
 
+	Task IDataStorage.ClearAsync()
+	{
+		// Queued on the worker thread like the other file operations on the database folder.
+		return this.m_workerDispatcher.Value.BeginInvoke(new Action(this.DeleteDatabaseFiles), DispatcherPriority.Normal).Task;
+	}
+
+	private void DeleteDatabaseFiles()
+	{
+		string path = this.Paths.GetPath(PlatformPaths.LocalDatabase, true);
+		if (!Directory.Exists(path))
+		{
+			return;
+		}
+		foreach (string file in Directory.GetFiles(path))
+		{
+			File.Delete(file);
+		}
+	}
+
 	Trade IEntityFactory.CreateTrade()
 	{
 		return new Trade();

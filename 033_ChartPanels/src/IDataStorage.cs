@@ -60,4 +60,9 @@ internal interface IDataStorage : IEntityFactory, ILoggerSource, IDisposable
 	/// Restores from the given list of backup names.
 	/// </summary>
 	Task RestoreAsync(IReadOnlyList<string> p0);
+
+	/// <summary>
+	/// Removes the stored data, so the next Reset starts with empty repositories.
+	/// </summary>
+	Task ClearAsync();
 }

@@ -40,7 +40,7 @@ public sealed class FontPickerBehavior : Behavior<ButtonEdit>
 		ButtonEdit obj = (ButtonEdit)sender;
 		Font font = (Font)obj.EditValue;
 		Window parentObject = LayoutHelper.FindParentObject<Window>(obj);
-		FontDialogViewModel viewModel = new FontDialogViewModel
+		FontSettingsViewModel viewModel = new FontSettingsViewModel
 		{
 			Font = font
 		};

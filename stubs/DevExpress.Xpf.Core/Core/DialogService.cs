@@ -100,6 +100,26 @@ namespace DevExpress.Xpf.Core
             ShowDialog();
             return DialogResultCommand ?? CommandsSource?.FirstOrDefault(c => c.IsCancel);
         }
+
+        /// <summary>
+        /// Shows the window with the buttons of a message box; the result is the pressed button's, or
+        /// <paramref name="defaultResult"/> when the window is closed without one.
+        /// </summary>
+        public MessageBoxResult ShowDialogWindow(MessageBoxButton dialogButtons, MessageBoxResult defaultResult, MessageBoxResult? cancelResult)
+        {
+            MessageBoxResult[] results = dialogButtons switch
+            {
+                MessageBoxButton.OKCancel => new[] { MessageBoxResult.OK, MessageBoxResult.Cancel },
+                MessageBoxButton.YesNo => new[] { MessageBoxResult.Yes, MessageBoxResult.No },
+                MessageBoxButton.YesNoCancel => new[] { MessageBoxResult.Yes, MessageBoxResult.No, MessageBoxResult.Cancel },
+                _ => new[] { MessageBoxResult.OK },
+            };
+            MessageBoxResult cancel = cancelResult ?? results.Last();
+            var localizer = new DXDialogWindowMessageBoxButtonLocalizer();
+            CommandsSource = results.Select(r => new UICommand(r, localizer.Localize(r), null, r == results[0], r == cancel)).ToArray();
+            footer = null;
+            return ShowDialogWindow()?.Id is MessageBoxResult result ? result : defaultResult;
+        }
     }
 
     public class DXDialogWindowMessageBoxButtonLocalizer : IMessageBoxButtonLocalizer
