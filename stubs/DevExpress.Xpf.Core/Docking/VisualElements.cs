@@ -135,4 +135,9 @@ namespace DevExpress.Xpf.Docking.Platform
 
         public FloatGroup FloatGroup => DockLayoutManager.GetLayoutItem(Container) as FloatGroup;
     }
+
+    /// <summary>The resize grip shown inside a floating window.</summary>
+    public class FloatingResizePointer : Control
+    {
+    }
 }
