@@ -33,4 +33,6 @@ internal sealed class PortfolioStore : RunningMaxTracker<string, Portfolio>, IPo
         GetPropertyMapping(pd => pd.Currency)
             .ConvertTo((pd, vm) => vm is not null && (int)vm.Value >= 0 ? vm.Value.ToInvariantString() : null);
     }
+
+    public void RemovePortfolio(Portfolio portfolio) => RemoveItem(portfolio);
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using OBVENO.DataFeedsCore;
@@ -48,4 +49,6 @@ internal sealed class SecurityTypeConverter : RunningMaxTracker<string, Security
 		});
 		LoggerName = "DataTypes";
 	}
+
+	public ICollection<Security> GetSecurities() => Items;
 }

@@ -884,7 +884,7 @@ internal sealed class ExpressOrderOptionsViewModel : ChartTraderViewModel
 		return decimal.Round(value, BaseCurrency?.Precision ?? 3);
 	}
 
-	protected override void UpdateBalanceAvailable(Portfolio portfolio)
+	protected override void UpdateFormattedBalance(Portfolio portfolio)
 	{
 		decimal? balanceAvailable = (portfolio != null) ? BalanceAvailable : null;
 		if (!balanceAvailable.HasValue)
