@@ -1,0 +1,34 @@
+using System;
+using OBVENO.DataFeedsCore;
+using Xunit;
+using Tick = OBVENO.Types.Tick;
+
+namespace Program.Tests.Platform;
+
+public class CandleBuilderTests
+{
+    private static Tick Print(DateTime time, int price, decimal volume, TradeDirection direction) =>
+        new Tick { Time = time, Price = price, Volume = volume, Direction = direction, Type = Tick.DataType.Trade };
+
+    [Fact]
+    public void DeltaBuilderSplitsOnDeltaAndDayAndKeepsBothListsAligned()
+    {
+        var builder = new TickCandleBuilder3(10, 1m, null);
+        var day = new DateTime(2024, 3, 4, 10, 0, 0);
+        var created = 0;
+        builder.OnNewOBVENOCandle += _ => created++;
+
+        builder.OnTick(Print(day, 100, 6, TradeDirection.Buy));
+        builder.OnTick(Print(day.AddSeconds(1), 101, 6, TradeDirection.Buy));   // delta 12 reaches 10
+        builder.OnTick(Print(day.AddSeconds(2), 102, 1, TradeDirection.Sell));   // opens the second bar
+        builder.OnTick(Print(day.AddDays(1), 99, 1, TradeDirection.Buy));        // a new day opens the third
+
+        Assert.Equal(3, builder.OBVENOCandles.Count);
+        Assert.Equal(builder.OBVENOCandles.Count, builder.Candles.Count);
+        Assert.Equal(2, created);
+        Assert.Equal(100, builder.OBVENOCandles[0].Open);
+        Assert.Equal(101, builder.OBVENOCandles[0].High);
+        Assert.Equal(102, builder.OBVENOCandles[1].Open);
+        Assert.Equal(99, builder.OBVENOCandles.LastCandle.Close);
+    }
+}
