@@ -213,7 +213,7 @@ public sealed class TradingSession
 
         // Time and sales setup runs after the defaults are set and before the indicator check
         // starts.
-        _timeAndSalesSetup.ith();
+        _timeAndSalesSetup.CreateColorSchemePresets();
 
         await Task.Run(InitIndicatorsDirectory);
     }
