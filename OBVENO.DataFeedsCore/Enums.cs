@@ -216,7 +216,9 @@ namespace OBVENO.DataFeedsCore
         FutureOption,
         /// <summary>A continuous contract: the root of a future's months.</summary>
         Continuous,
+        Warrant,
 
+        Undefined = Unspecified,
         Stocks = Stock,
         Futures = Future,
         Options = Option,

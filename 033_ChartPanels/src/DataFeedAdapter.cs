@@ -5,6 +5,8 @@ using OBVENO.DataFeedsCore;
 using OBVENO.Strategies.ATM;
 using BRARIVIA.Core.Models;
 using Utils.Common.Logging;
+using MarketDepth = OBVENO.DataFeedsCore.MarketDepth;
+using Trade = OBVENO.DataFeedsCore.Trade;
 
 /// <summary>
 /// Wraps one trading session behind the connector interface. Trading, position and portfolio calls
@@ -335,7 +337,7 @@ internal sealed class DataFeedAdapter : BaseLoggerSource,
         // Even when the instrument or strategy does not allow depth, updates still go through
         // while the gate reports no market data, so subscribers are only cut off when that gate
         // has data of its own to offer. Best bid/ask updates are never filtered by this check.
-        if (_allowMarketDepth || !_settingsProvider.HasMarketData())
+        if (_allowMarketDepth || !_settingsProvider.IsEnabled())
             MarketDepthsUpdate?.Invoke(marketDepths);
     }
 

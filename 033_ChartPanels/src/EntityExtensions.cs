@@ -12,10 +12,6 @@ using SecType = OBVENO.DataFeedsCore.SecType;
 /// </summary>
 static internal class EntityExtensions
 {
-#if INSTRUMENT_KINDS_SECTYPE
-    // Left out of the build: it names instrument kinds (Cash, CFD, Warrant, ...) and security types
-    // (Undefined, Warrant) that neither InstrumentTypes nor SecType holds; 016's
-    // ConvertExtensions.ToSecType converts InstrumentTypes and is the copy callers use.
     /// <summary>
     /// Several kinds have no matching security type and map to Undefined, while CFD and Commodity
     /// both map to Future. A kind added to InstrumentTypes without an arm here throws.
@@ -36,8 +32,6 @@ static internal class EntityExtensions
             InstrumentTypes.Warrant => SecType.Warrant,
             _ => throw new ArgumentOutOfRangeException(nameof(t), t, default),
         };
-
-#endif
 
     /// <summary>
     /// Only Trade, MarketDepth and MarketDepthSnapshot are supported; any other entity throws, and

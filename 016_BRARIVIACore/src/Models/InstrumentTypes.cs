@@ -20,5 +20,18 @@ public enum InstrumentTypes
     RusPerpetualFutures,
     Option,
     MoexOption,
-    Spot
+    Spot,
+    // The kinds the platform program converts to security types and checks (033's EntityExtensions,
+    // DataFeedAdapter).
+    Cash,
+    Futures,
+    Currency,
+    CFD,
+    Commodity,
+    CryptoCurrency,
+    Stocks,
+    Bonds,
+    Options,
+    Future,
+    Warrant
 }
