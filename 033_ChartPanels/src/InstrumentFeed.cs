@@ -483,6 +483,8 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
 
     public Trade? LastTrade { get; set; }
 
+    public DateTime GetLastTradeDate() => LastTrade?.Time ?? DateTime.MinValue;
+
     public bool IsTodayReady() => _todayReady;
 
     public void SetTodayReady(bool value) => _todayReady = value;

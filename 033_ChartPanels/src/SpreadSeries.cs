@@ -277,7 +277,7 @@ public sealed class SpreadSeries : BaseLoggerSource
       Thread.Sleep(100);
     }
 
-    ObsoleteHelper.SafeInvoke(_loaded);
+    DelegateExtensions.SafeInvoke(_loaded);
   }
 
   /// <summary>
@@ -934,7 +934,7 @@ public sealed class SpreadSeries : BaseLoggerSource
   private void OnBackgroundLoad(object state)
   {
     var result = TryInitialize();
-    ObsoleteHelper.SafeInvoke(_loadComplete, result, this);
+    DelegateExtensions.SafeInvoke(_loadComplete, result, this);
   }
 
   #endregion

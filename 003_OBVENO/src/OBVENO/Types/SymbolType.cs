@@ -20,6 +20,13 @@ namespace OBVENO.Types
         Option,
         MoexOption,
         Currency,
-        CFD
+        CFD,
+        // The kinds 033's spreads look their legs up by.
+        EquityContinuousFutures,
+        ContinuousFutures,
+        FuturesContinuousCarryAdjusted,
+        FuturesNonCommodity,
+        Future,
+        Index
     }
 }

@@ -34,6 +34,7 @@ public class SpreadSettings
     {
         Tick,
         Long,
-        Short
+        Short,
+        General
     }
 }
