@@ -369,7 +369,7 @@ internal sealed class ReplayDataFeedConnector
                     security.Code = contract.Code;
                     security.Exchange = contract.Instrument.Exchange.Code;
                     security.Instrument = contract.Instrument.Name;
-                    security.Type = EntityExtensions.ToSecType(contract.Type);
+                    security.Type = BRARIVIA.Core.ConvertExtensions.ToSecType(contract.Type);
                     security.TickSize = contract.TickSize;
                     security.TickCost = contract.TickCost;
                     security.LotSize = contract.LotSize;
