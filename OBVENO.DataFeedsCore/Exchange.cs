@@ -161,6 +161,9 @@ namespace OBVENO.DataFeedsCore
     /// </summary>
     public class WorkingTime
     {
+        /// <summary>Code of the exchange the session belongs to (the local store keeps all sessions in one table).</summary>
+        public string Exchange { get; set; }
+
         public DayOfWeek StartDay { get; set; }
 
         public TimeSpan StartTime { get; set; }

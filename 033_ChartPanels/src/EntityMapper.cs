@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using LinqToDB.Mapping;
@@ -113,6 +114,59 @@ internal sealed class EntityMapper<T>:IRecordAccessor<T>
 		return propertyRegistry;
 	}
 		
+	/// <summary>
+	/// Starts the mapper: registers every public property of the type (those described through
+	/// GetPropertyBuilder keep their settings), applies the mapping attributes, and builds the
+	/// accessors of each column. Only the first start builds; later starts are counted.
+	/// </summary>
+	public void Initialize()
+	{
+		if (startCount++ > 0)
+			return;
+
+		var list = new List<IColumnDescriptor<T>>();
+		foreach (PropertyInfo property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0)
+				continue;
+			if (!propertyMaps.TryGetValue(property.Name, out IColumnDescriptor<T>? registration))
+				propertyMaps[property.Name] = registration = CreatePropertyMap(property.PropertyType);
+			ApplyAttributes(registration, property);
+			if (registration.GetHeader() == null)
+				registration.SetHeader(property.Name);
+
+			PropertyInfo info = property;
+			registration.SetValueGetter(x => info.GetValue(x));
+			registration.SetValueSetter((x, value) => info.SetValue(x, value));
+			TypeConverter converter = registration.GetConverter() ?? TypeDescriptor.GetConverter(property.PropertyType);
+			Delegate? toText = registration.GetFilterHandler();
+			Delegate? fromText = registration.GetSortHandler();
+			registration.SetValueFormatter((x, _, _) => toText != null
+				? (string?)toText.DynamicInvoke(x, info.GetValue(x))
+				: converter.ConvertToInvariantString(info.GetValue(x)));
+			registration.SetStringEditor((x, _, text) => info.SetValue(x, fromText != null
+				? fromText.DynamicInvoke(x, text)
+				: text == null ? null : converter.ConvertFromInvariantString(text)));
+			// A column sourced through From with a getter gets its value from the feed on Populate.
+			if (registration.GetItemEditor() == null && registration.GetGroupHandler() is Delegate fromFeed)
+				registration.SetItemEditor((x, _, feed) => info.SetValue(x, fromFeed.DynamicInvoke(x, feed)));
+
+			columnMaps[registration.GetHeader()!] = registration;
+			list.Add(registration);
+		}
+
+		columns = list;
+		// Stored columns are those not excluded; feed-sourced ones are filled on load instead.
+		SetNames(list.Where(x => !x.IsFilterable()).Select(x => x.GetHeader()!).ToArray());
+		SetSectionNames(list.Where(x => x.IsAllowEditing()).Select(x => x.GetHeader()!).ToArray());
+		factory = () => new T();
+	}
+
+	/// <summary>
+	/// Names of the key columns (PrimaryKey attribute or IsKey), in property order.
+	/// </summary>
+	public IReadOnlyList<string> GetPropertyKeys() => GetSectionNames();
+
 	/// <summary>
 	/// Метод проверяет, что описатель проекции запущен.
 	/// </summary>

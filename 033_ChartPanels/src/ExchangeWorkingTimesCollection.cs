@@ -18,4 +18,14 @@ sealed class ExchangeWorkingTimesCollection : RunningMaxTracker<string, Exchange
         // StartDay into a new list; an exchange with none gets an empty list.
         workingTimes.From<IItemMarker>((x, source) => ((IItemCollection<WorkingTime>)source).Items.Where(y => y.Exchange == x.Code).OrderBy(y => y.StartDay).ToList());
     }
+
+    /// <summary>
+    /// The exchange of an instrument that has no stored binding: the one whose exchange code is the
+    /// instrument's exchange alias, else the one whose code is the instrument's class; null when none.
+    /// </summary>
+    public Exchange ResolveExchange(string instrumentClass, string exchangeCode)
+    {
+        return Items.FirstOrDefault(x => x.ExchangeCode == exchangeCode)
+            ?? Items.FirstOrDefault(x => x.Code == instrumentClass);
+    }
 }

@@ -136,6 +136,12 @@ internal sealed class PositionFeedException : Exception
     private readonly string _errorCode;
     private readonly string _id;
 
+    public PositionFeedException(string errorCode, string id)
+    {
+        _errorCode = errorCode;
+        _id = id;
+    }
+
     public string GetErrorCode()
     {
         return _errorCode;

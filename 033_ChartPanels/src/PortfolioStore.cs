@@ -34,5 +34,11 @@ internal sealed class PortfolioStore : RunningMaxTracker<string, Portfolio>, IPo
             .ConvertTo((pd, vm) => vm is not null && (int)vm.Value >= 0 ? vm.Value.ToInvariantString() : null);
     }
 
+    /// <summary>
+    /// A portfolio a connector reports (new, changed or updated) is stored or replaced under its
+    /// key; the portfolio itself holds no active flag to write.
+    /// </summary>
+    public void SetPortfolioActive(Portfolio portfolio, bool isActive) => AddItem(portfolio);
+
     public void RemovePortfolio(Portfolio portfolio) => RemoveItem(portfolio);
 }

@@ -6,6 +6,10 @@ internal abstract class RunningMaxTracker<T, TTimeFrame> : PersistentStore<TTime
     where T : IComparable
     where TTimeFrame : class, new()
 {
+    protected RunningMaxTracker(IEntityResolver resolver, int formatVersion) : base(resolver, formatVersion)
+    {
+    }
+
     /// <summary>
     /// Sets the value that is a repeat request and the step function; marks the store so keys are
     /// recomputed on the next Reset and GetKey.
@@ -44,7 +48,7 @@ internal abstract class RunningMaxTracker<T, TTimeFrame> : PersistentStore<TTime
     {
         var key = this.GetMetadata().GetPropertyKeys().First();
         
-        if (this.GetMetadata().TryGetStoredValue(entity, key, out var value))
+        if (this.GetMetadata().TryGetValue(entity, key, out var value))
             value = (T) value;
         else
             value = default(T);
@@ -54,7 +58,7 @@ internal abstract class RunningMaxTracker<T, TTimeFrame> : PersistentStore<TTime
         // ReSharper disable once InvertIf
         if(this.versionChanged)
             if (this.TryGetValue(ref result))
-                this.GetMetadata().SetParameterFromEntity(entity, key, result);
+                this.GetMetadata().TrySetValue(entity, key, result);
         
         return new SingleKey<T>(result);
     }
@@ -97,7 +101,7 @@ internal abstract class RunningMaxTracker<T, TTimeFrame> : PersistentStore<TTime
     {
         // A missing key throws instead of returning a default, unlike the TryGetValue overload.
         if (!this.TryGetByKey(this.WrapValue(value), out var result))
-            throw new PositionFeedException(this.GetMetadata().GetName(), $"{value}");
+            throw new PositionFeedException(this.GetMetadata().GetTableName(), $"{value}");
 
         return result;
     }

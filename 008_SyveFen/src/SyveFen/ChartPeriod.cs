@@ -36,5 +36,13 @@ namespace SyveFen
         H4,
         D1,
         W1,
+
+        // The periods the platform's candle types name beyond the lengths above (ChartExtensions.ToChartPeriod).
+        S1,
+        M10,
+        Month,
+        Year,
+        V = Volume,
+        Week = W1,
     }
 }

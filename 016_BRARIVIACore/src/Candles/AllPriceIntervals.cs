@@ -17,5 +17,7 @@ namespace BRARIVIA.Core.Candles
 		PriceIntervalWithIndicatorData = 10,
 		OneMinute = 11,
 		Less1Min = 12,
+		// The name the chart's interval labels (ChartExtensions.ToIntervalLabel) give the contract interval.
+		ContractValue = Contract,
 	}
 }

@@ -48,6 +48,23 @@ public enum CandleTypes
     D1,
     W1,
 
+    // The chart's own period names (ChartExtensions.ToChartPeriod): the lengths above under their long names,
+    // and the periods no length above covers.
+    Second,
+    Minute10,
+    Month,
+    Year,
+    Minute1 = M1,
+    Minute3 = M3,
+    Minute5 = M5,
+    Minute15 = M15,
+    Minute30 = M30,
+    Hour1 = H1,
+    Hour2 = H2,
+    Hour4 = H4,
+    Day = D1,
+    Week = W1,
+
     HighLowLast = TimeFrame,
     Time = TimeFrame,
     Minutes = TimeFrame,
