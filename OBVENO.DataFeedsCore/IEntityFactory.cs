@@ -5,5 +5,8 @@ namespace OBVENO.DataFeedsCore
     /// </summary>
     public interface IEntityFactory
     {
+        Trade CreateTrade();
+
+        MarketDepth CreateMarketDepth();
     }
 }

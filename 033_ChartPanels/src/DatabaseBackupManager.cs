@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 
 using OBVENO.DataFeedsCore;
+using OBVENO.DataFeedsCore.Database;
 
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.Providers;
@@ -31,6 +32,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 	private DispatcherTimer m_emergencyBackupTimer;
 	private DispatcherTimer m_generalBackupTimer;
 	private int m_state;
+	private IDatabaseManager m_databaseManager;
 	private int m_isDisposed;
 	private int m_runningState;
 	private readonly ConcurrentDictionary<Type, IDataFeedBase> m_registries = new ConcurrentDictionary<Type, IDataFeedBase>();
@@ -160,7 +162,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 			throw new TargetTypeException(type);
 		}
 		registry.SetParentLoggerSource(this);
-		// The key is the current count, so pages keep registration order. Reset and ResetStorage
+		// The key is the current count, so pages keep registration order. Reset and Save
 		// visit them in the order the constructor adds them. Registering the same interface twice
 		// throws before anything is added here.
 		this.m_orderedRegistries.Add(this.m_orderedRegistries.Count, (ISettingsPage)registry);
@@ -187,7 +189,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 	/// </summary>
 	private void RestoreBackup(string backupPath)
 	{
-		IEnumerable<string> entries = this.m_fileStore.EnumerateStreams(backupPath);
+		IEnumerable<string> entries = this.m_fileStore.GetFiles(backupPath);
 		string databasePath = this.Paths.GetPath(PlatformPaths.LocalDatabase, true);
 		foreach (string entry in entries)
 		{
@@ -300,7 +302,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 			{
 				Directory.CreateDirectory(errorsDirectory);
 			}
-			this.m_fileStore.CopyDirectory(databasePath, path, EmbeddedStringLoader.Lookup(1805345784), false);
+			this.m_fileStore.CopyFile(databasePath, path, EmbeddedStringLoader.Lookup(1805345784), false);
 			using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(exception.ToString())))
 			{
 				this.m_fileStore.WriteFile(path, memoryStream, "exception.txt");
@@ -409,7 +411,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 			// written, so the new file is not among the ones counted.
 			this.DeleteBackups(backupsDirectory, 10, EmbeddedStringLoader.Lookup(1805345685));
 			string sourcePath = this.Paths.GetPath(PlatformPaths.LocalDatabase, true);
-			this.m_fileStore.CopyDirectory(sourcePath, backupFilePath, EmbeddedStringLoader.Lookup(1805343812), false);
+			this.m_fileStore.CopyFile(sourcePath, backupFilePath, EmbeddedStringLoader.Lookup(1805343812), false);
 		}
 		catch (Exception exception)
 		{
@@ -531,6 +533,24 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 		return this.m_state > 0;
 	}
 
+	bool IDataStorage.IsInitialized()
+	{
+		return this.m_state > 0;
+	}
+
+	string IDataStorage.GetDatabasePath()
+	{
+		return this.Paths.GetPath(PlatformPaths.LocalDatabase, true);
+	}
+
+	/// <summary>
+	/// The settings database a migration opened; kept for the time the migration runs.
+	/// </summary>
+	void IDataStorage.SetDatabaseManager(IDatabaseManager databaseManager)
+	{
+		this.m_databaseManager = databaseManager;
+	}
+
 	bool IDataStorage.IsRunning()
 	{
 		return this.m_runningState > 0;
@@ -538,7 +558,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 
 	public bool IsReady()
 	{
-		return this.m_registries.Values.All((IDataFeedBase registry) => registry.IsReady());
+		return this.m_registries.Values.All((IDataFeedBase registry) => registry.IsConnected());
 	}
 
 	/// <summary>
@@ -596,7 +616,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 			bool emergencyDumpCreated = this.CreateErrorDump(exception, out dumpPath);
 			foreach (ISettingsPage page in this.m_orderedRegistries.Values)
 			{
-				page.ResetStorage();
+				page.Unload();
 			}
 			this.m_pendingEntities.Clear();
 			ConfigurationException error = new ConfigurationException("Error initializing repository.", emergencyDumpCreated, dumpPath, exception);
@@ -611,7 +631,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 		return this.GetRegistryCore(typeof(TRegistry)) as TRegistry;
 	}
 
-	Task IDataStorage.PreloadAsync()
+	Task IDataStorage.InitializeAsync()
 	{
 		this.ThrowIfNotReadyYet();
 		if (this.m_pendingEntities.IsEmpty)
@@ -678,7 +698,7 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 		}
 		foreach (ISettingsPage page in this.m_orderedRegistries.Values)
 		{
-			page.ResetStorage();
+			page.Unload();
 		}
 	}
 
