@@ -156,6 +156,9 @@ internal sealed class EntityMapper<T>:IRecordAccessor<T>
 		}
 
 		columns = list;
+		// Without a name given through SetTableName the table is named by the Table attribute, else the type.
+		if (tableName == null)
+			SetTableName(typeof(T).GetCustomAttribute<TableAttribute>()?.Name ?? typeof(T).Name);
 		// Stored columns are those not excluded; feed-sourced ones are filled on load instead.
 		SetNames(list.Where(x => !x.IsFilterable()).Select(x => x.GetHeader()!).ToArray());
 		SetSectionNames(list.Where(x => x.IsAllowEditing()).Select(x => x.GetHeader()!).ToArray());
