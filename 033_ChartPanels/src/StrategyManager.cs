@@ -191,6 +191,11 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
         return result;
     }
 
+    /// <summary>
+    /// The collection's Load, in the interface's order between GetSettings and Save.
+    /// </summary>
+    void IStrategyCollection.Load() => RemoveAllStrategies();
+
     public void RemoveAllStrategies()
     {
         this._atmStrategies.Clear();

@@ -152,10 +152,17 @@ namespace DevExpress.Mvvm
         private bool isExecuting;
         private bool shouldCancel;
         private CancellationTokenSource cancellationTokenSource;
+        private readonly bool allowMultipleExecution;
 
         public AsyncCommand(Func<T, Task> executeMethod)
             : this(executeMethod, null, null)
         {
+        }
+
+        public AsyncCommand(Func<T, Task> executeMethod, Func<T, bool> canExecuteMethod, bool allowMultipleExecution, bool? useCommandManager = null)
+            : this(executeMethod, canExecuteMethod, useCommandManager)
+        {
+            this.allowMultipleExecution = allowMultipleExecution;
         }
 
         public AsyncCommand(Func<T, Task> executeMethod, Func<T, bool> canExecuteMethod, bool? useCommandManager = null)
@@ -204,7 +211,7 @@ namespace DevExpress.Mvvm
 
         public override bool CanExecute(T parameter)
         {
-            if (IsExecuting)
+            if (IsExecuting && !allowMultipleExecution)
                 return false;
             return canExecuteMethod == null || canExecuteMethod(parameter);
         }
@@ -262,6 +269,11 @@ namespace DevExpress.Mvvm
 
         public AsyncCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod, bool? useCommandManager = null)
             : base(_ => executeMethod(), canExecuteMethod == null ? null : _ => canExecuteMethod(), useCommandManager)
+        {
+        }
+
+        public AsyncCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod, bool allowMultipleExecution, bool? useCommandManager = null)
+            : base(_ => executeMethod(), canExecuteMethod == null ? null : _ => canExecuteMethod(), allowMultipleExecution, useCommandManager)
         {
         }
 
