@@ -155,7 +155,8 @@ internal sealed class EntityMapper<T>:IRecordAccessor<T>
 			list.Add(registration);
 		}
 
-		columns = list;
+		// Populate fills the columns sourced from a feed (From); the storage resolves feeds by their type.
+		columns = list.Where(x => x.GetDataType() != null).ToArray();
 		// Without a name given through SetTableName the table is named by the Table attribute, else the type.
 		if (tableName == null)
 			SetTableName(typeof(T).GetCustomAttribute<TableAttribute>()?.Name ?? typeof(T).Name);
