@@ -1,6 +1,6 @@
 /// <summary>
 /// The platform's catalogue of strategy types, loaded from the strategy libraries and the custom
-/// strategies folder.
+/// strategies folder (StrategyLoader).
 /// </summary>
 internal interface ContractWatcher : IAsyncItemSource<StrategyDescriptor>
 {
