@@ -26,38 +26,32 @@ internal static class ChartExtensions
     {
         switch (candle)
         {
-            case CandleTypes.Minute1:
+            case CandleTypes.M1:
                 return ChartPeriod.M1;
             case CandleTypes.Range:
                 return ChartPeriod.Range;
-            case CandleTypes.Second:
-                return ChartPeriod.S1;
+            case CandleTypes.Seconds:
+                return ChartPeriod.Seconds;
             case CandleTypes.Volume:
-                return ChartPeriod.V;
-            case CandleTypes.Minute3:
+                return ChartPeriod.Volume;
+            case CandleTypes.M3:
                 return ChartPeriod.M3;
-            case CandleTypes.Minute5:
+            case CandleTypes.M5:
                 return ChartPeriod.M5;
-            case CandleTypes.Minute10:
-                return ChartPeriod.M10;
-            case CandleTypes.Minute30:
+            case CandleTypes.M30:
                 return ChartPeriod.M30;
-            case CandleTypes.Minute15:
+            case CandleTypes.M15:
                 return ChartPeriod.M15;
-            case CandleTypes.Hour1:
+            case CandleTypes.H1:
                 return ChartPeriod.H1;
-            case CandleTypes.Hour2:
+            case CandleTypes.H2:
                 return ChartPeriod.H2;
-            case CandleTypes.Hour4:
+            case CandleTypes.H4:
                 return ChartPeriod.H4;
-            case CandleTypes.Day:
+            case CandleTypes.D1:
                 return ChartPeriod.D1;
-            case CandleTypes.Year:
-                return ChartPeriod.Year;
-            case CandleTypes.Week:
-                return ChartPeriod.Week;
-            case CandleTypes.Month:
-                return ChartPeriod.Month;
+            case CandleTypes.W1:
+                return ChartPeriod.W1;
             default:
                 // Reports the offending value, so an unmapped candle type shows up in the
                 // exception message.
@@ -72,7 +66,7 @@ internal static class ChartExtensions
     {
         switch (type)
         {
-            case AllPriceIntervals.ContractValue:
+            case AllPriceIntervals.Contract:
                 return Strings.ContractValue;
             case AllPriceIntervals.CurrentMonth:
                 return Strings.CurrentMonthValue;

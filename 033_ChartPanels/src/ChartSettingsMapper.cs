@@ -1,3 +1,5 @@
+using Utils.Common.Serialization;
+using SyveFen.Indicators.other;
 using System;
 using SyveFen;
 using BRARIVIA.Controls.Chart;
@@ -9,6 +11,11 @@ using Utils.Common;
 
 internal sealed class ChartSettingsMapper : TemplateLoader<ChartWindowSetting>
 {
+    public ChartSettingsMapper(ISerializer serializer, IndicatorSerializationBinder indicatorSerializer, IndicatorSerializationBinder signalSerializer)
+        : base(serializer, indicatorSerializer, signalSerializer)
+    {
+    }
+
     public ChartSettings ConvertToSettings(ChartWindowSetting parameters, InstrumentFeed feed)
     {
         if (parameters == null)
@@ -42,13 +49,13 @@ internal sealed class ChartSettingsMapper : TemplateLoader<ChartWindowSetting>
         };
     }
 
-    protected override void EnsureTemplateTypePropertyHasValidValue(ChartWindowSetting parameters)
+    protected override void Validate(ChartWindowSetting parameters)
     {
-        if (!parameters.TemplateType.CompareInvariant(ChartTemplateSetting.SnapshotTemplateType))
+        if (!parameters.TemplateType.CompareInvariant(ChartTemplateSettings.SnapshotTemplateType))
             throw new InvalidOperationException(Strings.TemplateFileIsNotSnapshot);
     }
 
-    protected override ChartTemplateSettings GetEntity(ChartWindowSetting parameters, InstrumentFeed feed)
+    protected override ChartTemplateSettings Deserialize(ChartWindowSetting parameters, InstrumentFeed feed)
     {
         return new ChartTemplateSettings() {Template = this.ConvertToSettings(parameters, feed)};
     }

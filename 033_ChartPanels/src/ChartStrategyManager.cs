@@ -66,7 +66,7 @@ internal sealed class ChartStrategyManager : IndicatorSerializerBase, IChartStra
     /// </summary>
     protected override Type ResolveType(string typeName)
     {
-        StrategyDescriptor descriptor = _contractWatcher.FindDescriptor(typeName);
+        StrategyDescriptor descriptor = _contractWatcher.FindItem(typeName);
         if (descriptor == null || descriptor.GetKind() != BRARIVIA.Platform.Settings.Strategies.StrategyTypes.Chart)
         {
             throw new InvalidOperationException(EmbeddedStringLoader.Lookup(1805338640) + typeName + EmbeddedStringLoader.Lookup(1805331924));
@@ -91,7 +91,7 @@ internal sealed class ChartStrategyManager : IndicatorSerializerBase, IChartStra
         Type strategyType = chartStrategy.GetType();
         // Finds the descriptor by exact runtime type. A type with no descriptor, or with a blank
         // source label, skips the feature check.
-        StrategyDescriptor descriptor = _contractWatcher.GetDescriptors().FirstOrDefault(item => item.Type == strategyType);
+        StrategyDescriptor descriptor = _contractWatcher.GetItems().FirstOrDefault(item => item.Type == strategyType);
         if (descriptor != null
             && !descriptor.GetSourceLabel().IsNullOrWhiteSpace()
             && !_accountInfoProvider.CheckFeature(descriptor.GetSourceLabel()))

@@ -29,7 +29,7 @@ internal abstract class ChartTemplateEditorBase :
     }
 
     protected override ChartTemplateSettings ConvertOldToNewTemplate(byte[] data)
-        => _tradingTerminalTemplates.ReadTemplate(data, _rt.SelectedInstrument);
+        => _tradingTerminalTemplates.Deserialize(data, _rt.SelectedInstrument);
 
     protected override void OnApplyTemplate(ChartTemplateSettings item)
         => ApplyTemplate(item.Template);

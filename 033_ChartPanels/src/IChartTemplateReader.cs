@@ -5,5 +5,5 @@ using BRARIVIA.Platform.Settings.Charting;
 /// </summary>
 internal interface IChartTemplateReader
 {
-	ChartTemplateSettings ReadTemplate(byte[] p0, InstrumentFeed p1);
+	ChartTemplateSettings Deserialize(byte[] p0, InstrumentFeed p1);
 }

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using BRARIVIA.Platform.DrawingObjects;
 using BRARIVIA.Controls.Chart;
 using BRARIVIA.Controls.Designer;
-using BRARIVIA.Spreads;
 using BRARIVIA.Platform.Settings.BidAskTape;
 using BRARIVIA.Platform.Settings.Common;
 using CustomControls;
 using SyveFen;
 using _21.CustomControls;
-using _21.CustomControls.Settings;
 using OBVENO.Types;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Platform.Settings;
@@ -18,11 +16,9 @@ using BRARIVIA.Platform.Settings.Charting;
 using BRARIVIA.Platform.Spreads;
 using DrawingProperty = BRARIVIA.Platform.DrawingObjects.DrawingProperty;
 using Version = System.Version;
-using _21.PropertyGrid.Attributes;
 using BRARIVIA.Controls.Chart.TimeFrameSelector;
 using BRARIVIA.Core.Models;
 using Newtonsoft.Json;
-using BRARIVIA.Sbe.SbeModels;
 
 namespace BRARIVIA.Platform.Settings.Charting
 {

@@ -8,7 +8,6 @@ using SyveFen.Indicators.IndicatorsParameters;
 using SyveFen.Indicators.other;
 using OBVENO.Types;
 using DrawingProperty = BRARIVIA.Platform.DrawingObjects.DrawingProperty;
-using _21.CustomControls.Settings;
 using Newtonsoft.Json;
 using BRARIVIA.Controls.Chart;
 using BRARIVIA.Core.Models;
@@ -19,6 +18,11 @@ namespace BRARIVIA.Platform.Settings.Charting
 {
 	public class ChartTemplateSettings:ParameterTemplateSettings
 	{
+		/// <summary>
+		/// TemplateType of an old chart window settings file saved as a snapshot.
+		/// </summary>
+		public const string SnapshotTemplateType = "Snapshot";
+
 		private ChartSettings _template;
 
 		/// <summary>
