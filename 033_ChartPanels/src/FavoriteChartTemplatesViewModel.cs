@@ -60,7 +60,7 @@ internal sealed class FavoriteChartTemplatesViewModel : ViewModelBase, ISaveable
     {
         // The default list is used only when no saved file is found; either way each list is then
         // filtered against names that still exist.
-        var settings = this.settings.Load(FavoriteChartTemplates.FileName, () => new FavoriteChartTemplatesSettings
+        var settings = this.settings.Load(FavoriteChartTemplatesSettings.Key, () => new FavoriteChartTemplatesSettings
         {
             Templates = new[]
             {
@@ -102,7 +102,7 @@ internal sealed class FavoriteChartTemplatesViewModel : ViewModelBase, ISaveable
     /// Only names are stored, so a favourite whose entry has been removed is dropped at the next
     /// load.
     /// </summary>
-    public void Save() => settings.Save(FavoriteChartTemplates.FileName, new FavoriteChartTemplatesSettings
+    public void Save() => settings.Save(FavoriteChartTemplatesSettings.Key, new FavoriteChartTemplatesSettings
     {
         Templates = this.Templates.Select(a => a.Name).ToArray(),
         Snapshots = this.Snapshots.Select(a => a.Name).ToArray()

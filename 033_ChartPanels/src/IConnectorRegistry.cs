@@ -14,4 +14,8 @@ internal interface IConnectorRegistry
 	IConnectorSettings? GetConnectorSettings(IDataFeedConnector p0);
 
 	ConnectionState2 GetConnectorInfo(InstrumentFeed p0);
+
+	event System.Action<IDataFeedConnector> ConnectorConnected;
+
+	event System.Action<IDataFeedConnector> ConnectorDisconnected;
 }

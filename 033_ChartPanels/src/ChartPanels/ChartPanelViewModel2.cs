@@ -152,7 +152,7 @@ namespace ChartPanels
         private Portfolio? selectedPortfolioValue;
         private PaintingMode paintingModeValue;
         private string displayTitleText;
-        private ChartInstrument? selectedInstrumentItem;
+        private InstrumentFeed? selectedInstrumentItem;
         private Contract? contractValue;
         private bool panelsHiddenFlag;
         private bool allowReloadDataFlag;

@@ -7,6 +7,7 @@ namespace ChartPanels
 
 	using OBVENO.DataFeedsCore;
 	using OBVENO.Types;
+	using MarketDataType = OBVENO.Types.MarketDataType;
 	using DevExpress.Mvvm;
 
 	/// <summary>
@@ -24,7 +25,7 @@ namespace ChartPanels
 		private const long StateCheckInterval = 500;
 
 		private readonly IConnectorRegistry _connectorRegistry;
-		private readonly ChartInstrument _instrument;
+		private readonly InstrumentFeed _instrument;
 		private bool _isInactive;
 		private int _stateCheckRequested;
 		private EventHandler _valueChanged;
@@ -50,8 +51,8 @@ namespace ChartPanels
 				throw new ArgumentNullException(LocalizationHelper.Lookup(1805255097));
 
 			_connectorRegistry = connectorRegistry;
-			_connectorRegistry.ConnectorAdded += OnConnectorAdded;
-			_connectorRegistry.ConnectorRemoved += OnConnectorRemoved;
+			_connectorRegistry.ConnectorConnected += OnConnectorAdded;
+			_connectorRegistry.ConnectorDisconnected += OnConnectorRemoved;
 		}
 
 		/// <summary>
@@ -70,7 +71,7 @@ namespace ChartPanels
 			BestBidVolume = new DeltaValue(source.BestBidVolume);
 		}
 
-		public InstrumentInfoViewModel(IConnectorRegistry connectorRegistry, ChartInstrument instrument)
+		public InstrumentInfoViewModel(IConnectorRegistry connectorRegistry, InstrumentFeed instrument)
 			: this(connectorRegistry)
 		{
 			if (instrument == null)
@@ -102,7 +103,7 @@ namespace ChartPanels
 
 		public DeltaValue BestAskVolume { get; set; }
 
-		public ChartInstrument Instrument => _instrument;
+		public InstrumentFeed Instrument => _instrument;
 
 		public bool HasChanges { get; set; }
 
@@ -155,21 +156,21 @@ namespace ChartPanels
 		public void Dispose()
 		{
 			Unsubscribe(Instrument);
-			_connectorRegistry.ConnectorAdded -= OnConnectorAdded;
-			_connectorRegistry.ConnectorRemoved -= OnConnectorRemoved;
+			_connectorRegistry.ConnectorConnected -= OnConnectorAdded;
+			_connectorRegistry.ConnectorDisconnected -= OnConnectorRemoved;
 		}
 
 		#endregion
 
 		#region Private methods
 
-		private void Unsubscribe(ChartInstrument instrument)
+		private void Unsubscribe(InstrumentFeed instrument)
 		{
 			instrument.Dom.BestBidAskUpdate -= OnBestBidAskUpdate;
 			instrument.OnNewTick -= OnNewTicks;
 		}
 
-		private void Subscribe(ChartInstrument instrument)
+		private void Subscribe(InstrumentFeed instrument)
 		{
 			instrument.Dom.BestBidAskUpdate += OnBestBidAskUpdate;
 			instrument.OnNewTick += OnNewTicks;
@@ -291,7 +292,7 @@ namespace ChartPanels
 			Interlocked.Exchange(ref _stateCheckRequested, 1);
 		}
 
-		private void Initialize(ChartInstrument instrument)
+		private void Initialize(InstrumentFeed instrument)
 		{
 			Code = instrument.Name;
 			Name = instrument.Description;
