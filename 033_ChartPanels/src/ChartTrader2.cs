@@ -45,7 +45,7 @@ internal sealed class ChartTrader2 : TradingViewModelBase, ITradingManager
 	/// <summary>
 	/// One click mode
 	/// </summary>
-	protected override bool IsOneClickMode()
+	protected override bool ExtConfirmation()
 	{
 		return this.TradingSettings.OneClickMode;
 	}

@@ -11,7 +11,6 @@ using _21.CustomControls;
 using OBVENO.Types;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Platform.Settings;
-using BRARIVIA.Platform.Settings.ChartTrader;
 using BRARIVIA.Platform.Settings.Charting;
 using BRARIVIA.Platform.Spreads;
 using DrawingProperty = BRARIVIA.Platform.DrawingObjects.DrawingProperty;

@@ -8,6 +8,7 @@ using SyveFen.Indicators.IndicatorsParameters;
 using SyveFen.Indicators.other;
 using OBVENO.Types;
 using DrawingProperty = BRARIVIA.Platform.DrawingObjects.DrawingProperty;
+using PanelSettings = SyveFen.Indicators.other.PanelSettings;
 using Newtonsoft.Json;
 using BRARIVIA.Controls.Chart;
 using BRARIVIA.Core.Models;
