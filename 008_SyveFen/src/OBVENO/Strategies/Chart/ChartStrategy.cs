@@ -1,6 +1,7 @@
 using System;
 using OBVENO.DataFeedsCore;
 using OBVENO.Indicators;
+using Utils.Common.Logging;
 
 namespace OBVENO.Strategies.Chart
 {
@@ -37,6 +38,9 @@ namespace OBVENO.Strategies.Chart
         public decimal OpenPnL { get; protected set; }
 
         public decimal ClosedPnL { get; protected set; }
+
+        /// <summary>The logger the strategy's chart hands it while it is attached.</summary>
+        public ILoggerSource ParentLoggerSource { get; set; }
 
         public event EventHandler<StrategyNotificationEventArgs> ShowNotification;
 
