@@ -21,6 +21,19 @@ namespace Utils.Common.Serialization
 			return (T)CreateSerializer(typeof(T)).ReadObject(stream);
 		}
 
+		public byte[] Serialize(object value, System.Type type)
+		{
+			using var stream = new MemoryStream();
+			CreateSerializer(type).WriteObject(stream, value);
+			return stream.ToArray();
+		}
+
+		public object Deserialize(byte[] data, System.Type type)
+		{
+			using var stream = new MemoryStream(data);
+			return CreateSerializer(type).ReadObject(stream);
+		}
+
 		/// <summary>The surrogate provider used for each (de)serialization; null: none.</summary>
 		protected virtual ISerializationSurrogateProvider GetSerializationSurrogateProvider() => null;
 

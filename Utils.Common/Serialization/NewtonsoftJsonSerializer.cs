@@ -29,6 +29,10 @@ namespace Utils.Common.Serialization
 
 		public T Deserialize<T>(byte[] data) => JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(data), Settings);
 
+		public byte[] Serialize(object value, Type type) => Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value, type, Settings));
+
+		public object Deserialize(byte[] data, Type type) => JsonConvert.DeserializeObject(Encoding.UTF8.GetString(data), type, Settings);
+
 		private JsonSerializerSettings Settings
 		{
 			get

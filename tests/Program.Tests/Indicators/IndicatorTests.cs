@@ -62,6 +62,7 @@ public class IndicatorTests
         public int CandlesCount => _candles.Count;
         public IInstrumentInfo InstrumentInfo { get; } = new TestInstrument();
         public IndicatorCandle GetCandle(int bar) => new(_candles[bar], _candles[bar], InstrumentInfo.TickSize);
+        public System.Collections.ObjectModel.ObservableCollection<CandlePartSeries> CandlesDataSeries { get; } = new();
         public IChart ChartInfo => null;
         public IOnlineDataProvider OnlineDataProvider => null;
         public bool IsNewSession(DateTime time, DateTime prevBarDate) => time.Date != prevBarDate.Date;

@@ -22,6 +22,10 @@ namespace OBVENO.Indicators
 
         public bool DrawAbovePrice { get; set; }
 
+        public DataSeriesType Type => DataSeriesType.Candle;
+
+        public bool IgnoredByAlerts { get; set; }
+
         public bool Visible { get; set; } = true;
 
         /// <summary>

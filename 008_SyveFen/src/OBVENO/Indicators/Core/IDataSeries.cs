@@ -7,6 +7,13 @@ namespace OBVENO.Indicators
     {
         string Name { get; }
 
+        DataSeriesType Type { get; }
+
+        /// <summary>
+        /// Alerts on drawn levels do not look at this series.
+        /// </summary>
+        bool IgnoredByAlerts { get; set; }
+
         int Count { get; }
 
         /// <summary>

@@ -10,5 +10,10 @@ namespace OBVENO.Indicators
         int CandlesCount { get; }
 
         IndicatorCandle GetCandle(int bar);
+
+        /// <summary>
+        /// The parts of the candles (open, high, ... delta) as series an indicator may take as source.
+        /// </summary>
+        System.Collections.ObjectModel.ObservableCollection<CandlePartSeries> CandlesDataSeries { get; }
     }
 }

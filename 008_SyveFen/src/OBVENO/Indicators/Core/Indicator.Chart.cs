@@ -19,7 +19,7 @@ namespace OBVENO.Indicators
         /// <summary>
         /// Horizontal levels drawn across the indicator's panel.
         /// </summary>
-        public IList<LineSeries> LineSeries { get; } = new List<LineSeries>();
+        public List<LineSeries> LineSeries { get; } = new List<LineSeries>();
 
         /// <summary>
         /// The indicator draws itself (OnRender) besides its series.

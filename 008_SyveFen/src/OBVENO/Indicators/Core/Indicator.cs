@@ -44,6 +44,11 @@ namespace OBVENO.Indicators
         /// </summary>
         public IDataSeries SourceDataSeries { get; set; }
 
+        /// <summary>
+        /// The chart shows the indicator's name and settings on its panel.
+        /// </summary>
+        public bool ShowDescription { get; set; }
+
         public IIndicatorDataProvider DataProvider
         {
             get => _dataProvider;

@@ -15,5 +15,14 @@ namespace OBVENO.Indicators
         public decimal Value { get; set; }
 
         public LineDashStyle LineDashStyle { get; set; }
+
+        public int Width { get; set; } = 1;
+
+        public string Text { get; set; }
+
+        /// <summary>
+        /// The level takes part in the panel's vertical scale.
+        /// </summary>
+        public bool UseScale { get; set; }
     }
 }

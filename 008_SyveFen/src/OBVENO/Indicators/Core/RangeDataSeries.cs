@@ -21,6 +21,10 @@ namespace OBVENO.Indicators
 
         public bool DrawAbovePrice { get; set; }
 
+        public DataSeriesType Type => DataSeriesType.Range;
+
+        public bool IgnoredByAlerts { get; set; }
+
         public bool Visible { get; set; } = true;
 
         /// <summary>

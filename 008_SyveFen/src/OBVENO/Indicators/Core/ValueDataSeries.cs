@@ -25,6 +25,24 @@ namespace OBVENO.Indicators
 
         public bool DrawAbovePrice { get; set; }
 
+        public DataSeriesType Type => DataSeriesType.Value;
+
+        public bool IgnoredByAlerts { get; set; }
+
+        /// <summary>
+        /// The series takes part in the panel's vertical scale.
+        /// </summary>
+        public bool ScaleIt { get; set; } = true;
+
+        public bool ShowCurrentValue { get; set; }
+
+        /// <summary>
+        /// Decimal places of the values shown; StringFormat, where set, formats them instead.
+        /// </summary>
+        public int Digits { get; set; }
+
+        public string StringFormat { get; set; }
+
         public LineDashStyle LineDashStyle { get; set; }
 
         /// <summary>
