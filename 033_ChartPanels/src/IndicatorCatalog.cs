@@ -15,7 +15,7 @@ internal sealed class IndicatorCatalog :
 		LoggerName = "LocalIndicatorsProvider";
 	}
 
-	protected override IndicatorDescriptor CreateAssemblyInfo(Type type, bool isCustom)
+	protected override IndicatorDescriptor CreateItem(Type type, bool isCustom)
 	{
 		var name = type.GetDisplayName();
 		var description = type.GetDescription();
