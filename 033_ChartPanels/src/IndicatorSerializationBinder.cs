@@ -26,7 +26,7 @@ internal sealed class IndicatorSerializationBinder : IndicatorSerializerBase, II
     private IndicatorDescriptor LookupStrategyInfo(string fullName, string originClass, string lowerClass)
     {
         var fullName1 = fullName.Replace(originClass, lowerClass);
-        return _strategyInfos.LookupItem(fullName1);
+        return _strategyInfos.FindItem(fullName1);
     }
 
     public IEnumerable<IndicatorDescriptor> GetTypeInfos() => _strategyInfos.GetItems();
@@ -67,7 +67,7 @@ internal sealed class IndicatorSerializationBinder : IndicatorSerializerBase, II
     {
         // Tries the exact name first, then the same type name under the sibling namespace in each
         // direction, so a type registered under either namespace still resolves.
-        var info = _strategyInfos.LookupItem(typeFullName) ??
+        var info = _strategyInfos.FindItem(typeFullName) ??
             LookupStrategyInfo(typeFullName, "OBVENO.Indicators.Technical", "OBVENO.Indicators.Other") ??
             LookupStrategyInfo(typeFullName, "OBVENO.Indicators.Other", "OBVENO.Indicators.Technical");
 

@@ -1,9 +1,0 @@
-using OBVENO.Indicators;
-
-/// <summary>
-/// What draws a chart again when an indicator asks for it.
-/// </summary>
-public interface IRedrawable
-{
-    void Redraw(RedrawArg arg);
-}
