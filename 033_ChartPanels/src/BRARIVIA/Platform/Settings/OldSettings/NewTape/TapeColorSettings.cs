@@ -14,7 +14,7 @@ namespace BRARIVIA.Platform.Settings.OldSettings.NewTape
 	[DisplayName("Color Settings")]
 	[Level(1)]
 	[ByteValues(0)]
-	public class TapeColorSettings : Settings
+	public class TapeColorSettings : SyveFen.Settings
 	{
 		/// <summary>
 		/// Off by default, so the market maker column is left out of the total width unless it is

@@ -4,8 +4,8 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System;
 using System.Windows.Media;
-using Utils.Common;
-using Utils.Common.Localization;
+using global::Utils.Common;
+using global::Utils.Common.Localization;
 using Localization;
 using OBVENO.Types;
 
