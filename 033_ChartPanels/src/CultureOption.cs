@@ -5,13 +5,13 @@ using DevExpress.Mvvm;
 /// One selectable culture for a checkable list. The culture is fixed at construction, and only
 /// IsChecked changes.
 /// </summary>
-internal sealed class CultureOption : ViewModelBase
+internal sealed class CultureMenuItem : ViewModelBase
 {
 	private bool _isChecked;
 	private readonly string _name;
 	private readonly CultureInfo _culture;
 
-	public CultureOption(CultureInfo culture)
+	public CultureMenuItem(CultureInfo culture)
 	{
 		// A null culture throws NullReferenceException here.
 		_name = culture.Name;

@@ -23,7 +23,7 @@ internal sealed class LoadInLayoutViewModel : ViewModelBase
 
 	public string NewLayoutId => _id;
 
-	public LoadInLayoutViewModel(WorkspaceLoadAction action, string newLayoutId)
+	public LoadInLayoutViewModel(WorkspaceLoadAction action, string newLayoutId = null)
 	{
 		// The title is the action's display name.
 		_title = ReflectionExtensions.GetDisplayName(action);

@@ -36,6 +36,11 @@ namespace BRARIVIA.Docking.Settings
 		/// MissingLayout is 2, so the two reasons combine to 3.
 		/// </summary>
 		MissingInstrument,
-		MissingLayout
+		MissingLayout,
+		/// <summary>
+		/// The names the program's skipped-panel lists use for the two reasons.
+		/// </summary>
+		Instrument = MissingInstrument,
+		Layout = MissingLayout
 	}
 }
