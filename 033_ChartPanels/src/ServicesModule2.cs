@@ -193,5 +193,5 @@ public sealed class ServicesModule2 : Module
         return new GyazoUploader(cc.Resolve<IProductInfo>());
     }
 
-    private static IMarketDataClient CreateMarketDataClient(IQueue queue) => new MarketDataClient(queue);
+    private static BRARIVIA.Core.Server.IMarketDataClient CreateMarketDataClient(IQueue queue) => new MarketDataClient(queue);
 }

@@ -21,7 +21,7 @@ namespace BRARIVIA.Core.Server.MarketData;
 /// Web socket client that logs in with a session token, then streams one request's data framed by
 /// begin and end messages, routing each incoming message by its header template id.
 /// </summary>
-public sealed class MarketDataClient : Client<DirectBuffer, DirectBuffer>, IMarketDataClient
+public sealed class MarketDataClient : Client<DirectBuffer, DirectBuffer>, IMarketDataClient, Server.IMarketDataClient
 {
     private readonly ISbeMessageHeaderWrapper _headerWrapper;
     private readonly DirectBufferSerializer _requestSerializer;
