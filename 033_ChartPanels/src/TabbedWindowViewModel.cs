@@ -87,7 +87,7 @@ internal sealed partial class TabbedWindowViewModel : ChildWindowViewModelBase
 			tab.IsBusy = IsVisible;
 			// Every tab is reactivated, not just the selected one. A failure in any tab is logged
 			// and not rethrown.
-			await Task.WhenAll(TabsSource.Select(t => t.OnActivateAsync()));
+			await Task.WhenAll(TabsSource.Select(t => t.LoadNewItemsAsync()));
 		}
 		catch (Exception ex)
 		{
@@ -134,7 +134,7 @@ internal sealed partial class TabbedWindowViewModel : ChildWindowViewModelBase
 
 			try
 			{
-				var applyTask = Task.WhenAll(TabsSource.Where(t => t.IsChanged).Select(t => t.OnOkAsync()));
+				var applyTask = Task.WhenAll(TabsSource.Where(t => t.IsChanged).Select(t => t.ApplyChanges()));
 
 				// The busy indicator appears only when applying takes longer than 100 ms, which
 				// avoids a flicker on fast saves.
