@@ -21,7 +21,7 @@ using BRARIVIA.Platform.Settings.SmartDOM;
 using BRARIVIA.Platform.Settings.SmartTape;
 
 internal class DockPanelItem : ViewModelBase, IWorkspaceTreeItem, IActivatableItem, IItemsHost<IActivatableItem>,
-    IProblemTreeNode, IDropTargetValidator
+    IProblemTreeNode, IDropTargetValidator, ChartPanels.IDeletable
 {
     #region Private fields
 

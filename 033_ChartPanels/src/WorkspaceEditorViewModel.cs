@@ -54,7 +54,7 @@ internal sealed class WorkspaceEditorViewModel : ViewModelBase
 
         // Delete is enabled only for deletable chart panel items, and OnDelete checks the type
         // again before it runs.
-        DeleteCommand = new DelegateCommand(OnDelete, () => SelectedItem is ChartPanels.DeletableItemViewModel);
+        DeleteCommand = new DelegateCommand(OnDelete, () => SelectedItem is ChartPanels.IDeletable);
         OkCommand = new AsyncCommand<CancelEventArgs>(OnOkAsync);
         FixAllCommand = new DelegateCommand(OnFixAll, OnFixAllCanShow);
     }
@@ -444,7 +444,7 @@ internal sealed class WorkspaceEditorViewModel : ViewModelBase
 
     private void OnDelete()
     {
-        if (SelectedItem is ChartPanels.DeletableItemViewModel item)
+        if (SelectedItem is ChartPanels.IDeletable item)
             item.DeleteCommand.TryExecute(null);
     }
 
