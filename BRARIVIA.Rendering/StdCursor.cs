@@ -31,5 +31,6 @@ namespace BRARIVIA.Rendering
         HLineCursor,
         HLineMovingCursor,
         VLineCur,
+        NoMove,
     }
 }

@@ -18,9 +18,11 @@ using BRARIVIA.Docking.Providers;
 using BRARIVIA.Platform.DrawingObjects;
 using BRARIVIA.Platform.Providers.Interfaces;
 using BRARIVIA.Platform.Settings.Charting;
-using BRARIVIA.Rendering.DrawingLayout;
+using static BRARIVIA.Rendering.DrawingLayout;
 using Utils.Common;
 using Utils.Common.Logging;
+using Candle = OBVENO.Types.Candle;
+using ObsoleteHelper = Utils.Common.DelegateExtensions;
 using IPanel = SyveFen.Indicators.other.IPanel;
 using TimeFrameSelectorExtensions = BRARIVIA.Controls.Chart.TimeFrameSelector.TimeFrameParametersExtensions;
 

@@ -22,6 +22,7 @@ using FontStyle = System.Drawing.FontStyle;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Size = System.Drawing.Size;
+using TrendLine = OBVENO.Indicators.Drawing.TrendLine;
 
 internal static class ChartRenderExtensions
 {

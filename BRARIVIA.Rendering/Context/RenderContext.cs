@@ -86,6 +86,18 @@ namespace BRARIVIA.Rendering.Context
             return DrawRectangle(pen, rect);
         }
 
+        /// <summary>
+        /// Draws a price label on the right axis: a box as wide and high as the text, from
+        /// <paramref name="x"/> to the right and centred on <paramref name="y"/>, the text 2 px in.
+        /// </summary>
+        public int RenderRightAxisLabel(int x, int y, string text, Color backColor, Color textColor, RenderFont font)
+        {
+            var size = MeasureString(text, font);
+            var rect = new Rectangle(x, y - size.Height / 2, size.Width + 2, size.Height);
+            FillRectangle(backColor, rect);
+            return DrawString(text, font, textColor, rect.X + 2, rect.Y);
+        }
+
         public abstract int FillPolygon(Color color, Point[] points);
 
         public abstract int FillPolygon(Color backColor, Color darkColor, Point[] points, bool vertical);

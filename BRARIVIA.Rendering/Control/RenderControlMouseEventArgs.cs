@@ -34,6 +34,15 @@ namespace BRARIVIA.Rendering.Control
         }
 
         /// <summary>
+        /// An event made by the chart itself rather than the control: the held button is also the
+        /// changed one. No handler reads the keys held with it.
+        /// </summary>
+        public RenderControlMouseEventArgs(MouseButtons button, int clicks, int x, int y, int delta, RenderControlKeyModifiers modifiers)
+            : this(button, button, clicks, x, y, delta)
+        {
+        }
+
+        /// <summary>
         /// The buttons held.
         /// </summary>
         public MouseButtons Button { get; }
@@ -60,6 +69,15 @@ namespace BRARIVIA.Rendering.Control
         /// Set by a handler that dealt with the event, so that no other handles it.
         /// </summary>
         public bool Handled { get; set; }
+    }
+
+    /// <summary>
+    /// The keys held with a mouse event of a render control.
+    /// </summary>
+    [Flags]
+    public enum RenderControlKeyModifiers
+    {
+        None = 0,
     }
 
     public delegate void RenderControlMouseEventHandler(object sender, RenderControlMouseEventArgs e);

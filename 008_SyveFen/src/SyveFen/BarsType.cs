@@ -9,5 +9,18 @@ namespace SyveFen
         Footprint,
         TransparentCandles,
         Clusters,
+        Line,
+        Ticks,
+        Range,
+        Time,
+        IntraBar,
+        VolumeProfile,
+        Volumetric,
+
+        /// <summary>
+        /// Names the drawing objects and the chart model use for Bar and Clusters.
+        /// </summary>
+        Bars = Bar,
+        Cluster = Clusters,
     }
 }

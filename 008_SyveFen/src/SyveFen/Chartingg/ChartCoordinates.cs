@@ -276,6 +276,14 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 		return GetYByPrice(price, isStartOfPriceLevel, hideInvisibleElements: true);
 	}
 
+	/// <summary>
+	/// The Y of the middle of a price level, where the drawing objects put a point set at a price.
+	/// </summary>
+	public int GetYByPrice(int price)
+	{
+		return GetYByPrice(price, isStartOfPriceLevel: false);
+	}
+
 	public int GetYByPrice(int price, bool isStartOfPriceLevel, bool hideInvisibleElements)
 	{
 		int num = price - _parameters.LowerPrice;
@@ -311,6 +319,14 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 			return Convert.ToInt32(Math.Round(Convert.ToDouble((decimal)(i + 1) + _parameters.BarsWidth / 2m), 0));
 		}
 		return i;
+	}
+
+	/// <summary>
+	/// The X of the middle of a bar, where the drawing objects put a point set at a bar.
+	/// </summary>
+	public int GetXByBar(int bar)
+	{
+		return GetXByBar(bar, isStartOfBar: false);
 	}
 
 	public void SetPressedKey(KeyEventArgs arg)

@@ -25,5 +25,10 @@ namespace OBVENO.Indicators.Drawing
         public decimal SecondPrice { get; set; }
 
         public Pen Pen { get; set; }
+
+        /// <summary>
+        /// The line runs on past the second point to the edge of the chart.
+        /// </summary>
+        public bool IsRay { get; set; }
     }
 }

@@ -86,6 +86,15 @@ namespace OBVENO.Indicators
             return (TFilter)this;
         }
 
+        /// <summary>
+        /// The filter a property keeps when this one is offered as its default: the one it already
+        /// holds, else this one.
+        /// </summary>
+        public T Apply<T>(T current) where T : FilterBase<TFilter, TValue>
+        {
+            return current ?? (T)this;
+        }
+
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

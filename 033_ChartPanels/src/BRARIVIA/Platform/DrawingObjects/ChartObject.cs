@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Windows.Input;
 using BRARIVIA.Rendering;
@@ -71,6 +74,48 @@ namespace BRARIVIA.Platform.DrawingObjects
         protected virtual void OnChangeProperty(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Stores the value and raises the change notice, unless it equals the current one.
+        /// </summary>
+        protected void SetProperty<TProperty>(ref TProperty store, TProperty value, [CallerMemberName] string propertyName = "")
+        {
+            if (EqualityComparer<TProperty>.Default.Equals(store, value))
+            {
+                return;
+            }
+            store = value;
+            OnChangeProperty(propertyName);
+        }
+
+        /// <summary>
+        /// Stores an observable setting and passes its inner change notices on as changes of this
+        /// property; onChanged gets "" when the setting is replaced, else the inner property's name.
+        /// </summary>
+        protected void SetTrackedProperty<TProperty>(ref TProperty store, TProperty value, Action<string> onChanged = null, [CallerMemberName] string propertyName = "") where TProperty : class, INotifyPropertyChanged
+        {
+            if (EqualityComparer<TProperty>.Default.Equals(store, value))
+            {
+                return;
+            }
+            if (store != null)
+            {
+                store.PropertyChanged -= UpdateProperty;
+            }
+            store = value;
+            if (store != null)
+            {
+                store.PropertyChanged += UpdateProperty;
+            }
+            OnChangeProperty(propertyName);
+            onChanged?.Invoke("");
+
+            void UpdateProperty(object sender, PropertyChangedEventArgs e)
+            {
+                OnChangeProperty(propertyName);
+                onChanged?.Invoke(e.PropertyName);
+            }
         }
 
         public virtual bool ProcessMouseClick(RenderControlMouseEventArgs e) => false;

@@ -22,6 +22,7 @@ using BRARIVIA.Rendering.Control;
 using BRARIVIA.Rendering.Tools;
 using Utils.Common.Logging;
 using Utils.Common.Serialization;
+using IChart = OBVENO.Indicators.IChart;
 
 
 namespace BRARIVIA.Platform.DrawingObjects

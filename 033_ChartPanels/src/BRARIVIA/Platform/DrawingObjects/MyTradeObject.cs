@@ -34,12 +34,12 @@ namespace BRARIVIA.Platform.DrawingObjects
 
 		protected override void OnRender(RenderContext context)
 		{
-			if (_settings.TradingSettings.ShowTrades == ChartTradingSettings.TradingObjectVisibility.Hide)
+			if (_settings.TradingSettings.ShowTrades == ChartTradingSettings.TradingObjectVisibility.Hidden)
 			{
 				return;
 			}
 
-			if (_settings.TradingSettings.ShowTrades == ChartTradingSettings.TradingObjectVisibility.OnlyIfTradingPanelShown && !GetChartParameters().ChartTraderIsEnabled)
+			if (_settings.TradingSettings.ShowTrades == ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled)
 			{
 				return;
 			}

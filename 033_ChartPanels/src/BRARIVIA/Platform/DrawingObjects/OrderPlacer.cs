@@ -136,7 +136,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			// price is 400 * 0.25 / 4 = 25.
 			var btnPrice = _price * _lastScale;
 			var price = (decimal)(btnPrice * GetChartParameters().Step / GetChartParameters().ChartScale);
-			var isLmt = ChartCore.tradingContext.TradingSettings.TradingMode == ChartTradingSettings.TradingFromChartMode.ByPriceLevel;
+			var isLmt = ChartCore.tradingContext.TradingSettings.TradingMode == ChartTradingSettings.TradingFromChartMode.AutoDetection;
 			if (e.Button == MouseButtons.Left)
 			{
 				if (isLmt)
@@ -297,7 +297,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			if (btnPrice > low && btnPrice < high)
 				return;
 			DrawAxisLabel(priceText, mouseY, GetChartParameters().Settings.AxisCurrentForeBrush, TagColor, context, GetChartCoordinates().RightBottom.X, true, 1, true, DashStyle.Solid, null, false, 0);
-			var isLmt = ChartCore.tradingContext.TradingSettings.TradingMode == ChartTradingSettings.TradingFromChartMode.ByPriceLevel;
+			var isLmt = ChartCore.tradingContext.TradingSettings.TradingMode == ChartTradingSettings.TradingFromChartMode.AutoDetection;
 
 			var t1 = Strings.BUY + " " + priceText;
 			var t2 = Strings.SELL + " " + priceText;

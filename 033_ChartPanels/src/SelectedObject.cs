@@ -1,0 +1,12 @@
+/// <summary>
+/// The part of a chart that the mouse went down on, as ChartInputHandler tracks it until the
+/// button is released.
+/// </summary>
+public enum SelectedObject
+{
+    Unknown,
+    Panel,
+    ChartArea,
+    PriceAxis,
+    BottomAxis
+}

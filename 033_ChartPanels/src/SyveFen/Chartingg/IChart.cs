@@ -1,0 +1,15 @@
+namespace SyveFen.Chartingg
+{
+    /// <summary>
+    /// The chart view whose captions the chart engine fills: the instrument and time frame labels
+    /// and the instrument's tooltip.
+    /// </summary>
+    public interface IChart
+    {
+        string InstrumentLabel { get; set; }
+
+        string TimeFrameLabel { get; set; }
+
+        void SetInstrumentToolTip(string value);
+    }
+}
