@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the group node that lists a chart's drawing objects in the drawings tree.
+/// </summary>
+internal interface IDrawingsListGroup
+{
+}
