@@ -26,32 +26,38 @@ internal static class ChartExtensions
     {
         switch (candle)
         {
-            case CandleTypes.M1:
+            case CandleTypes.Minute1:
                 return ChartPeriod.M1;
             case CandleTypes.Range:
                 return ChartPeriod.Range;
-            case CandleTypes.Seconds:
-                return ChartPeriod.Seconds;
+            case CandleTypes.Second:
+                return ChartPeriod.S1;
             case CandleTypes.Volume:
-                return ChartPeriod.Volume;
-            case CandleTypes.M3:
+                return ChartPeriod.V;
+            case CandleTypes.Minute3:
                 return ChartPeriod.M3;
-            case CandleTypes.M5:
+            case CandleTypes.Minute5:
                 return ChartPeriod.M5;
-            case CandleTypes.M30:
+            case CandleTypes.Minute10:
+                return ChartPeriod.M10;
+            case CandleTypes.Minute30:
                 return ChartPeriod.M30;
-            case CandleTypes.M15:
+            case CandleTypes.Minute15:
                 return ChartPeriod.M15;
-            case CandleTypes.H1:
+            case CandleTypes.Hour1:
                 return ChartPeriod.H1;
-            case CandleTypes.H2:
+            case CandleTypes.Hour2:
                 return ChartPeriod.H2;
-            case CandleTypes.H4:
+            case CandleTypes.Hour4:
                 return ChartPeriod.H4;
-            case CandleTypes.D1:
+            case CandleTypes.Day:
                 return ChartPeriod.D1;
-            case CandleTypes.W1:
-                return ChartPeriod.W1;
+            case CandleTypes.Year:
+                return ChartPeriod.Year;
+            case CandleTypes.Week:
+                return ChartPeriod.Week;
+            case CandleTypes.Month:
+                return ChartPeriod.Month;
             default:
                 // Reports the offending value, so an unmapped candle type shows up in the
                 // exception message.
@@ -66,7 +72,7 @@ internal static class ChartExtensions
     {
         switch (type)
         {
-            case AllPriceIntervals.Contract:
+            case AllPriceIntervals.ContractValue:
                 return Strings.ContractValue;
             case AllPriceIntervals.CurrentMonth:
                 return Strings.CurrentMonthValue;

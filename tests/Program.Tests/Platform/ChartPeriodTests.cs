@@ -12,8 +12,8 @@ namespace Program.Tests.Platform
         [Fact]
         public void CandleTypesBecomeTheChartPeriodsOfTheirLength()
         {
-            Assert.Equal(ChartPeriod.H4, CandleTypes.H4.ToChartPeriod());
-            Assert.Equal(ChartPeriod.Seconds, CandleTypes.Seconds.ToChartPeriod());
+            Assert.Equal(ChartPeriod.H4, CandleTypes.Hour4.ToChartPeriod());
+            Assert.Equal(ChartPeriod.S1, CandleTypes.Second.ToChartPeriod());
             Assert.Throws<ArgumentOutOfRangeException>(() => CandleTypes.Tick.ToChartPeriod());
         }
     }

@@ -20,7 +20,7 @@ namespace OBVENO.Indicators
         Value,
         Range,
         PriceSelection,
-        PaintBars,
+        Paintbars,
         Candle
     }
 }

@@ -16,7 +16,7 @@ namespace OBVENO.Indicators
 
         public string Name { get; set; }
 
-        public DataSeriesType Type => DataSeriesType.PaintBars;
+        public DataSeriesType Type => DataSeriesType.Paintbars;
 
         public bool IsHidden { get; set; }
 
