@@ -21,6 +21,9 @@ namespace OBVENO.Indicators
         Range,
         PriceSelection,
         Paintbars,
-        Candle
+        Candle,
+
+        // IndicatorSerializerBase names the paint-bars series so.
+        PaintBars = Paintbars,
     }
 }
