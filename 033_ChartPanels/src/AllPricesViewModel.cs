@@ -75,7 +75,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
             throw new ArgumentNullException(nameof(messenger));
         PanelViewModel = panelViewModel;
         DataVisibleBehavior = new InstrumentDataViewModel(this, connectorRegistry);
-        ConnectorLogo = new ConnectorLogoAdapter(connectorNameProvider, marketDepthGate);
+        ConnectorLogo = new ConnectorLogoViewModel(connectorNameProvider, marketDepthGate);
         DataVisibleBehavior.VisibilityChanged += Informer_QueryDataVisible;
         _emptyCandle = new Candle(0);
         _dataPriceInfoReverseComparer = new VolumeDescendingComparer();
@@ -206,7 +206,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
 
     public InstrumentDataViewModel DataVisibleBehavior { get; }
 
-    public ConnectorLogoAdapter ConnectorLogo { get; }
+    public ConnectorLogoViewModel ConnectorLogo { get; }
     #endregion
 
     #region IParameterizedViewModel<AllPricesSettings> members

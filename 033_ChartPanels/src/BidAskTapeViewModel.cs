@@ -67,7 +67,7 @@ internal sealed class BidAskTapeViewModel : LoggerSourceViewModelBase,
 
     private readonly InstrumentDataViewModel _dataVisibleBehavior;
 
-    private readonly ExcahngeLogoViewModel _connectorLogo;
+    private readonly ConnectorLogoViewModel _connectorLogo;
 
     private GridControl _gridControl;
 
@@ -111,7 +111,7 @@ internal sealed class BidAskTapeViewModel : LoggerSourceViewModelBase,
         _instrumentsProvider = instrumentsProvider;
         _historyDataSource = historyDataSource;
         _idGenerator = idGenerator;
-        _connectorLogo = new ExcahngeLogoViewModel(connectorNameProvider, marketDepthGate);
+        _connectorLogo = new ConnectorLogoViewModel(connectorNameProvider, marketDepthGate);
         _commonSettings = new BidAskTapeViewModel2();
         CommonSettings.PropertyChanged += new PropertyChangedEventHandler(OnCommonSettingsPropertyChanged);
         _panelViewModel = panelViewModel;
@@ -245,7 +245,7 @@ internal sealed class BidAskTapeViewModel : LoggerSourceViewModelBase,
 
     public InstrumentDataViewModel DataVisibleBehavior => _dataVisibleBehavior;
 
-    public ExcahngeLogoViewModel ConnectorLogo => _connectorLogo;
+    public ConnectorLogoViewModel ConnectorLogo => _connectorLogo;
 
     #endregion
 

@@ -102,6 +102,14 @@ internal sealed class DataFeedConnectorManager : IConnectorRegistry, IDisposable
 
     public event Action<IDataFeedConnector> ConnectorDisconnected;
 
+    public void SubscribeConnectorAdded(Action<IDataFeedConnector> handler) => ConnectorConnected += handler;
+
+    public void SubscribeConnectorRemoved(Action<IDataFeedConnector> handler) => ConnectorDisconnected += handler;
+
+    public void UnsubscribeConnectorAdded(Action<IDataFeedConnector> handler) => ConnectorConnected -= handler;
+
+    public void UnsubscribeConnectorRemoved(Action<IDataFeedConnector> handler) => ConnectorDisconnected -= handler;
+
     /// <summary>
     /// Reports only the replay connection's state, not whether the connector list has entries.
     /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Core;
@@ -14,4 +15,12 @@ internal interface IConnectorRegistry
 	IConnectorSettings? GetConnectorSettings(IDataFeedConnector p0);
 
 	ConnectionState2 GetConnectorInfo(InstrumentFeed p0);
+
+	void SubscribeConnectorAdded(Action<IDataFeedConnector> handler);
+
+	void SubscribeConnectorRemoved(Action<IDataFeedConnector> handler);
+
+	void UnsubscribeConnectorAdded(Action<IDataFeedConnector> handler);
+
+	void UnsubscribeConnectorRemoved(Action<IDataFeedConnector> handler);
 }

@@ -203,7 +203,7 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 
 	public void Dispose()
 	{
-		_connectorRegistry.SubscribeConnectorAdded(OnConnectorAdded);
-		_connectorRegistry.SubscribeConnectorRemoved(OnConnectorRemoved);
+		_connectorRegistry.UnsubscribeConnectorAdded(OnConnectorAdded);
+		_connectorRegistry.UnsubscribeConnectorRemoved(OnConnectorRemoved);
 	}
 }

@@ -24,11 +24,11 @@ sealed class MyTradesViewModel : DataSourceViewModel<TradeRow, MyTrade>, IParame
 		if (portfolioHolder == null)
 			throw new ArgumentNullException(nameof(portfolioHolder));
 
-		ConnectorLogo = new DocumentDataConnectorLogo(connectorStateManager, collector);
+		ConnectorLogo = new ConnectorLogoViewModel(connectorStateManager, collector);
 		_source = new MyTradeStream(connector, portfolioHolder);
 	}
 
-	public DocumentDataConnectorLogo ConnectorLogo { get; }
+	public ConnectorLogoViewModel ConnectorLogo { get; }
 
 	void IParameterizedViewModel<MyTradesTableSettings>.ParameterOnChanged(ParameterSource source, MyTradesTableSettings parameter)
 	{

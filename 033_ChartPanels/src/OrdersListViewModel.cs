@@ -43,13 +43,13 @@ internal sealed class OrdersListViewModel : DataSourceViewModel<OrderViewModel, 
         subscription = new(session, connector);
     }
 
-    public DrawingViewModel ConnectorLogo { get; }
+    public ConnectorLogoViewModel ConnectorLogo { get; }
 
     public ClosingResponse RequestClose(CloseReason reason)
     {
         // Closes other than by the user (for example on shutdown) are never held back or warned
         // about.
-        if (reason != CloseReason.User) return new();
+        if (reason != CloseReason.ClosePanel) return new();
 
         // Only orders in the Active state count as working; any other state never blocks closing.
         var workingOrders = connector.Orders.Count(static n => n.State == OrderStates.Active);
