@@ -11,5 +11,8 @@ namespace OBVENO.DataFeedsCore
 			: base(innerException.Message, innerException)
 		{
 		}
+
+		/// <summary>The exchange's own error text, as the platform shows it to the user.</summary>
+		public string DisplayText => Message;
 	}
 }

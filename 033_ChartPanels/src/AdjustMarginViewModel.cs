@@ -251,6 +251,8 @@ internal sealed partial class AdjustMarginViewModel : ViewModelBase, IWithDefaul
         Value = (MaxPrice ?? default) * percentage;
     }
 
+    private bool CanExecuteSetPercent(decimal percentage) => MaxPrice.HasValue;
+
     private void RaiseCanExecuteChanged()
     {
         SetPercentCommand?.RaiseCanExecuteChanged();

@@ -7,6 +7,7 @@ using BRARIVIA.Core;
 using BRARIVIA.Localization;
 using Utils.Common;
 using Utils.Common.Logging;
+using CommonExtensions = Utils.Common.CommonExtensions;
 
 internal sealed class ConnectorEditViewModel2 : ConnectorSettingsViewModel2, IDisposable
 {

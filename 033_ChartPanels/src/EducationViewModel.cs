@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using ChartPanels;
 using BRARIVIA.Localization;
+using BRARIVIA.SystemStatistics;
 using BRARIVIA.SystemStatistics.Amplitude;
 using Utils.Common.Logging;
 
@@ -12,6 +13,13 @@ internal sealed class EducationViewModel : TitledViewModel
     private readonly IAmplitudeService analytics;
     private ItemRecord[]? sectionsSource;
     private bool activated;
+
+    public EducationViewModel(string id, Func<string> titleGetter, ILocalizationLoader eduProv, IAmplitudeService analytics)
+        : base(id, titleGetter)
+    {
+        this.eduProv = eduProv ?? throw new ArgumentNullException(nameof(eduProv));
+        this.analytics = analytics ?? throw new ArgumentNullException(nameof(analytics));
+    }
 
     /// <summary>
     /// Gets or sets sections data source

@@ -79,11 +79,11 @@ internal sealed class PositionViewModel : EditableViewModel<OBVENO.DataFeedsCore
     protected override void ApplyModel(OBVENO.DataFeedsCore.Position model)
     {
         // A null model resets every field to a neutral state: strings and nullable values become
-        // null, decimals become zero, SecurityType becomes SecType.None and AveragePriceValueType
+        // null, decimals become zero, SecurityType becomes SecType.Unspecified and AveragePriceValueType
         // becomes Percent. Each setter raises PropertyChanged only when its value actually
         // changes, so reapplying the same model raises no events.
         AccountID = model?.AccountID;
-        SecurityType = model?.Security?.Type ?? SecType.None;
+        SecurityType = model?.Security?.Type ?? SecType.Unspecified;
         Exchange = model?.Security?.Exchange;
         Code = model?.Security?.Code;
         TPlusLimit = model?.TPlusLimit;

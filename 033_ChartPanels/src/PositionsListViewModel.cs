@@ -15,6 +15,7 @@ using BRARIVIA.Localization;
 using BRARIVIA.Platform.Settings.Common;
 using Utils.Common;
 using Utils.Xaml.Localization;
+using LocalizationProvider = Utils.Xaml.Localization.LocalizationProvider;
 
 /// <summary>
 /// 仓位列表视图模型。
