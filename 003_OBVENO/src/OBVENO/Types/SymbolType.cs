@@ -20,6 +20,7 @@ namespace OBVENO.Types
         Option,
         MoexOption,
         Currency,
-        CFD
+        CFD,
+        Custom
     }
 }
