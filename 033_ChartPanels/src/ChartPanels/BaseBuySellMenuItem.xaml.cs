@@ -107,9 +107,9 @@ namespace ChartPanels
 
             HotKeysProperty = DependencyProperty.Register(
                 nameof(HotKeys),
-                typeof(HotKeyManager),
+                typeof(IVolumeHotKeys),
                 typeof(VolumeSelectorButton),
-                new PropertyMetadata(default(HotKeyManager), HotKeysChanged));
+                new PropertyMetadata(default(IVolumeHotKeys), HotKeysChanged));
 
             SelectedIndexProperty = DependencyProperty.Register(
                 nameof(SelectedIndex),
@@ -309,12 +309,12 @@ namespace ChartPanels
 
         private static void HotKeysChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((VolumeSelectorButton)d)._viewModel.HotKeysManager = e.NewValue as HotKeyManager;
+            ((VolumeSelectorButton)d)._viewModel.HotKeysManager = e.NewValue as IVolumeHotKeys;
         }
 
-        public HotKeyManager HotKeys
+        public IVolumeHotKeys HotKeys
         {
-            get => (HotKeyManager)GetValue(HotKeysProperty);
+            get => (IVolumeHotKeys)GetValue(HotKeysProperty);
             set => SetValue(HotKeysProperty, value);
         }
 

@@ -50,6 +50,15 @@ namespace DevExpress.Xpf.Bars
         public static readonly DependencyProperty CommandTargetProperty = DependencyProperty.Register(
             nameof(CommandTarget), typeof(IInputElement), typeof(BarItem), new PropertyMetadata(null));
 
+        protected BarItem()
+        {
+            DataContextChanged += OnDataContextChanged;
+        }
+
+        protected virtual void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+        }
+
         public IInputElement CommandTarget
         {
             get => (IInputElement)GetValue(CommandTargetProperty);

@@ -11,6 +11,12 @@ namespace DevExpress.Xpf.Core
     {
     }
 
+    public enum HeaderLocation
+    {
+        None,
+        Top,
+    }
+
     public enum SplashScreenLock
     {
         None,
