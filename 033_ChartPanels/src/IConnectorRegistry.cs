@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Core;
@@ -18,4 +19,11 @@ internal interface IConnectorRegistry
 	event System.Action<IDataFeedConnector> ConnectorConnected;
 
 	event System.Action<IDataFeedConnector> ConnectorDisconnected;
+	void SubscribeConnectorAdded(Action<IDataFeedConnector> handler);
+
+	void SubscribeConnectorRemoved(Action<IDataFeedConnector> handler);
+
+	void UnsubscribeConnectorAdded(Action<IDataFeedConnector> handler);
+
+	void UnsubscribeConnectorRemoved(Action<IDataFeedConnector> handler);
 }

@@ -28,5 +28,6 @@ namespace OBVENO.Types
         FuturesNonCommodity,
         Future,
         Index
+        Custom
     }
 }
