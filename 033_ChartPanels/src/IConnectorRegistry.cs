@@ -19,6 +19,7 @@ internal interface IConnectorRegistry
 	event System.Action<IDataFeedConnector> ConnectorConnected;
 
 	event System.Action<IDataFeedConnector> ConnectorDisconnected;
+
 	void SubscribeConnectorAdded(Action<IDataFeedConnector> handler);
 
 	void SubscribeConnectorRemoved(Action<IDataFeedConnector> handler);

@@ -27,7 +27,7 @@ namespace OBVENO.Types
         FuturesContinuousCarryAdjusted,
         FuturesNonCommodity,
         Future,
-        Index
+        Index,
         Custom
     }
 }
