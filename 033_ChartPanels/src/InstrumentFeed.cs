@@ -157,7 +157,7 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
         SetRegistered(false);
         Type = ConvertSymbolType(contract);
         SetDefaultMode(Type == SymbolType.USFutures && InstrumentExtensions2.IsRollingContractSymbol(instrument.Code));
-        SecurityType = contract.Type.ToSecType();
+        SecurityType = BRARIVIA.Core.ConvertExtensions.ToSecType(contract.Type);
         SetExpirationDate(contract.Expiration ?? DateTime.MinValue);
         Digits = digits;
         TickSize = step;
