@@ -1,3 +1,6 @@
+using System;
+using ChartPanels;
+using Utils.Common.Serialization;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Platform.Settings.AllPrices;
 
@@ -8,12 +11,17 @@ using BRARIVIA.Platform.Settings.AllPrices;
 /// </summary>
 internal sealed class AllPricesSettingsPanel : SettingsPanelBase<AllPricesSettings>
 {
+    public AllPricesSettingsPanel(IItemExpander d, ISerializer s, Func<string> titleGet)
+        : base(d, s, WindowKind.AllPrices, titleGet)
+    {
+    }
+
     /// <summary>
     /// Shows the all prices panel with a copy of the given settings.
     /// </summary>
     /// <param name="settings">The settings to copy.</param>
     /// <returns><see langword="true"/> if the panel was shown.</returns>
-    protected override bool ShowSettingsPanel(AllPricesSettings settings)
+    protected override bool ApplyTemplate(AllPricesSettings settings)
     {
         // The factory builds a fresh settings object, so edits made in the opened panel do not
         // write back into the settings held by this settings panel.

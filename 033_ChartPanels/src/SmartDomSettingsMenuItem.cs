@@ -1,3 +1,6 @@
+using System;
+using ChartPanels;
+using Utils.Common.Serialization;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Platform.Settings.SmartDOM;
@@ -8,8 +11,13 @@ using BRARIVIA.Platform.Settings.SmartDOM;
 /// </summary>
 internal sealed class SmartDomSettingsMenuItem : SettingsPanelBase<SmartDOMSettings>
 {
+    public SmartDomSettingsMenuItem(IItemExpander d, ISerializer s, Func<string> titleGet)
+        : base(d, s, WindowKind.SmartDOM, titleGet)
+    {
+    }
+
     /// <inheritdoc />
-    protected override bool ShowSettingsPanel(SmartDOMSettings settings)
+    protected override bool ApplyTemplate(SmartDOMSettings settings)
     {
         // The panel receives a new SmartDOMSettings, but its nested objects are the same
         // references as in the source settings.

@@ -1,3 +1,6 @@
+using System;
+using ChartPanels;
+using Utils.Common.Serialization;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Platform.Settings.SmartTape;
 
@@ -6,7 +9,12 @@ using BRARIVIA.Platform.Settings.SmartTape;
 /// </summary>
 internal sealed class SmartTapeSettingsPanel : SettingsPanelBase<SmartTapeSettings>
 {
-    protected override bool ShowPanel(SmartTapeSettings settings)
+    public SmartTapeSettingsPanel(IItemExpander d, ISerializer s, Func<string> titleGet)
+        : base(d, s, WindowKind.SmartTape, titleGet)
+    {
+    }
+
+    protected override bool ApplyTemplate(SmartTapeSettings settings)
     {
         // Only the listed members are carried over into the new settings object, and they are
         // shared by reference, not deep-copied.
