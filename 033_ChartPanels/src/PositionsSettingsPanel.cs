@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
@@ -8,6 +9,7 @@ using BRARIVIA.Docking.Settings;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Platform.Settings.Common;
 using BRARIVIA.Platform.Settings.Positions;
+using Utils.Common.Serialization;
 using Utils.Common.Settings;
 
 /// <summary>
@@ -18,6 +20,14 @@ internal sealed class PositionsSettingsPanel : SettingsPanelBase<PositionsListSe
     private readonly SettingsGroup _settings;
     private readonly FavoriteTemplatesViewModel _source;
 
+    public PositionsSettingsPanel(IItemExpander d, ISerializer s, Func<string> titleGet, SettingsGroup settings, FavoriteTemplatesViewModel source)
+        : base(d, s, WindowKind.Positions, titleGet)
+    {
+        _settings = settings;
+        _source = source;
+        _source.TemplatesSource.CollectionChanged += OnTemplatesChanged;
+    }
+
     private void OnTemplatesChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
         var templates = (ICollection<ITemplate>)sender;
@@ -26,7 +36,7 @@ internal sealed class PositionsSettingsPanel : SettingsPanelBase<PositionsListSe
         FavoriteDialogs.SyncFavoriteFlags<ITemplate>(RecommendedTemplatesSource, templates, false, e);
     }
 
-    protected override bool ShowPanel(PositionsListSettings settings)
+    protected override bool ApplyTemplate(PositionsListSettings settings)
     {
         // The panel gets a fresh settings object that carries only the common settings and grid
         // layout; other fields stay at their defaults.
@@ -40,19 +50,19 @@ internal sealed class PositionsSettingsPanel : SettingsPanelBase<PositionsListSe
         return !string.IsNullOrWhiteSpace(str);
     }
 
-    protected override void EditTemplate(TemplateItemViewModel template, ParameterTemplateSettings templateSettings)
+    protected override void OnFavoriteAdded(TemplateItemViewModel template, ParameterTemplateSettings templateSettings)
     {
         var group = PositionTemplatesExtensions.GetPositionTemplates(_settings);
         FavoriteDialogs.AddFavorite<ParameterTemplateSettings, ITemplate>(this.GetService<IDialogService>(), this, _source, group, template, templateSettings, _source.TemplatesSource);
     }
 
-    protected override void DeleteTemplate(TemplateItemViewModel template)
+    protected override void OnFavoriteRemoved(TemplateItemViewModel template)
     {
         var templates = _source.TemplatesSource;
         FavoriteDialogs.RemoveFavorite<ITemplate>(this.GetService<IDialogService>(), this, templates, _source, template);
     }
 
-    protected override bool HasTemplateWithTitle(TemplateItemViewModel template)
+    protected override bool IsFavoriteTemplate(TemplateItemViewModel template)
     {
         // Title matching is exact and case-sensitive, so names differing only in case are treated
         // as distinct.
