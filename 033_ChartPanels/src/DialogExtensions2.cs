@@ -29,7 +29,7 @@ using BRARIVIA.SystemStatistics.Models;
 using Utils.Common.Logging;
 using Utils.Common.Settings;
 
-internal static class DialogExtensions2
+internal static partial class DialogExtensions2
 {
 	public static DialogResult<IEnumerable<Contract>> SelectContracts(this IDialogServiceEx dialogService,
 		object parentViewModel, SelectionOptions connFilterSetting = null, Window ownerWindow = null)

@@ -14,3 +14,17 @@ namespace _21.CustomControls
 	{
 	}
 }
+
+namespace BRARIVIA.Platform.Models.AccountsInformation
+{
+	internal static class Namespace
+	{
+	}
+}
+
+namespace BRARIVIA.Platform.Plugins
+{
+	internal static class Namespace
+	{
+	}
+}

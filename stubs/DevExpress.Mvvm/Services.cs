@@ -70,7 +70,7 @@ namespace DevExpress.Mvvm
         {
         }
 
-        public UICommand(object id, object caption, ICommand command, bool isDefault, bool isCancel, object tag = null)
+        public UICommand(object id, object caption, ICommand command, bool isDefault = false, bool isCancel = false, object tag = null)
         {
             this.id = id;
             this.caption = caption;

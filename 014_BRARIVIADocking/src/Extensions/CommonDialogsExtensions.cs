@@ -217,8 +217,8 @@ namespace BRARIVIA.Docking.Extensions
         }
 
         public static UICommand ShowDialogAndCreateViewModel<TViewModel>(this IDialogServiceEx dialogService, string title,
-            string documentType, Func<TViewModel> factoryViewModel, object parameter = null,
-            object parentViewModel = null, Func<TViewModel, UICommand[]> commandsFactory = null,
+            string documentType, Func<TViewModel> viewModelFactory, object rootParameter = null,
+            object parentResolver = null, Func<TViewModel, UICommand[]> commandsFactory = null,
             Window owner = null, Action<Window, TViewModel> onInitialize = null) where TViewModel : class
         {
             if (dialogService is null)
@@ -233,9 +233,9 @@ namespace BRARIVIA.Docking.Extensions
             {
                 throw new ArgumentNullException(nameof(documentType));
             }
-            if (factoryViewModel is null)
+            if (viewModelFactory is null)
             {
-                throw new ArgumentNullException(nameof(factoryViewModel));
+                throw new ArgumentNullException(nameof(viewModelFactory));
             }
             // Only one dialog may be shown through this method at a time, across all threads. The
             // exchange sets the flag from 0 to 1; a second caller that finds it already set logs a
@@ -252,13 +252,13 @@ namespace BRARIVIA.Docking.Extensions
             // resolved here on the UI thread. The factory must therefore not touch UI objects. Its
             // result is collected inside Initilaize through GetResultSync, which blocks the UI
             // thread until the factory finishes.
-            var backTask = Task.Run(factoryViewModel);
+            var backTask = Task.Run(viewModelFactory);
             var view = (FrameworkElement)ViewLocator.Default.ResolveView(documentType);
             var dialog = dialogService.Resolve<DXDialogWindow>();
             Window ownerWindow = owner ?? dialogService.GetOwner() ?? Application.Current.MainWindow;
             try
             {
-                Initilaize(dialog, view, ownerWindow, title, parameter, parentViewModel, commandsFactory, onInitialize, backTask);
+                Initilaize(dialog, view, ownerWindow, title, rootParameter, parentResolver, commandsFactory, onInitialize, backTask);
                 LoggerHelper.LogInfo(nameof(CommonDialogsExtensions), LoggerHelper.PreShowingDialogViewMessage, documentType);
                 dialogService.PreShowCommand?.TryExecute(null);
                 return dialog.ShowDialogWindow();

@@ -1,12 +1,10 @@
 using System.Windows;
 using DevExpress.Xpf.Bars;
 
-namespace ChartPanels;
-
 /// <summary>
 /// Opens a context menu for a control.
 /// </summary>
-internal static class DialogExtensions2
+internal static partial class DialogExtensions2
 {
     /// <summary>
     /// Shows the menu with the control as its placement target.
