@@ -12,6 +12,8 @@ using DevExpress.Mvvm;
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Grid;
 using BRARIVIA.Core.Candles;
+using Candle = OBVENO.Types.Candle;
+using PriceInfo = OBVENO.Types.PriceInfo;
 using BRARIVIA.Core.Models;
 using BRARIVIA.Core.Server;
 using BRARIVIA.Docking.Extensions;
@@ -232,6 +234,9 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
         IsVisibleSettings = settings.IsCollapsed;
         TraceExtensions.TraceParameterAction(this, parameterSource);
     }
+
+    public AllPricesSettings GetParameter(ParameterTargets target) =>
+        this.SaveGridControl(GetLayoutData).SetContractIdentifier(Contract?.Identifier);
     #endregion
 
     #region IWithClosable members

@@ -266,6 +266,18 @@ internal sealed class BidAskTapeViewModel : LoggerSourceViewModelBase,
         UpdateTitle(Contract);
     }
 
+    BidAskTapeSettings IParameterizedViewModel<BidAskTapeSettings>.GetParameter(ParameterTargets target)
+    {
+        var settings = this.SaveGridControl(layout => new BidAskTapeSettings
+        {
+            GridLayout = layout,
+            IsFreeze = IsFreeze,
+            ParentChartId = ParentChartId
+        }).SetContractIdentifier(Contract?.Identifier);
+        CommonSettings.SaveSettings(settings);
+        return settings;
+    }
+
     #endregion
 
     #region IClosableViewModel Members

@@ -26,6 +26,7 @@ using Utils.Common.Logging;
 using Utils.Common.Settings;
 using Utils.Xaml.ExtendedListView;
 using Utils.Xaml.Win32;
+using NativeMethods = Utils.Xaml.Win32.NativeMethods;
 
 internal static partial class ResourceHelpers
 {

@@ -28,7 +28,17 @@ namespace BRARIVIA.Docking.ViewModels
 		/// <summary>
 		/// Закрывается группа панелей на которой была создана текущая.
 		/// </summary>
-		RemoveParentLayout
+		RemoveParentLayout,
+
+		/// <summary>
+		/// The panel is closed after its settings were saved.
+		/// </summary>
+		Save,
+
+		/// <summary>
+		/// The panel is closed after it was cloned.
+		/// </summary>
+		Clone
 	}
 
 	/// <summary>

@@ -19,5 +19,9 @@ namespace BRARIVIA.Core.Candles
 		Less1Min = 12,
 		// The name the chart's interval labels (ChartExtensions.ToIntervalLabel) give the contract interval.
 		ContractValue = Contract,
+		// The name the all-prices panel gives the whole-contract interval.
+		All = Contract,
+		// Live prices only: the all-prices panel requests no history for it.
+		Realtime = 13,
 	}
 }

@@ -61,5 +61,27 @@ namespace DevExpress.Mvvm.Native
             foreach (var item in items)
                 Add(item);
         }
+
+        public int BinarySearch(T item) => BinarySearch(item, Comparer<T>.Default);
+
+        // Same contract as List<T>.BinarySearch: the index of a match, else the complement of the
+        // index where the item would be inserted.
+        public int BinarySearch(T item, IComparer<T> comparer)
+        {
+            comparer ??= Comparer<T>.Default;
+            int lo = 0, hi = Count - 1;
+            while (lo <= hi)
+            {
+                int mid = lo + ((hi - lo) >> 1);
+                int c = comparer.Compare(this[mid], item);
+                if (c == 0)
+                    return mid;
+                if (c < 0)
+                    lo = mid + 1;
+                else
+                    hi = mid - 1;
+            }
+            return ~lo;
+        }
     }
 }
