@@ -398,7 +398,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
         // Live tick merging is switched on only when the candle's last trade is under 60 seconds
         // from the instrument's server time. A 45 s gap enables it; a 90 s gap leaves IsRealTime
         // as it was.
-        if (Math.Abs((_currentCandle.LastTime - SelectedInstrument!.GetServerTime()).TotalSeconds) < 60)
+        if (Math.Abs((_currentCandle.LastTime - SelectedInstrument!.GetCurrentTime()).TotalSeconds) < 60)
         {
             IsRealTime = true;
         }

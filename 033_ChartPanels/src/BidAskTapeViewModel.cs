@@ -555,7 +555,7 @@ internal sealed class BidAskTapeViewModel : LoggerSourceViewModelBase,
         }
 
         Task.Run(() =>
-            _selectedInstrument.DoForHistoryBigTrades(50, _receiver.ID, 0, 0));
+            _selectedInstrument.RequestBigTradesHistory(50, _receiver.ID, 0, 0));
     }
 
     private void OnNewBigTrades(List<BigTrade> trades)
@@ -740,7 +740,7 @@ internal sealed class BidAskTapeViewModel : LoggerSourceViewModelBase,
     /// </summary>
     public void Start()
     {
-        DateTime toTime = SelectedInstrument?.GetLastTime() ?? DateTime.Now;
+        DateTime toTime = SelectedInstrument?.GetCurrentTime() ?? DateTime.Now;
         System.DateTime fromTime = toTime.AddMinutes(-60);
 
         this.GuiAsync(() =>
@@ -766,7 +766,7 @@ internal sealed class BidAskTapeViewModel : LoggerSourceViewModelBase,
         // Otherwise it is subscribed first.
         if (instrument.IsInitialized())
         {
-            Task.Run(() => { instrument.DoForHistoryBigTrades(50, _receiver.ID, 0, 0); });
+            Task.Run(() => { instrument.RequestBigTradesHistory(50, _receiver.ID, 0, 0); });
         }
         else
         {

@@ -513,6 +513,22 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
 
     public void SetLastWeekReady(bool value) => _lastWeekReady = value;
 
+    // TrySubmit*: reading the period's candle issues its history request once; the result tells
+    // whether that candle has already arrived.
+    public bool TrySubmitCurrDay() { _ = CurrDay; return IsTodayReady(); }
+
+    public bool TrySubmitLastDay() { _ = LastDay; return IsLastDayReady(); }
+
+    public bool TrySubmitCurrWeek() { _ = CurrWeek; return IsCurrWeekReady(); }
+
+    public bool TrySubmitLastWeek() { _ = LastWeek; return IsLastWeekReady(); }
+
+    public bool TrySubmitCurrMonth() { _ = CurrMonth; return IsCurrMonthReady(); }
+
+    public bool TrySubmitLastMonth() { _ = LastMonth; return IsLastMonthReady(); }
+
+    public bool TrySubmitContract() { _ = Contract; return IsContractReady(); }
+
     /// <summary>
     /// Reading a candle property for the first time issues one history request for that interval.
     /// Until the result arrives, the property returns an empty placeholder candle.
