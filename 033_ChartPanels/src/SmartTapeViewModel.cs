@@ -28,6 +28,7 @@ using BRARIVIA.SystemStatistics.Amplitude;
 using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
+using BigTrade = OBVENO.Types.BigTrade;
 using IPanelViewModel = BRARIVIA.Docking.ViewModels.Panels.IPanelViewModel;
 using Severity = ValidationMessage.Severity;
 
