@@ -12,6 +12,8 @@ using DevExpress.Mvvm;
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Grid;
 using BRARIVIA.Core.Candles;
+using Candle = OBVENO.Types.Candle;
+using PriceInfo = OBVENO.Types.PriceInfo;
 using BRARIVIA.Core.Models;
 using BRARIVIA.Core.Server;
 using BRARIVIA.Docking.Extensions;
@@ -232,6 +234,9 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
         IsVisibleSettings = settings.IsCollapsed;
         TraceExtensions.TraceParameterAction(this, parameterSource);
     }
+
+    public AllPricesSettings GetParameter(ParameterTargets target) =>
+        this.SaveGridControl(GetLayoutData).SetContractIdentifier(Contract?.Identifier);
     #endregion
 
     #region IWithClosable members
@@ -393,7 +398,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
         // Live tick merging is switched on only when the candle's last trade is under 60 seconds
         // from the instrument's server time. A 45 s gap enables it; a 90 s gap leaves IsRealTime
         // as it was.
-        if (Math.Abs((_currentCandle.LastTime - SelectedInstrument!.GetServerTime()).TotalSeconds) < 60)
+        if (Math.Abs((_currentCandle.LastTime - SelectedInstrument!.GetCurrentTime()).TotalSeconds) < 60)
         {
             IsRealTime = true;
         }
