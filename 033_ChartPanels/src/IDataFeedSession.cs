@@ -39,6 +39,11 @@ public interface IDataFeedSession : IDataFeedHost, IDataFeedConnector, ILoggerSo
 
 	bool HasPortfolio(Portfolio portfolio);
 
+	/// <summary>
+	/// The licence answer for placing orders on this portfolio; false refuses them.
+	/// </summary>
+	bool IsOrderCreationAvailable(Portfolio portfolio);
+
 	Task RefreshPortfolioAsync(Portfolio portfolio);
 
 	void SelectPortfolio(Portfolio portfolio);

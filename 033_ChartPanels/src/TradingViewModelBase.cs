@@ -716,10 +716,17 @@ internal abstract partial class TradingViewModelBase : BaseLoggerSource, INotify
             return ConfirmAction(question);
         }
 
-        return NeedsToRoundVolume(order);
+        return CheckVolumeStep(order);
     }
 
     protected virtual bool IsPriceValid(decimal? volume) => true;
+
+    protected virtual bool ArePositionsAvailable() => true;
+
+    protected MessageBoxResult ShowMessage(string text, string caption, MessageBoxButton button, MessageBoxImage icon)
+    {
+        return _services.ServiceContainer.GetService<IMessageBoxService>(DialogServiceName).Show(text, caption, button, icon);
+    }
 
     protected virtual void OnOrdersChanged(IList<Order> newOrders)
     {
