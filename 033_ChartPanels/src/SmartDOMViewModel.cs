@@ -1361,6 +1361,23 @@ internal sealed class SmartDomViewModel :
         instrument.AddCandleListener(this.UpdatePanelData);
     }
 
+    SmartDOMSettings IParameterizedViewModel<SmartDOMSettings>.GetParameter(ParameterTargets target) =>
+        new SmartDOMSettings
+        {
+            SelectedAccountID = this.SelectedAccountID,
+            TradingSettings = this.TradingSettings.ToTradingSettings(),
+            Columns = this.ColumnsSettings.ColumnsSource.ToArray(),
+            Volume = this.Volume,
+            LimitPrice = this.LimitPrice,
+            StopPrice = this.StopPrice,
+            Locked = this.Locked,
+            SelectedOrderType = this.SelectedOrderType,
+            SelectedTif = this.SelectedTif,
+            TPlusLimit = this.TPlusLimit,
+            FloatSize = this.FloatSize,
+            CanvasSettings = this.CanvasSettings
+        }.SetContractIdentifier(this.Contract?.Identifier);
+
     void IParameterizedViewModel<SmartDOMSettings>.ParameterOnChanged(
         ParameterSource type,
         SmartDOMSettings value)
