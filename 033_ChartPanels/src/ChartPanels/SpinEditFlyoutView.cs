@@ -200,7 +200,7 @@ namespace ChartPanels
             // Shown only for visible fields and only in amount mode with currency change
             // supported; percent mode never shows it.
             if (d is not BaseEdit { IsVisible: true } f ||
-                DataContext is not OrderVolumeViewModel { IsSupportedChangeCurrency: true, IsPercentMode: false })
+                DataContext is not ExpressOrderOptionsViewModel { IsSupportedChangeCurrency: true, IsPercentMode: false })
                 return;
 
             ShowCurrencyFlyout(f);
@@ -209,7 +209,7 @@ namespace ChartPanels
         private void OnSpinEditMouseEnter(object d, MouseEventArgs s)
         {
             if (d is not BaseEdit { IsVisible: true } f ||
-                DataContext is not OrderVolumeViewModel { IsSupportedChangeCurrency: true, IsPercentMode: false })
+                DataContext is not ExpressOrderOptionsViewModel { IsSupportedChangeCurrency: true, IsPercentMode: false })
                 return;
 
             ShowCurrencyFlyout(f);

@@ -94,7 +94,7 @@ namespace ChartPanels {
                             {
                                 _isEditing = true;
                         
-                                if (DataContext is OrderVolumeViewModel { IsPercentMode: true } p)
+                                if (DataContext is ExpressOrderOptionsViewModel { IsPercentMode: true } p)
                                 {
                                     p.ResetVolumes();
                                 }
