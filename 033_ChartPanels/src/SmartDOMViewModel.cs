@@ -234,7 +234,7 @@ internal sealed class SmartDomViewModel :
             this.TradingSettings,
             orderExecutionHandler,
             dialogService);
-        this.SelectedTif = TimeInForce.GoodTillCanceled;
+        this.SelectedTif = TimeInForce.GoodTillCancel;
         this.CurrentPosition = new Position();
         this.OrderTypesSource = new ObservableCollection<OrderTypeItem>(new[]
         {
@@ -252,8 +252,8 @@ internal sealed class SmartDomViewModel :
         });
         this.TifSource = new ObservableCollection<TimeInForce>(new[]
         {
-            TimeInForce.GoodTillCanceled,
-            TimeInForce.DayOrder,
+            TimeInForce.GoodTillCancel,
+            TimeInForce.Day,
         });
         this.TPlusLimitSource = new ObservableCollection<TPlusLimits>();
         this.TickSize = 1M;
@@ -1398,7 +1398,7 @@ internal sealed class SmartDomViewModel :
         // When the settings come from a loaded layout, the width is taken from the saved settings
         // and the current float height is kept. If the layout service has no float size, the saved
         // height is used. For example, saved 300x500 and current 300x800 give 300x800.
-        if (type == ParameterSource.Loaded
+        if (type == ParameterSource.Restore
             && value.FloatSize.HasValue)
         {
             var singlePanelLayoutService = this.GetService<ICurrentLayoutPanelService>();
@@ -1424,7 +1424,7 @@ internal sealed class SmartDomViewModel :
 
             // A loaded layout does not set the contract here. Only other parameter sources resolve
             // and apply it.
-            if (type != ParameterSource.Loaded)
+            if (type != ParameterSource.Restore)
             {
                 this.Contract = this.instrumentsProvider.TryGetContractById(contractId);
             }
@@ -1434,7 +1434,7 @@ internal sealed class SmartDomViewModel :
 
         // Loading is retried after a layout restore because visibility or the account may have
         // changed.
-        if (type == ParameterSource.Loaded)
+        if (type == ParameterSource.Restore)
         {
             this.LoadDataAsyncIfVisible();
         }
@@ -1704,12 +1704,12 @@ internal sealed class SmartDomViewModel :
             return;
         }
 
-        if (obj.type == MarketDataType.Bid)
+        if (obj.type == OBVENO.Types.MarketDataType.Bid)
         {
             this.BestBid = obj;
         }
 
-        if (obj.type == MarketDataType.Ask)
+        if (obj.type == OBVENO.Types.MarketDataType.Ask)
         {
             this.BestAsk = obj;
         }
