@@ -40,12 +40,12 @@ internal sealed class ColumnsViewModel : ViewModelBase, ISupportInitializeAsync
 				ColumnsSource = new ObservableCollection<ColumnViewModel>
 				{
 					new(() => new PriceColumn()),
-					new(() => new Limits { Side = Side.Buy }),
-					new(() => new Limits { Side = Side.Sell }),
+					new(() => new Limits { Side = Side.Bid }),
+					new(() => new Limits { Side = Side.Offer }),
 					new(() => new BothLimits()),
 					new(() => new BothOrders()),
-					new(() => new Orders { Side = Side.Buy }),
-					new(() => new Orders { Side = Side.Sell }),
+					new(() => new Orders { Side = Side.Bid }),
+					new(() => new Orders { Side = Side.Offer }),
 					new(() => new Queue()),
 					new(() => new PnL()),
                     new(() => new LatestTradeQuantityColumn()),
