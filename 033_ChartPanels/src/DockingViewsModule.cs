@@ -86,5 +86,6 @@ public sealed class DockingViewsModule : Module
 		builder.RegisterView<PlaceholderView3>(false, false);
 		builder.RegisterView<SlideOutView>(false, false);
 		builder.RegisterView<ResourceView>(false, false);
+		builder.RegisterView<ChangeMarginTypeDialog>(false, false);
 	}
 }
