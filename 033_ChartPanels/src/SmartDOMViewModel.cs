@@ -1224,7 +1224,7 @@ internal sealed class SmartDomViewModel :
 
         return interval switch
         {
-            HistogramInterval.Choose => this.SelectedInstrument.Contract.Copy(),
+            HistogramInterval.Contract => this.SelectedInstrument.Contract.Copy(),
             HistogramInterval.CurrentDay => this.SelectedInstrument.CurrDay.Copy(),
             HistogramInterval.CurrentMonth => this.SelectedInstrument.CurrMonth.Copy(),
             HistogramInterval.CurrentWeek => this.SelectedInstrument.CurrWeek.Copy(),
@@ -1651,7 +1651,7 @@ internal sealed class SmartDomViewModel :
             return;
         }
 
-        this.ShowRithmicLogo = this.connectorNameProvider.IsAvailable();
+        this.ShowRithmicLogo = this.connectorNameProvider.IsEnabled();
         this.ShowDXFeedLogo = this.marketDepthGate.IsEnabled();
         this.OnNewPortfolios();
         this.DataFeedsConnector_PositionsChanged(((IDataFeedConnector)this.instrumentManager).Positions);
