@@ -8,5 +8,10 @@ public enum SelectedObject
     Panel,
     ChartArea,
     PriceAxis,
-    BottomAxis
+    BottomAxis,
+
+    // names the chart renderer (033) reads
+    InstrumentLabel,
+    StopLoss,
+    TakeProfit
 }

@@ -960,7 +960,11 @@ public class ClusterSettings : ChartSettingsBase
         Candle = 1,
 
         [Display(ResourceType = typeof(Strings), Name = "None")]
-        None = 2
+        None = 2,
+
+        // names the chart renderer (033) reads
+        HighLow,
+        Isolate
     }
 
     public enum MaxVolSelectionType
@@ -984,7 +988,10 @@ public class ClusterSettings : ChartSettingsBase
         PositiveDelta = 5,
 
         [Display(ResourceType = typeof(Strings), Name = "Time")]
-        Time = 6
+        Time = 6,
+
+        // names the chart renderer (033) reads
+        Ticks
     }
 
     public enum ProportionalModes
@@ -999,6 +1006,9 @@ public class ClusterSettings : ChartSettingsBase
         WholeChart = 2,
 
         [Display(ResourceType = typeof(Strings), Name = "Custom")]
-        Custom = 3
+        Custom = 3,
+
+        // names the chart renderer (033) reads
+        NoProportional
     }
 }

@@ -6,6 +6,9 @@ namespace OBVENO.Types
     public enum LinkedWindowsMode
     {
         RealTime,
-        Historical
+        Historical,
+
+        // names the chart renderer (033) reads
+        None
     }
 }

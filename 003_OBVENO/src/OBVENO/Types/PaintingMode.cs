@@ -7,6 +7,9 @@ namespace OBVENO.Types
     {
         DrawCrossHair,
         CrossHairNone,
-        GlobalCrosshair
+        GlobalCrosshair,
+
+        // names the chart renderer (033) reads
+        Hidden = CrossHairNone
     }
 }

@@ -14,7 +14,13 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 		None = 0,
 		EnableAutoScale = 1,
 		ResetChartOffset = 2,
-		ResetCustomRowHeight = 3
+		ResetCustomRowHeight = 3,
+
+		// names the chart renderer (033) reads
+		ConfigurationMode,
+		Drawing,
+		Selection,
+		Undefined
 	}
 
 	private readonly ChartParameters _parameters;

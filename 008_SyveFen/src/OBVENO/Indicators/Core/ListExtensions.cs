@@ -10,5 +10,10 @@ namespace OBVENO.Indicators
             foreach (var item in list)
                 action(item);
         }
+
+        /// <summary>
+        /// The object a reader locks while it enumerates the list (the list's own ICollection.SyncRoot).
+        /// </summary>
+        public static object SyncRoot<T>(this List<T> list) => ((System.Collections.ICollection)list).SyncRoot;
     }
 }

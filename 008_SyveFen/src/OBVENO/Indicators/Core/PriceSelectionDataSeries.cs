@@ -5,6 +5,7 @@ namespace OBVENO.Indicators
     /// </summary>
     public partial class PriceSelectionDataSeries : IDataSeries
     {
+        private readonly System.Collections.Generic.List<System.Collections.Generic.List<PriceSelectionValue>> _values = new();
         private int _count;
 
         public PriceSelectionDataSeries(string name)
@@ -36,6 +37,27 @@ namespace OBVENO.Indicators
             }
         }
 
-        public void Clear() => _count = 0;
+        /// <summary>
+        /// The selections of one bar; a bar not reached yet gets an empty list.
+        /// </summary>
+        public System.Collections.Generic.List<PriceSelectionValue> this[int bar]
+        {
+            get
+            {
+                while (_values.Count <= bar)
+                    _values.Add(new System.Collections.Generic.List<PriceSelectionValue>());
+
+                if (_count <= bar)
+                    _count = bar + 1;
+
+                return _values[bar];
+            }
+        }
+
+        public void Clear()
+        {
+            _values.Clear();
+            _count = 0;
+        }
     }
 }

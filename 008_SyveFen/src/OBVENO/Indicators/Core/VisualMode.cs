@@ -15,5 +15,10 @@ namespace OBVENO.Indicators
         Square,
         Histogram,
         Dash,
+
+        // names the chart renderer (033) reads
+        Circles,
+        Cross,
+        Values
     }
 }

@@ -40,7 +40,11 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Candle")]
 			Candle,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Bars")]
-			Bar
+			Bar,
+
+			// names the chart renderer (033) reads
+			Off,
+			P_Abate
 		}
 
 		public enum DrawingModes
@@ -50,7 +54,12 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Litters")]
 			Litters,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Blocks")]
-			Blocks
+			Blocks,
+
+			// names the chart renderer (033) reads
+			Bid_Ask,
+			TpoTextHybrid,
+			tpoTextOnly
 		}
 
 		public enum Location
@@ -120,7 +129,10 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "EachDifferent")]
 			EachDifferent,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "SameColor")]
-			SameColor
+			SameColor,
+
+			// names the chart renderer (033) reads
+			Sequential
 		}
 
 		public enum TPOModes
@@ -132,7 +144,14 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "TPOAndVolumeProfile")]
 			Both,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "ProfileOverTPO")]
-			ProfileOverTPO
+			ProfileOverTPO,
+
+			// names the chart renderer (033) reads
+			DontShow,
+			TPOPlain,
+			TPO_RightAlignment,
+			Vol,
+			Volume
 		}
 
 		public enum ValueAreaVisualModes
@@ -145,6 +164,14 @@ namespace SyveFen.Indicators.IndicatorsParameters
 
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Hide")]
 			Hide,
+
+			// names the chart renderer (033) reads
+			NoVisualization,
+			None,
+			Off,
+			Simple,
+			TextAndLine,
+			VaHighVaLow
 		}
 
 		[Serializable]
@@ -173,7 +200,13 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Solid")]
 			Solid,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Border")]
-			Border
+			Border,
+
+			// names the chart renderer (033) reads
+			Fill,
+			Frame,
+			Gradient,
+			Simple
 		}
 		bool _splitPeriods;
 		bool _extendLinesTillStartOfNextProfile;

@@ -1124,6 +1124,9 @@ public class RectangleObj : DrawingObject
     SeventhRect,
     EighthRect,
     FirstPosRect,
-    SecondPosRect
+    SecondPosRect,
+
+    // the name CustomHistogramm reads
+    Area
   }
 }

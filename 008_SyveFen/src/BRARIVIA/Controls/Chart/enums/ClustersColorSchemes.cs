@@ -52,6 +52,25 @@ namespace BRARIVIA.Controls.Chart.enums
         /// None is 90, not 0, so a default value gives Delta rather than no colouring.
         /// </summary>
         [Display(Name = "None", ResourceType = typeof(Strings))]
-        None = 90
+        None = 90,
+
+        // names the chart renderer (033) reads
+        BackroundByDelta,
+        BackroundByVolume,
+        DeltaColored,
+        Disabled,
+        FlatDelta,
+        FlatTicks,
+        FlatVolume,
+        Ticks,
+        Time,
+        Volume,
+        byClusterArrayCount,
+        byClusterValueGreenBlueRed,
+        byDeltaGreenBlueRed,
+        byDeltaProfile,
+        byDeltaVsVolume,
+        byTicks,
+        byVolumesRedColor
     }
 }

@@ -55,6 +55,22 @@ namespace BRARIVIA.Controls.Chart.enums
         /// None is 100, so the default value 0 means Volume.
         /// </summary>
         [Display(Name = "None", ResourceType = typeof(Strings))]
-        None = 100
+        None = 100,
+
+        // names the chart renderer (033) reads
+        BidAskByVolume,
+        BoldGreenBackRedText,
+        BoldText,
+        CenteredText,
+        DeltaAndVolume,
+        DeltaText,
+        Gradient,
+        GreenRedText,
+        Histogram,
+        Text,
+        TextWithBackground,
+        Ticks,
+        TwoColumns,
+        VolumeText
     }
 }

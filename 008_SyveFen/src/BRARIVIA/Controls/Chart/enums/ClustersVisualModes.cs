@@ -32,6 +32,30 @@ namespace BRARIVIA.Controls.Chart.enums
         [Display(Name = "BidAskLadder", ResourceType = typeof(Strings))]
         BidAskLadder,
         [Display(Name = "PositiveNegativeDeltaProfile", ResourceType = typeof(Strings))]
-        PositiveNegativeDeltaProfile
+        PositiveNegativeDeltaProfile,
+
+        // names the chart renderer (033) reads
+        BidAsk,
+        BidAskDisplayVertical,
+        CenterHistogram,
+        Delta,
+        Delta_Volume,
+        HistogramProfile,
+        None,
+        Quartiles,
+        ShowFour,
+        ShowOne,
+        ShowOneCentered,
+        ShowOneCut,
+        ShowThree,
+        ShowTwoDivided,
+        ShowTwoDividedVertically,
+        TPOSized,
+        Ticks,
+        Time,
+        Vertically,
+        Volume,
+        VolumeDisplayVertical,
+        VolumeProfileSized
     }
 }
