@@ -22,11 +22,5 @@ namespace SyveFen
         /// </summary>
         Bars = Bar,
         Cluster = Clusters,
-
-        // names the chart renderer (033) reads
-        Candles = Volumetric + 1,
-        HollowCandles,
-        Mountain,
-        OHLCCluster
     }
 }

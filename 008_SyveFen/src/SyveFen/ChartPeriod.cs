@@ -44,9 +44,5 @@ namespace SyveFen
         Year,
         V = Volume,
         Week = W1,
-
-        // the chart renderer's names for the time-frame period
-        Time = TimeFrame,
-        Minutes = TimeFrame,
     }
 }

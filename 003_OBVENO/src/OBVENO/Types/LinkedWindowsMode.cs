@@ -6,9 +6,6 @@ namespace OBVENO.Types
     public enum LinkedWindowsMode
     {
         RealTime,
-        Historical,
-
-        // names the chart renderer (033) reads
-        None
+        Historical
     }
 }

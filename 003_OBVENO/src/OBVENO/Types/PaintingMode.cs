@@ -7,9 +7,6 @@ namespace OBVENO.Types
     {
         DrawCrossHair,
         CrossHairNone,
-        GlobalCrosshair,
-
-        // names the chart renderer (033) reads
-        Hidden = CrossHairNone
+        GlobalCrosshair
     }
 }
