@@ -18,7 +18,7 @@ using BRARIVIA.Rendering;
 using BRARIVIA.Rendering.Control;
 using Utils.Common.Logging;
 
-public sealed class ChartInputHandler
+public sealed partial class ChartInputHandler
 {
     private readonly ChartViewModel viewModel;
 
@@ -81,6 +81,7 @@ public sealed class ChartInputHandler
         // DetachCrosshairHandler must be called, or the process-wide event keeps this instance
         // alive.
         AddCrosshairMovedHandler(OnCrosshairMoved);
+        chartChanged += change => lastChange = change;
     }
 
     private ChartTrader2 GetTrader()

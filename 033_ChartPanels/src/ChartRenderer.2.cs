@@ -26,12 +26,12 @@ using OBVENO.Types;
 using Brush = System.Drawing.Brush;
 using Color = System.Drawing.Color;
 using ExecutionType = OBVENO.DataFeedsCore.ExecutionType;
-using Font = OBVENO.Indicators.Font;
+using Font = BRARIVIA.Rendering.Tools.RenderFont;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Size = System.Drawing.Size;
 using BRARIVIA.Rendering.Context;
-using Pen = OBVENO.Indicators.Technical.Drawing.Pen;
+using Pen = BRARIVIA.Rendering.Tools.RenderPen;
 using Strings = BRARIVIA.Localization.Strings;
 using SyveFen.Indicators.other;
 using Utils.Common;
@@ -76,15 +76,15 @@ public sealed partial class ChartRenderer
                 {
                     var candle = GetChartModel().Candles[Parameters.CurrentBarBelowMouse];
                     state =
-                    $"{candle.BeginTime.AddHours((double)GetChartModel().TimeZone):d MMMM yyyy ddd HH:mm:ss}:\nO: {GetChartModel().PriceToString((double)candle.Open)}\nH: {GetChartModel().PriceToString((double)candle.High)}\nL: {GetChartModel().PriceToString((double)candle.Low)}\nC: {GetChartModel().PriceToString((double)candle.Close)}\n{GetCoordinates().TryGetMinimizedVolumeString(candle.Volume)}";
+                    $"{candle.BeginTime.AddHours((double)GetChartModel().TimeZone):d MMMM yyyy ddd HH:mm:ss}:\nO: {GetChartModel().FormatPrice((double)candle.Open)}\nH: {GetChartModel().FormatPrice((double)candle.High)}\nL: {GetChartModel().FormatPrice((double)candle.Low)}\nC: {GetChartModel().FormatPrice((double)candle.Close)}\n{GetCoordinates().TryGetMinimizedVolumeString(candle.Volume)}";
                 }
             }
 
             // The panel collection is locked for the whole enumeration. FakePanel entries are
             // skipped because they carry no strategies to report.
-            lock (GetHost().ChartModel.Panels)
+            lock (GetHost().Engine.Panels)
             {
-                foreach (var panel in GetHost().ChartModel.Panels.Where(x => x as FakePanel == null))
+                foreach (var panel in GetHost().Engine.Panels.Where(x => x as FakePanel == null))
                 {
                     // A newline is added only between entries, so the text never starts with an
                     // empty line.
@@ -108,11 +108,11 @@ public sealed partial class ChartRenderer
                 context.DrawString(state, Parameters.TxtFont, GetColorSettings().StateBrush, stateRect);
             }
 
-            if (GetHost().GetMainForm().FullscreenMode)
+            if (GetHost().GetChartHost().FullscreenMode)
             {
                 // The hint stays visible only while the last fullscreen toggle is under 5 seconds
                 // old. It disappears on the first repaint after that.
-                var diff = DateTime.Now - GetHost().GetMainForm().LastFullScreenModeChangedTime;
+                var diff = DateTime.Now - GetHost().GetChartHost().LastFullScreenModeChangedTime;
 
                 if (diff.TotalSeconds < 5)
                 {
@@ -156,7 +156,7 @@ public sealed partial class ChartRenderer
 
     private string FormatValueAtY(int x)
     {
-        var panel = GetChartModel().GetPanel(x, 0, Parameters.BarsType);
+        var panel = GetChartModel().FindPanel(x, 0, Parameters.BarsType);
 
         return panel == null ? Strings.Undefined : string.Format(panel.StringFormat, panel.GetValueByY(x));
     }
@@ -277,7 +277,7 @@ public sealed partial class ChartRenderer
                                     if (ds.UseMinimizedModeIfEnabled)
                                         type += GetCoordinates().TryGetMinimizedVolumeString((decimal)value);
                                     else 
-                                        type += GetChartModel().PriceToString(value);
+                                        type += GetChartModel().FormatPrice(value);
                                 }
                                 else
                                 {
@@ -320,10 +320,10 @@ public sealed partial class ChartRenderer
                                 title += Environment.NewLine;
 
                                 if (o != 0)
-                                    title += $"O = {GetChartModel().PriceToString(o)}{Environment.NewLine}";
+                                    title += $"O = {GetChartModel().FormatPrice(o)}{Environment.NewLine}";
 
                                 if (c != 0)
-                                    title += $"C = {GetChartModel().PriceToString(c)}";
+                                    title += $"C = {GetChartModel().FormatPrice(c)}";
                             }
                             else
                             {
@@ -418,15 +418,15 @@ public sealed partial class ChartRenderer
         {
             var candle = candles[i];
 
-            if (GetChartModel().IsNewSession(candles[i - 1].BeginTime, candle.BeginTime))
+            if (GetChartModel().IsNewSessionBetween(candles[i - 1].BeginTime, candle.BeginTime))
             {
                 if (Parameters.TimeFrame.Period == ChartPeriod.Time)
                 {
                     // Day, week, and 10080-minute (7-day) frames draw no session lines, since
                     // every bar would start a session.
-                    if (((MinuteTimeFrame)Parameters.TimeFrame.PeriodParameters).TimeFrame == MinuteTimeFrames.Day ||
-                    (((MinuteTimeFrame)Parameters.TimeFrame.PeriodParameters).TimeFrame == MinuteTimeFrames.Week) ||
-                   (((MinuteTimeFrame)Parameters.TimeFrame.PeriodParameters).TimeFrame == MinuteTimeFrames.TimeFrame &&
+                    if (((MinuteTimeFrame)Parameters.TimeFrame.PeriodParameters).TimeFrame == TF.Daily ||
+                    (((MinuteTimeFrame)Parameters.TimeFrame.PeriodParameters).TimeFrame == TF.Weekly) ||
+                   (((MinuteTimeFrame)Parameters.TimeFrame.PeriodParameters).TimeFrame == TF.Custom &&
                    ((MinuteTimeFrame)Parameters.TimeFrame.PeriodParameters).CustomTimeFrame == 10080))
                         continue;
                 }
@@ -499,26 +499,26 @@ public sealed partial class ChartRenderer
             var list = new List<DrawingObject>();
             if (!global)
             {
-                var loc = GetChartModel().DrawingObjects.GetDrawingObjectsForTradingSystem();
-                var lo = loc.Where(x => x.IsVisible && x.Scale).ToList();
+                var loc = GetChartModel().DrawingObjects.GetCachedObjects();
+                var lo = loc.Where(x => x.Visible && x.Scale).ToList();
                 draw = lo;
             }
             else
             {
-                var loc = GetChartModel().DrawingObjects.GetDrawingObjectsForTradingSystem();
-                var lo = loc.Where(x => x.IsVisible && !x.Scale).ToList();
+                var loc = GetChartModel().DrawingObjects.GetCachedObjects();
+                var lo = loc.Where(x => x.Visible && !x.Scale).ToList();
                 draw = lo;
             }
             if (!global)
             {
-                var loca = GetChartModel().DrawingObjects.GetDrawingObjectsForInstrument(GetChartModel().Instrument);
-                var lo = loca.Where(x => x.IsVisible && x.Scale).ToList();
+                var loca = GetChartModel().DrawingObjects.GetStoredObjects(GetChartModel().Instrument);
+                var lo = loca.Where(x => x.Visible && x.Scale).ToList();
                 list = lo;
             }
             else
             {
-                var loca = GetChartModel().DrawingObjects.GetDrawingObjectsForInstrument(GetChartModel().Instrument);
-                var lo = loca.Where(x => x.IsVisible && !x.Scale).ToList();
+                var loca = GetChartModel().DrawingObjects.GetStoredObjects(GetChartModel().Instrument);
+                var lo = loca.Where(x => x.Visible && !x.Scale).ToList();
                 list = lo;
             }
             var locat = list;

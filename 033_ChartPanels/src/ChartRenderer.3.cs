@@ -408,7 +408,7 @@ public sealed partial class ChartRenderer
 		int num = (int)Math.Max(this.Parameters.RowsHeight, 15.0);
 		int bars = (int)Math.Max(this.Parameters.BarsWidth, new decimal(80));
 		Size zoomSize = new Size(bars * 5, 300);
-		int by = this.GetHost().MouseState.GetBarUnderMouse();
+		int by = this.Parameters.CurrentBarBelowMouse;
 		// Candles are locked for the whole drawing, so the set cannot change while bars are read
 		// by index.
 		object syncRoot = this.GetChartModel().Candles.SyncRoot;
@@ -416,7 +416,7 @@ public sealed partial class ChartRenderer
 		try
 		{
 			Monitor.Enter(syncRoot, ref flag);
-			if (this.Parameters.CurrentPriceBelowMouse != 0 && this.GetHost().MouseState.IsInsideChart() && this.GetChartModel().Candles.HasCandles)
+			if (this.Parameters.CurrentPriceBelowMouse != 0 && !this.GetCoordinates().IsMouseLeave && this.GetChartModel().Candles.HasCandles)
 			{
 				decimal num3 = this.GetCoordinates().GetYByPrice(this.Parameters.CurrentPriceBelowMouse, true);
 				decimal num4 = this.GetCoordinates().GetYByPrice(this.Parameters.CurrentPriceBelowMouse - 1, true);

@@ -460,10 +460,10 @@ public sealed partial class ChartRenderer
 				// scale. A custom non-zero volume overrides both.
 				decimal val5 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
 					? Math.Max(1m, candle.MaxBidLevel.Bid)
-					: GetChartModel().lmc());
+					: GetChartModel().GetMaxBid());
 				decimal val6 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
 					? Math.Max(1m, candle.MaxAskLevel.Ask)
-					: GetChartModel().lme());
+					: GetChartModel().GetMaxAsk());
 				decimal num = Math.Max(val5, val6);
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
 				    cell.Settings.CustomproportionVolume != 0m)
@@ -492,10 +492,10 @@ public sealed partial class ChartRenderer
 			{
 				decimal val7 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
 					? Math.Max(1m, candle.MaxNegativeDeltaLevel.Delta)
-					: GetChartModel().lmg());
+					: GetChartModel().GetMaxNegativeDelta());
 				decimal val8 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
 					? Math.Max(1m, candle.MaxPositiveDeltaLevel.Delta)
-					: GetChartModel().lmi());
+					: GetChartModel().GetMaxPositiveDelta());
 				decimal val9 = Math.Max(val7, val8);
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
 				    cell.Settings.CustomproportionVolume != 0m)

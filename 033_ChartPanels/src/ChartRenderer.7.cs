@@ -381,7 +381,7 @@ public sealed partial class ChartRenderer
 
                         var val = ser[index];
                         if (val.HasValue)
-                            return val.Value.To();
+                            return val.Value;
                     }
                 }
             }

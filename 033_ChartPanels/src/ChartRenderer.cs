@@ -203,7 +203,7 @@ public sealed partial class ChartRenderer
 			}
 			// Panels, trading objects, headers, legends and overlays are drawn straight onto the
 			// frame after the cached layer, so they stay on top and repaint every frame.
-			DrawPanels(d, skipArrow: true, DrawingLayouts.Final);
+			DrawPanels(d, onTopOfPrice: true, DrawingLayouts.Final);
 			ChartRenderExtensions.DrawTradingObjects(GetHost().tradingContext, d);
 			DrawPanelHeaders(d);
 			DrawIndicatorLegends(d);
@@ -236,7 +236,7 @@ public sealed partial class ChartRenderer
 			// These sums are computed under the panel lock and are never read afterwards.
 			int horizontalHeight = 0;
 			int verticalHeight = 0;
-			foreach (IPanel current in GetChartModel().panels.Where((IPanel u) => !u.IsLegend))
+			foreach (IPanel current in GetChartModel().panels.Where((IPanel u) => !u.ShowLegend))
 			{
 				if (current.IsVerticalPanel)
 				{
@@ -340,7 +340,7 @@ public sealed partial class ChartRenderer
 				}
 			}
 			GetCoordinates().HistLeftX = 0;
-			DrawPanels(d, skipArrow: false, DrawingLayouts.LatestBar);
+			DrawPanels(d, onTopOfPrice: false, DrawingLayouts.LatestBar);
 			d.DrawLayout(historyLayout, default(Point));
 			// The last bar is drawn live on top of the cached bars only when the view reaches the
 			// final candle.
@@ -368,7 +368,7 @@ public sealed partial class ChartRenderer
 			// the instrument label, stop loss or take profit.
 			if (Parameters.CrosshairMode != PaintingMode.Hidden && Parameters.VisibleCrossHair && !GetCoordinates().IsMouseLeave && !GetCoordinates().IsMouseAboveAnyObject && GetHost().subscriptions.SelectedObject != SelectedObject.InstrumentLabel && GetHost().subscriptions.SelectedObject != SelectedObject.StopLoss && GetHost().subscriptions.SelectedObject != SelectedObject.TakeProfit)
 			{
-				int crosshairLineWidth = GetHost().subscriptions.GetCrosshairLineWidth();
+				int crosshairLineWidth = GetHost().subscriptions.GetCrosshairBarIndex();
 				Rectangle chartArea = GetCoordinates().ChartArea;
 				if (mousePosition.X >= chartArea.X && mousePosition.X <= chartArea.X + chartArea.Width)
 				{
@@ -416,22 +416,22 @@ public sealed partial class ChartRenderer
 			string text2 = BuildTooltipText(d);
 			// The tooltip text is built every frame even when tooltips are disabled, and is then
 			// discarded.
-			if (!GetHost().subscriptions.IsTooltipEnabled())
+			if (!GetHost().subscriptions.GetMouseOverChartBar())
 			{
 				text2 = string.Empty;
 			}
-			if (GetChartModel().defaultTemplate.IsVisible || text2 != string.Empty)
+			if (GetChartModel().defaultTemplate.IsComplete || text2 != string.Empty)
 			{
 				string toolTip = GetChartModel().defaultTemplate.ToolTip;
 				d.SetTextRenderingHint(RenderTextRenderingHint.Default);
 				// A hover tooltip on its own is drawn as a callout. When the template is visible,
 				// a boxed tooltip is drawn instead, with a leader line and a cross at the
 				// template's bar and price.
-				if (text2 != string.Empty && !GetChartModel().defaultTemplate.IsVisible)
+				if (text2 != string.Empty && !GetChartModel().defaultTemplate.IsComplete)
 				{
 					Color calloutColor = Color.FromArgb(255, 207, 162, 70);
 					toolTip = text2;
-					ChartRenderExtensions.DrawCallout(d, toolTip, mousePosition.X, mousePosition.Y, calloutColor, Parameters.Settings.Axisfont, Color.FromArgb(255, 12, 52, 52), drawBackGround: true, 12, 20, calloutColor);
+					ChartRenderExtensions.DrawCallout(d, toolTip, mousePosition.X, mousePosition.Y, calloutColor, Parameters.Settings.Axisfont, Color.FromArgb(255, 12, 52, 52), toRight: true, 12, 20, calloutColor);
 				}
 				else
 				{
@@ -442,10 +442,10 @@ public sealed partial class ChartRenderer
 					{
 						toolTipRect.Y = GetCoordinates().ChartArea.Height - toolTipRect.Height;
 					}
-					int xByBarInTheVisibleRegion = GetCoordinates().GetXByBarInTheVisibleRegion(GetChartModel().defaultTemplate.Bar, false);
-					int yByPrice = GetCoordinates().GetYByPrice(GetChartModel().defaultTemplate.Price, false);
+					int xByBarInTheVisibleRegion = GetCoordinates().GetXByBarInTheVisibleRegion(GetChartModel().defaultTemplate.StartBar, false);
+					int yByPrice = GetCoordinates().GetYByPrice(GetChartModel().defaultTemplate.StartTicks, false);
 					RenderPen axisTextPen = GetColorSettings().AxisTextPen;
-					if (text2 == string.Empty || GetChartModel().defaultTemplate.IsVisible)
+					if (text2 == string.Empty || GetChartModel().defaultTemplate.IsComplete)
 					{
 						d.DrawLine(axisTextPen, xByBarInTheVisibleRegion, yByPrice, mousePosition.X, mousePosition.Y);
 						d.DrawLine(axisTextPen, xByBarInTheVisibleRegion - 10, yByPrice, xByBarInTheVisibleRegion + 10, yByPrice);
@@ -473,7 +473,7 @@ public sealed partial class ChartRenderer
 				int captionWidth = 150;
 				logoX += 5;
 				Color captionColor = ChartRenderExtensions.InvertColor(Parameters.Settings.BackgroundBrushSettings.StartColor.To());
-				string caption = GetChartModel().Instrument.GetSecurity().Identifier.IsOuter() ? BRARIVIA.Localization.Strings.PoweredByDxFeedCharts : BRARIVIA.Localization.Strings.PoweredByDxFeed;
+				string caption = GetChartModel().Instrument.GetContract().Identifier.IsOuter() ? BRARIVIA.Localization.Strings.PoweredByDxFeedCharts : BRARIVIA.Localization.Strings.PoweredByDxFeed;
 				d.DrawString(caption, new RenderFont(Parameters.TxtFont.FontFamily, 6f), captionColor, logoX, 0);
 				logoX += captionWidth;
 			}
@@ -503,7 +503,7 @@ public sealed partial class ChartRenderer
 					case ChartCoordinates.FButtonModes.Undefined:
 						break;
 					}
-					ChartRenderExtensions.DrawCallout(d, text3, mousePosition.X, mousePosition.Y, Color.FromArgb(255, 0, 122, 204), Parameters.Settings.Axisfont, Color.FromArgb(255, 0, 122, 204), drawBackGround: false, -30, 30, Color.White);
+					ChartRenderExtensions.DrawCallout(d, text3, mousePosition.X, mousePosition.Y, Color.FromArgb(255, 0, 122, 204), Parameters.Settings.Axisfont, Color.FromArgb(255, 0, 122, 204), toRight: false, -30, 30, Color.White);
 				}
 			}
 		}

@@ -23,7 +23,7 @@ using System.Threading;
 using Utils.Common;
 using Utils.Common.Logging;
 
-public sealed class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
+public sealed partial class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
 {
     private readonly IdGenerator idGenerator;
     private readonly IAlertsSettingsProvider alertsSettingsProvider;

@@ -381,7 +381,7 @@ public sealed partial class ChartRenderer
                             var bufObject = new FilledRectangleRenderer(
                                 new Rectangle(new Point(left, Math.Min(histogramY, newBasedLimitBox)), new Size(w, histogramHeight)),
                                 instrument1.Colors[bar]);
-                            bufObject.Render(context, GetHost().ChartTrackerSettings.IsMovingChartUsingMouse);
+                            bufObject.Render(context, GetCoordinates().IsMovingChartUsingMouse);
                         }
                     }
                     else

@@ -38,6 +38,18 @@ public sealed class TimeAndSalesSetup
             _                                    => "Transparent"
         };
     }
+    /// <summary>
+    /// The format the chart's time axis writes a bar's time in: day and week frames show the
+    /// date, other time frames the clock, and bars not built by time the clock to the second.
+    /// </summary>
+    public static string TimeVisualTypeConverter(TimeVisualType timeFormat, bool daily, bool intraday, bool weekly)
+    {
+        if (daily || weekly)
+            return "dd.MM.yyyy";
+
+        return intraday ? "HH:mm" : "HH:mm:ss";
+    }
+
     public static System.DateTime GetOpenTime(InstrumentFeed feed, System.DateTime time, OBVENO.Types.TF timeFrame)
     {
         // Named frames map to fixed spans; any other frame is read as its numeric value in

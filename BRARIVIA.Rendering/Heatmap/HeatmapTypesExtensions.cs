@@ -40,6 +40,12 @@ namespace BRARIVIA.Rendering.Heatmap
         }
 
         /// <summary>
+        /// The colour at <paramref name="position"/> on a 0 to 100 scale, as the chart's cluster
+        /// heatmaps give it.
+        /// </summary>
+        public static Color GetColor(this HeatmapTypes type, int position) => type.ColorAt(position / 100f);
+
+        /// <summary>
         /// The scale of the type as a 256 by 1 image, low end on the left; null for a value outside
         /// the enum.
         /// </summary>

@@ -144,6 +144,8 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 
 	public decimal Step => (decimal)_parameters.Step;
 
+	public int ChartScale => _parameters.ChartScale;
+
 	public string StringFormat => _parameters.PriceFormat;
 
 	public string ChartType => _parameters.TimeFrame.Period.ToString();

@@ -44,6 +44,11 @@ namespace OBVENO.Indicators
 
         public bool ShowNameOnMouseOver { get; set; }
 
+        /// <summary>
+        /// How the price-axis label writes the last close.
+        /// </summary>
+        public string StringFormat { get; set; } = "{0}";
+
         public int Count => _values.Count;
 
         public Candle this[int bar]

@@ -28,6 +28,12 @@ namespace OBVENO.Indicators
 
         decimal this[int bar] { get; set; }
 
+        /// <summary>
+        /// The series' value labels are written short (thousands as K and so on) where the chart
+        /// has that mode on.
+        /// </summary>
+        bool UseMinimizedModeIfEnabled => false;
+
         void Clear();
     }
 }

@@ -25,6 +25,8 @@ namespace OBVENO.Indicators
 
         public bool Visible { get; set; } = true;
 
+        public bool ShowTooltip { get; set; } = true;
+
         public int Count => _count;
 
         decimal IDataSeries.this[int bar]

@@ -27,6 +27,11 @@ namespace OBVENO.Indicators
         /// </summary>
         public decimal HeightFactor { get; set; }
 
+        /// <summary>
+        /// Shown under the mouse when the cursor is on the range.
+        /// </summary>
+        public string Tooltip { get; set; }
+
         public System.Windows.Media.Color PriceSelectionColor
         {
             get => System.Windows.Media.Color.FromArgb(_priceSelectionColor.A, _priceSelectionColor.R, _priceSelectionColor.G, _priceSelectionColor.B);

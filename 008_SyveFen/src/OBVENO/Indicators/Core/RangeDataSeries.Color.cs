@@ -12,5 +12,7 @@ namespace OBVENO.Indicators
             get => _rangeColor.Convert();
             set => _rangeColor = value.Convert();
         }
+
+        public System.Drawing.Color RenderColor => _rangeColor;
     }
 }

@@ -50,6 +50,12 @@ namespace OBVENO.Indicators
         /// </summary>
         public bool ShowZeroValue { get; set; }
 
+        public bool ShowTooltip { get; set; } = true;
+
+        public bool ShowNameOnMouseOver { get; set; }
+
+        public bool UseMinimizedModeIfEnabled { get; set; }
+
         public int Count => _values.Count;
 
         public decimal this[int bar]
@@ -69,6 +75,11 @@ namespace OBVENO.Indicators
         public void SetPointOfEndLine(int bar) => _pointsOfEndLine.Add(bar);
 
         public bool IsPointOfEndLine(int bar) => _pointsOfEndLine.Contains(bar);
+
+        /// <summary>
+        /// The bar after a line's end starts a new line.
+        /// </summary>
+        public bool IsThisPointOfStartBar(int bar) => _pointsOfEndLine.Contains(bar - 1);
 
         public void Clear()
         {

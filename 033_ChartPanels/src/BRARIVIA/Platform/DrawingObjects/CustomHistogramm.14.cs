@@ -300,7 +300,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         {
           // When another object is being edited at this point, the click is left to that object
           // and the marker is not placed.
-          if (GetChartSource().EditingWithAnotherObject(e.Y, e.X, GetChartParameters().BarsType) != null)
+          if (GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType) != null)
             return false;
 
           IsUnderCursor = false;
@@ -354,7 +354,7 @@ namespace BRARIVIA.Platform.DrawingObjects
       {
         // A shift press on a selected marker while an object is selected sets isCreating before
         // the drag starts.
-        if (GetChartContext().GetSelectedObject() != null && GetChartContext().IsShiftPressed())
+        if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
           isCreating = true;
 
         Pressed = true;
@@ -588,7 +588,7 @@ namespace BRARIVIA.Platform.DrawingObjects
       {
         if (IsUnderCursor)
         {
-          if (GetChartSource().EditingWithAnotherObject(e.Y, e.X, GetChartParameters().BarsType) != null)
+          if (GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType) != null)
             return false;
 
           IsUnderCursor = false;
@@ -635,7 +635,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 
       if (IsDoubleClickHandled(e) && Selected)
       {
-        if (GetChartContext().GetSelectedObject() != null && GetChartContext().IsShiftPressed())
+        if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
           isCreating = true;
 
         Pressed = true;

@@ -927,7 +927,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 				{
 					if (Selected)
 					{
-						if (GetChartContext ().GetCalbeVanSmalls () != null && GetChartContext ().IsCalbeVanEnabled ())
+						if (GetChartContext ().GetPressedKey () != null && GetChartContext ().GetIsKeyProcessing ())
 						{
 							isCreating = true;
 						}

@@ -57,7 +57,7 @@ namespace BRARIVIA.Platform.DrawingObjects
     [KnownType(typeof(DrawingPosition))]
     [ChartKind(1)]
     [MarketKind(0)]
-    public class DrawingObject : ChartObject
+    public partial class DrawingObject : ChartObject
     {
         protected static readonly StringFormat LeftEllipsisFormat;
 
