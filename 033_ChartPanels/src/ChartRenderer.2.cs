@@ -542,10 +542,10 @@ public sealed partial class ChartRenderer
                                                OrderBy(x => x.ZOrder).
                                                ThenBy(x => !(x is GlobalHLine)))
             {
-                // Objects not attached to a chart with ChartInfo are skipped.
+                // Objects not attached to a chart with coordinates (its ChartInfo) are skipped.
                 if (drawingObject is GlobalHLine)
                     drawingObject.RenderOnChart(context, GetHost());
-                else if (drawingObject.ChartCore != null && drawingObject.ChartCore.ChartInfo != null)
+                else if (drawingObject.ChartCore != null && drawingObject.ChartCore.Coordinates != null)
                     drawingObject.Render(context);
 
             }

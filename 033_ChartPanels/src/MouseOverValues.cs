@@ -3,7 +3,7 @@ using SyveFen.Indicators.other;
 
 /// <summary>
 /// What the mouse is over on a chart: the bar the input handler tracks under the crosshair, and
-/// the panel and series whose value marker the renderer last found under the cursor.
+/// the panel and the indicator whose value marker the renderer last found under the cursor.
 /// </summary>
 public sealed class MouseOverValues
 {
@@ -11,7 +11,7 @@ public sealed class MouseOverValues
 
     private IPanel panel;
 
-    private IDataSeries dataSeries;
+    private Indicator indicator;
 
     public MouseOverValues(ChartViewModel chart)
     {
@@ -44,8 +44,11 @@ public sealed class MouseOverValues
         panel = value;
     }
 
-    public void SetDataSeries(IDataSeries value)
+    /// <summary>
+    /// The indicator that owns the series under the cursor.
+    /// </summary>
+    public void SetDataSeries(Indicator value)
     {
-        dataSeries = value;
+        indicator = value;
     }
 }

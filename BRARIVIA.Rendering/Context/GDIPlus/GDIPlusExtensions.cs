@@ -20,5 +20,15 @@ namespace BRARIVIA.Rendering.Context.GDIPlus
                 FormatFlags = format.FormatFlags
             };
         }
+
+        /// <summary>
+        /// The render pen that draws as the GDI+ pen does: its colour, width and dash style.
+        /// </summary>
+        public static RenderPen ToRender(this Pen pen)
+        {
+            if (pen == null)
+                return null;
+            return new RenderPen(pen.Color, pen.Width, pen.DashStyle);
+        }
     }
 }

@@ -623,7 +623,7 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
 
 		private bool isFirst = true;
 
-		private Color pendingColor = Color.Empty;
+		private Color pendingColor = System.Drawing.Color.Empty;
 
 		public void AddRectangle(RenderContext context, Color color, Rectangle rect)
 		{

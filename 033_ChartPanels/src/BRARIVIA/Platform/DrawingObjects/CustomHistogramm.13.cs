@@ -527,6 +527,11 @@ public sealed partial class CustomHistogramm
 
         public Types GetLevelType() => levelType;
 
+        /// <summary>
+        /// The volume and TPO points of control, the lines that run on to a finishing bar.
+        /// </summary>
+        public bool IsPocType() => levelType is Types.ProfilePoc or Types.TPOPOC;
+
         public int Price => price;
 
         public int GetProfileVolume() => profileVolume;

@@ -16,11 +16,11 @@ namespace BRARIVIA.Platform.DrawingObjects
 
 			if (IsFixedMode ==   true)
 			{
-				Utils.Common.Collections.CollectionExtensions.RemoveWhere(properties, PredicateCache.Instance.IsPropertyVisible);
+				global::Utils.Common.Collections.CollectionExtensions.RemoveWhere(properties, PredicateCache.Instance.IsPropertyVisible);
 			}
 			else
 			{
-				Utils.Common.Collections.CollectionExtensions.RemoveWhere(properties, PredicateCache.Instance.IsSecondaryPropertyVisible);
+				global::Utils.Common.Collections.CollectionExtensions.RemoveWhere(properties, PredicateCache.Instance.IsSecondaryPropertyVisible);
 			}
 
 			// The grid gets a fresh collection, so removing items here never changes the
@@ -87,7 +87,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			return   result;
 		}
 		/// <summary>
-		/// This runs after the stored values are loaded. A filter saved with EnabledVisible false
+		/// This runs after the stored values are loaded. A filter saved with HideEnabled set
 		/// is rebuilt as a (true, false) filter that keeps its Enabled flag and Value. A null
 		/// filter stays null.
 		/// </summary>
@@ -96,7 +96,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 		{
 			if (HighlightColorFilter != null)
 			{
-				if ( ! HighlightColorFilter.EnabledVisible)
+				if (HighlightColorFilter.HideEnabled)
 				{
 					var highlightColorFilter =   new OBVENO.Indicators.FilterColor(true, false);
 					highlightColorFilter.Enabled =   HighlightColorFilter.Enabled;
@@ -106,7 +106,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			}
 			if (HighlightCloseColorFilter != null)
 			{
-				if ( ! HighlightCloseColorFilter.EnabledVisible)
+				if (HighlightCloseColorFilter.HideEnabled)
 				{
 					var highlightCloseColorFilter =   new OBVENO.Indicators.FilterColor(true, false);
 					highlightCloseColorFilter.Enabled =   HighlightCloseColorFilter.Enabled;
@@ -135,7 +135,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			// Starts as price zero with an empty PriceInfo, so the first real price always differs
 			// from it.
 			lastPriceInfo =   new System.Tuple<decimal, OBVENO.Types.PriceInfo>(decimal.Zero, new OBVENO.Types.PriceInfo());
-			xor =   new OBVENO.Types.Candle(0);
+			profileCandle =   new OBVENO.Types.Candle(0);
 			// -1 means no candle has been processed yet, so processing starts at index 0.
 			lastProcessedIndex =   -1;
 			anchorLocation =   CustomHistogramm.Location.BottomRight;

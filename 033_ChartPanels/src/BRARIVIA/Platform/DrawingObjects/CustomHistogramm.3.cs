@@ -62,7 +62,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 var s = Convert.ToInt32(Math.Min(FirstPrice, SecondPrice));
 
                 // Starts from an empty candle, so nothing from the previous range carries over.
-                _customCandle = new Candle(0);
+                profileCandle = new Candle(0);
 
                 if (IsFixedMode && profilePeriod != ProfilePeriods.Custom)
                 {
@@ -71,25 +71,25 @@ namespace BRARIVIA.Platform.DrawingObjects
                     switch (profilePeriod)
                     {
                         case ProfilePeriods.CurrentDay:
-                            _customCandle = GetChartSource().Instrument.CurrDay;
+                            profileCandle = GetChartSource().Instrument.CurrDay;
                             break;
                         case ProfilePeriods.LastDay:
-                            _customCandle = GetChartSource().Instrument.LastDay;
+                            profileCandle = GetChartSource().Instrument.LastDay;
                             break;
                         case ProfilePeriods.CurrentWeek:
-                            _customCandle = GetChartSource().Instrument.CurrWeek;
+                            profileCandle = GetChartSource().Instrument.CurrWeek;
                             break;
                         case ProfilePeriods.LastWeek:
-                            _customCandle = GetChartSource().Instrument.LastWeek;
+                            profileCandle = GetChartSource().Instrument.LastWeek;
                             break;
                         case ProfilePeriods.CurrentMonth:
-                            _customCandle = GetChartSource().Instrument.CurrMonth;
+                            profileCandle = GetChartSource().Instrument.CurrMonth;
                             break;
                         case ProfilePeriods.LastMonth:
-                            _customCandle = GetChartSource().Instrument.LastMonth;
+                            profileCandle = GetChartSource().Instrument.LastMonth;
                             break;
                         case ProfilePeriods.Contract:
-                            _customCandle = GetChartSource().Instrument.Contract;
+                            profileCandle = GetChartSource().Instrument.Contract;
                             break;
                         default:
                             // Custom is excluded by the enclosing condition, so only an unknown
@@ -100,9 +100,9 @@ namespace BRARIVIA.Platform.DrawingObjects
                     // The period candle is either scaled into a new candle or copied, so the
                     // accumulation that follows never alters the instrument's own period candle.
                     if (GetChartParameters().ChartScale != 1)
-                        _customCandle = _customCandle.ScaleIt(GetChartParameters().ChartScale, GetChartParameters().ScaleByLowerValue, false);
+                        profileCandle = profileCandle.ScaleIt(GetChartParameters().ChartScale, GetChartParameters().ScaleByLowerValue, false);
                     else
-                        _customCandle = _customCandle.Copy();
+                        profileCandle = profileCandle.Copy();
 
                     // Levels are cleared before the profile bars are rebuilt; otherwise the old
                     // range would add onto the new one.
@@ -143,11 +143,11 @@ namespace BRARIVIA.Platform.DrawingObjects
                         // and f is added.
                         if (CalculateBasedSelection)
                         {
-                            _customCandle.AddCandle(curr, s, f);
+                            profileCandle.AddCandle(curr, s, f);
                         }
                         else
                         {
-                            _customCandle.AddCandle(curr);
+                            profileCandle.AddCandle(curr);
                         }
 
                         if (ShowsProfileBars())
@@ -177,7 +177,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                 if (ShowValueArea)
                 {
-                    valueAreaLevels = _customCandle.GetValueArea();
+                    valueAreaLevels = profileCandle.GetValueArea();
                 }
 
                 stopwatch.Stop();
@@ -364,7 +364,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                 if (updateProfile)
                 {
-                    if (_customCandle == null)
+                    if (profileCandle == null)
                         return;
 
                     // Fixed non-custom periods that cover the last bar are skipped here, because
@@ -405,7 +405,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                         var t = GetChartParameters().ChartScale != 1
                             ? tick.ScaleIt(GetChartParameters().ChartScale, GetChartParameters().ScaleByLowerValue, false)
                             : tick;
-                        _customCandle.CalculateTick(t);
+                        profileCandle.CalculateTick(t);
 
                         if (ShowsProfileBars())
                             ProcessTick(t);
@@ -413,7 +413,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                     if (ValueAreaVisualType != ValueAreaVisualizationTypes.None)
                     {
-                        valueAreaLevels = _customCandle.GetValueArea();
+                        valueAreaLevels = profileCandle.GetValueArea();
                     }
 
                     // Alerts are checked after the value area has been refreshed from these ticks.
@@ -528,53 +528,53 @@ namespace BRARIVIA.Platform.DrawingObjects
         /// </summary>
         private Tuple<decimal, PriceInfo> GetMaxLevel()
         {
-            var maxLevel = _customCandle.MaxVolLevel;
-            var availableLevel = _customCandle.MaxVolLevel.Vol;
+            var maxLevel = profileCandle.MaxVolLevel;
+            var availableLevel = profileCandle.MaxVolLevel.Vol;
 
             if (maxLevelKind == MaxLevelType.Bid)
             {
-                maxLevel = _customCandle.MaxBidLevel;
-                availableLevel = _customCandle.MaxBidLevel.Bid;
+                maxLevel = profileCandle.MaxBidLevel;
+                availableLevel = profileCandle.MaxBidLevel.Bid;
             }
 
             if (maxLevelKind == MaxLevelType.Ask)
             {
-                maxLevel = _customCandle.MaxAskLevel;
-                availableLevel = _customCandle.MaxAskLevel.Ask;
+                maxLevel = profileCandle.MaxAskLevel;
+                availableLevel = profileCandle.MaxAskLevel.Ask;
             }
 
             if (maxLevelKind == MaxLevelType.Time)
             {
-                maxLevel = _customCandle.MaxTimeLevel;
+                maxLevel = profileCandle.MaxTimeLevel;
                 availableLevel = (int)maxLevel.Time;
             }
 
             if (maxLevelKind == MaxLevelType.Delta)
             {
-                if (Math.Abs(_customCandle.MaxPositiveDeltaLevel.Delta) >
-                    Math.Abs(_customCandle.MaxNegativeDeltaLevel.Delta))
-                    maxLevel = _customCandle.MaxPositiveDeltaLevel;
+                if (Math.Abs(profileCandle.MaxPositiveDeltaLevel.Delta) >
+                    Math.Abs(profileCandle.MaxNegativeDeltaLevel.Delta))
+                    maxLevel = profileCandle.MaxPositiveDeltaLevel;
                 else
-                    maxLevel = _customCandle.MaxNegativeDeltaLevel;
+                    maxLevel = profileCandle.MaxNegativeDeltaLevel;
 
                 availableLevel = maxLevel.Delta;
             }
 
             if (maxLevelKind == MaxLevelType.NegativeDelta)
             {
-                maxLevel = _customCandle.MaxNegativeDeltaLevel;
+                maxLevel = profileCandle.MaxNegativeDeltaLevel;
                 availableLevel = maxLevel.Delta;
             }
 
             if (maxLevelKind == MaxLevelType.PositiveDelta)
             {
-                maxLevel = _customCandle.MaxPositiveDeltaLevel;
+                maxLevel = profileCandle.MaxPositiveDeltaLevel;
                 availableLevel = maxLevel.Delta;
             }
 
             if (maxLevelKind == MaxLevelType.Trades)
             {
-                maxLevel = _customCandle.MaxTickLevel;
+                maxLevel = profileCandle.MaxTickLevel;
                 availableLevel = maxLevel.Ticks;
             }
 

@@ -21,7 +21,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			if (this.IsUnderCursor && !this.IsFixedMode)
 				return;
 
-			if (this.xor == null)
+			if (this.profileCandle == null)
 				return;
 
 			if (this.IsFixedMode)
@@ -167,7 +167,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 					}
 					if (ShowMaxLevelDateFilter.Value)
 					{
-						DateTime time = this.xor.BeginTime;
+						DateTime time = this.profileCandle.BeginTime;
 						// BeginTime is shifted by the chart time zone in hours before the date is
 						// taken, so the label shows the local day.
 						time = time.AddHours(ChartCore.TimeZone);

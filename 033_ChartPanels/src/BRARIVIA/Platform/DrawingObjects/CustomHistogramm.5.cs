@@ -96,7 +96,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             // Levels are walked from highest price down under the profile lock, so the
             // single-print state below (price, prevOpenPrice, hasPrice) always compares a row with
             // the row just above it.
-            lock (tpoProfile.SyncRoot())
+            lock (tpoProfile.SyncRoot)
             {
                 int prevPriceLevel = 0;
                 int prevPosY = 0;
@@ -474,7 +474,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 minYlevelPrice = valueAreaLevels[1];
             }
 
-            foreach (PriceInfo item in _candle.AllPrices.Cache.Where(chart.IsInRange).OrderBy(x => x.Price))
+            foreach (PriceInfo item in profileCandle.AllPrices.Cache.Where(chart.IsInRange).OrderBy(x => x.Price))
             {
                 var priceContext = new PriceContext
                 {
@@ -831,7 +831,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 }
                 else
                 {
-                    decimal sumAll = _candle.Bid + _candle.Ask;
+                    decimal sumAll = profileCandle.Bid + profileCandle.Ask;
                     // A zero bid plus ask total would divide by zero, so nothing is drawn then.
                     if (sumAll != 0)
                     {
@@ -839,7 +839,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                         // rest holds delta, e.g. width 200, bid 30, ask 70 gives maxWid 140, bid
                         // width 1 + round(0.3 × 139) = 43, ask 97, delta 59.
                         int maxWid = Convert.ToInt32(clipRect.Width * 0.7);
-                        int bidW = 1 + Convert.ToInt32(_candle.Bid / sumAll * (maxWid - 1));
+                        int bidW = 1 + Convert.ToInt32(profileCandle.Bid / sumAll * (maxWid - 1));
                         int bidX = bidW;
                         int askW = maxWid - bidW;
 
@@ -862,17 +862,17 @@ namespace BRARIVIA.Platform.DrawingObjects
                         {
                             Rectangle bidRect = new Rectangle(new Point(clipRect.X, vOffset), new Size(bidX, textHeight));
                             drawingContext.FillRectangle(bidColor, bidRect);
-                            string bidStr = GetChartCoordinates().TryGetMinimizedVolumeString(_candle.Bid);
+                            string bidStr = GetChartCoordinates().TryGetMinimizedVolumeString(profileCandle.Bid);
                             drawingContext.DrawString(bidStr, GetChartParameters().TxtFont, cumulativeTextColor, bidRect, GetChartParameters().ClusterSettings.StringRightFormat);
 
                             Rectangle askRect = new Rectangle(new Point(clipRect.X + bidX, vOffset), new Size(askW, textHeight));
                             drawingContext.FillRectangle(askColor, askRect);
 
-                            string askStr = GetChartCoordinates().TryGetMinimizedVolumeString(_candle.Ask);
+                            string askStr = GetChartCoordinates().TryGetMinimizedVolumeString(profileCandle.Ask);
                             drawingContext.DrawString(askStr, GetChartParameters().TxtFont, cumulativeTextColor, askRect, GetChartParameters().ClusterSettings.StringLeftFormat);
 
                             Rectangle delRect = new Rectangle(new Point(askRect.X + askRect.Width + 1, vOffset), new Size(clipRect.Width - maxWid - 1, textHeight));
-                            drawingContext.FillRectangle(_candle.Delta > 0 ? askColor : bidColor, delRect);
+                            drawingContext.FillRectangle(profileCandle.Delta > 0 ? askColor : bidColor, delRect);
                             drawingContext.DrawString(GetValueText(), GetChartParameters().TxtFont, cumulativeTextColor, delRect);
                             return;
                         }
@@ -891,7 +891,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                 if (ShowBidAsk)
                 {
-                    string text = "C:" + GetChartCoordinates().TryGetMinimizedVolumeString(_candle.Bid) + " x " + GetChartCoordinates().TryGetMinimizedVolumeString(_candle.Ask);
+                    string text = "C:" + GetChartCoordinates().TryGetMinimizedVolumeString(profileCandle.Bid) + " x " + GetChartCoordinates().TryGetMinimizedVolumeString(profileCandle.Ask);
 
                     Size textSize = drawingContext.MeasureString(text, GetChartParameters().Settings.Axisfont);
                     offsetBidAsk = textSize.Height + 2;

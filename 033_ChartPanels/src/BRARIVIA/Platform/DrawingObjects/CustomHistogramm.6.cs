@@ -687,13 +687,13 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
         {
             case ProfileType.Volume:
             case ProfileType.Time:
-                return GetChartCoordinates().TryGetMinimizedVolumeString(candle.Volume) + " ";
+                return GetChartCoordinates().TryGetMinimizedVolumeString(profileCandle.Volume) + " ";
             case ProfileType.Trades:
-                return GetChartCoordinates().TryGetMinimizedVolumeString(candle.Ticks) + EmbeddedStringLoader.Lookup(1805323163);
+                return GetChartCoordinates().TryGetMinimizedVolumeString(profileCandle.Ticks) + EmbeddedStringLoader.Lookup(1805323163);
             case ProfileType.Delta:
             case ProfileType.DeltaV2:
             case ProfileType.BidAsk:
-                return "Δ: " + GetChartCoordinates().TryGetMinimizedVolumeString(candle.Delta);
+                return "Δ: " + GetChartCoordinates().TryGetMinimizedVolumeString(profileCandle.Delta);
             default:
                 throw new ArgumentOutOfRangeException();
         }
@@ -709,22 +709,22 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
         switch (Type)
         {
             case ProfileType.Volume:
-                maxValue = candle.MaxVolLevel.Vol;
+                maxValue = profileCandle.MaxVolLevel.Vol;
                 break;
             case ProfileType.BidAsk:
-                maxValue = candle.MaxVolLevel.Vol;
+                maxValue = profileCandle.MaxVolLevel.Vol;
                 break;
             case ProfileType.Trades:
-                maxValue = candle.MaxTickLevel.Ticks;
+                maxValue = profileCandle.MaxTickLevel.Ticks;
                 break;
             case ProfileType.Time:
-                maxValue = (int)candle.MaxTimeLevel.Time;
+                maxValue = (int)profileCandle.MaxTimeLevel.Time;
                 break;
             case ProfileType.Delta:
-                maxValue = Math.Max(Math.Abs(candle.MaxPositiveDeltaLevel.Delta), Math.Abs(candle.MaxNegativeDeltaLevel.Delta));
+                maxValue = Math.Max(Math.Abs(profileCandle.MaxPositiveDeltaLevel.Delta), Math.Abs(profileCandle.MaxNegativeDeltaLevel.Delta));
                 break;
             case ProfileType.DeltaV2:
-                maxValue = Math.Max(Math.Abs(candle.MaxPositiveDeltaLevel.Delta), Math.Abs(candle.MaxNegativeDeltaLevel.Delta));
+                maxValue = Math.Max(Math.Abs(profileCandle.MaxPositiveDeltaLevel.Delta), Math.Abs(profileCandle.MaxNegativeDeltaLevel.Delta));
                 break;
         }
         // Zero is replaced by 1 so an empty or flat profile never divides by zero in CreateLevel.

@@ -260,12 +260,12 @@ public sealed partial class CustomHistogramm : RectangleObj,
         set
         {
             isTouched = value;
-            // Value-area levels are taken from xor only when it exists. Without it the previous
+            // Value-area levels are taken from profileCandle only when it exists. Without it the previous
             // levels and item positions stay as they were.
             if (isTouched)
-                if (xor is not null)
+                if (profileCandle is not null)
                 {
-                    valueAreaLevels = xor.GetValueArea();
+                    valueAreaLevels = profileCandle.GetValueArea();
                     UpdateItemPositions();
                 }
 

@@ -107,6 +107,8 @@ namespace BRARIVIA.Platform.DrawingObjects
 
 		private FilterInt InitialBalanceStartFilter;
 
+		private FilterInt initialBalanceWidthFilter;
+
 		private FilterColor CandleColorFilter;
 
 		private FilterInt ProfileOffsetFilter;
@@ -415,7 +417,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 				allowSaveToTemplate = true;
 			}
 
-			InitializeComponent();
+			InitializeDefaults(default);
 		}
 
 		[Browsable (false)]
