@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Media;
 using OBVENO.DataFeedsCore.Statistics;
 using OBVENO.Indicators;
+using MarketDepthInfoProvider = OBVENO.Indicators.IOnlineDataProvider;
 
 /// <summary>
 /// Chart context for indicators that carries only its own candle series and name; most other
@@ -11,6 +12,7 @@ using OBVENO.Indicators;
 internal sealed class ChartIndicatorContext : IIndicatorDataProvider
 {
     private readonly string name;
+    private readonly CandleCreator candles;
     private readonly IChart chartInfo;
     private readonly IPlatformSettings globalPlatformSettings;
     private readonly IOnlineDataProvider onlineDataProvider;
@@ -33,6 +35,7 @@ internal sealed class ChartIndicatorContext : IIndicatorDataProvider
         // so all ten series read one set of candles.
         var candle = new CandleCreator(1m, chart);
         name = candle.Name;
+        candles = candle;
         // Order is fixed as Open, High, Low, Close, Volume, then the delta series; consumers
         // indexing this collection depend on it.
         candlesDataSeries = new ObservableCollection<CandlePartSeries>
@@ -104,6 +107,10 @@ internal sealed class ChartIndicatorContext : IIndicatorDataProvider
             return marketDepthInfoProvider;
         }
     }
+
+    public int CandlesCount => candles.Candles.Count;
+
+    public IndicatorCandle GetCandle(int bar) => candles.Candles[bar];
 
     public IInstrumentInfo? InstrumentInfo
     {

@@ -322,6 +322,13 @@ internal class DockPanelItem : ViewModelBase, IWorkspaceTreeItem, IActivatableIt
         IsDeleted = true;
     }
 
+    /// <summary>
+    /// Panels other than charts keep no drawing objects, so there is nothing to recount.
+    /// </summary>
+    public virtual void RecalculateDrawingObjectCount()
+    {
+    }
+
     public virtual void Activate()
     {
         // A main panel keeps its layout. Other panels adopt the parent workspace's Id as their

@@ -11,7 +11,7 @@ using BRARIVIA.Platform.Settings.Charting;
 /// Tree node for one chart drawing. Name and kind are captured once at construction and are not
 /// refreshed later.
 /// </summary>
-internal sealed class DrawingNodeViewModel : ViewModelBase, IProblemItemViewModel, IActivatableItem, IItemsHost<IActivatableItem>, IProblemTreeNode
+internal sealed class DrawingNodeViewModel : ViewModelBase, IProblemItemViewModel, IChartPanelElement, IActivatableItem, IItemsHost<IActivatableItem>, IProblemTreeNode
 {
     private readonly ChartPanelViewModel _chart;
     private readonly DrawingObject _drawingObject;
@@ -74,6 +74,8 @@ internal sealed class DrawingNodeViewModel : ViewModelBase, IProblemItemViewMode
         _problemGroup.RemoveItem(this);
         _isDeleted = true;
     }
+
+    public void Close() => Remove();
 
     public void Activate()
     {

@@ -17,6 +17,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Input;
 using Utils.Common.Logging;
+using IChart = OBVENO.Indicators.IChart;
 
 internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indicators.IContainer
 {
@@ -661,6 +662,8 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 	{
 		chart = value;
 	}
+
+	void IIndicatorContainer.SetChartWindow(IChart chartInfo) => SetChart(chartInfo);
 
 	public IndicatorPanel(IIndicatorFactory indicatorFactory, IChartStrategyManager strategyManager, ChartViewModel chartViewModel)
 	{

@@ -125,7 +125,7 @@ internal abstract class ModelNodeViewModel<T> : ViewModelBase, IDrawingObjectIte
         }
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         DisposeManaged(true);
         GC.SuppressFinalize(this);

@@ -83,6 +83,8 @@ internal sealed class ProblemGroup : ViewModelBase, IChartPanelElement, IActivat
 			item.Close();
 	}
 
+	public void Close() => DeleteAll();
+
 	public void Activate()
 	{
 		ViewModelExtensions.RefreshAll(this, deletedItems);

@@ -425,7 +425,7 @@ namespace ChartPanels
         }
         #endregion
 
-        public DataVisibilityBehavior DataVisibleBehavior => dataVisibleBehavior;
+        public InstrumentDataViewModel DataVisibleBehavior => dataVisibleBehavior;
 
         public TimeFrameViewModel TimeFrameViewModel => timeFrameViewModel;
 

@@ -6,5 +6,11 @@ namespace OBVENO.Indicators
     public partial interface IOnlineDataProvider
     {
         void RedrawChart(RedrawArg arg);
+
+        bool IsNewSession(System.DateTime time, System.DateTime prevBarDate);
+
+        bool IsNewWeek(System.DateTime time, System.DateTime prevBarDate);
+
+        bool IsNewMonth(System.DateTime time, System.DateTime prevBarDate);
     }
 }
