@@ -8,7 +8,7 @@ using OBVENO.Indicators;
 /// instrument and the chart's trading. Session checks and alerts go to the live side; GUI actions
 /// are handed to whoever listens to <see cref="OnNewGuiActionRequested"/> (the chart model).
 /// </summary>
-internal sealed class IndicatorDataProvider : IIndicatorDataProvider
+public sealed class IndicatorDataProvider : IIndicatorDataProvider
 {
     private readonly CandleCreator candles;
     private readonly IOnlineDataProvider onlineDataProvider;
@@ -20,7 +20,7 @@ internal sealed class IndicatorDataProvider : IIndicatorDataProvider
     private readonly ObservableCollection<CandlePartSeries> candlesDataSeries;
     private readonly ObservableCollection<string> panels = new ObservableCollection<string>();
 
-    public IndicatorDataProvider(CandleCreator candles, IOnlineDataProvider onlineDataProvider, IPlatformSettings globalPlatformSettings,
+    internal IndicatorDataProvider(CandleCreator candles, IOnlineDataProvider onlineDataProvider, IPlatformSettings globalPlatformSettings,
         IInstrumentInfo instrumentInfo, ITradingManager tradingManager, IChart chartInfo, ITradingStatisticsProvider tradingStatisticsProvider)
     {
         this.candles = candles ?? throw new ArgumentNullException(nameof(candles));
@@ -58,7 +58,7 @@ internal sealed class IndicatorDataProvider : IIndicatorDataProvider
 
     public ITradingManager TradingManager => tradingManager;
 
-    public ITradingStatisticsProvider TradingStatisticsProvider => tradingStatisticsProvider;
+    internal ITradingStatisticsProvider TradingStatisticsProvider => tradingStatisticsProvider;
 
     public int CandlesCount => candles.Candles.Count;
 
