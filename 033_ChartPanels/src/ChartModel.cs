@@ -92,6 +92,8 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 
 	public List<IPanel> panels = new List<IPanel>();
 
+	public List<IPanel> Panels => panels;
+
 	private CandlesStore candles = new CandlesStore();
 
 	public ChartModel(ChartParameters parameters, IIndicatorFactory indicatorFactory, IAlertsSettingsProvider alertsSettings, PathProvider platform, IDrawingObjectStore drawingObjectsFactory, ChartViewModel chartViewModel, ITradingManager tradingManager, IChartStrategyManager commandTemplateHandler)

@@ -18,6 +18,8 @@ using System.Threading;
 using System.Windows.Input;
 using Utils.Common.Logging;
 using IChart = OBVENO.Indicators.IChart;
+using BaseIndicator = OBVENO.Indicators.Indicator;
+using ChartObject = OBVENO.Indicators.Indicator;
 
 internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indicators.IContainer
 {

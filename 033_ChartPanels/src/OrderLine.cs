@@ -86,7 +86,7 @@ public sealed class OrderLine : DrawingObject
 		bool num = false;
 		try
 		{
-			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.None || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.ChartTraderOnly && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
+			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.Hidden || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
 			{
 				return false;
 			}
@@ -135,7 +135,7 @@ public sealed class OrderLine : DrawingObject
 	{
 		try
 		{
-			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.None || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.ChartTraderOnly && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
+			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.Hidden || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
 			{
 				return false;
 			}
@@ -179,7 +179,7 @@ public sealed class OrderLine : DrawingObject
 	{
 		try
 		{
-			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.None || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.ChartTraderOnly && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
+			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.Hidden || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
 			{
 				return false;
 			}
@@ -293,7 +293,7 @@ public sealed class OrderLine : DrawingObject
 				_drawFromCache = false;
 				OnUpdated();
 			}
-			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.None || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.ChartTraderOnly && !GetChartParameters().ChartTraderIsEnabled))
+			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.Hidden || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled))
 			{
 				return;
 			}

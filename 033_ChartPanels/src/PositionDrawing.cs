@@ -79,10 +79,10 @@ public sealed class PositionDrawing : DrawingObject
 			if ( OpenPosition.Volume == 0 )
 				return;
 
-			if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.Aggregation )
+			if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.Hidden )
 				return;
 
-			if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.AggregationChartTrader && !GetChartParameters().ChartTraderIsEnabled )
+			if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled )
 				return;
 
 			var isAveragePriceNotCalculated = OpenPosition.AveragePriceValueType == PositionAveragePriceValueTypes.AveragePriceCannotBeCalculatedByTrades;
@@ -215,9 +215,9 @@ public sealed class PositionDrawing : DrawingObject
 		// mouse input.
 		if ( OpenPosition == null || OpenPosition.Volume == 0 )
 			return false;
-		if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.Aggregation )
+		if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.Hidden )
 			return false;
-		if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.AggregationChartTrader && !GetChartParameters().ChartTraderIsEnabled )
+		if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled )
 			return false;
 
 		var isHandled = false;
@@ -239,9 +239,9 @@ public sealed class PositionDrawing : DrawingObject
 	{
 		if ( OpenPosition == null || OpenPosition.Volume == 0 )
 			return false;
-		if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.Aggregation )
+		if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.Hidden )
 			return false;
-		if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.AggregationChartTrader && !GetChartParameters().ChartTraderIsEnabled )
+		if ( _chartPanel.TradingSettings.ShowPosition == SyveFen.ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled )
 			return false;
 		if ( !IsDoubleClickHandled( e ) )
 			return false;

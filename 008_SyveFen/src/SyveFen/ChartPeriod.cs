@@ -44,5 +44,27 @@ namespace SyveFen
         Year,
         V = Volume,
         Week = W1,
+
+        // The names the chart model, its settings and their old form (033) give the periods.
+        Point = Year + 1,
+        Klinefx,
+        Footstamp,
+        VolumeDelta,
+        RangeBar,
+        PriceChange,
+        Reversal,
+        Popcorn,
+        PointAndFigure,
+        Trend,
+        Spread,
+        DateRange,
+        Time = TimeFrame,
+        Minute = TimeFrame,
+        Day = TimeFrame,
+        Second = Seconds,
+        RangeUs = RangeUS,
+        ReversalBars = ReversalX,
+        CumulativeTradesFilter = CumulativeTrades,
+        CalbeVanFilter = CalbeVan,
     }
 }

@@ -14,5 +14,10 @@ namespace OBVENO.Indicators
         bool IsNewSession(DateTime time, DateTime prevBarDate);
 
         void DoActionInGuiThread(Action action);
+
+        /// <summary>
+        /// The ids of the chart's panels its indicators draw on; callers change it under its lock.
+        /// </summary>
+        System.Collections.ObjectModel.ObservableCollection<string> Panels => null;
     }
 }
