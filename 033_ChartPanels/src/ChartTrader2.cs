@@ -179,7 +179,7 @@ internal sealed class ChartTrader2 : TradingViewModelBase, ITradingManager
 				this.tradingSettings.PropertyChanged += this.TradingSettingsPropertyChanged;
 			}
 			this.UpdateTradingObjects();
-			this.SendPropertyChangedEvent(EmbeddedStringLoader.Lookup(1805347605));
+			this.OnPropertyChanged(EmbeddedStringLoader.Lookup(1805347605));
 		}
 	}
 

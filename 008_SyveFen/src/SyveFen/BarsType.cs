@@ -22,5 +22,10 @@ namespace SyveFen
         /// </summary>
         Bars = Bar,
         Cluster = Clusters,
+
+        // The kinds the chart panel switches between (033) beyond those above.
+        Candle = Volumetric + 1,
+        CandleReplacement,
+        Tpo,
     }
 }

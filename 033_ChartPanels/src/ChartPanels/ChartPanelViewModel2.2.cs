@@ -100,7 +100,7 @@ internal sealed partial class ChartPanelViewModel2 :
 	private void BuyAsk()
 	{
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805378276));
-		this.Core.tradingContext.BuyAsk();
+		this.Core.tradingContext.BuyAtAsk();
 	}
 
 	public IDelegateCommand BuyBidCommand => this.buyBidCommand;
@@ -110,7 +110,7 @@ internal sealed partial class ChartPanelViewModel2 :
 	private void BuyBid()
 	{
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805378296));
-		this.Core.tradingContext.BuyBid();
+		this.Core.tradingContext.BuyAtBid();
 	}
 
 	public IDelegateCommand BuyMarketCommand => this.buyMarketCommand;
@@ -132,7 +132,7 @@ internal sealed partial class ChartPanelViewModel2 :
 	private void SellAsk()
 	{
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805378238));
-		this.Core.tradingContext.SellAsk();
+		this.Core.tradingContext.SellAtAsk();
 	}
 
 	public IDelegateCommand SellBidCommand => this.sellBidCommand;
@@ -142,7 +142,7 @@ internal sealed partial class ChartPanelViewModel2 :
 	private void SellBid()
 	{
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805378195));
-		this.Core.tradingContext.SellBid();
+		this.Core.tradingContext.SellAtBid();
 	}
 
 	public IDelegateCommand CancelAsksCommand => this.cancelAsksCommand;
@@ -154,7 +154,7 @@ internal sealed partial class ChartPanelViewModel2 :
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805378404));
 		LoggerHelper.LogInfo(this, EmbeddedStringLoader.Lookup(1805378428));
 
-		this.Core.tradingContext.CancelAsks();
+		this.Core.tradingContext.CancelAskOrders();
 	}
 
 	public IDelegateCommand CancelBidsCommand => this.cancelBidsCommand;
@@ -166,7 +166,7 @@ internal sealed partial class ChartPanelViewModel2 :
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805378388));
 		LoggerHelper.LogInfo(this, EmbeddedStringLoader.Lookup(1805378348));
 
-		this.Core.tradingContext.CancelBids();
+		this.Core.tradingContext.CancelBidOrders();
 	}
 
 	public IDelegateCommand CancelAllCommand => this.cancelAllCommand;
@@ -195,7 +195,7 @@ internal sealed partial class ChartPanelViewModel2 :
 		// beyond the trace.
 		Position position = this.Core.tradingContext.Position;
 		if (position != null)
-			this.Core.tradingContext.ClosePosition(position);
+			this.Core.tradingContext.ClosePosition2(position);
 	}
 
 	public IDelegateCommand ReverseCommand => this.reverseCommand;

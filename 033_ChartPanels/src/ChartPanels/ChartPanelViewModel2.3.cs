@@ -228,7 +228,7 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 		View.OnChartChanged(ChartChangedArgs.ItemsChanged);
 	}
 
-	public IDelegateCommand ObjectListCommand => objectListCommandSource;
+	public IDelegateCommand ObjectListCommand => showObjectListCommandSource;
 
 	private bool CanShowObjectList()
 	{

@@ -164,7 +164,7 @@ namespace ChartPanels
             PanelsHidden = !PanelsHidden;
         }
 
-        public IDelegateCommand RefreshCommand => usb;
+        public IDelegateCommand RefreshCommand => pageDownCommand;
 
         private bool CanChangeInstrument3()
         {
@@ -253,7 +253,7 @@ namespace ChartPanels
             PaintingMode = d;
         }
 
-        public IDelegateCommand FullscreenModeChangeCommand => use;
+        public IDelegateCommand FullscreenModeChangeCommand => fullscreenModeCommand;
 
         private bool CanChangeFullscreenMode()
         {

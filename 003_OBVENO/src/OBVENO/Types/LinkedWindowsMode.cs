@@ -6,6 +6,13 @@ namespace OBVENO.Types
     public enum LinkedWindowsMode
     {
         RealTime,
-        Historical
+        Historical,
+
+        // The names the chart panel, model, input and renderer (033) give the two modes: none
+        // (live), or linked to history, where drawing tools are copied and ranges synchronized.
+        None = RealTime,
+        Linked = Historical,
+        Synchronize = Historical,
+        CopyForDrawingTool = Historical
     }
 }

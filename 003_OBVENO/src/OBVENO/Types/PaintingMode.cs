@@ -7,6 +7,15 @@ namespace OBVENO.Types
     {
         DrawCrossHair,
         CrossHairNone,
-        GlobalCrosshair
+        GlobalCrosshair,
+
+        // The names the chart's input, view model and renderer (033) give the modes, and the
+        // line-only and locked crosshairs they add.
+        Cross = DrawCrossHair,
+        Hidden = CrossHairNone,
+        CrossDataTrade = GlobalCrosshair,
+        VertLine = GlobalCrosshair + 1,
+        HorLine,
+        Locked
     }
 }
