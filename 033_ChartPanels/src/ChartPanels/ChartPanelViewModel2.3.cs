@@ -119,7 +119,7 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 	{
 		// The chart is told its items changed after every engine edit, so the view redraws; copy
 		// commands skip this because they leave the drawings as they are.
-		Core.Engine.DeleteSelectedObjects();
+		Core.Engine.RefreshDrawingObjects();
 		View.OnChartChanged(ChartChangedArgs.ItemsChanged);
 	}
 
@@ -136,7 +136,7 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 
 	private void DeleteAll()
 	{
-		Core.Engine.DeleteAllObjects();
+		Core.Engine.ClearDrawings();
 		View.OnChartChanged(ChartChangedArgs.ItemsChanged);
 	}
 
@@ -207,7 +207,7 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 
 	private void Paste()
 	{
-		Core.Engine.PasteObjects();
+		Core.Engine.ClearInstrumentDrawings();
 		View.OnChartChanged(ChartChangedArgs.ItemsChanged);
 	}
 
@@ -224,7 +224,7 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 
 	private void Undo()
 	{
-		Core.Engine.UndoLastChange();
+		Core.Engine.ClearAllDrawings();
 		View.OnChartChanged(ChartChangedArgs.ItemsChanged);
 	}
 

@@ -371,7 +371,7 @@ namespace ChartPanels
                 throw new ArgumentNullException(EmbeddedStringLoader.Lookup(1805378089));
 
             // From here on the order matters. Core is created first because the
-            // DrawingObjectsChanged subscription and the ChartTrader constructed further down both
+            // Refreshed (drawing objects) subscription and the ChartTrader constructed further down both
             // read it.
             chartingHotKeys = chartingHotKeys;
             this.chartingHotKeys = chartingHotKeys;
@@ -384,7 +384,7 @@ namespace ChartPanels
                 drawingObjectStore, chartStrategyManager, orderExecutionHandler, accountInfoProvider);
             // This handler is attached to Core.Engine right after Core is built. Engine events
             // raised from then on update the drawing-object state.
-            Core.Engine.DrawingObjectsChanged += UpdateDrawingObjectsState;
+            Core.Engine.Refreshed += UpdateDrawingObjectsState;
             // InstrumentDataViewModel is created here, before the VisibilityChanged subscription
             // below, which goes through DataVisibleBehavior.
             dataVisibleBehavior = new InstrumentDataViewModel(this, connectorRegistry);
