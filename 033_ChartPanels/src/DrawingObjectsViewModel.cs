@@ -98,7 +98,7 @@ internal sealed class DrawingObjectsViewModel : ViewModelBase, IWithDefaultDialo
 
     void Delete()
     {
-        _customContext.Engine.ClearAll();
+        _customContext.Engine.RefreshDrawingObjects();
         Refresh();
         _customContext.DrawNow(ChartChangedArgs.DrawingObjects);
     }
@@ -112,7 +112,7 @@ internal sealed class DrawingObjectsViewModel : ViewModelBase, IWithDefaultDialo
 
     void DeleteAll()
     {
-        _customContext.Engine.RemoveSelected();
+        _customContext.Engine.ClearDrawings();
         Refresh();
         _customContext.DrawNow(ChartChangedArgs.DrawingObjects);
     }

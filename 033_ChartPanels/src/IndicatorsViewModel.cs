@@ -199,7 +199,7 @@ internal sealed class IndicatorsViewModel : LoggerSourceViewModelBase, IWithDefa
 
         // Panels are refreshed before they are enumerated, so the list of current indicators
         // reflects the engine's present layout.
-        _chart.Engine.RefreshPanels();
+        _chart.Engine.SortPanels();
 
         var currentIndicators = new List<object>();
         var selected = GetIndicatorOnInformation(currentIndicators, _initiatorObject);
@@ -236,7 +236,7 @@ internal sealed class IndicatorsViewModel : LoggerSourceViewModelBase, IWithDefa
             if (node.Model is not IndicatorDescriptor descriptor)
                 return node.Model;
 
-            var provider = _chart.Engine.GetIndicatorDataProvider(descriptor.Type, false);
+            var provider = _chart.Engine.CreateDataProvider(descriptor.Type, false);
 
             // The preview instance is given every multi-indicator panel so that its panel choices
             // match what the add will produce.
@@ -506,7 +506,7 @@ internal sealed class IndicatorsViewModel : LoggerSourceViewModelBase, IWithDefa
     {
         var indicatorType = indicator.GetType();
 
-        var dataProvider = _chart.Engine.GetIndicatorDataProvider(indicatorType, true);
+        var dataProvider = _chart.Engine.CreateDataProvider(indicatorType, true);
 
         foreach (var panelId in GetMultiIndicatorPanelIds())
         {
@@ -917,7 +917,7 @@ internal sealed class IndicatorsViewModel : LoggerSourceViewModelBase, IWithDefa
         // The cancel flag is reset, so a later close of a reused dialog behaves normally.
         _isCanceled = false;
 
-        _chart.Engine.RefreshPanels();
+        _chart.Engine.SortPanels();
     }
 
     #endregion

@@ -187,7 +187,7 @@ public sealed class OrderLine : DrawingObject
 			// through to the base handler.
 			if (IsDoubleClickHandled(ec) && ec.Button == MouseButtons.Left)
 			{
-				if (GetChartContext().GetContainer() != null && GetChartContext().IsSelectionLocked())
+				if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
 				{
 					isCreating = true;
 				}

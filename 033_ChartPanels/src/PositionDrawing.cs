@@ -290,7 +290,7 @@ public sealed class PositionDrawing : DrawingObject
 		// start panning or selecting from it.
 		if ( IsDoubleClickHandled( e ) && Selected && e.Button == RenderControlMouseButtons.Left )
 		{
-			if ( GetChartContext().GetCurrentTool() != null && GetChartContext().IsToolActive() )
+			if ( GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing() )
 				isCreating = true;
 			return true;
 		}

@@ -127,7 +127,7 @@ namespace ChartPanels
         private void SetRealTimeLinkedMode()
         {
             Core.Parameters.LinkedWindowsMode = LinkedWindowsMode.None;
-            Core.Engine.lnu();
+            Core.Engine.UpdateHistoryRange();
 
             Core.DrawNow(ChartChangedArgs.Full);
         }
@@ -141,8 +141,8 @@ namespace ChartPanels
         private void SetHistoricalLinkedMode()
         {
             Core.Parameters.LinkedWindowsMode = LinkedWindowsMode.CopyForDrawingTool;
-            Core.Engine.lle.Firspos = -1;
-            Core.Engine.lle.Secondpos = -1;
+            Core.Engine.historyRange.Firspos = -1;
+            Core.Engine.historyRange.Secondpos = -1;
 
 
             Core.DrawNow(ChartChangedArgs.Full);

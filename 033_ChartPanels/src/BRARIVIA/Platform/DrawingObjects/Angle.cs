@@ -114,7 +114,7 @@ public sealed class Angle : DrawingObject
 
   public override bool ProcessMouseClick(RenderControlMouseEventArgs e)
   {
-    var p = GetChartSource().FindDrawingObjectAt(e.Y, e.X, GetChartParameters().BarsType);
+    var p = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
     if(p != null)
     {
       return false;
@@ -324,7 +324,7 @@ public sealed class Angle : DrawingObject
 
     if(IsDoubleClickHandled(e) && Selected)
     {
-      if(GetChartContext().GetChart() != null && GetChartContext().CanModify())
+      if(GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
       {
         isCreating = true;
       }

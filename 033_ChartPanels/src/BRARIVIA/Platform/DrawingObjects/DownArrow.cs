@@ -121,7 +121,7 @@ public sealed class DownArrow : DrawingObject
             {
                 // Placement is refused while another object is under the mouse, so the click goes
                 // to that object instead.
-                if (GetChartSource().GetObjectUnderMouse(e.Y, e.X, GetChartParameters().BarsType) != null) 
+                if (GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType) != null) 
                     return false;
                 IsUnderCursor = false;
                 Price = GetChartParameters().CurrentPriceBelowMouse;
@@ -162,7 +162,7 @@ public sealed class DownArrow : DrawingObject
         
         if (IsDoubleClickHandled(e) && Selected)
         {
-            if (GetChartContext().GetHotKeyChildControl() != null && GetChartContext().IsKeyPressed())
+            if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
                 isCreating = true;
             
             Pressed = true;

@@ -687,8 +687,8 @@ public sealed class DrawingPosition:
             {
                 // A pending creation in the chart context marks this drag as part of creating the
                 // object, and TryFinishCreation on a later move ends it.
-                if (GetChartContext().mbh() != null
-                    && GetChartContext().mbj())
+                if (GetChartContext().GetPressedKey() != null
+                    && GetChartContext().GetIsKeyProcessing())
                     isCreating = true;
 
                 _pressedElement = GetSelectionAt(e.Location);

@@ -88,7 +88,7 @@ sealed class FiboExtensions : FiboRetracement
     {
         _lastScale = GetChartParameters().ChartScale;
         // A click on a chart group is left to other handlers.
-        var group = GetChartSource().GetGroup(e.Y, e.X, GetChartParameters().BarsType);
+        var group = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
         if (group != null)
             return false;
 
@@ -225,7 +225,7 @@ sealed class FiboExtensions : FiboRetracement
         if (IsDoubleClickHandled(e) && Selected)
         {
             // isCreating is set only when a drawing is selected and highlighted.
-            if (GetChartContext().GetSelectedDrawing() != null && GetChartContext().GetHighlightState())
+            if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
                 isCreating = true;
             _pressedElement = MouseOverSelection(e.Location);
             lastPrice = GetChartParameters().CurrentPriceBelowMouse;

@@ -232,7 +232,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			{
 				if (IsUnderCursor)
 				{
-					var panel = GetChartSource().GetPaneUnderCursor(e.Y, e.X, GetChartParameters().BarsType);
+					var panel = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
 					IsUnderCursor = false;
 
 					// The first click sets both points to the same bar and price. After that,
@@ -348,7 +348,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			bool isMouseOver = IsDoubleClickHandled(e);
 			if (isMouseOver && Selected)
 			{
-			    if (GetChartContext().GetCurrentSettingsPanelEditor() != null && GetChartContext().IsValidPositionAndSize())
+			    if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
 			        isCreating = true;
 				PressedElement = HitTest(e.Location);
 				_pressedPrice = Panel == null ? GetChartParameters().CurrentPriceBelowMouse : ((IPanel)Panel).GetValueByY(e.Y);

@@ -780,7 +780,7 @@ namespace BRARIVIA.Platform.DrawingObjects {
 			_lastScale = GetChartParameters().ChartScale;
 			if (e.Button == MouseButtons.Left) {
 				if (IsUnderCursor) {
-					IPanel panel = GetChartSource().lnb(e.Y, e.X, GetChartParameters().BarsType);
+					IPanel panel = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
 					IsUnderCursor = false;
 					FirstPos = SecondPos = GetChartParameters().CurrentCandle;
 					_firstTime = _secondTime = GetBarTime(FirstPos, false);
@@ -868,7 +868,7 @@ namespace BRARIVIA.Platform.DrawingObjects {
 			// Dragging starts only on an already selected drawing; an unselected one must first be
 			// clicked to select it.
 			if (IsDoubleClickHandled(e) && Selected) {
-				if (GetChartContext().mbh() != null && GetChartContext().mbj())
+				if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
 					isCreating = true;
 				_pressedElement = HitTest(e.Location);
 				dragPrice = GetValueAtMouse(e);

@@ -571,7 +571,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			{
 				// With magnet snapping active, the next drag makes a copy instead of moving this
 				// line; see TryManageMagnet.
-				if (GetChartContext().GetMouseSnap() != null && GetChartContext().IsMouseSnapped())
+				if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
 					this.isCreating = true;
 				Pressed = true;
 				return true;

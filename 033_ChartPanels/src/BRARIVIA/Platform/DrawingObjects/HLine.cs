@@ -475,7 +475,7 @@ public class HLine : DrawingObject
             {
             if (this.IsUnderCursor)
                 {
-                SyveFen.Indicators.other.IPanel panel = this.GetChartSource().GetPanelAt(d.Y, d.X, this.GetChartParameters().BarsType);
+                SyveFen.Indicators.other.IPanel panel = this.GetChartSource().FindPanel(d.Y, d.X, this.GetChartParameters().BarsType);
                 this.IsUnderCursor = false;
                 this.Color = HLine.DefaultLineColor;
                 this.Width = HLine.DefaultWidth;
@@ -544,7 +544,7 @@ public class HLine : DrawingObject
         // here; selection toggles on mouse up.
         if (this.IsDoubleClickHandled(d) && this.Selected)
             {
-            if (this.GetChartContext().GetActiveDrawing() != null && this.GetChartContext().IsDrawingModeActive())
+            if (this.GetChartContext().GetPressedKey() != null && this.GetChartContext().GetIsKeyProcessing())
                 {
                 this.isCreating = true;
                 }

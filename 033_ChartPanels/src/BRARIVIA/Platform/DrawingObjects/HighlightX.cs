@@ -341,7 +341,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			pressMouseArgs = ((!_autoSetSecondPos) ? e : null);
 			if (IsDoubleClickHandled(e) && Selected)
 			{
-				if (GetChartContext().mbh() != null && GetChartContext().mbj())
+				if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
 				{
 					isCreating = true;
 				}

@@ -318,7 +318,7 @@ public sealed class HighlightY : DrawingObject
 
         if (IsDoubleClickHandled(e) && Selected)
         {
-            if (GetChartContext().ReSite() != null && GetChartContext().ReIsNeedCustomToolboarWhenClickObject())
+            if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
                 isCreating = true;
 
             // Dragging starts only on an already selected band; the anchor price is captured here

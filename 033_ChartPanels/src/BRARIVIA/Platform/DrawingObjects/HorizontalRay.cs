@@ -84,7 +84,7 @@ public sealed class HorizontalRay : HLine
             {
                 // Placement applies the default look and binds the ray to the panel under the
                 // cursor.
-                var panel = GetChartSource().FindPanelAt(e.Y, e.X, GetChartParameters().BarsType);
+                var panel = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
                 IsUnderCursor = false;
 
                 Color = DefaultLineColor;

@@ -137,7 +137,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 				if (IsUnderCursor)
 				{
 					//если под мышкой другой цено-временной объект, то невозможно создать
-					if (GetChartSource().GetTimePricePoint(e.Y, e.X, GetChartParameters().BarsType) != null)
+					if (GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType) != null)
 						return false;
 
 					IsUnderCursor = false;
@@ -184,7 +184,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 				if (Selected)
 				{
 					// если цено-временной под мышкой, то возможно двинуть
-					if (GetChartContext().GetActiveObject() != null && GetChartContext().AllowMoveTool())
+					if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
 						isCreating = true;
 
 					Pressed = true;

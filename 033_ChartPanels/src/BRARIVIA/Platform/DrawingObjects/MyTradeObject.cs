@@ -54,7 +54,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			// cached; minus one marks "not yet computed".
 			if (_firstPos == -1)
 			{
-				_firstPos = GetChartSource().GetBarsCount(_trade.Time);
+				_firstPos = GetChartSource().GetBarIndexAt(_trade.Time);
 				// Price is stored as a whole number of steps. Example: price 4215.25 with step
 				// 0.25 gives 16861.
 				_price = Convert.ToInt32((double) _trade.Price / GetChartParameters().Step);

@@ -254,7 +254,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             _lastScale = GetChartParameters().ChartScale;
 
             // A chart parameter under the cursor takes the click, so this object declines it.
-            var parametr = GetChartSource().GetParameterByPoint(e.Y, e.X, GetChartParameters().BarsType);
+            var parametr = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
             if (parametr != null)
             {
 
@@ -456,7 +456,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 
             if (IsDoubleClickHandled(e) && Selected)
             {
-                if (GetChartContext().GetCurrentUndoManager() != null && GetChartContext().IsUndoStopped())
+                if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
                 {
                     isCreating = true;
                 }

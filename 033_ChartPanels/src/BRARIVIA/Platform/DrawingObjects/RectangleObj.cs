@@ -825,7 +825,7 @@ public class RectangleObj : DrawingObject
     // only selects it.
     if (this.IsDoubleClickHandled(e) && this.Selected)
     {
-      if (this.GetChartContext().GetActiveObject() != null && this.GetChartContext().IsModifierPressed())
+      if (this.GetChartContext().GetPressedKey() != null && this.GetChartContext().GetIsKeyProcessing())
         this.isCreating = true;
       this._pressedElement = this.GetSelection(e.Location);
       this.dragStartPrice = (double) this.GetChartParameters().CurrentPriceBelowMouse;

@@ -132,7 +132,7 @@ public sealed class RightPriceMetka : DrawingObject
 		{
 			if (IsUnderCursor)
 			{
-				if (GetChartSource().lnb(e.Y, e.X, GetChartParameters().BarsType) != null) return false;
+				if (GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType) != null) return false;
 
 				IsUnderCursor = false;
 				Price = GetChartParameters().CurrentPriceBelowMouse;
@@ -178,7 +178,7 @@ public sealed class RightPriceMetka : DrawingObject
 		if (IsDoubleClickHandled(e) && Selected)
 		{
 			// start moving, all moving is processed in ProcessMouseMove
-			if (GetChartContext().mbh() != null && GetChartContext().mbj()) isCreating = true;
+			if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing()) isCreating = true;
 			Pressed = true;
 
 			return true;

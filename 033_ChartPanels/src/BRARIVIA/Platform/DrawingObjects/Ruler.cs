@@ -424,7 +424,7 @@ internal sealed class Ruler : DrawingObject
     public override bool ProcessMouseClick(RenderControlMouseEventArgs e)
     {
         _lastScale = GetChartParameters().ChartScale;
-        if (GetChartSource().lnb(e.Y, e.X, GetChartParameters().BarsType) != null)
+        if (GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType) != null)
         {
             return false;
         }
@@ -573,7 +573,7 @@ internal sealed class Ruler : DrawingObject
         }
         if (IsDoubleClickHandled(e) && Selected)
         {
-            if (GetChartContext().mbh() != null && GetChartContext().mbj())
+            if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
             {
                 isCreating = true;
             }

@@ -144,7 +144,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 {
                     // If another drawing already sits under the click, placement is refused so the
                     // click goes to that drawing instead.
-                    if (GetChartSource().GetDrawingByXY(e.Y, e.X, GetChartParameters().BarsType) != null)
+                    if (GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType) != null)
                         return false;
 
                     IsUnderCursor = false;
@@ -195,7 +195,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             {
                 // While a drawing tool is active, pressing on a selected marker counts as
                 // creation, so TryFinishCreation can end it on move.
-                if (GetChartContext().GetActiveTool() != null && GetChartContext().IsDrawingMode())
+                if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
                     isCreating = true;
 
                 Pressed = true;

@@ -407,7 +407,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             {
                 if (IsUnderCursor)
                 {
-                    IPanel pane = GetChartSource().FindPaneOver(e.Y, e.X, GetChartParameters().BarsType);
+                    IPanel pane = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
                     IsUnderCursor = false;
                     FirstPos = GetChartParameters().CurrentCandle;
                     SecondPos = GetChartParameters().CurrentCandle;
@@ -578,7 +578,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             // A drag starts only on a line that is already selected.
             if (selected && Selected)
             {
-                if (GetChartContext().GetFirstItem() != null && GetChartContext().GetMultiDrawingRulerMode())
+                if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
                 {
                     isCreating = true;
                 }

@@ -94,7 +94,7 @@ public sealed class Triangle : DrawingObject
         _lastScale = GetChartParameters().ChartScale;
         if (e.Button == MouseButtons.Left && IsUnderCursor)
         {
-            if (GetChartSource().EditingWithAnotherObject(e.Y, e.X, GetChartParameters().BarsType) != null)
+            if (GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType) != null)
                 return false;
 
             IsUnderCursor = false;
@@ -129,7 +129,7 @@ public sealed class Triangle : DrawingObject
 
         if (Selected)
         {
-            if (GetChartContext().GetSelectedObject() != null && GetChartContext().IsShiftPressed())
+            if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
                 isCreating = true;
             Pressed = true;
         }

@@ -245,7 +245,7 @@ public class VerticalLine : DrawingObject
         {
             // When a drawing selection handler exists and a drawing is selected, the drag is
             // marked as creating.
-            if (GetChartContext().GetDrawingSelectionHandler() != null && GetChartContext().IsDrawingSelected())
+            if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
                 isCreating = true;
 
             Pressed = true;
