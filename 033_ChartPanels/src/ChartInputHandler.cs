@@ -517,7 +517,7 @@ public sealed class ChartInputHandler
                 CacheCoordinates();
             }
             // Zooming
-            else if (GetParameters().Settings.MouseWheelBehavior == MouseWheelBehaviors.Zooming)
+            else if (GetParameters().Settings.MouseWheelBehavior == MouseWheelBehaviors.Zoom)
             {
                 // Zooming changes the width by one sixth. When that is zero, a step of 1 is used
                 // so that narrow bars can still grow.
@@ -611,7 +611,7 @@ public sealed class ChartInputHandler
             bool batched = false;
             // The nearest drawing object is tried first. When distances are equal, objects that
             // are not under the mouse come before those that are, because false sorts before true.
-            foreach (DrawingObject drawingObject in GetModel().DrawingObjects.lwn(GetModel().Instrument)
+            foreach (DrawingObject drawingObject in GetModel().DrawingObjects.GetAllObjects(GetModel().Instrument)
                 .Where(z => z.AllowedInteraction)
                 .OrderBy(z => z.GetHitDistance(e.Location))
                 .ThenBy(z => z.MouseOver))
@@ -932,7 +932,7 @@ public sealed class ChartInputHandler
 
             if (selectedObject != SelectedObject.ChartArea || activeDrawingObject != null)
             {
-                foreach (DrawingObject v in GetModel().DrawingObjects.lwn(GetModel().Instrument)
+                foreach (DrawingObject v in GetModel().DrawingObjects.GetAllObjects(GetModel().Instrument)
                              .Where(z => z.AllowedInteraction)
                              .OrderBy(z => z.GetHitDistance(mouseArgs.Location))
                              .ThenBy(z => z.Selected)
@@ -1183,7 +1183,7 @@ public sealed class ChartInputHandler
             }
 
             {
-                var drwobjs = (from drawObject in GetModel().DrawingObjects.lwm(GetModel().Instrument)
+                var drwobjs = (from drawObject in GetModel().DrawingObjects.GetStoredObjects(GetModel().Instrument)
                     where drawObject.AllowedInteraction
                     orderby drawObject.GetHitDistance(e.Location)
                     select drawObject);
@@ -1198,7 +1198,7 @@ public sealed class ChartInputHandler
                 }
             }
             {
-                var drwassets = (from drawObject in GetModel().DrawingObjects.lwo().ToList()
+                var drwassets = (from drawObject in GetModel().DrawingObjects.GetCachedObjects().ToList()
                     where drawObject.AllowedInteraction
                     orderby drawObject.GetHitDistance(e.Location)
                     select drawObject);
@@ -1292,7 +1292,7 @@ public sealed class ChartInputHandler
                 }
             }
 
-            IEnumerable<DrawingObject> drwobjs = from drawObject in GetModel().DrawingObjects.lwm(GetModel().Instrument)
+            IEnumerable<DrawingObject> drwobjs = from drawObject in GetModel().DrawingObjects.GetStoredObjects(GetModel().Instrument)
                 orderby drawObject.GetHitDistance(e.Location)
                 select drawObject;
 
@@ -1302,7 +1302,7 @@ public sealed class ChartInputHandler
                 return;
             }
 
-            var drwassets = (from drawObject in GetModel().DrawingObjects.lwo().ToArray()
+            var drwassets = (from drawObject in GetModel().DrawingObjects.GetCachedObjects().ToArray()
                 where drawObject.AllowedInteraction
                 orderby drawObject.GetHitDistance(e.Location)
                 select drawObject).ToArray();
@@ -1387,7 +1387,7 @@ public sealed class ChartInputHandler
 
     private void ResetMouseOverExcept(DrawingObject drawObj)
     {
-        foreach (var item in GetModel().DrawingObjects.lwn(GetModel().Instrument)
+        foreach (var item in GetModel().DrawingObjects.GetAllObjects(GetModel().Instrument)
                      .Where(q => q != drawObj))
             item.MouseOver = false;
     }
@@ -1397,7 +1397,7 @@ public sealed class ChartInputHandler
         // The selection changes only on a left click without Ctrl and when KeepSelectedObjects is
         // off.
         if (!GetParameters().Settings.KeepSelectedObjects && !GetIsKeyProcessing() && e.Button == RenderControlMouseButtons.Left)
-            GetModel().DrawingObjects.lxc(hitted, GetModel().Instrument);
+            GetModel().DrawingObjects.DeselectOthers(hitted, GetModel().Instrument);
     }
     
     private void UpdateMousePosition(RenderControlMouseEventArgs e)
@@ -1536,17 +1536,17 @@ public sealed class ChartInputHandler
     {
         switch (GetCoordinates().FButtonMode)
         {
-            case ChartCoordinates.FButtonModes.AutoScale:
+            case ChartCoordinates.FButtonModes.EnableAutoScale:
                 GetParameters().IsAutoScaleDisabled = false;
                 chartChanged?.Invoke(ChartChangedArgs.Scale);
 
                 break;
-            case ChartCoordinates.FButtonModes.Zoom:
+            case ChartCoordinates.FButtonModes.ResetChartOffset:
                 GetParameters().Settings.ChartOffset = 30;
                 chartChanged?.Invoke(ChartChangedArgs.Scale);
 
                 break;
-            case ChartCoordinates.FButtonModes.CustomVerticalScale:
+            case ChartCoordinates.FButtonModes.ResetCustomRowHeight:
                 viewModel.Parameters.ClusterSettings.CustomRowHeight.Enabled = false;
                 GetParameters().IsAutoScaleDisabled = false;
                 chartChanged?.Invoke(ChartChangedArgs.Scale);

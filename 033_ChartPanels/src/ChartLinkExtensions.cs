@@ -54,7 +54,7 @@ static class ChartLinkExtensions
         {
             options.AllowChangeInstrument = false;
             options.ParentChartId = settings.ParentChartId;
-            parentChart.Core.TimeSynchronizer.RangeChanged += rangeChanged;
+            parentChart.Core.Engine.HistoryRangeChanged += rangeChanged;
 
             var panel = options.GetParentViewModel<IPanelViewModel>();
             parentChart.AddLinkedPanel(panel);
@@ -71,9 +71,9 @@ static class ChartLinkExtensions
 
         if (parentChart != null)
         {
-            if (parentChart.Core?.TimeSynchronizer != null)
+            if (parentChart.Core?.Engine != null)
             {
-                parentChart.Core.TimeSynchronizer.RangeChanged -= rangeChanged;
+                parentChart.Core.Engine.HistoryRangeChanged -= rangeChanged;
             }
 
             var panel = context.GetParentViewModel<IPanelViewModel>();

@@ -88,6 +88,11 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 
 	public string lastPriceText = string.Empty;
 
+	/// <summary>
+	/// The last trade's price in ticks, unscaled.
+	/// </summary>
+	public int LastPrice { get; private set; }
+
 	public HistoryDiapason historyRange = new HistoryDiapason();
 
 	public List<IPanel> panels = new List<IPanel>();
@@ -283,7 +288,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		{
 			return marketFeed?.GetLastBarTime() ?? DateTime.Now;
 		}
-		return Instrument?.ctc() ?? DateTime.Now;
+		return Instrument?.GetCurrentTime() ?? DateTime.Now;
 	}
 
 	public int Digits
@@ -788,8 +793,8 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 	{
 		if (e.PropertyName?.Contains("ClusterSettings") ?? false)
 		{
-			// Local proportional mode needs maxima over all candles, so every candle is rescanned.
-			if (chartParameters.ClusterSettings.ProportionalMode == ClusterSettings.ProportionalModes.Local)
+			// Whole-chart proportional mode needs maxima over all candles, so every candle is rescanned.
+			if (chartParameters.ClusterSettings.ProportionalMode == ClusterSettings.ProportionalModes.WholeChart)
 			{
 				RecalculateAllCandles();
 			}
@@ -1237,6 +1242,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 				// scaledPrice is in scaled price levels. ScrollToLastPrice compares it with
 				// LowerPrice and PriceLevelsCount, which are in the same units.
 				scaledPrice = PriceExtensions.Scale(lastTick.Price, chartParameters.ChartScale, chartParameters.ScaleByLowerValue, false);
+				LastPrice = lastTick.Price;
 				lastPriceText = FormatPriceScaled((double)lastTick.Price, feed.TickSize);
 			}
 			DrawingObjects.SaveTicks(list, feed, chartViewModel);
@@ -1442,6 +1448,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			{
 				// lastPriceText uses the raw price times the tick size of the feed.
 				lastPriceText = FormatPriceScaled((double)ticks[ticks.Count - 1].Price, marketFeed.TickSize);
+				LastPrice = ticks[ticks.Count - 1].Price;
 			}
 			DrawingObjects.SaveTicks(ticks, Instrument, chartViewModel);
 			ObsoleteHelper.SafeInvoke(ChartChanged, ChartChangedArgs.Ticks);
@@ -1563,7 +1570,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 
 	public void RecalculateVisible()
 	{
-		if (chartParameters.BarsType == BarsType.Cluster && chartParameters.ClusterSettings.ProportionalMode == ClusterSettings.ProportionalModes.VisibleArea)
+		if (chartParameters.BarsType == BarsType.Cluster && chartParameters.ClusterSettings.ProportionalMode == ClusterSettings.ProportionalModes.VisibleRegion)
 		{
 			ResetLevels();
 			// Only the visible bars are rescanned, and only in cluster mode with VisibleArea

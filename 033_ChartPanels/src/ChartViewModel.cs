@@ -357,12 +357,12 @@ public sealed class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
                 holdedPanel = objectInCursor;
             else
             {
-                var globalObjectInCusror = Engine.DrawingObjects.lwo().Where(_ => _.AllowedInteraction).OrderBy(_ => _.GetHitDistance(e.Location)).FirstOrDefault(_ => _.GetCursor(e) != StdCursor.NULL);
+                var globalObjectInCusror = Engine.DrawingObjects.GetCachedObjects().Where(_ => _.AllowedInteraction).OrderBy(_ => _.GetHitDistance(e.Location)).FirstOrDefault(_ => _.GetCursor(e) != StdCursor.NULL);
                 if (globalObjectInCusror != null)
                     holdedPanel = globalObjectInCusror;
                 else
                 {
-                    var drawingObjectInCursor = Engine.DrawingObjects.lwm(Engine.Instrument)
+                    var drawingObjectInCursor = Engine.DrawingObjects.GetStoredObjects(Engine.Instrument)
                         .Where(_ => _.AllowedInteraction)
                         .OrderBy(_ => _.GetHitDistance(e.Location))
                         .FirstOrDefault(_ => _.GetCursor2(e, this) != StdCursor.NULL);
@@ -686,7 +686,7 @@ public sealed class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
         {
             RequestId = request.Id,
 
-            Contract = instrument.cuj(),
+            Contract = instrument.GetContract(),
             From = request.BeginTime,
             To = request.EndTime,
             Luft = request.Luft,

@@ -116,7 +116,7 @@ public sealed class DrawingObjectEditorViewModel : LoggerSourceViewModelBase,
   }
 
   void RemoveCommand_OnExecute() {
-    ChartModel? drawingManager = this.SelectedObject?.ChartCore.DrawingManager;
+    ChartModel? drawingManager = this.SelectedObject?.ChartCore.Engine;
     // Relies on RemoveCommand_CanExecute having required a selection; with no drawing manager
     // nothing is deleted but the window still closes.
     drawingManager?.DeleteDrawingObject(this.SelectedObject!);

@@ -95,7 +95,7 @@ internal sealed class DrawingObjectsViewModel2 : ViewModelBase, IDrawingObjectIt
 
     private IEnumerable<IDrawingObjectItem> GetDrawingObjectViewModels(ChartPanelViewModel2 drawer)
     {
-        foreach (var item in drawer.Core.Chart.DrawingObjects.ToSnapshot().Select(DrawingObjectToViewModel))
+        foreach (var item in drawer.Core.Engine.DrawingObjects.GetCachedObjects().Select(DrawingObjectToViewModel))
         {
             yield return item;
         }

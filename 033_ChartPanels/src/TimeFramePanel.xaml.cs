@@ -65,7 +65,7 @@ internal sealed class TimeFramePanelViewModel : LayoutPanelViewModel
         // Created even when nothing is yielded, because Dispose reads its Count.
         _drawingObjects = new DrawingObjectsViewModel2(_page, this, chart).SetParentViewModel(this);
 
-        if (!chart.Core.DrawingContainer.DrawingObjects.GetAll().Any())
+        if (!chart.Core.Engine.DrawingObjects.GetCachedObjects().Any())
             yield break;
 
         yield return _drawingObjects;

@@ -27,5 +27,15 @@ namespace OBVENO.Indicators
         /// A volume as the chart shows it, shortened (K, M) where the chart is set to.
         /// </summary>
         string TryGetMinimizedVolumeString(decimal value);
+
+        /// <summary>
+        /// The pixel row of a price (the top of its level, or its middle) on the price chart.
+        /// </summary>
+        int GetYByPrice(decimal price, bool isStartOfPriceLevel);
+
+        /// <summary>
+        /// The pixel column of a bar (its left edge, or its middle).
+        /// </summary>
+        int GetXByBar(int bar, bool isStartOfBar);
     }
 }

@@ -629,13 +629,13 @@ namespace BRARIVIA.Platform.DrawingObjects
 
         /// <summary>
         /// price is multiplied by step before formatting, so callers pass a value in the units that
-        /// step converts from. When there is no market feed and the instrument's cux() is true, the
+        /// step converts from. When there is no market feed and the instrument is in its default mode, the
         /// output has the form "whole-fraction".
         /// </summary>
         protected string FormatPrice(double price, double step)
         {
             var priceInTicks = price * step;
-            if (!GetChartSource().HasMarketFeed() && GetChartSource().Instrument.cux())
+            if (!GetChartSource().HasMarketFeed() && GetChartSource().Instrument.IsDefaultMode())
             {
                 var fract = Math.Truncate(priceInTicks);
                 // The fractional part is scaled by 320, truncated, and printed as three digits.
@@ -733,7 +733,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 Selected = false;
                 Pressed = false;
                 drawingObject.ProcessMouseMove(e);
-                GetChartSource().DrawingObjects.lwz(drawingObject, true);
+                GetChartSource().DrawingObjects.AddObject(drawingObject, true);
                 lastCreated = drawingObject;
                 return true;
             }

@@ -94,16 +94,16 @@ namespace BRARIVIA.Platform.DrawingObjects
 			var low = GetChartSource().LastPrice;
 			var high = GetChartSource().LastPrice;
 
-			if (GetChartSource().lastDOMOrderBookM != null)
+			if (GetChartSource().marketFeed != null)
 			{
-				if (GetChartSource().lastDOMOrderBookM.Ask != 0)
+				if (GetChartSource().marketFeed.Ask != 0)
 				{
-					high = GetChartSource().lastDOMOrderBookM.Ask;
+					high = GetChartSource().marketFeed.Ask;
 				}
 
-				if (GetChartSource().lastDOMOrderBookM.Bid != 0)
+				if (GetChartSource().marketFeed.Bid != 0)
 				{
-					low = GetChartSource().lastDOMOrderBookM.Bid;
+					low = GetChartSource().marketFeed.Bid;
 				}
 			}
 			else if (GetChartSource().Instrument?.Dom.BestAsk != null && GetChartSource().Instrument.Dom.BestBid != null)
@@ -258,16 +258,16 @@ namespace BRARIVIA.Platform.DrawingObjects
 			var low = GetChartSource().LastPrice;
 			var high = GetChartSource().LastPrice;
 
-			if (GetChartSource().lastDOMOrderBookM != null)
+			if (GetChartSource().marketFeed != null)
 			{
-				if (GetChartSource().lastDOMOrderBookM.Ask != 0)
+				if (GetChartSource().marketFeed.Ask != 0)
 				{
-					high = GetChartSource().lastDOMOrderBookM.Ask;
+					high = GetChartSource().marketFeed.Ask;
 				}
 
-				if (GetChartSource().lastDOMOrderBookM.Bid != 0)
+				if (GetChartSource().marketFeed.Bid != 0)
 				{
-					low = GetChartSource().lastDOMOrderBookM.Bid;
+					low = GetChartSource().marketFeed.Bid;
 				}
 			}
 			else if (GetChartSource().Instrument?.Dom.BestAsk != null)
