@@ -815,7 +815,7 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 				where el.Visible
 				select el)
 			{
-				((ExtendedIndicator)item).Draw(context, layout);
+				((ExtendedIndicator)item).Render(context, layout);
 			}
 		}
 		finally

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using OBVENO.Indicators.Drawing;
+
 namespace OBVENO.Indicators
 {
     /// <summary>
@@ -13,5 +16,17 @@ namespace OBVENO.Indicators
             : base(useCandles)
         {
         }
+
+        /// <summary>
+        /// Lines and rectangles the indicator draws on its panel.
+        /// </summary>
+        public List<TrendLine> TrendLines { get; } = new List<TrendLine>();
+
+        public List<DrawingRectangle> Rectangles { get; } = new List<DrawingRectangle>();
+
+        /// <summary>
+        /// The indicator is drawn over the price bars rather than under them.
+        /// </summary>
+        public bool DrawAbovePrice { get; set; }
     }
 }
