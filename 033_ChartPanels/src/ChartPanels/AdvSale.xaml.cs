@@ -21,8 +21,22 @@ using Utils.Common.Logging;
 
 namespace ChartPanels
 {
-    internal sealed partial class ChartPanelView : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged, IComponentConnector
+    internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged, IComponentConnector
     {
+        private bool contentLoaded;
+
+        [DebuggerNonUserCode]
+        [GeneratedCode("PresentationBuildTasks", "7.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (contentLoaded)
+            {
+                return;
+            }
+            contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new Uri("/ChartPanels;component/chartpanels/advsale.xaml", UriKind.Relative));
+        }
+
         [DebuggerNonUserCode]
         [GeneratedCode("PresentationBuildTasks", "7.0.0.0")]
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -31,8 +45,8 @@ namespace ChartPanels
             switch (connectionId)
             {
                 case 1:
-                    ((ChartPanelView)target).KeyDown += this.ProcessKeyDown;
-                    ((ChartPanelView)target).KeyUp += this.ProcessKeyUp;
+                    ((Chart)target).KeyDown += this.ProcessKeyDown;
+                    ((Chart)target).KeyUp += this.ProcessKeyUp;
                     break;
                 case 2:
                     this.saveFileDialog = (SaveFileDialogService)target;
@@ -505,7 +519,7 @@ namespace ChartPanels
         }
         private sealed class TemplateApplier
         {
-            public ChartPanelView Chart;
+            public Chart Chart;
             public BRARIVIA.Platform.Settings.Charting.ChartTemplate Template;
             internal void Apply()
             {
@@ -514,7 +528,7 @@ namespace ChartPanels
         }
         private sealed class BarsTypeSetter
         {
-            public ChartPanelView Chart;
+            public Chart Chart;
             public SyveFen.BarsType SelectedBarsType;
             internal void ApplyBarsType()
             {
@@ -536,7 +550,7 @@ namespace ChartPanels
         }
         private sealed class ScrollSynchronizer
         {
-            public ChartPanelView Chart;
+            public Chart Chart;
             public int Position;
 
             internal void SyncScrollPosition()
@@ -546,7 +560,7 @@ namespace ChartPanels
         }
         private sealed class StateClosure
         {
-            public ChartPanelView Chart;
+            public Chart Chart;
             public bool Enabled;
             internal void ApplyTradingForm()
             {
@@ -559,7 +573,7 @@ namespace ChartPanels
             private int state;
             private object current;
             private int threadId;
-            public ChartPanelView Chart;
+            public Chart Chart;
             object IEnumerator<object>.Current
             {
                 [DebuggerHidden]
@@ -584,7 +598,7 @@ namespace ChartPanels
             bool IEnumerator.MoveNext()
             {
                 int num = this.state;
-                ChartPanelView chart = this.Chart;
+                Chart chart = this.Chart;
                 switch (num)
                 {
                     default:

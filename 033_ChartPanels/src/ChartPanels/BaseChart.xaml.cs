@@ -25,7 +25,7 @@ namespace ChartPanels
     using ChartPeriod = global::SyveFen.ChartPeriod;
     using IPanel = global::SyveFen.Indicators.other.IPanel;
 
-    internal sealed partial class BaseChart : UserControl, IChartView, IChart, ILoggerSource, INotifyPropertyChanged
+    internal sealed partial class Chart : UserControl, IChartView, IChart, ILoggerSource, INotifyPropertyChanged
     {
         public int TopPosition
         {

@@ -22,10 +22,10 @@ using Utils.Common.Logging;
 
 namespace ChartPanels;
 
-internal sealed partial class ChartControl:
+internal sealed partial class Chart:
   System.Windows.Controls.UserControl
   ,
-  ChartView
+  IChartView
   ,
     SyveFen.Chartingg.IChart
   ,
@@ -152,7 +152,7 @@ internal sealed partial class ChartControl:
   /// </summary>
   private sealed class ChartTemplateApplier
   {
-    public ChartControl Owner;
+    public Chart Owner;
 
     public BRARIVIA.Platform.Settings.Charting.ChartTemplate Template;
 
@@ -186,7 +186,7 @@ internal sealed partial class ChartControl:
     public int State;
     public AsyncTaskMethodBuilder Builder;
 
-    public ChartControl Owner;
+    public Chart Owner;
 
     private TaskAwaiter Awaiter;
 
@@ -197,7 +197,7 @@ internal sealed partial class ChartControl:
     /// </summary>
     void IAsyncStateMachine.MoveNext()
     {
-      ChartControl owner = Owner;
+      Chart owner = Owner;
       try
       {
         TaskAwaiter taskAwaiter;
@@ -262,7 +262,7 @@ internal sealed partial class ChartControl:
 
     private int initialThreadId;
 
-    public ChartControl Owner;
+    public Chart Owner;
 
     [DebuggerHidden]
     public ChartSeriesEnumerator(int initialState)
@@ -657,7 +657,7 @@ internal sealed partial class ChartControl:
   {
     public Action Callback;
 
-    public ChartControl Owner;
+    public Chart Owner;
 
     internal void Invoke2()
     {

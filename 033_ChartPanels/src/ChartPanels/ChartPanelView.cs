@@ -1,7 +1,9 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using global::SyveFen;
@@ -22,7 +24,7 @@ using Utils.Common.Logging;
 
 namespace ChartPanels;
 
-internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, ILoggerSource, INotifyPropertyChanged
+internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
 {
 	public void OnScaleOptionChanged(object sender, RoutedEventArgs e)
 	{
@@ -559,5 +561,83 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	void IChartView.ClearChart()
 	{
 		DisableFastOrderEntry();
+	}
+
+	void IChartView.OnSaveClick(object sender, RoutedEventArgs e)
+	{
+		OnEmptyEventHandler(sender, e);
+	}
+
+	void IChartView.SetDataSource(InstrumentFeed instrument)
+	{
+		ReloadChart(instrument);
+	}
+
+	void IChartView.ShowSettings()
+	{
+		ScrollForward();
+	}
+
+	void IChartView.RefreshChart()
+	{
+		ScrollBack();
+	}
+
+	ChartTemplate IChartView.GetTemplate(bool canCancelOperation, bool isTemporary)
+	{
+		return GetChartTemplate(canCancelOperation, isTemporary);
+	}
+
+	Task IChartView.LoadChartAsync()
+	{
+		AsyncInitStateMachine stateMachine = default(AsyncInitStateMachine);
+		stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+		stateMachine.Owner = this;
+		stateMachine.State = -1;
+		stateMachine.Builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	void IChartView.SetAutoScale(bool value)
+	{
+		SetLoadingFlag(value);
+	}
+
+	void IChartView.SetBarCount(int count)
+	{
+		SetOpenedWindowCount(count);
+	}
+
+	void IChartView.HideCrosshair()
+	{
+		ResetGridSettings();
+	}
+
+	void IChartView.Invalidate()
+	{
+		CheckVisibility();
+	}
+
+	bool IChartView.TryApplyTemplate(bool loadDefault, ChartTemplate template)
+	{
+		return ReloadChart(loadDefault, template);
+	}
+
+	Size IChartView.GetChartSize()
+	{
+		return GetRenderSize();
+	}
+
+	/// <summary>
+	/// Puts the template's scale, auto-scale and histogram values on the toolbar, then reloads the
+	/// chart with it.
+	/// </summary>
+	public void ApplyTemplate(ChartTemplate template, bool isTemporary)
+	{
+		ChartTemplateApplier applier = new ChartTemplateApplier();
+		applier.Owner = this;
+		applier.Template = template;
+		RunOnGui(applier.ApplyTemplate);
+		ApplyChartTemplate(template);
 	}
 }

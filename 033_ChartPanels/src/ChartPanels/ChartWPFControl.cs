@@ -17,7 +17,7 @@ using Utils.Common.Logging;
 
 namespace ChartPanels
 {
-    internal sealed partial class ChartWPFControl : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
+    internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
     {
         private sealed partial class ChartItemIterator : IEnumerable<object>, IEnumerable, IEnumerator<object>, IEnumerator, IDisposable
         {
@@ -61,7 +61,7 @@ namespace ChartPanels
         {
             public string message;
 
-            public ChartWPFControl owner;
+            public Chart owner;
 
             internal void Report()
             {
@@ -71,7 +71,7 @@ namespace ChartPanels
 
         private sealed class IndicatorFactory
         {
-            public ChartWPFControl owner;
+            public Chart owner;
 
             public HashSet<Type> allowedTypes;
 
@@ -111,7 +111,7 @@ namespace ChartPanels
 
             public AsyncVoidMethodBuilder builder;
 
-            public ChartWPFControl owner;
+            public Chart owner;
 
             private ConfiguredTaskAwaitable.ConfiguredTaskAwaiter awaiter;
 
@@ -123,7 +123,7 @@ namespace ChartPanels
             void IAsyncStateMachine.MoveNext()
             {
                 int currentState = state;
-                ChartWPFControl control = owner;
+                Chart control = owner;
                 while (true)
                 {
                     try
@@ -356,7 +356,7 @@ namespace ChartPanels
 
             public AsyncVoidMethodBuilder builder;
 
-            public ChartWPFControl owner;
+            public Chart owner;
 
             public int barsRequested;
 
@@ -367,7 +367,7 @@ namespace ChartPanels
             void IAsyncStateMachine.MoveNext()
             {
                 int currentState = state;
-                ChartWPFControl control = owner;
+                Chart control = owner;
                 try
                 {
                     try
@@ -523,7 +523,7 @@ namespace ChartPanels
 
         private sealed class GuiDispatchHelper
         {
-            public ChartWPFControl owner;
+            public Chart owner;
 
             public Action action;
 
@@ -542,7 +542,7 @@ namespace ChartPanels
 
         private sealed class PositionPnlUpdater
         {
-            public ChartWPFControl owner;
+            public Chart owner;
 
             public Position position;
 
@@ -612,7 +612,7 @@ namespace ChartPanels
 
         private sealed partial class PortfolioFilter
         {
-            public ChartWPFControl Owner;
+            public Chart Owner;
 
             public bool KeepAccountId;
 

@@ -137,7 +137,7 @@ namespace ChartPanels
         internal BarSubItem subMenu04;
         internal BarSplitButtonItem splitButton03;
         internal CheckBox checkBox01;
-        internal Label label01;
+        internal System.Windows.Controls.Label label01;
         internal SpinEdit spinEdit01;
         internal CheckBox checkBox02;
         internal BarButtonItem toolbarButton40;

@@ -26,7 +26,7 @@ using Utils.Common.Serialization;
 
 namespace ChartPanels;
 
-internal sealed partial class SyveFenChartView : UserControl, ChartView, IChart, ILoggerSource, INotifyPropertyChanged, IComponentConnector
+internal sealed partial class Chart : UserControl, IChartView, IChart, ILoggerSource, INotifyPropertyChanged, IComponentConnector
 {
   /// <summary>
   /// Captures the current layout as a string on the given template so it can be saved together with

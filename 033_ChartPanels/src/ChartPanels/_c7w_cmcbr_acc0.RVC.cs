@@ -18,7 +18,7 @@ using SyveFen.Chartingg;
 
 namespace ChartPanels
 {
-    internal sealed partial class ChartPanelView : UserControl, ChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
+    internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
     {
         private void ReloadInstrument()
         {
@@ -523,7 +523,7 @@ namespace ChartPanels
             return false;
         }
 
-        private static MouseButton ToWpfMouseButton(RenderControlMouseButtons button)
+        private static MouseButton ToWpfMouseButton(System.Windows.Forms.MouseButtons button)
         {
             return button switch
             {

@@ -8,6 +8,13 @@ using System.Windows.Input;
 
 namespace DevExpress.Mvvm.UI
 {
+    /// <summary>
+    /// The save-file dialog service a view declares in its markup.
+    /// </summary>
+    public class SaveFileDialogService : ServiceBase
+    {
+    }
+
     public abstract class WindowAwareServiceBase : ServiceBase
     {
         public static readonly DependencyProperty WindowProperty = DependencyProperty.Register(

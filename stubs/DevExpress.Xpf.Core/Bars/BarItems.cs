@@ -149,6 +149,10 @@ namespace DevExpress.Xpf.Bars
     {
     }
 
+    public class BarEditItem : BarItem
+    {
+    }
+
     public class BarItemSeparator : BarItem
     {
     }
@@ -391,7 +395,10 @@ namespace DevExpress.Xpf.Bars
         }
     }
 
-    public static class BarManager
+    /// <summary>
+    /// The element that holds a view's bars; views name it and save or restore its layout.
+    /// </summary>
+    public class BarManager : ContentControl
     {
         public static readonly DependencyProperty DXContextMenuProperty = DependencyProperty.RegisterAttached(
             "DXContextMenu", typeof(IPopupControl), typeof(BarManager), new PropertyMetadata(null));
