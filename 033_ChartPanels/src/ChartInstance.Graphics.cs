@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using SyveFen;
 using SyveFen.Chartingg;
-using SyveFen.DataFeed;
 using SyveFen.Indicators;
 using SyveFen.Indicators.other;
 using OBVENO.DataFeedsCore;

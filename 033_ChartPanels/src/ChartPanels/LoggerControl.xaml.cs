@@ -23,7 +23,7 @@ namespace ChartPanels
     internal sealed class LogGridView : UserControl, IComponentConnector
     {
         #region fields
-        private readonly LogsPanelViewModel viewModel;
+        private readonly LogsViewModel viewModel;
         internal GridControl Grid;
         internal GridColumn FirstColumn;
         internal GridColumn SecondColumn;
@@ -31,7 +31,7 @@ namespace ChartPanels
         private bool contentLoaded;
         #endregion fields
         #region constructors
-        public LogGridView(LogsPanelViewModel viewModel)
+        public LogGridView(LogsViewModel viewModel)
         {
             if ((object) viewModel == null)
             {
@@ -49,7 +49,7 @@ namespace ChartPanels
 
         private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            LogsPanelViewModel panelViewModel = this.viewModel;
+            LogsViewModel panelViewModel = this.viewModel;
             object newValue = e.NewValue;
             bool value = false;
             if (newValue is bool isVisible)

@@ -226,6 +226,31 @@ namespace DevExpress.Xpf.Grid
 
     public delegate void GridSelectionChangedEventHandler(object sender, GridSelectionChangedEventArgs e);
 
+    public class PastingFromClipboardEventArgs : RoutedEventArgs
+    {
+        public PastingFromClipboardEventArgs(RoutedEvent routedEvent, object source)
+            : base(routedEvent, source)
+        {
+        }
+    }
+
+    public delegate void PastingFromClipboardEventHandler(object sender, PastingFromClipboardEventArgs e);
+
+    public class ItemsSourceChangedEventArgs : EventArgs
+    {
+        public ItemsSourceChangedEventArgs(object oldItemsSource, object newItemsSource)
+        {
+            OldItemsSource = oldItemsSource;
+            NewItemsSource = newItemsSource;
+        }
+
+        public object OldItemsSource { get; }
+
+        public object NewItemsSource { get; }
+    }
+
+    public delegate void ItemsSourceChangedEventHandler(object sender, ItemsSourceChangedEventArgs e);
+
     public class GridColumnCollection : ObservableCollection<GridColumn>
     {
     }
@@ -375,7 +400,18 @@ namespace DevExpress.Xpf.Grid
         public static bool AllowInfiniteGridSize { get; set; }
 
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
-            nameof(ItemsSource), typeof(object), typeof(DataControlBase), new PropertyMetadata(null));
+            nameof(ItemsSource), typeof(object), typeof(DataControlBase), new PropertyMetadata(null, OnItemsSourceChanged));
+
+        /// <summary>
+        /// Raised with the old and the new source each time ItemsSource changes.
+        /// </summary>
+        public event ItemsSourceChangedEventHandler ItemsSourceChanged;
+
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (DataControlBase)d;
+            control.ItemsSourceChanged?.Invoke(control, new ItemsSourceChangedEventArgs(e.OldValue, e.NewValue));
+        }
 
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
             nameof(SelectedItem), typeof(object), typeof(DataControlBase),
@@ -449,6 +485,24 @@ namespace DevExpress.Xpf.Grid
     {
         public static readonly DependencyProperty ViewProperty = DependencyProperty.Register(
             nameof(View), typeof(DataViewBase), typeof(GridControl), new PropertyMetadata(null, OnViewChanged));
+
+        public static readonly RoutedEvent PastingFromClipboardEvent = EventManager.RegisterRoutedEvent(
+            nameof(PastingFromClipboard), RoutingStrategy.Bubble, typeof(PastingFromClipboardEventHandler), typeof(GridControl));
+
+        /// <summary>
+        /// The grid raises PastingFromClipboard when the Paste command is executed on it.
+        /// </summary>
+        public GridControl()
+        {
+            CommandBindings.Add(new System.Windows.Input.CommandBinding(System.Windows.Input.ApplicationCommands.Paste,
+                (sender, e) => RaiseEvent(new PastingFromClipboardEventArgs(PastingFromClipboardEvent, this))));
+        }
+
+        public event PastingFromClipboardEventHandler PastingFromClipboard
+        {
+            add => AddHandler(PastingFromClipboardEvent, value);
+            remove => RemoveHandler(PastingFromClipboardEvent, value);
+        }
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
