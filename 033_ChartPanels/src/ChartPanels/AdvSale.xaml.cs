@@ -230,7 +230,7 @@ namespace ChartPanels
                     {
                         if (e.Key == Key.Enter)
                         {
-                            this.OnLoadClick(sender, e);
+                            this.OnScaleOptionChanged(sender, e);
                         }
                     };
                     break;
@@ -238,7 +238,7 @@ namespace ChartPanels
                     this.checkBox02 = (System.Windows.Controls.CheckBox)target;
                     break;
                 case 60:
-                    ((System.Windows.Controls.Button)target).Click += this.OnLoadClick;
+                    ((System.Windows.Controls.Button)target).Click += this.OnScaleOptionChanged;
                     break;
                 case 61:
                     this.toolbarButton40 = (BarButtonItem)target;
@@ -316,87 +316,87 @@ namespace ChartPanels
                     break;
                 case 85:
                     this.toolbarButton52 = (BarButtonItem)target;
-                    this.toolbarButton52.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton52.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 86:
                     this.toolbarButton53 = (BarButtonItem)target;
-                    this.toolbarButton53.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton53.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 87:
                     this.toolbarButton54 = (BarButtonItem)target;
-                    this.toolbarButton54.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton54.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 88:
                     this.toolbarButton55 = (BarButtonItem)target;
-                    this.toolbarButton55.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton55.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 89:
                     this.toolbarButton56 = (BarButtonItem)target;
-                    this.toolbarButton56.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton56.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 90:
                     this.toolbarButton57 = (BarButtonItem)target;
-                    this.toolbarButton57.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton57.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 91:
                     this.toolbarButton58 = (BarButtonItem)target;
-                    this.toolbarButton58.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton58.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 92:
                     this.toolbarButton59 = (BarButtonItem)target;
-                    this.toolbarButton59.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton59.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 93:
                     this.toolbarButton60 = (BarButtonItem)target;
-                    this.toolbarButton60.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton60.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 94:
                     this.toolbarButton61 = (BarButtonItem)target;
-                    this.toolbarButton61.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton61.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 95:
                     this.toolbarButton62 = (BarButtonItem)target;
-                    this.toolbarButton62.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton62.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 96:
                     this.toolbarButton63 = (BarButtonItem)target;
-                    this.toolbarButton63.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton63.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 97:
                     this.toolbarButton64 = (BarButtonItem)target;
-                    this.toolbarButton64.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton64.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 98:
                     this.toolbarButton65 = (BarButtonItem)target;
-                    this.toolbarButton65.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton65.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 99:
                     this.toolbarButton66 = (BarButtonItem)target;
-                    this.toolbarButton66.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton66.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 100:
                     this.toolbarButton67 = (BarButtonItem)target;
-                    this.toolbarButton67.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton67.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 101:
                     this.toolbarButton68 = (BarButtonItem)target;
-                    this.toolbarButton68.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton68.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 102:
                     this.toolbarButton69 = (BarButtonItem)target;
-                    this.toolbarButton69.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton69.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 103:
                     this.toolbarButton70 = (BarButtonItem)target;
-                    this.toolbarButton70.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton70.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 104:
                     this.toolbarButton71 = (BarButtonItem)target;
-                    this.toolbarButton71.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton71.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 105:
                     this.toolbarButton72 = (BarButtonItem)target;
-                    this.toolbarButton72.ItemClick += new ItemClickEventHandler(this.OnToolbarItemClick);
+                    this.toolbarButton72.ItemClick += new ItemClickEventHandler(this.OnClusterModeItemClick);
                     break;
                 case 106:
                     this.chartContextMenu = (PopupMenu)target;
@@ -494,7 +494,7 @@ namespace ChartPanels
         }
         private void ShowDateStatus(DateTime date)
         {
-            this.ShowStatusMessage(EmbeddedStringLoader.Lookup(1805282803) + date.ToString(EmbeddedStringLoader.Lookup(1805282762), CultureInfo.InvariantCulture) + EmbeddedStringLoader.Lookup(1805381743));
+            this.SetState(EmbeddedStringLoader.Lookup(1805282803) + date.ToString(EmbeddedStringLoader.Lookup(1805282762), CultureInfo.InvariantCulture) + EmbeddedStringLoader.Lookup(1805381743));
             Core.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.SizeChanged);
         }
         private void FocusRenderControl()

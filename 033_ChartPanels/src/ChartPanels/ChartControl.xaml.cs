@@ -180,6 +180,16 @@ internal sealed partial class Chart:
     }
   }
 
+  private Task StartAsync()
+  {
+    AsyncInitStateMachine stateMachine = default(AsyncInitStateMachine);
+    stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+    stateMachine.Owner = this;
+    stateMachine.State = -1;
+    stateMachine.Builder.Start(ref stateMachine);
+    return stateMachine.Builder.Task;
+  }
+
   [StructLayout(LayoutKind.Auto)]
   private struct AsyncInitStateMachine : IAsyncStateMachine
   {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -35,13 +34,13 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 			// Comparing with true makes an indeterminate (null) check box count as unchecked.
 			Core.Parameters.ScaleByLowerValue = checkBox02.IsChecked == true;
 			Core.Parameters.UseAutoScale = checkBox01.IsChecked == true;
-			TraceExtensions.TraceAction(chartTraderPanel, "_ybtqp_");
+			TraceExtensions.TraceAction(chartViewModel, "_ybtqp_");
 			splitButton03.PopupControl?.ClosePopup();
 			ReloadChart(true, null);
 		}
 		catch (Exception ex)
 		{
-			LoggerHelper.LogError(chartTraderPanel, EmbeddedStringLoader.Lookup(1805282440), ex, true);
+			LoggerHelper.LogError(chartViewModel, EmbeddedStringLoader.Lookup(1805282440), ex, true);
 		}
 	}
 
@@ -69,11 +68,11 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		if (Core.Engine.lmr())
 		{
-			isContinuous = false;
+			isMouseDown = false;
 		}
 		SettingsExtensions2.ApplyChartTemplate(Core.Parameters, settings.Template);
-		chartTraderPanel.ChartTraderIsEnabled = settings.ChartTraderIsEnabled;
-		selectedAccount = settings.SelectedAccount;
+		chartViewModel.ChartTraderIsEnabled = settings.ChartTraderIsEnabled;
+		tooltipText = settings.SelectedAccount;
 		Core.tradingContext.TPlusLimit = settings.TPlusLimit;
 		Core.Engine.lll = settings.IsContinious;
 		Core.Parameters.BarsWidth = settings.Width;
@@ -107,11 +106,11 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 			SerializationHelper.DeserializeFromString(layoutString, LoadLayout);
 		}
 		ChartTemplate = null;
-		template = settings.Template;
-		chartTraderPanel.PanelsHidden = settings.PanelsIsHidden;
-		strategySettings = settings.StrategySettings;
+		activeTemplate = settings.Template;
+		chartViewModel.PanelsHidden = settings.PanelsIsHidden;
+		selectedInstruments = settings.StrategySettings;
 		DoNothing();
-		chartTraderPanel.IsMenuEnabled = false;
+		chartViewModel.IsMenuEnabled = false;
 	}
 
 	private void AddHistogram(ChartTemplate chartTemplate)
@@ -204,7 +203,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		}
 		catch (Exception ex)
 		{
-			LoggerHelper.LogError(chartTraderPanel, string.Empty, ex, true);
+			LoggerHelper.LogError(chartViewModel, string.Empty, ex, true);
 		}
 	}
 
@@ -212,10 +211,10 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		Core.Engine.lna();
 		ChartTemplate chartTemplate = GetChartTemplate(true, Core.Engine.Instrument == null);
-		settings.ChartTraderIsEnabled = chartTraderPanel.ChartTraderIsEnabled;
-		settings.SelectedAccount = chartTraderPanel.SelectedPortfolio?.AccountID;
+		settings.ChartTraderIsEnabled = chartViewModel.ChartTraderIsEnabled;
+		settings.SelectedAccount = chartViewModel.SelectedPortfolio?.AccountID;
 		settings.IsContinious = Core.Engine.lll;
-		settings.PanelsIsHidden = chartTraderPanel.PanelsHidden;
+		settings.PanelsIsHidden = chartViewModel.PanelsHidden;
 		// Objects under the cursor are left out of the saved list.
 		settings.DrawingObjectses = Core.Engine.DrawingObjects.GetCachedObjects().Where(ChartDelegateCache.Instance.IsNotUnderCursor).ToList();
 		settings.Template = chartTemplate;
@@ -273,7 +272,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 			{
 				return;
 			}
-			Core.tradingContext.Security = securityProvider.FindSecurity(Core.Engine.Instrument, Core.tradingContext.Portfolio);
+			Core.tradingContext.Security = dataSource.FindSecurity(Core.Engine.Instrument, Core.tradingContext.Portfolio);
 			Core.tradingContext.fvk();
 			Core.tradingContext.otb();
 			Core.tradingContext.fvv();
@@ -281,7 +280,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		}
 		catch (Exception ex)
 		{
-			LoggerHelper.LogError(chartTraderPanel, string.Empty, ex, true);
+			LoggerHelper.LogError(chartViewModel, string.Empty, ex, true);
 		}
 	}
 
@@ -307,7 +306,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		add
 		{
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
+			PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandlers;
 			PropertyChangedEventHandler propertyChangedEventHandler2;
 			do
 			{
@@ -316,19 +315,19 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 				// thread swapped the field meanwhile. Otherwise the loop retries with the newer
 				// value.
 				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChanged, value2, propertyChangedEventHandler2);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChangedHandlers, value2, propertyChangedEventHandler2);
 			}
 			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
 		}
 		remove
 		{
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
+			PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandlers;
 			PropertyChangedEventHandler propertyChangedEventHandler2;
 			do
 			{
 				propertyChangedEventHandler2 = propertyChangedEventHandler;
 				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChanged, value2, propertyChangedEventHandler2);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChangedHandlers, value2, propertyChangedEventHandler2);
 			}
 			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
 		}
@@ -338,7 +337,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		// Reading the field once means an unsubscribe between the null check and the call cannot
 		// leave a null handler to invoke.
-		PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
+		PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandlers;
 		if (propertyChangedEventHandler == null)
 		{
 			return;
@@ -350,11 +349,11 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		get
 		{
-			return loggerId;
+			return layoutGuid;
 		}
 		set
 		{
-			loggerId = value;
+			layoutGuid = value;
 		}
 	}
 
@@ -362,11 +361,11 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		get
 		{
-			return loggerName;
+			return currentLayout;
 		}
 		set
 		{
-			loggerName = value;
+			currentLayout = value;
 		}
 	}
 
@@ -374,11 +373,11 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		get
 		{
-			return loggingLevel;
+			return logLevel;
 		}
 		set
 		{
-			loggingLevel = value;
+			logLevel = value;
 		}
 	}
 
@@ -386,11 +385,11 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		get
 		{
-			return parentLoggerSource;
+			return parentLogger;
 		}
 		set
 		{
-			parentLoggerSource = value;
+			parentLogger = value;
 		}
 	}
 
@@ -398,7 +397,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		get
 		{
-			return childLoggerSources;
+			return loggerSources;
 		}
 	}
 
@@ -406,25 +405,25 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		add
 		{
-			Action action = loggerSettingsChanged;
+			Action action = updateAction;
 			Action action2;
 			do
 			{
 				action2 = action;
 				Action value2 = (Action)Delegate.Combine(action2, value);
-				action = Interlocked.CompareExchange(ref loggerSettingsChanged, value2, action2);
+				action = Interlocked.CompareExchange(ref updateAction, value2, action2);
 			}
 			while (action != action2);
 		}
 		remove
 		{
-			Action action = loggerSettingsChanged;
+			Action action = updateAction;
 			Action action2;
 			do
 			{
 				action2 = action;
 				Action value2 = (Action)Delegate.Remove(action2, value);
-				action = Interlocked.CompareExchange(ref loggerSettingsChanged, value2, action2);
+				action = Interlocked.CompareExchange(ref updateAction, value2, action2);
 			}
 			while (action != action2);
 		}
@@ -440,15 +439,15 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 
 	private void CreateStrategiesFromSettings()
 	{
-		foreach (string setting in strategySettings)
+		foreach (string setting in selectedInstruments)
 		{
 			// Each setting has its own try, so one type that fails to resolve or create is logged
 			// and the rest are still built.
 			try
 			{
-				Type type = strategyManager.ResolveStrategyType(setting);
+				Type type = renderingHost.ResolveStrategyType(setting);
 				IndicatorDataProvider dataProvider = Core.Engine.lns(type, true);
-				AddStrategyToPanel(strategyManager.CreateStrategy(setting, dataProvider));
+				AddStrategyToPanel(renderingHost.CreateStrategy(setting, dataProvider));
 			}
 			catch (Exception error)
 			{
@@ -459,7 +458,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 
 	private void RestoreStrategies()
 	{
-		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(strategyManager.GetStrategiesFor(Core));
+		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(renderingHost.GetStrategiesFor(Core));
 		if (ArrayValidator.mfp(array))
 		{
 			foreach (ChartStrategy chartStrategy in array)
@@ -475,18 +474,18 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 
 	public void StopStrategies(string message)
 	{
-		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(strategyManager.GetStrategiesFor(Core));
+		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(renderingHost.GetStrategiesFor(Core));
 		if (!ArrayValidator.mfp(array))
 		{
 			return;
 		}
 		// Names are captured before detaching so that CreateStrategiesFromSettings can rebuild the
 		// same strategies later.
-		strategySettings = GetStrategySettings();
+		selectedInstruments = GetStrategySettings();
 		foreach (ChartStrategy chartStrategy in array)
 		{
-			strategyManager.RenameStrategy(chartStrategy, message);
-			strategyManager.DetachStrategy(Core, chartStrategy);
+			renderingHost.RenameStrategy(chartStrategy, message);
+			renderingHost.DetachStrategy(Core, chartStrategy);
 			// The data provider is cleared before Dispose, so disposal runs on a strategy already
 			// cut from this chart's data.
 			chartStrategy.DataProvider = null;
@@ -517,7 +516,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		// share a panel end up on one panel.
 		if (panel == null)
 		{
-			panel = new IndicatorPanel(matcher.Strategy.Panel, commandSource, strategyManager, Core);
+			panel = new IndicatorPanel(matcher.Strategy.Panel, chartSettings, renderingHost, Core);
 			Core.Engine.lmt(panel);
 		}
 		panel.AddIndicator(matcher.Strategy);
@@ -525,7 +524,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 
 	private string[] GetStrategySettings()
 	{
-		return Enumerable.ToArray<string>(Enumerable.Select<ChartStrategy, string>(strategyManager.GetStrategiesFor(Core), GetStrategyName));
+		return Enumerable.ToArray<string>(Enumerable.Select<ChartStrategy, string>(renderingHost.GetStrategiesFor(Core), GetStrategyName));
 	}
 
 	void IChartView.OnLoadClick(object sender, RoutedEventArgs e)
@@ -590,12 +589,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 
 	Task IChartView.LoadChartAsync()
 	{
-		AsyncInitStateMachine stateMachine = default(AsyncInitStateMachine);
-		stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-		stateMachine.Owner = this;
-		stateMachine.State = -1;
-		stateMachine.Builder.Start(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return GetDisplayTitleAsync();
 	}
 
 	void IChartView.SetAutoScale(bool value)

@@ -104,6 +104,26 @@ namespace ChartPanels
             }
         }
 
+        private void RunRedrawLoop()
+        {
+            RedrawLoop stateMachine = default(RedrawLoop);
+            stateMachine.builder = AsyncVoidMethodBuilder.Create();
+            stateMachine.owner = this;
+            stateMachine.state = -1;
+            stateMachine.builder.Start(ref stateMachine);
+        }
+
+        private void HandleHistoryCandles(List<OBVENO.Types.Candle> candles, int barsRequested)
+        {
+            CandlePublishStateMachine stateMachine = default(CandlePublishStateMachine);
+            stateMachine.builder = AsyncVoidMethodBuilder.Create();
+            stateMachine.owner = this;
+            stateMachine.candles = candles;
+            stateMachine.barsRequested = barsRequested;
+            stateMachine.state = -1;
+            stateMachine.builder.Start(ref stateMachine);
+        }
+
         [StructLayout(LayoutKind.Auto)]
         private struct RedrawLoop : IAsyncStateMachine
         {
@@ -379,7 +399,7 @@ namespace ChartPanels
                             if (currentState != 0)
                             {
                                 LoggerHelper.LogInfo(control, EmbeddedStringLoader.Lookup(1805283741), barsRequested);
-                                control.AddEndUserLog(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnHistoryDataReloaded);
+                                control.StopStrategies(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnHistoryDataReloaded);
                                 foreach (OBVENO.Types.Candle item in candles)
                                 {
                                     control.Core.DataSource.UpdateCandleLevels(item);
@@ -454,7 +474,7 @@ namespace ChartPanels
                                     // With no candles, StartAsync and UpdatePriceRange are
                                     // skipped, but the history-received flag, the drawing attach
                                     // and the Reloaded redraw below still run.
-                                    control.ShowStatusMessage(EmbeddedStringLoader.Lookup(1805283959));
+                                    control.SetState(EmbeddedStringLoader.Lookup(1805283959));
                                 }
                             }
                             else

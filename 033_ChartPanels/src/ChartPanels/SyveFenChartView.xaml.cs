@@ -196,7 +196,7 @@ internal sealed partial class Chart : UserControl, IChartView, IChart, ILoggerSo
       drawingObjects = Core.Engine.DrawingObjects.GetAll().ToList<BRARIVIA.Platform.DrawingObjects.DrawingObject>();
       Core.Engine.ReleaseResources();
       Core.Engine.DrawingObjects.Reset();
-      ShowStatus(Strings.WaitingResponsefromserver);
+      SetState(Strings.WaitingResponsefromserver);
       Core.Engine.CreateCandleSeries();
       if (Core.Engine.HasMarketFeed())
       {

@@ -102,7 +102,7 @@ namespace ChartPanels
 
                             HandleHistoryCandles(candles, 0);
 
-                            SetHistoryStatus(string.Empty);
+                            SetState(string.Empty);
                         }
                         catch (Exception ex)
                         {
@@ -236,7 +236,7 @@ namespace ChartPanels
         /// date.
         /// </summary>
         private void OnIntermediateResult(DateTime endTime, int requestId) =>
-            SetHistoryStatus(endTime.Year != 1
+            SetState(endTime.Year != 1
                 ? LocalizationHelper.Lookup(1805284169) + endTime.ToString(LocalizationHelper.Lookup(1805284188))
                 : string.Empty);
 
@@ -294,7 +294,7 @@ namespace ChartPanels
 
                 HandleHistoryCandles(candles, 0);
 
-                SetHistoryStatus(string.Empty);
+                SetState(string.Empty);
             }
             catch (Exception x)
             {
@@ -645,7 +645,7 @@ namespace ChartPanels
 
                 Loaded -= HandleLoaded;
 
-                StopStrategy(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnChartClosed);
+                StopStrategies(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnChartClosed);
                 renderControl.DeInit();
                 GetTimeFrameSelector().DeInit();
                 ParentLoggerSource = null;
