@@ -252,5 +252,8 @@ namespace OBVENO.DataFeedsCore
 
         /// <summary>Gross: the fees are in it.</summary>
         Gross = CannotBeCalculatedByTrades + 1,
+
+        /// <summary>Shown as a price: what the chart trader shows while no position is open.</summary>
+        Price,
     }
 }

@@ -20,6 +20,10 @@ public interface IChartStrategyManager
 
     string GetStrategyName(ChartStrategy strategy);
 
+    Type ResolveStrategyType(string value);
+
+    IEnumerable<ChartStrategy> GetStrategiesFor(IChartCore chart);
+
     void AttachStrategy(IChartCore chart, ChartStrategy strategy);
 
     void DetachStrategy(IChartCore chart, ChartStrategy strategy);

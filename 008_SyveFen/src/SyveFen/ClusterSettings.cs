@@ -999,6 +999,8 @@ public class ClusterSettings : ChartSettingsBase
         WholeChart = 2,
 
         [Display(ResourceType = typeof(Strings), Name = "Custom")]
-        Custom = 3
+        Custom = 3,
+
+        One = 4
     }
 }

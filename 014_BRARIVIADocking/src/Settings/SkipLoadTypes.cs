@@ -41,6 +41,7 @@ namespace BRARIVIA.Docking.Settings
 		/// The names the program's skipped-panel lists use for the two reasons.
 		/// </summary>
 		Instrument = MissingInstrument,
-		Layout = MissingLayout
+		Layout = MissingLayout,
+		Bundle = 4
 	}
 }

@@ -63,7 +63,7 @@ namespace ChartPanels
                 if (instrument != null)
                 {
                     chartViewModel.NeedLoadInstrument = false;
-                    OnInstrumentChanged(instrument);
+                    OnInstrumentChanged(instrument, false);
                 }
             }
         }

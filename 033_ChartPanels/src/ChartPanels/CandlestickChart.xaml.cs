@@ -2,11 +2,11 @@ using BRARIVIA.Rendering.Control;
 
 namespace ChartPanels;
 
-internal sealed partial class CandlestickChart
+internal sealed partial class Chart
 {
 	private sealed class ScrollRangeUpdater
 	{
-		public CandlestickChart Owner;
+		public Chart Owner;
 
 		public int Maximum;
 
@@ -25,7 +25,7 @@ internal sealed partial class CandlestickChart
 
 	private sealed class MouseCaptureNotifier
 	{
-		public CandlestickChart Chart;
+		public Chart Chart;
 
 		public RenderControlMouseCaptureEventArgs CaptureArgs;
 

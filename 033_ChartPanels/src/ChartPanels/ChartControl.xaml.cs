@@ -17,6 +17,7 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
 

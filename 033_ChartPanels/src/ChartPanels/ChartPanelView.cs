@@ -133,7 +133,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		chartTemplate.ShowHistogram = false;
 		CustomHistogramm histogram = new CustomHistogramm(Core, true);
 		histogram.Selected = false;
-		histogram.TPOMode = MarketProfiliesSettings.TPOModes.None;
+		histogram.TPOMode = MarketProfiliesSettings.TPOModes.VolumeProfile;
 		histogram.ProfileLocation = CustomHistogramm.ProfileLocations.Left;
 		histogram.LeftToRight = true;
 		histogram.AreaColor = System.Windows.Media.Color.FromArgb(1, 128, 128, 255);
@@ -141,9 +141,9 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		histogram.ProfilePeriod = chartTemplate.histogramInterval switch
 		{
 			AllPriceInterval.Contract => CustomHistogramm.ProfilePeriods.Contract, 
-			AllPriceInterval.Month => CustomHistogramm.ProfilePeriods.CurrentMonth, 
-			AllPriceInterval.Week => CustomHistogramm.ProfilePeriods.CurrentWeek, 
-			AllPriceInterval.Day => CustomHistogramm.ProfilePeriods.CurrentDay, 
+			AllPriceInterval.CurrentMonth => CustomHistogramm.ProfilePeriods.CurrentMonth, 
+			AllPriceInterval.CurrentWeek => CustomHistogramm.ProfilePeriods.CurrentWeek, 
+			AllPriceInterval.CurrentDay => CustomHistogramm.ProfilePeriods.CurrentDay, 
 			AllPriceInterval.LastDay => CustomHistogramm.ProfilePeriods.LastDay, 
 			AllPriceInterval.LastWeek => CustomHistogramm.ProfilePeriods.LastWeek, 
 			AllPriceInterval.LastMonth => CustomHistogramm.ProfilePeriods.LastMonth, 
@@ -156,7 +156,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 			ClusterType.Volume => CustomHistogramm.ProfileType.Volume, 
 			ClusterType.Bid => CustomHistogramm.ProfileType.Volume, 
 			ClusterType.Ask => CustomHistogramm.ProfileType.Volume, 
-			ClusterType.Trades => CustomHistogramm.ProfileType.Trades, 
+			ClusterType.Tick => CustomHistogramm.ProfileType.Trades, 
 			ClusterType.BidAsk => CustomHistogramm.ProfileType.BidAsk, 
 			ClusterType.Imbalance => CustomHistogramm.ProfileType.BidAsk, 
 			_ => throw new ArgumentOutOfRangeException(), 
@@ -166,7 +166,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		histogram.MaxLevelColor = chartTemplate.colorsettings.HistogramLinesColor;
 		histogram.Color = chartTemplate.colorsettings.HistogramColor;
 		histogram.Gradient = chartTemplate.UseOpacility;
-		histogram.CumulativeVauesLocation = chartTemplate.colorsettings.ShowCumulativeValues ? CustomHistogramm.Location.Bottom : CustomHistogramm.Location.None;
+		histogram.CumulativeVauesLocation = chartTemplate.colorsettings.ShowCumulativeValues ? CustomHistogramm.Location.BottomLeft : CustomHistogramm.Location.Hide;
 		histogram.BidColor = chartTemplate.colorsettings.BidColor;
 		histogram.AskColor = chartTemplate.colorsettings.AskColor;
 		histogram.ValueAreaColor = chartTemplate.colorsettings.ValueAreaColor;

@@ -83,7 +83,7 @@ namespace ChartPanels
             /// </summary>
             internal Indicator CreateIndicator(string name)
             {
-                Type type = owner.chartSettings.GetIndicatorType(name);
+                Type type = owner.chartSettings.ResolveStrategyType(name);
                 if (!allowedTypes.Contains(type))
                 {
                     return null;
@@ -339,7 +339,7 @@ namespace ChartPanels
                             // The list is cleared again because changes may have arrived while
                             // unlocked during the redraw calls.
                             control.Core.Painter.GetChanges().Clear();
-                            control.chartRenderer.Render();
+                            control.chartRenderer.InvalidateRender();
                         }
                         catch (Exception ex)
                         {
@@ -592,7 +592,7 @@ namespace ChartPanels
                             chartTrader.PnLFormat = EmbeddedStringLoader.Lookup(1805258716);
                             chartTrader.PnLPrefix = position.GetCurrencyString();
                             break;
-                        case SyveFen.ChartTradingSettings.PnlType.Points:
+                        case SyveFen.ChartTradingSettings.PnlType.Ticks:
                             // Points mode is the money PnL divided by the absolute volume times
                             // the tick cost. For example, a PnL of 50 on 2 lots with a tick cost
                             // of 12.5 gives 2.
@@ -600,7 +600,7 @@ namespace ChartPanels
                             chartTrader.PnLFormat = EmbeddedStringLoader.Lookup(1805283798);
                             chartTrader.PnLPrefix = string.Empty;
                             break;
-                        case SyveFen.ChartTradingSettings.PnlType.PercentBalance:
+                        case SyveFen.ChartTradingSettings.PnlType.Percent:
                             {
                                 Portfolio portfolio = position.Portfolio;
                                 // BalanceAvailable is used when set, otherwise Balance. For
@@ -621,7 +621,7 @@ namespace ChartPanels
                     }
                     chartTrader.EntryValue = position.AveragePrice;
                     chartTrader.FlatValue = position.Volume;
-                    chartTrader.AveragePriceValueType = position.AveragePriceValueType;
+                    chartTrader.AveragePriceValueType = position.AveragePriceValueType.GetValueOrDefault();
                 }
                 catch (Exception e)
                 {

@@ -153,7 +153,7 @@ internal sealed partial class IndicatorSelector : UserControl
                 ShowIndicatorPropertyGrid();
                 break;
 
-            case nameof(IndicatorsViewModel.SelectedIndicatorSetup):
+            case nameof(IndicatorsViewModel.SelectedIndicator):
                 OnSelectedSettingsChanged();
                 break;
 

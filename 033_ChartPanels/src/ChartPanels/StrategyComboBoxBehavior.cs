@@ -79,7 +79,7 @@ namespace ChartPanels
                     {
                         new UICommand("Close", Strings.CloseButton, (ICommand<CancelEventArgs>)null, false, true),
                     }, Strings.SettingsStrategyGrupHeader,
-                    IoCExtension.GetViewKey(typeof(AtmDialogWindow)), specVM,
+                    IoCExtension.GetViewKey(typeof(PropertyGridView2)), specVM,
                     dataContext);
             }
         }

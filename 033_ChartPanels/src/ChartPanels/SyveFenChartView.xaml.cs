@@ -200,7 +200,7 @@ internal sealed partial class Chart : UserControl, IChartView, IChart, ILoggerSo
       Core.Engine.CreateCandleSeries();
       if (Core.Engine.HasMarketFeed())
       {
-        Core.Engine.marketFeed.RequestLastTime(ShowDateStatus);
+        Core.Engine.marketFeed.AddTimeHandler(ShowDateStatus);
         if (isChartVisible)
           isChartVisible = false;
       }

@@ -22,7 +22,7 @@ namespace ChartPanels
     {
         private void ReloadInstrument()
         {
-            indicatorSet = new ChartIndicatorSet();
+            indicatorSet = new EventHandlerHost();
 
             try
             {
@@ -503,7 +503,7 @@ namespace ChartPanels
             if (w == null)
                 return;
 
-            XamlExtensions.GuiAsync(w, action, true);
+            Utils.Xaml.DispatcherExtensions.GuiAsync(w, action, true);
         }
 
         /// <summary>

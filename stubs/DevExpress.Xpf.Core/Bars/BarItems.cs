@@ -161,6 +161,13 @@ namespace DevExpress.Xpf.Bars
     public class BarSubItem : BarItem
     {
         public ObservableCollection<object> Items { get; } = new ObservableCollection<object>();
+
+        /// <summary>
+        /// Raised when the sub-menu opens and when it closes; the stand-in draws no menu, so it opens none.
+        /// </summary>
+        public event EventHandler Popup;
+
+        public event EventHandler CloseUp;
     }
 
     public class BarSplitButtonItem : BarButtonItem
@@ -275,6 +282,23 @@ namespace DevExpress.Xpf.Bars
         public event EventHandler Closed;
 
         public bool IsPopupOpen { get; private set; }
+
+        /// <summary>
+        /// Opening shows the popup at its placement target, closing closes it.
+        /// </summary>
+        public bool IsOpen
+        {
+            get => IsPopupOpen;
+            set
+            {
+                if (value == IsPopupOpen)
+                    return;
+                if (value)
+                    ShowPopup(PlacementTarget);
+                else
+                    ClosePopup();
+            }
+        }
 
         public UIElement PlacementTarget { get; set; }
 

@@ -387,7 +387,7 @@ namespace DevExpress.Xpf.Editors
             nameof(Visibility), typeof(Visibility), typeof(ButtonInfoBase), new PropertyMetadata(Visibility.Visible));
 
         public static readonly DependencyProperty TemplateProperty = DependencyProperty.Register(
-            nameof(Template), typeof(ControlTemplate), typeof(ButtonInfoBase), new PropertyMetadata(null));
+            nameof(Template), typeof(DataTemplate), typeof(ButtonInfoBase), new PropertyMetadata(null));
 
         public bool IsLeft
         {
@@ -401,9 +401,9 @@ namespace DevExpress.Xpf.Editors
             set => SetValue(VisibilityProperty, value);
         }
 
-        public ControlTemplate Template
+        public DataTemplate Template
         {
-            get => (ControlTemplate)GetValue(TemplateProperty);
+            get => (DataTemplate)GetValue(TemplateProperty);
             set => SetValue(TemplateProperty, value);
         }
     }
@@ -626,7 +626,20 @@ namespace DevExpress.Xpf.Editors
             nameof(ItemContainerStyle), typeof(Style), typeof(ListBoxEdit), new PropertyMetadata(null));
 
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
-            nameof(SelectedItem), typeof(object), typeof(ListBoxEdit), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            nameof(SelectedItem), typeof(object), typeof(ListBoxEdit), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => ((ListBoxEdit)d).RaiseEvent(new RoutedEventArgs(SelectedIndexChangedEvent, d))));
+
+        public static readonly RoutedEvent SelectedIndexChangedEvent = EventManager.RegisterRoutedEvent(
+            nameof(SelectedIndexChanged), RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(ListBoxEdit));
+
+        /// <summary>
+        /// Raised each time the selected item changes.
+        /// </summary>
+        public event RoutedEventHandler SelectedIndexChanged
+        {
+            add => AddHandler(SelectedIndexChangedEvent, value);
+            remove => RemoveHandler(SelectedIndexChangedEvent, value);
+        }
 
         public object ItemsSource
         {

@@ -17,6 +17,11 @@ namespace DevExpress.Xpf.Grid
             NewItem = newItem;
         }
 
+        public SelectedItemChangedEventArgs(object source, object oldItem, object newItem)
+            : this(null, source, oldItem, newItem)
+        {
+        }
+
         public object OldItem { get; }
 
         public object NewItem { get; }
@@ -165,6 +170,13 @@ namespace DevExpress.Xpf.Grid
     }
 
     public class BaseGridHeader : Control
+    {
+    }
+
+    /// <summary>
+    /// The header of a column as the column chooser lists it.
+    /// </summary>
+    public class ExtendedColumnChooserGridColumnHeader : BaseGridHeader
     {
     }
 

@@ -12,6 +12,7 @@ namespace OBVENO.Types
         LastDay,
         LastWeek,
         LastMonth,
-        Custom
+        Custom,
+        Session
     }
 }

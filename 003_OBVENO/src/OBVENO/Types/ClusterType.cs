@@ -11,6 +11,7 @@ namespace OBVENO.Types
         Volume,
         Tick,
         BidAsk,
-        VolDelta
+        VolDelta,
+        Imbalance
     }
 }

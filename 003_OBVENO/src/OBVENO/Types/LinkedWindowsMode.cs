@@ -6,6 +6,7 @@ namespace OBVENO.Types
     public enum LinkedWindowsMode
     {
         RealTime,
-        Historical
+        Historical,
+        None
     }
 }

@@ -7,6 +7,7 @@ namespace OBVENO.Types
     {
         DrawCrossHair,
         CrossHairNone,
-        GlobalCrosshair
+        GlobalCrosshair,
+        Locked
     }
 }
