@@ -447,9 +447,9 @@ public sealed partial class ChartRenderer
         string str2 = str1;
         RenderFont axisfont = this.Parameters.Settings.Axisfont;
         Color axisCurrentForeBrush = this.Parameters.Settings.AxisCurrentForeBrush;
-        ClusterChartParameters clusterSettings = this.Parameters.ClusterSettings;
+        ClusterSettings clusterSettings = this.Parameters.ClusterSettings;
         Rectangle layout = rectangle;
-        StringFormat stringFormat = clusterSettings.StringFormat;
+        RenderStringFormat stringFormat = clusterSettings.StringFormat;
         context.DrawString(str2, axisfont, axisCurrentForeBrush, layout, stringFormat);
     }
 

@@ -27,10 +27,10 @@ internal static class TemplateValidationExtensions
         // name.
         var response = dialogService.InputText(owner, inputTextConfig =>
         {
-            inputTextConfig.Title = BRARIVIA.Localization.Strings.TemplateNameDialogTitle;
+            inputTextConfig.Title(BRARIVIA.Localization.Strings.TemplateNameDialogTitle);
             inputTextConfig.MaxLength = 255;
             inputTextConfig.Watermark = BRARIVIA.Localization.Strings.TemplateNameDialogWatermark;
-            inputTextConfig.UserValidation = text => templateStore.ValidateTemplateName(text);
+            inputTextConfig.OnValidateText(text => templateStore.ValidateTemplateName(text));
             inputTextConfig.VerticalContentAlignment = VerticalAlignment.Stretch;
             inputTextConfig.HorizontalContentAlignment = HorizontalAlignment.Stretch;
             inputTextConfig.VerticalAlignment = VerticalAlignment.Stretch;

@@ -32,5 +32,17 @@ namespace BRARIVIA.Docking.Extensions
 		IInputTextConfig OnValidateText(Func<string, ValidationResult> validateText);
 
 		IInputTextConfig Multiline();
+
+		/// <summary>
+		/// The longest text the field takes, its watermark, and the field's alignment and size.
+		/// </summary>
+		int MaxLength { get; set; }
+		string Watermark { get; set; }
+		System.Windows.VerticalAlignment VerticalContentAlignment { get; set; }
+		System.Windows.HorizontalAlignment HorizontalContentAlignment { get; set; }
+		System.Windows.VerticalAlignment VerticalAlignment { get; set; }
+		System.Windows.HorizontalAlignment HorizontalAlignment { get; set; }
+		double Width { get; set; }
+		double Height { get; set; }
 	}
 }

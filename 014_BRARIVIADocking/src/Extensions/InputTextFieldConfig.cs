@@ -39,6 +39,15 @@ sealed class InputTextFieldConfig: IInputTextConfig
 
    public bool IsMultiline { get; private set; }
 
+   public int MaxLength { get; set; }
+   public string Watermark { get; set; }
+   public System.Windows.VerticalAlignment VerticalContentAlignment { get; set; }
+   public System.Windows.HorizontalAlignment HorizontalContentAlignment { get; set; }
+   public System.Windows.VerticalAlignment VerticalAlignment { get; set; }
+   public System.Windows.HorizontalAlignment HorizontalAlignment { get; set; }
+   public double Width { get; set; }
+   public double Height { get; set; }
+
    /// <summary>
    /// Each private setter keeps only the latest value; calling the fluent method twice replaces,
    /// not combines.
