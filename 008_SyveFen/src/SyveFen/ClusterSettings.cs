@@ -1010,5 +1010,6 @@ public class ClusterSettings : ChartSettingsBase
 
         // names the chart renderer (033) reads
         NoProportional
+        One = 4
     }
 }

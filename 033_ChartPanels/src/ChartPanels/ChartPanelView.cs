@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using global::SyveFen;
@@ -22,7 +23,7 @@ using Utils.Common.Logging;
 
 namespace ChartPanels;
 
-internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, ILoggerSource, INotifyPropertyChanged
+internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
 {
 	public void OnScaleOptionChanged(object sender, RoutedEventArgs e)
 	{
@@ -33,13 +34,13 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 			// Comparing with true makes an indeterminate (null) check box count as unchecked.
 			Core.Parameters.ScaleByLowerValue = checkBox02.IsChecked == true;
 			Core.Parameters.UseAutoScale = checkBox01.IsChecked == true;
-			TraceExtensions.TraceAction(chartTraderPanel, "_ybtqp_");
+			TraceExtensions.TraceAction(chartViewModel, "_ybtqp_");
 			splitButton03.PopupControl?.ClosePopup();
 			ReloadChart(true, null);
 		}
 		catch (Exception ex)
 		{
-			LoggerHelper.LogError(chartTraderPanel, EmbeddedStringLoader.Lookup(1805282440), ex, true);
+			LoggerHelper.LogError(chartViewModel, EmbeddedStringLoader.Lookup(1805282440), ex, true);
 		}
 	}
 
@@ -67,11 +68,11 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		if (Core.Engine.lmr())
 		{
-			isContinuous = false;
+			isMouseDown = false;
 		}
 		SettingsExtensions2.ApplyChartTemplate(Core.Parameters, settings.Template);
-		chartTraderPanel.ChartTraderIsEnabled = settings.ChartTraderIsEnabled;
-		selectedAccount = settings.SelectedAccount;
+		chartViewModel.ChartTraderIsEnabled = settings.ChartTraderIsEnabled;
+		tooltipText = settings.SelectedAccount;
 		Core.tradingContext.TPlusLimit = settings.TPlusLimit;
 		Core.Engine.lll = settings.IsContinious;
 		Core.Parameters.BarsWidth = settings.Width;
@@ -105,11 +106,11 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 			SerializationHelper.DeserializeFromString(layoutString, LoadLayout);
 		}
 		ChartTemplate = null;
-		template = settings.Template;
-		chartTraderPanel.PanelsHidden = settings.PanelsIsHidden;
-		strategySettings = settings.StrategySettings;
+		activeTemplate = settings.Template;
+		chartViewModel.PanelsHidden = settings.PanelsIsHidden;
+		selectedInstruments = settings.StrategySettings;
 		DoNothing();
-		chartTraderPanel.IsMenuEnabled = false;
+		chartViewModel.IsMenuEnabled = false;
 	}
 
 	private void AddHistogram(ChartTemplate chartTemplate)
@@ -132,7 +133,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 		chartTemplate.ShowHistogram = false;
 		CustomHistogramm histogram = new CustomHistogramm(Core, true);
 		histogram.Selected = false;
-		histogram.TPOMode = MarketProfiliesSettings.TPOModes.None;
+		histogram.TPOMode = MarketProfiliesSettings.TPOModes.VolumeProfile;
 		histogram.ProfileLocation = CustomHistogramm.ProfileLocations.Left;
 		histogram.LeftToRight = true;
 		histogram.AreaColor = System.Windows.Media.Color.FromArgb(1, 128, 128, 255);
@@ -140,9 +141,9 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 		histogram.ProfilePeriod = chartTemplate.histogramInterval switch
 		{
 			AllPriceInterval.Contract => CustomHistogramm.ProfilePeriods.Contract, 
-			AllPriceInterval.Month => CustomHistogramm.ProfilePeriods.CurrentMonth, 
-			AllPriceInterval.Week => CustomHistogramm.ProfilePeriods.CurrentWeek, 
-			AllPriceInterval.Day => CustomHistogramm.ProfilePeriods.CurrentDay, 
+			AllPriceInterval.CurrentMonth => CustomHistogramm.ProfilePeriods.CurrentMonth, 
+			AllPriceInterval.CurrentWeek => CustomHistogramm.ProfilePeriods.CurrentWeek, 
+			AllPriceInterval.CurrentDay => CustomHistogramm.ProfilePeriods.CurrentDay, 
 			AllPriceInterval.LastDay => CustomHistogramm.ProfilePeriods.LastDay, 
 			AllPriceInterval.LastWeek => CustomHistogramm.ProfilePeriods.LastWeek, 
 			AllPriceInterval.LastMonth => CustomHistogramm.ProfilePeriods.LastMonth, 
@@ -155,7 +156,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 			ClusterType.Volume => CustomHistogramm.ProfileType.Volume, 
 			ClusterType.Bid => CustomHistogramm.ProfileType.Volume, 
 			ClusterType.Ask => CustomHistogramm.ProfileType.Volume, 
-			ClusterType.Trades => CustomHistogramm.ProfileType.Trades, 
+			ClusterType.Tick => CustomHistogramm.ProfileType.Trades, 
 			ClusterType.BidAsk => CustomHistogramm.ProfileType.BidAsk, 
 			ClusterType.Imbalance => CustomHistogramm.ProfileType.BidAsk, 
 			_ => throw new ArgumentOutOfRangeException(), 
@@ -165,7 +166,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 		histogram.MaxLevelColor = chartTemplate.colorsettings.HistogramLinesColor;
 		histogram.Color = chartTemplate.colorsettings.HistogramColor;
 		histogram.Gradient = chartTemplate.UseOpacility;
-		histogram.CumulativeVauesLocation = chartTemplate.colorsettings.ShowCumulativeValues ? CustomHistogramm.Location.Bottom : CustomHistogramm.Location.None;
+		histogram.CumulativeVauesLocation = chartTemplate.colorsettings.ShowCumulativeValues ? CustomHistogramm.Location.BottomLeft : CustomHistogramm.Location.Hide;
 		histogram.BidColor = chartTemplate.colorsettings.BidColor;
 		histogram.AskColor = chartTemplate.colorsettings.AskColor;
 		histogram.ValueAreaColor = chartTemplate.colorsettings.ValueAreaColor;
@@ -202,7 +203,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 		}
 		catch (Exception ex)
 		{
-			LoggerHelper.LogError(chartTraderPanel, string.Empty, ex, true);
+			LoggerHelper.LogError(chartViewModel, string.Empty, ex, true);
 		}
 	}
 
@@ -210,10 +211,10 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		Core.Engine.lna();
 		ChartTemplate chartTemplate = GetChartTemplate(true, Core.Engine.Instrument == null);
-		settings.ChartTraderIsEnabled = chartTraderPanel.ChartTraderIsEnabled;
-		settings.SelectedAccount = chartTraderPanel.SelectedPortfolio?.AccountID;
+		settings.ChartTraderIsEnabled = chartViewModel.ChartTraderIsEnabled;
+		settings.SelectedAccount = chartViewModel.SelectedPortfolio?.AccountID;
 		settings.IsContinious = Core.Engine.lll;
-		settings.PanelsIsHidden = chartTraderPanel.PanelsHidden;
+		settings.PanelsIsHidden = chartViewModel.PanelsHidden;
 		// Objects under the cursor are left out of the saved list.
 		settings.DrawingObjectses = Core.Engine.DrawingObjects.GetCachedObjects().Where(ChartDelegateCache.Instance.IsNotUnderCursor).ToList();
 		settings.Template = chartTemplate;
@@ -271,7 +272,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 			{
 				return;
 			}
-			Core.tradingContext.Security = securityProvider.FindSecurity(Core.Engine.Instrument, Core.tradingContext.Portfolio);
+			Core.tradingContext.Security = dataSource.FindSecurity(Core.Engine.Instrument, Core.tradingContext.Portfolio);
 			Core.tradingContext.fvk();
 			Core.tradingContext.otb();
 			Core.tradingContext.fvv();
@@ -279,7 +280,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 		}
 		catch (Exception ex)
 		{
-			LoggerHelper.LogError(chartTraderPanel, string.Empty, ex, true);
+			LoggerHelper.LogError(chartViewModel, string.Empty, ex, true);
 		}
 	}
 
@@ -305,7 +306,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		add
 		{
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
+			PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandlers;
 			PropertyChangedEventHandler propertyChangedEventHandler2;
 			do
 			{
@@ -314,19 +315,19 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 				// thread swapped the field meanwhile. Otherwise the loop retries with the newer
 				// value.
 				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChanged, value2, propertyChangedEventHandler2);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChangedHandlers, value2, propertyChangedEventHandler2);
 			}
 			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
 		}
 		remove
 		{
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
+			PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandlers;
 			PropertyChangedEventHandler propertyChangedEventHandler2;
 			do
 			{
 				propertyChangedEventHandler2 = propertyChangedEventHandler;
 				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChanged, value2, propertyChangedEventHandler2);
+				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChangedHandlers, value2, propertyChangedEventHandler2);
 			}
 			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
 		}
@@ -336,7 +337,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		// Reading the field once means an unsubscribe between the null check and the call cannot
 		// leave a null handler to invoke.
-		PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
+		PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandlers;
 		if (propertyChangedEventHandler == null)
 		{
 			return;
@@ -348,11 +349,11 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		get
 		{
-			return loggerId;
+			return layoutGuid;
 		}
 		set
 		{
-			loggerId = value;
+			layoutGuid = value;
 		}
 	}
 
@@ -360,11 +361,11 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		get
 		{
-			return loggerName;
+			return currentLayout;
 		}
 		set
 		{
-			loggerName = value;
+			currentLayout = value;
 		}
 	}
 
@@ -372,11 +373,11 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		get
 		{
-			return loggingLevel;
+			return logLevel;
 		}
 		set
 		{
-			loggingLevel = value;
+			logLevel = value;
 		}
 	}
 
@@ -384,11 +385,11 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		get
 		{
-			return parentLoggerSource;
+			return parentLogger;
 		}
 		set
 		{
-			parentLoggerSource = value;
+			parentLogger = value;
 		}
 	}
 
@@ -396,7 +397,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		get
 		{
-			return childLoggerSources;
+			return loggerSources;
 		}
 	}
 
@@ -404,25 +405,25 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	{
 		add
 		{
-			Action action = loggerSettingsChanged;
+			Action action = updateAction;
 			Action action2;
 			do
 			{
 				action2 = action;
 				Action value2 = (Action)Delegate.Combine(action2, value);
-				action = Interlocked.CompareExchange(ref loggerSettingsChanged, value2, action2);
+				action = Interlocked.CompareExchange(ref updateAction, value2, action2);
 			}
 			while (action != action2);
 		}
 		remove
 		{
-			Action action = loggerSettingsChanged;
+			Action action = updateAction;
 			Action action2;
 			do
 			{
 				action2 = action;
 				Action value2 = (Action)Delegate.Remove(action2, value);
-				action = Interlocked.CompareExchange(ref loggerSettingsChanged, value2, action2);
+				action = Interlocked.CompareExchange(ref updateAction, value2, action2);
 			}
 			while (action != action2);
 		}
@@ -438,15 +439,15 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 
 	private void CreateStrategiesFromSettings()
 	{
-		foreach (string setting in strategySettings)
+		foreach (string setting in selectedInstruments)
 		{
 			// Each setting has its own try, so one type that fails to resolve or create is logged
 			// and the rest are still built.
 			try
 			{
-				Type type = strategyManager.ResolveStrategyType(setting);
+				Type type = renderingHost.ResolveStrategyType(setting);
 				IndicatorDataProvider dataProvider = Core.Engine.lns(type, true);
-				AddStrategyToPanel(strategyManager.CreateStrategy(setting, dataProvider));
+				AddStrategyToPanel(renderingHost.CreateStrategy(setting, dataProvider));
 			}
 			catch (Exception error)
 			{
@@ -457,7 +458,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 
 	private void RestoreStrategies()
 	{
-		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(strategyManager.GetStrategiesFor(Core));
+		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(renderingHost.GetStrategiesFor(Core));
 		if (ArrayValidator.mfp(array))
 		{
 			foreach (ChartStrategy chartStrategy in array)
@@ -473,18 +474,18 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 
 	public void StopStrategies(string message)
 	{
-		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(strategyManager.GetStrategiesFor(Core));
+		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(renderingHost.GetStrategiesFor(Core));
 		if (!ArrayValidator.mfp(array))
 		{
 			return;
 		}
 		// Names are captured before detaching so that CreateStrategiesFromSettings can rebuild the
 		// same strategies later.
-		strategySettings = GetStrategySettings();
+		selectedInstruments = GetStrategySettings();
 		foreach (ChartStrategy chartStrategy in array)
 		{
-			strategyManager.RenameStrategy(chartStrategy, message);
-			strategyManager.DetachStrategy(Core, chartStrategy);
+			renderingHost.RenameStrategy(chartStrategy, message);
+			renderingHost.DetachStrategy(Core, chartStrategy);
 			// The data provider is cleared before Dispose, so disposal runs on a strategy already
 			// cut from this chart's data.
 			chartStrategy.DataProvider = null;
@@ -515,7 +516,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 		// share a panel end up on one panel.
 		if (panel == null)
 		{
-			panel = new IndicatorPanel(matcher.Strategy.Panel, commandSource, strategyManager, Core);
+			panel = new IndicatorPanel(matcher.Strategy.Panel, chartSettings, renderingHost, Core);
 			Core.Engine.lmt(panel);
 		}
 		panel.AddIndicator(matcher.Strategy);
@@ -523,7 +524,7 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 
 	private string[] GetStrategySettings()
 	{
-		return Enumerable.ToArray<string>(Enumerable.Select<ChartStrategy, string>(strategyManager.GetStrategiesFor(Core), GetStrategyName));
+		return Enumerable.ToArray<string>(Enumerable.Select<ChartStrategy, string>(renderingHost.GetStrategiesFor(Core), GetStrategyName));
 	}
 
 	void IChartView.OnLoadClick(object sender, RoutedEventArgs e)
@@ -559,5 +560,78 @@ internal sealed partial class ChartPanelView : UserControl, IChartView, IChart, 
 	void IChartView.ClearChart()
 	{
 		DisableFastOrderEntry();
+	}
+
+	void IChartView.OnSaveClick(object sender, RoutedEventArgs e)
+	{
+		OnEmptyEventHandler(sender, e);
+	}
+
+	void IChartView.SetDataSource(InstrumentFeed instrument)
+	{
+		ReloadChart(instrument);
+	}
+
+	void IChartView.ShowSettings()
+	{
+		ScrollForward();
+	}
+
+	void IChartView.RefreshChart()
+	{
+		ScrollBack();
+	}
+
+	ChartTemplate IChartView.GetTemplate(bool canCancelOperation, bool isTemporary)
+	{
+		return GetChartTemplate(canCancelOperation, isTemporary);
+	}
+
+	Task IChartView.LoadChartAsync()
+	{
+		return GetDisplayTitleAsync();
+	}
+
+	void IChartView.SetAutoScale(bool value)
+	{
+		SetLoadingFlag(value);
+	}
+
+	void IChartView.SetBarCount(int count)
+	{
+		SetOpenedWindowCount(count);
+	}
+
+	void IChartView.HideCrosshair()
+	{
+		ResetGridSettings();
+	}
+
+	void IChartView.Invalidate()
+	{
+		CheckVisibility();
+	}
+
+	bool IChartView.TryApplyTemplate(bool loadDefault, ChartTemplate template)
+	{
+		return ReloadChart(loadDefault, template);
+	}
+
+	Size IChartView.GetChartSize()
+	{
+		return GetRenderSize();
+	}
+
+	/// <summary>
+	/// Puts the template's scale, auto-scale and histogram values on the toolbar, then reloads the
+	/// chart with it.
+	/// </summary>
+	public void ApplyTemplate(ChartTemplate template, bool isTemporary)
+	{
+		ChartTemplateApplier applier = new ChartTemplateApplier();
+		applier.Owner = this;
+		applier.Template = template;
+		RunOnGui(applier.ApplyTemplate);
+		ApplyChartTemplate(template);
 	}
 }

@@ -14,5 +14,6 @@ namespace OBVENO.Types
         Linked = Historical,
         Synchronize = Historical,
         CopyForDrawingTool = Historical
+        None
     }
 }
