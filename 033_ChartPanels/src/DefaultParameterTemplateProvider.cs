@@ -46,6 +46,21 @@ internal sealed class DefaultParameterTemplateProvider : BRARIVIA.Docking.Provid
         return string.Empty;
     }
 
+    /// <summary>
+    /// Loads the panel group's default template from its templates folder; with no default named,
+    /// or a stored one that is missing, the factory supplies the value.
+    /// </summary>
+    public TParameter LoadDefault<TParameter>(string groupName, string extension, System.Func<TParameter> factory = null) where TParameter : class
+    {
+        ParameterTemplateFactory<TParameter> templateFactory = new ParameterTemplateFactory<TParameter> { valueFactory = factory };
+        string name = GetDefaultName(groupName);
+        if (string.IsNullOrEmpty(name))
+        {
+            return factory?.Invoke();
+        }
+        return BRARIVIA.Docking.Extensions.ViewExtension.GetTemplatesSubGroup(settingsGroup, groupName, extension).Load(name, templateFactory.CreateTemplateSettings).Value as TParameter;
+    }
+
     private sealed class ParameterTemplateFactory<T> where T : class
     {
         public System.Func<T> valueFactory;

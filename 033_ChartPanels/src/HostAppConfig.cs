@@ -85,6 +85,9 @@ sealed class HostAppConfig : IProductInfo, IDockingHostAppConfig {
     return Strings.PlatformNewsUrl;
   }
 
+  // The support link the main menu opens: the product's site.
+  public string GetSupportLink() => this.Url!;
+
   string IDockingHostAppConfig.ApplicationName => this.ProgramName!;
   string IDockingHostAppConfig.ApplicationShortName => this.ShortName!;
 

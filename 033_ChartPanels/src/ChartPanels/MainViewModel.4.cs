@@ -78,7 +78,7 @@ internal sealed partial class MainViewModel :
     /// <summary>
     /// Application configuration.
     /// </summary>
-    public ApplicationConfig AppConfig => appConfig;
+    public HostAppConfig AppConfig => appConfig;
 
     /// <summary>
     /// Trading server address.

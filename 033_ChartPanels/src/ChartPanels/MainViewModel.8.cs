@@ -31,7 +31,7 @@ namespace ChartPanels
 		/// For example, with 5 panels and pages {1:[A,B], 2:[C]}, 2 are missing, so page 1 gains A
 		/// and page 2 gains C.
 		/// </summary>
-		private void DistributeContracts(IDictionary<int, IList<Contract>> dict, ChartImageResource[] panelSettings)
+		private void DistributeContracts(IDictionary<int, IList<Contract>> dict, InstrumentExtensions.ChartImageResource[] panelSettings)
 		{
 			var panelCount = panelSettings.Length;
 			var missCount = panelCount - dict.SelectMany(d => d.Value).Count();
@@ -165,7 +165,7 @@ namespace ChartPanels
 		}
 
 		protected override string GetApplicationName() =>
-			AppConfig.GetAppName();
+			AppConfig.GetApplicationName();
 
 		protected override PlatformSettings LoadSettings() => platformSettings;
 
@@ -258,7 +258,7 @@ namespace ChartPanels
 			// Warns when any panel is still skipped, and the notification action opens the
 			// workspace manager.
 			if (!ActiveWorkspace.PanelsSource.All(d => !d.SkipOnLoad))
-				notificationService2.ShowInfo(AppConfig.GetAppName(), Strings.DetectNotLoadedModules, false, () => ShowWorkspaceManager());
+				notificationService2.ShowConfirmation(AppConfig.GetApplicationName(), Strings.DetectNotLoadedModules, false, () => ShowWorkspaceManager());
 		}
 
 		void IPOCOViewModel.RaisePropertyChanged(string propName) => base.RaisePropertyChanged(propName);

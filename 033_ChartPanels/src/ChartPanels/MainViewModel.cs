@@ -27,6 +27,8 @@ using Utils.Common;
 using Utils.Common.Logging;
 using Utils.Common.Settings;
 using Utils.Xaml.Localization;
+using LocalizationProvider = Utils.Xaml.Localization.LocalizationProvider;
+using Timer = System.Timers.Timer;
 
 namespace ChartPanels;
 
@@ -150,11 +152,11 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 
 	private readonly IServerSettingsProvider connectorsProvider;
 
-	private readonly ConnectorProxy sessionStarter;
+	private readonly IDataFeedSession sessionStarter;
 
-	private readonly SoundPlayer2 notificationService;
+	private readonly ISoundPlayer notificationService;
 
-	private readonly NotificationService notificationService2;
+	private readonly IDialogService2 notificationService2;
 
 	private readonly LocalizationProvider localizationProvider;
 
@@ -270,7 +272,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 
 	private readonly WorkspaceSession session;
 
-	private readonly AppConfiguration appConfig;
+	private readonly HostAppConfig appConfig;
 
 	private readonly LicenseViewModel licenseInfo;
 
@@ -326,7 +328,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		}
 	}
 
-	public MainViewModel(IMessenger messenger, IAccountInfoProvider accountInfoProvider, IServerConnector serverConnector, IInstrumentsProvider instrumentsProvider, IServerSettingsProvider connectorsProvider, AppConfiguration appConfig, ConnectorProxy sessionStarter, SoundPlayer2 soundPlayer, NotificationService notificationService, LocalizationProvider localizationProvider, WorkspaceSession session, IPanelViewModelFactory panelFactory, IWorkspaceViewModelFactory workspaceViewModelFactory, Logger logger, SettingsGroup settingsGroup, IConnectorManager layoutWatcher, IConnectorSettingsCollection connectorSettings, IEnumerable<IHotKeyGroup> hotKeyGroups, TimeFrameViewModel timeFrameViewModel, AutoUpdaterViewModel autoUpdater, IDrawingObjectStore drawingObjectStore, IWorkspaceProvider workspaceProvider, OldWorkspaceLoader workspaceLoader, PlatformSettings platformSettings, IChartInputHandler chartInputHandler, LicenseViewModel licenseInfo, MarketDepthGate marketDepthGate, IStrategyCollection strategies, IServerSession serverSession, DataUpdater dataUpdater, ContractWatcher contractWatcher, ISecurityProvider securityProvider, IDataStorage dataStorage, FavoriteChartTemplatesViewModel favoriteChartTemplates, FavoriteTemplatesViewModel favoriteTemplates, ConnectionMenuViewModel applicationMenu, IAmplitudeService amplitudeService, VolumeSelectorViewModel2 volumeSelector, ICurrentDockLayoutManagerService dockLayoutManager, IWorkspaceHotKeys workspaceHotKeys)
+	public MainViewModel(IMessenger messenger, IAccountInfoProvider accountInfoProvider, IServerConnector serverConnector, IInstrumentsProvider instrumentsProvider, IServerSettingsProvider connectorsProvider, HostAppConfig appConfig, IDataFeedSession sessionStarter, ISoundPlayer soundPlayer, IDialogService2 notificationService, LocalizationProvider localizationProvider, WorkspaceSession session, IPanelViewModelFactory panelFactory, IWorkspaceViewModelFactory workspaceViewModelFactory, Logger logger, SettingsGroup settingsGroup, IConnectorManager layoutWatcher, IConnectorSettingsCollection connectorSettings, IEnumerable<IHotKeyGroup> hotKeyGroups, TimeFrameViewModel timeFrameViewModel, AutoUpdaterViewModel autoUpdater, IDrawingObjectStore drawingObjectStore, IWorkspaceProvider workspaceProvider, OldWorkspaceLoader workspaceLoader, PlatformSettings platformSettings, IChartInputHandler chartInputHandler, LicenseViewModel licenseInfo, MarketDepthGate marketDepthGate, IStrategyCollection strategies, IServerSession serverSession, DataUpdater dataUpdater, ContractWatcher contractWatcher, ISecurityProvider securityProvider, IDataStorage dataStorage, FavoriteChartTemplatesViewModel favoriteChartTemplates, FavoriteTemplatesViewModel favoriteTemplates, ConnectionMenuViewModel applicationMenu, IAmplitudeService amplitudeService, VolumeSelectorViewModel2 volumeSelector, ICurrentDockLayoutManagerService dockLayoutManager, IWorkspaceHotKeys workspaceHotKeys)
 		: base(messenger, localizationProvider, session, panelFactory, workspaceViewModelFactory, workspaceProvider)
 	{
 		// Each required dependency is checked up front so a missing one fails at construction

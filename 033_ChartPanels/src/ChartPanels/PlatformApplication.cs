@@ -59,6 +59,7 @@ using Utils.Common.Settings;
 using Utils.Common.SystemStatistics;
 using Utils.Xaml.Collections;
 using Utils.Xaml.Localization;
+using LocalizationProvider = Utils.Xaml.Localization.LocalizationProvider;
 using PlatformResources = BRARIVIA.Platform.Properties.Resources;
 
 namespace ChartPanels
