@@ -46,6 +46,18 @@ namespace Utils.Common.Logging
 			}
 		}
 
+		/// <summary>
+		/// The levels of a source and its children, as SetSettings applies them again.
+		/// </summary>
+		public static LoggerSourceSettings GetSettings(ILoggerSource source)
+		{
+			var children = new System.Collections.Generic.List<LoggerSourceSettings>();
+			foreach (var child in source.ChildLoggerSources.Cache)
+				children.Add(GetSettings(child));
+
+			return new LoggerSourceSettings { LoggerId = source.LoggerId, LoggingLevel = source.LoggingLevel, ChildLoggerSources = children };
+		}
+
 		internal void Write(LoggerItem item)
 		{
 			lock (this.fileSync)

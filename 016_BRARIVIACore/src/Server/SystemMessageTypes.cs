@@ -7,5 +7,7 @@ public enum SystemMessageTypes
 {
     Info,
     Warning,
-    InfoModal
+    InfoModal,
+    // A change of the account's state, which the platform does not show.
+    ChangeAccountState
 }

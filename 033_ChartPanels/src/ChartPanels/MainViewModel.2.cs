@@ -276,7 +276,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805265387), null);
 		// The news link is opened with force: false, while the support link below uses force:
 		// true. Keep each flag paired with its own link.
-		NetworkHelper.OpenLink(AppConfig.GetLicense(), force: false);
+		NetworkHelper.OpenLink(AppConfig.GetLicense(), false);
 	}
 
 	public ICommand SupportsCommand
@@ -294,7 +294,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 	private void OpenSupport()
 	{
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805265345), null);
-		NetworkHelper.OpenLink(AppConfig.GetSupportLink(), force: true);
+		NetworkHelper.OpenLink(AppConfig.GetSupportLink(), true);
 	}
 
 	public ICommand AboutCommand

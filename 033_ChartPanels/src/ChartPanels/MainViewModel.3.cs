@@ -171,7 +171,7 @@ namespace ChartPanels
             // Reload returns a task that is checked at once, not awaited, so only a task that has
             // already faulted by now counts as a failure; a task still running is treated as
             // success.
-            var task = dataUpdater.Reload();
+            var task = dataUpdater.ReloadAsync();
 
             if (!task.IsFaulted)
                 return true;
@@ -193,8 +193,8 @@ namespace ChartPanels
             // does nothing, and the method returns true.
             var charts = ActiveWorkspace?.ActualPanelsSource?
                     .Select(panel => panel.ContentView)
-                    .OfType<ChartPanelViewModel>()
-                ?? Enumerable.Empty<ChartPanelViewModel>();
+                    .OfType<IChartView>()
+                ?? Enumerable.Empty<IChartView>();
 
             foreach (var chart in charts)
             {
@@ -203,10 +203,10 @@ namespace ChartPanels
                     // Round-tripping each chart's template through the serializer builds a fresh
                     // copy, so reapplying it rebuilds the chart from data instead of reusing the
                     // objects the old template already holds.
-                    var template = chart.GetChartTemplate(false, false);
+                    var template = chart.GetTemplate(false, false);
                     var data = serializer.Serialize(template);
-                    var copy = serializer.Deserialize<ChartTemplate>(data, null, null);
-                    chart.ApplyChartTemplate(copy, false);
+                    var copy = serializer.Deserialize<ChartTemplate>(data);
+                    chart.ApplyTemplate(copy, false);
                 }
                 catch (Exception ex)
                 {
@@ -256,7 +256,7 @@ namespace ChartPanels
             LoggerHelper.LogInfo(this, EmbeddedStringLoader.Lookup(1805265537));
             // Same check as for indicator types: only a task that has already faulted when Reload
             // returns makes this report failure.
-            var task = contractWatcher.Reload();
+            var task = contractWatcher.ReloadAsync();
 
             if (!task.IsFaulted)
                 return true;
@@ -276,14 +276,14 @@ namespace ChartPanels
             // method returns true.
             var charts = ActiveWorkspace?.ActualPanelsSource?
                     .Select(panel => panel.ContentView)
-                    .OfType<ChartPanelViewModel>()
-                ?? Enumerable.Empty<ChartPanelViewModel>();
+                    .OfType<IChartView>()
+                ?? Enumerable.Empty<IChartView>();
 
             foreach (var chart in charts)
             {
                 try
                 {
-                    chart.Refresh();
+                    chart.RefreshChart();
                 }
                 catch (Exception ex)
                 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Input;
 using DevExpress.Mvvm.POCO;
+using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors.Helpers;
 using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.Docking.ViewModels.Panels;
@@ -22,7 +23,7 @@ internal sealed partial class MainViewModel :
     /// because the 'as' cast then yields null and the '?.' skips the call.
     /// </summary>
     private void ConnectDisconnectReplay()
-        => (ReplayPlayerPanel.DataContext as ReplayPlayerPanelViewModel)?.ConnectDisconnectReplayCommand.TryExecute(null);
+        => (ReplayPlayerPanel.DataContext as ReplayPlayerViewModel)?.ConnectDisconnectReplayCommand.TryExecute(null);
 
     public ICommand StopReplayCommand { get => downSpeedMarketReplayCommand; private set => downSpeedMarketReplayCommand = value; }
 
@@ -38,7 +39,7 @@ internal sealed partial class MainViewModel :
     /// </summary>
     private void ExecuteStopReplay()
     {
-        (ReplayPlayerPanel.DataContext as ReplayPlayerPanelViewModel)?.StopCommand.TryExecute(null);
+        (ReplayPlayerPanel.DataContext as ReplayPlayerViewModel)?.StopCommand.TryExecute(null);
     }
 
     public ICommand StartPauseReplayCommand { get => smartTapeCommand; private set => smartTapeCommand = value; }
@@ -54,7 +55,7 @@ internal sealed partial class MainViewModel :
     /// Is a no-op when the replay panel has no ReplayPlayerPanelViewModel as its DataContext.
     /// </summary>
     private void ExecuteUpSpeedReplay()
-        => (ReplayPlayerPanel.DataContext as ReplayPlayerPanelViewModel)?.UpSpeedCommand.TryExecute(null);
+        => (ReplayPlayerPanel.DataContext as ReplayPlayerViewModel)?.UpSpeedCommand.TryExecute(null);
 
     public ICommand DownSpeedMarketReplayCommand { get => downSpeedMarketReplayCommand2; private set => downSpeedMarketReplayCommand2 = value; }
 
@@ -63,12 +64,12 @@ internal sealed partial class MainViewModel :
     /// replay view model.
     /// </summary>
     private void ExecuteDownSpeedReplay()
-        => (ReplayPlayerPanel.DataContext as ReplayPlayerPanelViewModel)?.DownSpeedCommand.TryExecute(null);
+        => (ReplayPlayerPanel.DataContext as ReplayPlayerViewModel)?.DownSpeedCommand.TryExecute(null);
 
     /// <summary>
     /// App session.
     /// </summary>
-    public TradingSession Session => session;
+    public WorkspaceSession Session => session;
 
     /// <summary>
     /// Supported cultures.

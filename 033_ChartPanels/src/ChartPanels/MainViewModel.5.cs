@@ -180,7 +180,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
         // shows it.
         if (ReplayPlayerPanel is IPanelViewModel panelViewModel && panelViewModel.IsVisible && !AllowReplay)
         {
-            panelViewModel.SetIsVisible(isVisible: false);
+            panelViewModel.SetIsVisible(false);
         }
     }
 
@@ -206,7 +206,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
     /// </summary>
     public void SendCommandToReplayTargets(string command)
     {
-        IEnumerator<IStringCommand> enumerator = base.ActiveWorkspace.ActualPanelsSource.Select((IPanelViewModel x) => x.ContentViewModel).OfType<IStringCommand>().GetEnumerator();
+        IEnumerator<IStringCommand> enumerator = base.ActiveWorkspace.ActualPanelsSource.Select((IPanelViewModel x) => x.DataContext).OfType<IStringCommand>().GetEnumerator();
         try
         {
             while (enumerator.MoveNext())
@@ -306,7 +306,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
             case ReplayPlayerStates.Stopped:
                 ReplayStateWindowTitle = EmbeddedStringLoader.Lookup(1805336727) + Strings.InReplayMode + EmbeddedStringLoader.Lookup(1805338434);
                 break;
-            case ReplayPlayerStates.Paused:
+            case ReplayPlayerStates.Pause:
             case ReplayPlayerStates.Pausing:
                 ReplayStateWindowTitle = EmbeddedStringLoader.Lookup(1805336727) + Strings.InReplayPausedMode + EmbeddedStringLoader.Lookup(1805338434);
                 break;

@@ -120,7 +120,7 @@ internal sealed partial class MainViewModel
 
 			// modulesTypes holds the panel types returned for the opened sets. Only panels of
 			// other types are activated.
-			foreach (var panel in ActiveWorkspace.PanelsSource.Where(panel => !modulesTypes.Contains(panel.PanelType)))
+			foreach (var panel in ActiveWorkspace.PanelsSource.Where(panel => !modulesTypes.Contains(panel.Id)))
 			{
 				panel.IsActive = true;
 			}

@@ -56,7 +56,7 @@ namespace ChartPanels
                                                  };
 
                             //Create new charts
-                            var bytes = template?.GetPrimaryData();
+                            var bytes = template?.PrimaryData;
                             // A template with no primary data, or one that deserializes to
                             // nothing, falls back to the plain chart below rather than failing.
                             var chartSettings = bytes != null
@@ -101,7 +101,7 @@ namespace ChartPanels
                             var centerByPanel = workspace.PanelsSource.FirstOrDefault(x => x.Id == panelId);
 
                             //create new Smart Dom panel
-                            var smartDomData = template?.GetTertiaryData();
+                            var smartDomData = template?.TertiaryData;
                             if (smartDomData != null )
                             {
                                 // The tertiary data is used only when it holds order book
@@ -137,7 +137,7 @@ namespace ChartPanels
 
                             // The tape comes from the secondary data, so the order book and tape
                             // use different slots of the same template.
-                            var smartTapeData = template?.GetSecondaryData();
+                            var smartTapeData = template?.SecondaryData;
                             if (smartTapeData != null)
                             {
                                 if (serializer.Deserialize<ParameterTemplateSettings>(smartTapeData)?.Value

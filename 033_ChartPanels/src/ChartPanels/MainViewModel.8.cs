@@ -106,7 +106,7 @@ namespace ChartPanels
 			// still handled.
 			serverConnector.StateChanged -= OnServerStateChanged;
 			((IDataFeedHost)sessionStarter).RemoveConnectionStateListener(OnTradingCoreStateChanged);
-			connectionMonitor.RemoveLogoVisibilityHandler(SetDXFeedLogoVisible);
+			connectionMonitor.RemoveEnabledChanged(SetDXFeedLogoVisible);
 			chartEvents.RemoveLayoutAppliedHandler(OnLayoutChanged);
 			chartEvents.RemoveLoadStartedHandler(HandleStopServices);
 			chartEvents.RemoveLoadFinishedHandler(HandleStartServices);
@@ -191,7 +191,7 @@ namespace ChartPanels
 		protected override void SaveSettings(PlatformSettings settings)
 		{
 			settingsGroup.Save(nameof(PlatformSettings), settings);
-			settingsGroup.Save<LoggerSourceSettings>(nameof(Logger), logger.GetSettings());
+			settingsGroup.Save<LoggerSourceSettings>(nameof(Logger), Logger.GetSettings(logger));
 		}
 
 		public override IEnumerable<ClosingPanelInfo> RequestCloseMainWindow()
@@ -232,7 +232,7 @@ namespace ChartPanels
 			if (Interlocked.CompareExchange(ref startupStep, 0, 1) > 0)
 			{
 				var modules = ActiveWorkspace.PanelsSource
-					.Where(d => (d.SkipLoadType & SkipLoadTypes.Instance) == SkipLoadTypes.Instance && d.LastSettings.Parameter is IContractSettings)
+					.Where(d => (d.SkipLoadType & SkipLoadTypes.Instrument) == SkipLoadTypes.Instrument && d.LastSettings.Parameter is IContractSettings)
 					.Select(d => new KeyedPair<IPanelViewModel, InstrumentFeed>(d,
 						contractResolver.FindInstrumentByIdentifier(InstrumentExtensions2.GetContractIdentifier((IContractSettings)d.LastSettings.Parameter).GetValueOrDefault())))
 					.Where(d => d.Instrument != null).ToArray();
@@ -244,7 +244,7 @@ namespace ChartPanels
 				{
 					// The earlier filter guarantees the Instance flag is set, so the XOR clears
 					// it. Panels that still carry other skip flags stay hidden.
-					module.GetKey().SkipLoadType ^= SkipLoadTypes.Instance;
+					module.GetKey().SkipLoadType ^= SkipLoadTypes.Instrument;
 					if (module.GetKey().SkipLoadType == SkipLoadTypes.None)
 					{
 						// Reaches here only when no skip reason remains, and the panel is then

@@ -19,7 +19,7 @@ namespace ChartPanels
         /// Async void, so any exception thrown after the first await is not observed by the caller;
         /// the workspace is applied only once validation has finished.
         /// </summary>
-        public async void SetActiveWorkspace(SetActiveWorkspaceMessage message)
+        protected override async void OnSetActiveWorkspace(SetActiveWorkspaceMessage message)
         {
             var context = new WorkspaceContext();
             context.Owner = this;
@@ -29,7 +29,7 @@ namespace ChartPanels
             // from the validator leaves the current workspace active.
             if (context.Settings == null || await InstrumentExtensions2.ValidateWorkspacePanelsAsync(context.Settings, contractResolver, context.ApplyNamedSetting))
             {
-                HandleSetActiveWorkspace(message);
+                base.OnSetActiveWorkspace(message);
             }
         }
 

@@ -178,7 +178,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 
 	private readonly PlatformSettings platformSettings;
 
-	private readonly IChartInputHandler contractResolver;
+	private readonly HistoryMarketDataSource contractResolver;
 
 	private readonly MarketDepthGate connectionMonitor;
 
@@ -328,7 +328,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		}
 	}
 
-	public MainViewModel(IMessenger messenger, IAccountInfoProvider accountInfoProvider, IServerConnector serverConnector, IInstrumentsProvider instrumentsProvider, IServerSettingsProvider connectorsProvider, HostAppConfig appConfig, IDataFeedSession sessionStarter, ISoundPlayer soundPlayer, IDialogService2 notificationService, LocalizationProvider localizationProvider, WorkspaceSession session, IPanelViewModelFactory panelFactory, IWorkspaceViewModelFactory workspaceViewModelFactory, Logger logger, SettingsGroup settingsGroup, IConnectorManager layoutWatcher, IConnectorSettingsCollection connectorSettings, IEnumerable<IHotKeyGroup> hotKeyGroups, TimeFrameViewModel timeFrameViewModel, AutoUpdaterViewModel autoUpdater, IDrawingObjectStore drawingObjectStore, IWorkspaceProvider workspaceProvider, OldWorkspaceLoader workspaceLoader, PlatformSettings platformSettings, IChartInputHandler chartInputHandler, LicenseViewModel licenseInfo, MarketDepthGate marketDepthGate, IStrategyCollection strategies, IServerSession serverSession, DataUpdater dataUpdater, ContractWatcher contractWatcher, ISecurityProvider securityProvider, IDataStorage dataStorage, FavoriteChartTemplatesViewModel favoriteChartTemplates, FavoriteTemplatesViewModel favoriteTemplates, ConnectionMenuViewModel applicationMenu, IAmplitudeService amplitudeService, VolumeSelectorViewModel2 volumeSelector, ICurrentDockLayoutManagerService dockLayoutManager, IWorkspaceHotKeys workspaceHotKeys)
+	public MainViewModel(IMessenger messenger, IAccountInfoProvider accountInfoProvider, IServerConnector serverConnector, IInstrumentsProvider instrumentsProvider, IServerSettingsProvider connectorsProvider, HostAppConfig appConfig, IDataFeedSession sessionStarter, ISoundPlayer soundPlayer, IDialogService2 notificationService, LocalizationProvider localizationProvider, WorkspaceSession session, IPanelViewModelFactory panelFactory, IWorkspaceViewModelFactory workspaceViewModelFactory, Logger logger, SettingsGroup settingsGroup, IConnectorManager layoutWatcher, IConnectorSettingsCollection connectorSettings, IEnumerable<IHotKeyGroup> hotKeyGroups, TimeFrameViewModel timeFrameViewModel, AutoUpdaterViewModel autoUpdater, IDrawingObjectStore drawingObjectStore, IWorkspaceProvider workspaceProvider, OldWorkspaceLoader workspaceLoader, PlatformSettings platformSettings, HistoryMarketDataSource chartInputHandler, LicenseViewModel licenseInfo, MarketDepthGate marketDepthGate, IStrategyCollection strategies, IServerSession serverSession, DataUpdater dataUpdater, ContractWatcher contractWatcher, ISecurityProvider securityProvider, IDataStorage dataStorage, FavoriteChartTemplatesViewModel favoriteChartTemplates, FavoriteTemplatesViewModel favoriteTemplates, ConnectionMenuViewModel applicationMenu, IAmplitudeService amplitudeService, VolumeSelectorViewModel2 volumeSelector, ICurrentDockLayoutManagerService dockLayoutManager, IWorkspaceHotKeys workspaceHotKeys)
 		: base(messenger, localizationProvider, session, panelFactory, workspaceViewModelFactory, workspaceProvider)
 	{
 		// Each required dependency is checked up front so a missing one fails at construction
@@ -516,13 +516,13 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		chartEvents.AddLayoutAppliedHandler(OnLayoutChanged);
 		chartEvents.AddLoadStartedHandler(HandleStopServices);
 		chartEvents.AddLoadFinishedHandler(HandleStartServices);
-		((IDataFeedHost)this.sessionStarter).AddStateChangedHandler(OnTradingCoreStateChanged);
-		connectionMonitor.AddAvailabilityChangedHandler(SetDXFeedLogoVisible);
+		((IDataFeedHost)this.sessionStarter).AddConnectionStateListener(OnTradingCoreStateChanged);
+		connectionMonitor.AddEnabledChanged(SetDXFeedLogoVisible);
 		this.serverConnector.StateChanged += OnServerStateChanged;
 		this.serverConnector.NewSystemMessage += OnSystemMessage;
 		connectionWatcher.AddStoppedHandler(LoadReplayContracts);
-		this.dataUpdater.AddChangedHandler(MarkIndicatorsChanged);
-		this.contractWatcher.AddChangedHandler(MarkStrategiesChanged);
+		this.dataUpdater.Loaded += MarkIndicatorsChanged;
+		this.contractWatcher.Loaded += MarkStrategiesChanged;
 		securityProvider.NewContract += PauseUpdates;
 		// Called after serverConnector and connectorsProvider are assigned and serverItems is
 		// filled, since it reads server state.
@@ -536,13 +536,13 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		// Runs OnInitializedAsync every 100 ms on the application dispatcher once enabled. It
 		// starts disabled, so nothing fires until something sets IsEnabled. Application.Current
 		// must exist when this constructor runs.
-		refreshTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(100.0), DispatcherPriority.Normal, OnInitializedAsync, Application.Current.Dispatcher)
+		refreshTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(100.0), DispatcherPriority.Normal, ActivePanelsOnAfterActivated, Application.Current.Dispatcher)
 		{
 			IsEnabled = false
 		};
 		// Ticks at ApplicationIdle priority, so HandleTimerTickAsync waits behind input and
 		// rendering work and 500 ms is a lower bound between ticks rather than an exact period.
-		notificationTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(500.0), DispatcherPriority.ApplicationIdle, HandleTimerTickAsync, Application.Current.Dispatcher)
+		notificationTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(500.0), DispatcherPriority.ApplicationIdle, DispatchTimerTick, Application.Current.Dispatcher)
 		{
 			IsEnabled = false
 		};
@@ -550,7 +550,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		// this collection.
 		connectionNames = LoadAccountNames(accountInfoProvider);
 		InitializeCommands();
-		bool anyConnector = connectorSettings.Settings.Any((IConnectorSettings d) => d.Type == SettingsType.FeedConnector);
+		bool anyConnector = connectorSettings.Settings.Any((IConnectorSettings d) => d.IsMarketDataEnabled);
 		// Replay availability is fixed for the lifetime of this instance because the field is
 		// readonly.
 		allowReplay = AccountInfoExtensions.HasSecondaryFeature(this.accountInfoProvider);
@@ -609,7 +609,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		ShowChartCommand = new DelegateCommand(OpenChartTemplatePanel, CanShowChartByTemplate);
 		ShowChartByTemplateCommand = new DelegateCommand<string>(ApplyChartTemplate);
 		ShowChartBySnapshotCommand = new DelegateCommand<string>(ApplyChartSnapshot);
-		ChangeThemeCommand = new AsyncCommand<string>(ChangeThemeAsync, CanChangeTheme);
+		ChangeThemeCommand = new AsyncCommand<string>(ChangeTheme, CanChangeTheme);
 		HotKeysSettingsCommand = new DelegateCommand(ShowHotKeysSettings);
 		// A null layout leaves the command disabled, so SetCurrentLayout never receives null
 		// through this command.
@@ -650,7 +650,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		{
 			// Has no effect unless the alerts panel's DataContext is an AlertsPanelViewModel; each
 			// call flips the notification flag.
-			if (AlertsPanel.DataContext is AlertsPanelViewModel alerts)
+			if (AlertsPanel.DataContext is AlertsListViewModel alerts)
 			{
 				alerts.IsEnabledNotification = !alerts.IsEnabledNotification;
 			}
@@ -672,7 +672,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		{
 			// Play and pause share one toggle command on the player, which runs only when the
 			// replay panel's DataContext is a ReplayPlayerPanelViewModel.
-			if (ReplayPlayerPanel.DataContext is ReplayPlayerPanelViewModel player)
+			if (ReplayPlayerPanel.DataContext is ReplayPlayerViewModel player)
 			{
 				CommandExtensions.TryExecute(player.PlayPauseCommand, null);
 			}

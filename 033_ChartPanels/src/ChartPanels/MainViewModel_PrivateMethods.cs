@@ -294,7 +294,7 @@ namespace ChartPanels
 
 		private void PlayConnectionSound()
 		{
-			notificationService.PlaySoundAsync(IsServerConnected ? PlatformSounds.LoginSuccess : PlatformSounds.Disconnected, false).ObserveException();
+			notificationService.PlaySoundAsync(IsServerConnected ? PlatformSounds.Connect : PlatformSounds.Disconnect, false).ObserveException();
 		}
 
 		private void OnTradingCoreStateChanged(TradingCoreConnectionState state, string text)
@@ -324,12 +324,12 @@ namespace ChartPanels
 			// maintenance forces the data feed to disconnect. Other states only show the message.
 			switch (dispatch.ConnectorState)
 			{
-				case ServerConnectorStates.Connected:
-				case ServerConnectorStates.Authorized:
+				case ServerConnectorStates.LoggedIn:
+				case ServerConnectorStates.LimitedConnection:
 					contractResolver.SubscribeAllLastTrades();
 					break;
-				case ServerConnectorStates.AuthorizationFailed:
-				case ServerConnectorStates.Maintenance:
+				case ServerConnectorStates.LoginFailed:
+				case ServerConnectorStates.MaintenanceMode:
 					((IDataFeedHost)sessionStarter).Disconnect2();
 					break;
 			}
@@ -429,7 +429,7 @@ namespace ChartPanels
 
 			notifier.ShowBalloon(message.Caption,
 								 message.Text,
-								 message.IsError ? BalloonIcon.Warning : BalloonIcon.Info,
+								 message.IsError ? BalloonIcon.Warnig : BalloonIcon.Info,
 								 message.GetAction());
 		}
 
@@ -456,7 +456,7 @@ namespace ChartPanels
 			// The depth level count is pushed to every instrument the resolver currently holds.
 			foreach (var instrument in contractResolver.Instruments)
 			{
-				instrument.SetDepthLevel(settings.DepthLevelsCount);
+				instrument.SetDepthLevels(settings.DepthLevelsCount);
 			}
 		}
 

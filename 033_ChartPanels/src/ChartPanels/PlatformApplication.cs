@@ -1771,7 +1771,7 @@ namespace ChartPanels
                 ComputerInformation.Initialize(this.logger);
                 ComputerInformation.LogSystemInfo(this.logger);
                 LoggerSourceSettings settings = this.settingsGroup.Load<LoggerSourceSettings>(EmbeddedStringLoader.Lookup(1805331541));
-                this.logger.SetSettings(settings);
+                Logger.SetSettings(this.logger, settings);
             }
             catch (Exception ex)
             {
