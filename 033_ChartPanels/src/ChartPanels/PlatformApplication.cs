@@ -59,6 +59,7 @@ using Utils.Common.Settings;
 using Utils.Common.SystemStatistics;
 using Utils.Xaml.Collections;
 using Utils.Xaml.Localization;
+using LocalizationProvider = Utils.Xaml.Localization.LocalizationProvider;
 using PlatformResources = BRARIVIA.Platform.Properties.Resources;
 
 namespace ChartPanels
@@ -1770,7 +1771,7 @@ namespace ChartPanels
                 ComputerInformation.Initialize(this.logger);
                 ComputerInformation.LogSystemInfo(this.logger);
                 LoggerSourceSettings settings = this.settingsGroup.Load<LoggerSourceSettings>(EmbeddedStringLoader.Lookup(1805331541));
-                this.logger.SetSettings(settings);
+                Logger.SetSettings(this.logger, settings);
             }
             catch (Exception ex)
             {
