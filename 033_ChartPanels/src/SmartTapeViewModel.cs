@@ -31,6 +31,7 @@ using Utils.Common.Logging;
 using BigTrade = OBVENO.Types.BigTrade;
 using IPanelViewModel = BRARIVIA.Docking.ViewModels.Panels.IPanelViewModel;
 using Severity = ValidationMessage.Severity;
+using TimeAndSalesColumnSettings = ChartPanels.TimeAndSalesGridColumn;
 
 [Guid("02BFA26C-B520-4897-A093-63FB5BA60532")]
 internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameterizedViewModel<SmartTapeSettings>, IClosableViewModel,
@@ -1393,6 +1394,24 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
     }
 
     /// <inheritdoc />
+    /// <summary>
+    /// The tape's current state as settings: the edited filters, colours and alerts, the columns and
+    /// the instrument.
+    /// </summary>
+    SmartTapeSettings IParameterizedViewModel<SmartTapeSettings>.GetParameter(ParameterTargets target) =>
+        new SmartTapeSettings
+        {
+            Interval = Interval,
+            FiltersSettings = FiltersSettings.CreateItem(),
+            GridLayout = GridControlSettings,
+            ColorSettings = ColorSettings.CreateItem(),
+            DisabledMarkets = disabledMarkets,
+            AlertSettings = AlertSettings.CreateItem(),
+            IsFreezed = IsFreezed,
+            ParentChartId = ParentChartId,
+            Columns = ColumnsSource.Select(c => c.CreateSettings()).ToArray()
+        }.SetContractIdentifier(Contract?.Identifier);
+
     void IParameterizedViewModel<SmartTapeSettings>.ParameterOnChanged(ParameterSource parameterSource, SmartTapeSettings parameter)
     {
         // The handlers are detached while the new models are applied, so each assignment does not
@@ -1492,7 +1511,7 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
         });
     }
 
-    public void ApplyDataVisibility(object sender, EventArgs e)
+    public void OnEventRaised(object sender, EventArgs e)
     {
         DataVisibleBehavior.RefreshThrottled();
     }
