@@ -252,5 +252,16 @@ namespace OBVENO.DataFeedsCore
 
         /// <summary>Gross: the fees are in it.</summary>
         Gross = CannotBeCalculatedByTrades + 1,
+
+        /// <summary>Shown as a percentage.</summary>
+        Percent,
+        /// <summary>Shown in ticks.</summary>
+        Tick,
+        /// <summary>Shown as the ticks' cost.</summary>
+        TickCost,
+        /// <summary>Shown in points.</summary>
+        Points,
+        /// <summary>Shown in the account's currency.</summary>
+        Currency,
     }
 }

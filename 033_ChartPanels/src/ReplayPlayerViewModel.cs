@@ -326,13 +326,13 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 			case ReplayAccessLevel.ExpiredDemo:
 				return Strings.ReplayHistoruDepthLimitForExpiredDemoMessage;
 			case ReplayAccessLevel.Demo:
-				if (marketDataType is ReplayMarketDataTypes.Trades or ReplayMarketDataTypes.TradesAndGeneratedBestPrices)
+				if (marketDataType is ReplayMarketDataTypes.CandlesAndGeneratedBestPrices or ReplayMarketDataTypes.TradesAndGeneratedBestPrices)
 					return Strings.ReplayHistoruDepthLimitForDemoMessage;
 				if (marketDataType == ReplayMarketDataTypes.TradesAndDepths)
 					return Strings.ReplayHistoruDepthLimitForDemoDOMMessage;
 				break;
 			case ReplayAccessLevel.ExtendedDemo:
-				if (marketDataType == ReplayMarketDataTypes.Trades)
+				if (marketDataType == ReplayMarketDataTypes.CandlesAndGeneratedBestPrices)
 					return Strings.ReplayHistoruDepthLimitForExtendedDemoMessage;
 				if (marketDataType == ReplayMarketDataTypes.TradesAndGeneratedBestPrices)
 					return Strings.ReplayHistoruDepthLimitForExtendedDemoTradesMessage;
@@ -1217,7 +1217,7 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 
 	public void OnClose(CloseReason reason)
 	{
-		if (reason != CloseReason.Close)
+		if (reason != CloseReason.ClosePanel)
 			return;
 
 		if (panels != null)

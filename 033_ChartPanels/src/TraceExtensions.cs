@@ -103,12 +103,12 @@ internal static class TraceExtensions
 
     public static void TraceParameterAction(this SmartTapeViewModel d, ParameterSource s)
     {
-        ((IContractHolder)d).TraceParameterAction(UserActionSources.Tape, s);
+        ((IContractHolder)d).TraceParameterAction(UserActionSources.SmartTape, s);
     }
 
     public static void TraceAction(this SmartTapeViewModel d, string s)
     {
-        ((IContractHolder)d).TraceAction(UserActionSources.Tape, s);
+        ((IContractHolder)d).TraceAction(UserActionSources.SmartTape, s);
     }
 
     public static void TraceParameterAction(this AllPricesViewModel d, ParameterSource s)

@@ -292,7 +292,7 @@ internal sealed partial class WatchlistViewModel
             return;
 
         InstrumentFeed instrument = item.Instrument;
-        PanelContractExtensions.ApplyContract(this, instrument.ToContract());
+        PanelContractExtensions.ApplyContract(this, instrument.GetContract());
     }
 
     private void OnItemsCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)

@@ -48,7 +48,7 @@ internal sealed partial class WatchlistViewModel :
 
 	public void SelectContract(ContractIdentifier instrumentIdentifier)
 	{
-		var instrument = ItemsSource.FirstOrDefault(item => item.Instrument.Identifier == instrumentIdentifier);
+		var instrument = ItemsSource.FirstOrDefault(item => item.Instrument.GetContract().Identifier == instrumentIdentifier);
 		if (instrument is null) return;
 
 		SelectItem(instrument, true, false);
@@ -57,7 +57,7 @@ internal sealed partial class WatchlistViewModel :
 	private IList<ListPriceLevel> GetVisibleItems()
 	{
 		var collection = ColumnsSource;
-		var orderedPriceLevels = SortItems(collection.Where(column => column.IsVisible));
+		var orderedPriceLevels = SortItems(collection.Where(column => column.Visible));
 		// Falls back to the unsorted ItemsSource only when sorting yields null.
 		return (IList<ListPriceLevel>)orderedPriceLevels?.ToList() ?? ItemsSource;
 	}
@@ -141,7 +141,7 @@ internal sealed partial class WatchlistViewModel :
 
 		// On load only the settings are stored; items are built later by Initialize, which runs
 		// once because isInitialized is left false here.
-		if (mode == ParameterSource.Load)
+		if (mode == ParameterSource.Restore)
 		{
 			isInitialized = false;
 			return;
@@ -163,9 +163,9 @@ internal sealed partial class WatchlistViewModel :
 
 	WatchlistSettings IParameterizedViewModel<WatchlistSettings>.GetParameter(ParameterTargets targets)
 	{
-		var contract = ItemsSource.Select(priceLevel => priceLevel.Instrument.Identifier).ToArray();
+		var contract = ItemsSource.Select(priceLevel => priceLevel.Instrument.GetContract().Identifier).ToArray();
 		// A contract bound to the panel takes precedence over the selected row.
-		var selectedContractIdentifier = PanelContractExtensions.GetFirstContract(this)?.Identifier ?? SelectedItem?.Instrument.Identifier;
+		var selectedContractIdentifier = PanelContractExtensions.GetFirstContract(this)?.Identifier ?? SelectedItem?.Instrument.GetContract().Identifier;
 		var settings = new WatchlistSettings
 		{
 			ContractIdentifiers = contract,

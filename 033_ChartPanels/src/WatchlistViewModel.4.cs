@@ -120,13 +120,13 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
                         case InstrumentColumn.LastPriceVolume:
                             // Volumes with no value are drawn in the null colour and aligned to
                             // the far edge.
-                            context.DrawString(contract.LastPriceVolume.NumToStr(), font, contract.LastPriceVolume.Value.HasValue ? forecolor : nullColor, column.GetBounds(currentY, rowHeight, 3), farTextFormat);
+                            context.DrawString(contract.LastPriceVolume.GetDisplayText(), font, contract.LastPriceVolume.Value.HasValue ? forecolor : nullColor, column.GetBounds(currentY, rowHeight, 3), farTextFormat);
                             break;
                         case InstrumentColumn.BestBidVolume:
-                            context.DrawString(contract.BestBidVolume.NumToStr(), font, contract.BestBidVolume.Value.HasValue ? forecolor : nullColor, column.GetBounds(currentY, rowHeight, 3), farTextFormat);
+                            context.DrawString(contract.BestBidVolume.GetDisplayText(), font, contract.BestBidVolume.Value.HasValue ? forecolor : nullColor, column.GetBounds(currentY, rowHeight, 3), farTextFormat);
                             break;
                         case InstrumentColumn.BestAskVolume:
-                            context.DrawString(contract.BestAskVolume.NumToStr(), font, contract.BestAskVolume.Value.HasValue ? forecolor : nullColor, column.GetBounds(currentY, rowHeight, 3), farTextFormat);
+                            context.DrawString(contract.BestAskVolume.GetDisplayText(), font, contract.BestAskVolume.Value.HasValue ? forecolor : nullColor, column.GetBounds(currentY, rowHeight, 3), farTextFormat);
                             break;
                         case InstrumentColumn.BestBid:
 

@@ -57,7 +57,7 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 		}
 		else
 		{
-			AddInstruments(array, add: false);
+			AddInstruments(array, false);
 		}
 	}
 

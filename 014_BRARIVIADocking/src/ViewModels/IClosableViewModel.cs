@@ -38,7 +38,17 @@ namespace BRARIVIA.Docking.ViewModels
 		/// <summary>
 		/// The panel is closed after it was cloned.
 		/// </summary>
-		Clone
+		Clone,
+
+		/// <summary>
+		/// The panel is closed for a replay.
+		/// </summary>
+		Replay,
+
+		/// <summary>
+		/// The panel is closed for a replay of the docking workspace.
+		/// </summary>
+		DockingReplay
 	}
 
 	/// <summary>

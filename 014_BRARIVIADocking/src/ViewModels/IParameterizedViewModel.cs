@@ -18,7 +18,12 @@ namespace BRARIVIA.Docking.ViewModels
 		/// <summary>
 		/// Parameter taken from a saved template.
 		/// </summary>
-		Template
+		Template,
+
+		/// <summary>
+		/// The panel's instrument was changed.
+		/// </summary>
+		InstrumentChanged
 	}
 
     public enum ParameterTargets

@@ -8,5 +8,6 @@ public enum AccountTypes
     Demo,
     Live,
     ExtendedDemo,
-    Study
+    Study,
+    Trial
 }

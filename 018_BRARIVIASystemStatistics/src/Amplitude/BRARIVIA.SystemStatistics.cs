@@ -55,6 +55,10 @@ namespace BRARIVIA.SystemStatistics.Models
         Show = 5,
         Load = 6,
         UseVersionBranch = 7,
+        Default = 8,
+        Change = 9,
+        Update = 10,
+        Start = 11,
     }
 }
 namespace BRARIVIA.SystemStatistics

@@ -38,7 +38,10 @@ namespace SyveFen.TradingModule.Columns
             [Display(ResourceType = typeof(Strings), Name = nameof(Strings.AboveAsks))]
             AboveAsks,
             [Display(ResourceType = typeof(Strings), Name = nameof(Strings.BelowBids))]
-            BelowBids
+            BelowBids,
+            /// <summary>All traded volume at each price, drawn as the column's histogram.</summary>
+            [Display(ResourceType = typeof(Strings), Name = nameof(Strings.Histogram))]
+            HistogramVolume
         }
 
         private InformationType _type = InformationType.Trades;
@@ -323,6 +326,7 @@ namespace SyveFen.TradingModule.Columns
                 switch (Type)
                 {
                     case InformationType.Trades:
+                    case InformationType.HistogramVolume:
                         _dictionary[price].First += obj.Volume;
                         updateFlag = true;
                         break;

@@ -12,5 +12,6 @@ namespace BRARIVIA.Platform.ViewModels.ReplayPlayer
         Pause,
         Pausing,
         Starting,
+        Resuming,
     }
 }
