@@ -19,6 +19,13 @@ namespace Utils.Common
 			=> value.GetType().GetField(value.ToString())?.GetCustomAttribute<DisplayAttribute>()?.GetName() ?? value.ToString();
 
 		/// <summary>
+		/// The description that the enum value's <see cref="DisplayAttribute"/> gives, localized where it
+		/// names a resource; else null.
+		/// </summary>
+		public static string GetDescription(this Enum value)
+			=> value.GetType().GetField(value.ToString())?.GetCustomAttribute<DisplayAttribute>()?.GetDescription();
+
+		/// <summary>
 		/// The name that the property's <see cref="DisplayAttribute"/> gives, localized where it names a
 		/// resource; else the property's own name.
 		/// </summary>

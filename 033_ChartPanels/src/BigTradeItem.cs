@@ -52,6 +52,15 @@ internal sealed class BigTradeItem
             SetStartTime(DateTime.Now);
     }
 
+    /// <summary>
+    /// The level-1 row: the best bid and ask, with no trade behind it.
+    /// </summary>
+    public BigTradeItem()
+    {
+        _type = AlertType.BestBidAsk;
+        SetMarketName(string.Empty);
+    }
+
     public AlertType Type { get => _type; }
 
     public DateTime Time

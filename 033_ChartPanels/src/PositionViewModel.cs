@@ -119,13 +119,13 @@ internal sealed class PositionViewModel : EditableViewModel<OBVENO.DataFeedsCore
         MaintenanceMargin = model?.Risk?.MaintenanceMargin;
         InitialMargin     = model?.Risk?.InitialMargin;
 
-        // Market-state populated from Security. NextFundingTime is DateTimeOffset? in the model;
-        // we keep the view model's nextFundingTime as DateTime? in local terms.
+        // Market-state populated from Security; the view model keeps nextFundingTime in local
+        // terms.
         MarkPrice        = model?.Security?.MarkPrice;
         FundingRate      = model?.Security?.FundingRate;
-        // LocalDateTime converts to the machine's time zone and drops the offset. For example,
-        // 08:00 +00:00 is shown as 10:00 on a UTC+2 machine, with no offset kept.
-        NextFundingTime  = model?.Security?.NextFundingTime?.LocalDateTime;
+        // ToLocalTime converts to the machine's time zone. For example, 08:00 UTC is shown as
+        // 10:00 on a UTC+2 machine.
+        NextFundingTime  = model?.Security?.NextFundingTime?.ToLocalTime();
     }
 
     /// <summary>

@@ -277,7 +277,7 @@ internal sealed class PositionsListViewModel : DataSourceViewModel<PositionViewM
 		}
 		catch (Exception e)
 		{
-			DialogExtensions3.ShowConfiguredMessageBox(this, StringExtensions.Put(Strings.ChangePositionAveragePriceError, e.Message),
+			DialogExtensions3.ShowConfiguredMessageBox(this, Strings.ChangePositionAveragePriceError.Put(e.Message),
 				_productInfo.GetApplicationName(), MessageBoxButton.OK, MessageBoxImage.Error, "DialogService");
 		}
 	}

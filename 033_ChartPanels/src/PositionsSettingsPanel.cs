@@ -44,7 +44,7 @@ internal sealed class PositionsSettingsPanel : SettingsPanelBase<PositionsListSe
         {
             CommonSettings = settings.CommonSettings,
             GridLayout = settings.GridLayout,
-        }, parameter: new PanelParameter { TargetName = string.Empty });
+        }, panelParameter: new PanelParameter { TargetName = string.Empty });
 
         // A blank or whitespace result from opening the panel counts as failure.
         return !string.IsNullOrWhiteSpace(str);

@@ -953,7 +953,7 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 			// Keeps, for each contract, only the subscription periods that are not active;
 			// contracts without such periods are left out, so their EmptyPeriods is set to null.
 			var emptyPeriods = history.GetItems()
-				.Select(d => new CacheKey<Contract, SubscriptionPeriod[]>(d.Contract, d.GetLines().Where(period => !period.IsActive()).ToArray()))
+				.Select(d => new { d.Contract, EmptyPeriods = d.GetLines().Where(period => !period.IsActive).ToArray() })
 				.Where(d => d.EmptyPeriods.Any())
 				.ToDictionary(d => d.Contract, d => d.EmptyPeriods);
 

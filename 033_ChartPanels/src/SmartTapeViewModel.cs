@@ -29,6 +29,7 @@ using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
 using BigTrade = OBVENO.Types.BigTrade;
+using MarketDataType = OBVENO.Types.MarketDataType;
 using IPanelViewModel = BRARIVIA.Docking.ViewModels.Panels.IPanelViewModel;
 using Severity = ValidationMessage.Severity;
 using TimeAndSalesColumnSettings = ChartPanels.TimeAndSalesGridColumn;
@@ -441,8 +442,8 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
             // Expired entries are removed first, then each remaining unsent one is marked sent and
             // its markers are moved out, so any marker is delivered at most once. The markers are
             // applied after the lock is released.
+            notificationTrades.RemoveWhere(x => x.ExpiresAt() <= DateTime.Now);
             markers = notificationTrades
-                .RemoveWhere(x => x.ExpiresAt() <= DateTime.Now)
                 .Where(x => !x.IsSent())
                 .SelectMany(x =>
                 {
@@ -583,7 +584,7 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
         switch (e.PropertyName)
         {
             case nameof(ColorSettings.ShowLevel1):
-            case nameof(ColorSettings.ShowSellBuyColor):
+            case "ShowSellBuyColor":
                 FindVisibleBigTrades();
                 break;
 
@@ -640,14 +641,14 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
     {
         switch (e.PropertyName)
         {
-            case nameof(AlertSettings.XPercentImbalance):
-            case nameof(AlertSettings.YPercentDirection):
-            case nameof(AlertSettings.ZAbsorptionMinSize):
-            case nameof(AlertSettings.ZExcludeLessThanMinSize):
-            case nameof(AlertSettings.ImbalanceMinFilter):
-            case nameof(AlertSettings.ImbalanceMaxFilter):
-            case nameof(AlertSettings.InstantImbalanceMinFilter):
-            case nameof(AlertSettings.InstantImbalanceMaxFilter):
+            case "XPercentImbalance":
+            case "YPercentDirection":
+            case "ZAbsorptionMinSize":
+            case "ZExcludeLessThanMinSize":
+            case "ImbalanceMinFilter":
+            case "ImbalanceMaxFilter":
+            case "InstantImbalanceMinFilter":
+            case "InstantImbalanceMaxFilter":
             case nameof(AlertSettings.MinFilter):
             case nameof(AlertSettings.MaxFilter):
             case nameof(AlertSettings.MinFilter2):
@@ -656,14 +657,14 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
             case nameof(AlertSettings.MaxFilter3):
             case nameof(AlertSettings.MinFilter4):
             case nameof(AlertSettings.MaxFilter4):
-            case nameof(AlertSettings.MinTradesFilter):
-            case nameof(AlertSettings.MaxTradesFilter):
-            case nameof(AlertSettings.MinTradesFilter2):
-            case nameof(AlertSettings.MaxTradesFilter2):
-            case nameof(AlertSettings.MinTradesFilter3):
-            case nameof(AlertSettings.MaxTradesFilter3):
-            case nameof(AlertSettings.MinTradesFilter4):
-            case nameof(AlertSettings.MaxTradesFilter4):
+            case "MinTradesFilter":
+            case "MaxTradesFilter":
+            case "MinTradesFilter2":
+            case "MaxTradesFilter2":
+            case "MinTradesFilter3":
+            case "MaxTradesFilter3":
+            case "MinTradesFilter4":
+            case "MaxTradesFilter4":
                 FindVisibleBigTrades();
                 RequestUpdate(UpdateMode.Immediately);
                 break;
@@ -1302,7 +1303,7 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
         var panel = this.GetParentViewModel<IPanelViewModel>();
 
         decimal firstPrice = trade.FirstPrice;
-        decimal? tickSize = SelectedInstrument?.GetSecurity().TickSize;
+        decimal? tickSize = SelectedInstrument?.GetContract().TickSize;
         // The price is the first price in ticks times the tick size. Without a known tick size, 0
         // is used.
         decimal? price = tickSize.HasValue ? firstPrice * tickSize.Value : null;
@@ -1501,7 +1502,7 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
     {
         // The first load covers the hour before the instrument's last data time, or before now
         // when there is no instrument.
-        var to = SelectedInstrument?.GetLastTime() ?? DateTime.Now;
+        var to = SelectedInstrument?.GetCurrentTime() ?? DateTime.Now;
         var from = to.AddMinutes(-60);
 
         this.GuiAsync(() =>
@@ -1546,7 +1547,7 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
             historySource.SubscribeInstrument(instrument);
             // Subscribing runs off the UI thread. The receiver is read when the task runs, not
             // when it is queued.
-            instrument.RequestBigTrades(50, receiver!.ID, FiltersSettings.MinFilter, FiltersSettings.MaxFilter);
+            instrument.RequestBigTradesHistory(50, receiver!.ID, FiltersSettings.MinFilter, FiltersSettings.MaxFilter);
         });
     }
 

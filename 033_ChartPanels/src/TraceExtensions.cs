@@ -475,7 +475,7 @@ internal static class TraceExtensions
 
         var data = new IndicatorData
         {
-            Name = d.Name,
+            Name = d.GetType().Name,
             Instrument = s?.InstrumentInfo?.Instrument
         };
 

@@ -46,6 +46,29 @@ namespace Utils.Common.Serialization
 			}
 		}
 
+		/// <summary>
+		/// Reads a value as <see cref="Settings.SettingsGroup"/> reads its files: <paramref name="prepareData"/> is given
+		/// the stored text first; data that cannot be read goes to <paramref name="onError"/>: handled, it gives the
+		/// default value, else (or with no handler) the error is thrown.
+		/// </summary>
+		public static T Deserialize<T>(this ISerializer serializer, byte[] data, DeserializeErrorEventHandler onError, PrepareDataEventHandler prepareData)
+		{
+			try
+			{
+				if (prepareData != null)
+					data = prepareData(data.GetString()).ToBytes();
+				return serializer.Deserialize<T>(data);
+			}
+			catch (System.Exception exception) when (onError != null)
+			{
+				var args = new DeserializeErrorEventArgs(exception);
+				onError(args);
+				if (!args.Handled)
+					throw;
+				return default;
+			}
+		}
+
 		private static readonly System.Reflection.MethodInfo SerializeMethod = typeof(ISerializer).GetMethod(nameof(ISerializer.Serialize));
 
 		private static readonly System.Reflection.MethodInfo DeserializeMethod = typeof(ISerializer).GetMethod(nameof(ISerializer.Deserialize));

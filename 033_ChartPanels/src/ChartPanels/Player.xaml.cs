@@ -56,7 +56,7 @@ internal sealed partial class ReplayPlayerView
         var vm = (ReplayPlayerViewModel)d!;
         switch (s.PropertyName)
         {
-            case nameof(ReplayPlayerViewModel.State):
+            case nameof(ReplayPlayerViewModel.CurrentState):
                 HandleState(vm);
                 break;
             case nameof(ReplayPlayerViewModel.ReplayInfoMessage):
