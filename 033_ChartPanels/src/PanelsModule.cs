@@ -114,7 +114,7 @@ public sealed partial class PanelsModule : Module
         builder.RegisterSinglePanelViewModel<LogsViewModel>()
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805347636), true)
             .DefaultVisible(true)
-            .ContentView<LogGridView>(allowMultiple: true)
+            .ContentView<LogGridView>(false)
             .Title(_ => Strings.LogsPanel)
             .ShowIn(MainWindowRegions.Main)
             .ToolBar<ItemListView>()
@@ -233,7 +233,7 @@ public sealed partial class PanelsModule : Module
 
         builder.RegisterSinglePanelViewModel<PortfolioGroupsViewModel>()
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805347752), true)
-            .ContentView<GridColumnsView5>(allowMultiple: true)
+            .ContentView<GridColumnsView5>(false)
             .ToolBar<ItemsPanelView>()
             .ShowIn(MainWindowRegions.Main)
             .Title(static _ => Strings.PortfoliosTitle)
@@ -241,14 +241,14 @@ public sealed partial class PanelsModule : Module
 
         builder.RegisterSinglePanelViewModel<OrdersListViewModel>()
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805347769), true)
-            .ContentView<GridControlView>(allowMultiple: true)
+            .ContentView<GridControlView>(false)
             .ShowIn(MainWindowRegions.Main)
             .Title(static _ => Strings.OrdersTableTitle)
             .UseParameter<OrdersListSettings>();
 
         builder.RegisterSinglePanelViewModel<MyTradesViewModel>()
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805347722), true)
-            .ContentView<GridColumnsView>(allowMultiple: true)
+            .ContentView<GridColumnsView>(false)
             .ShowIn(MainWindowRegions.Main)
             .Title(static _ => Strings.MyTradesTableTitle)
             .UseParameter<MyTradesTableSettings>();
@@ -292,14 +292,14 @@ public sealed partial class PanelsModule : Module
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805345898), true)
             .SettingsCommand(vm => vm.ShowNotifiersSettingsCommand)
             .DefaultVisible(false)
-            .ContentView<GridColumnsView4>(allowMultiple: true)
+            .ContentView<GridColumnsView4>(false)
             .ToolBar<AlertPanelToolbarButtons>()
             .Title(_ => Strings.AlertsTitle)
             .UseParameter<AlertsListSettings>();
 
         builder.RegisterSinglePanelViewModel<NewsListViewModel>()
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805345911), true)
-            .ContentView<NewsView>(allowMultiple: true)
+            .ContentView<NewsView>(false)
             .ShowIn(MainWindowRegions.Root)
             .FloatingSize(new Size(600, 600))
             .DefaultVisible(false)
@@ -316,7 +316,7 @@ public sealed partial class PanelsModule : Module
         builder.RegisterSinglePanelViewModel<LayoutsListViewModel>()
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805345858), true)
             .DefaultVisible(false)
-            .ContentView<LayoutsListView>(allowMultiple: true)
+            .ContentView<LayoutsListView>(false)
             .Topmost()
             .ShowIn(MainWindowRegions.Root)
             .SettingsCommand(vm => vm.LayoutsSettingsCommand)
@@ -325,7 +325,7 @@ public sealed partial class PanelsModule : Module
         builder.RegisterSinglePanelViewModel<StatisticsViewModel>()
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805345868), true)
             .DefaultVisible(true)
-            .ContentView<TabLoadingView>(allowMultiple: true)
+            .ContentView<TabLoadingView>(false)
             .UseParameter<StatisticsSettings>()
             .ShowIn(MainWindowRegions.Main)
             .Title(_ => Strings.Statistics)
@@ -348,7 +348,7 @@ public sealed partial class PanelsModule : Module
             .OnCreated(panelViewModel => LoggerRegistrations.SetParentLoggerFromPanel(panelViewModel));
 
         builder.RegisterSinglePanelViewModel<StrategiesListViewModel>()
-            .ContentView<ColumnsGridView>(allowMultiple: true)
+            .ContentView<ColumnsGridView>(false)
             .SetLoggerName(EmbeddedStringLoader.Lookup(1805345885), true)
             .DefaultVisible(true)
             .ShowIn(MainWindowRegions.Main)

@@ -6,6 +6,16 @@ namespace BRARIVIA.Docking.Providers
 	public enum MainWindowRegions
 	{
 		FloatWindows,
-		MainFrame
+		MainFrame,
+
+		/// <summary>
+		/// The main window's frame, as <see cref="MainFrame"/>.
+		/// </summary>
+		Main = MainFrame,
+
+		/// <summary>
+		/// The workspace's root: the panel opens where the workspace places it, with no target.
+		/// </summary>
+		Root
 	}
 }
