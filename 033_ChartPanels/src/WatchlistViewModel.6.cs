@@ -17,7 +17,6 @@ using BRARIVIA.Platform.Settings.Common;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Tools;
 using BRARIVIA.Docking.ViewModels.Panels;
-using BRARIVIA.Extensions;
 using BRARIVIA.Platform.Settings;
 using BRARIVIA.Platform.Settings.Charting;
 using BRARIVIA.Platform.Settings.SmartDOM;
