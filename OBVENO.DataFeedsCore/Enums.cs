@@ -255,5 +255,15 @@ namespace OBVENO.DataFeedsCore
 
         /// <summary>Shown as a price: what the chart trader shows while no position is open.</summary>
         Price,
+        /// <summary>Shown as a percentage.</summary>
+        Percent,
+        /// <summary>Shown in ticks.</summary>
+        Tick,
+        /// <summary>Shown as the ticks' cost.</summary>
+        TickCost,
+        /// <summary>Shown in points.</summary>
+        Points,
+        /// <summary>Shown in the account's currency.</summary>
+        Currency,
     }
 }
