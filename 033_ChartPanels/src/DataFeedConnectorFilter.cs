@@ -8,6 +8,10 @@ using Utils.Common;
 /// </summary>
 internal sealed class DataFeedConnectorFilter : FeedSubscriberBase, MarketDepthGate, IToggleable
 {
+    public DataFeedConnectorFilter(IConnectorManager connectorManager) : base(connectorManager)
+    {
+    }
+
     protected override void OnConnectorError(IDataFeedConnector dataFeedConnector, Exception exception)
     {
     }

@@ -68,6 +68,11 @@ internal abstract class DialogItemViewModelBase<TItem, TEditViewModel, TView> : 
     }
 
     /// <summary>
+    /// Deleting asks nothing more: an editor that keeps items from removal does so in CanDelete.
+    /// </summary>
+    protected override bool IsDeleteAllowed(TItem item) => true;
+
+    /// <summary>
     /// Pushes every pending item to the repository and then empties the pending list; items added
     /// during the loop would break the enumeration.
     /// </summary>

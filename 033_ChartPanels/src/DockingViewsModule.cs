@@ -50,6 +50,7 @@ public sealed class DockingViewsModule : Module
 		builder.RegisterView<BlankView>(false, false);
 		builder.RegisterView<EmptyView>(false, false);
 		builder.RegisterView<DialogHostView3>(false, false);
+		builder.RegisterView<IEditorTemplate>(false, false);
 		builder.RegisterView<PropertyGridView2>(false, false);
 		builder.RegisterView<AuxiliaryView3>(false, false);
 		builder.RegisterView<DataContextAwareView>(false, false);

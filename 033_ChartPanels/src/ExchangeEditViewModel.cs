@@ -42,7 +42,7 @@ internal sealed class ExchangeEditViewModel :
         };
     }
 
-    protected override bool ShowEditDialog(Exchange d)
+    protected override bool IsEditAllowed(Exchange d)
     {
         return ConfirmItem(false, Strings.EditExchange, d);
     }
@@ -50,9 +50,9 @@ internal sealed class ExchangeEditViewModel :
     /// <summary>
     /// Exchanges flagged IsSystemExchange can never be removed.
     /// </summary>
-    protected override bool CanRemoveItem()
+    protected override bool CanDelete()
     {
-        return base.CanRemoveItem() &&
+        return base.CanDelete() &&
                SelectedItem.IsSystemExchange == false;
     }
 

@@ -4,6 +4,10 @@ using BRARIVIA.Localization;
 
 internal sealed class InstrumentExchangeEditor2 : DialogItemViewModelBase<InstrumentExchange, InstrumentExchangeEditor, ChartPanels.IEditorTemplate>
 {
+    public InstrumentExchangeEditor2(IInstrumentExchangeRepository repository) : base(repository)
+    {
+    }
+
     protected override DialogResult<InstrumentExchange> GetNewItem()
     {
         // Created before the dialog so the editor binds to it; the same instance is returned

@@ -427,7 +427,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
         }
     }
 
-    public bool GetCurrentPortfolio(Portfolio d)
+    public bool IsOrderCreationAvailable(Portfolio d)
     {
         if (d == null)
             return false;
