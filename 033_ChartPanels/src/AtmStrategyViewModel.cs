@@ -55,6 +55,8 @@ internal sealed class AtmStrategyViewModel : StrategyViewModel
         this.service.StopStrategy(getStrategy!);
     }
 
+    public override void Delete() => this.service.RemoveStrategy(getStrategy!);
+
     /// <summary>
     /// Reset requires an attached model that is not activated.
     /// </summary>

@@ -54,6 +54,8 @@ sealed class ChartStrategyAdapter : StrategyViewModel
 
     public override void Reset() => throw new NotSupportedException();
 
+    public override void Delete() => _strategyProvider.RemoveStrategy(GetChartStrategy());
+
     /// <summary>
     /// Обновить данные о стратегии
     /// </summary>

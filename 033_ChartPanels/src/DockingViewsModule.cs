@@ -51,6 +51,11 @@ public sealed class DockingViewsModule : Module
 		builder.RegisterView<EmptyView>(false, false);
 		builder.RegisterView<DialogHostView3>(false, false);
 		builder.RegisterView<IEditorTemplate>(false, false);
+		builder.RegisterView<TradeEditView>(false, false);
+		builder.RegisterView<AdjustMarginView>(false, false);
+		builder.RegisterView<InterviewSetupView>(false, false);
+		builder.RegisterView<StrategyGroupSettingsView>(false, false);
+		builder.RegisterView<DrawingObjectSettingsView>(false, false);
 		builder.RegisterView<PropertyGridView2>(false, false);
 		builder.RegisterView<AuxiliaryView3>(false, false);
 		builder.RegisterView<DataContextAwareView>(false, false);

@@ -4,6 +4,7 @@ using System.IO;
 using OBVENO.Indicators;
 using Utils.Common;
 using Utils.Common.Attributes;
+using BRARIVIA.Attributes;
 using BRARIVIA.Core.Server;
 
 internal sealed class IndicatorCatalog :

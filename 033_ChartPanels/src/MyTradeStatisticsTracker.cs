@@ -120,7 +120,7 @@ sealed class MyTradeStatisticsTracker : BaseLoggerSource, IDisposable
 		var groupMatch = connectorSettings != null && DataFeedConnectorExtensions.IsGroupMatch(connectorSettings);
 		var options = new OrderOptions
 		{
-			Order = OrderActions.FirstOrder,
+			Order = OrderActions.Executed,
 			TestNet = connectorSettings is { IsDemo: true },
 			Instrument = trade.SecurityId
 		};

@@ -50,11 +50,11 @@ internal sealed class OnlineDataProvider : IOnlineDataProvider, IKnowFixedProfil
 
 		// Depth events pass through unconditionally for non-crypto instruments, for types from
 		// this assembly or the chart strategy assembly, and for the listed depth indicators. Any
-		// other indicator on a crypto instrument gets depth only while the gate reports no valid
-		// recalculation.
+		// other indicator on a crypto instrument gets depth only while the chart data connector's
+		// gate is off.
 		_fireMarketEvents =
 			// условие, чтобы избежать лишних запросов к истории торгов
-			(clientSession.Type != SymbolType.Crypto ||
+			(clientSession.Type != SymbolType.Bitcoins ||
 			indicatorType.Assembly == typeof(IOnlineDataProvider).Assembly ||
 			indicatorType.Assembly == typeof(ChartStrategy).Assembly ||
 			indicatorType == typeof(DOM) ||
@@ -163,7 +163,8 @@ internal sealed class OnlineDataProvider : IOnlineDataProvider, IKnowFixedProfil
 		lock (fixedProfileRequests) {
 			// Every pending request for this period is removed at once, so two requests for the
 			// same period are answered by a single candle. Requests for other periods stay queued.
-			requests = fixedProfileRequests.RemoveWhere(x => x.Period == profilePeriods).CastToArray();
+			requests = fixedProfileRequests.Where(x => x.Period == profilePeriods).ToArray();
+			fixedProfileRequests.RemoveWhere(x => x.Period == profilePeriods);
 		}
 
 		// A candle that no request here is waiting for is ignored, since the session handler may
@@ -173,9 +174,9 @@ internal sealed class OnlineDataProvider : IOnlineDataProvider, IKnowFixedProfil
 
 		// The first event gets the candle after price scaling, while the second also gets the
 		// candle converted without scaling.
-		var indicatorCandle = candle.ScaleIt(_priceScaler.ScaleValue, _priceScaler.ScaleToLower, true).IndicatorCandle(_clientSession.TickSize);
+		var indicatorCandle = candle.ScaleIt(_priceScaler.ScaleValue, _priceScaler.ScaleToLower, true).IndicatorCandle((decimal)_clientSession.TickSize);
 		FixedProfileReceived?.Invoke(indicatorCandle, profilePeriods);
-		FixedProfileBothCandlesReceived?.Invoke(indicatorCandle, candle.IndicatorCandle(_clientSession.TickSize), profilePeriods);
+		FixedProfileBothCandlesReceived?.Invoke(indicatorCandle, candle.IndicatorCandle((decimal)_clientSession.TickSize), profilePeriods);
 	}
 
 
@@ -192,9 +193,9 @@ internal sealed class OnlineDataProvider : IOnlineDataProvider, IKnowFixedProfil
 	}
 
 	private void DataUpdateManagerOnMarketDepthsChanged(IEnumerable<MarketDataArg> marketDepth) {
-		// When _fireMarketEvents is false, a batch is dropped whenever IsValidRecalculations()
+		// When _fireMarketEvents is false, a batch is dropped whenever the gate's IsEnabled()
 		// returns true, and those updates are not replayed later.
-		if (_fireMarketEvents || !_implementationsManager.IsValidRecalculations()) {
+		if (_fireMarketEvents || !_implementationsManager.IsEnabled()) {
 			var handler = MarketDepthsChanged;
 			handler?.Invoke(marketDepth);
 		}

@@ -30,6 +30,14 @@ internal sealed class PositionTracker2
         _trackedPositions = new HashSet<Position>();
     }
 
+    /// <summary>
+    /// Tracks the orders of a grouped account on one security, starting from a flat position.
+    /// </summary>
+    public PositionTracker2(TradingSession session, IdGenerator idGenerator, Portfolio portfolio, Security security)
+        : this(session, idGenerator, new Position { Portfolio = portfolio, Security = security, AccountID = portfolio.AccountID, SecurityId = security.SecurityId })
+    {
+    }
+
     public Portfolio GetPortfolio()
     {
         return _portfolio;

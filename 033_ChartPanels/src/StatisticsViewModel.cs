@@ -860,7 +860,7 @@ internal sealed class StatisticsViewModel : LoggerSourceViewModelBase, IParamete
         {
             panel.DisplayTitle = Strings.NewExecution;
             panel.ShowAdditionalButtons = false;
-            panel.ResetButtons();
+            panel.ShowButtons();
         }, this);
 
         if (!dialogResult.IsOk)

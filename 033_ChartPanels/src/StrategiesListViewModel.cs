@@ -47,13 +47,13 @@ internal sealed class StrategiesListViewModel : DataSourceViewModel<StrategyView
   {
     // Closes not started by the user are never cancelled, so running strategies do not hold up an
     // application or workspace shutdown.
-    if (reason != CloseReason.UserClosing) {
+    if (reason != CloseReason.ClosePanel) {
       return new ClosingResponse();
     }
 
     // Only started ATM strategies block a user close; null entries and other strategy types are
     // not counted, and a missing data source counts as zero.
-    int num = DataSource?.Count(vm => vm != null && vm.Type == StrategyType.ATM && vm.IsStarted) ?? 0;
+    int num = DataSource?.Count(vm => vm != null && vm.Type == BRARIVIA.Platform.Settings.Strategies.StrategyTypes.ATM && vm.IsStarted) ?? 0;
     return new ClosingResponse
     {
       Cancel = num > 0,

@@ -44,10 +44,10 @@ internal sealed class StrategyCollection : IMutableEnumerable<IStrategy>
 
         // Subscriptions are made once and never undone, since Dispose is empty, so both source
         // collections keep this instance alive.
-        strategyCollection.StrategyAdded += OnATStrategyAdded;
+        strategyCollection.AddStrategyAddedHandler(OnATStrategyAdded);
         // This handler reports removals, so its strategies are unhooked from PropertyChanged
         // before Removed is raised.
-        strategyCollection.AddStrategyAddedHandler(OnATStrategyRemoved);
+        strategyCollection.AddStrategyRemovedHandler(OnATStrategyRemoved);
         chartStrategyCollection.StrategyAdded += OnChartStrategyAdded;
         chartStrategyCollection.AddStrategyDetached(OnChartStrategyRemoved);
     }

@@ -41,7 +41,7 @@ internal sealed class StrategyPickerViewModel : LoggerSourceViewModelBase, IWith
                 // Only ATM-kind descriptors are listed. Each run replaces ItemsSource with a fresh
                 // collection rather than updating the old one.
                 var list = _prototypeSettingsProvider
-                    .Get()
+                    .GetItems()
                     .Where(i => i.GetKind() == StrategyTypes.ATM);
                 ItemsSource = new ObservableCollection<StrategyDescriptor>(list);
             });
@@ -82,7 +82,7 @@ internal sealed class StrategyPickerViewModel : LoggerSourceViewModelBase, IWith
         get => _selectedItem;
         // Selecting a descriptor also sets SelectedStrategy, which becomes null when the selection
         // is cleared.
-        set => SetProperty(ref _selectedItem, value, () => SelectedItem, () => SelectedStrategy = _selectedItem?.Strategy);
+        set => SetProperty(ref _selectedItem, value, () => SelectedItem, () => SelectedStrategy = _selectedItem?.CreateStrategy<IATMStrategy>());
     }
 
     public ObservableCollection<StrategyDescriptor> ItemsSource

@@ -29,6 +29,8 @@ internal abstract partial class StrategyViewModel : EditableViewModel<IStrategy>
 	public abstract bool CanReset();
 	public abstract void Reset();
 
+	public abstract void Delete();
+
 	/// <summary>
 	/// Свойства экземпляра стратегии
 	/// </summary>

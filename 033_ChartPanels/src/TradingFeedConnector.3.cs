@@ -308,7 +308,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
             // An instrument is skipped when none of its entries maps to this security through a
             // connector of a different type than the security's own connector.
             if (instrument.GetSecurityDictionary().All(s =>
-                    !s.Value.Equals(security) || s.Key.Type==security.Connector.Instance.Type) )
+                    !s.Value.Equals(security) || s.Key.GetType() == GetConnectorBySecurity(security)?.GetType()) )
                 continue;
 
             list.Add(instrument);
@@ -453,10 +453,10 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
         {
             foreach (var group in portfolio.Accounts)
             {
-                // Searches the loaded portfolios for the one whose base account group matches each
+                // Searches the loaded portfolios for the one whose account is each
                 // of the given portfolio's accounts, and returns the instrument's security from
                 // the first group whose connector has one.
-                var ports = portfolios.FirstOrDefault(d => d.BasePortfolio.AccountGroup == group);
+                var ports = portfolios.FirstOrDefault(d => d.AccountID == group.AccountId);
                 if (ports is null)
                 {
                     continue;

@@ -232,13 +232,13 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
 
     public void CancelOrder(Order order)
     {
-        var context = new OrderCancelContext { Owner = this, SourceOrder = order };
+        var context = new OrderModifyContext { Connector = this, Order = order };
 
         if (order.Portfolio.Accounts.Count > 0)
         {
             // For grouped accounts, the linked child orders are looked up by account and security,
             // and only the active ones are cancelled.
-            var orders = accountSecurityTrackers.GetOrAdd(new Tuple<string, string>(order.AccountID, order.SecurityId), context.CreateOrderItem)
+            var orders = accountSecurityTrackers.GetOrAdd(new Tuple<string, string>(order.AccountID, order.SecurityId), context.CreateOrderSubscription)
                 .GetLinkedOrders(order);
 
             foreach (var item in orders)
@@ -355,7 +355,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
 
     private void RouteOrderToAccounts(Order d)
     {
-        var factory = new ItemFactory { Owner = this, SourceOrder = d };
+        var factory = new OrderModifyContext { Connector = this, Order = d };
 
         // Every account in the group must map to a portfolio whose connector is connected before
         // any child order is created; the first failure rejects the whole order.
@@ -386,8 +386,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
                 var order = d.Clone();
 
                 order.Portfolio = portfolio;
-                order.Security = GetPortfolioSecurity(portfolio,
-                    d.Security);
+                order.Security = FindSecurity(GetFeed(d.Security), portfolio);
                 // Each child quantity is the parent quantity scaled by the account ratio, e.g. 10
                 // with ratio 0.5 gives 5.
                 order.QuantityToFill = d.QuantityToFill * (decimal)context.TargetGroup.Ratio;
@@ -404,7 +403,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
         // partly routed.
         if (orders.Count == d.Portfolio.Accounts.Count)
         {
-            accountSecurityTrackers.GetOrAdd(new Tuple<string, string>(d.AccountID, d.SecurityId), factory.CreateItem)
+            accountSecurityTrackers.GetOrAdd(new Tuple<string, string>(d.AccountID, d.SecurityId), factory.CreateOrderSubscription)
                 .LinkOrders(d, orders);
 
             foreach (var item in orders)

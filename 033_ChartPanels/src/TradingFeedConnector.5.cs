@@ -567,9 +567,9 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
                 for (var i = 0; i < feeds.Length; i++)
                 {
                     var feed = feeds[i];
-                    // Trades older than a feed's first time are skipped, so history already loaded
-                    // is not repeated.
-                    if (trade.Time >= feed.GetFirstTime())
+                    // Trades older than the feed's last trade are skipped, so history already
+                    // loaded is not repeated.
+                    if (trade.Time >= feed.GetLastTradeDate())
                     {
                         feed.AddTrade(trade);
                     }

@@ -35,7 +35,7 @@ internal sealed partial class TradingFeedConnector
 						continue;
 					}
 
-					var multiplicator = GetMultiplicator(myTrade.Security);
+					var multiplicator = feedLogger.GetCommission(myTrade.Security.Instrument);
 					// Only trades the tracker accepts as new are raised; duplicates or rejected
 					// trades are dropped.
 					if (portfolioWatcher.AddTrade(myTrade, multiplicator) != PositionTracker.OperationResult.Added)

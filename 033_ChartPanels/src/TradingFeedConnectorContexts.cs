@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using OBVENO.DataFeedsCore;
 
 internal sealed partial class TradingFeedConnector
@@ -62,6 +63,40 @@ internal sealed partial class TradingFeedConnector
 
 		internal bool MatchesAccountId(Portfolio portfolio)
 			=> portfolio.AccountID == TargetGroup.AccountId;
+	}
+
+	/// <summary>
+	/// Matches a spread's security by the spread's name.
+	/// </summary>
+	private sealed class InstrumentNameFilter
+	{
+		public SpreadSeries instrument;
+
+		internal bool MatchesInstrument(HedgeFlattener record)
+			=> record.Instrument == instrument.Name;
+	}
+
+	/// <summary>
+	/// The locally held stop orders on one feed's securities and those a tick batch triggered;
+	/// a triggered stop goes to the broker as a market order.
+	/// </summary>
+	private sealed class OrderSecurityFilter
+	{
+		public TradingFeedConnector owner;
+		public List<Security> securities;
+		public List<Order> orders;
+
+		internal bool MatchesOrderSecurity(Order order)
+			=> securities.Contains(order.Security);
+
+		internal void RegisterOrders2()
+		{
+			foreach (var order in orders)
+			{
+				order.Type = OrderTypes.Market;
+				owner.RegisterOrder(order);
+			}
+		}
 	}
 
 	/// <summary>

@@ -107,6 +107,11 @@ public sealed class TradingSession
     /// </summary>
     public List<string> messages = new List<string>();
     
+    /// <summary>
+    /// The accounts orders may be placed on; empty, every account.
+    /// </summary>
+    public List<string> AllowedAccounts { get; } = new List<string>();
+
     public decimal CurrentVersion { get; private set; }
     
     private bool _isUpdateRequired;

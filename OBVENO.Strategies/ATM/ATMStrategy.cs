@@ -149,6 +149,16 @@ namespace OBVENO.Strategies.ATM
 			State = StrategyStates.Stopped;
 		}
 
+		/// <summary>
+		/// The orders handed to the strategy go out through its connector; a strategy that places
+		/// its own orders around them overrides these.
+		/// </summary>
+		public virtual void OpenOrder(Order order, bool isStrategyOrder) => Connector.RegisterOrder(order);
+
+		public virtual void ModifyOrder(Order order, Order newOrder, bool isStrategyOrder) => Connector.ModifyOrder(order, newOrder);
+
+		public virtual void CancelOrder(Order order, bool isStrategyOrder) => Connector.CancelOrder(order);
+
 		public IATMStrategy Clone()
 		{
 			var clone = (ATMStrategy)MemberwiseClone();

@@ -42,5 +42,15 @@ namespace OBVENO.Strategies.ATM
 		void Suspend();
 
 		void Stop();
+
+		/// <summary>
+		/// An order of its account and security, handed to the active strategy instead of the
+		/// broker; isStrategyOrder is false for an order the user placed.
+		/// </summary>
+		void OpenOrder(Order order, bool isStrategyOrder);
+
+		void ModifyOrder(Order order, Order newOrder, bool isStrategyOrder);
+
+		void CancelOrder(Order order, bool isStrategyOrder);
 	}
 }

@@ -22,6 +22,19 @@ namespace Utils.Common.Serialization
 			serializer.Deserialize<T>(System.Text.Encoding.UTF8.GetBytes(data));
 
 		/// <summary>
+		/// As <see cref="SerializeAsString{T}(ISerializer, T)"/>; withTypes writes JSON with the value's type name, so that
+		/// a value kept as an interface or base type reads back as its own class.
+		/// </summary>
+		public static string SerializeAsString<T>(this ISerializer serializer, T value, bool withTypes) =>
+			withTypes ? value.Serialize(typeof(T), true) : serializer.SerializeAsString(value);
+
+		/// <summary>
+		/// Reads a value from text that <see cref="SerializeAsString{T}(ISerializer, T, bool)"/> wrote with the same flag.
+		/// </summary>
+		public static T Deserialize<T>(this ISerializer serializer, string data, bool withTypes) =>
+			withTypes ? data.Deserialize<T>(typeof(T), true) : serializer.Deserialize<T>(data);
+
+		/// <summary>
 		/// Writes a value as the given type, for callers that know the type only at run time.
 		/// </summary>
 		public static byte[] Serialize(this ISerializer serializer, object value, System.Type type) =>
