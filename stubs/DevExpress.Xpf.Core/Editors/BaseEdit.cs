@@ -769,6 +769,28 @@ namespace DevExpress.Xpf.Editors
         }
 
         protected override EditStrategyBase CreateEditStrategy() => new EditStrategy.CalcEditStrategy(this);
+
+        // The popup's calculator, bound to the edit's value.
+        private readonly Calculator calculator;
+
+        public PopupCalcEdit()
+        {
+            calculator = new Calculator();
+            calculator.SetBinding(Calculator.ValueProperty, new System.Windows.Data.Binding(nameof(Value)) { Source = this, Mode = System.Windows.Data.BindingMode.TwoWay });
+        }
+    }
+
+    /// <summary>The calculator a calc edit shows in its popup: the value it holds.</summary>
+    public class Calculator : Control
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
+            nameof(Value), typeof(decimal), typeof(Calculator), new FrameworkPropertyMetadata(0m, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public decimal Value
+        {
+            get => (decimal)GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
     }
 
     public abstract class CalculatorStrategyBase
