@@ -1008,8 +1008,9 @@ public class ClusterSettings : ChartSettingsBase
         [Display(ResourceType = typeof(Strings), Name = "Custom")]
         Custom = 3,
 
+        One = 4,
+
         // names the chart renderer (033) reads
         NoProportional
-        One = 4
     }
 }

@@ -14,6 +14,5 @@ namespace OBVENO.Types
         Linked = Historical,
         Synchronize = Historical,
         CopyForDrawingTool = Historical
-        None
     }
 }
