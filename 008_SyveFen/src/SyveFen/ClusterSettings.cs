@@ -1008,6 +1008,8 @@ public class ClusterSettings : ChartSettingsBase
         [Display(ResourceType = typeof(Strings), Name = "Custom")]
         Custom = 3,
 
+        One = 4,
+
         // names the chart renderer (033) reads
         NoProportional
     }

@@ -26,7 +26,7 @@ using Utils.Common.Serialization;
 
 namespace ChartPanels;
 
-internal sealed partial class SyveFenChartView : UserControl, ChartView, IChart, ILoggerSource, INotifyPropertyChanged, IComponentConnector
+internal sealed partial class Chart : UserControl, IChartView, IChart, ILoggerSource, INotifyPropertyChanged, IComponentConnector
 {
   /// <summary>
   /// Captures the current layout as a string on the given template so it can be saved together with
@@ -196,11 +196,11 @@ internal sealed partial class SyveFenChartView : UserControl, ChartView, IChart,
       drawingObjects = Core.Engine.DrawingObjects.GetAll().ToList<BRARIVIA.Platform.DrawingObjects.DrawingObject>();
       Core.Engine.ReleaseResources();
       Core.Engine.DrawingObjects.Reset();
-      ShowStatus(Strings.WaitingResponsefromserver);
+      SetState(Strings.WaitingResponsefromserver);
       Core.Engine.CreateCandleSeries();
       if (Core.Engine.HasMarketFeed())
       {
-        Core.Engine.marketFeed.RequestLastTime(ShowDateStatus);
+        Core.Engine.marketFeed.AddTimeHandler(ShowDateStatus);
         if (isChartVisible)
           isChartVisible = false;
       }

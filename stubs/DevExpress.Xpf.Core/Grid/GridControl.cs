@@ -17,6 +17,11 @@ namespace DevExpress.Xpf.Grid
             NewItem = newItem;
         }
 
+        public SelectedItemChangedEventArgs(object source, object oldItem, object newItem)
+            : this(null, source, oldItem, newItem)
+        {
+        }
+
         public object OldItem { get; }
 
         public object NewItem { get; }
@@ -168,6 +173,13 @@ namespace DevExpress.Xpf.Grid
     {
     }
 
+    /// <summary>
+    /// The header of a column as the column chooser lists it.
+    /// </summary>
+    public class ExtendedColumnChooserGridColumnHeader : BaseGridHeader
+    {
+    }
+
     public class RowData : DependencyObject
     {
         public object Row { get; set; }
@@ -225,6 +237,31 @@ namespace DevExpress.Xpf.Grid
     }
 
     public delegate void GridSelectionChangedEventHandler(object sender, GridSelectionChangedEventArgs e);
+
+    public class PastingFromClipboardEventArgs : RoutedEventArgs
+    {
+        public PastingFromClipboardEventArgs(RoutedEvent routedEvent, object source)
+            : base(routedEvent, source)
+        {
+        }
+    }
+
+    public delegate void PastingFromClipboardEventHandler(object sender, PastingFromClipboardEventArgs e);
+
+    public class ItemsSourceChangedEventArgs : EventArgs
+    {
+        public ItemsSourceChangedEventArgs(object oldItemsSource, object newItemsSource)
+        {
+            OldItemsSource = oldItemsSource;
+            NewItemsSource = newItemsSource;
+        }
+
+        public object OldItemsSource { get; }
+
+        public object NewItemsSource { get; }
+    }
+
+    public delegate void ItemsSourceChangedEventHandler(object sender, ItemsSourceChangedEventArgs e);
 
     public class GridColumnCollection : ObservableCollection<GridColumn>
     {
@@ -375,7 +412,18 @@ namespace DevExpress.Xpf.Grid
         public static bool AllowInfiniteGridSize { get; set; }
 
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
-            nameof(ItemsSource), typeof(object), typeof(DataControlBase), new PropertyMetadata(null));
+            nameof(ItemsSource), typeof(object), typeof(DataControlBase), new PropertyMetadata(null, OnItemsSourceChanged));
+
+        /// <summary>
+        /// Raised with the old and the new source each time ItemsSource changes.
+        /// </summary>
+        public event ItemsSourceChangedEventHandler ItemsSourceChanged;
+
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (DataControlBase)d;
+            control.ItemsSourceChanged?.Invoke(control, new ItemsSourceChangedEventArgs(e.OldValue, e.NewValue));
+        }
 
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
             nameof(SelectedItem), typeof(object), typeof(DataControlBase),
@@ -449,6 +497,24 @@ namespace DevExpress.Xpf.Grid
     {
         public static readonly DependencyProperty ViewProperty = DependencyProperty.Register(
             nameof(View), typeof(DataViewBase), typeof(GridControl), new PropertyMetadata(null, OnViewChanged));
+
+        public static readonly RoutedEvent PastingFromClipboardEvent = EventManager.RegisterRoutedEvent(
+            nameof(PastingFromClipboard), RoutingStrategy.Bubble, typeof(PastingFromClipboardEventHandler), typeof(GridControl));
+
+        /// <summary>
+        /// The grid raises PastingFromClipboard when the Paste command is executed on it.
+        /// </summary>
+        public GridControl()
+        {
+            CommandBindings.Add(new System.Windows.Input.CommandBinding(System.Windows.Input.ApplicationCommands.Paste,
+                (sender, e) => RaiseEvent(new PastingFromClipboardEventArgs(PastingFromClipboardEvent, this))));
+        }
+
+        public event PastingFromClipboardEventHandler PastingFromClipboard
+        {
+            add => AddHandler(PastingFromClipboardEvent, value);
+            remove => RemoveHandler(PastingFromClipboardEvent, value);
+        }
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
