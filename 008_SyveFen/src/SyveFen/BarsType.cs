@@ -27,5 +27,11 @@ namespace SyveFen
         Candle = Volumetric + 1,
         CandleReplacement,
         Tpo,
+
+        // The kinds the chart renderer (033) draws by these names.
+        Candles = Candle,
+        HollowCandles = Tpo + 1,
+        Mountain,
+        OHLCCluster,
     }
 }

@@ -60,6 +60,7 @@ namespace SyveFen
         DateRange,
         Time = TimeFrame,
         Minute = TimeFrame,
+        Minutes = TimeFrame,
         Day = TimeFrame,
         Second = Seconds,
         RangeUs = RangeUS,
