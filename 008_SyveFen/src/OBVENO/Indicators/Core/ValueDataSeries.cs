@@ -85,6 +85,7 @@ namespace OBVENO.Indicators
         {
             _values.Clear();
             _pointsOfEndLine.Clear();
+            _colors = null;
         }
     }
 }
