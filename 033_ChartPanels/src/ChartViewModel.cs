@@ -23,7 +23,7 @@ using System.Threading;
 using Utils.Common;
 using Utils.Common.Logging;
 
-public sealed partial class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
+public sealed class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
 {
     private readonly IdGenerator idGenerator;
     private readonly IAlertsSettingsProvider alertsSettingsProvider;
@@ -244,6 +244,10 @@ public sealed partial class ChartViewModel : BaseLoggerSource, IChartCore, IAler
     public bool Historical => Engine.isHistorical;
 
     public ChartCoordinates Coordinates { get; private set; }
+
+    private MouseOverValues mouseOverValues;
+
+    public MouseOverValues MouseOverValues => mouseOverValues ??= new MouseOverValues(this);
 
     public int NextReqId => idGenerator.GetInt();
 

@@ -26,13 +26,13 @@ namespace OBVENO.Indicators
         /// </summary>
         bool DrawAbovePrice { get; set; }
 
-        decimal this[int bar] { get; set; }
-
         /// <summary>
         /// The series' value labels are written short (thousands as K and so on) where the chart
         /// has that mode on.
         /// </summary>
         bool UseMinimizedModeIfEnabled => false;
+
+        decimal this[int bar] { get; set; }
 
         void Clear();
     }
