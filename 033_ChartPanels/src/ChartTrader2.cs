@@ -39,7 +39,7 @@ internal sealed class ChartTrader2 : TradingViewModelBase, ITradingManager
 	/// </summary>
 	protected override bool CanConvertToMarket()
 	{
-		return this.TradingSettings.StopMode == SyveFen.ChartTradingSettings.StopOrderMode.Order;
+		return this.TradingSettings.StopMode == SyveFen.ChartTradingSettings.StopOrderMode.Stop;
 	}
 
 	/// <summary>

@@ -61,7 +61,7 @@ internal sealed class DrawingObjectsViewModel2 : ViewModelBase, IDrawingObjectIt
     /// </summary>
     public void RemoveItem(DrawingObjectItemViewModel drawingObject)
     {
-        this.chartPanel.AddDrawingObjectToCore(drawingObject.Model);
+        this.chartPanel.RemoveDrawingObject(drawingObject.Model);
 
         (ItemsSource as System.Collections.IList).Remove(drawingObject);
         // The item is disposed only after it leaves the collection, so the Remove notification

@@ -110,7 +110,7 @@ public sealed class PositionDrawing : DrawingObject
 			var textBackgroundLineHeight = textBackgroundHeight * 2;
 			// In PositionVolume mode the P&L box has zero width, which moves the volume box and
 			// the cross right up to the offset. Otherwise the box is at least 70 pixels wide.
-			var textWidth = _chartPanel.TradingSettings.PnLMode == SyveFen.ChartTradingSettings.PnlType.PositionVolume ? 0 : Math.Max( 70, textSize.Width + 20 );
+			var textWidth = _chartPanel.TradingSettings.PnLMode == SyveFen.ChartTradingSettings.PnlType.None ? 0 : Math.Max( 70, textSize.Width + 20 );
 
 			var rightBottom = GetChartCoordinates().RightBottom;
 			// The boxes are laid out from right to left, starting at the right edge minus
@@ -352,7 +352,7 @@ public sealed class PositionDrawing : DrawingObject
 			var text = string.Empty;
 			switch ( _chartPanel.TradingSettings.PnLMode )
 			{
-				case SyveFen.ChartTradingSettings.PnlType.Points:
+				case SyveFen.ChartTradingSettings.PnlType.Money:
 					// Only placeholders {0} and {2} appear in the format string; the currency
 					// string passed as {1} is not shown.
 					text = string.Format( CultureInfo.InvariantCulture, "{0} USD.\n{2}", position.UnrealizedPnL, position.GetCurrencyString(), position.UnrealizedPnL < 0 ? string.Empty : "+" );
@@ -370,7 +370,7 @@ public sealed class PositionDrawing : DrawingObject
 					else
 						text = position.Volume.ToString( CultureInfo.InvariantCulture );
 					break;
-				case SyveFen.ChartTradingSettings.PnlType.PositionVolume:
+				case SyveFen.ChartTradingSettings.PnlType.None:
 					text = "";
 					break;
 				default:

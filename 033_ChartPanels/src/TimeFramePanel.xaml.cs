@@ -136,7 +136,7 @@ internal sealed class TimeFramePanelViewModel : LayoutPanelViewModel
         // default.
         parameters.LoadCustomDaysCount = true;
         parameters.CustomDaysCount = DaysCount;
-        _pageHost.ApplyTimeFrameParameters(parameters);
+        _pageHost.View?.ApplyTimeFrame(parameters);
         // Problems are rebuilt so the recommendation reflects the new count.
         RefreshProblems(true);
     }

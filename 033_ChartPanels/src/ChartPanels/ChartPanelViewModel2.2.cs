@@ -23,10 +23,10 @@ internal sealed partial class ChartPanelViewModel2 :
 	{
 		// Replay state notifications are suspended for as long as the modal dialog is open and
 		// resume when the using block disposes the suspension, even if the dialog throws.
-		using (this.ReplayStateListener.Suspend())
+		using (this.ReplayStateListener.BeginUpdate())
 			this.GetService<IDialogServiceEx>(EmbeddedStringLoader.Lookup(1805348252)).ShowDialogAndCreateViewModel<IndicatorsViewModel>(
 				Strings.Indicators, IoCExtension.GetViewKey(typeof(IndicatorSelector)),
-				() => new IndicatorsViewModel(this, d), null, this, CreateLoButtons, null, null);
+				() => new IndicatorsViewModel(Core, View, serializationBinder, accountInfoProvider, serializer, chartStrategyManager, d), null, this, CreateLoButtons, null, null);
 	}
 
 	public IDelegateCommand ChartStrategiesCommand => this.chartStrategiesCommand;
@@ -42,10 +42,10 @@ internal sealed partial class ChartPanelViewModel2 :
 		// The suspension lasts only while the dialog is shown. The strategy passed as the command
 		// parameter is handed to the new view model, so it may be null when the command is bound
 		// without a parameter.
-		using (this.ReplayStateListener.Suspend())
+		using (this.ReplayStateListener.BeginUpdate())
 			this.GetService<IDialogServiceEx>(EmbeddedStringLoader.Lookup(1805348252)).ShowDialogAndCreateViewModel<StrategiesViewModel>(
 				Strings.ChartStrategies, IoCExtension.GetViewKey(typeof(SearchGridView2)),
-				() => new StrategiesViewModel(this, d), null, this, CreateAtnButtons, null, null);
+				() => new StrategiesViewModel(Core, serializationBinder, chartStrategyManager, contractWatcher, accountInfoProvider, d), null, this, CreateAtnButtons, null, null);
 	}
 
 	public IDelegateCommand SettingsCommand => this.settingsCommand;

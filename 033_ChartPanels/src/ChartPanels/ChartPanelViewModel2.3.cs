@@ -321,7 +321,7 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 	private void ReloadData()
 	{
 		// The view may not exist yet, since the content is lazy; then the reload is skipped.
-		View?.ReloadData();
+		View?.LoadChartAsync();
 	}
 
 	public ICommand BuyLimitCommand => buyLimitCommandSource;

@@ -59,7 +59,7 @@ namespace ChartPanels
     /// The object is hidden in the engine rather than removed. Unlike AddDrawingObject, this
     /// requires Core.Engine to be non-null.
     /// </summary>
-    private void RemoveDrawingObject<TObject>(TObject drawingObject)
+    internal void RemoveDrawingObject<TObject>(TObject drawingObject)
       where TObject : DrawingObject
     {
       Core.Engine.HideDrawingObject(drawingObject);

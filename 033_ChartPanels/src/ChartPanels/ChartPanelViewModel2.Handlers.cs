@@ -8,6 +8,7 @@ using DevExpress.Mvvm;
 using BRARIVIA.Core.Models;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.Messages;
+using BRARIVIA.Localization;
 using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Platform.DrawingObjects;
@@ -130,4 +131,19 @@ internal sealed partial class ChartPanelViewModel2
 
 	private Task MakeScreenShotAsync() =>
 		View is FrameworkElement element ? element.CaptureAndOpenAsync(DisplayTitle) : Task.CompletedTask;
+
+	/// <summary>
+	/// The indicators dialog keeps its changes with OK and undoes them with Cancel.
+	/// </summary>
+	private static UICommand[] CreateLoButtons(IndicatorsViewModel viewModel) => new[]
+	{
+		new UICommand(MessageBoxResult.OK, Strings.OKButton, viewModel.OkCommand, isDefault: true),
+		new UICommand(MessageBoxResult.Cancel, Strings.CancelButton, viewModel.CancelCommand, isCancel: true)
+	};
+
+	private static UICommand[] CreateAtnButtons(StrategiesViewModel viewModel) => new[]
+	{
+		new UICommand(MessageBoxResult.OK, Strings.OKButton, viewModel.OkCommand, isDefault: true),
+		new UICommand(MessageBoxResult.Cancel, Strings.CancelButton, null, isCancel: true)
+	};
 }

@@ -37,6 +37,12 @@ internal sealed partial class ChartPanelViewModel2
 	}
 
 	/// <summary>
+	/// The chart's settings as a template takes them (the view leaves out drawings still being
+	/// placed).
+	/// </summary>
+	internal ChartSettings FilterDrawingObjects() => GetParameter(ParameterTargets.Template);
+
+	/// <summary>
 	/// A snapshot replaces the chart's settings wholesale.
 	/// </summary>
 	private void ApplyChartSettings(ChartSettings settings) => View?.ApplyChartSettings(settings);
@@ -44,5 +50,5 @@ internal sealed partial class ChartPanelViewModel2
 	/// <summary>
 	/// A template changes only the chart's look (its template), not its contract or drawings.
 	/// </summary>
-	private void ApplyChartTemplate(ChartSettings settings) => View?.ApplyTemplate(settings.Template, false);
+	internal void ApplyChartTemplate(ChartSettings settings) => View?.ApplyTemplate(settings.Template, false);
 }

@@ -82,7 +82,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 		private PenSettings _linePen = new PenSettings
 		{
 			Color = System.Windows.Media.Colors.Red,
-			LineDashStyle = LineDashStyle.Dash
+			DashStyle = System.Drawing.Drawing2D.DashStyle.Dash
 		};
 
 		private PenSettings _levelPen = new PenSettings

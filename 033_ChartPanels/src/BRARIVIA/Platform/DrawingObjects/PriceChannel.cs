@@ -109,7 +109,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         }
         
         private PenSettings linePen = new PenSettings { Color = Color.FromArgb(0xff, 59, 59, 254), Width = 3 };
-        private PenSettings middlePen = new PenSettings { Color = Color.FromArgb(0xff, 128, 0, 0), LineDashStyle = LineDashStyle.Dash, Width = 1};
+        private PenSettings middlePen = new PenSettings { Color = Color.FromArgb(0xff, 128, 0, 0), DashStyle = System.Drawing.Drawing2D.DashStyle.Dash, Width = 1};
 
         [DataMember, Display(ResourceType = typeof(Strings), GroupName = "Lines", Name = "LinePen", Order = 2)]
         public PenSettings LinePen
@@ -514,7 +514,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         {
             if (IsUnderCursor || _clicks < 3)
             {
-                return StdCursor.DRAW_LINE;
+                return StdCursor.Cross;
             }
 
             if (Selected)
@@ -522,13 +522,13 @@ namespace BRARIVIA.Platform.DrawingObjects
                 var selection = GetNearestSelection(e.Location);
                 
                 if (selection == Selection.Line)
-                    return StdCursor.DRAW_MOVE;
+                    return StdCursor.SizeAll;
 
                 if (selection == Selection.FirstRect || selection == Selection.SecondRect || selection == Selection.ThirdRect)
-                    return StdCursor.DRAW_RESIZE;
+                    return StdCursor.SizeNESW;
             }
             else if (MouseOver)
-                return StdCursor.DRAW_LINE;
+                return StdCursor.Cross;
 
             return base.GetCursor(e);
         }

@@ -55,8 +55,8 @@ namespace BRARIVIA.Platform.Settings.Charting
 		public int ChartScale = 1;
 		public ClusterSettings clusterSettings = new();
 		public ChartColorSettings colorsettings = new();
-		public AllPriceInterval histogramInterval = AllPriceInterval.Session;
-		public ClusterType typeHistogram = ClusterType.Ticks;
+		public AllPriceInterval histogramInterval = AllPriceInterval.CurrentDay;
+		public ClusterType typeHistogram = ClusterType.Tick;
 		public bool ShowHistogram = true;
 		public bool ShowTxtMouse = true;
 		public bool VisibleCrossHair = true;
@@ -64,7 +64,7 @@ namespace BRARIVIA.Platform.Settings.Charting
 		public bool ShowPoc = true;
 
 		public decimal ClusterWidth = 5;
-		public ClusterType TypeCluster = ClusterType.Ticks;
+		public ClusterType TypeCluster = ClusterType.Tick;
 		public double RowHeight = 10;
 
 

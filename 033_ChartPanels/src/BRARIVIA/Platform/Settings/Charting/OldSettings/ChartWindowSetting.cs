@@ -41,7 +41,7 @@ namespace BRARIVIA.Platform.Settings.Charting.OldSettings
         /// </summary>
         public int TIF = 0;
 
-        public TF MinuteInterval = TF.Minute15;
+        public TF MinuteInterval = TF.M15;
 
         public int DeltaPeriod = 0;
 
