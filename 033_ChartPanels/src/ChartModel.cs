@@ -703,7 +703,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		{
 			MinuteTimeFrame minuteTimeFrame = (MinuteTimeFrame)timeFrame.PeriodParameters;
 			// Standard minute frames and custom frames use different builders.
-			if (minuteTimeFrame.TimeFrame != TimeFrame.Custom)
+			if (minuteTimeFrame.TimeFrame != TF.Custom)
 			{
 				Series = new TimeFrameCandleBuilder(minuteTimeFrame.TimeFrame, num, Instrument);
 			}

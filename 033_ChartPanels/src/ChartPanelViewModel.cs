@@ -115,7 +115,7 @@ internal sealed class ChartPanelViewModel : DockPanelItem
 		Size panelSize = GetWorkspace().ReadPanelSize(Panel.Name);
 		// No requested day count is passed, so the result is the count that fits the panel width;
 		// assigning it goes through the setter and marks the days as custom.
-		int days = ChartLinkExtensions.ComputeBarCount(chartSettings.TimeFrame, chartSettings.Width, panelSize.Width, default(int?)).Item1;
+		int days = ChartLinkExtensions.ComputeBarCount(chartSettings.TimeFrame, (double)chartSettings.Width, panelSize.Width, default(int?)).Item1;
 
 		DaysCount = days;
 		return Task.FromResult(true);
@@ -150,13 +150,13 @@ internal sealed class ChartPanelViewModel : DockPanelItem
 	{
 		Size panelSize = GetWorkspace().ReadPanelSize(Panel.Name);
 		ChartSettings chart = (ChartSettings) Panel.Parameter;
-		(int days, bool maximum) = ChartLinkExtensions.ComputeBarCount(chart.TimeFrame, chart.Width, panelSize.Width, DaysCount);
+		(int days, bool maximum) = ChartLinkExtensions.ComputeBarCount(chart.TimeFrame, (double)chart.Width, panelSize.Width, DaysCount);
 
 		// The flag from ComputeBarCount gates the suggestion to switch from DaysCount to the
 		// computed count.
 		if (maximum)
 		{
-			yield return new FixItemViewModel(EmbeddedStringLoader.Lookup(1805255326), StringExtensions.Put(Strings.RecommendationsChartLoadDays, DaysCount, days), SetupDays);
+			yield return new FixItemViewModel(EmbeddedStringLoader.Lookup(1805255326), FormatExtensions.Put(Strings.RecommendationsChartLoadDays, DaysCount, days), SetupDays);
 		}
 
 		foreach (FixItemViewModel problem in base.BuildProblems())

@@ -22,6 +22,7 @@ using System.Linq;
 using System.Threading;
 using Utils.Common;
 using Utils.Common.Logging;
+using ObsoleteHelper = Utils.Common.DelegateExtensions;
 
 public sealed class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
 {
@@ -113,10 +114,10 @@ public sealed class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
             UseFilter = settings.UseFilter,
             MaxFilter = settings.MaxFilter,
             MinFilter = settings.MinFilter,
-            Type = settings.Type,
+            Type = (CustomHistogramm.ProfileType)settings.Type,
             ShowValueArea = settings.ShowValueArea,
-            ValueAreaVisualType = settings.ValueAreaVisualType, // value area section
-            MaxLeveltype = settings.MaxLeveltype,
+            ValueAreaVisualType = (CustomHistogramm.ValueAreaVisualizationTypes)settings.ValueAreaVisualType, // value area section
+            MaxLeveltype = (CustomHistogramm.MaxLevelType)settings.MaxLeveltype,
             FilterColor = settings.FilterColor,
             ShowMaximumLevel = settings.ShowMaximumLevel,
             MaxLevelColor = settings.MaxLevelColor,
@@ -131,7 +132,7 @@ public sealed class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
             FirstPos = pos,
             SecondPos = pos,
             ShowCumulativeVaues = settings.ShowCumulativeVaues, //cumulative value section
-            CumulativeVauesLocation = settings.CumulativeVauesLocation,
+            CumulativeVauesLocation = (CustomHistogramm.Location)settings.CumulativeVauesLocation,
             ExtendValueArea = settings.ExtendValueArea, // visual details
             AskColor = settings.AskColor,
             BidColor = settings.BidColor,

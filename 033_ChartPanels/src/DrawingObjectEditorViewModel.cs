@@ -31,7 +31,7 @@ public sealed class DrawingObjectEditorViewModel : LoggerSourceViewModelBase,
     this.resetCommand = new RX(this.ResetCommand_OnExecute, () => this.SelectedObject != null);
     this.saveAsDefaultCommand = new RX(this.SaveAsDefaultCommand_OnExecute, this.SaveAsDefaultCommand_CanExecute);
     this.removeCommand = new RX(this.RemoveCommand_OnExecute, this.RemoveCommand_CanExecute);
-    this.valueOnChangedCommand = new RX(() => this.SelectedObject?.ChartCore.DrawNow(),
+    this.valueOnChangedCommand = new RX(() => this.SelectedObject?.ChartCore.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.Drawings),
       this.ValueOnChangedCommand_CanExecute);
     this.closeCommand = new RX(this.CloseCommand_Execute);
   }
@@ -69,7 +69,7 @@ public sealed class DrawingObjectEditorViewModel : LoggerSourceViewModelBase,
 
   void OnSelectedObjectOnPropertyChanged(object? sender, PropertyChangedEventArgs e) {
     // Any property edit on the selected object redraws its chart at once.
-    this.SelectedObject?.ChartCore?.DrawNow();
+    this.SelectedObject?.ChartCore?.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.Drawings);
   }
 
   protected override void OnParameterChanged(object? parameter) {
@@ -92,7 +92,7 @@ public sealed class DrawingObjectEditorViewModel : LoggerSourceViewModelBase,
       // fire redraws through it; reselecting reattaches it.
       this.SelectedObject = null;
       selectedObject?.ReplaceWithCopy();
-      selectedObject?.ChartCore.DrawNow();
+      selectedObject?.ChartCore.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.Drawings);
       this.SelectedObject = selectedObject;
     } finally {
       this.IsEnabledLoadingBehavior = true;

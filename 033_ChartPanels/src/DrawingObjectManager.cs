@@ -257,7 +257,7 @@ public sealed class DrawingObjectManager
             SnapshotObjects();
             _objects.Cache.ForEach(a => a.Delete());
             _objects.Clear();
-            _store.DeleteFromStorage(s.UniqueName);
+            _store.Delete(s.UniqueName);
         }
         catch (Exception e)
         {
@@ -446,7 +446,7 @@ public sealed class DrawingObjectManager
                 return;
             }
 
-            _store.DeleteFromStorage(selected);
+            _store.Delete(selected);
         }
     }
 

@@ -90,7 +90,7 @@ internal sealed class DrawingObjectsViewModel : ViewModelBase, IWithDefaultDialo
     public void RemoveObject(DrawingObject drawingObject)
     {
         // Unlike the commands, this does not call DrawNow.
-        _customContext.Engine.Remove(drawingObject);
+        _customContext.Engine.DeleteDrawingObject(drawingObject);
         Refresh();
     }
 

@@ -610,7 +610,7 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 			}
 			catch (Exception ex)
 			{
-				LoggerHelper.LogError(this, "Не удалось переопределить id панели.", ex, disableDialog: true);
+				LoggerHelper.LogError(this, "Не удалось переопределить id панели.", ex, true);
 			}
 		}
 	}

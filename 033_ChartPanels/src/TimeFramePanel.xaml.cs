@@ -6,6 +6,7 @@ using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Localization;
 using System.Windows.Input;
 using static Utils.Common.StringExtensions;
+using Utils.Common;
 
 /// <summary>
 /// Side panel that sets how many days of chart history to load and offers a recommended count as a

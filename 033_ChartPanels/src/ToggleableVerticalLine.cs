@@ -6,6 +6,10 @@ using BRARIVIA.Rendering.Context;
 /// </summary>
 public sealed class ToggleableVerticalLine : VerticalLine
 {
+    public ToggleableVerticalLine(ChartViewModel chart) : base(chart)
+    {
+    }
+
     /// <summary>
     /// Отображать на графике.
     /// </summary>

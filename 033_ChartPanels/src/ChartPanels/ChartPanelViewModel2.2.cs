@@ -211,7 +211,7 @@ internal sealed partial class ChartPanelViewModel2 :
 		if (this.Core.tradingContext.Position == null || this.Core.tradingContext.Position.Volume == 0)
 			return;
 
-		this.Core.tradingContext.Reverse();
+		this.Core.tradingContext.EvaluatePositionState();
 	}
 
 	public IDelegateCommand CloseAllCommand => this.closeAllCommand;
@@ -223,7 +223,7 @@ internal sealed partial class ChartPanelViewModel2 :
 		TraceExtensions.TraceAction(this, EmbeddedStringLoader.Lookup(1805378490));
 		LoggerHelper.LogInfo(this, EmbeddedStringLoader.Lookup(1805378444));
 
-		this.Core.tradingContext.CloseAll();
+		this.Core.tradingContext.EvaluateStopState();
 	}
 
 	public IDelegateCommand PressTradingChartCommand => this.pressTradingChartCommand;

@@ -98,6 +98,15 @@ namespace Utils.Common.Collections.Synchronized
 			}
 		}
 
+		public int RemoveAll(Predicate<T> match)
+		{
+			lock (SyncRoot)
+			{
+				this.cache = null;
+				return this.items.RemoveAll(match);
+			}
+		}
+
 		public void Clear()
 		{
 			lock (SyncRoot)
