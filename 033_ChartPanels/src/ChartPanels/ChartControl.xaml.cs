@@ -17,15 +17,16 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
 
 namespace ChartPanels;
 
-internal sealed partial class ChartControl:
+internal sealed partial class Chart:
   System.Windows.Controls.UserControl
   ,
-  ChartView
+  IChartView
   ,
     SyveFen.Chartingg.IChart
   ,
@@ -152,7 +153,7 @@ internal sealed partial class ChartControl:
   /// </summary>
   private sealed class ChartTemplateApplier
   {
-    public ChartControl Owner;
+    public Chart Owner;
 
     public BRARIVIA.Platform.Settings.Charting.ChartTemplate Template;
 
@@ -180,13 +181,23 @@ internal sealed partial class ChartControl:
     }
   }
 
+  private Task StartAsync()
+  {
+    AsyncInitStateMachine stateMachine = default(AsyncInitStateMachine);
+    stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+    stateMachine.Owner = this;
+    stateMachine.State = -1;
+    stateMachine.Builder.Start(ref stateMachine);
+    return stateMachine.Builder.Task;
+  }
+
   [StructLayout(LayoutKind.Auto)]
   private struct AsyncInitStateMachine : IAsyncStateMachine
   {
     public int State;
     public AsyncTaskMethodBuilder Builder;
 
-    public ChartControl Owner;
+    public Chart Owner;
 
     private TaskAwaiter Awaiter;
 
@@ -197,7 +208,7 @@ internal sealed partial class ChartControl:
     /// </summary>
     void IAsyncStateMachine.MoveNext()
     {
-      ChartControl owner = Owner;
+      Chart owner = Owner;
       try
       {
         TaskAwaiter taskAwaiter;
@@ -262,7 +273,7 @@ internal sealed partial class ChartControl:
 
     private int initialThreadId;
 
-    public ChartControl Owner;
+    public Chart Owner;
 
     [DebuggerHidden]
     public ChartSeriesEnumerator(int initialState)
@@ -657,7 +668,7 @@ internal sealed partial class ChartControl:
   {
     public Action Callback;
 
-    public ChartControl Owner;
+    public Chart Owner;
 
     internal void Invoke2()
     {
