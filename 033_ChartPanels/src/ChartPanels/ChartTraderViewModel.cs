@@ -333,7 +333,7 @@ namespace ChartPanels
 
         private void OnIsTradingFormChartChanged()
         {
-            _chartTrader.OrderPlacer.IsTradingFormChart = IsTradingFormChart;
+            _chartTrader.OrderPlacer.IsEnabled = IsTradingFormChart;
             _chart.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.TradingChanged);
         }
 

@@ -29,5 +29,15 @@ namespace OBVENO.Indicators
         decimal this[int bar] { get; set; }
 
         void Clear();
+
+        /// <summary>
+        /// Tells the series apart from the others of its panel (state kept per series is keyed by it).
+        /// </summary>
+        int Id => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+
+        /// <summary>
+        /// Alerts on drawn levels start again with each new bar.
+        /// </summary>
+        bool ResetAlertsOnNewBar => false;
     }
 }

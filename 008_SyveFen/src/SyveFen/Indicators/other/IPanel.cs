@@ -77,6 +77,11 @@ public interface IPanel : IIndicatorContainer
     Rectangle Splitter { get; set; }
 
     /// <summary>
+    /// The panel's drawing region relative to its chart point; the chart lays it out.
+    /// </summary>
+    new Rectangle RelativeRegion { get; set; }
+
+    /// <summary>
     ///     Area of indicator for dragging.
     /// </summary>
     Rectangle Rectangle { get; set; }

@@ -264,7 +264,7 @@ public sealed class Angle : DrawingObject
           {
             // Whole-figure drag: the change since the last move event is applied to Position and
             // Price, and the reference is then reset so the deltas do not accumulate twice.
-            var model = Panel == null ? GetChartParameters().CurrentPriceBelowMouse : Panel.GetValueByY(e.Y);
+            var model = Panel == null ? GetChartParameters().CurrentPriceBelowMouse : ((SyveFen.Indicators.other.IPanel)Panel).GetValueByY(e.Y);
             var firstModel = _firstModel - model;
             var firstBar = _currentBar - GetChartParameters().CurrentCandle;
             _firstModel = model;
@@ -330,7 +330,7 @@ public sealed class Angle : DrawingObject
       }
       _currSelection = GetCurrSelection(e.Location);
 
-      var model = Panel == null ? GetChartParameters().CurrentPriceBelowMouse : Panel.GetValueByY(e.Y);
+      var model = Panel == null ? GetChartParameters().CurrentPriceBelowMouse : ((SyveFen.Indicators.other.IPanel)Panel).GetValueByY(e.Y);
       _firstModel = model;
       _currentBar = GetChartParameters().CurrentCandle;
     }
