@@ -1,3 +1,5 @@
+using System.Linq;
+
 /// <summary>
 /// Checks on arrays that callers make before reading their items.
 /// </summary>
@@ -7,4 +9,9 @@ internal static partial class ArrayValidator
 	/// Whether the array is there and holds at least one item.
 	/// </summary>
 	internal static bool mfp<T>(T[] array) => array != null && array.Length > 0;
+
+	/// <summary>
+	/// Whether the array is there and no item stands in it twice.
+	/// </summary>
+	internal static bool AreUnique<T>(T[] array) => array != null && array.Distinct().Count() == array.Length;
 }

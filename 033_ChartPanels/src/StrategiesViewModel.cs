@@ -152,7 +152,7 @@ internal sealed partial class StrategiesViewModel : LoggerSourceViewModelBase, I
         set => SetProperty(
             () => SelectedAvailableStrategy,
             value,
-            () => UpdateSelectedAvailableIndicator(value));
+            () => UpdateSelected(value));
     }
 
     /// <summary>
@@ -579,7 +579,7 @@ internal sealed partial class StrategiesViewModel : LoggerSourceViewModelBase, I
 
             CurrentStrategiesSource.Remove(selectedStrategy);
 
-            UpdateSelectedAvailableIndicator(SelectedAvailableStrategy);
+            UpdateSelected(SelectedAvailableStrategy);
 
             // After a delete the first remaining strategy is selected, or nothing if the list is
             // empty.
