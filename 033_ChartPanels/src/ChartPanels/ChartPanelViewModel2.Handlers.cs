@@ -6,6 +6,7 @@ using System.Windows.Input;
 using OBVENO.Types;
 using DevExpress.Mvvm;
 using BRARIVIA.Core.Models;
+using BRARIVIA.Docking.Behaviors;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.Messages;
 using BRARIVIA.Localization;
@@ -146,4 +147,10 @@ internal sealed partial class ChartPanelViewModel2
 		new UICommand(MessageBoxResult.OK, Strings.OKButton, viewModel.OkCommand, isDefault: true),
 		new UICommand(MessageBoxResult.Cancel, Strings.CancelButton, null, isCancel: true)
 	};
+
+	/// <summary>
+	/// A drawing object's settings open in the panel's dialog.
+	/// </summary>
+	public void ShowDrawingObjectProperties(DrawingObject drawingObject) =>
+		this.GetService<IDialogServiceEx>(EmbeddedStringLoader.Lookup(1805348252)).ShowChartSettings(drawingObject);
 }
