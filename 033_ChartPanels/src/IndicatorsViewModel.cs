@@ -653,7 +653,7 @@ internal sealed class IndicatorsViewModel : LoggerSourceViewModelBase, IWithDefa
 
     private bool IsAvailableForChartBox(IndicatorSettings settings) => IsAvailableForChartBox(settings, false, false);
 
-    private bool IsAvailableForChartBox(IndicatorSettings settings, bool isSupported, bool isEnabled) => settings.IsAvailableForChartBox(_chart.Engine.IsIndicatorAvailable(), _chart.Engine.IsChartBoxAvailable(), isSupported, isEnabled);
+    private bool IsAvailableForChartBox(IndicatorSettings settings, bool isSupported, bool isEnabled) => settings.IsAvailableForChartBox(_chart.Engine.HasMarketFeed(), _chart.Engine.IsRussianMarket(), isSupported, isEnabled);
 
     private void OnCurrentStateChanged()
     {
@@ -675,7 +675,7 @@ internal sealed class IndicatorsViewModel : LoggerSourceViewModelBase, IWithDefa
     /// Adding needs loaded candles and a data provider. The value to add must not be the indicator
     /// already selected in the chart list.
     /// </summary>
-    private bool OnAddCommandCanExecute(object value) => _chart?.Engine?.DataProvider is not null && _chart?.Engine?.Candles?.HasCandles is true && value is not null && value != SelectedIndicator;
+    private bool OnAddCommandCanExecute(object value) => _chart?.Engine?.Series is not null && _chart?.Engine?.Candles?.HasCandles is true && value is not null && value != SelectedIndicator;
 
     private async Task OnAddCommand(object value)
     {

@@ -1,9 +1,11 @@
+using System.ComponentModel;
+
 namespace OBVENO.Indicators
 {
     /// <summary>
     /// One series of values an indicator computes, one value for each bar.
     /// </summary>
-    public interface IDataSeries
+    public interface IDataSeries : INotifyPanelPropertyChanged
     {
         string Name { get; }
 
@@ -39,5 +41,33 @@ namespace OBVENO.Indicators
         /// Alerts on drawn levels start again with each new bar.
         /// </summary>
         bool ResetAlertsOnNewBar => false;
+
+        /// <summary>
+        /// A series that reports no change of its own to its panel.
+        /// </summary>
+        event PropertyChangedEventHandler INotifyPanelPropertyChanged.PanelPropertyChanged
+        {
+            add { }
+            remove { }
+        }
+    }
+
+    /// <summary>
+    /// Something drawn on an indicator's panel that tells the panel when it must be drawn again.
+    /// </summary>
+    public interface INotifyPanelPropertyChanged
+    {
+        event PropertyChangedEventHandler PanelPropertyChanged;
+    }
+
+    /// <summary>
+    /// Base of the series drawn on a panel apart from the indicator's values (its levels).
+    /// </summary>
+    public abstract class BaseDataSeries<T> : INotifyPanelPropertyChanged
+    {
+        public event PropertyChangedEventHandler PanelPropertyChanged;
+
+        protected void RaisePanelPropertyChanged(string propertyName)
+            => PanelPropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 }

@@ -3,7 +3,7 @@ namespace OBVENO.Indicators
     /// <summary>
     /// A horizontal level at a fixed value on the indicator's panel.
     /// </summary>
-    public partial class LineSeries
+    public partial class LineSeries : BaseDataSeries<decimal>
     {
         public LineSeries(string name)
         {
@@ -12,7 +12,20 @@ namespace OBVENO.Indicators
 
         public string Name { get; }
 
-        public decimal Value { get; set; }
+        private decimal _value;
+
+        /// <summary>
+        /// The level; a change redraws its panel.
+        /// </summary>
+        public decimal Value
+        {
+            get => _value;
+            set
+            {
+                _value = value;
+                RaisePanelPropertyChanged(nameof(Value));
+            }
+        }
 
         public LineDashStyle LineDashStyle { get; set; }
 
