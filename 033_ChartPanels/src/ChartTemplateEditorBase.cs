@@ -35,7 +35,7 @@ internal abstract class ChartTemplateEditorBase :
         => ApplyTemplate(item.Template);
 
     protected override ParameterTemplateItemViewModel CreateItem(string name)
-        => new ParameterTemplateItem(this) { Name = name, IsFavorite = IsNameTaken(name) }.SetParentViewModel(this);
+        => new FavoriteParameterViewModel(this) { Name = name, IsFavorite = IsNameTaken(name) }.SetParentViewModel(this);
 
     protected abstract void ApplyTemplate(ChartSettings settings);
     protected abstract string GetTemplateKey();

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using ChartPanels;
 using DevExpress.Mvvm;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Platform.Settings.Charting;
+using Utils.Common.Serialization;
 using Utils.Common.Settings;
 
 /// <summary>
@@ -14,6 +16,18 @@ sealed class ChartTemplateViewModel : TemplatePickerBase<ChartTemplateSettings, 
 {
     readonly SettingsGroup _snapshotsSettings;
     readonly FavoriteChartTemplatesViewModel _settings;
+
+    /// <summary>
+    /// The favourite templates and snapshots are kept in step with the lists shown.
+    /// </summary>
+    public ChartTemplateViewModel(IItemExpander d, ISerializer s, Func<string> titleGet, SettingsGroup snapshotsSettings, FavoriteChartTemplatesViewModel settings)
+        : base(d, s, WindowKind.Chart, titleGet)
+    {
+        _snapshotsSettings = snapshotsSettings ?? throw new ArgumentNullException(nameof(snapshotsSettings));
+        _settings = settings ?? throw new ArgumentNullException(nameof(settings));
+        _settings.Templates.CollectionChanged += OnRecommendedTemplatesSourceOnCollectionChanged;
+        _settings.Snapshots.CollectionChanged += OnSnapshotsSourceOnCollectionChanged;
+    }
 
     void OnRecommendedTemplatesSourceOnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {

@@ -45,7 +45,7 @@ internal sealed partial class ChartPanelViewModel2
 	/// <summary>
 	/// A snapshot replaces the chart's settings wholesale.
 	/// </summary>
-	private void ApplyChartSettings(ChartSettings settings) => View?.ApplyChartSettings(settings);
+	internal void ApplyChartSettings(ChartSettings settings) => View?.ApplyChartSettings(settings);
 
 	/// <summary>
 	/// A template changes only the chart's look (its template), not its contract or drawings.
