@@ -270,7 +270,7 @@ internal sealed partial class StrategiesViewModel : LoggerSourceViewModelBase, I
     {
         var data = new Dictionary<string, TreeNodeViewModel>();
         // Only strategies whose kind is Chart are offered in this dialog.
-        var array = _contractWatcher.GetStrategies().Where(x => x.GetKind() == StrategyTypes.Chart).ToArray();
+        var array = _contractWatcher.GetItems().Where(x => x.GetKind() == StrategyTypes.Chart).ToArray();
         foreach (var value in array)
         {
             var categoryAttribute = value.Type.GetCustomAttribute<CategoryAttribute>();
