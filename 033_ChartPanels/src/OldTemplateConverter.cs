@@ -62,9 +62,9 @@ internal sealed class OldTemplateConverter : IOldTemplateConverter
         result.TradingSettings.ShowOrders = template.CommonSettings?.ShowOrders ?? false;
         result.TradingSettings.StopLimitSlippage = template.CommonSettings?.StopLimitSlippage ?? 0;
         result.TradingSettings.OneClickMode = template.CommonSettings?.OneClickMode ?? false;
-        // The old colour is converted to a WPF Color; without CommonSettings the result is
-        // default(Color), which is transparent black.
-        result.TradingSettings.BackColor = template.CommonSettings?.BackColor.ToWPFColor() ?? default(Color);
+        // The old settings keep the colour as a WPF Color already; without CommonSettings the
+        // result is default(Color), which is transparent black.
+        result.TradingSettings.BackColor = template.CommonSettings?.BackColor ?? default(Color);
         result.TradingSettings.IsStopLimit = template.CommonSettings?.IsStopLimit ?? false;
         result.TradingSettings.ShowEmptyPricelevels = template.CommonSettings?.ShowEmptyPricelevels ?? false;
         result.TradingSettings.SimpleOrderEntry = template.CommonSettings?.SimpleOrderEntry ?? false;
