@@ -102,11 +102,12 @@ internal sealed partial class ChartPanelViewModel2
 
 	private void OnContractChanged(Contract contract) => ApplyContractToPanels(contract);
 
+	/// <summary>
+	/// The instrument's data go through the panel's data visibility, which subscribes the chart
+	/// (ISecuritySubscriber) to it.
+	/// </summary>
 	private void OnSelectedInstrumentChanged(InstrumentFeed oldValue, InstrumentFeed newValue)
-	{
-		DataVisibleBehavior.SelectedInstrument = newValue;
-		View?.SetDataSource(newValue);
-	}
+		=> DataVisibleBehavior.SelectedInstrument = newValue;
 
 	private void OnBarsTypeChanged(SyveFen.BarsType barsType)
 	{
@@ -126,9 +127,14 @@ internal sealed partial class ChartPanelViewModel2
 	private void UpdatePaintingMode() => Core.Parameters.CrosshairMode = PaintingMode;
 
 	/// <summary>
-	/// The panel's title is what its layout lists it by.
+	/// The panel's header (its replay view model) shows the chart's title where the chart follows
+	/// another panel's instrument, as the tapes do.
 	/// </summary>
-	private void NotifyLayoutFilterChanged() => PanelTitle = DisplayTitle;
+	private void NotifyLayoutFilterChanged()
+	{
+		if (chartTitleProvider != null)
+			chartTitleProvider.PanelTitle = chartTitleProvider.AllowChangeInstrument ? Strings.ChartTitle : DisplayTitle;
+	}
 
 	private Task MakeScreenShotAsync() =>
 		View is FrameworkElement element ? element.CaptureAndOpenAsync(DisplayTitle) : Task.CompletedTask;
