@@ -24,7 +24,7 @@ using Utils.Common;
 using Utils.Common.Logging;
 using ObsoleteHelper = Utils.Common.DelegateExtensions;
 
-public sealed class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
+public sealed partial class ChartViewModel : BaseLoggerSource, IChartCore, IAlertSink
 {
     private readonly IdGenerator idGenerator;
     private readonly IAlertsSettingsProvider alertsSettingsProvider;
