@@ -426,7 +426,7 @@ namespace ChartPanels
                             SyveFen.Chartingg.ChartParameters parameters = this.Core.Parameters;
                             if (position == offset)
                             {
-                                offset = Core.aaga.DeafaultOffset;
+                                offset = Core.Coordinates.DeafaultOffset;
                             }
                             else
                             {
@@ -452,7 +452,7 @@ namespace ChartPanels
             Exception ex = null;
             try
             {
-                this.LoadSecurity(Core.aafz.Instrument);
+                this.LoadSecurity(Core.Engine.Instrument);
             }
             catch (Exception ex2)
             {
@@ -464,13 +464,13 @@ namespace ChartPanels
         }
         private void UpdateInstrumentSettings()
         {
-            this.Core.Parameters.PriceFormat = this.Core.aafz.Instrument.DigitsFormat();
-            this.Core.Parameters.Step = this.Core.aafz.Instrument.TickSize;
+            this.Core.Parameters.PriceFormat = this.Core.Engine.Instrument.DigitsFormat();
+            this.Core.Parameters.Step = this.Core.Engine.Instrument.TickSize;
             this.ReloadChart(true, null);
         }
         private void UpdateCaption()
         {
-            Caption = Core.aafz.lot(this);
+            Caption = Core.Engine.lot(this);
         }
         private bool IsPastCustomEnd(OBVENO.Types.Candle barInfo)
         {
@@ -565,7 +565,7 @@ namespace ChartPanels
             internal void ApplyTradingForm()
             {
                 this.Chart.chartViewModel.ChartTrader.IsTradingFormChart = this.Enabled;
-                this.Chart.Core.odb.OrderPlacer.IsLocked = this.Enabled;
+                this.Chart.Core.tradingContext.OrderPlacer.IsLocked = this.Enabled;
             }
         }
         private sealed partial class ChartItemIterator : IEnumerable<object>, IEnumerable, IEnumerator<object>, IEnumerator, IDisposable

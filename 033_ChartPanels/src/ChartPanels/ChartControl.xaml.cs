@@ -48,13 +48,13 @@ internal sealed partial class Chart:
       {
         // With no instrument-specific filter (lmr() true or no instrument), every account of the
         // data feed is listed; otherwise only accounts the feed returns for the chart instrument.
-        if (Owner.Core.aafz.lmr() || Owner.Core.aafz.Instrument == null)
+        if (Owner.Core.Engine.lmr() || Owner.Core.Engine.Instrument == null)
         {
           list = global::System.Linq.Enumerable.ToList(((OBVENO.DataFeedsCore.IDataFeedConnector)Owner.dataSource).Portfolios);
         }
         else
         {
-          list = global::System.Linq.Enumerable.ToList(Owner.dataSource.GetPortfolios2(Owner.Core.aafz.Instrument));
+          list = global::System.Linq.Enumerable.ToList(Owner.dataSource.GetPortfolios2(Owner.Core.Engine.Instrument));
         }
         OBVENO.DataFeedsCore.Portfolio item = null;
         portfolio = item;

@@ -88,7 +88,7 @@ namespace ChartPanels
                 {
                     return null;
                 }
-                IndicatorDataProvider indicatorDataProvider = owner.Core.DataSource.CreateDataProvider(type, true);
+                IndicatorDataProvider indicatorDataProvider = owner.Core.Engine.CreateDataProvider(type, true);
                 Indicator indicator = owner.chartSettings.CreateIndicator(name, indicatorDataProvider);
                 // The panel list is shared through the data provider. Adding under its lock, with
                 // a contains check, keeps each panel in the list once when indicators are created
@@ -251,7 +251,7 @@ namespace ChartPanels
                                         // Updates to the last candle redraw only when the newest
                                         // bar is the last one in view. If the user has scrolled
                                         // back, they are ignored.
-                                        if (control.Core.Parameters.LastVisibleBarNumber == control.Core.DataSource.Candles.Count - 1)
+                                        if (control.Core.Parameters.LastVisibleBarNumber == control.Core.Engine.Candles.Count - 1)
                                         {
                                             needsRedraw = true;
                                         }
@@ -262,7 +262,7 @@ namespace ChartPanels
                                     }
                                     else if (change == SyveFen.Chartingg.ChartControl.ChartChangedArgs.UpdateCurrentCandle)
                                     {
-                                        if (control.Core.Parameters.LastVisibleBarNumber == control.Core.DataSource.Candles.Count - 1)
+                                        if (control.Core.Parameters.LastVisibleBarNumber == control.Core.Engine.Candles.Count - 1)
                                         {
                                             needsInvalidate = true;
                                         }
@@ -314,7 +314,7 @@ namespace ChartPanels
                             // graphicsChanged is only handled when the candles did not change.
                             if (candlesChanged)
                             {
-                                if (control.Core.DataSource.Candles.HasCandles)
+                                if (control.Core.Engine.Candles.HasCandles)
                                 {
                                     needsFullRedraw = true;
                                 }
@@ -402,62 +402,62 @@ namespace ChartPanels
                                 control.StopStrategies(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnHistoryDataReloaded);
                                 foreach (OBVENO.Types.Candle item in candles)
                                 {
-                                    control.Core.DataSource.UpdateCandleLevels(item);
+                                    control.Core.Engine.UpdateCandleLevels(item);
                                 }
                                 // Candle levels are taken from the incoming list before the
                                 // existing candles are cleared and the series is rebuilt, so this
                                 // order must stay.
-                                control.Core.DataSource.Candles.Clear();
-                                if (control.Core.DataSource.isHistorical)
+                                control.Core.Engine.Candles.Clear();
+                                if (control.Core.Engine.isHistorical)
                                 {
                                     // In historical mode, candles that begin at or after the
                                     // custom end date are dropped. For example, with an end date
                                     // of 10:00, a 10:00 candle goes and a 09:59 candle stays.
                                     candles.RemoveAll((OBVENO.Types.Candle d) => d.BeginTime >= control.Core.Parameters.TimeFrame.CustomEndDate);
                                 }
-                                control.Core.DataSource.CreateCandleSeries();
+                                control.Core.Engine.CreateCandleSeries();
                                 if (control.activeTemplate != null)
                                 {
                                     SettingsExtensions2.ApplyChartTemplate(control.Core.Parameters, control.activeTemplate);
                                 }
-                                if (!control.Core.DataSource.HasMarketFeed())
+                                if (!control.Core.Engine.HasMarketFeed())
                                 {
-                                    (control.Core.DataSource.Series as CandleProviderAdapter)?.SetRequestId(barsRequested);
+                                    (control.Core.Engine.Series as CandleProviderAdapter)?.SetRequestId(barsRequested);
                                     // The price step is the tick size times the chart scale. For
                                     // example, a tick of 0.25 at scale 4 gives a step of 1.0. It
                                     // must be set before AddCandles builds the series.
-                                    control.Core.Parameters.Step = control.Core.DataSource.Instrument.TickSize * control.Core.Parameters.ChartScale;
-                                    control.Core.DataSource.Series.AddCandles(candles);
-                                    control.Core.DataSource.Candles = control.Core.DataSource.Series.OBVENOCandles;
-                                    if (!control.Core.DataSource.isHistorical && candles.Count > 0)
+                                    control.Core.Parameters.Step = control.Core.Engine.Instrument.TickSize * control.Core.Parameters.ChartScale;
+                                    control.Core.Engine.Series.AddCandles(candles);
+                                    control.Core.Engine.Candles = control.Core.Engine.Series.OBVENOCandles;
+                                    if (!control.Core.Engine.isHistorical && candles.Count > 0)
                                     {
                                         // The sleep and pendingTickTime are set before
                                         // SubscribeInstrument. That way live ticks are matched
                                         // against the LastTime of the final loaded candle. This
                                         // step is skipped when no candles came back.
                                         Thread.Sleep(3);
-                                        control.Core.DataSource.pendingTickTime = new DateTime?(candles[candles.Count - 1].LastTime);
-                                        control.Core.DataSource.SubscribeInstrument();
+                                        control.Core.Engine.pendingTickTime = new DateTime?(candles[candles.Count - 1].LastTime);
+                                        control.Core.Engine.SubscribeInstrument();
                                     }
                                 }
                                 else
                                 {
-                                    control.Core.DataSource.LoadCandles(candles);
+                                    control.Core.Engine.LoadCandles(candles);
                                 }
-                                control.Core.DataSource.SubscribeCandles();
-                                if (control.Core.DataSource.Candles.Count > 0)
+                                control.Core.Engine.SubscribeCandles();
+                                if (control.Core.Engine.Candles.Count > 0)
                                 {
                                     // The last close is read under the candle collection lock
                                     // because the feed may be appending candles at the same time.
-                                    lock (control.Core.DataSource.Candles.SyncRoot)
+                                    lock (control.Core.Engine.Candles.SyncRoot)
                                     {
-                                        control.Core.DataSource.scaledPrice = control.Core.DataSource.Candles[control.Core.DataSource.Candles.Count - 1].Close;
+                                        control.Core.Engine.scaledPrice = control.Core.Engine.Candles[control.Core.Engine.Candles.Count - 1].Close;
                                     }
-                                    control.Core.DataSource.lastPriceText = control.Core.DataSource.FormatPrice((double)control.Core.DataSource.scaledPrice);
+                                    control.Core.Engine.lastPriceText = control.Core.Engine.FormatPrice((double)control.Core.Engine.scaledPrice);
                                     // This pins the view to the newest bar. The redraw loop checks
                                     // LastVisibleBarNumber against Count - 1 to decide whether
                                     // live candle updates redraw.
-                                    control.Core.Parameters.LastVisibleBarNumber = control.Core.DataSource.Candles.Count - 1;
+                                    control.Core.Parameters.LastVisibleBarNumber = control.Core.Engine.Candles.Count - 1;
                                     startAwaiter = control.StartAsync().GetAwaiter();
                                     if (!startAwaiter.IsCompleted)
                                     {
@@ -494,8 +494,8 @@ namespace ChartPanels
                             // or the pass resumed after waiting on it.
                             control.Core.Parameters.IsReceivedHistoryCandles = true;
                             control.Core.Settings.NotifyChanged();
-                            control.Core.DataSource.DrawingObjects.Attach(control.Core);
-                            control.UpdateMaxScroll(control.Core.DataSource.Candles.Count - 1, true);
+                            control.Core.Engine.DrawingObjects.Attach(control.Core);
+                            control.UpdateMaxScroll(control.Core.Engine.Candles.Count - 1, true);
                             control.Core.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.Reloaded);
                             // Only the first caller to swap lastClickIndex from 0 to 1 runs
                             // OnHistoryLoaded. Later reloads see 1 and skip it, so that
