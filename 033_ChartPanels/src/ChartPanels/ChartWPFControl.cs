@@ -186,7 +186,7 @@ namespace ChartPanels
                             }
                             // The Core parts may not exist yet or may be replaced. Until all three
                             // are present, the loop just keeps polling.
-                            if (control.Core?.Painter == null || control.Core.Parameters == null || control.Core.DataSource == null)
+                            if (control.Core?.Painter == null || control.Core.Parameters == null || control.Core.Engine == null)
                             {
                                 continue;
                             }
