@@ -123,14 +123,14 @@ public sealed partial class ChartRenderer
             // The second line runs along the bottom edge from the right corner back to x = 0.
             context.DrawLine(this.GetColorSettings().IndicatorsSeparator.RenderObject, point2.X, point2.Y, 0, this.GetCoordinates().RightBottom.Y);
         }
-        // The axis button has four modes. Autofit applies when a custom row height is enabled.
-        // ClickToUnblock applies when autoscale is disabled. ClickToEnableAutoscale applies when
+        // The axis button has four modes. ResetCustomRowHeight applies when a custom row height is enabled.
+        // EnableAutoScale applies when autoscale is disabled. ResetChartOffset applies when
         // ChartOffset differs from 30. None applies otherwise, and then no button is drawn.
         if (!this.GetClusterSettings().CustomRowHeight.Enabled)
         {
             if (this.Parameters.IsAutoScaleDisabled)
             {
-                this.GetCoordinates().FButtonMode = ChartCoordinates.FButtonModes.ClickToUnblock;
+                this.GetCoordinates().FButtonMode = ChartCoordinates.FButtonModes.EnableAutoScale;
                 ChartCoordinates chartData = this.GetCoordinates();
                 Rectangle chartArea = this.GetCoordinates().ChartArea;
                 // A 12×12 button, 2 px from the top, sits 15 px in from the right end of the axis.
@@ -146,7 +146,7 @@ public sealed partial class ChartRenderer
             }
             else if (this.GetColorSettings().ChartOffset != 30)
             {
-                this.GetCoordinates().FButtonMode = ChartCoordinates.FButtonModes.ClickToEnableAutoscale;
+                this.GetCoordinates().FButtonMode = ChartCoordinates.FButtonModes.ResetChartOffset;
                 ChartCoordinates chartData = this.GetCoordinates();
                 Rectangle chartArea = this.GetCoordinates().ChartArea;
                 Rectangle rectangle = new Rectangle(new Point(chartArea.Width + this.Parameters.RealAxisWidth - 15, 2), new Size(12, 12));
@@ -160,7 +160,7 @@ public sealed partial class ChartRenderer
         }
         else
         {
-            this.GetCoordinates().FButtonMode = ChartCoordinates.FButtonModes.Autofit;
+            this.GetCoordinates().FButtonMode = ChartCoordinates.FButtonModes.ResetCustomRowHeight;
             ChartCoordinates chartData = this.GetCoordinates();
             Rectangle chartArea = this.GetCoordinates().ChartArea;
             Rectangle rectangle = new Rectangle(new Point(chartArea.Width + this.Parameters.RealAxisWidth - 15, 2), new Size(12, 12));
