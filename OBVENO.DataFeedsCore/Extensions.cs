@@ -9,6 +9,13 @@ namespace OBVENO.DataFeedsCore
     public static class Extensions
     {
         /// <summary>
+        /// The configuration the program ships beside its entry assembly (<c>&lt;assembly&gt;.cfg</c>);
+        /// a missing file throws <see cref="System.IO.FileNotFoundException"/>.
+        /// </summary>
+        public static byte[] ReadConfig(System.Reflection.Assembly assembly) =>
+            System.IO.File.ReadAllBytes(System.IO.Path.ChangeExtension(assembly.Location, ".cfg"));
+
+        /// <summary>
         /// The securities that match the filter: the filter's code found (without regard to case) in
         /// the security's name (<paramref name="checkName"/>) or code (<paramref name="checkLocalName"/>),
         /// its id equal to the security's ids (<paramref name="checkIsin"/>), and its exchange and

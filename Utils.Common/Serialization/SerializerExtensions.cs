@@ -5,6 +5,11 @@ namespace Utils.Common.Serialization
 	/// </summary>
 	public static class SerializerExtensions
 	{
+		/// <summary>
+		/// The program's serializer, set once its container is built.
+		/// </summary>
+		public static ISerializer Serializer { get; set; }
+
 		public static string Serialize<T>(T value, bool withTypes) => value.Serialize(withTypes);
 
 		public static T Deserialize<T>(string json, bool withTypes) => json.Deserialize<T>(withTypes);

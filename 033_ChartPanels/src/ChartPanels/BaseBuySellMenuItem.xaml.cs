@@ -164,7 +164,7 @@ namespace ChartPanels
         {
             // Services are resolved before InitializeComponent because the view model must exist
             // before the XAML handlers and bindings that use it are set up.
-            var connector = this.Resolve<ConnectorProxy>();
+            var connector = this.Resolve<IDataFeedSession>();
             var settingsService = this.Resolve<SettingsService>();
             _viewModel = new VolumeSelectorViewModel(this, connector, settingsService);
 

@@ -27,6 +27,7 @@ using BRARIVIA.Docking.Views.Panels;
 using Utils.Common;
 using Utils.Common.Logging;
 using Utils.Xaml.Win32;
+using NativeMethods = DevExpress.Xpf.Core.NativeMethods;
 
 // ReSharper disable BitwiseOperatorOnEnumWithoutFlags
 

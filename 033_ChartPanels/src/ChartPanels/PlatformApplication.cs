@@ -693,7 +693,7 @@ namespace ChartPanels
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogFatal(this, EmbeddedStringLoader.Lookup(1805336410), ex, true);
+                LoggerHelper.LogFatal(this.logger, EmbeddedStringLoader.Lookup(1805336410), ex, true);
                 this.startupResult.TrySetResult(new StartupResult(true));
             }
         }
@@ -1123,7 +1123,7 @@ namespace ChartPanels
                 // When the migration fails, the storage is stopped, its error files are archived
                 // and the method throws. InitializeServicesAsync then reports the failure through
                 // StartupResult.
-                if (storage.IsMigrationRequired() && !this.TryMigrateDatabase(this.dataStorage, out Exception error))
+                if (File.Exists(DatabaseMigrationExtensions.GetRootSettingsPath(this.pathProvider)) && !this.TryMigrateDatabase(this.dataStorage, out Exception error))
                 {
                     storage.Stop2();
                     string errorArchivePath = this.AppPaths.GetPath(PlatformPaths.LocalDatabaseErrors, EmbeddedStringLoader.Lookup(1805336206), true);
@@ -1133,7 +1133,7 @@ namespace ChartPanels
                         File.Delete(errorArchivePath);
                     }
                     Directory.CreateDirectory(errorDirectory);
-                    this.fileStore.CreateArchive(errorDirectory, errorArchivePath, EmbeddedStringLoader.Lookup(1805336420), false);
+                    this.fileStore.CopyFile(errorDirectory, errorArchivePath, EmbeddedStringLoader.Lookup(1805336420), false);
                     throw new ConfigurationException(EmbeddedStringLoader.Lookup(1805336439), true, errorArchivePath, error);
                 }
                 return storage.LoadAsync();

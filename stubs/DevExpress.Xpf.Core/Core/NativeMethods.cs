@@ -18,6 +18,14 @@ namespace DevExpress.Xpf.Core
             public int right;
             public int bottom;
 
+            public RECT(int left, int top, int right, int bottom)
+            {
+                this.left = left;
+                this.top = top;
+                this.right = right;
+                this.bottom = bottom;
+            }
+
             public int Width => right - left;
 
             public int Height => bottom - top;

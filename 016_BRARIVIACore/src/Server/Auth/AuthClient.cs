@@ -20,7 +20,7 @@ namespace BRARIVIA.Core.Server.Auth
 
 	/// <summary>The authorization client. Provides interaction with the remote server providing information about exchanges and instruments and sending notifications.</summary>
 	public class AuthClient
-		: Client<Request, Response>, IAuthClient
+		: Client<Request, Response>, IAuthClient, IAccountInfoProvider, IInstrumentsProvider, IExchangesProvider, IServerDescriptionProvider
 	{
 		//- Constructor ---------------------------------------------------------
 

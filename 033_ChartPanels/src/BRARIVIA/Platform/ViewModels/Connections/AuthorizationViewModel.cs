@@ -181,7 +181,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 		{
 			get => _login;
 			set => SetProperty(ref _login, value,
-				() => _autoUpdaterViewModel.Login = Login);
+				() => { _autoUpdaterViewModel.Login = Login; });
 		}
 
 		/// <summary>
@@ -542,16 +542,16 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 
 				switch (serverConnector.State)
 				{
-					case ServerConnectorStates.Connected:
+					case ServerConnectorStates.LimitedConnection:
 						OnLoggedIn(message);
 						return;
 					case ServerConnectorStates.LoginFailed:
 						ResetCurrentServer(message);
 						return;
-					case ServerConnectorStates.ConnectionFailed:
+					case ServerConnectorStates.Failed:
 						ShowConnectionFailedMessage(message);
 						return;
-					case ServerConnectorStates.VersionOutdated:
+					case ServerConnectorStates.OutdatedVersion:
 						ShowOutdatedVersionMessage(message);
 						return;
 					case ServerConnectorStates.AccountExpired:
@@ -560,15 +560,15 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 					case ServerConnectorStates.LoggedIn:
 						OnAuthorized();
 						return;
-					case ServerConnectorStates.SessionActive:
+					case ServerConnectorStates.MultipleConnection:
 						ConfirmEndActiveSession();
 						return;
-					case ServerConnectorStates.Maintenance:
+					case ServerConnectorStates.MaintenanceMode:
 						ShowMaintenanceMessage(message);
 						return;
-					case ServerConnectorStates.Disconnected:
-					case ServerConnectorStates.Connecting:
-					case ServerConnectorStates.Disconnecting:
+					case ServerConnectorStates.LoggedOut:
+					case ServerConnectorStates.ConnectionLost:
+					case ServerConnectorStates.Kicked:
 						return;
 					default:
 						// Any state added to the connector enum must get a case here, or the
@@ -596,6 +596,40 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 			}
 
 			CancelInitialization();
+		}
+
+		/// <summary>
+		/// Signed in: the platform's services are initialized and the chosen workspace checked,
+		/// then the dialog closes and the workspace is handed on. A failure is shown and the
+		/// dialog stays open for another attempt.
+		/// </summary>
+		private async void OnLoggedIn(string message)
+		{
+			try
+			{
+				if (!message.IsNullOrWhiteSpace())
+					ShowMessage(message, MessageBoxImage.Information);
+
+				await PreInitializeAsync();
+				if (!await CheckWorkspaceAsync())
+					return;
+
+				_afterInitAction?.Invoke(this, _workspaceSettings);
+				CompleteDialog(true);
+			}
+			catch (ConfigurationException exception)
+			{
+				LoggerHelper.LogError(this, "Failed to initialize the database", exception);
+				if (await HandleDatabaseErrorAsync(exception))
+					OnLoggedIn(string.Empty);
+			}
+			catch (Exception exception)
+			{
+				LoggerHelper.LogError(this, "Failed to initialize the platform", exception);
+				_serverConnector.Disconnect();
+				CancelInitialization();
+				ShowMessageBox(exception.Message);
+			}
 		}
 
 		private void OnAuthorized()
@@ -946,7 +980,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 				await PreInitAsync(LoadingInitializingProviders(), 100, Strings.LoadingInitializingProviders);
 				await PreInitAsync(LoadingPanels(), 80, Strings.LoadingInitializingPanels);
 			}
-			catch (DatabaseException)
+			catch (ConfigurationException)
 			{
 				throw;
 			}
@@ -962,7 +996,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 		private Task[] PreInitTasks()
 		{
 			var result = new Task[2];
-			result[0] = _settingsManager.GetGotchaLicenseAsync();
+			result[0] = _settingsManager.LoadServersAsync();
 			result[1] = Task.Run(SaveSettings);
 			return result;
 		}
@@ -981,8 +1015,8 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 		{
 			var result = new Task[3];
 			result[0] = Task.Run(() => this.Resolve<IRecommendedTemplateSource>().Reset());
-			result[1] = this.Resolve<ContractWatcher>().StartAsync();
-			result[2] = this.Resolve<DataUpdater>().StartAsync();
+			result[1] = this.Resolve<ContractWatcher>().RefreshAsync();
+			result[2] = this.Resolve<DataUpdater>().RefreshAsync();
 			return result;
 		}
 
@@ -1201,7 +1235,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 				// Critical damage always refuses to load; weak damage loads only if the user says
 				// Yes.
 				var damageLevel = workspace.Check();
-				if (damageLevel == DamageWorkspaceLevels.Critical)
+				if (damageLevel == DamageWorkspaceLevels.DamagedNoCanLoad)
 				{
 					check.Show(
 						Strings.WorkspaceFileDamagedMessage,
@@ -1211,7 +1245,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 					return null;
 				}
 
-				if (damageLevel == DamageWorkspaceLevels.Weak &&
+				if (damageLevel == DamageWorkspaceLevels.DamagedButCanLoad &&
 					check.Show(
 						Strings.WorkspaceFileDamagedCanLoadMessage,
 						_programInfo.GetProductName(),

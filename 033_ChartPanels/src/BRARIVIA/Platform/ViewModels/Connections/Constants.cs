@@ -1,0 +1,20 @@
+namespace BRARIVIA.Platform.ViewModels.Connections
+{
+	using BRARIVIA.Platform.Settings.Charting;
+	using BRARIVIA.Platform.Settings.Common;
+
+	/// <summary>
+	/// The names the sign-in view model logs under and stores its settings by: the same keys the
+	/// main view model saves the platform and time frame settings under.
+	/// </summary>
+	internal static class Constants
+	{
+		public const string LogAuthorizationViewModelName = nameof(AuthorizationViewModel);
+
+		public const string PlatformSettingsName = nameof(PlatformSettings);
+
+		public const string TimeFrameSettingsName = nameof(TimeFrameSettings);
+
+		public const string HotKeysSettingsName = "HotKeys";
+	}
+}
