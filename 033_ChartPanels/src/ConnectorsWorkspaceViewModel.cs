@@ -1,11 +1,22 @@
 using System.Collections.Generic;
 using System.Linq;
+using BRARIVIA.Docking;
+using BRARIVIA.Docking.Behaviors;
 using BRARIVIA.Docking.Extensions;
+using BRARIVIA.Docking.Factories;
+using BRARIVIA.Docking.Settings;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Docking.ViewModels.Workspaces;
 
 internal sealed class ConnectorsWorkspaceViewModel : WorkspaceViewModel
 {
+    public ConnectorsWorkspaceViewModel(WorkspaceSettings model, IPanelViewModelFactory panelViewModelFactory,
+        IEnumerable<IExtendedWorkspaceParameterWrapper> extendedParameters, IDockingHostAppConfig appConfig,
+        ICurrentDockLayoutManagerService dockLayoutManagerService)
+        : base(model, panelViewModelFactory, extendedParameters, appConfig, dockLayoutManagerService)
+    {
+    }
+
     /// <summary>
     /// Adds a Positions panel only when the model defines a single panel with that id. The new
     /// panel is visible and has an empty layout id, and it is added before base initialization

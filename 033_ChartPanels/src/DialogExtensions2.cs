@@ -23,6 +23,7 @@ using BRARIVIA.Platform.DrawingObjects;
 using BRARIVIA.Platform.Models.AccountsInformation;
 using BRARIVIA.Platform.Plugins;
 using BRARIVIA.Platform.Providers.Interfaces;
+using BRARIVIA.Platform.Settings.Charting;
 using BRARIVIA.Platform.Settings.Common;
 using BRARIVIA.Platform.Settings.Strategies;
 using BRARIVIA.SystemStatistics.Models;
@@ -500,6 +501,36 @@ internal static partial class DialogExtensions2
 			LoggerHelper.LogError(parentViewModel, "Failed to show demo tariffs.", Ex, true);
 			return false;
 		}
+	}
+
+	/// <summary>
+	/// The chart template of that name: the stored copy, or after asking the installed one; null
+	/// when neither loads. Without messages only the stored copy is tried.
+	/// </summary>
+	public static ChartSettings SelectChartTemplate(SettingsGroup settings, string template, IDialogService dialogService, object parentViewModel, bool showMessages) =>
+		SelectTemplate<ChartSettings>(settings.GetTemplatesGroup(), template, dialogService, EmbeddedStringLoader.Lookup(1805349878), PlatformPaths.ChartLocalTemplates, parentViewModel, showMessages);
+
+	/// <summary>
+	/// The chart snapshot of that name, found as <see cref="SelectChartTemplate"/> finds a template.
+	/// </summary>
+	public static ChartSettings SelectChartSnapshot(SettingsGroup settings, string snapshot, IDialogService dialogService, object parentViewModel, bool showMessages) =>
+		SelectTemplate<ChartSettings>(settings.GetStrategySubGroup(), snapshot, dialogService, EmbeddedStringLoader.Lookup(1805349853), PlatformPaths.ChartLocalSnapshots, parentViewModel, showMessages);
+
+	/// <summary>
+	/// The positions list template of that name from the positions templates group, found as
+	/// <see cref="SelectChartTemplate"/> finds a template.
+	/// </summary>
+	public static PositionsListSettings SelectPositionsTemplate(SettingsGroup templates, string template, IDialogService dialogService, object parentViewModel) =>
+		SelectTemplate<PositionsListSettings>(templates, template, dialogService, EmbeddedStringLoader.Lookup(1805349803), PlatformPaths.PositionsLocalTemplates, parentViewModel, true);
+
+	private static TTemplate SelectTemplate<TTemplate>(SettingsGroup group, string template, IDialogService dialogService, string extension, PlatformPaths platformPaths, object parentViewModel, bool showMessages)
+		where TTemplate : class
+	{
+		if (!showMessages)
+			return group.LoadSettings<ParameterTemplateSettings>(template, out var stored) ? stored.Value as TTemplate : null;
+
+		return group.LoadTemplateWithMessageBox<TTemplate, ParameterTemplateSettings>(template, dialogService, extension, platformPaths,
+			Strings.TemplateFileDamaged, Strings.LoadDefaultPanelParamtersMessage, parentViewModel);
 	}
 
 	/// <summary>

@@ -79,13 +79,13 @@ internal sealed class DockingWorkspaceProvider : WorkspaceProvider
             if (!calculator)
             {
                 var type = contract.Type;
-                calculator = type == InstrumentTypes.Crypto || type == InstrumentTypes.RightLeverageCrypto;
+                calculator = type == InstrumentTypes.Crypto || type == InstrumentTypes.CryptoFutures;
             }
 
             if (!trading)
             {
                 var type = contract.Type;
-                trading = type != InstrumentTypes.Crypto && type != InstrumentTypes.RightLeverageCrypto;
+                trading = type != InstrumentTypes.Crypto && type != InstrumentTypes.CryptoFutures;
             }
 
             if (calculator && trading)

@@ -41,7 +41,7 @@ internal sealed class FavoriteTemplatesViewModel : ViewModelBase, ISaveable
     {
         // The default list of three built-in templates applies only when nothing is stored under
         // this key yet.
-        var view = settings.Load(Constants.FavoritePositionTemplates, static () => new FavoritePositionTemplatesSettings
+        var view = settings.Load(FavoritePositionTemplatesSettings.Key, static () => new FavoritePositionTemplatesSettings
         {
             Templates = new[]
             {
@@ -62,7 +62,7 @@ internal sealed class FavoriteTemplatesViewModel : ViewModelBase, ISaveable
 
     public void Save()
     {
-        settings.Save(Constants.FavoritePositionTemplates, new FavoritePositionTemplatesSettings
+        settings.Save(FavoritePositionTemplatesSettings.Key, new FavoritePositionTemplatesSettings
         {
             Templates = TemplatesSource.Select(static n => n.Name).ToArray()
         });

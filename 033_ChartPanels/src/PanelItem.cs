@@ -138,7 +138,7 @@ internal abstract class PanelItem<T> : ModelNodeViewModel<T>, IActivatable2
             }
         }
 
-        if (Panel.SkipLoadType.HasFlag(SkipLoadType.Instrument))
+        if (Panel.SkipLoadType.HasFlag(SkipLoadTypes.Instrument))
         {
             var contractSettings = Panel.LastSettings.Parameter as IContractSettings;
             // A null contractSettings gives a null ConnectorId to compare with, so a connector is

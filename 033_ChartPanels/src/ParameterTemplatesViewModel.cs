@@ -27,7 +27,7 @@ internal sealed class ParameterTemplatesViewModel : ParameterTemplateCollectionV
 
         this.instanceName = instanceName ?? throw new ArgumentNullException(nameof(instanceName));
 
-        TemplateExtension = PresetList.ParameterTemplatesPanelViewModel;
+        TemplateExtension = EmbeddedStringLoader.Lookup(1805349803);
 
         // Persists the default first, then updates the flags, so a failing provider leaves every
         // item's IsDefault unchanged.
@@ -65,7 +65,7 @@ internal sealed class ParameterTemplatesViewModel : ParameterTemplateCollectionV
                     {
                         // Applies a freshly created default parameter, not a saved template.
                         object parameter = this.source.CreateDefaultParameter();
-                        this.source.ChangeParameter(ParameterSource.Self, parameter);
+                        this.source.ChangeParameter(ParameterSource.Template, parameter);
                     }
                 }
                 catch (Exception exception)
@@ -98,7 +98,7 @@ internal sealed class ParameterTemplatesViewModel : ParameterTemplateCollectionV
 
     protected override void OnApplyTemplate(ParameterTemplateSettings model)
     {
-        source.ChangeParameter(ParameterSource.Self, model.Value);
+        source.ChangeParameter(ParameterSource.Template, model.Value);
     }
 
     protected override ParameterTemplateItemViewModel CreateItem(string name)

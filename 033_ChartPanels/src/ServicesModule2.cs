@@ -186,12 +186,12 @@ public sealed class ServicesModule2 : Module
         
         // The multipart upload is used only when the target is the browser and a base URL is set;
         // every other case falls back to the Gyazo uploader.
-        if (platformSettings.ScreenshotTarget == ScreenshotTarget.Browser &&
+        if (platformSettings.ScreenshotTarget == ScreenshotTargets.MyObveno &&
             string.IsNullOrWhiteSpace(client.BaseUrl) == false)
             return new MultipartUploader(cc.Resolve<IHttpClientProvider>());
 
         return new GyazoUploader(cc.Resolve<IProductInfo>());
     }
 
-    private static BRARIVIA.Core.Server.IMarketDataClient CreateMarketDataClient(IQueue queue) => new MarketDataClient(queue);
+    private static BRARIVIA.Core.Server.IMarketDataClient CreateMarketDataClient(IQueue queue) => new MarketDataClient(queue, new BRARIVIA.Core.Sbe.LongSbeMessageWrapper(), new BRARIVIA.Core.Network.DirectBufferSerializer(), new BRARIVIA.Core.Network.DirectBufferSerializer());
 }

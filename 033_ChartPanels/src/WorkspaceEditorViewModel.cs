@@ -476,7 +476,7 @@ internal sealed class WorkspaceEditorViewModel : ViewModelBase
 
                 GetService<IMessageBoxService>().Show(
                     Strings.SaveWorkspaceErrorAndAfterReload,
-                    Utils.Common.StringExtensions.Put(Strings.EditWorkspaceTitle, new object[]
+                    Utils.Common.FormatExtensions.Put(Strings.EditWorkspaceTitle, new object[]
                     {
                         Workspace.Name
                     }),
@@ -513,7 +513,7 @@ internal sealed class WorkspaceEditorViewModel : ViewModelBase
             return;
         }
 
-        DialogExtensions3.ShowConfiguredMessageBox(this, Strings.HasNotFixedProblemsMessage, Utils.Common.StringExtensions.Put(Strings.WorkspaceEditorTitle, new object[]
+        DialogExtensions3.ShowConfiguredMessageBox(this, Strings.HasNotFixedProblemsMessage, Utils.Common.FormatExtensions.Put(Strings.WorkspaceEditorTitle, new object[]
         {
             Workspace.Name
         }), MessageBoxButton.OK, MessageBoxImage.Information, EmbeddedStringLoader.Lookup(1805379895));
@@ -543,3 +543,9 @@ internal sealed class WorkspaceEditorViewModel : ViewModelBase
         workspace.LayoutString = RemoveHiddenPanels(workspace);
     }
 }
+
+/// <summary>
+/// What reading a workspace for the editor gives: its items, how many instruments they hold and
+/// whether there are too many modules.
+/// </summary>
+internal sealed record SourceStats<TItems, TTotal, TFlag>(TItems ItemsSource, TTotal TotalInstruments, TFlag HasManyModules);

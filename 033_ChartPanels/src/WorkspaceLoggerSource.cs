@@ -31,7 +31,7 @@ sealed class WorkspaceLoggerSource : LoggerSourceViewModelBase
       {
          // The parent is only reset when this one property changes. Until then there is no parent,
          // even if a workspace is already active.
-         this.SetParentLoggerSource<WorkspaceLoggerSource>(session.ActiveWorkspace);
+         this.SetParentLoggerSource(session.ActiveWorkspace);
       }
    }
 }

@@ -40,7 +40,7 @@ internal sealed class TabLoadingView : UserControl, IComponentConnector {
 	}
 
 	private void LoadTab(DXTabControl d, object s) {
-		if (s is not StatisticsTabViewModel cast) {
+		if (s is not StatisticsHeaderViewModelBase cast) {
 			return;
 		}
 
@@ -60,7 +60,7 @@ internal sealed class TabLoadingView : UserControl, IComponentConnector {
 		tabItem.Content = loadingDecorator;
 		if (loadingDecorator.LoadingChild == null) {
 			loadingDecorator.IsSplashScreenShown = base.IsVisible;
-			base.Dispatcher.BeginInvoke((StatisticsTabViewModel row) => {
+			base.Dispatcher.BeginInvoke((StatisticsHeaderViewModelBase row) => {
 				Control control = row switch {
 					StatisticsPage _ => new GridSimpleView(), 
 					EquityStatisticsPanel _ => new EquityStatisticsView(), 
