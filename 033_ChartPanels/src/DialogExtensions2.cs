@@ -508,22 +508,28 @@ internal static partial class DialogExtensions2
 	/// when neither loads. Without messages only the stored copy is tried.
 	/// </summary>
 	public static ChartSettings SelectChartTemplate(SettingsGroup settings, string template, IDialogService dialogService, object parentViewModel, bool showMessages) =>
-		SelectTemplate<ChartSettings>(settings.GetTemplatesGroup(), template, dialogService, EmbeddedStringLoader.Lookup(1805349878), PlatformPaths.ChartLocalTemplates, parentViewModel, showMessages);
+		LoadChartSettings(settings.GetTemplatesGroup(), template, dialogService, parentViewModel, showMessages);
+
+	/// <summary>
+	/// The chart template of that name from the chart templates group itself.
+	/// </summary>
+	public static ChartSettings LoadChartSettings(SettingsGroup templates, string template, IDialogService dialogService, object parentViewModel, bool showMessages) =>
+		LoadTemplate<ChartSettings>(templates, template, dialogService, EmbeddedStringLoader.Lookup(1805349878), PlatformPaths.ChartLocalTemplates, parentViewModel, showMessages);
 
 	/// <summary>
 	/// The chart snapshot of that name, found as <see cref="SelectChartTemplate"/> finds a template.
 	/// </summary>
 	public static ChartSettings SelectChartSnapshot(SettingsGroup settings, string snapshot, IDialogService dialogService, object parentViewModel, bool showMessages) =>
-		SelectTemplate<ChartSettings>(settings.GetStrategySubGroup(), snapshot, dialogService, EmbeddedStringLoader.Lookup(1805349853), PlatformPaths.ChartLocalSnapshots, parentViewModel, showMessages);
+		LoadTemplate<ChartSettings>(settings.GetStrategySubGroup(), snapshot, dialogService, EmbeddedStringLoader.Lookup(1805349853), PlatformPaths.ChartLocalSnapshots, parentViewModel, showMessages);
 
 	/// <summary>
 	/// The positions list template of that name from the positions templates group, found as
 	/// <see cref="SelectChartTemplate"/> finds a template.
 	/// </summary>
 	public static PositionsListSettings SelectPositionsTemplate(SettingsGroup templates, string template, IDialogService dialogService, object parentViewModel) =>
-		SelectTemplate<PositionsListSettings>(templates, template, dialogService, EmbeddedStringLoader.Lookup(1805349803), PlatformPaths.PositionsLocalTemplates, parentViewModel, true);
+		LoadTemplate<PositionsListSettings>(templates, template, dialogService, EmbeddedStringLoader.Lookup(1805349803), PlatformPaths.PositionsLocalTemplates, parentViewModel, true);
 
-	private static TTemplate SelectTemplate<TTemplate>(SettingsGroup group, string template, IDialogService dialogService, string extension, PlatformPaths platformPaths, object parentViewModel, bool showMessages)
+	private static TTemplate LoadTemplate<TTemplate>(SettingsGroup group, string template, IDialogService dialogService, string extension, PlatformPaths platformPaths, object parentViewModel, bool showMessages)
 		where TTemplate : class
 	{
 		if (!showMessages)

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using ChartPanels;
 using BRARIVIA.Core;
 using BRARIVIA.Docking.Extensions;
+using BRARIVIA.Docking.Settings;
 using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Docking.ViewModels.Workspaces;

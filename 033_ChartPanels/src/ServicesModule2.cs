@@ -8,6 +8,7 @@ using BRARIVIA.Core.Storage;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.Providers;
 using BRARIVIA.Docking.Settings;
+using BRARIVIA.Platform.Providers;
 using BRARIVIA.Platform.Providers.Interfaces;
 using BRARIVIA.Platform.Settings.Common;
 using Utils.Common.Logging;

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using ChartPanels;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
+using BRARIVIA.Core.Models;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.Docking.ViewModels.Layouts;

@@ -10,6 +10,8 @@ namespace BRARIVIA.Docking.Providers
 	{
 		None = 0,
 		MayBeLongLoad = 1,
-		HasSkipLoadPanels = 2
+		HasSkipLoadPanels = 2,
+		EmptyLayoutString = 4,
+		MissedLayouts = 8
 	}
 }
