@@ -326,13 +326,13 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 			case ReplayAccessLevel.ExpiredDemo:
 				return Strings.ReplayHistoruDepthLimitForExpiredDemoMessage;
 			case ReplayAccessLevel.Demo:
-				if (marketDataType is ReplayMarketDataTypes.Trades or ReplayMarketDataTypes.TradesAndGeneratedBestPrices)
+				if (marketDataType is ReplayMarketDataTypes.CandlesAndGeneratedBestPrices or ReplayMarketDataTypes.TradesAndGeneratedBestPrices)
 					return Strings.ReplayHistoruDepthLimitForDemoMessage;
 				if (marketDataType == ReplayMarketDataTypes.TradesAndDepths)
 					return Strings.ReplayHistoruDepthLimitForDemoDOMMessage;
 				break;
 			case ReplayAccessLevel.ExtendedDemo:
-				if (marketDataType == ReplayMarketDataTypes.Trades)
+				if (marketDataType == ReplayMarketDataTypes.CandlesAndGeneratedBestPrices)
 					return Strings.ReplayHistoruDepthLimitForExtendedDemoMessage;
 				if (marketDataType == ReplayMarketDataTypes.TradesAndGeneratedBestPrices)
 					return Strings.ReplayHistoruDepthLimitForExtendedDemoTradesMessage;
@@ -953,7 +953,7 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 			// Keeps, for each contract, only the subscription periods that are not active;
 			// contracts without such periods are left out, so their EmptyPeriods is set to null.
 			var emptyPeriods = history.GetItems()
-				.Select(d => new CacheKey<Contract, SubscriptionPeriod[]>(d.Contract, d.GetLines().Where(period => !period.IsActive()).ToArray()))
+				.Select(d => new { d.Contract, EmptyPeriods = d.GetLines().Where(period => !period.IsActive).ToArray() })
 				.Where(d => d.EmptyPeriods.Any())
 				.ToDictionary(d => d.Contract, d => d.EmptyPeriods);
 
@@ -1217,7 +1217,7 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 
 	public void OnClose(CloseReason reason)
 	{
-		if (reason != CloseReason.Close)
+		if (reason != CloseReason.ClosePanel)
 			return;
 
 		if (panels != null)

@@ -103,12 +103,12 @@ internal static class TraceExtensions
 
     public static void TraceParameterAction(this SmartTapeViewModel d, ParameterSource s)
     {
-        ((IContractHolder)d).TraceParameterAction(UserActionSources.Tape, s);
+        ((IContractHolder)d).TraceParameterAction(UserActionSources.SmartTape, s);
     }
 
     public static void TraceAction(this SmartTapeViewModel d, string s)
     {
-        ((IContractHolder)d).TraceAction(UserActionSources.Tape, s);
+        ((IContractHolder)d).TraceAction(UserActionSources.SmartTape, s);
     }
 
     public static void TraceParameterAction(this AllPricesViewModel d, ParameterSource s)
@@ -475,7 +475,7 @@ internal static class TraceExtensions
 
         var data = new IndicatorData
         {
-            Name = d.Name,
+            Name = d.GetType().Name,
             Instrument = s?.InstrumentInfo?.Instrument
         };
 

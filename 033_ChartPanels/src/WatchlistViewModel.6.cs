@@ -17,7 +17,6 @@ using BRARIVIA.Platform.Settings.Common;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Tools;
 using BRARIVIA.Docking.ViewModels.Panels;
-using BRARIVIA.Extensions;
 using BRARIVIA.Platform.Settings;
 using BRARIVIA.Platform.Settings.Charting;
 using BRARIVIA.Platform.Settings.SmartDOM;
@@ -25,6 +24,7 @@ using BRARIVIA.Platform.Settings.SmartTape;
 using BRARIVIA.Platform.Settings.AllPrices;
 using BRARIVIA.Platform.Settings.BidAskTape;
 using Point = System.Drawing.Point;
+using WatchlistItem = ChartPanels.InstrumentInfoViewModel;
 
 internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IParameterizedViewModel<WatchlistSettings>, IClosableViewModel, IWithPanelTitle, IWithDisplayTitle, ISupportInitialize, IChangeNotifier, IContractHolder, IContentVisibility
 {
@@ -56,7 +56,7 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 		}
 		else
 		{
-			AddInstruments(array, add: false);
+			AddInstruments(array, false);
 		}
 	}
 

@@ -17,7 +17,7 @@ using Utils.Common.Logging;
 
 namespace ChartPanels
 {
-    internal sealed partial class ChartWPFControl : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
+    internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
     {
         private sealed partial class ChartItemIterator : IEnumerable<object>, IEnumerable, IEnumerator<object>, IEnumerator, IDisposable
         {
@@ -61,7 +61,7 @@ namespace ChartPanels
         {
             public string message;
 
-            public ChartWPFControl owner;
+            public Chart owner;
 
             internal void Report()
             {
@@ -71,7 +71,7 @@ namespace ChartPanels
 
         private sealed class IndicatorFactory
         {
-            public ChartWPFControl owner;
+            public Chart owner;
 
             public HashSet<Type> allowedTypes;
 
@@ -83,7 +83,7 @@ namespace ChartPanels
             /// </summary>
             internal Indicator CreateIndicator(string name)
             {
-                Type type = owner.chartSettings.GetIndicatorType(name);
+                Type type = owner.chartSettings.ResolveStrategyType(name);
                 if (!allowedTypes.Contains(type))
                 {
                     return null;
@@ -104,6 +104,26 @@ namespace ChartPanels
             }
         }
 
+        private void RunRedrawLoop()
+        {
+            RedrawLoop stateMachine = default(RedrawLoop);
+            stateMachine.builder = AsyncVoidMethodBuilder.Create();
+            stateMachine.owner = this;
+            stateMachine.state = -1;
+            stateMachine.builder.Start(ref stateMachine);
+        }
+
+        private void HandleHistoryCandles(List<OBVENO.Types.Candle> candles, int barsRequested)
+        {
+            CandlePublishStateMachine stateMachine = default(CandlePublishStateMachine);
+            stateMachine.builder = AsyncVoidMethodBuilder.Create();
+            stateMachine.owner = this;
+            stateMachine.candles = candles;
+            stateMachine.barsRequested = barsRequested;
+            stateMachine.state = -1;
+            stateMachine.builder.Start(ref stateMachine);
+        }
+
         [StructLayout(LayoutKind.Auto)]
         private struct RedrawLoop : IAsyncStateMachine
         {
@@ -111,7 +131,7 @@ namespace ChartPanels
 
             public AsyncVoidMethodBuilder builder;
 
-            public ChartWPFControl owner;
+            public Chart owner;
 
             private ConfiguredTaskAwaitable.ConfiguredTaskAwaiter awaiter;
 
@@ -123,7 +143,7 @@ namespace ChartPanels
             void IAsyncStateMachine.MoveNext()
             {
                 int currentState = state;
-                ChartWPFControl control = owner;
+                Chart control = owner;
                 while (true)
                 {
                     try
@@ -319,7 +339,7 @@ namespace ChartPanels
                             // The list is cleared again because changes may have arrived while
                             // unlocked during the redraw calls.
                             control.Core.Painter.GetChanges().Clear();
-                            control.chartRenderer.Render();
+                            control.chartRenderer.InvalidateRender();
                         }
                         catch (Exception ex)
                         {
@@ -356,7 +376,7 @@ namespace ChartPanels
 
             public AsyncVoidMethodBuilder builder;
 
-            public ChartWPFControl owner;
+            public Chart owner;
 
             public int barsRequested;
 
@@ -367,7 +387,7 @@ namespace ChartPanels
             void IAsyncStateMachine.MoveNext()
             {
                 int currentState = state;
-                ChartWPFControl control = owner;
+                Chart control = owner;
                 try
                 {
                     try
@@ -379,7 +399,7 @@ namespace ChartPanels
                             if (currentState != 0)
                             {
                                 LoggerHelper.LogInfo(control, EmbeddedStringLoader.Lookup(1805283741), barsRequested);
-                                control.AddEndUserLog(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnHistoryDataReloaded);
+                                control.StopStrategies(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnHistoryDataReloaded);
                                 foreach (OBVENO.Types.Candle item in candles)
                                 {
                                     control.Core.DataSource.UpdateCandleLevels(item);
@@ -454,7 +474,7 @@ namespace ChartPanels
                                     // With no candles, StartAsync and UpdatePriceRange are
                                     // skipped, but the history-received flag, the drawing attach
                                     // and the Reloaded redraw below still run.
-                                    control.ShowStatusMessage(EmbeddedStringLoader.Lookup(1805283959));
+                                    control.SetState(EmbeddedStringLoader.Lookup(1805283959));
                                 }
                             }
                             else
@@ -523,7 +543,7 @@ namespace ChartPanels
 
         private sealed class GuiDispatchHelper
         {
-            public ChartWPFControl owner;
+            public Chart owner;
 
             public Action action;
 
@@ -542,7 +562,7 @@ namespace ChartPanels
 
         private sealed class PositionPnlUpdater
         {
-            public ChartWPFControl owner;
+            public Chart owner;
 
             public Position position;
 
@@ -572,7 +592,7 @@ namespace ChartPanels
                             chartTrader.PnLFormat = EmbeddedStringLoader.Lookup(1805258716);
                             chartTrader.PnLPrefix = position.GetCurrencyString();
                             break;
-                        case SyveFen.ChartTradingSettings.PnlType.Points:
+                        case SyveFen.ChartTradingSettings.PnlType.Ticks:
                             // Points mode is the money PnL divided by the absolute volume times
                             // the tick cost. For example, a PnL of 50 on 2 lots with a tick cost
                             // of 12.5 gives 2.
@@ -580,7 +600,7 @@ namespace ChartPanels
                             chartTrader.PnLFormat = EmbeddedStringLoader.Lookup(1805283798);
                             chartTrader.PnLPrefix = string.Empty;
                             break;
-                        case SyveFen.ChartTradingSettings.PnlType.PercentBalance:
+                        case SyveFen.ChartTradingSettings.PnlType.Percent:
                             {
                                 Portfolio portfolio = position.Portfolio;
                                 // BalanceAvailable is used when set, otherwise Balance. For
@@ -601,7 +621,7 @@ namespace ChartPanels
                     }
                     chartTrader.EntryValue = position.AveragePrice;
                     chartTrader.FlatValue = position.Volume;
-                    chartTrader.AveragePriceValueType = position.AveragePriceValueType;
+                    chartTrader.AveragePriceValueType = position.AveragePriceValueType.GetValueOrDefault();
                 }
                 catch (Exception e)
                 {
@@ -612,7 +632,7 @@ namespace ChartPanels
 
         private sealed partial class PortfolioFilter
         {
-            public ChartWPFControl Owner;
+            public Chart Owner;
 
             public bool KeepAccountId;
 
