@@ -23,7 +23,7 @@ internal static class DatabaseMigrationExtensions {
         if (oldPath.StartsWith("\\\\?\\"))
             oldPath = "\\\\?\\" + oldPath;
 
-        using IDatabaseManager db = new DatabaseManager(new SQLiteDataProvider("SQLite.MS"), "Data Source=" + oldPath);
+        using IDatabaseManager db = new DatabaseManager(LinqToDB.Data.DataConnection.GetDataProvider("SQLite.MS"), "Data Source=" + oldPath);
         // Initialized before being handed to storage, so storage receives a ready manager.
         db.Initialize();
         storage.SetDatabaseManager(db);

@@ -4,7 +4,7 @@ using BRARIVIA.Core.Models;
 /// <summary>
 /// Contract node in the instrument tree that can be checked and kept in favourites.
 /// </summary>
-internal interface IInstrumentItem
+internal interface IInstrumentItem : ISearchableTreeItem
 {
 	string Name { get; }
 

@@ -619,12 +619,12 @@ internal sealed partial class InstrumentSelectionViewModel : ViewModelBase, IEve
             case InstrumentTypes.Futures:
             case InstrumentTypes.Option:
                 return new InstrumentNode(instrument, group);
-            case InstrumentTypes.Stock:
+            case InstrumentTypes.Stocks:
             case InstrumentTypes.Forex:
             case InstrumentTypes.Crypto:
-            case InstrumentTypes.Index:
-            case InstrumentTypes.Cfd:
-            case InstrumentTypes.Bond:
+            case InstrumentTypes.Indexes:
+            case InstrumentTypes.CFD:
+            case InstrumentTypes.Bonds:
             case InstrumentTypes.Etf:
             case InstrumentTypes.Spread:
             case InstrumentTypes.Fund:

@@ -67,6 +67,6 @@ internal static class PanelSettingsExtensions
 	{
 		// 1024 by 800 is the size used when the parser falls back to its default for a panel.
 		Size panelSize = parser.GetPanelSize(doc, cs.Name, new Size(1024.0, 800.0));
-		return chartSettings.TimeFrame.ComputeBarCount(chartSettings.Width, panelSize.Width, null).Item2;
+		return chartSettings.TimeFrame.ComputeBarCount((double)chartSettings.Width, panelSize.Width, null).Item2;
 	}
 }

@@ -33,5 +33,10 @@ public enum InstrumentTypes
     Bonds,
     Options,
     Future,
-    Warrant
+    Warrant,
+    // The leaf kinds the instrument selection tree shows besides stocks, forex, crypto, indexes,
+    // CFDs and bonds.
+    Etf,
+    Spread,
+    Fund
 }
