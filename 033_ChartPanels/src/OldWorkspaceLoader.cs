@@ -33,6 +33,7 @@ using Utils.Common.Logging;
 using Utils.Common.Serialization;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using LayoutSettings = BRARIVIA.Docking.Settings.LayoutSettings;
 
 internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 {
@@ -339,7 +340,7 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 		}
 		// For continuous requests, a feed on the same underlying instrument with a unique name
 		// enabled is preferred, and the exact match is kept when there is none.
-		return ((IEnumerable<InstrumentFeed>)_historyMarketDataSource.Instruments).FirstOrDefault((InstrumentFeed x) => x.cuj().Instrument == instrumentFeed.cuj().Instrument && x.IsUniqueNameEnabled()) ?? instrumentFeed;
+		return ((IEnumerable<InstrumentFeed>)_historyMarketDataSource.Instruments).FirstOrDefault((InstrumentFeed x) => x.GetContract().Instrument == instrumentFeed.GetContract().Instrument && x.IsUniqueNameEnabled()) ?? instrumentFeed;
 	}
 
 	private BRARIVIA.Core.Models.Contract ConverInstrument(string instrument, bool isContinuous)
@@ -349,7 +350,7 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 		{
 			return null;
 		}
-		return instrumentFeed.cuj();
+		return instrumentFeed.GetContract();
 	}
 
 	/// <summary>
@@ -517,21 +518,22 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 	}
 
 	/// <summary>
-	/// Unknown or null period text falls back to Start_of_day.
+	/// Unknown or null period text falls back to the current day; the old periods of a length map
+	/// to the last day, week or month that covers them.
 	/// </summary>
 	private AllPriceIntervals GetTimeframeAllpric(string timeframePeriod)
 	{
 		return timeframePeriod switch
 		{
-			"Start of day" => AllPriceIntervals.Start_of_day, 
-			"Previous" => AllPriceIntervals.Previous, 
+			"Start of day" => AllPriceIntervals.CurrentDay, 
+			"Previous" => AllPriceIntervals.LastDay, 
 			"Custom" => AllPriceIntervals.Custom, 
-			"1 Day" => AllPriceIntervals.OneDay, 
-			"Three Days" => AllPriceIntervals.ThreeDays, 
-			"Week" => AllPriceIntervals.Week, 
-			"Month" => AllPriceIntervals.Month, 
+			"1 Day" => AllPriceIntervals.LastDay, 
+			"Three Days" => AllPriceIntervals.LastWeek, 
+			"Week" => AllPriceIntervals.LastWeek, 
+			"Month" => AllPriceIntervals.LastMonth, 
 			"Full" => AllPriceIntervals.All, 
-			_ => AllPriceIntervals.Start_of_day, 
+			_ => AllPriceIntervals.CurrentDay, 
 		};
 	}
 

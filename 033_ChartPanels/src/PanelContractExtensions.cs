@@ -90,7 +90,7 @@ internal static class PanelContractExtensions
             }
         }
 
-        var contract = contractHolder?.Contract ?? watchlist?.SelectedItem?.Instrument.ToContract();
+        var contract = contractHolder?.Contract ?? watchlist?.SelectedItem?.Instrument.GetContract();
 
         if (contract != null)
         {
