@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using OBVENO.View;
+using ChartPanels;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Docking.ViewModels.Workspaces;

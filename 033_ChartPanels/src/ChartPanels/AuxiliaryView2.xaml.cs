@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace ChartPanels
+{
+    /// <summary>
+    /// A docking view the program registers and its dialogs open by key: it shows the view model it is given.
+    /// </summary>
+    internal sealed partial class AuxiliaryView2 : UserControl
+    {
+        public AuxiliaryView2()
+        {
+            InitializeComponent();
+        }
+    }
+}
