@@ -20,6 +20,30 @@ using Utils.Common.Settings;
 /// </summary>
 public sealed class ServicesModule2 : Module
 {
+    /// <summary>
+    /// Registers the factories below, one shared instance each. The template importers are the
+    /// platform's asynchronous lifecycles, which sign-in starts together.
+    /// </summary>
+    protected override void Load(ContainerBuilder builder)
+    {
+        base.Load(builder);
+        builder.Register(CreateServerHistoryMarketDataProvider).As<IServerHistoryMarketDataProvider>().SingleInstance();
+        builder.Register(CreateCachedCandlesSource).As<ICachedCandlesSource>().SingleInstance();
+        builder.Register(CreateCachedHistoryMarketDataProvider).As<ICachedHistoryMarketDataProvider>().SingleInstance();
+        builder.Register(CreateReplayHistoryProvider).As<IReplayHistoryProvider>().SingleInstance();
+        builder.Register(CreateHistoryMarketDataSource).AsSelf().SingleInstance();
+        builder.Register(CreateReplayDataConnector).As<IReplayDataConnector>().SingleInstance();
+        builder.Register(CreateMessenger).As<IMessenger>().SingleInstance();
+        builder.Register(CreateConfig).AsSelf().SingleInstance();
+        builder.Register(CreateSmartDomTemplates).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreateChartTemplates).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreateSmartTapeTemplates).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreateChartSnapshots).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreatePositionsTemplates).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreateAccountInfo).AsSelf().As<ContractWatcher>().SingleInstance();
+        builder.Register(CreateShareService).As<IAsyncTextService>().SingleInstance();
+    }
+
     private static IServerHistoryMarketDataProvider CreateServerHistoryMarketDataProvider(IComponentContext cc)
     {
         // The same named queue is resolved by the history, cache and cached-history factories.
