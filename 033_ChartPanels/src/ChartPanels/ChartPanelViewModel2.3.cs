@@ -280,7 +280,7 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 	{
 		IDialogService service = this.GetService<IDialogService>(EmbeddedStringLoader.Lookup(1805337803));
 		// A null result means no settings were chosen, and then nothing is applied or logged.
-		ChartSettings chartSettings = DialogExtensions2.SelectTemplate(settingsGroup, name, service, this, true);
+		ChartSettings chartSettings = DialogExtensions2.SelectChartTemplate(settingsGroup, name, service, this, true);
 		if (chartSettings != null)
 		{
 			LoggerHelper.LogInfo(this, "Set template " + name + " for chart panel");
@@ -295,7 +295,7 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 	{
 		IDialogService service = this.GetService<IDialogService>(EmbeddedStringLoader.Lookup(1805337803));
 		// Same flow as LoadTemplate, but a chosen snapshot replaces the chart settings wholesale.
-		ChartSettings chartSettings = DialogExtensions2.SelectSnapshot(settingsGroup, name, service, this, true);
+		ChartSettings chartSettings = DialogExtensions2.SelectChartSnapshot(settingsGroup, name, service, this, true);
 		if (chartSettings != null)
 		{
 			LoggerHelper.LogInfo(this, "Set chart panel. Chart panel take snapshot from " + name + " No sync");

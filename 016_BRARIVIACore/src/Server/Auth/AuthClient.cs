@@ -20,7 +20,7 @@ namespace BRARIVIA.Core.Server.Auth
 
 	/// <summary>The authorization client. Provides interaction with the remote server providing information about exchanges and instruments and sending notifications.</summary>
 	public class AuthClient
-		: Client<Request, Response>, IAuthClient, IAccountInfoProvider, IInstrumentsProvider, IExchangesProvider, IServerDescriptionProvider
+		: Client<Request, Response>, IAuthClient, IAccountInfoProvider, IInstrumentsProvider, IExchangesProvider, ICqgDemoProvider, IServerDescriptionProvider
 	{
 		//- Constructor ---------------------------------------------------------
 
@@ -48,7 +48,7 @@ namespace BRARIVIA.Core.Server.Auth
 
 		private readonly SyncDictionary<long, CurrentContract> _currentContracts = [];
 
-		private readonly SyncDictionary<long, (CqgDemoRequest req, TaskCompletionSource<string> task)> _cqgDemoRequests = [];
+		private readonly SyncDictionary<long, (Server.CqgDemoRequest req, TaskCompletionSource<string> task)> _cqgDemoRequests = [];
 
 		private DateTime? _serverDateTime;
 
@@ -533,7 +533,7 @@ namespace BRARIVIA.Core.Server.Auth
 
 		#region Public
 
-		public Task<string> RequestCqgDemo(CqgDemoRequest info)
+		public Task<string> RequestCqgDemo(Server.CqgDemoRequest info)
 		{
 			if (info is null)
 			{
