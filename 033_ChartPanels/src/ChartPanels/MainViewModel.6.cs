@@ -118,8 +118,8 @@ internal sealed partial class MainViewModel
 			// throws.
 			dockLayoutManager.EndUpdate();
 
-			// modulesTypes holds the panel types returned for the opened sets. Only panels of
-			// other types are activated.
+			// modulesTypes holds the ids of the panels opened for the sets. Only the other
+			// panels are activated.
 			foreach (var panel in ActiveWorkspace.PanelsSource.Where(panel => !modulesTypes.Contains(panel.Id)))
 			{
 				panel.IsActive = true;

@@ -533,14 +533,14 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
 		// Subscribed before InitializeCommands so property changes raised while commands are built
 		// are already observed.
 		base.PropertyChanged += OnConnectionPropertyChanged;
-		// Runs OnInitializedAsync every 100 ms on the application dispatcher once enabled. It
+		// Runs ActivePanelsOnAfterActivated every 100 ms on the application dispatcher once enabled. It
 		// starts disabled, so nothing fires until something sets IsEnabled. Application.Current
 		// must exist when this constructor runs.
 		refreshTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(100.0), DispatcherPriority.Normal, ActivePanelsOnAfterActivated, Application.Current.Dispatcher)
 		{
 			IsEnabled = false
 		};
-		// Ticks at ApplicationIdle priority, so HandleTimerTickAsync waits behind input and
+		// Ticks at ApplicationIdle priority, so DispatchTimerTick waits behind input and
 		// rendering work and 500 ms is a lower bound between ticks rather than an exact period.
 		notificationTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(500.0), DispatcherPriority.ApplicationIdle, DispatchTimerTick, Application.Current.Dispatcher)
 		{
