@@ -55,4 +55,16 @@ public sealed class IndicatorsModule : Module
 			return new ChartStrategyManager(serializer, contractWatcher, accountInfo, dialogService);
 		}
 	}
+
+	/// <summary>
+	/// Registers the three factories' products, one shared instance each, under their own types
+	/// and their interfaces (the catalog is the platform's DataUpdater).
+	/// </summary>
+	protected override void Load(ContainerBuilder builder)
+	{
+		base.Load(builder);
+		builder.Register(RegistrationFactories.PathsFactory ??= RegistrationFactories.Instance.CreatePaths).AsImplementedInterfaces().AsSelf().SingleInstance();
+		builder.Register(RegistrationFactories.StoreFactory ??= RegistrationFactories.Instance.CreateStore).AsImplementedInterfaces().AsSelf().SingleInstance();
+		builder.Register(RegistrationFactories.HotKeysFactory ??= RegistrationFactories.Instance.CreateHotKeys).AsImplementedInterfaces().AsSelf().SingleInstance();
+	}
 }
