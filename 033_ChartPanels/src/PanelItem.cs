@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using ChartPanels;
 using BRARIVIA.Core;
 using BRARIVIA.Docking.Extensions;
+using BRARIVIA.Docking.Settings;
 using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Docking.ViewModels.Workspaces;
@@ -138,7 +139,7 @@ internal abstract class PanelItem<T> : ModelNodeViewModel<T>, IActivatable2
             }
         }
 
-        if (Panel.SkipLoadType.HasFlag(SkipLoadType.Instrument))
+        if (Panel.SkipLoadType.HasFlag(SkipLoadTypes.Instrument))
         {
             var contractSettings = Panel.LastSettings.Parameter as IContractSettings;
             // A null contractSettings gives a null ConnectorId to compare with, so a connector is

@@ -8,6 +8,7 @@ using BRARIVIA.Core.Storage;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.Providers;
 using BRARIVIA.Docking.Settings;
+using BRARIVIA.Platform.Providers;
 using BRARIVIA.Platform.Providers.Interfaces;
 using BRARIVIA.Platform.Settings.Common;
 using Utils.Common.Logging;
@@ -19,6 +20,30 @@ using Utils.Common.Settings;
 /// </summary>
 public sealed class ServicesModule2 : Module
 {
+    /// <summary>
+    /// Registers the factories below, one shared instance each. The template importers are the
+    /// platform's asynchronous lifecycles, which sign-in starts together.
+    /// </summary>
+    protected override void Load(ContainerBuilder builder)
+    {
+        base.Load(builder);
+        builder.Register(CreateServerHistoryMarketDataProvider).As<IServerHistoryMarketDataProvider>().SingleInstance();
+        builder.Register(CreateCachedCandlesSource).As<ICachedCandlesSource>().SingleInstance();
+        builder.Register(CreateCachedHistoryMarketDataProvider).As<ICachedHistoryMarketDataProvider>().SingleInstance();
+        builder.Register(CreateReplayHistoryProvider).As<IReplayHistoryProvider>().SingleInstance();
+        builder.Register(CreateHistoryMarketDataSource).AsSelf().SingleInstance();
+        builder.Register(CreateReplayDataConnector).As<IReplayDataConnector>().SingleInstance();
+        builder.Register(CreateMessenger).As<IMessenger>().SingleInstance();
+        builder.Register(CreateConfig).AsSelf().SingleInstance();
+        builder.Register(CreateSmartDomTemplates).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreateChartTemplates).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreateSmartTapeTemplates).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreateChartSnapshots).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreatePositionsTemplates).As<IAsyncLifecycle>().SingleInstance();
+        builder.Register(CreateAccountInfo).AsSelf().As<ContractWatcher>().SingleInstance();
+        builder.Register(CreateShareService).As<IAsyncTextService>().SingleInstance();
+    }
+
     private static IServerHistoryMarketDataProvider CreateServerHistoryMarketDataProvider(IComponentContext cc)
     {
         // The same named queue is resolved by the history, cache and cached-history factories.
@@ -186,12 +211,12 @@ public sealed class ServicesModule2 : Module
         
         // The multipart upload is used only when the target is the browser and a base URL is set;
         // every other case falls back to the Gyazo uploader.
-        if (platformSettings.ScreenshotTarget == ScreenshotTarget.Browser &&
+        if (platformSettings.ScreenshotTarget == ScreenshotTargets.MyObveno &&
             string.IsNullOrWhiteSpace(client.BaseUrl) == false)
             return new MultipartUploader(cc.Resolve<IHttpClientProvider>());
 
         return new GyazoUploader(cc.Resolve<IProductInfo>());
     }
 
-    private static BRARIVIA.Core.Server.IMarketDataClient CreateMarketDataClient(IQueue queue) => new MarketDataClient(queue);
+    private static BRARIVIA.Core.Server.IMarketDataClient CreateMarketDataClient(IQueue queue) => new MarketDataClient(queue, new BRARIVIA.Core.Sbe.LongSbeMessageWrapper(), new BRARIVIA.Core.Network.DirectBufferSerializer(), new BRARIVIA.Core.Network.DirectBufferSerializer());
 }

@@ -1,11 +1,12 @@
 /// <summary>
-/// The names of the settings folders that chart templates and stored chart snapshots are kept in.
+/// The settings folders of the chart's view context, named by these members: the chart templates
+/// and the stored snapshots under its templates folder.
 /// </summary>
 internal static class ViewContextSettings
 {
-	public const string Templates = nameof(Templates);
+    public const string CandlesTemplatesSubGroup = nameof(CandlesTemplatesSubGroup);
 
-	public const string CandlesTemplatesSubGroup = nameof(CandlesTemplatesSubGroup);
+    public const string Templates = nameof(Templates);
 
-	public const string StoredCandlesTemplatesSubGroup = nameof(StoredCandlesTemplatesSubGroup);
+    public const string StoredCandlesTemplatesSubGroup = nameof(StoredCandlesTemplatesSubGroup);
 }
