@@ -1118,7 +1118,7 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 	{
 		try
 		{
-			CurrentState = ReplayPlayerStates.Resuming;
+			CurrentState = ReplayPlayerStates.Starting;
 			await replayDataFeed.ContinueAsync();
 		}
 		catch (Exception exception)

@@ -12,6 +12,5 @@ namespace BRARIVIA.Platform.ViewModels.ReplayPlayer
         Pause,
         Pausing,
         Starting,
-        Resuming,
     }
 }
