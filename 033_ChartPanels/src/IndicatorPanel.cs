@@ -17,6 +17,9 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Input;
 using Utils.Common.Logging;
+using IChart = OBVENO.Indicators.IChart;
+using BaseIndicator = OBVENO.Indicators.Indicator;
+using ChartObject = OBVENO.Indicators.Indicator;
 
 internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indicators.IContainer
 {
@@ -662,6 +665,8 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 		chart = value;
 	}
 
+	void IIndicatorContainer.SetChartWindow(IChart chartInfo) => SetChart(chartInfo);
+
 	public IndicatorPanel(IIndicatorFactory indicatorFactory, IChartStrategyManager strategyManager, ChartViewModel chartViewModel)
 	{
 		if (indicatorFactory == null)
@@ -810,7 +815,7 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 				where el.Visible
 				select el)
 			{
-				((ExtendedIndicator)item).Draw(context, layout);
+				((ExtendedIndicator)item).Render(context, layout);
 			}
 		}
 		finally
