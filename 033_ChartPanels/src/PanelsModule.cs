@@ -357,7 +357,7 @@ public sealed partial class PanelsModule : Module
         // The watchlist uses its own picker, which fills ContractIdentifiers and Contracts instead
         // of returning a single contract.
         builder.RegisterPanelViewModel<WatchlistViewModel>()
-            .ContentView<WatchlistView>()
+            .ContentView<ChartVolumeProfile>()
             .CaptionView<CaptionView>()
             .UseParameter<WatchlistSettings>(ShowSelectContractsDialogForWatchlist)
             .AllowGrouping()

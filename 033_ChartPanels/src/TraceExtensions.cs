@@ -475,7 +475,7 @@ internal static class TraceExtensions
 
         var data = new IndicatorData
         {
-            Name = d.GetType().Name,
+            Name = d.Name,
             Instrument = s?.InstrumentInfo?.Instrument
         };
 
