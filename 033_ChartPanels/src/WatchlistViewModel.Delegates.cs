@@ -160,8 +160,12 @@ internal sealed partial class WatchlistViewModel
 		internal bool IsOtherInstrument(WatchlistItem item) => item.Instrument.GetContract().Identifier != Quote.Instrument.GetContract().Identifier;
 	}
 
+	/// <summary>
+	/// The test a dragged item passes against each listed one (ContainsAny): it passes where the listed item is
+	/// of another contract, so an item is accepted while the list does not hold its contract yet.
+	/// </summary>
 	private sealed partial class InstrumentFilter
 	{
-		internal bool IsSameInstrument(WatchlistItem item) => item.Instrument.GetContract().Identifier == Instrument.Instrument.GetContract().Identifier;
+		internal bool IsSameInstrument(WatchlistItem item) => item.Instrument.GetContract().Identifier != Instrument.Instrument.GetContract().Identifier;
 	}
 }
