@@ -1,6 +1,3 @@
-using System;
-using BRARIVIA.Localization;
-
 /// <summary>
 /// The kinds of server that the connector selection lists first, in this order.
 /// </summary>
@@ -9,13 +6,4 @@ internal enum ViewServerTypes
     Demo,
     Cqg,
     AmpFutures
-}
-
-internal static class EnumExtensions
-{
-    /// <summary>
-    /// The value's text in the current language, or its name where none is given.
-    /// </summary>
-    public static string ConvertToString(Enum value) =>
-        Strings.ResourceManager.GetString(value.ToString()) ?? value.ToString();
 }
