@@ -12,6 +12,7 @@ using BRARIVIA.Core.Models;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Localization;
 using Utils.Common;
+using WatchlistItemViewModel = ChartPanels.InstrumentInfoViewModel;
 
 internal sealed partial class WatchlistViewModel
 {
@@ -291,7 +292,7 @@ internal sealed partial class WatchlistViewModel
             return;
 
         InstrumentFeed instrument = item.Instrument;
-        PanelContractExtensions.ApplyContract(this, instrument.ToContract());
+        PanelContractExtensions.ApplyContract(this, instrument.GetContract());
     }
 
     private void OnItemsCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)

@@ -127,7 +127,7 @@ namespace ChartPanels
         private void SetRealTimeLinkedMode()
         {
             Core.Parameters.LinkedWindowsMode = LinkedWindowsMode.None;
-            Core.Engine.lnu();
+            Core.Engine.UpdateHistoryRange();
 
             Core.DrawNow(ChartChangedArgs.Full);
         }
@@ -141,8 +141,8 @@ namespace ChartPanels
         private void SetHistoricalLinkedMode()
         {
             Core.Parameters.LinkedWindowsMode = LinkedWindowsMode.CopyForDrawingTool;
-            Core.Engine.lle.Firspos = -1;
-            Core.Engine.lle.Secondpos = -1;
+            Core.Engine.historyRange.Firspos = -1;
+            Core.Engine.historyRange.Secondpos = -1;
 
 
             Core.DrawNow(ChartChangedArgs.Full);
@@ -164,7 +164,7 @@ namespace ChartPanels
             PanelsHidden = !PanelsHidden;
         }
 
-        public IDelegateCommand RefreshCommand => usb;
+        public IDelegateCommand RefreshCommand => pageDownCommand;
 
         private bool CanChangeInstrument3()
         {
@@ -253,7 +253,7 @@ namespace ChartPanels
             PaintingMode = d;
         }
 
-        public IDelegateCommand FullscreenModeChangeCommand => use;
+        public IDelegateCommand FullscreenModeChangeCommand => fullscreenModeCommand;
 
         private bool CanChangeFullscreenMode()
         {
@@ -425,7 +425,7 @@ namespace ChartPanels
         }
         #endregion
 
-        public DataVisibilityBehavior DataVisibleBehavior => dataVisibleBehavior;
+        public InstrumentDataViewModel DataVisibleBehavior => dataVisibleBehavior;
 
         public TimeFrameViewModel TimeFrameViewModel => timeFrameViewModel;
 

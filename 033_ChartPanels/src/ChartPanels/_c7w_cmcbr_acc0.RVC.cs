@@ -18,11 +18,11 @@ using SyveFen.Chartingg;
 
 namespace ChartPanels
 {
-    internal sealed partial class ChartPanelView : UserControl, ChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
+    internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg.IChart, ILoggerSource, INotifyPropertyChanged
     {
         private void ReloadInstrument()
         {
-            indicatorSet = new ChartIndicatorSet();
+            indicatorSet = new EventHandlerHost();
 
             try
             {
@@ -102,7 +102,7 @@ namespace ChartPanels
 
                             HandleHistoryCandles(candles, 0);
 
-                            SetHistoryStatus(string.Empty);
+                            SetState(string.Empty);
                         }
                         catch (Exception ex)
                         {
@@ -236,7 +236,7 @@ namespace ChartPanels
         /// date.
         /// </summary>
         private void OnIntermediateResult(DateTime endTime, int requestId) =>
-            SetHistoryStatus(endTime.Year != 1
+            SetState(endTime.Year != 1
                 ? LocalizationHelper.Lookup(1805284169) + endTime.ToString(LocalizationHelper.Lookup(1805284188))
                 : string.Empty);
 
@@ -294,7 +294,7 @@ namespace ChartPanels
 
                 HandleHistoryCandles(candles, 0);
 
-                SetHistoryStatus(string.Empty);
+                SetState(string.Empty);
             }
             catch (Exception x)
             {
@@ -503,7 +503,7 @@ namespace ChartPanels
             if (w == null)
                 return;
 
-            XamlExtensions.GuiAsync(w, action, true);
+            Utils.Xaml.DispatcherExtensions.GuiAsync(w, action, true);
         }
 
         /// <summary>
@@ -523,7 +523,7 @@ namespace ChartPanels
             return false;
         }
 
-        private static MouseButton ToWpfMouseButton(RenderControlMouseButtons button)
+        private static MouseButton ToWpfMouseButton(System.Windows.Forms.MouseButtons button)
         {
             return button switch
             {
@@ -645,7 +645,7 @@ namespace ChartPanels
 
                 Loaded -= HandleLoaded;
 
-                StopStrategy(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnChartClosed);
+                StopStrategies(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnChartClosed);
                 renderControl.DeInit();
                 GetTimeFrameSelector().DeInit();
                 ParentLoggerSource = null;

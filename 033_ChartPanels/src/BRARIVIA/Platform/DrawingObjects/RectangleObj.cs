@@ -825,7 +825,7 @@ public class RectangleObj : DrawingObject
     // only selects it.
     if (this.IsDoubleClickHandled(e) && this.Selected)
     {
-      if (this.GetChartContext().GetActiveObject() != null && this.GetChartContext().IsModifierPressed())
+      if (this.GetChartContext().GetPressedKey() != null && this.GetChartContext().GetIsKeyProcessing())
         this.isCreating = true;
       this._pressedElement = this.GetSelection(e.Location);
       this.dragStartPrice = (double) this.GetChartParameters().CurrentPriceBelowMouse;
@@ -1124,6 +1124,9 @@ public class RectangleObj : DrawingObject
     SeventhRect,
     EighthRect,
     FirstPosRect,
-    SecondPosRect
+    SecondPosRect,
+
+    // the name CustomHistogramm reads
+    Area
   }
 }
