@@ -6,6 +6,7 @@ using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Localization;
 using System.Windows.Input;
 using static Utils.Common.StringExtensions;
+using Utils.Common;
 
 /// <summary>
 /// Side panel that sets how many days of chart history to load and offers a recommended count as a
@@ -136,7 +137,7 @@ internal sealed class TimeFramePanelViewModel : LayoutPanelViewModel
         // default.
         parameters.LoadCustomDaysCount = true;
         parameters.CustomDaysCount = DaysCount;
-        _pageHost.ApplyTimeFrameParameters(parameters);
+        _pageHost.View?.ApplyTimeFrame(parameters);
         // Problems are rebuilt so the recommendation reflects the new count.
         RefreshProblems(true);
     }

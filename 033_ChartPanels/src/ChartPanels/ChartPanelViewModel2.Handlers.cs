@@ -6,8 +6,10 @@ using System.Windows.Input;
 using OBVENO.Types;
 using DevExpress.Mvvm;
 using BRARIVIA.Core.Models;
+using BRARIVIA.Docking.Behaviors;
 using BRARIVIA.Docking.Extensions;
 using BRARIVIA.Docking.Messages;
+using BRARIVIA.Localization;
 using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Platform.DrawingObjects;
@@ -100,11 +102,12 @@ internal sealed partial class ChartPanelViewModel2
 
 	private void OnContractChanged(Contract contract) => ApplyContractToPanels(contract);
 
+	/// <summary>
+	/// The instrument's data go through the panel's data visibility, which subscribes the chart
+	/// (ISecuritySubscriber) to it.
+	/// </summary>
 	private void OnSelectedInstrumentChanged(InstrumentFeed oldValue, InstrumentFeed newValue)
-	{
-		DataVisibleBehavior.SelectedInstrument = newValue;
-		View?.SetDataSource(newValue);
-	}
+		=> DataVisibleBehavior.SelectedInstrument = newValue;
 
 	private void OnBarsTypeChanged(SyveFen.BarsType barsType)
 	{
@@ -124,10 +127,36 @@ internal sealed partial class ChartPanelViewModel2
 	private void UpdatePaintingMode() => Core.Parameters.CrosshairMode = PaintingMode;
 
 	/// <summary>
-	/// The panel's title is what its layout lists it by.
+	/// The panel's header (its replay view model) shows the chart's title where the chart follows
+	/// another panel's instrument, as the tapes do.
 	/// </summary>
-	private void NotifyLayoutFilterChanged() => PanelTitle = DisplayTitle;
+	private void NotifyLayoutFilterChanged()
+	{
+		if (chartTitleProvider != null)
+			chartTitleProvider.PanelTitle = chartTitleProvider.AllowChangeInstrument ? Strings.ChartTitle : DisplayTitle;
+	}
 
 	private Task MakeScreenShotAsync() =>
 		View is FrameworkElement element ? element.CaptureAndOpenAsync(DisplayTitle) : Task.CompletedTask;
+
+	/// <summary>
+	/// The indicators dialog keeps its changes with OK and undoes them with Cancel.
+	/// </summary>
+	private static UICommand[] CreateLoButtons(IndicatorsViewModel viewModel) => new[]
+	{
+		new UICommand(MessageBoxResult.OK, Strings.OKButton, viewModel.OkCommand, isDefault: true),
+		new UICommand(MessageBoxResult.Cancel, Strings.CancelButton, viewModel.CancelCommand, isCancel: true)
+	};
+
+	private static UICommand[] CreateAtnButtons(StrategiesViewModel viewModel) => new[]
+	{
+		new UICommand(MessageBoxResult.OK, Strings.OKButton, viewModel.OkCommand, isDefault: true),
+		new UICommand(MessageBoxResult.Cancel, Strings.CancelButton, null, isCancel: true)
+	};
+
+	/// <summary>
+	/// A drawing object's settings open in the panel's dialog.
+	/// </summary>
+	public void ShowDrawingObjectProperties(DrawingObject drawingObject) =>
+		this.GetService<IDialogServiceEx>(EmbeddedStringLoader.Lookup(1805348252)).ShowChartSettings(drawingObject);
 }
