@@ -218,9 +218,9 @@ public sealed partial class ChartRenderer
             }
         if (!this.GetColorSettings().HidePriceAxis)
         {
-            string str = this.GetChartModel().LastPriceText;
+            string str = this.GetChartModel().lastPriceText;
             // An empty LastPriceText falls back to formatting LastPrice.
-            if (this.GetChartModel().LastPriceText == string.Empty)
+            if (this.GetChartModel().lastPriceText == string.Empty)
                 str = this.GetChartModel().FormatPrice((double) this.GetChartModel().LastPrice);
             this.DrawPriceLabel(this.labelSize, pen.Color, context, this.GetChartModel().LastPrice, str);
         }

@@ -470,7 +470,7 @@ namespace ChartPanels
         }
         private void UpdateCaption()
         {
-            Caption = Core.Engine.lot(this);
+            Caption = Core.Engine.UpdateChartLabels(this);
         }
         private bool IsPastCustomEnd(OBVENO.Types.Candle barInfo)
         {

@@ -583,7 +583,7 @@ namespace ChartPanels
         {
             // Statistics must exist before Initialize, and the instrument is reloaded only after
             // the engine is initialized.
-            Core.Engine.Statistics = new BarStatistics(Core.Parameters);
+            Core.Engine.defaultTemplate = new BarStatistics(Core.Parameters);
             Core.Engine.Initialize();
             ReloadInstrument();
         }

@@ -48,7 +48,7 @@ internal sealed partial class Chart:
       {
         // With no instrument-specific filter (lmr() true or no instrument), every account of the
         // data feed is listed; otherwise only accounts the feed returns for the chart instrument.
-        if (Owner.Core.Engine.lmr() || Owner.Core.Engine.Instrument == null)
+        if (Owner.Core.Engine.HasMarketFeed() || Owner.Core.Engine.Instrument == null)
         {
           list = global::System.Linq.Enumerable.ToList(((OBVENO.DataFeedsCore.IDataFeedConnector)Owner.dataSource).Portfolios);
         }

@@ -66,7 +66,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 
 	public void LoadSettings(ChartSettings settings)
 	{
-		if (Core.Engine.lmr())
+		if (Core.Engine.HasMarketFeed())
 		{
 			isMouseDown = false;
 		}
@@ -81,7 +81,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		// SaveSettings fails this check and leaves the time frame's end date alone.
 		if (settings.EndDate.Year > 2001)
 		{
-			Core.Engine.llk = true;
+			Core.Parameters.TimeFrame.LoadCustomEndDate = true;
 			if (settings.EndDate.Kind == DateTimeKind.Local || settings.EndDate.Kind == DateTimeKind.Unspecified)
 			{
 				// This relabels the same ticks as UTC without converting them, so a stored 10:00
@@ -191,7 +191,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 			// Width is floored at 1, so a stored 0 or negative width loads as 1.
 			Core.Parameters.BarsWidth = Math.Max(settings.Width, 1m);
 			SettingsExtensions2.ApplyChartTemplate(Core.Parameters, settings.Template);
-			Core.Engine.lno(settings.DrawingObjectses);
+			Core.Engine.AddDrawingObjects(settings.DrawingObjectses);
 			ApplyChartSettings(settings);
 			foreach (DrawingObject drawingObjects in settings.DrawingObjectses)
 			{
@@ -222,7 +222,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		settings.TimeFrame = Core.Parameters.TimeFrame;
 		// Saving 2000-01-01 when no custom end date is set pairs with the Year > 2001 check in
 		// LoadSettings, so that date is never applied as an end date on load.
-		settings.EndDate = (Core.Engine.llk ? Core.Parameters.TimeFrame.CustomEndDate : new DateTime(2000, 1, 1));
+		settings.EndDate = (Core.Parameters.TimeFrame.LoadCustomEndDate ? Core.Parameters.TimeFrame.CustomEndDate : new DateTime(2000, 1, 1));
 		settings.StrategySettings = GetStrategySettings();
 		settings.TPlusLimit = Core.tradingContext.TPlusLimit;
 	}
@@ -446,7 +446,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 			try
 			{
 				Type type = renderingHost.ResolveStrategyType(setting);
-				IndicatorDataProvider dataProvider = Core.Engine.lns(type, true);
+				IndicatorDataProvider dataProvider = Core.Engine.CreateDataProvider(type, true);
 				AddStrategyToPanel(renderingHost.CreateStrategy(setting, dataProvider));
 			}
 			catch (Exception error)
@@ -508,16 +508,16 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 			}
 		}
 		IPanel panel;
-		lock (Core.Engine.llg)
+		lock (Core.Engine.Panels)
 		{
-			panel = Core.Engine.llg.FirstOrDefault(matcher.MatchesPanel);
+			panel = Core.Engine.Panels.FirstOrDefault(matcher.MatchesPanel);
 		}
 		// A new indicator panel is made only when no existing panel matches, so strategies that
 		// share a panel end up on one panel.
 		if (panel == null)
 		{
 			panel = new IndicatorPanel(matcher.Strategy.Panel, chartSettings, renderingHost, Core);
-			Core.Engine.lmt(panel);
+			Core.Engine.AddPanel(panel);
 		}
 		panel.AddIndicator(matcher.Strategy);
 	}

@@ -339,7 +339,7 @@ namespace ChartPanels
             this.Core.subscriptions.AddCursorChangedHandler(this.SetCursorShape);
             this.Core.subscriptions.AddContextMenuHandler(this.ShowContextMenu);
             this.Core.subscriptions.AddIndicatorCommandHandler(this.ExecuteIndicatorCommand);
-            this.Core.Engine.MaxScrollChanged += this.UpdateMaxScroll;
+            this.Core.Engine.BarCountChanged += this.UpdateMaxScroll;
 
             // Chart type changes can arrive off the UI thread. A new setter object captures each
             // type value, and RunOnGui applies it on the GUI thread, so quick successive changes

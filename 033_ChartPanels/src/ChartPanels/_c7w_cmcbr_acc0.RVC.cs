@@ -164,7 +164,7 @@ namespace ChartPanels
             var w = renderControl.CanvasWidth;
             var h = renderControl.CanvasHeight;
 
-            var hh = Core.Engine.GetAxisOffsets(Core.Parameters.BarsType);
+            var hh = Core.Engine.GetPanelsHeight(Core.Parameters.BarsType);
 
             // The chart area height never drops below 30 pixels, even on a very small panel.
             Core.Coordinates.ChartArea = new System.Drawing.Rectangle(
@@ -408,12 +408,12 @@ namespace ChartPanels
         {
             // A custom end date that lies in the future switches custom end-date mode off on the
             // engine itself, not just for this request. Later loads then use the current time.
-            if (Core.Engine.UseCustomEndDate && Core.Parameters.TimeFrame.CustomEndDate > Core.Engine.GetCurrentTime())
+            if (Core.Parameters.TimeFrame.LoadCustomEndDate && Core.Parameters.TimeFrame.CustomEndDate > Core.Engine.GetCurrentTime())
             {
-                Core.Engine.UseCustomEndDate = false;
+                Core.Parameters.TimeFrame.LoadCustomEndDate = false;
             }
 
-            if (!Core.Engine.UseCustomEndDate)
+            if (!Core.Parameters.TimeFrame.LoadCustomEndDate)
             {
                 return Core.Engine.GetCurrentTime();
             }
@@ -663,7 +663,7 @@ namespace ChartPanels
                 // receivers are detached before the feed unsubscribe.
                 Core.subscriptions.Shutdown(ScheduleStateUpdate);
 
-                Core.Engine.ReleaseData();
+                Core.Engine.Stop();
 
                 if (Core.Engine.Instrument != null)
                 {
@@ -713,7 +713,7 @@ namespace ChartPanels
                 }
             }
 
-            var r = Core.Engine.CreateTemplate(OnTop, Core.tradingContext.TradingSettings);
+            var r = Core.Engine.CreateChartTemplate(OnTop, Core.tradingContext.TradingSettings);
 
             // Serializing the layout touches UI elements, so it runs on the dispatcher thread,
             // synchronously when called from another thread.
