@@ -292,8 +292,9 @@ namespace ChartPanels
                     }
                 }
 
-                chartViewModel.ChartTrader.UpdateBestPrices(askText, bidText);
-                Core?.tradingContext.Refresh();
+                chartViewModel.ChartTrader.BestAsk = askText;
+                chartViewModel.ChartTrader.BestBid = bidText;
+                Core?.tradingContext.RaiseRefresh();
             }
             catch (Exception)
             {
@@ -402,7 +403,7 @@ namespace ChartPanels
 
         private void SubscribeToFeed()
         {
-            Core.tradingContext.Subscribe();
+            Core.tradingContext.SubscribeToFeed();
             ((IDataFeedHost)dataSource).AddConnectionStateListener(HandleConnectionStateChanged);
             ((IDataFeedConnector)dataSource).NewPortfolios += HandlePortfoliosChanged;
             dataSource.SubscribePortfolioUpdates(HandlePortfolioAdded);
@@ -427,9 +428,9 @@ namespace ChartPanels
                 return;
 
             RunOnGui(InitializeChart);
-            Core.tradingContext.UpdateOrders();
-            Core.tradingContext.UpdatePositions();
-            Core.tradingContext.UpdateState();
+            Core.tradingContext.RefreshMyTradeObjects();
+            Core.tradingContext.RefreshPosition();
+            Core.tradingContext.RaiseRefresh();
         }
 
         private void HandlePortfoliosChanged(IEnumerable<Portfolio> portfolios)
@@ -456,9 +457,9 @@ namespace ChartPanels
             if (Core.tradingContext.Security == null)
                 return;
 
-            Core.tradingContext.UpdateOrders();
-            Core.tradingContext.UpdatePositions();
-            Core.tradingContext.UpdateState();
+            Core.tradingContext.RefreshMyTradeObjects();
+            Core.tradingContext.RefreshPosition();
+            Core.tradingContext.RaiseRefresh();
         }
 
         private void ScheduleRefresh(bool keepAccountId)

@@ -273,10 +273,10 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 				return;
 			}
 			Core.tradingContext.Security = dataSource.FindSecurity(Core.Engine.Instrument, Core.tradingContext.Portfolio);
-			Core.tradingContext.fvk();
-			Core.tradingContext.otb();
-			Core.tradingContext.fvv();
-			Core.tradingContext.fve();
+			Core.tradingContext.NotifyPortfolioSelected();
+			Core.tradingContext.RefreshPosition();
+			Core.tradingContext.RefreshMyTradeObjects();
+			Core.tradingContext.RaiseRefresh();
 		}
 		catch (Exception ex)
 		{

@@ -494,7 +494,7 @@ namespace ChartPanels
                             // or the pass resumed after waiting on it.
                             control.Core.Parameters.IsReceivedHistoryCandles = true;
                             control.Core.Settings.NotifyChanged();
-                            control.Core.Engine.DrawingObjects.Attach(control.Core);
+                            control.Core.Engine.DrawingObjects.UpdateAll(control.Core);
                             control.UpdateMaxScroll(control.Core.Engine.Candles.Count - 1, true);
                             control.Core.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.Reloaded);
                             // Only the first caller to swap lastClickIndex from 0 to 1 runs

@@ -357,7 +357,7 @@ namespace ChartPanels
             this.Core.tradingContext.SecuritySelected += this.QueueSecurityRefresh;
             // Each position notification gets its own updater with that position captured. The PnL
             // update then runs on the GUI thread through RunOnGui.
-            this.Core.tradingContext.AddPositionChangedHandler(position =>
+            this.Core.tradingContext.AddPositionStateListener(position =>
             {
                 var updater = new PositionPnlUpdater
                 {

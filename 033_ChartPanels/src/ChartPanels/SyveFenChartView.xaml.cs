@@ -193,9 +193,9 @@ internal sealed partial class Chart : UserControl, IChartView, IChart, ILoggerSo
       Core.Engine.Candles.Clear();
       // Drawing objects are copied before ReleaseResources and Reset clear them, so the copy
       // survives the reload.
-      drawingObjects = Core.Engine.DrawingObjects.GetAll().ToList<BRARIVIA.Platform.DrawingObjects.DrawingObject>();
+      drawingObjects = Core.Engine.DrawingObjects.GetCachedObjects().ToList<BRARIVIA.Platform.DrawingObjects.DrawingObject>();
       Core.Engine.ReleaseResources();
-      Core.Engine.DrawingObjects.Reset();
+      Core.Engine.DrawingObjects.DeleteAllObjects();
       SetState(Strings.WaitingResponsefromserver);
       Core.Engine.CreateCandleSeries();
       if (Core.Engine.HasMarketFeed())
