@@ -87,7 +87,7 @@ namespace ChartPanels
             // A wheel step is dropped while ignoreWheel or isLoadingLocked is set. ignoreWheel is
             // cleared after every event either way, so it suppresses one wheel event at most.
             if (!ignoreWheel && !isLoadingLocked)
-                Core.subscriptions.OnMouseWheel(args.Delta);
+                Core.subscriptions.ProcessMouseWheel(args.Delta);
 
             ignoreWheel = false;
         }
@@ -96,7 +96,7 @@ namespace ChartPanels
         {
             // The chart engine sees the double click first. The event is passed on to the docking
             // layout item only when the engine leaves it unhandled.
-            Core.subscriptions.OnMouseDoubleClick(args);
+            Core.subscriptions.ProcessMouseDoubleClick(args);
             if (args.Handled)
                 return;
 
@@ -119,7 +119,7 @@ namespace ChartPanels
             // Focus is taken before the engine sees the button release, so keyboard input goes to
             // this chart even when the engine handles the click.
             SetFocus();
-            Core.subscriptions.OnMouseUp(args);
+            Core.subscriptions.ProcessMouseClick(args);
             // The release is forwarded to the docking item only when key-press executors are
             // attached to this panel.
             if (args.Handled || PanelKeyPressBehavior.GetExecutors(this) == null)
@@ -136,7 +136,7 @@ namespace ChartPanels
 
         private void HandleMouseMove(object sender, RenderControlMouseEventArgs args)
         {
-            Core.subscriptions.OnMouseMove(args);
+            Core.subscriptions.UpdateMouseCursor(args);
             var mouseDevice = InputManager.Current.PrimaryMouseDevice;
             // A WPF PreviewMouseMove is raised on this control so that WPF handlers and behaviors
             // attached here also see moves that reach the render control.
@@ -171,7 +171,7 @@ namespace ChartPanels
             {
                 lastMouseArgs = args;
                 captureActive = true;
-                Core.subscriptions.OnPreviewMouseDown(args);
+                Core.subscriptions.ProcessMouseDown(args);
                 var mouseDevice = InputManager.Current.PrimaryMouseDevice;
                 RaiseEvent(new MouseButtonEventArgs(mouseDevice, 0, ToWpfMouseButton(args.Button)) { RoutedEvent = UIElement.PreviewMouseDownEvent });
                 // A press inside the chart makes this panel the active one in the layout.
@@ -189,7 +189,7 @@ namespace ChartPanels
         {
             try
             {
-                Core.subscriptions.OnActivated(e);
+                Core.subscriptions.ResetFastOrderEntry(e);
                 // Focus is not moved here while loading is locked.
                 if (panelViewModel.GetIsActive() && !isLoadingLocked)
                     SetFocus();

@@ -335,10 +335,10 @@ namespace ChartPanels
             Task.Run(new Action(this.RunRedrawLoop));
             this.LoggerName = "Chart";
             this.Core.AddChartChangedHandler(this.HandleChartChanged);
-            this.Core.subscriptions.AddScrollChangedHandler(this.UpdateValueScroll);
+            this.Core.subscriptions.AddLastVisibleBarChangedHandler(this.UpdateValueScroll);
             this.Core.subscriptions.AddCursorChangedHandler(this.SetCursorShape);
-            this.Core.subscriptions.AddContextMenuHandler(this.ShowContextMenu);
-            this.Core.subscriptions.AddIndicatorCommandHandler(this.ExecuteIndicatorCommand);
+            this.Core.subscriptions.AddMiddleButtonClickedHandler(this.ShowContextMenu);
+            this.Core.subscriptions.AddPanelIndicatorClickedHandler(this.ExecuteIndicatorCommand);
             this.Core.Engine.BarCountChanged += this.UpdateMaxScroll;
 
             // Chart type changes can arrive off the UI thread. A new setter object captures each
@@ -366,7 +366,7 @@ namespace ChartPanels
                 };
                 this.RunOnGui(updater.UpdatePnl);
             });
-            this.Core.subscriptions.AddStateChangedHandler(this.ScheduleStateUpdate);
+            this.Core.subscriptions.AddFastOrderEntryToggledHandler(this.ScheduleStateUpdate);
 
             // Every resize of the render surface triggers a chart refresh.
             this.renderControl.RenderControlResize += this.RefreshChart;

@@ -25,7 +25,7 @@ namespace ChartPanels
                 return;
 
             if (this.DataContext is VolumeValidationRule context)
-                context.Parent.Core.subscriptions.Scroll(e.Delta);
+                context.Parent.Core.subscriptions.ProcessMouseWheel(e.Delta);
 
             // Marked handled even without a matching DataContext, so the wheel never reaches the
             // combo box.

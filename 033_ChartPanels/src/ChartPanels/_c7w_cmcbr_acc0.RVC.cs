@@ -597,7 +597,7 @@ namespace ChartPanels
                 if (ShouldSkipKey(sender, e))
                     return;
 
-                e.Handled = Core.subscriptions.HandleKeyDown(e);
+                e.Handled = Core.subscriptions.ProcessKeyDown(e);
 
                 if (e.SystemKey == Key.LeftAlt || e.SystemKey == Key.RightAlt)
                     e.Handled = true;
@@ -615,7 +615,7 @@ namespace ChartPanels
                 if (ShouldSkipKey(sender, e))
                     return;
 
-                e.Handled = Core.subscriptions.HandleKeyUp(e);
+                e.Handled = Core.subscriptions.ProcessKeyUp(e);
             }
             catch (Exception x)
             {
@@ -661,7 +661,7 @@ namespace ChartPanels
 
                 // Subscriptions are shut down before the engine data is released, and the
                 // receivers are detached before the feed unsubscribe.
-                Core.subscriptions.Shutdown(ScheduleStateUpdate);
+                Core.subscriptions.RemoveFastOrderEntryToggledHandler(ScheduleStateUpdate);
 
                 Core.Engine.Stop();
 
