@@ -321,7 +321,7 @@ namespace ChartPanels
                             }
                             else if (graphicsChanged)
                             {
-                                control.Core.RecalculateGraphics();
+                                control.Core.RecalculateLayout();
                                 needsFullRedraw = true;
                             }
                             if (!indicatorSelected && !needsFullRedraw && !needsRedraw && !newCandle && !crosshairLocked && !needsInvalidate)
@@ -502,7 +502,7 @@ namespace ChartPanels
                             // notification fires once per control.
                             if (Interlocked.CompareExchange(ref control.lastClickIndex, 1, 0) == 0)
                             {
-                                control.chartViewModel.OnHistoryLoaded();
+                                control.chartViewModel.OnEventRaised(control, EventArgs.Empty);
                             }
                         }
                         catch (Exception ex)
@@ -582,7 +582,7 @@ namespace ChartPanels
                         chartTrader.AveragePriceValueType = PositionAveragePriceValueTypes.Price;
                         return;
                     }
-                    SyveFen.ChartTradingSettings.PnlType pnLMode = owner.Core.Settings.TradingSettings.PnLMode;
+                    SyveFen.ChartTradingSettings.PnlType pnLMode = owner.Core.tradingContext.TradingSettings.PnLMode;
                     switch (pnLMode)
                     {
                         default:
