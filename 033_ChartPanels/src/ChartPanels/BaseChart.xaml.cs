@@ -447,7 +447,7 @@ namespace ChartPanels
         {
             // Replay mode and a missing portfolio both skip security lookup. A security that is
             // not found leaves orders and positions untouched.
-            if (Core.Engine.IsReplayMode())
+            if (chartViewModel.ReplayStateListener.IsConnected)
                 return;
 
             if (Core.tradingContext.Portfolio == null)
@@ -494,7 +494,7 @@ namespace ChartPanels
         {
             // Outside replay mode this returns an empty list. In replay mode it offers the fixed
             // set of periods listed below.
-            if (!Core.Engine.IsReplayMode())
+            if (!chartViewModel.ReplayStateListener.IsConnected)
                 return new List<ChartPeriod>();
 
             return new List<ChartPeriod>
