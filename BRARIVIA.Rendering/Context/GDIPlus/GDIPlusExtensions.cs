@@ -30,5 +30,15 @@ namespace BRARIVIA.Rendering.Context.GDIPlus
                 return null;
             return new RenderPen(pen.Color, pen.Width, pen.DashStyle);
         }
+
+        /// <summary>
+        /// The render font of the GDI+ font's family, size, style, unit and character set.
+        /// </summary>
+        public static RenderFont ToRender(this Font font)
+        {
+            if (font == null)
+                return null;
+            return new RenderFont(font.FontFamily.Name, font.Size, font.Style, font.Unit, font.GdiCharSet);
+        }
     }
 }

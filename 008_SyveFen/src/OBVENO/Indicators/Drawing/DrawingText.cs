@@ -45,5 +45,33 @@ namespace OBVENO.Indicators.Drawing
         public int FontSize { get; }
 
         public TextAlign Align { get; }
+
+        /// <summary>
+        /// An auto-sized label takes the cluster font at the row height instead of its own font.
+        /// </summary>
+        public bool AutoSize { get; set; }
+
+        /// <summary>
+        /// The label's own font: the default family at the label's font size.
+        /// </summary>
+        public Font TextFont => new Font(FontFamily.GenericSansSerif, FontSize);
+
+        /// <summary>
+        /// Pixels the box is moved right and down from where the bar and price place it.
+        /// </summary>
+        public int XOffset { get; set; }
+
+        public int YOffset { get; set; }
+
+        /// <summary>
+        /// The box's border: the fill colour unless set.
+        /// </summary>
+        public Color Outlinecolor
+        {
+            get => outlineColor ?? FillColor;
+            set => outlineColor = value;
+        }
+
+        private Color? outlineColor;
     }
 }
