@@ -33,5 +33,12 @@ namespace SyveFen
         HollowCandles = Tpo + 1,
         Mountain,
         OHLCCluster,
+
+        // The kinds the chart view (033) switches on by these names.
+        FootPrint = Footprint,
+        OHLC = Bar,
+        Volume = OHLCCluster + 1,
+        Delta,
+        ClusterDelta,
     }
 }

@@ -67,5 +67,18 @@ namespace SyveFen
         ReversalBars = ReversalX,
         CumulativeTradesFilter = CumulativeTrades,
         CalbeVanFilter = CalbeVan,
+
+        // The names the chart view (033) gives the periods it requests and offers.
+        Ticks = Tick,
+        Daily = D1,
+        Weekly = W1,
+        Reversals = Reversal,
+        RenkoUS = DateRange + 1,
+        VolumeUS,
+        Line,
+        Kagi,
+        WilliamsPercentageRange,
+        NewAndReversalCandles,
+        SwingRangeBars,
     }
 }
