@@ -150,7 +150,7 @@ namespace ChartPanels
                 // captureActive is cleared before the engine runs. The finally block releases
                 // capture even if a handler throws, so the mouse is never left captured.
                 captureActive = false;
-                Core.subscriptions.OnPreviewMouseUp(args);
+                Core.subscriptions.ProcessMouseUp2(args);
                 var mouseDevice = InputManager.Current.PrimaryMouseDevice;
                 RaiseEvent(new MouseButtonEventArgs(mouseDevice, 0, ToWpfMouseButton(args.Button)) { RoutedEvent = UIElement.PreviewMouseUpEvent });
             }
