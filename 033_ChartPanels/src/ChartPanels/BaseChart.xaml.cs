@@ -87,7 +87,7 @@ namespace ChartPanels
             // A wheel step is dropped while ignoreWheel or isLoadingLocked is set. ignoreWheel is
             // cleared after every event either way, so it suppresses one wheel event at most.
             if (!ignoreWheel && !isLoadingLocked)
-                Core.subscriptions.OnMouseWheel(args.Delta);
+                Core.subscriptions.ProcessMouseWheel(args.Delta);
 
             ignoreWheel = false;
         }
@@ -96,7 +96,7 @@ namespace ChartPanels
         {
             // The chart engine sees the double click first. The event is passed on to the docking
             // layout item only when the engine leaves it unhandled.
-            Core.subscriptions.OnMouseDoubleClick(args);
+            Core.subscriptions.ProcessMouseDoubleClick(args);
             if (args.Handled)
                 return;
 
@@ -119,7 +119,7 @@ namespace ChartPanels
             // Focus is taken before the engine sees the button release, so keyboard input goes to
             // this chart even when the engine handles the click.
             SetFocus();
-            Core.subscriptions.OnMouseUp(args);
+            Core.subscriptions.ProcessMouseClick(args);
             // The release is forwarded to the docking item only when key-press executors are
             // attached to this panel.
             if (args.Handled || PanelKeyPressBehavior.GetExecutors(this) == null)
@@ -136,7 +136,7 @@ namespace ChartPanels
 
         private void HandleMouseMove(object sender, RenderControlMouseEventArgs args)
         {
-            Core.subscriptions.OnMouseMove(args);
+            Core.subscriptions.UpdateMouseCursor(args);
             var mouseDevice = InputManager.Current.PrimaryMouseDevice;
             // A WPF PreviewMouseMove is raised on this control so that WPF handlers and behaviors
             // attached here also see moves that reach the render control.
@@ -150,7 +150,7 @@ namespace ChartPanels
                 // captureActive is cleared before the engine runs. The finally block releases
                 // capture even if a handler throws, so the mouse is never left captured.
                 captureActive = false;
-                Core.subscriptions.OnPreviewMouseUp(args);
+                Core.subscriptions.ProcessMouseUp2(args);
                 var mouseDevice = InputManager.Current.PrimaryMouseDevice;
                 RaiseEvent(new MouseButtonEventArgs(mouseDevice, 0, ToWpfMouseButton(args.Button)) { RoutedEvent = UIElement.PreviewMouseUpEvent });
             }
@@ -171,7 +171,7 @@ namespace ChartPanels
             {
                 lastMouseArgs = args;
                 captureActive = true;
-                Core.subscriptions.OnPreviewMouseDown(args);
+                Core.subscriptions.ProcessMouseDown(args);
                 var mouseDevice = InputManager.Current.PrimaryMouseDevice;
                 RaiseEvent(new MouseButtonEventArgs(mouseDevice, 0, ToWpfMouseButton(args.Button)) { RoutedEvent = UIElement.PreviewMouseDownEvent });
                 // A press inside the chart makes this panel the active one in the layout.
@@ -189,7 +189,7 @@ namespace ChartPanels
         {
             try
             {
-                Core.subscriptions.OnActivated(e);
+                Core.subscriptions.ResetFastOrderEntry(e);
                 // Focus is not moved here while loading is locked.
                 if (panelViewModel.GetIsActive() && !isLoadingLocked)
                     SetFocus();
@@ -292,8 +292,9 @@ namespace ChartPanels
                     }
                 }
 
-                chartViewModel.ChartTrader.UpdateBestPrices(askText, bidText);
-                Core?.tradingContext.Refresh();
+                chartViewModel.ChartTrader.BestAsk = askText;
+                chartViewModel.ChartTrader.BestBid = bidText;
+                Core?.tradingContext.RaiseRefresh();
             }
             catch (Exception)
             {
@@ -402,7 +403,7 @@ namespace ChartPanels
 
         private void SubscribeToFeed()
         {
-            Core.tradingContext.Subscribe();
+            Core.tradingContext.SubscribeToFeed();
             ((IDataFeedHost)dataSource).AddConnectionStateListener(HandleConnectionStateChanged);
             ((IDataFeedConnector)dataSource).NewPortfolios += HandlePortfoliosChanged;
             dataSource.SubscribePortfolioUpdates(HandlePortfolioAdded);
@@ -427,9 +428,9 @@ namespace ChartPanels
                 return;
 
             RunOnGui(InitializeChart);
-            Core.tradingContext.UpdateOrders();
-            Core.tradingContext.UpdatePositions();
-            Core.tradingContext.UpdateState();
+            Core.tradingContext.RefreshMyTradeObjects();
+            Core.tradingContext.RefreshPosition();
+            Core.tradingContext.RaiseRefresh();
         }
 
         private void HandlePortfoliosChanged(IEnumerable<Portfolio> portfolios)
@@ -446,7 +447,7 @@ namespace ChartPanels
         {
             // Replay mode and a missing portfolio both skip security lookup. A security that is
             // not found leaves orders and positions untouched.
-            if (Core.Engine.IsReplayMode())
+            if (chartViewModel.ReplayStateListener.IsConnected)
                 return;
 
             if (Core.tradingContext.Portfolio == null)
@@ -456,9 +457,9 @@ namespace ChartPanels
             if (Core.tradingContext.Security == null)
                 return;
 
-            Core.tradingContext.UpdateOrders();
-            Core.tradingContext.UpdatePositions();
-            Core.tradingContext.UpdateState();
+            Core.tradingContext.RefreshMyTradeObjects();
+            Core.tradingContext.RefreshPosition();
+            Core.tradingContext.RaiseRefresh();
         }
 
         private void ScheduleRefresh(bool keepAccountId)
@@ -493,7 +494,7 @@ namespace ChartPanels
         {
             // Outside replay mode this returns an empty list. In replay mode it offers the fixed
             // set of periods listed below.
-            if (!Core.Engine.IsReplayMode())
+            if (!chartViewModel.ReplayStateListener.IsConnected)
                 return new List<ChartPeriod>();
 
             return new List<ChartPeriod>
@@ -583,7 +584,7 @@ namespace ChartPanels
         {
             // Statistics must exist before Initialize, and the instrument is reloaded only after
             // the engine is initialized.
-            Core.Engine.Statistics = new BarStatistics(Core.Parameters);
+            Core.Engine.defaultTemplate = new BarStatistics(Core.Parameters);
             Core.Engine.Initialize();
             ReloadInstrument();
         }

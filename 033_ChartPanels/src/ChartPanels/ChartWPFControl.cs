@@ -321,7 +321,7 @@ namespace ChartPanels
                             }
                             else if (graphicsChanged)
                             {
-                                control.Core.RecalculateGraphics();
+                                control.Core.RecalculateLayout();
                                 needsFullRedraw = true;
                             }
                             if (!indicatorSelected && !needsFullRedraw && !needsRedraw && !newCandle && !crosshairLocked && !needsInvalidate)
@@ -494,7 +494,7 @@ namespace ChartPanels
                             // or the pass resumed after waiting on it.
                             control.Core.Parameters.IsReceivedHistoryCandles = true;
                             control.Core.Settings.NotifyChanged();
-                            control.Core.Engine.DrawingObjects.Attach(control.Core);
+                            control.Core.Engine.DrawingObjects.UpdateAll(control.Core);
                             control.UpdateMaxScroll(control.Core.Engine.Candles.Count - 1, true);
                             control.Core.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.Reloaded);
                             // Only the first caller to swap lastClickIndex from 0 to 1 runs
@@ -502,7 +502,7 @@ namespace ChartPanels
                             // notification fires once per control.
                             if (Interlocked.CompareExchange(ref control.lastClickIndex, 1, 0) == 0)
                             {
-                                control.chartViewModel.OnHistoryLoaded();
+                                control.chartViewModel.OnEventRaised(control, EventArgs.Empty);
                             }
                         }
                         catch (Exception ex)
@@ -582,7 +582,7 @@ namespace ChartPanels
                         chartTrader.AveragePriceValueType = PositionAveragePriceValueTypes.Price;
                         return;
                     }
-                    SyveFen.ChartTradingSettings.PnlType pnLMode = owner.Core.Settings.TradingSettings.PnLMode;
+                    SyveFen.ChartTradingSettings.PnlType pnLMode = owner.Core.tradingContext.TradingSettings.PnLMode;
                     switch (pnLMode)
                     {
                         default:

@@ -335,11 +335,11 @@ namespace ChartPanels
             Task.Run(new Action(this.RunRedrawLoop));
             this.LoggerName = "Chart";
             this.Core.AddChartChangedHandler(this.HandleChartChanged);
-            this.Core.subscriptions.AddScrollChangedHandler(this.UpdateValueScroll);
+            this.Core.subscriptions.AddLastVisibleBarChangedHandler(this.UpdateValueScroll);
             this.Core.subscriptions.AddCursorChangedHandler(this.SetCursorShape);
-            this.Core.subscriptions.AddContextMenuHandler(this.ShowContextMenu);
-            this.Core.subscriptions.AddIndicatorCommandHandler(this.ExecuteIndicatorCommand);
-            this.Core.Engine.MaxScrollChanged += this.UpdateMaxScroll;
+            this.Core.subscriptions.AddMiddleButtonClickedHandler(this.ShowContextMenu);
+            this.Core.subscriptions.AddPanelIndicatorClickedHandler(this.ExecuteIndicatorCommand);
+            this.Core.Engine.BarCountChanged += this.UpdateMaxScroll;
 
             // Chart type changes can arrive off the UI thread. A new setter object captures each
             // type value, and RunOnGui applies it on the GUI thread, so quick successive changes
@@ -357,7 +357,7 @@ namespace ChartPanels
             this.Core.tradingContext.SecuritySelected += this.QueueSecurityRefresh;
             // Each position notification gets its own updater with that position captured. The PnL
             // update then runs on the GUI thread through RunOnGui.
-            this.Core.tradingContext.AddPositionChangedHandler(position =>
+            this.Core.tradingContext.AddPositionStateListener(position =>
             {
                 var updater = new PositionPnlUpdater
                 {
@@ -366,7 +366,7 @@ namespace ChartPanels
                 };
                 this.RunOnGui(updater.UpdatePnl);
             });
-            this.Core.subscriptions.AddStateChangedHandler(this.ScheduleStateUpdate);
+            this.Core.subscriptions.AddFastOrderEntryToggledHandler(this.ScheduleStateUpdate);
 
             // Every resize of the render surface triggers a chart refresh.
             this.renderControl.RenderControlResize += this.RefreshChart;
