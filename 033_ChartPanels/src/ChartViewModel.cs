@@ -235,6 +235,11 @@ public sealed partial class ChartViewModel : BaseLoggerSource, IChartCore, IAler
 
     public ChartParameters Parameters { get; private set; }
 
+    /// <summary>
+    /// The chart's trading (its order form and positions), which the chart's trading settings page shows.
+    /// </summary>
+    internal ChartTrader2 ChartTrader => tradingContext;
+
     public ChartModel Engine { get; private set; }
 
     public IInstrument Instrument => Engine?.Instrument;
