@@ -130,7 +130,7 @@ internal sealed class ConnectorManager : BaseLoggerSource, IConnectorManager
 	{
 		_settingsCollection.AddSettingsAddedHandler(SettingsAddedHandler);
 		_settingsCollection.AddSettingsChangedHandler(SettingsUpdatedHandler);
-		_settingsCollection.RemoveSettingsRemovedHandler(SettingsRemovedHandler);
+		_settingsCollection.AddSettingsRemovedHandler(SettingsRemovedHandler);
 
 		// A failing settings entry is logged and kept in _errors for ValidateConnectorSettings, so
 		// the remaining entries are still set up.

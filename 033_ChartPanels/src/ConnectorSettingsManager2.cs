@@ -40,19 +40,19 @@ internal sealed class ConnectorSettingsManager2 : BaseLoggerSource, IConnectorSe
         this.added += handler;
 
     public void AddSettingsRemovedHandler(Action<IConnectorSettings> handler) =>
-        this.added -= handler;
+        this.removed += handler;
 
     public void AddSettingsChangedHandler(Action<IConnectorSettings> handler) =>
         this.modified += handler;
 
     public void RemoveSettingsAddedHandler(Action<IConnectorSettings> handler) =>
-        this.modified -= handler;
+        this.added -= handler;
 
     public void RemoveSettingsRemovedHandler(Action<IConnectorSettings> handler) =>
-        this.removed += handler;
+        this.removed -= handler;
 
     public void RemoveSettingsChangedHandler(Action<IConnectorSettings> handler) =>
-        this.removed -= handler;
+        this.modified -= handler;
 
     /// <summary>
     /// Rebuilds the list from stored settings and adds default connectors. Nothing here saves, so
