@@ -32,12 +32,12 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 	using BRARIVIA.Platform.Settings.Connectors;
 	using BRARIVIA.Localization;
 	using BRARIVIA.SystemStatistics.Amplitude;
-	using global::Utils.Common;
-	using global::Utils.Common.Logging;
-	using global::Utils.Common.Network;
-	using global::Utils.Common.Network.Client;
-	using global::Utils.Common.Settings;
-	using global::Utils.Common.Settings.Exceptions;
+	using Utils.Common;
+	using Utils.Common.Logging;
+	using Utils.Common.Network;
+	using Utils.Common.Network.Client;
+	using Utils.Common.Settings;
+	using Utils.Common.Settings.Exceptions;
 
 	using ServerItem = BRARIVIA.Platform.Settings.Connectors.ServerItem;
 

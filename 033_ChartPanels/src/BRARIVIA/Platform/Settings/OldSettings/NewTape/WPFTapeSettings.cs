@@ -2,7 +2,7 @@ namespace BRARIVIA.Platform.Settings.OldSettings.NewTape;
 
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using global::Utils.Xaml.ExtendedListView;
+using Utils.Xaml.ExtendedListView;
 
 /// <summary>
 /// Only members marked DataMember are serialized. The backing fields have no initializers, so a new
