@@ -10,7 +10,6 @@ using DevExpress.Mvvm.POCO;
 using BRARIVIA.Core.Server;
 using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.SystemStatistics.Amplitude;
-using BRARIVIA.Utils.Extensions;
 using Utils.Common;
 
 internal sealed class ConnectorSelectionViewModel : ViewModelBase, IWithDefaultDialogSize, ISupportInitializeAsync
