@@ -161,7 +161,7 @@ internal static partial class DialogExtensions2
 			IoCExtension.GetViewKey(typeof(DrawingObjectSettingsView)),
 			viewModel,
 			parameter: null,
-			parentViewModel: drawingObject.ChartCore.GetChartData());
+			parentViewModel: drawingObject.ChartCore.GetChartHost());
 	}
 
 	public static void ShowExchangesSettings(this IDialogService dialogService, object parentViewModel)
