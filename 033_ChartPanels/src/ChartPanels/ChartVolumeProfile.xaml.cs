@@ -45,7 +45,7 @@ namespace ChartPanels
         private readonly IDataFeedSession _dataFeedSession;
         private readonly IConnectorManager _connectorManager;
         private readonly IAccountInfoProvider _accountInfoProvider;
-        private InstrumentInfoViewModel? _lastHoveredItem;
+        private WatchlistItemViewModel? _lastHoveredItem;
         private DragState _dragState = DragState.None;
         private Point _pressPoint;
 
@@ -566,7 +566,7 @@ namespace ChartPanels
 
             base.OnDragOver(e);
 
-            if (e.Data.GetData(typeof(InstrumentInfoViewModel[])) is InstrumentInfoViewModel[] items)
+            if (e.Data.GetData(typeof(WatchlistItemViewModel[])) is WatchlistItemViewModel[] items)
             {
                 // Drops are accepted only when the payload holds rows the controller reports
                 // through ContainsAny; Ctrl turns a move into a copy.
@@ -601,12 +601,12 @@ namespace ChartPanels
                 e.Effects == DragDropEffects.None)
                 return;
 
-            if (e.Data.GetData(typeof(InstrumentInfoViewModel[])) is not InstrumentInfoViewModel[] clipboardContents)
+            if (e.Data.GetData(typeof(WatchlistItemViewModel[])) is not WatchlistItemViewModel[] clipboardContents)
                 return;
 
             // Dropped rows are wrapped in new row view models instead of being reused, so the
             // source list keeps its own instances.
-            _settingsController.AddInstruments(clipboardContents.Select(i => new InstrumentInfoViewModel((IConnectorRegistry)_connectorManager, i)), true);
+            _settingsController.AddInstruments(clipboardContents.Select(i => new WatchlistItemViewModel((IConnectorRegistry)_connectorManager, i)), true);
 
             VolumeProfile.Focus();
         }
