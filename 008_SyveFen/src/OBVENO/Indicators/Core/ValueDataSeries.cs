@@ -85,7 +85,6 @@ namespace OBVENO.Indicators
         {
             _values.Clear();
             _pointsOfEndLine.Clear();
-            _colors = null;
         }
     }
 }
