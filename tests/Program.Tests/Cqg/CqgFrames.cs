@@ -158,7 +158,7 @@ internal static class CqgFrames
 		Rule(@"@match (?s)^\x22", subscribed, dataMsg, updateMsg);
 
 		// a new order (OrderRequest 2: NewOrder), answered working and then partly filled under its client id
-		var working = new OrderStatus
+		var working = new Order2.OrderStatus
 		{
 			Status = (uint)Shared1.OrderStatus.Status.Working,
 			OrderId = "ORD-1",
@@ -169,7 +169,7 @@ internal static class CqgFrames
 		working.TransactionStatuses.Add(new TransactionStatus { Status = (uint)Shared1.TransactionStatus.Status.AckPlace });
 		var workingMsg = new ServerMsg();
 		workingMsg.OrderStatuses.Add(working);
-		var filled = new OrderStatus
+		var filled = new Order2.OrderStatus
 		{
 			Status = (uint)Shared1.OrderStatus.Status.Working,
 			OrderId = "ORD-1",
@@ -193,7 +193,7 @@ internal static class CqgFrames
 		Rule(@"@match (?s)^\x1a.{1,2}\x08[\x80-\xff]*[\x00-\x7f]\x12.*\x1a\x0e(?<cl>\d{14})", workingMsg, filledMsg);
 
 		// its cancellation (OrderRequest 4: CancelOrder), answered cancelled under the original client id
-		var cancelled = new OrderStatus
+		var cancelled = new Order2.OrderStatus
 		{
 			Status = (uint)Shared1.OrderStatus.Status.Cancelled,
 			OrderId = "ORD-1",
