@@ -12,6 +12,7 @@ using BRARIVIA.Core.Models;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Localization;
 using Utils.Common;
+using WatchlistItemViewModel = ChartPanels.InstrumentInfoViewModel;
 
 internal sealed partial class WatchlistViewModel
 {
