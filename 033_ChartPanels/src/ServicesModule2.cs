@@ -34,7 +34,7 @@ public sealed class ServicesModule2 : Module
         builder.Register(CreateHistoryMarketDataSource).AsSelf().SingleInstance();
         builder.Register(CreateReplayDataConnector).As<IReplayDataConnector>().SingleInstance();
         builder.Register(CreateMessenger).As<IMessenger>().SingleInstance();
-        builder.Register(CreateConfig).AsSelf().SingleInstance();
+        builder.Register(CreateConfig).AsSelf().Named<Utils.Common.Serialization.ISerializer>(BRARIVIA.Platform.Constants.DiKeys.PlatformSerializerKey).SingleInstance();
         builder.Register(CreateSmartDomTemplates).As<IAsyncLifecycle>().SingleInstance();
         builder.Register(CreateChartTemplates).As<IAsyncLifecycle>().SingleInstance();
         builder.Register(CreateSmartTapeTemplates).As<IAsyncLifecycle>().SingleInstance();
