@@ -1,5 +1,4 @@
 using Autofac;
-using ChartPanels;
 using BRARIVIA.Core.Server;
 using BRARIVIA.Docking.Factories;
 using BRARIVIA.Docking.Providers;
@@ -11,8 +10,7 @@ public sealed class ServicesModule : Module
 {
 	/// <summary>
 	/// Registers the program's own services that the start resolves, one shared instance each:
-	/// connections and connectors, the trading session and its stores, the docking factories and
-	/// the view models the sign-in preloads for the main window.
+	/// connections and connectors, the trading session and its stores, and the docking factories.
 	/// </summary>
 	protected override void Load(ContainerBuilder builder)
 	{
@@ -47,16 +45,5 @@ public sealed class ServicesModule : Module
 		builder.RegisterType<WorkspaceViewModelFactory>().As<IWorkspaceViewModelFactory>().SingleInstance();
 		builder.RegisterType<GlobalTradingObjectsParameterWrapper>().As<IExtendedWorkspaceParameterWrapper>().SingleInstance();
 		builder.RegisterType<StrategiesWorkspaceParameterWrapper>().As<IExtendedWorkspaceParameterWrapper>().SingleInstance();
-		builder.RegisterType<MainViewModel>().SingleInstance();
-		builder.RegisterType<LicenseViewModel>().SingleInstance();
-		builder.RegisterType<FavoriteChartTemplatesViewModel>().SingleInstance();
-		builder.RegisterType<FavoriteTemplatesViewModel>().SingleInstance();
-		builder.RegisterType<ConnectionMenuViewModel>().SingleInstance();
-		builder.RegisterType<VolumeSelectorViewModel2>().SingleInstance();
-		builder.RegisterType<TimeZoneSettingsViewModel2>().SingleInstance();
-		builder.RegisterType<InstrumentSelectionViewModel>().SingleInstance();
-		builder.RegisterType<NewsListViewModel>().SingleInstance();
-		builder.RegisterType<AlertsListViewModel>().SingleInstance();
-		builder.RegisterType<ConnectionSettingsViewModel>().SingleInstance();
 	}
 }

@@ -1,11 +1,12 @@
 using System;
 using Autofac;
+using ChartPanels;
 using BRARIVIA.Controls.Chart;
 using Utils.Common.Settings;
 
 /// <summary>
-/// Registers the time-frame view model and the hot-key settings objects as container-wide
-/// singletons.
+/// Registers the time-frame view model, the hot-key settings objects and the view models the
+/// start resolves as container-wide singletons.
 /// </summary>
 public sealed class ViewModelRegistrationModule : Module
 {
@@ -41,5 +42,19 @@ public sealed class ViewModelRegistrationModule : Module
         RegisterSettingsGroup(builder, s => new TradingHotKeysViewModel(s));
         RegisterSettingsGroup(builder, s => new ChartingHotKeySettings(s));
         RegisterSettingsGroup(builder, s => new SmartDomHotKeySettings(s));
+
+        // The main window's view model and those the sign-in preloads for it, one shared instance
+        // each, so the main window gets them loaded.
+        builder.RegisterType<MainViewModel>().AsSelf().SingleInstance();
+        builder.RegisterType<LicenseViewModel>().AsSelf().SingleInstance();
+        builder.RegisterType<FavoriteChartTemplatesViewModel>().AsSelf().SingleInstance();
+        builder.RegisterType<FavoriteTemplatesViewModel>().AsSelf().SingleInstance();
+        builder.RegisterType<ConnectionMenuViewModel>().AsSelf().SingleInstance();
+        builder.RegisterType<VolumeSelectorViewModel2>().AsSelf().SingleInstance();
+        builder.RegisterType<TimeZoneSettingsViewModel2>().AsSelf().SingleInstance();
+        builder.RegisterType<InstrumentSelectionViewModel>().AsSelf().SingleInstance();
+        builder.RegisterType<NewsListViewModel>().AsSelf().SingleInstance();
+        builder.RegisterType<AlertsListViewModel>().AsSelf().SingleInstance();
+        builder.RegisterType<ConnectionSettingsViewModel>().AsSelf().SingleInstance();
     }
 }
