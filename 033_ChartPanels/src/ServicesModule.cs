@@ -10,7 +10,8 @@ public sealed class ServicesModule : Module
 {
 	/// <summary>
 	/// Registers the program's own services that the start resolves, one shared instance each:
-	/// connections and connectors, the trading session and its stores, and the docking factories.
+	/// connections and connectors, the trading session and its stores, what the panels of a restored
+	/// workspace take, and the docking factories.
 	/// </summary>
 	protected override void Load(ContainerBuilder builder)
 	{
@@ -19,6 +20,7 @@ public sealed class ServicesModule : Module
 		builder.RegisterType<ConnectorManager>().As<IConnectorManager>().SingleInstance();
 		builder.RegisterType<ConnectorLoader>().As<IRecommendedTemplateSource>().SingleInstance();
 		builder.RegisterType<ConnectionErrorTracker>().As<IConnectorNameProvider>().SingleInstance();
+		builder.RegisterType<DataFeedConnectorManager>().As<IConnectorRegistry>().SingleInstance();
 		builder.RegisterType<DataFeedConnectorFilter>().As<MarketDepthGate>().SingleInstance();
 		builder.RegisterType<MessengerNotifier>().As<IDialogService2>().SingleInstance();
 		builder.RegisterType<SoundSettingsManager>().As<IPlatformSoundProvider, ISoundsSettingsProvider>().SingleInstance();
@@ -33,6 +35,10 @@ public sealed class ServicesModule : Module
 		builder.RegisterType<InstrumentExchangeStore>().As<IInstrumentExchangeRepository>().SingleInstance();
 		builder.RegisterType<TradingStatisticsProvider>().As<ITradeStatisticsRecorder, ITradingStatisticsProvider>().SingleInstance();
 		builder.RegisterType<StrategyManager>().As<IStrategyCollection>().SingleInstance();
+		builder.RegisterType<OrderForwarder>().As<IOrderExecutionHandler>().SingleInstance();
+		builder.RegisterType<PositionTradeFeed>().As<ITimeAxisFormatter>().SingleInstance();
+		builder.RegisterType<MarketCatalog>().As<IMarketCatalog>().SingleInstance();
+		builder.RegisterType<ExcelStatisticsExporter>().As<IStatisticsExporter>().SingleInstance();
 		builder.RegisterType<StrategyTemplateManager>().As<ITemplateStore>().SingleInstance();
 		builder.RegisterType<ConnectorSetStore>().As<IItemCollectionHandler>().SingleInstance();
 		builder.RegisterType<AlertService>().As<IAlertsSettingsProvider>().SingleInstance();
@@ -40,6 +46,7 @@ public sealed class ServicesModule : Module
 		builder.RegisterType<HttpClientProvider>().As<IHttpClientProvider>().SingleInstance();
 		builder.RegisterType<RemoteStatusFetcher>().As<IAsyncSettingsLoader>().SingleInstance();
 		builder.RegisterType<WorkspaceSession>().AsSelf().As<ISession>().SingleInstance();
+		builder.RegisterType<DefaultParameterTemplateProvider>().As<IDefaultParameterTemplateProvider>().SingleInstance();
 		builder.RegisterType<ViewFactory>().As<IViewFactory>().SingleInstance();
 		builder.RegisterType<PanelViewModelFactory>().As<IPanelViewModelFactory>().SingleInstance();
 		builder.RegisterType<WorkspaceViewModelFactory>().As<IWorkspaceViewModelFactory>().SingleInstance();

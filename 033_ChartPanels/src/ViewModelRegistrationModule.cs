@@ -53,8 +53,6 @@ public sealed class ViewModelRegistrationModule : Module
         builder.RegisterType<VolumeSelectorViewModel2>().AsSelf().SingleInstance();
         builder.RegisterType<TimeZoneSettingsViewModel2>().AsSelf().SingleInstance();
         builder.RegisterType<InstrumentSelectionViewModel>().AsSelf().SingleInstance();
-        builder.RegisterType<NewsListViewModel>().AsSelf().SingleInstance();
-        builder.RegisterType<AlertsListViewModel>().AsSelf().SingleInstance();
         builder.RegisterType<ConnectionSettingsViewModel>().AsSelf().SingleInstance();
     }
 }
