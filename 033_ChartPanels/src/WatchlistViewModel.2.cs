@@ -12,7 +12,6 @@ using BRARIVIA.Core.Models;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Localization;
 using Utils.Common;
-using WatchlistItemViewModel = ChartPanels.InstrumentInfoViewModel;
 
 internal sealed partial class WatchlistViewModel
 {

@@ -6,7 +6,7 @@ using BRARIVIA.Core.Models;
 using BRARIVIA.Docking.ViewModels;
 using BRARIVIA.Docking.ViewModels.Panels;
 using BRARIVIA.Platform.Settings.Common;
-using ListPriceLevel = ChartPanels.InstrumentInfoViewModel;
+using ListPriceLevel = ChartPanels.WatchlistItemViewModel;
 
 internal sealed partial class WatchlistViewModel : 
 	LoggerSourceViewModelBase,

@@ -10,7 +10,7 @@ using BRARIVIA.Platform.ViewModels;
 using BRARIVIA.Rendering.Context;
 using BRARIVIA.Rendering.Settings;
 using BRARIVIA.Rendering.Tools;
-using WatchlistRowData = ChartPanels.InstrumentInfoViewModel;
+using WatchlistRowData = ChartPanels.WatchlistItemViewModel;
 
 internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IParameterizedViewModel<WatchlistSettings>, IClosableViewModel, IWithPanelTitle, IWithDisplayTitle, ISupportInitialize, IChangeNotifier, IContractHolder, IContentVisibility
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using ChartPanels;
-using WatchlistItem = ChartPanels.InstrumentInfoViewModel;
+using WatchlistItem = ChartPanels.WatchlistItemViewModel;
 
 #nullable enable
 internal sealed partial class WatchlistViewModel : BRARIVIA.Docking.ViewModels.LoggerSourceViewModelBase, BRARIVIA.Docking.ViewModels.IParameterizedViewModel<BRARIVIA.Platform.Settings.Common.WatchlistSettings>, BRARIVIA.Docking.ViewModels.IClosableViewModel, BRARIVIA.Docking.ViewModels.IWithPanelTitle, BRARIVIA.Docking.ViewModels.IWithDisplayTitle, BRARIVIA.Docking.ViewModels.Panels.ISupportInitialize, IChangeNotifier, IContractHolder, IContentVisibility

@@ -24,7 +24,7 @@ using BRARIVIA.Platform.Settings.SmartTape;
 using BRARIVIA.Platform.Settings.AllPrices;
 using BRARIVIA.Platform.Settings.BidAskTape;
 using Point = System.Drawing.Point;
-using WatchlistItem = ChartPanels.InstrumentInfoViewModel;
+using WatchlistItem = ChartPanels.WatchlistItemViewModel;
 
 internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IParameterizedViewModel<WatchlistSettings>, IClosableViewModel, IWithPanelTitle, IWithDisplayTitle, ISupportInitialize, IChangeNotifier, IContractHolder, IContentVisibility
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ChartPanels;
-using WatchlistItem = ChartPanels.InstrumentInfoViewModel;
+using WatchlistItem = ChartPanels.WatchlistItemViewModel;
 
 /// <summary>
 /// The watchlist's selectors, filters and states that its other parts hand to LINQ, SetProperty and

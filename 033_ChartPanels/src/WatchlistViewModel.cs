@@ -26,9 +26,9 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 
 	private readonly IConnectorRegistry instrumentCatalog;
 
-	private InstrumentInfoViewModel lastSelectedItem;
+	private WatchlistItemViewModel lastSelectedItem;
 
-	private List<InstrumentInfoViewModel> selectedItemList;
+	private List<WatchlistItemViewModel> selectedItemList;
 
 	private string displayTitleText;
 
@@ -48,7 +48,7 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 
 	private readonly ConcurrentQueue<Contract> pendingContracts = new ConcurrentQueue<Contract>();
 
-	private readonly Dictionary<InstrumentInfoViewModel, int> itemIndexMap = new Dictionary<InstrumentInfoViewModel, int>();
+	private readonly Dictionary<WatchlistItemViewModel, int> itemIndexMap = new Dictionary<WatchlistItemViewModel, int>();
 
 	private readonly object syncLock = new object();
 
@@ -65,7 +65,7 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 
 	private readonly WatchlistSettingsViewModel commonSettings;
 
-	private readonly DXObservableCollection<InstrumentInfoViewModel> itemsCollection;
+	private readonly DXObservableCollection<WatchlistItemViewModel> itemsCollection;
 
 	private readonly ObservableCollection<SortableColumnItem> columnsCollection;
 
@@ -145,8 +145,8 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 		instrumentCatalog = connectorRegistry;
 		// Assigned before the commands are built, so their CanExecute checks on SelectedItems
 		// never see null.
-		SelectedItems = new List<InstrumentInfoViewModel>();
-		itemsCollection = new DXObservableCollection<InstrumentInfoViewModel>();
+		SelectedItems = new List<WatchlistItemViewModel>();
+		itemsCollection = new DXObservableCollection<WatchlistItemViewModel>();
 		// Each default column is cloned so reordering or hiding columns in this panel never
 		// mutates the shared static defaults.
 		columnsCollection = new ObservableCollection<SortableColumnItem>(defaultColumns.Select(CachedDelegates.Instance.Clone));
@@ -190,7 +190,7 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 
 	public IReplayPlayer ReplayStateListenerBehavior => replayBehavior;
 
-	public InstrumentInfoViewModel SelectedItem
+	public WatchlistItemViewModel SelectedItem
 	{
 		get
 		{
@@ -207,7 +207,7 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 		}
 	}
 
-	public List<InstrumentInfoViewModel> SelectedItems
+	public List<WatchlistItemViewModel> SelectedItems
 	{
 		get
 		{
@@ -271,7 +271,7 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 
 	public WatchlistSettingsViewModel CommonSettings => commonSettings;
 
-	public DXObservableCollection<InstrumentInfoViewModel> ItemsSource => itemsCollection;
+	public DXObservableCollection<WatchlistItemViewModel> ItemsSource => itemsCollection;
 
 	public ObservableCollection<SortableColumnItem> ColumnsSource => columnsCollection;
 
@@ -419,7 +419,7 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	/// </summary>
 	public void ClearSelection(bool notify)
 	{
-		foreach (InstrumentInfoViewModel selectedItem in SelectedItems)
+		foreach (WatchlistItemViewModel selectedItem in SelectedItems)
 		{
 			selectedItem.IsSelected = false;
 		}
@@ -435,13 +435,13 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	/// Throws on null; selection is resolved against the visible items only, so hidden instruments
 	/// cannot be chosen.
 	/// </summary>
-	public void SelectItem(InstrumentInfoViewModel item, bool supressHasChanged, bool clearOldSelection)
+	public void SelectItem(WatchlistItemViewModel item, bool supressHasChanged, bool clearOldSelection)
 	{
 		if (item == null)
 		{
 			throw new ArgumentNullException(EmbeddedStringLoader.Lookup(1805255342));
 		}
-		IList<InstrumentInfoViewModel> visibleItems = GetVisibleItems();
+		IList<WatchlistItemViewModel> visibleItems = GetVisibleItems();
 		SelectItem(visibleItems, item, supressHasChanged, clearOldSelection);
 	}
 
@@ -449,10 +449,10 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	/// When no visible item is found for visibleIndex, the current selection is returned unchanged
 	/// and nothing is selected.
 	/// </summary>
-	public InstrumentInfoViewModel SelectByKey(int visibleIndex, bool supressHasChanged)
+	public WatchlistItemViewModel SelectByKey(int visibleIndex, bool supressHasChanged)
 	{
-		IList<InstrumentInfoViewModel> visibleItems = GetVisibleItems();
-		InstrumentInfoViewModel instrumentViewModel = GetAdjacentItem(visibleItems, visibleIndex);
+		IList<WatchlistItemViewModel> visibleItems = GetVisibleItems();
+		WatchlistItemViewModel instrumentViewModel = GetAdjacentItem(visibleItems, visibleIndex);
 		// Nothing found at this index leaves the selection as it is.
 		if (instrumentViewModel == null)
 		{
@@ -466,13 +466,13 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	/// Extends the selection from oldItem to newItem across the visible items, as a shift-click
 	/// would. newItem must not be null.
 	/// </summary>
-	public void ReplaceItem(InstrumentInfoViewModel oldItem, InstrumentInfoViewModel newItem, bool supressHasChanged)
+	public void ReplaceItem(WatchlistItemViewModel oldItem, WatchlistItemViewModel newItem, bool supressHasChanged)
 	{
 		if (newItem == null)
 		{
 			throw new ArgumentNullException(EmbeddedStringLoader.Lookup(1805255349));
 		}
-		IList<InstrumentInfoViewModel> visibleItems = GetVisibleItems();
+		IList<WatchlistItemViewModel> visibleItems = GetVisibleItems();
 		SelectRange(visibleItems, oldItem, newItem, supressHasChanged);
 	}
 
@@ -480,10 +480,10 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	/// Keyboard form of ReplaceItem: the range end is found from visibleIndex. If no item is found,
 	/// the current selection is returned untouched.
 	/// </summary>
-	public InstrumentInfoViewModel ReplaceByKey(InstrumentInfoViewModel oldItem, int visibleIndex, bool supressHasChanged)
+	public WatchlistItemViewModel ReplaceByKey(WatchlistItemViewModel oldItem, int visibleIndex, bool supressHasChanged)
 	{
-		IList<InstrumentInfoViewModel> visibleItems = GetVisibleItems();
-		InstrumentInfoViewModel instrumentViewModel = GetAdjacentItem(visibleItems, visibleIndex);
+		IList<WatchlistItemViewModel> visibleItems = GetVisibleItems();
+		WatchlistItemViewModel instrumentViewModel = GetAdjacentItem(visibleItems, visibleIndex);
 		if (instrumentViewModel == null)
 		{
 			return SelectedItem;
@@ -496,10 +496,10 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	/// On an empty visible list this returns the current SelectedItem, which may be null, and
 	/// selects nothing.
 	/// </summary>
-	public InstrumentInfoViewModel SelectFirstItem(bool supressHasChanged)
+	public WatchlistItemViewModel SelectFirstItem(bool supressHasChanged)
 	{
-		IList<InstrumentInfoViewModel> visibleItems = GetVisibleItems();
-		InstrumentInfoViewModel instrumentViewModel = visibleItems.FirstOrDefault();
+		IList<WatchlistItemViewModel> visibleItems = GetVisibleItems();
+		WatchlistItemViewModel instrumentViewModel = visibleItems.FirstOrDefault();
 		if (instrumentViewModel == null)
 		{
 			return SelectedItem;

@@ -14,7 +14,7 @@ namespace ChartPanels
 	/// Holds the quote fields for one instrument and clears them when a state check finds its
 	/// connector disconnected or the connection lost.
 	/// </summary>
-	internal sealed class InstrumentInfoViewModel : ViewModelBase, IDisposable
+	internal sealed class WatchlistItemViewModel : ViewModelBase, IDisposable
 	{
 		#region Fields
 
@@ -39,11 +39,11 @@ namespace ChartPanels
 		/// Leaves the registry and instrument null, so Dispose on an instance built this way
 		/// throws.
 		/// </summary>
-		public InstrumentInfoViewModel()
+		public WatchlistItemViewModel()
 		{
 		}
 
-		private InstrumentInfoViewModel(IConnectorRegistry connectorRegistry)
+		private WatchlistItemViewModel(IConnectorRegistry connectorRegistry)
 		{
 			_lastStateCheck = Environment.TickCount64;
 
@@ -59,7 +59,7 @@ namespace ChartPanels
 		/// Copies each quote into a new DeltaValue so the two view models never share a value
 		/// object.
 		/// </summary>
-		public InstrumentInfoViewModel(IConnectorRegistry connectorRegistry, InstrumentInfoViewModel source)
+		public WatchlistItemViewModel(IConnectorRegistry connectorRegistry, WatchlistItemViewModel source)
 			: this(connectorRegistry, source.Instrument)
 		{
 			IsSelected = source.IsSelected;
@@ -71,7 +71,7 @@ namespace ChartPanels
 			BestBidVolume = new DeltaValue(source.BestBidVolume);
 		}
 
-		public InstrumentInfoViewModel(IConnectorRegistry connectorRegistry, InstrumentFeed instrument)
+		public WatchlistItemViewModel(IConnectorRegistry connectorRegistry, InstrumentFeed instrument)
 			: this(connectorRegistry)
 		{
 			if (instrument == null)
