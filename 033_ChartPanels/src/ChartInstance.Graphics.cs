@@ -489,6 +489,18 @@ public sealed partial class ChartRenderer
         context.SetSmoothingMode(this.GetColorSettings().UseSmoothing ? RenderSmoothingModes.HighQuality : RenderSmoothingModes.HighSpeed);
     }
 
+    /// <summary>
+    /// The canvas takes the coordinates' current size; with fullRedraw the main layer is rebuilt
+    /// at that size.
+    /// </summary>
+    public void ResetViewport(bool fullRedraw)
+    {
+        lock (this.layoutLock)
+            this.SetSize(this.GetCoordinates().Width, this.GetCoordinates().Height);
+        if (fullRedraw)
+            this.SetFullRedrawPending(true);
+    }
+
     private void SetSize(int width, int height)
     {
         this.canvasWidth = width;

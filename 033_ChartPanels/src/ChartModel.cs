@@ -84,6 +84,13 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 
 	public DateTime? pendingTickTime;
 
+	/// <summary>
+	/// The chart shows the continuous contract; kept with the chart's settings.
+	/// </summary>
+	public bool lll { get; set; }
+
+	public bool IsLocked { get; set; }
+
 	public BarStatistics defaultTemplate = new BarStatistics(new ChartParameters(new ChartTradingSettings()));
 
 	public string lastPriceText = string.Empty;
@@ -804,6 +811,24 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			UpdateAxisSizes();
 		}
 		ChartChanged?.Invoke(ChartChangedArgs.Parameters);
+	}
+
+	/// <summary>
+	/// Applies the display scale stored in the parameters: the axis text is measured again and the
+	/// chart redraws with the new factors.
+	/// </summary>
+	public void ApplyDpi()
+	{
+		UpdateAxisSizes();
+		ChartChanged?.Invoke(ChartChangedArgs.Parameters);
+	}
+
+	/// <summary>
+	/// Prepares the engine for the instrument about to be loaded: the level maxima start over.
+	/// </summary>
+	public void Initialize()
+	{
+		ResetLevels();
 	}
 
 	public void UpdateAxisSizes()

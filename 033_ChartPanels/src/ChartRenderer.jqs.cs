@@ -26,6 +26,17 @@ public sealed partial class ChartRenderer
 			}
 		}
 
+		/// <summary>
+		/// A size change is among the queued changes.
+		/// </summary>
+		public bool IsResized()
+		{
+			lock (SyncRoot)
+			{
+				return ChangedEvents.Contains(ChartControl.ChartChangedArgs.Size) || ChangedEvents.Contains(ChartControl.ChartChangedArgs.SizeChanged) || ChangedEvents.Contains(ChartControl.ChartChangedArgs.Resize);
+			}
+		}
+
 		public void Push(ChartControl.ChartChangedArgs changedArgs)
 		{
 			// Invalidate only raises the dirty flag without taking the lock or queuing anything,

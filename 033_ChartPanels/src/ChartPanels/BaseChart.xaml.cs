@@ -222,14 +222,14 @@ namespace ChartPanels
         {
             // A null Core, null features or missing chart control makes this a no-op, so change
             // notifications that arrive before setup or after teardown are harmless.
-            if (args == ChartChangedArgs.None || Core?.features?.GetChartControl() == null)
+            if (args == ChartChangedArgs.None || Core?.features?.GetMouseState() == null)
                 return;
 
             // Invalidation happens under the chart control's SyncRoot, which serializes it with
             // any other code that locks the same object.
-            lock (Core.features.GetChartControl().SyncRoot)
+            lock (Core.features.GetMouseState().SyncRoot)
             {
-                Core.features.GetChartControl().Invalidate(args);
+                Core.features.GetMouseState().Push(args);
             }
 
             // Only these user-interaction kinds mark the chart as interacted, which lets

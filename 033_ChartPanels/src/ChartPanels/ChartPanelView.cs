@@ -181,7 +181,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		histogram.AskSummaryColor = chartTemplate.colorsettings.AskColor;
 		histogram.ValuesSummaryColor = chartTemplate.colorsettings.BackGround;
 		drawingObjects.AddObject(histogram, false);
-		Core.Engine.lnp();
+		Core.Engine.RaiseRefreshed();
 	}
 
 	public void RestoreDrawingObjects(ChartSettings settings)
@@ -209,7 +209,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 
 	public void SaveSettings(ChartSettings settings)
 	{
-		Core.Engine.lna();
+		Core.Engine.SyncPanelsToDrawings();
 		ChartTemplate chartTemplate = GetChartTemplate(true, Core.Engine.Instrument == null);
 		settings.ChartTraderIsEnabled = chartViewModel.ChartTraderIsEnabled;
 		settings.SelectedAccount = chartViewModel.SelectedPortfolio?.AccountID;

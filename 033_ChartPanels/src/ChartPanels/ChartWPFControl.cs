@@ -186,11 +186,11 @@ namespace ChartPanels
                             }
                             // The Core parts may not exist yet or may be replaced. Until all three
                             // are present, the loop just keeps polling.
-                            if (control.Core?.Painter == null || control.Core.Parameters == null || control.Core.Engine == null)
+                            if (control.Core?.features == null || control.Core.Parameters == null || control.Core.Engine == null)
                             {
                                 continue;
                             }
-                            if (!control.Core.Painter.GetChanges().HasChanges())
+                            if (!control.Core.features.GetMouseState().IsBusy())
                             {
                                 continue;
                             }
@@ -205,15 +205,15 @@ namespace ChartPanels
                             bool indicatorSelected = false;
                             // The viewport is reset before the change list is read, so any redraw
                             // flags below apply to the new size.
-                            if (control.Core.Painter.GetChanges().IsResized())
+                            if (control.Core.features.GetMouseState().IsResized())
                             {
-                                control.Core.Painter.ResetViewport(true);
+                                control.Core.features.ResetViewport(true);
                             }
                             // The change list is read and cleared under its SyncRoot, so changes
                             // added during the scan are not cleared unseen.
-                            lock (control.Core.Painter.GetChanges().SyncRoot)
+                            lock (control.Core.features.GetMouseState().SyncRoot)
                             {
-                                foreach (SyveFen.Chartingg.ChartControl.ChartChangedArgs change in control.Core.Painter.GetChanges().Items)
+                                foreach (SyveFen.Chartingg.ChartControl.ChartChangedArgs change in control.Core.features.GetMouseState().ChangedEvents)
                                 {
                                     // Candle-set changes only mark candlesChanged here. The full
                                     // redraw they lead to is decided after the visibility check.
@@ -293,7 +293,7 @@ namespace ChartPanels
                                         needsFullRedraw = true;
                                     }
                                 }
-                                control.Core.Painter.GetChanges().Clear();
+                                control.Core.features.GetMouseState().Reset();
                             }
                             // While the bar manager is hidden, nothing is drawn and
                             // isRedrawPending is reset. The first visible frame afterwards is then
@@ -330,15 +330,15 @@ namespace ChartPanels
                             }
                             if (needsFullRedraw)
                             {
-                                control.Core.Painter.RedrawAll(needsFullRedraw);
+                                control.Core.features.SetFullRedrawPending(needsFullRedraw);
                             }
                             else if (needsInvalidate)
                             {
-                                control.Core.Painter.Invalidate(true);
+                                control.Core.features.SetLayoutRedrawPending(true);
                             }
                             // The list is cleared again because changes may have arrived while
                             // unlocked during the redraw calls.
-                            control.Core.Painter.GetChanges().Clear();
+                            control.Core.features.GetMouseState().Reset();
                             control.chartRenderer.InvalidateRender();
                         }
                         catch (Exception ex)
@@ -493,7 +493,7 @@ namespace ChartPanels
                             // These steps run on both paths, whether StartAsync finished at once
                             // or the pass resumed after waiting on it.
                             control.Core.Parameters.IsReceivedHistoryCandles = true;
-                            control.Core.Settings.NotifyChanged();
+                            control.Core.features.SetHistoryRedrawPending(true);
                             control.Core.Engine.DrawingObjects.UpdateAll(control.Core);
                             control.UpdateMaxScroll(control.Core.Engine.Candles.Count - 1, true);
                             control.Core.DrawNow(SyveFen.Chartingg.ChartControl.ChartChangedArgs.Reloaded);

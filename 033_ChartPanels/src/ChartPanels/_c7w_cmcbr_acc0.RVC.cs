@@ -26,7 +26,7 @@ namespace ChartPanels
 
             try
             {
-                if (!Core.Engine.IsExternalData())
+                if (!Core.Engine.HasMarketFeed())
                 {
                     // The old receiver's handlers are removed first so a replaced receiver cannot
                     // keep delivering candles to this panel.
@@ -69,9 +69,9 @@ namespace ChartPanels
                             var range = high - low;
                             // The tick size is adapted to the price range before Step is read. The
                             // conversions below depend on that order.
-                            Core.Engine.InstrumentInfo.AdjustTickSize(range);
-                            Core.Parameters.Step = Core.Engine.InstrumentInfo.TickSize;
-                            Core.Parameters.PriceFormat = Core.Engine.InstrumentInfo.GetPriceFormat();
+                            Core.Engine.marketFeed.ApplyTickSize(range);
+                            Core.Parameters.Step = Core.Engine.marketFeed.TickSize;
+                            Core.Parameters.PriceFormat = Core.Engine.marketFeed.GetDisplayFormat();
 
                             Dispatcher.BeginInvoke(new Action(UpdateCaption));
 
@@ -118,10 +118,10 @@ namespace ChartPanels
 
             try
             {
-                if (Core.Engine.IsExternalData())
+                if (Core.Engine.HasMarketFeed())
                 {
-                    Core.Parameters.PriceFormat = Core.Engine.InstrumentInfo.GetPriceFormat();
-                    Core.Parameters.Step = Core.Engine.InstrumentInfo.TickSize;
+                    Core.Parameters.PriceFormat = Core.Engine.marketFeed.GetDisplayFormat();
+                    Core.Parameters.Step = Core.Engine.marketFeed.TickSize;
 
                     ReloadChart(true, null);
                 }
