@@ -46,6 +46,13 @@ internal sealed class VolumeEditorViewModel : ViewModelBase
 
     public string GroupName { get; }
 
+    /// <summary>
+    /// The row editor's numeric mask and spin step follow the row's currency.
+    /// </summary>
+    public string Mask => Currency.EditFormat;
+
+    public decimal SpinEditStepValue => Currency.Step;
+
     public Money Value
     {
         get => _value;

@@ -37,7 +37,7 @@ namespace ChartPanels
         /// </summary>
         private static bool _isLeftDoubleClick;
 
-        private readonly VolumeSelectorViewModel _viewModel;
+        private readonly VolumeSelectorViewModel3 _viewModel;
 
         public static RoutedEvent OpenedEvent;
         public static RoutedEvent ClosedEvent;
@@ -165,8 +165,8 @@ namespace ChartPanels
             // Services are resolved before InitializeComponent because the view model must exist
             // before the XAML handlers and bindings that use it are set up.
             var connector = this.Resolve<IDataFeedSession>();
-            var settingsService = this.Resolve<SettingsService>();
-            _viewModel = new VolumeSelectorViewModel(this, connector, settingsService);
+            var settingsService = this.Resolve<VolumeSelectorViewModel2>();
+            _viewModel = new VolumeSelectorViewModel3(this, connector, settingsService);
 
             InitializeComponent();
 
@@ -174,12 +174,12 @@ namespace ChartPanels
             // which feeds SetParentViewModel instead.
             CurrencyTabs.DataContext = _viewModel;
 
-            SetBinding(ContentProperty, new Binding(nameof(VolumeSelectorViewModel.BaseBar))
+            SetBinding(ContentProperty, new Binding(nameof(VolumeSelectorViewModel3.Title))
             {
                 Source = _viewModel
             });
 
-            SuperTipHeader.SetBinding(SuperTipItem.ContentProperty, new Binding(nameof(VolumeSelectorViewModel.BasePanel))
+            SuperTipHeader.SetBinding(SuperTipItem.ContentProperty, new Binding(nameof(VolumeSelectorViewModel3.CurrentVolumeTitle))
             {
                 Source = _viewModel
             });
@@ -194,7 +194,7 @@ namespace ChartPanels
                 Converter = new AllTrueToBooleanConverter(),
                 Bindings =
                 {
-                    new Binding(nameof(VolumeSelectorViewModel.IsBaseBarEnabled))
+                    new Binding(nameof(VolumeSelectorViewModel3.IsEnabled))
                     {
                         Source = _viewModel,
                         Mode = BindingMode.OneWay,
@@ -459,7 +459,7 @@ namespace ChartPanels
         /// </summary>
         private void OnSelectedTabChanged(object sender, TabControlSelectionChangedEventArgs e)
         {
-            if (e.NewSelectedItem is CurrencyTabItem tabItem)
+            if (e.NewSelectedItem is VolumeSelectorViewModel tabItem)
             {
                 _viewModel.SelectedCurrency = tabItem.Currency;
             }
@@ -549,9 +549,9 @@ namespace ChartPanels
 
             // These bindings have no Source and resolve against the row view model assigned to
             // DataContext in EditVolumeValue.
-            spinEdit.SetBinding(TextEdit.MaskProperty, nameof(EditRowViewModel.Mask));
+            spinEdit.SetBinding(TextEdit.MaskProperty, nameof(VolumeEditorViewModel.Mask));
 
-            spinEdit.SetBinding(SpinEdit.IncrementProperty, nameof(EditRowViewModel.SpinEditStepValue));
+            spinEdit.SetBinding(SpinEdit.IncrementProperty, nameof(VolumeEditorViewModel.SpinEditStepValue));
 
             // PropertyChanged pushes every keystroke and spin step to the row's Volume straight
             // away, not only on focus loss.
@@ -602,7 +602,7 @@ namespace ChartPanels
         /// </summary>
         private static void Close(BaseEdit d)
         {
-            if (d.DataContext is not EditRowViewModel viewModel)
+            if (d.DataContext is not VolumeEditorViewModel viewModel)
             {
                 return;
             }
@@ -618,7 +618,7 @@ namespace ChartPanels
         {
             // Edit begins and the minimum is set only for row view models; the spinner is still
             // moved into the row otherwise.
-            if (d.DataContext is EditRowViewModel viewModel)
+            if (d.DataContext is VolumeEditorViewModel viewModel)
             {
                 viewModel.BeginEdit();
                 // Minimum step order: the currency's own minimum move wins; with no currency, a
@@ -676,7 +676,7 @@ namespace ChartPanels
         {
             var spinEdit = (BaseEdit)sender;
 
-            if (spinEdit.DataContext is not EditRowViewModel viewModel)
+            if (spinEdit.DataContext is not VolumeEditorViewModel viewModel)
             {
                 return;
             }

@@ -210,11 +210,12 @@ namespace DevExpress.Xpf.Bars
     public abstract class BarItemLinkBase : FrameworkContentElement, IBarItem
     {
         public IBarItemLinkControl LinkControl { get; internal set; }
+
+        public BarItem Item { get; set; }
     }
 
     public class BarItemLink : BarItemLinkBase
     {
-        public BarItem Item { get; set; }
     }
 
     public class BarItemLinkCollection : ObservableCollection<BarItemLinkBase>

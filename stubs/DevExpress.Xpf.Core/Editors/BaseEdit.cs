@@ -697,7 +697,7 @@ namespace DevExpress.Xpf.Editors
         }
     }
 
-    public class SpinEdit : TextEdit
+    public class SpinEdit : ButtonEdit
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             nameof(Value), typeof(decimal), typeof(SpinEdit), new FrameworkPropertyMetadata(0m, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
