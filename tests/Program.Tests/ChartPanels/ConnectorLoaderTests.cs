@@ -14,20 +14,6 @@ namespace Program.Tests.ChartPanels
     // the account's licence grants.
     public class ConnectorLoaderTests
     {
-        // An account as the platform's server stand-in leaves it: signed in, no feature granted.
-        private sealed class UnlicensedAccount : IAccountInfoProvider
-        {
-            public AccountTypes AccountType => default;
-            public DateTime? ExpiryDate => null;
-            public IEnumerable<AccountRole> Roles => Enumerable.Empty<AccountRole>();
-            public TimeSpan StoragePeriod => TimeSpan.Zero;
-            public string ApiKey => null;
-            public string BaseUrl => null;
-            public bool CheckFeature(string key) => false;
-            public IEnumerable<AccountHypothesis> Hypotheses => Enumerable.Empty<AccountHypothesis>();
-            public AccountHypothesis TryGetHypothesis(string name) => null;
-        }
-
         [Fact]
         public void The_loader_finds_the_connectors_beside_the_program_and_lists_none_the_licence_does_not_grant()
         {

@@ -19,20 +19,6 @@ namespace Program.Tests.Platform
     // the licence check, and a removed connection takes its connector away.
     public class ConnectorManagerTests
     {
-        // The account as the platform's server stand-in leaves it: no feature granted.
-        private sealed class UnlicensedAccount : IAccountInfoProvider
-        {
-            public AccountTypes AccountType => default;
-            public DateTime? ExpiryDate => null;
-            public IEnumerable<AccountRole> Roles => Enumerable.Empty<AccountRole>();
-            public TimeSpan StoragePeriod => TimeSpan.Zero;
-            public string ApiKey => null;
-            public string BaseUrl => null;
-            public bool CheckFeature(string key) => false;
-            public IEnumerable<AccountHypothesis> Hypotheses => Enumerable.Empty<AccountHypothesis>();
-            public AccountHypothesis TryGetHypothesis(string name) => null;
-        }
-
         private sealed class NoServers : IServerDescriptionProvider
         {
             public IEnumerable<ServerDescription> ServerDescriptions => Enumerable.Empty<ServerDescription>();

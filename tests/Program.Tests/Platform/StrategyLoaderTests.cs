@@ -15,19 +15,6 @@ namespace Program.Tests.Platform
     // custom strategy of its kind, and the opening is traced as one with custom strategies.
     public class StrategyLoaderTests
     {
-        private sealed class UnlicensedAccount : IAccountInfoProvider
-        {
-            public AccountTypes AccountType => default;
-            public DateTime? ExpiryDate => null;
-            public IEnumerable<AccountRole> Roles => Enumerable.Empty<AccountRole>();
-            public TimeSpan StoragePeriod => TimeSpan.Zero;
-            public string ApiKey => null;
-            public string BaseUrl => null;
-            public bool CheckFeature(string key) => false;
-            public IEnumerable<AccountHypothesis> Hypotheses => Enumerable.Empty<AccountHypothesis>();
-            public AccountHypothesis TryGetHypothesis(string name) => null;
-        }
-
         private sealed class Trace : ISystemStatisticsTrace
         {
             public readonly List<ISystemStatisticData> Written = new();

@@ -1,14 +1,8 @@
 using System;
-using System.ComponentModel.DataAnnotations;
 using System.Drawing;
 using System.Runtime.Serialization;
 using BRARIVIA.Localization;
-using BRARIVIA.Rendering;
 using BRARIVIA.Rendering.Context;
-using BRARIVIA.Rendering.Control;
-using BRARIVIA.Rendering.Tools;
-using MouseButtons = System.Windows.Forms.MouseButtons;
-using WM = System.Windows.Media;
 
 namespace BRARIVIA.Platform.DrawingObjects;
 
