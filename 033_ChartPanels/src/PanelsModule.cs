@@ -137,7 +137,7 @@ public sealed partial class PanelsModule : Module
         // property-grid pages all read Core.Parameters or Core.ChartTrader, so they depend on Core
         // being available when settings are shown.
         builder.RegisterPanelViewModel<ChartPanelViewModel2>()
-            .ContentView<ChartsView>()
+            .ContentView<Chart>()
             .CaptionView<CaptionView>()
             .ShowIn(MainWindowRegions.Root)
             .UseInAttachMenu(static () => Strings.ChartMenu)

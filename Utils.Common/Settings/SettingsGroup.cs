@@ -51,19 +51,15 @@ namespace Utils.Common.Settings
 				: Enumerable.Empty<string>();
 
 		/// <summary>
-		/// Reads a value. A missing one gives <paramref name="defaultValue"/>'s result, or throws
-		/// <see cref="FileNotFoundException"/> without it. <paramref name="prepareData"/> is given the
-		/// stored text before it is deserialized.
+		/// Reads a value. A missing one gives <paramref name="defaultValue"/>'s result, or a new value
+		/// without it (the first start, the commission and time-frame loads read the new settings as
+		/// they are). <paramref name="prepareData"/> is given the stored text before it is deserialized.
 		/// </summary>
 		public T Load<T>(string name, Func<T> defaultValue = null, Func<string, string> prepareData = null)
 		{
 			var file = GetFileName(name);
 			if (!File.Exists(file))
-			{
-				if (defaultValue != null)
-					return defaultValue();
-				throw new FileNotFoundException($"Settings '{name}' not found.", file);
-			}
+				return defaultValue != null ? defaultValue() : Activator.CreateInstance<T>();
 
 			var data = File.ReadAllBytes(file);
 			if (prepareData != null)
