@@ -67,7 +67,7 @@ namespace Program.Tests.Platform
             var run = feed.StartAsync(timeout.Token);
             await initialized.Task.WaitAsync(timeout.Token);
             // The feed holds its step gate right after it reports Initialized; Play comes later.
-            await Task.Delay(200);
+            await Task.Delay(500);
             await feed.StepAsync(timeout.Token);
             await run;
 
