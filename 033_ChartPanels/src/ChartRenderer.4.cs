@@ -105,10 +105,10 @@ public sealed partial class ChartRenderer
         FillRegion(context, GetClusterSettings().ClusterBGCl, wickRectangle);
 
 
-        // In Isolate mode the rectangle shrinks to the body rows only. The border and the
+        // In Body mode the rectangle shrinks to the body rows only. The border and the
         // one-pixel shadow fill below then use this body rectangle instead of the full High-Low
         // range.
-        if (GetClusterSettings().BorderType == ClusterSettings.ClusterBorderType.Isolate)
+        if (GetClusterSettings().BorderType == ClusterSettings.ClusterBorderType.Body)
             wickRectangle = new Rectangle(new Point(barBodyX, CLUSTERS.GetYByPrice(Math.Max(candle.Open, candle.Close), true)),
                 new Size(barW, height));
 
@@ -204,15 +204,15 @@ public sealed partial class ChartRenderer
 
 
         #region cluster border
-        if (GetClusterSettings().BorderType != ClusterSettings.ClusterBorderType.HighLow)
+        if (GetClusterSettings().BorderType != ClusterSettings.ClusterBorderType.None)
         {
             var renderPen = GetClusterSettings().BorderColorByDirection
                 ? new RenderPen(defaultBrush, GetClusterSettings().ClusterBorderPenFilter.Value.Width)
                 : GetClusterSettings().ClusterBorderPen.RenderObject;
             context.DrawRectangle(renderPen, wickRectangle);
-            if (GetClusterSettings().BorderType == ClusterSettings.ClusterBorderType.Isolate)
+            if (GetClusterSettings().BorderType == ClusterSettings.ClusterBorderType.Body)
             {
-                // In Isolate mode the wick is drawn as two centre lines, from High to the body top
+                // In Body mode the wick is drawn as two centre lines, from High to the body top
                 // and from the body bottom to below Low.
                 context.DrawLine(renderPen,
                     centerX,

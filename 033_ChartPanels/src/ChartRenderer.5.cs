@@ -114,7 +114,7 @@ public sealed partial class ChartRenderer
 				cell.IsHighlighted = true;
 			}
 		}
-		else if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.Ticks)
+		else if (cell.Settings.MaxVolType == ClusterSettings.MaxVolSelectionType.Trades)
 		{
 			if (cell.PriceData.Ticks == candle.MaxTickLevel.Ticks)
 			{
@@ -149,10 +149,10 @@ public sealed partial class ChartRenderer
 		}
 
 		// Picks the histogram fill colour. color is the shared fill, color2 the bid side and
-		// color3 the ask side; only DeltaColored keeps the sides distinct, all others collapse
+		// color3 the ask side; only Solid keeps the sides distinct, all others collapse
 		// them to color below.
 		ClustersColorSchemes val = cell.Settings.ColorScheme;
-		if (val == ClustersColorSchemes.BackroundByDelta)
+		if (val == ClustersColorSchemes.Delta)
 		{
 			drawHistogram = true;
 			// Both delta signs are scaled against the larger magnitude, so equal-sized positive
@@ -169,7 +169,7 @@ public sealed partial class ChartRenderer
 				color = cell.Settings.AskBrush.GetGradientBrush(backgroundColor, num4);
 			}
 		}
-		else if (val == ClustersColorSchemes.BackroundByVolume)
+		else if (val == ClustersColorSchemes.VolumeBasedBidAsk)
 		{
 			drawHistogram = true;
 			// Volume background uses three fixed steps: the candle's maximum volume gets 100,
@@ -216,14 +216,14 @@ public sealed partial class ChartRenderer
 				color = cell.Settings.AskBrush.GetGradientBrush(backgroundColor, val4);
 			}
 		}
-		else if (val == ClustersColorSchemes.DeltaColored)
+		else if (val == ClustersColorSchemes.Solid)
 		{
 			drawHistogram = true;
 			color = cell.Settings.VolumeBrush;
 			color2 = cell.Settings.BidBrush;
 			color3 = cell.Settings.AskBrush;
 		}
-		else if (val == ClustersColorSchemes.Volume)
+		else if (val == ClustersColorSchemes.VolumeProportion)
 		{
 			drawHistogram = true;
 			// A fully transparent volume brush turns the histogram off for this scheme instead of
@@ -238,7 +238,7 @@ public sealed partial class ChartRenderer
 				drawHistogram = false;
 			}
 		}
-		else if (val == ClustersColorSchemes.Ticks)
+		else if (val == ClustersColorSchemes.TradesProportion)
 		{
 			drawHistogram = true;
 			if (cell.Settings.VolumeBrush.A != 0)
@@ -251,7 +251,7 @@ public sealed partial class ChartRenderer
 				drawHistogram = false;
 			}
 		}
-		else if (val == ClustersColorSchemes.Time)
+		else if (val == ClustersColorSchemes.TimeProportion)
 		{
 			drawHistogram = true;
 			if (cell.Settings.VolumeBrush.A != 0)
@@ -264,7 +264,7 @@ public sealed partial class ChartRenderer
 				drawHistogram = false;
 			}
 		}
-		else if (val == ClustersColorSchemes.FlatVolume)
+		else if (val == ClustersColorSchemes.HeatMapVolume)
 		{
 			drawHistogram = true;
 			Color color4 = GetHeatmapColor(0m, maxVolume, cell.PriceData.Vol, cell.Settings);
@@ -272,7 +272,7 @@ public sealed partial class ChartRenderer
 			color2 = color4;
 			color = color4;
 		}
-		else if (val == ClustersColorSchemes.FlatTicks)
+		else if (val == ClustersColorSchemes.HeatMapTrades)
 		{
 			drawHistogram = true;
 			Color color5 = GetHeatmapColor(0m, maxTicks, (decimal)cell.PriceData.Ticks, cell.Settings);
@@ -280,7 +280,7 @@ public sealed partial class ChartRenderer
 			color2 = color5;
 			color = color5;
 		}
-		else if (val == ClustersColorSchemes.FlatDelta)
+		else if (val == ClustersColorSchemes.HeatMapDelta)
 		{
 			drawHistogram = true;
 			Color color6 = GetCombinedHeatmapColor(0 - maxNegativeDelta, maxPositiveDelta, cell.PriceData.Delta, cell.Settings);
@@ -288,17 +288,17 @@ public sealed partial class ChartRenderer
 			color2 = color6;
 			color = color6;
 		}
-		else if (val != ClustersColorSchemes.Disabled)
+		else if (val != ClustersColorSchemes.None)
 		{
 			throw new ArgumentOutOfRangeException();
 		}
 
-		if (cell.Settings.ColorScheme != ClustersColorSchemes.DeltaColored)
+		if (cell.Settings.ColorScheme != ClustersColorSchemes.Solid)
 		{
 			color3 = (color2 = color);
 		}
 
-		// Keeps the scheme colour before ejection overrides, for the Vertically mode to fill the
+		// Keeps the scheme colour before ejection overrides, for the BidAskLadder mode to fill the
 		// non-ejected side.
 		Color color7 = color;
 		if (flag2)
@@ -438,7 +438,7 @@ public sealed partial class ChartRenderer
 				cell.Level));
 		switch (cell.Settings.ClustersMode)
 		{
-			case ClustersVisualModes.CenterHistogram:
+			case ClustersVisualModes.FullRow:
 			{
 				if (cell.BarRect.Width == 0)
 				{
@@ -453,15 +453,15 @@ public sealed partial class ChartRenderer
 
 				break;
 			}
-			case ClustersVisualModes.BidAsk:
+			case ClustersVisualModes.BidAskHistogram:
 			{
 				// Bid/ask bars scale to the larger of the candle's max bid and max ask, floored at
 				// 1 to avoid dividing by zero, unless another proportional mode supplies the
 				// scale. A custom non-zero volume overrides both.
-				decimal val5 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
+				decimal val5 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, candle.MaxBidLevel.Bid)
 					: GetChartModel().GetMaxBid());
-				decimal val6 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
+				decimal val6 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, candle.MaxAskLevel.Ask)
 					: GetChartModel().GetMaxAsk());
 				decimal num = Math.Max(val5, val6);
@@ -488,12 +488,12 @@ public sealed partial class ChartRenderer
 					flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
 				break;
 			}
-			case ClustersVisualModes.Delta:
+			case ClustersVisualModes.DeltaHistogram:
 			{
-				decimal val7 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
+				decimal val7 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, candle.MaxNegativeDeltaLevel.Delta)
 					: GetChartModel().GetMaxNegativeDelta());
-				decimal val8 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.NoProportional)
+				decimal val8 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, candle.MaxPositiveDeltaLevel.Delta)
 					: GetChartModel().GetMaxPositiveDelta());
 				decimal val9 = Math.Max(val7, val8);
@@ -530,7 +530,7 @@ public sealed partial class ChartRenderer
 
 				break;
 			}
-			case ClustersVisualModes.Volume:
+			case ClustersVisualModes.VolumeHistogram:
 			{
 				decimal num = maxVolume;
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
@@ -572,7 +572,7 @@ public sealed partial class ChartRenderer
 
 				break;
 			}
-			case ClustersVisualModes.Ticks:
+			case ClustersVisualModes.TradesHistogram:
 			{
 				decimal num17 = maxTicks;
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
@@ -609,7 +609,7 @@ public sealed partial class ChartRenderer
 
 				break;
 			}
-			case ClustersVisualModes.Time:
+			case ClustersVisualModes.TimeHistogram:
 			{
 				decimal num18 = maxTime;
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
@@ -636,7 +636,7 @@ public sealed partial class ChartRenderer
 					cell.Settings.ClustersContentBorderPen, cell.Settings);
 				break;
 			}
-			case ClustersVisualModes.Delta_Volume:
+			case ClustersVisualModes.PositiveNegativeDeltaProfile:
 			{
 				decimal num = Math.Max(maxPositiveDelta, maxNegativeDelta);
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
@@ -685,7 +685,7 @@ public sealed partial class ChartRenderer
 				cell.DeltaItem = new ClusterItem(cell.Column, rectangle12);
 				break;
 			}
-			case ClustersVisualModes.Vertically:
+			case ClustersVisualModes.BidAskLadder:
 				cell.BidCluster = new ClusterItem(cell.Column, cell.CellBounds);
 				cell.AskCluster = new ClusterItem(cell.Column, cell.DeltaRect);
 				// Only the dominant side is filled; equal bid and ask fill neither, and BarRect
@@ -742,25 +742,25 @@ public sealed partial class ChartRenderer
 			Action action = null;
 			ClustersContentModes clustersContentModes =
 				cell.Settings.ClustersContentMode;
-			// Vertically mode has no room for side-by-side bid/ask text, so those content modes
-			// fall back to BidAskByVolume here; the original mode is still read below to choose
+			// BidAskLadder mode has no room for side-by-side bid/ask text, so those content modes
+			// fall back to BidXAsk here; the original mode is still read below to choose
 			// alignment.
-			if (cell.Settings.ClustersMode == ClustersVisualModes.Vertically
+			if (cell.Settings.ClustersMode == ClustersVisualModes.BidAskLadder
 			    && (clustersContentModes == ClustersContentModes.BidAskCentered ||
 			        clustersContentModes == ClustersContentModes.BidAsk))
 			{
-				clustersContentModes = ClustersContentModes.BidAskByVolume;
+				clustersContentModes = ClustersContentModes.BidXAsk;
 			}
 
-			// BidAskByVolume text attaches to the bid and ask clusters, so they are created here
+			// BidXAsk text attaches to the bid and ask clusters, so they are created here
 			// when the visual mode left them null.
-			if (cell.Settings.ClustersContentMode == ClustersContentModes.BidAskByVolume && cell.BidCluster == null)
+			if (cell.Settings.ClustersContentMode == ClustersContentModes.BidXAsk && cell.BidCluster == null)
 			{
 				cell.BidCluster = new ClusterItem(cell.Column, cell.CellBounds);
 				cell.AskCluster = new ClusterItem(cell.Column, cell.DeltaRect);
 			}
 
-			if (cell.Settings.ClustersContentMode == ClustersContentModes.BidAskByVolume && cell.AskCluster == null)
+			if (cell.Settings.ClustersContentMode == ClustersContentModes.BidXAsk && cell.AskCluster == null)
 			{
 				cell.AskCluster = new ClusterItem(cell.Column, cell.DeltaRect);
 			}
@@ -770,7 +770,7 @@ public sealed partial class ChartRenderer
 				case ClustersContentModes.Volume:
 					action = cell.DrawVolume;
 					break;
-				case ClustersContentModes.Ticks:
+				case ClustersContentModes.Trades:
 					action = cell.DrawTicks;
 					break;
 				case ClustersContentModes.Time:
@@ -785,13 +785,13 @@ public sealed partial class ChartRenderer
 				case ClustersContentModes.BidAskCentered:
 					action = cell.DrawBidAskInverted;
 					break;
-				case ClustersContentModes.DeltaAndVolume:
+				case ClustersContentModes.DeltaCentered:
 				{
 					var label = new ClusterLabelState();
 					label.State = cell;
 					label.Text = FormatVolumeValue(label.State.PriceData.Delta);
-					// In Vertically mode a zero delta draws no label.
-					if (label.State.Settings.ClustersMode == ClustersVisualModes.Vertically)
+					// In BidAskLadder mode a zero delta draws no label.
+					if (label.State.Settings.ClustersMode == ClustersVisualModes.BidAskLadder)
 					{
 						if (label.State.PriceData.Delta != 0m)
 						{
@@ -805,19 +805,19 @@ public sealed partial class ChartRenderer
 
 					break;
 				}
-				case ClustersContentModes.VolumeText:
+				case ClustersContentModes.VolumeTrades:
 					action = cell.DrawVolumeText;
 					break;
-				case ClustersContentModes.DeltaText:
+				case ClustersContentModes.VolumeDelta:
 					action = cell.DrawDeltaText;
 					break;
-				case ClustersContentModes.BidAskByVolume:
+				case ClustersContentModes.BidXAsk:
 				{
 					var textState = new TextDrawState();
 					textState.Source = cell;
 					textState.BidFormat = textState.Source.Settings.StringFormat;
 					textState.AskFormat = textState.Source.Settings.StringFormat;
-					if (textState.Source.Settings.ClustersMode == ClustersVisualModes.Vertically)
+					if (textState.Source.Settings.ClustersMode == ClustersVisualModes.BidAskLadder)
 					{
 						if (textState.Source.Settings.ClustersContentMode == ClustersContentModes.BidAskCentered)
 						{

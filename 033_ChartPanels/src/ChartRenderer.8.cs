@@ -179,7 +179,7 @@ public sealed partial class ChartRenderer
 					continue;
 				}
 
-				if (Settings.ClustersMode == ClustersVisualModes.BidAskDisplayVertical || Settings.ClustersMode == ClustersVisualModes.VolumeDisplayVertical)
+				if (Settings.ClustersMode == ClustersVisualModes.BidAskLadder || Settings.ClustersMode == ClustersVisualModes.VolumeDisplayVertical)
 				{
 					if (selectionCluster.SelectionSide == SelectionType.Bid || selectionCluster.SelectionSide == SelectionType.Detect)
 					{

@@ -480,27 +480,27 @@ public sealed partial class ChartRenderer
 			GetHost().tradingContext.OrderPlacer.Render(d);
 			DrawInfoPanel(d);
 			RenderClusterZoom(d);
-			if (GetCoordinates().FButtonMode != ChartCoordinates.FButtonModes.Undefined)
+			if (GetCoordinates().FButtonMode != ChartCoordinates.FButtonModes.None)
 			{
 				if (GetCoordinates().FButton.IsPointInRectangle(Parameters.LastMousePosition.X, Parameters.LastMousePosition.Y))
 				{
 					string text3 = string.Empty;
-					// Undefined is already excluded above. Any other new mode throws, and the
+					// None is already excluded above. Any other new mode throws, and the
 					// catch below logs it.
 					switch (GetCoordinates().FButtonMode)
 					{
-					case ChartCoordinates.FButtonModes.Drawing:
+					case ChartCoordinates.FButtonModes.EnableAutoScale:
 						text3 = BRARIVIA.Localization.Strings.FButtonTooltip;
 						break;
-					case ChartCoordinates.FButtonModes.Selection:
+					case ChartCoordinates.FButtonModes.ResetChartOffset:
 						text3 = BRARIVIA.Localization.Strings.SButtonTooltip;
 						break;
-					case ChartCoordinates.FButtonModes.ConfigurationMode:
+					case ChartCoordinates.FButtonModes.ResetCustomRowHeight:
 						text3 = BRARIVIA.Localization.Strings.CButtonTooltip;
 						break;
 					default:
 						throw new ArgumentOutOfRangeException();
-					case ChartCoordinates.FButtonModes.Undefined:
+					case ChartCoordinates.FButtonModes.None:
 						break;
 					}
 					ChartRenderExtensions.DrawCallout(d, text3, mousePosition.X, mousePosition.Y, Color.FromArgb(255, 0, 122, 204), Parameters.Settings.Axisfont, Color.FromArgb(255, 0, 122, 204), toRight: false, -30, 30, Color.White);

@@ -960,11 +960,7 @@ public class ClusterSettings : ChartSettingsBase
         Candle = 1,
 
         [Display(ResourceType = typeof(Strings), Name = "None")]
-        None = 2,
-
-        // names the chart renderer (033) reads
-        HighLow,
-        Isolate
+        None = 2
     }
 
     public enum MaxVolSelectionType
@@ -988,10 +984,7 @@ public class ClusterSettings : ChartSettingsBase
         PositiveDelta = 5,
 
         [Display(ResourceType = typeof(Strings), Name = "Time")]
-        Time = 6,
-
-        // names the chart renderer (033) reads
-        Ticks
+        Time = 6
     }
 
     public enum ProportionalModes
@@ -1008,9 +1001,6 @@ public class ClusterSettings : ChartSettingsBase
         [Display(ResourceType = typeof(Strings), Name = "Custom")]
         Custom = 3,
 
-        One = 4,
-
-        // names the chart renderer (033) reads
-        NoProportional
+        One = 4
     }
 }

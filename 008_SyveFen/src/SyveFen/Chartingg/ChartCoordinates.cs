@@ -14,13 +14,7 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 		None = 0,
 		EnableAutoScale = 1,
 		ResetChartOffset = 2,
-		ResetCustomRowHeight = 3,
-
-		// names the chart renderer (033) reads
-		ConfigurationMode,
-		Drawing,
-		Selection,
-		Undefined
+		ResetCustomRowHeight = 3
 	}
 
 	private readonly ChartParameters _parameters;

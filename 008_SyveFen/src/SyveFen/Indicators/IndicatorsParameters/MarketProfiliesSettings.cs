@@ -40,11 +40,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Candle")]
 			Candle,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Bars")]
-			Bar,
-
-			// names the chart renderer (033) reads
-			Off,
-			P_Abate
+			Bar
 		}
 
 		public enum DrawingModes
@@ -54,12 +50,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Litters")]
 			Litters,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Blocks")]
-			Blocks,
-
-			// names the chart renderer (033) reads
-			Bid_Ask,
-			TpoTextHybrid,
-			tpoTextOnly
+			Blocks
 		}
 
 		public enum Location
@@ -129,10 +120,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "EachDifferent")]
 			EachDifferent,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "SameColor")]
-			SameColor,
-
-			// names the chart renderer (033) reads
-			Sequential
+			SameColor
 		}
 
 		public enum TPOModes
@@ -144,14 +132,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "TPOAndVolumeProfile")]
 			Both,
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "ProfileOverTPO")]
-			ProfileOverTPO,
-
-			// names the chart renderer (033) reads
-			DontShow,
-			TPOPlain,
-			TPO_RightAlignment,
-			Vol,
-			Volume
+			ProfileOverTPO
 		}
 
 		public enum ValueAreaVisualModes
@@ -164,14 +145,6 @@ namespace SyveFen.Indicators.IndicatorsParameters
 
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Hide")]
 			Hide,
-
-			// names the chart renderer (033) reads
-			NoVisualization,
-			None,
-			Off,
-			Simple,
-			TextAndLine,
-			VaHighVaLow
 		}
 
 		[Serializable]
@@ -203,10 +176,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
 			Border,
 
 			// names the chart renderer (033) reads
-			Fill,
-			Frame,
-			Gradient,
-			Simple
+			Gradient
 		}
 		bool _splitPeriods;
 		bool _extendLinesTillStartOfNextProfile;

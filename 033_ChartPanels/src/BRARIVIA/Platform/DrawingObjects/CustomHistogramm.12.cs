@@ -471,9 +471,9 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
 
                 SetValueAreaVolume(valueAreaByVolumes[0].Price);
 
-                // In Simple mode only the single level above is set, and the expansion below is
+                // In Hide mode only the single level above is set, and the expansion below is
                 // skipped.
-                if (GetValueAreaMode() == ValueAreaVisualModes.Simple)
+                if (GetValueAreaMode() == ValueAreaVisualModes.Hide)
                     return;
 
                 var accumulated = GetLevelCount();
@@ -591,9 +591,9 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
                 var rp = GetPocVolume();
                 SetPocVolume(rp + 1);
 
-                // Outside Sequential mode the colour advances only once, on the first period, and
+                // Outside EachDifferent mode the colour advances only once, on the first period, and
                 // then stays fixed. It wraps to 0 after the last entry of Colors2.
-                if (GetColorMode() == TPOColorModes.Sequential || colorIndex < 0)
+                if (GetColorMode() == TPOColorModes.EachDifferent || colorIndex < 0)
                 {
                     colorIndex++;
                     if (colorIndex >= Colors2.Count)

@@ -377,7 +377,7 @@ public sealed partial class CustomHistogramm
 
             // Both value-area captions share accentColor and the GetLevel4 selection state, so one
             // check gates VAH and VAL together.
-            if (owner.ValueAreaVisualMode != ValueAreaVisualModes.None && !owner.GetLevel4().GetSelected() && owner.accentColor.A != 0)
+            if (owner.ValueAreaVisualMode != ValueAreaVisualModes.Hide && !owner.GetLevel4().GetSelected() && owner.accentColor.A != 0)
             {
                 if (!string.IsNullOrWhiteSpace(owner.extendHighText) && vahLabelY != 0)
                     renderContext.DrawString(owner.extendHighText, owner.GetChartParameters().Settings.Axisfont, owner.accentColor, vahLabelX, vahLabelY);

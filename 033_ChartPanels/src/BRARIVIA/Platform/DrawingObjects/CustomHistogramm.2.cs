@@ -160,7 +160,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			bearishColor =   System.Drawing.Color.Maroon;
 			areaFillColor =   System.Drawing.Color.LightBlue;
 			lastTickIndex =   (int)(10);
-			tpoMode =   SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings.TPOModes.DontShow;
+			tpoMode =   SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings.TPOModes.VolumeProfile;
 			tpoProfile =   new ProfileBuilder(ChartCore?.Instrument?.CoreExchange);
 			pocColor =   System.Drawing.Color.BlueViolet;
 			accentColor =   System.Drawing.Color.LightBlue;
@@ -176,7 +176,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			HighlightColorFilter =   new OBVENO.Indicators.FilterColor(true, false) { Value =   System.Windows.Media.Colors.Red}.Apply(HighlightColorFilter);
 			HighlightCloseColorFilter =   new OBVENO.Indicators.FilterColor(true, false) { Value =   System.Windows.Media.Colors.Red}.Apply(HighlightCloseColorFilter);
 			GradientFilter =   new OBVENO.Indicators.FilterBool(false, true).Apply(GradientFilter);
-			VisualizationMode =   SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings.VisualMode.Simple;
+			VisualizationMode =   SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings.VisualMode.Bars;
 			Gradient =   false;
 			ExtendMaximumLevel =   new OBVENO.Indicators.FilterBool(false, true).Apply(ExtendMaximumLevel);
 			LinesColorFilter =   new OBVENO.Indicators.FilterColor(false, true) { Value =   System.Drawing.Color.CornflowerBlue.To()}.Apply(LinesColorFilter);
@@ -255,7 +255,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			IsOverlay =   true;
 			CandleWidth =   (int)(16);
 			IsOverlay =   true;
-			DrawingMode =   SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings.DrawingModes.Bid_Ask;
+			DrawingMode =   SyveFen.Indicators.IndicatorsParameters.MarketProfiliesSettings.DrawingModes.Blocks;
 			IsOverlay =   true;
 			ShowTPOPoc =   true;
 			IsOverlay =   true;

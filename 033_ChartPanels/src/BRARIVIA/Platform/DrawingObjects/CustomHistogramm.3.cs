@@ -502,7 +502,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 
             if (UsePocAlert)
             {
-                if (TPOMode != MarketProfiliesSettings.TPOModes.Volume && lastPocLevel != tpoProfile.GetValueAreaVolume() 
+                if (TPOMode != MarketProfiliesSettings.TPOModes.VolumeProfile && lastPocLevel != tpoProfile.GetValueAreaVolume() 
                     && lastPocLevel != 0)
                 {
                     ChartCore.ShowAlert(VahAlertFile, GetChartSource().Instrument.Name

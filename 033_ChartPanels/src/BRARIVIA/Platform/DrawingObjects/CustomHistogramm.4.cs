@@ -138,7 +138,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			// painted directly.
 			int num5 = this.isBusy ? rectangle.X : 0;
 			int num6 = this.isBusy ? rectangle.Y : 0;
-			if (this.TPOMode != MarketProfiliesSettings.TPOModes.TPOPlain)
+			if (this.TPOMode != MarketProfiliesSettings.TPOModes.TPO)
 			{
 				if (this.ValueAreaVisualType != ValueAreaVisualizationTypes.None && this.ValueAreaVisualType != ValueAreaVisualizationTypes.Area)
 				{
@@ -179,7 +179,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 						d.DrawString(this.firstProfileLine.Text, this.firstProfileLine.Font, this.firstProfileLine.Color, new Rectangle(num5 + this.candleCount, this.firstProfileLine.Rectangle.Y + num6, this.firstProfileLine.Rectangle.Width, this.firstProfileLine.Rectangle.Height), this.firstProfileLine.GetStringFormat());
 				}
 			}
-			if (this.TPOMode != MarketProfiliesSettings.TPOModes.Vol)
+			if (this.TPOMode != MarketProfiliesSettings.TPOModes.VolumeProfile)
 			{
 				if (this.ExtendSinglePrintsFilter.Value)
 				{
@@ -188,7 +188,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 						this.DrawPriceLevel(d, high, low, num5 + level.GetProfileVolume(), this.barHeight, level.Price, this.singlePrintColor, level.GetVolume(), false, string.Empty, this.labelColor);
 					}
 				}
-				if (this.ValueAreaVisualMode != MarketProfiliesSettings.ValueAreaVisualModes.Off && this.GetLevel4().GetSelected())
+				if (this.ValueAreaVisualMode != MarketProfiliesSettings.ValueAreaVisualModes.Hide && this.GetLevel4().GetSelected())
 				{
 					this.DrawPriceLevel(d, high, low, num5 + this.GetLevel4().GetProfileVolume(), this.barHeight, this.tpoProfile.GetTotalVolume(), this.extendColor, this.GetLevel4().GetVolume(), false, this.extendHighText, this.accentColor);
 					this.DrawPriceLevel(d, high, low, num5 + this.GetLevel5().GetProfileVolume(), this.barHeight, this.tpoProfile.GetMaxVolume(), this.extendColor, this.GetLevel5().GetVolume(), false, this.extendLowText, this.accentColor);
@@ -316,7 +316,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 				d.FillRectangle(this._areaColor, chartArea);
 				int xStart = chartArea.X;
 				int xEnd = chartArea.Width;
-				if (this.CandleMode != MarketProfiliesSettings.CandleModes.Off)
+				if (this.CandleMode != MarketProfiliesSettings.CandleModes.None)
 				{
 					int num = this.CandleWidthFilter.Value;
 					Rectangle boundingBox = new Rectangle(xStart, chartArea.Y, num, chartArea.Height);
@@ -338,15 +338,15 @@ namespace BRARIVIA.Platform.DrawingObjects
 				// Cleared before the levels are drawn; anything DrawProfileLevels queues here runs
 				// after the volume profile, so it paints on top.
 				this.afterRender = null;
-				if (this.TPOMode != MarketProfiliesSettings.TPOModes.Vol)
+				if (this.TPOMode != MarketProfiliesSettings.TPOModes.VolumeProfile)
 				{
-					// The TPO histogram gets the full width when right-aligned, else 80% of the
+					// The TPO histogram gets the full width in ProfileOverTPO mode, else 80% of the
 					// box.
-					int num5 = (int)(chartArea.Width * ((this.TPOMode == MarketProfiliesSettings.TPOModes.TPO_RightAlignment) ? 1.0 : 0.8));
+					int num5 = (int)(chartArea.Width * ((this.TPOMode == MarketProfiliesSettings.TPOModes.ProfileOverTPO) ? 1.0 : 0.8));
 					Rectangle boundingBox3 = new Rectangle(xStart, chartArea.Y, num5, chartArea.Height);
 					// The returned X plus a 10 px gap marks where the volume profile may start.
 					int num6 = this.DrawProfileLevels(d, boundingBox3, minVisiblePrice, maxVisiblePrice, verticalOffset) + 10;
-					if (this.TPOMode == MarketProfiliesSettings.TPOModes.TPO_RightAlignment)
+					if (this.TPOMode == MarketProfiliesSettings.TPOModes.ProfileOverTPO)
 						xEnd = num6 - xStart;
 					else
 					{
@@ -367,7 +367,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 						boundingBox4.X += chartArea.Width - num7;
 					}
 				}
-				if (this.TPOMode != MarketProfiliesSettings.TPOModes.TPOPlain)
+				if (this.TPOMode != MarketProfiliesSettings.TPOModes.TPO)
 				{
 					this.DrawVolumeProfile(d, boundingBox4, minVisiblePrice, maxVisiblePrice, verticalOffset);
 					// Saved so OnRender can place value-area and max-level lines over the volume
@@ -402,7 +402,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			RenderPen renderPen = new(this.borderColor, this.drawOrder);
 			// This mode draws a vertical line with an open tick on the left and a tick on the
 			// right, each only if its price is visible.
-			if (this.CandleMode == MarketProfiliesSettings.CandleModes.P_Abate)
+			if (this.CandleMode == MarketProfiliesSettings.CandleModes.Bar)
 			{
 				d.DrawLine(renderPen, skWidth, num3, skWidth, num5);
 				if (this.tpoProfile.Open <= maxVisiblePrice && this.tpoProfile.Open >= minVisiblePrice)

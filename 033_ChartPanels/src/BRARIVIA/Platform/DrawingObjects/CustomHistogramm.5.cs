@@ -37,8 +37,8 @@ namespace BRARIVIA.Platform.DrawingObjects
             int rowHeight = Convert.ToInt32(Math.Max(1d, Math.Ceiling(GetChartParameters().RowsHeight * Scale)));
             // Text is drawn only in pure text mode, or in hybrid mode once rows are at least 7
             // pixels tall; otherwise hybrid falls back to blocks with a border.
-            bool isText = DrawingMode == MarketProfiliesSettings.DrawingModes.tpoTextOnly
-                          || DrawingMode == MarketProfiliesSettings.DrawingModes.TpoTextHybrid && rowHeight >= 7;
+            bool isText = DrawingMode == MarketProfiliesSettings.DrawingModes.Litters
+                          || DrawingMode == MarketProfiliesSettings.DrawingModes.Auto && rowHeight >= 7;
 
             bool isHybridImage = !isText && rowHeight >= 7;
 
@@ -232,8 +232,8 @@ namespace BRARIVIA.Platform.DrawingObjects
                     }
 
                     bool isValueArea =
-                        ValueAreaVisualMode == MarketProfiliesSettings.ValueAreaVisualModes.TextAndLine && pricelevel >= tpoProfile.GetMaxVolume() && pricelevel <= tpoProfile.GetTotalVolume()
-                        || ValueAreaVisualMode == MarketProfiliesSettings.ValueAreaVisualModes.VaHighVaLow && (pricelevel == tpoProfile.GetMaxVolume() || pricelevel == tpoProfile.GetTotalVolume());
+                        ValueAreaVisualMode == MarketProfiliesSettings.ValueAreaVisualModes.Area && pricelevel >= tpoProfile.GetMaxVolume() && pricelevel <= tpoProfile.GetTotalVolume()
+                        || ValueAreaVisualMode == MarketProfiliesSettings.ValueAreaVisualModes.Lines && (pricelevel == tpoProfile.GetMaxVolume() || pricelevel == tpoProfile.GetTotalVolume());
 
                     bool isTpoPoc = ShowTPOPoc && pricelevel == tpoProfile.GetValueAreaVolume();
 
@@ -374,7 +374,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             if (ShowTPOPoc && GetLevel3().GetSelected())
                 GetLevel3().SetProfileVolume(labels.labelX);
 
-            if (ValueAreaVisualMode != MarketProfiliesSettings.ValueAreaVisualModes.None && GetLevel4().GetSelected())
+            if (ValueAreaVisualMode != MarketProfiliesSettings.ValueAreaVisualModes.Hide && GetLevel4().GetSelected())
             {
                 GetLevel4().SetProfileVolume(labels.vahLabelX);
                 GetLevel5().SetProfileVolume(labels.valLabelX);
@@ -412,15 +412,15 @@ namespace BRARIVIA.Platform.DrawingObjects
                 }
             }
 
-            // Row height is at least 1; Fill mode with rows under 3 pixels switches to Frame,
+            // Row height is at least 1; Solid mode with rows under 3 pixels switches to Border,
             // since filled rows that thin would not separate.
             int rowHeight = GetChartParameters().RowsHeight > 1 ? Convert.ToInt32(GetChartParameters().RowsHeight) : 1;
 
             var mode = VisualizationMode;
 
-            if (mode == MarketProfiliesSettings.VisualMode.Fill && rowHeight < 3)
+            if (mode == MarketProfiliesSettings.VisualMode.Solid && rowHeight < 3)
             {
-                mode = MarketProfiliesSettings.VisualMode.Frame;
+                mode = MarketProfiliesSettings.VisualMode.Border;
             }
 
             chart.rowWidth = GetMaxValue();
@@ -511,9 +511,9 @@ namespace BRARIVIA.Platform.DrawingObjects
                     bool isValueAreaPrice = pricelevel <= maxYlevelPrice && pricelevel >= minYlevelPrice;
 
                     int bottomLeftY = GetChartCoordinates().GetYByPrice(pricelevel, true) + 1 - yOffset;
-                    // Outside Fill mode each row is exactly rowHeight tall; in Fill mode it
+                    // Outside Solid mode each row is exactly rowHeight tall; in Solid mode it
                     // reaches the next lower price's y, and one pixel is left as a gap.
-                    int prevYPrice = mode != MarketProfiliesSettings.VisualMode.Fill
+                    int prevYPrice = mode != MarketProfiliesSettings.VisualMode.Solid
                         ? bottomLeftY + rowHeight
                         : GetChartCoordinates().GetYByPrice(pricelevel - 1, true) + 1 - yOffset;
                     int candleTickHeight = Math.Abs(bottomLeftY - prevYPrice) - 1;
@@ -662,7 +662,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                     // were already added.
                     if (candleTickHeight > 0)
                     {
-                        if (mode == MarketProfiliesSettings.VisualMode.Fill)
+                        if (mode == MarketProfiliesSettings.VisualMode.Solid)
                         {
                             if (Type == ProfileType.BidAsk)
                             {
@@ -736,9 +736,9 @@ namespace BRARIVIA.Platform.DrawingObjects
 
             // Outline and frame modes draw the collected histogram shapes once after all rows,
             // then text, then filter highlights over everything.
-            if (mode != MarketProfiliesSettings.VisualMode.Fill)
+            if (mode != MarketProfiliesSettings.VisualMode.Solid)
             {
-                bool isFrame = mode == MarketProfiliesSettings.VisualMode.Frame;
+                bool isFrame = mode == MarketProfiliesSettings.VisualMode.Border;
                 if (Type == ProfileType.DeltaV2)
                 {
                     hRsp2.Draw(drawingContext, bidColor2, isFrame);

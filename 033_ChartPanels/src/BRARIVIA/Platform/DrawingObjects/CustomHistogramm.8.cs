@@ -472,14 +472,14 @@ namespace BRARIVIA.Platform.DrawingObjects
             set
             {
                 // Every value-area dependent filter is enabled for any mode except
-                // NoVisualization. This runs before the equality check, so the filters follow the
+                // Hide. This runs before the equality check, so the filters follow the
                 // chosen mode even when the mode itself is unchanged.
-                TPOVAColorFilter.SetEnabled(value != ValueAreaVisualModes.NoVisualization);
-                ExtendTPOValueAreaFilter.SetEnabled(value != ValueAreaVisualModes.NoVisualization);
-                ExtendTPOValueAreaFilter.SetEnabled(value != ValueAreaVisualModes.NoVisualization);
-                TPOValueAreTextColorFilter.SetEnabled(value != ValueAreaVisualModes.NoVisualization);
-                TPOVAHDescriptionFilter.SetEnabled(value != ValueAreaVisualModes.NoVisualization);
-                TPOVALDescriptionFilter.SetEnabled(value != ValueAreaVisualModes.NoVisualization);
+                TPOVAColorFilter.SetEnabled(value != ValueAreaVisualModes.Hide);
+                ExtendTPOValueAreaFilter.SetEnabled(value != ValueAreaVisualModes.Hide);
+                ExtendTPOValueAreaFilter.SetEnabled(value != ValueAreaVisualModes.Hide);
+                TPOValueAreTextColorFilter.SetEnabled(value != ValueAreaVisualModes.Hide);
+                TPOVAHDescriptionFilter.SetEnabled(value != ValueAreaVisualModes.Hide);
+                TPOVALDescriptionFilter.SetEnabled(value != ValueAreaVisualModes.Hide);
                 // Comparing against the stored mode runs after the filter updates above, so
                 // choosing the current mode again still re-syncs the dependent filters but skips
                 // the candle rebuild and the change notice.

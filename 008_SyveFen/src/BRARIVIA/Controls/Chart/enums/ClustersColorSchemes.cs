@@ -54,17 +54,7 @@ namespace BRARIVIA.Controls.Chart.enums
         [Display(Name = "None", ResourceType = typeof(Strings))]
         None = 90,
 
-        // names the chart renderer (033) reads
-        BackroundByDelta,
-        BackroundByVolume,
-        DeltaColored,
-        Disabled,
-        FlatDelta,
-        FlatTicks,
-        FlatVolume,
-        Ticks,
-        Time,
-        Volume,
+        // names the chart panel's cluster views (033) set
         byClusterArrayCount,
         byClusterValueGreenBlueRed,
         byDeltaGreenBlueRed,

@@ -57,20 +57,15 @@ namespace BRARIVIA.Controls.Chart.enums
         [Display(Name = "None", ResourceType = typeof(Strings))]
         None = 100,
 
-        // names the chart renderer (033) reads
-        BidAskByVolume,
+        // names the chart panel's cluster views (033) set
         BoldGreenBackRedText,
         BoldText,
         CenteredText,
-        DeltaAndVolume,
-        DeltaText,
         Gradient,
         GreenRedText,
         Histogram,
         Text,
         TextWithBackground,
-        Ticks,
-        TwoColumns,
-        VolumeText
+        TwoColumns
     }
 }

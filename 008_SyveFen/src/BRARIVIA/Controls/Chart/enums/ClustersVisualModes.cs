@@ -34,12 +34,7 @@ namespace BRARIVIA.Controls.Chart.enums
         [Display(Name = "PositiveNegativeDeltaProfile", ResourceType = typeof(Strings))]
         PositiveNegativeDeltaProfile,
 
-        // names the chart renderer (033) reads
-        BidAsk,
-        BidAskDisplayVertical,
-        CenterHistogram,
-        Delta,
-        Delta_Volume,
+        // names the chart renderer (033) reads and the chart panel's cluster views (033) set
         HistogramProfile,
         None,
         Quartiles,
@@ -51,10 +46,6 @@ namespace BRARIVIA.Controls.Chart.enums
         ShowTwoDivided,
         ShowTwoDividedVertically,
         TPOSized,
-        Ticks,
-        Time,
-        Vertically,
-        Volume,
         VolumeDisplayVertical,
         VolumeProfileSized
     }
