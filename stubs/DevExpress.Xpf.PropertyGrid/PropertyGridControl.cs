@@ -1,5 +1,6 @@
 // Stand-in for DevExpress.Xpf.PropertyGrid (DevExpress WPF property grid): the grid, its rows, cell editors, property
-// definitions and the brush editor derive from the nearest WPF classes and keep what is set on them.
+// definitions (held as the grid's logical children) and the brush editor derive from the nearest WPF classes and keep what
+// is set on them.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -16,8 +17,23 @@ namespace DevExpress.Xpf.PropertyGrid
     {
     }
 
+    [System.Windows.Markup.ContentProperty(nameof(PropertyDefinitions))]
     public class PropertyGridControl : Control
     {
+        public PropertyGridControl()
+        {
+            PropertyDefinitions.CollectionChanged += (sender, e) =>
+            {
+                foreach (object definition in e.OldItems ?? Array.Empty<object>())
+                    RemoveLogicalChild(definition);
+                foreach (object definition in e.NewItems ?? Array.Empty<object>())
+                    AddLogicalChild(definition);
+            };
+        }
+
+        /// <summary>The grid's property definitions; each is a logical child of the grid.</summary>
+        public System.Collections.ObjectModel.ObservableCollection<PropertyDefinitionBase> PropertyDefinitions { get; } = new();
+
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(
             nameof(SelectedObject), typeof(object), typeof(PropertyGridControl),
             new PropertyMetadata(null, (d, e) => ((PropertyGridControl)d).OnSelectedObjectChanged(e.OldValue, e.NewValue)));
@@ -182,6 +198,16 @@ namespace DevExpress.Xpf.PropertyGrid
 
     public class PropertyDefinition : PropertyDefinitionBase
     {
+        public static readonly DependencyProperty CellTemplateSelectorProperty = DependencyProperty.Register(
+            nameof(CellTemplateSelector), typeof(DataTemplateSelector), typeof(PropertyDefinition), new PropertyMetadata(null));
+
+        /// <summary>Chooses the template of each cell the definition covers.</summary>
+        public DataTemplateSelector CellTemplateSelector
+        {
+            get => (DataTemplateSelector)GetValue(CellTemplateSelectorProperty);
+            set => SetValue(CellTemplateSelectorProperty, value);
+        }
+
         public static readonly DependencyProperty PathProperty = DependencyProperty.Register(
             nameof(Path), typeof(string), typeof(PropertyDefinition), new PropertyMetadata(null));
 
