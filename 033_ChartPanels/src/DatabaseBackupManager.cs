@@ -556,6 +556,11 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 		return this.m_runningState > 0;
 	}
 
+	public bool IsMigrationRequired()
+	{
+		return File.Exists(DatabaseMigrationExtensions.GetRootSettingsPath(this.m_pathProvider));
+	}
+
 	public bool IsReady()
 	{
 		return this.m_registries.Values.All((IDataFeedBase registry) => registry.IsConnected());

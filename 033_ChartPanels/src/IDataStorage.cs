@@ -31,6 +31,11 @@ internal interface IDataStorage : IEntityFactory, ILoggerSource, IDisposable
 
 	void Reset();
 
+	/// <summary>
+	/// True while the old settings database waits to be moved into the storage.
+	/// </summary>
+	bool IsMigrationRequired();
+
 	Task InitializeAsync();
 
 	void Start();

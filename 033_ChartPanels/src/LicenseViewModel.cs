@@ -181,9 +181,9 @@ internal sealed class LicenseViewModel : ViewModelBase, IEventListener
         // A missing expiry date becomes DateTime.MinValue, which UpdatePromotionCampaign then
         // treats as already expired.
         Expiration = accountInfoProvider.ExpiryDate.GetValueOrDefault().ToLocalTime();
-        // Both demo and trial (extended demo) accounts count as demo, and only those start on the
-        // NewYear promotion.
-        var accountIsDemo = _accountInfoProvider.AccountType is AccountTypes.Demo or AccountTypes.ExtendedDemo;
+        // Both demo and trial accounts count as demo, and only those start on the NewYear
+        // promotion.
+        var accountIsDemo = _accountInfoProvider.AccountType is AccountTypes.Demo or AccountTypes.Trial;
         _isDemo = accountIsDemo;
         _currentPromotion = IsDemo ? PromotionType.NewYear : PromotionType.None;
         _promotionCache = new TemplateQuery(_currentPromotion, null, null);

@@ -472,6 +472,14 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 		}
 	}
 
+	/// <summary>
+	/// Writes a message for the user to the chart's log.
+	/// </summary>
+	public void AddEndUserLog(string message)
+	{
+		LoggerHelper.LogInfo(this, message);
+	}
+
 	public void StopStrategies(string message)
 	{
 		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(renderingHost.GetStrategiesFor(Core));

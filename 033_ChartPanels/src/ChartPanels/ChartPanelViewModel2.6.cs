@@ -100,6 +100,15 @@ namespace ChartPanels
 
     #endregion
 
+    /// <summary>
+    /// Runs once, when the chart's first history has loaded: the chart trader then takes the
+    /// security and best prices held for it.
+    /// </summary>
+    public void OnHistoryLoaded()
+    {
+      ChartTrader.ApplyInitialState();
+    }
+
     #region EventListener Members
 
     public void OnEventRaised(object sender, EventArgs e)

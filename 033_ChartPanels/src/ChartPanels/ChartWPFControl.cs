@@ -399,7 +399,7 @@ namespace ChartPanels
                             if (currentState != 0)
                             {
                                 LoggerHelper.LogInfo(control, EmbeddedStringLoader.Lookup(1805283741), barsRequested);
-                                control.StopStrategies(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnHistoryDataReloaded);
+                                control.AddEndUserLog(BRARIVIA.Localization.Strings.ChartStrategyStoppedOnHistoryDataReloaded);
                                 foreach (OBVENO.Types.Candle item in candles)
                                 {
                                     control.Core.Engine.UpdateCandleLevels(item);
@@ -502,7 +502,7 @@ namespace ChartPanels
                             // notification fires once per control.
                             if (Interlocked.CompareExchange(ref control.lastClickIndex, 1, 0) == 0)
                             {
-                                control.chartViewModel.OnEventRaised(control, EventArgs.Empty);
+                                control.chartViewModel.OnHistoryLoaded();
                             }
                         }
                         catch (Exception ex)

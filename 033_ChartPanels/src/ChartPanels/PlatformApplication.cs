@@ -1123,7 +1123,7 @@ namespace ChartPanels
                 // When the migration fails, the storage is stopped, its error files are archived
                 // and the method throws. InitializeServicesAsync then reports the failure through
                 // StartupResult.
-                if (File.Exists(DatabaseMigrationExtensions.GetRootSettingsPath(this.pathProvider)) && !this.TryMigrateDatabase(this.dataStorage, out Exception error))
+                if (storage.IsMigrationRequired() && !this.TryMigrateDatabase(this.dataStorage, out Exception error))
                 {
                     storage.Stop2();
                     string errorArchivePath = this.AppPaths.GetPath(PlatformPaths.LocalDatabaseErrors, EmbeddedStringLoader.Lookup(1805336206), true);
