@@ -145,6 +145,9 @@ namespace SyveFen.Indicators.IndicatorsParameters
 
 			[Display(ResourceType = typeof(BRARIVIA.Localization.Strings), Name = "Hide")]
 			Hide,
+
+			// names the chart renderer (033) reads
+			Simple
 		}
 
 		[Serializable]

@@ -471,9 +471,9 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
 
                 SetValueAreaVolume(valueAreaByVolumes[0].Price);
 
-                // In Hide mode only the single level above is set, and the expansion below is
+                // In Simple mode only the single level above is set, and the expansion below is
                 // skipped.
-                if (GetValueAreaMode() == ValueAreaVisualModes.Hide)
+                if (GetValueAreaMode() == ValueAreaVisualModes.Simple)
                     return;
 
                 var accumulated = GetLevelCount();
