@@ -591,9 +591,9 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
                 var rp = GetPocVolume();
                 SetPocVolume(rp + 1);
 
-                // Outside Sequential mode the colour advances only once, on the first period, and
+                // Outside EachDifferent mode the colour advances only once, on the first period, and
                 // then stays fixed. It wraps to 0 after the last entry of Colors2.
-                if (GetColorMode() == TPOColorModes.Sequential || colorIndex < 0)
+                if (GetColorMode() == TPOColorModes.EachDifferent || colorIndex < 0)
                 {
                     colorIndex++;
                     if (colorIndex >= Colors2.Count)
