@@ -15,7 +15,7 @@ namespace Program.Tests.Platform
     // custom strategy of its kind, and the opening is traced as one with custom strategies.
     public class StrategyLoaderTests
     {
-        private sealed class Trace : ISystemStatisticsTrace
+        internal sealed class Trace : ISystemStatisticsTrace
         {
             public readonly List<ISystemStatisticData> Written = new();
             public void Write(SystemStatisticTypes type, ISystemStatisticData data) => Written.Add(data);
