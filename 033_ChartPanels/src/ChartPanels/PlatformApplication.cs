@@ -1033,6 +1033,7 @@ namespace ChartPanels
                     IndentedOutput = true,
                     ObjectCreationHandling = ObjectCreationHandling.Auto,
                     SerializationBinder = new AssemblyTolerantSerializationBinder(),
+                    SerializePasswordAsSimpleString = true,
                 };
                 this.settingsGroup = new SettingsGroup(storage, this.serializer);
                 DeserializeErrorEventHandler deserializeError = null;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using BRARIVIA.Platform.Settings.Common;
 using Newtonsoft.Json;
+using Utils.Common;
 using Utils.Common.Serialization;
 using Utils.Common.Settings;
 using Xunit;
@@ -11,7 +12,7 @@ namespace Program.Tests.Platform;
 public class PlatformSettingsTests
 {
     // The settings group as PlatformApplication.LoadPlatformSettings builds it at each start.
-    private static SettingsGroup Start(string folder) => new SettingsGroup(
+    internal static SettingsGroup Start(string folder) => new SettingsGroup(
         new FileSettingsStorage(folder, EmbeddedStringLoader.Lookup(1805333972)),
         new NewtonsoftJsonSerializer
         {
@@ -19,6 +20,7 @@ public class PlatformSettingsTests
             IndentedOutput = true,
             ObjectCreationHandling = ObjectCreationHandling.Auto,
             SerializationBinder = new AssemblyTolerantSerializationBinder(),
+            SerializePasswordAsSimpleString = true,
         });
 
     [Fact]
@@ -30,7 +32,7 @@ public class PlatformSettingsTests
             // MainViewModel.EditCommonSettings saves them under the key the start loads.
             var settings = new PlatformSettings
             {
-                Login = "trader", SelectedServer = "main",
+                Login = "trader", Password = "pa55".ToSecureString(), SelectedServer = "main",
                 LoadLastWorkspace = true, ActiveWorkspaceName = "Scalping", SelectedCultureName = "de-DE",
                 DatabaseBackupPeriod = TimeSpan.FromDays(3),
             };
@@ -40,7 +42,7 @@ public class PlatformSettingsTests
 
             var loaded = Start(folder).Load<PlatformSettings>(EmbeddedStringLoader.Lookup(1805333922), (DeserializeErrorEventHandler)null, null);
 
-            Assert.Equal(("trader", "main"), (loaded.Login, loaded.SelectedServer));
+            Assert.Equal(("trader", "pa55", "main"), (loaded.Login, loaded.Password.ToSimpleString(), loaded.SelectedServer));
             Assert.Equal((true, "Scalping", "de-DE"), (loaded.LoadLastWorkspace, loaded.ActiveWorkspaceName, loaded.SelectedCultureName));
             Assert.Equal(TimeSpan.FromDays(3), loaded.DatabaseBackupPeriod);
             Assert.Equal("Night", Assert.Single(loaded.DefaultTemplates).Value);
