@@ -19,10 +19,14 @@ namespace Utils.Common
 		public static TResult Let<T, TResult>(this T value, Func<T, TResult> func) => func(value);
 
 		/// <summary>
-		/// The type's name and its public properties with their values: "Type { A = 1, B = x }".
+		/// The type's name and its public properties with their values: "Type { A = 1, B = x }"; a
+		/// string is its own text.
 		/// </summary>
 		public static string ReflectionToString(this object value)
 		{
+			if (value is string text)
+				return text;
+
 			var type = value.GetType();
 			var properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public)
 				.Where(p => p.CanRead && p.GetIndexParameters().Length == 0)

@@ -1,13 +1,17 @@
 // Stand-in for DevExpress.Xpf.Core.Serialization's DXSerializer (DevExpress WPF): saves the properties of an element
-// that are marked [XtraSerializableProperty] as XML and restores them, raising the attached events around it.
+// that are marked [XtraSerializableProperty], and a dock layout manager's layout items, as XML in the form 014's layout
+// parser reads (TagPropertyXML, TagPropertyItem), and restores them, raising the attached events around it.
 using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
+using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 using DevExpress.Utils.Serializing;
+using DevExpress.Xpf.Docking;
 
 namespace DevExpress.Xpf.Core.Serialization
 {
@@ -195,20 +199,26 @@ namespace DevExpress.Xpf.Core.Serialization
             if (!GetEnabled(d))
                 return;
             Raise(d, new RoutedEventArgs(StartSerializingEvent));
-            var root = new XElement("XtraSerializer", new XAttribute("application", appName ?? string.Empty),
-                new XAttribute("version", options?.LayoutVersion ?? GetLayoutVersion(d) ?? string.Empty));
-            foreach (PropertyInfo property in SerializableProperties(d))
+            var root = new XElement(XmlTag, new XAttribute("Version", options?.LayoutVersion ?? GetLayoutVersion(d) ?? string.Empty),
+                new XAttribute("Application", appName ?? string.Empty));
+            root.Add(SerializeProperties(d));
+            if (d is DockLayoutManager manager)
             {
-                var allow = new AllowPropertyEventArgs(AllowPropertyEvent, TypeDescriptor.GetProperties(d)[property.Name], null);
-                Raise(d, allow);
-                if (!allow.Allow)
-                    continue;
-                object value = property.GetValue(d);
-                TypeConverter converter = TypeDescriptor.GetConverter(property.PropertyType);
-                root.Add(new XElement("property", new XAttribute("name", property.Name),
-                    value == null ? null : converter.ConvertToInvariantString(value)));
+                // Every layout item, parents before their children, under "Items": its type, its name and its
+                // parent's name, then its own properties. An item without a name is given one, so that its
+                // children can name it.
+                BaseLayoutItem[] items = LayoutItems(manager).ToArray();
+                for (int index = 0; index < items.Length; index++)
+                {
+                    if (string.IsNullOrEmpty(items[index].Name))
+                        items[index].Name = TypeKey(items[index]) + (index + 1);
+                }
+                root.Add(Item("Items", items.Length, items.Select((item, index) => Item("Item" + (index + 1), null,
+                    new[] { Property(ObjectType, TypeKey(item)), Property(ObjectName, item.Name), Property(TargetName, item.Parent?.Name) }
+                        .Concat(SerializeProperties(item))))));
             }
-            root.Save(stream);
+            using var writer = XmlWriter.Create(stream, new XmlWriterSettings { Encoding = new UTF8Encoding(false), OmitXmlDeclaration = true });
+            root.Save(writer);
         }
 
         public static void Deserialize(DependencyObject d, Stream stream, string appName, DXOptionsLayout options)
@@ -216,23 +226,133 @@ namespace DevExpress.Xpf.Core.Serialization
             if (!GetEnabled(d))
                 return;
             XElement root = XElement.Load(stream);
-            var before = new BeforeLoadLayoutEventArgs(BeforeLoadLayoutEvent, (string)root.Attribute("version"));
+            var before = new BeforeLoadLayoutEventArgs(BeforeLoadLayoutEvent, (string)root.Attribute("Version"));
             Raise(d, before);
             if (!before.Allow)
                 return;
-            var start = new StartDeserializingEventArgs(StartDeserializingEvent, new LayoutAllowEventArgs((string)root.Attribute("version")));
+            var start = new StartDeserializingEventArgs(StartDeserializingEvent, new LayoutAllowEventArgs((string)root.Attribute("Version")));
             Raise(d, start);
             if (!start.Args.Allow)
                 return;
-            PropertyInfo[] properties = SerializableProperties(d);
-            foreach (XElement element in root.Elements("property"))
+            DeserializeProperties(d, root);
+            XElement items = root.Elements(ItemTag).FirstOrDefault(e => (string)e.Attribute("Name") == "Items");
+            if (d is DockLayoutManager manager && items != null)
+                RestoreItems(manager, items.Elements(ItemTag).ToArray());
+        }
+
+        private const string XmlTag = "TagPropertyXML";
+        private const string ItemTag = "TagPropertyItem";
+        private const string ObjectType = "ObjectType";
+        private const string ObjectName = "Name";
+        private const string TargetName = "TargetName";
+
+        private static XElement Item(string name, object value, System.Collections.Generic.IEnumerable<XElement> children)
+        {
+            XElement[] content = children.ToArray();
+            return new XElement(ItemTag, new XAttribute("Name", name), new XAttribute("IsKey", "true"),
+                new XAttribute("Value", value ?? content.Length), content);
+        }
+
+        private static XElement Property(string name, string value)
+            => value == null
+                ? new XElement(ItemTag, new XAttribute("Name", name), new XAttribute("IsNull", "true"))
+                : new XElement(ItemTag, new XAttribute("Name", name), value);
+
+        private static System.Collections.Generic.IEnumerable<XElement> SerializeProperties(DependencyObject d)
+        {
+            foreach (PropertyInfo property in SerializableProperties(d))
             {
-                PropertyInfo property = properties.FirstOrDefault(p => p.Name == (string)element.Attribute("name"));
+                var allow = new AllowPropertyEventArgs(AllowPropertyEvent, TypeDescriptor.GetProperties(d)[property.Name], null);
+                Raise(d, allow);
+                if (!allow.Allow)
+                    continue;
+                object value = property.GetValue(d);
+                yield return Property(property.Name, value == null ? null : TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(value));
+            }
+        }
+
+        private static void DeserializeProperties(DependencyObject d, XElement owner)
+        {
+            PropertyInfo[] properties = SerializableProperties(d);
+            foreach (XElement element in owner.Elements(ItemTag))
+            {
+                PropertyInfo property = properties.FirstOrDefault(p => p.Name == (string)element.Attribute("Name"));
                 if (property == null)
                     continue;
-                TypeConverter converter = TypeDescriptor.GetConverter(property.PropertyType);
-                property.SetValue(d, element.IsEmpty ? null : converter.ConvertFromInvariantString(element.Value));
+                property.SetValue(d, (string)element.Attribute("IsNull") == "true"
+                    ? null
+                    : TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(element.Value));
             }
+        }
+
+        private static string Value(XElement item, string name)
+            => item.Elements(ItemTag).FirstOrDefault(e => (string)e.Attribute("Name") == name) is { } e && (string)e.Attribute("IsNull") != "true" ? e.Value : null;
+
+        /// <summary>The manager's items, each group followed by its children in their order: the root, the float groups, the closed panels.</summary>
+        private static System.Collections.Generic.IEnumerable<BaseLayoutItem> LayoutItems(DockLayoutManager manager)
+        {
+            static System.Collections.Generic.IEnumerable<BaseLayoutItem> Tree(BaseLayoutItem item)
+                => item is LayoutGroup group ? group.Items.SelectMany(Tree).Prepend(item) : new[] { item };
+
+            return new BaseLayoutItem[] { manager.LayoutRoot }.Concat(manager.FloatGroups).Concat(manager.ClosedPanels)
+                .Where(item => item != null).SelectMany(Tree);
+        }
+
+        /// <summary>The type key that the serialization controller creates an item of.</summary>
+        private static string TypeKey(BaseLayoutItem item) => item switch
+        {
+            DocumentPanel => "documentPanel",
+            LayoutPanel => "layoutpanel",
+            FloatGroup => "floatGroup",
+            TabbedGroup => "tabbedGroup",
+            LayoutGroup => "layoutGroup",
+            _ => item.GetType().Name,
+        };
+
+        /// <summary>
+        /// Finds each saved item by its name, or has the manager's serialization controller create it by its type,
+        /// gives it its properties and puts it in its parent group; an item without a parent is the layout root
+        /// (the first group), a float group or a closed panel.
+        /// </summary>
+        private static void RestoreItems(DockLayoutManager manager, XElement[] items)
+        {
+            var restored = new System.Collections.Generic.List<ISerializableItem>();
+            var byName = new System.Collections.Generic.Dictionary<string, BaseLayoutItem>();
+            var placed = new System.Collections.Generic.List<(BaseLayoutItem Item, string Target)>();
+            foreach (XElement element in items)
+            {
+                string name = Value(element, ObjectName);
+                BaseLayoutItem item = (string.IsNullOrEmpty(name) ? null : manager.GetItem(name)) ?? manager.CreateItem(Value(element, ObjectType));
+                if (item == null)
+                    continue;
+                if (!string.IsNullOrEmpty(name))
+                {
+                    item.Name = name;
+                    byName[name] = item;
+                }
+                DeserializeProperties(item, element);
+                item.Parent?.Items.Remove(item);
+                manager.FloatGroups.Remove(item as FloatGroup);
+                manager.ClosedPanels.Remove(item as LayoutPanel);
+                placed.Add((item, Value(element, TargetName)));
+                restored.Add(item);
+            }
+            bool rootSet = false;
+            foreach ((BaseLayoutItem item, string target) in placed)
+            {
+                if (target != null && byName.TryGetValue(target, out BaseLayoutItem parent) && parent is LayoutGroup group)
+                    group.Items.Add(item);
+                else if (item is FloatGroup floatGroup)
+                    manager.FloatGroups.Add(floatGroup);
+                else if (item is LayoutGroup root && !rootSet)
+                {
+                    manager.LayoutRoot = root;
+                    rootSet = true;
+                }
+                else if (item is LayoutPanel panel)
+                    manager.ClosedPanels.Add(panel);
+            }
+            manager.CheckRestoredItems(restored);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace DevExpress.Xpf.Docking
         public T GetElement<T>() where T : class => this.OfType<T>().FirstOrDefault();
     }
 
-    public abstract class BaseLayoutItem : ContentControl
+    public abstract class BaseLayoutItem : ContentControl, ISerializableItem
     {
         public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register(
             nameof(Caption), typeof(object), typeof(BaseLayoutItem), new PropertyMetadata(null, OnCaptionChanged));
@@ -497,6 +497,10 @@ namespace DevExpress.Xpf.Docking
 
         protected virtual FloatGroup CreateFloatGroup() => new FloatGroup();
 
+        internal BaseLayoutItem CreateItem(string typeStr) => (SerializationController as SerializationController)?.CreateItem(typeStr);
+
+        internal void CheckRestoredItems(List<ISerializableItem> restored) => (SerializationController as SerializationController)?.CheckRestored(restored);
+
         private IEnumerable<BaseLayoutItem> AllItems()
         {
             var stack = new Stack<BaseLayoutItem>(FloatGroups.Cast<BaseLayoutItem>().Concat(ClosedPanels).Append(LayoutRoot).Where(i => i != null));
@@ -557,6 +561,10 @@ namespace DevExpress.Xpf.Docking
         }
 
         public DockLayoutManager Container { get; }
+
+        internal BaseLayoutItem CreateItem(string typeStr) => CreateItemByType(null, typeStr);
+
+        internal void CheckRestored(List<ISerializableItem> restored) => CheckRestoredItems(restored);
 
         protected virtual void CheckRestoredItems(List<ISerializableItem> restored)
         {
