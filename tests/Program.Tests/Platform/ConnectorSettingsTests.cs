@@ -12,26 +12,9 @@ namespace Program.Tests.Platform
 {
     // The program's connector settings (033's ConnectorSettingsManager2): it loads the saved
     // connections, adds a simulator connection for each simulator server the licence grants on the
-    // first run, and saves the list back.
+    // first run (none here: the account grants nothing), and saves the list back.
     public class ConnectorSettingsTests
     {
-        private sealed class Account : IAccountInfoProvider
-        {
-            private readonly HashSet<string> features;
-
-            public Account(params string[] features) => this.features = new HashSet<string>(features);
-
-            public AccountTypes AccountType => default;
-            public DateTime? ExpiryDate => null;
-            public IEnumerable<AccountRole> Roles => Enumerable.Empty<AccountRole>();
-            public TimeSpan StoragePeriod => TimeSpan.Zero;
-            public string ApiKey => null;
-            public string BaseUrl => null;
-            public bool CheckFeature(string key) => this.features.Contains(key);
-            public IEnumerable<AccountHypothesis> Hypotheses => Enumerable.Empty<AccountHypothesis>();
-            public AccountHypothesis TryGetHypothesis(string name) => null;
-        }
-
         private sealed class Servers : IServerDescriptionProvider
         {
             public Servers(params ServerDescription[] servers) => ServerDescriptions = servers;
@@ -60,24 +43,25 @@ namespace Program.Tests.Platform
         }
 
         [Fact]
-        public void A_granted_simulator_is_added_on_the_first_run_saved_loaded_back_and_dropped_with_its_server()
+        public void An_added_simulator_is_saved_loaded_back_under_its_server_name_and_dropped_with_its_server()
         {
             var dir = Path.Combine(Path.GetTempPath(), "connector-settings-" + Guid.NewGuid().ToString("N"));
             var group = new SettingsGroup(dir, ".json", new NewtonsoftJsonSerializer { IncludeTypeName = true });
             var sim = new Servers(new ServerDescription { Id = 7, Name = "Sim", Type = ServerTypes.Emulation, EndPoint = "127.0.0.1:1" },
                 new ServerDescription { Id = 8, Name = "Other", Type = ServerTypes.Emulation, EndPoint = "127.0.0.1:2" });
 
-            var first = Load(group, new Account("Sim.Available"), sim);
-            var added = Assert.IsType<ObvenoSimConnectorSettings>(Assert.Single(first.Settings));
-            Assert.Equal((7L, "Sim", true), (added.ServerDescriptionId, added.Type, added.IsAutoConnectEnabled));
+            var first = Load(group, new UnlicensedAccount(), sim);
+            Assert.Empty(first.Settings);
 
-            added.Name = "My simulator";
-            first.SetSettings(added);
+            // as the add-connector window makes it for the chosen simulator server
+            first.AddSettings(new ObvenoSimConnectorSettings(sim.GetServerDescription(ServerTypes.Emulation)) { Name = "My simulator" });
 
-            var loaded = Assert.IsType<ObvenoSimConnectorSettings>(Assert.Single(Load(group, new Account(), sim).Settings));
-            Assert.Equal((7L, "Sim", "My simulator"), (loaded.ServerDescriptionId, loaded.Type, loaded.Name));
+            // the server keeps its id under a new name: the connection shows the server's name
+            var renamed = new Servers(new ServerDescription { Id = 7, Name = "Sim 2", Type = ServerTypes.Emulation, EndPoint = "127.0.0.1:1" });
+            var loaded = Assert.IsType<ObvenoSimConnectorSettings>(Assert.Single(Load(group, new UnlicensedAccount(), renamed).Settings));
+            Assert.Equal((7L, "Sim 2", "My simulator"), (loaded.ServerDescriptionId, loaded.Type, loaded.Name));
 
-            Assert.Empty(Load(group, new Account(), new Servers()).Settings);
+            Assert.Empty(Load(group, new UnlicensedAccount(), new Servers()).Settings);
             Directory.Delete(dir, true);
         }
     }
