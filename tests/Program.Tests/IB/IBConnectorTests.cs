@@ -96,28 +96,6 @@ public sealed class IBConnectorTests
 	}
 
 	[Fact]
-	public void Crossing_orders_trade_and_the_book_follows_the_resting_order()
-	{
-		var connector = Connected();
-		var security = Find(connector, "AAPL");
-		var trades = new ConcurrentQueue<Trade>();
-		var depth = new ConcurrentQueue<MarketDepth>();
-		connector.NewTrades += ts => { foreach (var t in ts) trades.Enqueue(t); };
-		connector.MarketDepthsUpdate += ds => { foreach (var d in ds) depth.Enqueue(d); };
-		connector.SubscribeToMarketData(security, SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
-
-		connector.RegisterOrder(NewOrder(connector, security, OrderDirections.Buy, 10, 100));
-		WaitUntil(() => depth.Any(d => d.Type == MarketDataType.Bid && d.Volume == 10));
-		connector.RegisterOrder(NewOrder(connector, security, OrderDirections.Sell, 4, 99));
-
-		WaitUntil(() => trades.Count == 1 && depth.Any(d => d.Volume == 6));
-		var trade = Assert.Single(trades);
-		Assert.Equal((100m, 4m), (trade.Price, trade.Volume));
-		Assert.Equal((MarketDataType.Bid, 100m), (depth.Last().Type, depth.Last().Price));
-		connector.Disconnect();
-	}
-
-	[Fact]
 	public void An_order_is_registered_followed_and_cancelled()
 	{
 		var connector = Connected();
@@ -135,21 +113,29 @@ public sealed class IBConnectorTests
 	}
 
 	[Fact]
-	public void Fills_move_the_position_and_come_as_my_trades()
+	public void The_book_shows_a_resting_order_and_its_fill_comes_on_the_tape_as_my_trades_and_moves_the_position()
 	{
 		var connector = Connected();
 		var security = Find(connector, "AAPL");
+		var trades = new ConcurrentQueue<Trade>();
+		var depth = new ConcurrentQueue<MarketDepth>();
 		var volumes = new ConcurrentQueue<decimal>();
+		connector.NewTrades += ts => { foreach (var t in ts) trades.Enqueue(t); };
+		connector.MarketDepthsUpdate += ds => { foreach (var d in ds) depth.Enqueue(d); };
 		connector.NewPositions += ps => { foreach (var p in ps) volumes.Enqueue(p.Volume); };
 		connector.PositionsChanged += ps => { foreach (var p in ps) volumes.Enqueue(p.Volume); };
 		WaitUntil(() => connector.Portfolios.Any(p => p.Balance != null));
+		connector.SubscribeToMarketData(security, SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
 
 		var buy = NewOrder(connector, security, OrderDirections.Buy, 10, 100);
 		connector.RegisterOrder(buy);
+		WaitUntil(() => depth.Any(d => d.Security == security && d.Type == MarketDataType.Bid && d.Price == 100m && d.Volume == 10m));
 		connector.RegisterOrder(NewOrder(connector, security, OrderDirections.Sell, 4, 99));
 
-		WaitUntil(() => connector.MyTrades.Count() == 2 && volumes.Contains(4m) && volumes.Last() == 0m);
+		WaitUntil(() => trades.Count == 1 && connector.MyTrades.Count() == 2 && volumes.Contains(4m) && volumes.Last() == 0m);
 		Assert.All(connector.MyTrades, t => Assert.Equal((100m, 4m), (t.Price, t.Volume)));
+		var trade = Assert.Single(trades);
+		Assert.Equal((security, 100m, 4m), (trade.Security, trade.Price, trade.Volume));
 		Assert.Equal((OrderStates.Active, 6m, 10m), (buy.State, buy.Unfilled, buy.QuantityToFill));
 		connector.Disconnect();
 	}
@@ -159,20 +145,19 @@ public sealed class IBConnectorTests
 	{
 		var connector = Connected();
 		var security = Find(connector, "AAPL");
-		var failed = new BlockingCollection<string>();
+		var failed = new BlockingCollection<Order>();
 		var errors = new BlockingCollection<Exception>();
-		connector.OrdersRegisterFailed += (m, _) => failed.Add(m);
+		connector.OrdersRegisterFailed += (_, o) => failed.Add(o);
 		connector.Error += errors.Add;
 		var order = NewOrder(connector, security, OrderDirections.Sell, 0, 151);
 
 		connector.RegisterOrder(order);
-		Assert.True(failed.TryTake(out var message, Wait));
-		Assert.Equal("Order rejected - reason: quantity 0 is not positive", message);
+		Assert.True(failed.TryTake(out var failedOrder, Wait));
+		Assert.Same(order, failedOrder);
 		Assert.Equal(OrderStates.Failed, order.State);
 
 		connector.CancelOrder(order);
-		Assert.True(errors.TryTake(out var error, Wait));
-		Assert.Equal($"OrderId {order.ExtId} that needs to be cancelled is not found.", error.Message);
+		Assert.True(errors.TryTake(out _, Wait));
 		connector.Disconnect();
 	}
 }

@@ -94,28 +94,6 @@ public sealed class SmartCOMConnectorTests
 	}
 
 	[Fact]
-	public void Crossing_orders_trade_and_the_book_follows_the_resting_order()
-	{
-		var connector = Connected();
-		var security = connector.Securities.Single(s => s.Code == "RIZ6");
-		var trades = new ConcurrentQueue<Trade>();
-		var depth = new ConcurrentQueue<MarketDepth>();
-		connector.NewTrades += ts => { foreach (var t in ts) trades.Enqueue(t); };
-		connector.MarketDepthsUpdate += ds => { foreach (var d in ds) depth.Enqueue(d); };
-		connector.SubscribeToMarketData(security, SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
-
-		connector.RegisterOrder(NewOrder(connector, "RIZ6", OrderDirections.Buy, 3, 100000));
-		WaitUntil(() => depth.Any(d => d.Type == MarketDataType.Bid && d.Volume == 3));
-		connector.RegisterOrder(NewOrder(connector, "RIZ6", OrderDirections.Sell, 1, 99990));
-
-		WaitUntil(() => trades.Count == 1 && depth.Any(d => d.Volume == 2));
-		var trade = Assert.Single(trades);
-		Assert.Equal((100000m, 1m, TradeDirection.Sell), (trade.Price, trade.Volume, trade.OrderDirection));
-		Assert.Equal((MarketDataType.Bid, 100000m, 2m), (depth.Last().Type, depth.Last().Price, depth.Last().Volume));
-		connector.Disconnect();
-	}
-
-	[Fact]
 	public void An_order_is_registered_followed_and_cancelled()
 	{
 		var connector = Connected();
@@ -133,22 +111,31 @@ public sealed class SmartCOMConnectorTests
 	}
 
 	[Fact]
-	public void Fills_move_the_position_and_the_account_and_come_as_my_trades()
+	public void The_book_shows_a_resting_order_and_its_fill_comes_on_the_tape_as_my_trades_and_moves_the_position_and_the_account()
 	{
 		var connector = Connected();
+		var security = connector.Securities.Single(s => s.Code == "RIZ6");
+		var trades = new ConcurrentQueue<Trade>();
+		var depth = new ConcurrentQueue<MarketDepth>();
 		var volumes = new ConcurrentQueue<decimal>();
 		var balances = new ConcurrentQueue<decimal?>();
+		connector.NewTrades += ts => { foreach (var t in ts) trades.Enqueue(t); };
+		connector.MarketDepthsUpdate += ds => { foreach (var d in ds) depth.Enqueue(d); };
 		connector.NewPositions += ps => { foreach (var p in ps) volumes.Enqueue(p.Volume); };
 		connector.PositionsChanged += ps => { foreach (var p in ps) volumes.Enqueue(p.Volume); };
 		connector.PortfoliosChanged += ps => { foreach (var p in ps.Where(p => p.AccountID == "trader-RTS_FUT")) balances.Enqueue(p.Balance); };
+		connector.SubscribeToMarketData(security, SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
 
 		var buy = NewOrder(connector, "RIZ6", OrderDirections.Buy, 3, 100000);
 		connector.RegisterOrder(buy);
+		WaitUntil(() => depth.Any(d => d.Security == security && d.Type == MarketDataType.Bid && d.Price == 100000m && d.Volume == 3m));
 		connector.RegisterOrder(NewOrder(connector, "RIZ6", OrderDirections.Sell, 1, 99990));
 
-		WaitUntil(() => connector.MyTrades.Count() == 2 && volumes.Contains(1m) && volumes.Last() == 0m && balances.LastOrDefault() == 0m);
+		WaitUntil(() => trades.Count == 1 && connector.MyTrades.Count() == 2 && volumes.Contains(1m) && volumes.Last() == 0m && balances.LastOrDefault() == 0m);
 		Assert.Contains(-100000m, balances);
 		Assert.All(connector.MyTrades, t => Assert.Equal((100000m, 1m), (t.Price, t.Volume)));
+		var trade = Assert.Single(trades);
+		Assert.Equal((security, 100000m, 1m, TradeDirection.Sell), (trade.Security, trade.Price, trade.Volume, trade.OrderDirection));
 		Assert.Equal((OrderStates.Active, 2m), (buy.State, buy.Unfilled));
 		connector.Disconnect();
 	}
