@@ -42,7 +42,7 @@ internal sealed class CommandBatcher : BaseLoggerSource, IDisposable
 		if (apiKey.IsNullOrWhiteSpace()) throw new ArgumentNullException(nameof(apiKey));
 		if (apiSecret.IsNullOrWhiteSpace()) throw new ArgumentNullException(nameof(apiSecret));
 
-		this._executer = new BitmexRestClient(url, apiKey, apiSecret); // mended: the arguments stood in another order than the client takes them (host, key, secret)
+		this._executer = new BitmexRestClient(url, apiKey, apiSecret);
 		this._executer.ParentLoggerSource = this;
 		LoggerName = nameof(CommandBatcher);
 	}

@@ -6,7 +6,7 @@ using BRARIVIA.Bitmex.SystemMessages;
 /// </summary>
 internal sealed class SecurityFilterMessage : BaseResponse
 {
-	public SecurityFilterMessage() : base(MessageChannelTypes.SecurityFilter) { } // mended: the constructor that the base class requires was missing
+	public SecurityFilterMessage() : base(MessageChannelTypes.SecurityFilter) { }
 	private SecurityFilter _filter;
 
 	/// <summary>

@@ -17,7 +17,7 @@ sealed class SubscriptionBuilder
     /// A null suffix leaves channel names bare. Any other value, including an empty string, is
     /// appended after a separator.
     /// </summary>
-    public SubscriptionBuilder( RequestOperations operation, string suffix = null) // mended: the private-channel subscription passes no suffix
+    public SubscriptionBuilder( RequestOperations operation, string suffix = null)
     {
         _operation = operation;
         _suffix = suffix;

@@ -7,7 +7,7 @@ using BRARIVIA.Bitmex.SystemMessages;
 /// </summary>
 sealed class TradeMessage : BaseResponse
 {
-    public TradeMessage() : base(MessageChannelTypes.MyTrade) { } // mended: the constructor that the base class requires was missing
+    public TradeMessage() : base(MessageChannelTypes.MyTrade) { }
     private long _id;
     private string _symbol;
     private decimal _price;

@@ -81,7 +81,7 @@ internal sealed class WebSocketMessageConverter : JsonConverter, IEnumerable<Tab
 		var action = data[ErrorMessage.Fields.Action].ToObject<OperationActions>();
 		switch (action)
 		{
-			case OperationActions.Partial: // mended: the enum names the snapshot Partial
+			case OperationActions.Partial:
 			case OperationActions.Insert:
 			case OperationActions.Update:
 			case OperationActions.Delete:

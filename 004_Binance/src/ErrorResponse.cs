@@ -11,7 +11,6 @@ using BRARIVIA.Binance.SystemMessages;
 /// </summary>
 internal sealed class ErrorResponse : BaseResponse
 {
-    // Constructor missing from the first commit: names the channel.
     public ErrorResponse() : base(MessageChannelTypes.Error) { }
 
     /// <summary>

@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 
 internal sealed class LiquidationMessage : SocketChannel
 {
-    // Constructor missing from the first commit: its messages come wrapped with their stream name.
     public LiquidationMessage() : base(BRARIVIA.Binance.WebSocket.Common.WebSocketChannelTypes.Combined) { }
 
     public IEnumerable<string> Symbols { get; set; } = null;

@@ -7,7 +7,6 @@ using BRARIVIA.Binance.SystemMessages;
 /// </summary>
 internal sealed class SecurityFilterResponse : BaseResponse
 {
-    // Constructor missing from the first commit: names the channel.
     public SecurityFilterResponse() : base(MessageChannelTypes.SecurityFilter) { }
 
     private SecurityFilter _securityFilter;

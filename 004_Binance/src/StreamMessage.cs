@@ -10,7 +10,6 @@ using Newtonsoft.Json.Linq;
 /// </summary>
 internal sealed class StreamMessage : SocketChannel
 {
-    // Constructor missing from the first commit: the user data stream opens on the raw address.
     public StreamMessage() : base(BRARIVIA.Binance.WebSocket.Common.WebSocketChannelTypes.Control) { }
 
     private string _eventName;

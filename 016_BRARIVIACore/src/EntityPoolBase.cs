@@ -7,7 +7,7 @@ internal sealed class EntityPoolBase(Contract contract, IDataStorage storage, IB
 	: DepthStorageBase<IEntity>(contract, storage, serializer, keyCreator, instanceId)
 {
     /// <summary>
-    /// Entities are written in batches of up to 100000.
+    /// Entities are stored in batches of 100000.
     /// </summary>
     protected override int GetBatchSize()
     {

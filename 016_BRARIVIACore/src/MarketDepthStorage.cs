@@ -7,7 +7,7 @@ internal sealed class MarketDepthStorage(Contract contract, IDataStorage storage
 	: DepthStorageBase<MarketDepth>(contract, storage, serializer, keyCreator, instanceId)
 {
 	/// <summary>
-	/// Depth snapshots are written in batches of up to 100000.
+	/// Depth snapshots are stored in batches of 100000.
 	/// </summary>
 	protected override int GetBatchSize() => 100000;
 }

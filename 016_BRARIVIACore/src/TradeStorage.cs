@@ -7,7 +7,7 @@ internal sealed class TradeStorage(Contract contract, IDataStorage storage, IByt
 	: DepthStorageBase<Trade>(contract, storage, serializer, keyCreator, instanceId)
 {
 	/// <summary>
-	/// Trades are written in batches of up to 100000.
+	/// Trades are stored in batches of 100000.
 	/// </summary>
 	protected override int GetBatchSize()
 	{

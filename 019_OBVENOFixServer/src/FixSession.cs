@@ -191,7 +191,7 @@ namespace OBVENO.FixServer
 			}
 			foreach (var message in messages)
 			{
-				var fix = message.ConstructString(); // QuickFIXn 1.14: ToString() no longer writes BodyLength and CheckSum
+				var fix = message.ConstructString(); // the message as sent, with its BodyLength and CheckSum
 				builder.Append(fix);
 				this.LogDebug("I Send", Id, fix);
 				// Messages after a logout in the same batch are dropped, and the connection closes

@@ -60,7 +60,7 @@ namespace OBVENO.FixServer
 				message.Header.SetField(new TargetCompID(TargetId));
 				message.Header.SetField(new SendingTime(DateTime.Now));
 				
-				var str = message.ConstructString(); // QuickFIXn 1.14: ToString() no longer writes BodyLength and CheckSum
+				var str = message.ConstructString(); // the message as sent, with its BodyLength and CheckSum
 
 				// Keeps a batch near 1400 characters; a single longer message is still sent alone,
 				// since the check only applies once the batch is non-empty.

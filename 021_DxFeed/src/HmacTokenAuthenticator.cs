@@ -54,7 +54,6 @@ internal sealed class HmacTokenAuthenticator : IDxFeedAuthenticator
         _secretKey = secretKey;
     }
 
-    // Mended: the tuple names are the interface's (the compiler requires them to match).
     public (string sessionToken, ICollection<string> entitlements) GetToken()
     {
         // Every call signs a fresh token valid for thirty days from now; nothing is cached between

@@ -70,7 +70,6 @@ internal sealed class RemoteTokenAuthenticator : IDxFeedAuthenticator
         _origin = origin;
     }
 
-    // Mended: the tuple names are the interface's (the compiler requires them to match).
     public (string sessionToken, ICollection<string> entitlements) GetToken()
     {
         LoggerHelper.LogInfo(_loggerSource, "Looking for Dxfeed token for login: {Login}", GetLogin());

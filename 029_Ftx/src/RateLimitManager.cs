@@ -16,7 +16,6 @@ internal sealed class RateLimitManager {
   private readonly RateLimiter _ms200BtcEthLimiter;
   private readonly RateLimiter _ms200TotalLimiter;
 
-  // the delegate type is RateLimitChangedHandler (the file named it 't')
   public event RateLimitChangedHandler? Throttled;
 
   public RateLimitManager(RateLimitInfo rli) {

@@ -12,7 +12,7 @@ namespace BRARIVIA.Sbe
 	using Utils.Common.Collections;
 	using Utils.Common.Collections.Synchronized;
 	using Utils.Common.Logging;
-	using SecType = OBVENO.DataFeedsCore.SecType; // mended: the platform's security type, not the message's
+	using SecType = OBVENO.DataFeedsCore.SecType;
 
 	public sealed class SbeConnector : BaseConnector<Base.DirectBuffer, int, long>, ISupportResetPortfolio
 	{
@@ -512,7 +512,7 @@ namespace BRARIVIA.Sbe
 				ProcessPortfolio(account.Id, accountNumber, message, (e, p) =>
 				{
 					p.ObvenoId = account.Id;
-					p.Currency = (Currencies)account.Currency; // mended: the wire number as the platform's currency
+					p.Currency = (Currencies)account.Currency;
 				});
 			}
 		}

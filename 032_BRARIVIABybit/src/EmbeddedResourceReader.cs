@@ -96,7 +96,7 @@ internal static partial class EmbeddedResourceReader {
 
           // The stream is looked up by name in the executing assembly's manifest.
           Stream stream = executing.GetManifestResourceStream(name.ToString());
-          // The resource is not in this build: the id is given back as text, nothing is decoded.
+          // Without the resource the id is given back as text.
           if (stream == null) return id.ToString();
           reader = new ResourceStreamReader(stream);
 

@@ -39,8 +39,7 @@ internal static class AccountInfoExtensions
 
     public static bool IsOnline(this ServerConnectorStates self)
     {
-        // A lost connection that the connector is restoring already counts as online, so callers
-        // may see true before the connection is usable. Every other state is offline.
+        // Logged in and a lost connection count as online; every other state is offline.
         if (self == ServerConnectorStates.ConnectionLost ||
             self == ServerConnectorStates.LoggedIn)
             return true;

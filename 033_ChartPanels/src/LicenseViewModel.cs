@@ -181,8 +181,8 @@ internal sealed class LicenseViewModel : ViewModelBase, IEventListener
         // A missing expiry date becomes DateTime.MinValue, which UpdatePromotionCampaign then
         // treats as already expired.
         Expiration = accountInfoProvider.ExpiryDate.GetValueOrDefault().ToLocalTime();
-        // Both demo and trial (extended demo) accounts count as demo, and only those start on the
-        // NewYear promotion.
+        // Demo and extended-demo accounts count as demo, and only those start on the NewYear
+        // promotion.
         var accountIsDemo = _accountInfoProvider.AccountType is AccountTypes.Demo or AccountTypes.ExtendedDemo;
         _isDemo = accountIsDemo;
         _currentPromotion = IsDemo ? PromotionType.NewYear : PromotionType.None;
@@ -301,8 +301,8 @@ internal sealed class LicenseViewModel : ViewModelBase, IEventListener
         var daysLeft = (edDate - currentDate.Date).Days;
         Outcome<bool, bool, string> outcome;
 
-        // A limited connection is checked first, so it outranks every expiry warning and is never
-        // reported as expired.
+        // A limited connection is checked first: its message comes before any expiry warning, and
+        // it is never reported as expired.
         if (_serverConnector.State == ServerConnectorStates.LimitedConnection)
         {
             outcome = new Outcome<bool, bool, string>(false, true, Strings.LimitedConnectionMessage);

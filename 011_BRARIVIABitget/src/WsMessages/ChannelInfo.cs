@@ -15,7 +15,6 @@ public class ChannelInfo
     /// InstId defaults to "default" when a caller subscribes to a channel without a specific
     /// instrument.
     /// </summary>
-    // mended: BitgetJsonConverter builds an empty one for the message's "arg" to be filled in
     public ChannelInfo() { }
 
     public ChannelInfo(string instType, string channel, string instId = "default")

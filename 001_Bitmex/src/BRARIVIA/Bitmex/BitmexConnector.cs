@@ -14,7 +14,7 @@ using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
 using Utils.Common.Network;
-using ErrorMessage = BRARIVIA.Bitmex.WebSocket.Common.ErrorMessage; // mended: the stream's error message, not the REST error body of the same name
+using ErrorMessage = BRARIVIA.Bitmex.WebSocket.Common.ErrorMessage;
 
 namespace BRARIVIA.Bitmex;
 

@@ -9,8 +9,6 @@ namespace OBVENO.Types
 		
 		private double _milliseconds;
 		
-		// Mended: Candle creates empty levels (new PriceInfo(), new() { ... }), but the file had
-		// only the reader constructor.
 		public PriceInfo()
 		{
 		}

@@ -306,7 +306,6 @@ internal sealed class MarketDepthMerger
 
 internal sealed class StreamSubscription : SocketChannel
 {
-    // Constructor missing from the first commit: several streams on the combined address.
     public StreamSubscription() : base(BRARIVIA.Binance.WebSocket.Common.WebSocketChannelTypes.Combined) { }
 
     private SubscriptionType subscriptionType;

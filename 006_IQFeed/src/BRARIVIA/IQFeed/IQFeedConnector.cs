@@ -707,7 +707,7 @@ namespace BRARIVIA.IQFeed
 					sec.Code = filter.Code;
 					sec.Exchange = filter.Exchange;
 					sec.Instrument = filter.Code;
-					sec.Type = filter.Type ?? default; // mended: the filter's type is optional
+					sec.Type = filter.Type ?? default;
 
 					// Indices get a fixed 0.01 tick worth 1.
 					if (filter.Type == SecType.Index)

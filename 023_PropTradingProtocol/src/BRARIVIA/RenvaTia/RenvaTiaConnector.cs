@@ -801,7 +801,6 @@ namespace BRARIVIA.RenvaTia
 
         private void ProcessSecurityInfo(PropTradingProtocol.SymbolLookupInfo info)
         {
-            // Mended: "using static" does not bring extension methods in as plain calls, so the class is named.
             var code = RenvaTiaExtensions.GetPlatformName(info.Symbol).TrimContractName();
             var exchange = info.Exchange;
 
@@ -824,7 +823,6 @@ namespace BRARIVIA.RenvaTia
             var securityId = RenvaTiaExtensions.GetPlatformName(info.FeedSymbol);
 
             // ReSharper disable once UnusedVariable
-            // Mended: the platform's Security.Id is a number; the connector's string id is SecurityId.
             var security = Securities.FirstOrDefault(i => i.SecurityId == securityId);
 
             var portfolioId = Portfolios.FirstOrDefault(p => p.Name == GetPortfolioName(info.AccNumber))?.AccountID;

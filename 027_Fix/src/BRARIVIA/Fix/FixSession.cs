@@ -195,7 +195,7 @@ public class FixSession : BaseLoggerSource
         if (msgType == MsgType.LOGOUT)
             wasLogon = true;
 
-        var fixMessage = msg.ConstructString(); // QuickFIXn 1.14: ToString() no longer writes BodyLength and CheckSum
+        var fixMessage = msg.ConstructString(); // the message as sent, with its BodyLength and CheckSum
         var byteBuff = Encoding.UTF8.GetBytes(fixMessage);
 
         this.LogDebug("Sending message:\n{0}", fixMessage);

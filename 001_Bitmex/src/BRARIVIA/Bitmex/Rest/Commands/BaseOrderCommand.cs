@@ -9,7 +9,7 @@ namespace BRARIVIA.Bitmex.Rest.Commands
 	/// </summary>
 	internal class BaseOrderCommand<TResponse> : BaseCommand<TResponse> where TResponse : BaseRestResponse, new()
 	{
-		protected BaseOrderCommand(string commandName, System.Net.Http.HttpMethod httpMethod) : base(commandName, Bitmex.Rest.Enums.ApiVersions.V1, httpMethod, true) { } // mended: the constructor that the base class requires was missing
+		protected BaseOrderCommand(string commandName, System.Net.Http.HttpMethod httpMethod) : base(commandName, Bitmex.Rest.Enums.ApiVersions.V1, httpMethod, true) { }
 		public string ClOrdId
 		{
 			set => this.Parameters[StringLookup.Get(-770917250)] = value;
@@ -45,7 +45,7 @@ namespace BRARIVIA.Bitmex.Rest.Commands
 	/// </summary>
 	internal class DeleteOrder : BaseCommand<DeleteOrderResult>
 	{
-		public DeleteOrder() : base("order", Bitmex.Rest.Enums.ApiVersions.V1, System.Net.Http.HttpMethod.Delete, true) { } // mended: the constructor was missing (the public REST path of orders)
+		public DeleteOrder() : base("order", Bitmex.Rest.Enums.ApiVersions.V1, System.Net.Http.HttpMethod.Delete, true) { }
 		public string OrderId
 		{
 			set => this.Parameters[StringLookup.Get(-770919513)] = value;
@@ -82,7 +82,7 @@ namespace BRARIVIA.Bitmex.Rest.Commands
 
 	internal class PostOrder : BaseOrderCommand<PostOrderResult>
 	{
-		public PostOrder() : base("order", System.Net.Http.HttpMethod.Post) { } // mended: the constructor was missing (the public REST path of orders)
+		public PostOrder() : base("order", System.Net.Http.HttpMethod.Post) { }
 		public string Symbol
 		{
 			set => this.Parameters[StringLookup.Get(-770919434)] = value;
@@ -151,7 +151,7 @@ namespace BRARIVIA.Bitmex.Rest.Commands
 	/// </summary>
 	internal class PutOrder : BaseOrderCommand<PutOrderResult>
 	{
-		public PutOrder() : base("order", System.Net.Http.HttpMethod.Put) { } // mended: the constructor was missing (the public REST path of orders)
+		public PutOrder() : base("order", System.Net.Http.HttpMethod.Put) { }
 		public string OrderId
 		{
 			set => this.Parameters[StringLookup.Get(-770919513)] = value;

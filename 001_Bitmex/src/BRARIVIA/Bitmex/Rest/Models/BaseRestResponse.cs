@@ -11,7 +11,7 @@ namespace BRARIVIA.Bitmex.Rest.Models;
 /// </summary>
 abstract class BaseRestResponse : BaseResponse
 {
-    protected BaseRestResponse(MessageChannelTypes channelType) : base(channelType) { } // mended: the constructor that the base class requires was missing
+    protected BaseRestResponse(MessageChannelTypes channelType) : base(channelType) { }
     public bool RequestSuccess => ErrorMessage.IsNullOrEmpty();
     public string ErrorMessage { get; set; }
 
@@ -23,7 +23,7 @@ abstract class BaseRestResponse : BaseResponse
 abstract class BaseRestResponse<TResult> : BaseRestResponse
 where TResult : class
 {
-    protected BaseRestResponse(MessageChannelTypes channelType) : base(channelType) { } // mended: the constructor that the base class requires was missing
+    protected BaseRestResponse(MessageChannelTypes channelType) : base(channelType) { }
     private volatile TResult _result;
     public TResult Result
     {

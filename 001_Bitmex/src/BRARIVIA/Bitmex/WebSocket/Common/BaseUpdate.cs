@@ -9,7 +9,7 @@ namespace BRARIVIA.Bitmex.WebSocket.Common;
 /// </summary>
 internal abstract class BaseUpdate : BaseResponse
 {
-    protected BaseUpdate(MessageChannelTypes channelType) : base(channelType) { } // mended: the constructor that the base class requires was missing
+    protected BaseUpdate(MessageChannelTypes channelType) : base(channelType) { }
     [JsonProperty("table", NullValueHandling = NullValueHandling.Ignore)]
     public string Table { get; set; }
     [JsonProperty("action", NullValueHandling = NullValueHandling.Ignore)]
@@ -21,7 +21,7 @@ internal abstract class BaseUpdate : BaseResponse
 /// </summary>
 abstract class BaseUpdate<TData> : BaseUpdate
 {
-    protected BaseUpdate(MessageChannelTypes channelType) : base(channelType) { } // mended: the constructor that the base class requires was missing
+    protected BaseUpdate(MessageChannelTypes channelType) : base(channelType) { }
     [JsonProperty("data", NullValueHandling = NullValueHandling.Ignore)]
     public TData[] Data { get; set; }
 }

@@ -9,7 +9,7 @@ namespace BRARIVIA.Bitmex.WebSocket.Common;
 /// </summary>
 internal abstract class BaseWebSocketResponse : BaseResponse
 {
-    protected BaseWebSocketResponse(MessageChannelTypes channelType) : base(channelType) { } // mended: the constructor that the base class requires was missing
+    protected BaseWebSocketResponse(MessageChannelTypes channelType) : base(channelType) { }
     [JsonProperty("success", NullValueHandling = NullValueHandling.Ignore)]
     public bool IsSucceed { get; set; }
 

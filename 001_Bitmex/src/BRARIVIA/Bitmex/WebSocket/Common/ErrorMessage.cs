@@ -9,7 +9,7 @@ namespace BRARIVIA.Bitmex.WebSocket.Common;
 /// </summary>
 internal partial class ErrorMessage : BaseResponse
 {
-    public ErrorMessage() : base(MessageChannelTypes.Error) { } // mended: the constructor that the base class requires was missing
+    public ErrorMessage() : base(MessageChannelTypes.Error) { }
     [JsonProperty("status", NullValueHandling = NullValueHandling.Ignore)]
     public int Status { get; set; }
 

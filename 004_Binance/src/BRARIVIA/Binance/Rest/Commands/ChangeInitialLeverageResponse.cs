@@ -10,7 +10,6 @@ namespace BRARIVIA.Binance.Rest.Commands
   /// </summary>
   internal class ChangeInitialLeverageResponse : BaseRestResponse
   {
-    // Constructor missing from the first commit: names the channel.
     public ChangeInitialLeverageResponse() : base(SystemMessages.MessageChannelTypes.ChangeInitialLeverage) { }
 
     /// <summary>

@@ -29,7 +29,6 @@ namespace BRARIVIA.Binance.Rest.Commands
 
 	internal class GetCurrentOpenOrdersResponse : BaseRestResponse
 	{
-		// Constructor missing from the first commit: names the channel and the type the body is read into.
 		public GetCurrentOpenOrdersResponse() : base(SystemMessages.MessageChannelTypes.OrderSnapshot, typeof(OrderData[])) { }
 
 		/// <summary>

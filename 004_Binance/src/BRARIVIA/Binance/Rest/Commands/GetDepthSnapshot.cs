@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using BRARIVIA.Binance.Common;
-// usings of BRARIVIA.Binance.MarketDepth(.Model) dropped: a namespace of that name would hide the MarketDepth type from the part's other files.
 using BRARIVIA.Binance.Rest.Common;
 
 namespace BRARIVIA.Binance.Rest.Commands

@@ -88,7 +88,6 @@ namespace BRARIVIA.Binance.Rest.Commands
   /// </summary>
   internal class FuturesLeverageBracketsResponse : BRARIVIA.Binance.Rest.Common.BaseRestResponse
 	{
-    // Constructor missing from the first commit: names the channel and the type the body is read into.
     public FuturesLeverageBracketsResponse() : base(SystemMessages.MessageChannelTypes.FuturesLeverageBrackets, typeof(BracketContainerData[])) { }
 
     public BracketContainerData[] Data

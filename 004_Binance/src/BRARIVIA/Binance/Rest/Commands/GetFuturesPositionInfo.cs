@@ -25,7 +25,6 @@ namespace BRARIVIA.Binance.Rest.Commands
 
     internal class GetFuturesPositionInfoResponse : BaseRestResponse
     {
-        // Constructor missing from the first commit: names the channel and the type the body is read into.
         public GetFuturesPositionInfoResponse() : base(SystemMessages.MessageChannelTypes.FuturesPosition, typeof(FuturesPositionData[])) { }
 
         /// <summary>

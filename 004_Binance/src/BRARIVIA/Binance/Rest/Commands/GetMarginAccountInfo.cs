@@ -1,6 +1,5 @@
 using System;
 using BRARIVIA.Binance.Rest.Common;
-// using of BRARIVIA.Binance.Rest.Model.Account dropped: the answer it names is read by the connector, which does not import it.
 
 namespace BRARIVIA.Binance.Rest.Commands
 {

@@ -9,7 +9,6 @@ namespace BRARIVIA.Binance.Rest.Commands;
 /// </summary>
 internal class GetRebateRecentResponse : BaseRestResponse
 {
-	// Constructor missing from the first commit: names the channel and the type the body is read into.
 	public GetRebateRecentResponse() : base(SystemMessages.MessageChannelTypes.GetRebateRecentResponse, typeof(RebateRecentData[])) { }
 
 	public RebateRecentData[]? Data

@@ -201,7 +201,6 @@ namespace BRARIVIA.Binance.Rest.Common
     /// </summary>
     internal abstract class BaseCommand<TResponse> : BaseCommand where TResponse : BaseRestResponse, new()
     {
-        // Constructor missing from the first commit; the commands call it as (method, weight, useApiKey) or not at all.
         protected BaseCommand(HttpMethods httpMethod = HttpMethods.Get, int weight = 1, bool useApiKey = false) : base(httpMethod, typeof(TResponse), useApiKey, weight) { }
 
         public override BaseRestResponse CreateResponse()
@@ -248,7 +247,6 @@ namespace BRARIVIA.Binance.Rest.Common
 
     internal abstract class BaseRestResponse<TData> : BaseRestResponse where TData : class, new()
     {
-        // Constructor missing from the first commit: the answer's body is read into TData.
         protected BaseRestResponse(Binance.SystemMessages.MessageChannelTypes channelType) : base(channelType, typeof(TData)) { }
 
         #region Properties

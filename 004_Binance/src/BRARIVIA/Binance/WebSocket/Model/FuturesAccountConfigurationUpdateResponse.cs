@@ -13,7 +13,6 @@ namespace BRARIVIA.Binance.WebSocket.Model
     /// </summary>
     internal class FuturesAccountConfigurationUpdateResponse : WebSocketResponse
     {
-        // Constructor missing from the first commit: names the channel.
         public FuturesAccountConfigurationUpdateResponse() => ChannelType = SystemMessages.MessageChannelTypes.FuturesAccountConfigurationUpdate;
 
         private string _eventType;

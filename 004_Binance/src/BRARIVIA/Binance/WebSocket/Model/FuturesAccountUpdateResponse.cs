@@ -12,7 +12,6 @@ namespace BRARIVIA.Binance.WebSocket.Model
     /// </summary>
     internal class FuturesAccountUpdateResponse : WebSocketResponse<FuturesAccountUpdate>
     {
-        // Constructor missing from the first commit: names the channel.
         public FuturesAccountUpdateResponse() => ChannelType = SystemMessages.MessageChannelTypes.FuturesAccountUpdate;
 
         private string _eventType;

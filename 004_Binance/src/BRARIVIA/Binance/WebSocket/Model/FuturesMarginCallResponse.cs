@@ -12,7 +12,6 @@ namespace BRARIVIA.Binance.WebSocket.Model
     /// </summary>
     internal class FuturesMarginCallResponse : WebSocketResponse
     {
-        // Constructor missing from the first commit: names the channel.
         public FuturesMarginCallResponse() => ChannelType = SystemMessages.MessageChannelTypes.FuturesMarginCall;
 
         private string _eventType;

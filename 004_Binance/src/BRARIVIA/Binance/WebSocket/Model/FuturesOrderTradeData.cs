@@ -1,6 +1,6 @@
 namespace BRARIVIA.Binance.WebSocket.Model
 {
-	using BRARIVIA.Binance.Common; // was "using Common;", which inside this namespace names BRARIVIA.Binance.WebSocket.Common
+	using BRARIVIA.Binance.Common;
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Converters;
 	using System;

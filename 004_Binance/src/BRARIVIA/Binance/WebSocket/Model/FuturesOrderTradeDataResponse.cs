@@ -10,7 +10,6 @@ namespace BRARIVIA.Binance.WebSocket.Model
 	/// </summary>
 	internal class FuturesOrderTradeDataResponse : BaseResponse
 	{
-		// Constructor missing from the first commit: names the channel.
 		public FuturesOrderTradeDataResponse() : base(MessageChannelTypes.FuturesOrder) { }
 
 		/// <summary>

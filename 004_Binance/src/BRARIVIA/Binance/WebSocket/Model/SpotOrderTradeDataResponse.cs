@@ -47,7 +47,6 @@ using Utils.Common.Serialization;
 
 internal class SpotOrderTradeDataResponse : BaseResponse, IOrderTradeData
 {
-    // Constructor missing from the first commit: names the channel.
     public SpotOrderTradeDataResponse() : base(MessageChannelTypes.SpotOrder) { }
 
     #region Properties
