@@ -1,3 +1,6 @@
+using BRARIVIA.Core.Server;
+using BRARIVIA.SystemStatistics.Models;
+using Utils.Common.SystemStatistics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -9,11 +12,16 @@ namespace Program.Tests.Indicators;
 // assembly, where the build puts them. The technical ones draw with WPF types, which do not load here.
 public class IndicatorCatalogTests
 {
+    private sealed class Trace : ISystemStatisticsTrace
+    {
+        public void Write(SystemStatisticTypes type, ISystemStatisticData data) { }
+    }
+
     [Fact]
     public void The_catalog_lists_the_other_indicators_built_beside_the_program()
     {
         var folder = Directory.CreateTempSubdirectory().FullName;
-        TraceExtensions.SetTrace(new Platform.StrategyLoaderTests.Trace());
+        TraceExtensions.SetTrace(new Trace());
         var catalog = new IndicatorCatalog(folder, new UnlicensedAccount());
         catalog.RefreshAsync().Wait();
 
