@@ -200,9 +200,10 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 	{
 	    this.LogInfo("Время: [{From:yyyy-MM-dd}] - [{To:yyyy-MM-dd}]. Тип маркет-дата данных: {MarketDataType}. Продолжение воспроизведения",
 		From, To, MarketDataType);
+	    var workTask = m_workCompletionSource.Task;
 	    m_workCancellationToken = cancellationToken;
 	    m_stepGate.Release();
-	    return m_workCompletionSource.Task;
+	    return workTask;
 	}
 	catch
 	{
@@ -773,10 +774,10 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 	    if(!m_isHeld)
 		return Task.CompletedTask;
 
-	    m_completionSource = new TaskCompletionSource<object>();
+	    var completionSource = m_completionSource = new TaskCompletionSource<object>();
 	    m_isHeld           = false;
 	    m_semaphore.Release();
-	    return m_completionSource.Task;
+	    return completionSource.Task;
 	}
 
 	public void WaitIfHeld(CancellationToken cancellationToken)
