@@ -401,8 +401,8 @@ public class FixServer : BaseLoggerSource
 			{
 				Text = new("Incorrect login information"),
 			};
-			warnMessage.Header.SetField(new QuickFix.Fields.SenderCompID(senderId));
-			warnMessage.Header.SetField(new QuickFix.Fields.TargetCompID(targetId));
+			warnMessage.Header.SetField(new QuickFix.Fields.SenderCompID(targetId));
+			warnMessage.Header.SetField(new QuickFix.Fields.TargetCompID(senderId));
 
 			e.Send(warnMessage);
 			return;
@@ -867,6 +867,7 @@ public class FixServer : BaseLoggerSource
 			Account = new(order.ToAccountId()),
 			Symbol = new(order.ToSecurityCode()),
 			SecurityExchange = new(order.ToSecurityExchange()),
+			ClOrdID = new(order.UserExtId.ToInvariantString()),
 			OrigClOrdID = new(order.UserExtId.ToInvariantString()),
 			OrderID = new(order.Id),
 			Side = order.ToDirection(),
@@ -1138,7 +1139,7 @@ public class FixServer : BaseLoggerSource
 	/// <param name="client"><see cref="ClientId"/></param>
 	public void SendLogon(ClientId client)
 	{
-		var already = _clients.Sync(cs => cs.Values.FirstOrDefault(s => s.Id == client));
+		var already = _clients.Sync(cs => cs.Values.FirstOrDefault(s => s.Id != client && s.Id.SenderId == client.SenderId && s.Id.TargetId == client.TargetId));
 		if (already is not null)
 		{
 			this.LogWarn("Reconnect from '{0}' client '{1}'", already.GetHashCode(), already.Id);

@@ -26,6 +26,7 @@ namespace OBVENO.FixServer
 		private readonly object _sync = new();
 		private bool _isClosed;
 		private ClientId _id;
+		private ulong _msgSeqNum;
 
 		public FixSession(Socket socket)
 		{
@@ -127,7 +128,7 @@ namespace OBVENO.FixServer
 				throw new InvalidOperationException("Socket is null");
 
 			// Without a client id the caller must stamp sender and target itself; with one, they
-			// are always overwritten.
+			// are always overwritten: the server sends to the client's sender from the client's target.
 			if (Id == null)
 			{
 				if (!message.Header.IsSetField(FixTags.SenderCompID) || !message.Header.IsSetField(FixTags.TargetCompID))
@@ -135,8 +136,8 @@ namespace OBVENO.FixServer
 			}
 			else
 			{
-				message.Header.SetField(new SenderCompID(Id.SenderId));
-				message.Header.SetField(new TargetCompID(Id.TargetId));
+				message.Header.SetField(new SenderCompID(Id.TargetId));
+				message.Header.SetField(new TargetCompID(Id.SenderId));
 			}
 
 			message.Header.SetField(new SendingTime(DateTime.Now));
@@ -149,6 +150,8 @@ namespace OBVENO.FixServer
 					return;
 				}
 
+				// Numbered in the order the messages are queued, which is the order they are written.
+				message.Header.SetField(new MsgSeqNum(++_msgSeqNum));
 				_messages.Add(message);
 
 				// A batch is already in flight, so this message waits in the queue for a later
@@ -215,6 +218,8 @@ namespace OBVENO.FixServer
 
 						if (stopSending)
 							CloseConnection();
+						else if (SendNext())
+							Send();
 					}
 					catch (ObjectDisposedException)
 					{
@@ -237,6 +242,16 @@ namespace OBVENO.FixServer
 				this.LogError("I BeginSend", error, true);
 				Error.SafeInvoke(error);
 			}
+		}
+
+		/// <summary>
+		/// After a batch is written: whether messages queued meanwhile make the next batch; else sending stops until the
+		/// next message.
+		/// </summary>
+		private bool SendNext()
+		{
+			lock (_sync)
+				return _isSend = _messages.Count > 0;
 		}
 
 		private void CloseConnection()
