@@ -151,8 +151,8 @@ namespace BRARIVIA.Fix
             if (!entry.IsSetField(Tags.MDEntryTime))
                 return DateTime.MinValue;
 
-            var time = entry.GetDateTime(Tags.MDEntryTime);
-            var date = entry.IsSetField(Tags.MDEntryDate) ? entry.GetDateTime(Tags.MDEntryDate).Date : DateTime.UtcNow.Date;
+            var time = entry.GetTimeOnly(Tags.MDEntryTime);
+            var date = entry.IsSetField(Tags.MDEntryDate) ? entry.GetDateOnly(Tags.MDEntryDate).Date : DateTime.UtcNow.Date;
             return date + time.TimeOfDay;
         }
 
