@@ -55,22 +55,28 @@ internal static class Program
 			}
 		}
 
-		// The settings class, found the way the platform finds connectors.
-		var type = FindSettingsTypes().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
+		// The settings class, found the way the platform finds connectors; else a connector class that no settings
+		// class makes in the mode its constructor gives (027's FixConnector in its OBVENO mode), its values set on it.
+		var type = FindTypes<IConnectorSettings>().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0])
+			?? FindTypes<IDataFeedConnector>().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
 		if (type == null)
 		{
-			Console.Error.WriteLine($"No connector settings class {args[0]} beside the program; there are: {string.Join(", ", FindSettingsTypes().Select(t => t.FullName))}");
+			Console.Error.WriteLine($"No connector settings class {args[0]} beside the program; there are: {string.Join(", ", FindTypes<IConnectorSettings>().Select(t => t.FullName))}");
 			return 2;
 		}
 
-		var settings = (IConnectorSettings)Activator.CreateInstance(type);
+		var made = Activator.CreateInstance(type);
 		foreach (var (name, value) in values)
-			SetProperty(settings, name, value);
-		Print($"settings {type.FullName} ({settings.Type}): {string.Join(", ", values.Select(v => v.Name + "=" + (v.Name is "Key" or "Secret" ? "***" : v.Value)))}");
+			SetProperty(made, name, value);
+		var settings = made as IConnectorSettings;
+		Print($"{(settings != null ? "settings" : "connector")} {type.FullName} ({settings?.Type ?? type.Name}): {string.Join(", ", values.Select(v => v.Name + "=" + (v.Name is "Key" or "Secret" ? "***" : v.Value)))}");
 
-		var dataPath = Directory.CreateDirectory(dataDir ?? Path.Combine(AppContext.BaseDirectory, "data", settings.Type)).FullName;
-		var connector = settings.CreateConnector(dataPath);
-		settings.ApplySettings(connector);
+		var dataPath = Directory.CreateDirectory(dataDir ?? Path.Combine(AppContext.BaseDirectory, "data", settings?.Type ?? type.Name)).FullName;
+		var connector = settings?.CreateConnector(dataPath) ?? (IDataFeedConnector)made;
+		if (settings != null)
+			settings.ApplySettings(connector);
+		else
+			connector.DataPath = dataPath;
 
 		var connected = new ManualResetEventSlim();
 		var disconnected = new ManualResetEventSlim();
@@ -198,8 +204,8 @@ internal static class Program
 	private static string Candle(BRARIVIA.Core.Candles.VolumeCandle c) =>
 		$"{c.OpenTime:O} {c.OpenPrice}/{c.HighPrice}/{c.LowPrice}/{c.ClosePrice} bid={c.BidVolume} ask={c.AskVolume} ticks={c.Ticks}";
 
-	/// <summary>Concrete connector-settings classes in the dlls beside the program, as the platform's loader scans them.</summary>
-	private static IEnumerable<Type> FindSettingsTypes()
+	/// <summary>Concrete connector-settings (or connector) classes in the dlls beside the program, as the platform's loader scans them.</summary>
+	private static IEnumerable<Type> FindTypes<T>()
 	{
 		foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
 		{
@@ -217,7 +223,7 @@ internal static class Program
 				continue;
 			}
 
-			foreach (var type in types.Where(t => typeof(IConnectorSettings).IsAssignableFrom(t) && !t.IsAbstract))
+			foreach (var type in types.Where(t => typeof(T).IsAssignableFrom(t) && !t.IsAbstract))
 				yield return type;
 		}
 	}
