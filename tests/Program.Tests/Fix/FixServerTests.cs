@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using OBVENO.DataFeedsCore;
 using OBVENO.FixServer;
@@ -14,8 +15,9 @@ namespace Program.Tests.Fix;
 
 /// <summary>
 /// The platform's FIX server on loopback, started as its own code starts it (Address, Port, Start), with QuickFIXn's
-/// initiator as its client. The server numbers none of the messages it sends (no MsgSeqNum), so QuickFIXn's session
-/// refuses its answers: what is checked is what the server makes of the client's logon.
+/// initiator or 027's FixConnector in its OBVENO mode as its client. The server's logon answer holds neither
+/// EncryptMethod nor HeartBtInt, which FIX 4.4 requires of a Logon, so QuickFIXn's session refuses it: with QuickFIXn
+/// what is checked is what the server makes of the client's logon.
 /// </summary>
 public sealed class FixServerTests : IDisposable
 {
@@ -81,6 +83,38 @@ public sealed class FixServerTests : IDisposable
     {
         Start("fund2");
         Assert.False(_logins.TryTake(out _, TimeSpan.FromSeconds(3)));
+    }
+
+    [Fact]
+    public void TheFixConnectorInObvenoMode_LogsOnAndGetsTheSecurityListAndItsTrades()
+    {
+        var security = new Security { Code = "AAPL", Exchange = "NASDAQ", Type = SecType.Stock, TickSize = 0.01m, LotSize = 1 };
+        var time = new DateTime(2026, 12, 11, 19, 57, 17, 660, DateTimeKind.Utc);
+        _server.Login += (client, _, _) => _server.SendLogon(client);
+        _server.SecurityListRequest += request => _server.Send(request.Client, request.Id, [security]);
+        _server.MarketDataRequest += request => _server.Send(request.Client, new Trade { Security = security, Id = 7, Time = time, Price = 150.5m, Volume = 10 });
+        var connector = new BRARIVIA.Fix.FixConnector { Address = "127.0.0.1", Port = _port1, Login = "fund1", Password = "run-pass", HeartbeatTimeout = TimeSpan.FromSeconds(30) };
+        var results = new BlockingCollection<Security[]>();
+        var trades = new BlockingCollection<Trade>();
+        var connected = new ManualResetEventSlim();
+        connector.Connected += connected.Set;
+        connector.SearchSecuritiesResult += (_, _, found) => results.Add(found.ToArray());
+        connector.NewTrades += ts => { foreach (var t in ts) trades.Add(t); };
+        try
+        {
+            connector.Connect();
+            Assert.True(connected.Wait(Wait));
+            connector.SearchSecurities(new SecurityFilter { Code = "AAPL" });
+            Assert.True(results.TryTake(out var found, Wait));
+            Assert.Equal(("AAPL", "NASDAQ", 0.01m), (found.Single().Code, found.Single().Exchange, found.Single().TickSize));
+            connector.SubscribeToMarketData(found.Single(), SubscriptionType.TimeAndSales);
+            Assert.True(trades.TryTake(out var trade, Wait));
+            Assert.Equal((time, 150.5m, 10m), (trade.Time, trade.Price, trade.Volume));
+        }
+        finally
+        {
+            connector.Disconnect();
+        }
     }
 
     private sealed class Client : IApplication
