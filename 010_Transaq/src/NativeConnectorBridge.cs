@@ -55,6 +55,34 @@ internal sealed class NativeConnectorBridge : BaseLoggerSource
 
     private static readonly UTF8Encoding Utf8 = new UTF8Encoding();
 
+    /// <summary>
+    /// Extracts the library of the connection type into the directory, loads it, binds its exports
+    /// and initializes it with the directory as its log folder; then registers the receive
+    /// callback. The library's own error text from the initialization is thrown.
+    /// </summary>
+    public NativeConnectorBridge(string directory, TransaqConnectionType transaqConnectionType, TransaqLogLevel logLevel)
+    {
+        string libraryPath = ExtractLibrary(directory, transaqConnectionType);
+        this.libraryHandle = LoadLibrary(libraryPath);
+        this.readBuffer = GetFunction<ReadBufferDelegate>("Initialize");
+        this.getLastError = GetFunction<GetLastErrorDelegate>("UnInitialize");
+        this.freeBuffer = GetFunction<FreeBufferDelegate>("FreeMemory");
+        this.allocateBuffer = GetFunction<AllocateBufferDelegate>("SetLogLevel");
+        this.processBuffer = GetFunction<ProcessBufferDelegate>("SendCommand");
+        this.registerCallback = GetFunction<RegisterCallbackDelegate>("SetCallback");
+        // The delegate is kept in a field so the collector cannot free it while native code holds it.
+        this.receiveCallback = OnReceive;
+
+        IntPtr logPath = AllocateUtf8(directory);
+        string error = ReadAndFreeString(readBuffer(logPath, (int)logLevel));
+        Marshal.FreeHGlobal(logPath);
+        if (error.Length != 0)
+        {
+            throw new InvalidOperationException(error);
+        }
+        registerCallback(receiveCallback);
+    }
+
     public void Subscribe(Action<string> handler)
     {
         // Lock-free add: retries until no other thread has swapped the delegate between the read

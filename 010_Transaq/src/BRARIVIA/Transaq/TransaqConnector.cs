@@ -115,12 +115,55 @@ public partial class TransaqConnector : BaseConnector<string, string, string>, I
 
 	public bool UseCreditForForts { get; set; }
 
+	/// <summary>
+	/// Makes the native bridge for the connection type in the data folder, takes its messages into
+	/// the queue and sends the connect command built from the settings. The server's status message
+	/// then tells whether the connector is in.
+	/// </summary>
+	protected override void OnConnect()
+	{
+		base.OnConnect();
+		this._disconnectByUser = false;
+		this._nativeBridge = new NativeConnectorBridge(this.DataPath, this.ConnectionType, this.TransaqLogLevel) { ParentLoggerSource = this };
+		this._nativeBridge.Subscribe(this.OnNativeMessage);
+		this.EnqueueToSend("<command id=\"connect\">" +
+			$"<login>{SecurityElement.Escape(this.Login)}</login>" +
+			$"<password>{SecurityElement.Escape(this.Password)}</password>" +
+			$"<host>{this.Address}</host>" +
+			$"<port>{this.Port}</port>" +
+			"</command>", 0L, false);
+	}
+
+	/// <summary>
+	/// Every message restarts the command timer, so the queued searches run once the messages
+	/// after the connect have stopped coming.
+	/// </summary>
+	private void OnNativeMessage(string message)
+	{
+		this._commandTimer.Reset();
+		this.Enqueue(message);
+	}
+
 	/// <inheritdoc />
 	protected override void OnDisconnect()
 	{
 		this._disconnectByUser = true;
 		this._searchOnReady = false;
-		this.EnqueueToSend($"{{\"command\": \"disconnect\"}}", 0L, false);
+		this.EnqueueToSend("<command id=\"disconnect\"/>", 0L, false);
+	}
+
+	/// <summary>
+	/// Stops taking the bridge's messages and shuts its library down.
+	/// </summary>
+	private void ReleaseNativeBridge()
+	{
+		NativeConnectorBridge? bridge = this._nativeBridge;
+		if (bridge == null)
+			return;
+
+		this._nativeBridge = null;
+		bridge.Unsubscribe(this.OnNativeMessage);
+		bridge.LogLastError();
 	}
 
 	/// <summary>
@@ -310,11 +353,12 @@ public partial class TransaqConnector : BaseConnector<string, string, string>, I
 	}
 
 	/// <summary>
-	/// A disconnect is reported as unexpected only when the user did not ask for it and no earlier
+	/// A disconnect shuts the native bridge down. It is reported as unexpected only when the user did not ask for it and no earlier
 	/// error flagged it. The error flag is then cleared for the next session.
 	/// </summary>
 	private void OnProcessDisconnectFromError()
 	{
+		this.ReleaseNativeBridge();
 		base.OnDisconnected(!this._disconnectByUser && !this._disconnectFromError);
 		this._disconnectFromError = false;
 	}
