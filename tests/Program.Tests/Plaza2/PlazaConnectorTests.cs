@@ -100,6 +100,34 @@ public sealed class PlazaConnectorTests
 	}
 
 	[Fact]
+	public void A_second_connect_on_the_same_data_folder_resumes_from_the_saved_revisions()
+	{
+		var first = Create();
+		var trades = new ConcurrentQueue<long>();
+		first.NewTrades += ts => { foreach (var t in ts) trades.Enqueue(t.Id); };
+		first.Connect();
+		WaitUntil(() => trades.Count == 2);
+		var disconnected = new ManualResetEventSlim();
+		first.Disconnected += disconnected.Set;
+		first.Disconnect();
+		Assert.True(disconnected.Wait(Wait));
+
+		var second = Create();
+		second.DataPath = first.DataPath;
+		var again = new ConcurrentQueue<long>();
+		second.NewTrades += ts => { foreach (var t in ts) again.Enqueue(t.Id); };
+		var connected = new ManualResetEventSlim();
+		second.Connected += connected.Set;
+		second.Connect();
+
+		// The deals stream opens at the revision the first connection saved: its deals do not come again.
+		Assert.True(connected.Wait(Wait));
+		Thread.Sleep(500);
+		Assert.Empty(again);
+		second.Disconnect();
+	}
+
+	[Fact]
 	public void Subscribing_gives_the_book_then_its_online_changes()
 	{
 		var connector = Connected();

@@ -40,6 +40,10 @@ namespace BRARIVIA.Plaza2
         private string _name;
         private long _revision;
 
+        public TableRevision()
+        {
+        }
+
         public TableRevision(string name, long revision)
         {
             Name = name;
