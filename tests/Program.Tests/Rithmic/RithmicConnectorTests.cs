@@ -97,6 +97,20 @@ public sealed class RithmicConnectorTests
 	}
 
 	[Fact]
+	public void A_search_for_the_security_of_a_held_position_fills_it_in_from_the_reference_data()
+	{
+		var connector = Connected();
+
+		// The position made the security first, with its bare code.
+		var nq = Search(connector, "NQZ6", out var error);
+		Assert.Null(error);
+		Assert.Same(connector.Positions.Single().Security, nq);
+		// 20 a point times a 0.25 tick: 5 a tick.
+		Assert.Equal(("NQZ6", 0.25m, 5m, new DateTime(2026, 12, 18)), (nq.Code, nq.TickSize, nq.TickCost, nq.Expiration));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void Trades_and_depth_arrive_for_the_subscribed_security()
 	{
 		var connector = Connected();
