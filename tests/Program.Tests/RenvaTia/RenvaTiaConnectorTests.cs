@@ -66,15 +66,18 @@ public sealed class RenvaTiaConnectorTests
 	}
 
 	[Fact]
-	public void A_limit_order_goes_out_with_the_contract_id_and_a_signed_quantity_and_a_cancel_of_the_working_order_ends_it()
+	public void A_limit_order_goes_out_with_the_account_the_contract_id_and_a_signed_quantity_and_a_cancel_of_the_working_order_ends_it()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
 		WaitUntil(() => connector.Orders.Any() && connector.Securities.Any(s => s.Code == "ESZ4-CME") && connector.Portfolios.Any());
+		// The balance message: account 7 with 25000.
+		var portfolio = connector.Portfolios.Single();
+		Assert.Equal(("Julia_7", 7L, 25000m), (portfolio.AccountID, portfolio.UserId, portfolio.Balance));
 		var order = new Order
 		{
 			Security = connector.Securities.Single(s => s.Code == "ESZ4-CME"),
-			Portfolio = connector.Portfolios.First(),
+			Portfolio = portfolio,
 			Direction = OrderDirections.Buy,
 			Type = OrderTypes.Limit,
 			QuantityToFill = 2m,
@@ -83,16 +86,17 @@ public sealed class RenvaTiaConnectorTests
 
 		connector.RegisterOrder(order);
 		WaitUntil(() => server.Received.Any(m => m.StartsWith("b64:M")));
-		// the insert: Order (6) / OrderInsert (1): price 5000.5, account 0, contract 55, limit, quantity +2
+		// the insert: Order (6) / OrderInsert (1): price 5000.5, account 7, contract 55, limit, quantity +2
 		var insert = server.Received.Where(m => m.StartsWith("b64:")).Select(m => Convert.FromBase64String(m.Substring(4))).Single(b => b[0] == 0x32);
 		var sent = ProtoBuf.Serializer.Deserialize<PropTradingProtocol.ClientRequestMsg>(new MemoryStream(insert)).Orders.Single().OrderInsert;
-		Assert.Equal((5000.5, 55L, PropTradingProtocol.OrderTypeEnum.Limit, 2, (int)order.ExtId), (sent.Price, sent.ContractId, sent.OrderType, sent.Quantity, sent.SeqClientId));
+		Assert.Equal((5000.5, 7L, 55L, PropTradingProtocol.OrderTypeEnum.Limit, 2, (int)order.ExtId), (sent.Price, sent.AccNumber, sent.ContractId, sent.OrderType, sent.Quantity, sent.SeqClientId));
 
 		var working = connector.Orders.Single(o => o.Id == "500");
 		connector.CancelOrder(working);
 		WaitUntil(() => working.State == OrderStates.Done);
 		var remove = server.Received.Where(m => m.StartsWith("b64:")).Select(m => Convert.FromBase64String(m.Substring(4))).Last(b => b[0] == 0x32);
-		Assert.Equal(500L, ProtoBuf.Serializer.Deserialize<PropTradingProtocol.ClientRequestMsg>(new MemoryStream(remove)).Orders.Single().OrderRemove.OrgServerId);
+		var removed = ProtoBuf.Serializer.Deserialize<PropTradingProtocol.ClientRequestMsg>(new MemoryStream(remove)).Orders.Single().OrderRemove;
+		Assert.Equal((500L, 7L), (removed.OrgServerId, removed.AccNumber));
 		connector.Disconnect();
 	}
 

@@ -790,7 +790,11 @@ namespace BRARIVIA.RenvaTia
         #region Process methods
 
         private void RequestPortfolio(PropTradingProtocol.BalanceMsg account)
-            => ProcessPortfolio(GetPortfolioName(account.AccNumber), GetPortfolioName(account.AccNumber), _ => { });
+            => ProcessPortfolio(GetPortfolioName(account.AccNumber), GetPortfolioName(account.AccNumber), portfolio =>
+            {
+                portfolio.UserId = account.AccNumber;
+                portfolio.Balance = (decimal)account.Value;
+            });
 
         private string GetPortfolioName(long accountNumber)
             => (string.IsNullOrEmpty(PortfolioName) ? string.Empty : PortfolioName + "_") + "Julia_" + accountNumber;
