@@ -1,6 +1,7 @@
 // Stand-in: a FIX 4.4 counterparty (the broker's side) for the FIX connector's runs and tests, on QuickFIXn's
-// acceptor. It listens on 127.0.0.1 only and stops after the given seconds; it prints every message it receives.
-//   FixCounterparty PORT SECONDS OURID:THEIRID [OURID:THEIRID ...]
+// acceptor. It listens on 127.0.0.1 only and stops after the given seconds; it prints every message it receives. It
+// answers from the input file that FIX_INPUT names (see Input.cs).
+//   FIX_INPUT=FILE FixCounterparty PORT SECONDS OURID:THEIRID [OURID:THEIRID ...]
 using FixCounterparty;
 
 var port = int.Parse(args[0]);

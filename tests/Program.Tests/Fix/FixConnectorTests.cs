@@ -13,22 +13,25 @@ using Xunit;
 namespace Program.Tests.Fix;
 
 /// <summary>
-/// The FIX connector's jobs against the FIX 4.4 counterparty stand-in (stubs/FixCounterparty) on loopback, the
-/// connector made by the QUIK settings as the platform makes it.
+/// The FIX connector's jobs against the FIX 4.4 counterparty stand-in (stubs/FixCounterparty) on loopback and the run's
+/// input (examples/ConnectorRun/runs/fix/fix-input.json), the connector made by the QUIK settings as the platform makes
+/// it; Exante's portfolio through the Exante settings.
 /// </summary>
 public sealed class FixConnectorTests : IDisposable
 {
     private static int _port = 19890;
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
+    private readonly int _sessionPort;
     private readonly Counterparty _counterparty;
     private readonly FixConnector _connector;
     private readonly BlockingCollection<string> _events = new();
 
     public FixConnectorTests()
     {
-        var port = Interlocked.Increment(ref _port);
-        _counterparty = Counterparty.Start(port, new[] { ("INET", "run-login") }, TextWriter.Null);
+        var port = _sessionPort = Interlocked.Increment(ref _port);
+        _counterparty = Counterparty.Start(port, new[] { ("INET", "run-login"), ("EXANTE", "run-orders"), ("EXANTE_QUOTES", "run-prices") }, TextWriter.Null,
+            Path.Combine(AppContext.BaseDirectory, "Fix", "stand-in", "fix-input.json"));
         var settings = new QuikFixConnectorSettings { EndPoint = $"127.0.0.1:{port}".ToEndPoint(), Login = "run-login", Password = "run-pass".ToSecureString(), IsMarketDataEnabled = true };
         _connector = (FixConnector)settings.CreateConnector(Path.GetTempPath());
         _connector.Connected += () => _events.Add("connected");
@@ -72,14 +75,16 @@ public sealed class FixConnectorTests : IDisposable
             Assert.Empty(_counterparty.Received);
     }
 
-    private Security FindSber()
+    private Security Find(string code)
     {
         var found = new BlockingCollection<Security[]>();
         _connector.SearchSecuritiesResult += (_, _, s) => found.Add(s.ToArray());
-        _connector.SearchSecurities(new SecurityFilter { Code = Counterparty.Symbol });
+        _connector.SearchSecurities(new SecurityFilter { Code = code });
         Assert.True(found.TryTake(out var securities, Wait));
         return Assert.Single(securities);
     }
+
+    private Security FindSber() => Find("SBER");
 
     [Fact]
     public void SearchSecurities_TakesTheListedSecurityWithItsExchangeAndCfiType()
@@ -88,6 +93,76 @@ public sealed class FixConnectorTests : IDisposable
         var security = FindSber();
         Assert.Equal(("SBER", "MOEX", SecType.Stock), (security.Code, security.Exchange, security.Type));
         Assert.Equal(0.01m, security.TickSize);
+    }
+
+    [Fact]
+    public void SearchSecurities_GetsOnlyTheSecurityAskedFor()
+    {
+        Connect();
+        var security = Find("GAZP");
+        Assert.Equal(("GAZP", "MOEX", 0.05m), (security.Code, security.Exchange, security.TickSize));
+    }
+
+    [Fact]
+    public void Connect_WithTheFullList_BringsTheAccountsMoneyAndItsPosition()
+    {
+        _connector.QuikSearchAllSecurities = true;
+        Connect();
+
+        WaitUntil(() => _connector.Positions.Any());
+        var portfolio = Assert.Single(_connector.Portfolios);
+        Assert.Equal(("run-account", 150000m, (decimal?)12000m, 250m, 46.5m), (portfolio.AccountID, portfolio.Balance, portfolio.BlockedMargin, portfolio.ClosedPnL, portfolio.OpenPnL));
+        var position = Assert.Single(_connector.Positions);
+        Assert.Equal(("run-account", "SBER", 10m), (position.AccountID, position.Security.Code, position.Volume));
+    }
+
+    [Fact]
+    public void Exante_PortfolioRowsGiveTheAccountWhichAnOrderGoesOutWith()
+    {
+        var settings = new ExanteFixConnectorSettings
+        {
+            AccountType = ExanteAccountTypes.Live,
+            OrdersEndPoint = $"127.0.0.1:{_sessionPort}".ToEndPoint(), OrdersSenderCompID = "run-orders", OrdersTargetCompID = "EXANTE",
+            PriceEndPoint = $"127.0.0.1:{_sessionPort}".ToEndPoint(), PriceSenderCompID = "run-prices", PriceTargetCompID = "EXANTE_QUOTES",
+            Password = "run-pass".ToSecureString(),
+        };
+        var connector = (FixConnector)settings.CreateConnector(Path.GetTempPath());
+        settings.ApplySettings(connector);
+        var connected = new ManualResetEventSlim();
+        connector.Connected += connected.Set;
+        connector.Connect();
+        Assert.True(connected.Wait(Wait));
+
+        WaitUntil(() => connector.Portfolios.Any(p => p.OpenPnL == 46.5m) && connector.Positions.Any());
+        var portfolio = Assert.Single(connector.Portfolios);
+        Assert.Equal(("run-account", 150000m, (decimal?)12000m), (portfolio.AccountID, portfolio.Balance, portfolio.BlockedMargin));
+        var position = Assert.Single(connector.Positions);
+        Assert.Equal(("SBER", 10m, 295.5m, 46.5m), (position.SecurityId, position.Volume, position.AveragePrice, position.UnrealizedPnL));
+
+        // The search's list gives the security its Exante symbol, which the order names.
+        var searched = new ManualResetEventSlim();
+        connector.SearchSecuritiesResult += (_, _, _) => searched.Set();
+        connector.SearchSecurities(new SecurityFilter { Code = "SBER" });
+        Assert.True(searched.Wait(Wait));
+
+        var order = new Order { Security = position.Security, Portfolio = portfolio, Direction = OrderDirections.Sell, Type = OrderTypes.Limit, QuantityToFill = 2, Price = 301 };
+        connector.RegisterOrder(order);
+        WaitUntil(() => order.State == OrderStates.Active);
+        QuickFix.FIX44.NewOrderSingle sent;
+        lock (_counterparty.Received)
+            sent = _counterparty.Received.OfType<QuickFix.FIX44.NewOrderSingle>().Single();
+        Assert.Equal(("run-account", "SBER", 2m), (sent.Account.Obj, sent.SecurityID.Obj, sent.OrderQty.Obj));
+        connector.Disconnect();
+    }
+
+    private static void WaitUntil(Func<bool> condition)
+    {
+        var end = DateTime.UtcNow + Wait;
+        while (!condition())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            Thread.Sleep(10);
+        }
     }
 
     [Fact]
