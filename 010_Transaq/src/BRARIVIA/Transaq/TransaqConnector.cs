@@ -353,8 +353,9 @@ public partial class TransaqConnector : BaseConnector<string, string, string>, I
 	}
 
 	/// <summary>
-	/// A disconnect shuts the native bridge down. It is reported as unexpected only when the user did not ask for it and no earlier
-	/// error flagged it. The error flag is then cleared for the next session.
+	/// A disconnect shuts the native bridge down. It is reported as unexpected only when the user
+	/// did not ask for it and no earlier error flagged it. The error flag is then cleared for the
+	/// next session.
 	/// </summary>
 	private void OnProcessDisconnectFromError()
 	{
