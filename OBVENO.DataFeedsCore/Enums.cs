@@ -30,9 +30,10 @@ namespace OBVENO.DataFeedsCore
         ExchangeInfo = 256,
         /// <summary>The account's leverage and margins.</summary>
         LeverageMargins = 512,
+        /// <summary>A trade channel a connector tells from <see cref="Trades"/> (one that serves the trades with its book).</summary>
+        Tick = 1024,
 
         Trades = Ticks,
-        Tick = Ticks,
         Trade = Ticks,
         TimeAndSales = Ticks,
         LastTrade = Ticks,

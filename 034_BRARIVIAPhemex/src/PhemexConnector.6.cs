@@ -179,8 +179,9 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			// Every push type except Trade becomes an order update, and Trade pushes become fills.
 			if (v.TradeType != PushResultType.Trade)
 			{
-				ProcessOrder(GetPortfolioName(v.Currency, false), v.Symbol, v.OrderID, (isNew, order) =>
+				ProcessOrder(gs(v.Currency, false), v.Symbol, v.OrderID, (isNew, order) =>
 				{
+					order.State = v.OrdStatus.ToOrderStatus();
 					order.Price = v.PriceEp * instrumentScales.Ep;
 					order.QuantityToFill = v.OrderQty;
 					order.Unfilled = v.LeavesQty;
@@ -189,6 +190,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 					order.Comment = v.ExecStatus;
 					order.Commission = v.CumFeeEv * instrumentScales.Ev;
 					order.CommissionCurrency = v.Currency;
+					order.Direction = v.Side.ToOrderCondition();
 				});
 
 				return Task.CompletedTask;
@@ -210,7 +212,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 				trade.Commission = -v.ExecFeeEv * instrumentScales.Ev;
 				trade.CommissionCurrency = v.Currency;
 
-				var portfolioName = GetPortfolioName(v.Currency, false);
+				var portfolioName = gs(v.Currency, false);
 
 				// If no portfolio matches, one is created through ProcessPortfolio and the trade
 				// is reported inside its callback.
@@ -293,6 +295,14 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			var isPerp = ((PhemexProductBase)security.Parent).Type == SymbolTypes.Perp;
 			foreach (SubscriptionType subType in subTypes.GetFlags())
 			{
+				// When both Books and Trades are requested, Books is skipped because both map to
+				// the same order-book subscription; without this the same channel would be
+				// subscribed twice.
+				if (subType == SubscriptionType.Books && ((int)subTypes & (int)SubscriptionType.Trades) == (int)SubscriptionType.Trades)
+				{
+					continue;
+				}
+
 				WsReqTypes reqCode;
 				switch (subType)
 				{
@@ -300,6 +310,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 						reqCode = WsReqTypes.Ticks;
 						break;
 					case SubscriptionType.Books:
+					case SubscriptionType.Trades:
 						reqCode = WsReqTypes.Depth;
 						break;
 					default:

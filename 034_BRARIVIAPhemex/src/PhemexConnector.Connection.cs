@@ -84,7 +84,12 @@ public partial class PhemexConnector
 
     private InstrumentScales gp(string symbol) => _productsInfo[symbol];
 
-    private (decimal, decimal) GetSecurityDecimals(string symbol) => (_productsInfo[symbol].Ep, _productsInfo[symbol].Er);
+    /// <summary>
+    /// Price and quantity scales of a symbol's trades and book: a contract's quantities come in contracts, as its
+    /// orders and positions do; a spot pair's are scaled by its ratio scale.
+    /// </summary>
+    private (decimal, decimal) GetSecurityDecimals(string symbol) =>
+        (_productsInfo[symbol].Ep, GetSecurity(symbol)?.Exchange == PhemexEnums.Exchanges.USDS ? _productsInfo[symbol].Er : 1m);
 
     private bool HasNoCredentials() => IsDemo;
 
@@ -128,11 +133,13 @@ public partial class PhemexConnector
 
     private void MyTradeReceived(MyTrade trade) => ProcessTrade(trade);
 
-    /// <summary>Positions are made with the securities unless a temporary manager keeps them.</summary>
-    private static class TemporaryManager
-    {
-        public static bool Enabled => false;
-    }
+    /// <summary>
+    /// Positions are made with the securities unless the temporary manager is on: a connector without an
+    /// account (its demo mode, market data only) keeps no portfolios or positions.
+    /// </summary>
+    private PositionManagerMode TemporaryManager => new PositionManagerMode(HasNoCredentials());
+
+    private readonly record struct PositionManagerMode(bool Enabled);
 
     private Security CreateFakeSecurity() => new Security { Code = _currency, SecurityId = _currency, Exchange = PhemexEnums.Exchanges.USD };
 
@@ -386,7 +393,7 @@ public partial class PhemexConnector
 
     private void OnDataReceived(WsSpotPush push) => ProcessSpotPush(push);
 
-    private void UpdateOrder(ContractOrder order) => ProcessContractOrder(order);
+    private void UpdateOrder(ContractOrder order) => SendOrderStatus(order);
 
     private void UpdatePosition(ContractOrder order) => ProcessContractTrade(order);
 

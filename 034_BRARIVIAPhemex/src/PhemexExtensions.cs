@@ -70,6 +70,23 @@ public static class PhemexExtensions
 	}
 
 	/// <summary>
+	/// The platform's state of an order push's <c>ordStatus</c>: waiting orders are pending, working ones
+	/// active, filled or cancelled ones done, a rejected one failed.
+	/// </summary>
+	public static OBVENO.DataFeedsCore.OrderStates ToOrderStatus(this string status) => status switch
+	{
+		"Created" or "Untriggered" => OBVENO.DataFeedsCore.OrderStates.Pending,
+		"New" or "PartiallyFilled" or "Triggered" => OBVENO.DataFeedsCore.OrderStates.Active,
+		"Filled" or "Canceled" or "Deactivated" => OBVENO.DataFeedsCore.OrderStates.Done,
+		"Rejected" => OBVENO.DataFeedsCore.OrderStates.Failed,
+		_ => OBVENO.DataFeedsCore.OrderStates.None,
+	};
+
+	/// <summary>The direction of an order push's <c>side</c>.</summary>
+	public static OBVENO.DataFeedsCore.OrderDirections ToOrderCondition(this string side) =>
+		side == "Sell" ? OBVENO.DataFeedsCore.OrderDirections.Sell : OBVENO.DataFeedsCore.OrderDirections.Buy;
+
+	/// <summary>
 	/// Sum of real-value amounts (Rv, given as text) of a portfolio's currency; the currency's
 	/// value scale applies to Ev amounts only, so it leaves these as they are.
 	/// </summary>

@@ -104,6 +104,9 @@ public sealed class PhemexConnectorTests
 		connector.SearchSecurities(new SecurityFilter { Code = "ETHUSD" });
 		Assert.True(results.TryTake(out var unknown, Wait));
 		Assert.Equal("No securities found for expression: ETHUSD", unknown.Item1.Message);
+		// without an account the securities get no portfolios or positions
+		Assert.Empty(connector.Portfolios);
+		Assert.Empty(connector.Positions);
 		connector.Disconnect();
 	}
 
@@ -117,17 +120,37 @@ public sealed class PhemexConnectorTests
 		connector.NewTrades += t => { foreach (var x in t) trades.Enqueue(x); };
 		connector.MarketDepthsUpdate += d => depths.Enqueue(string.Join(", ", d.Select(x => $"{x.Type} {x.Volume:0.#########}@{x.Price:0.##}")));
 
-		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTCUSD"), SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
+		// the connector's trade channel is its Tick subscription, its book the Books one
+		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTCUSD"), SubscriptionType.Tick | SubscriptionType.Books);
 
 		WaitUntil(() => trades.Count == 2 && depths.Count == 2);
-		Assert.Equal(new[] { (TradeDirection.Buy, 35000.5m, 0.0000001m), (TradeDirection.Sell, 34999.5m, 0.00000005m) },
+		// a contract's trade and book quantities come in contracts, as its orders and positions do
+		Assert.Equal(new[] { (TradeDirection.Buy, 35000.5m, 10m), (TradeDirection.Sell, 34999.5m, 5m) },
 			trades.Select(t => (t.OrderDirection, t.Price, t.Volume)));
 		Assert.Equal(new[]
 		{
-			"Bid 0.000002@35000, Bid 0.0000005@34999, Ask 0.000001@35001, Ask 0.000003@35002",
-			"Bid 0.0000007@35000.5, Ask 0@35001",
+			"Bid 200@35000, Bid 50@34999, Ask 100@35001, Ask 300@35002",
+			"Bid 70@35000.5, Ask 0@35001",
 		}, depths);
+		Assert.Contains(server.Received, m => m.Contains("\"method\":\"trade.subscribe\"") && m.Contains("[\"BTCUSD\"]"));
 		Assert.Contains(server.Received, m => m.Contains("\"method\":\"orderbook.subscribe\"") && m.Contains("[\"BTCUSD\",true]"));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void A_trades_and_book_request_subscribes_the_book_once()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, null);
+		var depths = new ConcurrentQueue<string>();
+		connector.MarketDepthsUpdate += d => depths.Enqueue(string.Join(", ", d.Select(x => $"{x.Type} {x.Volume:0.#########}@{x.Price:0.##}")));
+
+		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTCUSD"), SubscriptionType.Trades | SubscriptionType.Books);
+
+		WaitUntil(() => depths.Count == 2);
+		// Trades and Books go to the same book channel, which is subscribed once
+		Assert.Single(server.Received, m => m.Contains("\"method\":\"orderbook.subscribe\""));
+		Assert.DoesNotContain(server.Received, m => m.Contains("trade.subscribe"));
 		connector.Disconnect();
 	}
 
@@ -145,11 +168,15 @@ public sealed class PhemexConnectorTests
 		var spot = connector.Portfolios.Single(p => p.AccountID == "USDT-S");
 		Assert.Equal((1520m, 20m), (spot.Balance, spot.BlockedMargin));
 		// an order of the push: its state, price and what is left of it, and its fill
-		WaitUntil(() => connector.MyTrades.Any());
-		var order = connector.Orders.Single(o => o.ExtId == 77);
-		Assert.Equal((OrderStates.Active, 34000m, 20m, 15m, "BTC-C"), (order.State, order.Price, order.QuantityToFill, order.Unfilled, order.Portfolio.AccountID));
-		var trade = connector.MyTrades.Single();
-		Assert.Equal(("exec-1", order, OrderDirections.Buy, 5m, 34000m), (trade.Id, trade.Order, trade.OrderDirection, trade.Volume, trade.Price));
+		// the orders of the push, placed outside the platform, by their exchange ids: their state from the
+		// push's status, a sell order as well as a buy one
+		WaitUntil(() => connector.Orders.Count() == 2);
+		var order = connector.Orders.Single(o => o.Id == "ord-77");
+		Assert.Equal((OrderStates.Active, OrderDirections.Buy, 34000m, 20m, 15m, "BTC-C"), (order.State, order.Direction, order.Price, order.QuantityToFill, order.Unfilled, order.Portfolio.AccountID));
+		var cancelled = connector.Orders.Single(o => o.Id == "ord-78");
+		Assert.Equal((OrderStates.Done, OrderDirections.Sell, 36000m, 30m, 0m), (cancelled.State, cancelled.Direction, cancelled.Price, cancelled.QuantityToFill, cancelled.Unfilled));
+		// a fill is taken for the order of its client id (the ExtId of an order the platform placed): none here
+		Assert.Empty(connector.MyTrades);
 		connector.Disconnect();
 	}
 
