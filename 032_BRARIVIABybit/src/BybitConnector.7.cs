@@ -92,8 +92,8 @@ namespace BRARIVIA.Bybit
                 SetCreated(key.CreatedAt);
             }
 
-            // The api key info tells no broker program beyond the affiliate and the inviter.
-            public bool IfNewUser => false;
+            /// <summary>A user new to the platform's rebate: one whose account came through the platform's affiliate.</summary>
+            public bool IfNewUser => IsAffiliatedWithObveno;
 
             public bool RebateWorking => IsAffiliatedWithObveno;
 

@@ -217,7 +217,11 @@ public partial class BybitConnector
         }
     }
 
-    /// <summary>A state the connector reports for one of its orders, found by its transaction (ExtId).</summary>
+    /// <summary>
+    /// What a request about one of the connector's orders (found by its transaction, the ExtId) did: a placed
+    /// order works (a stop order waits, its status Pending), a cancelled one is done, a refused cancellation
+    /// fails the cancel. The status tells how the request ended (Filled: carried out; Failed: the order ends).
+    /// </summary>
     private Task OnReceiveOrderMessageAsync(long transactionId, OrderMessage message)
     {
         if (message.Type == OrderMessageTypes.CannotCancel)
@@ -229,7 +233,8 @@ public partial class BybitConnector
         ProcessOrder(transactionId, order =>
         {
             order.Type = message.OrderType;
-            order.State = message.Status;
+            order.State = message.Type == OrderMessageTypes.Canceled ? OrderStates.Done
+                : message.Status == OrderStates.Pending ? OrderStates.Pending : OrderStates.Active;
             order.Comment = message.Comment ?? order.Comment;
         });
         return Task.CompletedTask;

@@ -67,7 +67,8 @@ public sealed class BybitConnectorTests
 		var btc = connector.Portfolios.Single();
 		Assert.Equal(("BTC", 1.5m, 1.2m, 0.02m), (btc.AccountID, btc.Balance, btc.BalanceAvailable, btc.OpenPnL));
 		WaitUntil(() => connector.GetRebateInfo() != null);
-		Assert.Equal(7L, connector.GetRebateInfo().ReferrerId);
+		// the account came through the platform's affiliate: a user new to its rebate
+		Assert.Equal((7L, true), (connector.GetRebateInfo().ReferrerId, connector.GetRebateInfo().IfNewUser));
 		connector.Disconnect();
 	}
 
@@ -119,8 +120,11 @@ public sealed class BybitConnectorTests
 
 		connector.RegisterOrder(order);
 		WaitUntil(() => order.Comment == "Executed");
+		// the placed limit order rests on the book; once cancelled it is done
+		Assert.Equal(OrderStates.Active, order.State);
 		connector.CancelOrder(order);
-		WaitUntil(() => server.ReceivedHttp.Any(l => l.StartsWith("POST /v2/private/order/cancel?")));
+		WaitUntil(() => order.State != OrderStates.Active);
+		Assert.Equal(OrderStates.Done, order.State);
 
 		var create = server.ReceivedHttp.Single(l => l.StartsWith("POST /v2/private/order/create?")).Split(' ')[1];
 		Assert.Contains($"order_link_id={order.ExtId}&order_type=Limit&price=99.5&qty=10&recv_window=15000&side=Buy&symbol=BTCUSD&time_in_force=GoodTillCancel&timestamp=", create);
