@@ -673,6 +673,8 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
             var security = new WhitebitInstrument(market, leverage) { DecimalTaker = fees[market.Name] / 100 };
             this.LogInfo($"OnSearchSecuritiesAsync DecimalTaker {security.DecimalTaker} {market.Name}  .");
             ProcessInstrument(security);
+            // The result lists the market under its own name.
+            filter.Code = market.Name;
             await RaiseSearchResultAsync(filter);
             return;
         }

@@ -82,6 +82,24 @@ public sealed class WhitebitConnectorTests
 	}
 
 	[Fact]
+	public void A_search_by_the_code_without_its_underscore_finds_a_market_not_yet_listed()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, key: null);
+		var results = new BlockingCollection<(SecurityFilter, Exception, Security[])>();
+		connector.SearchSecuritiesResult += (f, e, s) => results.Add((f, e, s.ToArray()));
+		var filter = new SecurityFilter { Code = "BTCUSDT" };
+
+		connector.SearchSecurities(filter);
+
+		Assert.True(results.TryTake(out var result, Wait));
+		Assert.Same(filter, result.Item1);
+		Assert.Null(result.Item2);
+		Assert.Equal("BTC_USDT", Assert.Single(result.Item3).Code);
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void Subscribing_publishes_the_books_best_levels_and_the_tickers_price_and_subscribes_the_market()
 	{
 		using var server = new StandIn(Folder);
