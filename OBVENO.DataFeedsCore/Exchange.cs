@@ -13,6 +13,9 @@ namespace OBVENO.DataFeedsCore
     {
         private static readonly Calendar Calendar = new GregorianCalendar(GregorianCalendarTypes.Localized);
 
+        /// <summary>A security names its exchange by the exchange's code.</summary>
+        public static implicit operator string(Exchange exchange) => exchange?.Code;
+
         public long Id { get; set; }
 
         public string Code { get; set; }
@@ -22,6 +25,9 @@ namespace OBVENO.DataFeedsCore
         public string Name { get; set; }
 
         public string Country { get; set; }
+
+        /// <summary>The exchange's place in the lists the platform shows.</summary>
+        public int Rank { get; set; }
 
         public TimeZoneInfo TimeZoneInfo { get; set; }
 

@@ -116,6 +116,28 @@ namespace OBVENO.DataFeedsCore
         /// <summary>Currency the security is quoted and settled in.</summary>
         public string Currency { get; set; }
 
+        /// <summary>When the connector last made or updated the security's description (UTC).</summary>
+        public DateTime UpdatedDate { get; set; }
+
+        /// <summary>When the connector made the security's description (UTC).</summary>
+        public DateTime CreatedDate { get; set; }
+
+        /// <summary>The expiration as a date that may be unknown (<see cref="Expiration"/>; null for none).</summary>
+        public DateTime? ExpirationDate
+        {
+            get => Expiration == default ? null : Expiration;
+            set => Expiration = value ?? default;
+        }
+
+        /// <summary>The trading board the security is listed on.</summary>
+        public Board Board { get; set; }
+
+        /// <summary>Units of the security in one lot.</summary>
+        public int PaperLotVolume { get; set; }
+
+        /// <summary>The day's trading figures beyond the best prices.</summary>
+        public ExtendedTradeDailyInfo ExtendedTradeDailyInfo { get; set; }
+
         /// <summary>
         /// Price a market order would be filled at: the last trade price, else the middle of the best
         /// bid and ask, else the side that is known; null when nothing is known.
@@ -141,6 +163,18 @@ namespace OBVENO.DataFeedsCore
         {
             return string.IsNullOrEmpty(Exchange) ? Code : $"{Code}@{Exchange}";
         }
+    }
+
+    /// <summary>A trading board a security is listed on.</summary>
+    public enum Board
+    {
+        None,
+        MOEX,
+    }
+
+    /// <summary>The day's trading figures of a security beyond its best prices; a connector gives an empty one where it has none.</summary>
+    public class ExtendedTradeDailyInfo
+    {
     }
 
     /// <summary>Decimals and price step of a security.</summary>

@@ -64,7 +64,7 @@ public partial class BitgetConnector
         http = new HttpClient();
         SubscriptionPairMapping = new Dictionary<string, string>();
         IMsgProcessingMapping = new Dictionary<string, string[]>();
-        DomBuilder = _domBuilder = new DomBuilder();
+        DomBuilder = _domBuilder = new DomBuilder(security => SubscribeSecurityAsync(security, SubscriptionType.MarketDepth));
         _leverages = new ConcurrentDictionary<string, BitgetInstrumentLeverageInfo>();
         logger = this;
         _rateGateOrder = new RateLimiter(10, TimeSpan.FromSeconds(1));

@@ -266,22 +266,27 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             // four characters would throw.
             var finalName = item.Key.ToUpper().Insert(item.Key.Length - 4, displayName);
             var marginCoin = item.Value.SupportMarginCoins.FirstOrDefault();
-            // The platform's security holds these values under its own names (id, lot, tick, best prices,
-            // quote currency, exchange); the dates, board and daily info have no place in it.
             var secItem = new Security
             {
+                UpdatedDate = DateTime.Now.ToUniversalTime(),
                 SecurityId = GetSecurityIdFromInstData(item.Key, marginCoin),
                 Code = item.Key.ToUpper().Insert(item.Key.Length - 4, $"{PerpFuturesIndicator}{marginCoin}"),
                 Decimals = item.Value.PricePlace,
                 Currency = marginCoin,
                 Name = $"{finalName} {PerpFuturesIndicator}",
                 LotSize = item.Value.QuantityMultiplier,
-                TickSize = 1 / (decimal)Math.Pow(10, item.Value.PricePlace),
+                MinPriceStep = 1 / (decimal)Math.Pow(10, item.Value.PricePlace),
                 BestBidPrice = item.Value.ClosingPrice,
                 BestAskPrice = item.Value.ClosingPrice,
+                TickSize = 1 / (decimal)Math.Pow(10, item.Value.PricePlace),
+                CreatedDate = DateTime.Now.ToUniversalTime(),
                 QuoteCurrency = "USDT",
-                Exchange = FeedName,
-                Type = SecType.Crypto,
+                ExtendedTradeDailyInfo = new ExtendedTradeDailyInfo(),
+                Exchange = new OBVENO.DataFeedsCore.Exchange
+                    { Country = "US", Code = FeedName, Rank = 100, Name = "BITGET" },
+                ExpirationDate = null,
+                Board = Board.MOEX,
+                PaperLotVolume = Convert.ToInt32(item.Value.QuantityMultiplier),
             };
 
             securities.Add(secItem);
@@ -293,7 +298,8 @@ public partial class BitgetConnector : AsyncConnector<string, string>
     protected override async Task OnSubscribeMarketDataAsync(Security security,
         SubscriptionType subscriptionTypes)
     {
-        await SubscribeSecurityAsync(security, subscriptionTypes);
+        if (subscriptionTypes.HasFlag(SubscriptionType.MarketDepth))
+            await DomBuilder.StartDom(security);
     }
 
     protected override Task OnUnsubscribeMarketDataAsync(Security security,

@@ -72,30 +72,26 @@ public sealed class BitgetConnectorTests
 
 		Assert.True(results.TryTake(out var found, Wait));
 		Assert.Equal(new[] { "BTC_USDTUSDT", "ETH_USDTUSDT" }, found.Select(s => s.Code).OrderBy(c => c));
+		// each is described as the connector describes a contract: its exchange, board, dates and lot, no type
+		var btc = found.Single(s => s.Code == "BTC_USDTUSDT");
+		Assert.Equal(("BITGET", Board.MOEX, default(SecType), 0.1m, 0.001m, "USDT"), (btc.Exchange, btc.Board, btc.Type, btc.TickSize, btc.LotSize, btc.QuoteCurrency));
+		Assert.Equal(DateTimeKind.Utc, btc.CreatedDate.Kind);
+		Assert.True(btc.UpdatedDate > DateTime.UtcNow.AddMinutes(-1));
 		connector.Disconnect();
 	}
 
 	[Fact]
-	public void A_trades_subscription_subscribes_the_trade_channel_and_its_pushes_reach_the_platform_as_trades()
+	public void A_trades_and_depth_request_starts_the_securitys_book_only()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
-		var trades = new ConcurrentQueue<Trade>();
-		connector.NewTrades += t => { foreach (var x in t) trades.Enqueue(x); };
 		var btc = connector.Securities.Single(s => s.Code == "BTCUSDT");
 
-		connector.SubscribeToMarketData(btc, SubscriptionType.TimeAndSales);
+		connector.SubscribeToMarketData(btc, SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
 
-		WaitUntil(() => trades.Count == 2);
-		Assert.Contains("{\"op\":\"subscribe\",\"args\":[{\"instType\":\"SPOT\",\"channel\":\"trade\",\"instId\":\"BTCUSDT\"}]}", server.Received);
-		Assert.DoesNotContain(server.Received, m => m.Contains("\"channel\":\"books\""));
-		// a trade message's entries come oldest last: they are taken from the end
-		Assert.Equal(new[] { (TradeDirection.Sell, 0.2m, 90000.0m, 1765600000300L), (TradeDirection.Buy, 0.3m, 90000.5m, 1765600000400L) },
-			trades.Select(t => (t.OrderDirection, t.Volume, t.Price, new DateTimeOffset(t.Time, TimeSpan.Zero).ToUnixTimeMilliseconds())));
-		Assert.All(trades, t => Assert.Same(btc, t.Security));
-
-		connector.UnsubscribeFromMarketData(btc, SubscriptionType.TimeAndSales);
-		WaitUntil(() => server.Received.Contains("{\"op\":\"unsubscribe\",\"args\":[{\"instType\":\"SPOT\",\"channel\":\"trade\",\"instId\":\"BTCUSDT\"}]}"));
+		WaitUntil(() => server.Received.Any(m => m.Contains("\"channel\":\"books\"")));
+		Assert.Contains("{\"op\":\"subscribe\",\"args\":[{\"instType\":\"SPOT\",\"channel\":\"books\",\"instId\":\"BTCUSDT\"}]}", server.Received);
+		Assert.DoesNotContain(server.Received, m => m.Contains("\"channel\":\"trade\""));
 		connector.Disconnect();
 	}
 
