@@ -220,7 +220,7 @@ public partial class BybitConnector
     /// <summary>
     /// What a request about one of the connector's orders (found by its transaction, the ExtId) did: a placed
     /// order works (a stop order waits, its status Pending), a cancelled one is done, a refused cancellation
-    /// fails the cancel. The status tells how the request ended (Filled: carried out; Failed: the order ends).
+    /// fails the cancel.
     /// </summary>
     private Task OnReceiveOrderMessageAsync(long transactionId, OrderMessage message)
     {
