@@ -1089,7 +1089,17 @@ namespace OBVENO.DataFeedsCore
                 }
             }
 
-            handler?.Invoke(data, isNew, security);
+            try
+            {
+                handler?.Invoke(data, isNew, security);
+            }
+            catch when (isNew)
+            {
+                // A new security its handler could not make stays unknown.
+                lock (_sync)
+                    _securities.Remove(securityId);
+                throw;
+            }
 
             if (isNew)
             {

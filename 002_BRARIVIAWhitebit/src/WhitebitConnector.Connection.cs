@@ -42,8 +42,22 @@ public partial class WhitebitConnector
         WhitebitRequests.BaseAddress = ApiSettings.RestUrl;
     }
 
+    /// <summary>
+    /// Adds or updates a market's security; one the handler cannot make is logged and left out (null), and the
+    /// other markets go on.
+    /// </summary>
     private Security TryAddSecurity<T>(string securityId, string code, string exchange, T data, Action<T, bool, Security> handler)
-        => ProcessSecurity(securityId, code, data, handler);
+    {
+        try
+        {
+            return ProcessSecurity(securityId, code, data, handler);
+        }
+        catch (Exception ex)
+        {
+            this.LogError($"Market {code} not listed: {ex.Message}", ex);
+            return null;
+        }
+    }
 
     /// <summary>The account's state at the start of a session (<see cref="AccountSyncStateMachine"/>).</summary>
     private Task PrepareSessionAsync()

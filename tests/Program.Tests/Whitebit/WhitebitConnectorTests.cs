@@ -82,6 +82,19 @@ public sealed class WhitebitConnectorTests
 	}
 
 	[Fact]
+	public void A_market_whose_base_the_connector_does_not_type_is_left_out_and_the_connect_goes_on()
+	{
+		using var server = new StandIn(Folder);
+
+		// the list holds ETH_USDT besides BTC_USDT and BTC_PERP: its base is none the connector types
+		var connector = Connected(server);
+
+		Assert.True(connector.IsConnected);
+		Assert.Equal(new[] { "BTC_PERP", "BTC_USDT" }, connector.Securities.Select(s => s.Code).OrderBy(c => c, StringComparer.Ordinal));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void A_search_by_the_code_without_its_underscore_finds_a_market_not_yet_listed()
 	{
 		using var server = new StandIn(Folder);
