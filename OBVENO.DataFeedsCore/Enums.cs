@@ -30,7 +30,7 @@ namespace OBVENO.DataFeedsCore
         ExchangeInfo = 256,
         /// <summary>The account's leverage and margins.</summary>
         LeverageMargins = 512,
-        /// <summary>A trade channel a connector tells from <see cref="Trades"/> (one that serves the trades with its book).</summary>
+        /// <summary>The trade channel of a connector that takes <see cref="Trades"/> to its book's channel.</summary>
         Tick = 1024,
 
         Trades = Ticks,
