@@ -30,9 +30,10 @@ namespace OBVENO.DataFeedsCore
         ExchangeInfo = 256,
         /// <summary>The account's leverage and margins.</summary>
         LeverageMargins = 512,
+        /// <summary>The trade channel of a connector that takes <see cref="Trades"/> to its book's channel.</summary>
+        Tick = 1024,
 
         Trades = Ticks,
-        Tick = Ticks,
         Trade = Ticks,
         TimeAndSales = Ticks,
         LastTrade = Ticks,
