@@ -1,7 +1,7 @@
 namespace BRARIVIA.NinjaTrader
 {
     /// <summary>
-    /// The part's hidden-string table, which the first commit does not hold: each text is given as its number.
+    /// A stand-in for the part's hidden-string table: each text is given as its number, none is decoded.
     /// </summary>
     internal static class MessageCatalog
     {

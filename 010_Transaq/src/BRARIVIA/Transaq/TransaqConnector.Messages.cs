@@ -11,8 +11,8 @@ using Utils.Common;
 using Utils.Common.Collections;
 using Utils.Common.Logging;
 
-// The connector's message handlers and send queue, which the first commit does not hold: written
-// from their callers in TransaqConnector.cs and the helpers in FeedExtensions and DepthBook.
+// The connector's message handlers and send queue, as TransaqConnector.cs calls them, on the helpers
+// in FeedExtensions and DepthBook.
 public partial class TransaqConnector
 {
 	/// <summary>
