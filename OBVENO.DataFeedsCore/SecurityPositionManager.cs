@@ -224,13 +224,14 @@ namespace OBVENO.DataFeedsCore
         }
 
         /// <summary>
-        /// Money value of a price move of one unit for one lot: the tick cost, or one where the
-        /// security has none.
+        /// Money value of a price move of one unit for one lot: the tick cost per tick size, or one
+        /// where the security has no tick size or tick cost.
         /// </summary>
         protected virtual decimal GetPnlMultiplier()
         {
+            var tickSize = Position.Security?.TickSize ?? 0;
             var tickCost = Position.Security?.TickCost ?? 0;
-            return tickCost == 0 ? 1 : tickCost;
+            return tickSize == 0 || tickCost == 0 ? 1 : tickCost / tickSize;
         }
 
         public override string ToString()

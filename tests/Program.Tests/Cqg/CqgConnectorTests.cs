@@ -44,11 +44,9 @@ public sealed class CqgConnectorTests : IDisposable
 		var password = new SecureString();
 		foreach (var c in "run-pass")
 			password.AppendChar(c);
-		var settings = new CqgConnectorSettings { EndPoint = $"127.0.0.1:{_server.Port}", Login = login, Password = password };
+		var settings = new CqgConnectorSettings { IsMarketDataEnabled = true, EndPoint = $"127.0.0.1:{_server.Port}", Login = login, Password = password };
 		var connector = (CqgConnector)settings.CreateConnector(Path.GetTempPath());
 		settings.ApplySettings(connector);
-		// ids as the connector counts them (14-digit ExtIds), their low 32 bits, the request ids, of five varint bytes
-		connector.IdGenerator.Reset(2400L * 0x1_0000_0000 + 3_000_000_000);
 		connector.Error += _errors.Enqueue;
 		connector.Connected += _connected.Set;
 		connector.Disconnected += _disconnected.Set;
@@ -186,6 +184,21 @@ public sealed class CqgConnectorTests : IDisposable
 		Assert.Equal(position.AccountID, usd.AccountID);
 		Assert.Equal(125.5m, usd.ClosedPnL);
 		Assert.Equal(10125.5m, usd.Balance);
+	}
+
+	[Fact]
+	public void The_positions_open_pnl_is_the_ticks_from_its_price_to_the_best_bid_at_the_tick_cost()
+	{
+		var security = ConnectAndGetContract();
+		var depths = 0;
+		_connector.MarketDepthsUpdate += _ => Interlocked.Increment(ref depths);
+
+		_connector.SubscribeToMarketData(security, SubscriptionType.TimeAndSales | SubscriptionType.MarketDepth);
+		WaitFor(() => depths == 2);
+
+		// 2 long at 4490.25, valued at the bid 4498.75: 34 ticks of 0.25 at 12.5 each, twice
+		var position = _connector.Positions.Single();
+		Assert.Equal((4498.75m, 850m), (security.BestBidPrice, position.UnrealizedPnL));
 	}
 
 	[Fact]
