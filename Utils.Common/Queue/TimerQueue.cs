@@ -8,7 +8,8 @@ namespace Utils.Common.Queue
 
 	/// <summary>
 	/// A queue that works in beats: every <see cref="Period"/> it runs the items queued since the
-	/// last beat, in the order they came, and then each registered processor's heartbeat.
+	/// last beat, in the order they came, and then the heartbeat of each registered processor that
+	/// has a heartbeat timeout (zero for none).
 	/// </summary>
 	public class TimerQueue : BaseLoggerSource, IQueue
 	{
@@ -52,7 +53,10 @@ namespace Utils.Common.Queue
 				}
 
 				foreach (var processor in registered)
-					Run(processor.ProcessHeartbeat);
+				{
+					if (processor.HeartbeatTimeout > TimeSpan.Zero)
+						Run(processor.ProcessHeartbeat);
+				}
 			}
 		}
 
