@@ -50,7 +50,7 @@ namespace Program.Tests.Platform
             var security = new Security { Code = "ES", TickSize = 0.5m, TickCost = 5m };
             var time = new DateTime(2026, 3, 2, 10, 0, 0);
             MyTrade Fill(string id, OrderDirections side, decimal price, decimal volume, decimal? commission = null) =>
-                new MyTrade { Id = id, AccountID = "A", SecurityId = "ES", Security = security, OrderDirection = side, Price = price, Volume = volume, OpenVolume = volume, Commission = commission, Time = time = time.AddMinutes(1) };
+                new MyTrade { Id = id, AccountID = "A", SecurityId = "ES", Security = security, OrderDirection = side, Price = price, Volume = volume, Commission = commission, Time = time = time.AddMinutes(1) };
 
             var buy = Fill("1", OrderDirections.Buy, 100m, 2m, -4m);
             var sell = Fill("2", OrderDirections.Sell, 110m, 3m);
@@ -79,7 +79,7 @@ namespace Program.Tests.Platform
             var provider = new TradingStatisticsProvider(Create<IOrderRepository>(out _), Create<ITradeStore>(out var trades), Create<IHistoryTradeProvider>(out var history));
             var time = new DateTime(2026, 3, 2, 10, 0, 0);
             MyTrade Fill(string id, string account, string security, OrderDirections side) =>
-                new MyTrade { Id = id, AccountID = account, SecurityId = security, OrderDirection = side, Price = 10m, Volume = 1m, OpenVolume = 1m, Time = time = time.AddMinutes(1) };
+                new MyTrade { Id = id, AccountID = account, SecurityId = security, OrderDirection = side, Price = 10m, Volume = 1m, Time = time = time.AddMinutes(1) };
 
             provider.RecordTrade(Fill("1", "A", "X", OrderDirections.Buy));
             provider.RecordTrade(Fill("2", "A", "X", OrderDirections.Buy));
