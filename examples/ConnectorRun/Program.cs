@@ -63,7 +63,9 @@ internal static class Program
 			return 2;
 		}
 
+		// The platform makes a connection's settings with market data on (ConnectorSettingsManager2).
 		var settings = (IConnectorSettings)Activator.CreateInstance(type);
+		settings.IsMarketDataEnabled = true;
 		foreach (var (name, value) in values)
 			SetProperty(settings, name, value);
 		Print($"settings {type.FullName} ({settings.Type}): {string.Join(", ", values.Select(v => v.Name + "=" + (v.Name is "Key" or "Secret" ? "***" : v.Value)))}");

@@ -79,6 +79,7 @@ public abstract class BaseConnectorSettings : BaseLoggerSource, IConnectorSettin
 		if (connector == null)
 			throw new ArgumentNullException(nameof(connector));
 
+		connector.MarketDataStreamEnabled = IsMarketDataEnabled;
 		OnApplySettings(connector);
 	}
 

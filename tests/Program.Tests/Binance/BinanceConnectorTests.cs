@@ -27,6 +27,7 @@ public sealed class BinanceConnectorTests
 
 	internal static BinanceConnectorSettings Settings(StandIn server, string key = "test-key") => new BinanceConnectorSettings
 	{
+		IsMarketDataEnabled = true,
 		UseSpot = false,
 		UseFutures = true,
 		Key = Secure(key),

@@ -26,6 +26,7 @@ public sealed class BitgetConnectorTests
 	{
 		var settings = new BitgetConnectorSettings
 		{
+			IsMarketDataEnabled = true,
 			Key = Secure(key), Secret = Secure("test-secret"), Passphrase = "test-pass",
 			WebSocketAddress = $"ws://127.0.0.1:{server.Port}/v2/ws/private", RestAddress = $"http://127.0.0.1:{server.Port}",
 		};

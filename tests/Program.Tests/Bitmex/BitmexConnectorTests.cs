@@ -36,6 +36,7 @@ public sealed class BitmexConnectorTests
 
 	private static BitmexConnectorSettings Settings(StandIn server, string key = "test-key") => new BitmexConnectorSettings
 	{
+		IsMarketDataEnabled = true,
 		Address = $"ws://127.0.0.1:{server.Port}/realtime",
 		Key = Secure(key),
 		Secret = Secure("test-secret"),

@@ -39,7 +39,7 @@ public sealed class BittrexConnectorTests
 
 	private static BittrexConnector Create(StandIn server, string key = "run-key")
 	{
-		var settings = new BitTrexConnectorSettings { Key = Secure(key), Secret = Secure("run-secret") };
+		var settings = new BitTrexConnectorSettings { IsMarketDataEnabled = true, Key = Secure(key), Secret = Secure("run-secret") };
 		var connector = (BittrexConnector)settings.CreateConnector(Path.GetTempPath());
 		settings.ApplySettings(connector);
 		connector.BittrexApi = $"http://127.0.0.1:{server.Port}/api";

@@ -30,7 +30,7 @@ public sealed class BybitConnectorTests
 		BybitConnector.WebsocketProtocol = "ws://";
 		BybitConnector.RestProtocol = "http://";
 		BybitConnector.MainnetDomain = $"127.0.0.1:{server.Port}";
-		var settings = new BybitConnectorSettings { ApiKey = Secure(key), Secret = Secure("run-secret") };
+		var settings = new BybitConnectorSettings { IsMarketDataEnabled = true, ApiKey = Secure(key), Secret = Secure("run-secret") };
 		var connector = (BybitConnector)settings.CreateConnector(Path.GetTempPath());
 		settings.ApplySettings(connector);
 		return connector;

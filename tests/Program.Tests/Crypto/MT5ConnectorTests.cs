@@ -49,7 +49,7 @@ public sealed class MT5ConnectorTests : IDisposable
         _terminalLoop = new Thread(() => { while (!_stop) { terminal.Step(); Thread.Sleep(5); } }) { IsBackground = true };
         _terminalLoop.Start();
 
-        var settings = new MT5ConnectorSettings { EndPoint = $"127.0.0.1:{port}".ToEndPoint(), ConnectionType = MT5ConnectionTypes.AMP };
+        var settings = new MT5ConnectorSettings { IsMarketDataEnabled = true, EndPoint = $"127.0.0.1:{port}".ToEndPoint(), ConnectionType = MT5ConnectionTypes.AMP };
         _connector = (MT5Connector)settings.CreateConnector(Directory.CreateTempSubdirectory().FullName);
         settings.ApplySettings(_connector);
         _connector.Connected += () => _events.Add("connected");

@@ -32,6 +32,7 @@ public sealed class DxFeedConnectorTests
 			password.AppendChar(c);
 		return new DxFeedConnectorSettings
 		{
+			IsMarketDataEnabled = true,
 			EndPoint = new DnsEndPoint(Path.Combine(AppContext.BaseDirectory, Folder, "events.txt"), 7300),
 			AuthEndPoint = $"http://127.0.0.1:{server.Port}{authPath}",
 			Login = "run-user",

@@ -31,7 +31,7 @@ public sealed class FtxConnectorTests
 
 	private static FtxConnector Create(StandIn server, string key = "test-key", string subaccount = null)
 	{
-		var settings = new FtxConnectorSettings { Key = Secure(key), Secret = Secure("test-secret"), SubaccountName = subaccount };
+		var settings = new FtxConnectorSettings { IsMarketDataEnabled = true, Key = Secure(key), Secret = Secure("test-secret"), SubaccountName = subaccount };
 		var connector = (FtxConnector)settings.CreateConnector(Path.GetTempPath());
 		settings.ApplySettings(connector);
 		connector.ApiSettings.BaseWebsocketAddress = $"ws://127.0.0.1:{server.Port}/ws";

@@ -38,6 +38,7 @@ public sealed class GainFuturesConnectorTests : IDisposable
 			secure.AppendChar(c);
 		var settings = new GainFuturesConnectorSettings
 		{
+			IsMarketDataEnabled = true,
 			EndPoint = new IPEndPoint(IPAddress.Loopback, port ?? _port),
 			Login = "run-user",
 			Password = secure,

@@ -19,7 +19,7 @@ public sealed class IBConnectorTests
 
 	private static IDataFeedConnector Create(int clientId = 7)
 	{
-		var settings = new IBConnectorSettings { ClientId = clientId, DomLevelsCount = 10 };
+		var settings = new IBConnectorSettings { IsMarketDataEnabled = true, ClientId = clientId, DomLevelsCount = 10 };
 		var connector = settings.CreateConnector(Path.GetTempPath());
 		settings.ApplySettings(connector);
 		return connector;

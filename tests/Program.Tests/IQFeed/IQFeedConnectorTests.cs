@@ -22,7 +22,7 @@ public sealed class IQFeedConnectorTests
 
 	private static IQFeedConnector Create(string routerAddress, string path, string login, string password)
 	{
-		var settings = new IQFeedConnectorSettings { RouterAddress = routerAddress, IQConnectPath = path, Login = login };
+		var settings = new IQFeedConnectorSettings { IsMarketDataEnabled = true, RouterAddress = routerAddress, IQConnectPath = path, Login = login };
 		var secure = new SecureString();
 		foreach (var c in password)
 			secure.AppendChar(c);

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using BRARIVIA.NinjaTrader;
@@ -43,6 +45,50 @@ public sealed class NinjaConnectorTests
 			Assert.True(got.Wait(TimeSpan.FromSeconds(5)));
 			Assert.Equal(new[] { "Live7", "Sim101" }, portfolios);
 			Assert.Equal(1, reply);
+		}
+		finally
+		{
+			connector.Disconnect();
+		}
+	}
+
+	[Fact]
+	public void Settings_made_with_market_data_on_let_the_peers_trades_reach_the_platform()
+	{
+		var settings = new NinjaConnectorSettings { IsMarketDataEnabled = true };
+		var connector = (NinjaConnector)settings.CreateConnector(Path.GetTempPath());
+		var trades = new BlockingCollection<Trade>();
+		connector.NewTrades += ts => { foreach (var t in ts) trades.Add(t); };
+		connector.Connect();
+		try
+		{
+			var security = new Security { Code = "ES", Instrument = "ES", SecurityId = "ES" };
+			connector.SubscribeToMarketData(security, SubscriptionType.Level1s);
+
+			using var client = new TcpClient();
+			client.Connect("127.0.0.1", 61883);
+			client.ReceiveTimeout = 5000;
+			var writer = new BinaryWriter(client.GetStream());
+			// the instrument's id: the connector's hash of its code
+			var hash = SHA256.HashData(Encoding.Unicode.GetBytes("ES"));
+			writer.Write(BitConverter.ToInt64(hash, 0) ^ BitConverter.ToInt64(hash, 8) ^ BitConverter.ToInt64(hash, 24));
+			writer.Write(12.5d);
+			writer.Write(0.25d);
+			writer.Write(0);
+			writer.Write(0);
+			writer.Flush();
+			Assert.Equal(0, new BinaryReader(client.GetStream()).ReadByte());
+
+			// a trade: its time in ticks, price, volume, side (1 a buy)
+			writer.Write((byte)20);
+			writer.Write(new DateTime(2026, 12, 13, 10, 0, 0).Ticks);
+			writer.Write(6001.25d);
+			writer.Write(3);
+			writer.Write((byte)1);
+			writer.Flush();
+
+			Assert.True(trades.TryTake(out var trade, TimeSpan.FromSeconds(5)));
+			Assert.Equal((security, TradeDirection.Buy, 3m, 6001.25m), (trade.Security, trade.OrderDirection, trade.Volume, trade.Price));
 		}
 		finally
 		{

@@ -33,6 +33,7 @@ public sealed class OkxConnectorTests
 	{
 		var settings = new OkxConnectorSettings
 		{
+			IsMarketDataEnabled = true,
 			Key = Secure(key),
 			Secret = Secure("run-secret"),
 			Passphrase = "run-pass",

@@ -31,7 +31,7 @@ public sealed class PhemexConnectorTests
 		var secret = new SecureString();
 		foreach (var c in "test-secret")
 			secret.AppendChar(c);
-		var settings = new PhemexConnectorSettings { Key = key, Secret = secret };
+		var settings = new PhemexConnectorSettings { IsMarketDataEnabled = true, Key = key, Secret = secret };
 		var connector = (PhemexConnector)settings.CreateConnector(Path.GetTempPath());
 		settings.ApplySettings(connector);
 		var config = typeof(PhemexConnector).GetField("_config", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connector);

@@ -32,6 +32,7 @@ public sealed class PlazaConnectorTests
 	{
 		var settings = (PlazaConnectorSettings)RuntimeHelpers.GetUninitializedObject(typeof(PlazaConnectorSettings));
 		settings.AppName = "run";
+		settings.IsMarketDataEnabled = true;
 		settings.UseTransactions = true;
 		settings.AggrScheme = MarketDepthAggrSchemes.FutAggr5;
 		settings.OnlySystemTrades = true;
@@ -44,8 +45,6 @@ public sealed class PlazaConnectorTests
 		var connector = new PlazaConnector { SaveRevisions = { [SchemeType.FutDeals] = true, [SchemeType.McxCcTrades] = true, [SchemeType.McxTrades] = true } };
 		connector.DataPath = Directory.CreateTempSubdirectory("plaza2-").FullName;
 		settings.ApplySettings(connector);
-		// The order's ExtId travels in the exchange's 4-byte fields (ext_id, the message's user id): ids start low.
-		connector.IdGenerator.Reset(1000);
 		return connector;
 	}
 

@@ -30,7 +30,7 @@ public sealed class RithmicConnectorTests
 		var secure = new System.Security.SecureString();
 		foreach (var c in password)
 			secure.AppendChar(c);
-		var settings = new RithmicConnectorSettings { Login = "run-user", Password = secure, AllowMarketData = allowMarketData, AllowTrading = allowTrading };
+		var settings = new RithmicConnectorSettings { IsMarketDataEnabled = true, Login = "run-user", Password = secure, AllowMarketData = allowMarketData, AllowTrading = allowTrading };
 		var connector = settings.CreateConnector(dataPath);
 		settings.ApplySettings(connector);
 		return connector;

@@ -19,7 +19,7 @@ public sealed class SmartCOMConnectorTests
 
 	private static IDataFeedConnector Create(string password = "secret")
 	{
-		var settings = new SimpleSmartCOMConnectorSettings { EndPoint = "127.0.0.1:8443", Login = "trader", Password = password };
+		var settings = new SimpleSmartCOMConnectorSettings { IsMarketDataEnabled = true, EndPoint = "127.0.0.1:8443", Login = "trader", Password = password };
 		var connector = settings.CreateConnector(Path.GetTempPath());
 		settings.ApplySettings(connector);
 		return connector;

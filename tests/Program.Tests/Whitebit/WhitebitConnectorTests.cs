@@ -31,6 +31,7 @@ public sealed class WhitebitConnectorTests
 	{
 		var settings = new WhitebitConnectorSettings
 		{
+			IsMarketDataEnabled = true,
 			Key = Secure(key),
 			Secret = Secure("run-secret"),
 			RestAddress = $"http://127.0.0.1:{server.Port}",
