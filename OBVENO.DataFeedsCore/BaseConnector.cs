@@ -67,7 +67,7 @@ namespace OBVENO.DataFeedsCore
 
         protected BaseConnector()
         {
-            IdGenerator = new IdGenerator(DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond);
+            IdGenerator = new IdGenerator(DateTime.UtcNow.ToUnixTimestamp());
             ReconnectionTimer = new ReconnectionTimer(this, () => IsConnected || IsConnecting, Connect);
         }
 
@@ -177,7 +177,7 @@ namespace OBVENO.DataFeedsCore
         /// <summary>
         /// How often <see cref="OnSendHeartbeat"/> runs while connected; zero for never.
         /// </summary>
-        public TimeSpan HeartbeatTimeout { get; set; }
+        public TimeSpan HeartbeatTimeout { get; set; } = TimeSpan.FromSeconds(30);
 
         /// <summary>
         /// Connects again after an unexpected disconnection, until the connector is in.
@@ -1522,9 +1522,10 @@ namespace OBVENO.DataFeedsCore
         }
 
         /// <summary>
-        /// A request about the order failed: a new order fails, and the platform hears why.
+        /// A request about the order failed: a new order fails, and the platform hears why. Unless
+        /// told, the order is new while it is pending, else the failed request is its cancellation.
         /// </summary>
-        protected void ProcessOrderError(long extId, string message, bool isNewOrder = true)
+        protected void ProcessOrderError(long extId, string message, bool? isNewOrder = null)
         {
             var order = TryGetOrder(extId);
             if (order == null)
@@ -1536,16 +1537,16 @@ namespace OBVENO.DataFeedsCore
             ProcessOrderError(order, message, isNewOrder);
         }
 
-        protected void ProcessOrderError(long extId, Exception error, bool isNewOrder = true)
+        protected void ProcessOrderError(long extId, Exception error, bool? isNewOrder = null)
         {
             ProcessOrderError(extId, error?.Message, isNewOrder);
         }
 
-        protected void ProcessOrderError(Order order, string message, bool isNewOrder = true)
+        protected void ProcessOrderError(Order order, string message, bool? isNewOrder = null)
         {
             this.LogWarn($"Order {order} error: {message}");
 
-            if (isNewOrder)
+            if (isNewOrder ?? order.State == OrderStates.Pending)
             {
                 order.State = OrderStates.Failed;
                 OrdersRegisterFailed?.Invoke(message, order);
@@ -1754,7 +1755,11 @@ namespace OBVENO.DataFeedsCore
         protected Position ProcessPosition<T>(string accountId, TSecurityId securityId, T data, Func<T, bool, TPositionManager, bool> handler)
         {
             var portfolio = GetPortfolio(accountId) ?? ProcessPortfolio<object>(accountId, accountId, null, null);
-            var security = GetSecurity(securityId) ?? ProcessSecurity<object>(securityId, Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture), null, null);
+            var security = GetSecurity(securityId) ?? ProcessSecurity<object>(securityId, Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture), null, (_, _, s) =>
+            {
+                if (s.LotSize == 0)
+                    s.LotSize = 1;
+            });
 
             TPositionManager manager;
             bool isNew;

@@ -142,19 +142,35 @@ public sealed class BinanceRulesTests
 	}
 
 	[Fact]
-	public void An_error_answer_to_an_order_fails_the_order_with_the_exchanges_message()
+	public void An_error_answer_fails_a_pending_order_and_is_a_refused_cancel_of_a_done_one()
 	{
 		using var server = new StandIn(Folder);
 		var connector = new ConnectorWithAnswers();
 		BinanceConnectorTests.Connected(server, connector);
 		var failed = new BlockingCollection<(string, Order)>();
+		var cancelFailed = new BlockingCollection<(string, Order)>();
 		connector.OrdersRegisterFailed += (m, o) => failed.Add((m, o));
-		BinanceConnectorTests.WaitUntil(() => connector.Orders.Any(o => o.ExtId == 9002));
+		connector.OrdersCancelFailed += (m, o) => cancelFailed.Add((m, o));
+		BinanceConnectorTests.WaitUntil(() => connector.Orders.Any(o => o.ExtId == 9001 && o.State == OrderStates.Done));
+		var order = new Order
+		{
+			Security = connector.Securities.Single(s => s.Code == "BTCUSDT"),
+			Portfolio = connector.Portfolios.Single(),
+			Direction = OrderDirections.Buy,
+			Type = OrderTypes.Limit,
+			QuantityToFill = 0.002m,
+			Price = 59500m,
+		};
+		connector.RegisterOrder(order);
 
-		connector.Answer(new ErrorResponse { Code = -2019, Message = "Margin is insufficient.", CommandType = CommandType.Order, Data = 9002L, ApiType = ApiTypes.Futures });
+		connector.Answer(new ErrorResponse { Code = -2019, Message = "Margin is insufficient.", CommandType = CommandType.Order, Data = order.ExtId, ApiType = ApiTypes.Futures });
+		connector.Answer(new ErrorResponse { Code = -2011, Message = "Unknown order sent.", CommandType = CommandType.Order, Data = 9001L, ApiType = ApiTypes.Futures });
 
 		Assert.True(failed.TryTake(out var error, TimeSpan.FromSeconds(10)));
-		Assert.Equal(("Margin is insufficient.", 9002L, OrderStates.Failed), (error.Item1, error.Item2.ExtId, error.Item2.State));
+		Assert.Equal(("Margin is insufficient.", order.ExtId, OrderStates.Failed), (error.Item1, error.Item2.ExtId, error.Item2.State));
+		Assert.True(cancelFailed.TryTake(out var refused, TimeSpan.FromSeconds(10)));
+		Assert.Equal(("Unknown order sent.", 9001L, OrderStates.Done), (refused.Item1, refused.Item2.ExtId, refused.Item2.State));
+		Assert.Empty(failed);
 		connector.Disconnect();
 	}
 

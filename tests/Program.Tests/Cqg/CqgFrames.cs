@@ -29,13 +29,13 @@ internal static class CqgFrames
 	public const string BaseTime = "2026-12-13 00:00:00";
 	public const string TakenEmail = "taken@example.org";
 
-	/// <summary>Stands in the frames for the 14-digit client order id the connector sends (its ExtId, counted from
-	/// the milliseconds since the year 1).</summary>
-	private const string ClOrderIdMarker = "CLORDERID%%%%%";
-	private const string OrigClOrderIdMarker = "ORIGORDERID%%%";
+	/// <summary>Stands in the frames for the 10-digit client order id the connector sends (its ExtId, counted from
+	/// the Unix seconds).</summary>
+	private const string ClOrderIdMarker = "CLORDERID%";
+	private const string OrigClOrderIdMarker = "ORIGORDER%";
 
 	/// <summary>Stands in the frames for a request id the connector sends (a uint of five varint bytes, as its ids
-	/// from the milliseconds since the year 1 mostly are); its varint bytes become the placeholder "id".</summary>
+	/// from the Unix seconds are); its varint bytes become the placeholder "id".</summary>
 	private const uint RequestIdMarker = uint.MaxValue;
 
 	/// <summary>A server message as a rules line; the markers become the placeholders of the regex groups.</summary>
@@ -190,7 +190,7 @@ internal static class CqgFrames
 		filled.TransactionStatuses.Add(fill);
 		var filledMsg = new ServerMsg();
 		filledMsg.OrderStatuses.Add(filled);
-		Rule(@"@match (?s)^\x1a.{1,2}\x08[\x80-\xff]*[\x00-\x7f]\x12.*\x1a\x0e(?<cl>\d{14})", workingMsg, filledMsg);
+		Rule(@"@match (?s)^\x1a.{1,2}\x08[\x80-\xff]*[\x00-\x7f]\x12.*\x1a\x0a(?<cl>\d{10})", workingMsg, filledMsg);
 
 		// its cancellation (OrderRequest 4: CancelOrder), answered cancelled under the original client id
 		var cancelled = new Order2.OrderStatus
@@ -204,7 +204,7 @@ internal static class CqgFrames
 		cancelled.TransactionStatuses.Add(new TransactionStatus { Status = (uint)Shared1.TransactionStatus.Status.AckCancel, OrigClOrderId = OrigClOrderIdMarker });
 		var cancelledMsg = new ServerMsg();
 		cancelledMsg.OrderStatuses.Add(cancelled);
-		Rule(@"@match (?s)^\x1a.{1,2}\x08[\x80-\xff]*[\x00-\x7f]\x22.*\x1a\x0e(?<orig>\d{14})\x22\x0e(?<cl>\d{14})", cancelledMsg);
+		Rule(@"@match (?s)^\x1a.{1,2}\x08[\x80-\xff]*[\x00-\x7f]\x22.*\x1a\x0a(?<orig>\d{10})\x22\x0a(?<cl>\d{10})", cancelledMsg);
 
 		// demo credentials (ClientMsg 105, on a socket of their own): refused for a taken e-mail, else given
 		var taken = new ServerMsg();
