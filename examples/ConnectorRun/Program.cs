@@ -66,6 +66,9 @@ internal static class Program
 		}
 
 		var made = Activator.CreateInstance(type);
+		// The platform makes a connection's settings with market data on (ConnectorSettingsManager2).
+		if (made is IConnectorSettings madeSettings)
+			madeSettings.IsMarketDataEnabled = true;
 		foreach (var (name, value) in values)
 			SetProperty(made, name, value);
 		var settings = made as IConnectorSettings;
