@@ -87,8 +87,8 @@ namespace Utils.Common.Serialization
 			}
 		}
 
-		private static readonly System.Reflection.MethodInfo SerializeMethod = typeof(ISerializer).GetMethod(nameof(ISerializer.Serialize));
+		private static readonly System.Reflection.MethodInfo SerializeMethod = typeof(ISerializer).GetMethod(nameof(ISerializer.Serialize), 1, new[] { System.Type.MakeGenericMethodParameter(0) });
 
-		private static readonly System.Reflection.MethodInfo DeserializeMethod = typeof(ISerializer).GetMethod(nameof(ISerializer.Deserialize));
+		private static readonly System.Reflection.MethodInfo DeserializeMethod = typeof(ISerializer).GetMethod(nameof(ISerializer.Deserialize), 1, new[] { typeof(byte[]) });
 	}
 }
