@@ -1,5 +1,6 @@
 using BRARIVIA.Docking.Providers;
 using BRARIVIA.Platform.Providers.Interfaces;
+using Utils.Common;
 
 /// <summary>
 /// Each method casts the provider to IAppDataPathProvider&lt;PlatformPaths&gt; and asks for one
@@ -13,7 +14,7 @@ internal static class PlatformPathExtensions
 	/// </summary>
 	public static string GetRootSettingsPath(this PathProvider p)
 	{
-		return ((IAppDataPathProvider<PlatformPaths>)p).GetPath(PlatformPaths.RootSettings, true);
+		return ((IAppDataPathProvider<PlatformPaths>)p).GetPath(PlatformPaths.RootSettings, true).CreateIfNotExists();
 	}
 
 	public static string GetNamedRootPath(this PathProvider p, string subFolder)
