@@ -165,7 +165,7 @@ internal sealed class DockingWorkspaceProvider : WorkspaceProvider
     private void Migrate()
     {
         IAppDataPathProvider<PlatformPaths> appDataPathProvider = this.pathProvider;
-        var appDataPath = appDataPathProvider.GetPath(PlatformPaths.Workspaces, true);
+        var appDataPath = appDataPathProvider.GetPath(PlatformPaths.Workspaces, true).CreateIfNotExists();
         // Only an empty target folder is filled, so workspaces the user already has are never
         // overwritten by migration.
         if (Directory.EnumerateFiles(appDataPath).Any())
