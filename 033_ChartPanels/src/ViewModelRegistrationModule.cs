@@ -54,5 +54,9 @@ public sealed class ViewModelRegistrationModule : Module
         builder.RegisterType<TimeZoneSettingsViewModel2>().AsSelf().SingleInstance();
         builder.RegisterType<InstrumentSelectionViewModel>().AsSelf().SingleInstance();
         builder.RegisterType<ConnectionSettingsViewModel>().AsSelf().SingleInstance();
+
+        // The view models the workspace editor and manager views take, a new one for each view.
+        builder.RegisterType<WorkspaceEditorViewModel>();
+        builder.RegisterType<WorkspaceManagerViewModel>();
     }
 }

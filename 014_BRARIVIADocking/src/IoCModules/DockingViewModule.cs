@@ -1,5 +1,7 @@
 using Autofac;
 using BRARIVIA.Docking.Extensions;
+using BRARIVIA.Docking.ViewModels.Layouts;
+using BRARIVIA.Docking.ViewModels.Workspaces;
 using BRARIVIA.Docking.Views;
 using BRARIVIA.Docking.Views.Layouts;
 using BRARIVIA.Docking.Views.Panels;
@@ -33,6 +35,9 @@ namespace BRARIVIA.Docking.IoCModules
             builder.RegisterView<MessageBoxView>(
                 "MessageBoxView");
             builder.RegisterView<ClosingWorkspaceView>(nameof(ClosingWorkspaceView));
+            // The view models the workspaces list and the layouts settings views take.
+            builder.RegisterType<WorkspacesListViewModel>();
+            builder.RegisterType<LayoutsSettingsViewModel>();
         }
     }
 }
