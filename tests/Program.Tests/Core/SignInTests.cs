@@ -15,7 +15,7 @@ namespace Program.Tests.Core
     public class SignInTests
     {
         [Fact]
-        public void A_login_signs_in_to_the_loopback_server_which_grants_no_licence_and_signs_out()
+        public void A_login_signs_in_through_the_platform_connector_to_the_loopback_server_which_grants_no_licence_and_signs_out()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -30,10 +30,12 @@ namespace Program.Tests.Core
                 Assert.StartsWith("platform server stand-in listening", server.StandardOutput.ReadLine());
 
                 var states = new BlockingCollection<ServerConnectorStates>();
-                var client = new AuthClient(new SingleThreadQueue()) { EndPoint = new IPEndPoint(IPAddress.Loopback, port), Login = "trader", Password = "secret", UserKey = Array.Empty<byte>() };
-                client.StateChanged += (state, _) => states.Add(state);
+                var client = new AuthClient(new SingleThreadQueue());
+                // the platform's sign-in: the connector makes the user key and connects its client
+                var connector = new ServerConnector(client) { EndPoint = new IPEndPoint(IPAddress.Loopback, port), Login = "trader", Password = "secret" };
+                connector.StateChanged += (state, _) => states.Add(state);
 
-                client.Connect();
+                connector.Connect(false);
                 Assert.True(states.TryTake(out var state, TimeSpan.FromSeconds(20)));
                 while (state != ServerConnectorStates.LoggedIn && states.TryTake(out state, TimeSpan.FromSeconds(20)))
                 {
@@ -43,7 +45,7 @@ namespace Program.Tests.Core
                 Assert.NotNull(client.SessionToken);
                 Assert.False(client.IsRequestAllowed);
 
-                client.Disconnect();
+                connector.Disconnect();
                 Assert.True(states.TryTake(out state, TimeSpan.FromSeconds(20)));
                 Assert.Equal(ServerConnectorStates.LoggedOut, state);
             }
