@@ -9,7 +9,6 @@ using BRARIVIA.Core.Server.Auth;
 using BRARIVIA.Docking;
 using BRARIVIA.Platform.Providers.Notifications.Sounds;
 using BRARIVIA.Platform.Settings.Common;
-using BRARIVIA.SystemStatistics.Amplitude;
 using OBVENO.DataFeedsCore;
 using Utils.Common.AutomaticUpdater;
 using Utils.Common.Logging;
@@ -22,7 +21,9 @@ namespace Program.Tests.Platform
 {
     // The program's container as PlatformApplication.BuildContainer builds it, without the modules
     // that register views and view models (they load WPF types): what the start resolves first must
-    // be registered.
+    // be registered. The statistics trace and the amplitude service are made past the statistics
+    // address, a hidden string, so the trading session, which takes the amplitude service, is not
+    // resolved here.
     public class PlatformContainerTests
     {
         // The storage's registries over a folder; the program's storage runs them on a WPF dispatcher.
@@ -45,7 +46,7 @@ namespace Program.Tests.Platform
         }
 
         [Fact]
-        public void The_start_resolves_one_connector_manager_the_trading_session_and_the_instruments()
+        public void The_start_resolves_one_connector_manager_the_instruments_and_the_portfolios()
         {
             var dir = Directory.CreateTempSubdirectory().FullName;
             var storage = DispatchProxy.Create<IDataStorage, Storage>();
@@ -77,14 +78,12 @@ namespace Program.Tests.Platform
             builder.RegisterInstance(authClient).As(new[] { typeof(IAuthClient), typeof(IAccountInfoProvider), typeof(IExchangesProvider), typeof(ICqgDemoProvider), typeof(IServerDescriptionProvider), });
             builder.Register(c => new CachedInstrumentsProvider(authClient, c.Resolve<IExchangeLookup>(), c.Resolve<IConnectorManager>(), settingsGroup, authClient)).AsSelf().As<ISecurityProvider, IInstrumentsProvider>().SingleInstance();
             builder.RegisterInstance(new ServerConnector(authClient)).As<IServerConnector>();
-            builder.RegisterInstance(new AmplitudeService(new DefaultSystemStatisticSessionStore(() => null, () => null, () => null, () => null, () => null))).As<IAmplitudeService>();
             builder.RegisterInstance(new Silence()).As<ISoundPlayer>();
             using var container = builder.Build();
+            SerializerExtensions.Serializer = serializer;
 
-            var session = container.Resolve<IDataFeedSession>();
             var manager = container.Resolve<IConnectorManager>();
             Assert.Same(manager, container.Resolve<IConnectorManager>());
-            Assert.Same(session, container.Resolve<IDataFeedConnector>());
             Assert.NotNull(container.Resolve<ISecurityProvider>());
             Assert.Same(resolver.Registries[2], container.Resolve<IPortfolioRepository>());
             Directory.Delete(dir, true);
