@@ -104,9 +104,9 @@ public sealed class FixConnectorTests : IDisposable
     }
 
     [Fact]
-    public void Connect_WithTheFullList_BringsTheAccountsMoneyAndItsPosition()
+    public void Connect_BringsTheAccountsMoneyAndItsPosition_BeforeItsSecurityIsLookedUp()
     {
-        _connector.QuikSearchAllSecurities = true;
+        // the position report comes before any search: the security it makes counts in lots of one
         Connect();
 
         WaitUntil(() => _connector.Positions.Any());

@@ -23,15 +23,14 @@ public sealed class QuikFixSessionTests : IDisposable
 
     private readonly Counterparty _counterparty;
     private readonly FixConnector _connector;
-    private readonly BlockingCollection<Position> _positions = new();
 
     public QuikFixSessionTests()
     {
         var port = Interlocked.Increment(ref _port);
-        _counterparty = Counterparty.Start(port, new[] { ("INET", "run-login") }, TextWriter.Null);
+        _counterparty = Counterparty.Start(port, new[] { ("INET", "run-login") }, TextWriter.Null,
+            Path.Combine(AppContext.BaseDirectory, "Fix", "stand-in", "fix-input.json"));
         var settings = new QuikFixConnectorSettings { EndPoint = $"127.0.0.1:{port}".ToEndPoint(), Login = "run-login", Password = "run-pass".ToSecureString(), IsMarketDataEnabled = true };
         _connector = (FixConnector)settings.CreateConnector(Path.GetTempPath());
-        _connector.NewPositions += ps => { foreach (var p in ps) _positions.Add(p); };
         var connected = new ManualResetEventSlim();
         _connector.Connected += connected.Set;
         _connector.Connect();
@@ -54,24 +53,5 @@ public sealed class QuikFixSessionTests : IDisposable
             Assert.Equal(30, _counterparty.Received.OfType<QuickFix.FIX44.Logon>().Single().HeartBtInt.Obj);
             Assert.DoesNotContain(_counterparty.Received, m => m is QuickFix.FIX44.Heartbeat or QuickFix.FIX44.TestRequest);
         }
-    }
-
-    [Fact]
-    public void A_position_in_a_security_not_looked_up_counts_its_quantity_in_lots_of_one()
-    {
-        // the broker reports 10 of SBER (TQPP) before any search made the security known
-        var report = new QuickFix.FIX44.PositionReport
-        {
-            PosMaintRptID = new QuickFix.Fields.PosMaintRptID("1"),
-            Account = new QuickFix.Fields.Account("run-account"),
-            Symbol = new QuickFix.Fields.Symbol(Counterparty.Symbol),
-            SecurityExchange = new QuickFix.Fields.SecurityExchange(Counterparty.Exchange),
-        };
-        report.AddGroup(new QuickFix.FIX44.PositionReport.NoPositionsGroup { PosType = new QuickFix.Fields.PosType("TQPP"), LongQty = new QuickFix.Fields.LongQty(10) });
-        QuickFix.Session.SendToTarget(report, new QuickFix.SessionID("FIX.4.4", "INET", "run-login"));
-
-        Assert.True(_positions.TryTake(out var position, Wait));
-
-        Assert.Equal(("SBER", 1m, 10m), (position.Security.Code, position.Security.LotSize, position.Volume));
     }
 }
