@@ -44,7 +44,9 @@ internal static class Program
 			return 2;
 		}
 
+		// The platform makes a connection's settings with market data on (ConnectorSettingsManager2).
 		var settings = (IConnectorSettings)Activator.CreateInstance(settingsType);
+		settings.IsMarketDataEnabled = true;
 		for (var i = 2; i < args.Length; i++)
 		{
 			if (args[i] is "--seconds" or "--data")
