@@ -54,15 +54,18 @@ public sealed class FixConnectorTests : IDisposable
     }
 
     [Fact]
-    public void Connect_LogsOnWithItsLogin()
+    public void Connect_LogsOnWithItsLogin_AndAsksHeartbeatsEvery30Seconds()
     {
         Connect();
         Assert.True(_connector.IsConnected);
+        Thread.Sleep(TimeSpan.FromSeconds(1));
         QuickFix.FIX44.Logon logon;
         lock (_counterparty.Received)
+        {
             logon = _counterparty.Received.OfType<QuickFix.FIX44.Logon>().Single();
-        Assert.Equal("run-login", logon.Username.Obj);
-        Assert.Equal("run-pass", logon.Password.Obj);
+            Assert.DoesNotContain(_counterparty.Received, m => m is QuickFix.FIX44.Heartbeat or QuickFix.FIX44.TestRequest);
+        }
+        Assert.Equal(("run-login", "run-pass", 30), (logon.Username.Obj, logon.Password.Obj, logon.HeartBtInt.Obj));
     }
 
     [Fact]
