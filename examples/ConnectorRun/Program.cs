@@ -57,11 +57,11 @@ internal static class Program
 
 		// The settings class, found the way the platform finds connectors; else a connector class that no settings
 		// class makes in the mode its constructor gives (027's FixConnector in its OBVENO mode), its values set on it.
-		var type = FindTypes<IConnectorSettings>().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0])
-			?? FindTypes<IDataFeedConnector>().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
+		var type = ConnectorTypes.Find<IConnectorSettings>().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0])
+			?? ConnectorTypes.Find<IDataFeedConnector>().FirstOrDefault(t => t.Name == args[0] || t.FullName == args[0]);
 		if (type == null)
 		{
-			Console.Error.WriteLine($"No connector settings class {args[0]} beside the program; there are: {string.Join(", ", FindTypes<IConnectorSettings>().Select(t => t.FullName))}");
+			Console.Error.WriteLine($"No connector settings class {args[0]} beside the program; there are: {string.Join(", ", ConnectorTypes.Find<IConnectorSettings>().Select(t => t.FullName))}");
 			return 2;
 		}
 
@@ -70,7 +70,7 @@ internal static class Program
 		if (made is IConnectorSettings madeSettings)
 			madeSettings.IsMarketDataEnabled = true;
 		foreach (var (name, value) in values)
-			SetProperty(made, name, value);
+			ConnectorTypes.SetProperty(made, name, value);
 		var settings = made as IConnectorSettings;
 		Print($"{(settings != null ? "settings" : "connector")} {type.FullName} ({settings?.Type ?? type.Name}): {string.Join(", ", values.Select(v => v.Name + "=" + (v.Name is "Key" or "Secret" ? "***" : v.Value)))}");
 
@@ -206,55 +206,6 @@ internal static class Program
 
 	private static string Candle(BRARIVIA.Core.Candles.VolumeCandle c) =>
 		$"{c.OpenTime:O} {c.OpenPrice}/{c.HighPrice}/{c.LowPrice}/{c.ClosePrice} bid={c.BidVolume} ask={c.AskVolume} ticks={c.Ticks}";
-
-	/// <summary>Concrete connector-settings (or connector) classes in the dlls beside the program, as the platform's loader scans them.</summary>
-	private static IEnumerable<Type> FindTypes<T>()
-	{
-		foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
-		{
-			Type[] types;
-			try
-			{
-				types = Assembly.LoadFrom(file).GetTypes();
-			}
-			catch (ReflectionTypeLoadException ex)
-			{
-				types = ex.Types.Where(t => t != null).ToArray();
-			}
-			catch (BadImageFormatException)
-			{
-				continue;
-			}
-
-			foreach (var type in types.Where(t => typeof(T).IsAssignableFrom(t) && !t.IsAbstract))
-				yield return type;
-		}
-	}
-
-	/// <summary>Sets one settings property from its text, as the settings grid would.</summary>
-	private static void SetProperty(object settings, string name, string text)
-	{
-		var property = settings.GetType().GetProperty(name) ?? throw new ArgumentException($"No setting {name}");
-		object value;
-		if (property.PropertyType == typeof(SecureString))
-		{
-			var secure = new SecureString();
-			foreach (var c in text)
-				secure.AppendChar(c);
-			value = secure;
-		}
-		else if (property.PropertyType == typeof(System.Net.EndPoint))
-		{
-			// "host:port", as the settings' server editor gives an address
-			value = Utils.Common.Network.NetworkExtensions.ToEndPoint(text);
-		}
-		else
-		{
-			value = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(text);
-		}
-
-		property.SetValue(settings, value);
-	}
 
 	private static string Portfolio(Portfolio p) => $"{p.AccountID} '{p.Name}' balance={p.Balance} openPnL={p.OpenPnL} closedPnL={p.ClosedPnL}";
 

@@ -37,7 +37,7 @@ internal static class Program
 
 		var seconds = 60d;
 		string dataDir = null;
-		var settingsType = FindSettingsTypes().FirstOrDefault(t => t.Name == args[1] || t.FullName == args[1]);
+		var settingsType = ConnectorTypes.Find<IConnectorSettings>().FirstOrDefault(t => t.Name == args[1] || t.FullName == args[1]);
 		if (settingsType == null)
 		{
 			Console.Error.WriteLine($"No connector settings class {args[1]} beside the program");
@@ -59,7 +59,7 @@ internal static class Program
 			}
 
 			var eq = args[i].IndexOf('=');
-			SetProperty(settings, args[i][..eq], args[i][(eq + 1)..]);
+			ConnectorTypes.SetProperty(settings, args[i][..eq], args[i][(eq + 1)..]);
 		}
 
 		var connector = settings.CreateConnector(Directory.CreateDirectory(dataDir ?? Path.Combine(AppContext.BaseDirectory, "data", settings.Type)).FullName);
@@ -232,54 +232,5 @@ internal static class Program
 		Thread.Sleep(1000);
 		Print("stopped");
 		return 0;
-	}
-
-	/// <summary>Sets one settings property from its text, as the settings grid would.</summary>
-	private static void SetProperty(object settings, string name, string text)
-	{
-		var property = settings.GetType().GetProperty(name) ?? throw new ArgumentException($"No setting {name}");
-		object value;
-		if (property.PropertyType == typeof(SecureString))
-		{
-			var secure = new SecureString();
-			foreach (var c in text)
-				secure.AppendChar(c);
-			value = secure;
-		}
-		else if (property.PropertyType == typeof(System.Net.EndPoint))
-		{
-			// "host:port", as the settings' server editor gives an address
-			value = Utils.Common.Network.NetworkExtensions.ToEndPoint(text);
-		}
-		else
-		{
-			value = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(text);
-		}
-
-		property.SetValue(settings, value);
-	}
-
-	/// <summary>Concrete connector-settings classes in the dlls beside the program, as the platform's loader scans them.</summary>
-	private static IEnumerable<Type> FindSettingsTypes()
-	{
-		foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
-		{
-			Type[] types;
-			try
-			{
-				types = Assembly.LoadFrom(file).GetTypes();
-			}
-			catch (ReflectionTypeLoadException ex)
-			{
-				types = ex.Types.Where(t => t != null).ToArray();
-			}
-			catch (BadImageFormatException)
-			{
-				continue;
-			}
-
-			foreach (var type in types.Where(t => typeof(IConnectorSettings).IsAssignableFrom(t) && !t.IsAbstract))
-				yield return type;
-		}
 	}
 }
