@@ -12,8 +12,9 @@ namespace Program.Tests.Sbe;
 
 /// <summary>
 /// The SBE connector's jobs as the platform drives them (ConnectorRun's steps), against the simulation server's
-/// stand-in: connect and the account, a security's search, its book and trades, an order registered, followed and
-/// cancelled, and the errors the connector reports.
+/// stand-in answering from the tests' input (Sbe/stand-in/sbe-input.json): connect and the account with its position,
+/// a security's search, its book and trades, an order registered, followed and cancelled, and the errors the
+/// connector reports.
 /// </summary>
 public sealed class SbeConnectorTests : IDisposable
 {
@@ -60,7 +61,7 @@ public sealed class SbeConnectorTests : IDisposable
 	}
 
 	[Fact]
-	public void Connects_with_its_account_finds_a_security_and_streams_its_book_and_trades()
+	public void Connects_with_its_account_and_position_finds_a_security_and_streams_its_book_and_trades()
 	{
 		var connector = Create("test-pass");
 		var depths = new List<MarketDepth>();
@@ -75,12 +76,14 @@ public sealed class SbeConnectorTests : IDisposable
 
 		Assert.True(traded.Wait(Wait));
 		var portfolio = connector.Portfolios.Single();
-		Assert.Equal(("test-login", 1L, 100000m), (portfolio.AccountID, portfolio.ObvenoId, portfolio.Balance));
+		Assert.Equal(("test-login", 1L, 80000m, 1000m), (portfolio.AccountID, portfolio.ObvenoId, portfolio.Balance, portfolio.OpenPnL));
+		var position = connector.Positions.Single();
+		Assert.Equal((security, portfolio, 2m, 4990m, 1000m), (position.Security, position.Portfolio, position.Volume, position.AveragePrice, position.UnrealizedPnL));
 		Assert.Equal(("ES-CME", "CME", 0.25m, 12.5m), (security.SecurityId, security.Exchange, security.TickSize, security.TickCost));
 		lock (depths)
-			Assert.Equal(new[] { "Bid 7@99.75", "Ask 5@100.25" }, depths.Select(d => $"{d.Type} {d.Volume}@{d.Price}"));
+			Assert.Equal(new[] { "Bid 7@4999.75", "Ask 5@5000.25" }, depths.Select(d => $"{d.Type} {d.Volume}@{d.Price}"));
 		lock (trades)
-			Assert.Equal("Buy 3@100", trades.Select(t => $"{t.OrderDirection} {t.Volume}@{t.Price}").Single());
+			Assert.Equal("Buy 3@5000", trades.Select(t => $"{t.OrderDirection} {t.Volume}@{t.Price}").Single());
 		Assert.Contains(_server.Received, r => r.StartsWith("<- MarketDataRequest security=1 subscribe=TRUE"));
 	}
 
@@ -121,7 +124,8 @@ public sealed class SbeConnectorTests : IDisposable
 		Assert.Equal((OrderStates.Done, 2m), (limit.State, limit.Unfilled));
 		Assert.Equal((OrderStates.Done, 0m), (market.State, market.Unfilled));
 		var trade = connector.MyTrades.Single();
-		Assert.Equal((market.Id, 2m, 100m), (trade.Order.Id, trade.Volume, trade.Price));
+		// The market order fills at the book's best ask.
+		Assert.Equal((market.Id, 2m, 18000.25m), (trade.Order.Id, trade.Volume, trade.Price));
 		Assert.Contains(_server.Received, r => r.StartsWith($"<- OrderCancelRequest ext={limit.ExtId} order=1"));
 	}
 

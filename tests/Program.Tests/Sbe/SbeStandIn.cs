@@ -9,8 +9,8 @@ using System.Threading;
 namespace Program.Tests.Sbe;
 
 /// <summary>
-/// The simulation server's stand-in (stubs/SbeServer) as a process on a free loopback port, for one test; it stops
-/// with the test, and by itself after a minute.
+/// The simulation server's stand-in (stubs/SbeServer) as a process on a free loopback port, for one test, answering
+/// from the tests' input (Sbe/stand-in/sbe-input.json); it stops with the test, and by itself after a minute.
 /// </summary>
 internal sealed class SbeStandIn : IDisposable
 {
@@ -30,6 +30,7 @@ internal sealed class SbeStandIn : IDisposable
 			UseShellExecute = false,
 		};
 		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "SbeServer.dll"));
+		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Sbe", "stand-in", "sbe-input.json"));
 		start.ArgumentList.Add(Port.ToString());
 		start.ArgumentList.Add("60");
 
