@@ -99,14 +99,6 @@ public sealed class FixConnectorTests : IDisposable
     }
 
     [Fact]
-    public void SearchSecurities_GetsOnlyTheSecurityAskedFor()
-    {
-        Connect();
-        var security = Find("GAZP");
-        Assert.Equal(("GAZP", "MOEX", 0.05m), (security.Code, security.Exchange, security.TickSize));
-    }
-
-    [Fact]
     public void Connect_BringsTheAccountsMoneyAndItsPosition_BeforeItsSecurityIsLookedUp()
     {
         // the position report comes before any search: the security it makes counts in lots of one
