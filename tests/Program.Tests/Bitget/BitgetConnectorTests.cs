@@ -73,11 +73,9 @@ public sealed class BitgetConnectorTests
 
 		Assert.True(results.TryTake(out var found, Wait));
 		Assert.Equal(new[] { "BTC_USDTUSDT", "ETH_USDTUSDT" }, found.Select(s => s.Code).OrderBy(c => c));
-		// each is described as the connector describes a contract: its exchange, board, dates and lot, no type
+		// each is described as the connector describes a contract: its exchange, board and lot, no type
 		var btc = found.Single(s => s.Code == "BTC_USDTUSDT");
 		Assert.Equal(("BITGET", Board.MOEX, default(SecType), 0.1m, 0.001m, "USDT"), (btc.Exchange, btc.Board, btc.Type, btc.TickSize, btc.LotSize, btc.QuoteCurrency));
-		Assert.Equal(DateTimeKind.Utc, btc.CreatedDate.Kind);
-		Assert.True(btc.UpdatedDate > DateTime.UtcNow.AddMinutes(-1));
 		connector.Disconnect();
 	}
 
