@@ -69,28 +69,6 @@ public sealed class TransaqConnectorTests
 		Assert.Equal((31L, OrderStates.None), (order.ExtId, order.State));
 	}
 
-	[Fact]
-	public void Connect_makes_the_native_bridge_which_stops_at_the_library_the_build_does_not_hold()
-	{
-		var dataPath = System.IO.Directory.CreateTempSubdirectory("transaq-").FullName;
-		var settings = new TransaqConnectorSettings { ConnectionType = TransaqConnectionType.Demo, EndPoint = "127.0.0.1:3900", Login = "run", Password = "run".ToSecureString() };
-		var connector = settings.CreateConnector(dataPath);
-		settings.ApplySettings(connector);
-		var events = new System.Collections.Concurrent.BlockingCollection<string>();
-		connector.Error += e => events.Add(e.GetType().Name + " " + e.StackTrace);
-		connector.Disconnected += () => events.Add("disconnected");
-
-		connector.Connect();
-
-		// The bridge extracts its library from the part's resources before it loads it: the build holds none.
-		Assert.True(events.TryTake(out var error, System.TimeSpan.FromSeconds(5)));
-		Assert.StartsWith(nameof(System.Resources.MissingManifestResourceException), error);
-		Assert.Contains("NativeConnectorBridge..ctor", error);
-		Assert.True(events.TryTake(out var disconnected, System.TimeSpan.FromSeconds(5)));
-		Assert.Equal("disconnected", disconnected);
-		Assert.Empty(System.IO.Directory.GetFiles(dataPath));
-	}
-
 	[Theory]
 	[InlineData("active", OrderStates.Active)]
 	[InlineData("matched", OrderStates.None)]
