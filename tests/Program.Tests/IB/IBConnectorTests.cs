@@ -157,7 +157,8 @@ public sealed class IBConnectorTests
 		Assert.Equal(OrderStates.Failed, order.State);
 
 		connector.CancelOrder(order);
-		Assert.True(errors.TryTake(out _, Wait));
+		Assert.True(errors.TryTake(out var error, Wait));
+		Assert.Equal($"OrderId {order.ExtId} that needs to be cancelled is not found.", error.Message);
 		connector.Disconnect();
 	}
 }
