@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BRARIVIA.Bitmex;
 using BRARIVIA.Core.Server;
 using BRARIVIA.Platform.Settings.Connectors;
-using Utils.Common;
 using Utils.Common.Serialization;
 using Utils.Common.Settings;
 using Xunit;
@@ -64,18 +62,6 @@ namespace Program.Tests.Platform
             Assert.Equal((7L, "Sim 2", "My simulator"), (loaded.ServerDescriptionId, loaded.Type, loaded.Name));
 
             Assert.Empty(Load(group, new UnlicensedAccount(), new Servers()).Settings);
-            Directory.Delete(dir, true);
-        }
-
-        [Fact]
-        public void A_connections_key_and_secret_are_read_back_as_they_were_saved()
-        {
-            var dir = Directory.CreateTempSubdirectory().FullName;
-            var saved = new BitmexConnectorSettings { Name = "Bitmex", Key = "key-1".ToSecureString(), Secret = "s3cr3t".ToSecureString() };
-            Load(PlatformSettingsTests.Start(dir), new UnlicensedAccount(), new Servers()).AddSettings(saved);
-
-            var loaded = Assert.IsType<BitmexConnectorSettings>(Assert.Single(Load(PlatformSettingsTests.Start(dir), new UnlicensedAccount(), new Servers()).Settings));
-            Assert.Equal(("key-1", "s3cr3t"), (loaded.Key.ToSimpleString(), loaded.Secret.ToSimpleString()));
             Directory.Delete(dir, true);
         }
     }

@@ -11,8 +11,9 @@ namespace Program.Tests.Platform;
 
 public class PlatformSettingsTests
 {
-    // The settings group as PlatformApplication.LoadPlatformSettings builds it at each start.
-    internal static SettingsGroup Start(string folder) => new SettingsGroup(
+    // The settings group as PlatformApplication.LoadPlatformSettings builds it at each start, made here as that
+    // method makes it: PlatformApplication is a WPF application, which cannot load here.
+    private static SettingsGroup Start(string folder) => new SettingsGroup(
         new FileSettingsStorage(folder, EmbeddedStringLoader.Lookup(1805333972)),
         new NewtonsoftJsonSerializer
         {
