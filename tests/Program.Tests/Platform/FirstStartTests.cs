@@ -27,7 +27,7 @@ namespace Program.Tests.Platform
 
                 var settingsGroup = new SettingsGroup(new FileSettingsStorage(settingsPath, EmbeddedStringLoader.Lookup(1805333972)), new NewtonsoftJsonSerializer { IncludeTypeName = true });
                 var workspaceSettings = settingsGroup.GetSubGroup(PlatformPathExtensions.GetQuinaryPlatformPath(paths, false), EmbeddedStringLoader.Lookup(1805334398));
-                // 014's layout-document parser (this project builds its own copy of that class too)
+                // 014's layout-document parser, the type the provider takes
                 var create = typeof(DockingWorkspaceProvider).GetConstructors()[0];
                 var parser = Activator.CreateInstance(create.GetParameters()[2].ParameterType.Assembly.GetType("BRARIVIA.Docking.DXSerialization.XtraDocumentParser"));
                 var provider = (DockingWorkspaceProvider)create.Invoke(new[] { paths, workspaceSettings, parser, null });
