@@ -19,6 +19,9 @@
 //   @connect          the answer lines that follow are sent when a client connects
 //   @when <text>      the answer lines that follow answer an incoming message that contains <text>
 //   @match <regex>    the same, for a message matching the .NET regex; its named groups fill placeholders
+//   @http <regex>     (WebSocket rules) the answer lines that follow are pushed on every WebSocket session open under
+//                     these rules when an HTTP request's "METHOD /path" (no query, no empty segments) matches the
+//                     regex, once the request is answered; placeholders are filled as in that request's answer
 //   Only the first rule that fits a message answers it. Each answer line is one message (a text frame, or one TCP line);
 //   a line "b64:<base64>" is sent as a binary frame of those bytes (on TCP: the bytes, no line end); a line
 //   "bin:<text>" too, its text read as Latin-1 bytes with "\xNN" for the byte NN and "\\" for a backslash, after
@@ -27,6 +30,7 @@
 // "name" anywhere in the incoming message (or HTTP body); the query parameter or form field "name". Else left as is.
 // Incoming binary frames are logged as base64 and matched as Latin-1 text.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
@@ -47,12 +51,16 @@ namespace ExchangeServer
 	{
 		public string Contains;
 		public Regex Pattern;
+		public bool Http;
 		public readonly List<string> Answers = new List<string>();
 	}
 
 	internal static class Program
 	{
 		private static string _folder;
+
+		// each open WebSocket session's send, with the @http rules of its rules file
+		private static readonly ConcurrentDictionary<Func<string, Task>, List<Rule>> Sessions = new();
 
 		private static int Main(string[] args)
 		{
@@ -132,6 +140,8 @@ namespace ExchangeServer
 					Log(where, "->", answer);
 					await response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
 				}
+				response.Close();
+				await Push($"{request.HttpMethod} /{string.Join("/", request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries))}", body, values);
 			}
 			catch (Exception e)
 			{
@@ -141,6 +151,14 @@ namespace ExchangeServer
 			{
 				response.Close();
 			}
+		}
+
+		/// <summary>Pushes the answers of the @http rules that match the request on the open WebSocket sessions.</summary>
+		private static async Task Push(string request, string body, NameValueCollection values)
+		{
+			foreach (var (send, rules) in Sessions)
+				foreach (var answer in Answer(rules, request, body, values))
+					await send(answer);
 		}
 
 		private static string FindHttpFile(string method, string path)
@@ -183,20 +201,33 @@ namespace ExchangeServer
 		/// <summary>Answers an open WebSocket by the rules of its path until it closes.</summary>
 		private static async Task Converse(WebSocket socket, string where, string path, NameValueCollection query)
 		{
+			Func<string, Task> push = null;
 			try
 			{
-				var rules = LoadRules(FindRules(path));
+				var all = LoadRules(FindRules(path));
+				var rules = all.Where(r => !r.Http).ToList();
+				// one send at a time: the session's own answers and the pushes of HTTP requests
+				var gate = new SemaphoreSlim(1);
 				async Task Send(string answer)
 				{
-					// a bin: answer is logged as the base64 of its bytes, as incoming binary frames are
-					Log(where, "->", answer.StartsWith("bin:") ? "b64:" + Convert.ToBase64String(Encoding.Latin1.GetBytes(answer.Substring(4))) : answer);
-					if (answer.StartsWith("b64:"))
-						await socket.SendAsync(Convert.FromBase64String(answer.Substring(4)), WebSocketMessageType.Binary, true, CancellationToken.None);
-					else if (answer.StartsWith("bin:"))
-						await socket.SendAsync(Encoding.Latin1.GetBytes(answer.Substring(4)), WebSocketMessageType.Binary, true, CancellationToken.None);
-					else
-						await socket.SendAsync(Encoding.UTF8.GetBytes(answer), WebSocketMessageType.Text, true, CancellationToken.None);
+					await gate.WaitAsync();
+					try
+					{
+						// a bin: answer is logged as the base64 of its bytes, as incoming binary frames are
+						Log(where, "->", answer.StartsWith("bin:") ? "b64:" + Convert.ToBase64String(Encoding.Latin1.GetBytes(answer.Substring(4))) : answer);
+						if (answer.StartsWith("b64:"))
+							await socket.SendAsync(Convert.FromBase64String(answer.Substring(4)), WebSocketMessageType.Binary, true, CancellationToken.None);
+						else if (answer.StartsWith("bin:"))
+							await socket.SendAsync(Encoding.Latin1.GetBytes(answer.Substring(4)), WebSocketMessageType.Binary, true, CancellationToken.None);
+						else
+							await socket.SendAsync(Encoding.UTF8.GetBytes(answer), WebSocketMessageType.Text, true, CancellationToken.None);
+					}
+					finally
+					{
+						gate.Release();
+					}
 				}
+				Sessions[push = Send] = all.Where(r => r.Http).ToList();
 				foreach (var answer in Answer(rules, null, "", query))
 					await Send(answer);
 				var buffer = new byte[64 * 1024];
@@ -225,6 +256,11 @@ namespace ExchangeServer
 			catch (Exception e)
 			{
 				Log(where, "!!", e.Message);
+			}
+			finally
+			{
+				if (push != null)
+					Sessions.TryRemove(push, out _);
 			}
 		}
 
@@ -380,6 +416,8 @@ namespace ExchangeServer
 					rules.Add(current = new Rule { Contains = line.Substring(6) });
 				else if (line.StartsWith("@match "))
 					rules.Add(current = new Rule { Pattern = new Regex(line.Substring(7)) });
+				else if (line.StartsWith("@http "))
+					rules.Add(current = new Rule { Pattern = new Regex(line.Substring(6)), Http = true });
 				else
 					current?.Answers.Add(line);
 			}
