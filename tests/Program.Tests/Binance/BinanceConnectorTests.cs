@@ -147,7 +147,7 @@ public sealed class BinanceConnectorTests
 	}
 
 	[Fact]
-	public void An_order_is_sent_signed_under_its_client_order_id_and_cancelled_by_it()
+	public void An_order_is_sent_signed_under_its_client_order_id_reported_new_and_cancelled_by_it()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
@@ -162,9 +162,10 @@ public sealed class BinanceConnectorTests
 		};
 
 		connector.RegisterOrder(order);
-		WaitUntil(() => server.HttpRequests.Any(r => r.StartsWith("POST ")));
+		WaitUntil(() => order.State == OrderStates.Active);
+		Assert.Equal("8890", order.Id);
 		connector.CancelOrder(order);
-		WaitUntil(() => server.HttpRequests.Any(r => r.StartsWith("DELETE ")));
+		WaitUntil(() => order.State == OrderStates.Done);
 
 		var post = server.HttpRequests.Single(r => r.StartsWith("POST "));
 		var query = post.Substring(post.IndexOf('?') + 1);
