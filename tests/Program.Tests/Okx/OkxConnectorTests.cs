@@ -134,7 +134,7 @@ public sealed class OkxConnectorTests
 	}
 
 	[Fact]
-	public void An_order_is_registered_and_cancelled_and_an_earlier_one_followed_to_its_fill()
+	public void An_order_is_registered_pushed_working_and_cancelled_and_an_earlier_one_followed_to_its_fill()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
@@ -145,19 +145,20 @@ public sealed class OkxConnectorTests
 		{
 			Security = connector.Securities.Single(s => s.Code == "BTC-USDT-SWAP"),
 			Portfolio = connector.Portfolios.Single(),
-			Direction = OrderDirections.Sell,
+			Direction = OrderDirections.Buy,
 			Type = OrderTypes.Market,
 			QuantityToFill = 1m,
 		};
 
 		connector.RegisterOrder(order);
-		WaitUntil(() => server.ReceivedHttp.Any(l => l.StartsWith("POST /api/v5/trade/order <- {")));
+		WaitUntil(() => order.State == OrderStates.Active);
+		Assert.Equal(order.ExtId.ToString(), order.Id);
 		connector.CancelOrder(order);
-		WaitUntil(() => server.ReceivedHttp.Any(l => l.StartsWith("POST /api/v5/trade/cancel-order <- {")));
+		WaitUntil(() => order.State == OrderStates.Done);
 
 		var body = JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /api/v5/trade/order <- {")).Split(" <- ")[1]);
-		Assert.Equal(("BTC-USDT-SWAP", "sell", "market", "1", "cross", order.ExtId.ToString()), ((string)body["instId"], (string)body["side"], (string)body["ordType"], (string)body["sz"], (string)body["tdMode"], (string)body["clOrdId"]));
-		Assert.Equal(OrderStates.Cancelled, order.State);
+		Assert.Equal(("BTC-USDT-SWAP", "buy", "market", "1", "cross", order.ExtId.ToString()), ((string)body["instId"], (string)body["side"], (string)body["ordType"], (string)body["sz"], (string)body["tdMode"], (string)body["clOrdId"]));
+		Assert.Equal(order.Id, (string)JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /api/v5/trade/cancel-order <- {")).Split(" <- ")[1])["ordId"]);
 		Thread.Sleep(200);
 		Assert.Empty(failures);
 
