@@ -188,7 +188,8 @@ public sealed class BittrexConnectorTests
 		Assert.Contains(server.HttpRequests, r => r.StartsWith("GET /api/v2.0/market/buylimit?apikey=run-key&nonce=") && r.EndsWith("&market=BTC-ETH&quantity=0.5&rate=0.0295"));
 
 		connector.CancelOrder(order);
-		WaitUntil(() => server.HttpRequests.Any(r => r.StartsWith("GET /api/v1.1/market/cancel?") && r.EndsWith("&uuid=order-run-1")));
+		WaitUntil(() => order.State == OrderStates.Done);
+		Assert.Contains(server.HttpRequests, r => r.StartsWith("GET /api/v1.1/market/cancel?") && r.EndsWith("&uuid=order-run-1"));
 		connector.Disconnect();
 	}
 

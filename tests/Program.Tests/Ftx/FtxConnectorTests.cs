@@ -152,7 +152,7 @@ public sealed class FtxConnectorTests
 	}
 
 	[Fact]
-	public void A_limit_order_goes_out_with_its_ext_id_as_client_id()
+	public void A_limit_order_goes_out_with_its_ext_id_as_client_id_is_pushed_new_and_cancelled()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
@@ -167,8 +167,12 @@ public sealed class FtxConnectorTests
 		};
 
 		connector.RegisterOrder(order);
+		WaitUntil(() => order.State == OrderStates.Active);
+		Assert.Equal("202", order.Id);
+		connector.CancelOrder(order);
+		WaitUntil(() => order.State == OrderStates.Done);
 
-		WaitUntil(() => server.ReceivedHttp.Any(l => l.StartsWith("POST /orders <- {")));
+		Assert.Contains(server.ReceivedHttp, l => l.StartsWith("DELETE /orders/202 <- "));
 		var body = JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /orders <- {")).Split(" <- ")[1]);
 		Assert.Equal(("ETH/USD", "sell", "limit", 1600m, 2m, order.ExtId.ToString(), false, false), ((string)body["market"], (string)body["side"], (string)body["type"], (decimal)body["price"], (decimal)body["size"], (string)body["clientId"], (bool)body["ioc"], (bool)body["postOnly"]));
 		connector.Disconnect();
