@@ -58,6 +58,9 @@ namespace Utils.Common.Logging
 			return new LoggerSourceSettings { LoggerId = source.LoggerId, LoggingLevel = source.LoggingLevel, ChildLoggerSources = children };
 		}
 
+		/// <summary>The levels of this logger and its children.</summary>
+		public LoggerSourceSettings GetSettings() => GetSettings(this);
+
 		internal void Write(LoggerItem item)
 		{
 			lock (this.fileSync)

@@ -191,7 +191,7 @@ namespace ChartPanels
 		protected override void SaveSettings(PlatformSettings settings)
 		{
 			settingsGroup.Save(nameof(PlatformSettings), settings);
-			settingsGroup.Save<LoggerSourceSettings>(EmbeddedStringLoader.Lookup(1805331541), Logger.GetSettings(logger));
+			settingsGroup.Save<LoggerSourceSettings>(nameof(Logger), logger.GetSettings());
 		}
 
 		public override IEnumerable<ClosingPanelInfo> RequestCloseMainWindow()
