@@ -301,8 +301,8 @@ internal sealed class LicenseViewModel : ViewModelBase, IEventListener
         var daysLeft = (edDate - currentDate.Date).Days;
         Outcome<bool, bool, string> outcome;
 
-        // A limited connection is checked first: its message comes before any expiry warning, and
-        // it is never reported as expired.
+        // A lost connection is checked first, so it outranks every expiry warning and is never
+        // reported as expired.
         if (_serverConnector.State == ServerConnectorStates.LimitedConnection)
         {
             outcome = new Outcome<bool, bool, string>(false, true, Strings.LimitedConnectionMessage);
