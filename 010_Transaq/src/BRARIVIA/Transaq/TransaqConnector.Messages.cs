@@ -36,7 +36,7 @@ public partial class TransaqConnector
 				continue;
 			}
 
-			XElement result = XElement.Parse(this._nativeBridge.ProcessString(command.Item1));
+			XElement result = XElement.Parse(this._nativeBridge.ProcessString(ToXmlCommand(command.Item1)));
 			if (FeedExtensions.GetAttributeValue(result, "success") == "true")
 			{
 				string? transaction = FeedExtensions.GetAttributeValue(result, "transactionid");
@@ -53,6 +53,19 @@ public partial class TransaqConnector
 			else
 				this.Cancel(command.Item2, true, message);
 		}
+	}
+
+	/// <summary>
+	/// The library takes its commands as XML: one given as JSON, {"command": "name"}, goes to it as
+	/// &lt;command id="name"/&gt;.
+	/// </summary>
+	private static string ToXmlCommand(string command)
+	{
+		if (!command.StartsWith('{'))
+			return command;
+
+		using var json = System.Text.Json.JsonDocument.Parse(command);
+		return new XElement("command", new XAttribute("id", json.RootElement.GetProperty("command").GetString())).ToString();
 	}
 
 	private void ResetSendQueue()
