@@ -12,11 +12,8 @@
 // asked for the security's candles of the last day, as the platform's history provider asks it.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Security;
 using System.Threading;
 using BRARIVIA.Core;
 using OBVENO.DataFeedsCore;

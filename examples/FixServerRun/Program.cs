@@ -11,11 +11,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Security;
 using System.Threading;
 using BRARIVIA.Core;
 using OBVENO.DataFeedsCore;
