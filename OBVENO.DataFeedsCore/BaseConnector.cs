@@ -64,6 +64,8 @@ namespace OBVENO.DataFeedsCore
         private readonly Dictionary<string, MyTrade> _myTrades = new Dictionary<string, MyTrade>();
         private readonly Dictionary<Security, SubscriptionType> _subscriptions = new Dictionary<Security, SubscriptionType>();
         private readonly Dictionary<TSecurityId, (Security Security, SubscriptionType Types)> _pendingSubscriptions = new Dictionary<TSecurityId, (Security, SubscriptionType)>();
+        /// <summary>Securities a position made with their bare code, which the connector has not described yet.</summary>
+        private readonly HashSet<TSecurityId> _bareSecurities = new HashSet<TSecurityId>();
 
         protected BaseConnector()
         {
@@ -1057,17 +1059,19 @@ namespace OBVENO.DataFeedsCore
         /// <summary>
         /// Adds or updates the security the server knows by <paramref name="securityId"/>; a new
         /// one gets <paramref name="code"/>. The handler fills it in (the flag tells whether it is
-        /// new); then the platform hears of it.
+        /// new, or made by a position and described here the first time); then the platform hears of it.
         /// </summary>
         protected Security ProcessSecurity<T>(TSecurityId securityId, string code, T data, Action<T, bool, Security> handler)
         {
             Security security;
             bool isNew;
+            bool bare;
             var pending = SubscriptionType.None;
 
             lock (_sync)
             {
                 isNew = !_securities.TryGetValue(securityId, out security);
+                bare = !isNew && _bareSecurities.Remove(securityId);
                 if (isNew)
                 {
                     // A security the platform waits for is filled in as the platform's object.
@@ -1091,7 +1095,7 @@ namespace OBVENO.DataFeedsCore
 
             try
             {
-                handler?.Invoke(data, isNew, security);
+                handler?.Invoke(data, isNew || bare, security);
             }
             catch when (isNew)
             {
@@ -1759,16 +1763,20 @@ namespace OBVENO.DataFeedsCore
 
         /// <summary>
         /// Adds or updates the position of the account in the security (an unknown security or
-        /// account is added as well). The handler updates it through its manager and tells whether
-        /// it changed; the flag tells whether it is new.
+        /// account is added as well; such a security has its bare code until the connector first
+        /// describes it). The handler updates it through its manager and tells whether it changed;
+        /// the flag tells whether it is new.
         /// </summary>
         protected Position ProcessPosition<T>(string accountId, TSecurityId securityId, T data, Func<T, bool, TPositionManager, bool> handler)
         {
             var portfolio = GetPortfolio(accountId) ?? ProcessPortfolio<object>(accountId, accountId, null, null);
-            var security = GetSecurity(securityId) ?? ProcessSecurity<object>(securityId, Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture), null, (_, _, s) =>
+            var security = GetSecurity(securityId) ?? ProcessSecurity<object>(securityId, Convert.ToString(securityId, System.Globalization.CultureInfo.InvariantCulture), null, (_, isNew, s) =>
             {
                 if (s.LotSize == 0)
                     s.LotSize = 1;
+                if (isNew)
+                    lock (_sync)
+                        _bareSecurities.Add(securityId);
             });
 
             TPositionManager manager;

@@ -1359,11 +1359,14 @@ namespace BRARIVIA.Rithmic
             }
 
             var code = $"{tag.Symbol}@{tag.Exchange}";
-            // Each lookup writes the reference data into the security, also into one that a
-            // position made first with its bare code.
+            // Metadata is only written when the security is first added; later lookups return the
+            // cached security unchanged.
             ProcessSecurity(code, code, string.Empty, (cc, added, sec) =>
             {
                 foundSecurity = sec;
+
+                if (!added)
+                    return;
 
                 sec.Code = tag.ContractCacheKey;
                 sec.Exchange = RithmicHelpers.GetExchange(tag.Exchange);
