@@ -46,6 +46,9 @@ namespace OBVENO.DataFeedsCore
             return Task.CompletedTask;
         }
 
+        /// <summary>Applies an exchange's report of an order to the order the connector tracks under its id.</summary>
+        protected new void OrderChanged(MyOrder order) => ProcessOrder(order);
+
         protected virtual Task OnRegisterOrderAsync(Order order)
         {
             return PlaceOrder(order);

@@ -1482,6 +1482,33 @@ namespace OBVENO.DataFeedsCore
             return ProcessOrderCore<object>(accountId, securityId, 0, id, null, (_, isNew, order) => handler(isNew, order));
         }
 
+        /// <summary>
+        /// Applies an exchange's report of an order to the order the server knows by the report's id
+        /// (a new one when there is none): its state, direction, price, volume, what is left, trigger
+        /// price, time, comment and commission. The report names its security by code and its account
+        /// by its portfolio's name.
+        /// </summary>
+        protected Order ProcessOrder(MyOrder report)
+        {
+            TSecurityId securityId;
+            lock (_sync)
+                securityId = _securities.FirstOrDefault(p => p.Value.SecurityId == report.SecurityId?.SecurityCode).Key;
+
+            return ProcessOrderCore(report.Portfolio?.Name, securityId, 0, report.Id, report, (r, isNew, order) =>
+            {
+                order.State = r.Status;
+                order.Direction = r.OrderCondition;
+                order.Price = r.Price;
+                order.QuantityToFill = r.Volume;
+                order.Balance = r.Balance;
+                order.TriggerPrice = r.TriggerPrice;
+                order.Time = r.Time ?? order.Time;
+                order.Comment = r.Comment;
+                order.Commission = r.Commission;
+                order.CommissionCurrency = r.CommissionCurrency;
+            });
+        }
+
         private Order ProcessOrderCore<T>(string accountId, TSecurityId securityId, long extId, string id, T data, Action<T, bool, Order> handler)
         {
             Order order = null;

@@ -58,11 +58,18 @@ namespace OBVENO.DataFeedsCore
     }
 
     /// <summary>
-    /// The kind of an execution. The program names it only in a using alias (033's chart renderer)
-    /// and reads none of its values, so it holds none yet.
+    /// What an exchange's report of an order tells of it: the order was placed, traded, cancelled,
+    /// replaced, rejected or expired.
     /// </summary>
     public enum ExecutionType
     {
+        None,
+        New,
+        Trade,
+        Canceled,
+        Replaced,
+        Rejected,
+        Expired,
     }
 
     public enum OrderDirections

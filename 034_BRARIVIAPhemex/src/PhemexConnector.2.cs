@@ -429,6 +429,7 @@ namespace BRARIVIA.Phemex
 			long id = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(orderId, symbol) : num;
 			ProcessOrder(text, symbol, id, delegate(bool isPartial, Order order)
 			{
+				order.Balance = (PhemexExtensions.ObjToDecimal(data.OrderQty) - PhemexExtensions.ObjToDecimal(data.CumQty)) * scales.Ep;
 				order.Commission = (decimal)data.CumValueEv * scales.Er;
 				order.CommissionCurrency = portfolioId;
 				order.State = OrderStates.Active;
@@ -464,6 +465,9 @@ namespace BRARIVIA.Phemex
 				decimal num4 = PhemexExtensions.ObjToDecimal(data.OrderQtyRq);
 				decimal num5 = PhemexExtensions.ObjToDecimal(data.PriceRp);
 				decimal executedQuantity = PhemexExtensions.ObjToDecimal(data.CumQtyRq);
+				// The spot remaining amount is OrderQtyRq minus CumQtyRq, scaled by Er. For
+				// example, 5 − 2 leaves 3 before scaling.
+				order.Balance = num2 * scales.Er;
 				order.Commission = num3 * scales.Er;
 				order.CommissionCurrency = data.QuoteCurrency;
 				order.State = OrderStates.Active;
@@ -494,6 +498,7 @@ namespace BRARIVIA.Phemex
 			ProcessOrder(asset, symbol, id, delegate(bool isPartial, Order order)
 			{
 				// Hedged quantities and prices are used without scaling.
+				order.Balance = PhemexExtensions.ObjToDecimal(data.OrderQty) - PhemexExtensions.ObjToDecimal(data.CumQty);
 				order.Commission = PhemexExtensions.ObjToDecimal(data.CumValueRv);
 				order.CommissionCurrency = portfolioId;
 				order.State = OrderStates.Active;

@@ -179,18 +179,25 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			// Every push type except Trade becomes an order update, and Trade pushes become fills.
 			if (v.TradeType != PushResultType.Trade)
 			{
-				ProcessOrder(gs(v.Currency, false), v.Symbol, v.OrderID, (isNew, order) =>
+				OrderChanged(new MyOrder
 				{
-					order.State = v.OrdStatus.ToOrderStatus();
-					order.Price = v.PriceEp * instrumentScales.Ep;
-					order.QuantityToFill = v.OrderQty;
-					order.Unfilled = v.LeavesQty;
-					order.TriggerPrice = v.StopPxEp * instrumentScales.Ep;
-					order.Time = v.TransactTimeNs.FromUnixNs();
-					order.Comment = v.ExecStatus;
-					order.Commission = v.CumFeeEv * instrumentScales.Ev;
-					order.CommissionCurrency = v.Currency;
-					order.Direction = v.Side.ToOrderCondition();
+					SecurityId = new() { SecurityCode = v.Symbol, Bloomberg = "", Cusip = "", Isin = "", Sedol = "" },
+					Id = v.OrderID,
+					ClientId = v.OrderID,
+					Status = v.OrderStatus.ToOrderStatus(),
+					ExecutionType = v.ExecStatus.ToExecutionType(),
+					Price = v.Price != null ? (decimal)v.Price : (decimal)(v.PriceRp ?? 0),
+					Volume = (decimal)(v.Qty ?? 0),
+					CommissionCurrency = v.Currency,
+					OrderCondition = v.Side.ToOrderCondition(),
+					ActivationTime = v.TransactTimeNs?.FromUnixNs(),
+					Time = v.TransactTimeNs?.FromUnixNs(),
+					Comment = v.ActionDescription,
+					Portfolio = new Portfolio() { Name = v.AccountId.ToString() },
+					AvgPrice = (decimal)(v.AvgTransactPriceEp ?? 0) * instrumentScales.Ep,
+					TriggerPrice = (decimal)(v.StopPxEp ?? -1) * instrumentScales.Ep,
+					Balance = (decimal)(v.LeavesQty ?? 0),
+					Commission = (decimal)(v.CumFeeEv ?? 0) * instrumentScales.Ev,
 				});
 
 				return Task.CompletedTask;
@@ -212,7 +219,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 				trade.Commission = -v.ExecFeeEv * instrumentScales.Ev;
 				trade.CommissionCurrency = v.Currency;
 
-				var portfolioName = gs(v.Currency, false);
+				var portfolioName = GetPortfolioName(v.Currency, false);
 
 				// If no portfolio matches, one is created through ProcessPortfolio and the trade
 				// is reported inside its callback.

@@ -238,8 +238,8 @@ public partial class PhemexConnector
 
         foreach (var order in push.Orders)
         {
-            // Entries without a side are skipped entirely; neither orders nor positions are
-            // updated from them.
+            // Sell-side orders in contract pushes are skipped entirely; neither orders nor
+            // positions are updated from them.
             if (order.Side == WS_CONST.RPL_SIDE_SELL)
                 continue;
 

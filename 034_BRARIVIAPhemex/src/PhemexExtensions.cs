@@ -55,6 +55,9 @@ public static class PhemexExtensions
 		return (ts / 1000000L).FromUnixTimestampMs();
 	}
 
+	/// <summary>A time a push may leave out: a missing one is the Unix epoch.</summary>
+	public static DateTime FromUnixNs(this long? ts) => FromUnixNs(ts.GetValueOrDefault());
+
 	/// <summary>
 	/// Strings go through the lenient parser and yield 0 on failure; other types may throw from
 	/// Convert.ToDecimal.
@@ -80,6 +83,21 @@ public static class PhemexExtensions
 		"Filled" or "Canceled" or "Deactivated" => OBVENO.DataFeedsCore.OrderStates.Done,
 		"Rejected" => OBVENO.DataFeedsCore.OrderStates.Failed,
 		_ => OBVENO.DataFeedsCore.OrderStates.None,
+	};
+
+	/// <summary>
+	/// What an order push's <c>execStatus</c> tells of the order: placed, traded, cancelled, replaced,
+	/// rejected or expired.
+	/// </summary>
+	public static OBVENO.DataFeedsCore.ExecutionType ToExecutionType(this string status) => status switch
+	{
+		"New" or "PendingNew" => OBVENO.DataFeedsCore.ExecutionType.New,
+		"PartiallyFilled" or "Filled" or "MakerFill" or "TakerFill" => OBVENO.DataFeedsCore.ExecutionType.Trade,
+		"Canceled" or "PendingCancel" => OBVENO.DataFeedsCore.ExecutionType.Canceled,
+		"Replaced" or "PendingReplace" => OBVENO.DataFeedsCore.ExecutionType.Replaced,
+		"Rejected" or "CreateRejected" => OBVENO.DataFeedsCore.ExecutionType.Rejected,
+		"Expired" => OBVENO.DataFeedsCore.ExecutionType.Expired,
+		_ => OBVENO.DataFeedsCore.ExecutionType.None,
 	};
 
 	/// <summary>The direction of an order push's <c>side</c>.</summary>

@@ -15,8 +15,8 @@ namespace BRARIVIA.Phemex.WsMessages
     public static class WS_CONST
     {
         public const string PUSH_ACTION_SNAPSHOT = "snapshot";
-        /// <summary>The side of an order entry the account push skips: an empty one.</summary>
-        public const string RPL_SIDE_SELL = "";
+        /// <summary>The side of an order entry the account push skips: a sell one.</summary>
+        public const string RPL_SIDE_SELL = "Sell";
     }
 
     /// <summary>

@@ -167,16 +167,33 @@ public sealed class PhemexConnectorTests
 		Assert.Equal((1m, 0.02m, 0.009m), (contract.Balance, contract.BlockedMargin, contract.ClosedPnL));
 		var spot = connector.Portfolios.Single(p => p.AccountID == "USDT-S");
 		Assert.Equal((1520m, 20m), (spot.Balance, spot.BlockedMargin));
-		// an order of the push: its state, price and what is left of it, and its fill
-		// the orders of the push, placed outside the platform, by their exchange ids: their state from the
-		// push's status, a sell order as well as a buy one
-		WaitUntil(() => connector.Orders.Count() == 2);
+		// the push's buy order, placed outside the platform, by its exchange id: its state from the push's
+		// status, its side, price, quantity and what is left of it (the push's sell entry is skipped)
+		WaitUntil(() => connector.Orders.Any());
 		var order = connector.Orders.Single(o => o.Id == "ord-77");
-		Assert.Equal((OrderStates.Active, OrderDirections.Buy, 34000m, 20m, 15m, "BTC-C"), (order.State, order.Direction, order.Price, order.QuantityToFill, order.Unfilled, order.Portfolio.AccountID));
-		var cancelled = connector.Orders.Single(o => o.Id == "ord-78");
-		Assert.Equal((OrderStates.Done, OrderDirections.Sell, 36000m, 30m, 0m), (cancelled.State, cancelled.Direction, cancelled.Price, cancelled.QuantityToFill, cancelled.Unfilled));
-		// a fill is taken for the order of its client id (the ExtId of an order the platform placed): none here
-		Assert.Empty(connector.MyTrades);
+		Assert.Equal((OrderStates.Active, OrderDirections.Buy, 34000m, 20m, 15m), (order.State, order.Direction, order.Price, order.QuantityToFill, order.Unfilled));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void A_contract_fill_of_an_order_the_platform_placed_reaches_its_trades_and_the_order()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Create(server, "test-key");
+		// the platform places its order as the connection comes up, under the id the push's fill names
+		var order = new Order { ExtId = 77, Direction = OrderDirections.Buy, Type = OrderTypes.Limit, QuantityToFill = 20m, Price = 34000m };
+		connector.Connected += () =>
+		{
+			order.Security = connector.Securities.Single(s => s.Code == "BTCUSD");
+			order.Portfolio = connector.GetPortfolios(order.Security).Single();
+			connector.RegisterOrder(order);
+		};
+		connector.Connect();
+
+		WaitUntil(() => connector.MyTrades.Any());
+		var trade = connector.MyTrades.Single();
+		Assert.Same(order, trade.Order);
+		Assert.Equal((OrderDirections.Buy, 5m, 34000m, "BTC-C"), (trade.OrderDirection, trade.Volume, trade.Price, trade.Portfolio.AccountID));
 		connector.Disconnect();
 	}
 

@@ -9,7 +9,25 @@ namespace BRARIVIA.Phemex.WsMessages.Pushes;
 public class ContractOrder
 {
     [JsonProperty("cumFeeEv")]
-    public long CumFeeEv { get; set; }
+    public long? CumFeeEv { get; set; }
+
+    [JsonProperty("price")]
+    public decimal? Price { get; set; }
+
+    [JsonProperty("priceRp")]
+    public decimal? PriceRp { get; set; }
+
+    [JsonProperty("avgTransactPriceEp")]
+    public decimal? AvgTransactPriceEp { get; set; }
+
+    /// <summary>The order's status (<see cref="OrdStatus"/>).</summary>
+    public string OrderStatus => OrdStatus;
+
+    /// <summary>The order's quantity (<see cref="OrderQty"/>).</summary>
+    public decimal? Qty => OrderQty;
+
+    /// <summary>What was done to the order (<see cref="Action"/>).</summary>
+    public string ActionDescription => Action;
 
     [JsonProperty("accountID")]
     public long AccountId { get; set; }
@@ -127,7 +145,7 @@ public class ContractOrder
     public int FeeRateEr { get; set; }
 
     [JsonProperty("leavesQty")]
-    public decimal LeavesQty { get; set; }
+    public decimal? LeavesQty { get; set; }
 
     [JsonProperty("leavesValueEv")]
     public int LeavesValueEv { get; set; }
@@ -169,7 +187,7 @@ public class ContractOrder
     /// Long holds scaled stop prices that exceed int, unlike StopLossEp and TakeProfitEp.
     /// </summary>
     [JsonProperty("stopPxEp")]
-    public long StopPxEp { get; set; }
+    public long? StopPxEp { get; set; }
 
     [JsonProperty("stopPxRp")]
     public long StopPxRp { get; set; }
@@ -184,7 +202,7 @@ public class ContractOrder
     public string TimeInForce { get; set; }
 
     [JsonProperty("transactTimeNs")]
-    public long TransactTimeNs { get; set; }
+    public long? TransactTimeNs { get; set; }
 
     [JsonProperty("userID")]
     public int UserID { get; set; }
