@@ -680,9 +680,9 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 		{
 			try
 			{
-				// Connecting does nothing unless the auth client is already connected, and no
+				// Connecting does nothing while the auth client is already connected, and no
 				// message is shown in that case.
-				if (this.Resolve<IAuthClient>().ConnectionState != ConnectionStates.Connected)
+				if (this.Resolve<IAuthClient>().ConnectionState == ConnectionStates.Connected)
 					return;
 
 				this.Resolve<IAmplitudeService>().EnteredDataClickConnect();
