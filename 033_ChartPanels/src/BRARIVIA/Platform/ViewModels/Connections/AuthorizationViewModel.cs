@@ -599,9 +599,10 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 		}
 
 		/// <summary>
-		/// Signed in: the platform's services are initialized and the chosen workspace checked,
-		/// then the dialog closes and the workspace is handed on. A failure is shown and the
-		/// dialog stays open for another attempt.
+		/// Signed in: the server list is updated from the servers announced and the sign-in's
+		/// settings saved, the platform's services are initialized and the chosen workspace
+		/// checked, then the dialog closes and the workspace is handed on. A failure is shown and
+		/// the dialog stays open for another attempt.
 		/// </summary>
 		private async void OnLoggedIn(string message)
 		{
@@ -610,6 +611,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 				if (!message.IsNullOrWhiteSpace())
 					ShowMessage(message, MessageBoxImage.Information);
 
+				await Task.WhenAll(PreInitTasks());
 				await PreInitializeAsync();
 				if (!await CheckWorkspaceAsync())
 					return;

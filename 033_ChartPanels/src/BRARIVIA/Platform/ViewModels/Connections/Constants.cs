@@ -1,7 +1,6 @@
 namespace BRARIVIA.Platform.ViewModels.Connections
 {
 	using BRARIVIA.Platform.Settings.Charting;
-	using BRARIVIA.Platform.Settings.Common;
 
 	/// <summary>
 	/// The names the sign-in view model logs under and stores its settings by: the same keys the
@@ -11,7 +10,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 	{
 		public const string LogAuthorizationViewModelName = nameof(AuthorizationViewModel);
 
-		public const string PlatformSettingsName = nameof(PlatformSettings);
+		public static readonly string PlatformSettingsName = EmbeddedStringLoader.Lookup(1805333922);
 
 		public const string TimeFrameSettingsName = nameof(TimeFrameSettings);
 
