@@ -43,11 +43,11 @@ namespace Utils.Common.Settings
 			=> new SettingsGroup(Path.Combine(this.path, name), extension ?? this.extension, Serializer);
 
 		/// <summary>
-		/// The names of the values stored, without the extension.
+		/// The names of the values stored, without the group's extension.
 		/// </summary>
 		public IEnumerable<string> GetNames()
 			=> Directory.Exists(this.path)
-				? Directory.GetFiles(this.path, "*" + this.extension).Select(Path.GetFileNameWithoutExtension).ToList()
+				? Directory.GetFiles(this.path, "*" + this.extension).Select(file => Path.GetFileName(file)[..^this.extension.Length]).ToList()
 				: Enumerable.Empty<string>();
 
 		/// <summary>

@@ -7,38 +7,51 @@ using Xunit;
 
 namespace Program.Tests.Platform
 {
-    // The start on a clean machine, as PlatformApplication takes its first steps: the settings folder
-    // it checks (LoadPlatformSettings), then the workspace list the sign-in window shows
-    // (InitializeWorkspaceProvider, AuthorizationViewModel). Without a config the folders lie under
-    // the current folder.
-    public class FirstStartTests
+    // The start as PlatformApplication takes its first steps, with the program's config and %APPDATA% in a
+    // folder of the test's: the settings folder it checks (LoadPlatformSettings), then the workspace list the
+    // sign-in window shows (InitializeWorkspaceProvider, AuthorizationViewModel).
+    public class FirstStartTests : IDisposable
     {
+        private readonly string appData = Environment.GetEnvironmentVariable("APPDATA");
+        private readonly string folder = Directory.CreateTempSubdirectory().FullName;
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("APPDATA", this.appData);
+            Directory.Delete(this.folder, true);
+        }
+
+        private DockingWorkspaceProvider Start(out string settingsPath)
+        {
+            Environment.SetEnvironmentVariable("APPDATA", this.folder + Path.DirectorySeparatorChar);
+            var paths = new PlatformPathProvider(new HostAppConfig());
+            settingsPath = PlatformPathExtensions.GetRootSettingsPath(paths);
+            var settingsGroup = new SettingsGroup(new FileSettingsStorage(settingsPath, EmbeddedStringLoader.Lookup(1805333972)), new NewtonsoftJsonSerializer { IncludeTypeName = true });
+            var workspaceSettings = settingsGroup.GetSubGroup(PlatformPathExtensions.GetQuinaryPlatformPath(paths, false), EmbeddedStringLoader.Lookup(1805334398));
+            // 014's layout-document parser (this project builds its own copy of that class too)
+            var create = typeof(DockingWorkspaceProvider).GetConstructors()[0];
+            var parser = Activator.CreateInstance(create.GetParameters()[2].ParameterType.Assembly.GetType("BRARIVIA.Docking.DXSerialization.XtraDocumentParser"));
+            return (DockingWorkspaceProvider)create.Invoke(new[] { paths, workspaceSettings, parser, null });
+        }
+
         [Fact]
         public void A_first_start_finds_its_settings_folder_and_lists_no_workspace()
         {
-            var current = Environment.CurrentDirectory;
-            var folder = Directory.CreateTempSubdirectory().FullName;
-            Environment.CurrentDirectory = folder;
-            try
-            {
-                var paths = new PlatformPathProvider(new HostAppConfig());
-                var settingsPath = PlatformPathExtensions.GetRootSettingsPath(paths);
-                Assert.True(Directory.Exists(settingsPath));
+            var provider = Start(out var settingsPath);
 
-                var settingsGroup = new SettingsGroup(new FileSettingsStorage(settingsPath, EmbeddedStringLoader.Lookup(1805333972)), new NewtonsoftJsonSerializer { IncludeTypeName = true });
-                var workspaceSettings = settingsGroup.GetSubGroup(PlatformPathExtensions.GetQuinaryPlatformPath(paths, false), EmbeddedStringLoader.Lookup(1805334398));
-                // 014's layout-document parser (this project builds its own copy of that class too)
-                var create = typeof(DockingWorkspaceProvider).GetConstructors()[0];
-                var parser = Activator.CreateInstance(create.GetParameters()[2].ParameterType.Assembly.GetType("BRARIVIA.Docking.DXSerialization.XtraDocumentParser"));
-                var provider = (DockingWorkspaceProvider)create.Invoke(new[] { paths, workspaceSettings, parser, null });
+            Assert.True(Directory.Exists(settingsPath));
+            Assert.Empty(provider.GetNames());
+        }
 
-                Assert.Empty(provider.GetNames());
-            }
-            finally
-            {
-                Environment.CurrentDirectory = current;
-                Directory.Delete(folder, true);
-            }
+        [Fact]
+        public void A_workspace_of_an_older_install_is_moved_into_the_workspaces_folder_and_listed_and_found_by_its_name()
+        {
+            var provider = Start(out var settingsPath);
+            var older = Directory.CreateDirectory(Path.Combine(settingsPath, "Oanda", "Workspaces")).FullName;
+            File.WriteAllText(Path.Combine(older, "Night ES-NQ" + EmbeddedStringLoader.Lookup(1805334398)), "{}");
+
+            Assert.Equal(new[] { "Night ES-NQ" }, provider.GetNames());
+            Assert.True(provider.Exists("Night ES-NQ"));
         }
     }
 }

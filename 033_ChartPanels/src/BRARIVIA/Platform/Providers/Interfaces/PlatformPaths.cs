@@ -62,7 +62,10 @@ namespace BRARIVIA.Platform.Providers.Interfaces
         DomPanelTemplates,
         [Column("HeatmapPanelTemplatesFolder")]
         HeatmapPanelTemplates,
-        [Column("TimeAndSalesPanelTemplatesFolder")]
+        /// <summary>
+        /// The workspaces' folder, which the workspace provider reads and the migration fills.
+        /// </summary>
+        [Column("WorkspacesFolder")]
         TimeAndSalesPanelTemplates,
         [Column("VolumeAnalysisPanelTemplatesFolder")]
         VolumeAnalysisPanelTemplates,
