@@ -599,9 +599,10 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 		}
 
 		/// <summary>
-		/// Signed in: the platform's services are initialized and the chosen workspace checked,
-		/// then the dialog closes and the workspace is handed on. A failure is shown and the
-		/// dialog stays open for another attempt.
+		/// Signed in: the server list is updated from the servers announced and the sign-in's
+		/// settings saved, the platform's services are initialized and the chosen workspace
+		/// checked, then the dialog closes and the workspace is handed on. A failure is shown and
+		/// the dialog stays open for another attempt.
 		/// </summary>
 		private async void OnLoggedIn(string message)
 		{
@@ -610,6 +611,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 				if (!message.IsNullOrWhiteSpace())
 					ShowMessage(message, MessageBoxImage.Information);
 
+				await Task.WhenAll(PreInitTasks());
 				await PreInitializeAsync();
 				if (!await CheckWorkspaceAsync())
 					return;
@@ -680,9 +682,9 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 		{
 			try
 			{
-				// Connecting does nothing unless the auth client is already connected, and no
+				// Connecting does nothing while the auth client is already connected, and no
 				// message is shown in that case.
-				if (this.Resolve<IAuthClient>().ConnectionState != ConnectionStates.Connected)
+				if (this.Resolve<IAuthClient>().ConnectionState == ConnectionStates.Connected)
 					return;
 
 				this.Resolve<IAmplitudeService>().EnteredDataClickConnect();
