@@ -16,10 +16,10 @@ namespace OBVENO.DataFeedsCore
             System.IO.File.ReadAllBytes(System.IO.Path.ChangeExtension(assembly.Location, ".cfg"));
 
         /// <summary>
-        /// The securities that match the filter: the filter's code found (without regard to case) in
-        /// the security's name (<paramref name="checkName"/>) or code (<paramref name="checkLocalName"/>),
-        /// its id equal to the security's ids (<paramref name="checkIsin"/>), and its exchange and
-        /// type where it gives them.
+        /// The securities that match the filter: the security's exchange the filter's exchange, where it gives one
+        /// (<paramref name="checkName"/>); its code the filter's code (<paramref name="checkLocalName"/>), else
+        /// holding it; its ids the filter's id (<paramref name="checkIsin"/>); its type the filter's type, where it
+        /// gives one. Case is ignored.
         /// </summary>
         public static IEnumerable<Security> Filter(this IEnumerable<Security> securities, SecurityFilter filter, bool checkName, bool checkLocalName, bool checkIsin)
         {
@@ -30,14 +30,11 @@ namespace OBVENO.DataFeedsCore
 
             return securities.Where(security =>
             {
-                if (!string.IsNullOrEmpty(filter.Code) && (checkName || checkLocalName))
-                {
-                    var match = checkLocalName && (security.Code ?? string.Empty).Contains(filter.Code, comparison)
-                                || checkName && (security.Name ?? string.Empty).Contains(filter.Code, comparison);
-
-                    if (!match)
-                        return false;
-                }
+                if (!string.IsNullOrEmpty(filter.Code)
+                    && !(checkLocalName
+                        ? string.Equals(security.Code, filter.Code, comparison)
+                        : (security.Code ?? string.Empty).Contains(filter.Code, comparison)))
+                    return false;
 
                 if (!string.IsNullOrEmpty(filter.Id) && checkIsin
                     && !string.Equals(security.SecurityId, filter.Id, comparison)
@@ -45,7 +42,7 @@ namespace OBVENO.DataFeedsCore
                     && security.IsinId.ToString(CultureInfo.InvariantCulture) != filter.Id)
                     return false;
 
-                if (!string.IsNullOrEmpty(filter.Exchange) && !string.Equals(security.Exchange, filter.Exchange, comparison))
+                if (checkName && !string.IsNullOrEmpty(filter.Exchange) && !string.Equals(security.Exchange, filter.Exchange, comparison))
                     return false;
 
                 if (filter.Type.HasValue && security.Type != filter.Type.Value)
@@ -55,7 +52,7 @@ namespace OBVENO.DataFeedsCore
             });
         }
 
-        /// <summary>The securities whose name or code holds the filter's code, or whose id is the filter's id.</summary>
+        /// <summary>The securities of the filter's exchange, code, id and type.</summary>
         public static IEnumerable<Security> Filter(this IEnumerable<Security> securities, SecurityFilter filter)
             => Filter(securities, filter, true, true, true);
 

@@ -131,10 +131,10 @@ public sealed class BitmexConnectorTests
 		Assert.Equal(new DateTime(2027, 3, 26, 12, 0, 0), securities[0].Expiration.ToUniversalTime());
 		Assert.Equal(default, securities[1].Expiration);
 
-		connector.SearchSecurities(new SecurityFilter { Code = "xbt" });
+		connector.SearchSecurities(new SecurityFilter { Code = "xbtusd" });
 		Assert.True(results.TryTake(out var found, Wait));
 		Assert.Null(found.Item2);
-		Assert.Equal(new[] { "XBTH27", "XBTUSD" }, found.Item3.Select(s => s.Code).OrderBy(c => c));
+		Assert.Equal("XBTUSD", Assert.Single(found.Item3).Code);
 
 		connector.SearchSecurities(new SecurityFilter { Code = "DOGEUSD" });
 		Assert.True(results.TryTake(out var unknown, Wait));

@@ -78,11 +78,12 @@ public sealed class FixConnectorTests : IDisposable
             Assert.Empty(_counterparty.Received);
     }
 
-    private Security Find(string code)
+    private Security Find(string code, FixConnector connector = null)
     {
+        connector ??= _connector;
         var found = new BlockingCollection<Security[]>();
-        _connector.SearchSecuritiesResult += (_, _, s) => found.Add(s.ToArray());
-        _connector.SearchSecurities(new SecurityFilter { Code = code });
+        connector.SearchSecuritiesResult += (_, _, s) => found.Add(s.ToArray());
+        connector.SearchSecurities(new SecurityFilter { Code = code });
         Assert.True(found.TryTake(out var securities, Wait));
         return Assert.Single(securities);
     }
@@ -119,8 +120,7 @@ public sealed class FixConnectorTests : IDisposable
         Assert.Equal(("run-account", "SBER", 10m), (position.AccountID, position.Security.Code, position.Volume));
     }
 
-    [Fact]
-    public void Exante_PortfolioRowsGiveTheAccountWhichAnOrderGoesOutWith()
+    private FixConnector ConnectExante()
     {
         var settings = new ExanteFixConnectorSettings
         {
@@ -135,7 +135,22 @@ public sealed class FixConnectorTests : IDisposable
         connector.Connected += connected.Set;
         connector.Connect();
         Assert.True(connected.Wait(Wait));
+        return connector;
+    }
 
+    [Fact]
+    public void Exante_SearchFindsTheSecurityItsListGives()
+    {
+        var connector = ConnectExante();
+        var security = Find("SBER", connector);
+        Assert.Equal(("SBER", "MOEX", 0.01m), (security.Code, security.Exchange, security.TickSize));
+        connector.Disconnect();
+    }
+
+    [Fact]
+    public void Exante_PortfolioRowsGiveTheAccountWhichAnOrderGoesOutWith()
+    {
+        var connector = ConnectExante();
         WaitUntil(() => connector.Portfolios.Any(p => p.OpenPnL == 46.5m) && connector.Positions.Any());
         var portfolio = Assert.Single(connector.Portfolios);
         Assert.Equal(("run-account", 150000m, (decimal?)12000m), (portfolio.AccountID, portfolio.Balance, portfolio.BlockedMargin));
