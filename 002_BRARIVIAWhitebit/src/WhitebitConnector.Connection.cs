@@ -59,6 +59,10 @@ public partial class WhitebitConnector
         }
     }
 
+    /// <summary>The platform's leverage setting: the account's leverage (<see cref="ChangeLeverageAsync"/>).</summary>
+    protected override Task OnChangeMarginParametersAsync(Position position, bool? isolated, decimal? leverage)
+        => ChangeLeverageAsync(leverage);
+
     /// <summary>The account's state at the start of a session (<see cref="AccountSyncStateMachine"/>).</summary>
     private Task PrepareSessionAsync()
     {

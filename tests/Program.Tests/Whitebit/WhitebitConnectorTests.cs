@@ -132,6 +132,18 @@ public sealed class WhitebitConnectorTests
 	}
 
 	[Fact]
+	public void The_platforms_leverage_setting_sets_the_accounts_leverage()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+
+		Assert.True(connector.ChangeMarginParametersAsync(connector.Positions.Single(), null, 5).Wait(Wait));
+
+		Assert.Equal(5, (int)Payload(server, "POST /api/v4/collateral-trading/adjust_leverage")["leverage"]);
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void The_balances_become_futures_portfolios()
 	{
 		using var server = new StandIn(Folder);
