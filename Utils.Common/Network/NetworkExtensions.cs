@@ -8,7 +8,7 @@ namespace Utils.Common.Network
 	{
 		/// <summary>
 		/// "host:port" or "scheme://host:port" as an end point: an <see cref="IPEndPoint"/> for an
-		/// address, else a <see cref="DnsEndPoint"/>.
+		/// address, else a <see cref="DnsEndPoint"/>; text without a port throws <see cref="FormatException"/>.
 		/// </summary>
 		public static EndPoint ToEndPoint(this string value)
 		{
@@ -18,6 +18,8 @@ namespace Utils.Common.Network
 				text = text.Substring(scheme + 3).TrimEnd('/');
 
 			var colon = text.LastIndexOf(':');
+			if (colon < 0)
+				throw new FormatException($"'{value}' is no host:port.");
 			var host = text.Substring(0, colon).Trim('[', ']');
 			var port = int.Parse(text.Substring(colon + 1), CultureInfo.InvariantCulture);
 
