@@ -112,6 +112,9 @@ internal static class Program
 		connector.Connect();
 		WaitHandle.WaitAny(new[] { connected.WaitHandle, disconnected.WaitHandle }, wait);
 		Print($"state: IsConnected={connector.IsConnected} IsConnecting={connector.IsConnecting}");
+		// A refused connect ends the run: the platform asks nothing more of a connection that did not connect.
+		if (disconnected.IsSet && !connector.IsConnected)
+			return 1;
 
 		var securities = connector.Securities.ToArray();
 		Print($"securities ({securities.Length}): {string.Join(", ", securities.Select(s => $"{s.Code} tick={s.TickSize} lot={s.LotSize}{(s.Expiration != default ? " exp=" + s.Expiration.ToString("yyyy-MM-dd") : "")}"))}");
