@@ -17,7 +17,7 @@ namespace Program.Tests.Binance;
 /// <summary>
 /// The Binance connector run as the platform (and examples/ConnectorRun) runs it, on its futures account: its
 /// settings create it and apply themselves, then Connect, against the loopback stand-in, which answers from
-/// Binance/stand-in (the same input as examples/ConnectorRun/runs/binance).
+/// examples/ConnectorRun/runs/binance (copied to Binance/stand-in).
 /// </summary>
 public sealed class BinanceConnectorTests
 {

@@ -180,11 +180,11 @@ public sealed class BinanceRulesTests
 		using var server = new StandIn(Folder);
 		using var client = new BinanceRestClient($"http://127.0.0.1:{server.Port}", "test-key", "test-secret");
 
-		var response = await client.SendCommand(new CancelOrder { Symbol = "BTCUSDT", OrderId = 1, UserData = 77L }, ApiTypes.Spot);
+		var response = await client.SendCommand(new CancelOrder { Symbol = "BTCUSDT", OrderId = 1, UserData = 77L }, ApiTypes.Margin);
 
 		var error = Assert.IsType<ErrorResponse>(response);
-		Assert.Equal((404, "Not Found", CommandType.Order, (object)77L, ApiTypes.Spot, MessageChannelTypes.Error), (error.Code, error.Message, error.CommandType, error.Data, error.ApiType, error.ChannelType));
-		Assert.Contains(server.HttpRequests, r => r.StartsWith("DELETE //api/v3/order?symbol=BTCUSDT&orderId=1&timestamp="));
+		Assert.Equal((404, "Not Found", CommandType.Order, (object)77L, ApiTypes.Margin, MessageChannelTypes.Error), (error.Code, error.Message, error.CommandType, error.Data, error.ApiType, error.ChannelType));
+		Assert.Contains(server.HttpRequests, r => r.StartsWith("DELETE //sapi/v1/margin/order?symbol=BTCUSDT&orderId=1&timestamp="));
 	}
 
 	[Fact]
