@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using BRARIVIA.Platform.ViewModels.Connections;
 using BRARIVIA.Platform.Settings.Common;
 using Newtonsoft.Json;
 using Utils.Common;
@@ -25,29 +28,28 @@ public class PlatformSettingsTests
         });
 
     [Fact]
-    public void SettingsSavedFromTheCommonSettingsAreWhatTheNextStartSignsInAndOpensWith()
+    public void The_sign_in_windows_remembered_login_and_password_are_what_the_next_start_loads()
     {
         var folder = Directory.CreateTempSubdirectory().FullName;
         try
         {
-            // MainViewModel.EditCommonSettings saves them under the key the start loads.
-            var settings = new PlatformSettings
-            {
-                Login = "trader", Password = "pa55".ToSecureString(), SelectedServer = "main",
-                LoadLastWorkspace = true, ActiveWorkspaceName = "Scalping", SelectedCultureName = "de-DE",
-                DatabaseBackupPeriod = TimeSpan.FromDays(3),
-            };
-            settings.DefaultTemplates["Chart"] = "Night";
-            settings.OrderEvents.Add("Filled");
-            Start(folder).Save(EmbeddedStringLoader.Lookup(1805333922), settings);
+            // The sign-in window's own save (AuthorizationViewModel.SaveSettings) on the settings the start loaded;
+            // the window's constructor needs the started container, so its fields are set as the constructor sets them.
+            var settings = new PlatformSettings { SelectedCultureName = "de-DE", DatabaseBackupPeriod = TimeSpan.FromDays(3) };
+            var window = RuntimeHelpers.GetUninitializedObject(typeof(AuthorizationViewModel));
+            void Set(string field, object value) => typeof(AuthorizationViewModel).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(window, value);
+            Set("_commonSettings", Start(folder));
+            Set("_platformSettings", settings);
+            Set("_login", "trader");
+            Set("_password", "pa55");
+            Set("_remember", true);
+            typeof(AuthorizationViewModel).GetMethod("SaveSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, null);
 
+            // PlatformApplication.LoadPlatformSettings loads them under this key.
             var loaded = Start(folder).Load<PlatformSettings>(EmbeddedStringLoader.Lookup(1805333922), (DeserializeErrorEventHandler)null, null);
 
-            Assert.Equal(("trader", "pa55", "main"), (loaded.Login, loaded.Password.ToSimpleString(), loaded.SelectedServer));
-            Assert.Equal((true, "Scalping", "de-DE"), (loaded.LoadLastWorkspace, loaded.ActiveWorkspaceName, loaded.SelectedCultureName));
-            Assert.Equal(TimeSpan.FromDays(3), loaded.DatabaseBackupPeriod);
-            Assert.Equal("Night", Assert.Single(loaded.DefaultTemplates).Value);
-            Assert.Equal("Filled", Assert.Single(loaded.OrderEvents));
+            Assert.Equal(("trader", "pa55", true), (loaded.Login, loaded.Password.ToSimpleString(), loaded.Remember));
+            Assert.Equal(("de-DE", TimeSpan.FromDays(3)), (loaded.SelectedCultureName, loaded.DatabaseBackupPeriod));
         }
         finally
         {
