@@ -134,20 +134,22 @@ public sealed class OkxConnectorTests
 	}
 
 	[Fact]
-	public void An_order_is_registered_pushed_working_and_cancelled_and_an_earlier_one_followed_to_its_fill()
+	public void A_limit_order_made_as_the_depth_ladder_makes_it_is_registered_pushed_working_and_cancelled_and_an_earlier_one_followed_to_its_fill()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
 		var failures = new ConcurrentQueue<string>();
 		connector.OrdersRegisterFailed += (m, _) => failures.Enqueue(m);
 		connector.OrdersCancelFailed += (m, _) => failures.Enqueue(m);
+		// made as TradingDepthOfMarket.PlaceOrder makes it, with no time in force; the quantity is the run's order's
 		var order = new Order
 		{
+			Type = OrderTypes.Limit,
+			Direction = OrderDirections.Sell,
+			Price = 98000m,
 			Security = connector.Securities.Single(s => s.Code == "BTC-USDT-SWAP"),
 			Portfolio = connector.Portfolios.Single(),
-			Direction = OrderDirections.Buy,
-			Type = OrderTypes.Market,
-			QuantityToFill = 1m,
+			QuantityToFill = 2m,
 		};
 
 		connector.RegisterOrder(order);
@@ -157,8 +159,9 @@ public sealed class OkxConnectorTests
 		WaitUntil(() => order.State == OrderStates.Done);
 
 		var body = JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /api/v5/trade/order <- {")).Split(" <- ")[1]);
-		Assert.Equal(("BTC-USDT-SWAP", "buy", "market", "1", "cross", order.ExtId.ToString()), ((string)body["instId"], (string)body["side"], (string)body["ordType"], (string)body["sz"], (string)body["tdMode"], (string)body["clOrdId"]));
+		Assert.Equal(("BTC-USDT-SWAP", "sell", "limit", "98000", "2", "cross", order.ExtId.ToString()), ((string)body["instId"], (string)body["side"], (string)body["ordType"], (string)body["px"], (string)body["sz"], (string)body["tdMode"], (string)body["clOrdId"]));
 		Assert.Equal(order.Id, (string)JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /api/v5/trade/cancel-order <- {")).Split(" <- ")[1])["ordId"]);
+		Assert.Equal((OrderDirections.Sell, OrderTypes.Limit, 98000m, 2m), (order.Direction, order.Type, order.Price, order.QuantityToFill));
 		Thread.Sleep(200);
 		Assert.Empty(failures);
 
@@ -219,7 +222,7 @@ public sealed class OkxConnectorTests
 	}
 
 	[Fact]
-	public void A_limit_order_without_its_time_in_force_fails_and_a_post_only_one_goes_as_such()
+	public void A_limit_order_with_a_time_in_force_OKX_does_not_map_fails_and_a_post_only_one_goes_as_such()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
@@ -236,9 +239,10 @@ public sealed class OkxConnectorTests
 		};
 
 		var plain = Limit();
+		plain.TimeInForce = TimeInForce.Day;
 		connector.RegisterOrder(plain);
 		Assert.True(failures.TryTake(out var failure, Wait));
-		Assert.Contains("Order.TimeInForce = 0", failure);
+		Assert.Contains("Order.TimeInForce = Day", failure);
 		Assert.Equal(OrderStates.Failed, plain.State);
 
 		var postOnly = Limit();
