@@ -88,6 +88,8 @@ public sealed class Counterparty : MessageCracker, IApplication, IDisposable
     public void Dispose()
     {
         _acceptor.Stop(true);
+        // Disposed now rather than by its finalizer, which would drop a later counterparty's sessions of the same ids.
+        _acceptor.Dispose();
         File.Delete(_dictionary);
     }
 
