@@ -8,7 +8,7 @@ using System.ComponentModel;
 using ProtoBuf;
 
 /// <summary>
-/// Envelope for every server message. Each kind sits under its own tag; the repeated ones are lists that are never null. Written from the connector's calls; the tag numbers are not known and are taken in the order the fields are used.
+/// Envelope for every server message. Each kind sits under its own tag; the repeated ones are lists that are never null, but for BalanceInfoes, which stays null when a message carries no balance, as the connector reads it. Written from the connector's calls; the tag numbers are not known and are taken in the order the fields are used.
 /// </summary>
 [global::ProtoBuf.ProtoContract()]
 public class ServerResponseMsg : global::ProtoBuf.IExtensible
@@ -28,7 +28,7 @@ public class ServerResponseMsg : global::ProtoBuf.IExtensible
   public InfoRespMsg? InfoMsg { get; set; }
 
   [global::ProtoBuf.ProtoMember(5, Name = @"BalanceInfo")]
-  public List<BalanceMsg> BalanceInfoes { get; } = new List<BalanceMsg>();
+  public List<BalanceMsg>? BalanceInfoes { get; set; }
 
   [global::ProtoBuf.ProtoMember(6, Name = @"DailyPl")]
   public List<DailyPlRespMsg> DailyPls { get; } = new List<DailyPlRespMsg>();
