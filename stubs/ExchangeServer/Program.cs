@@ -27,7 +27,11 @@
 //   "bin:<text>" too, its text read as Latin-1 bytes with "\xNN" for the byte NN and "\\" for a backslash, after
 //   its placeholders are filled (so a regex group can echo bytes of a binary message, e.g. an id).
 // Placeholders {{name}} in answers are filled, in this order, from: the regex's named group; the first JSON property
-// "name" anywhere in the incoming message (or HTTP body); the query parameter or form field "name". Else left as is.
+// "name" anywhere in the incoming message (or HTTP body; with none, the JSON that a header carries as Base64); the
+// query parameter or form field "name". Else left as is.
+// {{name@key=id}} is the field "name" of the latest earlier request or message of the run (HTTP or WebSocket) whose
+// field "key" holds this one's field "id" (a cancellation's answer takes the order's fields from the request that
+// placed it, found by the id that the cancel names); else left as is.
 // Incoming binary frames are logged as base64 and matched as Latin-1 text.
 using System;
 using System.Collections.Concurrent;
@@ -61,6 +65,9 @@ namespace ExchangeServer
 
 		// each open WebSocket session's send, with the @http rules of its rules file
 		private static readonly ConcurrentDictionary<Func<string, Task>, List<Rule>> Sessions = new();
+
+		// every request and message received so far (body, query and form fields), for {{name@key=id}}
+		private static readonly ConcurrentQueue<(string Body, NameValueCollection Values)> Received = new();
 
 		private static int Main(string[] args)
 		{
@@ -115,6 +122,8 @@ namespace ExchangeServer
 				var values = new NameValueCollection(request.QueryString);
 				if (!body.TrimStart().StartsWith("{") && !body.TrimStart().StartsWith("["))
 					values.Add(HttpUtility.ParseQueryString(body));
+				// a request that carries its JSON only in a header, as Base64 (a signed payload), is filled from that JSON
+				var fields = body.Length > 0 ? body : request.Headers.AllKeys.Select(k => FromBase64Json(request.Headers[k])).FirstOrDefault(j => j != null) ?? body;
 				var file = FindHttpFile(request.HttpMethod, request.Url.AbsolutePath);
 				if (file != null && Path.GetFileNameWithoutExtension(file) == "_")
 					values["_"] = Uri.UnescapeDataString(request.Url.Segments[^1].Trim('/'));
@@ -125,7 +134,7 @@ namespace ExchangeServer
 				}
 				else
 				{
-					var answer = Fill(File.ReadAllText(file), null, body, values);
+					var answer = Fill(File.ReadAllText(file), null, fields, values);
 					var ext = Path.GetExtension(file).ToLowerInvariant();
 					response.ContentType = ext == ".json" ? "application/json" : ext == ".xml" ? "text/xml" : ext == ".gz" ? "application/gzip" : "text/plain";
 					var bytes = Encoding.UTF8.GetBytes(answer);
@@ -141,7 +150,8 @@ namespace ExchangeServer
 					await response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
 				}
 				response.Close();
-				await Push($"{request.HttpMethod} /{string.Join("/", request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries))}", body, values);
+				await Push($"{request.HttpMethod} /{string.Join("/", request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries))}", fields, values);
+				Received.Enqueue((fields, values));
 			}
 			catch (Exception e)
 			{
@@ -159,6 +169,19 @@ namespace ExchangeServer
 			foreach (var (send, rules) in Sessions)
 				foreach (var answer in Answer(rules, request, body, values))
 					await send(answer);
+		}
+
+		private static string FromBase64Json(string value)
+		{
+			try
+			{
+				var text = Encoding.UTF8.GetString(Convert.FromBase64String(value));
+				return text.StartsWith("{") ? text : null;
+			}
+			catch (FormatException)
+			{
+				return null;
+			}
 		}
 
 		private static string FindHttpFile(string method, string path)
@@ -250,6 +273,7 @@ namespace ExchangeServer
 					Log(where, "<-", binary ? "b64:" + Convert.ToBase64String(message.ToArray()) : text);
 					foreach (var answer in Answer(rules, text, text, query))
 						await Send(answer);
+					Received.Enqueue((text, query));
 				}
 				Log(where, "<-", "(closed)");
 			}
@@ -447,6 +471,23 @@ namespace ExchangeServer
 
 		private static string Fill(string answer, Match match, string body, NameValueCollection values)
 		{
+			return Regex.Replace(answer, @"\{\{(\w+)(?:@(\w+)=(\w+))?\}\}", m =>
+			{
+				var name = m.Groups[1].Value;
+				if (!m.Groups[2].Success)
+					return Field(match, body, values, name) ?? m.Value;
+				var id = Field(match, body, values, m.Groups[3].Value);
+				return id == null ? m.Value : Received.Reverse()
+					.Where(r => Field(null, r.Body, r.Values, m.Groups[2].Value) == id)
+					.Select(r => Field(null, r.Body, r.Values, name)).FirstOrDefault(v => v != null) ?? m.Value;
+			});
+		}
+
+		// the regex's named group, else the first JSON property of the body, else the query parameter or form field
+		private static string Field(Match match, string body, NameValueCollection values, string name)
+		{
+			if (match != null && match.Groups[name].Success)
+				return match.Groups[name].Value;
 			JsonElement? json = null;
 			try
 			{
@@ -456,16 +497,10 @@ namespace ExchangeServer
 			catch (JsonException)
 			{
 			}
-			return Regex.Replace(answer, @"\{\{(\w+)\}\}", m =>
-			{
-				var name = m.Groups[1].Value;
-				if (match != null && match.Groups[name].Success)
-					return match.Groups[name].Value;
-				var found = json.HasValue ? FindProperty(json.Value, name) : null;
-				if (found.HasValue)
-					return found.Value.ValueKind == JsonValueKind.String ? found.Value.GetString() : found.Value.GetRawText();
-				return values?[name] ?? m.Value;
-			});
+			var found = json.HasValue ? FindProperty(json.Value, name) : null;
+			if (found.HasValue)
+				return found.Value.ValueKind == JsonValueKind.String ? found.Value.GetString() : found.Value.GetRawText();
+			return values?[name];
 		}
 
 		private static JsonElement? FindProperty(JsonElement element, string name)

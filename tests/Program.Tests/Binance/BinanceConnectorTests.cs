@@ -155,10 +155,10 @@ public sealed class BinanceConnectorTests
 		{
 			Security = connector.Securities.Single(s => s.Code == "BTCUSDT"),
 			Portfolio = connector.Portfolios.Single(),
-			Direction = OrderDirections.Buy,
+			Direction = OrderDirections.Sell,
 			Type = OrderTypes.Limit,
-			QuantityToFill = 0.002m,
-			Price = 59500m,
+			QuantityToFill = 0.037m,
+			Price = 58123.4m,
 		};
 
 		connector.RegisterOrder(order);
@@ -166,11 +166,13 @@ public sealed class BinanceConnectorTests
 		Assert.Equal("8890", order.Id);
 		connector.CancelOrder(order);
 		WaitUntil(() => order.State == OrderStates.Done);
+		// the cancel's report names the order by its client order id and keeps its own price, size and direction
+		Assert.Equal((58123.4m, 0.037m, OrderDirections.Sell), (order.Price, order.QuantityToFill, order.Direction));
 
 		var post = server.HttpRequests.Single(r => r.StartsWith("POST "));
 		var query = post.Substring(post.IndexOf('?') + 1);
 		Assert.StartsWith("POST /fapi/v2/order?", post);
-		Assert.Matches($"^symbol=BTCUSDT&side=BUY&type=LIMIT&timeInForce=GTC&quantity=0.002&price=59500&newClientOrderId=x-hAJA7Gid{order.ExtId}&newOrderRespType=ACK&timestamp=\\d+&signature=[0-9a-f]{{64}}$", query);
+		Assert.Matches($"^symbol=BTCUSDT&side=SELL&type=LIMIT&timeInForce=GTC&quantity=0.037&price=58123.4&newClientOrderId=x-hAJA7Gid{order.ExtId}&newOrderRespType=ACK&timestamp=\\d+&signature=[0-9a-f]{{64}}$", query);
 		Assert.Equal(Signature(query.Substring(0, query.IndexOf("&signature="))), query.Substring(query.IndexOf("&signature=") + 11));
 		Assert.Matches($"^DELETE //fapi/v1/order\\?symbol=BTCUSDT&origClientOrderId=x-hAJA7Gid{order.ExtId}&timestamp=\\d+&signature=[0-9a-f]{{64}}$", server.HttpRequests.Single(r => r.StartsWith("DELETE ")));
 		connector.Disconnect();

@@ -141,15 +141,15 @@ public sealed class OkxConnectorTests
 		var failures = new ConcurrentQueue<string>();
 		connector.OrdersRegisterFailed += (m, _) => failures.Enqueue(m);
 		connector.OrdersCancelFailed += (m, _) => failures.Enqueue(m);
-		// made as TradingDepthOfMarket.PlaceOrder makes it, with no time in force; the quantity is the run's order's
+		// made as TradingDepthOfMarket.PlaceOrder makes it, with no time in force, at a price and size the folder holds nowhere
 		var order = new Order
 		{
 			Type = OrderTypes.Limit,
-			Direction = OrderDirections.Sell,
-			Price = 98000m,
-			Security = connector.Securities.Single(s => s.Code == "BTC-USDT-SWAP"),
+			Direction = OrderDirections.Buy,
+			Price = 2471.35m,
+			Security = connector.Securities.Single(s => s.Code == "ETH-USDT-SWAP"),
 			Portfolio = connector.Portfolios.Single(),
-			QuantityToFill = 2m,
+			QuantityToFill = 11m,
 		};
 
 		connector.RegisterOrder(order);
@@ -159,9 +159,10 @@ public sealed class OkxConnectorTests
 		WaitUntil(() => order.State == OrderStates.Done);
 
 		var body = JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /api/v5/trade/order <- {")).Split(" <- ")[1]);
-		Assert.Equal(("BTC-USDT-SWAP", "sell", "limit", "98000", "2", "cross", order.ExtId.ToString()), ((string)body["instId"], (string)body["side"], (string)body["ordType"], (string)body["px"], (string)body["sz"], (string)body["tdMode"], (string)body["clOrdId"]));
+		Assert.Equal(("ETH-USDT-SWAP", "buy", "limit", "2471.35", "11", "cross", order.ExtId.ToString()), ((string)body["instId"], (string)body["side"], (string)body["ordType"], (string)body["px"], (string)body["sz"], (string)body["tdMode"], (string)body["clOrdId"]));
 		Assert.Equal(order.Id, (string)JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /api/v5/trade/cancel-order <- {")).Split(" <- ")[1])["ordId"]);
-		Assert.Equal((OrderDirections.Sell, OrderTypes.Limit, 98000m, 2m), (order.Direction, order.Type, order.Price, order.QuantityToFill));
+		// the cancel's push names the order by its ordId and keeps its own price, size and direction
+		Assert.Equal((OrderDirections.Buy, OrderTypes.Limit, 2471.35m, 11m), (order.Direction, order.Type, order.Price, order.QuantityToFill));
 		Thread.Sleep(200);
 		Assert.Empty(failures);
 
