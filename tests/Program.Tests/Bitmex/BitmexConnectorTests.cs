@@ -10,6 +10,7 @@ using System.Threading;
 using BRARIVIA.Bitmex;
 using BRARIVIA.Bitmex.Rest.Models;
 using BRARIVIA.Bitmex.SystemMessages;
+using BRARIVIA.Bitmex.WebSocket.Common;
 using Newtonsoft.Json.Linq;
 using OBVENO.DataFeedsCore;
 using Utils.Common.Logging;
@@ -208,6 +209,29 @@ public sealed class BitmexConnectorTests
 		Assert.Equal(new[] { ("6ad0f1c2-0001@4", 6m, 10000m), ("6ad0f1c2-0001@0", 4m, 10000m) },
 			connector.MyTrades.OrderBy(t => t.Time).Select(t => (t.Id, t.Volume, t.Price)));
 		Assert.All(connector.MyTrades, t => Assert.Same(filled, t.Order));
+		connector.Disconnect();
+	}
+
+	[Fact]
+	public void Fills_of_an_order_without_a_price_get_the_price_it_is_later_given()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, new LogItems());
+		WaitUntil(() => connector.Orders.Count() == 2);
+		var time = new DateTime(2026, 12, 13, 10, 0, 5, DateTimeKind.Utc);
+		OrderReport Report(string status, decimal leaves, decimal? price) => new OrderReport
+		{
+			OrderId = "6ad0f1c2-0003", ClOrdId = "", Account = 123456, Symbol = "XBTUSD", Side = "Buy", OrderQty = 10,
+			OrdType = "Market", OrdStatus = status, LeavesQty = leaves, SimpleLeavesQty = leaves, Price = price, Timestamp = time,
+		};
+
+		connector.Answer(new BRARIVIA.Bitmex.WebSocket.V1.Authenticated.Order.Update { Action = OperationActions.Insert, Data = new[] { Report("New", 10, null) } });
+		connector.Answer(new BRARIVIA.Bitmex.WebSocket.V1.Authenticated.Order.Update { Action = OperationActions.Update, Data = new[] { Report("PartiallyFilled", 4, null) } });
+		connector.Answer(new BRARIVIA.Bitmex.WebSocket.V1.Authenticated.Order.Update { Action = OperationActions.Update, Data = new[] { Report("Filled", 0, 10000.5m) } });
+
+		WaitUntil(() => connector.MyTrades.Count(t => t.Id.StartsWith("6ad0f1c2-0003@")) == 2);
+		Assert.Equal(new[] { ("6ad0f1c2-0003@0", 4m, 10000.5m), ("6ad0f1c2-0003@4", 6m, 10000.5m) },
+			connector.MyTrades.Where(t => t.Id.StartsWith("6ad0f1c2-0003@")).OrderBy(t => t.Id).Select(t => (t.Id, t.Volume, t.Price)));
 		connector.Disconnect();
 	}
 

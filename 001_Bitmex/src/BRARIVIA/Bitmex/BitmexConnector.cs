@@ -803,6 +803,7 @@ public partial class BitmexConnector : BaseConnector<BaseResponse, long, string>
         if (target.Price == decimal.Zero &&
             response.Price is not null and not decimal.Zero)
         {
+            target.Price = response.Price.Value;
             EnqueueOrderUpdates(response, target);
         }
 
