@@ -198,8 +198,9 @@ internal sealed class CommandBatcher : BaseLoggerSource, IDisposable
 				if (!(this.ContinueAttached?.Invoke() ?? false)) return;
 				lock (_syncRoot)
 				{
-					// Dispose or another tick may already have cleared the timer.
-					if (_timer == null) return;
+					// Dispose or another tick may already have cleared the timer, or a command may
+					// have been enqueued since the snapshot and still needs the timer.
+					if (_timer == null || _commands.Count > 0) return;
 					_timer.Dispose();
 					_timer = null;
 				}
