@@ -81,7 +81,7 @@ namespace BRARIVIA.Whitebit
               if(deal==null)
                 throw new TypeInitializationException(nameof(WsDeal), null);
               await SwitchToConnectorThreadAsync();
-              OnDealPush(deal);
+              await OnDealPush(deal);
               break;
             default:
               throw new ArgumentOutOfRangeException("WsPush|Method|Unknown " + m.Method);
@@ -120,11 +120,11 @@ namespace BRARIVIA.Whitebit
     /// For a collateral market, positions are refreshed before the fill is recorded, so the margin
     /// totals include the new deal.
     /// </summary>
-    private async void OnDealPush(WsDeal p)
+    private async Task OnDealPush(WsDeal p)
     {
       var instrument = (WhitebitInstrument) Securities
-        .FirstOrDefault(i=>i.Code == p.Market).Parent;
-      if(instrument.IsCollateral)
+        .FirstOrDefault(i=>i.Code == p.Market)?.Parent;
+      if(instrument?.IsCollateral == true)
       {
         var items = await GetOpenPositionsAsync();
         await SwitchToConnectorThreadAsync();
