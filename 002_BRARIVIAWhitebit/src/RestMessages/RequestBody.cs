@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json;
 using BRARIVIA.Whitebit.RestMessages.Enums;
 
@@ -12,12 +13,17 @@ public class RequestBody
 	private string requestUrl;
 
 	/// <summary>
-	/// Readonly with no assignment in this class, so the serialized nonce stays null unless a
-	/// subclass sets it some other way.
+	/// Readonly; set once at construction from the current time in milliseconds.
 	/// </summary>
 	private readonly string nonce;
 
 	private readonly bool nonceWindow;
+
+	public RequestBody()
+	{
+		nonce = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
+		nonceWindow = true;
+	}
 
 	[JsonProperty("request")]
 	public string RequestUrl
