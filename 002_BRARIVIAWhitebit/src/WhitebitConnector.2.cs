@@ -234,11 +234,10 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		// whole ClientOrderId is taken.
 		var clientId = context.Order.ClientOrderId.Split(ResourceStrings.GetString(-1222491728), StringSplitOptions.None).Last();
 
-		// An empty client id falls back to a hash-based id; a non-numeric one becomes 0 through
-		// GetValueOrDefault.
+		// An empty or non-numeric client id falls back to a hash-based id.
 		var orderId = string.IsNullOrEmpty(clientId)
 			? GenerateOrderId(exchangeId, context.Code)
-			: clientId.ToInt64(NumberStyles.Integer, null).GetValueOrDefault();
+			: clientId.ToInt64(NumberStyles.Integer, null) ?? GenerateOrderId(exchangeId, context.Code);
 
 		ProcessOrder(accountId, context.Code, orderId, context.MapOrder);
 	}
