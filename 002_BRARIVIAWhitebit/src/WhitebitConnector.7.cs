@@ -141,9 +141,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 						order.QuantityToFill)
 					: order.QuantityToFill;
 
-				// On spot the amount is truncated to a whole number first. For example, 12.7
-				// becomes 12, then it is divided and multiplied by the tick size.
-				amount = ((isMargin ? amount : decimal.Truncate(amount)) / order.Security.TickSize) * order.Security.TickSize;
+				// On spot the amount is truncated down to a whole multiple of the tick size. For
+				// example, 12.757 with a tick of 0.01 becomes 12.75. A margin amount is sent as it is.
+				amount = isMargin ? amount : decimal.Truncate(amount / order.Security.TickSize) * order.Security.TickSize;
 				var stopOrder = new PlaceStopOrderRequest(isMargin)
 				{
 					Market = order.Security.Code,
