@@ -543,9 +543,11 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
     {
         if(subscriptionTypes.HasFlag(SubscriptionType.MarketDepth))
         {
-            // Any market depth unsubscribe drops every depth stream on the orders socket, whatever
-            // the security. This call is fire-and-forget.
-            await ordersSocket.SendAsync($$"""{"id": 0, "method": "depth_unsubscribe", "params": []}""");
+            // The market stream is stopped on the socket it was subscribed on: the orders socket
+            // for futures, the market-data socket for spot, whatever the security. This call is
+            // fire-and-forget.
+            var ws = ((WhitebitInstrument)security.Parent).Info.ContainsKey("leverage") ? ordersSocket : marketDataSocket;
+            await ws.SendAsync($$"""{"id": 0, "method": "market_unsubscribe", "params": []}""");
         }
     }
     
@@ -572,10 +574,11 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
         var mktPrice = limitPrice ?? position.Security.GetMarketPrice() ?? 0m;
         var instr = (WhitebitInstrument)position.Security.Parent;
         var isSpot = !position.Portfolio.AccountID.Contains(ResourceStrings.GetString(-1222490602));
-        // A spot sell is limited by the balance of the first spot portfolio, not by price or fees.
+        // A spot sell is limited by the balance of the spot portfolio of the security's base
+        // currency, not by price or fees.
         if (direction == OrderDirections.Sell && isSpot)
         {
-            return Portfolios.First(p => p.IsSpot()).BalanceAvailable;
+            return Portfolios.FirstOrDefault(p => p.IsSpot() && p.DepoName == position.Security.BaseCurrency)?.BalanceAvailable;
         }
         var available = position.Portfolio.BalanceAvailable!.Value;
         // Futures buying power grows with the current leverage multiplier. Spot uses the balance
@@ -608,10 +611,10 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
         // The notional value in quote currency. Price falls back to 0 when neither a limit price
         // nor a market price is known, and then the cost is 0.
         var orderVolume = volume * mktPrice;
-        // On spot only the fee counts as cost. Otherwise the cost is margin (notional / leverage)
+        // On spot the cost is the notional plus the fee. Otherwise the cost is margin (notional / leverage)
         // plus the fee on the full notional. Example: volume 2 at price 100 with leverage 5 and
         // fee 0.001 gives 200 / 5 + 200 * 0.001 = 40.2.
-        return isSpot ? orderVolume * feeRate : (orderVolume / leverage) + (orderVolume * feeRate);
+        return isSpot ? orderVolume + (orderVolume * feeRate) : (orderVolume / leverage) + (orderVolume * feeRate);
     }
     /// <inheritdoc />
     /// <summary>
