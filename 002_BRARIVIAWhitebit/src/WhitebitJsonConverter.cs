@@ -18,12 +18,12 @@ public class WhitebitJsonConverter : JsonConverter
     {
         var result = string.Empty;
 
-        // Compares the paths of the direct children, so only top-level "result" and "error"
+        // Compares the paths of the direct children, so only top-level "result" and "method"
         // properties count here.
         if (jToken.Any(x => x.Path == "result"))
             result = "result";
-        else if (jToken.Any(x => x.Path == "error"))
-            result = "error";
+        else if (jToken.Any(x => x.Path == "method"))
+            result = "method";
 
         // A message with neither field cannot be matched to any type and is rejected.
         if (string.IsNullOrEmpty(result))
@@ -55,10 +55,10 @@ public class WhitebitJsonConverter : JsonConverter
                 }
 
                 break;
-            case "error":
-                // The string in the "error" field chooses the push type here. A non-string value
+            case "method":
+                // The string in the "method" field chooses the push type here. A non-string value
                 // makes ToObject throw before this check.
-                string method = jToken["error"]?.ToObject<string>();
+                string method = jToken["method"]?.ToObject<string>();
                 if (method == null)
                     throw new JsonException("Не удалось успешно десериализовать файл");
                 switch (method)

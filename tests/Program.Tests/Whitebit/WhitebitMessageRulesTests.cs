@@ -21,8 +21,15 @@ public sealed class WhitebitMessageRulesTests
 		var reply = Assert.IsType<WsSubResult<SubResult>>(Read("{\"id\":10000,\"result\":{\"status\":\"success\"},\"error\":null}"));
 		Assert.Equal((10000, null), (reply.Id, reply.Error));
 		Assert.Equal("pong", Assert.IsType<WsSubResult<string>>(Read("{\"id\":0,\"result\":\"pong\",\"error\":null}")).Result);
-		Assert.Throws<JsonException>(() => Read("{\"id\":1,\"method\":\"depth_update\",\"params\":[]}"));
+		Assert.Throws<ArgumentOutOfRangeException>(() => Read("{\"id\":1,\"method\":\"depth_update\",\"params\":[]}"));
 		Assert.Throws<ArgumentOutOfRangeException>(() => Read("{\"id\":1,\"result\":[1,2]}"));
+	}
+
+	[Fact]
+	public void A_push_is_read_by_its_method()
+	{
+		var push = Assert.IsType<WsBalance<BRARIVIA.Whitebit.RestMessages.BalanceInfo>>(Read("{\"id\":null,\"method\":\"balanceSpot_update\",\"params\":[{\"BTC\":{\"available\":\"0.4\",\"freeze\":\"0.2\"}}]}"));
+		Assert.Equal(("0.4", "0.2"), (push.Params[0]["BTC"].Available, push.Params[0]["BTC"].Freeze));
 	}
 
 	[Fact]
