@@ -54,8 +54,8 @@ internal static class TradeDataConverters
 
 	public static OBVENO.Types.Candle ToCandle(this VolumeCandle candle, InstrumentFeed instrument, OBVENO.Types.Candle obvenoCandle)
 	{
-		// An existing candle is reused and overwritten; its price list is cleared below so levels
-		// from the earlier fill are not kept.
+		// An existing candle is reused and overwritten; its price list and max levels are cleared
+		// below so levels from the earlier fill are not kept.
 		var result = obvenoCandle ?? new OBVENO.Types.Candle(candle.OpenTime, candle.PriceInfos.Count);
 
 		result.BeginTime = candle.OpenTime;
@@ -74,7 +74,7 @@ internal static class TradeDataConverters
 		result.Bid = candle.BidVolume;
 		result.Betweens = candle.BetweenVolume;
 		result.Ticks = candle.Ticks;
-		result.AllPrices.Clear();
+		result.ClearPrices();
 
 		foreach (var priceInfo in candle.PriceInfos)
 		{

@@ -80,6 +80,17 @@ namespace Program.Tests.Obveno
         }
 
         [Fact]
+        public void An_inserted_candle_replaces_the_levels_and_their_point_of_control()
+        {
+            var candle = MinuteCandle(0, Print(0, 100, 5, TradeDirection.Buy));
+
+            candle.InsertCandle(MinuteCandle(0, Print(0, 200, 3, TradeDirection.Buy), Print(10, 201, 1, TradeDirection.Sell)));
+
+            Assert.Null(candle[100]);
+            Assert.Equal((200, 3m), (candle.MaxVolLevel.Price, candle.MaxVolLevel.Vol));
+        }
+
+        [Fact]
         public void A_scaled_candle_merges_the_levels_that_fall_into_one_step()
         {
             var candle = MinuteCandle(0, Print(0, 101, 2, TradeDirection.Buy), Print(10, 104, 3, TradeDirection.Sell), Print(20, 106, 1, TradeDirection.Buy));

@@ -898,12 +898,25 @@ public class Candle : ISupportedPriceInfo, IIntCandle
             this.Ticks = candle.Ticks;
             this.Betweens = candle.Betweens;
             // High and Low are set before the map is rebuilt, so AddPriceInfo only widens them.
-            this.AllPrices.Clear();
+            this.ClearPrices();
             foreach (var priceInfo in candle.AllPrices.Cache)
             {
                 this.AddPriceInfo(priceInfo, false);
             }
         }
+    }
+
+    /// <summary>Removes all price levels, and the max levels that pointed at them.</summary>
+    public void ClearPrices()
+    {
+        this.AllPrices.Clear();
+        this.SetMaxVolLevel(new PriceInfo());
+        this.SetMaxTickLevel(new PriceInfo());
+        this.SetMaxBidLevel(new PriceInfo());
+        this.SetMaxAskLevel(new PriceInfo());
+        this.SetMaxPositiveDeltaLevel(new PriceInfo());
+        this.SetMaxNegativeDeltaLevel(new PriceInfo());
+        this.SetMaxTimeLevel(new PriceInfo());
     }
 
     /// <summary>
