@@ -54,7 +54,7 @@ namespace OBVENO.Types
 				_time = value;
 				// Seconds to milliseconds; the setter below truncates back to whole seconds, e.g.
 				// 1500 ms becomes time 1.
-				_milliseconds = value * 1000;
+				_milliseconds = value * 1000.0;
 			}
 		}
 		
