@@ -11,7 +11,7 @@ namespace BRARIVIA.Binance
         /// <summary>
         /// A bit-flag set: GTC, IOC and FOK are all offered.
         /// </summary>
-        public TimeInForce TimeInForce => TimeInForce.GoodTillCancelled |
+        public TimeInForce TimeInForce => TimeInForce.GTC |
                                           TimeInForce.IOC |
                                           TimeInForce.FOK;
 
