@@ -63,7 +63,7 @@ internal class GetRebateRecentCommand : BaseCommand<GetRebateRecentResponse>
 	{
 		return apiType switch
 		{
-			ApiTypes.Spot => "/sapi/v1/rebate/taxQuery",
+			ApiTypes.Spot => "/sapi/v1/apiReferral/rebate/recentRecord",
 			_ => throw new ArgumentOutOfRangeException(nameof(apiType), apiType, null)
 		};
 	}
