@@ -58,6 +58,17 @@ public sealed class BinanceRulesTests
 	}
 
 	[Fact]
+	public void A_depth_update_newer_than_the_snapshot_that_came_before_it_applies_with_the_snapshot()
+	{
+		var merger = new MarketDepthMerger();
+
+		merger.MergeDepth(Btc, 1001, Array.Empty<MarketDepth>(), new[] { Level(MarketDataType.Bid, 99m, 2m) }, false);
+		var snapshot = merger.MergeDepth(Btc, 1000, new[] { Level(MarketDataType.Bid, 100m, 3m) }, Array.Empty<MarketDepth>(), true);
+
+		Assert.Equal(new[] { "Bid 3@100", "Bid 2@99" }, Text(snapshot));
+	}
+
+	[Fact]
 	public void After_a_reset_the_old_levels_the_new_snapshot_lacks_or_moves_to_the_other_side_are_removed_first()
 	{
 		var merger = new MarketDepthMerger();

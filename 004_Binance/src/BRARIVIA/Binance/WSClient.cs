@@ -189,10 +189,10 @@ internal sealed class MarketDepthMerger
             // previousChanges.
             if (snapshotReceived)
             {
+                snapshotReceived = false;
+
                 ReplayPending();
                 ClearPreviousLevels();
-
-                snapshotReceived = false;
             }
 
             // The result is copied and the buffer is cleared, so the returned array does not
@@ -239,9 +239,8 @@ internal sealed class MarketDepthMerger
                 if (snapshotUpdateId == null || entry.GetSequence() > snapshotUpdateId)
                 {
                     // The sequence is re-stamped before applying so that ApplyDepth compares this
-                    // entry's own id with the snapshot id. snapshotReceived is still true here, so
-                    // only an entry whose id equals the snapshot id passes; later entries are
-                    // dropped.
+                    // entry's own id with the snapshot id. snapshotReceived is already cleared here,
+                    // so entries whose ids are above the snapshot id pass.
                     CheckSequence(entry.GetSequence());
                     ApplyDepth(entry.GetDepth());
                 }
@@ -338,7 +337,7 @@ internal sealed class StreamSubscription : SocketChannel
         // An empty symbol list produces an empty request rather than a request with no streams.
         if (GetSymbols().Length == 0) return String.Empty;
 
-        return "{\"method\":\"SUBSCRIBE\",\"params\":[" + GetStreamNames().Join(",");
+        return "{\"method\":\"SUBSCRIBE\",\"params\":[" + GetStreamNames().Select(n => "\"" + n + "\"").Join(",") + "]}";
     }
 
     protected override BaseResponse ParseResponse(string message)
