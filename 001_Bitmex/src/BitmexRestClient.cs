@@ -133,7 +133,10 @@ sealed class BitmexRestClient : BaseLoggerSource
         // must rebuild it exactly.
         var message = command.HttpMethod.Method + path + expires + json;
         // The signature is sent as lowercase hex.
-        var str = _hmac.ComputeHash(Encoding.UTF8.GetBytes(message)).ToHexString().ToLower();
+        // The HMAC instance is shared by all requests and is not thread-safe.
+        string str;
+        lock (_hmac)
+            str = _hmac.ComputeHash(Encoding.UTF8.GetBytes(message)).ToHexString().ToLower();
         httpWebRequest.Headers.Add(StringTable.ls(-770917046),  expires);
         httpWebRequest.Headers.Add(StringTable.ls(-770916998),  GetApiKey());
         httpWebRequest.Headers.Add(StringTable.ls(-770917016),  str);

@@ -198,9 +198,12 @@ internal sealed class BinanceRestClient : BaseLoggerSource, IDisposable
     {
         // The exchange expects a lowercase hex digest, so the case is normalised here whatever the
         // hex helper returns.
-        return _sha256.ComputeHash(value.ToBytes())
-            .ToHexString()
-            .ToLowerInvariant();
+        lock (_sha256)
+        {
+            return _sha256.ComputeHash(value.ToBytes())
+                .ToHexString()
+                .ToLowerInvariant();
+        }
     }
 
     public string GetTimestamp()

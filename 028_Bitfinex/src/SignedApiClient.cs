@@ -128,7 +128,10 @@ internal sealed class SignedApiClient : IDisposable
 		string base64 = Encoding.UTF8.GetBytes(payload).ToBase64(Base64FormattingOptions.None);
 		var datas = Encoding.UTF8.GetBytes(base64);
 		// The signature must be lowercase hex of the HMAC-SHA384 over those base64 bytes.
-		string signature = _hmac.ComputeHash(datas).ToHexString().ToLower();
+		// The HMAC instance is shared by all requests and is not thread-safe.
+		string signature;
+		lock (_hmac)
+			signature = _hmac.ComputeHash(datas).ToHexString().ToLower();
 
 		var request = (HttpWebRequest)WebRequest.Create("https://api.bitfinex.com" + GetBaseUrl() + url);
 		SetRequestHeaders(request, GetApiKey(), base64, signature, command.Verb);
