@@ -130,16 +130,15 @@ internal sealed class ApiSocketClient : BaseLoggerSource, IDisposable
 
 	public void Stop()
 	{
-		// With no current socket Stop returns early, leaving the timer and flags as they were.
-		if (m_webSocket is null)
-			return;
-
 		LoggerHelper.LogInfo(this, "Stopping {ApiName}");
 		m_reconnectionTimer.Stop();
 		m_isReadyStart = false;
 
 		// Set before stopping the socket so OnDisconnected does not start the reconnection timer.
 		m_isStoping = true;
+		// With no current socket there is nothing more to stop.
+		if (m_webSocket is null)
+			return;
 		m_webSocket.Stop();
 		m_webSocket = null;
 	}
