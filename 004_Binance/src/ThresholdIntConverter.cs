@@ -15,6 +15,15 @@ internal sealed class ThresholdIntConverter : JsonConverter
 
     #endregion
 
+    #region Constructors
+
+    public ThresholdIntConverter([NotNull] params Int32[] values)
+    {
+        _values = values;
+    }
+
+    #endregion
+
     #region Methods
 
     public override void WriteJson(JsonWriter writer, Object value, JsonSerializer serializer)
