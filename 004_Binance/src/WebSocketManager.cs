@@ -161,6 +161,10 @@ internal sealed partial class WebSocketManager : BaseLoggerSource
         // The listen key is kept on the endpoint so TakeListenKey can hand it back later.
         endpoint.SetListenKey(listenKey);
 
+        var previousChannel = endpoint.GetChannel();
+        if (previousChannel != null)
+            Unsubscribe(previousChannel);
+
         var channel = new StreamMessage();
         channel.SetApiType(apiType);
         // The user-data stream is named by the listen key itself, so the key becomes the event
