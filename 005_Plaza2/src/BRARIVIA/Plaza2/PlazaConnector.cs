@@ -13,6 +13,7 @@ using Utils.Common.Serialization;
 
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -261,9 +262,28 @@ namespace BRARIVIA.Plaza2
 
             // Processes are matched by name and then by full module path, so a router started from
             // another folder is not touched. Reading MainModule of a process can throw for
-            // processes without access rights.
+            // processes without access rights; such a process is skipped.
             return Process.GetProcessesByName(Environment.Is64BitProcess ? Strings.gr(609705134) : Strings.gr(609705145))
-                           .FirstOrDefault(process => process?.MainModule?.FileName == fileName);
+                           .FirstOrDefault(process => GetModuleFileName(process) == fileName);
+        }
+
+        /// <summary>
+        /// Returns the main module path of the process, or null when it cannot be read.
+        /// </summary>
+        private static string? GetModuleFileName(Process process)
+        {
+            try
+            {
+                return process?.MainModule?.FileName;
+            }
+            catch (Win32Exception)
+            {
+                return null;
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
+            }
         }
 
         public override bool IsSupportedServerOCO => false;

@@ -286,7 +286,16 @@ namespace BRARIVIA.IQFeed
 
 		private bool CheckQuote(Process process)
 		{
-			var module = process.MainModule;
+			ProcessModule module;
+			// Reading MainModule of a process without access rights throws; such a process is skipped.
+			try
+			{
+				module = process.MainModule;
+			}
+			catch (Exception ex) when (ex is System.ComponentModel.Win32Exception or InvalidOperationException)
+			{
+				return false;
+			}
 
 			if (module == null)
 				return false;

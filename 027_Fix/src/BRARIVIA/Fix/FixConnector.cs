@@ -2039,8 +2039,18 @@ public partial class FixConnector : OBVENO.DataFeedsCore.BaseConnector<QuickFix.
             Properties.Resources.Stunnel.ExtractZipTo(path);
 
         // A stunnel already running from this exact executable is adopted instead of starting a
-        // second one.
-        _process = Process.GetProcessesByName("stunnel").FirstOrDefault(p => p.MainModule.FileName == fileExe);
+        // second one. Reading MainModule of a process without access rights throws; such a process is skipped.
+        _process = Process.GetProcessesByName("stunnel").FirstOrDefault(p =>
+        {
+            try
+            {
+                return p.MainModule.FileName == fileExe;
+            }
+            catch (Exception ex) when (ex is System.ComponentModel.Win32Exception or InvalidOperationException)
+            {
+                return false;
+            }
+        });
 
         if (_process is not null)
         {
