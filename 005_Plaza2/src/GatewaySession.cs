@@ -428,9 +428,11 @@ internal sealed class
 		}
 		catch (CGateException ex)
 		{
-			// A failed post is only logged; the caller gets no exception and no error message.
+			// A failed post is logged and reported as a text message for the order; the caller gets no exception.
 			LoggerHelper.LogError(this,
 				$@"Ошибка отправки сообщения с кодом {ex.ErrCode}", ex, true);
+			_sendMessage(new TextMessage((long)((DataMessage)msg).UserId,
+				$"Код ошибки: {ex.ErrCode}, Текст: {ex.Message}"));
 		}
 	}
 }
