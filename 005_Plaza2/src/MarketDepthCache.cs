@@ -112,7 +112,7 @@ internal sealed class MarketDepthCache
 		// On new session index must be reseted.
 		var orderSessionId = order.Get<long>(FortsBaseOrdTable.Session);
 		// A new session clears all levels; the changed-price set is kept, so a flush after the
-		// reset may look up prices no longer present.
+		// reset skips prices no longer present.
 		if (rowsGroup.GetSession() != orderSessionId)
 		{
 			rowsGroup.SetSession(orderSessionId);
@@ -208,7 +208,8 @@ internal sealed class MarketDepthCache
 		foreach (var p in rowsGroup.GetChangedPrices())
 		{
 			price = p;
-			var aggregatedRow = rowsGroup.GetLevels()[price];
+			if (!rowsGroup.GetLevels().TryGetValue(price, out var aggregatedRow))
+				continue;
 
 			replicationVolume = aggregatedRow.GetTotalVolume();
 			// A dirty level takes its side from the first remaining order; with zero volume there
@@ -235,6 +236,7 @@ internal sealed class MarketDepthCache
 					Price = price,
 					Volume = 0,
 				});
+				aggregatedRow.SetDataType(replicationType);
 			}
 
 			rows.Add(new MarketDepth

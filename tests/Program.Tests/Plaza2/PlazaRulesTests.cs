@@ -70,6 +70,23 @@ public sealed class PlazaRulesTests
 	}
 
 	[Fact]
+	public void The_order_log_book_keeps_the_side_a_price_moved_to()
+	{
+		var cache = new plaza2::MarketDepthCache();
+		var security = new Security { Code = "RIH7" };
+		var books = new List<string[]>();
+		cache.AddDepthListener((_, depths) => books.Add(depths.Select(Text).ToArray()));
+		cache.PublishSnapshot(security);
+
+		cache.ProcessOrderUpdate(security, OrderLogRecord(1, 100490, 5, 5, 1, 4096));
+		cache.ProcessOrderUpdate(security, OrderLogRecord(1, 100490, 5, 0, 0, 0));
+		cache.ProcessOrderUpdate(security, OrderLogRecord(2, 100490, 3, 3, 1, 4096, direction: 2));
+		cache.PublishSnapshot(security);
+
+		Assert.Equal(new[] { new[] { "Bid 100490 5" }, new[] { "Bid 100490 0", "Ask 100490 3" }, new[] { "Ask 100490 3" } }, books);
+	}
+
+	[Fact]
 	public void An_orders_expiry_is_kept_only_within_thirty_days_and_never_in_the_past()
 	{
 		Message Expiring(DateTime date) => new(new FortsOrdersTable()) { [FortsOrdersTable.ExpiryDate] = date };
