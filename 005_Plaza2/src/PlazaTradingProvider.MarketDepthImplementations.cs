@@ -151,6 +151,7 @@ internal sealed class DepthAggregator
                     foreach (var item in filteredRecords.ToList())
                     {
                         rawData.Remove(item.Key);
+                        item.Value.Volume = decimal.Zero;
                         removedData.Add(item.Value);
                     }
                 }

@@ -38,6 +38,24 @@ public sealed class PlazaRulesTests
 		Assert.Empty(sent.Single(s => s.Code == "102").Levels);
 	}
 
+	[Fact]
+	public void The_aggregated_book_sends_the_entries_below_a_cleared_revision_with_zero_volume()
+	{
+		var aggregator = new plaza2::DepthAggregator();
+		var sent = new List<string[]>();
+		aggregator.AddUpdateHandler((_, depths) => sent.Add(depths.Select(Text).ToArray()));
+		aggregator.Subscribe("101");
+		aggregator.ApplyUpdate("101", 1, 0, 1, DateTime.Now, 100490, 5, MarketDataType.Bid);
+		aggregator.ApplyUpdate("101", 2, 0, 2, DateTime.Now, 100500, 3, MarketDataType.Ask);
+		aggregator.FlushChanges();
+		aggregator.ClearChangedSymbols();
+
+		aggregator.RemoveLevelsBelow(2);
+		aggregator.FlushChanges();
+
+		Assert.Equal(new[] { "Bid 100490 0" }, sent.Last());
+	}
+
 	private static Message OrderLogRecord(long orderId, decimal price, long volume, long balance, byte action, long status, byte direction = 1) => new(new FortsOrdLogTable())
 	{
 		[Scheme.ReplId] = orderId, [Scheme.ReplRev] = orderId, [Scheme.ReplAct] = 0L,
