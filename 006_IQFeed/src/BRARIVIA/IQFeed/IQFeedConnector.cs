@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -126,6 +127,7 @@ namespace BRARIVIA.IQFeed
 		private string _version = "3.2.0.0";
 		private TimeSpan _connectionTimeout = TimeSpan.FromMinutes(1);
 		private bool _connected;
+		private CancellationTokenSource _connectionTimeoutCts;
 
 		public IQFeedConnector()
 		{
@@ -204,6 +206,8 @@ namespace BRARIVIA.IQFeed
 			_disconnecting = false;
 			_connected = false;
 			_markets.Clear();
+			_connectionTimeoutCts?.Cancel();
+			var timeoutCts = _connectionTimeoutCts = new CancellationTokenSource();
 			base.OnConnect();
 
 			if (!StartMarketDataConnection()) return;
@@ -213,7 +217,7 @@ namespace BRARIVIA.IQFeed
 			// ConnectionTimeout, all sessions are stopped and a fatal error is raised.
 			StartNetworkSession(ChannelKind.AdminSocket, data => Enqueue(IqFeedMessageTypes.Connected, data.ToArray()), _ =>
 			{
-				Task.Delay(ConnectionTimeout).ContinueWith(OnConnectionTimeout).ObserveException();
+				Task.Delay(ConnectionTimeout, timeoutCts.Token).ContinueWith(OnConnectionTimeout).ObserveException();
 			});
 		}
 
@@ -221,6 +225,7 @@ namespace BRARIVIA.IQFeed
 		{
 			_connecting = false;
 			_disconnecting = true;
+			_connectionTimeoutCts?.Cancel();
 			StopSessions();
 		}
 
@@ -362,9 +367,10 @@ namespace BRARIVIA.IQFeed
 				_ => string.Empty
 			});
 
-			// IQClientIp must be a literal IP address for IPAddress.Parse. The default "localhost"
-			// is not one, so it throws here.
-			return new IPEndPoint(IPAddress.Parse(IQClientIp), port);
+			// IQClientIp may be a literal IP address or a host name such as the default "localhost".
+			return new IPEndPoint(IPAddress.TryParse(IQClientIp, out var address)
+				? address
+				: Dns.GetHostAddresses(IQClientIp).OrderBy(a => a.AddressFamily != AddressFamily.InterNetwork).First(), port);
 		}
 
 		private void StartNetworkSession(ChannelKind session, Action<ReadOnlyMemory<byte>> onNewData, Action<INetworkSession> onOpened)
@@ -392,8 +398,8 @@ namespace BRARIVIA.IQFeed
 
 				// Lookup and Admin sessions are closed on purpose during the handshake
 				// (StopSession after login and after the market list). Unless an error set
-				// closeCaption, their close must not count as a disconnect.
-				if (!closeCaption && session is ChannelKind.LookupData or ChannelKind.AdminSocket)
+				// closeCaption or a disconnect was requested, their close must not count as a disconnect.
+				if (!closeCaption && !_disconnecting && session is ChannelKind.LookupData or ChannelKind.AdminSocket)
 					return;
 
 				// Only the last remaining session reports Disconnected. Any other unexpected close
@@ -747,7 +753,7 @@ namespace BRARIVIA.IQFeed
 
 		private void OnConnectionTimeout(Task task)
 		{
-			if (IsConnected)
+			if (task.IsCanceled || IsConnected)
 				return;
 
 			StopSessions();
