@@ -59,10 +59,12 @@ namespace WatchDog.Common.Monitoring
                 await Task.Delay(_period).ConfigureAwait(false);
                 foreach (var (counterInstance, prefix) in _counters)
                 {
-                    // Reads every public instance property each cycle; a throwing getter ends the
-                    // loop.
+                    // Reads every public instance property but indexers each cycle; a throwing getter
+                    // ends the loop.
                     foreach (var property in counterInstance.GetType().GetProperties())
                     {
+                        if (property.GetIndexParameters().Length > 0)
+                            continue;
                         var value = property.GetValue(counterInstance);
                         switch (value)
                         {
@@ -92,8 +94,17 @@ namespace WatchDog.Common.Monitoring
                                 _watchDogService.SetValue(_globalPrefix + prefix + property.Name, (decimal)longValue);
                                 break;
                             case float floatValue:
-                                // A float outside the decimal range, NaN or infinity throws here.
-                                _watchDogService.SetValue(_globalPrefix + prefix + property.Name, (decimal)floatValue);
+                                // A float outside the decimal range, NaN or infinity is skipped.
+                                decimal floatAsDecimal;
+                                try
+                                {
+                                    floatAsDecimal = (decimal)floatValue;
+                                }
+                                catch (OverflowException)
+                                {
+                                    break;
+                                }
+                                _watchDogService.SetValue(_globalPrefix + prefix + property.Name, floatAsDecimal);
                                 break;
                             case short shortValue:
                                 _watchDogService.SetValue(_globalPrefix + prefix + property.Name, (decimal)shortValue);
