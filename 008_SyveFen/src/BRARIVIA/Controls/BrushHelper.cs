@@ -154,6 +154,7 @@ public static class BrushHelper
             var second = (RadialGradientBrush)brush2;
             var same = first.ColorInterpolationMode == second.ColorInterpolationMode;
             same = first.GradientOrigin == second.GradientOrigin && same;
+            same = first.Center == second.Center && same;
             same = first.MappingMode == second.MappingMode && same;
             same = Math.Abs(first.Opacity - second.Opacity) < double.Epsilon && same;
             same = Math.Abs(first.RadiusX - second.RadiusX) < double.Epsilon && same;
