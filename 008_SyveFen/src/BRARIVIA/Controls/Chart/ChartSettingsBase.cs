@@ -8,6 +8,8 @@ namespace BRARIVIA.Controls.Chart;
 
 public class ChartSettingsBase : Settings, INotifyPropertyChanged
 {
+    private readonly Dictionary<string, PropertyChangedEventHandler> _trackedHandlers = new();
+
     /// <summary>
     /// The value is not stored when it equals the current one, or when onChanging, given the old
     /// value, returns false. The change notice is raised before onChanged runs.
@@ -34,13 +36,16 @@ public class ChartSettingsBase : Settings, INotifyPropertyChanged
             return;
         if (store is not null)
         {
-            store.PropertyChanged -= UpdateProperty;
+            if (_trackedHandlers.TryGetValue(propertyName ?? "", out var oldHandler))
+                store.PropertyChanged -= oldHandler;
         }
 
         store = value;
         if (store is not null)
         {
-            store.PropertyChanged += UpdateProperty;
+            PropertyChangedEventHandler handler = UpdateProperty;
+            _trackedHandlers[propertyName ?? ""] = handler;
+            store.PropertyChanged += handler;
         }
         OnChangeProperty(propertyName);
         // An empty name means the whole object was replaced; later calls pass the inner property
