@@ -24,7 +24,7 @@ public class DesigningCanvas : Canvas
     private Point _baseMousePosition;
     private bool _isCaptured;
     /// <summary>
-    /// _x and _y hold the selected element's Left and Top when it was selected or last nudged, so
+    /// _x and _y hold the selected element's Left and Top when it was selected, dropped or last nudged, so
     /// Move can add the mouse offset to that origin.
     /// </summary>
     private double _x;
@@ -443,6 +443,12 @@ public class DesigningCanvas : Canvas
         }
 
         _isCaptured = false;
+
+        if (SelectedElement != null)
+        {
+            _x = (double)SelectedElement.GetValue(LeftProperty);
+            _y = (double)SelectedElement.GetValue(TopProperty);
+        }
 
         return true;
     }
