@@ -247,6 +247,11 @@ namespace BRARIVIA.Controls.Designer
         #endregion
 
         #region Private methods
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            _isFrozen = true;
+        }
         /// <summary>
         /// Matches descriptor names against EditProperties with an exact, case-sensitive Contains.
         /// Names that match no property are ignored.
