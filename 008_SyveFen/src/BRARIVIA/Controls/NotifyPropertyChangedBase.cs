@@ -51,12 +51,13 @@ namespace BRARIVIA.Controls
         /// </summary>
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
-            if (_propertyChanged == null)
+            var handler = _propertyChanged;
+            if (handler == null)
                 return;
 
             // Reads the field once, so a handler removed on another thread after the null check
             // can still be invoked with the earlier delegate.
-            _propertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            handler(this, new PropertyChangedEventArgs(propertyName));
         }
 
         #endregion Methods
