@@ -77,7 +77,7 @@ namespace BRARIVIA.Controls.SmartDom
         private int autoCenterSpeedCache = 1;
         private Color _backColor = Color.SlateGray;
         private bool showEmptyPricelevelsCache;
-        private string VolumeFormatCache;
+        private string VolumeFormatCache = "N0";
         private bool VolumeMinimizeValuesCache;
         private bool LockedCache;
         private int DigitsCache = 1;
@@ -1077,7 +1077,7 @@ namespace BRARIVIA.Controls.SmartDom
                     var newCloseIndex = asks.Count - 1 - GetMiddleOfRowCountInPricelevelValue();
                     if (newCloseIndex > 0)
                         result = asks[newCloseIndex].price;
-                    else
+                    else if (asks.Count > 0)
                         result = asks[0].price - newCloseIndex;
                 }
             }
@@ -1589,6 +1589,10 @@ namespace BRARIVIA.Controls.SmartDom
                 askDepths.Clear();
             lock (bidDepths)
                 bidDepths.Clear();
+            lock (clonedAskDepths)
+                clonedAskDepths.Clear();
+            lock (clonedBidDepths)
+                clonedBidDepths.Clear();
 
             LastTrade = new OBVENO.Types.Tick();
             CenterByPrice(lastPrice);
@@ -1684,12 +1688,12 @@ namespace BRARIVIA.Controls.SmartDom
             if (VolumeMinimizeValues && abs > 1000)
             {
                 if (abs < 1000000)
-                    return string.Format(VolumeFormat + string.Empty, value / 1000);
+                    return (value / 1000).ToString(VolumeFormat);
 
-                return string.Format(VolumeFormat + string.Empty, value / 1000000);
+                return (value / 1000000).ToString(VolumeFormat);
             }
 
-            return string.Format(VolumeFormat, value);
+            return value.ToString(VolumeFormat);
         }
 
         /// <summary>
@@ -1730,13 +1734,15 @@ namespace BRARIVIA.Controls.SmartDom
                 if (price < BestAsk.price * TickSize)
                     return null;
 
-                return DictionaryExtensions.TryGetValue(clonedAskDepths, (int)(price / TickSize));
+                lock (clonedAskDepths)
+                    return DictionaryExtensions.TryGetValue(clonedAskDepths, (int)(price / TickSize));
             }
 
             if (price > BestBid.price * TickSize)
                 return null;
 
-            return DictionaryExtensions.TryGetValue(clonedBidDepths, (int)(price / TickSize));
+            lock (clonedBidDepths)
+                return DictionaryExtensions.TryGetValue(clonedBidDepths, (int)(price / TickSize));
         }
 
         /// <summary>
