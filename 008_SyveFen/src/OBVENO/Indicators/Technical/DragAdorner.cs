@@ -198,9 +198,9 @@ namespace OBVENO.Indicators.Technical
 
       var height = AdornedElement.DesiredSize.Height;
 
-      var thumbWidth = DesiredSize.Width;
+      var thumbWidth = _tl.Width;
 
-      var thumbHeight = DesiredSize.Height;
+      var thumbHeight = _tl.Height;
 
       _tl.Arrange(new Rect(-thumbWidth / 2d, -thumbHeight / 2d, thumbWidth, thumbHeight));
 
