@@ -451,9 +451,9 @@ namespace System.Windows.Media.Imaging
                 Size desiredSize = a.DesiredSize;
                 // Fractional desired sizes are truncated, which can trim up to one pixel from the
                 // right or bottom edge.
-                int width = (int)desiredSize.Width;
+                int width = Math.Max(1, (int)desiredSize.Width);
                 desiredSize = a.DesiredSize;
-                int height = (int)desiredSize.Height;
+                int height = Math.Max(1, (int)desiredSize.Height);
                 // Pbgra32 at 96 DPI makes one device-independent unit one pixel, matching the four
                 // bytes per pixel counted in the cache size.
                 RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap(width, height, 96.0, 96.0, PixelFormats.Pbgra32);
