@@ -107,11 +107,11 @@ namespace SyveFen.Chartingg
 
         public bool Check(OBVENO.Types.PriceInfo pInf,decimal maxVolume, decimal maxTrades)
         {
-            // A zero Filter disables the rule entirely. Both relative types compare Vol, not
-            // Ticks, against a percentage of their maximum; e.g. Filter 25 with maxVolume 400
+            // A zero Filter disables the rule entirely. Relative types compare Vol or Ticks
+            // against a percentage of their maximum; e.g. Filter 25 with maxVolume 400
             // matches when Vol >= 100.
             if (Filter != 0 &&
-                (Type == EjectoinClusterType.RelativeTrades && pInf.Vol >= Filter * maxTrades / 100 ||
+                (Type == EjectoinClusterType.RelativeTrades && pInf.Ticks >= Filter * maxTrades / 100 ||
                  Type == EjectoinClusterType.RelativeVolume && pInf.Vol >= Filter * maxVolume / 100 ||
                  Type == EjectoinClusterType.Volume && pInf.Vol >= Filter ||
                  Type == EjectoinClusterType.Ask && pInf.Ask >= Filter ||
