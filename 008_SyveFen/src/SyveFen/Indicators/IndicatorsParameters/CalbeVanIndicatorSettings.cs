@@ -196,15 +196,14 @@ namespace SyveFen.Indicators.IndicatorsParameters
         {
             get { return this._digitsAfterComma; }
             // StringFormat is rebuilt on every set and no CreateEvent is raised. Zero or a
-            // negative count leaves the loop empty, so the format is "F0" followed by ")". With 2
-            // it becomes "F0##)".
+            // negative count leaves the loop empty, so the format is "0." and shows no decimals.
+            // With 2 it becomes "0.00".
             set
             {
                 this._digitsAfterComma = value;
-                string stringF = "F0";
+                string stringF = "0.";
                 for (int i = 0; i < this._digitsAfterComma; i++)
-                    stringF = stringF + "#";
-                stringF = stringF + ")";
+                    stringF = stringF + "0";
                 this.StringFormat = stringF;
             }
         }
