@@ -37,7 +37,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
 
         /// <summary>
         /// Copies through the property setters, so their clamps apply and CreateEvent() runs once
-        /// per property. FontSize is not copied and stays at 8. IsSupportedSpreadCharts is not set
+        /// per property. FontSize is copied as well. IsSupportedSpreadCharts is not set
         /// here, unlike in the parameterless constructor. A null line throws
         /// NullReferenceException.
         /// </summary>
@@ -49,6 +49,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
             Type = line.Type;
             Width = line.Width;
             TextColor = line.TextColor;
+            FontSize = line.FontSize;
 
             Init();
         }
