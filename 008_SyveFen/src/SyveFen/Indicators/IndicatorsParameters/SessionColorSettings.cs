@@ -29,8 +29,8 @@ namespace SyveFen.Indicators.IndicatorsParameters
     public class SessionColorSettings : IndicatorSettings
     {
         /// <summary>
-        /// Stays default until AreaColor is set, so before the first set FillBrush differs from the
-        /// _areaColor default.
+        /// Copied from _areaColor in the constructor and whenever AreaColor is set, so FillBrush
+        /// matches _areaColor.
         /// </summary>
         private Color _fillbrush;
         /// <summary>
@@ -45,6 +45,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
 
         public SessionColorSettings()
         {
+            this._fillbrush = this._areaColor;
         }
 
         public override Panel GetPanel(IChartCore chartBox)
@@ -65,7 +66,7 @@ namespace SyveFen.Indicators.IndicatorsParameters
             set
             {
                 this._areaColor = value.To();
-                // FillBrush is only updated here, so it always mirrors the last color set through
+                // FillBrush is updated here and in the constructor, so it always mirrors the current
                 // AreaColor.
                 this._fillbrush = this._areaColor;
                 CreateEvent();
