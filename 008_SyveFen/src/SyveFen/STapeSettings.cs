@@ -82,7 +82,7 @@ namespace SyveFen
             {
                 var jsonSettings = this.Serialize();
                 settingsJson = jsonSettings;
-                FileHelper.WriteTextToFile(nameof(STapeSettings), string.Empty, settingsJson);
+                FileHelper.WriteTextToFile(nameof(STapeSettings), ".simp", settingsJson);
             }
             catch (Exception e)
             {
@@ -92,18 +92,18 @@ namespace SyveFen
 
         /// <summary>
         /// The file is read and its content discarded; the values applied come from a fresh
-        /// instance. If the read throws, the catch runs before SetSettings and nothing is reset.
+        /// instance. They are applied before the read, so a failed read is only logged.
         /// </summary>
         public override void ResetDefault()
         {
             STapeSettings settings = default;
             try
             {
-                var loaded =
-                    FileHelper.ReadTextFile("STapeSettings", ".simp").Deserialize<STapeSettings>();
                 var defaultSettings = new STapeSettings();
                 settings = defaultSettings;
                 SetSettings(settings);
+                var loaded =
+                    FileHelper.ReadTextFile("STapeSettings", ".simp").Deserialize<STapeSettings>();
             }
             catch (Exception e)
             {
