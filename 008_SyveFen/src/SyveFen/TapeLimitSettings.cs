@@ -86,7 +86,7 @@ namespace SyveFen
             {
                 var settings = this.Serialize();
                 levelJson = settings;
-                FileHelper.WriteTextToFile("TapeLimitSettings", string.Empty, levelJson);
+                FileHelper.WriteTextToFile("TapeLimitSettings", ".simp", levelJson);
             }
             catch (Exception e)
             {
