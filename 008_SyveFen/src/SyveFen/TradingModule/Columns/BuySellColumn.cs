@@ -429,8 +429,11 @@ namespace SyveFen.TradingModule.Columns
             g.FillRectangle(backBrush, rectangle);
 
             Pair<decimal, DateTime> value = new Pair<decimal, DateTime>();
-            if (_dictionary.ContainsKey(price))
-                value = _dictionary[price];
+            lock (_dictionary.SyncRoot)
+            {
+                if (_dictionary.ContainsKey(price))
+                    value = _dictionary[price];
+            }
             var val = value.First;
             // Zero volume draws only the background, which covers the rows added for opposite-side
             // trades.
