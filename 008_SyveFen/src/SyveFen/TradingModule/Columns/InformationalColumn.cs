@@ -572,9 +572,9 @@ namespace SyveFen.TradingModule.Columns
             a = a.AddSeconds(-a.Second);
 
             // Minutes since DateTime's zero point, modulo ResetInterval, give how far the time
-            // sits into its interval. A ResetInterval of zero makes this a modulo by zero, and the
-            // setter does accept zero.
-            var min = Convert.ToInt32((a - new DateTime()).TotalMinutes % ResetInterval);
+            // sits into its interval. A ResetInterval of zero, which the setter accepts, leaves
+            // the time at its whole minute.
+            var min = ResetInterval == 0 ? 0 : Convert.ToInt32((a - new DateTime()).TotalMinutes % ResetInterval);
             var res = a.AddMinutes(-min);
             // These subtract the millisecond and second parts of a, which are already zero by this
             // point, so res stays at whole minutes.
