@@ -298,8 +298,7 @@ public class Orders : BaseColumn
 
 
         // OCO orders override the text and colour of plain orders at the same price and add their
-        // volume to sum on both sides, so an offer row holding a sell of 3 and an OCO of 3 sums to
-        // zero and draws no text.
+        // volume to sum with the same sign as plain orders on their side.
         foreach (var order in Dombox.GetOcoOrdersByPrice(price))
         {
             
@@ -314,7 +313,7 @@ public class Orders : BaseColumn
 
             if (Side == Side.Offer && order.Direction == OrderDirections.Sell)
             {
-                sum += order.Unfilled;
+                sum -= order.Unfilled;
                 brush = _modifyBrush;
                 text = "OCO";
                 
