@@ -60,10 +60,10 @@ public class PnL : BaseColumn
                 }
                 else
                 {
-                    // Money converts points to ticks, then to cost per tick, scaled by signed
+                    // Money converts points to ticks, then to cost per tick, scaled by absolute
                     // volume; e.g. 2 points at tick 0.25 and tick cost 12.5 with volume 3 gives 8
-                    // × 12.5 × 3 = 300. A short volume also flips the sign.
-                    var val2 = val1 / Dombox.TickSize * Dombox.TickCost * Dombox.CurrentPosition.Volume;
+                    // × 12.5 × 3 = 300. The sign comes from the price difference alone.
+                    var val2 = val1 / Dombox.TickSize * Dombox.TickCost * System.Math.Abs(Dombox.CurrentPosition.Volume);
                     g.DrawString($"{val2}", RenderFont, TextBrush, rect, ColorHelper.StringCenterFormat);
                 }
             }
