@@ -71,7 +71,7 @@ public class OffscreenTexture : Texture
         // The target is remembered so Unbind releases the same binding point.
         boundTarget = framebufferTarget;
         GL.BindFramebuffer(framebufferTarget, frameBufferHandle);
-        GL.FramebufferTexture2D(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, TextureTarget.Texture2d, Handle, 0);
+        GL.FramebufferTexture2D(framebufferTarget, FramebufferAttachment.ColorAttachment0, TextureTarget.Texture2d, Handle, 0);
     }
 
     public void Unbind()
