@@ -116,7 +116,7 @@ public class Texture : IDisposable {
         }
 
         var skiaImage = SKImage.FromTexture(context, backendTexture, GRSurfaceOrigin.BottomLeft,
-            SKColorType.Rgba8888, SKAlphaType.Premul);
+            SKColorType.Rgba8888, SKAlphaType.Unpremul);
 
         return skiaImage;
     }
