@@ -67,10 +67,12 @@ public class VolumeTextureFiller
             // are expected in descending price order.
             if (level.Price < lowPrice) break;
 
-            // highPrice is exclusive, which keeps zIndex below newDepth.
+            // highPrice is exclusive.
             if (level.Price >= highPrice) continue;
 
             var zIndex = (int)((level.Price - lowPrice) / priceStep);
+            // A level in a partial top step past the truncated depth has no slot.
+            if (zIndex >= newDepth) continue;
             // Asks are stored as negative and bids as positive, so one float channel carries both
             // sides.
             var volume = level.IsAsk ? -level.Volume : level.Volume;
