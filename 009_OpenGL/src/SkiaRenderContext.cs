@@ -90,8 +90,8 @@ internal sealed partial class SkiaRenderContext : RenderContext
         if (isSmoothingEnabled)
             ApplyOffset(ref pts);
 
-        // Lines mode joins points in pairs (0-1, 2-3, …), so an odd last point is not drawn.
-        canvas.DrawPoints(SKPointMode.Lines, pts, p);
+        // Polygon mode joins consecutive points (0-1, 1-2, …) without closing the shape.
+        canvas.DrawPoints(SKPointMode.Polygon, pts, p);
 
         return 0;
     }

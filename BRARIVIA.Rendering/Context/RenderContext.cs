@@ -57,7 +57,7 @@ namespace BRARIVIA.Rendering.Context
         public abstract int DrawLine(RenderPen pen, int x0, int y0, int x1, int y1);
 
         /// <summary>
-        /// Draws a line between each pair of points: 0-1, 2-3, …
+        /// Draws lines joining consecutive points: 0-1, 1-2, …
         /// </summary>
         public abstract int DrawLines(RenderPen pen, Point[] points);
 

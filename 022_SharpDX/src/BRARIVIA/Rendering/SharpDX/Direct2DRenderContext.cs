@@ -96,8 +96,8 @@ namespace BRARIVIA.Rendering.SharpDX
             if (brush == null)
                 return -1;
 
-            // Points are joined in pairs: 0-1, 2-3, …
-            for (int i = 0; i + 1 < points.Length; i += 2)
+            // Consecutive points are joined: 0-1, 1-2, …
+            for (int i = 0; i + 1 < points.Length; i++)
                 renderTarget.DrawLine(ToRawVector2(points[i]), ToRawVector2(points[i + 1]), brush, pen.Width, strokeStyle);
             return 0;
         }
