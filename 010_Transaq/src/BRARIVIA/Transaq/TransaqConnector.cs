@@ -149,7 +149,7 @@ public partial class TransaqConnector : BaseConnector<string, string, string>, I
 	{
 		this._disconnectByUser = true;
 		this._searchOnReady = false;
-		this.EnqueueToSend($"{{\"command\": \"disconnect\"}}", 0L, false);
+		this.EnqueueToSend("<command id=\"disconnect\"/>", 0L, false);
 	}
 
 	/// <summary>
