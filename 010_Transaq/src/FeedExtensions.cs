@@ -126,10 +126,8 @@ static class FeedExtensions
 			}
 			else if (DateTime.TryParseExact( dtStr, "dd.MM.yyyy HH:mm:ss", null, System.Globalization.DateTimeStyles.None, out var res ))
 			{
-				// The parsed timestamp already carries a time of day, and the current time of day
-				// is added on top, so "01.02.2024 10:00:00" read at 15:30 yields 01.02.2024 at
-				// 01:30 of the next day.
-				dt = res + DateTime.Now.TimeOfDay;
+				// The parsed timestamp already carries a time of day and is used as is.
+				dt = res;
 			}
 			else if (TimeSpan.TryParseExact( dtStr, "h\\:m\\:s", null, out var ts ) ||
 						TimeSpan.TryParseExact( dtStr, "hh\\:mm\\:ss", null, out ts ))
@@ -158,10 +156,10 @@ static class FeedExtensions
 	{
 		switch (marketName.ToUpperInvariant())
 		{
-			case "ФОНДОВЫЙ РЫНОК":
 			case "ФОРТС":
 				return SecType.Future;
 
+			case "ФОНДОВЫЙ РЫНОК":
 			case "TQBR":
 				return SecType.Stock;
 

@@ -69,6 +69,18 @@ public sealed class TransaqConnectorTests
 		Assert.Equal((31L, OrderStates.None), (order.ExtId, order.State));
 	}
 
+	[Fact]
+	public void An_own_trade_keeps_the_time_the_server_gives()
+	{
+		var connector = new FedConnector();
+		var myTrades = new List<MyTrade>();
+		connector.NewMyTrades += t => myTrades.AddRange(t);
+		connector.Feed("<securities><security secid=\"7\"><seccode>SBER</seccode><board>TQBR</board></security></securities>");
+		connector.Feed("<trades><trade><secid>7</secid><tradeno>77</tradeno><orderno>900</orderno><client>C1</client><buysell>B</buysell><time>13.12.2026 10:00:00</time><price>250.5</price><quantity>2</quantity></trade></trades>");
+
+		Assert.Equal(new System.DateTime(2026, 12, 13, 10, 0, 0), Assert.Single(myTrades).Time);
+	}
+
 	[Theory]
 	[InlineData("active", OrderStates.Active)]
 	[InlineData("matched", OrderStates.None)]
