@@ -177,8 +177,8 @@ internal sealed class NativeConnectorBridge : BaseLoggerSource
     }
 
     /// <summary>
-    /// Copies as many bytes as PtrToStringAnsi returned chars, assuming one char per byte, then
-    /// decodes those bytes as UTF-8; the native buffer is freed only after the copy.
+    /// Copies the bytes up to the terminating zero, then decodes those bytes as UTF-8; the native
+    /// buffer is freed only after the copy.
     /// </summary>
     private string ReadAndFreeString(IntPtr pointer)
     {
@@ -189,7 +189,11 @@ internal sealed class NativeConnectorBridge : BaseLoggerSource
         {
             return string.Empty;
         }
-        int length = text.Length;
+        int length = 0;
+        while (Marshal.ReadByte(pointer, length) != 0)
+        {
+            length++;
+        }
         byte[] array = new byte[length];
         Marshal.Copy(pointer, array, 0, length);
         freeBuffer(pointer);
