@@ -48,8 +48,13 @@ internal sealed class DepthBook
 			if (temp == null)
 				return;
 
-			temp.Volume = 0m;
-			levels.AddOrder(temp);
+			levels.AddOrder(new MarketDepth
+			{
+				Time = temp.Time,
+				Price = temp.Price,
+				Volume = 0m,
+				Type = temp.Type
+			});
 			levels.RemoveLevel(price);
 			return;
 		}
@@ -72,8 +77,13 @@ internal sealed class DepthBook
 		// gets cleared.
 		if (previous != null && previous.Type != type)
 		{
-			previous.Volume = 0m;
-			levels.AddOrder(previous);
+			levels.AddOrder(new MarketDepth
+			{
+				Time = previous.Time,
+				Price = previous.Price,
+				Volume = 0m,
+				Type = previous.Type
+			});
 		}
 
 		var depth = new MarketDepth

@@ -81,6 +81,19 @@ public sealed class TransaqConnectorTests
 		Assert.Equal(new System.DateTime(2026, 12, 13, 10, 0, 0), Assert.Single(myTrades).Time);
 	}
 
+	[Fact]
+	public void A_level_that_changes_side_leaves_its_earlier_update_as_it_was_delivered()
+	{
+		var connector = new FedConnector();
+		var depths = new List<MarketDepth>();
+		connector.MarketDepthsUpdate += d => depths.AddRange(d);
+		connector.Feed("<securities><security secid=\"7\"><seccode>SBER</seccode><board>TQBR</board></security></securities>");
+		connector.Feed("<quotes><quote secid=\"7\"><price>250.5</price><buy>5</buy></quote></quotes>");
+		connector.Feed("<quotes><quote secid=\"7\"><price>250.5</price><sell>3</sell></quote></quotes>");
+
+		Assert.Equal(new[] { (MarketDataType.Bid, 5m), (MarketDataType.Bid, 0m), (MarketDataType.Ask, 3m) }, depths.Select(d => (d.Type, d.Volume)));
+	}
+
 	[Theory]
 	[InlineData("active", OrderStates.Active)]
 	[InlineData("matched", OrderStates.None)]
