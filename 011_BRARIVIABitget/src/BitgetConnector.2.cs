@@ -122,16 +122,16 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
             switch (bitgetOrder.Status)
             {
-                // Fully and partially filled orders are not passed to ProcessMyTrade here. Only
-                // the other statuses reach it.
+                // Only fully and partially filled orders are passed to ProcessMyTrade here. The
+                // other statuses are skipped.
                 case BitgetOrderStatus.Order_Full_Filled:
                 case BitgetOrderStatus.Order_Partial_Filled:
-                    break;
-                default:
                     // The numeric id is taken from the client order id. When it has none (0), an
                     // id is built by hashing the exchange order id and instrument instead.
                     long nativeId = GetExtensedOrderId(bitgetOrder.ClientId);
                     ProcessMyTrade(nativeId == 0 ? GetNativeId(bitgetOrder.OrderId, bitgetOrder.InstId) : nativeId, bitgetOrder.TradeId, bitgetOrder);
+                    break;
+                default:
                     break;
             }
         }
@@ -193,7 +193,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
         // The security name is the part of InstId before the first '_'. The whole InstId is used
         // when there is no '_'.
         string securityName = bitgetOrder.InstId.Split('_').First(),
-            portfolioId = bitgetOrder.MarginCoin;
+            portfolioId = GeneratePortflioKey(bitgetOrder.MarginCoin);
 
         // The order cannot be attributed without a known portfolio, so a missing one throws
         // instead of being skipped.
@@ -221,7 +221,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
     private void ProcessPlanOrder(PlanOrder planOrder, long? id)
     {
         string securityName = planOrder.InstId.Split('_').First(),
-            portfolioId = planOrder.MarginCoin;
+            portfolioId = GeneratePortflioKey(planOrder.MarginCoin);
 
         if (Portfolios.FirstOrDefault(p => p.PortfolioId == portfolioId)?.AccountID is not {} account)
             throw new KeyNotFoundException(
@@ -234,8 +234,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
     private void ProcessBitgetOrderPositionChanges(BitgetOrder bitgetOrder, decimal quantity)
     {
-        // Here the portfolio key is built with the name prefix, while ProcessBitgetOrder looks
-        // portfolios up by the bare margin coin.
+        // Here the portfolio key is built with the name prefix, as in ProcessBitgetOrder.
         string securityName = bitgetOrder.InstId.Split('_').First(),
             portfolioId = GeneratePortflioKey(bitgetOrder.MarginCoin);
 

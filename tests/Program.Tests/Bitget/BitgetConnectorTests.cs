@@ -123,6 +123,22 @@ public sealed class BitgetConnectorTests
 	}
 
 	[Fact]
+	public void A_partly_filled_orders_push_reports_its_fill_as_a_trade()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		var trades = new ConcurrentQueue<MyTrade>();
+		connector.NewMyTrades += t => { foreach (var x in t) trades.Enqueue(x); };
+
+		connector.SubscribeToMarketData(connector.Securities.Single(s => s.Code == "BTCUSDT"), SubscriptionType.MarketDepth);
+
+		WaitUntil(() => !trades.IsEmpty);
+		var trade = trades.Single();
+		Assert.Equal((42L, 89000m, 0.2m), (trade.Order?.ExtId ?? 0, trade.Price, trade.Volume));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void An_order_that_cannot_be_signed_fails_its_registration_and_its_cancellation()
 	{
 		using var server = new StandIn(Folder);
