@@ -106,8 +106,8 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
     private async void Ws_OnMessage(ObvenoWebSocket ws, string message)
     {
-        // In live mode only the pong text is recognised; every other frame is dropped without
-        // logging. Login, wallet and order handling all sit in the demo branch.
+        // In live mode the plain pong text is recognised first; every other frame goes on to the
+        // same login, wallet and order handling as the demo branch.
         switch (ApiSettings.DemoAccount)
         {
             case false:
@@ -117,7 +117,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
                     break;
                 }
 
-                break;
+                goto case true;
 
             case true:
                 var commonfData = FromJson<WsCommonResponse>(message);
