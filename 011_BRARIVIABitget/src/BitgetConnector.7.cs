@@ -33,11 +33,10 @@ namespace BRARIVIA.Bitget {
             string accountid = ((AsyncConnector<string, string>)(object)this).ApiSettings.AccountId;
             ((AsyncConnector<string, string>)(object)this).Portfolios.ForEach(delegate (Portfolio pf)
             {
-                // Both totals keep only positions whose portfolio AccountID equals the configured
-                // account ID, not the portfolio being set, so every portfolio receives the same
-                // sums. With no matching positions, Sum returns 0.
-                pf.OpenPnL = ((IEnumerable<Position>)((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Positions).Where((Position p) => p.Portfolio.AccountID == accountid).Sum((Position p) => p.UnrealizedPnL);
-                pf.ClosedPnL = ((IEnumerable<Position>)((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Positions).Where((Position p) => p.Portfolio.AccountID == accountid).Sum((Position p) => p.RealizedPnL);
+                // Both totals keep only positions whose portfolio AccountID equals the account ID
+                // of the portfolio being set. With no matching positions, Sum returns 0.
+                pf.OpenPnL = ((IEnumerable<Position>)((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Positions).Where((Position p) => p.Portfolio.AccountID == pf.AccountID).Sum((Position p) => p.UnrealizedPnL);
+                pf.ClosedPnL = ((IEnumerable<Position>)((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Positions).Where((Position p) => p.Portfolio.AccountID == pf.AccountID).Sum((Position p) => p.RealizedPnL);
             });
         }
 
