@@ -179,6 +179,12 @@ namespace OBVENO.Indicators.Other
 
 				DataSeries.ForEach(x => x.Clear());
 
+				if (InstrumentInfo == null)
+				{
+					_isCorrectExchange = false;
+					return;
+				}
+
 				_ticker = InstrumentInfo.Instrument;
 				// A trailing letter+digit pair is cut off, e.g. "ESZ4" becomes "ES", so the report
 				// lookup uses the root symbol.

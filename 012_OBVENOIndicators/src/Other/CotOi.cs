@@ -107,6 +107,12 @@ namespace OBVENO.Indicators.Other
 
                 DataSeries.ForEach(x => x.Clear());
 
+                if (InstrumentInfo == null)
+                {
+                    _isCorrectExchange = false;
+                    return;
+                }
+
                 _ticker = InstrumentInfo.Instrument;
                 _ticker = System.Text.RegularExpressions.Regex.IsMatch(_ticker, "[A-Za-z]{1}\\d{1}$") ? _ticker.Substring(0, _ticker.Length - 2) : _ticker;
                 // Unlike the index, this request starts at the first candle with no lookback,
