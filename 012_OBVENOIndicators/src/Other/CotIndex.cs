@@ -217,7 +217,7 @@ namespace OBVENO.Indicators.Other
 
 			// The previous value is carried forward while ContinueValues is set or while the bar
 			// is not past the last report.
-			if (ContinueValues || candle.Time <= _endDateTime)
+			if (ContinueValues || candle.Time.Date <= _endDateTime)
 				_renderSeries[bar] = _renderSeries[bar - 1];
 			else
 				_renderSeries.SetPointOfEndLine(bar);
@@ -238,7 +238,7 @@ namespace OBVENO.Indicators.Other
 			{
 				for (var bar = CurrentBar - 1; bar >= 0; bar--)
 				{
-					if (GetCandle(bar).Time <= _endDateTime)
+					if (GetCandle(bar).Time.Date <= _endDateTime)
 						break;
 
 					_renderSeries.SetPointOfEndLine(bar - 1);

@@ -235,7 +235,7 @@ namespace OBVENO.Indicators.Other
 			{
 				for (var i = CurrentBar - 1; i >= 0; i--)
 				{
-					if(GetCandle(i).Time <= _endDateTime)
+					if(GetCandle(i).Time.Date <= _endDateTime)
 						break;
 
 					_renderSeries.SetPointOfEndLine(i - 1);
