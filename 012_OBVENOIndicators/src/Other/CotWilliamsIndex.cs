@@ -183,6 +183,9 @@ namespace OBVENO.Indicators.Other
 					}
 				}
 
+                if (InstrumentInfo == null)
+                    return;
+
                 DataSeries.ForEach(x => x.Clear());
                 
                 _ticker = InstrumentInfo.Instrument;
