@@ -74,6 +74,10 @@ public class Loader
 					HistoryData = JsonConvert.DeserializeObject<List<CmeFuturesView>>(result);
 					break;
 				}
+				if (stringAsync.IsFaulted || stringAsync.IsCanceled)
+				{
+					stringAsync.GetAwaiter().GetResult();
+				}
 			}
 			// Done is set after a timeout too, so it does not guarantee fresh data; only
 			// exceptions lead to Failed.
