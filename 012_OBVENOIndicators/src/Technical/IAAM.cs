@@ -194,7 +194,7 @@ namespace OBVENO.Indicators.Technical
                         PriceInfo = maxBar.MaxVolumePriceInfo;
                         break;
                     case VDMode.Delta_Absolute:
-                        if (Math.Abs(cBar.MinDelta) > Math.Abs(cBar.MaxDelta))
+                        if (Math.Abs(maxBar.MinDelta) > Math.Abs(maxBar.MaxDelta))
                         {
                             PriceInfo = maxBar.MaxNegativeDeltaPriceInfo;
                         }

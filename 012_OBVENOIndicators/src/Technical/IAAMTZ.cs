@@ -371,7 +371,7 @@ namespace OBVENO.Indicators.Technical
                         levels = candle.MaxVolumePriceInfo;
                         break;
                     case VDMode.Delta_Absolute:
-                        if (Math.Abs(curBar.MinDelta) > Math.Abs(curBar.MaxDelta))
+                        if (Math.Abs(candle.MinDelta) > Math.Abs(candle.MaxDelta))
                             levels = candle.MaxNegativeDeltaPriceInfo;
                         else
                             levels = candle.MaxPositiveDeltaPriceInfo;
