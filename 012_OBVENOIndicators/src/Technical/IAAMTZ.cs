@@ -229,6 +229,7 @@ namespace OBVENO.Indicators.Technical
                 VisualType = VisualMode.Line,
                 Width = 2
             };
+            DataSeries.Add(_zigzagDS);
         }
 
         protected override void OnRecalculate()
@@ -336,12 +337,10 @@ namespace OBVENO.Indicators.Technical
                     break;
             }
 
-            if (bar == _nextSigBar)
+            if (bar == _nextSigBar && bar != _curSigBar)
             {
-                // Repeated calls for the same bar return here, so the same window is not scanned
-                // twice.
-                if (bar == _curSigBar)
-                    return;
+                // Repeated calls for the same bar skip this scan, so the same window is not
+                // scanned twice.
                 _curSigBar = bar;
                 _curMaxVol = 0M;
                 decimal sumVol = 0M;
