@@ -75,6 +75,7 @@ namespace OBVENO.Indicators.Technical
 		private decimal _volSumMin = 0;
 		private decimal _curMaxVol = 0;
 		private int _extraPeriod = 0;
+		private int _idleBar = -1;
 		
 		#endregion
 		
@@ -277,7 +278,8 @@ namespace OBVENO.Indicators.Technical
 			
 			// No publisher exists for this instrument, so a gray line under the last bar marks
 			// that signals are being suppressed (unless Period is -1).
-			if(!_diTrend.ContainsKey(Instrument) && bar == CurrentBar-1 && _extraPeriod != -1){
+			if(!_diTrend.ContainsKey(Instrument) && bar == CurrentBar-1 && _extraPeriod != -1 && bar != _idleBar){
+				_idleBar = bar;
 				var pen = new Pen(System.Drawing.Color.Gray, _idleWidth);
 				var _lvTPos = new LineTillTouch(bar, candle.Low - _sigShift * TickSize, pen, 2);
 				HorizontalLinesTillTouch.Add(_lvTPos);
@@ -286,6 +288,7 @@ namespace OBVENO.Indicators.Technical
 			{
 				// A fresh calculation starts at bar 0, so signal-window state is reset here.
 				_prevSigBar = _curSigBar = _nextSigBar = _alertBar = 0;
+				if (bar != CurrentBar - 1) _idleBar = -1;
 				return;
 			}
 			switch (_sigMode)
