@@ -582,6 +582,8 @@ namespace OBVENO.Indicators.Technical
                 if (IsPointInsideRectangle(ChartInfo.MouseLocationInfo.LastPosition, _closePositionRectangle))
                 {
                     ClosePosition();
+
+                    return true;
                 }
                 else if (IsPointInsideRectangle(_lastMousePosition, _profitPanelRectangle))
                 {
