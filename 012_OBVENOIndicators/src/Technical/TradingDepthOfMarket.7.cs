@@ -332,7 +332,7 @@ namespace OBVENO.Indicators.Technical
 
 			public void AddMyTrade(MyTrade trade)
 			{
-				lock (_myTrades)
+				lock (SyncRoot)
 				{
 					_myTrades.Add(trade);
 				}
@@ -396,26 +396,25 @@ namespace OBVENO.Indicators.Technical
 								// newest same-side trades therefore make up the open levels.
 								while (calculatedVolume < posvol && myTradeVolume <= myTrade.Volume)
 								{
-									calculatedVolume += volume;
+									var step = Math.Min(volume, posvol - calculatedVolume);
+									calculatedVolume += step;
 									var priceValue =
 										calculatedPositions.FirstOrDefault(t => t.Price == myTrade.Price);
 									if (priceValue == null)
 									{
-										priceValue = new PositionValue(myTrade.Price, volume);
+										priceValue = new PositionValue(myTrade.Price, step);
 										PositionToClose = priceValue;
 										calculatedPositions.Add(priceValue);
 									}
 									else
 									{
-										priceValue.Volume += volume;
+										priceValue.Volume += step;
 										PositionToClose = priceValue;
 									}
 
 									if (calculatedVolume == posvol)
 										break;
 
-									// This is reached if the step does not divide the position
-									// evenly.
 									if (calculatedVolume > posvol)
 										throw new Exception("total position is bigger than calculated");
 
