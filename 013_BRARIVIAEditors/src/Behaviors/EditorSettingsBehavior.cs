@@ -9,6 +9,7 @@ using BRARIVIA.Attributes.Editors;
 using BRARIVIA.Editors.Extensions;
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using Utils.Common;
@@ -314,7 +315,7 @@ namespace BRARIVIA.Editors.Behaviors
             }
             if (!attr.Culture.IsNullOrWhiteSpace())
             {
-                attr.Culture = attr.Culture;
+                e.MaskCulture = new CultureInfo(attr.Culture);
             }
         }
 

@@ -349,6 +349,8 @@ namespace DevExpress.Xpf.Editors
             get => (bool)GetValue(MaskUseAsDisplayFormatProperty);
             set => SetValue(MaskUseAsDisplayFormatProperty, value);
         }
+
+        public System.Globalization.CultureInfo MaskCulture { get; set; }
     }
 
     public class ButtonEdit : TextEdit
