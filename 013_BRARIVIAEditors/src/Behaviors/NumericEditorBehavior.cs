@@ -38,8 +38,13 @@ namespace BRARIVIA.Editors.Behaviors
         protected override void OnChanged()
         {
             base.OnChanged();
+        }
 
+        protected override void OnDetaching()
+        {
             AssociatedObject.DataContextChanged -= AssociatedObject_DataContextChanged;
+
+            base.OnDetaching();
         }
 
         private void AssociatedObject_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
