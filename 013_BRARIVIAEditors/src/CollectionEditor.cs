@@ -27,6 +27,8 @@ public partial class CollectionEditor : UserControl
 	private void OnUnloaded(object sender, RoutedEventArgs args)
 	{
 		DataContextChanged -= OnDataContextChanged;
+		if (GetNotifyCollectionChanged(DataContext) is { } source)
+			source.CollectionChanged -= OnCollectionChanged;
 	}
 
 	private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs args)
