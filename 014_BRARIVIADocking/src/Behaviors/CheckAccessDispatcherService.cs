@@ -37,11 +37,12 @@ namespace BRARIVIA.Docking.Behaviors {
         }
 
         /// <summary>
-        /// On the UI thread the action runs immediately and is then queued to run a second time.
+        /// On the UI thread the action runs immediately and is not queued.
         /// </summary>
         async Task IDispatcherServiceEx.BeginInvoke(Action action, CancellationToken cancelationToken) {
             if(this.Dispatcher.CheckAccess()) {
                 action();
+                return;
             }
             await this.Dispatcher.InvokeAsync(action, Priority, cancelationToken);
         }
