@@ -53,6 +53,8 @@ namespace BRARIVIA.Docking.Behaviors
             var frameworkElement = AssociatedObject as FrameworkElement;
             AssociateWindow(frameworkElement);
             Initialize();
+            if (this.actualWindow == null)
+                return;
             // Keeps the cached position current, so the getters report where the window last moved
             // rather than what was restored.
             this.actualWindow.LocationChanged += (o, e) =>
@@ -81,7 +83,8 @@ namespace BRARIVIA.Docking.Behaviors
             base.OnDetaching();
             // Removes the handler on detach, since the descriptor would otherwise keep this
             // behavior alive for as long as the window lives.
-            this.topmostProperty.RemoveValueChanged(this.actualWindow, this.TopmostChangedHandler);
+            if (this.topmostProperty != null)
+                this.topmostProperty.RemoveValueChanged(this.actualWindow, this.TopmostChangedHandler);
         }
 
         private void WindowLocationChanged(object sender, EventArgs e)
