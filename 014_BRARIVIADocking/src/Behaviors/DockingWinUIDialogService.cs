@@ -36,7 +36,7 @@ namespace BRARIVIA.Docking.Behaviors
             "ModalMaxWidth",
             typeof(double),
             typeof(DockingWinUIDialogService),
-            new PropertyMetadata(0.0)
+            new PropertyMetadata(double.PositiveInfinity)
         );
 
         public static readonly DependencyProperty StartModalSizeProperty = DependencyProperty.Register(
