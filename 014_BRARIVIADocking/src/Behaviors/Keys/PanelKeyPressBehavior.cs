@@ -185,7 +185,7 @@ namespace BRARIVIA.Docking.Behaviors.Keys
 
 			// TickCount wraps around, but the unchecked subtraction still gives the right elapsed
 			// time across the wrap.
-			if (Environment.TickCount - _doubleClickTimestamp <= DoubleClickTollerance)
+			if (unchecked((uint)(Environment.TickCount - _doubleClickTimestamp)) <= DoubleClickTollerance)
 				return;
 
 			var executorRoot = BuildExecutorRoot(c, e);
@@ -220,7 +220,7 @@ namespace BRARIVIA.Docking.Behaviors.Keys
 
 			// Down and up share one timestamp. An up within 100 ms of a handled down is dropped,
 			// and the reverse is true too.
-			if (Environment.TickCount - _mouseButtonTimestamp <= DoubleClickTollerance)
+			if (unchecked((uint)(Environment.TickCount - _mouseButtonTimestamp)) <= DoubleClickTollerance)
 				return;
 
 			var executorRoot = BuildExecutorRoot(c, e);
@@ -253,7 +253,7 @@ namespace BRARIVIA.Docking.Behaviors.Keys
 				return;
 			}
 
-			if (Environment.TickCount - _mouseButtonTimestamp <= DoubleClickTollerance)
+			if (unchecked((uint)(Environment.TickCount - _mouseButtonTimestamp)) <= DoubleClickTollerance)
 				return;
 
 			var executorRoot = BuildExecutorRoot(c, e);
