@@ -97,7 +97,7 @@ public class LockSuperTipBehavior: Behavior<SuperTip>
 		var superTip = AssociatedObject;
 		// Covers IsLocked already being true before the behavior was attached, when the change
 		// callback has already passed.
-		if (GetIsLocked(superTip) == false) return;
+		if (GetIsLocked(superTip) == false || GetLockSuperTipItem(superTip) != null) return;
 		AddLockSuperTip(superTip);
 	}
 
