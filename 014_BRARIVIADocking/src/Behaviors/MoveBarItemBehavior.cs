@@ -114,7 +114,7 @@ public class MoveBarItemBehavior: Behavior<FrameworkElement>
 		{
 			// Raw input watches mouse button state across the parent window, since WPF may stop
 			// delivering events to this element once the drag has begun.
-			mouseRawInput = new MouseRawInput(parentWindow, RawMouseButtons.RightButton);
+			mouseRawInput = new MouseRawInput(parentWindow, RawMouseButtons.LeftButton);
 			mouseRawInput.OnMouseStateChanged += MouseRawInputOnOnMouseStateChanged;
 			mouseRawInput.Start();
 		}
@@ -126,6 +126,7 @@ public class MoveBarItemBehavior: Behavior<FrameworkElement>
 			Source = frameworkElement
 		};
 		frameworkElement.RaiseEvent(mouseArg);
+		if (parentWindow == null) StopMoving(frameworkElement);
 	}
 
 	private void MouseRawInputOnOnMouseStateChanged(object sender, RawMouseState e)
