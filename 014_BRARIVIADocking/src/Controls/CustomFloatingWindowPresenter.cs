@@ -30,10 +30,10 @@ namespace BRARIVIA.Docking.Controls
         /// <summary>
         /// Attached placement values are stored on the float group and marked for layout
         /// serialization, so a saved layout carries the window's last normal rectangle, min and max
-        /// points, flags and state. The registered name differs from the accessor name.
+        /// points, flags and state. The registered name matches the accessor name.
         /// </summary>
         public static readonly DependencyProperty NormalPositionProperty = DependencyProperty.RegisterAttached(
-            "NormalPositionX",
+            "NormalPosition",
             typeof(Rect?),
             typeof(CustomFloatingWindowPresenter),
             new PropertyMetadata());
@@ -196,12 +196,18 @@ namespace BRARIVIA.Docking.Controls
         {
             if (_checkActivationOperation != null)
             {
-                return;
+                if (_checkActivationOperation.Status != DispatcherOperationStatus.Pending)
+                {
+                    return;
+                }
+
+                _checkActivationOperation.Abort();
             }
 
             // Only one activation update is queued at a time, shared by every presenter because
-            // the field is static; events that arrive while it is pending are dropped, so after a
-            // fast switch between floating windows the first queued state wins. Background
+            // the field is static; a pending update is replaced by a newer event, so after a fast
+            // switch between floating windows the latest state wins; events raised while the
+            // update runs are dropped. Background
             // priority lets the activation burst settle before the layout item is touched.
             _checkActivationOperation = Dispatcher.BeginInvoke(_checkActivationAction, DispatcherPriority.Background, window, isActive);
             _checkActivationOperation.Completed += CheckActivationOperation;
