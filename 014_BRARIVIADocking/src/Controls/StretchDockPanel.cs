@@ -58,21 +58,25 @@ public class StretchDockPanel : Panel
         // Right items get what is left after left and central content, but never less than their
         // combined MinWidth. Example: 300 available, 100 left, 150 content gives 50 for the right.
         var forRight = Math.Max(totalDesiredWidth - (leftTotalWidth + contentTotalWidth), rightTotalMinWidth);
+        var rightUsed = 0d;
         foreach (var item in right)
         {
             // Each item gets at most 10 more than its natural width. After this, forRight holds
-            // only the last item's width, not a running total.
-            item.Measure(new Size(Math.Max(Math.Min(forRight, item.DesiredSize.Width + 10), 0), totalDesiredHeight));
-            forRight = item.DesiredSize.Width;
+            // the total width the right items took.
+            item.Measure(new Size(Math.Max(Math.Min(forRight - rightUsed, item.DesiredSize.Width + 10), 0), totalDesiredHeight));
+            rightUsed += item.DesiredSize.Width;
         }
+        forRight = rightUsed;
 
         // Left items are sized from what the right side actually took.
         var forLeft = Math.Max(totalDesiredWidth - (contentTotalWidth + forRight), leftTotalMinWidth);
+        var leftUsed = 0d;
         foreach (var item in left)
         {
-            item.Measure(new Size(Math.Max(Math.Min(forLeft, item.DesiredSize.Width + 10), 0), totalDesiredHeight));
-            forLeft = item.DesiredSize.Width;
+            item.Measure(new Size(Math.Max(Math.Min(forLeft - leftUsed, item.DesiredSize.Width + 10), 0), totalDesiredHeight));
+            leftUsed += item.DesiredSize.Width;
         }
+        forLeft = leftUsed;
 
         // Central content gets whatever remains, and never a negative width.
         var forContent = Math.Max(totalDesiredWidth - (forLeft + forRight), 0);
