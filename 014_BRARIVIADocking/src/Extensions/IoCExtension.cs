@@ -85,9 +85,9 @@ public static ISinglePanelRegistrator<TViewModel> RegisterSinglePanelViewModel<T
     if (builder == null) throw new ArgumentNullException(nameof(builder));
     if (name == null) throw new ArgumentNullException(nameof(name));
 
-    // With an explicit name, the view model is registered per dependency, unlike the overload that
+    // With an explicit name, the view model is still shared as one instance, like the overload that
     // takes no name.
-    builder.RegisterType<TViewModel>();
+    builder.RegisterType<TViewModel>().SingleInstance();
     var panelConfig = new PanelConfig(name, typeof(TViewModel))
     {
         DefaultVisible = true,
