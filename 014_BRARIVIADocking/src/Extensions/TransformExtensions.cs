@@ -21,8 +21,8 @@ namespace BRARIVIA.Docking.Extensions
         /// These names are read by reflection from non-public static members of SystemParameters;
         /// if a member is not found, the code below falls back to 96 DPI, which is scale 1.
         /// </summary>
-        private const string HorizontalDpiPropertyName = "HorizontalDpiProperty";
-        private const string VerticalDpiPropertyName = "VerticalDpiProperty";
+        private const string HorizontalDpiPropertyName = "DpiX";
+        private const string VerticalDpiPropertyName = "Dpi";
 
         /// <summary>
         /// Returns the outer window bounds in device pixels; the result is ignored below, so a
