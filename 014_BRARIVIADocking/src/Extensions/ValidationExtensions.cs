@@ -16,7 +16,7 @@ namespace BRARIVIA.Docking.Extensions
         /// Each listed character is escaped inside a character class, so any one occurrence of
         /// *,?[]!\/ anywhere in the name fails the check.
         /// </summary>
-        private static readonly Regex nameValidationRegex = new Regex("[" + Regex.Escape(@"*,?[]!\/") + "]",
+        private static readonly Regex nameValidationRegex = new Regex("[" + Regex.Escape(@"*,?[]!\/").Replace("]", @"\]") + "]",
                                                                      RegexOptions.IgnoreCase | RegexOptions.CultureInvariant | RegexOptions.Compiled);
 
         /// <summary>
