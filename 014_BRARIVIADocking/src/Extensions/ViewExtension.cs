@@ -67,22 +67,22 @@ namespace BRARIVIA.Docking.Extensions
         /// <returns>SVG изображения</returns>
         public static ImageSource ToSvgImageSource(this MessageBoxImage image)
         {
-            // The single-argument Uri constructor is given a relative path here, and it throws
-            // UriFormatException for a relative string.
-            var uri = new Uri("Style/Svg/Dialog/");
+            // The path is relative, so the Uri is created with UriKind.Relative and file names
+            // are appended to its original string.
+            var uri = new Uri("Style/Svg/Dialog/", UriKind.Relative);
             switch (image)
             {
                 // Hand, Exclamation and Asterisk share values with Error, Warning and Information,
                 // so those members reach the same cases.
                 case MessageBoxImage.None:
                     return null;
-                case MessageBoxImage.Hand: uri = new Uri(uri, "Message_Error.svg");
+                case MessageBoxImage.Hand: uri = new Uri(uri.OriginalString + "Message_Error.svg", UriKind.Relative);
                     break;
-                case MessageBoxImage.Question: uri = new Uri(uri, "Message_Question.svg");
+                case MessageBoxImage.Question: uri = new Uri(uri.OriginalString + "Message_Question.svg", UriKind.Relative);
                     break;
-                case MessageBoxImage.Exclamation: uri = new Uri(uri, "Message_Warning.svg");
+                case MessageBoxImage.Exclamation: uri = new Uri(uri.OriginalString + "Message_Warning.svg", UriKind.Relative);
                     break;
-                case MessageBoxImage.Asterisk: uri = new Uri(uri, "Message_Info.svg");
+                case MessageBoxImage.Asterisk: uri = new Uri(uri.OriginalString + "Message_Info.svg", UriKind.Relative);
                     break;
                 default: throw new ArgumentOutOfRangeException(nameof(image), image, null);
             }
