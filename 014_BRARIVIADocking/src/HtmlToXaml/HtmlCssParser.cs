@@ -40,13 +40,13 @@ internal sealed class HtmlCssParser
     // Recursively collects css definitions from the element tree
     public void XamlFromXmlNodeRecursive(XmlElement xmlNode)
     {
-        // Style elements are skipped without descending into them, so only link elements feed the
+        // Link elements are skipped without descending into them, so only style elements feed the
         // parser.
-        if (xmlNode.LocalName.ToLower() == @"style")
+        if (xmlNode.LocalName.ToLower() == @"link")
         {
             return;
         }
-        if (xmlNode.LocalName.ToLower() != @"link")
+        if (xmlNode.LocalName.ToLower() != @"style")
         {
             // For all other tags, we just go through their childrens recursively
             for (XmlNode htmlChildNode = xmlNode.FirstChild; htmlChildNode != null; htmlChildNode = htmlChildNode.NextSibling)
@@ -103,13 +103,12 @@ internal sealed class HtmlCssParser
                     currentIndex++;
                 }
 
-                // The definition body drops the '{' and the character just before '}', so a span
-                // of two characters or fewer counts as empty. For "{a:b}" the body is "a:" because
-                // the last character before '}' is cut.
+                // The definition body drops the '{' and the '}', and a span of two characters or
+                // fewer counts as empty. For "{a:b}" the body is "a:b".
                 if (currentIndex - definitionBegin > 2)
                 {
                     // This is not empty definition
-                    AddStyle(cssBuilder.ToString(selectorBegin, definitionBegin - selectorBegin), cssBuilder.ToString(definitionBegin + 1, currentIndex - definitionBegin - 2));
+                    AddStyle(cssBuilder.ToString(selectorBegin, definitionBegin - selectorBegin), cssBuilder.ToString(definitionBegin + 1, currentIndex - definitionBegin - 1));
                 }
 
                 // Steps past the closing '}' so the next selector starts after it; at the end of

@@ -44,5 +44,19 @@ namespace Program.Tests.Docking
             string inline = HtmlToXamlConverter.ConvertHtmlToXaml("<p>a</p>b", XamlOutputTypes.Inline);
             Assert.Equal($"<Span xmlns=\"{Ns}\"><Span><Run Text=\"a\" /></Span><LineBreak /><Run Text=\"b\" /></Span>", inline);
         }
+
+        [Fact]
+        public void A_style_sheet_gives_its_elements_their_colour()
+        {
+            string xaml = HtmlToXamlConverter.ConvertHtmlToXaml("<style>p {color:red}</style><p>Rates</p>", XamlOutputTypes.FlowDocument);
+
+            var doc = new XmlDocument();
+            doc.LoadXml(xaml);
+            var ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("x", Ns);
+
+            XmlElement paragraph = (XmlElement)doc.SelectSingleNode("/x:FlowDocument/x:Paragraph[x:Run/@Text='Rates']", ns);
+            Assert.Equal("red", paragraph.GetAttribute("Foreground"));
+        }
     }
 }
