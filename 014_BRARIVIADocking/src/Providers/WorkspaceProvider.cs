@@ -200,13 +200,13 @@ namespace BRARIVIA.Docking.Providers
 
         /// <summary>
         /// Used for listing, so one broken workspace is logged and returned as null instead of
-        /// failing the whole list. Unlike Get, no data preparation is applied here.
+        /// failing the whole list. As in Get, the stored data passes through PrepareData.
         /// </summary>
         private WorkspaceSettings Deserialize(string name)
         {
             try
             {
-                var workspace = this.mainSettingsGroup.Load<WorkspaceSettings>(name);
+                var workspace = this.mainSettingsGroup.Load<WorkspaceSettings>(name, prepareData: PrepareData);
 
                 workspace.Name = name;
 
@@ -387,9 +387,9 @@ namespace BRARIVIA.Docking.Providers
                 if (!actualName.IsNullOrWhiteSpace() && name != actualName)
                 {
                     // The save comes before the delete, so a failed save leaves the old entry in
-                    // place. Only the name property is carried into the new entry, because the
-                    // switcher type has no other fields.
-                    this.mainSettingsGroup.Save(actualName, switcher);
+                    // place. The full workspace data is carried into the new entry.
+                    var workspace = this.mainSettingsGroup.Load<WorkspaceSettings>(name, prepareData: PrepareData);
+                    this.mainSettingsGroup.Save(actualName, workspace);
                     this.mainSettingsGroup.Delete(name);
                 }
             }
@@ -627,7 +627,7 @@ namespace BRARIVIA.Docking.Providers
             {
                 // A missing workspace yields null here, and false is returned instead of an empty
                 // backup being written.
-                WorkspaceSettings original = this.mainSettingsGroup.Load<WorkspaceSettings>(name, () => null);
+                WorkspaceSettings original = this.mainSettingsGroup.Load<WorkspaceSettings>(name, () => null, prepareData: PrepareData);
 
                 if (original == null)
                 {
