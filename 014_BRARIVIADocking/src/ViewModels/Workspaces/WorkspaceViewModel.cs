@@ -256,7 +256,7 @@ namespace BRARIVIA.Docking.ViewModels.Workspaces
                 // The layout is read inside ShowAllPanels so hidden panels are serialized with
                 // their full placement; the using block restores the previous visibility
                 // afterwards.
-                layoutString = _dockLayoutManagerService.GetLayoutString().ReflectionToString();
+                layoutString = _dockLayoutManagerService.GetLayoutString();
             }
             return layoutString;
         }
