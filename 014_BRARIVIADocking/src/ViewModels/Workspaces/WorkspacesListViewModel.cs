@@ -912,13 +912,13 @@ namespace BRARIVIA.Docking.ViewModels.Workspaces
                     return;
                 }
                 LoggerHelper.LogInfo(this, $"Rename workspace [{itemViewModel.Name}] to [{dialogResult.Text}]");
-                // The entry is renamed first, so a non-current workspace is then read from storage
-                // under the new name, before anything has been saved under that name. Save stores
-                // under the new name and does not delete the old stored entry.
+                // A non-current workspace is read from storage under its old name. Save stores
+                // under the new name, and the old stored entry is then deleted.
+                string oldName = itemViewModel.Name;
                 itemViewModel.Name = dialogResult.Text;
                 WorkspaceSettings workspaceSettings = itemViewModel.IsCurrent
                     ? workspaceViewModel.GetCommitedModel(true)
-                    : workspaceProvider.Get(itemViewModel.Name);
+                    : workspaceProvider.Get(oldName);
                 if (itemViewModel.IsCurrent)
                 {
                     workspaceViewModel.Name = itemViewModel.Name;
@@ -926,6 +926,10 @@ namespace BRARIVIA.Docking.ViewModels.Workspaces
 
                 workspaceSettings.Name = dialogResult.Text;
                 this.workspaceProvider.Save(workspaceSettings);
+                if (!oldName.CompareInvariant(workspaceSettings.Name))
+                {
+                    this.workspaceProvider.Delete(oldName);
+                }
             }
             catch (Exception e)
             {
