@@ -11,10 +11,18 @@ namespace BRARIVIA.Docking.Views.Panels;
 /// </summary>
 public class ExtendedDockLayoutManager : DockLayoutManager
 {
-    public ExtendedDockLayoutManager()
+    static ExtendedDockLayoutManager()
     {
         // Registered as a class handler, so it runs for every instance.
-        EventManager.RegisterClassHandler(typeof(ExtendedDockLayoutManager), DXSerializer.AllowPropertyEvent, (Delegate)new AllowPropertyEventHandler(AllowPropertyEvent));
+        EventManager.RegisterClassHandler(typeof(ExtendedDockLayoutManager), DXSerializer.AllowPropertyEvent, (Delegate)new AllowPropertyEventHandler((s, e) =>
+        {
+            if (s is ExtendedDockLayoutManager manager)
+                manager.AllowPropertyEvent(s, e);
+        }));
+    }
+
+    public ExtendedDockLayoutManager()
+    {
     }
 
     protected override ISerializationController CreateSerializationController()
