@@ -179,7 +179,7 @@ internal sealed class WebSocketTransport : ClientTransportBase
         {
             return;
         }
-        connection.Disconnect();
+        Reconnect();
     }
 
     private async void Reconnect()
