@@ -1,5 +1,7 @@
 using System;
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace BRARIVIA.Bittrex.Rest.V1_1.Model;
 
@@ -57,4 +59,11 @@ internal class CurrencyResult
     /// </summary>
     [JsonProperty(PropertyName = "Notice", NullValueHandling = NullValueHandling.Ignore)]
     public DateTime Notice { get; set; }
+
+    [OnError]
+    private void OnNoticeError(StreamingContext context, ErrorContext errorContext)
+    {
+        if (Equals(errorContext.Member, "Notice"))
+            errorContext.Handled = true;
+    }
 }
