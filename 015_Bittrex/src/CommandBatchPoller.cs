@@ -231,6 +231,10 @@ internal sealed class CommandBatchPoller : BaseLoggerSource, IDisposable
 			lock (m_root)
 			{
 				m_queryExecuting = false;
+				if (m_commands.Count > 0)
+				{
+					TriggerQueryTimer();
+				}
 			}
 		}
 	}
