@@ -57,15 +57,19 @@ internal sealed class CachingStorage<TEntity> : QueueContainer, IEntityStorage<T
 	{
 		get
 		{
+			DateTime[] copy;
+
 			lock (_datesCacheLock)
 			{
 				if (_datesCacheCopy == null)
 					_datesCacheCopy = _datesCache.Keys.ToArray();
+
+				copy = _datesCacheCopy;
 			}
 
 			// Returned outside the lock: a caller keeps the array it got even if the set changes
 			// later, since changes replace the array instead of editing it.
-			return _datesCacheCopy;
+			return copy;
 		}
 	}
 
@@ -177,6 +181,7 @@ internal sealed class CachingStorage<TEntity> : QueueContainer, IEntityStorage<T
 
 				n++;
 				item.Items().Add(message);
+				storageContext.Update(message);
 			}
 
 			if (!added)
@@ -186,7 +191,7 @@ internal sealed class CachingStorage<TEntity> : QueueContainer, IEntityStorage<T
 
 			item.SetDirty(true);
 			var list = item.Items();
-			// The context is updated once with the last accepted item; with none accepted the
+			// The context ends with the last accepted item; with none accepted the
 			// method has already returned.
 			storageContext.Update(list[list.Count - 1]);
 			AddDate(date);

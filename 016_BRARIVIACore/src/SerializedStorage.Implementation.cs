@@ -162,9 +162,12 @@ internal abstract partial class SerializedStorage<T> : BaseLoggerSource, IStorag
             var ctx = wrapper.GetContext();
             var key = ctx.Key;
 
-            // The filter runs against the live context, which is not updated between items, so
-            // every item is checked against the state before this call.
-            var array = items.Where(x => wrapper.GetContext().CanSave(x)).ToArray();
+            // The filter runs against a copy of the live context that is updated with each accepted
+            // item, so duplicates within the batch are dropped as well.
+            var check = NewContext(key);
+            check.LastId = ctx.LastId;
+            check.LastTime = ctx.LastTime;
+            var array = items.Where(x => { if (!check.CanSave(x)) return false; check.Update(x); return true; }).ToArray();
             if (array.Length == 0)
                 return;
 

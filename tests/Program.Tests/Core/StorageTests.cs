@@ -55,5 +55,21 @@ namespace Program.Tests.Core
             Assert.Equal(new[] { 6001m, 6001.25m }, candle.PriceInfos.Select(p => p.Price).OrderBy(p => p));
             Assert.Contains(Day, reopened.GetTradeStorage(contract).Dates);
         }
+
+        [Fact]
+        public void A_trade_repeated_within_one_saved_batch_is_stored_once()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "storage-test-" + Guid.NewGuid());
+            var contract = CreateContract();
+            contract.Instrument.Type = InstrumentTypes.RusFutures;
+            var trades = new[] { 1, 2, 2, 3 }.Select(id => new Trade
+            {
+                Id = id, Contract = contract, Time = Day.AddHours(15).AddSeconds(id), Direction = TradeDirections.Buy, Price = 6000m + id, Volume = 1,
+            }).ToArray();
+
+            new StorageProvider(path).GetTradeStorage(contract).Save(Day, trades);
+
+            Assert.Equal(new[] { 6001m, 6002m, 6003m }, new StorageProvider(path).GetTradeStorage(contract).Load(Day).Select(t => t.Price));
+        }
     }
 }
