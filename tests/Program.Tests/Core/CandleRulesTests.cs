@@ -53,6 +53,22 @@ namespace Program.Tests.Core
         }
 
         [Fact]
+        public void A_reversal_bar_closes_when_the_session_changes()
+        {
+            var contract = CreateContract();
+            contract.Instrument.Exchange.WorkingTimes = Enumerable.Range(1, 5).Select(d => new WorkingTime
+            {
+                StartDay = (DayOfWeek)d, StartTime = TimeSpan.FromHours(8), EndDay = (DayOfWeek)d, EndTime = TimeSpan.FromHours(17),
+            }).ToList();
+            var creator = new ReversalXCandleCreator(contract, 3, 5) { MaxCandles = 10 };
+
+            creator.Process(At(contract, 0, 6000m, 1));
+            creator.Process(At(contract, (int)TimeSpan.FromDays(3).TotalSeconds, 6000.25m, 1));
+
+            Assert.Equal(new[] { Day, Day.AddDays(3) }, creator.Candles.Select(c => c.OpenTime));
+        }
+
+        [Fact]
         public void A_volume_beyond_what_the_storage_format_holds_is_refused_with_the_contract_named()
         {
             var contract = CreateContract();

@@ -51,6 +51,11 @@ namespace BRARIVIA.Core.Candles.Creators
 					return false;
 			}
 
+			if (isNewSession)
+			{
+				return true;
+			}
+
 			var maxPrice = Math.Max(lastCandle.HighPrice, trade.Price);
 			var minPrice = Math.Min(lastCandle.LowPrice, trade.Price);
 			// The span includes the current trade before the bar is updated with it.
