@@ -276,8 +276,9 @@ namespace BRARIVIA.Core.DataProvider
                 requestInfo.MarkEntryPartial(request);
 
                 // Completion is queued only once no entry is still outstanding. A cancelled
-                // request reports no pending entries, so it completes on the first end.
-                if (requestInfo.HasPendingEntries() == false)
+                // request reports no pending entries, so it completes once its last registered
+                // sub-request has ended.
+                if (requestInfo.HasPendingEntries() == false && this._registeredRequests.ContainsValue(requestInfo) == false)
                     this._queue.Process(this, requestInfo);
             }
             else
