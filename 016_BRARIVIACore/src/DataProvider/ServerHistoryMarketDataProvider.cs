@@ -586,6 +586,12 @@ namespace BRARIVIA.Core.DataProvider
 				// back-off set by those handlers still applies.
 				if (this.connectionErrors == 0 && !this.lastLoginFailed)
 				{
+					// A disconnect while a request is still running is handled as a connection error.
+					if (this.activeRequest != null)
+					{
+						this.OnMarketDataClientConnectionError(null);
+						return;
+					}
 					this.ChangeState(SessionState.Ready);
 				}
 			}
