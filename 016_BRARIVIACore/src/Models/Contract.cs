@@ -285,8 +285,8 @@ namespace BRARIVIA.Core.Models
             if (!Expiration.HasValue)
                 return null;
 
-            // This reads Identifier, which throws for a contract with Id 0 and no identifier set.
-            if (Identifier.IsOuter())
+            // Identifier throws for a contract with Id 0 and no identifier set, so such a contract keeps its stored expiration.
+            if ((!identifier.HasValue && Id == 0) || Identifier.IsOuter())
                 return Expiration;
 
 			try
