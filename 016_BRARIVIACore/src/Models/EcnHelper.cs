@@ -11,9 +11,9 @@ namespace BRARIVIA.Core.Models
 		public static string ToEcn(this EcnId ecn)  => ecn == EcnId.NONE ? null : ecn.ToString();
 		
 		/// <summary>
-		/// Null, empty or whitespace input gives NONE, while any other code must match one of these
-		/// exactly, case included, or ArgumentOutOfRangeException is thrown. A new venue needs an
-		/// EcnId member and a case here.
+		/// Null, empty or whitespace input gives NONE, while any other code must match an EcnId member
+		/// name exactly, case included, or ArgumentOutOfRangeException is thrown. A new venue needs an
+		/// EcnId member.
 		/// </summary>
 		public static EcnId ToEcn(this string ecn) 
 			=> string.IsNullOrWhiteSpace(ecn) ? EcnId.NONE :
@@ -46,7 +46,9 @@ namespace BRARIVIA.Core.Models
 				                                    "PHL"   => EcnId.PHL,
 				                                    "BOS"   => EcnId.BOS,
 				                                    "NTRF"  => EcnId.NTRF,
-				                                    _ => throw new ArgumentOutOfRangeException(nameof(ecn), ecn,null),
+				                                    _ => Array.IndexOf(Enum.GetNames(typeof(EcnId)), ecn) >= 0
+					                                    ? (EcnId)Enum.Parse(typeof(EcnId), ecn)
+					                                    : throw new ArgumentOutOfRangeException(nameof(ecn), ecn,null),
 			                                    };
 	}
 }
