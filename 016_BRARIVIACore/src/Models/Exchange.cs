@@ -252,7 +252,9 @@ namespace BRARIVIA.Core.Models
 
 		public Exchange Clone() => new Exchange
 		{
+			Id = Id,
 			Code = Code,
+			ConvertTradeTimeToLocal = ConvertTradeTimeToLocal,
 			ExchangeCode = ExchangeCode,
 			Name = Name,
 			Country = Country,
