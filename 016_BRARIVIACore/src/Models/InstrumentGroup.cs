@@ -26,10 +26,10 @@ public class InstrumentGroup : IDatabaseEntity
     public bool IsHidden { get; set; }
 
     /// <summary>
-    /// Maps to the "ParentId" column, which is why the association below refers to that name
-    /// instead of this property's name.
+    /// Maps to the "ParentId" column; the association below refers to this property's name,
+    /// not the column name.
     /// </summary>
-    [Column("ParentId", CanBeNull = false)]
+    [Column("ParentId", CanBeNull = true)]
     public long? ParentGroupId
     {
         // A loaded parent wins over the stored key; clearing the parent sets the key to null.
@@ -37,7 +37,7 @@ public class InstrumentGroup : IDatabaseEntity
         set => _parentGroupId = value;
     }
     
-    [Association(ThisKey = "ParentId", OtherKey = nameof(Models.InstrumentGroup.Id))]
+    [Association(ThisKey = nameof(ParentGroupId), OtherKey = nameof(Models.InstrumentGroup.Id))]
     public InstrumentGroup ParentGroup
     {
         get => _parentGroup;
