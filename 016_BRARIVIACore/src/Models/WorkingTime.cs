@@ -111,16 +111,14 @@ namespace BRARIVIA.Core.Models
         }
 
         /// <summary>
-        /// Mixes in Id and ExchangeId, which Equals ignores, so equal schedules from different rows
-        /// can hash differently.
+        /// Uses only the schedule fields, like Equals, so equal schedules from different rows
+        /// hash the same.
         /// </summary>
         public override int GetHashCode()
         {
             unchecked
             {
-                var hashCode = Id.GetHashCode();
-                hashCode = (hashCode * 397) ^ ExchangeId.GetHashCode();
-                hashCode = (hashCode * 397) ^ StartDay.GetHashCode();
+                var hashCode = StartDay.GetHashCode();
                 hashCode = (hashCode * 397) ^ StartTime.GetHashCode();
                 hashCode = (hashCode * 397) ^ EndDay.GetHashCode();
                 hashCode = (hashCode * 397) ^ EndTime.GetHashCode();
