@@ -43,11 +43,10 @@ namespace BRARIVIA.Core.Models
 
             if (exchange.IsWorkingTime(result, false)) return result;
 
-            // Steps go back by 1, 2, 3… hours cumulatively, not one hour each, so 168 steps reach
-            // far beyond a week.
+            // Steps go back one hour each, so 168 steps cover one week.
             for (var i = 1; i <= 168; i++)
             {
-                result = result.AddHours(-i);
+                result = result.AddHours(-1);
 
                 var workTime = exchange.GetWorkingTime(result, false);
 
@@ -56,6 +55,7 @@ namespace BRARIVIA.Core.Models
                     // One tick before EndTime; seconds are kept but sub-second precision is
                     // dropped below.
                     var time = workTime.EndTime.Add(TimeSpan.FromTicks(-1));// EndTime - 1 period
+                    if (time < TimeSpan.Zero) time = time.Add(TimeSpan.FromDays(1));
 
                     return new DateTime(result.Year, result.Month, result.Day, time.Hours, time.Minutes, time.Seconds);
                 }
