@@ -73,7 +73,7 @@ namespace BRARIVIA.Core.Network
 			using (DeflateStream compressionStream = new(output, CompressionLevel.Optimal))
 			{
 				compressionStream.Write(data, 0, data.Length);
-				compressionStream.Flush();
+				compressionStream.Dispose();
 
 				return output.ToArray();
 			}
