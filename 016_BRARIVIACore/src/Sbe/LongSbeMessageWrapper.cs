@@ -10,9 +10,8 @@ namespace BRARIVIA.Core.Sbe
 		public override ISbeMessageHeader Encode(ISbeMessage msg, DirectBuffer directBuffer, int offset)
 		{
 			var header = new LongMessageHeader();
-			// The header always goes at position 0 of the buffer, whatever offset is passed; only
-			// Decode honours offset.
-			header.Wrap(directBuffer, 0);
+			// The header goes at the given offset of the buffer, as in Decode.
+			header.Wrap(directBuffer, offset);
 			header.BlockLength = msg.BlockLength;
 			// Template, schema and version are cast to byte, so only their low eight bits are
 			// stored; 300 would be written as 44.
