@@ -33,9 +33,9 @@ namespace BRARIVIA.Core.Sbe.Messages
         
         public ContractsDefinitionsMessage2(int headerSize) : this()
         {
-    		// The buffer is sized for the header plus the 8-byte fixed block only, so Limit can
-    		// reach at most headerSize + 8 before CheckLimit is hit.
-    		WrapForEncode(new DirectBuffer(headerSize + Block_Length), headerSize);
+    		// The buffer is sized for the header, the 8-byte fixed block and the group header only,
+    		// since the whole buffer is sent; entries need a buffer sized by their count.
+    		WrapForEncode(new DirectBuffer(headerSize + Block_Length + ItemsGroup.SbeHeaderSize), headerSize);
         }
         
         public ushort BlockLength
