@@ -35,9 +35,9 @@ namespace BRARIVIA.Core.Sbe.Messages
         public MarketDataUpdateMessage(int headerSize)
             : this()
         {
-            // The buffer holds exactly the header gap plus the fixed block. Writing any entries
-            // would move Limit beyond its end.
-            WrapForEncode(new DirectBuffer(headerSize + Block_Length), headerSize);
+            // The buffer holds the header gap, the fixed block and the group header only, since
+            // the whole buffer is sent; entries need a buffer sized by their count.
+            WrapForEncode(new DirectBuffer(headerSize + Block_Length + EntriesGroup.SbeHeaderSize), headerSize);
         }
 
         public ushort BlockLength
