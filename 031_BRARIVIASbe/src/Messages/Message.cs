@@ -76,6 +76,8 @@ namespace BRARIVIA.Sbe.Messages
 
         public int SetSource(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue)
+                throw new System.ArgumentOutOfRangeException(nameof(length), "Source length exceeds " + byte.MaxValue);
             var limit = Limit;
             Limit = limit + 1 + length;
             _buffer.Uint8Put(limit, (byte)length);
@@ -96,6 +98,8 @@ namespace BRARIVIA.Sbe.Messages
 
         public int SetTitle(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue)
+                throw new System.ArgumentOutOfRangeException(nameof(length), "Title length exceeds " + byte.MaxValue);
             var limit = Limit;
             Limit = limit + 1 + length;
             _buffer.Uint8Put(limit, (byte)length);
@@ -116,6 +120,8 @@ namespace BRARIVIA.Sbe.Messages
 
         public int SetText(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue)
+                throw new System.ArgumentOutOfRangeException(nameof(length), "Text length exceeds " + byte.MaxValue);
             var limit = Limit;
             Limit = limit + 1 + length;
             _buffer.Uint8Put(limit, (byte)length);

@@ -151,11 +151,13 @@ public sealed class NewsMessage : ISbeMessage
     /// </summary>
     public int SetSource(byte[] src, int srcOffset, int length)
     {
+        if (length > byte.MaxValue)
+            throw new ArgumentOutOfRangeException(nameof(length), "Source length exceeds " + byte.MaxValue);
         int sizeOfLengthField = 1;
         int limit = _parentMessage.Limit;
         _parentMessage.Limit = limit + sizeOfLengthField + length;
-        // The prefix holds a single byte, so values up to 255 bytes fit; a longer length wraps on
-        // the cast while Limit still advances by the full length.
+        // The prefix holds a single byte, so values up to 255 bytes fit; a longer length is
+        // refused above.
         _buffer.Uint8Put(limit, (byte)length);
         _buffer.SetBytes(limit + sizeOfLengthField, src, srcOffset, length);
 
@@ -185,6 +187,8 @@ public sealed class NewsMessage : ISbeMessage
 
     public int SetTitle(byte[] src, int srcOffset, int length)
     {
+        if (length > byte.MaxValue)
+            throw new ArgumentOutOfRangeException(nameof(length), "Title length exceeds " + byte.MaxValue);
         int sizeOfLengthField = 1;
         int limit = _parentMessage.Limit;
         _parentMessage.Limit = limit + sizeOfLengthField + length;
@@ -215,6 +219,8 @@ public sealed class NewsMessage : ISbeMessage
 
     public int SetText(byte[] src, int srcOffset, int length)
     {
+        if (length > byte.MaxValue)
+            throw new ArgumentOutOfRangeException(nameof(length), "Text length exceeds " + byte.MaxValue);
         int sizeOfLengthField = 1;
         int limit = _parentMessage.Limit;
         _parentMessage.Limit = limit + sizeOfLengthField + length;
