@@ -33,9 +33,10 @@ namespace BRARIVIA.Core.Sbe.Messages
         
         public SubscriptionFilterMessage(int headerSize) : this()
         {
-            // Allocates room for the header plus the fixed block only, so writing any filter entry
-            // needs a larger buffer, because Limit checks against the buffer's end.
-            WrapForEncode(new DirectBuffer(headerSize + Block_Length), headerSize);
+            // Allocates room for the header, the fixed block and the group header only, since the
+            // whole buffer is sent; filter entries need a buffer sized by their count, because
+            // Limit checks against the buffer's end.
+            WrapForEncode(new DirectBuffer(headerSize + Block_Length + FiltersGroup.SbeHeaderSize), headerSize);
         }
         
         public ushort BlockLength
