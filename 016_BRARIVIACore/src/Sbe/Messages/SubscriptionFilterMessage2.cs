@@ -29,9 +29,9 @@ namespace BRARIVIA.Core.Sbe.Messages
 
         public SubscriptionFilterMessage2(int headerSize) : this()
         {
-            // This sizes a buffer for the header and fixed block only. The setter of Limit calls
+            // This sizes a buffer for the header, fixed block and filter group header only. The setter of Limit calls
             // CheckLimit, so any filters added later need room that this buffer may not have.
-            WrapForEncode(new DirectBuffer(headerSize + Block_Length), headerSize);
+            WrapForEncode(new DirectBuffer(headerSize + Block_Length + FiltersGroup.SbeHeaderSize), headerSize);
         }
 
         public ushort BlockLength
