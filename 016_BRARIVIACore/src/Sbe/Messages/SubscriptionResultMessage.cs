@@ -34,9 +34,9 @@ namespace BRARIVIA.Core.Sbe.Messages
         public SubscriptionResultMessage(int headerSize)
             :this()
         {
-            // Allocates room for the header and the fixed block only. Any results group must fit
-            // in a buffer that CheckLimit accepts.
-            WrapForEncode(new DirectBuffer(headerSize + Block_Length), headerSize);
+            // Allocates room for the header, the fixed block and the results group header only. Any
+            // results group entries must fit in a buffer that CheckLimit accepts.
+            WrapForEncode(new DirectBuffer(headerSize + Block_Length + ResultsGroup.SbeHeaderSize), headerSize);
         }
 
         public ushort BlockLength
