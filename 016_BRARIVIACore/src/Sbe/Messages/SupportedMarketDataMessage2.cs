@@ -40,9 +40,11 @@ namespace BRARIVIA.Core.Sbe.Messages
 
         public SupportedMarketDataMessage2(int headerSize) : this()
         {
-            // The buffer holds only the header and the 7-byte root block. Encoding any group entry
-            // moves Limit past this size.
-            WrapForEncode(new DirectBuffer(headerSize + Block_Length), headerSize);
+            // The buffer holds the header, the 7-byte root block and the four group headers only,
+            // since the whole buffer is sent; entries need a buffer sized by their count.
+            WrapForEncode(new DirectBuffer(headerSize + Block_Length
+                + ExchangesGroup.SbeHeaderSize + ContractsGroup.SbeHeaderSize
+                + ExcludeExchangesGroup.SbeHeaderSize + ExcludeContractsGroup.SbeHeaderSize), headerSize);
         }
 
         public ushort BlockLength
