@@ -225,9 +225,11 @@ internal abstract partial class SerializedStorage<T> : BaseLoggerSource, IStorag
         {
             foreach (var items in Load(date).Batch(GetBatchSize()))
             {
-                var data = _serializer.Serialize(ctx, items.ToArray(), out var compressed);
+                var batchItems = items.ToArray();
+                var data = _serializer.Serialize(ctx, batchItems, out var compressed);
                 writer.AppendData(data);
 
+                ctx.Update(batchItems[batchItems.Length - 1]);
                 hasData = true;
             }
 
@@ -243,7 +245,11 @@ internal abstract partial class SerializedStorage<T> : BaseLoggerSource, IStorag
             // existing key.
             if (hasData)
             {
-                _dataStorage.Move(tempKey, wrapper.GetContext().Key);
+                var cached = wrapper.GetContext();
+                _dataStorage.Move(tempKey, cached.Key);
+                cached.LastId = ctx.LastId;
+                cached.LastTime = ctx.LastTime;
+                cached.Offset = _dataStorage.GetSize(cached.Key);
             }
             else
             {
