@@ -321,6 +321,7 @@ namespace BRARIVIA.Core.Server.Auth
 			{
 				_roles.Clear();
 				_features.Clear();
+				_hypotheses.Clear();
 			}
 
 			SessionToken = null;
