@@ -18,6 +18,6 @@ public class CqgDemoRequest
     public override String ToString()
     {
         // Doubled braces in an interpolated string produce the literal braces of the JSON object.
-        return $"{{\"firstName\":\"{FirstName}\",\"lastName\":\"{LastName}\",\"email:\"{Email}\"}}";
+        return $"{{\"firstName\":\"{FirstName}\",\"lastName\":\"{LastName}\",\"email\":\"{Email}\"}}";
     }
 }
