@@ -207,6 +207,8 @@ public sealed class MarketDataClient : Client<DirectBuffer, DirectBuffer>, IMark
             
         heartbeat.WrapForDecode(message, header.Size, 8, 1);
 
+        SendHeartbeat();
+
         this.LogDebug("Heartbeat: responded with id {0}", heartbeat.Id);
     }
 
