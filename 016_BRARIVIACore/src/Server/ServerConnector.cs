@@ -231,6 +231,7 @@ namespace BRARIVIA.Core.Server
 				case ServerConnectorStates.OutdatedVersion:
 				case ServerConnectorStates.AccountExpired:
 				case ServerConnectorStates.MultipleConnection:
+				case ServerConnectorStates.MaintenanceMode:
 					break;
 
 				default:
