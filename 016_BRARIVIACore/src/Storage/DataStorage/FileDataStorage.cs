@@ -234,7 +234,7 @@ public class FileDataStorage : BaseFileDataStorage
             this.counter = archiveMode switch
             {
                 ZipArchiveMode.Create => 1,
-                ZipArchiveMode.Update => this.archive.Entries.Count > 0 ? this.archive.Entries.Count : 1,
+                ZipArchiveMode.Update => this.archive.GetEntry("header") is null ? this.archive.Entries.Count + 1 : this.archive.Entries.Count,
                 _ => this.counter
             };
         }
@@ -272,9 +272,8 @@ public class FileDataStorage : BaseFileDataStorage
 
         public IEnumerable<byte[]> ReadData()
         {
-            // The loop assumes one entry is the header, so Count - 1 chunk names are tried. It
-            // stops at the first missing number.
-            for (var index = 1; index < this.archive.Entries.Count; index++)
+            // Up to Count chunk names are tried, and the loop stops at the first missing number.
+            for (var index = 1; index <= this.archive.Entries.Count; index++)
             {
                 var entry = this.archive.GetEntry(index.ToInvariantString());
                 if (entry is null)
@@ -411,7 +410,12 @@ public class FileDataStorage : BaseFileDataStorage
                 // for it. This keeps a later WriteHeader from overwriting the chunks.
                 this.file.Position = this.file.Length;
                 if (this.file.Position < this.calculatedHeaderLength)
+                {
+                    this.file.Position = 0;
+                    BufferConverter.ToByteArray(buffer, (int)StorageFormat.Blocks);
+                    this.file.Write(buffer, 0, infoLength);
                     this.file.Position = this.calculatedHeaderLength;
+                }
 
                 BlockDataEntry.WriteInternal(this.file, buffer, infoLength, binary);
             }
