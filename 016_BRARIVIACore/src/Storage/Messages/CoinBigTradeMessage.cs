@@ -36,9 +36,9 @@ namespace BRARIVIA.Core.Storage.Messages
 
         public CoinBigTradeMessage(int headerSize) : this()
         {
-            // Allocates just the header plus the 8-byte root block; writing a group afterwards
-            // would move Limit past the buffer end and fail the limit check.
-            this.WrapForEncode(new BRARIVIA.Core.Sbe.DirectBuffer(headerSize + 8), headerSize);
+            // Allocates the header, the 8-byte root block and the entries group header only, since
+            // the whole buffer is written; entries need a buffer sized by their count.
+            this.WrapForEncode(new BRARIVIA.Core.Sbe.DirectBuffer(headerSize + 8 + EntriesGroup.SbeHeaderSize), headerSize);
         }
 
         public ushort BlockLength => (ushort)8;
