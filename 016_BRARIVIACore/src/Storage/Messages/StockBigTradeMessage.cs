@@ -31,9 +31,9 @@ namespace BRARIVIA.Core.Storage.Messages
 
         public StockBigTradeMessage(int headerSize) : this()
         {
-            // Allocates exactly the header plus the fixed block, for example 8 + 9 = 17 bytes, so
-            // writing any entries group into this buffer makes the Limit check throw.
-            WrapForEncode(new DirectBuffer(headerSize + 9), headerSize);
+            // Allocates the header, the fixed block and the entries group header only, since the
+            // whole buffer is written; entries need a buffer sized by their count.
+            WrapForEncode(new DirectBuffer(headerSize + Block_Length + EntriesGroup.SbeHeaderSize), headerSize);
         }
 
         public DirectBuffer DirectBuffer
