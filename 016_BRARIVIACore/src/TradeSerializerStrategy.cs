@@ -371,7 +371,7 @@ internal sealed class TradeSerializerStrategy : ISbeSerializerStrategy<Trade>
 			Direction = (TradeDirections)msg.Type,
 			Price = context.GetDecimalPrice(msg.Price),
 			Volume = context.GetDecimalVolume(msg.Volume),
-			OpenInterest = msg.OI
+			OpenInterest = context.GetDecimalVolume(msg.OI)
 		};
 		context.Offset += msg.Size;
 		msg.UnWrap();
