@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace BRARIVIA.InteractiveBrokers2
 {
@@ -31,15 +32,15 @@ namespace BRARIVIA.InteractiveBrokers2
         /// </summary>
         public string AllocationsToString()
         {
-            string str = Allocations[0].Account + "/" + Allocations[0].Amount;
+            string str = Allocations[0].Account + "/" + Allocations[0].Amount.ToString(CultureInfo.InvariantCulture);
             for (int index = 1; index < Allocations.Count; ++index)
-                str = str + "," + Allocations[index].Account + "/" + Allocations[index].Amount;
+                str = str + "," + Allocations[index].Account + "/" + Allocations[index].Amount.ToString(CultureInfo.InvariantCulture);
             return str;
         }
 
         /// <summary>
         /// Appends to the existing list rather than replacing it. A parse failure partway leaves
-        /// the pairs read so far in place and returns false, and double.Parse uses the current
+        /// the pairs read so far in place and returns false, and double.Parse uses the invariant
         /// culture.
         /// </summary>
         public bool AllocationsFromString(string allocString)
@@ -51,7 +52,7 @@ namespace BRARIVIA.InteractiveBrokers2
                 while (index < strArray1.Length)
                 {
                     string[] strArray2 = strArray1[index].Split('/');
-                    Allocations.Add(new Allocation(strArray2[0], double.Parse(strArray2[1])));
+                    Allocations.Add(new Allocation(strArray2[0], double.Parse(strArray2[1], CultureInfo.InvariantCulture)));
                     ++index;
                 }
                 return true;
