@@ -12,7 +12,7 @@ public sealed class IBMessageRulesTests
 	[InlineData("PreSubmitted", OrderStates.None)]
 	[InlineData("Submitted", OrderStates.Active)]
 	[InlineData("PartialFilled", OrderStates.Active)]
-	[InlineData("Filled", OrderStates.None)]
+	[InlineData("Filled", OrderStates.Done)]
 	[InlineData("PendingCancel", OrderStates.Done)]
 	[InlineData("Cancelled", OrderStates.Done)]
 	[InlineData("Inactive", OrderStates.Failed)]

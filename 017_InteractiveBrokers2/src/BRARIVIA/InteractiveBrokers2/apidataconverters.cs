@@ -100,12 +100,12 @@ namespace BRARIVIA.InteractiveBrokers2
                 case "PartialFilled":
                     return OrderStates.Active;
                 case "Filled":
-                    return OrderStates.None;
+                    return OrderStates.Done;
                 case "Cancelled":
                 case "PendingCancel":
                     return OrderStates.Done;
                 case "API Cancelled":
-                    return OrderStates.Active;
+                    return OrderStates.Done;
                 case "Inactive":
                     return OrderStates.Failed;
                 default:
