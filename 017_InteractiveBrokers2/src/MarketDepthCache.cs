@@ -76,7 +76,7 @@ internal sealed class MarketDepthCache
                     {
                         if (depth.TryGetValue(i, out var tempMarketDepth))
                         {
-                            if (tempMarketDepth.Price * sign >= marketDepth.Price * sign)
+                            if (tempMarketDepth.Price * sign < marketDepth.Price * sign)
                                 break;
 
                             depth.Remove(i);

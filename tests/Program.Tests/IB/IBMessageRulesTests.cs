@@ -48,6 +48,22 @@ public sealed class IBMessageRulesTests
 	}
 
 	[Fact]
+	public void A_bid_that_rises_keeps_the_lower_bid_below_it_and_one_that_falls_under_it_drops_it()
+	{
+		var cache = new MarketDepthCache();
+		cache.ApplyUpdate("ES", new MarketDepthUpdateMessage(1, 0, 0, 1, 100.25, 5, ""));
+		cache.ApplyUpdate("ES", new MarketDepthUpdateMessage(1, 1, 0, 1, 100, 4, ""));
+
+		cache.ApplyUpdate("ES", new MarketDepthUpdateMessage(1, 0, 1, 1, 100.5, 5, ""));
+		var kept = Assert.Single(cache.ApplyUpdate("ES", new MarketDepthUpdateMessage(1, 1, 2, 1, 0, 0, "")));
+		Assert.Equal((100m, 0m), (kept.Price, kept.Volume));
+
+		cache.ApplyUpdate("ES", new MarketDepthUpdateMessage(1, 1, 0, 1, 100, 4, ""));
+		cache.ApplyUpdate("ES", new MarketDepthUpdateMessage(1, 0, 1, 1, 99.75, 5, ""));
+		Assert.Empty(cache.ApplyUpdate("ES", new MarketDepthUpdateMessage(1, 1, 2, 1, 0, 0, "")));
+	}
+
+	[Fact]
 	public void The_request_contract_keeps_only_what_a_request_needs_and_crypto_goes_without_exchange()
 	{
 		var stock = new IBApi.Contract { LocalSymbol = "AAPL", Symbol = "AAPL", SecType = "STK", Currency = "USD", Exchange = "SMART", ConId = 9, Multiplier = "1" }.ContractForRequest();
