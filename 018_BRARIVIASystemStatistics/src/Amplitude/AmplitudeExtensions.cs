@@ -274,7 +274,7 @@ namespace BRARIVIA.SystemStatistics.Amplitude
             // never null.
             return DoSend(service, "replay_closed_module", new
             {
-                Module = moduleName + " " + instrument + " [but nobody read]"
+                Module = moduleName + " " + instrument
             });
         }
 
