@@ -71,7 +71,14 @@ namespace OBVENO.FixServer
 		public void Stop()
 		{
 			this.LogDebug("Stop");
-			Socket.Shutdown(SocketShutdown.Both);
+			try
+			{
+				Socket.Shutdown(SocketShutdown.Both);
+			}
+			catch (SocketException error)
+			{
+				this.LogWarn("Stop: Socket shutdown failed", Id, error.Message);
+			}
 
 			if (Socket != null && Socket.Connected)
 				Socket.Close();
@@ -140,7 +147,7 @@ namespace OBVENO.FixServer
 				message.Header.SetField(new TargetCompID(Id.SenderId));
 			}
 
-			message.Header.SetField(new SendingTime(DateTime.Now));
+			message.Header.SetField(new SendingTime(DateTime.UtcNow));
 
 			lock (_sync)
 			{
