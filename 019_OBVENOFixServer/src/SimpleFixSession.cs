@@ -58,7 +58,7 @@ namespace OBVENO.FixServer
 				// stamped again when it is finally sent.
 				message.Header.SetField(new SenderCompID(SenderId));
 				message.Header.SetField(new TargetCompID(TargetId));
-				message.Header.SetField(new SendingTime(DateTime.Now));
+				message.Header.SetField(new SendingTime(DateTime.UtcNow));
 				
 				var str = message.ConstructString(); // the message as sent, with its BodyLength and CheckSum
 
