@@ -392,11 +392,11 @@ namespace BRARIVIA.NinjaTrader
                                                       // This mapping from platform state names to terminal
                                                       // states is used as it stands. Any state not listed
                                                       // here stays OrderStates.None.
-                                                      if (ocurreal == "accepted" || ocurreal == "terminated")
+                                                      if (ocurreal == "rejected" || ocurreal == "unknown")
                                                           estado = OBVENO.DataFeedsCore.OrderStates.Failed;
-                                                      else if (ocurreal == "filled" || ocurreal == "working" || ocurreal == "partfilled")
+                                                      else if (ocurreal == "accepted" || ocurreal == "working" || ocurreal == "partfilled")
                                                           estado = OBVENO.DataFeedsCore.OrderStates.Active;
-                                                      else if (ocurreal == "rejected" || ocurreal == "unknown")
+                                                      else if (ocurreal == "filled" || ocurreal == "terminated")
                                                           estado = OBVENO.DataFeedsCore.OrderStates.Done;
 
                                                       OBVENO.DataFeedsCore.OrderTypes posnegociacion = OBVENO.DataFeedsCore.OrderTypes.Market;
@@ -405,7 +405,7 @@ namespace BRARIVIA.NinjaTrader
                                                           posnegociacion = OBVENO.DataFeedsCore.OrderTypes.Limit;
                                                       else if (txt == "stopmarket" || txt == "stop")
                                                           posnegociacion = OBVENO.DataFeedsCore.OrderTypes.Stop;
-                                                      else if (txt == "mit")
+                                                      else if (txt == "stoplimit")
                                                           posnegociacion = OBVENO.DataFeedsCore.OrderTypes.StopLimit;
 
 

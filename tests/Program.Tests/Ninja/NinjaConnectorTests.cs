@@ -95,4 +95,45 @@ public sealed class NinjaConnectorTests
 			connector.Disconnect();
 		}
 	}
+
+	[Fact]
+	public void A_filled_stop_limit_order_of_the_peer_comes_as_done_and_stop_limit()
+	{
+		var settings = new NinjaConnectorSettings { IsMarketDataEnabled = true };
+		var connector = (NinjaConnector)settings.CreateConnector(Path.GetTempPath());
+		var orders = new BlockingCollection<Order>();
+		connector.NewOrders += os => { foreach (var o in os) orders.Add(o); };
+		connector.Connect();
+		try
+		{
+			connector.SubscribeToMarketData(new Security { Code = "ES", Instrument = "ES", SecurityId = "ES" }, SubscriptionType.Level1s);
+
+			using var client = new TcpClient();
+			client.Connect("127.0.0.1", 61883);
+			client.ReceiveTimeout = 5000;
+			var writer = new BinaryWriter(client.GetStream());
+			var hash = SHA256.HashData(Encoding.Unicode.GetBytes("ES"));
+			writer.Write(BitConverter.ToInt64(hash, 0) ^ BitConverter.ToInt64(hash, 8) ^ BitConverter.ToInt64(hash, 24));
+			writer.Write(12.5d);
+			writer.Write(0.25d);
+			writer.Write(0);
+			writer.Write(0);
+			writer.Flush();
+			Assert.Equal(0, new BinaryReader(client.GetStream()).ReadByte());
+
+			// an order record: id, account, instrument, filled, quantity, oco, price, stop price, side, state, type, time, tif, error
+			var record = Encoding.UTF8.GetBytes("A1|Sim101|ES|2|2||6001|6000|Buy|Filled|StopLimit|1765620000|Day|NoError");
+			writer.Write((byte)3);
+			writer.Write(record.Length);
+			writer.Write(record);
+			writer.Flush();
+
+			Assert.True(orders.TryTake(out var order, TimeSpan.FromSeconds(5)));
+			Assert.Equal((OrderStates.Done, OrderTypes.StopLimit, 0m), (order.State, order.Type, order.Unfilled));
+		}
+		finally
+		{
+			connector.Disconnect();
+		}
+	}
 }
