@@ -43,9 +43,9 @@ namespace BRARIVIA.NinjaTrader
 					var library = "\\bin\\Custom\\BRARIVIA.NinjaTrader.dll";
 					// The source is a path relative to the current working directory, so the copy
 					// works only when that directory holds bin\Custom.
-					Copy(library, path1 + library);
+					Copy(library.TrimStart('\\'), path1 + library);
 					var api = "\\bin\\Custom\\OFTAPI.dll";
-					Copy(api, path1 + api);
+					Copy(api.TrimStart('\\'), path1 + api);
 				}
 
 				var path2 = documents + "\\NinjaTrader 7";
@@ -54,7 +54,7 @@ namespace BRARIVIA.NinjaTrader
 					var library7 = "\\bin\\Custom\\BRARIVIA.NinjaTrader.dll";
 					// Only the library is copied for version 7; OFTAPI.dll goes only to the
 					// version 8 folder.
-					Copy(library7, path2 + library7);
+					Copy(library7.TrimStart('\\'), path2 + library7);
 				}
 			}
 			catch (Exception ex)
