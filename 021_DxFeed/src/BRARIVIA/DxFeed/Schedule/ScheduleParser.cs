@@ -75,7 +75,7 @@ namespace BRARIVIA.DxFeed.Schedule
 			const string hoursSeparator = @"(Hours:";
 			var hoursSeparatorPos = workingHours.IndexOf(hoursSeparator);
 			var profileName = workingHours.Substring(0, hoursSeparatorPos);
-			var rest = workingHours.Substring(hoursSeparatorPos + 1).TrimEnd(')');
+			var rest = workingHours.Substring(hoursSeparatorPos + hoursSeparator.Length).TrimEnd(')');
 
 			// Profile fields are placed first, so later inline fields override the same keys.
 			if ( profiles.TryGetValue(profileName, out var profileValue) )
