@@ -136,9 +136,9 @@ internal sealed class CandleEvent : IDxCandle
         {
             if (this.fields[openInterestIndex] != StringLookup.GetString(1062882189))
             {
-                // Unlike the other numeric fields, this parse uses the current culture and throws
-                // its own exceptions on bad text.
-                return double.Parse(this.fields[openInterestIndex]);
+                // Unlike the other numeric fields, this parse throws its own exceptions on bad
+                // text.
+                return double.Parse(this.fields[openInterestIndex], CultureInfo.InvariantCulture);
             }
 
             return 0.0;
