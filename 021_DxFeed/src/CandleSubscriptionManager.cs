@@ -105,7 +105,8 @@ internal sealed partial class CandleSubscriptionManager : BaseLoggerSource
         {
             LoggerHelper.LogDebug(this, $"Candles pool was cleared {System.Environment.NewLine} Count: {_bundledSubscriptions.Count}");
 
-            _bundledSubscriptions.Clear();
+            lock (_bundledSubscriptions)
+                _bundledSubscriptions.Clear();
         }
 
         _connection = nativeConnection;
@@ -121,7 +122,7 @@ internal sealed partial class CandleSubscriptionManager : BaseLoggerSource
 
         LoggerHelper.LogDebug(this, "Going to subscribe candles {Request}", request);
 
-        if (_bundledSubscriptions.TryGetValue(request, out var bundledSubscriptions))
+        if (TryGetBundledSubscription(request, out var bundledSubscriptions))
         {
             // Запрашиваемый период, данные по которому уже запрошены
             lock (bundledSubscriptions.GetSyncLock())
@@ -182,7 +183,8 @@ internal sealed partial class CandleSubscriptionManager : BaseLoggerSource
 
         // A clone is stored as the key, so later changes to the caller's request don't affect the
         // lookup.
-        _bundledSubscriptions.Add(request.Clone(), newBundledSubscription);
+        lock (_bundledSubscriptions)
+            _bundledSubscriptions.Add(request.Clone(), newBundledSubscription);
 
         subscription.AddSymbol(candleSymbol);
 
@@ -206,7 +208,7 @@ internal sealed partial class CandleSubscriptionManager : BaseLoggerSource
     /// </summary>
     private void OnDxFeedCandleEventReceived(OuterCandlesRequest request, ConcurrentQueue<IDxCandle> queue)
     {
-        if (!_bundledSubscriptions.TryGetValue(request, out var bundledSubscriptions))
+        if (!TryGetBundledSubscription(request, out var bundledSubscriptions))
             return;
 
         while (queue.TryDequeue(out var candle))
@@ -231,7 +233,7 @@ internal sealed partial class CandleSubscriptionManager : BaseLoggerSource
     {
         LoggerHelper.LogDebug(this, "Unsubscribe candles {Request}", request);
 
-        if (!_bundledSubscriptions.TryGetValue(request, out var bundledSubscriptions))
+        if (!TryGetBundledSubscription(request, out var bundledSubscriptions))
         {
             LoggerHelper.LogDebug(this, "Unsubscription was not applied {Request}", request);
 
@@ -246,12 +248,19 @@ internal sealed partial class CandleSubscriptionManager : BaseLoggerSource
         {
             // Removes the entry whose key matches under the DxFeed comparer, which may be another
             // request's clone.
-            _bundledSubscriptions.Remove(request);
+            lock (_bundledSubscriptions)
+                _bundledSubscriptions.Remove(request);
             bundledSubscriptions.GetSubscription().Dispose();
         }
     }
 
     #endregion
+
+    private bool TryGetBundledSubscription(OuterCandlesRequest request, out CandleSubscription subscription)
+    {
+        lock (_bundledSubscriptions)
+            return _bundledSubscriptions.TryGetValue(request, out subscription);
+    }
 
     private sealed partial class CandleListener : IDxCandleListener, IDxCandleSnapshotListener
     {
