@@ -69,13 +69,12 @@ internal sealed partial class MarketEventRelay : BaseLoggerSource, IDxQuoteListe
 
 			_listTimeAndSaleEvents.TryGetValue(msg.Symbol, out deque);
 
-			// A batch flagged SnapshotBegin always starts a fresh queue for the symbol. TryAdd
-			// keeps any queue already stored, so that one stays in the dictionary while this batch
-			// fills the new local queue.
+			// A batch flagged SnapshotBegin always starts a fresh queue for the symbol. The new
+			// queue replaces any queue already stored for the symbol.
 			if ((msg.EventParams.Flags & EventFlag.SnapshotBegin) == EventFlag.SnapshotBegin)
 			{
 				deque = new Queue<IDxTimeAndSale>();
-				_listTimeAndSaleEvents.TryAdd(msg.Symbol, deque);
+				_listTimeAndSaleEvents[msg.Symbol] = deque;
 			}
 
 			// Only a symbol with an open queue is buffered. Without one, a batch that ends a
@@ -84,8 +83,8 @@ internal sealed partial class MarketEventRelay : BaseLoggerSource, IDxQuoteListe
 			{
 				foreach (var candle in events)
 				{
-					// Entries flagged RemoveEvent are dropped only when the snapshot closes.
-					// Batches buffered earlier are queued whole.
+					// Entries flagged RemoveEvent are dropped, as they are in batches buffered
+					// earlier.
 					if ((candle.EventFlags & EventFlag.RemoveEvent) == EventFlag.RemoveEvent)
 						continue;
 
@@ -106,6 +105,9 @@ internal sealed partial class MarketEventRelay : BaseLoggerSource, IDxQuoteListe
 			{
 				foreach (var candle in events)
 				{
+					if ((candle.EventFlags & EventFlag.RemoveEvent) == EventFlag.RemoveEvent)
+						continue;
+
 					deque.Enqueue(candle);
 				}
 				return;
