@@ -209,25 +209,32 @@ namespace BRARIVIA.Rendering.SharpDX
             // EndRender on the same thread.
             System.Threading.Monitor.Enter(this.renderTargetsLock);
 
-            // If a context is still active, this throws while the lock is held and nothing
-            // releases it. Callers on other threads will then block until this thread exits the
-            // monitor.
-            if (this.renderContext != null)
+            try
             {
-                throw new RenderException("BeginRender() call alredy is active. End it before ctart new render.");
-            } 
-            
-            // Resources are ensured before sizing because ReCreateRenderTargets reads the device
-            // and ResourcesCache.D2DFactory.
-            this.EnsureResourcesInitialized();
-            this.UpdateSurfaceSize(width, height);
-            // The context gets the render target that UpdateSurfaceSize may have just replaced. It
-            // must not be kept past EndRender, because a resize or a failed Present disposes that
-            // target.
-            this.renderContext = this.CreateContextFactory(this.GetRenderTarget(), null, this);
-            this.renderContext.SetInterpolationMode(RenderInterpolationModes.HighQualityCubic);
-            RenderSurfaceExtensions.RenderContextBeginRender(this, this.renderContext);
-            return this.renderContext;
+                // If a context is still active, this throws; the catch below releases the lock
+                // before rethrowing.
+                if (this.renderContext != null)
+                {
+                    throw new RenderException("BeginRender() call alredy is active. End it before ctart new render.");
+                } 
+                
+                // Resources are ensured before sizing because ReCreateRenderTargets reads the device
+                // and ResourcesCache.D2DFactory.
+                this.EnsureResourcesInitialized();
+                this.UpdateSurfaceSize(width, height);
+                // The context gets the render target that UpdateSurfaceSize may have just replaced. It
+                // must not be kept past EndRender, because a resize or a failed Present disposes that
+                // target.
+                this.renderContext = this.CreateContextFactory(this.GetRenderTarget(), null, this);
+                this.renderContext.SetInterpolationMode(RenderInterpolationModes.HighQualityCubic);
+                RenderSurfaceExtensions.RenderContextBeginRender(this, this.renderContext);
+                return this.renderContext;
+            }
+            catch
+            {
+                System.Threading.Monitor.Exit(this.renderTargetsLock);
+                throw;
+            }
         }
 
         /// <summary>
@@ -358,6 +365,7 @@ namespace BRARIVIA.Rendering.SharpDX
             this.swapChain = new SwapChain(factory2, this.device, swapChainDesc);
 
             // Buffer 0 is the only buffer, because BufferCount is 1 with Discard.
+            this.backBufferTexture?.Dispose();
             this.backBufferTexture = this.swapChain.GetBackBuffer<Texture2D>(0);
 
             this.renderTargetView?.Dispose();
@@ -512,6 +520,15 @@ namespace BRARIVIA.Rendering.SharpDX
 
                 try
                 {
+                    this.backBufferTexture?.Dispose();
+                }
+                catch (Exception e)
+                {
+                    LoggerHelper.LogError(nameof(Direct2DRenderSurfaceWinForms), "On dispose backBufferTexture", e, true);
+                }
+
+                try
+                {
                     this.dxgiFactory?.Dispose();
                 }
                 catch (Exception e)
@@ -523,6 +540,7 @@ namespace BRARIVIA.Rendering.SharpDX
                 // disposed objects.
                 this.swapChain = null;
                 this.renderTargetView = null;
+                this.backBufferTexture = null;
                 this.SetRenderTargetInternal(null);
                 this.device = null;
                 this.dxgiFactory = null;
