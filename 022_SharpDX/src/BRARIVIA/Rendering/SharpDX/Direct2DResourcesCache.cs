@@ -151,8 +151,8 @@ namespace BRARIVIA.Rendering.SharpDX
                     Color = Direct2DRenderContext.ToRawColor4(color2)
                 }
             };
-            var gradientStopCollection = new GradientStopCollection(_renderTarget, gradientStops);
-            return new LinearGradientBrush(_renderTarget, gradBrushProperties, gradientStopCollection);
+            using (var gradientStopCollection = new GradientStopCollection(_renderTarget, gradientStops))
+                return new LinearGradientBrush(_renderTarget, gradBrushProperties, gradientStopCollection);
         }
 
         /// <summary>
