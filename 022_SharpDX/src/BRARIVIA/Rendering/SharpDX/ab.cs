@@ -92,6 +92,8 @@ internal sealed partial class GlyphCache : IDisposable
 		{
 			return;
 		}
+		try
+		{
 		while (true)
 		{
 			TextCacheKey key;
@@ -198,6 +200,16 @@ internal sealed partial class GlyphCache : IDisposable
 				Task.Run(ProcessQueue);
 			}
 			break;
+		}
+		}
+		catch
+		{
+			processing = 0;
+			if (!pendingKeys.IsEmpty)
+			{
+				Task.Run(ProcessQueue);
+			}
+			throw;
 		}
 	}
 
