@@ -101,6 +101,31 @@ public sealed class RenvaTiaConnectorTests
 	}
 
 	[Fact]
+	public void A_stop_limit_order_goes_out_with_its_trigger_as_the_price_and_its_own_price_as_the_limit()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		WaitUntil(() => connector.Securities.Any(s => s.Code == "ESZ4-CME") && connector.Portfolios.Any());
+		var order = new Order
+		{
+			Security = connector.Securities.Single(s => s.Code == "ESZ4-CME"),
+			Portfolio = connector.Portfolios.Single(),
+			Direction = OrderDirections.Buy,
+			Type = OrderTypes.StopLimit,
+			QuantityToFill = 1m,
+			TriggerPrice = 5020m,
+			Price = 5021.5m,
+		};
+
+		connector.RegisterOrder(order);
+		WaitUntil(() => server.Received.Any(m => m.StartsWith("b64:M")));
+		var insert = server.Received.Where(m => m.StartsWith("b64:")).Select(m => Convert.FromBase64String(m.Substring(4))).Single(b => b[0] == 0x32);
+		var sent = ProtoBuf.Serializer.Deserialize<PropTradingProtocol.ClientRequestMsg>(new MemoryStream(insert)).Orders.Single().OrderInsert;
+		Assert.Equal((PropTradingProtocol.OrderTypeEnum.StopLimit, 5020.0, 5021.5), (sent.OrderType, sent.Price, sent.LimitPrice));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void An_order_for_a_symbol_without_a_contract_id_fails_before_anything_is_sent()
 	{
 		using var server = new StandIn(Folder);

@@ -137,6 +137,15 @@ namespace BRARIVIA.RenvaTia
                 return;
             }
 
+            // A drop before the socket login completes fails the pending login, and OnConnect
+            // then reports the error and disconnects.
+            var authTcs = _authTcs;
+            if (authTcs != null && authTcs.TrySetException(new InvalidOperationException("WebSocket closed before login completed")))
+            {
+                _authTcs = null;
+                return;
+            }
+
             // A drop while Working, or any socket error, is reported as manual (true). A close
             // during connecting is reported as false.
             var isManualDisconnected = _status == RenvaTiaConnectionStatus.Working || manualDisconnection;
@@ -380,8 +389,17 @@ namespace BRARIVIA.RenvaTia
 
                     if (!response.LoginMsg.Success)
                     {
+                        var loginError = new AuthenticationException("Login failed. Reason: " + response.LoginMsg.Reason);
+                        var pendingAuth = _authTcs;
+                        if (pendingAuth != null && pendingAuth.TrySetException(loginError))
+                        {
+                            _authTcs = null;
+                            return;
+                        }
+
                         WsDisconnected(false);
-                        throw new AuthenticationException("Login failed. Reason: " + response.LoginMsg.Reason);
+                        LoggerHelper.LogError(this, "Socket login failed", loginError, true);
+                        return;
                     }
 
                     if (_authTcs != null)
@@ -464,19 +482,20 @@ namespace BRARIVIA.RenvaTia
 
                     foreach (var pl in accountPls)
                     {
-                        // Entries are keyed by feed symbol only, and later values replace earlier
-                        // ones.
-                        _instrumentPnls[pl.FeedSymbol] = new InstrumentPnl
+                        // Entries are keyed by account and feed symbol, and later values replace
+                        // earlier ones.
+                        _instrumentPnls[accountPls.Key + "|" + pl.FeedSymbol] = new InstrumentPnl
                         {
                             Pnl = (decimal)pl.DailyPl,
                             NetPnl = (decimal)pl.DailyNetPl
                         };
                     }
 
-                    // The totals sum every stored symbol entry, not just the ones in this group.
-                    // For example, 100 and -40 give 60.
-                    var pnlTotal = _instrumentPnls.Values.Sum(p => p.Pnl);
-                    var netPnlTotal = _instrumentPnls.Values.Sum(p => p.NetPnl);
+                    // The totals sum every stored symbol entry of this account, not just the ones
+                    // in this group. For example, 100 and -40 give 60.
+                    var accountPrefix = accountPls.Key + "|";
+                    var pnlTotal = _instrumentPnls.Where(p => p.Key.StartsWith(accountPrefix, StringComparison.Ordinal)).Sum(p => p.Value.Pnl);
+                    var netPnlTotal = _instrumentPnls.Where(p => p.Key.StartsWith(accountPrefix, StringComparison.Ordinal)).Sum(p => p.Value.NetPnl);
 
                     ProcessPortfolio(portfolioName, portfolioName, portfolio =>
                     {
@@ -590,8 +609,8 @@ namespace BRARIVIA.RenvaTia
                 }
 
                 // Awaiting this only finishes once HandleBytes sees a successful LoginMsg and
-                // completes _authTcs. A failed login disconnects instead, so the await then ends
-                // only when the socket is torn down.
+                // completes _authTcs. A failed login, or a drop before login, faults it, so the
+                // await then throws.
                 await StartClient(_marketDataWebSocket, response.WsBase);
 
                 await RequestAccountInfoAsync();
@@ -692,7 +711,7 @@ namespace BRARIVIA.RenvaTia
                                 _ => throw new ArgumentOutOfRangeException("Unsupported order type " + order.Type)
                             },
                             SeqClientId = (int)order.ExtId,
-                            LimitPrice = order.Type == OrderTypes.StopLimit ? (double)order.TriggerPrice : 0,
+                            LimitPrice = order.Type == OrderTypes.StopLimit ? (double)order.Price : 0,
                             Quantity = (int)((order.Direction == OBVENO.DataFeedsCore.OrderDirections.Buy ? 1 : -1) * order.QuantityToFill)
                         }
                     }
@@ -715,13 +734,12 @@ namespace BRARIVIA.RenvaTia
 
             var request = new PropTradingProtocol.ClientRequestMsg();
             request.Orders.Add(new PropTradingProtocol.OrderMsg { OrderRemove = orderRemove });
+            _cancelOrderCts = new CancellationTokenSource();
             Send(request, _marketDataWebSocket);
 
             //Waiting for execution cancellation order PropTrading response
-            if (_cancelOrderCts.IsCancellationRequested)
+            if (!_cancelOrderCts.IsCancellationRequested)
             {
-                _cancelOrderCts = new CancellationTokenSource();
-
                 try
                 {
                     await Task.Delay(10000, _cancelOrderCts.Token);
