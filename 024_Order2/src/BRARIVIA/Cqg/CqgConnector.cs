@@ -289,7 +289,8 @@ public class CqgConnector : BaseConnector<ServerMsg, string, string, CqgPosition
 
         m_instrumentPortfolios.Clear();
         m_portfolioIds.Clear();
-        m_searchDatas.Clear();
+        lock (m_searchDatas)
+            m_searchDatas.Clear();
         m_subscriptions.Clear();
         ResetCanClearCache();
     }
@@ -621,7 +622,10 @@ public class CqgConnector : BaseConnector<ServerMsg, string, string, CqgPosition
 
                 // The search entry is removed so a request that found nothing ends with an empty
                 // result and an error.
-                var searchData = m_searchDatas.TryGetAndRemove((long)information.Id);
+                SearchData? searchData;
+
+                lock (m_searchDatas)
+                    searchData = m_searchDatas.TryGetAndRemove((long)information.Id);
 
                 if (searchData != null)
                     RaiseSearchSecuritiesResult(searchData.GetFilter(), new Exception("Security not found"),
@@ -636,7 +640,10 @@ public class CqgConnector : BaseConnector<ServerMsg, string, string, CqgPosition
 
     private void ProcessSymbolResolutionReports(long requestId, SymbolResolutionReport report)
     {
-        var searchData = m_searchDatas.TryGetValue(requestId);
+        SearchData? searchData;
+
+        lock (m_searchDatas)
+            searchData = m_searchDatas.TryGetValue(requestId);
 
         if (searchData == null)
         {
@@ -646,7 +653,8 @@ public class CqgConnector : BaseConnector<ServerMsg, string, string, CqgPosition
 
         // Each search request resolves to one contract: the entry is removed on the first report,
         // and later reports for the same id are logged as unknown.
-        m_searchDatas.Remove(requestId);
+        lock (m_searchDatas)
+            m_searchDatas.Remove(requestId);
 
         var security = ProcessContractMetadata(report.ContractMetadata);
 
@@ -1210,7 +1218,8 @@ public class CqgConnector : BaseConnector<ServerMsg, string, string, CqgPosition
 
         LoggerHelper.LogInfo(this, "Search instrument for filter: requestId = {0}, filter = {1}", reqId, filter);
 
-        m_searchDatas.Add(reqId, new SearchData(filter));
+        lock (m_searchDatas)
+            m_searchDatas.Add(reqId, new SearchData(filter));
 
         var request = new InformationRequest
         {
