@@ -46,7 +46,7 @@ public class CqgConnectorSettings : BaseConnectorSettings<CqgConnector>, ILoginP
     public override ConnectorFeatures Features => ConnectorFeatures.Orders | ConnectorFeatures.OCO;
 
     /// <inheritdoc/>
-    public override bool IsDemo => EndPoint.CompareInvariant("demoapi.cqg.com:2083");
+    public override bool IsDemo => EndPoint.CompareInvariant("demoapi.cqg.com:443") || EndPoint.CompareInvariant("api.cqgtrader.com:2083") || EndPoint.CompareInvariant("demoapi.cqg.com:2083");
 
     /// <summary>
     /// Gets or sets the server IP for the connection.
