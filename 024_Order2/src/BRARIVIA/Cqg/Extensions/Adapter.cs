@@ -151,7 +151,7 @@ namespace BRARIVIA.Cqg.Extensions
 			int sign = 1 - (bits[3] >> 30 & 2);
 			// Example: 12.50m stores integer 1250 with scale 2, giving Significand 1250; -3m gives
 			// -3.
-			long significand = ((long)bits[1] << 32 | bits[0]) * sign;
+			long significand = ((long)bits[1] << 32 | (uint)bits[0]) * sign;
 			// The scale is the count of decimal places, so it becomes a negative exponent: 12.50m
 			// gives Exponent -2, and 1250 * 10^-2 restores 12.5.
 			int exponent = -(bits[3] >> 16 & 0xFF);
