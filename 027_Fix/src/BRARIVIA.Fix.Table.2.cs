@@ -170,13 +170,15 @@ internal sealed class SnapshotDepthFeed : IMarketDataFeed
 
 		public IList<MarketDepth> GetChanges()
 		{
-			// _oldBestAsk and _oldBestBid are set only while null and never reset, so the
-			// comparison is always against the first best seen. Example: first ask 10.5 x 3; a
-			// later batch with 10.5 x 3 reports no ask.
+			// _oldBestAsk and _oldBestBid hold the last best reported, so the comparison is
+			// against that one. Example: ask 10.5 x 3 reported; a next batch with 10.5 x 3
+			// reports no ask.
 			if (_oldBestAsk != null)
 			{
 				if (_bestAsk != null && _bestAsk.Price == _oldBestAsk.Price && _bestAsk.Volume == _oldBestAsk.Volume)
 					SetBestAsk(null);
+				else if (_bestAsk != null)
+					_oldBestAsk = _bestAsk;
 			}
 			else
 				_oldBestAsk = _bestAsk;
@@ -185,6 +187,8 @@ internal sealed class SnapshotDepthFeed : IMarketDataFeed
 			{
 				if (_bestBid != null && _bestBid.Price == _oldBestBid.Price && _bestBid.Volume == _oldBestBid.Volume)
 					SetBestBid(null);
+				else if (_bestBid != null)
+					_oldBestBid = _bestBid;
 			}
 			else
 				_oldBestBid = _bestBid;
