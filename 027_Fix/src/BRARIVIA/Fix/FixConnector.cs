@@ -716,7 +716,7 @@ public partial class FixConnector : OBVENO.DataFeedsCore.BaseConnector<QuickFix.
                 break;
 
             case MsgType.REQUEST_FOR_POSITIONS_ACK:
-                _processMessagePositionReportTT((PositionReport) message);
+                LoggerHelper.LogInfo(this, "Request for positions acknowledged: {0}", message);
                 break;
 
             case MsgType.COLLATERAL_REPORT:
