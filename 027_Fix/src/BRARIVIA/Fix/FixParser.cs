@@ -192,7 +192,8 @@ public partial class FixParser
         var rBuffer = Encoding.UTF8.GetString(buffer, re, idx1 - re);
         // Throws FormatException on non-numeric digits; GetNextMessage handles that by discarding
         // the data.
-        bodyLengthvalue = int.Parse(rBuffer);
+        if (!int.TryParse(rBuffer, out bodyLengthvalue) || bodyLengthvalue < 0 || bodyLengthvalue > int.MaxValue - (idx1 + 1))
+            throw new FormatException();
         // Index of the first byte after the body-length field, from which the body length is
         // counted.
         delimeter = idx1 + 1;
