@@ -333,7 +333,10 @@ public class FixSession : BaseLoggerSource
 
         // Messages still queued are discarded with the connection.
         lock (buffSyncObj)
+        {
             sendMsgQueue.Clear();
+            isAsyncSending = false;
+        }
 
         this.LogInfo($"{nameof(MainThreadMethod)}");
 
