@@ -166,7 +166,7 @@ internal sealed class DepthOfMarketFeed : IMarketDataFeed
             {
                 var depths = type == MarketDataType.Bid ? _bids : _asks;
 
-                if (insert)
+                if (insert || depths.Count == 0)
                 {
                     // The index is clamped so an insert past the end appends; position 15 on a
                     // side with 3 levels inserts at index 3.
@@ -208,7 +208,10 @@ internal sealed class DepthOfMarketFeed : IMarketDataFeed
             if (position > 0)
             {
                 var depths = depthType == MarketDataType.Bid ? _bids : _asks;
-                depths.RemoveAt(position - 1);
+                if (position <= depths.Count)
+                    depths.RemoveAt(position - 1);
+                else
+                    depths.Remove(depth);
             }
 
             if (price != 0)
