@@ -129,9 +129,12 @@ internal sealed class MarketDepthRelay : IMarketDataFeed
         var data = _depthState[_activeSecurity];
         var depth = data.TakeChanges();
 
-        // With no changes, the batch state is left as it is.
+        // With no changes, the batch state is reset and nothing is published.
         if (depth.Count == 0)
+        {
+            data.ClearChanges();
             return;
+        }
 
         // The same list is reused across batches and cleared right after this call, so handlers
         // must not keep it.
