@@ -13,6 +13,6 @@ namespace BRARIVIA.Bitfinex.WebSocket.Common.Raw
             new ReadOnlyCollection<string>(new List<string> { "subscribe", "unsubscribe", "auth" });
 
         public static readonly IReadOnlyCollection<string> Channels =
-            new ReadOnlyCollection<string>(new List<string> { "ticker", "book", "candles" });
+            new ReadOnlyCollection<string>(new List<string> { "ticker", "trades", "book", "candles" });
     }
 }
