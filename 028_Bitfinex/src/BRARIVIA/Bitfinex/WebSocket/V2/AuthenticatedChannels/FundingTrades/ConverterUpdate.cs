@@ -11,7 +11,7 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.FundingTrades
         /// </summary>
         public override object CreateRecord(JArray array)
         {
-            var item = new Snapshot
+            var item = new Update
             {
                 Id = (long)array[0],
                 Symbol = (string)array[1],
