@@ -22,7 +22,7 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders
                 AmountOriginal = (decimal?)array[7],
                 Type = (string)array[8],
                 TypePrev = (string)array[9],
-                Flags = array[12] != null ? (OrderFlags)(int)array[12] : (OrderFlags?)null,
+                Flags = array[12] != null && array[12].Type != JTokenType.Null ? (OrderFlags)(int)array[12] : (OrderFlags?)null,
                 OrderStatus = (string)array[13],
                 Price = (decimal)array[16],
                 PriceAverage = (decimal?)array[17],

@@ -5,7 +5,7 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders
         public override object CreateRecord(Newtonsoft.Json.Linq.JArray array)
         {
             // Reads the same slots as the snapshot converter, plus slot 24 for Hidden, which the
-            // snapshot does not read. Slots 0, 6, 12 and 16 use non-nullable casts, so a JSON null
+            // snapshot does not read. Slots 0, 6 and 16 use non-nullable casts, so a JSON null
             // in any of them throws and no record is built. Slots 10, 11, 14, 15 and 20 to 22 are
             // ignored.
             var item = new Update
@@ -61,7 +61,7 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Orders
                 /// </summary>
                 TypePrev = (string)array[9],
 
-                Flags = (OrderFlags)(int)array[12],
+                Flags = (OrderFlags?)(int?)array[12],
 
                 /// <summary>
                 ///     Order Status: `ACTIVE`, `EXECUTED @ PRICE(AMOUNT) e.g.
