@@ -7,7 +7,7 @@ internal class ConverterTu : RecordConverter<UpdateTu>
 {
 	public override object CreateRecord(JArray array)
 	{
-		// Expects at least eleven elements; the time and order price casts throw on null.
+		// Expects at least eleven elements; the time cast throws on null.
 		var response = new UpdateTu
 		{
 			Id = (long) array[0],
@@ -17,7 +17,7 @@ internal class ConverterTu : RecordConverter<UpdateTu>
 			ExecAmount = (decimal) array[4],
 			ExecPrice = (decimal) array[5],
 			OrderType = (string) array[6],
-			OrderPrice = (decimal) array[7],
+			OrderPrice = (decimal?) array[7],
 			Maker = BitfinexExtensions.ToNullableBool(array[8]),
 			Fee = (decimal?) array[9],
 			FeeCurrency = (string) array[10]
