@@ -21,7 +21,7 @@ namespace BRARIVIA.Bitfinex.WebSocket.V2.AuthenticatedChannels.Wallets
                 WalletType = Enum.TryParse<WalletType>((string)array[0], ignoreCase: true, out var e) ? e : null,
                 Currency = (string)array[1],
                 Balance = (decimal)array[2],
-                UnsettledInterest = (decimal)array[3],
+                UnsettledInterest = (decimal?)array[3],
                 BalanceAvailable = ReadNullableDecimal(array, 4),
             };
         }
