@@ -22,8 +22,8 @@ internal static class BitfinexExtensions
 
     public static bool? ToNullableBool(this JToken jToken)
     {
-        // A token with no child values maps to null; otherwise only the integer 1 means true.
-        if (!jToken.HasValues)
+        // A JSON null token maps to null; otherwise only the integer 1 means true.
+        if (jToken.Type == JTokenType.Null)
             return null;
 
         return (int)jToken == 1;
@@ -327,7 +327,7 @@ internal static class BitfinexExtensions
 
     public static OrderTypes ParseOrderType(this string value)
     {
-        // Accepts both margin and exchange names. "STOP LIMIT" is not listed and throws.
+        // Accepts both margin and exchange names.
         switch (value.ToUpperInvariant())
         {
             case "MARKET":
@@ -341,6 +341,10 @@ internal static class BitfinexExtensions
             case "LIMIT":
             case "EXCHANGE LIMIT":
                 return OrderTypes.Limit;
+
+            case "STOP LIMIT":
+            case "EXCHANGE STOP LIMIT":
+                return OrderTypes.StopLimit;
 
             default:
                 throw new ArgumentOutOfRangeException(nameof(value), value, "Unknown OrderTypes.");

@@ -99,6 +99,16 @@ public sealed class BitfinexRulesTests
 	}
 
 	[Fact]
+	public void A_new_stop_limit_order_is_read_back_as_a_stop_limit_order()
+	{
+		var created = (PrivateDataWebSocketResponse<Orders.Update>)Private(new Orders.Channel(), "on", OrderFrame("ACTIVE", "-2").Replace("EXCHANGE LIMIT", "EXCHANGE STOP LIMIT"));
+		var order = new Order();
+
+		Assert.True(UpdateOrder(created.Data, true, order));
+		Assert.Equal((OrderTypes.StopLimit, OrderStates.Active), (order.Type, order.State));
+	}
+
+	[Fact]
 	public void Order_states_and_types_map_both_ways_and_unknown_ones_are_refused()
 	{
 		Assert.Equal(OrderStates.Active, BitfinexExtensions.ToOrderState("partially filled @ 9000.0(-0.5)"));
