@@ -312,15 +312,22 @@ internal sealed class BitfinexWebSocketClient : BaseLoggerSource
 		Utils.Common.Logging.LoggerHelper.LogInfo(this, "Disconnected.", Array.Empty<object>());
 
 		// Cleanup the session instance
-		if (this.webSocket != null)
+		if (sender is WebSocket closedSocket)
 		{
 			// The handlers are detached before Dispose, so no further events reach this client
 			// from the old socket.
-			this.webSocket.Opened -= this.WebSocketOnOpened;
-			this.webSocket.Closed -= this.WebSocketOnClosed;
-			this.webSocket.Error -= this.WebSocketOnError;
-			this.webSocket.MessageReceived -= this.WebSocketOnMessageReceived;
-			this.webSocket.Dispose();
+			closedSocket.Opened -= this.WebSocketOnOpened;
+			closedSocket.Closed -= this.WebSocketOnClosed;
+			closedSocket.Error -= this.WebSocketOnError;
+			closedSocket.MessageReceived -= this.WebSocketOnMessageReceived;
+			closedSocket.Dispose();
+
+			// A late close of an earlier socket ends here: the current socket and its state stay.
+			if (!ReferenceEquals(this.webSocket, closedSocket))
+			{
+				return;
+			}
+
 			this.webSocket = null;
 		}
 
@@ -346,7 +353,7 @@ internal sealed class BitfinexWebSocketClient : BaseLoggerSource
 	/// <summary>
 	/// Notification message that a WebSocket error has occurred.
 	/// </summary>
-	/// <param name="sender">Not used.</param>
+	/// <param name="sender">The socket.</param>
 	/// <param name="e">Exception details.</param>
 	private void WebSocketOnError(object? sender, SuperSocket.ClientEngine.ErrorEventArgs e)
 	{
@@ -366,7 +373,7 @@ internal sealed class BitfinexWebSocketClient : BaseLoggerSource
 		// Notify application logic of occurred exception
 		this.Error?.Invoke(this, e.Exception);
 
-		if (this.webSocket != null)
+		if (this.webSocket != null && ReferenceEquals(sender, this.webSocket))
 		{
 			// Close is requested only on an open socket. The Closed event then does the cleanup
 			// and the reconnect scheduling.
