@@ -8,7 +8,7 @@ internal sealed class OrderRequest : TypedMessage<OrderResponse>
 	/// <summary>
 	/// Initializes a new instance of the <see cref="OrderRequest"/> class.
 	/// </summary>
-	public OrderRequest() : base(true, "/v1/order/multi", ChannelDescriptor.Post, HttpMethod.Post)
+	public OrderRequest() : base(true, "/v1/order/new", ChannelDescriptor.Post, HttpMethod.Post)
 	{
 		// Default required constructor values
 		Exchange = "bitfinex";
