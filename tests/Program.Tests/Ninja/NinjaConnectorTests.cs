@@ -66,18 +66,7 @@ public sealed class NinjaConnectorTests
 			connector.SubscribeToMarketData(security, SubscriptionType.Level1s);
 
 			using var client = new TcpClient();
-			client.Connect("127.0.0.1", 61883);
-			client.ReceiveTimeout = 5000;
-			var writer = new BinaryWriter(client.GetStream());
-			// the instrument's id: the connector's hash of its code
-			var hash = SHA256.HashData(Encoding.Unicode.GetBytes("ES"));
-			writer.Write(BitConverter.ToInt64(hash, 0) ^ BitConverter.ToInt64(hash, 8) ^ BitConverter.ToInt64(hash, 24));
-			writer.Write(12.5d);
-			writer.Write(0.25d);
-			writer.Write(0);
-			writer.Write(0);
-			writer.Flush();
-			Assert.Equal(0, new BinaryReader(client.GetStream()).ReadByte());
+			var writer = ConnectPeerOfES(client);
 
 			// a trade: its time in ticks, price, volume, side (1 a buy)
 			writer.Write((byte)20);
@@ -109,17 +98,7 @@ public sealed class NinjaConnectorTests
 			connector.SubscribeToMarketData(new Security { Code = "ES", Instrument = "ES", SecurityId = "ES" }, SubscriptionType.Level1s);
 
 			using var client = new TcpClient();
-			client.Connect("127.0.0.1", 61883);
-			client.ReceiveTimeout = 5000;
-			var writer = new BinaryWriter(client.GetStream());
-			var hash = SHA256.HashData(Encoding.Unicode.GetBytes("ES"));
-			writer.Write(BitConverter.ToInt64(hash, 0) ^ BitConverter.ToInt64(hash, 8) ^ BitConverter.ToInt64(hash, 24));
-			writer.Write(12.5d);
-			writer.Write(0.25d);
-			writer.Write(0);
-			writer.Write(0);
-			writer.Flush();
-			Assert.Equal(0, new BinaryReader(client.GetStream()).ReadByte());
+			var writer = ConnectPeerOfES(client);
 
 			// an order record: id, account, instrument, filled, quantity, oco, price, stop price, side, state, type, time, tif, error
 			var record = Encoding.UTF8.GetBytes("A1|Sim101|ES|2|2||6001|6000|Buy|Filled|StopLimit|1765620000|Day|NoError");
@@ -135,5 +114,22 @@ public sealed class NinjaConnectorTests
 		{
 			connector.Disconnect();
 		}
+	}
+
+	/// <summary>Connects a peer that registers ES (its id the connector's hash of the code) and no accounts.</summary>
+	private static BinaryWriter ConnectPeerOfES(TcpClient client)
+	{
+		client.Connect("127.0.0.1", 61883);
+		client.ReceiveTimeout = 5000;
+		var writer = new BinaryWriter(client.GetStream());
+		var hash = SHA256.HashData(Encoding.Unicode.GetBytes("ES"));
+		writer.Write(BitConverter.ToInt64(hash, 0) ^ BitConverter.ToInt64(hash, 8) ^ BitConverter.ToInt64(hash, 24));
+		writer.Write(12.5d);
+		writer.Write(0.25d);
+		writer.Write(0);
+		writer.Write(0);
+		writer.Flush();
+		Assert.Equal(0, new BinaryReader(client.GetStream()).ReadByte());
+		return writer;
 	}
 }
