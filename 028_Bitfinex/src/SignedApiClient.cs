@@ -133,7 +133,7 @@ internal sealed class SignedApiClient : IDisposable
 		lock (_hmac)
 			signature = _hmac.ComputeHash(datas).ToHexString().ToLower();
 
-		var request = (HttpWebRequest)WebRequest.Create("https://api.bitfinex.com" + GetBaseUrl() + url);
+		var request = (HttpWebRequest)WebRequest.Create(url);
 		SetRequestHeaders(request, GetApiKey(), base64, signature, command.Verb);
 
 		return request;
