@@ -186,9 +186,9 @@ namespace BRARIVIA.MT5
                 _idMap.RemoveByFix(msgUpd.OriginalTransactionId);
                 _idMap.Set(omsg.TransactionId, res.OrderID);
 
-                // The replaced order is reported as cancelled under the new transaction id.
+                // The replaced order is reported as cancelled under the original transaction id.
                 var ord = new TradeTransaction { Symbol = req.Symbol, OrderID = res.OrderID, OrderState = OrderState.CANCELED };
-                FireOrder2(ref ord, msgUpd.TransactionId, ServerTime);
+                FireOrder2(ref ord, msgUpd.OriginalTransactionId, ServerTime);
 
                 return null;
             }
@@ -296,6 +296,8 @@ namespace BRARIVIA.MT5
 
                 var m = new ExecutionMessage {
                     ExecutionType = ExecutionTypes.Transaction,
+                    PortfolioName = _acc.FullName,
+                    SecurityId = s.SecID,
                     HasTradeInfo = true,
 
                     TradePrice = (decimal)info1.Price,
