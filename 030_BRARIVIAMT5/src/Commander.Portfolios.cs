@@ -90,8 +90,8 @@ namespace BRARIVIA.MT5
                     if (key == null) return null;
 
                     var pos = PosInfo.From(ref pmt);
-                    // Stored under the requested symbol but sent under the terminal's symbol.
-                    _poses[symbol] = pos;
+                    // Stored and sent under the terminal's symbol.
+                    _poses[key] = pos;
 
                     FirePose(key, pos);
                     return null;
