@@ -408,12 +408,13 @@ namespace BRARIVIA.MT5
                     PostCommand(Commands.SubscribeTrades);
                     break;
                 case MarketDataTypes.CandleTimeFrame:
-                    // History is always fetched; only an open-ended subscribe also registers for
-                    // live last bars.
-                    PostCommand(Commands.GetHistoryBars);
-                    // Unsubscribes and ranges with an end date stop here without sending a
+                    // History is fetched on subscribe; only an open-ended subscribe also registers
+                    // for live last bars, and an unsubscribe removes that registration.
+                    if (msg.IsSubscribe)
+                        PostCommand(Commands.GetHistoryBars);
+                    // Ranges with an end date stop here without sending a
                     // response from this method.
-                    if (!msg.IsSubscribe || msg.To != null) break;
+                    if (msg.IsSubscribe && msg.To != null) break;
 
                     var symKey = sid.SecurityCode;
                     if (_secs.TryGetValue(symKey, out var s))
