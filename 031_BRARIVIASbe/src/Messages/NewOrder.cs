@@ -474,6 +474,7 @@ namespace BRARIVIA.Sbe.Messages
         /// </summary>
         public int SetOCOGroup(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue) throw new ArgumentOutOfRangeException("length");
             int limit = Limit;
             // Limit is moved first, so the capacity check fails before any prefix or data byte is
             // written.
@@ -522,6 +523,7 @@ namespace BRARIVIA.Sbe.Messages
         /// </summary>
         public int SetComment(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue) throw new ArgumentOutOfRangeException("length");
             int limit = Limit;
             Limit = limit + 1 + length;
             _buffer.Uint8Put(limit, (byte)length);

@@ -643,10 +643,11 @@ namespace BRARIVIA.Sbe.Messages
         /// <summary>
         /// Writes the OCOGroup field at the current Limit, so it must come after the fixed block
         /// and before SetComment. The length prefix is a single byte, so only lengths 0 to 255
-        /// round-trip; the cast on the prefix write keeps just the low byte of a larger length.
+        /// are written; a larger length is refused.
         /// </summary>
         public int SetOCOGroup(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue) throw new System.ArgumentOutOfRangeException("length");
             int pos = this.Limit;
             // Limit is advanced and checked against the buffer before any byte is written, so a
             // field that does not fit leaves the earlier bytes unchanged.
@@ -690,6 +691,7 @@ namespace BRARIVIA.Sbe.Messages
         /// </summary>
         public int SetComment(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue) throw new System.ArgumentOutOfRangeException("length");
             int pos = this.Limit;
             Limit = pos + 1 + length;
             _buffer.Uint8Put(pos, (byte)length);

@@ -142,6 +142,7 @@ namespace BRARIVIA.Sbe.Messages
 
         public int SetOCOGroup(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue) throw new System.ArgumentOutOfRangeException("length");
             var limit = Limit;
             Limit = limit + 1 + length;
             _buffer.Uint8Put(limit, (byte)length);
@@ -162,6 +163,7 @@ namespace BRARIVIA.Sbe.Messages
 
         public int SetComment(byte[] src, int srcOffset, int length)
         {
+            if (length > byte.MaxValue) throw new System.ArgumentOutOfRangeException("length");
             var limit = Limit;
             Limit = limit + 1 + length;
             _buffer.Uint8Put(limit, (byte)length);
