@@ -572,7 +572,7 @@ namespace BRARIVIA.Sbe
 
 				// Values absent from the report stay null, letting the position manager keep its
 				// current values for them.
-				decimal? volume = null, avgPrice = null, openedPnl = null, closedPnl = null;
+				decimal? volume = null, avgPrice = null, openedPnl = null, closedPnl = null, openVolume = null;
 				while (list.HasNext)
 				{
 					entry = list.Next();
@@ -590,14 +590,15 @@ namespace BRARIVIA.Sbe
 						case PositionValueType.ClosedPnl:
 							closedPnl = (decimal)entry.Value;
 							break;
-						// OpenVolume is not handled and throws like any unknown type.
 						case PositionValueType.OpenVolume:
+							openVolume = (decimal)entry.Value;
+							break;
 						default:
 							throw new ArgumentOutOfRangeException(nameof(entry.Type), entry.Type, null);
 					}
 				}
 
-				return manager.Update(volume, avgPrice, openedPnl, closedPnl);
+				return manager.Update(volume, avgPrice, openedPnl, closedPnl, openVolume: openVolume);
 			});
 		}
 
