@@ -94,11 +94,11 @@ public static partial class SbeHelper
     /// </summary>
     public static void SetValue(this Decimal64 item, decimal value)
     {
-        var bits = decimal.GetBits(value);
+        var bits = decimal.GetBits(decimal.Round(value, 11));
 
         var mantissa = (uint)bits[0] + ((ulong)(uint)bits[1] << 32) + (uint)bits[2];
-        // After the shift, the low byte of raw is the decimal scale (0..28), and that becomes the
-        // exponent.
+        // After the shift, the low byte of raw is the decimal scale (0..11 after rounding), and
+        // that becomes the exponent.
         var raw = bits[3] >> 16;
         var exponent = (sbyte)raw;
         var isNegative = (raw & 0x00010000) != 0;
