@@ -131,6 +131,14 @@ namespace BRARIVIA.Sbe
                         messageBytes = new byte[10 + header.TotalLength];
                         messageBuffer = new DirectBuffer(messageBytes);
                         Array.Copy(tempBuffer, 0, messageBytes, 0, 10);
+                        if (header.TotalLength == 0)
+                        {
+                            // A header with no body is a whole message on its own.
+                            messageHandler(this, messageBuffer);
+                            e.SetBuffer(tempBuffer, 0, tempBuffer.Length);
+                            receivedCount = 0;
+                            return;
+                        }
                         // The header is already copied in, so the body is read from offset 10
                         // onward.
                         e.SetBuffer(messageBytes, 10, messageBytes.Length - 10);

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using BRARIVIA.Sbe;
 using BRARIVIA.Sbe.Base;
 using BRARIVIA.Sbe.IR;
@@ -17,8 +20,8 @@ namespace Program.Tests.Sbe;
 
 /// <summary>
 /// The rules the SBE connector's jobs rest on: its messages encoded and decoded again as the connector and the
-/// server helper do it (header, fixed texts, groups, length-prefixed texts), its decimals, its header decoder and
-/// the time in force an order is sent with.
+/// server helper do it (header, fixed texts, groups, length-prefixed texts), its decimals, its header decoder, its
+/// session's reading of whole messages and the time in force an order is sent with.
 /// </summary>
 public sealed class SbeMessageRulesTests
 {
@@ -104,6 +107,36 @@ public sealed class SbeMessageRulesTests
 
 		Assert.Equal(5UL, decoded.RequestId);
 		Assert.Equal(new[] { "1 ES-CME Future 0.25", "2 EURUSD-FX Forex 1E-05" }, read);
+	}
+
+	[Fact]
+	public void A_session_hands_on_a_message_of_no_body_and_reads_the_next_one()
+	{
+		using var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		using var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+		client.Connect((IPEndPoint)listener.LocalEndpoint);
+		var received = new List<(ushort, ushort)>();
+		var two = new CountdownEvent(2);
+		var session = new SbeSession(listener.AcceptSocket(), (_, m) =>
+		{
+			var h = new MessageHeader();
+			h.Wrap(m, 0, 0);
+			lock (received)
+				received.Add((h.TemplateId, h.TotalLength));
+			two.Signal();
+		});
+		session.Start();
+
+		var empty = new DirectBuffer(MessageHeader.Size);
+		Header(empty, 0, Heartbeat.TEMPLATE_ID, 0);
+		var heartbeat = new DirectBuffer(MessageHeader.Size + Heartbeat.BLOCK_LENGTH);
+		Header(heartbeat, Heartbeat.BLOCK_LENGTH, Heartbeat.TEMPLATE_ID, Heartbeat.BLOCK_LENGTH);
+		client.Send(empty.Buffer.Concat(heartbeat.Buffer).ToArray());
+
+		Assert.True(two.Wait(TimeSpan.FromSeconds(10)));
+		session.Stop();
+		Assert.Equal(new[] { (Heartbeat.TEMPLATE_ID, (ushort)0), (Heartbeat.TEMPLATE_ID, Heartbeat.BLOCK_LENGTH) }, received);
 	}
 
 	[Theory]
