@@ -150,12 +150,12 @@ namespace BRARIVIA.Bybit
 				}
 				else
 				{
-					// A successful cancel is reported with Type Canceled but Status Failed.
+					// A successful cancel is reported with Type Canceled and Status Canceled.
 					await Connector.OnReceiveOrderMessageAsync(order.TransactionId, new OrderMessage
 					{
 						Type = OrderMessageTypes.Canceled,
 						OrderType = order.Type,
-						Status = OrderStates.Failed
+						Status = OrderStates.Canceled
 					});
 				}
 			}
@@ -171,11 +171,12 @@ namespace BRARIVIA.Bybit
 						Status = OrderStates.Canceled,
 						Comment = LocalizationService.Instance["#Bybit_StopOrder"],
 					});
+
+					return;
 				}
 
-				// This runs even after the stop-order branch above has sent Canceled/Canceled, so
-				// a conditional stop order receives two messages, and the second one has Status
-				// Failed.
+				// This runs for any order that did not take the stop-order branch above, and
+				// reports Status Failed.
 				await Connector.OnReceiveOrderMessageAsync(order.TransactionId, new OrderMessage
 				{
 					Type = OrderMessageTypes.Canceled,
@@ -213,7 +214,7 @@ namespace BRARIVIA.Bybit
 
 				// This mirrors the long formula with the signs flipped. With entry 100, leverage
 				// 10 and maintain margin 0.005 it gives 109.5, and extra margin pushes it up.
-				return entryPrice * (1 + leverageRatio - info.RiskLimit.MaintainMargin) + marginDiff / position.Volume;
+				return entryPrice * (1 + leverageRatio - info.RiskLimit.MaintainMargin) + marginDiff / Math.Abs(position.Volume);
 			}
 
 			if (position is null)
@@ -429,8 +430,8 @@ namespace BRARIVIA.Bybit
 		{
 			if (codeName.EndsWith("USDT"))
 			{
-				// This strips only three characters, so "BTCUSDT" yields root "BTCU", not "BTC".
-				return (codeName[..^3], "USDT");
+				// This strips the four-character quote, so "BTCUSDT" yields root "BTC".
+				return (codeName[..^4], "USDT");
 			}
 
 			if (codeName.EndsWith("PERP"))

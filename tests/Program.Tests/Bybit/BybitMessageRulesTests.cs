@@ -58,6 +58,8 @@ public sealed class BybitMessageRulesTests
 		Assert.Equal(90.5m, connector.CalcLiquidationPrice(position, 0m));
 		position.Volume = -2m;
 		Assert.Equal(109.5m, connector.CalcLiquidationPrice(position, 0m));
+		// extra margin moves a short's liquidation price up, away from the entry
+		Assert.Equal(110.5m, connector.CalcLiquidationPrice(position, 2m));
 		position.Volume = 0m;
 		Assert.Null(connector.CalcLiquidationPrice(position, 0m));
 	}
