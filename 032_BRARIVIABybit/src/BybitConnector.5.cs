@@ -195,7 +195,7 @@ public partial class BybitConnector : AsyncConnector<string, string>, ILiquidati
         // commission.
         trade.Price = execution.Price ?? throw new ArgumentOutOfRangeException(nameof(execution.Price));
         trade.Time = execution.TradeTime;
-        trade.Volume = execution.OrderQty ?? throw new ArgumentOutOfRangeException(nameof(execution.OrderQty));
+        trade.Volume = execution.ExecQty ?? throw new ArgumentOutOfRangeException(nameof(execution.ExecQty));
         trade.Commission = execution.ExecFee ?? 0;
 
         order.LogInfo("New trade {0}", trade.ToString());

@@ -293,7 +293,7 @@ public partial class BybitConnector
         {
             trade.Parent = Execution;
             trade.Price = Execution.Price ?? throw new ArgumentOutOfRangeException(nameof(Execution.Price));
-            trade.Volume = Execution.OrderQty ?? throw new ArgumentOutOfRangeException(nameof(Execution.OrderQty));
+            trade.Volume = Execution.ExecQty ?? throw new ArgumentOutOfRangeException(nameof(Execution.ExecQty));
             trade.Time = Execution.TradeTime;
             trade.Commission = Execution.ExecFee ?? 0;
             trade.IsMaker = Execution.IsMaker;

@@ -29,6 +29,9 @@ public class BybitExecution
     [JsonProperty("order_qty")]
     public decimal? OrderQty { get; set; }
 
+    [JsonProperty("exec_qty")]
+    public decimal? ExecQty { get; set; }
+
     [JsonProperty("exec_fee")]
     public decimal? ExecFee { get; set; }
 
