@@ -33,9 +33,11 @@ namespace BRARIVIA.Bybit
 			{
 				var resp = await RequestOrdersPageAsync(secCode, next).ConfigureAwait(false);
 				// Paging stops on an empty page or a null cursor.
-				if (resp.Data == null || resp.Data.Length == 0 || resp.Cursor == null)
+				if (resp.Data == null || resp.Data.Length == 0)
 					break;
 				orders.AddRange(resp.Data);
+				if (resp.Cursor == null)
+					break;
 				next = resp.Cursor;
 			}
 			return orders.ToArray();
@@ -167,7 +169,7 @@ namespace BRARIVIA.Bybit
 			{
 				// When the requested mode equals the current one, only the leverage changes;
 				// otherwise the mode switch passes the same leverage twice.
-				if (position.Risk?.IsIsolated == isolated)
+				if (position.Risk?.IsIsolated == isIsolated)
 				{
 					await ChangeLeverageAsync(position.Security.ConnectorId, newLeverage.Value);
 				}
