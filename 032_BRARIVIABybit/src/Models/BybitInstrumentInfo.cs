@@ -140,13 +140,13 @@ public class BybitInstrumentInfo
         FundingRateE6 = (v = source.FundingRateE6).HasValue ? v : FundingRateE6;
         PredictedFundingRateE6 = (v = source.PredictedFundingRateE6).HasValue ? v : PredictedFundingRateE6;
 
-        // These five are copied unconditionally, unlike the nullable fields above. A partial
-        // update that omits them resets CrossSeq, CountdownHour and the dates to their defaults,
-        // and NextFundingTime to null.
+        // These four are copied unconditionally, unlike the nullable fields. A partial
+        // update that omits them resets CrossSeq, CountdownHour and the dates to their defaults.
+        // NextFundingTime is nullable and keeps its current value when the source has none.
         CrossSeq = source.CrossSeq;
         CreatedAt = source.CreatedAt;
         UpdatedAt = source.UpdatedAt;
-        NextFundingTime = source.NextFundingTime;
+        NextFundingTime = source.NextFundingTime ?? NextFundingTime;
         CountdownHour = source.CountdownHour;
     }
 
