@@ -238,7 +238,9 @@ internal sealed class AlertService : BaseLoggerSource, IAlertsSettingsProvider, 
                     // counted instead.
                     task.Exception?.Handle(_ => true);
 
-                    var errors = FExternalNotifiersErrorCounters.IncrementValue(notifier, 1);
+                    int errors;
+                    lock (FExternalNotifiersErrorCounters)
+                        errors = FExternalNotifiersErrorCounters.IncrementValue(notifier, 1);
                     // The count runs across consecutive failed batches; the fifth one in a row
                     // disables the notifier and tells the user once.
                     if (errors < 5)
@@ -250,7 +252,8 @@ internal sealed class AlertService : BaseLoggerSource, IAlertsSettingsProvider, 
                     FSignalExecutor.ShowConfirmation(errorText, notifier.LoggerName, true, null);
                 }
                 else
-                    FExternalNotifiersErrorCounters.Remove(notifier);
+                    lock (FExternalNotifiersErrorCounters)
+                        FExternalNotifiersErrorCounters.Remove(notifier);
             })).ToArray());
         }
         catch (Exception ex)
