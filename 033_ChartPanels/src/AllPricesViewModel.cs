@@ -393,7 +393,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
         // In Realtime mode ReceivedAllPrice returns _emptyCandle, so this is what a later reload
         // for that period rebuilds from. Until the first all-price arrives it is the empty
         // Candle(0) made in the constructor.
-        _emptyCandle = scaledAllPrice;
+        _emptyCandle = allPrice;
         _currentCandle = receivedAllPrice;
         // Live tick merging is switched on only when the candle's last trade is under 60 seconds
         // from the instrument's server time. A 45 s gap enables it; a 90 s gap leaves IsRealTime
@@ -423,15 +423,18 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
         // candle produce a row update.
         bool isSuccess = false;
         var linkedListResult = new LinkedList<PriceLevelViewModel>();
-        foreach (var item in ticks)
+        lock (_lockObj)
         {
-            var scaledTick = item.ScaleIt(PriceScale, false, false);
-            _currentCandle!.CalculateTick(scaledTick);
-            var dataPriceInfo = TryGetDataPriceLevel(scaledTick.Price);
-            if (dataPriceInfo is not null)
+            foreach (var item in ticks)
             {
-                isSuccess = true;
-                linkedListResult.AddLast(dataPriceInfo);
+                var scaledTick = item.ScaleIt(PriceScale, false, false);
+                _currentCandle!.CalculateTick(scaledTick);
+                var dataPriceInfo = TryGetDataPriceLevel(scaledTick.Price);
+                if (dataPriceInfo is not null)
+                {
+                    isSuccess = true;
+                    linkedListResult.AddLast(dataPriceInfo);
+                }
             }
         }
 
@@ -558,7 +561,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
     /// </summary>
     private void FillItemsSource(InstrumentFeed? instrument)
     {
-        var recordsAboveMax = new SortedSet<PriceLevelViewModel>(_dataPriceInfoReverseComparer);
+        var recordsAboveMax = new List<PriceLevelViewModel>();
         lock (_lockObj)
         {
             // A null candle gives an empty list rather than an error.
@@ -569,6 +572,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
                 recordsAboveMax.Add(record);
                 UpdateDataPriceInfo(record, _currentCandle);
             }
+            recordsAboveMax.Sort(_dataPriceInfoReverseComparer);
         }
         ViewModelThreadExtensions.GuiAsync(this, () =>
         {
@@ -639,14 +643,14 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
 
     /// <summary>
     /// The custom dates are shifted by the instrument's TimeZone hours before the request. With
-    /// TimeZone 3, a start of 10:00 is sent as 07:00. Missing dates would become DateTime's default
-    /// value; ApplyCustomPeriodCommand_CanExecute blocks that case.
+    /// TimeZone 3, a start of 10:00 is sent as 07:00. Missing dates are sent as DateTime's default
+    /// value without the shift.
     /// </summary>
     private void LoadCustomPeriodData(InstrumentFeed? instrument)
     {
         Task.Run(() => instrument!.RequestAllPrices(
-            StartDate.GetValueOrDefault().AddHours(-instrument.TimeZone),
-            EndDate.GetValueOrDefault().AddHours(-instrument.TimeZone),
+            StartDate.HasValue ? StartDate.Value.AddHours(-instrument.TimeZone) : default(DateTime),
+            EndDate.HasValue ? EndDate.Value.AddHours(-instrument.TimeZone) : default(DateTime),
             _informer1!.ID));
     }
 
@@ -760,8 +764,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
     /// <summary>
     /// Searches outward from safeIndex in both directions and returns the first index holding a row
     /// equal to copy, or -1. For safeIndex 5 it checks 5, then 4 and 6, then 3 and 7, and so on.
-    /// The loop stops as soon as either side leaves the list, so with count 8 it does not look
-    /// beyond index 7 or below index 2.
+    /// The loop stops only when both sides have left the list, so every index is checked.
     /// </summary>
     private int TryGetEqualIndex(int safeIndex, PriceLevelViewModel copy)
     {
@@ -774,7 +777,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
         int indexUp = safeIndex;
         int indexDown = safeIndex;
         int step = 0;
-        while (indexUp >= 0 && indexDown < count)
+        while (indexUp >= 0 || indexDown < count)
         {
             if (TryGetSameDataPostPriceLevel(data, count, indexUp, copy))
             {
