@@ -72,7 +72,11 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
         {
             SequencedEntry existing;
             if (this.entries.TryGetValue(key, out existing))
+            {
+                foreach (IndexMap map in this.indexes.Values)
+                    map.RemoveItem(existing.Item());
                 this.entries[key] = new SequencedEntry(existing.Sequence(), value);
+            }
             else
                 this.entries.TryAdd(key, new SequencedEntry(Interlocked.Increment(ref this.sequence), value));
             foreach (IndexMap map in this.indexes.Values)
@@ -311,10 +315,13 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
         string lpName = ChartExtensions.StripMatches(path);
         bool createdNew;
         // The lock is created already owned, and its name comes from the file path. If another
-        // holder already created it, the call waits at most one minute and then goes on.
+        // holder already created it, the call waits at most one minute and then throws.
         Mutex mutex = new Mutex(true, lpName, out createdNew);
-        if (!createdNew)
-            mutex.WaitOne(TimeSpan.FromMinutes(1.0));
+        if (!createdNew && !mutex.WaitOne(TimeSpan.FromMinutes(1.0)))
+        {
+            mutex.Dispose();
+            throw new TimeoutException();
+        }
         return mutex;
     }
 
