@@ -567,7 +567,7 @@ public sealed class Angle : DrawingObject
   public override double GetHitDistance(Point loc)
   {
     // Until all clicks are done, a fixed negative distance is returned instead of the base result.
-    if(IsUnderCursor || Clicks < 3)
+    if(IsUnderCursor || Clicks < 2)
     {
       return -2;
     }
