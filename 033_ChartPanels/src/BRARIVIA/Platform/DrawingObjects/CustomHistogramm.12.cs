@@ -426,6 +426,7 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
                 lastPriceLevel = 0;
                 SetMaxPrice(0);
                 SetTickCount(0);
+                SetRowHeight(0);
                 lastBarTime = default;
                 SetLevelCount(1);
                 blockIndex = -1;
