@@ -224,10 +224,11 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                 lastPriceInfo = GetMaxLevel();
 
+                if (lastProcessedIndex == -1)
                 foreach (var level in levels)
                 {
-                    // Markers that are not selected are reset to bar 0 before the scan; selected
-                    // ones keep their position.
+                    // Markers that are not selected are reset to bar 0 before a full scan;
+                    // selected ones keep their position.
                     level.SetHighlighted(false);
 
                     if (level.GetSelected())
@@ -464,7 +465,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         /// </summary>
         private void CheckValueAreaAlerts(int d)
         {
-            if (!ShowValueArea || ValueAreaVisualType != ValueAreaVisualizationTypes.None)
+            if (!ShowValueArea || ValueAreaVisualType == ValueAreaVisualizationTypes.None)
                 return;
 
             var valueFrom = valueAreaLevels[0];
