@@ -63,7 +63,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 						this.valueAreaLowLabel = null;
 						double max = Math.Max(this.FirstPrice, this.SecondPrice);
 						double min = Math.Min(this.FirstPrice, this.SecondPrice);
-						if (this.ValueAreaVisualType != ValueAreaVisualizationTypes.Area)
+						if (this.ValueAreaVisualType != ValueAreaVisualizationTypes.None && this.ValueAreaVisualType != ValueAreaVisualizationTypes.Area)
 						{
 							int tpHigh = this.valueAreaLevels[0];
 							int tpLow = this.valueAreaLevels[1];
