@@ -67,7 +67,7 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
             // The first switch to Custom seeds the span with the last 50 bars, from Candles.Count
             // - 50 to the last candle, and records their times. CustomPeriodIsSet keeps later
             // switches from overwriting a span the user has already moved. With fewer than 50
-            // candles FirstPos goes negative.
+            // candles FirstPos is held at the first candle.
             if (profilePeriod == ProfilePeriods.Custom && !CustomPeriodIsSet)
             {
                 SecondPos = GetChartSource().Candles.Count - 1;
@@ -75,7 +75,7 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
                 // UpdateCandle, and UpdateCandle runs again below once both times are stored.
                 RealtimeMode = true;
                 _secondTime = GetBarTime(SecondPos, false);
-                FirstPos = GetChartSource().Candles.Count - 50;
+                FirstPos = Math.Max(0, GetChartSource().Candles.Count - 50);
                 _firstTime = GetBarTime(FirstPos, false);
                 CustomPeriodIsSet = true;
             }
