@@ -591,8 +591,9 @@ namespace BRARIVIA.Platform.DrawingObjects
                 catch
                 {
                 }
-                // Average bar length in whole seconds, truncated before the division below.
-                var num = (int)totalTime.TotalSeconds / candles.Count;
+                // Average bar length in seconds, kept fractional so bars shorter than a second
+                // still give a nonzero length.
+                var num = totalTime.TotalSeconds / candles.Count;
                 if (time > candles.LastCandle.BeginTime)
                 {
                     // The number of bars is rounded to the nearest integer. A time 150 s after the
@@ -809,9 +810,9 @@ namespace BRARIVIA.Platform.DrawingObjects
             // The search window is clamped to the loaded candles.
             int firstBar = Math.Max((int)Math.Round(time - halfRange), 0);
             int lastBar = Math.Min((int)Math.Round(time + halfRange), ChartCore.Candles.Count - 1);
-            // A minDistance of 0 means no match has been found yet, so the first point within
-            // Sensitivity is always taken.
-            double minDistance = 0.0;
+            // A minDistance of double.MaxValue means no match has been found yet, so the first
+            // point within Sensitivity is always taken.
+            double minDistance = double.MaxValue;
             for (int bar = firstBar; bar <= lastBar; bar++)
             {
                 var candle = ChartCore.Candles[bar];
@@ -824,7 +825,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 double distance = Math.Sqrt((double)((mouseY - priceY) * (mouseY - priceY) + (mouseX - barX) * (mouseX - barX)));
                 // The comparison is strictly less than, so on an exact tie the earlier candidate
                 // wins. Within a bar the order is High, Low, Open, Close.
-                if (distance < minDistance || minDistance == 0.0)
+                if (distance < minDistance)
                 {
                     if (distance <= GetChartParameters().Settings.Sensitivity)
                     {
@@ -837,7 +838,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 priceY = ((IChart)GetChartCoordinates()).GetYByPrice((decimal)(candlePrice * GetChartParameters().Step), true);
                 barX = ((IChart)GetChartCoordinates()).GetXByBar(bar, true);
                 distance = Math.Sqrt((double)((mouseY - priceY) * (mouseY - priceY) + (mouseX - barX) * (mouseX - barX)));
-                if (distance < minDistance || minDistance == 0.0)
+                if (distance < minDistance)
                 {
                     if (distance <= GetChartParameters().Settings.Sensitivity)
                     {
@@ -850,7 +851,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 priceY = ((IChart)GetChartCoordinates()).GetYByPrice((decimal)(candlePrice * GetChartParameters().Step), true);
                 barX = ((IChart)GetChartCoordinates()).GetXByBar(bar, true);
                 distance = Math.Sqrt((double)((mouseY - priceY) * (mouseY - priceY) + (mouseX - barX) * (mouseX - barX)));
-                if (distance < minDistance || minDistance == 0.0)
+                if (distance < minDistance)
                 {
                     if (distance <= GetChartParameters().Settings.Sensitivity)
                     {
@@ -863,7 +864,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 priceY = ((IChart)GetChartCoordinates()).GetYByPrice((decimal)(candlePrice * GetChartParameters().Step), true);
                 barX = ((IChart)GetChartCoordinates()).GetXByBar(bar, true);
                 distance = Math.Sqrt((double)((mouseY - priceY) * (mouseY - priceY) + (mouseX - barX) * (mouseX - barX)));
-                if (distance < minDistance || minDistance == 0.0)
+                if (distance < minDistance)
                 {
                     if (distance <= GetChartParameters().Settings.Sensitivity)
                     {
