@@ -475,15 +475,24 @@ public sealed class DrawingPosition:
             return;
 
         var lastCandle = ChartCore.Candles.LastCandle;
+        if (_shiftStopLossArea == -1)
+        {
+            if (FirstPos > lastIndex
+                || SecondPrice > lastCandle.High
+                || SecondPrice < lastCandle.Low)
+                return;
+            _shiftStopLossArea = lastIndex;
+        }
+
         // If the forming bar reaches the stop or the target, pin the touch price to that exact
         // level. The stop is tested first, so a bar spanning both reports the stop.
         if (lastCandle.Low <= ThirdPrice
             || lastCandle.High >= FirstPrice)
         {
             _endShiftTpSlArea = lastIndex;
-            _areaTouchPrice = lastCandle.Low <= ThirdPrice
-                ? ThirdPrice
-                : FirstPrice;
+            _areaTouchPrice = LongPosition
+                ? (lastCandle.Low <= ThirdPrice ? ThirdPrice : FirstPrice)
+                : (lastCandle.High >= FirstPrice ? FirstPrice : ThirdPrice);
             return;
         }
 
@@ -968,9 +977,11 @@ public sealed class DrawingPosition:
             context.FillRectangle(_slColor, lossRect);
             context.DrawString(lossText, Font.RenderObject, _tpColor, lossRect, _format);
 
-            var delta = LongPosition
-                ? _areaTouchPrice - SecondPrice
-                : SecondPrice - _areaTouchPrice;
+            var delta = _shiftStopLossArea == -1
+                ? 0
+                : LongPosition
+                    ? _areaTouchPrice - SecondPrice
+                    : SecondPrice - _areaTouchPrice;
             var pl = delta * GetChartParameters().Step;
             // Size is the money at risk divided by the stop cost, meaning stop ticks times tick
             // cost. For example, 200 / (20 × 1) gives 10, before division by the chart scale.
@@ -1082,8 +1093,7 @@ public sealed class DrawingPosition:
         //Ищем есть ли текущем периоде касание
         var isTouched = false;
         // Start from the entry candle itself, so a bar that both fills the entry and reaches a
-        // level counts as a touch. When one bar reaches both levels, the stop wins because Low is
-        // tested first.
+        // level counts as a touch. When one bar reaches both levels, the stop wins.
         for (var j = _shiftStopLossArea; j <= toIndex; j++)
         {
             var candle = ChartCore.Candles[j];
@@ -1091,9 +1101,9 @@ public sealed class DrawingPosition:
                 || candle.High >= FirstPrice)
             {
                 _endShiftTpSlArea = j;
-                _areaTouchPrice = candle.Low <= ThirdPrice
-                    ? ThirdPrice
-                    : FirstPrice;
+                _areaTouchPrice = LongPosition
+                    ? (candle.Low <= ThirdPrice ? ThirdPrice : FirstPrice)
+                    : (candle.High >= FirstPrice ? FirstPrice : ThirdPrice);
                 isTouched = true;
                 break;
             }
