@@ -546,7 +546,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 					// example, with FirstPrice 100, SecondPrice 200 and level 38.2, the ray aims
 					// at 138. With FiboReverse set it aims at 200 - 38 = 162 instead.
 					var tmp = !FiboReverse ? FirstPrice + Math.Round(delta*level/100) : SecondPrice - Math.Round(delta*level/100);
-					var v2 = GetChartCoordinates().GetYByPrice(Convert.ToInt32(tmp));
+					var v2 = Panel == null ? GetChartCoordinates().GetYByPrice(Convert.ToInt32(tmp)) : ((IPanel)Panel).GetYByValue(tmp);
 					var k = _secondX - _firstX == 0 ? 0 : (double)(v2 - _firstY) / (_secondX - _firstX);
 					var b = (int)Math.Round(_firstY - k * _firstX);
 
