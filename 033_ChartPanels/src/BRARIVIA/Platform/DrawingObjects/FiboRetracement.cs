@@ -1006,6 +1006,7 @@ namespace BRARIVIA.Platform.DrawingObjects {
 			if (!drawLine) return;
 			// A vertical anchor line (equal X) gets slope 1 instead of dividing by zero; HitTest
 			// checks the vertical case separately before relying on this slope.
+			bool vertical = endX == startX;
 			lineSlope = (endX - startX != 0) ? (endY - startY) / (double) (endX - startX) : 1;
 			lineIntercept = startY - lineSlope * startX;
 			// Skip the anchor line entirely when both ends lie beyond the same clip edge, since no
@@ -1025,19 +1026,19 @@ namespace BRARIVIA.Platform.DrawingObjects {
 				startY = clipTop;
 				// Dividing by the slope here yields infinity when the line is horizontal, which
 				// Convert.ToInt32 rejects with an OverflowException.
-				startX = Convert.ToInt32((startY - lineIntercept) / lineSlope);
+				startX = vertical ? startX : Convert.ToInt32((startY - lineIntercept) / lineSlope);
 			}
 			if (endY < clipTop) {
 				endY = clipTop;
-				endX = Convert.ToInt32((endY - lineIntercept) / lineSlope);
+				endX = vertical ? endX : Convert.ToInt32((endY - lineIntercept) / lineSlope);
 			}
 			if (startY > clipBottom) {
 				startY = clipBottom;
-				startX = Convert.ToInt32((startY - lineIntercept) / lineSlope);
+				startX = vertical ? startX : Convert.ToInt32((startY - lineIntercept) / lineSlope);
 			}
 			if (endY > clipBottom) {
 				endY = clipBottom;
-				endX = Convert.ToInt32((endY - lineIntercept) / lineSlope);
+				endX = vertical ? endX : Convert.ToInt32((endY - lineIntercept) / lineSlope);
 			}
 			context.DrawLine(new RenderPen(lineColor, lineWidth) {
 				DashStyle = Style
