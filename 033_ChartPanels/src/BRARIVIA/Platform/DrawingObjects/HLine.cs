@@ -725,10 +725,11 @@ public class HLine : DrawingObject
         else
             {
             SyveFen.Indicators.other.IPanel panel = (SyveFen.Indicators.other.IPanel) this.Panel;
-            // On a panel, a line outside the panel's value range is not drawn, and hitRect keeps
-            // the position from the last time it was drawn.
+            // On a panel, a line outside the panel's value range is not drawn and is not
+            // hit-testable until the next render.
             if (this.Price > panel.CashMaxValue || this.Price < panel.CashMinValue)
                 {
+                this.isVisible = false;
                 return;
                 }
             string text3 = $"{this.Price:#,0.00}";
