@@ -667,12 +667,13 @@ namespace BRARIVIA.Platform.DrawingObjects
             if (pickLocation.Y >= _thirdPriceRectangle.Y && pickLocation.Y <= _thirdPriceRectangle.Y + _thirdPriceRectangle.Height  && pickLocation.X >= _thirdPriceRectangle.X && pickLocation.X <= _thirdPriceRectangle.X + _thirdPriceRectangle.Width)
                 return Selection.ThirdRect;
 
-            // Each line is tested only when the cursor's Y lies within that line's vertical span.
+            // Each line is tested only when the cursor's Y lies within that line's vertical span,
+            // widened by DefaultLabelHeight pixels on each side.
             // The distance check is then taken vertically against the line equation, within
             // DefaultLabelHeight pixels.
             if (lineBarsPoints != null &&
-                pickLocation.Y >= Math.Min(lineBarsPoints.Y1, lineBarsPoints.Y2) &&
-                pickLocation.Y <= Math.Max(lineBarsPoints.Y1, lineBarsPoints.Y2))
+                pickLocation.Y >= Math.Min(lineBarsPoints.Y1, lineBarsPoints.Y2) - DefaultLabelHeight &&
+                pickLocation.Y <= Math.Max(lineBarsPoints.Y1, lineBarsPoints.Y2) + DefaultLabelHeight)
             {
                 var curBarPrice = _k * pickLocation.X + _b;
                 
@@ -688,8 +689,8 @@ namespace BRARIVIA.Platform.DrawingObjects
             }
 
             if (firstBarPoints != null &&
-                pickLocation.Y >= Math.Min(firstBarPoints.Y1, firstBarPoints.Y2) &&
-                pickLocation.Y <= Math.Max(firstBarPoints.Y1, firstBarPoints.Y2))
+                pickLocation.Y >= Math.Min(firstBarPoints.Y1, firstBarPoints.Y2) - DefaultLabelHeight &&
+                pickLocation.Y <= Math.Max(firstBarPoints.Y1, firstBarPoints.Y2) + DefaultLabelHeight)
             {
                 // The parallel line is the base line shifted by the stored gap. The middle line
                 // below uses half of it.
@@ -706,8 +707,8 @@ namespace BRARIVIA.Platform.DrawingObjects
             }
             
             if (secondBarPoints != null &&
-                pickLocation.Y >= Math.Min(secondBarPoints.Y1, secondBarPoints.Y2) &&
-                pickLocation.Y <= Math.Max(secondBarPoints.Y1, secondBarPoints.Y2))
+                pickLocation.Y >= Math.Min(secondBarPoints.Y1, secondBarPoints.Y2) - DefaultLabelHeight &&
+                pickLocation.Y <= Math.Max(secondBarPoints.Y1, secondBarPoints.Y2) + DefaultLabelHeight)
             {
                 var curBarPrice = _k * pickLocation.X + _b - _heightTranslate/2d;
 
