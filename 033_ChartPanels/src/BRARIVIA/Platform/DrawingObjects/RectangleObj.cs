@@ -30,7 +30,8 @@ public class RectangleObj : DrawingObject
   private FilterColor alertForeColorFilter;
   private FilterColor alertBgColorFilter;
   /// <summary>
-  /// This holds the last alerted edge price per panel series, where 0 means re-armed.
+  /// This holds the last alerted first-edge price per panel series, where 0 means re-armed;
+  /// lastSecondAlertPrices holds the second edge's.
   /// </summary>
   private Dictionary<IDataSeries, double> lastAlertPrices;
   private decimal percentComplete;
@@ -42,8 +43,11 @@ public class RectangleObj : DrawingObject
   private Color alertBgColor;
   /// <summary>
   /// This is the main-chart counterpart of lastAlertPrices: a single value in scaled units.
+  /// lastSecondAlertPrice is the second edge's.
   /// </summary>
   private double lastAlertPrice;
+  private double lastSecondAlertPrice;
+  private Dictionary<IDataSeries, double> lastSecondAlertPrices;
   private bool useApproximationAlert;
   protected int dragStartCandle;
   protected double dragStartPrice;
@@ -467,6 +471,8 @@ public class RectangleObj : DrawingObject
       return;
     if (this.lastAlertPrices == null)
       this.lastAlertPrices = new Dictionary<IDataSeries, double>();
+    if (this.lastSecondAlertPrices == null)
+      this.lastSecondAlertPrices = new Dictionary<IDataSeries, double>();
     int num1 = this.FilterApproximation.Value;
     if (this.Panel != null)
     {
@@ -487,8 +493,8 @@ public class RectangleObj : DrawingObject
             double num3;
             // A series not yet seen reads as 0, so its first proximity check always fires.
             this.lastAlertPrices.TryGetValue(index, out num3);
-            // One stored price per series is shared by both edges. After the first edge fires, the
-            // second edge's check can fire and overwrite it.
+            // Each edge keeps its own stored price per series, so one edge never overwrites the
+            // other.
             if (Math.Abs(num3 - this.FirstPrice) > 0.0001)
             {
               // The tolerance is in raw price units. For example, with FirstPrice 100 and a filter
@@ -506,11 +512,13 @@ public class RectangleObj : DrawingObject
             }
             else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(num2 - this.FirstPrice) > (double) num1)
               this.lastAlertPrices[index] = 0.0;
-            if (Math.Abs(num3 - this.SecondPrice) > 0.0001)
+            double num4;
+            this.lastSecondAlertPrices.TryGetValue(index, out num4);
+            if (Math.Abs(num4 - this.SecondPrice) > 0.0001)
             {
               if (Math.Abs(num2 - this.SecondPrice) <= (double) num1)
               {
-                this.lastAlertPrices[index] = this.SecondPrice;
+                this.lastSecondAlertPrices[index] = this.SecondPrice;
                 ChartViewModel chartCore = this.ChartCore;
                 string name = this.AlertFileFilter.Value;
                 string instrument = this.GetChartSource().Instrument.Name;
@@ -519,7 +527,7 @@ public class RectangleObj : DrawingObject
               }
             }
             else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(num2 - this.SecondPrice) > (double) num1)
-              this.lastAlertPrices[index] = 0.0;
+              this.lastSecondAlertPrices[index] = 0.0;
           }
         }
       }
@@ -537,7 +545,7 @@ public class RectangleObj : DrawingObject
       double num7 = this.SecondPrice * this.GetChartParameters().ChartScale;
       foreach (Tick tick in d)
       {
-        // The main chart keeps a single lastAlertPrice for both edges.
+        // The main chart keeps one stored price per edge.
         if (Math.Abs(this.lastAlertPrice - num6) > 0.0001)
         {
           if (Math.Abs(tick.Price - num6) <= (double) num1 * this.GetChartParameters().ChartScale)
@@ -548,16 +556,16 @@ public class RectangleObj : DrawingObject
         }
         else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(tick.Price - num6) > (double) num1 * this.GetChartParameters().ChartScale)
           this.lastAlertPrice = 0.0;
-        if (Math.Abs(this.lastAlertPrice - num7) > 0.0001)
+        if (Math.Abs(this.lastSecondAlertPrice - num7) > 0.0001)
         {
           if (Math.Abs(tick.Price - num7) <= (double) num1 * this.GetChartParameters().ChartScale)
           {
-            this.lastAlertPrice = num7;
+            this.lastSecondAlertPrice = num7;
             this.ChartCore.ShowAlert(this.AlertFileFilter.Value, this.GetChartSource().Instrument.Name, "Прямоугольник: " + this.FormatPrice(this.SecondPrice), this.AlertBGColorFilter.Value, this.AlertForeColorFilter.Value, new DateTime?(), null);
           }
         }
         else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(tick.Price - num7) > (double) num1 * this.GetChartParameters().ChartScale)
-          this.lastAlertPrice = 0.0;
+          this.lastSecondAlertPrice = 0.0;
       }
     }
   }
