@@ -54,11 +54,12 @@ public sealed class DownArrow : DrawingObject
         if (IsUnderCursor)
             return;
         
+        _rectangle = Rectangle.Empty;
         var x = GetChartCoordinates().GetXByBar(FirstPos, false);
         var y = GetChartCoordinates().GetYByPrice(Convert.ToInt32(Price), false);
         
-        // Nothing is drawn when the anchor falls outside the chart area, so _rectangle keeps its
-        // last drawn bounds.
+        // Nothing is drawn when the anchor falls outside the chart area, and _rectangle stays
+        // empty.
         if (y < 0 || y > GetChartCoordinates().ChartArea.Height || x > GetChartCoordinates().RightBottom.X)
             return;
         if (x < 0)
@@ -103,6 +104,8 @@ public sealed class DownArrow : DrawingObject
 
     public override bool IsDoubleClickHandled(RenderControlMouseEventArgs e)
     {
+        if (_rectangle.IsEmpty)
+            return false;
         // This allows a 3-pixel margin around the drawn box, so thin arrows can still be hit.
         if (e.Y >= _rectangle.Y - 3 && e.Y <= _rectangle.Y + _rectangle.Height + 3 && e.X >= _rectangle.X - 3 && e.X <= _rectangle.X + _rectangle.Width + 3)
             return true;

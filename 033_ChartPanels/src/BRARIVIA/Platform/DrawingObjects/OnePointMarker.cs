@@ -55,6 +55,7 @@ public abstract class OnePointMarker : DrawingObject
         if (IsUnderCursor)
             return;
 
+        _bounds = Rectangle.Empty;
         var coordinates = GetChartCoordinates();
         var x = coordinates.GetXByBar(FirstPos, false);
         var y = coordinates.GetYByPrice(Convert.ToInt32(Price), false);
@@ -72,10 +73,13 @@ public abstract class OnePointMarker : DrawingObject
     public override bool ProcessMouseDoubleClick(RenderControlMouseEventArgs e) => HandleDoubleClick(e);
 
     /// <summary>
-    /// A hit is anywhere in the drawn box grown by 3 pixels on each side.
+    /// A hit is anywhere in the drawn box grown by 3 pixels on each side; a marker not drawn on
+    /// screen has no box.
     /// </summary>
     public override bool IsDoubleClickHandled(RenderControlMouseEventArgs e)
     {
+        if (_bounds.IsEmpty)
+            return false;
         var hit = _bounds;
         hit.Inflate(3, 3);
         return hit.Contains(e.X, e.Y);

@@ -22,8 +22,8 @@ namespace BRARIVIA.Platform.DrawingObjects
     public sealed class Square : DrawingObject
     {
         /// <summary>
-        /// Hit-test rectangle from the last render. Until the first render it is empty at the
-        /// origin, so hit tests only match near the top-left corner.
+        /// Hit-test rectangle from the last render. It is empty until the marker is drawn on
+        /// screen, and hit tests do not match while it is empty.
         /// </summary>
         private Rectangle _marker = new Rectangle();
         private RenderControlMouseEventArgs _firstMouseDown;
@@ -81,13 +81,13 @@ namespace BRARIVIA.Platform.DrawingObjects
                 return;
 
             Rectangle ChartArea = GetChartCoordinates().ChartArea;
+            _marker = Rectangle.Empty;
 
             // The price is rounded to a whole number before conversion, so fractional prices snap
             // to the nearest integer level.
             int y = GetChartCoordinates().GetYByPrice(Convert.ToInt32(Price), false);
 
-            // Markers whose row falls outside the chart area are skipped, and _marker keeps its
-            // previous rectangle.
+            // Markers whose row falls outside the chart area are skipped, and _marker stays empty.
             if (y > ChartArea.Height || y < 0)
                 return;
 
@@ -95,8 +95,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 
             int x = GetChartCoordinates().GetXByBar(FirstPos, false);
 
-            // Both bounds checks come after the hit-test rectangle would need updating, so an
-            // off-screen marker keeps its old hit area.
+            // An off-screen marker is skipped and has no hit area.
             if (x > GetChartCoordinates().RightBottom.X)
                 return;
 
@@ -125,6 +124,8 @@ namespace BRARIVIA.Platform.DrawingObjects
 
         public override bool IsDoubleClickHandled(RenderControlMouseEventArgs e)
         {
+            if (_marker.IsEmpty)
+                return false;
             // Hit testing area is bigger, than "drawing rect", this helps to select/move drawing better
             if (e.Y >= _marker.Y - 3 && e.Y <= _marker.Y + _marker.Height + 3)
                 if (e.X >= _marker.X - 3 && e.X <= _marker.X + _marker.Width + 3)
