@@ -41,6 +41,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         private int linePrices;
 
         private Dictionary<IDataSeries, double> lines;
+        private Dictionary<IDataSeries, double> prevValues;
         private double lstPrice;
         private double myPrice;
         private Rectangle rect1;
@@ -203,7 +204,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             // Only the live bar is checked, so once it is past the segment's right end the alert
             // stops unless the line is a ray. A line drawn right to left also stops once the live
             // bar passes the first anchor.
-            if (verticalBarPosition > SecondPos && !Ray || (verticalBarPosition > FirstPos && FirstPos > SecondPos))
+            if (verticalBarPosition > Math.Max(FirstPos, SecondPos) && !Ray || (verticalBarPosition > FirstPos && FirstPos > SecondPos))
             {
                 return;
             }
@@ -211,6 +212,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             if (lines == null)
             {
                 lines = new Dictionary<IDataSeries, double>();
+                prevValues = new Dictionary<IDataSeries, double>();
             }
 
             // The offset runs from the left anchor, so the price is projected from the left
@@ -248,6 +250,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                         var last = (double)(decimal)dataSeries[dataSeries.Count - 1];
 
                         lines.TryGetValue(dataSeries, out var lastValue);
+                        prevValues.TryGetValue(dataSeries, out alertCoeff);
 
                         // An alert fires only when the line price differs from the price last
                         // alerted for this series. This keeps the alert from repeating while the
@@ -293,9 +296,9 @@ namespace BRARIVIA.Platform.DrawingObjects
                             }
                         }
 
-                        // The previous value is shared by all series on the panel, so with several
-                        // series each comparison uses the value of the series read just before it.
-                        alertCoeff = last;
+                        // The previous value is kept per series, so each comparison uses that
+                        // series' own last value.
+                        prevValues[dataSeries] = last;
                     }
                 }
 
@@ -416,7 +419,8 @@ namespace BRARIVIA.Platform.DrawingObjects
                     FirstPrice = tempPrice;
                     SecondPrice = tempPrice;
                     // Only the first anchor is snapped. The second one is snapped on later moves.
-                    FindNearestPoint(ref FirstPrice, ref FirstPos);
+                    if (pane == null)
+                        FindNearestPoint(ref FirstPrice, ref FirstPos);
                     _firstTime = GetBarTime(FirstPos, false);
                     _secondTime = GetBarTime(SecondPos, false);
                     BlockDraw();
