@@ -472,7 +472,7 @@ namespace BRARIVIA.Platform.Settings.OldSettings.NewTape
 			}
 		}
 		/// <summary>
-		/// Not copied by SetSettings, so it keeps its own value when settings are copied from
+		/// Copied by SetSettings along with the other column flags when settings are copied from
 		/// another instance.
 		/// </summary>
 		public bool H1ShowMMColumn
@@ -676,6 +676,8 @@ namespace BRARIVIA.Platform.Settings.OldSettings.NewTape
 			EBidAskColumnWidth = settings.EBidAskColumnWidth;
 			FIcebergsColumnWidth = settings.FIcebergsColumnWidth;
 			GAverageColumnWidth = settings.GAverageColumnWidth;
+			G1MMColumnWidth = settings.G1MMColumnWidth;
+			H1ShowMMColumn = settings.H1ShowMMColumn;
 			PriceDigits = settings.PriceDigits;
 			ShowMilliseconds = settings.ShowMilliseconds;
 			ShowLevelI = settings.ShowLevelI;
