@@ -533,14 +533,13 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 		private void ServerConnectorStateChangedHandler(ServerConnectorStates state, string message)
 		{
 			// Connector events can arrive off the UI thread, so all handling is marshalled there.
-			// The switch reads the connector's current State rather than the state argument, which
-			// may have changed by then.
+			// The switch reads the state argument rather than the connector's current State, so
+			// each queued handler acts on its own transition.
 			this.GuiAsync(() =>
 			{
-				var serverConnector = _serverConnector;
 				SetProgress(50, "Processing server response");
 
-				switch (serverConnector.State)
+				switch (state)
 				{
 					case ServerConnectorStates.LimitedConnection:
 						OnLoggedIn(message);
@@ -573,7 +572,7 @@ namespace BRARIVIA.Platform.ViewModels.Connections
 					default:
 						// Any state added to the connector enum must get a case here, or the
 						// handler throws on the UI thread.
-						throw new ArgumentOutOfRangeException(nameof(IServerConnector.State), serverConnector.State, null);
+						throw new ArgumentOutOfRangeException(nameof(IServerConnector.State), state, null);
 				}
 			});
 		}
