@@ -43,10 +43,10 @@ public sealed class BigTradeCandleBuilder : CandleCreator
 			{
 				AddCandle(newCandle);
 				ReplaceLastCandle(newCandle);
-			}
 
-			// This trade becomes the one later updates are matched against.
-			_currentTrade = trade;
+				// This trade becomes the one later updates are matched against.
+				_currentTrade = trade;
+			}
 		}
 	}
 
@@ -68,8 +68,9 @@ public sealed class BigTradeCandleBuilder : CandleCreator
 				// stops.
 				if (trade.CumulativeVol >= _maxVolume && _maxVolume != 0)
 				{
+					var removedCandle = OBVENOCandles.LastCandle;
 					RemoveCandleAt(OBVENOCandles.Count - 1);
-					RaiseRemoveCandle(OBVENOCandles.LastCandle);
+					RaiseRemoveCandle(removedCandle);
 
 					_currentTrade = null;
 				}

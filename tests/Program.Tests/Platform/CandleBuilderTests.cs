@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using OBVENO.DataFeedsCore;
 using Xunit;
+using BigTrade = OBVENO.Types.BigTrade;
+using Candle = OBVENO.Types.Candle;
 using Tick = OBVENO.Types.Tick;
 
 namespace Program.Tests.Platform;
@@ -30,5 +33,31 @@ public class CandleBuilderTests
         Assert.Equal(101, builder.OBVENOCandles[0].High);
         Assert.Equal(102, builder.OBVENOCandles[1].Open);
         Assert.Equal(99, builder.OBVENOCandles.LastCandle.Close);
+    }
+
+    [Fact]
+    public void BigTradeBuilderKeepsEarlierCandleAndReportsTheCandleItRemoves()
+    {
+        var builder = new BigTradeCandleBuilder(0, 100, 1m);
+        var day = new DateTime(2024, 3, 4, 10, 0, 0);
+        var removed = new List<Candle>();
+        builder.OnRemoveOBVENOCandle += removed.Add;
+
+        var first = new BigTrade();
+        first.AddTick(Print(day, 100, 10, TradeDirection.Buy));
+        builder.AddNewTrade(first);
+        var second = new BigTrade();                                              // no prints yet, so no candle
+        builder.AddNewTrade(second);
+        second.AddTick(Print(day.AddSeconds(1), 105, 20, TradeDirection.Sell));
+        builder.OnBigTradeUpdate(second);                                         // its own candle, the first stays
+
+        Assert.Equal(2, builder.OBVENOCandles.Count);
+        Assert.Equal(100, builder.OBVENOCandles[0].Open);
+
+        second.AddTick(Print(day.AddSeconds(2), 106, 90, TradeDirection.Sell));   // 110 reaches the maximum
+        builder.OnBigTradeUpdate(second);
+
+        Assert.Equal(1, builder.OBVENOCandles.Count);
+        Assert.Equal(105, Assert.Single(removed).Open);
     }
 }
