@@ -148,6 +148,7 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 		if ((object)security == null)
 		{
 			LoggerHelper.LogError(this, $"{EmbeddedStringLoader.Lookup(1805364446)}{provider}");
+			await RaiseCandlesAsync(marketDataRequest, Array.Empty<VolumeCandle>());
 			return;
 		}
 		// The price step is the scale step in ticks. A step of 0 means one tick, so step 4 with
@@ -175,12 +176,11 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 		}
 		OuterCandlesRequest outerCandlesRequest = new OuterCandlesRequest(from, security, tickSize, CandleTypes.Seconds, 60m, requestId);
 		LoggerHelper.LogInfo(this, $"{EmbeddedStringLoader.Lookup(1805364690)}{from}{EmbeddedStringLoader.Lookup(1805364655)}{to}{EmbeddedStringLoader.Lookup(1805364660)}{outerCandlesRequest}");
-		provider.RequestCandles(outerCandlesRequest);
-		// The completion source is stored after RequestCandles is called. A snapshot that arrives
-		// synchronously inside that call finds no entry, and the returned task then never
-		// completes.
+		// The completion source is stored before RequestCandles is called, so a snapshot that
+		// arrives synchronously inside that call still finds its entry.
 		TaskCompletionSource<VolumeCandle> completionSource = new TaskCompletionSource<VolumeCandle>();
 		_allPricesRequests.TryAdd(outerCandlesRequest, (completionSource, from, to));
+		provider.RequestCandles(outerCandlesRequest);
 		return completionSource.Task;
 	}
 
@@ -273,18 +273,21 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 		if (!TryGetCandleProvider(allPricesMarketDataRequest.Contract, out var provider))
 		{
 			LoggerHelper.LogWarn(this, EmbeddedStringLoader.Lookup(1805364291));
+			await RaiseAllPricesAsync(allPricesMarketDataRequest, new VolumeCandle());
 			return;
 		}
 		InstrumentFeed feed = _securityProvider.GetSecurity(allPricesMarketDataRequest.Contract);
 		if (feed == null)
 		{
 			LoggerHelper.LogWarn(this, $"{EmbeddedStringLoader.Lookup(1805364317)}{allPricesMarketDataRequest.Contract}");
+			await RaiseAllPricesAsync(allPricesMarketDataRequest, new VolumeCandle());
 			return;
 		}
 		Security security = await feed.RequestSecurity(provider);
 		if ((object)security == null)
 		{
 			LoggerHelper.LogWarn(this, $"{EmbeddedStringLoader.Lookup(1805364233)}{allPricesMarketDataRequest.Contract}");
+			await RaiseAllPricesAsync(allPricesMarketDataRequest, new VolumeCandle());
 			return;
 		}
 		VolumeCandle candle = await RequestAllPricesCandleAsync(provider, from, to, security, allPricesMarketDataRequest.Contract.TickSize, allPricesMarketDataRequest.RequestId);
@@ -398,9 +401,9 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 		{
 			LoggerHelper.LogWarn(this, $"{EmbeddedStringLoader.Lookup(1805366239)}{result.Count}{EmbeddedStringLoader.Lookup(1805366205)}{_settings.MaxCandlesPerChart}");
 			// Skips the oldest candles so at most MaxCandlesPerChart remain. With 1200 filtered
-			// and a limit of 1000 the offset is 199, so the segment covers indexes 199..1198 and
-			// the newest candle at index 1199 falls outside it.
-			int offset = result.Count - _settings.MaxCandlesPerChart - 1;
+			// and a limit of 1000 the offset is 200, so the segment covers indexes 200..1199 and
+			// keeps the newest candle.
+			int offset = result.Count - _settings.MaxCandlesPerChart;
 			result = new ArraySegment<VolumeCandle>(filtered, offset, _settings.MaxCandlesPerChart);
 		}
 		await RaiseCandlesAsync(request, result);
