@@ -80,7 +80,7 @@ public sealed class ChangePasswordViewModel : NotifyDataErrorInfoViewModel,
     public string NewPassword
     {
         get => this.GetProperty(() => this.NewPassword);
-        set => this.SetProperty(() => this.NewPassword, value);
+        set => this.SetProperty(() => this.NewPassword, value, this.RevalidateRepeatNewPassword);
     }
 
     /// <summary>
@@ -153,9 +153,16 @@ public sealed class ChangePasswordViewModel : NotifyDataErrorInfoViewModel,
     }
 
     /// <summary>
-    /// Only RepeatNewPassword is validated, so editing NewPassword afterwards does not refresh this
-    /// error; ValidChage compares the two again.
+    /// Only RepeatNewPassword is validated; editing NewPassword re-applies it so this error is
+    /// refreshed; ValidChage compares the two again.
     /// </summary>
+    private void RevalidateRepeatNewPassword()
+    {
+        var repeat = this.RepeatNewPassword;
+        this.RepeatNewPassword = null;
+        this.RepeatNewPassword = repeat;
+    }
+
     private ValidationResult RepeatNewPassword_Validate(string value) =>
         value != this.NewPassword ?
             new ValidationResult(false, Strings.PasswordsNotMatchError) :
