@@ -1164,14 +1164,14 @@ public sealed partial class ChartInputHandler
 
             lock (GetTrader().TradingObjects)
             {
-                // The shared list is replaced with a filtered and sorted copy. Objects without
-                // AllowedInteraction are removed from TradingObjects itself.
-                GetTrader().TradingObjects = GetTrader().TradingObjects
+                // A filtered and sorted copy is iterated. Objects without AllowedInteraction are
+                // skipped, and TradingObjects itself is left as it is.
+                var interactiveObjects = GetTrader().TradingObjects
                     .Where(z => z.AllowedInteraction)
                     .OrderBy(z => z.hitTolerance)
                     .ToList();
 
-                foreach (DrawingObject drawingObject in GetTrader().TradingObjects
+                foreach (DrawingObject drawingObject in interactiveObjects
                              .OrderByDescending(z => z.hitTolerance)
                              .Where(z => z.GetType() != typeof(OrderPlacer)))
                 {
