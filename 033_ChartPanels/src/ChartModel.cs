@@ -1508,6 +1508,12 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 					// newest candle. False then means no change.
 					return false;
 				}
+				else if (item.OverlayOnPrice)
+				{
+					// Overlay bounds are cached in price levels, so they are rebuilt from the
+					// visible bars in price units.
+					item.MinIsInitialized = item.MaxisInitialized = false;
+				}
 				bool found = false;
 				// Scans one bar before the first visible bar as well, but stops at index 0.
 				for (int num = chartParameters.LastVisibleBar; num >= chartParameters.FirstVisibleBar - 1; num--)
