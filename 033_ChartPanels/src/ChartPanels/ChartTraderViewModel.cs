@@ -74,9 +74,9 @@ namespace ChartPanels
                     return;
 
                 _selectedSecurity = value;
-                // The event names the type rather than this property, so bindings to
-                // SelectedSecurity itself are not notified by this call.
-                RaisePropertyChanged(nameof(OBVENO.DataFeedsCore.Security));
+                // The event names this property, so bindings to SelectedSecurity are notified
+                // by this call.
+                RaisePropertyChanged(nameof(SelectedSecurity));
                 OnSelectedSecurityChanged(previous, value);
             }
         }
