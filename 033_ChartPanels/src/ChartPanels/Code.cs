@@ -21,7 +21,7 @@ namespace ChartPanels {
                 return parameter;
             }
 
-            return null;
+            return Binding.DoNothing;
         }
     }
 
