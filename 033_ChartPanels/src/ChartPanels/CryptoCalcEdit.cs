@@ -54,7 +54,8 @@ namespace ChartPanels
 
 		private static void OnValuesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			((CryptoCalcEdit)d).UpdateState((bool)e.NewValue);
+			var editor = (CryptoCalcEdit)d;
+			editor.OnLotSizeChanged(editor.LotSize);
 		}
 
 		public bool IsCrypto
