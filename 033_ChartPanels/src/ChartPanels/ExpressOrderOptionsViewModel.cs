@@ -987,8 +987,9 @@ internal sealed class ExpressOrderOptionsViewModel : ChartTraderViewModel
 		};
 		decimal? quotePrecision = security.QuoteCurrencyPrecision;
 		// When the security gives no quote precision, the number of decimal places falls back to
-		// the instrument's digits, and the minimum move and step fall back to one.
-		quoteCurrency.Precision = quotePrecision.HasValue ? OBVENO.DataFeedsCore.Extensions.GetDecimalDigits(quotePrecision.GetValueOrDefault()) : instrument.Digits;
+		// the instrument's digits, or to those of a step of one when no instrument is selected,
+		// and the minimum move and step fall back to one.
+		quoteCurrency.Precision = quotePrecision.HasValue ? OBVENO.DataFeedsCore.Extensions.GetDecimalDigits(quotePrecision.GetValueOrDefault()) : (instrument?.Digits ?? OBVENO.DataFeedsCore.Extensions.GetDecimalDigits(decimal.One));
 		quoteCurrency.SetMinMove(security.QuoteCurrencyPrecision ?? decimal.One);
 		quoteCurrency.Step = security.QuoteCurrencyPrecision ?? decimal.One;
 		QuoteCurrency = quoteCurrency;
