@@ -52,11 +52,11 @@ public sealed partial class FontSizePicker : UserControl
 	}
 
 	/// <summary>
-	/// The size is truncated to an integer before doubling, so 10.5 goes to the list as 20 and the
-	/// half step is lost.
+	/// The size is doubled before rounding to an integer, so 10.5 goes to the list as 21 and the
+	/// half step is kept.
 	/// </summary>
 	private void ApplyFontSize(double? size)
 	{
-		FontSizeList.Value = (int)(size ?? 8.0) * 2;
+		FontSizeList.Value = (int)Math.Round((size ?? 8.0) * 2);
 	}
 }
