@@ -12,7 +12,7 @@ namespace ChartPanels
     internal sealed class FormatStringExtension : MarkupExtension, IValueConverter
     {
         private string nullText;
-        private string format = "U";
+        private string format = "{0}";
 
         public string NullText { get { return nullText; } set { nullText = value; } }
 
