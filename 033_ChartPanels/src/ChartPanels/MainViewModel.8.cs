@@ -249,7 +249,7 @@ namespace ChartPanels
 					{
 						// Reaches here only when no skip reason remains, and the panel is then
 						// placed into the saved layout.
-						module.GetKey().SkipOnLoad = true;
+						module.GetKey().SkipOnLoad = false;
 						ActiveWorkspace.ShowSkippedPanelInLayout(module.GetKey(), module.GetKey().LayoutId);
 					}
 				}
