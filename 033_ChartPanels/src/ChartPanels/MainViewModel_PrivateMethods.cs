@@ -118,7 +118,7 @@ namespace ChartPanels
 				return protocol;
 			}
 
-			return @"""" + uriResult.Segments.LastOrDefault();
+			return @"""" + uriResult.Segments.LastOrDefault() + @"""";
 		}
 
 		private IEnumerable<string> LoadAccountNames(IAccountInfoProvider provider)
