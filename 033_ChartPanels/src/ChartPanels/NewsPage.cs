@@ -99,8 +99,8 @@ internal sealed class NewsPage :
     
     /// <summary>
     /// Converts HTML to XAML and parses it. A null or whitespace message gives no blocks. A parsed
-    /// Section is wrapped as a single block; any other result that is not a block sequence also
-    /// gives no blocks.
+    /// Section is wrapped as a single block; a parsed FlowDocument gives up its blocks; any other
+    /// result that is not a block sequence also gives no blocks.
     /// </summary>
     private global::System.Collections.Generic.IEnumerable<global::System.Windows.Documents.Block> ParseMessage(string message) {
         if (global::Utils.Common.StringExtensions.IsNullOrWhiteSpace(message)) {
@@ -110,6 +110,12 @@ internal sealed class NewsPage :
         global::System.Windows.Documents.Section section = parsed as global::System.Windows.Documents.Section;
         if (section != null) {
             return global::System.Linq.Enumerable.Repeat<global::System.Windows.Documents.Section>(section, 1);
+        }
+        global::System.Windows.Documents.FlowDocument document = parsed as global::System.Windows.Documents.FlowDocument;
+        if (document != null) {
+            global::System.Windows.Documents.Block[] documentBlocks = global::System.Linq.Enumerable.ToArray(document.Blocks);
+            document.Blocks.Clear();
+            return documentBlocks;
         }
         global::System.Collections.Generic.IEnumerable<global::System.Windows.Documents.Block> parsedBlocks = parsed as global::System.Collections.Generic.IEnumerable<global::System.Windows.Documents.Block>;
         if (parsedBlocks != null) {
