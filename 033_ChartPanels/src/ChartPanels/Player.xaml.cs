@@ -81,6 +81,7 @@ internal sealed partial class ReplayPlayerView
         if (desc is null)
             return;
 
+        CancellationTokenSource? cts = null;
         try
         {
             // Registered before the delay so leaving the combo box during the wait cancels the
@@ -88,8 +89,8 @@ internal sealed partial class ReplayPlayerView
             mouseOverDescriptor.AddValueChanged(edit, OnMouseOverChanged);
             // A newer hover supersedes an earlier pending one.
             showFlyoutCts?.Cancel();
-            showFlyoutCts = new CancellationTokenSource();
-            await Task.Delay(500, showFlyoutCts.Token);
+            showFlyoutCts = cts = new CancellationTokenSource();
+            await Task.Delay(500, cts.Token);
 
             MessageFlyout.HorizontalAlignment = HorizontalAlignment.Right;
 
@@ -103,10 +104,11 @@ internal sealed partial class ReplayPlayerView
         }
         finally
         {
-            // Runs on both completion and cancellation, so the field is reset to null after every
-            // attempt.
-            showFlyoutCts?.Dispose();
-            showFlyoutCts = null;
+            // Runs on both completion and cancellation; the field is reset to null only when no
+            // newer hover has replaced it.
+            cts?.Dispose();
+            if (showFlyoutCts == cts)
+                showFlyoutCts = null;
         }
     }
 
