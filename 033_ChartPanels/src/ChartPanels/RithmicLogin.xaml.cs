@@ -84,11 +84,12 @@ public sealed partial class InstrumentSelectionView : UserControl
             activeGrid = instrumentsGrid;
         }
 
-        // Captured before the fallback selection below, so an empty grid still reports null here.
+        // Re-read after the fallback selection below, so an empty grid still reports null here.
         object selectedItem = activeGrid.SelectedItem;
         if (selectedItem == null)
         {
             SelectFirstRow(activeGrid);
+            selectedItem = activeGrid.SelectedItem;
         }
 
         // Re-raises the current selection so the view model picks up the item of the newly active
