@@ -12,10 +12,15 @@ namespace ChartPanels;
 public sealed class SerializerIgnoreBehavior : Behavior<DependencyObject>
 {
 	/// <summary>
-	/// The default StringCollection in the metadata is one instance shared by every behavior that
-	/// does not set its own.
+	/// The default StringCollection in the metadata is one shared instance, so each behavior sets
+	/// its own in its constructor.
 	/// </summary>
 	public static readonly DependencyProperty IgnorePropertiesProperty = DependencyProperty.Register("IgnoreProperties", typeof(StringCollection), typeof(SerializerIgnoreBehavior), new PropertyMetadata(new StringCollection()));
+
+	public SerializerIgnoreBehavior()
+	{
+		SetValue(IgnorePropertiesProperty, new StringCollection());
+	}
 
 	public StringCollection IgnoreProperties
 	{
