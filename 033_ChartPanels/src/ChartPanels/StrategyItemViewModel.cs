@@ -95,11 +95,14 @@ internal sealed class StrategyItemViewModel : ListItemViewModelBase
 			}
 			// The handler reports only later changes, so the current values are copied once on
 			// assignment.
-			Name = value.Name;
-			base.Title = value.DisplayName;
-			CurrentPosition = value.CurrentPosition;
-			State = value.State;
-			IsActivated = value.IsActivated;
+			if (value != null)
+			{
+				Name = value.Name;
+				base.Title = value.DisplayName;
+				CurrentPosition = value.CurrentPosition;
+				State = value.State;
+				IsActivated = value.IsActivated;
+			}
 			RaisePropertyChanged("Strategy");
 		}
 	}
@@ -114,7 +117,7 @@ internal sealed class StrategyItemViewModel : ListItemViewModelBase
 		case "Name":
 			this.GuiAsync(delegate(string v)
 			{
-				base.Title = v;
+				Name = v;
 			}, strategy.Name);
 			break;
 		case "DisplayName":
