@@ -35,8 +35,8 @@ namespace ChartPanels
 			object period = d[2];
 			bool showingPrice = (d[3] as bool?) ?? false;
 			object last = d[4];
-			object close = d[5];
-			object tick = d[6];
+			object close = d.Length > 5 ? d[5] : null;
+			object tick = d.Length > 6 ? d[6] : null;
 
 			return extended
 				? string.Format(Strings.DXFeedMainWIndowTItleFormat, symbol, period, showingPrice ? close : last, tick)
