@@ -19,7 +19,8 @@ internal sealed class TitleTemplateBehavior : Behavior<ContentPresenter>
 		// Assumes the property is set only on Window instances; any other owner throws on the
 		// cast.
 		ContentPresenter titleContentPresenter = GetTitleContentPresenter((Window)d);
-		// If the template is set before the presenter registers, nothing is applied here.
+		// If the template is set before the presenter registers, nothing is applied here; OnAttached
+		// applies it when the presenter registers.
 		if (titleContentPresenter != null)
 		{
 			titleContentPresenter.ContentTemplate = (DataTemplate)e.NewValue;
@@ -55,6 +56,11 @@ internal sealed class TitleTemplateBehavior : Behavior<ContentPresenter>
 		if (window != null)
 		{
 			SetTitleContentPresenter(window, base.AssociatedObject);
+			DataTemplate titleTemplate = GetTitleTemplate(window);
+			if (titleTemplate != null)
+			{
+				base.AssociatedObject.ContentTemplate = titleTemplate;
+			}
 		}
 	}
 }
