@@ -491,7 +491,7 @@ public sealed partial class ChartRenderer
 			case ClustersVisualModes.DeltaHistogram:
 			{
 				decimal val7 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
-					? Math.Max(1m, candle.MaxNegativeDeltaLevel.Delta)
+					? Math.Max(1m, Math.Abs(candle.MaxNegativeDeltaLevel.Delta))
 					: GetChartModel().GetMaxNegativeDelta());
 				decimal val8 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, candle.MaxPositiveDeltaLevel.Delta)
