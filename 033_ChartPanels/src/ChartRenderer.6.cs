@@ -64,7 +64,7 @@ public sealed partial class ChartRenderer
 			if (cut > 0 && Math.Abs(minValue) < cut)
 				colorValue = 0;
 			else
-				colorValue = Math.Max(1, Math.Min(100, 50 + minValue * 50 / range));
+				colorValue = range == 0 ? Math.Max(1, 50 + Math.Sign(minValue) * 50) : Math.Max(1, Math.Min(100, 50 + minValue * 50 / range));
 
 			return settings.HeatmapType.Value.GetColor((int)colorValue);
 		}
