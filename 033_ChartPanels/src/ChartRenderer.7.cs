@@ -340,10 +340,11 @@ public sealed partial class ChartRenderer
 
                 else
                 {
-                    // A session that crosses midnight (start >= end) is compared without the
+                    // A session that crosses midnight (start >= end) is compared after the
                     // time-zone shift; the time is outside only when it falls after the end and
                     // before the start.
-                    if (!(time >= time.Date + GetColorSettings().SessionStart || time <= time.Date + GetColorSettings().SessionEnd))
+                    tmp = time.AddHours((double)GetChartModel().TimeZone);
+                    if (!(tmp >= tmp.Date + GetColorSettings().SessionStart || tmp <= tmp.Date + GetColorSettings().SessionEnd))
                         return true;
                 }
             }
