@@ -346,17 +346,7 @@ internal sealed class ChartTrader2 : TradingViewModelBase, ITradingManager
 		this.dataFeedConnector.NewMyTrades += this.OnNewMyTrades;
 		this.dataFeedConnector.NewPositions += this.OnNewPositions;
 		this.dataFeedConnector.PositionsChanged += this.OnPositionsChanged;
-		this.dataFeedConnector.OrdersRegisterFailed += (error, order) =>
-		{
-			// Failures for other accounts or instruments are dropped, because this chart only
-			// reports its own orders.
-			if (order.Portfolio != this.Portfolio || order.Security != this.Security)
-			{
-				return;
-			}
-
-			this.OrderRegisterFailed?.Invoke(order, error);
-		};
+		this.dataFeedConnector.OrdersRegisterFailed += this.OnOrderRegisterFailed;
 		this.dataFeedConnector.OrdersCancelFailed += this.OnOrderCancelFailed;
 		this.dataFeedConnector.OrderModifyFailed += this.OnOrderModifyFailed;
 	}
@@ -495,6 +485,18 @@ internal sealed class ChartTrader2 : TradingViewModelBase, ITradingManager
 		}
 	}
 
+	private void OnOrderRegisterFailed(string error, Order order)
+	{
+		// Failures for other accounts or instruments are dropped, because this chart only
+		// reports its own orders.
+		if (order.Portfolio != this.Portfolio || order.Security != this.Security)
+		{
+			return;
+		}
+
+		this.OrderRegisterFailed?.Invoke(order, error);
+	}
+
 	private void OnOrderCancelFailed(string error, Order order)
 	{
 		if (order.Portfolio != this.Portfolio || order.Security != this.Security)
@@ -619,6 +621,10 @@ internal sealed class ChartTrader2 : TradingViewModelBase, ITradingManager
 		this.dataFeedConnector.NewMyTrades -= this.OnNewMyTrades;
 		this.dataFeedConnector.NewPositions -= this.OnNewPositions;
 		this.dataFeedConnector.PositionsChanged -= this.OnPositionsChanged;
+		this.dataFeedConnector.PortfoliosChanged -= this.OnNewPortfolios;
+		this.dataFeedConnector.OrdersRegisterFailed -= this.OnOrderRegisterFailed;
+		this.dataFeedConnector.OrdersCancelFailed -= this.OnOrderCancelFailed;
+		this.dataFeedConnector.OrderModifyFailed -= this.OnOrderModifyFailed;
 	}
 
 	#endregion
