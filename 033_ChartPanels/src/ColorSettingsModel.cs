@@ -135,7 +135,7 @@ internal sealed class ColorSettingsModel : ItemFactoryBase<SmartTapeColorSetting
 			   // read the new format only when they next query it.
 			   PriceStringFormat = MakePriceStringFormat(value);
 
-			   RaisePropertiesChanged(nameof(BuySellInterval));
+			   RaisePropertiesChanged(nameof(PriceDigits));
 		   }
 	   }
 
@@ -153,7 +153,7 @@ internal sealed class ColorSettingsModel : ItemFactoryBase<SmartTapeColorSetting
 			   // derived from ShowMilliseconds.
 			   TimeStringFormat = value ? Formats.TimeStringFormatWithMilliseconds : Formats.TimeStringFormat;
 
-			   RaisePropertyChanged(nameof(DigitsAfterComma));
+			   RaisePropertyChanged(nameof(ShowMilliseconds));
 		   }
 	   }
 
