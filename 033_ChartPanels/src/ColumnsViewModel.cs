@@ -107,15 +107,15 @@ internal sealed class ColumnsViewModel : ViewModelBase, ISupportInitializeAsync
                 var defaultColumn = (BaseColumn)ColumnsSource.First();
 
                 // The template here is a different column type, so only public writable properties
-                // that the new type also declares are copied. Name is skipped so the new column
-                // keeps its own.
+                // that the new type also declares are copied. Name and Side are skipped so the new
+                // column keeps its own.
                 foreach (var prop in defaultColumn.GetType().GetProperties())
                 {
                     try
                     {
                         if (prop.CanWrite)
                         {
-                            if (prop.Name == "Name")
+                            if (prop.Name == "Name" || prop.Name == "Side")
                                 continue;
 
                             if (newColumn.GetType().GetProperty(prop.Name, BindingFlags.Instance | BindingFlags.Public) == null)
@@ -139,8 +139,12 @@ internal sealed class ColumnsViewModel : ViewModelBase, ISupportInitializeAsync
                     try
                     {
                         // A NotesColumn copied from another NotesColumn starts without the
-                        // existing notes. All other writable properties are copied.
+                        // existing notes. A column offered as a buy and a sell variant keeps its
+                        // own side. All other writable properties are copied.
                         if (newColumn.GetType() == typeof(NotesColumn) && prop.Name == "Notes")
+                            continue;
+
+                        if (newColumn is Limits or Orders or BuySellColumn && prop.Name is "Side" or "IsBuy")
                             continue;
 
                         if (prop.CanWrite)
