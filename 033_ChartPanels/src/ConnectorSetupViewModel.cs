@@ -186,8 +186,9 @@ internal sealed class ConnectorSetupViewModel : InterviewHandlerBase, IConnector
 			AllowBack = true;
 			AllowSkip = true;
 
-            // IsConnecting is not reset on this path, so AllowClose stays false after an
+            // IsConnecting is reset on this path too, so AllowClose is true again after an
             // exception.
+            IsConnecting = false;
             DialogExtensions3.ShowConfiguredMessageBox(this,
                 ex.Message,
                 Strings.ConnectionError,
