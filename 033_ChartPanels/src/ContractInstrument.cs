@@ -34,6 +34,6 @@ internal sealed class ContractInstrument : FavoriteInstrumentBase
 		{
 			return Nullable.Compare(other.Contract.Expiration, Contract.Expiration);
 		}
-		return other.Contract.IsContinuos.CompareTo(Contract.IsContinuos);
+		return Contract.IsContinuos.CompareTo(other.Contract.IsContinuos);
 	}
 }
