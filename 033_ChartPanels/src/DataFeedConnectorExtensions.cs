@@ -154,9 +154,9 @@ internal static class DataFeedConnectorExtensions
 
         void ConnectorOnError(Exception exception)
         {
-            // SetException throws if the task is already completed, for example when Error follows
-            // Connected.
-            tcs.SetException(exception);
+            // An Error raised after the task is already completed is ignored, for example when Error
+            // follows Connected.
+            tcs.TrySetException(exception);
         }
 
         void ConnectorOnConnected()
