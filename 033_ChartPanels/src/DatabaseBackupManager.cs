@@ -172,11 +172,12 @@ internal sealed class DatabaseBackupManager : BaseLoggerSource, IDataStorage, IE
 	{
 		TimeSpan interval = this.GetBackupIntervalWithAccountElapsed();
 		// Zero means a backup is already due. The handler is queued on the timer's dispatcher
-		// thread rather than started with a zero interval, and the timer stays stopped until the
-		// next call.
+		// thread rather than started with a zero interval, and the timer is then started with
+		// the full period the handler has set.
 		if (interval == TimeSpan.Zero)
 		{
 			await this.m_generalBackupTimer.Dispatcher.BeginInvoke(new Action<object, EventArgs>(this.OnGeneralBackupHandler), DispatcherPriority.Background, new object[] { this.m_generalBackupTimer, EventArgs.Empty });
+			this.m_generalBackupTimer.Start();
 			return;
 		}
 		this.m_generalBackupTimer.Interval = interval;
