@@ -70,7 +70,8 @@ internal sealed class DockingWorkspaceProvider : WorkspaceProvider
             .Select(panel => panel.Parameter)
             .OfType<IContractSettings>()
             .Where(contractSettings => contractSettings.ContractIdentifier != null)
-            .Select(contractSettings => instrumentProvider.TryGetContractById(contractSettings.ContractIdentifier.Value));
+            .Select(contractSettings => instrumentProvider.TryGetContractById(contractSettings.ContractIdentifier.Value))
+            .Where(contract => contract != null);
         var calculator = false;
         var trading = false;
         
