@@ -53,7 +53,7 @@ public sealed class DrawingObjectEditorViewModel : LoggerSourceViewModelBase,
         this.selectedObject.PropertyChanged += this.OnSelectedObjectOnPropertyChanged;
       }
 
-      this.RaisePropertyChanged(nameof(this.resetCommand));
+      this.RaisePropertyChanged(nameof(this.SelectedObject));
     }
   }
 
