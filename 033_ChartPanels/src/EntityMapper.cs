@@ -218,8 +218,8 @@ internal sealed class EntityMapper<T>:IRecordAccessor<T>
 		// A property with no mapping attributes, on which no conversion, ColumnName or Store call
 		// set the stored flag, ends up excluded. Configuring it explicitly keeps it mapped.
 		registration.SetFilterable(!registration.CanFilter() && isDatabaseField);
-		// The key flag is assigned from the attribute scan, not combined with the earlier value.
-		registration.SetAllowEditing(isPrimaryKey);
+		// The key flag from the attribute scan is combined with the earlier value.
+		registration.SetAllowEditing(registration.IsAllowEditing() || isPrimaryKey);
 			
 		{
 			// A name given through ColumnName takes precedence. The attribute name is used only
@@ -630,8 +630,8 @@ internal sealed class EntityMapper<T>:IRecordAccessor<T>
 
 		IEntityMapper<T, TProperty> IEntityMapper<T, TProperty>.IsKey()
 		{
-			// The key flag set here is reassigned by the attribute scan in ApplyAttributes, unless
-			// the column is excluded.
+			// The key flag set here is kept by the attribute scan in ApplyAttributes, which can
+			// only add a key from the PrimaryKey attribute.
 			SetAllowEditing(true);
 			return this;
 		}
