@@ -77,6 +77,8 @@ internal abstract class FeedSubscriberBase : IToggleable
     {
         foreach (var connector in connectorManager.GetConnectors())
             OnConnectorAdded(connector);
+
+        RefreshConnectionState();
     }
 
     private void OnConnectorAdded(IDataFeedConnector connector)
