@@ -44,8 +44,8 @@ internal abstract class FilterNode : NotifyPropertyChangedBase, IComparable, ISe
 
     /// <summary>
     /// Returns true when this node or any descendant matches. Side effects: sets SearchMetric,
-    /// replaces FilteredChildsSource with the matching children, and expands the parent of every
-    /// matching node.
+    /// replaces FilteredChildsSource with the matching children (all children when only the node's
+    /// own name matches), and expands the parent of every matching node.
     /// </summary>
     public bool MatchesSearch(Regex regex, string searchString)
     {
@@ -79,11 +79,14 @@ internal abstract class FilterNode : NotifyPropertyChangedBase, IComparable, ISe
             .OrderBy(y => y.SearchMetric)
             .ToArray();
 
-        // When no child matches, the node falls back to its own name. FilteredChildsSource is left
-        // as it was, and the metric is not stored on a root node.
+        // When no child matches, the node falls back to its own name. If it matches, its
+        // FilteredChildsSource holds all its children again, and the metric is not stored on a
+        // root node.
         if (matched.Length == 0)
         {
             var metric = GetMatchMetric(regex, searchString);
+            if (metric > -1)
+                FilteredChildsSource = new ObservableCollection<FilterNode>(ChildsSource);
             if (metric > -1 && Parent != null)
             {
                 SearchMetric = metric;

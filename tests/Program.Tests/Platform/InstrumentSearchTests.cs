@@ -43,6 +43,18 @@ namespace Program.Tests.Platform
         }
 
         [Fact]
+        public void AGroupFoundByItsOwnNameShowsAllItsInstrumentsAfterAnEarlierSearch()
+        {
+            var group = new InstrumentGroupItem(new InstrumentGroup { Name = "Crypto" }, new Favorites());
+            Add(group, "ETHUSDT");
+            Add(group, "BTC");
+
+            Assert.True(group.MatchesSearch(new Regex("btc", RegexOptions.IgnoreCase), "btc"));
+            Assert.True(group.MatchesSearch(new Regex("crypto", RegexOptions.IgnoreCase), "crypto"));
+            Assert.Equal(group.ChildsSource.ToArray(), group.FilteredChildsSource.ToArray());
+        }
+
+        [Fact]
         public void SearchWithoutMatchLeavesTheGroupOut()
         {
             var group = new InstrumentGroupItem(new InstrumentGroup { Name = "Crypto" }, new Favorites());
