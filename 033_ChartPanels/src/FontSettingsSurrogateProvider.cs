@@ -8,6 +8,21 @@ public sealed class FontSettingsSurrogateProvider : ISerializationSurrogateProvi
 	/// <inheritdoc/>
 	public object GetObjectToSerialize(object obj, Type targetType)
 	{
+		if (obj is FontSetting fontSetting)
+		{
+			var style = FontStyle.Regular;
+			if (fontSetting.Bold) style |= FontStyle.Bold;
+			if (fontSetting.Italic) style |= FontStyle.Italic;
+			if (fontSetting.Strikeout) style |= FontStyle.Strikeout;
+			if (fontSetting.Underline) style |= FontStyle.Underline;
+			return new FontSettingSurrogated
+			{
+				Name = fontSetting.FontFamily,
+				Size = fontSetting.Size,
+				Style = style,
+				Unit = (int)GraphicsUnit.Point
+			};
+		}
 		return obj;
 	}
 

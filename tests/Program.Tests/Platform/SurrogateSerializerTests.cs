@@ -25,5 +25,19 @@ namespace Program.Tests.Platform
             Assert.Equal(("Tahoma", 10f), (font.FontFamily, font.Size));
             Assert.Equal((true, false, true, false), (font.Bold, font.Italic, font.Strikeout, font.Underline));
         }
+
+        [Fact]
+        public void A_font_setting_is_saved_in_the_old_form_and_reads_back()
+        {
+            var serializer = new SurrogateSerializer();
+            serializer.SetSurrogateProvider(new FontSettingsSurrogateProvider());
+
+            var saved = serializer.Serialize(new FontSetting("Tahoma", 10) { Italic = true, Underline = true });
+            var font = serializer.Deserialize<FontSetting>(saved);
+
+            Assert.Contains("<Name>Tahoma</Name><Size>10</Size><Style>Italic Underline</Style><Unit>3</Unit>", Encoding.UTF8.GetString(saved));
+            Assert.Equal(("Tahoma", 10f), (font.FontFamily, font.Size));
+            Assert.Equal((false, true, false, true), (font.Bold, font.Italic, font.Strikeout, font.Underline));
+        }
     }
 }
