@@ -50,11 +50,11 @@ internal sealed class HedgeFlattener : Security
 				if (position.Volume > 0m && position.Volume >= (decimal)signedQuantity)
 				{
 					// For example, a volume of 6 against a leg of 2 gives a ratio of 3.
-					ratio = position.Volume / (decimal)signedQuantity;
+					ratio = Math.Truncate(position.Volume / (decimal)signedQuantity);
 				}
 				if (position.Volume < 0m && position.Volume <= (decimal)signedQuantity)
 				{
-					ratio = position.Volume / (decimal)signedQuantity;
+					ratio = Math.Truncate(position.Volume / (decimal)signedQuantity);
 				}
 				break;
 			}
@@ -119,9 +119,9 @@ internal sealed class HedgeFlattener : Security
 					// leg quantity of 2 and a volume of 10, 6/10 of the leg's PnL.
 					unrealizedPnL += Math.Abs(bestRatio) * (decimal)order.Quantity * match.UnrealizedPnL / Math.Abs(match.Volume);
 				}
-				// The multiplier is converted to an integer before weighting, so any fractional
-				// part is lost from the price.
-				int weight = order.Quantity * Convert.ToInt32(order.Multiplier) * ((order.Direction == OrderDirections.Buy) ? 1 : (-1));
+				// The multiplier is kept as a decimal when weighting, so any fractional
+				// part stays in the price.
+				decimal weight = (decimal)order.Quantity * Convert.ToDecimal(order.Multiplier) * ((order.Direction == OrderDirections.Buy) ? 1 : (-1));
 				averagePrice += (decimal)weight * match.AveragePrice;
 			}
 		}

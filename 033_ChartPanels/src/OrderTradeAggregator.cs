@@ -62,7 +62,7 @@ internal sealed class OrderTradeAggregator
 				// The price is a signed, weighted sum of leg average prices. Buy legs add and sell
 				// legs subtract; for example, buy 1×1 at 100 and sell 2×1 at 40 gives 100 - 80 =
 				// 20.
-				int quantity = leg.Quantity * Convert.ToInt32(leg.Multiplier) * (leg.Direction == OrderDirections.Buy ? 1 : -1);
+				decimal quantity = leg.Quantity * Convert.ToDecimal(leg.Multiplier) * (leg.Direction == OrderDirections.Buy ? 1 : -1);
 				res += quantity * child.Value.AveragePrice;
 			}
 
