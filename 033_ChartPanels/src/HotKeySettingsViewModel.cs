@@ -199,7 +199,7 @@ internal sealed partial class HotKeySettingsViewModel : ViewModelBase, IWithDefa
         }
 
         // _chartProperties may be null; Distinct keeps at most one null, and it is never equal to
-        // propertyGroup, so it passes the filter further down.
+        // propertyGroup, so the filter further down drops it explicitly.
         var viewModels = ipg.SharedGroupIndexes.SelectMany(i => _groups.TryGetValue(i, out var group) ? group : Array.Empty<IHotKeyGroup>())
             .Concat(new[] { _chartProperties })
             .Distinct()
@@ -225,7 +225,7 @@ internal sealed partial class HotKeySettingsViewModel : ViewModelBase, IWithDefa
         }
 
         // Only keys equal to one of the group's defaults count as conflicts.
-        foreach (var viewModel in viewModels.Where(x => x != propertyGroup))
+        foreach (var viewModel in viewModels.Where(x => x != null && x != propertyGroup))
         {
             foreach (var kv in viewModel.Keys.Where(kv => keysMap.ContainsKey(kv.Value)))
             {
