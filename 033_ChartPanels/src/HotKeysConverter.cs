@@ -50,6 +50,7 @@ sealed class HotKeysConverter : JsonConverter {
     string? propertyName = null;
     LinkedList<InputKey>? keyList = null;
     HotKeyMouseButtons? mButton = null;
+    bool mButtonAlsoKey = false;
     // Reads until the closing brace of the settings object, so a nested object inside an entry
     // would end the loop early.
     while (reader.TokenType != JsonToken.EndObject) {
@@ -60,27 +61,39 @@ sealed class HotKeysConverter : JsonConverter {
         break;
       case JsonToken.StartArray:
         keyList = new LinkedList<InputKey>();
+        mButtonAlsoKey = false;
         break;
       case JsonToken.EndArray:
         // An entry is stored only once its array closes with a non-blank name; later duplicates of
         // a name overwrite earlier ones.
         if (!string.IsNullOrWhiteSpace(propertyName) && (keyList is not null)) {
+          if (mButtonAlsoKey && (mButton is not null)) {
+            keyList.RemoveLast();
+          }
           settings.Keys[propertyName] = new HotKeyData() { Keys = keyList.ToArray(), MouseButton = mButton };
           keyList = null;
           mButton = null;
+          mButtonAlsoKey = false;
           propertyName = null;
         }
         break;
-      // Each string is tried as both a key and a mouse button, so a name valid in both enums lands
-      // in both; unknown names are dropped.
+      // Each string is tried as both a key and a mouse button; a name valid in both enums counts as
+      // the mouse button only when it is the last one in the array. Unknown names are dropped.
       case JsonToken.String:
         if (keyList is not null) {
           string strVal = reader.Value?.ToString() ?? string.Empty;
-          if (Enum.TryParse(strVal, out InputKey key)) {
+          bool isKey = Enum.TryParse(strVal, out InputKey key);
+          if (isKey) {
             keyList.AddLast(key);
           }
           if (Enum.TryParse(strVal, out HotKeyMouseButtons mBtn)) {
             mButton = mBtn;
+            mButtonAlsoKey = isKey;
+          } else if (isKey) {
+            if (mButtonAlsoKey) {
+              mButton = null;
+            }
+            mButtonAlsoKey = false;
           }
         }
         break;
