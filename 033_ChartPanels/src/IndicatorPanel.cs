@@ -875,15 +875,18 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 		// When useCache is false, the range is recalculated and the cached entry is overwritten.
 		// When it is true, the range is computed only on a cache miss. A null result is cached
 		// too.
-		if (!useCache)
+		lock (SyncRoot)
 		{
-			value = CalculateMaxMin(bar);
-			maxMinCache[bar] = value;
-		}
-		else if (!maxMinCache.TryGetValue(bar, out value))
-		{
-			value = CalculateMaxMin(bar);
-			maxMinCache.Add(bar, value);
+			if (!useCache)
+			{
+				value = CalculateMaxMin(bar);
+				maxMinCache[bar] = value;
+			}
+			else if (!maxMinCache.TryGetValue(bar, out value))
+			{
+				value = CalculateMaxMin(bar);
+				maxMinCache.Add(bar, value);
+			}
 		}
 		return value;
 	}
@@ -1146,7 +1149,10 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 					Monitor.Exit(obj);
 				}
 			}
-			maxMinCache.Clear();
+			lock (SyncRoot)
+			{
+				maxMinCache.Clear();
+			}
 		}
 		catch (Exception ex)
 		{
