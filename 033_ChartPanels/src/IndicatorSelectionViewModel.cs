@@ -137,7 +137,7 @@ internal sealed class IndicatorSelectionViewModel : ViewModelBase
 
 	private bool DoubleClickRowCommandCanExecute()
 	{
-		return this.SelectedItem != null;
+		return this.SelectedSeries != null;
 	}
 
 	/// <summary>
