@@ -74,10 +74,11 @@ internal abstract class IndicatorSerializerBase : BaseLoggerSource
         switch (indicatorInfo.SourceType)
         {
             // Relies on the enum order: every candle-based source type sorts below Indicator. If
-            // the provider has no series of that type, the source becomes null.
+            // the provider has no series of that type, restoring throws.
             case var sourceType when sourceType < DataSeriesType.Indicator:
                 result.SourceDataSeries = 
-                    dataProvider.CandlesDataSeries.FirstOrDefault(_=>_.Type == indicatorInfo.SourceType);
+                    dataProvider.CandlesDataSeries.FirstOrDefault(_=>_.Type == indicatorInfo.SourceType)
+                    ?? throw new InvalidOperationException($"Unable resolve source series {indicatorInfo.SourceType}");
                 break;
 
             case DataSeriesType.Indicator:
