@@ -53,7 +53,7 @@ internal sealed class InstrumentExchangeStore : IInstrumentExchangeRepository, I
             .Select(y =>
                 ((IKeyedLookup<string, InstrumentExchange>)_items).TryGetValue(y.ContractKey(), out var item)
                     ? item
-                    : new InstrumentExchange { Code = y.ContractKey(), Exchange = y.Exchange.Clone() })
+                    : new InstrumentExchange { Code = y.ContractKey(), Exchange = y.Exchange?.Clone() })
             .ToArray();
     }
 
