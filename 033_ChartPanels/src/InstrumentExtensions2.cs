@@ -188,7 +188,7 @@ internal static class InstrumentExtensions2
                     // The year is always 2010 plus one digit, so only 2010 to 2019 can be
                     // produced. Example: "M4" gives "Jun-2014". An unknown month letter throws
                     // KeyNotFoundException, which the catch turns into empty results.
-                    lastOrDefault = monthByScaleSymbol[beginMonthSymbol] + "-20" + (2010 + lastMonth).ToString(CultureInfo.InvariantCulture);
+                    lastOrDefault = monthByScaleSymbol[beginMonthSymbol] + "-" + (2010 + lastMonth).ToString(CultureInfo.InvariantCulture);
                     // Day 28 exists in every month, so this constructor cannot fail on the day.
                     resultDate = new DateTime(2010 + lastMonth, monthNumberByScaleSymbol[beginMonthSymbol], 28);
 
