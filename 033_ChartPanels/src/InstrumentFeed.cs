@@ -354,8 +354,8 @@ public sealed class InstrumentFeed : ILoggerSource, IKnowSession, IInstrument
                 // request starts no more than one minute before that point and is open-ended. For
                 // example, with lastTime 10:00, a request from 09:59:30 qualifies and one from
                 // 09:58 goes to the server. A store that has never been filled keeps lastTime at
-                // DateTime.MinValue, so this branch takes every open-ended request.
-                if (from.AddMinutes(1) > store.lastTime && to > GetCurrentTime())
+                // DateTime.MinValue, so its open-ended requests go to the server.
+                if (store.lastTime.Year != 1 && from.AddMinutes(1) > store.lastTime && to > GetCurrentTime())
                 {
                     QueueBigTrades(store.GetBigTradesByPrice(from, minVolume, maxVolume), requestId);
                 }
