@@ -900,7 +900,8 @@ internal sealed partial class InstrumentSelectionViewModel : ViewModelBase, IEve
         var refreshable = GetService<IRefreshable>();
 
         _searchCancellationTokenSource?.Cancel();
-        _searchCancellationTokenSource = new CancellationTokenSource();
+        var cancellationTokenSource = new CancellationTokenSource();
+        _searchCancellationTokenSource = cancellationTokenSource;
 
         try
         {
@@ -925,9 +926,12 @@ internal sealed partial class InstrumentSelectionViewModel : ViewModelBase, IEve
                                   RegexOptions.Compiled);
 
             // The token only stops the task from starting. Once FilterResult has begun it runs to
-            // completion, and the older search can still assign its result when it resumes.
+            // completion, and a cancelled search drops its result when it resumes.
             ObservableCollection<InstrumentGroupItem> instruments =
-                await Task.Run(() => FilterResult(regex, searchText), _searchCancellationTokenSource.Token);
+                await Task.Run(() => FilterResult(regex, searchText), cancellationTokenSource.Token);
+
+            if (cancellationTokenSource.IsCancellationRequested)
+                return;
 
             FilteredChildsSource = instruments;
         }
@@ -940,11 +944,11 @@ internal sealed partial class InstrumentSelectionViewModel : ViewModelBase, IEve
         }
         finally
         {
-            // The finally block disposes and clears the field even if a newer search has already
-            // replaced it. A search that ends later can therefore dispose the source of the search
-            // that is still running.
-            _searchCancellationTokenSource?.Dispose();
-            _searchCancellationTokenSource = null;
+            // The finally block disposes this search's source and clears the field only if a
+            // newer search has not already replaced it.
+            if (_searchCancellationTokenSource == cancellationTokenSource)
+                _searchCancellationTokenSource = null;
+            cancellationTokenSource.Dispose();
 
             refreshable?.Reload();
             refreshable?.Hide();
