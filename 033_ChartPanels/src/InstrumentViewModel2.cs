@@ -28,7 +28,7 @@ sealed class InstrumentViewModel2 : ViewModelBase
     public bool Favorite
     {
         get => this.favorite;
-        // The change notification is raised under the Instrument name, not Favorite.
-        set => this.SetProperty(ref this.favorite, value, nameof(this.Instrument));
+        // The change notification is raised under the Favorite name.
+        set => this.SetProperty(ref this.favorite, value, nameof(this.Favorite));
     }
 }
