@@ -339,8 +339,9 @@ internal sealed class LogsViewModel : DataSourceViewModel<LogEntry, LoggerItem>,
         RaisePropertyChanged(nameof(IsWarning));
         AllowAutoScrolling = parameter.AllowAutoScrolling;
 
-        // Unsubscribed while restoring so that LogKeys does not toggle input logging and
-        // MaximumCount does not reset on each assignment.
+        // Unsubscribed while restoring so that LogKeys and MaximumCount do not act on each
+        // assignment; a changed LogKeys toggles input logging once, after the handler is back.
+        bool logKeysChanged = CommonSettings.LogKeys != parameter.LogKeys;
         CommonSettings.PropertyChanged -= CommonSettings_PropertyChanged;
         // A zero or negative stored count, e.g. from empty settings, falls back to 1000 entries.
         CommonSettings.MaximumCount = parameter.MaximumCount > 0
@@ -349,6 +350,8 @@ internal sealed class LogsViewModel : DataSourceViewModel<LogEntry, LoggerItem>,
         CommonSettings.StoreDays = parameter.StoreDays;
         CommonSettings.LogKeys = parameter.LogKeys;
         CommonSettings.PropertyChanged += CommonSettings_PropertyChanged;
+        if (logKeysChanged)
+            LogInput();
 
         // Applies the restored cap once, with the handler already reattached.
         ResetDataSource();
