@@ -122,7 +122,7 @@ internal sealed class PositionTradeFeed : ITimeAxisFormatter
             Time = time,
             OrderDirection = x.Volume > 0 ? OrderDirections.Buy : OrderDirections.Sell,
             Price = x.AveragePrice,
-            Volume = x.Volume,
+            Volume = Math.Abs(x.Volume),
             Id = FormatLabel(time, index),
             OrderId = FormatTooltip(time, index)
         };
