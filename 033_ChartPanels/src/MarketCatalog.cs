@@ -256,9 +256,10 @@ internal sealed class MarketCatalog : IMarketCatalog
     // name in both places.
     var codeString = market.ToString();
     var entry = new CodeEntry(id, codeString, codeString);
-    // Through IDictionary, Add throws ArgumentException if the id is already present, unlike the
-    // indexer, which would overwrite.
-    _models.Add(id, entry);
+    // If another caller stored this id first, TryAdd keeps that entry, which is then returned
+    // without raising the event; unlike the indexer, it never overwrites.
+    if (!((ConcurrentDictionary<int, CodeEntry>)_models).TryAdd(id, entry))
+      return _models[id];
 
     // This is raised only after the entry is stored, so a handler that queries the catalog will
     // find it. It runs on the caller's thread, and the null check makes it a no-op when no handler
