@@ -316,10 +316,15 @@ public sealed class MarketDepthBook
                     // 1, and a batch that leaves both sides empty sets it to 0.
                     MaxVolume = maxVolume;
                     // Drops crossed levels. Each predicate reads the best price through
-                    // BestBid/BestAsk, so an empty side with no best yields 0 and that purge would
-                    // hit every price at or above 0.
-                    asks.RemoveAll(IsAtOrBelowBestBid);
-                    bids.RemoveAll(IsAtOrAboveBestAsk);
+                    // BestBid/BestAsk, so each purge runs only once that best exists.
+                    if (BestBid != null)
+                    {
+                        asks.RemoveAll(IsAtOrBelowBestBid);
+                    }
+                    if (BestAsk != null)
+                    {
+                        bids.RemoveAll(IsAtOrAboveBestAsk);
+                    }
                     if (!depthLimitReached)
                     {
                         return;
