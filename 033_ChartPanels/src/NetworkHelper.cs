@@ -12,7 +12,8 @@ using Utils.Common.Logging;
 public static class NetworkHelper
 {
 	/// <summary>
-	/// Looked up by the two-letter name of the current UI culture, and a culture with no entry adds
+	/// Looked up by the two-letter name of the current UI culture (Chinese by its simplified or
+	/// traditional key), and a culture with no entry adds
 	/// no lang parameter.
 	/// </summary>
 	private static readonly IDictionary<string, string> LanguageDictionary = new Dictionary<string, string>
@@ -87,6 +88,13 @@ public static class NetworkHelper
 	private static string GetAppenedLanguage()
 	{
 		var twoLetterISOLanguageName = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+		if (twoLetterISOLanguageName == "zh")
+		{
+			var cultureName = CultureInfo.CurrentUICulture.Name;
+			twoLetterISOLanguageName = cultureName.Contains("Hant") || cultureName == "zh-TW" || cultureName == "zh-HK" || cultureName == "zh-MO" || cultureName == "zh-CHT"
+				? "zh-TW"
+				: "zh-CN";
+		}
 
 		if (!LanguageDictionary.TryGetValue(twoLetterISOLanguageName, out var retVal))
 		{
