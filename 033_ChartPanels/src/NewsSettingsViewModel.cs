@@ -111,10 +111,10 @@ internal sealed class NewsSettingsViewModel : ItemFactoryBase<CommonNewsSettings
     
     private FontStyle ConvertFontStyle(System.Drawing.FontStyle fontStyle)
     {
-        switch (fontStyle)
+        switch (fontStyle & System.Drawing.FontStyle.Italic)
         {
-            // Only plain Italic matches; Italic combined with any other flag, such as Bold, falls
-            // through to Normal.
+            // Only the Italic bit is checked, so Italic combined with any other flag, such as Bold,
+            // still gives Italic.
             case System.Drawing.FontStyle.Italic:
                 return FontStyles.Italic;
             default:
