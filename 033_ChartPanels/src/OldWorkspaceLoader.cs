@@ -221,12 +221,12 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 			CreateSpreadTape(workspace, views, oldWorkspace.sTapes);
 			LoadTradingDoms(workspace, views, oldWorkspace.TradingDOMs);
 			LoadChartWindows(workspace, views, oldWorkspace.charts);
-			// Non-single panels are shown only when they belong to the current layout. This needs
-			// CurrentLayout to be non-null, which holds only when the saved current layout name
-			// was among the layout names.
+			// Non-single panels are shown only when they belong to the current layout. When
+			// CurrentLayout is null, because the saved current layout name was not among the
+			// layout names, panel visibility is left as it is.
 			foreach (IPanelViewModel panel in workspace.PanelsSource)
 			{
-				if (!(panel is ISinglePanelViewModel))
+				if (!(panel is ISinglePanelViewModel) && workspace.CurrentLayout != null)
 				{
 					panel.IsVisible = workspace.CurrentLayout.Id == panel.LayoutId;
 				}
