@@ -63,8 +63,9 @@ internal sealed class OrderSnapshot : EditableViewModel<Order>
 		// value, so bindings must not treat those as "no order".
 		Direction = order?.Direction ?? OrderDirections.Buy;
 		Type = order?.Type ?? OrderTypes.Unknown;
-		// TriggerPrice is not assigned here, so it keeps whatever value it held before this call.
+		// TriggerPrice is assigned like the other prices, so it never keeps a previous order's value.
 		Price = order?.Price ?? decimal.Zero;
+		TriggerPrice = order?.TriggerPrice ?? decimal.Zero;
 		QuantityToFill = order?.QuantityToFill ?? decimal.Zero;
 		Unfilled = order?.Unfilled ?? decimal.Zero;
 		State = order?.State ?? OrderStates.Pending;
