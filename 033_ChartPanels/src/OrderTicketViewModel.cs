@@ -86,13 +86,14 @@ internal sealed class OrderTicketViewModel : ViewModelBase, ICustomTypeDescripto
         TypeDescriptor.GetEvents(this, attributes, true);
 
     /// <summary>
-    /// Both overloads ignore the attribute filter and return the same null-filtered set.
+    /// Both overloads return the null-filtered set; the second also applies the attribute filter.
     /// </summary>
     PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties() =>
         new (this.GetProperties().ToArray());
 
     PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[]? attributes) =>
-        new (this.GetProperties().ToArray());
+        new (TypeDescriptor.GetProperties(this, attributes, true).OfType<PropertyDescriptor>()
+            .Where(x => x.GetValue(this) != null).ToArray());
 
     /// <summary>
     /// The view model itself owns every property it exposes.
