@@ -58,6 +58,8 @@ internal sealed class OrderTradeAggregator
 				var child = _childOrders.FirstOrDefault(c =>
 					c.Key.Security.Code != null
 					&& ReferenceEquals(((IFeedResolver)resolver).GetFeed(c.Key.Security), leg.Instrument));
+				if (child.Value == null)
+					return null;
 
 				// The price is a signed, weighted sum of leg average prices. Buy legs add and sell
 				// legs subtract; for example, buy 1×1 at 100 and sell 2×1 at 40 gives 100 - 80 =
