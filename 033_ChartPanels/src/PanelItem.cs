@@ -176,6 +176,7 @@ internal abstract class PanelItem<T> : ModelNodeViewModel<T>, IActivatable2
 
     protected virtual void GenerateDisplayParameter()
     {
+        RefreshDisplayParameter();
         RefreshProblems(true);
     }
 
