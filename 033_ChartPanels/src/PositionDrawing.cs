@@ -63,6 +63,7 @@ public sealed class PositionDrawing : DrawingObject
 			_crossButtonRectangle = new Rectangle( -1, -1, 0, 0 );
 			hitTolerance = 0;
 			_averagePriceClickRectangle = new Rectangle( 0, 0, 0, 0 );
+			_crossCloseButtonRectangle = new Rectangle( -1, -1, 0, 0 );
 			if ( OpenPosition == null )
 				return;
 			// A flat position, or one whose average price type is NotSet, draws nothing.
