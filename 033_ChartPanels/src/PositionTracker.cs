@@ -86,6 +86,7 @@ public sealed class PositionTracker
 
     public OperationResult AddPosition(Position pos)
     {
+        lock (Trades)
         lock (Positions)
         {
             // Positions are keyed by security and T+ limit; a match is replaced and reported as
@@ -108,7 +109,10 @@ public sealed class PositionTracker
                         calculatedTrades.Remove(keyValuePair);
                         // Replaying now finds the new position, so these trades count toward its
                         // commission.
-                        AddTrade(keyValuePair.Key, keyValuePair.Value);
+                        if (Trades.Any(t => ReferenceEquals(t, keyValuePair.Key)))
+                            pos.Commission += keyValuePair.Key.Commission!.Value;
+                        else
+                            AddTrade(keyValuePair.Key, keyValuePair.Value);
                     }
                 }
 

@@ -29,5 +29,19 @@ namespace Program.Tests.Platform
             tracker.AddTrade(new MyTrade { Id = "2", Security = security, Time = day.AddDays(1), Volume = 4, Commission = -3 }, 0.5m);
             Assert.Equal((-3m, -3m), (portfolio.Commission, (decimal)position.Commission));
         }
+
+        [Fact]
+        public void A_trade_that_comes_before_its_position_is_charged_to_the_position_when_it_comes()
+        {
+            var portfolio = new Portfolio();
+            var tracker = new PositionTracker(portfolio);
+            var security = new Security();
+            var position = new Position { Security = security };
+
+            tracker.AddTrade(new MyTrade { Id = "1", Security = security, Time = new DateTime(2026, 3, 2, 10, 0, 0), Volume = 2, Commission = -4 }, 0.5m);
+            tracker.AddPosition(position);
+
+            Assert.Equal((-4m, -4m), (portfolio.Commission, (decimal)position.Commission));
+        }
     }
 }
