@@ -201,7 +201,7 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 	    this.LogInfo("Время: [{From:yyyy-MM-dd}] - [{To:yyyy-MM-dd}]. Тип маркет-дата данных: {MarketDataType}. Продолжение воспроизведения",
 		From, To, MarketDataType);
 	    var workTask = m_workCompletionSource.Task;
-	    m_workCancellationToken = cancellationToken;
+	    m_workCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(m_workCancellationToken, cancellationToken).Token;
 	    m_stepGate.Release();
 	    return workTask;
 	}
@@ -460,8 +460,8 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 	    m_workCompletionSource = null;
 	    m_workCancellationToken = default;
 
-	    // The token read here is the one StepAsync may have replaced, so a step's token decides
-	    // between cancelled and finished.
+	    // The token read here is the one StepAsync may have linked with a step's token, so either
+	    // token decides between cancelled and finished.
 	    if(!cancellationToken.IsCancellationRequested)
 	    {
 		if(error is null)
@@ -615,7 +615,7 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 	var stopWatch = Stopwatch.GetTimestamp();
 	if(m_stopWatch == 0)
 	    m_stopWatch = stopWatch;
-	var dataDelta = stopWatch - m_stopWatch;
+	var dataDelta = (long)((stopWatch - m_stopWatch) * (double)TimeSpan.TicksPerSecond / Stopwatch.Frequency);
 
 	if(m_lastStepData == DateTime.MinValue)
 	    m_lastStepData = time;
@@ -631,7 +631,7 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 	if(time - m_lastStepData <= updateTime)
 	{
 	    var speed = Speed;
-	    // Stopwatch timestamps are compared with TimeSpan ticks as if both used 100 ns units.
+	    // Stopwatch timestamps are converted to TimeSpan ticks, so both deltas use 100 ns units.
 	    var metaDelta = (time - m_lastStepData).Ticks / speed;
 
 	    if(metaDelta > dataDelta)
@@ -658,7 +658,7 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 	{
 	    while(!cancellationToken.IsCancellationRequested)
 	    {
-		var currentDelta = Stopwatch.GetTimestamp() - m_stopWatch;
+		var currentDelta = (Stopwatch.GetTimestamp() - m_stopWatch) * (double)TimeSpan.TicksPerSecond / Stopwatch.Frequency;
 		if(wantToSleep <= currentDelta)
 		    return;
 
