@@ -167,8 +167,8 @@ internal sealed class ReplayDataFeedConnector
         _ = _replayDataFeed.StartAsync(cancellationToken);
 
         // _isInitializing is cleared only when a ReplayStateMessage moves the state to
-        // Initialized, so this iterator keeps yielding until replay reports that initialization
-        // finished or the token is cancelled.
+        // Initialized, or from Initializing to Stopped, so this iterator keeps yielding until
+        // replay reports that initialization finished or stopped, or the token is cancelled.
         while (_isInitializing)
         {
             // Polls in 100 ms slices rather than blocking indefinitely, so the outer loop can
@@ -549,6 +549,10 @@ internal sealed class ReplayDataFeedConnector
         {
             case ReplayStates.Stopped:
                 LoggerHelper.LogInfo(this, "Importing simulator data not found ... Deactivated");
+                // A run stopped during initialization ends the GetTrades loop; the stop of a run
+                // that a new GetTrades replaces does not.
+                if (state == ReplayStates.Initializing)
+                    _isInitializing = false;
                 break;
             case ReplayStates.Initialized:
                 // Ends the GetTrades loop.
