@@ -237,8 +237,8 @@ internal sealed class ReplayMarketDataProvider : ProxyMarketDataProvider, IRepla
 
         candleCreators2.Clear();
         lastCandleCreators.Clear();
-        // The buffered history is consumed once. Candles that arrive after this point are buffered
-        // again only while IsReplayEnabled holds.
+        // The buffered history is consumed once. Candles that arrive after this point pass straight
+        // through until a new run starts.
         _requestCandles.Clear();
     }
 
@@ -496,7 +496,7 @@ internal sealed class ReplayMarketDataProvider : ProxyMarketDataProvider, IRepla
 
     protected override void OnDataProviderNewCandles(MarketDataRequest request, IEnumerable<VolumeCandle> candles)
     {
-        if (IsEnabled && IsReplayEnabled)
+        if (IsEnabled && IsReplayEnabled && !_isRealTime)
         {
             if (request is CandlesMarketDataRequest candlesRequest)
             {
