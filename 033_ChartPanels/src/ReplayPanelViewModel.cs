@@ -206,6 +206,10 @@ internal sealed class ReplayPanelViewModel : ViewModelBase, IReplayPlayer, IDisp
         /// Number of scopes open at once across all instances, changed with Interlocked.
         /// </summary>
         private static int __activeCount;
+        /// <summary>
+        /// 1 while a Pause sent by an open scope has not yet been followed by Play.
+        /// </summary>
+        private static int __pauseSent;
         private readonly ReplayPanelViewModel __owner;
         private readonly IMessenger __messenger;
         private bool __disposed;
@@ -220,6 +224,7 @@ internal sealed class ReplayPanelViewModel : ViewModelBase, IReplayPlayer, IDisp
             if (Interlocked.Increment(ref __activeCount) > 1 || !__owner.IsPlayContract)
                 return;
 
+            Interlocked.Exchange(ref __pauseSent, 1);
             __messenger.Send(new CommandAccessor(PlaybackCommand.Pause));
         } // ctor
 
@@ -230,9 +235,8 @@ internal sealed class ReplayPanelViewModel : ViewModelBase, IReplayPlayer, IDisp
 
             __disposed = true;
 
-            // Only the last scope to close resumes playback, and only when the closing scope's
-            // owner plays the replayed contract.
-            if (Interlocked.Decrement(ref __activeCount) > 0 || !__owner.IsPlayContract)
+            // Only the last scope to close resumes playback, and only when an open scope paused it.
+            if (Interlocked.Decrement(ref __activeCount) > 0 || Interlocked.Exchange(ref __pauseSent, 0) == 0)
                 return;
 
             __messenger.Send(new CommandAccessor(PlaybackCommand.Play));
