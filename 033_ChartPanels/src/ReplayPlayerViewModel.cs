@@ -378,9 +378,8 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 		// The offset is applied to the wall-clock value, so the Kind is cleared first; a Local or
 		// Utc Kind would make DateTimeOffset reject a mismatched offset.
 		date = DateTime.SpecifyKind(date, DateTimeKind.Unspecified);
-		// Only BaseUtcOffset is used, so daylight saving is ignored; for example 10:00 in a zone
-		// at +02:00 base becomes 08:00 UTC all year.
-		return new DateTimeOffset(date, SelectedTimeZone.BaseUtcOffset).UtcDateTime;
+		// The offset in effect on that date is used, so daylight saving is taken into account.
+		return new DateTimeOffset(date, SelectedTimeZone.GetUtcOffset(date)).UtcDateTime;
 	}
 
 	private IEnumerable<TimeZoneInfo> GetTimeZones(IEnumerable<Contract> contracts)
@@ -1631,8 +1630,8 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 
 	private void OnUpSpeedCommand()
 	{
-		// The upper bound is SpeedValuesCount, so the index can reach the count itself.
-		SpeedIndex = Math.Min(SpeedIndex + 1, SpeedValuesCount);
+		// The upper bound is the last valid index, SpeedValuesCount - 1.
+		SpeedIndex = Math.Min(SpeedIndex + 1, SpeedValuesCount - 1);
 	}
 
 	public IDelegateCommand DownSpeedCommand => downSpeedCommand;
