@@ -36,8 +36,8 @@ public sealed class ReportSender : AsyncProcessorBase
 		// Each marker becomes one line of time, instrument and text, joined by newlines into a
 		// single message.
 		string message = StringExtensions.Join(events.CastToArray().Select(d => $"{EmbeddedStringLoader.Lookup(1805344965)}{d.Time}{EmbeddedStringLoader.Lookup(1805337746)}{d.Instrument}{EmbeddedStringLoader.Lookup(1805355132)}{d.Message}"), Environment.NewLine);
-		// The message is HTML-encoded before it goes into the query string.
-		string param = string.Format(EmbeddedStringLoader.Lookup(1805355176), EmbeddedStringLoader.Lookup(1805355163), GetReportName(), message.HtmlEncode());
+		// The message is HTML-encoded and then URL-escaped before it goes into the query string.
+		string param = string.Format(EmbeddedStringLoader.Lookup(1805355176), EmbeddedStringLoader.Lookup(1805355163), Uri.EscapeDataString(GetReportName() ?? string.Empty), Uri.EscapeDataString(message.HtmlEncode() ?? string.Empty));
 		var uri = new Uri(@"https://messaging.example/amc/v1/chat/send?" + param);
 
 		this.LogDebug("Отправлен запрос: {0}", uri);
@@ -47,6 +47,12 @@ public sealed class ReportSender : AsyncProcessorBase
 		httpClient.GetAsync(uri).
 			ContinueWith(task =>
 			{
+				if (task.IsCanceled)
+				{
+					completion.SetCanceled();
+					return;
+				}
+
 				if (!task.IsFaulted)
 				{
 					if (task.Result != null)
