@@ -31,10 +31,10 @@ using NativeMethods = Utils.Xaml.Win32.NativeMethods;
 internal static partial class ResourceHelpers
 {
     /// <summary>
-    /// The assembly and resource parts are split at the last '/'. The greedy first group takes
-    /// everything before it, so the resource part never contains '/'.
+    /// The assembly and resource parts are split at the first '/'. The lazy first group stops
+    /// there, so the resource part keeps any folder segments.
     /// </summary>
-    private static readonly Regex _resourceNameRegex = new Regex(@"resource://(?<assemblyFullName>.+)/(?<resourceName>.+)", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant);
+    private static readonly Regex _resourceNameRegex = new Regex(@"resource://(?<assemblyFullName>.+?)/(?<resourceName>.+)", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant);
 
     public static string? GetPropertyDisplayName(this object? source, string propertyName) => source?.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance)?.GetDisplayName();
     
@@ -86,7 +86,7 @@ internal static partial class ResourceHelpers
         // Only the first selected contract is kept, and it is then pushed to the panel.
         contractHolder.Contract = result.Result.First();
         PanelContractExtensions.ApplyContract(contractHolder, contractHolder.Contract);
-        return false;
+        return true;
     }
 
     public static bool HasPanelSettings<TViewModel>(this IEnumerable<PanelSettings> panels)
