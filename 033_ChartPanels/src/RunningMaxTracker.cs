@@ -70,10 +70,25 @@ internal abstract class RunningMaxTracker<T, TTimeFrame> : PersistentStore<TTime
 
     protected override void Reset()
     {
+        // The stored keys are loaded first as they are, so the running maximum starts at the
+        // largest existing key before the store is loaded again and any fresh key is assigned.
+        var assignKeys = this.versionChanged;
+        this.versionChanged = false;
         base.Reset();
 
-        if (!this.versionChanged)
+        if (!assignKeys)
             return;
+
+        var existingKeys = this
+            .Items
+            .Select(this.GetKey)
+            .OfType<SingleKey<T>>()
+            .Select(x => x.Value())
+            .Where(x => !object.Equals(x, this.previousInput))
+            .ToList();
+        this.versionChanged = true;
+        this.result = existingKeys.Count <= 0 ? this.previousInput : existingKeys.Max();
+        this.Connect();
 
         var values = this
             .Items
