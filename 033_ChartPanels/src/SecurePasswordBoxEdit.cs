@@ -24,7 +24,8 @@ public sealed class SecurePasswordBoxEdit : DevExpress.Xpf.Editors.PasswordBoxEd
         if (string.IsNullOrEmpty(e.Text))
             return;
 
-        EditValue = e.Text.ToSecureString();
+        var current = EditValue is System.Security.SecureString currentSecure ? currentSecure.ToSimpleString() : EditValue as string;
+        EditValue = ((current ?? string.Empty) + e.Text).ToSecureString();
         // Marking the input as handled stops the base editor from inserting the text itself.
         e.Handled = true;
     }
