@@ -400,7 +400,7 @@ internal sealed class SkipPanelsDialogViewModel : ViewModelBase, IWithDefaultDia
         // The logger name registered for the panel's data context type is preferred over the panel
         // title; ChartSettings add the time frame, for example "Chart" plus its time-frame title.
         String title = this
-                           .TryResolve<ILoggerSource>(panel.DataContext.GetType().FullName)
+                           .TryResolve<ILoggerSource>(panel.DataContext.GetType().FullName)?
                            .LoggerName
                        ??
                        panel.Title?.ToString();
