@@ -1339,6 +1339,7 @@ internal sealed class SmartDomViewModel :
         instrument.RemoveSecurityResultHandler(this.UpdateSelectedSecurity);
         instrument.RemoveCandleUpdated(this.OnCandleUpdated);
         instrument.RemoveTPlusLimitHandler(this.SelectedTPlusLimitChanged);
+        instrument.RemoveCandleListener(this.UpdatePanelData);
     }
 
     /// <summary>
