@@ -167,6 +167,7 @@ internal sealed class SmartDomSettingsViewModel : ModelViewModelBase<TradingSett
             AutoCenterIntervalSec = AutoCenterIntervalSec,
             AutoCenterSpeed = AutoCenterSpeed,
             DigitsAfterComma = DigitsAfterComma,
+            MinimizeValues = MinimizeValues,
             ShowCenterLine = ShowCenterLine,
             CenterLineWidth = CenterLineWidth,
             CenterLineColor = CenterLineColor,
@@ -200,6 +201,7 @@ internal sealed class SmartDomSettingsViewModel : ModelViewModelBase<TradingSett
         AutoCenterIntervalSec = settings.AutoCenterIntervalSec;
         AutoCenterSpeed = settings.AutoCenterSpeed;
         DigitsAfterComma = settings.DigitsAfterComma;
+        MinimizeValues = settings.MinimizeValues;
         ShowCenterLine = settings.ShowCenterLine;
         CenterLineWidth = settings.CenterLineWidth;
         CenterLineColor = settings.CenterLineColor;

@@ -51,6 +51,8 @@ namespace BRARIVIA.Platform.Settings.SmartDOM
 
         public int DigitsAfterComma { get; set; }
 
+        public bool MinimizeValues { get; set; }
+
         public Color CenterLineColor { get; set; }
 
         public int CenterLineWidth { get; set; }
