@@ -87,7 +87,8 @@ public sealed class SmtpEmailSender : AsyncProcessorBase
 		MailMessage message = new MailMessage(From, To)
 		{
 			Subject = "OBVENO Mail Notification: " + text,
-			Body = text2
+			Body = text2,
+			IsBodyHtml = true
 		};
 		LoggerHelper.LogDebug(this, "Sending notifications on '{0}' using '{1}'...", To, GetEndPoint());
 		// The marker array is passed as the user state; the task is completed only by the handler
