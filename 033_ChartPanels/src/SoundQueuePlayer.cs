@@ -111,7 +111,7 @@ internal sealed class SoundQueuePlayer : BaseLoggerSource, ISoundPlayer, IDispos
         SoundRequest? lastRequest = null;
         // Drains whatever is queued without blocking; each earlier request in the batch is
         // completed with false, so only the newest one is played.
-        while (this._soundsRequests.TryTake(out SoundRequest request, 0, this._cancellationTokenSource.Token))
+        while (this._soundsRequests.TryTake(out SoundRequest request, 0))
         {
           if (lastRequest.HasValue)
           {
