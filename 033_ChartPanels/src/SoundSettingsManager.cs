@@ -82,8 +82,8 @@ internal sealed class SoundSettingsManager : ISoundsSettingsProvider, IPlatformS
     /// </summary>
     private IEnumerable<BRARIVIA.Platform.Settings.Sounds.SystemSoundFileSettings> GetDefaultSoundFiles()
     {
-        yield return CreateSoundFile(PlatformSounds.Connect, "Sounds/Mine/logout.wav");
-        yield return CreateSoundFile(PlatformSounds.Disconnect, "Sounds/Mine/login.wav");
+        yield return CreateSoundFile(PlatformSounds.Connect, "Sounds/Mine/login.wav");
+        yield return CreateSoundFile(PlatformSounds.Disconnect, "Sounds/Mine/logout.wav");
         yield return CreateSoundFile(PlatformSounds.ConnectorConnected, "Sounds/Mine/connected.wav");
         yield return CreateSoundFile(PlatformSounds.ConnectorDisconnected, "Sounds/Mine/disconected.wav");
         yield return CreateSoundFile(PlatformSounds.OrderPlaced, "Sounds/Mine/order_placed.wav");
