@@ -807,6 +807,8 @@ internal sealed class StatisticsViewModel : LoggerSourceViewModelBase, IParamete
         if (param.SelectedInstruments != null)
             SelectedInstruments = param.SelectedInstruments.Cast<object>().ToList();
 
+        IsRealTime = (bool?)param.IsRealTime ?? IsRealTime;
+
         foreach (var sink in TabsSource?.OfType<IStatisticsSettingsSink>() ?? Array.Empty<IStatisticsSettingsSink>())
             sink.ApplyStatisticsSettings(param);
     }
