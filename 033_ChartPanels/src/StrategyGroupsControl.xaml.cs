@@ -60,9 +60,9 @@ internal sealed class StrategyPickerViewModel : LoggerSourceViewModelBase, IWith
             {
                 var strategy = SelectedStrategy;
                 var result = TemplateValidationExtensions.PromptNewTemplate(this.GetService<IDialogService>(), _tradePanelSettings, strategy, this);
-                // Returns only when the prompt is both not OK and has no result. Any other
-                // combination reaches SaveTemplate.
-                if (!result.IsOk && result.Result is null)
+                // Returns when the prompt is not OK or has no result. Only an OK prompt with a
+                // result reaches SaveTemplate.
+                if (!result.IsOk || result.Result is null)
                     return;
 
                 var item = result.Result;

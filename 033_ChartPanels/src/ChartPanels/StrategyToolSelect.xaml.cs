@@ -575,7 +575,7 @@ namespace ChartPanels
 
 			var result = TemplateValidationExtensions.PromptNewTemplate(GetDialogServiceService(MessageBoxServiceName), _settingsService, model.Strategy, this.DataContext);
 
-			if (!result.IsOk && result.Result == null)
+			if (!result.IsOk || result.Result == null)
 				return;
 
 			_settingsService.SaveTemplate(result.Result);
