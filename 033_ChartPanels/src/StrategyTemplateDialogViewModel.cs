@@ -21,9 +21,9 @@ internal sealed class StrategyTemplateDialogViewModel : ModelViewModelBase<OBVEN
         _defaultDialogSize = new System.Windows.Size(450d, 530d);
         _addTemplateCommand = new DelegateCommand(() => {
             // Prompts for a new template built from the current strategy model; only a result that
-            // is confirmed or carries a template reaches the store.
+            // is confirmed and carries a template reaches the store.
             DialogResult<StrategyTemplateSettings> result = TemplateValidationExtensions.PromptNewTemplate(this.GetService<IDialogService>(), _templateStore, Model, this);
-            if (!result.IsOk && result.Result == null) {
+            if (!result.IsOk || result.Result == null) {
                 return;
             }
             _templateStore.SaveTemplate(result.Result);
