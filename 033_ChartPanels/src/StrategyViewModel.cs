@@ -46,9 +46,8 @@ internal abstract partial class StrategyViewModel : EditableViewModel<IStrategy>
 	protected override void ApplyModel(IStrategy? value)
 	{
 		// Parameters are reflected from the runtime type and keyed by name, so only properties
-		// marked with the parameter attribute are listed; a null value throws here before the
-		// null-safe reads below.
-		this.StrategyProperties = value.GetType().GetProperties()
+		// marked with the parameter attribute are listed; a null value leaves them null.
+		this.StrategyProperties = value?.GetType().GetProperties()
 						.Where(x => x.GetCustomAttribute<BRARIVIA.Attributes.ParameterAttribute>() != null)
 						.ToDictionary(
 							x => x.Name,
