@@ -105,7 +105,7 @@ internal abstract class TemplateLoader<T> : IChartTemplateReader where T : class
   {
     // Old names are rewritten in the raw text before parsing, so the serializer only ever sees the
     // renamed type names.
-    data = data.GetString().Replace("Profiling_Profiling_Time_and_Sales", "Advanced_Profiling_Profiling_Time_and_Sales").ToBytes();
+    data = data.GetString().Replace("Advanced_Profiling_Profiling_Time_and_Sales", "Profiling_Profiling_Time_and_Sales").Replace("Profiling_Profiling_Time_and_Sales", "Advanced_Profiling_Profiling_Time_and_Sales").ToBytes();
     T obj;
     try
     {
