@@ -60,6 +60,6 @@ public sealed class TextBlockFormatBehavior : Behavior<TextBlock>
       return;
     // A null, empty or whitespace format falls back to plain "{0}" formatting, and a null Value
     // gives an empty string.
-    this.AssociatedObject.Text = stringFormat.IsNullOrWhiteSpace() ? string.Format("{0}", value) : string.Format("{{0:" + stringFormat + "}}", value);
+    this.AssociatedObject.Text = stringFormat.IsNullOrWhiteSpace() ? string.Format("{0}", value) : string.Format("{0:" + stringFormat + "}", value);
   }
 }
