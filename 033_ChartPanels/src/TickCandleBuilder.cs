@@ -85,10 +85,10 @@ public sealed class TickCandleBuilder : CandleCreator
                 return;
             }
 
-            // This runs once per instance, on the first tick that is not a new-day tick. It needs
+            // This runs once per instance, on the first tick that is not a new-day tick and finds
             // at least two candles, because bounds are rebuilt from the candle before the last
             // one.
-            if (_isFirstTick)
+            if (_isFirstTick && OBVENOCandles.Count >= 2)
             {
                 _isFirstTick = false;
 

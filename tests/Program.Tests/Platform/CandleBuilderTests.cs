@@ -60,4 +60,19 @@ public class CandleBuilderTests
         Assert.Equal(1, builder.OBVENOCandles.Count);
         Assert.Equal(105, Assert.Single(removed).Open);
     }
+
+    [Fact]
+    public void RangeBuilderKeepsBuildingAfterTheFirstCandleOfTheDay()
+    {
+        var builder = new TickCandleBuilder(0, 2, 6, 1m, null);
+        var day = new DateTime(2024, 3, 4, 10, 0, 0);
+
+        builder.OnTick(Print(day, 100, 1, TradeDirection.Buy));                 // opens the day with bounds 98 and 102
+        builder.OnTick(Print(day.AddSeconds(1), 101, 1, TradeDirection.Buy));   // the second tick, with one candle only
+        builder.OnTick(Print(day.AddSeconds(2), 103, 1, TradeDirection.Buy));   // breaks 102 and opens the second candle
+
+        Assert.Equal(2, builder.OBVENOCandles.Count);
+        Assert.Equal(102, builder.OBVENOCandles[0].Close);
+        Assert.Equal(102, builder.OBVENOCandles.LastCandle.Open);
+    }
 }
