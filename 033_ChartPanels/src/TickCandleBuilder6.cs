@@ -53,7 +53,7 @@ public sealed class TickCandleBuilder6 : CandleCreator
         var result = tickTime;
 #pragma warning disable CA1305 // Specify IFormatProvider
         // Milliseconds are dropped first so that the remainder below counts whole seconds.
-        result = result.AddMilliseconds(-result.Millisecond);
+        result = result.AddTicks(-(result.Ticks % TimeSpan.TicksPerSecond));
         var ix = result - new DateTime();
         while (ix.TotalSeconds % this.PeriodSeconds != 0)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using OBVENO.DataFeedsCore;
 using Xunit;
 using BigTrade = OBVENO.Types.BigTrade;
@@ -74,5 +75,16 @@ public class CandleBuilderTests
         Assert.Equal(2, builder.OBVENOCandles.Count);
         Assert.Equal(102, builder.OBVENOCandles[0].Close);
         Assert.Equal(102, builder.OBVENOCandles.LastCandle.Open);
+    }
+
+    [Fact]
+    public void SecondsBuilderFloorsATickWithSubMillisecondPartsToItsPeriod()
+    {
+        var builder = new TickCandleBuilder6(5, 1m, null);
+        var time = new DateTime(2024, 3, 4, 10, 0, 7, 350).AddTicks(4000);
+
+        // The floor looped for ever on the part below a millisecond, holding the builder's lock.
+        Assert.True(Task.Run(() => builder.OnTick(Print(time, 100, 1, TradeDirection.Buy))).Wait(TimeSpan.FromSeconds(5)));
+        Assert.Equal(new DateTime(2024, 3, 4, 10, 0, 5), builder.OBVENOCandles[0].BeginTime);
     }
 }
