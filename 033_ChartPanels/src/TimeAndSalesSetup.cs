@@ -89,11 +89,13 @@ public sealed class TimeAndSalesSetup
         if (Directory.Exists(dst))
             return;
 
-        Directory.CreateDirectory(dst);
-
         // The source is a folder with the scheme's name, relative to the process working
         // directory.
         var st = new DirectoryInfo(name);
+        if (!st.Exists)
+            return;
+
+        Directory.CreateDirectory(dst);
 
         foreach (var f in st.GetFiles(searchPattern))
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using BRARIVIA.Platform.Providers.Interfaces;
 using Utils.Common.Serialization;
 using Utils.Common.Settings;
@@ -9,7 +10,8 @@ namespace Program.Tests.Platform
 {
     // The start as PlatformApplication takes its first steps, with the program's config and %APPDATA% in a
     // folder of the test's: the settings folder it checks (LoadPlatformSettings), then the workspace list the
-    // sign-in window shows (InitializeWorkspaceProvider, AuthorizationViewModel).
+    // sign-in window shows (InitializeWorkspaceProvider, AuthorizationViewModel), and the trading session's
+    // start the sign-in runs (TradingSession.StartAsync).
     public class FirstStartTests : IDisposable
     {
         private readonly string appData = Environment.GetEnvironmentVariable("APPDATA");
@@ -52,6 +54,17 @@ namespace Program.Tests.Platform
 
             Assert.Equal(new[] { "Night ES-NQ" }, provider.GetNames());
             Assert.True(provider.Exists("Night ES-NQ"));
+        }
+
+        [Fact]
+        public async Task A_start_in_a_folder_without_the_colour_schemes_runs_and_leaves_their_copy_to_a_later_start()
+        {
+            Environment.SetEnvironmentVariable("APPDATA", this.folder + Path.DirectorySeparatorChar);
+            var paths = new PlatformPathProvider(new HostAppConfig());
+
+            await new TradingSession(null, new TimeAndSalesSetup(null, paths), paths).StartAsync();
+
+            Assert.False(Directory.Exists(PlatformPathExtensions.GetNamedRootPath(paths, "Light")));
         }
     }
 }
