@@ -27,7 +27,7 @@ public sealed class TickCandleBuilder6 : CandleCreator
             if (!this.OBVENOCandles.HasCandles)
             {
                 this.AddCandle(new Candle(this.GetTickTime(tick.Time)));
-                this.OBVENOCandles.LastCandle.Low = this.OBVENOCandles.LastCandle.Close = this.OBVENOCandles.LastCandle.Open = tick.Price;
+                this.OBVENOCandles.LastCandle.High = this.OBVENOCandles.LastCandle.Low = this.OBVENOCandles.LastCandle.Close = this.OBVENOCandles.LastCandle.Open = tick.Price;
             }
 
             // A new candle starts on a day change or once the tick reaches BeginTime plus

@@ -58,7 +58,7 @@ public sealed class TimeFrameCandleBuilder : CandleCreator
                     // With no history, the first candle starts at the tick time as aligned by
                     // ParseTime for this timeframe.
                     AddCandle(new Candle(TimeAndSalesSetup.GetOpenTime(Instrument, d.Time, TimeFrame), 0));
-                    OBVENOCandles.LastCandle.Open = d.Price;
+                    OBVENOCandles.LastCandle.Close = OBVENOCandles.LastCandle.High = OBVENOCandles.LastCandle.Low = OBVENOCandles.LastCandle.Open = d.Price;
                     // The TF value cast to int is used as a number of minutes. The same cast
                     // appears at lines 54, 72 and 96.
                     NextCandleTime = OBVENOCandles.LastCandle.BeginTime.AddMinutes((int)TimeFrame);
