@@ -93,7 +93,7 @@ public sealed class TimeFrameGroupsViewModel : ViewModelBase, IWithDefaultDialog
     {
         var selectedItem = SelectedTimeFrameGroup;
         // With 3 groups, indexes 0 and 1 can move down and index 2 cannot.
-        return selectedItem != null && AvaliableTimeFramesSource.IndexOf(selectedItem) < (AvaliableTimeFramesSource.Count - 1);
+        return selectedItem != null && AvaliableTimeFramesSource.IndexOf(selectedItem) >= 0 && AvaliableTimeFramesSource.IndexOf(selectedItem) < (AvaliableTimeFramesSource.Count - 1);
     }
 
     private void DownGroupRun()
@@ -159,9 +159,9 @@ public sealed class TimeFrameGroupsViewModel : ViewModelBase, IWithDefaultDialog
     private bool DownPeriodCanExecute(BaseTimeFrameValue timeFrame)
     {
         var selectedItem = SelectedTimeFrameGroup;
-        // A period from another group gives -1 here, which passes this check, and Move(-1, 0)
-        // would then throw.
-        return selectedItem != null && timeFrame != null && selectedItem.TimeFrameValues.IndexOf(timeFrame) < (selectedItem.TimeFrameValues.Count - 1);
+        // A period from another group gives -1 here, which fails this check, so Move is never
+        // called with -1.
+        return selectedItem != null && timeFrame != null && selectedItem.TimeFrameValues.IndexOf(timeFrame) >= 0 && selectedItem.TimeFrameValues.IndexOf(timeFrame) < (selectedItem.TimeFrameValues.Count - 1);
     }
 
     private void DownPeriodRun(BaseTimeFrameValue timeFrame)
