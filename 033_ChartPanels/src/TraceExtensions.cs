@@ -421,8 +421,8 @@ internal static class TraceExtensions
         // match its default Id and ActiveLayoutName takes its default name.
         var activeLayout = d.Layouts.FirstOrDefault(v => v.IsActive) ?? new LayoutSettings();
         var singlePanels = d.SinglePanels;
-        // Only panels restored at load are counted, so SkipLoadPanelsCount computed from this
-        // array is always zero.
+        // Only panels restored at load are counted here; SkipLoadPanelsCount is taken from all
+        // panels.
         var openedPanels = d.Panels.Where(v => !v.SkipOnLoad).ToArray();
         // Throws if no trace has been set; the null-forgiving operator only silences the warning.
         _statisticsTrace!.TraceWorkspaceStatistics(new WorkspaceData
@@ -443,7 +443,7 @@ internal static class TraceExtensions
             BidAskTapesCount = ResourceHelpers.CountSettingsOfType<BidAskTapeSettings>(openedPanels, null),
             SmartTapesInActiveLayoutCount = ResourceHelpers.CountSettingsOfType<SmartTapeSettings>(openedPanels, s => s.LayoutId == activeLayout.Id),
             BidAskTapesInActiveLayout = ResourceHelpers.CountSettingsOfType<BidAskTapeSettings>(openedPanels, s => s.LayoutId == activeLayout.Id),
-            SkipLoadPanelsCount = openedPanels.Count(c => c.SkipOnLoad),
+            SkipLoadPanelsCount = d.Panels.Count(c => c.SkipOnLoad),
             LayoutsShown = ResourceHelpers.HasPanelSettings<LayoutsListViewModel>(singlePanels),
             LogsShown = ResourceHelpers.HasPanelSettings<LogsViewModel>(singlePanels),
             PortfoliosShown = ResourceHelpers.HasPanelSettings<PortfolioGroupsViewModel>(singlePanels),
