@@ -327,8 +327,14 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
 
             broker.CancelOrder(d);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            lock (cancelingOrders)
+                cancelingOrders.Remove(d);
+
+            LoggerHelper.LogError(this, string.Empty, ex, true);
+
+            NotifyOrderCanceledAsync(ex.Message, d);
         }
     }
 
