@@ -40,8 +40,10 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
 
             ModifyOrder(order, modifyOrder);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            this.LogError("ModifyOrderPrice Error", ex, true);
+            throw;
         }
     }
 
@@ -170,6 +172,16 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
 
         if (order.Type == OrderTypes.Market)
         {
+            // The connector is resolved first, so an order without one is never activated and is
+            // rejected instead.
+            var broker = GetConnectorForPortfolio(order.Portfolio);
+            if (broker == null)
+            {
+                this.LogError("PlaceOrder Error", new InvalidOperationException("No connector for portfolio"), true);
+                NotifyOrderUpdatedAsync("No connector for portfolio", order);
+                return;
+            }
+
             order.Unfilled = order.QuantityToFill;
             order.State = OrderStates.Active;
             if (!Orders.Contains(order))
@@ -220,10 +232,6 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
                 securityOrderMap.Add(omsOrderInner);
                 aggregator.AddOrder(omsOrderInner);
             }
-
-            // No null check is made here, unlike ClosePosition. A portfolio without a connector
-            // fails on the first leg.
-            var broker = GetConnectorForPortfolio(order.Portfolio);
 
             foreach (var orderInner in securityOrderMap)
             {
