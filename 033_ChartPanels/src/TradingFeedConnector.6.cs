@@ -192,10 +192,9 @@ internal sealed partial class TradingFeedConnector
 				{
 					if (newOrder.Type == OrderTypes.Limit)
 					{
-						// Returns from the whole method, not just this order: later orders in the
-						// batch, the OCO cleanup and the OrderUpdated events are all skipped once
-						// a placed limit order is seen.
-						return;
+						// Only this order is skipped here: later orders in the batch, the OCO
+						// cleanup and the OrderUpdated events still run.
+						continue;
 					}
 
 					lock (ocoPairs)
