@@ -130,8 +130,8 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
 			// single time.
 			Security[] loaded = securities as Security[] ?? securities.ToArray();
 
-			// The error is not passed on here; callers receive null even when the load failed.
-			FilterHub.Owner.searchSecuritiesResult?.Invoke(FilterHub.Filter, null, loaded);
+			// The error is passed on so callers can tell a failed load from an empty result.
+			FilterHub.Owner.searchSecuritiesResult?.Invoke(FilterHub.Filter, error, loaded);
 
 			// Only an error-free search with exactly one match subscribes automatically; zero or
 			// several matches leave the choice to the caller.
