@@ -262,8 +262,8 @@ public sealed class TradingSession
             {
                 // The lowercase hex string is compared with the lowercased constant, so the case
                 // of the constant does not matter. The update flag is set only when the file's
-                // hash equals the constant; it is never set back to false.
-                if (CalculateMD5Hash(indicatorsDir) == StdDataFeed.INDICATORS_ARCHIVE_MD5_HASH.ToLower())
+                // hash differs from the constant; it is never set back to false.
+                if (CalculateMD5Hash(indicatorsDir) != StdDataFeed.INDICATORS_ARCHIVE_MD5_HASH.ToLower())
                     SetUpdateRequired(true);
             }
 
