@@ -190,8 +190,8 @@ public abstract class ViewModelCache<[UsedImplicitly(ImplicitUseTargetFlags.With
             int i = 0;
             var items = new LinkedList<TModel>();
             // Additions are collected and applied together after the loop, while changes and
-            // removals take effect immediately. A Remove that follows an Add in the same batch
-            // therefore finds no map entry, and the item is added afterwards anyway.
+            // removals take effect immediately. A Remove also drops the pending additions of the
+            // same model collected earlier in this batch.
             for (; _commands.TryDequeue(out var command); i++)
             {
                 switch (command.Type)
@@ -206,6 +206,7 @@ public abstract class ViewModelCache<[UsedImplicitly(ImplicitUseTargetFlags.With
                         ChangedItem(command.Item);
                         break;
                     case ChangeKind.Remove:
+                        while (items.Remove(command.Item)) { }
                         RemoveItem(command.Item);
                         break;
                     default:
@@ -307,7 +308,10 @@ public abstract class ViewModelCache<[UsedImplicitly(ImplicitUseTargetFlags.With
 
             var source = Source;
             if (source == null)
+            {
+                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
                 return;
+            }
 
             SubscribeSource(source);
 
@@ -382,15 +386,16 @@ public abstract class ViewModelCache<[UsedImplicitly(ImplicitUseTargetFlags.With
     {
         var block = new TViewModel[items.Count];
         var index = 0;
+        LinkedListNode<TViewModel> head = null;
         foreach (var child in items)
         {
             var newItem = false;
-            if (!_map.TryGetValue(child, out var item))
+            if (!_map.TryGetValue(child, out var item) || !_items.Contains(item))
             {
                 item = InternalCreateItem(child);
                 _map[child] = item;
                 if (AddAsFirst)
-                    _items.AddFirst(item);
+                    head = head == null ? _items.AddFirst(item) : _items.AddAfter(head, item);
                 else
                     _items.AddLast(item);
                 newItem = true;
@@ -438,8 +443,8 @@ public abstract class ViewModelCache<[UsedImplicitly(ImplicitUseTargetFlags.With
         if (!_map.Remove(data, out var item))
             return;
 
-        _items.Remove(item);
-        CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, new[] { item }));
+        if (_items.Remove(item))
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, new[] { item }));
     }
 
     protected virtual void Dispose4(bool disposing)
