@@ -278,6 +278,8 @@ internal sealed class VolumeSelectorViewModel : ViewModelBase
         foreach (var item in VolumesSource)
         {
             item.Currency = _contractCurrency;
+            item.Value = new ChartPanels.Money(_contractCurrency, item.Volume ?? 0);
+            item.UpdateConvertedValue();
         }
     }
 
