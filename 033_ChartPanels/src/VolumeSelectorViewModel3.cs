@@ -277,10 +277,13 @@ internal sealed class VolumeSelectorViewModel3 : ViewModelBase, IDisposable
             newSource.CollectionChanged += OnSentCollectionChanged;
 
         TabHeaderLocation = GetTabLocation(_selectedCurrencies);
-        // Panels are rebuilt from scratch; CurrentVolumes still points to the old panel until a
-        // currency is selected again.
+        // Panels are rebuilt from scratch; CurrentVolumes moves to the panel of the selected
+        // currency, or to the first panel when nothing is selected.
         CurrenciesSource.Clear();
         CreatePanels(source);
+        CurrentVolumes = SelectedCurrency == null
+            ? CurrenciesSource.FirstOrDefault()
+            : CurrenciesSource.FirstOrDefault(a => a.Currency == SelectedCurrency);
     }
 
     public void ReleaseCurrentVolumes() => _currentVolumes?.ResetEditFlags();
@@ -388,6 +391,8 @@ internal sealed class VolumeSelectorViewModel3 : ViewModelBase, IDisposable
             if (panel is null)
                 continue;
             CurrenciesSource.Remove(panel);
+            if (panel == _currentVolumes)
+                CurrentVolumes = null;
         }
     }
 
