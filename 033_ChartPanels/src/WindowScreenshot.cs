@@ -106,7 +106,7 @@ internal static class WindowScreenshot
 				var width 	= (Int32)Math.Abs((p2.X - p1.X));
 				var height 	= (Int32)Math.Abs((p2.Y - p1.Y));
 				
-				return new System.Drawing.Rectangle((Int32)p1.X,(Int32)p1.Y,width,height);
+				return new System.Drawing.Rectangle((Int32)Math.Min(p1.X,p2.X),(Int32)Math.Min(p1.Y,p2.Y),width,height);
 			}
 
 		private static System.Drawing.Rectangle FindMaximumSize(Window window)
