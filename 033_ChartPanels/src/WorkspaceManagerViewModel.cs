@@ -446,7 +446,7 @@ sealed class WorkspaceManagerViewModel : ViewModelBase,
   {
     this.workspace.LayoutsSource.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.OnLayoutsSourceChanged);
     this.workspace.PanelsSource.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.OnPanelsSourceChanged);
-    foreach (IDrawingObjectItem problemViewModelBase in this.ItemsSource)
+    foreach (IDrawingObjectItem problemViewModelBase in this.ItemsSource ?? Enumerable.Empty<IDrawingObjectItem>())
       problemViewModelBase.Dispose();
   }
 
