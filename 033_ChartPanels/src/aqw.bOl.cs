@@ -33,8 +33,8 @@ public sealed class RenkoBrickBuilder : CandleCreator
                 #region First Candle
 
                 // _topBand 0 marks an unstarted builder. The bands are seeded from the
-                // second-to-last candle, which therefore must exist.
-                if (_topBand == 0)
+                // second-to-last candle, so seeding waits until it exists.
+                if (_topBand == 0 && OBVENOCandles.Count >= 2)
                 {
                     Candle previousCandle;
 
