@@ -120,8 +120,10 @@ public sealed class OrderFillTracker
             }
 
 
-            // The parent takes the Unfilled of whichever child triggered the last update.
-            GetOrder().Unfilled = order.Unfilled;
+            // The parent takes the total Unfilled over all child orders, scaled from the children's
+            // quantities (the parent's times each account ratio) back to the parent's.
+            var childQuantity = _orders.Sum(o => o.QuantityToFill);
+            GetOrder().Unfilled = childQuantity != 0 ? _orders.Sum(o => o.Unfilled) * GetOrder().QuantityToFill / childQuantity : 0;
 
             GetOrder().State = OrderStates.Done;
 
@@ -184,7 +186,8 @@ public sealed class OrderFillTracker
 
                         Price = totalVolume != 0 ? totalAmount / totalVolume : 0,
 
-                        Volume = GetOrder().QuantityToFill
+                        // The traded volume, scaled like Unfilled back to the parent's quantity.
+                        Volume = totalVolume != 0 ? totalVolume * GetOrder().QuantityToFill / _orders.Sum(o => o.QuantityToFill) : 0
                     });
 
             return true;

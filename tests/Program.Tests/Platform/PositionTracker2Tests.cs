@@ -30,5 +30,23 @@ namespace Program.Tests.Platform
             Assert.Equal((10m, 102m), ((decimal)position.Volume, (decimal)position.AveragePrice));
             Assert.Equal(new[] { first, second }, tracker.GetLinkedOrders(group));
         }
+
+        [Fact]
+        public void A_linked_order_cancelled_part_filled_fills_the_group_order_by_its_traded_share()
+        {
+            var portfolio = new Portfolio();
+            var position = new Position { Portfolio = portfolio, Security = new Security() };
+            var tracker = new PositionTracker2(null, new IdGenerator(), position);
+            // one account with ratio 2 trades twice the group's quantity
+            var group = new Order { Portfolio = portfolio, Direction = OrderDirections.Buy, QuantityToFill = 5 };
+            var linked = new Order { AccountID = "A", QuantityToFill = 10, Unfilled = 4, State = OrderStates.Done };
+            tracker.LinkOrders(group, new[] { linked });
+
+            Assert.Same(group, tracker.GetMatchingOrder(linked));
+            var fill = tracker.ApplyTrade(new MyTrade { Order = linked, Price = 100, Volume = 6 });
+
+            Assert.Equal((2m, 3m), (group.Unfilled, fill.Volume));
+            Assert.Equal(3m, (decimal)position.Volume);
+        }
     }
 }
