@@ -21,7 +21,7 @@ namespace BRARIVIA.Phemex
 		{
 			// The exchange-specific text and the expiry are appended after the path, in that
 			// order, and the whole string is signed.
-			string s = "GET/md/v2/orderbook?symbol=" + path.Replace("/api", string.Empty) + query + expiry;
+			string s = path.Replace("/api", string.Empty) + query + expiry;
 			HMACSHA256 hMACSHA = new HMACSHA256(Encoding.UTF8.GetBytes(ApiSecret));
 			// HMAC-SHA256 keyed with the UTF-8 bytes of ApiSecret. The digest becomes lowercase
 			// hex with the dashes removed, so bytes 0A-FF become "0aff".
