@@ -72,7 +72,7 @@ namespace BRARIVIA.Phemex
 					Price = exec.ExecPriceEp * instrumentScales.priceScale,
 					SecurityId = exec.Symbol,
 					Security = GetSecurity(exec.Symbol),
-					Time = DateTime.FromFileTimeUtc(exec.TransactTimeNs / 100),
+					Time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddTicks(exec.TransactTimeNs / 100),
 					Comment = exec.Stat.ToString(),
 					OrderId = exec.OrderId,
 					OrderTransactionId = exec.CurrOrderSeqNum,
