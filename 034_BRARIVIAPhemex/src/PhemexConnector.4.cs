@@ -100,12 +100,12 @@ namespace BRARIVIA.Phemex
                 if (!_knownCurrencies.TryGetValue(info.Currency, out _))
                 {
                     this.LogWarn($"Unknown currency {info.Currency}");
-                    return;
+                    continue;
                 }
                 else
                 {
-                    // A currency missing from _knownCurrencies returns from the whole handler, so
-                    // later accounts, orders and positions in this push are dropped too.
+                    // A currency missing from _knownCurrencies skips only its account; later
+                    // accounts, orders and positions in this push are still processed.
                     var id = this.PhemexInfoToPortfolioId(info.Currency, false);
                     this.ProcessPortfolio(id, id, port =>
                     {

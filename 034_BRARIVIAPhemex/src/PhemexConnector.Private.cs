@@ -218,12 +218,12 @@ public partial class PhemexConnector
 
         foreach (var account in push.Accounts)
         {
-            // An unknown currency stops the whole push, so later accounts, orders and positions in
-            // it are skipped.
+            // An account with an unknown currency is skipped; the rest of the push is still
+            // processed.
             if (!_balances.TryGetValue(account.Currency, out var exch))
             {
                 this.LogWarn($"Can't get exchange for currency {account.Currency}.");
-                return;
+                continue;
             }
 
             var name = GetCurrency(account.Currency, false);
