@@ -167,12 +167,19 @@ public partial class PhemexConnector : Connector
                     _publicSockets[i].Dispose();
                     // The slot is replaced in place so the list count stays the same.
                     _publicSockets[i] = new OWS(_logger, 100);
+                    _publicSockets[i].Connected += OnWebSocketConnected;
+                    _publicSockets[i].Message += OnWebSocketMessage;
+                    _publicSockets[i].Disconnected += OnWebSocketDisconnected;
+                    _publicSockets[i].Error += OnWebSocketError;
                 }
 
                 _privateSocket.Dispose();
-                // The replacement private socket has no event handlers attached. Its Connected,
-                // Message, Error and Disconnected events are not wired.
-                _privateSocket = new ObvenoWebSocket(default(ILoggerSource));
+                // The replacement private socket gets the same event handlers as the original.
+                _privateSocket = new ObvenoWebSocket(_logger);
+                _privateSocket.Connected += OnPrivateSocketConnected;
+                _privateSocket.Message += OnPrivateSocketMessage;
+                _privateSocket.Error += OnPrivateSocketError;
+                _privateSocket.Disconnected += OnPrivateSocketDisconnected;
             }
         }
     }
@@ -259,7 +266,7 @@ public partial class PhemexConnector : Connector
         if (currencyFrom == security.BaseCurrency) // CalcOrderCost
         {
             // Base to quote conversion. The product is rounded down to a multiple of TickCost.
-            return (volume * price * security.TickCost).RoundDown(security.TickCost).Normalize();
+            return (volume * price).RoundDown(security.TickCost).Normalize();
         }
 
         // Quote to base conversion. Example: volume 100 at price 25 gives 4, rounded down to a

@@ -111,6 +111,18 @@ public sealed class PhemexConnectorTests
 	}
 
 	[Fact]
+	public void A_spot_base_amount_converts_to_its_quote_cost()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, null);
+		var spot = connector.Securities.Single(s => s.Code == "sBTCUSDT");
+
+		// 0.5 BTC at 35000 costs 17500 USDT, whatever the pair's tick cost (0.01)
+		Assert.Equal(17500m, connector.ConvertCurrency(spot, "BTC", "USDT", 0.5m, 35000m));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void Trades_and_depth_of_a_subscribed_security()
 	{
 		using var server = new StandIn(Folder);
