@@ -21,24 +21,31 @@ public sealed class RithmicConnectorTests
 	static RithmicConnectorTests()
 		=> Environment.SetEnvironmentVariable("RAPI_INPUT", Path.Combine(AppContext.BaseDirectory, "Rithmic", "stand-in", "rapi-input.json"));
 
-	private static IDataFeedConnector Create(string password = "run-pass", bool allowMarketData = true, bool allowTrading = true)
+	private static IDataFeedConnector Create(string password = "run-pass", bool allowMarketData = true, bool allowTrading = true, string serverTimeZone = "Etc/GMT+5")
+		=> Create(new RithmicConnectorSettings { IsMarketDataEnabled = true, Login = "run-user", Password = Secure(password), AllowMarketData = allowMarketData, AllowTrading = allowTrading, ServerTimeZone = serverTimeZone });
+
+	private static IDataFeedConnector Create(BRARIVIA.Core.BaseConnectorSettings settings)
 	{
 		var dataPath = Directory.CreateTempSubdirectory("rithmic-").FullName;
 		Directory.CreateDirectory(Path.Combine(dataPath, "maps"));
 		File.WriteAllText(Path.Combine(dataPath, "maps", "Optimus1_01_Chi.json"), "{}");
 
-		var secure = new System.Security.SecureString();
-		foreach (var c in password)
-			secure.AppendChar(c);
-		var settings = new RithmicConnectorSettings { IsMarketDataEnabled = true, Login = "run-user", Password = secure, AllowMarketData = allowMarketData, AllowTrading = allowTrading };
 		var connector = settings.CreateConnector(dataPath);
 		settings.ApplySettings(connector);
 		return connector;
 	}
 
-	private static IDataFeedConnector Connected()
+	private static System.Security.SecureString Secure(string password)
 	{
-		var connector = Create();
+		var secure = new System.Security.SecureString();
+		foreach (var c in password)
+			secure.AppendChar(c);
+		return secure;
+	}
+
+	private static IDataFeedConnector Connected(IDataFeedConnector connector = null)
+	{
+		connector ??= Create();
 		var connected = new ManualResetEventSlim();
 		connector.Connected += connected.Set;
 		connector.Connect();
@@ -193,5 +200,25 @@ public sealed class RithmicConnectorTests
 			Assert.False(connector.IsConnected);
 			Assert.Empty(connector.Portfolios);
 		}
+	}
+
+	[Fact]
+	public void A_trading_only_connect_without_a_market_data_login_lists_the_account()
+	{
+		// Connected waits for the account and its position, which the order plant brings.
+		Connected(Create(new ExtendedRithmicConnectorSettings { IsMarketDataEnabled = true, AllowMarketData = false, OrdersLogin = "run-user", OrdersPassword = Secure("run-pass") })).Disconnect();
+	}
+
+	[Fact]
+	public void A_server_time_zone_unknown_here_fails_the_connect_with_an_error()
+	{
+		var connector = Create(serverTimeZone: "No/Such_Zone");
+		var errors = new BlockingCollection<Exception>();
+		connector.Error += errors.Add;
+
+		connector.Connect();
+
+		Assert.True(errors.TryTake(out var error, Wait));
+		Assert.IsType<TimeZoneNotFoundException>(error);
 	}
 }

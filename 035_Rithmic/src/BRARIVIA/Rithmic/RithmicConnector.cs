@@ -200,7 +200,6 @@ namespace BRARIVIA.Rithmic
             _isInternalDisconnect = false;
             _marketDataReceived = false;
             _isClosingEngine = false;
-            _serverTimeZone = TimeZoneInfo.FindSystemTimeZoneById(ServerTimeZone);
 
             base.OnConnect();
 
@@ -230,6 +229,8 @@ namespace BRARIVIA.Rithmic
 
             try
             {
+                _serverTimeZone = TimeZoneInfo.FindSystemTimeZoneById(ServerTimeZone);
+
                 await _asyncOneThreadProcessor.Run(() =>
                 {
                     // With one server for both roles a single set of connection parameters serves
@@ -240,7 +241,7 @@ namespace BRARIVIA.Rithmic
                         // market data and orders share one session name when the servers match.
                         // String hashes are randomized per process in .NET, so the name and the
                         // dated data folder built from it change between runs.
-                        var logins = $"{MarketDataServer}{MarketDataLogin.GetHashCode()}";
+                        var logins = $"{MarketDataServer}{MarketDataLogin?.GetHashCode()}";
                         _logins.tickerPlant = _logins.orderPlant = logins;
                         // The data folder name starts with the local date, e.g. 20240315_ plus the
                         // session key; the "yyy" format still prints a four-digit year.
@@ -249,7 +250,7 @@ namespace BRARIVIA.Rithmic
                         return;
                     }
 
-                    _logins.tickerPlant = $"{MarketDataServer}{MarketDataLogin.GetHashCode()}";
+                    _logins.tickerPlant = $"{MarketDataServer}{MarketDataLogin?.GetHashCode()}";
                     _logins.orderPlant = $"{OrdersServer}{OrdersLogin.GetHashCode()}";
 
                     var CP1 = RithmicHelpers.CreateParams(this, MarketDataServer, Path.Combine(DataPath, $"{DateTime.Now:yyyMMdd}_{_logins.tickerPlant}"), _internalCompleteLoginReceived);
