@@ -84,7 +84,7 @@ public abstract class CryptoConnector : BaseConnector
                 s.Code = security;
                 s.Exchange = exchange;
                 s.Instrument = security;
-                s.Type = SecType.Stock;
+                s.Type = SecType.Crypto;
             });
         }
 
