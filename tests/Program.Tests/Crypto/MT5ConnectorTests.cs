@@ -84,14 +84,14 @@ public sealed class MT5ConnectorTests : IDisposable
         return Take(results);
     }
 
-    private Order Register(decimal quantity, decimal price, BlockingCollection<Order> changes)
+    private Order Register(decimal quantity, decimal price, BlockingCollection<Order> changes, OrderTypes type = OrderTypes.Limit, decimal triggerPrice = 0)
     {
         var portfolios = new BlockingCollection<Portfolio>();
         _connector.NewPortfolios += ps => { foreach (var p in ps) portfolios.Add(p); };
         var security = Search("EURUSD").Found.Single();
         var portfolio = _connector.Portfolios.FirstOrDefault() ?? Take(portfolios);
         _connector.OrderChanged += o => changes.Add(o);
-        var order = new Order { Security = security, Portfolio = portfolio, Direction = OrderDirections.Buy, Type = OrderTypes.Limit, QuantityToFill = quantity, Price = price };
+        var order = new Order { Security = security, Portfolio = portfolio, Direction = OrderDirections.Buy, Type = type, QuantityToFill = quantity, Price = price, TriggerPrice = triggerPrice };
         _connector.RegisterOrder(order);
         return order;
     }
@@ -197,6 +197,16 @@ public sealed class MT5ConnectorTests : IDisposable
         Assert.Equal((0.5m, 1.1002m), (trade.Volume, trade.Price));
         SpinWait.SpinUntil(() => order.State == OrderStates.Done, Wait);
         Assert.Equal((OrderStates.Done, 0m), (order.State, order.Unfilled));
+    }
+
+    [Fact]
+    public void Order_AStopLimit_IsPlacedAtItsTriggerPrice()
+    {
+        Connect();
+        var stops = new BlockingCollection<decimal?>();
+        _commander.NewMessage += m => { if (m is StockSharp.Messages.ExecutionMessage { Condition: StockSharp.Fix.FixOrderCondition c }) stops.Add(c.StopPrice); };
+        Register(0.5m, 1.1012m, new BlockingCollection<Order>(), OrderTypes.StopLimit, 1.101m);
+        Assert.Equal(1.101m, Take(stops));
     }
 
     [Fact]

@@ -72,7 +72,7 @@ public class MT5Connector : BaseConnector
     protected override OrderCondition CreateOrderCondition(Order order)
         => new FixOrderCondition()
         {
-            StopPrice = order.Price
+            StopPrice = order.TriggerPrice
         };
 
     protected override ISecurityPositionManager CreatePositionManager(Position position)
