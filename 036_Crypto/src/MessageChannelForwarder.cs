@@ -100,7 +100,9 @@ internal sealed class MessageChannelForwarder : BaseLoggerSource {
             // Timer callbacks can overlap; a second callback defers instead of sending
             // concurrently, keeping messages in order.
             if (this._isProcessing) {
-                this.Reschedule();
+                if (this._timer != null) {
+                    this.Reschedule();
+                }
                 return;
             }
             this._isProcessing = true;
