@@ -154,17 +154,15 @@ internal static class SmartComConversions
         switch (stOrderState)
         {
             // Broker-side and system rejections, plus a counterparty cancel, count as failures,
-            // unlike a plain cancel, which is Done.
+            // unlike a plain or system cancel, which is Done.
             case StOrder_State.StOrder_State_ContragentReject or
                  StOrder_State.StOrder_State_ContragentCancel or
                  StOrder_State.StOrder_State_SystemReject:
                 return OrderStates.Failed;
 
-            // Submitted, pending and system-cancelled orders all map to None rather than Failed or
-            // Done.
+            // Submitted and pending orders map to None rather than Failed or Done.
             case StOrder_State.StOrder_State_Submited or
-                 StOrder_State.StOrder_State_Pending or
-                 StOrder_State.StOrder_State_SystemCancel:
+                 StOrder_State.StOrder_State_Pending:
                 return OrderStates.None;
 
             case StOrder_State.StOrder_State_Open or
@@ -173,6 +171,7 @@ internal static class SmartComConversions
 
             case StOrder_State.StOrder_State_Expired or
                  StOrder_State.StOrder_State_Cancel or
+                 StOrder_State.StOrder_State_SystemCancel or
                  StOrder_State.StOrder_State_Filled:
                 return OrderStates.Done;
 

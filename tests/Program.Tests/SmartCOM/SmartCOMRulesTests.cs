@@ -19,7 +19,7 @@ public sealed class SmartCOMRulesTests
 	[InlineData(StOrder_State.StOrder_State_Expired, OrderStates.Done)]
 	[InlineData(StOrder_State.StOrder_State_ContragentReject, OrderStates.Failed)]
 	[InlineData(StOrder_State.StOrder_State_SystemReject, OrderStates.Failed)]
-	[InlineData(StOrder_State.StOrder_State_SystemCancel, OrderStates.None)]
+	[InlineData(StOrder_State.StOrder_State_SystemCancel, OrderStates.Done)]
 	public void Server_state_maps_to_the_platforms_order_state(StOrder_State state, OrderStates expected)
 		=> Assert.Equal(expected, state.ToOrderState());
 
