@@ -577,7 +577,11 @@ public partial class OkxConnector : AsyncConnector<string, string>
                 order.Portfolio.AccountID!,
                 order.Security.Code,
                 order.Id,
-                (_, item) => item.State = OrderStates.Failed);
+                (_, item) =>
+                {
+                    if (item.State is not OrderStates.Pending)
+                        item.State = order.State;
+                });
 
         }
         else
@@ -819,7 +823,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
             {
                 Types.Canceled => OrderStates.Cancelled,
                 Types.Effective => OrderStates.Filled,
-                Types.PartiallyFilled => OrderStates.Filled,
+                Types.PartiallyFilled => OrderStates.Active,
                 Types.Live => OrderStates.Active,
                 _ => item.State,
             };
@@ -846,9 +850,9 @@ public partial class OkxConnector : AsyncConnector<string, string>
                     item.State = OrderStates.Cancelled;
                     break;
                 case "filled":
-                case "partially_filled":
                     item.State = OrderStates.Filled;
                     break;
+                case "partially_filled":
                 case "live":
                     item.State = OrderStates.Active;
                     break;

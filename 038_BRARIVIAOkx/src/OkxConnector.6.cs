@@ -225,8 +225,9 @@ namespace BRARIVIA.Okx
 
             await SwitchToConnectorThreadAsync();
 
-            // The order is marked as canceling on the connector thread before the request is sent,
-            // so the local state changes even when the request later throws.
+            // The order is marked as canceling on the connector thread before the request is sent;
+            // a cancel the exchange refuses sets its state back.
+            var state = order.State;
             ProcessOrder(order.ExtId, updated => MarkCanceling(order, updated));
 
             // Stop orders go to the algo cancel call as a one-element JSON array; regular orders
@@ -238,7 +239,10 @@ namespace BRARIVIA.Okx
             // The cancel counts as failed for every response code but success and "50117"; any other
             // code throws with the exchange message and the order.
             if (orderReqResponse.Code is not (Resources.SuccessCode or "50117"))
+            {
+                ProcessOrder(order.ExtId, updated => updated.State = state);
                 throw new HttpRequestException($"Cancel order error: {orderReqResponse.Message}, order: {order}");
+            }
         }
 
         private static MarketDepth ParseDepth(string[] level, MarketDataType type, DateTime date)
