@@ -108,7 +108,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
                 Size = order.QuantityToFill.ToString(CultureInfo.InvariantCulture),
                 OrdType = ordType,
                 TdMode = tdMode,
-                TgtCcy = (instrInfo.InstType == Resources.SwapInstType) ? string.Empty : "quote_ccy",
+                TgtCcy = (instrInfo.InstType == Resources.SwapInstType || order.Direction == OrderDirections.Sell) ? string.Empty : "quote_ccy",
                 ReduceOnly = reduceOnly ? Resources.OPositionTrueKey : Resources.OPositionFalseKey,
                 Tag = Resources.OrderTag,
             };

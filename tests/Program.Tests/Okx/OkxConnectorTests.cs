@@ -256,6 +256,29 @@ public sealed class OkxConnectorTests
 	}
 
 	[Fact]
+	public void A_spot_market_sell_goes_sized_in_the_base_currency()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server);
+		var order = new Order
+		{
+			Type = OrderTypes.Market,
+			Direction = OrderDirections.Sell,
+			Security = connector.Securities.Single(s => s.Code == "BTC-USDT"),
+			Portfolio = connector.Portfolios.Single(),
+			QuantityToFill = 0.5m,
+		};
+
+		connector.RegisterOrder(order);
+
+		WaitUntil(() => server.ReceivedHttp.Any(l => l.StartsWith("POST /api/v5/trade/order <- {")));
+		var body = JObject.Parse(server.ReceivedHttp.Single(l => l.StartsWith("POST /api/v5/trade/order <- {")).Split(" <- ")[1]);
+		// "quote_ccy" would have OKX read the 0.5 as USDT to sell
+		Assert.Equal(("sell", "market", "cash", "0.5", ""), ((string)body["side"], (string)body["ordType"], (string)body["tdMode"], (string)body["sz"], (string)body["tgtCcy"]));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void Depth_updates_change_the_levels_they_name_and_a_snapshot_replaces_the_book()
 	{
 		using var server = new StandIn(Folder);
