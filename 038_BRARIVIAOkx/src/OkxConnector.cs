@@ -198,7 +198,7 @@ namespace BRARIVIA.Okx
                 {
                     var message = _okxConverter.DeserializeObject<OkxTwoFaResult>(s)!;
 
-                    if (message.Event != OkxMessageCodeDefinition.TwoFaError)
+                    if (message.Event == OkxMessageCodeDefinition.TwoFaError)
                     {
                         status = false;
                         this.AddInformationLog($"WebSocket not subscribe {message.Event}");
@@ -301,6 +301,10 @@ namespace BRARIVIA.Okx
             if (_connectionStatus is OkxConnectionStatus.Reconnecting or OkxConnectionStatus.Reconnecting)
                 return;
 
+            // The status is set before the Disconnect calls so that disconnect events raised by
+            // them or by failed attempts return early at the guard.
+            _connectionStatus = OkxConnectionStatus.Reconnecting;
+
             foreach (var portfolio in Portfolios)
                 ClearDataForPortfolio(portfolio);
 
@@ -309,10 +313,6 @@ namespace BRARIVIA.Okx
                 okxPublicWebsocket.Disconnect();
             }
             _privateWebsocket.Disconnect();
-
-            // The status is set before the loop so that disconnect events raised by the Disconnect
-            // calls above or by failed attempts return early at the guard.
-            _connectionStatus = OkxConnectionStatus.Reconnecting;
 
             // Retries every five seconds until the base connector reports online; ConnectAsync is
             // awaited first, so the delay only separates attempts.
