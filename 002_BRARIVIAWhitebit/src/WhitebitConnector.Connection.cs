@@ -13,7 +13,7 @@ using Utils.Common.Logging;
 /// What the connector's other files call and no file holds: the steps of the connection's course (the
 /// account's sync, the balances, the market list, the hourly funding), the REST requests of the open orders
 /// and the funding, the market-data helpers of the subscription, and the bodies of the state machines whose
-/// MoveNext the decompiled part 5 lacks.
+/// MoveNext the decompiled WhitebitConnector.StateMachines.cs lacks.
 /// </summary>
 public partial class WhitebitConnector
 {
