@@ -22,7 +22,7 @@ using WebSocketState = System.Net.WebSockets.WebSocketState;
 namespace BRARIVIA.Bitget {
     public partial class BitgetConnector : AsyncConnector<string, string> {
         #region Service methods
-#if BITGET_PART7_CONNECT // one form built: the main file's UpdatePositions (called by the session's steps) and OnConnect
+#if BITGET_ALTERNATE_START // one form built: the main file's UpdatePositions (called by the session's steps) and OnConnect
         // (the base names the connection's start OnConnect); this form's steps call members under names no file holds
         /// <summary>
         /// Declared async void, so the caller cannot await this method, and any exception after the
