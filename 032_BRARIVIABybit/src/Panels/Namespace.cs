@@ -1,4 +1,4 @@
-// BybitConnector.7.cs imports this namespace and uses nothing from it; a marker keeps the namespace in the assembly.
+// BybitConnector.Connect.cs imports this namespace and uses nothing from it; a marker keeps the namespace in the assembly.
 
 namespace BRARIVIA.Bybit.Panels
 {
