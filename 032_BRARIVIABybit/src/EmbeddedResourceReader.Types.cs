@@ -1,5 +1,4 @@
-// The types EmbeddedResourceReader names and no file of the part holds: their called form only (see the issue of
-// part 032). They decode nothing.
+// The types EmbeddedResourceReader names and no file of the part holds: their called form only. They decode nothing.
 
 using System;
 
