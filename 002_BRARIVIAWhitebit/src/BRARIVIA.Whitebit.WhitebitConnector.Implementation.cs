@@ -25,9 +25,9 @@ namespace BRARIVIA.Whitebit
     /// Routes one websocket push to its handler; any push or method not matched here throws
     /// ArgumentOutOfRangeException, so a new subscription needs a case added.
     /// </summary>
-    private async Task WsClientOnEvent(WsPush p)
+    private async Task WsClientOnEvent(WsPush push)
     {
-      switch (p)
+      switch (push)
       {
         case WsDefaultPush m:
           string method = m.Method;
@@ -49,30 +49,30 @@ namespace BRARIVIA.Whitebit
               }
               break;
             case "depth_update":
-              var push = (WsDom) m.Params[1];
+              var dom = (WsDom) m.Params[1];
               var marketName = (string) m.Params[2];
-              if(push==null)
+              if(dom==null)
                 break;
               if (marketName != null)
               {
                 await SwitchToConnectorThreadAsync();
-                ProcessDepthUpdate(push, marketName);
+                ProcessDepthUpdate(dom, marketName);
               }
               break;
             case "ordersPending_update":
               var state = (WsOrderState) m.Params[0];
-              var push1 = (WsOrder) m.Params[1];
+              var order = (WsOrder) m.Params[1];
               await SwitchToConnectorThreadAsync();
-              ProcessOrderUpdate(state, push1);
+              ProcessOrderUpdate(state, order);
               break;
             case "OCOpending_update":
-              var State = (WsOrderState) m.Params[0];
-              var push2 = (WsOcoOrder) m.Params[1];
+              var ocoState = (WsOrderState) m.Params[0];
+              var ocoOrder = (WsOcoOrder) m.Params[1];
               await SwitchToConnectorThreadAsync();
               // An OCO update is applied as two ordinary order updates with the same state,
               // take-profit first.
-              ProcessOrderUpdate(State, push2.TakeProfit);
-              ProcessOrderUpdate(State, push2.StopLoss);
+              ProcessOrderUpdate(ocoState, ocoOrder.TakeProfit);
+              ProcessOrderUpdate(ocoState, ocoOrder.StopLoss);
               break;
             case "deals_update":
               var deal = WhitebitExtensions.ToDeal(m.Params);
@@ -88,21 +88,21 @@ namespace BRARIVIA.Whitebit
           }
           break;
         case WsBalance bl:
-          var pbl = bl.Params;
-          if(pbl == null)
+          var balances = bl.Params;
+          if(balances == null)
             break;
           await SwitchToConnectorThreadAsync();
-          foreach (var cp in pbl)
-          foreach (var (key, value) in cp)
+          foreach (var currencies in balances)
+          foreach (var (key, value) in currencies)
             ProcessBalance(key, value);
           break;
         case WsBalanceMargin bm:
-          var pbm = bm.Params;
-          if(pbm == null)
+          var margins = bm.Params;
+          if(margins == null)
             break;
           await SwitchToConnectorThreadAsync();
-          foreach (var cp in pbm)
-          foreach (var (key, value) in cp)
+          foreach (var currencies in margins)
+          foreach (var (key, value) in currencies)
           {
             // Margin pushes carry strings per currency; each one sets the clearing fee of the
             // matching "_margin" portfolio.
@@ -112,7 +112,7 @@ namespace BRARIVIA.Whitebit
           }
           break;
         default:
-          throw new ArgumentOutOfRangeException("WsPush|Method|Unknown " + p.Method);
+          throw new ArgumentOutOfRangeException("WsPush|Method|Unknown " + push.Method);
       }
     }
 
@@ -120,10 +120,10 @@ namespace BRARIVIA.Whitebit
     /// For a collateral market, positions are refreshed before the fill is recorded, so the margin
     /// totals include the new deal.
     /// </summary>
-    private async Task OnDealPush(WsDeal p)
+    private async Task OnDealPush(WsDeal deal)
     {
       var instrument = (WhitebitInstrument) Securities
-        .FirstOrDefault(i=>i.Code == p.Market)?.Parent;
+        .FirstOrDefault(i=>i.Code == deal.Market)?.Parent;
       if(instrument?.IsCollateral == true)
       {
         var items = await GetOpenPositionsAsync();
@@ -137,9 +137,9 @@ namespace BRARIVIA.Whitebit
           var security = Securities.First(i => i.Code == position.Security.Code);
           var portfolio = OnGetPortfolios(security).FirstOrDefault(i => i.AccountID.EndsWith("_margin"))
                           ?? throw new NullReferenceException("Portfolio for " + position.SecurityId + " not found");
-          var position1 = portfolio.AccountID;
+          var accountId = portfolio.AccountID;
 
-          ProcessPosition(position1, security.Code, (_, manager) =>
+          ProcessPosition(accountId, security.Code, (_, manager) =>
           {
             // Positions without a risk record get fresh margin settings; the margin is then reset
             // to zero and the portfolio sum below is rebuilt from scratch.
@@ -148,41 +148,41 @@ namespace BRARIVIA.Whitebit
           });
           // Clearing fee = the summed portfolio-value margins for this account plus the margins of
           // its positions, e.g. 40 + 12.5 + 7.5 = 60.
-          ProcessPortfolio(position1, position1, pf => pf.ClearingFee =
-              _portfolioValue.Where(i => i.Key.Item1 == position1)
+          ProcessPortfolio(accountId, accountId, pf => pf.ClearingFee =
+              _portfolioValue.Where(i => i.Key.Item1 == accountId)
                 .Sum(i => i.Value.Margin) +
-              (decimal) Positions.Where(s => s.Portfolio.AccountID == position1).Sum(k => k.Risk?.Margin ?? 0));
+              Positions.Where(s => s.Portfolio.AccountID == accountId).Sum(k => k.Risk?.Margin ?? 0));
         }
       }
       // The order id is the last part of the client id after Delim; when that is not a number, an
       // id is generated from the exchange order id and market.
-      var id = p.ClientId.Split(Delim, StringSplitOptions.None).Last()
-        .ToInt64() ?? GenerateOrderId(p.OrderId.ToString(), p.Market);
-      ProcessMyTrade(id, p.Id.ToString(), mt =>
+      var id = deal.ClientId.Split(Delim, StringSplitOptions.None).Last()
+        .ToInt64() ?? GenerateOrderId(deal.OrderId.ToString(), deal.Market);
+      ProcessMyTrade(id, deal.Id.ToString(), mt =>
       {
-        mt.Price = p.Price.StrToDecimal();
-        mt.Time = p.Time.SecondsToUnix();
-        mt.Volume = p.Amount.StrToDecimal();
+        mt.Price = deal.Price.StrToDecimal();
+        mt.Time = deal.Time.SecondsToUnix();
+        mt.Volume = deal.Amount.StrToDecimal();
         // The fee is stored negated, so a fee of "0.1" becomes a commission of -0.1.
-        mt.Commission = -p.Fee.StrToDecimal();
+        mt.Commission = -deal.Fee.StrToDecimal();
       });
     }
 
-    private void ProcessInstrument(WhitebitInstrument v)
+    private void ProcessInstrument(WhitebitInstrument instrument)
     {
-      var p = v.Name;
-      var exchange = v.Market;
-      var type = v.Stock;
-      TryAddSecurity(p, p, exchange, IDLE, (_, isNew, instrument) =>
+      var name = instrument.Name;
+      var exchange = instrument.Market;
+      var type = instrument.Stock;
+      TryAddSecurity(name, name, exchange, IDLE, (_, isNew, security) =>
       {
         if (isNew)
         {
-          instrument.Code = v.Name;
-          instrument.Instrument = v.Name;
-          instrument.Exchange = exchange;
+          security.Code = instrument.Name;
+          security.Instrument = instrument.Name;
+          security.Exchange = exchange;
           // The security type is chosen by the base currency and is set only when the security is
           // new; any other currency throws.
-          instrument.Type = type switch
+          security.Type = type switch
           {
             BTC or USDP => SecType.Spot,
             USDT => SecType.Future,
@@ -190,25 +190,25 @@ namespace BRARIVIA.Whitebit
           };
         }
 
-        if (string.IsNullOrEmpty(v.MoneyPrec))
-          throw new ArgumentNullException(p + " " + nameof(v.MoneyPrec) + " or " + nameof(v.Money));
-        if (string.IsNullOrEmpty(v.StockPrec))
-          throw new ArgumentNullException(p + " " + nameof(v.StockPrec) + " or " + nameof(v.Stock));
+        if (string.IsNullOrEmpty(instrument.MoneyPrec))
+          throw new ArgumentNullException(name + " " + nameof(instrument.MoneyPrec) + " or " + nameof(instrument.Money));
+        if (string.IsNullOrEmpty(instrument.StockPrec))
+          throw new ArgumentNullException(name + " " + nameof(instrument.StockPrec) + " or " + nameof(instrument.Stock));
         // The precision is a count of decimal places: a value of "2" gives a tick of 0.01 and a
         // value of "8" gives a lot of 0.00000001.
-        var tick = (decimal) Math.Pow(10, (double) -v.MoneyPrec.StrToDecimal());
-        var lot = (decimal) Math.Pow(10, (double) -v.StockPrec.StrToDecimal());
-        var min = v.MinAmount.StrToDecimal();
-        instrument.TickSize = tick;
-        instrument.LotSize = lot;
-        instrument.TickCost = instrument.TickSize;
-        instrument.LotMinSize = min;
-        instrument.BaseCurrency = v.Stock;
-        instrument.QuoteCurrency = v.Money == "PERP" ? PERP :  v.Money;
+        var tick = (decimal) Math.Pow(10, (double) -instrument.MoneyPrec.StrToDecimal());
+        var lot = (decimal) Math.Pow(10, (double) -instrument.StockPrec.StrToDecimal());
+        var min = instrument.MinAmount.StrToDecimal();
+        security.TickSize = tick;
+        security.LotSize = lot;
+        security.TickCost = security.TickSize;
+        security.LotMinSize = min;
+        security.BaseCurrency = instrument.Stock;
+        security.QuoteCurrency = instrument.Money == "PERP" ? PERP :  instrument.Money;
 
-        v.DecimalMaker = v.MakerFee.StrToDecimal();
-        v.DecimalTaker = v.TakerFee.StrToDecimal();
-        instrument.Parent = v;
+        instrument.DecimalMaker = instrument.MakerFee.StrToDecimal();
+        instrument.DecimalTaker = instrument.TakerFee.StrToDecimal();
+        security.Parent = instrument;
       });
     }
   }

@@ -119,9 +119,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
                 {
                     portfolio.Balance = amount;
 
-                    Position[] posForId(Portfolio para)
+                    Position[] posForId(Portfolio target)
                     {
-                        return Positions.Where(p => p.Portfolio.AccountID == para.AccountID).ToArray();
+                        return Positions.Where(p => p.Portfolio.AccountID == target.AccountID).ToArray();
                     }
 
                     // Blocked margin is the sum over positions whose portfolio has the same

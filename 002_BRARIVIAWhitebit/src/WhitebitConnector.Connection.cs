@@ -169,7 +169,7 @@ public partial class WhitebitConnector
         public WhitebitInstrument Instrument;
         public string InstrumentType;
         public string Exchange;
-        public string Context;
+        public string Name;
 
         internal void ApplyInstrument(WhitebitInstrument instrument, bool isNew, Security security)
         {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using OBVENO.DataFeedsCore;
 using BRARIVIA.Whitebit.RestMessages;
 using BRARIVIA.Whitebit.WsMessages;
-using AsyncConnectorMessage = object;
 
 namespace BRARIVIA.Whitebit
 {
@@ -22,7 +21,7 @@ namespace BRARIVIA.Whitebit
             // The security and portfolio lists are read only after switching to the connector
             // thread, so they are read on the thread that owns them.
             await SwitchToConnectorThreadAsync();
-            var securityCodes = ((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Securities
+            var securityCodes = Securities
                 .Select(security => security.Code)
                 .ToArray();
             var requests = new List<WsRequest>();
@@ -35,7 +34,7 @@ namespace BRARIVIA.Whitebit
             // array, so the server receives a nested array.
             securityListRequest.Parameters = new object[] { securityCodes };
             requests.Add(securityListRequest);
-            var depoNames = ((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Portfolios
+            var depoNames = Portfolios
                 .Select(portfolio => portfolio.DepoName)
                 .ToArray();
             // Both portfolio subscriptions carry the same depo names. If there are no portfolios,
@@ -58,7 +57,7 @@ namespace BRARIVIA.Whitebit
             // Positions are synced before any are reprocessed, so the risk settings are applied to
             // current data.
             await ProcessPositionsAsync();
-            foreach (var security in ((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Securities)
+            foreach (var security in Securities)
             {
                 // Assumes every security's Parent is a WhitebitInstrument; any other parent type
                 // makes the cast throw.
@@ -73,12 +72,12 @@ namespace BRARIVIA.Whitebit
             }
             // Only portfolios whose AccountID contains the marker string get margins recalculated.
             // The same marker test appears in several DelegateCache members.
-            foreach (var portfolio in ((BaseConnector<AsyncConnectorMessage, string, string, ISecurityPositionManager>)this).Portfolios
+            foreach (var portfolio in Portfolios
                 .Where(item => item.AccountID.Contains(ResourceStrings.GetString(-1222490602))))
             {
                 // The closure pairs each portfolio with the shared tracker, so every portfolio
                 // sees the same leverage.
-                var closure = new PortfolioClosure { context = tracker, portfolio = portfolio };
+                var closure = new PortfolioClosure { tracker = tracker, portfolio = portfolio };
                 // The AccountID is passed as both identifiers.
                 this.ProcessPortfolio(portfolio.AccountID, portfolio.AccountID, closure.ApplyPortfolioMargins);
             }
@@ -93,8 +92,7 @@ namespace BRARIVIA.Whitebit
             // request is sent.
             if (!leverageOptions.Contains(value))
             {
-                var exception = new ArgumentOutOfRangeException($"{ResourceStrings.GetString(-1222491630)}{value}{ResourceStrings.GetString(-1222491614)}");
-                throw exception;
+                throw new ArgumentOutOfRangeException($"{ResourceStrings.GetString(-1222491630)}{value}{ResourceStrings.GetString(-1222491614)}");
             }
             var response = await SetLeverageAsync(value);
             // A non-null Code in the response marks a failed request. The local leverage field is

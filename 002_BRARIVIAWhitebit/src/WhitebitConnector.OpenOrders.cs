@@ -15,15 +15,15 @@ namespace BRARIVIA.Whitebit
         private sealed class PortfolioClosure
         {
             public Portfolio portfolio;
-            public CollateralTracker context;
+            public CollateralTracker tracker;
 
             /// <summary>
             /// Leverage is always copied from the tracker, even when the account has no positions.
             /// </summary>
             internal void ApplyPortfolioMargins(Portfolio target)
             {
-                target.Leverage = context.Leverage;
-                List<Position> positions = context.Connector.Positions.Where(MatchesAccount).ToList();
+                target.Leverage = tracker.Leverage;
+                List<Position> positions = tracker.Connector.Positions.Where(MatchesAccount).ToList();
                 if (positions.Count != 0)
                 {
                     // Blocked margin is the sum of margins of every position on the same account;
@@ -65,14 +65,14 @@ namespace BRARIVIA.Whitebit
                 List<WhitebitOrder> whitebitOrders = new List<WhitebitOrder>();
                 foreach (Security security in base.Securities)
                 {
-                    OrderRequest req = new OrderRequest
+                    OrderRequest request = new OrderRequest
                     {
                         Market = security.Code
                     };
                     // Requests are started about 10 ms apart instead of all at once; they still
                     // run in parallel and are awaited together below.
                     await Task.Delay(10);
-                    orderTasks.Add(GetOrdersAsync(req));
+                    orderTasks.Add(GetOrdersAsync(request));
                 }
                 // If any one market request fails, the whole fetch fails and no orders are
                 // processed.

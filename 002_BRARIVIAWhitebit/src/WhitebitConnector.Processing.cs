@@ -152,11 +152,10 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 				throw new ArgumentOutOfRangeException();
 
 			TradeDirection direction;
-			var type = trade.Type;
 
-			if (type == ResourceStrings.GetString(-1222491734))
+			if (trade.Type == ResourceStrings.GetString(-1222491734))
 				direction = TradeDirection.Buy;
-			else if (type == ResourceStrings.GetString(-1222491739))
+			else if (trade.Type == ResourceStrings.GetString(-1222491739))
 				direction = TradeDirection.Sell;
 			else
 				throw new ArgumentOutOfRangeException(ResourceStrings.GetString(-1222489025) + trade.Type + ResourceStrings.GetString(-1222489143));
@@ -173,21 +172,20 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 			context.InstrumentType = context.Instrument.Type;
 
 			string exchange;
-			var type = context.InstrumentType;
 
-			if (type == ResourceStrings.GetString(-1222490582))
+			if (context.InstrumentType == ResourceStrings.GetString(-1222490582))
 				exchange = ResourceStrings.GetString(-1222489135);
-			else if (type == ResourceStrings.GetString(-1222490684))
+			else if (context.InstrumentType == ResourceStrings.GetString(-1222490684))
 				exchange = ResourceStrings.GetString(-1222490753);
-			else if (type == ResourceStrings.GetString(-1222490561))
+			else if (context.InstrumentType == ResourceStrings.GetString(-1222490561))
 				exchange = ResourceStrings.GetString(-1222489106);
 			else
 				throw new ArgumentException(ResourceStrings.GetString(-1222490666) + context.InstrumentType);
 
 			context.Exchange = exchange;
-			context.Context = context.Instrument.Name;
+			context.Name = context.Instrument.Name;
 
-			ProcessSecurity<WhitebitInstrument>(context.Context, context.Context + ResourceStrings.GetString(-1222489093) + context.Exchange, context.Instrument, context.ApplyInstrument);
+			ProcessSecurity<WhitebitInstrument>(context.Name, context.Name + ResourceStrings.GetString(-1222489093) + context.Exchange, context.Instrument, context.ApplyInstrument);
 		}
 	}
 

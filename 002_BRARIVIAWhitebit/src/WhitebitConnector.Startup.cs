@@ -137,7 +137,7 @@ namespace BRARIVIA.Whitebit
 				connectionStatus = WhitebitConnectionStatus.Disconnecting;
 				lastException = e;
 				ScheduleReconnectAsync(false);
-				LoggerHelper.LogError(this, ResourceStrings.GetString(-1222488505), (Exception)e, true);
+				LoggerHelper.LogError(this, ResourceStrings.GetString(-1222488505), e, true);
 			}
 			catch (UnauthorizedAccessException e)
 			{

@@ -23,35 +23,35 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 	{
 		void IAsyncStateMachine.MoveNext()
 		{
-			int num     = State;
-			WhitebitConnector emptyConnector = Connector;
+			int state     = State;
+			WhitebitConnector connector = Connector;
 			try
 			{
-				SynchronizationContextAwaiter awaiter2;
-				if (num != 1)
+				SynchronizationContextAwaiter threadAwaiter;
+				if (state != 1)
 				{
-					TaskAwaiter<AccountInfoResponse> awaiter;
-					if (num != 0)
+					TaskAwaiter<AccountInfoResponse> infoAwaiter;
+					if (state != 0)
 					{
-						awaiter = emptyConnector.GetAccountInfoAsync().GetAwaiter();
-						if (!awaiter.IsCompleted)
+						infoAwaiter = connector.GetAccountInfoAsync().GetAwaiter();
+						if (!infoAwaiter.IsCompleted)
 						{
-							num            = (State = 0);
-							accountAwaiter = awaiter;
+							state            = (State = 0);
+							accountAwaiter = infoAwaiter;
 							// The state is saved as 0 before suspending, so resumption continues
 							// at the else branch with the stored awaiter.
-							Builder.AwaitUnsafeOnCompleted(ref awaiter, ref this);
+							Builder.AwaitUnsafeOnCompleted(ref infoAwaiter, ref this);
 							return;
 						}
 					}
 					else
 					{
-						awaiter        = accountAwaiter;
+						infoAwaiter        = accountAwaiter;
 						accountAwaiter = default(TaskAwaiter<AccountInfoResponse>);
-						num            = (State = -1);
+						state            = (State = -1);
 					}
 
-					AccountInfoResponse result = awaiter.GetResult();
+					AccountInfoResponse result = infoAwaiter.GetResult();
 					// A non-null Code in the response marks an error. In that case nothing,
 					// including leverage, is updated.
 					if (result.Code != null)
@@ -62,38 +62,38 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 
 					// Leverage is stored before switching threads. Risk updates in PositionContext
 					// read it later, so it must be set before positions are refreshed.
-					emptyConnector.leverage = result.Leverage;
+					connector.leverage = result.Leverage;
 					// Portfolios and positions below are touched only after moving onto the
 					// connector thread.
-					awaiter2 = emptyConnector.SwitchToConnectorThreadAsync().GetAwaiter();
-					if (!awaiter2.IsCompleted)
+					threadAwaiter = connector.SwitchToConnectorThreadAsync().GetAwaiter();
+					if (!threadAwaiter.IsCompleted)
 					{
-						num            = (State = 1);
-						contextAwaiter = awaiter2;
-						Builder.AwaitOnCompleted(ref awaiter2, ref this);
+						state            = (State = 1);
+						contextAwaiter = threadAwaiter;
+						Builder.AwaitOnCompleted(ref threadAwaiter, ref this);
 						return;
 					}
 				}
 				else
 				{
-					awaiter2       = contextAwaiter;
+					threadAwaiter       = contextAwaiter;
 					contextAwaiter = default(SynchronizationContextAwaiter);
-					num            = (State = -1);
+					state            = (State = -1);
 				}
 
-				awaiter2.GetResult();
-				foreach (Portfolio portfolio in emptyConnector.Portfolios.Where(DelegateCache.PortfolioFilter ?? (DelegateCache.PortfolioFilter = DelegateCache.Instance.ContainsAccountMarker)))
+				threadAwaiter.GetResult();
+				foreach (Portfolio portfolio in connector.Portfolios.Where(DelegateCache.PortfolioFilter ?? (DelegateCache.PortfolioFilter = DelegateCache.Instance.ContainsAccountMarker)))
 				{
-					emptyConnector.ProcessPortfolio(portfolio.AccountID, portfolio.AccountID, emptyConnector.UpdateBalancePower);
+					connector.ProcessPortfolio(portfolio.AccountID, portfolio.AccountID, connector.UpdateBalancePower);
 				}
 
-				foreach (Security security in emptyConnector.Securities)
+				foreach (Security security in connector.Securities)
 				{
-					foreach (Portfolio item in emptyConnector.OnGetPortfolios(security))
+					foreach (Portfolio portfolio in connector.OnGetPortfolios(security))
 					{
 						// Every position of every loaded security is reset to zero volume here,
 						// for each portfolio returned for that security.
-						emptyConnector.ProcessPosition(item.AccountID, security.Code, (bool isNew, ISecurityPositionManager manager) => manager.Update(0m, null, null, null, null, null, null));
+						connector.ProcessPosition(portfolio.AccountID, security.Code, (bool isNew, ISecurityPositionManager manager) => manager.Update(0m, null, null, null, null, null, null));
 					}
 				}
 			}
@@ -109,9 +109,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		}
 
 		[DebuggerHidden]
-		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine P_0)
+		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			Builder.SetStateMachine(P_0);
+			Builder.SetStateMachine(stateMachine);
 		}
 	}
 
@@ -147,9 +147,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		private SynchronizationContextAwaiter contextAwaiter;
 
 		[DebuggerHidden]
-		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine P_0)
+		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			Builder.SetStateMachine(P_0);
+			Builder.SetStateMachine(stateMachine);
 		}
 	}
 
@@ -165,9 +165,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		private ConfiguredTaskAwaitable<Dictionary<string, decimal>>.ConfiguredTaskAwaiter configuredAwaiter;
 
 		[DebuggerHidden]
-		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine P_0)
+		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			Builder.SetStateMachine(P_0);
+			Builder.SetStateMachine(stateMachine);
 		}
 	}
 
@@ -249,12 +249,12 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 			// Available and Freeze are parsed from strings. Total balance is their sum, for
 			// example 900 + 100 = 1000. Buying power equals the available amount only, and the
 			// frozen part becomes blocked margin.
-			decimal  d = BalanceData.Available.StrToDecimal();
-			decimal d2 = BalanceData.Freeze.StrToDecimal();
-			p.Balance          = d + d2;
-			p.BalanceAvailable = d;
-			p.BalancePower     = d;
-			p.BlockedMargin    = d2;
+			decimal  available = BalanceData.Available.StrToDecimal();
+			decimal frozen = BalanceData.Freeze.StrToDecimal();
+			p.Balance          = available + frozen;
+			p.BalanceAvailable = available;
+			p.BalancePower     = available;
+			p.BlockedMargin    = frozen;
 			p.DepoName         = DepoName;
 			p.Currency         = Connector.ParseCurrency(DepoName);
 		}
@@ -274,9 +274,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		private ConfiguredTaskAwaitable<PlaceOrderResponse>.ConfiguredTaskAwaiter configuredAwaiter;
 
 		[DebuggerHidden]
-		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine P_0)
+		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			Builder.SetStateMachine(P_0);
+			Builder.SetStateMachine(stateMachine);
 		}
 	}
 
@@ -296,18 +296,18 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		void IAsyncStateMachine.MoveNext()
 		{
 			SynchronizationContextQueueAwaiter awaiter;
-			int num              = State;
-			WhitebitConnector emptyConnector = Connector;
+			int state              = State;
+			WhitebitConnector connector = Connector;
 			try
 			{
-				if (num != 0)
+				if (state != 0)
 				{
 					// The search runs only after the connector queue has been reached, so
 					// Securities is read on that context.
-					awaiter = emptyConnector.WaitConnectorQueueAsync().GetAwaiter();
+					awaiter = connector.WaitConnectorQueueAsync().GetAwaiter();
 					if (!awaiter.IsCompleted)
 					{
-						num          = (State = 0);
+						state          = (State = 0);
 						queueAwaiter = awaiter;
 						Builder.AwaitOnCompleted(ref awaiter, ref this);
 						return;
@@ -317,21 +317,21 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 				{
 					awaiter      = queueAwaiter;
 					queueAwaiter = default(SynchronizationContextQueueAwaiter);
-					num          = (State = -1);
+					state          = (State = -1);
 				}
 
 				awaiter.GetResult();
 				// An empty match is still reported to the caller, along with an exception that
 				// names the requested code. The caller gets a result with an error rather than a
 				// failed task.
-				Security[] array = emptyConnector.Securities.Filter(Filter, true, true, true).CastToArray();
-				Exception  ex   = null;
-				if (array.Length == 0)
+				Security[] securities = connector.Securities.Filter(Filter, true, true, true).CastToArray();
+				Exception  error   = null;
+				if (securities.Length == 0)
 				{
-					ex = new Exception("Inctument " + Filter.Code);
+					error = new Exception("Inctument " + Filter.Code);
 				}
 
-				emptyConnector.RaiseSearchSecuritiesResult(Filter, ex, array);
+				connector.RaiseSearchSecuritiesResult(Filter, error, securities);
 			}
 			catch (Exception exception)
 			{
@@ -345,9 +345,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		}
 
 		[DebuggerHidden]
-		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine P_0)
+		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			Builder.SetStateMachine(P_0);
+			Builder.SetStateMachine(stateMachine);
 		}
 	}
 
@@ -368,8 +368,8 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 
 		void IAsyncStateMachine.MoveNext()
 		{
-			int        num         = State;
-			WhitebitConnector     emptyConnector = Connector;
+			int        state         = State;
+			WhitebitConnector     connector = Connector;
 			try
 			{
 				try
@@ -377,12 +377,12 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 					// The loop stops only once cancellation is seen at the top of an iteration. A
 					// cancel that lands inside the delay instead ends it with
 					// TaskCanceledException, which is caught below.
-					while (num != -1 || !emptyConnector.cancellationSource.Token.IsCancellationRequested)
+					while (state != -1 || !connector.cancellationSource.Token.IsCancellationRequested)
 					{
-						TaskAwaiter awaiter2;
-						if (num != 1)
+						TaskAwaiter currentAwaiter;
+						if (state != 1)
 						{
-							if (num != 0)
+							if (state != 0)
 							{
 								DateTime now       = DateTime.Now;
 								TimeSpan timeOfDay = now.TimeOfDay;
@@ -390,54 +390,54 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 								// ceil(13.33) = 14 hours minus 13:20, so 40 minutes. Exactly on
 								// the hour, Math.Ceiling leaves the hour unchanged and the delay
 								// is zero, so the session is closed straight away.
-								TimeSpan  timeSpan = TimeSpan.FromHours(Math.Ceiling(timeOfDay.TotalHours)) - timeOfDay;
-								awaiter2 = Task.Delay(TimeSpan.FromSeconds(timeSpan.TotalSeconds), emptyConnector.cancellationSource.Token).GetAwaiter();
-								if (!awaiter2.IsCompleted)
+								TimeSpan  untilNextHour = TimeSpan.FromHours(Math.Ceiling(timeOfDay.TotalHours)) - timeOfDay;
+								currentAwaiter = Task.Delay(TimeSpan.FromSeconds(untilNextHour.TotalSeconds), connector.cancellationSource.Token).GetAwaiter();
+								if (!currentAwaiter.IsCompleted)
 								{
-									num     = (State = 0);
-									awaiter = awaiter2;
-									Builder.AwaitUnsafeOnCompleted(ref awaiter2, ref this);
+									state     = (State = 0);
+									awaiter = currentAwaiter;
+									Builder.AwaitUnsafeOnCompleted(ref currentAwaiter, ref this);
 									return;
 								}
 							}
 							else
 							{
-								awaiter2 = awaiter;
+								currentAwaiter = awaiter;
 								awaiter  = default(TaskAwaiter);
-								num      = (State = -1);
+								state      = (State = -1);
 							}
 
-							awaiter2.GetResult();
-							awaiter2 = emptyConnector.CloseSessionAsync().GetAwaiter();
-							if (!awaiter2.IsCompleted)
+							currentAwaiter.GetResult();
+							currentAwaiter = connector.CloseSessionAsync().GetAwaiter();
+							if (!currentAwaiter.IsCompleted)
 							{
-								num     = (State = 1);
-								awaiter = awaiter2;
-								Builder.AwaitUnsafeOnCompleted(ref awaiter2, ref this);
+								state     = (State = 1);
+								awaiter = currentAwaiter;
+								Builder.AwaitUnsafeOnCompleted(ref currentAwaiter, ref this);
 								return;
 							}
 						}
 						else
 						{
-							awaiter2 = awaiter;
+							currentAwaiter = awaiter;
 							awaiter  = default(TaskAwaiter);
-							num      = (State = -1);
+							state      = (State = -1);
 						}
 
-						awaiter2.GetResult();
+						currentAwaiter.GetResult();
 					}
 				}
 				catch (TaskCanceledException ex)
 				{
-					emptyConnector.LogInfo("Ws balances stream;Error:{0}", ex.Message);
+					connector.LogInfo("Ws balances stream;Error:{0}", ex.Message);
 				}
-				catch (Exception ex2)
+				catch (Exception error)
 				{
 					// Any other failure, including one from CloseSessionAsync, ends the hourly
 					// loop. It is rethrown as OperationCanceledException wrapping the original
 					// exception.
-					emptyConnector.LogError("Ws balances stream;Exception:{0}", ex2.Message);
-					throw new OperationCanceledException(ex2.Message, ex2);
+					connector.LogError("Ws balances stream;Exception:{0}", error.Message);
+					throw new OperationCanceledException(error.Message, error);
 				}
 			}
 			catch (Exception exception)
@@ -452,9 +452,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		}
 
 		[DebuggerHidden]
-		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine P_0)
+		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			Builder.SetStateMachine(P_0);
+			Builder.SetStateMachine(stateMachine);
 		}
 	}
 
@@ -470,9 +470,9 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		private ConfiguredTaskAwaitable<AccountInfoResponse>.ConfiguredTaskAwaiter configuredAwaiter;
 
 		[DebuggerHidden]
-		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine P_0)
+		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 		{
-			Builder.SetStateMachine(P_0);
+			Builder.SetStateMachine(stateMachine);
 		}
 	}
 
@@ -511,9 +511,8 @@ public partial class WhitebitConnector : AsyncConnector<string, string>
 		{
 			// The spot balance is treated as fully available, and blocked margin is left
 			// unchanged.
-			decimal  d = Balance;
-			p.Balance          = d;
-			p.BalanceAvailable = d;
+			p.Balance          = Balance;
+			p.BalanceAvailable = Balance;
 			p.DepoName         = DepoName;
 			p.Currency         = Connector.ParseCurrency(DepoName);
 		}
