@@ -129,8 +129,8 @@ namespace BRARIVIA.Bitget {
 
             // Only the text before the first '_' in the security code is used as the instId. A
             // code with no '_' is used whole.
-            string[] instrument = security.Code.Split('_');
-            string symbol = instrument.First();
+            string[] codeParts = security.Code.Split('_');
+            string symbol = codeParts.First();
             // One websocket request is sent for each flag set in type. A flag that is not mapped
             // throws and skips the remaining flags.
             foreach (var st in type.GetFlags()) {
@@ -165,19 +165,19 @@ namespace BRARIVIA.Bitget {
         }
 
         public async Task<LeverageRange?> GetSymbolLeverageRange(string symbolName) {
-            SymbolLeverageResponce leverage = await this.GetSymbolLeverage(symbolName);
+            SymbolLeverageResponce response = await this.GetSymbolLeverage(symbolName);
 
             if (this._disconnectToken.IsCancellationRequested)
                 return null;
 
             // A null response also fails this check, because null?.Msg is not "success".
-            if(leverage?.Msg != "success") {
-                this.LogWarn($"Unable to get leverage for symbol {symbolName}, message from exchange: {leverage?.Msg}");
+            if(response?.Msg != "success") {
+                this.LogWarn($"Unable to get leverage for symbol {symbolName}, message from exchange: {response?.Msg}");
 
                 return null;
             }
 
-            return leverage.Data?.FirstOrDefault();
+            return response.Data?.FirstOrDefault();
         }
         #endregion
     }

@@ -22,9 +22,8 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
     private void ProcessSecurities(IEnumerable<BitgetMarket> symbols)
     {
-        foreach (var bitgetSymbol in symbols)
+        foreach (var market in symbols)
         {
-            var market = bitgetSymbol;
             // Symbols are expected to contain '_'. Without it, split[1] throws
             // IndexOutOfRangeException and stops processing the remaining markets.
             var split = market.Symbol.Split('_');
@@ -34,11 +33,11 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             // The market suffix chooses the kind label used in the local symbol name. The three
             // listed suffixes map to "Perpetual" and any other suffix maps to "Futures". Example:
             // "BTCUSDT_UMCBL" becomes "BTCUSDT_Perpetual".
-            var interval = suffix is "SPBL" or "UMCBL" or "CMCBL"
+            var kind = suffix is "SPBL" or "UMCBL" or "CMCBL"
                 ? "Perpetual"
                 : "Futures";
 
-            var symbol = $"{dataSymbol}_{interval}";
+            var symbol = $"{dataSymbol}_{kind}";
             ProcessSecurity<BitgetMarket>(dataSymbol,
                 symbol,
                 market,
@@ -50,13 +49,13 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
     #endregion
 
-    private Currencies? CheckCurrency(string text)
+    private Currencies? CheckCurrency(string currencyName)
     {
         // On demo accounts the first character is stripped before parsing. An unparsable name
         // gives default, which for a nullable return is null.
         return Enum.TryParse(ApiSettings.DemoAccount
-                ? text.Remove(0, 1)
-                : text
+                ? currencyName.Remove(0, 1)
+                : currencyName
             , out Currencies result)
             ? result
             : default;
@@ -120,19 +119,19 @@ public partial class BitgetConnector : AsyncConnector<string, string>
                 goto case true;
 
             case true:
-                var commonfData = FromJson<WsCommonResponse>(message);
+                var commonData = FromJson<WsCommonResponse>(message);
                 // Event frames (pong, login result, argument errors) are handled first; an event
                 // frame that matches none of these falls through to the channel switch.
-                if (commonfData?.Event != null)
+                if (commonData?.Event != null)
                 {
-                    if (commonfData.Event == "pong")
+                    if (commonData.Event == "pong")
                     {
                         this.LogTrace($"Process pong success");
                         break;
                     }
 
-                    if (commonfData.Event == Events.Login &&
-                        commonfData.Code == CodesResponses.SuccessLoginCode)
+                    if (commonData.Event == Events.Login &&
+                        commonData.Code == CodesResponses.SuccessLoginCode)
                     {
                         // Runs without being awaited, so the "Login success" trace below can be
                         // written before the balance request completes.
@@ -141,15 +140,15 @@ public partial class BitgetConnector : AsyncConnector<string, string>
                         break;
                     }
 
-                    if (commonfData.Code == CodesResponses.InvalidArgsWsCode ||
-                        commonfData.Code == CodesResponses.RequestUnknownErrorWsCode)
+                    if (commonData.Code == CodesResponses.InvalidArgsWsCode ||
+                        commonData.Code == CodesResponses.RequestUnknownErrorWsCode)
                     {
                         this.LogWarn(message);
                         break;
                     }
                 }
 
-                switch (commonfData?.Arg?.Channel)
+                switch (commonData?.Arg?.Channel)
                 {
                     case Text.Execution:
                         var executionData = FromJson<WsWalletResponse>(message);
@@ -186,11 +185,11 @@ public partial class BitgetConnector : AsyncConnector<string, string>
 
     #endregion
 
-    private void SendRequestToWs(object? text, ObvenoWebSocket ws)
+    private void SendRequestToWs(object? payload, ObvenoWebSocket ws)
     {
         if (ws == null)
         {
-            this.LogDebug($"ws = null, send canceled {text}");
+            this.LogDebug($"ws = null, send canceled {payload}");
             return;
         }
 
@@ -200,7 +199,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
         {
             // Strings are sent as they are (for example ping); any other object is serialized to
             // JSON.
-            data = text as string ?? JsonConvert.SerializeObject(text);
+            data = payload as string ?? JsonConvert.SerializeObject(payload);
         }
         catch (Exception e)
         {

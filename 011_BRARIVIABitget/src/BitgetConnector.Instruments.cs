@@ -55,7 +55,7 @@ public partial class BitgetConnector
 			_requestedSecurities.Add(security.Code);
 			// An existing entry is kept as is, so a repeat call does not wipe leverage values
 			// already stored for other margin coins.
-			_leverages.AddOrUpdate(security.Code, new BitgetInstrumentLeverageInfo(), (@string, instrumentLeverageInfo) => instrumentLeverageInfo);
+			_leverages.AddOrUpdate(security.Code, new BitgetInstrumentLeverageInfo(), (code, existing) => existing);
 
 			var leverageRange = await GetLeverage(security.Code);
 
@@ -106,18 +106,16 @@ public partial class BitgetConnector
 			await SwitchToConnectorThreadAsync();
 
 			var instrumentLeverageInfo = _leverages[security.Code];
-			var suppordMarginCoins = bitgetMarket.SupportMarginCoins;
-			foreach (var currency in suppordMarginCoins)
+			foreach (var currency in bitgetMarket.SupportMarginCoins)
 			{
-				var currency1 = currency;
-				var portfolioId = GeneratePortflioKey(currency1);
+				var portfolioId = GeneratePortflioKey(currency);
 
 				// When no portfolio exists for this margin coin, one is created whose id doubles
 				// as the account id.
-				var accountId = Portfolios.FirstOrDefault(portfolio => currency1.Equals(portfolio.Currency))?.AccountID;
+				var accountId = Portfolios.FirstOrDefault(portfolio => currency.Equals(portfolio.Currency))?.AccountID;
 				if (accountId is null)
 				{
-					ProcessPortfolio(portfolioId, portfolioId, portfolio => portfolio.Currency = Enum.TryParse(currency1, true, out Currencies c) ? c : null);
+					ProcessPortfolio(portfolioId, portfolioId, portfolio => portfolio.Currency = Enum.TryParse(currency, true, out Currencies c) ? c : null);
 					accountId = portfolioId;
 				}
 

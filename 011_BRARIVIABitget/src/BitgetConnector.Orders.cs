@@ -24,13 +24,13 @@ namespace BRARIVIA.Bitget
                 postOnly = flags.PostOnly;
             }
 
-            object json;
+            object orderRequest;
 
             // Stop becomes a market trigger order and StopLimit a limit trigger order whose
             // execute price is order.Price.
             if (order.Type is OrderTypes.Stop or OrderTypes.StopLimit)
             {
-                json = new BitgetPlaceTriggerOrder
+                orderRequest = new BitgetPlaceTriggerOrder
                 {
                     Side = side,
                     TriggerPrice = order.TriggerPrice.ToString(CultureInfo.InvariantCulture),
@@ -52,7 +52,7 @@ namespace BRARIVIA.Bitget
             else
             {
 
-                json = new BitgetPlaceOrder
+                orderRequest = new BitgetPlaceOrder
                 {
                     Side = side,
                     Price = order.Type == OrderTypes.Market ? null : order.Price.ToString(CultureInfo.InvariantCulture),
@@ -76,7 +76,7 @@ namespace BRARIVIA.Bitget
                 };
             }
 
-            var body = JsonConvert.SerializeObject(json);
+            var body = JsonConvert.SerializeObject(orderRequest);
 
             await SwitchToConnectorThreadAsync();
 
@@ -100,9 +100,9 @@ namespace BRARIVIA.Bitget
             // then.
             if (isStopOrder && ApiSettings.DemoAccount)
             {
-                ProcessOrder(order.Portfolio.AccountID, order.Security.Instrument, ParseClientOid(response.Data.ClientOid), (complited, o) =>
+                ProcessOrder(order.Portfolio.AccountID, order.Security.Instrument, ParseClientOid(response.Data.ClientOid), (isNew, o) =>
                 {
-                    if (complited)
+                    if (isNew)
                     {
                         o.Id = response.Data.OrderId.ToString();
                     }

@@ -121,10 +121,10 @@ namespace BRARIVIA.Bitget
                         // Positions are requested one at a time with a 100 ms pause between
                         // requests.
                         await Task.Delay(100);
-                        var res = await GetProductPositions(p.InstId, p.MarginCoin);
+                        var response = await GetProductPositions(p.InstId, p.MarginCoin);
                         // Takes the larger total of the first two returned entries; the response
                         // must hold at least two, or the index throws.
-                        p.Total = Math.Max(res.Data[0].Total.StrToDecimal(), res.Data[1].Total.StrToDecimal())
+                        p.Total = Math.Max(response.Data[0].Total.StrToDecimal(), response.Data[1].Total.StrToDecimal())
                             .ToString(CultureInfo.InvariantCulture);
                         // The REST call may resume off the connector thread, so execution returns
                         // to it before the position is applied.

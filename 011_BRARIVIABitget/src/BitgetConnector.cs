@@ -151,9 +151,9 @@ public partial class BitgetConnector : AsyncConnector<string, string>
     {
         this.LogInfo($"Attempting to connect to Bitget OM ${ApiSettings.WebSocketUrl}");
         BitgetStatus = BitgetConnectionStatus.Connecting;
-        var Uri = new Uri(ApiSettings.WebSocketUrl);
+        var uri = new Uri(ApiSettings.WebSocketUrl);
 
-        _ws = new ObvenoWebSocket(Uri);
+        _ws = new ObvenoWebSocket(uri);
         OnSubscribeSocket(true);
         _disconnectToken = new CancellationTokenSource();
 

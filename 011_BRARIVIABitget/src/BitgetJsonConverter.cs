@@ -22,9 +22,9 @@ namespace BRARIVIA.Bitget
         {
             // The frame is buffered as a token so it can be inspected before a target type is
             // chosen and then read again to populate that target.
-            var obj = JToken.ReadFrom(reader);
-            var target = CreateObject(obj);
-            serializer.Populate(obj.CreateReader(), target);
+            var token = JToken.ReadFrom(reader);
+            var target = CreateObject(token);
+            serializer.Populate(token.CreateReader(), target);
             return target;
         }
 
@@ -35,17 +35,17 @@ namespace BRARIVIA.Bitget
             return objectType == typeof(object);
         }
 
-        private object CreateObject(JToken obj)
+        private object CreateObject(JToken token)
         {
             // Takes the value of whichever top-level "event" or "op" property appears first. A
             // frame that has neither is rejected.
-            var eventValue = obj.Where(x => x.Path is "event" or "op").FirstOrDefault()?.Values<string>().First();
+            var eventValue = token.Where(x => x.Path is "event" or "op").FirstOrDefault()?.Values<string>().First();
             if (eventValue == null)
                 throw new JsonException("Unexpected missing property \"event\"");
 
             // "event" frames are acknowledgements or errors. A "subscribe" ack without "arg" falls
             // through to the unsupported-event exception.
-            if (obj["event"] != null)
+            if (token["event"] != null)
             {
                 switch (eventValue)
                 {
@@ -53,7 +53,7 @@ namespace BRARIVIA.Bitget
                     case "error":
                         return new WsResponseResult();
                     case "subscribe":
-                        if (obj["arg"] != null)
+                        if (token["arg"] != null)
                             return new WsResponseResult() { Arg = new ChannelInfo() };
                         break;
                 }
@@ -61,9 +61,9 @@ namespace BRARIVIA.Bitget
             }
             // "op" frames are data pushes routed by arg.channel. A missing "arg" throws a
             // NullReferenceException here, not a JsonException.
-            if (obj["op"] != null)
+            if (token["op"] != null)
             {
-                var channelVal = obj["arg"]["channel"]?.ToObject<string>();
+                var channelVal = token["arg"]["channel"]?.ToObject<string>();
                 switch (channelVal)
                 {
                     case BitgetWsSocketClient.WsTrades:
@@ -81,7 +81,7 @@ namespace BRARIVIA.Bitget
                     case BitgetWsSocketClient.WsStopOrders:
                         return new WsStopOrderResponse();
                     default:
-                        throw new JsonException($"Unsupported channel {obj["arg"]["channel"]?.ToObject<string>()}");
+                        throw new JsonException($"Unsupported channel {token["arg"]["channel"]?.ToObject<string>()}");
                 }
             }
             throw new JsonException("Unexpected missing property \"event\"");
