@@ -31,14 +31,14 @@ namespace BRARIVIA.Bybit
 			var orders = new List<BybitOrder>();
 			while (true)
 			{
-				var resp = await RequestOrdersPageAsync(secCode, next).ConfigureAwait(false);
+				var page = await RequestOrdersPageAsync(secCode, next).ConfigureAwait(false);
 				// Paging stops on an empty page or a null cursor.
-				if (resp.Data == null || resp.Data.Length == 0)
+				if (page.Data == null || page.Data.Length == 0)
 					break;
-				orders.AddRange(resp.Data);
-				if (resp.Cursor == null)
+				orders.AddRange(page.Data);
+				if (page.Cursor == null)
 					break;
-				next = resp.Cursor;
+				next = page.Cursor;
 			}
 			return orders.ToArray();
 		}
@@ -97,11 +97,11 @@ namespace BRARIVIA.Bybit
 			}
 			catch (Exception err)
 			{
-				foreach (Task t in websocketsTasks)
+				foreach (Task task in websocketsTasks)
 				{
 					// Reading Exception marks each faulted socket or refresh task as observed, so
 					// its failure does not surface later as an unobserved task exception.
-					_ = t?.Exception;
+					_ = task?.Exception;
 				}
 				lastError = err;
 				CloseConnectionsAsync(false);

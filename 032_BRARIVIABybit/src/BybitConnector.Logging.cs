@@ -10,30 +10,30 @@ namespace BRARIVIA.Bybit;
 
 public partial class BybitConnector : AsyncConnector<string, string>, ILiquidationFeed, IRebateProvider
 {
-    private void LogSocketDebug(ObvenoWebSocket? ws, string msg, params object[] pr)
+    private void LogSocketDebug(ObvenoWebSocket? ws, string message, params object[] args)
     {
         // The hash code tags lines from the same socket; a null socket leaves the prefix blank.
-        this.LogDebug($"{ws?.GetHashCode()} {msg}", pr);
+        this.LogDebug($"{ws?.GetHashCode()} {message}", args);
     }
 
-    private void LogSocketInfo(ObvenoWebSocket? ws, string msg)
+    private void LogSocketInfo(ObvenoWebSocket? ws, string message)
     {
-        this.LogInfo($"{ws?.GetHashCode()} {msg}");
+        this.LogInfo($"{ws?.GetHashCode()} {message}");
     }
 
-    private void LogSocketWarn(ObvenoWebSocket? ws, string msg)
+    private void LogSocketWarn(ObvenoWebSocket? ws, string message)
     {
-        this.LogWarn($"{ws?.GetHashCode()} {msg}");
+        this.LogWarn($"{ws?.GetHashCode()} {message}");
     }
 
-    private void LogSocketError(ObvenoWebSocket? ws, string msg, Exception? e)
+    private void LogSocketError(ObvenoWebSocket? ws, string message, Exception? e)
     {
-        this.LogError($"{ws?.GetHashCode()} {msg}", e);
+        this.LogError($"{ws?.GetHashCode()} {message}", e);
     }
 
-    private void LogRateLimitWarning(RateLimiter limiter, int num)
+    private void LogRateLimitWarning(RateLimiter limiter, int waitMs)
     {
-        this.LogWarnWithFloodProtection($"The number of requests exceeded. Waiting {num}ms.");
+        this.LogWarnWithFloodProtection($"The number of requests exceeded. Waiting {waitMs}ms.");
     }
 
     /// <summary>
@@ -60,13 +60,13 @@ public partial class BybitConnector : AsyncConnector<string, string>, ILiquidati
         }
     }
 
-    private bool UpdatePosition(bool add, ISecurityPositionManager p)
+    private bool UpdatePosition(bool isNew, ISecurityPositionManager manager)
     {
         // A position without risk data starts from a freshly built record.
-        var risk = (BybitRiskInfo?)p.Position.Risk ?? this.BuildRiskInfo();
+        var risk = (BybitRiskInfo?)manager.Position.Risk ?? this.BuildRiskInfo();
         // Maintenance margin is filled only once per position; e.g. a position value of 10000 at
         // limit rate 0.005 gives 50.
-        if (risk.MaintenanceMargin == null && p.Position.Parent is BybitPositionInfo bybitPositionInfo &&
+        if (risk.MaintenanceMargin == null && manager.Position.Parent is BybitPositionInfo bybitPositionInfo &&
             this.TryGetRiskLimit(bybitPositionInfo, out var limit))
         {
             risk =
@@ -78,6 +78,6 @@ public partial class BybitConnector : AsyncConnector<string, string>, ILiquidati
                 };
         }
 
-        return p.Update(riskInfo: risk);
+        return manager.Update(riskInfo: risk);
     }
 }

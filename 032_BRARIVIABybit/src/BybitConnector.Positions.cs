@@ -63,33 +63,32 @@ public partial class BybitConnector : AsyncConnector<string, string>, ILiquidati
         // locking.
         await SwitchToConnectorThreadAsync();
 
-        var ws = socket;
-        LogSocketDebug(ws, "Message:{0}", message);
+        LogSocketDebug(socket, "Message:{0}", message);
 
-        object? obj;
+        object? parsed;
         try
         {
-            obj = JsonConvert.DeserializeObject<object>(message, jsonConverter);
-            if (obj == null)
+            parsed = JsonConvert.DeserializeObject<object>(message, jsonConverter);
+            if (parsed == null)
             {
-                LogSocketWarn(ws, "Can not deserialize message");
+                LogSocketWarn(socket, "Can not deserialize message");
                 return;
             }
         }
         catch (Exception ex)
         {
-            LogSocketError(ws, "Deserialize message error", ex);
+            LogSocketError(socket, "Deserialize message error", ex);
             return;
         }
 
-        LogSocketDebug(ws, "Deserialized message:{0}", obj);
+        LogSocketDebug(socket, "Deserialized message:{0}", parsed);
         try
         {
-            RouteSocketMessage(ws, obj);
+            RouteSocketMessage(socket, parsed);
         }
         catch (Exception ex)
         {
-            LogSocketError(ws, "Process message error", ex);
+            LogSocketError(socket, "Process message error", ex);
         }
     }
 
@@ -156,7 +155,7 @@ public partial class BybitConnector : AsyncConnector<string, string>, ILiquidati
                     LeverageSections = SectionsHelper.GetSections(
                         minValue,
                         maxValue,
-                        0.1M,
+                        leverageIncrement,
                         riskLimitRaw?.Section),
                     LiquidationPrice = info.LiqPrice,
                     Margin = info.PositionMargin,

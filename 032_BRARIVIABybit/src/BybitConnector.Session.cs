@@ -43,7 +43,7 @@ public partial class BybitConnector
 
     private const string RestApiErrorDataIsNull = "Empty response";
     private const string PlotedClock_1 = "Local clock moved backwards during the server time request";
-    private const string LocalClockOffset_0 = "Server time {0} ms, local clock offset {1} ms, request {2} ms";
+    private const string ClockOffsetLogFormat = "Server time {0} ms, local clock offset {1} ms, request {2} ms";
     private const string ErrorResponseMessage_6 = "Error response '{0}' ({1}) to {2}";
 
     #endregion

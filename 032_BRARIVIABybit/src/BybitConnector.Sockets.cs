@@ -32,32 +32,32 @@ namespace BRARIVIA.Bybit
             // Only positions passing the open-status filter are considered, so a position absent
             // from the filtered set produces no update at all.
             positions = positions.Where(DelegateCache.Instance.HasOpenStatus);
-            Dictionary<string, BybitPositionInfo> dictionary = new Dictionary<string, BybitPositionInfo>();
-            foreach (IGrouping<string, BybitPositionInfo> item in positions.GroupBy(DelegateCache.Instance.GetPositionSymbol))
+            Dictionary<string, BybitPositionInfo> latestBySymbol = new Dictionary<string, BybitPositionInfo>();
+            foreach (IGrouping<string, BybitPositionInfo> group in positions.GroupBy(DelegateCache.Instance.GetPositionSymbol))
             {
-                foreach (BybitPositionInfo item2 in item)
+                foreach (BybitPositionInfo position in group)
                 {
                     // Several entries can share a symbol. The first one seen is kept, and a later
                     // one replaces it only when its Size is non-zero, so a zero-size entry never
                     // displaces an earlier one.
-                    if (dictionary.TryGetValue(item2.Symbol, out var value))
+                    if (latestBySymbol.TryGetValue(position.Symbol, out var existing))
                     {
-                        if (item2.Size != 0m)
+                        if (position.Size != 0m)
                         {
-                            dictionary[value.Symbol] = item2;
+                            latestBySymbol[existing.Symbol] = position;
                         }
                     }
                     else
                     {
-                        dictionary.Add(item2.Symbol, item2);
+                        latestBySymbol.Add(position.Symbol, position);
                     }
                 }
             }
-            foreach (BybitPositionInfo value2 in dictionary.Values)
+            foreach (BybitPositionInfo position in latestBySymbol.Values)
             {
                 PositionContext context = new PositionContext();
                 context.Connector = this;
-                context.Snapshot = value2;
+                context.Snapshot = position;
                 context.Info = context.Snapshot;
                 context.MarginMode = GetBaseCurrency(context.Info.Symbol);
                 ProcessPosition(context.MarginMode, context.Snapshot.Symbol, context.UpdatePosition);
@@ -142,10 +142,10 @@ namespace BRARIVIA.Bybit
 
         private void ProcessTicks(BybitWsMessage<BybitTick[]> trades)
         {
-            string text = GetTopicName(trades);
+            string symbol = GetTopicName(trades);
             // Every tick in the batch carries the open interest last stored for this symbol, or 0
             // when no instrument info exists or it holds no value.
-            decimal d = instrumentInfos.TryGetValue(text, out var value) ? (value.OpenInterest ?? 0) : 0m;
+            decimal openInterest = instrumentInfos.TryGetValue(symbol, out var instrumentInfo) ? (instrumentInfo.OpenInterest ?? 0) : 0m;
             TradeDirection direction;
             foreach (BybitTick datum in trades.Data)
             {
@@ -163,40 +163,40 @@ namespace BRARIVIA.Bybit
                     default:
                         throw new ArgumentOutOfRangeException("Datum.Side." + datum.Side + " is not supported");
                 }
-                ProcessTick(text, 0L, datum.Timestamp, direction, datum.Price, datum.Size, string.Empty, d);
+                ProcessTick(symbol, 0L, datum.Timestamp, direction, datum.Price, datum.Size, string.Empty, openInterest);
             }
         }
 
         private void ProcessWallets(Dictionary<string, BybitWallet> portfolios)
         {
-            foreach (KeyValuePair<string, BybitWallet> item in portfolios)
+            foreach (KeyValuePair<string, BybitWallet> entry in portfolios)
             {
                 WalletContext context = new WalletContext();
-                context.CurrencyName = item.Key;
-                context.AccountId = AppendPortfolio(item.Key);
-                context.Wallet = item.Value;
+                context.CurrencyName = entry.Key;
+                context.AccountId = AppendPortfolio(entry.Key);
+                context.Wallet = entry.Value;
                 ProcessPortfolio(context.CurrencyName, context.AccountId, context.ApplyTo);
             }
         }
 
         private void ProcessInstruments(IEnumerable<BybitInstrumentInfo> instruments)
         {
-            foreach (BybitInstrumentInfo item in instruments)
+            foreach (BybitInstrumentInfo instrument in instruments)
             {
                 InstrumentContext context = new InstrumentContext();
-                string symbol = item.Symbol;
+                string symbol = instrument.Symbol;
 
                 // An unknown symbol gives null: the first message stores the full object, and
                 // later ones are merged into it by IncrementUpdate.
                 context.InstrumentInfo = instrumentInfos.GetValueOrDefault(symbol);
                 if (context.InstrumentInfo is null)
                 {
-                    instrumentInfos[symbol] = item;
-                    context.InstrumentInfo = item;
+                    instrumentInfos[symbol] = instrument;
+                    context.InstrumentInfo = instrument;
                 }
                 else
                 {
-                    context.InstrumentInfo.IncrementUpdate(item);
+                    context.InstrumentInfo.IncrementUpdate(instrument);
                 }
                 // The return value is discarded; the call is made only for its side effects on the
                 // symbol.
@@ -230,9 +230,9 @@ namespace BRARIVIA.Bybit
                 // Public sockets need no authentication, so the socket opening completes the
                 // pending connect. Authenticated sockets instead complete it in RouteSocketMessage
                 // when a subscribe response arrives.
-                if (pendingSocketConnects.TryRemove(ws, out var value))
+                if (pendingSocketConnects.TryRemove(ws, out var pendingConnect))
                 {
-                    value.SetResult(ws);
+                    pendingConnect.SetResult(ws);
                 }
             };
             foreach (ObvenoWebSocket socket in EnumerateSockets())
@@ -287,18 +287,18 @@ namespace BRARIVIA.Bybit
             LogSocketEvent(ws, "Opened " + ws.Url + ", sending auth");
             // The signature stays valid for 5 seconds past the adjusted clock. It signs the
             // literal "GET/realtime" followed by the expiry value.
-            string text = (GetAdjustedTimestamp() + 5000L).ToString();
-            string text2 = ComputeSignature(Secret, "GET/realtime" + text);
+            string expires = (GetAdjustedTimestamp() + 5000L).ToString();
+            string signature = ComputeSignature(Secret, "GET/realtime" + expires);
             BybitWsAuth pkt = new BybitWsAuth
             {
                 ApiKey = ApiKey,
-                Expires = text,
-                Signature = text2
+                Expires = expires,
+                Signature = signature
             };
             SendPayload(pkt, ws);
         }
 
-        private void OnSocketDisconnected(ObvenoWebSocket arg1, ObvenoWebSocket.CloseEventArgs arg2)
+        private void OnSocketDisconnected(ObvenoWebSocket socket, ObvenoWebSocket.CloseEventArgs closeArgs)
         {
             // Any single socket dropping closes all connections, not just the one that
             // disconnected.
@@ -319,11 +319,11 @@ namespace BRARIVIA.Bybit
             }
             if (message is BybitWsMessage<BybitDelta<BybitDomLevel>> delta)
             {
-                BybitDelta<BybitDomLevel> data2 = delta.Data;
+                BybitDelta<BybitDomLevel> deltaData = delta.Data;
                 // Deletes are applied first, then updates, then inserts, all against one change
                 // tracker. Each group is taken as a whole in that order, regardless of how the
                 // entries were ordered in the message.
-                ProcessDomLevels(GetTopicName(delta), Enumerable.Concat<BybitDomLevel>(Enumerable.Concat<BybitDomLevel>(data2.Delete, data2.Update), data2.Insert));
+                ProcessDomLevels(GetTopicName(delta), Enumerable.Concat<BybitDomLevel>(Enumerable.Concat<BybitDomLevel>(deltaData.Delete, deltaData.Update), deltaData.Insert));
                 return;
             }
             if (message is BybitWsMessage<BybitPositionInfo[]> positions)
@@ -402,8 +402,8 @@ namespace BRARIVIA.Bybit
         {
             // The text after the last dot is taken as the symbol. A topic with no dot yields the
             // whole topic, since LastIndexOf returns -1.
-            int num = pkt.Topic.LastIndexOf('.');
-            return pkt.Topic.Substring(num + 1);
+            int lastDot = pkt.Topic.LastIndexOf('.');
+            return pkt.Topic.Substring(lastDot + 1);
         }
 
         private string GetTopicName(BybitWsSubscribe pkt)
@@ -414,13 +414,12 @@ namespace BRARIVIA.Bybit
             }
             // Only the first argument decides the symbol and therefore the socket, so all
             // arguments in one packet are expected to belong to the same instrument kind.
-            int num = Enumerable.First<string>((IEnumerable<string>)pkt.Args).LastIndexOf('.');
-            return Enumerable.First<string>((IEnumerable<string>)pkt.Args).Substring(num + 1);
+            int lastDot = Enumerable.First<string>(pkt.Args).LastIndexOf('.');
+            return Enumerable.First<string>(pkt.Args).Substring(lastDot + 1);
         }
 
         private void SendSubscription(BybitWsSubscribe pkt)
         {
-            ObvenoWebSocket ws;
             string topicParam = GetTopicName(pkt);
             if (string.IsNullOrWhiteSpace(topicParam))
             {
@@ -434,22 +433,20 @@ namespace BRARIVIA.Bybit
             // packet. Everything else goes to dataWebSocket.
             if (isUsdtInstrument)
             {
-                ObvenoWebSocket obvenoWebSocket = (isPublic ? publicLinearSocket : privateLinearSocket);
-                socket = obvenoWebSocket;
+                socket = isPublic ? publicLinearSocket : privateLinearSocket;
             }
             else
             {
                 socket = dataWebSocket;
             }
 
-            ws = socket;
-            if (!ws.IsConnected)
+            if (!socket.IsConnected)
             {
                 this.LogError($"Attempt to subscribe when socket is not connected: {pkt}", Array.Empty<object>());
                 return;
             }
 
-            SendPayload(pkt, ws);
+            SendPayload(pkt, socket);
         }
 
         private void SendPayload(object pkt, ObvenoWebSocket ws)
@@ -463,18 +460,18 @@ namespace BRARIVIA.Bybit
                 this.LogDebug($"Can not  send subscribe because can not determinate ws to symbol '{loggedPacket}', guess that it is private channel, so we should do nothing", Array.Empty<object>());
                 return;
             }
-            string text;
+            string json;
             try
             {
                 LogSocketDebug(ws, "Trying to subscribe with packet: ", new object[] { loggedPacket });
-                text = JsonConvert.SerializeObject(pkt);
+                json = JsonConvert.SerializeObject(pkt);
             }
             catch (Exception ex)
             {
                 this.LogError("Can not serialize object", ex, true);
                 return;
             }
-            string loggedText = hideSecrets ? nameof(BybitWsAuth) : text;
+            string loggedText = hideSecrets ? nameof(BybitWsAuth) : json;
             try
             {
                 if (!ws.IsConnected)
@@ -486,12 +483,12 @@ namespace BRARIVIA.Bybit
                     LogSocketDebug(ws, "Sending private subscribe: ", new object[] { loggedText });
                     // SendAsync is not awaited, so send failures that happen asynchronously are
                     // not caught by the surrounding handler.
-                    ws.SendAsync(text);
+                    ws.SendAsync(json);
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                this.LogError("Error sending message over WS", ex2, true);
+                this.LogError("Error sending message over WS", ex, true);
             }
         }
 

@@ -246,7 +246,7 @@ namespace BRARIVIA.Bybit
 
 			// Long positions use CalcBuyPrice and short positions use CalcSellPrice; a flat
 			// position (Volume == 0) has no liquidation price and returns null.
-			return position.Volume < 0 ? CalcSellPrice(position, marginDiff, leverageRatio, info) : (decimal?)null;
+			return position.Volume < 0 ? CalcSellPrice(position, marginDiff, leverageRatio, info) : null;
 		}
 
 		public override (decimal? min, decimal? max) CalcIsolatedMarginChangeRange(Position position)

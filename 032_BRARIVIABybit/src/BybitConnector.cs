@@ -168,7 +168,7 @@ namespace BRARIVIA.Bybit
                 // ms.
                 timeOffset = (int)(timeNowUnix - clockResponseTime - requestDurationMs);
 
-                this.LogInfo(LocalClockOffset_0, clockResponseTime, timeOffset, requestDurationMs);
+                this.LogInfo(ClockOffsetLogFormat, clockResponseTime, timeOffset, requestDurationMs);
                 this.LogDebug($"Syncing local clock: coarse sync timestamp={timeNowUnix}, applied offset={lastSyncMs}-");
             }
 
@@ -348,9 +348,9 @@ namespace BRARIVIA.Bybit
             var (minLeverage, maxLeverage) = GetLeverageRange(default);
             return new BybitRiskInfo
             {
-                LeverageIncrement = 0.1M,
+                LeverageIncrement = leverageIncrement,
                 LeverageRange = (minLeverage, maxLeverage),
-                LeverageSections = SectionsHelper.GetSections(minLeverage, maxLeverage, 0.1M),
+                LeverageSections = SectionsHelper.GetSections(minLeverage, maxLeverage, leverageIncrement),
             };
         }
 

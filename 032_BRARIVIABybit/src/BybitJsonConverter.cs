@@ -27,11 +27,11 @@ public class BybitJsonConverter : JsonConverter
         BybitWsMessage<BybitDomWrap>? msgL3 = null;
         // The token is buffered first because the reader can be consumed only once, and the type
         // decision needs to look ahead at several fields.
-        var read = JToken.ReadFrom(reader);
-        var res = GetDeserializationType(read);
+        var token = JToken.ReadFrom(reader);
+        var message = GetDeserializationType(token);
         // The chosen instance is filled in place from a fresh reader over the buffered token.
-        serializer.Populate(read.CreateReader(), res!);
-        if (res is BybitWsMessage<BybitDomWrap> msgL3old)
+        serializer.Populate(token.CreateReader(), message!);
+        if (message is BybitWsMessage<BybitDomWrap> msgL3old)
             msgL3 = msgL3old;
 
         // Wrapped snapshots are returned in the same shape as unwrapped ones, so consumers only
@@ -42,7 +42,7 @@ public class BybitJsonConverter : JsonConverter
             Type = msgL3.Type,
             Topic = msgL3.Topic,
             Data = msgL3.Data.Levels
-        }: res;
+        }: message;
     }
 
     private object GetDeserializationType(JToken jObject)

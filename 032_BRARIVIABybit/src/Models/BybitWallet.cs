@@ -187,11 +187,9 @@ namespace BRARIVIA.Bybit.Models
 		/// </summary>
 		public override string ToString()
 		{
-			System.Text.StringBuilder sb;
-			var obj = new System.Text.StringBuilder(EmbeddedResourceReader.GetString(535948794));
+			var sb = new System.Text.StringBuilder(EmbeddedResourceReader.GetString(535948794));
 			// Ends the header with a line break, so every field line starts on a new line.
-			obj.AppendLine();
-			sb = (obj);
+			sb.AppendLine();
 			// Every field line is built the same way: a leading resource string, the field's
 			// label, a separator, the value, and a trailing resource string. A new property needs
 			// a matching line here, or it never appears in the summary.

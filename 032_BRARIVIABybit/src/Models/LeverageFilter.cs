@@ -56,10 +56,8 @@ namespace BRARIVIA.Bybit.Models
 		/// </summary>
 		public override string ToString()
 		{
-			System.Text.StringBuilder sb;
-			var obj = new System.Text.StringBuilder(EmbeddedResourceReader.GetString(535948648));
-			obj.AppendLine();
-			sb = (obj);
+			var sb = new System.Text.StringBuilder(EmbeddedResourceReader.GetString(535948648));
+			sb.AppendLine();
 			// Fields are printed min, max, step, in that order; any new property needs its own
 			// line here to show up.
 			sb.AppendLine(EmbeddedResourceReader.GetString(535946852) + EmbeddedResourceReader.GetString(535948554) + EmbeddedResourceReader.GetString(535937327) + this.MinLeverage + EmbeddedResourceReader.GetString(535946907));

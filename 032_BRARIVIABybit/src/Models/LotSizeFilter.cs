@@ -73,10 +73,8 @@ namespace BRARIVIA.Bybit.Models
 		/// </summary>
 		public override string ToString()
 		{
-			System.Text.StringBuilder sb;
-			var obj = new System.Text.StringBuilder(EmbeddedResourceReader.GetString(535948583));
-			obj.AppendLine();
-			sb = (obj);
+			var sb = new System.Text.StringBuilder(EmbeddedResourceReader.GetString(535948583));
+			sb.AppendLine();
 			// Each line is prefix, label, separator, value, suffix. The label numbers differ from
 			// class to class, but the prefix, separator and suffix resources are the same ones the
 			// other models use.

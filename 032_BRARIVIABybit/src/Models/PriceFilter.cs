@@ -56,10 +56,8 @@ namespace BRARIVIA.Bybit.Models
 		/// </summary>
 		public override string ToString()
 		{
-			System.Text.StringBuilder sb;
-			var obj = new System.Text.StringBuilder(EmbeddedResourceReader.GetString(535925398));
-			obj.AppendLine();
-			sb = (obj);
+			var sb = new System.Text.StringBuilder(EmbeddedResourceReader.GetString(535925398));
+			sb.AppendLine();
 			sb.AppendLine(EmbeddedResourceReader.GetString(535946852) + EmbeddedResourceReader.GetString(535925437) + EmbeddedResourceReader.GetString(535937327) + this.MinPrice + EmbeddedResourceReader.GetString(535946907));
 			sb.AppendLine(EmbeddedResourceReader.GetString(535946852) + EmbeddedResourceReader.GetString(535925324) + EmbeddedResourceReader.GetString(535937327) + this.MaxPrice + EmbeddedResourceReader.GetString(535946907));
 			sb.AppendLine(EmbeddedResourceReader.GetString(535946852) + EmbeddedResourceReader.GetString(535925343) + EmbeddedResourceReader.GetString(535937327) + this.TickSize + EmbeddedResourceReader.GetString(535946907));
