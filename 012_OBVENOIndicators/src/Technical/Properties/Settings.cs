@@ -1,7 +1,7 @@
 namespace OBVENO.Indicators;
 
 /// <summary>
-/// The part's application settings, as TradingDepthOfMarket.7.cs names them (MySettings); it keeps none yet.
+/// The part's application settings, as TradingDepthOfMarket.NestedTypes.cs names them (MySettings); it keeps none yet.
 /// </summary>
 internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
 {
