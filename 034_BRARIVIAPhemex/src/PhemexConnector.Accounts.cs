@@ -205,11 +205,11 @@ namespace BRARIVIA.Phemex
             ProcessPortfolio(portfolio.Name, portfolio.Name, port =>
             {
                 // Unlike the hedged push, one shared Resolution scales every currency here.
-                port.Balance = (decimal)contractPush.AccountBalanceEv * Resolution;
-                port.BalanceAvailable = (decimal)(contractPush.AccountBalanceEv - contractPush.TotalUsedBalanceEv) * Resolution;
+                port.Balance = contractPush.AccountBalanceEv * Resolution;
+                port.BalanceAvailable = (contractPush.AccountBalanceEv - contractPush.TotalUsedBalanceEv) * Resolution;
                 port.BalancePower = port.BalanceAvailable ?? port.Balance;
                 port.Leverage = 1;
-                port.BlockedMargin = (decimal)contractPush.TotalUsedBalanceEv * Resolution;
+                port.BlockedMargin = contractPush.TotalUsedBalanceEv * Resolution;
                 port.DepoName = contractPush.Currency;
                 port.Currency = CurrencyToApiCurrency(contractPush.Currency);
             });

@@ -25,22 +25,21 @@ using Utils.Common.Network;
 public partial class PhemexConnector
 {
     // The settings' values, under the names the properties keep them.
-    private string ge;
-    private string gf;
-    private bool gg;
-    private string gh;
+    private string _apiKey;
+    private string _apiSecret;
+    private bool _useTestnet;
+    private string _portfolioName;
 
     /// <summary>Addresses of the exchange; the tests point them at the loopback stand-in.</summary>
     private readonly PhemexApiConfig _config = new PhemexApiConfig();
 
-    private readonly Dictionary<string, decimal> fn = new Dictionary<string, decimal>();
+    private readonly Dictionary<string, decimal> _currencyScales = new Dictionary<string, decimal>();
     private readonly ConcurrentDictionary<ObvenoWebSocket, TaskCompletionSource<ObvenoWebSocket>> _loginAwaiters = new ConcurrentDictionary<ObvenoWebSocket, TaskCompletionSource<ObvenoWebSocket>>();
     private Exception _connectionError;
     private Queue<MyTrade> _queuedTrades;
     private Action<Security> Subscribe;
 
     // One value under the names the files read it by.
-    private ObvenoWebSocket gl => _privateSocket;
     private ObvenoWebSocket _privateWebsocket => _privateSocket;
     private SyncList<PhemexPublicWebsocket> _publicWebSockets => _publicSockets;
     private SyncList<PhemexPublicWebsocket> _publicWebsockets => _publicSockets;
@@ -48,12 +47,9 @@ public partial class PhemexConnector
     private SyncList<PhemexPublicWebsocket> _subscribers => _publicSockets;
     private ConcurrentDictionary<ObvenoWebSocket, TaskCompletionSource<ObvenoWebSocket>> _connectingWebSockets => _socketConnections;
     private PhemexJsonConverter _converter => _jsonConverter;
-    private Dictionary<string, InstrumentScales> fr => _productsInfo;
     private Dictionary<string, InstrumentScales> _instrumentScales => _productsInfo;
-    private Dictionary<string, decimal> _knownCurrencies => fn;
-    private Dictionary<string, decimal> _balances => fn;
-    private Dictionary<string, bool> fs => _amendEnabled;
-    private DomBuilder fq => _domBuilder;
+    private Dictionary<string, decimal> _knownCurrencies => _currencyScales;
+    private Dictionary<string, decimal> _balances => _currencyScales;
     private PhemexConnector _restService => this;
     private string user_id => _userId;
     private string SpotAccountID => _accountId;
@@ -70,11 +66,11 @@ public partial class PhemexConnector
     private Dictionary<string, (decimal? tickSize, decimal priceScale, decimal contractScale, decimal quoteScale)> _productIds =>
         _productsInfo.ToDictionary(p => p.Key, p => ((decimal?)GetSecurity(p.Key)?.TickSize, p.Value.Ep, p.Value.Er, p.Value.Ev));
 
-    private string gs(string currency, bool isSpot) => GetPortfolioName(currency, !isSpot);
+    private string GetPortfolioId(string currency, bool isSpot) => GetPortfolioName(currency, !isSpot);
 
-    private string PhemexInfoToPortfolioId(string currency, bool isSpot) => gs(currency, isSpot);
+    private string PhemexInfoToPortfolioId(string currency, bool isSpot) => GetPortfolioId(currency, isSpot);
 
-    private string GetCurrency(string currency, bool isSpot) => gs(currency, isSpot);
+    private string GetCurrency(string currency, bool isSpot) => GetPortfolioId(currency, isSpot);
 
     private Currencies GetCurrency(string currency) => ParseCurrency(currency);
 
@@ -82,7 +78,7 @@ public partial class PhemexConnector
 
     private Currencies ToCurrencies(string currency) => ParseCurrency(currency);
 
-    private InstrumentScales gp(string symbol) => _productsInfo[symbol];
+    private InstrumentScales GetScales(string symbol) => _productsInfo[symbol];
 
     /// <summary>
     /// Price and quantity scales of a symbol's trades and book: a contract's quantities come in contracts, as its
@@ -174,7 +170,7 @@ public partial class PhemexConnector
 
         await SwitchToConnectorThreadAsync();
         foreach (var currency in markets.Data.Currencies ?? Array.Empty<CurrencyInfo>())
-            fn[currency.Currency] = (decimal)Math.Pow(10d, -currency.ValueScale);
+            _currencyScales[currency.Currency] = (decimal)Math.Pow(10d, -currency.ValueScale);
 
         ProcessProducts(((IEnumerable<PhemexProductBase>)markets.Data.Products ?? Array.Empty<PhemexProductBase>())
             .Concat(markets.Data.PerpProducts ?? Array.Empty<PhemexProductBase>()));

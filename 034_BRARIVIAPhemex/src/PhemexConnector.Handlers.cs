@@ -22,9 +22,9 @@ namespace BRARIVIA.Phemex
 		async Task HandleMarket24PushMessage(WsMarket24Push push)
 		{
 			var market24h = push.Market24h;
-			var s = market24h.Symbol;
+			var symbol = market24h.Symbol;
 			await SwitchToConnectorThreadAsync();
-			ProcessSecurity(s, security =>
+			ProcessSecurity(symbol, security =>
 				{
 					security.TickSize = market24h.TickSize ?? security.TickSize;
 				});
@@ -39,26 +39,25 @@ namespace BRARIVIA.Phemex
 
 			for (var i = 0; i < push.Data.Length; i++)
 			{
-				var js = push.Data[i];
-				var s = (string)js[0];
-				ProcessSecurity(s, security =>
+				var row = push.Data[i];
+				var symbol = (string)row[0];
+				ProcessSecurity(symbol, security =>
 				{
 					// The tick size falls back to the security's current one when the
 					// product has no tick size.
-					security.TickSize = _productIds[s].tickSize ?? security.TickSize;
+					security.TickSize = _productIds[symbol].tickSize ?? security.TickSize;
 					Subscribe?.Invoke(security);
 				});
 			}
 		}
 
-		void HandleTradePush(ContractExecutionReport contractExecutionReport)
+		void HandleTradePush(ContractExecutionReport exec)
 		{
 			// Only fills are recorded; other execution reports such as cancels, amends or funding
 			// entries are ignored.
-			if (contractExecutionReport.ExecStatus != "Trade" || contractExecutionReport.ExecType != "Trade")
+			if (exec.ExecStatus != "Trade" || exec.ExecType != "Trade")
 				return;
 
-			var exec = contractExecutionReport;
 			// Looked up before RunSafe so an unknown symbol throws here, in the push handler,
 			// rather than inside the background task.
 			var instrumentScales = _productIds[exec.Symbol];
@@ -67,7 +66,7 @@ namespace BRARIVIA.Phemex
 				var accountId = user_id;
 				var trade = new MyTrade
 				{
-					Portfolio = Portfolios.FirstOrDefault(x => ((Portfolio)x).AccountID == accountId),
+					Portfolio = Portfolios.FirstOrDefault(x => x.AccountID == accountId),
 					OrderDirection = exec.Side == "Buy" ? OrderDirections.Buy : OrderDirections.Sell,
 					Price = exec.ExecPriceEp * instrumentScales.priceScale,
 					SecurityId = exec.Symbol,

@@ -22,10 +22,10 @@ namespace BRARIVIA.Phemex
 			// The exchange-specific text and the expiry are appended after the path, in that
 			// order, and the whole string is signed.
 			string s = path.Replace("/api", string.Empty) + query + expiry;
-			HMACSHA256 hMACSHA = new HMACSHA256(Encoding.UTF8.GetBytes(ApiSecret));
+			HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(ApiSecret));
 			// HMAC-SHA256 keyed with the UTF-8 bytes of ApiSecret. The digest becomes lowercase
 			// hex with the dashes removed, so bytes 0A-FF become "0aff".
-			return BitConverter.ToString(hMACSHA.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", string.Empty).ToLower();
+			return BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", string.Empty).ToLower();
 		}
 
 		private void OnRateLimiterDelay(RateLimiter limiter, int delay)
@@ -44,11 +44,11 @@ namespace BRARIVIA.Phemex
 			{
 				string symbol = product.Symbol;
 				string type = product.Type;
-				// Perpetual symbols are registered in fs before the type switch, so this entry is
+				// Perpetual symbols are registered in _amendEnabled before the type switch, so this entry is
 				// added even if a later step throws.
 				if (type == "Perpetual")
 				{
-					fs.TryAdd(symbol, false);
+					_amendEnabled.TryAdd(symbol, false);
 				}
 				string exchange;
 				switch (type)
@@ -69,20 +69,20 @@ namespace BRARIVIA.Phemex
 				}
 				// Scales turn exchange integers into real values. PriceScale 4 gives Ep 0.0001, so
 				// a raw price of 123450000 becomes 12345.
-				fr[symbol] = new InstrumentScales
+				_instrumentScales[symbol] = new InstrumentScales
 				{
 					Ep = (decimal)Math.Pow(10d, -product.PriceScale),
 					Er = (decimal)Math.Pow(10d, -product.RatioScale)
 				};
-				// Spot instruments get no Ev. Other types need their settle currency in fn,
+				// Spot instruments get no Ev. Other types need their settle currency in _currencyScales,
 				// otherwise loading stops with KeyNotFoundException.
 				if (type != "Spot")
 				{
-					if (!fn.TryGetValue(product.SettleCurrency, out decimal valueScale))
+					if (!_currencyScales.TryGetValue(product.SettleCurrency, out decimal valueScale))
 					{
 						throw new KeyNotFoundException("Unknown settle currency: " + product.SettleCurrency);
 					}
-					fr[symbol].Ev = valueScale;
+					_instrumentScales[symbol].Ev = valueScale;
 				}
 				// The exchange name is captured per iteration, so each callback gets the market of
 				// its own product.
@@ -95,11 +95,11 @@ namespace BRARIVIA.Phemex
 			string currency = useQuoteCurrency ? security.QuoteCurrency : security.BaseCurrency;
 			// The second argument is true only for spot securities, so the same currency maps to
 			// separate spot and contract portfolio ids.
-			string text = gs(currency, security.Exchange == "PhemexSpot");
+			string portfolioId = GetPortfolioId(currency, security.Exchange == "PhemexSpot");
 			Portfolio result = new Portfolio();
 			// The result is replaced by the portfolio passed to the delegate. If the delegate is
 			// not run, a fresh empty Portfolio is returned.
-			ProcessPortfolio(text, text, delegate (Portfolio p)
+			ProcessPortfolio(portfolioId, portfolioId, delegate (Portfolio p)
 			{
 				p.Balance = 0m;
 				result = p;
@@ -116,12 +116,12 @@ namespace BRARIVIA.Phemex
 			// The row layout is [0] timestamp in ns, [1] side, [2] scaled price, [3] scaled
 			// quantity. The cast needs a boxed long, and any other boxed type throws
 			// InvalidCastException.
-			long num = (long)data[0];
-			DateTime time = PhemexExtensions.FromUnixNs(num);
-			decimal num2 = PhemexExtensions.ObjToDecimal(data[2]) * scales.Item1;
-			decimal item = PhemexExtensions.ObjToDecimal(data[3]) * scales.Item2;
+			long timestamp = (long)data[0];
+			DateTime time = PhemexExtensions.FromUnixNs(timestamp);
+			decimal price = PhemexExtensions.ObjToDecimal(data[2]) * scales.Item1;
+			decimal volume = PhemexExtensions.ObjToDecimal(data[3]) * scales.Item2;
 			// A zero price or size after scaling rejects the whole trade.
-			if (num2 == 0m || item == 0m)
+			if (price == 0m || volume == 0m)
 			{
 				throw new ArgumentOutOfRangeException();
 			}
@@ -138,7 +138,7 @@ namespace BRARIVIA.Phemex
 				throw new ArgumentOutOfRangeException($"Unknown trade direction '{data[1]}'");
 			}
 			// The nanosecond timestamp also serves as the tick id.
-			ProcessTick(securityId, num, time, tradeDirection, num2, item, string.Empty, decimal.Zero);
+			ProcessTick(securityId, timestamp, time, tradeDirection, price, volume, string.Empty, decimal.Zero);
 		}
 
 		private void ProcessDepth(string securityId, (decimal, decimal) scales, WsDepthPush depth)
@@ -149,12 +149,12 @@ namespace BRARIVIA.Phemex
 				// levels are tracked.
 				if (depth.Type == "snapshot")
 				{
-					fq.Clear();
+					_domBuilder.Clear();
 				}
 				DateTime time = PhemexExtensions.FromUnixNs(depth.Timestamp);
-				DomBuilder.DomChangesTracker tracker = fq.BeginChanges(securityId);
+				DomBuilder.DomChangesTracker tracker = _domBuilder.BeginChanges(securityId);
 				Book book = depth.Book;
-				BookP obj = depth.BookP;
+				BookP bookP = depth.BookP;
 				List<MarketDepth> depths = new List<MarketDepth>();
 				// When Book is null, BookP is used. If both are null, the resulting exception is
 				// caught and logged below.
@@ -171,13 +171,13 @@ namespace BRARIVIA.Phemex
 				}
 				else
 				{
-					if (obj.Bids != null)
+					if (bookP.Bids != null)
 					{
-						depths.AddRange(CreateMarketDepths(obj.Bids, MarketDataType.Bid, time, scales));
+						depths.AddRange(CreateMarketDepths(bookP.Bids, MarketDataType.Bid, time, scales));
 					}
-					if (obj.Asks != null)
+					if (bookP.Asks != null)
 					{
-						depths.AddRange(CreateMarketDepths(obj.Asks, MarketDataType.Ask, time, scales));
+						depths.AddRange(CreateMarketDepths(bookP.Asks, MarketDataType.Ask, time, scales));
 					}
 				}
 				// Bids are tracked before asks, in the order the exchange sent them.
@@ -237,16 +237,16 @@ namespace BRARIVIA.Phemex
 
 		private void ProcessSpotWallet(WsSpotWallet data)
 		{
-			string text = gs(data.Currency, true);
-			if (!fn.TryGetValue(data.Currency, out var value))
+			string portfolioId = GetPortfolioId(data.Currency, true);
+			if (!_currencyScales.TryGetValue(data.Currency, out var valueScale))
 			{
 				LoggerHelper.LogWarn(this, "Failed to retrieve currency '" + data.Currency + "' from Phemex instruments");
 				return;
 			}
 			// Ev-scaled integers times the currency scale give real amounts.
-			decimal balance = (decimal)data.BalanceEv * value;
-			decimal locked = (decimal)(data.LockedTradingBalanceEv + data.LockedWithdrawEv) * value;
-			ProcessPortfolio(text, text, delegate(Portfolio p)
+			decimal balance = data.BalanceEv * valueScale;
+			decimal locked = (data.LockedTradingBalanceEv + data.LockedWithdrawEv) * valueScale;
+			ProcessPortfolio(portfolioId, portfolioId, delegate(Portfolio p)
 			{
 				// The exchange balance is free plus locked. For example, balance 100 and locked 20
 				// give 120.
@@ -291,10 +291,10 @@ namespace BRARIVIA.Phemex
 		{
 			// An empty ClOrdID passes the digit check, but the next line replaces it with a hash
 			// of the order id and symbol.
-			long num = trade.ClOrdID.All(char.IsDigit) ? trade.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(trade.ClOrdID.GetHashCode());
-			long value = string.IsNullOrEmpty(trade.ClOrdID) ? GetHashOrderId(trade.OrderID, trade.Symbol) : num;
-			var scales = gp(trade.Symbol);
-			ProcessMyTrade(value, trade.ExecID, delegate(MyTrade v)
+			long clientId = trade.ClOrdID.All(char.IsDigit) ? trade.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(trade.ClOrdID.GetHashCode());
+			long orderId = string.IsNullOrEmpty(trade.ClOrdID) ? GetHashOrderId(trade.OrderID, trade.Symbol) : clientId;
+			var scales = GetScales(trade.Symbol);
+			ProcessMyTrade(orderId, trade.ExecID, delegate(MyTrade v)
 			{
 				v.AccountID = SpotAccountID;
 				v.Commission = 0m;
@@ -313,12 +313,12 @@ namespace BRARIVIA.Phemex
 
 		private void ProcessContractTrade(ContractOrder data)
 		{
-			long num = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
-			long value = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(data.OrderID, data.Symbol) : num;
-			InstrumentScales scales = fr[data.Symbol];
-			ProcessMyTrade(value, data.ExecID, delegate(MyTrade v)
+			long clientId = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
+			long orderId = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(data.OrderID, data.Symbol) : clientId;
+			InstrumentScales scales = _instrumentScales[data.Symbol];
+			ProcessMyTrade(orderId, data.ExecID, delegate(MyTrade v)
 			{
-				string portfolioId = gs(data.Currency, false);
+				string portfolioId = GetPortfolioId(data.Currency, false);
 				v.AccountID = portfolioId;
 				v.Commission = 0m;
 				v.CommissionCurrency = "USDT";
@@ -326,7 +326,7 @@ namespace BRARIVIA.Phemex
 				v.OrderDirection = data.Side == "Sell" ? OrderDirections.Sell : OrderDirections.Buy;
 				v.Portfolio = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == portfolioId);
 				v.Volume = PhemexExtensions.ObjToDecimal(data.CumQty);
-				v.Price = (decimal)data.PriceEp * scales.Ep;
+				v.Price = data.PriceEp * scales.Ep;
 				// The value is derived as position times price, for example 2 × 30000 = 60000.
 				v.Value = v.Volume * v.Price;
 			});
@@ -334,11 +334,11 @@ namespace BRARIVIA.Phemex
 
 		private void ProcessHedgedTrade(OrderP data)
 		{
-			long num = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
-			long value = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(data.OrderID, data.Symbol) : num;
-			ProcessMyTrade(value, data.ExecID, delegate(MyTrade v)
+			long clientId = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
+			long orderId = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(data.OrderID, data.Symbol) : clientId;
+			ProcessMyTrade(orderId, data.ExecID, delegate(MyTrade v)
 			{
-				string portfolioId = gs(data.Currency, false);
+				string portfolioId = GetPortfolioId(data.Currency, false);
 				v.AccountID = portfolioId;
 				v.Commission = 0m;
 				v.CommissionCurrency = "USDT";
@@ -366,13 +366,13 @@ namespace BRARIVIA.Phemex
 				// A missing security only logs, but a missing portfolio throws.
 				throw new NullReferenceException("Portfolio '" + position.Symbol + "' does not existed");
 			}
-			InstrumentScales scales = fr[position.Symbol];
+			InstrumentScales scales = _instrumentScales[position.Symbol];
 			string accountId = portfolio.AccountID;
 			// Short positions are stored as negative sizes.
-			decimal linear = ((position.Side == "Sell") ? (0m - position.Size) : position.Size);
-			decimal entryPrice = (decimal)position.AvgEntryPriceEp * scales.Ep;
-			decimal liquidationPrice = (decimal)position.LiquidationPriceEp * scales.Ep;
-			decimal pnl = (decimal)position.CurTermRealisedPnlEv * scales.Ev;
+			decimal linear = position.Side == "Sell" ? -position.Size : position.Size;
+			decimal entryPrice = position.AvgEntryPriceEp * scales.Ep;
+			decimal liquidationPrice = position.LiquidationPriceEp * scales.Ep;
+			decimal pnl = position.CurTermRealisedPnlEv * scales.Ev;
 			ProcessPosition(accountId, security.Instrument, delegate(bool _, ISecurityPositionManager al)
 			{
 				// The signed size, the entry price, the realised profit and the liquidation price.
@@ -413,27 +413,27 @@ namespace BRARIVIA.Phemex
 		private void ProcessContractOrder(ContractOrder data)
 		{
 			string symbol = data.Symbol;
-			var scales = gp(symbol);
-			string portfolioId = gs(data.Currency, false);
-			string? text = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == portfolioId)?.AccountID;
+			var scales = GetScales(symbol);
+			string portfolioId = GetPortfolioId(data.Currency, false);
+			string? accountId = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == portfolioId)?.AccountID;
 			// If no contract portfolio exists yet, one is created from the symbol's quote currency
 			// and its id is used directly.
-			if (text == null)
+			if (accountId == null)
 			{
 				Security? security = Securities.FirstOrDefault((Security p) => p.SecurityId == symbol);
 				CreatePortfolio(security, true);
-				text = portfolioId;
+				accountId = portfolioId;
 			}
 			string orderId = data.OrderID;
-			long num = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
-			long id = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(orderId, symbol) : num;
-			ProcessOrder(text, symbol, id, delegate(bool isPartial, Order order)
+			long clientId = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
+			long id = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(orderId, symbol) : clientId;
+			ProcessOrder(accountId, symbol, id, delegate(bool isPartial, Order order)
 			{
 				order.Balance = (PhemexExtensions.ObjToDecimal(data.OrderQty) - PhemexExtensions.ObjToDecimal(data.CumQty)) * scales.Ep;
-				order.Commission = (decimal)data.CumValueEv * scales.Er;
+				order.Commission = data.CumValueEv * scales.Er;
 				order.CommissionCurrency = portfolioId;
 				order.State = OrderStates.Active;
-				order.Price = (decimal)data.PriceEp * scales.Ep;
+				order.Price = data.PriceEp * scales.Ep;
 				order.QuantityToFill = PhemexExtensions.ObjToDecimal(data.OrderQty);
 				order.Unfilled = order.QuantityToFill - PhemexExtensions.ObjToDecimal(data.CumQty);
 				if (isPartial)
@@ -446,33 +446,33 @@ namespace BRARIVIA.Phemex
 		private void ProcessSpotOrder(SpotOrder data)
 		{
 			string symbol = data.Symbol;
-			var scales = gp(symbol);
+			var scales = GetScales(symbol);
 			// Spot orders need the quote-currency spot portfolio to exist already, otherwise they
 			// throw instead of creating it.
-			string? asset = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == gs(data.QuoteCurrency, true))?.AccountID;
+			string? asset = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == GetPortfolioId(data.QuoteCurrency, true))?.AccountID;
 			if (asset == null)
 			{
 				throw new KeyNotFoundException("Failed to find portfolio with name=" + data.QuoteCurrency + " in connector");
 			}
 			string orderId = data.OrderID;
-			long num = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
-			long id = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(orderId, symbol) : num;
+			long clientId = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
+			long id = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(orderId, symbol) : clientId;
 			ProcessOrder(asset, symbol, id, delegate(bool isPartial, Order order)
 			{
-				decimal num2 = PhemexExtensions.ObjToDecimal(data.OrderQtyRq) - PhemexExtensions.ObjToDecimal(data.CumQtyRq);
-				decimal num3 = PhemexExtensions.ObjToDecimal(data.CumValueRv);
+				decimal remaining = PhemexExtensions.ObjToDecimal(data.OrderQtyRq) - PhemexExtensions.ObjToDecimal(data.CumQtyRq);
+				decimal cumulativeValue = PhemexExtensions.ObjToDecimal(data.CumValueRv);
 				DateTime updateTimeNs = data.TransactTimeNs.FromUnixNs();
-				decimal num4 = PhemexExtensions.ObjToDecimal(data.OrderQtyRq);
-				decimal num5 = PhemexExtensions.ObjToDecimal(data.PriceRp);
+				decimal orderQuantity = PhemexExtensions.ObjToDecimal(data.OrderQtyRq);
+				decimal price = PhemexExtensions.ObjToDecimal(data.PriceRp);
 				decimal executedQuantity = PhemexExtensions.ObjToDecimal(data.CumQtyRq);
 				// The spot remaining amount is OrderQtyRq minus CumQtyRq, scaled by Er. For
 				// example, 5 − 2 leaves 3 before scaling.
-				order.Balance = num2 * scales.Er;
-				order.Commission = num3 * scales.Er;
+				order.Balance = remaining * scales.Er;
+				order.Commission = cumulativeValue * scales.Er;
 				order.CommissionCurrency = data.QuoteCurrency;
 				order.State = OrderStates.Active;
-				order.Price = num5 * scales.Ep;
-				order.QuantityToFill = num4;
+				order.Price = price * scales.Ep;
+				order.QuantityToFill = orderQuantity;
 				// What is left is OrderQtyRq minus CumQtyRq: 5 − 2 leaves 3.
 				order.Unfilled = order.QuantityToFill - executedQuantity;
 				if (isPartial)
@@ -486,15 +486,15 @@ namespace BRARIVIA.Phemex
 		private void ProcessHedgedOrder(OrderP data)
 		{
 			string symbol = data.Symbol;
-			string portfolioId = gs(data.Currency, false);
+			string portfolioId = GetPortfolioId(data.Currency, false);
 			string? asset = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == portfolioId)?.AccountID;
 			if (asset == null)
 			{
 				throw new KeyNotFoundException("Failed to find portfolio with name=" + data.Currency + " in connector");
 			}
 			string orderId = data.OrderID;
-			long num = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
-			long id = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(orderId, symbol) : num;
+			long clientId = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
+			long id = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(orderId, symbol) : clientId;
 			ProcessOrder(asset, symbol, id, delegate(bool isPartial, Order order)
 			{
 				// Hedged quantities and prices are used without scaling.

@@ -13,32 +13,32 @@ namespace BRARIVIA.Phemex
 {
     public partial class PhemexConnector : AsyncConnector<string, string>
     {
-        public string ApiKey { get => ge; set => ge = value; }
-        public string ApiSecret { get => gf; set => gf = value; }
-        public bool UseTestnet { get => gg; set => gg = value; }
-        public string PortfolioName { get => gh; set => gh = value; }
+        public string ApiKey { get => _apiKey; set => _apiKey = value; }
+        public string ApiSecret { get => _apiSecret; set => _apiSecret = value; }
+        public bool UseTestnet { get => _useTestnet; set => _useTestnet = value; }
+        public string PortfolioName { get => _portfolioName; set => _portfolioName = value; }
 
         private void SendAuth(ObvenoWebSocket socket)
         {
-            // Only the current socket held in gl is authenticated; a stale or different socket is
+            // Only the current socket held in _privateSocket is authenticated; a stale or different socket is
             // ignored.
-            if (socket != gl)
+            if (socket != _privateSocket)
                 return;
 
             // Expiry is one minute ahead in Unix seconds, so the login must reach the server
             // within that window or the signature is stale.
             var expiry = DateTime.UtcNow.AddMinutes(1).ToUnixTimestamp();
-            var id = GenerateSignature(expiry);
+            var signature = GenerateSignature(expiry);
 
             var request = new WsRequest(1000)
             {
                 Method = BRARIVIA.Phemex.WsMessages.Consts.MethodUserAuth,
-                Parameters = new object[] { "API_KEY", ApiKey, id, expiry },
+                Parameters = new object[] { "API_KEY", ApiKey, signature, expiry },
             };
 
-            // Sent on gl rather than the argument, which the guard above has already shown to be
+            // Sent on _privateSocket rather than the argument, which the guard above has already shown to be
             // the same instance.
-            SendRequest(request, gl);
+            SendRequest(request, _privateSocket);
         }
 
         /// <summary>
@@ -116,24 +116,24 @@ namespace BRARIVIA.Phemex
         }
 
         /// <summary>
-        /// Each request carries its own numeric id so replies can be told apart; all go to gl and
+        /// Each request carries its own numeric id so replies can be told apart; all go to _privateSocket and
         /// are skipped when it is null or closed.
         /// </summary>
         private void SendHearBeat()
         {
             var ping = new WsRequest(2000) { Method = BRARIVIA.Phemex.WsMessages.Consts.MethodServerPing };
             var pingSpot = new WsRequest(2200) { Method = BRARIVIA.Phemex.WsMessages.Consts.MethodServerPingSpot };
-            SendRequest(ping, gl);
-            SendRequest(pingSpot, gl);
+            SendRequest(ping, _privateSocket);
+            SendRequest(pingSpot, _privateSocket);
 
             var queryBalance = new WsRequest(2300){ Method = BRARIVIA.Phemex.WsMessages.Consts.MethodBalanceQuery };
-            SendRequest(queryBalance, gl);
+            SendRequest(queryBalance, _privateSocket);
 
             var queryOrder = new WsRequest(3000){ Method = BRARIVIA.Phemex.WsMessages.Consts.MethodQueryOrder };
-            SendRequest(queryOrder, gl);
+            SendRequest(queryOrder, _privateSocket);
 
             var querySpotOrder = new WsRequest(3100){ Method = BRARIVIA.Phemex.WsMessages.Consts.MethodQuerySpotOrder };
-            SendRequest(querySpotOrder, gl);
+            SendRequest(querySpotOrder, _privateSocket);
         }
 
         private void LogSocketDebug(ObvenoWebSocket socket, string message)

@@ -186,18 +186,18 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 					ClientId = v.OrderID,
 					Status = v.OrderStatus.ToOrderStatus(),
 					ExecutionType = v.ExecStatus.ToExecutionType(),
-					Price = v.Price != null ? (decimal)v.Price : (decimal)(v.PriceRp ?? 0),
-					Volume = (decimal)(v.Qty ?? 0),
+					Price = v.Price != null ? (decimal)v.Price : v.PriceRp ?? 0,
+					Volume = v.Qty ?? 0,
 					CommissionCurrency = v.Currency,
 					OrderCondition = v.Side.ToOrderCondition(),
 					ActivationTime = v.TransactTimeNs?.FromUnixNs(),
 					Time = v.TransactTimeNs?.FromUnixNs(),
 					Comment = v.ActionDescription,
 					Portfolio = new Portfolio() { Name = v.AccountId.ToString() },
-					AvgPrice = (decimal)(v.AvgTransactPriceEp ?? 0) * instrumentScales.Ep,
-					TriggerPrice = (decimal)(v.StopPxEp ?? -1) * instrumentScales.Ep,
-					Balance = (decimal)(v.LeavesQty ?? 0),
-					Commission = (decimal)(v.CumFeeEv ?? 0) * instrumentScales.Ev,
+					AvgPrice = (v.AvgTransactPriceEp ?? 0) * instrumentScales.Ep,
+					TriggerPrice = (v.StopPxEp ?? -1) * instrumentScales.Ep,
+					Balance = v.LeavesQty ?? 0,
+					Commission = (v.CumFeeEv ?? 0) * instrumentScales.Ev,
 				});
 
 				return Task.CompletedTask;
@@ -210,7 +210,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 					OrderId = v.OrderID,
 				};
 
-				trade.Price = (decimal)v.ExecPriceEp * instrumentScales.Ep;
+				trade.Price = v.ExecPriceEp * instrumentScales.Ep;
 				trade.Time = v.TransactTimeNs.FromUnixNs();
 				trade.OrderDirection = v.Side == OrderSide.Buy ? OrderDirections.Buy : OrderDirections.Sell;
 				trade.Volume = v.ExecQty;
@@ -279,9 +279,9 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 				var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 				this.LogDebug(MessageTemplates.ReceiveRequest, method.ToString(), url, content, sw.ElapsedMilliseconds);
 
-				var obj = JsonConvert.DeserializeObject<T>(content);
-				this.LogDebug(MessageTemplates.DeserializeObject, obj);
-				return obj;
+				var result = JsonConvert.DeserializeObject<T>(content);
+				this.LogDebug(MessageTemplates.DeserializeObject, result);
+				return result;
 			}
 			catch (HttpRequestException e)
 			{
