@@ -21,11 +21,11 @@ namespace BRARIVIA.Phemex
 		{
 			// The exchange-specific text and the expiry are appended after the path, in that
 			// order, and the whole string is signed.
-			string s = path.Replace("/api", string.Empty) + query + expiry;
+			string message = path.Replace("/api", string.Empty) + query + expiry;
 			HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(ApiSecret));
 			// HMAC-SHA256 keyed with the UTF-8 bytes of ApiSecret. The digest becomes lowercase
 			// hex with the dashes removed, so bytes 0A-FF become "0aff".
-			return BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", string.Empty).ToLower();
+			return BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(message))).Replace("-", string.Empty).ToLower();
 		}
 
 		private void OnRateLimiterDelay(RateLimiter limiter, int delay)

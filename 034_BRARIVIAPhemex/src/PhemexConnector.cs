@@ -155,7 +155,7 @@ public partial class PhemexConnector : Connector
         var waitTries = 0;
         // This wait blocks the calling thread for up to about ten seconds. After that the sockets
         // are replaced, so the loop can end.
-        while (_publicSockets.Any(@as => @as.IsConnected || @as.IsConnecting) || this._privateSocket.IsConnected || this._privateSocket.IsConnecting)
+        while (_publicSockets.Any(socket => socket.IsConnected || socket.IsConnecting) || this._privateSocket.IsConnected || this._privateSocket.IsConnecting)
         {
             Task.Delay(1000).Wait();
             waitTries++;

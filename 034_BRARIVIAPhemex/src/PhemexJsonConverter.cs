@@ -16,9 +16,9 @@ public class PhemexJsonConverter : JsonConverter
 	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 	{
 		var token = JToken.ReadFrom(reader);
-		var obj = CreateConvertedObject(token);
-		serializer.Populate(token.CreateReader(), obj);
-		return obj;
+		var result = CreateConvertedObject(token);
+		serializer.Populate(token.CreateReader(), result);
+		return result;
 	}
 
 	/// <summary>
@@ -90,13 +90,12 @@ public class PhemexJsonConverter : JsonConverter
 				{
 					// This key appears in both the hedged and the plain 24h push, so its value
 					// decides the type, and unknown values throw.
-					string text;
-					text = token["spot_p_market24h"]?.ToObject<string>();
-					if (text == "spot_p_market24h.hedged.update")
+					string pushType = token["spot_p_market24h"]?.ToObject<string>();
+					if (pushType == "spot_p_market24h.hedged.update")
 					{
 						return new WsMarket24HedgedPush();
 					}
-					else if (text == "spot_p_market24h.update")
+					else if (pushType == "spot_p_market24h.update")
 					{
 						return new WsMarket24Push();
 					}
