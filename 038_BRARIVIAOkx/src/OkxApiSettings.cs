@@ -10,7 +10,7 @@ public class OkxApiSettings
     /// <summary>
     /// Null until set, which differs from an empty name.
     /// </summary>
-    private string portfolioName = (string) null;
+    private string portfolioName = null;
     
     /// <summary>
     /// Starts as the localized prompt text, not empty, so a blank key field is never shown.

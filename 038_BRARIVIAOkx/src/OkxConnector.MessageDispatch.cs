@@ -27,19 +27,19 @@ namespace BRARIVIA.Okx
 		/// async void, so an exception escaping here is not observed by any caller; the default
 		/// branch throws on purpose anyway.
 		/// </summary>
-		private async void OnWsMessage(ObvenoWebSocket socket, string text)
+		private async void OnWsMessage(ObvenoWebSocket socket, string json)
 		{
-			LogCommand(socket, "Message: {0}", new object[] { text });
+			LogCommand(socket, "Message: {0}", new object[] { json });
 
 			// Plain-text keepalive replies are not JSON and would fail deserialization.
-			if (text == "pong")
+			if (json == "pong")
 				return;
 
 			object msg;            
 			try
 			{				
-				msg = JsonConvert.DeserializeObject<object>(text, _okxConverter);
-				if (text == null)
+				msg = JsonConvert.DeserializeObject<object>(json, _okxConverter);
+				if (json == null)
 				{
 					LogWarn(socket, "null");
 					return;

@@ -194,8 +194,8 @@ public partial class OkxConnector : AsyncConnector<string, string>
                 _ => Info.SettleCcy,
             };
             // Quote precision falls back to 2 when the currency is not in the precision store.
-            security.QuoteCurrencyPrecision = Connector._currencyPrecisionStore.TryGetValue(security.QuoteCurrency, out decimal value) ?
-                value : 2;
+            security.QuoteCurrencyPrecision = Connector._currencyPrecisionStore.TryGetValue(security.QuoteCurrency, out decimal precision) ?
+                precision : 2;
             security.Parent = Info;
         }
     }

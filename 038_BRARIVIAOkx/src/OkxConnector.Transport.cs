@@ -27,9 +27,9 @@ public partial class OkxConnector : AsyncConnector<string, string>
 		case "60009":
 			// TryRemove means the pending connect is faulted at most once, even if several error
 			// replies arrive for the same socket.
-			if (_socketTasks.TryRemove(sender, out var value2))
+			if (_socketTasks.TryRemove(sender, out var connectTask))
 			{
-				value2.SetException(new WebException("Connect to websocket error because:" + message.Message));
+				connectTask.SetException(new WebException("Connect to websocket error because:" + message.Message));
 			}
 			break;
 		default:
@@ -78,8 +78,8 @@ public partial class OkxConnector : AsyncConnector<string, string>
 	private static (long, string) CreateSignature(string secretKey)
 	{
 		int timestamp = Utils.Common.DateTimeExtensions.ToUnixTimestamp(DateTime.UtcNow);
-		string text = $"{timestamp}";
-		byte[] bytes = Encoding.UTF8.GetBytes(text);
+		string message = $"{timestamp}";
+		byte[] bytes = Encoding.UTF8.GetBytes(message);
 		HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(secretKey));
 		string sign = Convert.ToBase64String(hmac.ComputeHash(bytes));
 		return ((long)timestamp, sign);
@@ -92,11 +92,11 @@ public partial class OkxConnector : AsyncConnector<string, string>
 			LoggerHelper.LogDebug(this, $"Websocket {message} new message is null");
 			return;
 		}
-		string message4log;
+		string messageText;
 		try
 		{
 			// A string is sent as is, and any other object is serialized to JSON.
-			message4log = ((message as string) ?? JsonConvert.SerializeObject(message));
+			messageText = ((message as string) ?? JsonConvert.SerializeObject(message));
 		}
 		catch (Exception exception)
 		{
@@ -109,16 +109,16 @@ public partial class OkxConnector : AsyncConnector<string, string>
 			// dropped, with no queueing.
 			if (!webSocket.IsConnected)
 			{
-				LoggerHelper.LogDebug(this, "Отправка сообщения при отсутствии подключения " + message4log);
+				LoggerHelper.LogDebug(this, "Отправка сообщения при отсутствии подключения " + messageText);
 			}
 			else
 			{
-				webSocket.SendAsync(message4log);
+				webSocket.SendAsync(messageText);
 			}
 		}
-		catch (Exception exception2)
+		catch (Exception exception)
 		{
-			LoggerHelper.LogError(this, "Exception in sending heartbeat ping to websocket", exception2, true);
+			LoggerHelper.LogError(this, "Exception in sending heartbeat ping to websocket", exception, true);
 		}
 	}
 
@@ -157,8 +157,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
 	private async Task<T> RestRequestAsync<T>(bool isPrivate, HttpMethod httpMethod, string url, string content = null)
 	{
 		HttpRequestMessage request = (isPrivate ? CreateHttpRequest(httpMethod, url, content) : new HttpRequestMessage(httpMethod, url));
-		bool demoAccount = ApiSettings.DemoAccount;
-		if (demoAccount)
+		if (ApiSettings.DemoAccount)
 		{
 			// Marks every request, public or private, as simulated trading when the demo account
 			// is set.
@@ -181,29 +180,29 @@ public partial class OkxConnector : AsyncConnector<string, string>
 			{
 				throw new UnauthorizedAccessException();
 			}
-			string text = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
-			LoggerHelper.LogDebug(this, "Response from RestRequestAsync {0} {1}", httpMethod.ToString(), requestUri, text, stopwatch.ElapsedMilliseconds);
-			T obj = JsonConvert.DeserializeObject<T>(text);
-			LoggerHelper.LogDebug(this, "Received raw response {0}", obj);
-			return obj;
+			string responseText = await httpResponseMessage.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
+			LoggerHelper.LogDebug(this, "Response from RestRequestAsync {0} {1}", httpMethod.ToString(), requestUri, responseText, stopwatch.ElapsedMilliseconds);
+			T result = JsonConvert.DeserializeObject<T>(responseText);
+			LoggerHelper.LogDebug(this, "Received raw response {0}", result);
+			return result;
 		}
 		catch (HttpRequestException ex)
 		{
 			throw new Exception("Http error:" + ex.Message, ex);
 		}
-		catch (TaskCanceledException ex2)
+		catch (TaskCanceledException ex)
 		{
 			// A timed-out HttpClient request surfaces as TaskCanceledException and is mapped to
 			// TimeoutException.
-			throw new TimeoutException(ex2.Message, ex2);
+			throw new TimeoutException(ex.Message, ex);
 		}
 		catch (UnauthorizedAccessException)
 		{
 			throw;
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
-			throw new Exception($"Failed Rest request {httpMethod}:{requestUri}. Message:{ex3.Message}", ex3);
+			throw new Exception($"Failed Rest request {httpMethod}:{requestUri}. Message:{ex.Message}", ex);
 		}
 	}
 

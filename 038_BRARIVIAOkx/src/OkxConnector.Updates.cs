@@ -75,10 +75,10 @@ namespace BRARIVIA.Okx
         {
             await WaitConnectorQueueAsync();
 
-            Security[] array = Extensions.Filter(Securities, filter, true, true, true).CastToArray<Security>();
+            Security[] securities = Extensions.Filter(Securities, filter, true, true, true).CastToArray<Security>();
             // An empty match still raises a result, carrying an error that names the filter code.
-            Exception ex = (array.Length == 0) ? new Exception("Can't find security " + filter.Code) : null;
-            RaiseSearchSecuritiesResult(filter, ex, array);
+            Exception error = (securities.Length == 0) ? new Exception("Can't find security " + filter.Code) : null;
+            RaiseSearchSecuritiesResult(filter, error, securities);
         }
 
         private bool UpdatePositionRisk(ISecurityPositionManager manager, OkxPosition position, decimal liquidationPrice,
@@ -127,8 +127,8 @@ namespace BRARIVIA.Okx
 
             // A pending subscription wait for this socket is completed once, and removing it first
             // stops a second completion.
-            if (_socketTasks.TryRemove(wsSub, out var value))
-                value.SetResult(wsSub);
+            if (_socketTasks.TryRemove(wsSub, out var connectTask))
+                connectTask.SetResult(wsSub);
 
             var publicSocket = wsSub as OkxPublicWebsocket;
 

@@ -50,20 +50,20 @@ namespace BRARIVIA.Okx
             if (MySubs.Count + subs.Count >= _subscriptionLimit)
                 return false;
             
-            foreach (var s in subs)
+            foreach (var request in subs)
             {
-                var q = s as WsInstrumentSubscription;
-                if (q != null)
+                var subscription = request as WsInstrumentSubscription;
+                if (subscription != null)
                 {
                     MySubs.Add(new PublicSubscription{
-                        SecurityId = q.InstId, Type = q.Channel
+                        SecurityId = subscription.InstId, Type = subscription.Channel
                     });
                 }
                 else
                 {
                     // A non-subscription request throws midway, leaving earlier items of the same
                     // batch already recorded.
-                    throw new ArgumentOutOfRangeException("Can not use this type " + s.GetType().Name);
+                    throw new ArgumentOutOfRangeException("Can not use this type " + request.GetType().Name);
                 }
             }
 
@@ -93,9 +93,9 @@ namespace BRARIVIA.Okx
             await _reqLimiter.WaitAsync(1);
         }
 
-        private void ReqThrottle(RateLimiter arg1, int arg2)
+        private void ReqThrottle(RateLimiter limiter, int delay)
         {
-            this.LogWarn($"Ws reach {arg2} requests delay");
+            this.LogWarn($"Ws reach {delay} requests delay");
         }
         
         #endregion
