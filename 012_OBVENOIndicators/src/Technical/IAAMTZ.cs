@@ -575,17 +575,17 @@ namespace OBVENO.Indicators.Technical
             // Both the chat ID and the text are URL-escaped, and null is sent as an empty value.
             var url = $"https://api.telegram.org/bot{_telToken}/sendMessage?chat_id={Uri.EscapeDataString(destID ?? "")}&text={Uri.EscapeDataString(text ?? "")}";
             WebClient client = new WebClient();
-            string str = null;
+            string response = null;
             try
             {
                 // DownloadString is synchronous, so the calculation waits for the HTTP reply.
-                str = client.DownloadString(url);
+                response = client.DownloadString(url);
             }
             catch
             {
                 return null;
             }
-            return str;
+            return response;
         }
         #endregion
     }

@@ -202,7 +202,7 @@ namespace OBVENO.Indicators.Technical
         protected override void OnInitialize()
         {
             // The timer starts at once and fires every 30 ms.
-            _timer = new Timer(ck, null, TimeSpan.Zero, TimeSpan.FromMilliseconds(30));
+            _timer = new Timer(OnTimerTick, null, TimeSpan.Zero, TimeSpan.FromMilliseconds(30));
         }
 
         private void TryCenterPrice()

@@ -261,12 +261,12 @@ namespace OBVENO.Indicators.Technical
             }
         }
 
-        private void TradingManager_OrderRegisterFailed(Order arg1, string arg2)
+        private void TradingManager_OrderRegisterFailed(Order order, string error)
         {
             AddError(Strings.OrderRegisterFailed);
         }
 
-        private void TradingManager_OrderCancelFailed(Order arg1, string arg2)
+        private void TradingManager_OrderCancelFailed(Order order, string error)
         {
             AddError(Strings.OrderCancelFailed);
         }
@@ -413,7 +413,7 @@ namespace OBVENO.Indicators.Technical
             _redrawAll = true;
         }
 
-        private void TradingManager_PortfolioSelected(Portfolio obj)
+        private void TradingManager_PortfolioSelected(Portfolio portfolio)
         {
             Utils.Common.Logging.LoggerHelper.LogInfo(this, "selected portfolio changed");
 

@@ -405,21 +405,21 @@ public partial class TradingDepthOfMarket : Indicator, IHeatmap
                         }
                     }
 
-                    var value2 = buyValues[index];
+                    var buyValue = buyValues[index];
 
-                    if (value2 <= 0)
+                    if (buyValue <= 0)
                     {
                         continue;
                     }
 
-                    var col2 = Math.Max(3, (int)(value2 * height / max));
+                    var col2 = Math.Max(3, (int)(buyValue * height / max));
                     var point2 = askPoints[index];
                     var rectBuy = new Rectangle(point2.X - col2, point2.Y - col2, col2 * 2, col2 * 2);
                     context.FillEllipse(_heatmapBuyTradesColor, rectBuy);
 
                     if (IsPointInsideRectangle(_lastMousePosition, rectBuy))
                     {
-                        buyVol += value2;
+                        buyVol += buyValue;
                         context.FillEllipse(_heatmapBuyTradesColor, rectBuy);
                     }
                 }
@@ -497,19 +497,19 @@ public partial class TradingDepthOfMarket : Indicator, IHeatmap
             var pX = positionX + region.X;
             points.Add(new Tuple<int, int>(pX, positionY));
             var sizeString = new Size(5, 5);
-            string str = null;
+            string volumeText = null;
 
             if (item.Volume >= CalbeVanFilter.Value)
             {
-                str = ChartInfo.TryGetMinimizedVolumeString(item.Volume);
+                volumeText = ChartInfo.TryGetMinimizedVolumeString(item.Volume);
 
-                if (str == "0")
+                if (volumeText == "0")
                 {
-                    str = null;
+                    volumeText = null;
                 }
                 else
                 {
-                    sizeString = context.MeasureString(str, _calbeVanfont.RenderObject);
+                    sizeString = context.MeasureString(volumeText, _calbeVanfont.RenderObject);
                 }
             }
 
@@ -546,7 +546,7 @@ public partial class TradingDepthOfMarket : Indicator, IHeatmap
             }
 
             item.Rectangle = rectangle;
-            item.StrVol = str;
+            item.StrVol = volumeText;
 
             lastPositionX = rectangle.X + rectangle.Width;
         }
@@ -754,7 +754,7 @@ public partial class TradingDepthOfMarket : Indicator, IHeatmap
         return saved;
     }
 
-    private void ck(object e)
+    private void OnTimerTick(object state)
     {
         // Ticks stop doing anything once no trades have come in for 60 seconds, so a quiet market
         // doesn't keep redrawing.

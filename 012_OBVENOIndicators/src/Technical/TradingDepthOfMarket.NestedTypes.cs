@@ -480,17 +480,17 @@ namespace OBVENO.Indicators.Technical
 									continue;
 								}
 
-								var val = calculatedPositions.FirstOrDefault(t => t.Price == priceValue.Price);
-								if (val == null)
+								var positionValue = calculatedPositions.FirstOrDefault(t => t.Price == priceValue.Price);
+								if (positionValue == null)
 								{
-									val = new PositionValue(priceValue.Price, volume);
-									PositionToClose = val;
-									calculatedPositions.Add(val);
+									positionValue = new PositionValue(priceValue.Price, volume);
+									PositionToClose = positionValue;
+									calculatedPositions.Add(positionValue);
 								}
 								else
 								{
-									PositionToClose = val;
-									val.Volume += volume;
+									PositionToClose = positionValue;
+									positionValue.Volume += volume;
 								}
 							}
 						}
