@@ -142,16 +142,16 @@ public abstract class ContentLoadingBehaviorBase<TElement> : Behavior<TElement>
 
 	private void OnAssociatedObjectLoaded(object sender, RoutedEventArgs e)
 	{
-		TElement value = (TElement)sender;
-		object selectObject = ContentLoadingBehaviorBase<TElement>.GetSelectObject(value);
-		object value2 = GetValue(value);
+		TElement element = (TElement)sender;
+		object selectObject = ContentLoadingBehaviorBase<TElement>.GetSelectObject(element);
+		object currentObject = GetValue(element);
 		// Nothing is replayed when there is no selection or the view already holds that same
 		// instance, compared by reference.
-		if (selectObject == null || value2 == selectObject)
+		if (selectObject == null || currentObject == selectObject)
 		{
 			return;
 		}
-		ContentLoadingBehaviorBase<TElement>.NotifySelectedObjectChanged(value, selectObject);
+		ContentLoadingBehaviorBase<TElement>.NotifySelectedObjectChanged(element, selectObject);
 	}
 
 	protected override void OnAttached()

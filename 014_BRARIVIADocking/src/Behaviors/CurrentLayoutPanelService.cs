@@ -105,30 +105,30 @@ public class CurrentLayoutPanelService : ServiceBaseGeneric<LayoutPanel>, ICurre
         // marked active.
         AssociatedObject.IsActive = false;
         AssociatedObject.IsActive = true;
-        var w = LayoutHelper.FindParentObject<FloatingPaneWindow>(AssociatedObject);
-        if (w is null)
+        var window = LayoutHelper.FindParentObject<FloatingPaneWindow>(AssociatedObject);
+        if (window is null)
             return;
-        var group = DockLayoutManager.GetLayoutItem(w.Container) as Dock.FloatGroup;
+        var group = DockLayoutManager.GetLayoutItem(window.Container) as Dock.FloatGroup;
         if (group is not null)
         {
             // A minimized float window is restored first, because activating it alone would leave
             // it minimized.
             if (group.FloatState == FloatState.Minimized)
-                SystemCommands.RestoreWindow(w);
+                SystemCommands.RestoreWindow(window);
         }
-        w.Activate();
+        window.Activate();
     }
 
     public void ActivateIfFloat()
     {
         // Docked panels are skipped; only panels inside a floating window are activated.
-        var w = LayoutHelper.FindParentObject<FloatingPaneWindow>(AssociatedObject);
-        if (w is null)
+        var window = LayoutHelper.FindParentObject<FloatingPaneWindow>(AssociatedObject);
+        if (window is null)
             return;
 
         AssociatedObject.IsActive = false;
         AssociatedObject.IsActive = true;
-        w.Activate();
+        window.Activate();
     }
 
     public async Threading.Task ActivateIfFloatAsync(DispatcherPriority priority)
@@ -154,10 +154,10 @@ public class CurrentLayoutPanelService : ServiceBaseGeneric<LayoutPanel>, ICurre
 
     public bool GetIsActive()
     {
-        var c = LayoutHelper.FindParentObject<FloatingPaneWindow>(AssociatedObject);
-        if (c is null)
+        var window = LayoutHelper.FindParentObject<FloatingPaneWindow>(AssociatedObject);
+        if (window is null)
             return false;
-        return c.IsActive;
+        return window.IsActive;
     }
 
     public void Show()

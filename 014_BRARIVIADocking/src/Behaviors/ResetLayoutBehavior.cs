@@ -137,21 +137,21 @@ namespace BRARIVIA.Docking.Behaviors
 		/// После создания контрола запоминаем расположение панелей в словарь
 		/// </summary>
 		private static void SaveLayoutAfterInitialized(object sender, EventArgs e) {
-			var obj = (FrameworkElement)sender;
-			var path = GetSettingsFileName(obj.Name);
+			var element = (FrameworkElement)sender;
+			var path = GetSettingsFileName(element.Name);
 			// Проверяем, есть ли файл разметки и если есть запоминать ли в словарь. Если нет файла, то пишем в словарь
 			if(File.Exists(path))
 				return;
 
 			// The snapshot is taken at Initialized, before any stored layout is applied, so it
 			// holds the layout declared in XAML.
-			var settings = SerializationHelper.SerializeToString(stream => DXSerializer.Serialize(obj, stream, obj.GetType().Name,
-				new DXOptionsLayout { LayoutVersion = DXSerializer.GetLayoutVersion(obj), AcceptNestedObjects = AcceptNestedObjects.IgnoreChildrenOfDisabledObjects }));
-			SetDataInDictioanry(obj, settings);
+			var settings = SerializationHelper.SerializeToString(stream => DXSerializer.Serialize(element, stream, element.GetType().Name,
+				new DXOptionsLayout { LayoutVersion = DXSerializer.GetLayoutVersion(element), AcceptNestedObjects = AcceptNestedObjects.IgnoreChildrenOfDisabledObjects }));
+			SetDataInDictioanry(element, settings);
 
 			// Unsubscribes after the first snapshot so a second Initialized does not overwrite it;
 			// on the early return above the handler stays attached.
-			obj.Initialized -= SaveLayoutAfterInitialized;
+			element.Initialized -= SaveLayoutAfterInitialized;
 		}
 
 		/// <summary>

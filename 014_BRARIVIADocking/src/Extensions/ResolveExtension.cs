@@ -38,19 +38,19 @@ public static class ResolveExtension
     /// </summary>
     public static TService TryResolve<TService>( this object item )
     {
-        TService obj;
+        TService service;
         var locator = ServiceLocator.Current;
 
         try
         {
-            obj = locator.GetInstance<TService>();
+            service = locator.GetInstance<TService>();
         }
         catch
         {
-            obj = default;
+            service = default;
         }
 
-        return obj;
+        return service;
     }
 
     public static TService Resolve<TService>( this object item, string key )
@@ -60,18 +60,18 @@ public static class ResolveExtension
 
     public static TService TryResolve<TService>( this object item, string key )
     {
-        TService obj;
+        TService service;
 
         try
         {
-            obj = ServiceLocator.Current.GetInstance<TService>( key );
+            service = ServiceLocator.Current.GetInstance<TService>( key );
         }
         catch
         {
-            obj = default;
+            service = default;
         }
 
-        return obj;
+        return service;
     }
 
     /// <summary>

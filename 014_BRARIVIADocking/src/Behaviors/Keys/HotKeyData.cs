@@ -207,13 +207,13 @@ namespace BRARIVIA.Docking.Behaviors.Keys {
             base.RemoveItem(index);
         }
 
-        void DetachKeyExecute(object obj) {
-            if (obj is FrameworkElement keyExecute)
+        void DetachKeyExecute(object keyAction) {
+            if (keyAction is FrameworkElement keyExecute)
                 keyExecute.ClearValue(FrameworkElement.DataContextProperty);
         }
-        void AttachKeyExecute(object obj, FrameworkElement bindToObject) {
-            if (obj is FrameworkElement keyExecute)
-                keyExecute.SetBinding(FrameworkElement.DataContextProperty, (System.Windows.Data.BindingBase)new System.Windows.Data.Binding() { Source = bindToObject });
+        void AttachKeyExecute(object keyAction, FrameworkElement bindToObject) {
+            if (keyAction is FrameworkElement keyExecute)
+                keyExecute.SetBinding(FrameworkElement.DataContextProperty, new System.Windows.Data.Binding() { Source = bindToObject });
         }
 
     }

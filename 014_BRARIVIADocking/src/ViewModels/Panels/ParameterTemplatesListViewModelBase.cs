@@ -339,9 +339,9 @@ namespace BRARIVIA.Docking.ViewModels.Panels
 					if (service.ShowDialog())
 					{
 						(bool, TTemplate) tuple = TryImport(service);
-						bool item = tuple.Item1;
-						TTemplate item2 = tuple.Item2;
-						if (item)
+						bool imported = tuple.Item1;
+						TTemplate template = tuple.Item2;
+						if (imported)
 						{
 							string fullFileName = service.GetFullFileName();
 							string name = Path.GetFileNameWithoutExtension(fullFileName);
@@ -364,13 +364,13 @@ namespace BRARIVIA.Docking.ViewModels.Panels
 								// Only the stored entry is replaced. The existing list item is
 								// reused because its name does not change.
 								this.settingsGroup.Delete(parameterTemplateItemViewModel.Name);
-								Save(name, item2);
+								Save(name, template);
 							}
 							else
 							{
-								ParameterTemplateItemViewModel item3 = CreateItem(name);
-								ItemsSource.Add(item3);
-								Save(name, item2);
+								ParameterTemplateItemViewModel newItem = CreateItem(name);
+								ItemsSource.Add(newItem);
+								Save(name, template);
 							}
 							// If the user already said Yes to overwriting, that answer also counts
 							// as consent to apply. Only a newly added template gets its own apply
@@ -390,7 +390,7 @@ namespace BRARIVIA.Docking.ViewModels.Panels
 								return;
 							}
 							LoggerHelper.LogInfo(this, "Применен шаблон из файла '" + fullFileName + "'");
-							OnApplyTemplate(item2);
+							OnApplyTemplate(template);
 						}
 					}
 				}
@@ -550,8 +550,8 @@ namespace BRARIVIA.Docking.ViewModels.Panels
 				string fullFileName = dialogService.GetFullFileName();
 				byte[] bytes = File.ReadAllBytes(fullFileName);
 				int filterIndex = dialogService.FilterIndex;
-				TTemplate item = CreateTemplateFromBytes(filterIndex, bytes);
-				return (Success: true, Template: item);
+				TTemplate template = CreateTemplateFromBytes(filterIndex, bytes);
+				return (Success: true, Template: template);
 			}
 			catch (IOException ex)
 			{
@@ -562,12 +562,12 @@ namespace BRARIVIA.Docking.ViewModels.Panels
 						.Icon(MessageBoxImage.Hand);
 				});
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				LoggerHelper.LogError(this, "Ошибка при импорте шаблона", ex2, true);
+				LoggerHelper.LogError(this, "Ошибка при импорте шаблона", ex, true);
 				GetService<IDialogService>().ShowMessageBox(this, delegate(ICustomMessageBoxConfig c)
 				{
-					c.Caption(Strings.ErrorImportTitle).Message(ex2.Message).Buttons(MessageBoxButton.OK)
+					c.Caption(Strings.ErrorImportTitle).Message(ex.Message).Buttons(MessageBoxButton.OK)
 						.Icon(MessageBoxImage.Hand);
 				});
 			}

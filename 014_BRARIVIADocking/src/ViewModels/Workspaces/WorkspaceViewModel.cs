@@ -276,11 +276,11 @@ namespace BRARIVIA.Docking.ViewModels.Workspaces
         {
             if(Model.ExtendedParameters != null)
             {
-                foreach(var obj in Model.ExtendedParameters)
+                foreach(var parameter in Model.ExtendedParameters)
                 {
-                    if(_extendedParameterMap.TryGetValue(obj.GetType(), out IExtendedWorkspaceParameterWrapper extendedParameter))
+                    if(_extendedParameterMap.TryGetValue(parameter.GetType(), out IExtendedWorkspaceParameterWrapper extendedParameter))
                     {
-                        extendedParameter.LoadParameter(obj, this);
+                        extendedParameter.LoadParameter(parameter, this);
                     }
                 }
             }
