@@ -169,7 +169,7 @@ internal sealed class CachingStorage<TEntity> : QueueContainer, IEntityStorage<T
 
 			var hasAdd = item.IsDirty();
 
-			var n = 0;
+			var addedCount = 0;
 			var added = false;
 
 			foreach (var message in messages)
@@ -179,7 +179,7 @@ internal sealed class CachingStorage<TEntity> : QueueContainer, IEntityStorage<T
 
 				added = true;
 
-				n++;
+				addedCount++;
 				item.Items().Add(message);
 				storageContext.Update(message);
 			}
@@ -187,7 +187,7 @@ internal sealed class CachingStorage<TEntity> : QueueContainer, IEntityStorage<T
 			if (!added)
 				return;
 
-			LoggerHelper.LogDebug(this, "[Save][Listed] ContractKey: {0}  Added: {1}  Distinct: {2}", item.Context().Key, item.Items().Count, n);
+			LoggerHelper.LogDebug(this, "[Save][Listed] ContractKey: {0}  Added: {1}  Distinct: {2}", item.Context().Key, item.Items().Count, addedCount);
 
 			item.SetDirty(true);
 			var list = item.Items();

@@ -19,17 +19,16 @@ internal sealed class DailyVolumeStorage : DateKeyedStorage<decimal>, IDailyVolu
 
 	protected override byte[] Serialize(IEnumerable<KeyValuePair<DateTime, decimal>> source)
 	{
-		List<byte> source2list = new List<byte>();
+		List<byte> bytes = new List<byte>();
 		foreach (KeyValuePair<DateTime, decimal> item in source)
 		{
-			source2list.AddRange(BitConverter.GetBytes(item.Key.Ticks));
+			bytes.AddRange(BitConverter.GetBytes(item.Key.Ticks));
 			// The decimal is narrowed to double, so values beyond double precision lose digits on
 			// the round trip.
-			source2list.AddRange(BitConverter.GetBytes((double)item.Value));
+			bytes.AddRange(BitConverter.GetBytes((double)item.Value));
 		}
 
-		byte[] result = source2list.ToArray();
-		return result;
+		return bytes.ToArray();
 	}
 
 	protected override IEnumerable<KeyValuePair<DateTime, decimal>> Deserialize(byte[] data)

@@ -60,9 +60,9 @@ internal abstract class DateKeyedStorage<T> : BaseLoggerSource, IMetaDataStorage
 	public bool IsInitialized => _isInitialized;
 	private bool _hasMetaData;
 
-	private void SetInitialized(bool flag)
+	private void SetInitialized(bool isInitialized)
 	{
-		_isInitialized = flag;
+		_isInitialized = isInitialized;
 	}
 
 	public bool HasMetaData()
@@ -70,9 +70,9 @@ internal abstract class DateKeyedStorage<T> : BaseLoggerSource, IMetaDataStorage
 		return _hasMetaData;
 	}
 
-	public void SetHasMetaData(bool flag)
+	public void SetHasMetaData(bool hasMetaData)
 	{
-		_hasMetaData = flag;
+		_hasMetaData = hasMetaData;
 	}
 
 	protected DateKeyedStorage(Contract contract, IDataStorage dataStorage, IDataStorageKeyCreator keyCreator, string flag)

@@ -9,7 +9,7 @@ internal static class RequestExtensions
 		// Each bar type gets its own prefix, so two requests with equal numbers but different
 		// types give different keys, e.g. Tick with Period 5 gives "T5" and Range gives "R5". A
 		// bar type not listed here throws instead of producing a key.
-		string text = request.CandleType switch
+		string key = request.CandleType switch
 		{
 			CandleTypes.TimeFrame => "TF" + request.Period, 
 			CandleTypes.Tick => "T" + request.Period, 
@@ -32,10 +32,9 @@ internal static class RequestExtensions
 		// the bare key, e.g. "TF5" rather than "TF5SC...".
 		if (request.ScaleSettings.NeedScale())
 		{
-			string text2 = text;
-			text = text2 + "SC" + request.ScaleSettings.Step + "X" + request.ScaleSettings.ByLower;
+			key = key + "SC" + request.ScaleSettings.Step + "X" + request.ScaleSettings.ByLower;
 		}
-		return text;
+		return key;
 	}
 
 	public static bool IsCancelled(this MarketDataRequest request)

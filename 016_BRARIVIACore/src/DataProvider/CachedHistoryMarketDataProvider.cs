@@ -689,9 +689,9 @@ namespace BRARIVIA.Core.DataProvider
 
             public void MarkEntryPartial(MarketDataRequest request)
             {
-                var r = this._requests.TryGetValue((TRequest) request) ?? throw new InvalidOperationException();
+                var entry = this._requests.TryGetValue((TRequest) request) ?? throw new InvalidOperationException();
 
-                r.SetPartial(RequestExtensions.IsCancelled(request) == false);
+                entry.SetPartial(RequestExtensions.IsCancelled(request) == false);
             }
 
             public void CompleteRequest()

@@ -189,13 +189,13 @@ namespace BRARIVIA.Core.Server.MarketData
         {
             int limit = this._parentMessage.Limit;
             this._buffer.CheckLimit(limit + 2);
-            int length1 = (int)this._buffer.Uint16GetLittleEndian(limit);
-            int num = Math.Min(length, length1);
+            int fieldLength = this._buffer.Uint16GetLittleEndian(limit);
+            int bytesToCopy = Math.Min(length, fieldLength);
             // Advancing Limit first checks that the whole field lies inside the buffer before any
             // bytes are copied.
-            this._parentMessage.Limit = limit + 2 + length1;
-            this._buffer.GetBytes(limit + 2, dst, dstOffset, num);
-            return num;
+            this._parentMessage.Limit = limit + 2 + fieldLength;
+            this._buffer.GetBytes(limit + 2, dst, dstOffset, bytesToCopy);
+            return bytesToCopy;
         }
 
         /// <summary>

@@ -112,27 +112,27 @@ internal sealed class BigTradeSerializerStrategy : ISbeSerializerStrategy<BigTra
 	/// </summary>
 	private static int GetEntriesCount(BigTrade bigTrade)
 	{
-		int num = 0;
+		int count = 0;
 		checked
 		{
 			if (bigTrade.PrevBid != null)
 			{
-				num++;
+				count++;
 			}
 			if (bigTrade.PrevAsk != null)
 			{
-				num++;
+				count++;
 			}
-			num += bigTrade.TradesCount;
+			count += bigTrade.TradesCount;
 			if (bigTrade.NewBid != null)
 			{
-				num++;
+				count++;
 			}
 			if (bigTrade.NewAsk != null)
 			{
-				num++;
+				count++;
 			}
-			return num;
+			return count;
 		}
 	}
 
