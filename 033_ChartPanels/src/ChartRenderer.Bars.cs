@@ -29,7 +29,7 @@ public sealed partial class ChartRenderer
 			// True when the chart is scrolled back and the last candle is off screen. It is passed
 			// on as drawLastBar. When it is false, the full pass skips the rightmost bar and
 			// leaves it to the last-bar pass.
-			bool flag = this.GetChartModel().Candles.Count - 1 != this.Parameters.LastVisibleBar;
+			bool scrolledBack = this.GetChartModel().Candles.Count - 1 != this.Parameters.LastVisibleBar;
 			// The order sets the z-order. Under-chart indicators go first, then the panels (full
 			// pass only), then the clipped series, then the indicators drawn over it, and last the
 			// unclipped indicators and panels.
@@ -41,7 +41,7 @@ public sealed partial class ChartRenderer
 			// Series and overlay indicators are clipped to the chart area so they cannot paint
 			// over scales or other panels.
 			context.SetClip(this.GetCoordinates().ChartArea);
-			this.RenderSeries(context, lastBarOnly, flag);
+			this.RenderSeries(context, lastBarOnly, scrolledBack);
 			this.DrawIndicatorPanels(context, true, lastBarOnly, true);
 			context.ResetClip();
 			this.DrawIndicatorPanels(context, false, lastBarOnly, true);
@@ -54,9 +54,9 @@ public sealed partial class ChartRenderer
 			// as an error.
 			LoggerHelper.LogDebug(this, "OnRender", ex);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			LoggerHelper.LogError(this, "OnRender", ex2, true);
+			LoggerHelper.LogError(this, "OnRender", ex, true);
 		}
 		finally
 		{
@@ -122,24 +122,24 @@ public sealed partial class ChartRenderer
 	/// </summary>
 	private void RenderOhlcBars(RenderContext context, bool lastBarOnly, bool drawLastBar)
 	{
-		int num = 0;
+		int barOffset = 0;
 		for (int i = this.Parameters.LastVisibleBar; i >= this.Parameters.FirstVisibleBar; i--)
 		{
 			// In the last-bar pass only offset 0 is drawn.
-			if (lastBarOnly && num > 0)
+			if (lastBarOnly && barOffset > 0)
 			{
 				break;
 			}
 			// Offset 0 is skipped in the full pass unless drawLastBar is set, so the newest bar is
 			// not drawn twice.
-			if (lastBarOnly || drawLastBar || num >= 1)
+			if (lastBarOnly || drawLastBar || barOffset >= 1)
 			{
 				Candle candle = this.GetChartModel().Candles[i];
-				int bar = this.GetCoordinates().GetXByBarNumber(num);
+				int bar = this.GetCoordinates().GetXByBarNumber(barOffset);
 				// Candles for which IsWithinSession returns true are skipped.
 				if (!this.IsWithinSession(candle.BeginTime))
 				{
-					int num2 = this.GetCoordinates().GetMiddleOfBody(bar);
+					int middleX = this.GetCoordinates().GetMiddleOfBody(bar);
 					RenderPen renderPen = this.GetColorSettings().DojiBarPen;
 					if (candle.Close > candle.Open)
 					{
@@ -155,35 +155,35 @@ public sealed partial class ChartRenderer
 					{
 						renderPen = new RenderPen(color.Value, (float)this.GetColorSettings().BarsWidth);
 					}
-					int num3 = this.GetColorSettings().BarsWidth / 2;
-					int yByPrice = this.GetCoordinates().GetYByPrice(candle.Open, false);
-					int yByPrice2 = this.GetCoordinates().GetYByPrice(candle.Close, false);
+					int halfPenWidth = this.GetColorSettings().BarsWidth / 2;
+					int openY = this.GetCoordinates().GetYByPrice(candle.Open, false);
+					int closeY = this.GetCoordinates().GetYByPrice(candle.Close, false);
 					// The wick is drawn only when the bar has a range; a zero-length line is
 					// skipped.
-					bool flag = candle.Low != candle.High;
-					if (flag)
+					bool hasRange = candle.Low != candle.High;
+					if (hasRange)
 					{
-						context.DrawLine(renderPen, num2, this.GetCoordinates().GetYByPrice(candle.Low, false), num2, this.GetCoordinates().GetYByPrice(candle.High, false));
+						context.DrawLine(renderPen, middleX, this.GetCoordinates().GetYByPrice(candle.Low, false), middleX, this.GetCoordinates().GetYByPrice(candle.High, false));
 					}
 					// Open and close ticks need a bar wider than 2 px.
 					if (this.Parameters.BarsWidth > new decimal(2))
 					{
 						if (this.GetColorSettings().ShowOpenOfBar)
 						{
-							context.DrawLine(renderPen, num2 - (int)(this.Parameters.BarsWidth / new decimal(2)), yByPrice, num2 + num3, yByPrice);
+							context.DrawLine(renderPen, middleX - (int)(this.Parameters.BarsWidth / new decimal(2)), openY, middleX + halfPenWidth, openY);
 						}
 						if (this.GetColorSettings().ShowCloseOfBar)
 						{
-							context.DrawLine(renderPen, num2 + (int)(this.Parameters.BarsWidth / new decimal(2)) - 1 + num3, yByPrice2, num2 - num3, yByPrice2);
+							context.DrawLine(renderPen, middleX + (int)(this.Parameters.BarsWidth / new decimal(2)) - 1 + halfPenWidth, closeY, middleX - halfPenWidth, closeY);
 						}
 					}
-					else if (!flag && (this.GetColorSettings().ShowOpenOfBar || this.GetColorSettings().ShowCloseOfBar))
+					else if (!hasRange && (this.GetColorSettings().ShowOpenOfBar || this.GetColorSettings().ShowCloseOfBar))
 					{
-						context.DrawLine(renderPen, num2 - (int)(this.Parameters.BarsWidth / new decimal(2)), yByPrice2, num2 + (int)(this.Parameters.BarsWidth / new decimal(2)) - 1 + num3, yByPrice2);
+						context.DrawLine(renderPen, middleX - (int)(this.Parameters.BarsWidth / new decimal(2)), closeY, middleX + (int)(this.Parameters.BarsWidth / new decimal(2)) - 1 + halfPenWidth, closeY);
 					}
 				}
 			}
-			num++;
+			barOffset++;
 		}
 	}
 
@@ -193,28 +193,28 @@ public sealed partial class ChartRenderer
 	/// </summary>
 	private void RenderCandles(RenderContext context, bool lastBarOnly, bool drawLastBar)
 	{
-		int num = 0;
+		int barOffset = 0;
 		for (int i = this.Parameters.LastVisibleBar; i >= this.Parameters.FirstVisibleBar; i--)
 		{
-			if (lastBarOnly && num > 0)
+			if (lastBarOnly && barOffset > 0)
 			{
 				break;
 			}
-			if (lastBarOnly || drawLastBar || num >= 1)
+			if (lastBarOnly || drawLastBar || barOffset >= 1)
 			{
 				Candle candle = this.GetChartModel().Candles[i];
-				int bar = this.GetCoordinates().GetXByBarNumber(num);
+				int bar = this.GetCoordinates().GetXByBarNumber(barOffset);
 				int close = candle.Close;
 				int open = candle.Open;
 				if (!this.IsWithinSession(candle.BeginTime))
 				{
-					int num2 = this.GetCoordinates().GetMiddleOfBody(bar);
-					bool flag2 = true;
-					Color color = this.GetColorSettings().BuyColorBrush;
+					int middleX = this.GetCoordinates().GetMiddleOfBody(bar);
+					bool drawCandle = true;
+					Color bodyColor = this.GetColorSettings().BuyColorBrush;
 					RenderPen renderPen = this.GetColorSettings().CandleBorderPen;
 					if (close < open)
 					{
-						color = this.GetColorSettings().SellColorBrush;
+						bodyColor = this.GetColorSettings().SellColorBrush;
 						if (this.GetColorSettings().CandleBorderColorAsBody)
 						{
 							renderPen = this.GetColorSettings().DownCandleBorderPen;
@@ -222,7 +222,7 @@ public sealed partial class ChartRenderer
 					}
 					else if (close == open)
 					{
-						color = this.GetColorSettings().CandleBorderPen.Color;
+						bodyColor = this.GetColorSettings().CandleBorderPen.Color;
 					}
 					else if (this.GetColorSettings().CandleBorderColorAsBody)
 					{
@@ -230,62 +230,62 @@ public sealed partial class ChartRenderer
 					}
 					if (this.Parameters.BarsType == BarsType.HollowCandles)
 					{
-						color = Color.Transparent;
+						bodyColor = Color.Transparent;
 					}
-					Color? color2 = this.GetPaintbarColor(i);
-					if (color2 != null)
+					Color? paintbarColor = this.GetPaintbarColor(i);
+					if (paintbarColor != null)
 					{
-						color = color2.Value;
+						bodyColor = paintbarColor.Value;
 						// A fully transparent paint-bar colour hides the candle completely, wick
 						// included.
-						if (color2.Value.A == 0)
+						if (paintbarColor.Value.A == 0)
 						{
-							flag2 = false;
+							drawCandle = false;
 						}
 					}
-					// num3 and num4 are the body's top and bottom prices. num5 is the body height
+					// bodyTopPrice and bodyBottomPrice are the body's top and bottom prices. bodyHeight is the body height
 					// in pixels.
-					int num3 = Math.Max(open, close);
-					int num4 = Math.Min(open, close);
-					int num5 = Math.Abs(this.GetCoordinates().GetYByPrice(close, false) - this.GetCoordinates().GetYByPrice(open, false));
-					bool flag = candle.High != candle.Low;
-					if (flag2)
+					int bodyTopPrice = Math.Max(open, close);
+					int bodyBottomPrice = Math.Min(open, close);
+					int bodyHeight = Math.Abs(this.GetCoordinates().GetYByPrice(close, false) - this.GetCoordinates().GetYByPrice(open, false));
+					bool hasRange = candle.High != candle.Low;
+					if (drawCandle)
 					{
 						if (this.Parameters.BarsWidth > new decimal(2))
 						{
 							if (this.Parameters.BarsType == BarsType.Candles)
 							{
-								context.DrawLine(renderPen, num2, this.GetCoordinates().GetYByPrice(candle.High, false), num2, this.GetCoordinates().GetYByPrice(candle.Low, false));
+								context.DrawLine(renderPen, middleX, this.GetCoordinates().GetYByPrice(candle.High, false), middleX, this.GetCoordinates().GetYByPrice(candle.Low, false));
 							}
 							else
 							{
-								context.DrawLine(renderPen, num2, this.GetCoordinates().GetYByPrice(candle.High, false), num2, this.GetCoordinates().GetYByPrice(num3, false));
-								context.DrawLine(renderPen, num2, this.GetCoordinates().GetYByPrice(candle.Low, false), num2, this.GetCoordinates().GetYByPrice(num4, false));
+								context.DrawLine(renderPen, middleX, this.GetCoordinates().GetYByPrice(candle.High, false), middleX, this.GetCoordinates().GetYByPrice(bodyTopPrice, false));
+								context.DrawLine(renderPen, middleX, this.GetCoordinates().GetYByPrice(candle.Low, false), middleX, this.GetCoordinates().GetYByPrice(bodyBottomPrice, false));
 							}
 						}
-						else if (flag)
+						else if (hasRange)
 						{
-							context.DrawLine(renderPen, num2, this.GetCoordinates().GetYByPrice(candle.High, false), num2, this.GetCoordinates().GetYByPrice(candle.Low, false));
+							context.DrawLine(renderPen, middleX, this.GetCoordinates().GetYByPrice(candle.High, false), middleX, this.GetCoordinates().GetYByPrice(candle.Low, false));
 						}
 						// A zero-height body becomes a horizontal line at least 2 px long. For
 						// example, bar=100 and width 1 give a line from 101 to max(100, 102) =
 						// 102.
-						if (num5 == 0)
+						if (bodyHeight == 0)
 						{
-							int yByPrice = this.GetCoordinates().GetYByPrice(num3, false);
-							int num6 = bar + 1;
-							int num7 = (int)Math.Max((decimal)bar + this.Parameters.BarsWidth - decimal.One, (decimal)(num6 + 1));
-							context.DrawLine(renderPen, num6, yByPrice, num7, yByPrice);
+							int bodyY = this.GetCoordinates().GetYByPrice(bodyTopPrice, false);
+							int lineStart = bar + 1;
+							int lineEnd = (int)Math.Max((decimal)bar + this.Parameters.BarsWidth - decimal.One, (decimal)(lineStart + 1));
+							context.DrawLine(renderPen, lineStart, bodyY, lineEnd, bodyY);
 						}
 						else
 						{
-							Rectangle rectangle = new Rectangle(new Point(bar, this.GetCoordinates().GetYByPrice(num3, false)), new Size((int)this.Parameters.BarsWidth, num5));
+							Rectangle rectangle = new Rectangle(new Point(bar, this.GetCoordinates().GetYByPrice(bodyTopPrice, false)), new Size((int)this.Parameters.BarsWidth, bodyHeight));
 							if (this.Parameters.BarsType == BarsType.Candles)
 							{
 								// Filled candles narrower than 2 px get no body, only the wick.
 								if (this.Parameters.BarsWidth >= new decimal(2))
 								{
-									this.FillRegion(context, color, rectangle);
+									this.FillRegion(context, bodyColor, rectangle);
 									if (this.GetColorSettings().DrawCandleBorder)
 									{
 										context.DrawRectangle(renderPen, rectangle);
@@ -294,14 +294,14 @@ public sealed partial class ChartRenderer
 							}
 							else
 							{
-								this.FillRegion(context, color, rectangle);
+								this.FillRegion(context, bodyColor, rectangle);
 								context.DrawRectangle(renderPen, rectangle);
 							}
 						}
 					}
 				}
 			}
-			num++;
+			barOffset++;
 		}
 	}
 
@@ -311,26 +311,26 @@ public sealed partial class ChartRenderer
 	private void RenderLineChart(RenderContext context, bool lastBarOnly, bool drawLastBar)
 	{
 		LineCache lineCache = new LineCache();
-		int num2 = 0;
+		int barOffset = 0;
 		for (int i = this.Parameters.LastVisibleBar; i >= this.Parameters.FirstVisibleBar; i--)
 		{
 			// The last-bar pass keeps offsets 0 and 1, which is the segment from the previous
 			// close to the newest close.
-			if (lastBarOnly && num2 > 1)
+			if (lastBarOnly && barOffset > 1)
 			{
 				break;
 			}
-			if (lastBarOnly || drawLastBar || num2 >= 1)
+			if (lastBarOnly || drawLastBar || barOffset >= 1)
 			{
 				Candle candle = this.GetChartModel().Candles[i];
 				if (!this.IsWithinSession(candle.BeginTime))
 				{
-					int xByBarNumber = this.GetCoordinates().GetXByBarNumber(num2);
+					int xByBarNumber = this.GetCoordinates().GetXByBarNumber(barOffset);
 					int yByPrice = this.GetCoordinates().GetYByPrice(candle.Close, false, false);
 					lineCache.AddPoint(xByBarNumber, yByPrice);
 				}
 			}
-			num2++;
+			barOffset++;
 		}
 		List<Point> points = lineCache.GetPoints();
 		// In the last-bar pass the stored point is added to the end of the line.
@@ -338,16 +338,16 @@ public sealed partial class ChartRenderer
 		{
 			points.Add(this.mouseLocation);
 		}
-		Point[] array = points.ToArray();
-		if (array.Length > 1)
+		Point[] linePoints = points.ToArray();
+		if (linePoints.Length > 1)
 		{
 			if (!lastBarOnly)
 			{
 				// The full pass stores the first (rightmost) point in mouseLocation, for use by
 				// the next last-bar pass.
-				this.mouseLocation = Enumerable.First<Point>(array);
+				this.mouseLocation = Enumerable.First<Point>(linePoints);
 			}
-			context.DrawLines(this.GetColorSettings().ChartLinePen.RenderObject, array);
+			context.DrawLines(this.GetColorSettings().ChartLinePen.RenderObject, linePoints);
 		}
 	}
 
@@ -360,24 +360,24 @@ public sealed partial class ChartRenderer
 			return;
 		}
 		LineCache lineCache = new LineCache();
-		int num = 0;
+		int barOffset = 0;
 		for (int i = this.Parameters.LastVisibleBar; i >= this.Parameters.FirstVisibleBar; i--)
 		{
 			Candle candle = this.GetChartModel().Candles[i];
 			if (!this.IsWithinSession(candle.BeginTime))
 			{
-				int xByBarNumber = this.GetCoordinates().GetXByBarNumber(num);
+				int xByBarNumber = this.GetCoordinates().GetXByBarNumber(barOffset);
 				int yByPrice = this.GetCoordinates().GetYByPrice(candle.Close, false, false);
 				lineCache.AddPoint(xByBarNumber, yByPrice);
 			}
-			num++;
+			barOffset++;
 		}
 		List<Point> points = lineCache.GetPoints();
-		Point[] array = points.ToArray();
-		if (array.Length > 1)
+		Point[] linePoints = points.ToArray();
+		if (linePoints.Length > 1)
 		{
-			Point first = Enumerable.First<Point>(array);
-			Point last = array.Last<Point>();
+			Point first = Enumerable.First<Point>(linePoints);
+			Point last = linePoints.Last<Point>();
 			// Dropping both ends to the chart-area height closes the polygon along the bottom
 			// edge.
 			points.Add(new Point(last.X, this.GetCoordinates().ChartArea.Height));
@@ -390,7 +390,7 @@ public sealed partial class ChartRenderer
 			{
 				context.FillPolygon(this.GetColorSettings().MountainBrushSettings.StartColor.To(), points.ToArray());
 			}
-			context.DrawLines(this.GetColorSettings().MountainLinePen.RenderObject, array);
+			context.DrawLines(this.GetColorSettings().MountainLinePen.RenderObject, linePoints);
 		}
 	}
 
@@ -405,77 +405,77 @@ public sealed partial class ChartRenderer
 		}
 		// Rows are at least 15 px and bars at least 80 px. The loupe is five bars wide by 300 px
 		// tall, so a width of 80 gives 400×300.
-		int num = (int)Math.Max(this.Parameters.RowsHeight, 15.0);
-		int bars = (int)Math.Max(this.Parameters.BarsWidth, new decimal(80));
-		Size zoomSize = new Size(bars * 5, 300);
-		int by = this.Parameters.CurrentBarBelowMouse;
+		int rowHeight = (int)Math.Max(this.Parameters.RowsHeight, 15.0);
+		int barWidth = (int)Math.Max(this.Parameters.BarsWidth, new decimal(80));
+		Size zoomSize = new Size(barWidth * 5, 300);
+		int hoveredBar = this.Parameters.CurrentBarBelowMouse;
 		// Candles are locked for the whole drawing, so the set cannot change while bars are read
 		// by index.
 		object syncRoot = this.GetChartModel().Candles.SyncRoot;
-		bool flag = false;
+		bool lockTaken = false;
 		try
 		{
-			Monitor.Enter(syncRoot, ref flag);
+			Monitor.Enter(syncRoot, ref lockTaken);
 			if (this.Parameters.CurrentPriceBelowMouse != 0 && !this.GetCoordinates().IsMouseLeave && this.GetChartModel().Candles.HasCandles)
 			{
-				decimal num3 = this.GetCoordinates().GetYByPrice(this.Parameters.CurrentPriceBelowMouse, true);
-				decimal num4 = this.GetCoordinates().GetYByPrice(this.Parameters.CurrentPriceBelowMouse - 1, true);
-				decimal num5;
-				// num5 is the cursor's fractional position inside its price row. It is set to zero
+				decimal priceY = this.GetCoordinates().GetYByPrice(this.Parameters.CurrentPriceBelowMouse, true);
+				decimal nextPriceY = this.GetCoordinates().GetYByPrice(this.Parameters.CurrentPriceBelowMouse - 1, true);
+				decimal rowFraction;
+				// rowFraction is the cursor's fractional position inside its price row. It is set to zero
 				// when neighbouring prices map to the same Y, which avoids dividing by zero.
-				if (num4 == num3)
+				if (nextPriceY == priceY)
 				{
-					num5 = decimal.Zero;
+					rowFraction = decimal.Zero;
 				}
 				else
 				{
 					Point mousePointerLocation = this.Parameters.LastMousePosition;
-					num5 = ((decimal)mousePointerLocation.Y - num3) / (num4 - num3);
+					rowFraction = ((decimal)mousePointerLocation.Y - priceY) / (nextPriceY - priceY);
 				}
-				decimal num6 = (decimal)this.GetCoordinates().GetXByBar(by, true);
+				decimal hoveredBarChartX = (decimal)this.GetCoordinates().GetXByBar(hoveredBar, true);
 				Point mousePosition = this.Parameters.LastMousePosition;
-				int num2 = mousePosition.X + 50;
+				int zoomX = mousePosition.X + 50;
 				// The loupe sits 50 px right of the cursor, or 50 px left of it when it would run
 				// past the container.
-				if (num2 + zoomSize.Width > this.GetCoordinates().ChartContainer.Region.Width)
+				if (zoomX + zoomSize.Width > this.GetCoordinates().ChartContainer.Region.Width)
 				{
-					num2 = mousePosition.X - 50 - zoomSize.Width;
+					zoomX = mousePosition.X - 50 - zoomSize.Width;
 				}
 				// Centres the loupe on the cursor vertically, but never above Y=1.
-				int num7 = Math.Max(1, mousePosition.Y - zoomSize.Height / 2);
-				Rectangle loopArea = new Rectangle(num2, num7, zoomSize.Width, zoomSize.Height);
-				Point mousePointerLocation2 = this.Parameters.LastMousePosition;
+				int zoomY = Math.Max(1, mousePosition.Y - zoomSize.Height / 2);
+				Rectangle loupeArea = new Rectangle(zoomX, zoomY, zoomSize.Width, zoomSize.Height);
+				Point mousePointer = this.Parameters.LastMousePosition;
 				// The cursor's offset from the hovered bar's X, measured in bar widths.
-				decimal firstBarOffset = ((decimal)mousePointerLocation2.X - num6) / this.Parameters.BarsWidth;
-				ClusterCoordinates coordinates = new ClusterCoordinates(loopArea, mousePosition, bars, num, by, this.Parameters.CurrentPriceBelowMouse, num5, firstBarOffset);
-				int num8 = coordinates.LastVisibleBarNumber - coordinates.FirstVisibleBarNumber;
-				int num9 = loopArea.Height / num;
+				decimal firstBarOffset = ((decimal)mousePointer.X - hoveredBarChartX) / this.Parameters.BarsWidth;
+				ClusterCoordinates coordinates = new ClusterCoordinates(loupeArea, mousePosition, barWidth, rowHeight, hoveredBar, this.Parameters.CurrentPriceBelowMouse, rowFraction, firstBarOffset);
+				int visibleBarSpan = coordinates.LastVisibleBarNumber - coordinates.FirstVisibleBarNumber;
+				int visibleRows = loupeArea.Height / rowHeight;
 				// Half-width and half-height of the chart area the loupe shows, used for the
 				// outline around the cursor.
-				int num10 = (int)((decimal)(num8 + 1) * (this.GetCoordinates().BarsWidth + this.Parameters.SpacingBetweenBars) / new decimal(2));
-				int num11 = (int)(num9 * this.Parameters.RowsHeight / 2.0);
-				mousePointerLocation2 = this.Parameters.LastMousePosition;
-				int num12 = mousePointerLocation2.X - num10;
-				mousePointerLocation2 = this.Parameters.LastMousePosition;
-				Rectangle rectangle = new Rectangle(num12, mousePointerLocation2.Y - num11, num10 * 2, num11 * 2);
-				context.DrawRectangle(this.GetColorSettings().CrosshairPen.RenderObject, rectangle);
-				// Since bars is at least 80, the loupe is filled only while the chart bar width is
+				int halfOutlineWidth = (int)((decimal)(visibleBarSpan + 1) * (this.GetCoordinates().BarsWidth + this.Parameters.SpacingBetweenBars) / new decimal(2));
+				int halfOutlineHeight = (int)(visibleRows * this.Parameters.RowsHeight / 2.0);
+				mousePointer = this.Parameters.LastMousePosition;
+				int outlineX = mousePointer.X - halfOutlineWidth;
+				mousePointer = this.Parameters.LastMousePosition;
+				Rectangle outlineRect = new Rectangle(outlineX, mousePointer.Y - halfOutlineHeight, halfOutlineWidth * 2, halfOutlineHeight * 2);
+				context.DrawRectangle(this.GetColorSettings().CrosshairPen.RenderObject, outlineRect);
+				// Since barWidth is at least 80, the loupe is filled only while the chart bar width is
 				// 100 or less.
-				if (bars <= 100)
+				if (barWidth <= 100)
 				{
 					if (this.GetColorSettings().BackgroundBrushSettings.UseEndColor)
 					{
-						context.FillRectangle(this.GetColorSettings().BackgroundBrushSettings.EndColor.To(), this.GetColorSettings().BackgroundBrushSettings.StartColor.To(), loopArea, true);
+						context.FillRectangle(this.GetColorSettings().BackgroundBrushSettings.EndColor.To(), this.GetColorSettings().BackgroundBrushSettings.StartColor.To(), loupeArea, true);
 					}
 					else
 					{
-						context.FillRectangle(this.GetColorSettings().BackgroundBrushSettings.StartColor.To(), loopArea);
+						context.FillRectangle(this.GetColorSettings().BackgroundBrushSettings.StartColor.To(), loupeArea);
 					}
 					// The border uses the inverted background colour, so it stands out against it.
 					RenderPen renderPen = new RenderPen(ChartRenderExtensions.InvertColor(this.GetColorSettings().BackgroundBrushSettings.StartColor.Convert()), 2f);
-					context.DrawRectangle(renderPen, loopArea);
+					context.DrawRectangle(renderPen, loupeArea);
 					Rectangle clipBounds = context.ClipBounds;
-					context.SetClip(loopArea);
+					context.SetClip(loupeArea);
 					try
 					{
 						// The visible range is clamped to the chart's last visible bar, the last
@@ -491,25 +491,25 @@ public sealed partial class ChartRenderer
 						coordinates.SetFirstVisibleBarNumber(Math.Max(0, coordinates.FirstVisibleBarNumber));
 						// absoluteBarNumbers is true here, so the loupe positions bars by candle
 						// index.
-						this.RenderClusters(context, false, true, coordinates, num, (decimal)bars, coordinates.FirstVisibleBarNumber, coordinates.LastVisibleBarNumber, coordinates.GetMaxPriceLevel(), coordinates.GetMinPriceLevel(), true);
-						int xbyBarNumber = coordinates.GetXByBarNumber(by);
-						int xbyBarNumber2 = coordinates.GetXByBarNumber(by + 1);
+						this.RenderClusters(context, false, true, coordinates, rowHeight, (decimal)barWidth, coordinates.FirstVisibleBarNumber, coordinates.LastVisibleBarNumber, coordinates.GetMaxPriceLevel(), coordinates.GetMinPriceLevel(), true);
+						int hoveredBarX = coordinates.GetXByBarNumber(hoveredBar);
+						int nextBarX = coordinates.GetXByBarNumber(hoveredBar + 1);
 						// Shades the bars on either side of the hovered one and draws an arrow
 						// pointing at it at the cursor's height.
 						Color transparency = renderPen.Color.SetTransparency(8);
-						Rectangle rectangle2 = new Rectangle(loopArea.X, loopArea.Y, xbyBarNumber - loopArea.X, loopArea.Height);
-						context.FillRectangle(transparency, rectangle2);
-						Rectangle rectangle3 = new Rectangle(xbyBarNumber2, loopArea.Y, loopArea.X + loopArea.Width - xbyBarNumber2, loopArea.Height);
-						context.FillRectangle(transparency, rectangle3);
-						int num13 = 10;
+						Rectangle leftShade = new Rectangle(loupeArea.X, loupeArea.Y, hoveredBarX - loupeArea.X, loupeArea.Height);
+						context.FillRectangle(transparency, leftShade);
+						Rectangle rightShade = new Rectangle(nextBarX, loupeArea.Y, loupeArea.X + loupeArea.Width - nextBarX, loupeArea.Height);
+						context.FillRectangle(transparency, rightShade);
+						int arrowSize = 10;
 						int y = mousePosition.Y;
-						Point[] array = new Point[]
+						Point[] arrowPoints = new Point[]
 						{
-							new Point(xbyBarNumber, y),
-							new Point(xbyBarNumber - num13, y - num13),
-							new Point(xbyBarNumber - num13, y + num13)
+							new Point(hoveredBarX, y),
+							new Point(hoveredBarX - arrowSize, y - arrowSize),
+							new Point(hoveredBarX - arrowSize, y + arrowSize)
 						};
-						context.FillPolygon(renderPen.Color, array);
+						context.FillPolygon(renderPen.Color, arrowPoints);
 					}
 					finally
 					{
@@ -521,7 +521,7 @@ public sealed partial class ChartRenderer
 		}
 		finally
 		{
-			if (flag)
+			if (lockTaken)
 			{
 				Monitor.Exit(syncRoot);
 			}
@@ -534,26 +534,26 @@ public sealed partial class ChartRenderer
 	/// </summary>
 	private void RenderClusters(RenderContext context, bool lastBarOnly, bool drawLastBar, SyveFen.Chartingg.IClustersCoordinate coordinates, int rowHeight, decimal barWidth, int firstBar, int lastBar, int highPrice, int lowPrice, bool absoluteBarNumbers)
 	{
-		List<PriceSelectionDataSeries> list = new List<PriceSelectionDataSeries>();
-		List<SyveFen.Indicators.other.IPanel> list2 = this.GetChartModel().Panels;
-		bool flag = false;
+		List<PriceSelectionDataSeries> priceSelections = new List<PriceSelectionDataSeries>();
+		List<SyveFen.Indicators.other.IPanel> panels = this.GetChartModel().Panels;
+		bool panelsLocked = false;
 		try
 		{
 			// The panel list is locked, and each overlay panel is locked in turn while its
 			// price-selection series are copied.
-			Monitor.Enter(list2, ref flag);
+			Monitor.Enter(panels, ref panelsLocked);
 			foreach (SyveFen.Indicators.other.IPanel ipanel in this.GetChartModel().Panels.Where(ChartRenderer.PanelFilters.Instance.IsOverlayPanel))
 			{
 				object syncRoot = ipanel.SyncRoot;
-				bool flag2 = false;
+				bool panelLocked = false;
 				try
 				{
-					Monitor.Enter(syncRoot, ref flag2);
-					list.AddRange(ipanel.DataSeries.OfType<PriceSelectionDataSeries>());
+					Monitor.Enter(syncRoot, ref panelLocked);
+					priceSelections.AddRange(ipanel.DataSeries.OfType<PriceSelectionDataSeries>());
 				}
 				finally
 				{
-					if (flag2)
+					if (panelLocked)
 					{
 						Monitor.Exit(syncRoot);
 					}
@@ -562,110 +562,110 @@ public sealed partial class ChartRenderer
 		}
 		finally
 		{
-			if (flag)
+			if (panelsLocked)
 			{
-				Monitor.Exit(list2);
+				Monitor.Exit(panels);
 			}
 		}
 		// Row height is at least 1 px.
-		int num = Convert.ToInt32(rowHeight);
-		if (num < 1)
+		int rowPixels = Convert.ToInt32(rowHeight);
+		if (rowPixels < 1)
 		{
-			num = 1;
+			rowPixels = 1;
 		}
 		// A fully transparent cluster background falls back to the chart background's start
 		// colour.
-		Color color = (this.GetClusterSettings().ClusterBGCl.A == 0) ? this.GetColorSettings().BackgroundBrushSettings.StartColor.To() : this.GetClusterSettings().ClusterBGCl;
+		Color backgroundColor = (this.GetClusterSettings().ClusterBGCl.A == 0) ? this.GetColorSettings().BackgroundBrushSettings.StartColor.To() : this.GetClusterSettings().ClusterBGCl;
 		// These are chart-wide maxima. Per-bar proportional mode replaces them for each bar.
-		uint num2 = this.GetChartModel().GetMaxTime();
-		decimal num3 = this.GetChartModel().GetMaxVolume();
-		decimal num4 = this.GetChartModel().GetMaxNegativeDelta();
-		decimal num5 = this.GetChartModel().GetMaxPositiveDelta();
-		int num6 = this.GetChartModel().GetMaxTicks();
+		uint maxTime = this.GetChartModel().GetMaxTime();
+		decimal maxVolume = this.GetChartModel().GetMaxVolume();
+		decimal maxNegativeDelta = this.GetChartModel().GetMaxNegativeDelta();
+		decimal maxPositiveDelta = this.GetChartModel().GetMaxPositiveDelta();
+		int maxTicks = this.GetChartModel().GetMaxTicks();
 		// Cluster width is 90% of the bar by default (40 → 36). An explicit marker width, or the
 		// 5–9, 10–20 and 21–30 width bands, subtract a fixed number of pixels instead.
-		int num7 = Convert.ToInt32(barWidth * 0.9m);
+		int clusterWidth = Convert.ToInt32(barWidth * 0.9m);
 		if (this.GetClusterSettings().DirectionMakerWidth != 0)
 		{
-			num7 = (int)barWidth - this.GetClusterSettings().DirectionMakerWidth;
+			clusterWidth = (int)barWidth - this.GetClusterSettings().DirectionMakerWidth;
 		}
 		else if (barWidth < new decimal(10) && barWidth >= new decimal(5))
 		{
-			num7 = (int)barWidth - 2;
+			clusterWidth = (int)barWidth - 2;
 		}
 		else if (barWidth <= new decimal(20) && barWidth >= new decimal(10))
 		{
-			num7 = (int)barWidth - 3;
+			clusterWidth = (int)barWidth - 3;
 		}
 		else if (barWidth <= new decimal(30) && barWidth > new decimal(20))
 		{
-			num7 = (int)barWidth - 4;
+			clusterWidth = (int)barWidth - 4;
 		}
 		if (!this.GetClusterSettings().ShowDirectionMarker)
 		{
 			// Without a direction marker the cluster uses the full bar width.
-			num7 = (int)barWidth;
+			clusterWidth = (int)barWidth;
 		}
 		// Width left for the direction marker after 1 px of spacing. For example, 40 − 36 − 1 = 3.
-		int num8 = (int)barWidth - num7 - 1;
-		bool flag3 = true;
-		RenderFont renderFont = this.GetClusterSettings().ClustersFont;
-		RenderFont renderFont2 = this.GetClusterSettings().ClustersBoldFont;
+		int markerWidth = (int)barWidth - clusterWidth - 1;
+		bool showText = true;
+		RenderFont font = this.GetClusterSettings().ClustersFont;
+		RenderFont boldFont = this.GetClusterSettings().ClustersBoldFont;
 		// Text is shown only when rows are at least 6 px, text is on and the cluster is at least
 		// the minimum width. AutoSize scales the fonts to the row height.
-		if (num < 6)
+		if (rowPixels < 6)
 		{
-			flag3 = false;
+			showText = false;
 		}
-		else if (this.GetClusterSettings().Showtext && num7 >= this.GetClusterSettings().MinimumClusterWidthToShowText)
+		else if (this.GetClusterSettings().Showtext && clusterWidth >= this.GetClusterSettings().MinimumClusterWidthToShowText)
 		{
 			if (this.GetClusterSettings().AutoSize)
 			{
-				renderFont = ChartRenderExtensions.ScaleFont(this.GetClusterSettings().ClustersFont, num, this.Parameters.DpiY);
-				renderFont2 = ChartRenderExtensions.ScaleFont(this.GetClusterSettings().ClustersBoldFont, num, this.Parameters.DpiY);
+				font = ChartRenderExtensions.ScaleFont(this.GetClusterSettings().ClustersFont, rowPixels, this.Parameters.DpiY);
+				boldFont = ChartRenderExtensions.ScaleFont(this.GetClusterSettings().ClustersBoldFont, rowPixels, this.Parameters.DpiY);
 			}
 		}
 		else
 		{
-			flag3 = false;
+			showText = false;
 		}
-		int num9 = 0;
+		int barOffset = 0;
 		for (int i = lastBar; i >= firstBar; i--)
 		{
-			if (lastBarOnly && num9 > 0)
+			if (lastBarOnly && barOffset > 0)
 			{
 				break;
 			}
-			if (lastBarOnly || drawLastBar || num9 >= 1)
+			if (lastBarOnly || drawLastBar || barOffset >= 1)
 			{
 				Candle candle = this.GetChartModel().Candles[i];
 				// Zoom coordinates place bars by candle index, and main-chart coordinates by
 				// offset from the right edge.
-				int num10 = (absoluteBarNumbers ? coordinates.GetXByBarNumber(i) : coordinates.GetXByBarNumber(num9));
+				int barX = (absoluteBarNumbers ? coordinates.GetXByBarNumber(i) : coordinates.GetXByBarNumber(barOffset));
 				if (!this.IsWithinSession(candle.BeginTime))
 				{
 					if (this.GetClusterSettings().ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					{
 						// Per-bar maxima are clamped to at least 1, so none of them is zero.
-						num2 = Math.Max(1U, candle.MaxTimeLevel.Time);
-						num3 = Math.Max(decimal.One, candle.MaxVolLevel.Vol);
-						num4 = Math.Max(decimal.One, Math.Abs(candle.MaxNegativeDeltaLevel.Delta));
-						num5 = Math.Max(decimal.One, Math.Abs(candle.MaxPositiveDeltaLevel.Delta));
-						num6 = Math.Max(1, candle.MaxTickLevel.Ticks);
+						maxTime = Math.Max(1U, candle.MaxTimeLevel.Time);
+						maxVolume = Math.Max(decimal.One, candle.MaxVolLevel.Vol);
+						maxNegativeDelta = Math.Max(decimal.One, Math.Abs(candle.MaxNegativeDeltaLevel.Delta));
+						maxPositiveDelta = Math.Max(decimal.One, Math.Abs(candle.MaxPositiveDeltaLevel.Delta));
+						maxTicks = Math.Max(1, candle.MaxTickLevel.Ticks);
 					}
-					List<PriceSelectionValue> list3 = new List<PriceSelectionValue>();
-					using (List<PriceSelectionDataSeries>.Enumerator enumerator2 = list.GetEnumerator())
+					List<PriceSelectionValue> barSelections = new List<PriceSelectionValue>();
+					using (List<PriceSelectionDataSeries>.Enumerator enumerator = priceSelections.GetEnumerator())
 					{
-						while (enumerator2.MoveNext())
+						while (enumerator.MoveNext())
 						{
-							PriceSelectionDataSeries dataSeries = enumerator2.Current;
-							list3.AddRange(dataSeries[i]);
+							PriceSelectionDataSeries dataSeries = enumerator.Current;
+							barSelections.AddRange(dataSeries[i]);
 						}
 					}
-					this.DrawCluster(context, num10, candle, i, num, color, list3, num7, num8, num2, num3, num4, num5, (decimal)num6, renderFont, renderFont2, flag3, coordinates, highPrice, lowPrice);
+					this.DrawCluster(context, barX, candle, i, rowPixels, backgroundColor, barSelections, clusterWidth, markerWidth, maxTime, maxVolume, maxNegativeDelta, maxPositiveDelta, (decimal)maxTicks, font, boldFont, showText, coordinates, highPrice, lowPrice);
 				}
 			}
-			num9++;
+			barOffset++;
 		}
 	}
 }
