@@ -27,20 +27,20 @@ public sealed partial class ChartRenderer
 		cell.Settings = settings;
 		cell.Column = price;
 		cell.Levels = selections;
-		int VertOffset = coordinates.GetYByPrice(cell.Column, true) + 1;
+		int levelTop = coordinates.GetYByPrice(cell.Column, true) + 1;
 		cell.Level = height;
 		// When this level sits one price above the previous one, its height is the gap down to the
 		// previous level's Y, so adjacent levels tile without gaps or overlap regardless of
 		// rounding in the passed height.
 		if (cell.Column == drawState.LastPrice + 1)
 		{
-			cell.Level = drawState.GetStep() - VertOffset;
+			cell.Level = drawState.GetStep() - levelTop;
 		}
 
 		// Record this level as the reference for the next call; this must happen after the height
 		// fix-up above, which reads the old values.
 		drawState.LastPrice = cell.Column;
-		drawState.SetStep(VertOffset);
+		drawState.SetStep(levelTop);
 		// A level is never less than one pixel high, even when the Y gap is zero or negative.
 		if (cell.Level < 1)
 		{
@@ -49,11 +49,11 @@ public sealed partial class ChartRenderer
 
 		// Levels under two pixels high are treated as thin and passed as such to every
 		// DrawPriceLevel call.
-		bool flag = cell.Level < 2;
+		bool isThin = cell.Level < 2;
 		// A price with no trades in the candle is drawn from an empty PriceInfo, so all later
 		// reads of PriceData are non-null.
 		cell.PriceData = candle[cell.Column] ?? new PriceInfo();
-		bool flag2 = false;
+		bool filterMatched = false;
 		bool BidEjection = false;
 		bool AskEjection = false;
 		// Every matching filter runs in order, so when several match, the last one's ejection
@@ -80,7 +80,7 @@ public sealed partial class ChartRenderer
 
 			ejectionBackground = clusterFilter.EjectionBackground;
 			ejectionForeground = clusterFilter.EjectionForeground;
-			flag2 = true;
+			filterMatched = true;
 		}
 
 		// Highlights the level holding the candle's maximum for the chosen measure. Comparison is
@@ -140,36 +140,36 @@ public sealed partial class ChartRenderer
 		cell.BoldFont = cell.Font;
 		cell.HighlightFont = cell.Font;
 		bool drawHistogram = false;
-		Color color = Color.Transparent;
-		Color color2 = cell.Settings.BidBrush;
-		Color color3 = cell.Settings.AskBrush;
+		Color fillColor = Color.Transparent;
+		Color bidColor = cell.Settings.BidBrush;
+		Color askColor = cell.Settings.AskBrush;
 		if (cell.Settings.MaxVolSelectionWidth == 0)
 		{
 			cell.IsHighlighted = false;
 		}
 
-		// Picks the histogram fill colour. color is the shared fill, color2 the bid side and
-		// color3 the ask side; only Solid keeps the sides distinct, all others collapse
-		// them to color below.
-		ClustersColorSchemes val = cell.Settings.ColorScheme;
-		if (val == ClustersColorSchemes.Delta)
+		// Picks the histogram fill colour. fillColor is the shared fill, bidColor the bid side and
+		// askColor the ask side; only Solid keeps the sides distinct, all others collapse
+		// them to fillColor below.
+		ClustersColorSchemes colorScheme = cell.Settings.ColorScheme;
+		if (colorScheme == ClustersColorSchemes.Delta)
 		{
 			drawHistogram = true;
 			// Both delta signs are scaled against the larger magnitude, so equal-sized positive
 			// and negative deltas get the same intensity.
-			decimal num2 = Math.Max(maxNegativeDelta, maxPositiveDelta);
+			decimal maxDeltaMagnitude = Math.Max(maxNegativeDelta, maxPositiveDelta);
 			if (cell.PriceData.Delta < 0m && maxNegativeDelta != 0m)
 			{
-				double num3 = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Delta, -num2);
-				color = cell.Settings.BidBrush.GetGradientBrush(backgroundColor, num3);
+				double bidStep = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Delta, -maxDeltaMagnitude);
+				fillColor = cell.Settings.BidBrush.GetGradientBrush(backgroundColor, bidStep);
 			}
 			else if (cell.PriceData.Delta >= 0m && maxPositiveDelta != 0m)
 			{
-				double num4 = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Delta, num2);
-				color = cell.Settings.AskBrush.GetGradientBrush(backgroundColor, num4);
+				double askStep = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Delta, maxDeltaMagnitude);
+				fillColor = cell.Settings.AskBrush.GetGradientBrush(backgroundColor, askStep);
 			}
 		}
-		else if (val == ClustersColorSchemes.VolumeBasedBidAsk)
+		else if (colorScheme == ClustersColorSchemes.VolumeBasedBidAsk)
 		{
 			drawHistogram = true;
 			// Volume background uses three fixed steps: the candle's maximum volume gets 100,
@@ -177,138 +177,136 @@ public sealed partial class ChartRenderer
 			// 300 gets 30. Delta sign only picks the bid or ask brush.
 			if (cell.PriceData.Delta < 0m && maxNegativeDelta != 0m)
 			{
-				decimal maxValueFactor = candle.MaxVolLevel.Vol;
-				double num6;
-				if (cell.PriceData.Vol == maxValueFactor)
+				decimal maxLevelVolume = candle.MaxVolLevel.Vol;
+				double volumeStep;
+				if (cell.PriceData.Vol == maxLevelVolume)
 				{
-					num6 = 100d;
+					volumeStep = 100d;
 				}
-				else if (cell.PriceData.Vol > maxValueFactor / 2)
+				else if (cell.PriceData.Vol > maxLevelVolume / 2)
 				{
-					num6 = 55d;
+					volumeStep = 55d;
 				}
 				else
 				{
-					num6 = 30d;
+					volumeStep = 30d;
 				}
 
-				double val3 = num6;
-				color = cell.Settings.BidBrush.GetGradientBrush(backgroundColor, val3);
+				fillColor = cell.Settings.BidBrush.GetGradientBrush(backgroundColor, volumeStep);
 			}
 			else if (cell.PriceData.Delta >= 0m && maxPositiveDelta != 0m)
 			{
-				decimal maxValueFactor2 = candle.MaxVolLevel.Vol;
-				double num8;
-				if (cell.PriceData.Vol == maxValueFactor2)
+				decimal maxLevelVolume = candle.MaxVolLevel.Vol;
+				double volumeStep;
+				if (cell.PriceData.Vol == maxLevelVolume)
 				{
-					num8 = 100d;
+					volumeStep = 100d;
 				}
-				else if (cell.PriceData.Vol > maxValueFactor2 / 2)
+				else if (cell.PriceData.Vol > maxLevelVolume / 2)
 				{
-					num8 = 55d;
+					volumeStep = 55d;
 				}
 				else
 				{
-					num8 = 30d;
+					volumeStep = 30d;
 				}
 
-				double val4 = num8;
-				color = cell.Settings.AskBrush.GetGradientBrush(backgroundColor, val4);
+				fillColor = cell.Settings.AskBrush.GetGradientBrush(backgroundColor, volumeStep);
 			}
 		}
-		else if (val == ClustersColorSchemes.Solid)
+		else if (colorScheme == ClustersColorSchemes.Solid)
 		{
 			drawHistogram = true;
-			color = cell.Settings.VolumeBrush;
-			color2 = cell.Settings.BidBrush;
-			color3 = cell.Settings.AskBrush;
+			fillColor = cell.Settings.VolumeBrush;
+			bidColor = cell.Settings.BidBrush;
+			askColor = cell.Settings.AskBrush;
 		}
-		else if (val == ClustersColorSchemes.VolumeProportion)
+		else if (colorScheme == ClustersColorSchemes.VolumeProportion)
 		{
 			drawHistogram = true;
 			// A fully transparent volume brush turns the histogram off for this scheme instead of
 			// drawing an invisible fill.
 			if (cell.Settings.VolumeBrush.A != 0)
 			{
-				double num9 = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Vol, maxVolume);
-				color = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, num9);
+				double step = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Vol, maxVolume);
+				fillColor = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, step);
 			}
 			else
 			{
 				drawHistogram = false;
 			}
 		}
-		else if (val == ClustersColorSchemes.TradesProportion)
+		else if (colorScheme == ClustersColorSchemes.TradesProportion)
 		{
 			drawHistogram = true;
 			if (cell.Settings.VolumeBrush.A != 0)
 			{
-				double num10 = ChartRenderExtensions.ComputeStep(Parameters, (decimal)cell.PriceData.Ticks, maxTicks);
-				color = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, num10);
+				double step = ChartRenderExtensions.ComputeStep(Parameters, (decimal)cell.PriceData.Ticks, maxTicks);
+				fillColor = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, step);
 			}
 			else
 			{
 				drawHistogram = false;
 			}
 		}
-		else if (val == ClustersColorSchemes.TimeProportion)
+		else if (colorScheme == ClustersColorSchemes.TimeProportion)
 		{
 			drawHistogram = true;
 			if (cell.Settings.VolumeBrush.A != 0)
 			{
-				double num11 = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Time, maxTime);
-				color = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, num11);
+				double step = ChartRenderExtensions.ComputeStep(Parameters, cell.PriceData.Time, maxTime);
+				fillColor = cell.Settings.VolumeBrush.GetGradientBrush(backgroundColor, step);
 			}
 			else
 			{
 				drawHistogram = false;
 			}
 		}
-		else if (val == ClustersColorSchemes.HeatMapVolume)
+		else if (colorScheme == ClustersColorSchemes.HeatMapVolume)
 		{
 			drawHistogram = true;
-			Color color4 = GetHeatmapColor(0m, maxVolume, cell.PriceData.Vol, cell.Settings);
-			color3 = color4;
-			color2 = color4;
-			color = color4;
+			Color heatmapColor = GetHeatmapColor(0m, maxVolume, cell.PriceData.Vol, cell.Settings);
+			askColor = heatmapColor;
+			bidColor = heatmapColor;
+			fillColor = heatmapColor;
 		}
-		else if (val == ClustersColorSchemes.HeatMapTrades)
+		else if (colorScheme == ClustersColorSchemes.HeatMapTrades)
 		{
 			drawHistogram = true;
-			Color color5 = GetHeatmapColor(0m, maxTicks, (decimal)cell.PriceData.Ticks, cell.Settings);
-			color3 = color5;
-			color2 = color5;
-			color = color5;
+			Color heatmapColor = GetHeatmapColor(0m, maxTicks, (decimal)cell.PriceData.Ticks, cell.Settings);
+			askColor = heatmapColor;
+			bidColor = heatmapColor;
+			fillColor = heatmapColor;
 		}
-		else if (val == ClustersColorSchemes.HeatMapDelta)
+		else if (colorScheme == ClustersColorSchemes.HeatMapDelta)
 		{
 			drawHistogram = true;
-			Color color6 = GetCombinedHeatmapColor(0 - maxNegativeDelta, maxPositiveDelta, cell.PriceData.Delta, cell.Settings);
-			color3 = color6;
-			color2 = color6;
-			color = color6;
+			Color heatmapColor = GetCombinedHeatmapColor(0 - maxNegativeDelta, maxPositiveDelta, cell.PriceData.Delta, cell.Settings);
+			askColor = heatmapColor;
+			bidColor = heatmapColor;
+			fillColor = heatmapColor;
 		}
-		else if (val != ClustersColorSchemes.None)
+		else if (colorScheme != ClustersColorSchemes.None)
 		{
 			throw new ArgumentOutOfRangeException();
 		}
 
 		if (cell.Settings.ColorScheme != ClustersColorSchemes.Solid)
 		{
-			color3 = (color2 = color);
+			askColor = (bidColor = fillColor);
 		}
 
 		// Keeps the scheme colour before ejection overrides, for the BidAskLadder mode to fill the
 		// non-ejected side.
-		Color color7 = color;
-		if (flag2)
+		Color schemeColor = fillColor;
+		if (filterMatched)
 		{
 			drawHistogram = true;
 			// A transparent ejection background leaves the scheme colour in place; the foreground
 			// always replaces the text colour.
 			if (ejectionBackground.A != 0)
 			{
-				color = ejectionBackground;
+				fillColor = ejectionBackground;
 			}
 
 			cell.TextColor = ejectionForeground;
@@ -330,17 +328,17 @@ public sealed partial class ChartRenderer
 			{
 				if (cell.PriceData.Ask > cell.PriceData.Bid && askEjectionColor.A != 0)
 				{
-					color = askEjectionColor;
+					fillColor = askEjectionColor;
 				}
 				else if (cell.PriceData.Bid > cell.PriceData.Ask && bidEjectionColor.A != 0)
 				{
-					color = bidEjectionColor;
+					fillColor = bidEjectionColor;
 				}
 			}
 		}
 
 		// The bar starts one pixel right of the column edge and is at least one pixel wide.
-		cell.BarRect = new Rectangle(new Point(x + 1, VertOffset),
+		cell.BarRect = new Rectangle(new Point(x + 1, levelTop),
 			new Size(Math.Max(width - 1, 1),
 				cell.Level));
 		// Clips the level at the chart bottom, still keeping at least one pixel of height.
@@ -364,22 +362,22 @@ public sealed partial class ChartRenderer
 			{
 				if (!cell.Settings.IgnoreZeroValues || !(cell.PriceData.Bid == 0m))
 				{
-					PriceInfo priceInfo = candle[cell.Column + 1] ?? new PriceInfo();
-					if (Math.Abs(priceInfo.Ask - cell.PriceData.Bid) > (decimal)GetClusterSettings().MinimumImbalanceDifference)
+					PriceInfo levelAbove = candle[cell.Column + 1] ?? new PriceInfo();
+					if (Math.Abs(levelAbove.Ask - cell.PriceData.Bid) > (decimal)GetClusterSettings().MinimumImbalanceDifference)
 					{
 						// The ratio is a percentage: ask 300 over bid 100 gives 300, compared with
 						// ImbalanceRate.
-						decimal num12 = ((cell.PriceData.Bid == 0m) ? int.MaxValue : (priceInfo.Ask * 100.0m / cell.PriceData.Bid));
-						if (num12 > (decimal)GetClusterSettings().ImbalanceRate && priceInfo.Ask >= (decimal)GetClusterSettings().ImbalanceVolumeFilter)
+						decimal askToBidRatio = ((cell.PriceData.Bid == 0m) ? int.MaxValue : (levelAbove.Ask * 100.0m / cell.PriceData.Bid));
+						if (askToBidRatio > (decimal)GetClusterSettings().ImbalanceRate && levelAbove.Ask >= (decimal)GetClusterSettings().ImbalanceVolumeFilter)
 						{
 							cell.BackColor = GetClusterSettings().ForegroundBrush;
 						}
 
 						if (!(cell.PriceData.Bid < (decimal)GetClusterSettings().ImbalanceVolumeFilter)
-						    && ((GetClusterSettings().IgnoreZeroValues && priceInfo.Ask != 0m) || !GetClusterSettings().IgnoreZeroValues))
+						    && ((GetClusterSettings().IgnoreZeroValues && levelAbove.Ask != 0m) || !GetClusterSettings().IgnoreZeroValues))
 						{
-							decimal num13 = ((priceInfo.Ask == 0m) ? int.MaxValue : (cell.PriceData.Bid * 100.0m / priceInfo.Ask));
-							if (num13 > (decimal)GetClusterSettings().ImbalanceRate)
+							decimal bidToAskRatio = ((levelAbove.Ask == 0m) ? int.MaxValue : (cell.PriceData.Bid * 100.0m / levelAbove.Ask));
+							if (bidToAskRatio > (decimal)GetClusterSettings().ImbalanceRate)
 							{
 								cell.BackColor = GetClusterSettings().BidImbalanceBrush;
 								if (cell.Settings.BoldFontForImbalances.Value)
@@ -398,20 +396,20 @@ public sealed partial class ChartRenderer
 			{
 				if (!cell.Settings.IgnoreZeroValues || !(cell.PriceData.Ask == 0m))
 				{
-					PriceInfo priceInfo2 = candle[cell.Column - 1] ?? new PriceInfo();
-					if (Math.Abs(priceInfo2.Bid - cell.PriceData.Ask) > (decimal)cell.Settings.MinimumImbalanceDifference)
+					PriceInfo levelBelow = candle[cell.Column - 1] ?? new PriceInfo();
+					if (Math.Abs(levelBelow.Bid - cell.PriceData.Ask) > (decimal)cell.Settings.MinimumImbalanceDifference)
 					{
-						decimal num14 = ((cell.PriceData.Ask == 0m) ? int.MaxValue : (priceInfo2.Bid * 100.0m / cell.PriceData.Ask));
-						if (num14 > (decimal)cell.Settings.ImbalanceRate && priceInfo2.Bid >= (decimal)cell.Settings.ImbalanceVolumeFilter)
+						decimal bidToAskRatio = ((cell.PriceData.Ask == 0m) ? int.MaxValue : (levelBelow.Bid * 100.0m / cell.PriceData.Ask));
+						if (bidToAskRatio > (decimal)cell.Settings.ImbalanceRate && levelBelow.Bid >= (decimal)cell.Settings.ImbalanceVolumeFilter)
 						{
 							cell.BorderColor = cell.Settings.ForegroundBrush;
 						}
 
 						if (!(cell.PriceData.Ask < (decimal)cell.Settings.ImbalanceVolumeFilter)
-						    && ((cell.Settings.IgnoreZeroValues && priceInfo2.Bid != 0m) || !cell.Settings.IgnoreZeroValues))
+						    && ((cell.Settings.IgnoreZeroValues && levelBelow.Bid != 0m) || !cell.Settings.IgnoreZeroValues))
 						{
-							decimal num15 = ((priceInfo2.Bid == 0m) ? int.MaxValue : (cell.PriceData.Ask * 100.0m / priceInfo2.Bid));
-							if (num15 > (decimal)cell.Settings.ImbalanceRate)
+							decimal askToBidRatio = ((levelBelow.Bid == 0m) ? int.MaxValue : (cell.PriceData.Ask * 100.0m / levelBelow.Bid));
+							if (askToBidRatio > (decimal)cell.Settings.ImbalanceRate)
 							{
 								cell.BorderColor = cell.Settings.AskImbalanceBrush;
 								if (cell.Settings.BoldFontForImbalances.Value)
@@ -448,7 +446,7 @@ public sealed partial class ChartRenderer
 				cell.DeltaItem = new ClusterItem(cell.Column, cell.BarRect);
 				if (drawHistogram)
 				{
-					DrawPriceLevel(color, cell.BarRect, cell.Canvas, flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+					DrawPriceLevel(fillColor, cell.BarRect, cell.Canvas, isThin, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
 				}
 
 				break;
@@ -458,96 +456,96 @@ public sealed partial class ChartRenderer
 				// Bid/ask bars scale to the larger of the candle's max bid and max ask, floored at
 				// 1 to avoid dividing by zero, unless another proportional mode supplies the
 				// scale. A custom non-zero volume overrides both.
-				decimal val5 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
+				decimal maxBid = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, candle.MaxBidLevel.Bid)
 					: GetChartModel().GetMaxBid());
-				decimal val6 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
+				decimal maxAsk = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, candle.MaxAskLevel.Ask)
 					: GetChartModel().GetMaxAsk());
-				decimal num = Math.Max(val5, val6);
+				decimal scale = Math.Max(maxBid, maxAsk);
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
 				    cell.Settings.CustomproportionVolume != 0m)
 				{
-					num = cell.Settings.CustomproportionVolume;
+					scale = cell.Settings.CustomproportionVolume;
 				}
 
 				// Widths are capped at the half width; bid grows leftward from the centre, ask
 				// rightward. Bid 50 against a scale of 200 in a 40-pixel half gives 10 pixels.
-				int width1 = (int)Math.Min(cell.CellBounds.Width * cell.PriceData.Bid / num, cell.CellBounds.Width);
-				int width2 = (int)Math.Min(cell.DeltaRect.Width * cell.PriceData.Ask / num, cell.DeltaRect.Width);
-				Rectangle rectangle6 = new Rectangle(
-					new Point(cell.CellBounds.X + cell.CellBounds.Width - width1,
-						cell.CellBounds.Y), new Size(width1, cell.CellBounds.Height));
-				DrawPriceLevel(BidEjection ? bidEjectionColor : color2, rectangle6, cell.Canvas,
-					flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
-				Rectangle clusterItemRectangle2 = new Rectangle(new Point(cell.DeltaRect.X, cell.DeltaRect.Y),
-					new Size(width2, cell.DeltaRect.Height));
-				cell.BidCluster = new ClusterItem(cell.Column, rectangle6);
-				cell.AskCluster = new ClusterItem(cell.Column, clusterItemRectangle2);
-				DrawPriceLevel(AskEjection ? askEjectionColor : color3, clusterItemRectangle2, cell.Canvas,
-					flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+				int bidWidth = (int)Math.Min(cell.CellBounds.Width * cell.PriceData.Bid / scale, cell.CellBounds.Width);
+				int askWidth = (int)Math.Min(cell.DeltaRect.Width * cell.PriceData.Ask / scale, cell.DeltaRect.Width);
+				Rectangle bidRect = new Rectangle(
+					new Point(cell.CellBounds.X + cell.CellBounds.Width - bidWidth,
+						cell.CellBounds.Y), new Size(bidWidth, cell.CellBounds.Height));
+				DrawPriceLevel(BidEjection ? bidEjectionColor : bidColor, bidRect, cell.Canvas,
+					isThin, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+				Rectangle askRect = new Rectangle(new Point(cell.DeltaRect.X, cell.DeltaRect.Y),
+					new Size(askWidth, cell.DeltaRect.Height));
+				cell.BidCluster = new ClusterItem(cell.Column, bidRect);
+				cell.AskCluster = new ClusterItem(cell.Column, askRect);
+				DrawPriceLevel(AskEjection ? askEjectionColor : askColor, askRect, cell.Canvas,
+					isThin, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
 				break;
 			}
 			case ClustersVisualModes.DeltaHistogram:
 			{
-				decimal val7 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
+				decimal maxNegative = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, Math.Abs(candle.MaxNegativeDeltaLevel.Delta))
 					: GetChartModel().GetMaxNegativeDelta());
-				decimal val8 = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
+				decimal maxPositive = ((cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					? Math.Max(1m, candle.MaxPositiveDeltaLevel.Delta)
 					: GetChartModel().GetMaxPositiveDelta());
-				decimal val9 = Math.Max(val7, val8);
+				decimal scale = Math.Max(maxNegative, maxPositive);
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
 				    cell.Settings.CustomproportionVolume != 0m)
 				{
-					val9 = cell.Settings.CustomproportionVolume;
+					scale = cell.Settings.CustomproportionVolume;
 				}
 
 				// Only one side is drawn per level, chosen by delta sign; zero delta draws nothing
 				// and leaves both clusters null.
 				if (cell.PriceData.Delta > 0m)
 				{
-					int width3 =
-						(int)Math.Min(cell.DeltaRect.Width * cell.PriceData.Delta / val9, cell.DeltaRect.Width);
-					Rectangle rectangle7 = new Rectangle(new Point(cell.DeltaRect.X, cell.DeltaRect.Y),
-						new Size(width3, cell.DeltaRect.Height));
-					cell.AskCluster = new ClusterItem(cell.Column, rectangle7);
-					DrawPriceLevel(AskEjection ? askEjectionColor : color3, rectangle7, cell.Canvas,
-						flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+					int deltaWidth =
+						(int)Math.Min(cell.DeltaRect.Width * cell.PriceData.Delta / scale, cell.DeltaRect.Width);
+					Rectangle levelRect = new Rectangle(new Point(cell.DeltaRect.X, cell.DeltaRect.Y),
+						new Size(deltaWidth, cell.DeltaRect.Height));
+					cell.AskCluster = new ClusterItem(cell.Column, levelRect);
+					DrawPriceLevel(AskEjection ? askEjectionColor : askColor, levelRect, cell.Canvas,
+						isThin, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
 				}
 				else if (cell.PriceData.Delta < 0m)
 				{
-					int width4 =
-						(int)Math.Min(cell.CellBounds.Width * (0m - cell.PriceData.Delta) / val9, cell.CellBounds.Width);
-					Rectangle rectangle8 =
+					int deltaWidth =
+						(int)Math.Min(cell.CellBounds.Width * (0m - cell.PriceData.Delta) / scale, cell.CellBounds.Width);
+					Rectangle levelRect =
 						new Rectangle(
-							new Point(cell.CellBounds.X + cell.CellBounds.Width - width4, cell.CellBounds.Y),
-							new Size(width4, cell.CellBounds.Height));
-					DrawPriceLevel(BidEjection ? bidEjectionColor : color2, rectangle8, cell.Canvas,
-						flag, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
-					cell.BidCluster = new ClusterItem(cell.Column, rectangle8);
+							new Point(cell.CellBounds.X + cell.CellBounds.Width - deltaWidth, cell.CellBounds.Y),
+							new Size(deltaWidth, cell.CellBounds.Height));
+					DrawPriceLevel(BidEjection ? bidEjectionColor : bidColor, levelRect, cell.Canvas,
+						isThin, useBorder, cell.Settings.ClustersContentBorderPen, cell.Settings);
+					cell.BidCluster = new ClusterItem(cell.Column, levelRect);
 				}
 
 				break;
 			}
 			case ClustersVisualModes.VolumeHistogram:
 			{
-				decimal num = maxVolume;
+				decimal scale = maxVolume;
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
 				    cell.Settings.CustomproportionVolume != 0m)
 				{
-					num = cell.Settings.CustomproportionVolume;
+					scale = cell.Settings.CustomproportionVolume;
 				}
 
 				// Bar length is proportional to volume over the scale and capped at the full
 				// usable width; a zero-length bar is widened to one pixel so the level stays
 				// visible and hit-testable.
-				decimal num16 = Math.Min((width - 1) * cell.PriceData.Vol / num, width - 1);
-				Rectangle rectangle9 = new Rectangle(new Point(cell.BarRect.X, cell.BarRect.Y),
-					new Size((int)num16, cell.Level));
-				if (rectangle9.Width == 0)
+				decimal barLength = Math.Min((width - 1) * cell.PriceData.Vol / scale, width - 1);
+				Rectangle levelRect = new Rectangle(new Point(cell.BarRect.X, cell.BarRect.Y),
+					new Size((int)barLength, cell.Level));
+				if (levelRect.Width == 0)
 				{
-					rectangle9.Width = 1;
+					levelRect.Width = 1;
 				}
 
 				if (cell.BarRect.Width == 0)
@@ -555,18 +553,18 @@ public sealed partial class ChartRenderer
 					cell.BarRect.Width = 1;
 				}
 
-				cell.DeltaItem = new ClusterItem(cell.Column, rectangle9);
+				cell.DeltaItem = new ClusterItem(cell.Column, levelRect);
 				// When a histogram renderer is supplied, the level is queued to it instead of
 				// painted at once.
 				if (histogramRender != null)
 				{
 					histogramRender.AddPrice(
-						rectangle9.X, rectangle9.X + rectangle9.Width,
-						rectangle9.Y + rectangle9.Height, rectangle9.Y, color);
+						levelRect.X, levelRect.X + levelRect.Width,
+						levelRect.Y + levelRect.Height, levelRect.Y, fillColor);
 				}
 				else
 				{
-					DrawPriceLevel(color, rectangle9, cell.Canvas, flag, useBorder,
+					DrawPriceLevel(fillColor, levelRect, cell.Canvas, isThin, useBorder,
 						cell.Settings.ClustersContentBorderPen, cell.Settings);
 				}
 
@@ -574,19 +572,19 @@ public sealed partial class ChartRenderer
 			}
 			case ClustersVisualModes.TradesHistogram:
 			{
-				decimal num17 = maxTicks;
+				decimal scale = maxTicks;
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
 				    cell.Settings.CustomproportionVolume != 0m)
 				{
-					num17 = cell.Settings.CustomproportionVolume;
+					scale = cell.Settings.CustomproportionVolume;
 				}
 
-				int width5 = Math.Min((int)((width - 1) * cell.PriceData.Ticks / num17), width - 1);
-				Rectangle rectangle10 = new Rectangle(new Point(x + 1, cell.BarRect.Y),
-					new Size(width5, cell.Level));
-				if (rectangle10.Width == 0)
+				int barLength = Math.Min((int)((width - 1) * cell.PriceData.Ticks / scale), width - 1);
+				Rectangle levelRect = new Rectangle(new Point(x + 1, cell.BarRect.Y),
+					new Size(barLength, cell.Level));
+				if (levelRect.Width == 0)
 				{
-					rectangle10.Width = 1;
+					levelRect.Width = 1;
 				}
 
 				if (cell.BarRect.Width == 0)
@@ -594,16 +592,16 @@ public sealed partial class ChartRenderer
 					cell.BarRect.Width = 1;
 				}
 
-				cell.DeltaItem = new ClusterItem(cell.Column, rectangle10);
+				cell.DeltaItem = new ClusterItem(cell.Column, levelRect);
 				if (histogramRender != null)
 				{
 					histogramRender.AddPrice(
-						rectangle10.X, rectangle10.X + rectangle10.Width,
-						rectangle10.Y + rectangle10.Height, rectangle10.Y, color);
+						levelRect.X, levelRect.X + levelRect.Width,
+						levelRect.Y + levelRect.Height, levelRect.Y, fillColor);
 				}
 				else
 				{
-					DrawPriceLevel(color, rectangle10, cell.Canvas, flag, useBorder,
+					DrawPriceLevel(fillColor, levelRect, cell.Canvas, isThin, useBorder,
 						cell.Settings.ClustersContentBorderPen, cell.Settings);
 				}
 
@@ -611,19 +609,19 @@ public sealed partial class ChartRenderer
 			}
 			case ClustersVisualModes.TimeHistogram:
 			{
-				decimal num18 = maxTime;
+				decimal scale = maxTime;
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
 				    cell.Settings.CustomproportionVolume != 0m)
 				{
-					num18 = cell.Settings.CustomproportionVolume;
+					scale = cell.Settings.CustomproportionVolume;
 				}
 
-				decimal num19 = Math.Min((width - 1) * (cell.PriceData.Time / num18), width - 1);
-				Rectangle rectangle11 = new Rectangle(new Point(x + 1, cell.BarRect.Y),
-					new Size((int)num19, cell.Level));
-				if (rectangle11.Width == 0)
+				decimal barLength = Math.Min((width - 1) * (cell.PriceData.Time / scale), width - 1);
+				Rectangle levelRect = new Rectangle(new Point(x + 1, cell.BarRect.Y),
+					new Size((int)barLength, cell.Level));
+				if (levelRect.Width == 0)
 				{
-					rectangle11.Width = 1;
+					levelRect.Width = 1;
 				}
 
 				if (cell.BarRect.Width == 0)
@@ -631,38 +629,38 @@ public sealed partial class ChartRenderer
 					cell.BarRect.Width = 1;
 				}
 
-				cell.DeltaItem = new ClusterItem(cell.Column, rectangle11);
-				DrawPriceLevel(color, rectangle11, cell.Canvas, flag, useBorder,
+				cell.DeltaItem = new ClusterItem(cell.Column, levelRect);
+				DrawPriceLevel(fillColor, levelRect, cell.Canvas, isThin, useBorder,
 					cell.Settings.ClustersContentBorderPen, cell.Settings);
 				break;
 			}
 			case ClustersVisualModes.PositiveNegativeDeltaProfile:
 			{
-				decimal num = Math.Max(maxPositiveDelta, maxNegativeDelta);
+				decimal scale = Math.Max(maxPositiveDelta, maxNegativeDelta);
 				if (cell.Settings.ProportionalMode == ClusterSettings.ProportionalModes.Custom &&
 				    cell.Settings.CustomproportionVolume != 0m)
 				{
-					num = cell.Settings.CustomproportionVolume;
+					scale = cell.Settings.CustomproportionVolume;
 				}
 
 				// Delta magnitude sets the length regardless of sign; zero delta keeps the default
 				// of one.
-				decimal num20 = 1m;
+				decimal barLength = 1m;
 				if (cell.PriceData.Delta > 0m)
 				{
-					num20 = Math.Min((width - 1) * cell.PriceData.Delta / num, width - 1);
+					barLength = Math.Min((width - 1) * cell.PriceData.Delta / scale, width - 1);
 				}
 
 				if (cell.PriceData.Delta < 0m)
 				{
-					num20 = Math.Min((width - 1) * Math.Abs(cell.PriceData.Delta) / num, width - 1);
+					barLength = Math.Min((width - 1) * Math.Abs(cell.PriceData.Delta) / scale, width - 1);
 				}
 
-				Rectangle rectangle12 = new Rectangle(new Point(cell.BarRect.X, cell.BarRect.Y),
-					new Size((int)num20, cell.Level));
-				if (rectangle12.Width == 0)
+				Rectangle levelRect = new Rectangle(new Point(cell.BarRect.X, cell.BarRect.Y),
+					new Size((int)barLength, cell.Level));
+				if (levelRect.Width == 0)
 				{
-					rectangle12.Width = 1;
+					levelRect.Width = 1;
 				}
 
 				if (cell.BarRect.Width == 0)
@@ -673,16 +671,16 @@ public sealed partial class ChartRenderer
 				if (histogramRender != null)
 				{
 					histogramRender.AddPrice(
-						rectangle12.X, rectangle12.X + rectangle12.Width,
-						rectangle12.Y + rectangle12.Height, rectangle12.Y, color);
+						levelRect.X, levelRect.X + levelRect.Width,
+						levelRect.Y + levelRect.Height, levelRect.Y, fillColor);
 				}
 				else
 				{
-					DrawPriceLevel(color, rectangle12, cell.Canvas, flag, useBorder,
+					DrawPriceLevel(fillColor, levelRect, cell.Canvas, isThin, useBorder,
 						cell.Settings.ClustersContentBorderPen, cell.Settings);
 				}
 
-				cell.DeltaItem = new ClusterItem(cell.Column, rectangle12);
+				cell.DeltaItem = new ClusterItem(cell.Column, levelRect);
 				break;
 			}
 			case ClustersVisualModes.BidAskLadder:
@@ -693,20 +691,20 @@ public sealed partial class ChartRenderer
 				if (cell.PriceData.Bid > cell.PriceData.Ask)
 				{
 					cell.BarRect = cell.CellBounds;
-					if (flag2)
+					if (filterMatched)
 					{
 						if (AskEjection)
 						{
-							DrawPriceLevel(askEjectionColor, cell.DeltaRect, cell.Canvas, flag, useBorder,
+							DrawPriceLevel(askEjectionColor, cell.DeltaRect, cell.Canvas, isThin, useBorder,
 								cell.Settings.ClustersContentBorderPen, cell.Settings);
 						}
 
-						DrawPriceLevel(BidEjection ? bidEjectionColor : color7, cell.CellBounds, cell.Canvas, flag, useBorder,
+						DrawPriceLevel(BidEjection ? bidEjectionColor : schemeColor, cell.CellBounds, cell.Canvas, isThin, useBorder,
 							cell.Settings.ClustersContentBorderPen, cell.Settings);
 					}
 					else
 					{
-						DrawPriceLevel(color, cell.CellBounds, cell.Canvas, flag, useBorder,
+						DrawPriceLevel(fillColor, cell.CellBounds, cell.Canvas, isThin, useBorder,
 							cell.Settings.ClustersContentBorderPen, cell.Settings);
 					}
 				}
@@ -714,20 +712,20 @@ public sealed partial class ChartRenderer
 				if (cell.PriceData.Bid < cell.PriceData.Ask)
 				{
 					cell.BarRect = cell.DeltaRect;
-					if (flag2)
+					if (filterMatched)
 					{
 						if (BidEjection)
 						{
-							DrawPriceLevel(bidEjectionColor, cell.CellBounds, cell.Canvas, flag, useBorder,
+							DrawPriceLevel(bidEjectionColor, cell.CellBounds, cell.Canvas, isThin, useBorder,
 								cell.Settings.ClustersContentBorderPen, cell.Settings);
 						}
 
-						DrawPriceLevel(AskEjection ? askEjectionColor : color7, cell.DeltaRect, cell.Canvas, flag, useBorder,
+						DrawPriceLevel(AskEjection ? askEjectionColor : schemeColor, cell.DeltaRect, cell.Canvas, isThin, useBorder,
 							cell.Settings.ClustersContentBorderPen, cell.Settings);
 					}
 					else
 					{
-						DrawPriceLevel(color, cell.DeltaRect, cell.Canvas, flag, useBorder,
+						DrawPriceLevel(fillColor, cell.DeltaRect, cell.Canvas, isThin, useBorder,
 							cell.Settings.ClustersContentBorderPen, cell.Settings);
 					}
 				}
@@ -740,16 +738,16 @@ public sealed partial class ChartRenderer
 		if (drawContent)
 		{
 			Action action = null;
-			ClustersContentModes clustersContentModes =
+			ClustersContentModes contentMode =
 				cell.Settings.ClustersContentMode;
 			// BidAskLadder mode has no room for side-by-side bid/ask text, so those content modes
 			// fall back to BidXAsk here; the original mode is still read below to choose
 			// alignment.
 			if (cell.Settings.ClustersMode == ClustersVisualModes.BidAskLadder
-			    && (clustersContentModes == ClustersContentModes.BidAskCentered ||
-			        clustersContentModes == ClustersContentModes.BidAsk))
+			    && (contentMode == ClustersContentModes.BidAskCentered ||
+			        contentMode == ClustersContentModes.BidAsk))
 			{
-				clustersContentModes = ClustersContentModes.BidXAsk;
+				contentMode = ClustersContentModes.BidXAsk;
 			}
 
 			// BidXAsk text attaches to the bid and ask clusters, so they are created here
@@ -765,7 +763,7 @@ public sealed partial class ChartRenderer
 				cell.AskCluster = new ClusterItem(cell.Column, cell.DeltaRect);
 			}
 
-			switch (clustersContentModes)
+			switch (contentMode)
 			{
 				case ClustersContentModes.Volume:
 					action = cell.DrawVolume;
