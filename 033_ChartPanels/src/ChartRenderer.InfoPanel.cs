@@ -52,13 +52,13 @@ public sealed partial class ChartRenderer
     {
         try
         {
-            var c = GetColorSettings().StateBrush;
+            var stateColor = GetColorSettings().StateBrush;
 
             context.SetTextRenderingHint(RenderTextRenderingHint.ClearTypeGridFit);
 
             // A fully transparent state brush turns the whole panel off. This return also skips
             // the fullscreen hint below.
-            if (c.A == 0)
+            if (stateColor.A == 0)
                 return;
 
             var state = string.Empty;
@@ -161,14 +161,14 @@ public sealed partial class ChartRenderer
         return panel == null ? Strings.Undefined : string.Format(panel.StringFormat, panel.GetValueByY(x));
     }
 
-    private void DrawIndicatorMarker(RenderPen color, int x, int y, RenderContext context, string value, IPanel? owner, IDataSeries dataSeries)
+    private void DrawIndicatorMarker(RenderPen pen, int x, int y, RenderContext context, string value, IPanel? owner, IDataSeries dataSeries)
     {
-        if (color.Color.A == 0)
+        if (pen.Color.A == 0)
             return;
         
         // This sets the width on the passed pen, so callers hand in a fresh pen for each marker.
-        color.Width = 2;
-        context.DrawEllipse(color, new Rectangle(x - 4, y - 4, 8, 8));
+        pen.Width = 2;
+        context.DrawEllipse(pen, new Rectangle(x - 4, y - 4, 8, 8));
 
         // The hit box runs from x-4 to x+8 inclusive and from y-4 up to but excluding y+8. Only a
         // hovered marker records its panel and series as the mouse-over owner and draws the
@@ -183,8 +183,8 @@ public sealed partial class ChartRenderer
                     {
                         GetHost().MouseOverValues.SetDataSeries(PanelExtensions.GetOwnerOfDataseries(owner, dataSeries));
                         GetHost().MouseOverValues.SetPanel(owner);
-                        ChartRenderExtensions.DrawCallout(context, value, x, y, color.Color, Parameters.Settings.Axisfont,
-                            Parameters.Settings.BackgroundBrushSettings.StartColor.To(), true, 12, 20, color.Color);
+                        ChartRenderExtensions.DrawCallout(context, value, x, y, pen.Color, Parameters.Settings.Axisfont,
+                            Parameters.Settings.BackgroundBrushSettings.StartColor.To(), true, 12, 20, pen.Color);
                     }
                 }
             }
@@ -208,8 +208,8 @@ public sealed partial class ChartRenderer
         GetHost().MouseOverValues.SetDataSeries(null);
 
         double rawValue;
-        int valueToPixed;
-        int ty;
+        int valueY;
+        int closeY;
 
         var halfSpaceBetweenBars = (int)(Parameters.SpacingBetweenBars / 2M);
 
@@ -217,10 +217,10 @@ public sealed partial class ChartRenderer
             return string.Empty;
 
         var x = GetCoordinates().GetXByBarNumber(GetHost().MouseOverValues.GetBarNumber());
-        var x1 = x - halfSpaceBetweenBars;
+        var markerX = x - halfSpaceBetweenBars;
         // This works out to x plus half the bar width, rounded by Convert.ToInt32 (half to even).
         // For x=100 and width 7, 103.5 becomes 104.
-        x1 = Convert.ToInt32(x1 + halfSpaceBetweenBars + Parameters.BarsWidth / 2M);
+        markerX = Convert.ToInt32(markerX + halfSpaceBetweenBars + Parameters.BarsWidth / 2M);
 
 
         var panels = GetChartModel().Panels;
@@ -244,10 +244,10 @@ public sealed partial class ChartRenderer
                                     // Selection bounds are divided by Step so they share units
                                     // with CurrentPriceBelowMouse. Both ends of the range count as
                                     // inside.
-                                    var priceMax = psv.MinimumPrice / (decimal)Parameters.Step;
-                                    var priceMin = psv.MaximumPrice / (decimal)Parameters.Step;
+                                    var minPrice = psv.MinimumPrice / (decimal)Parameters.Step;
+                                    var maxPrice = psv.MaximumPrice / (decimal)Parameters.Step;
 
-                                    if ((decimal)Parameters.CurrentPriceBelowMouse >= priceMax && (decimal)Parameters.CurrentPriceBelowMouse <= priceMin)
+                                    if ((decimal)Parameters.CurrentPriceBelowMouse >= minPrice && (decimal)Parameters.CurrentPriceBelowMouse <= maxPrice)
                                         tooltip += $"{Environment.NewLine}{psv.Tooltip}";
                                 }
                             }
@@ -265,8 +265,7 @@ public sealed partial class ChartRenderer
                                 if (!vds.ShowZeroValue && rawValue == 0)
                                     continue;
 
-                                var ds = vds;
-                                var type = ds.ShowNameOnMouseOver ? $"{ds.Name} = " : string.Empty;
+                                var label = vds.ShowNameOnMouseOver ? $"{vds.Name} = " : string.Empty;
 
                                 if (panel.OverlayOnPrice)
                                 {
@@ -274,29 +273,29 @@ public sealed partial class ChartRenderer
                                     // formatting, matching the price-selection comparison above.
                                     var value = rawValue / Parameters.Step;
 
-                                    if (ds.UseMinimizedModeIfEnabled)
-                                        type += GetCoordinates().TryGetMinimizedVolumeString((decimal)value);
+                                    if (vds.UseMinimizedModeIfEnabled)
+                                        label += GetCoordinates().TryGetMinimizedVolumeString((decimal)value);
                                     else 
-                                        type += GetChartModel().FormatPrice(value);
+                                        label += GetChartModel().FormatPrice(value);
                                 }
                                 else
                                 {
-                                    if (ds.UseMinimizedModeIfEnabled)
-                                        type += GetCoordinates().TryGetMinimizedVolumeString((decimal)rawValue);
+                                    if (vds.UseMinimizedModeIfEnabled)
+                                        label += GetCoordinates().TryGetMinimizedVolumeString((decimal)rawValue);
                                     else 
-                                        type += string.Format(vds.StringFormat, rawValue);
+                                        label += string.Format(vds.StringFormat, rawValue);
                                 }
 
-                                valueToPixed = ChartCoordinateExtensions.GetYForValue(GetCoordinates(), rawValue, panel);
+                                valueY = ChartCoordinateExtensions.GetYForValue(GetCoordinates(), rawValue, panel);
 
                                 // Price-overlay markers below the chart area are dropped.
                                 // Everything else is clamped into the panel's vertical region.
-                                if (panel.OverlayOnPrice && valueToPixed > GetCoordinates().ChartArea.Height)
+                                if (panel.OverlayOnPrice && valueY > GetCoordinates().ChartArea.Height)
                                     continue;
 
-                                valueToPixed = Math.Max(panel.Region.Y, valueToPixed);
-                                valueToPixed = Math.Min(panel.Region.Bottom, valueToPixed);
-                                DrawIndicatorMarker(new RenderPen(color), x1, valueToPixed, context, type, panel, dataSeries);
+                                valueY = Math.Max(panel.Region.Y, valueY);
+                                valueY = Math.Min(panel.Region.Bottom, valueY);
+                                DrawIndicatorMarker(new RenderPen(color), markerX, valueY, context, label, panel, dataSeries);
                             }
                         }
 
@@ -315,15 +314,15 @@ public sealed partial class ChartRenderer
 
                             if (panel.OverlayOnPrice)
                             {
-                                var c = close / Parameters.Step;
-                                var o = open / Parameters.Step;
+                                var closeInSteps = close / Parameters.Step;
+                                var openInSteps = open / Parameters.Step;
                                 title += Environment.NewLine;
 
-                                if (o != 0)
-                                    title += $"O = {GetChartModel().FormatPrice(o)}{Environment.NewLine}";
+                                if (openInSteps != 0)
+                                    title += $"O = {GetChartModel().FormatPrice(openInSteps)}{Environment.NewLine}";
 
-                                if (c != 0)
-                                    title += $"C = {GetChartModel().FormatPrice(c)}";
+                                if (closeInSteps != 0)
+                                    title += $"C = {GetChartModel().FormatPrice(closeInSteps)}";
                             }
                             else
                             {
@@ -337,9 +336,9 @@ public sealed partial class ChartRenderer
                             }
 
 
-                            ty = ChartCoordinateExtensions.GetYForValue(GetCoordinates(), close, panel);
-                            ty = Math.Max(panel.Region.Y, ty);
-                            ty = Math.Min(panel.Region.Bottom, ty);
+                            closeY = ChartCoordinateExtensions.GetYForValue(GetCoordinates(), close, panel);
+                            closeY = Math.Max(panel.Region.Y, closeY);
+                            closeY = Math.Min(panel.Region.Bottom, closeY);
 
                             // A candle with close equal to open takes the down color. If that
                             // color matches the background, the border color is used so the marker
@@ -348,7 +347,7 @@ public sealed partial class ChartRenderer
 
                             if (candleColor == Parameters.Settings.BackgroundBrushSettings.StartColor)
                                 candleColor = cds.BorderColor;
-                            DrawIndicatorMarker(new RenderPen(candleColor.To()), x1, ty, context, title, panel, dataSeries);
+                            DrawIndicatorMarker(new RenderPen(candleColor.To()), markerX, closeY, context, title, panel, dataSeries);
                         }
                     }
                 }
@@ -433,8 +432,8 @@ public sealed partial class ChartRenderer
                 var x = GetCoordinates().GetXByBarNumber(lastVisibleBar - i);
                 // The key is x plus half the bar width, truncated. For x=200 and width 5 it is
                 // 202. TryAdd keeps the first, newest, bar for that pixel.
-                var spacingBetweenBars = (int)((2 * x + Parameters.BarsWidth) / 2M);
-                barTimes.TryAdd(spacingBetweenBars, candle.BeginTime.AddHours((double)GetChartModel().TimeZone));
+                var barMiddleX = (int)((2 * x + Parameters.BarsWidth) / 2M);
+                barTimes.TryAdd(barMiddleX, candle.BeginTime.AddHours((double)GetChartModel().TimeZone));
             }
         }
     }
@@ -499,30 +498,25 @@ public sealed partial class ChartRenderer
             var list = new List<DrawingObject>();
             if (!global)
             {
-                var loc = GetChartModel().DrawingObjects.GetCachedObjects();
-                var lo = loc.Where(x => x.Visible && x.Scale).ToList();
-                draw = lo;
+                var cachedObjects = GetChartModel().DrawingObjects.GetCachedObjects();
+                draw = cachedObjects.Where(x => x.Visible && x.Scale).ToList();
             }
             else
             {
-                var loc = GetChartModel().DrawingObjects.GetCachedObjects();
-                var lo = loc.Where(x => x.Visible && !x.Scale).ToList();
-                draw = lo;
+                var cachedObjects = GetChartModel().DrawingObjects.GetCachedObjects();
+                draw = cachedObjects.Where(x => x.Visible && !x.Scale).ToList();
             }
             if (!global)
             {
-                var loca = GetChartModel().DrawingObjects.GetStoredObjects(GetChartModel().Instrument);
-                var lo = loca.Where(x => x.Visible && x.Scale).ToList();
-                list = lo;
+                var storedObjects = GetChartModel().DrawingObjects.GetStoredObjects(GetChartModel().Instrument);
+                list = storedObjects.Where(x => x.Visible && x.Scale).ToList();
             }
             else
             {
-                var loca = GetChartModel().DrawingObjects.GetStoredObjects(GetChartModel().Instrument);
-                var lo = loca.Where(x => x.Visible && !x.Scale).ToList();
-                list = lo;
+                var storedObjects = GetChartModel().DrawingObjects.GetStoredObjects(GetChartModel().Instrument);
+                list = storedObjects.Where(x => x.Visible && !x.Scale).ToList();
             }
-            var locat = list;
-            draw.AddRange(locat);
+            draw.AddRange(list);
 
             // Scale-type objects are drawn before clipping, so they can paint outside the chart
             // area. They are ordered by ScaleZOrder, then ScaleVisible with false first.
