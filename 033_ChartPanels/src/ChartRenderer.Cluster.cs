@@ -15,35 +15,35 @@ public sealed partial class ChartRenderer
 {
     #region  Private functions
 
-    private void DrawCluster(RenderContext context, int barBodyWord, Candle candle, int currentBar, int currentClusterBar, Color defaultColor, List<PriceSelectionValue> allPriceSelectionValues, int barW, int xBorders, uint fontHeight,
-        decimal _distanceFromMin, decimal _minPrice, decimal _maxPrice, decimal _minPriceStep, RenderFont v, RenderFont renderFont, bool isDOM, IClustersCoordinate CLUSTERS, int _maxVisiblePrice, int _minVisiblePrice)
+    private void DrawCluster(RenderContext context, int barX, Candle candle, int currentBar, int rowHeight, Color backgroundColor, List<PriceSelectionValue> allPriceSelectionValues, int clusterWidth, int markerWidth, uint maxTime,
+        decimal maxVolume, decimal maxNegativeDelta, decimal maxPositiveDelta, decimal maxTicks, RenderFont font, RenderFont boldFont, bool showText, IClustersCoordinate coordinates, int maxVisiblePrice, int minVisiblePrice)
     {
         #region  Откуда рисуем
 
-        var barBodyCloseOpenMaxVal = Math.Max(candle.Open, candle.Close);
+        var bodyTopPrice = Math.Max(candle.Open, candle.Close);
 
-        var defaultBrush = GetColorSettings().BuyColorBrush;
+        var directionColor = GetColorSettings().BuyColorBrush;
         if (candle.Close < candle.Open)
-            defaultBrush = GetColorSettings().SellColorBrush;
+            directionColor = GetColorSettings().SellColorBrush;
         if (candle.Close == candle.Open)
-            defaultBrush = GetColorSettings().CandleBorderPen.Color;
+            directionColor = GetColorSettings().CandleBorderPen.Color;
 
         if (Parameters.BarsType == BarsType.OHLCCluster)
-            defaultBrush = Color.Transparent;
+            directionColor = Color.Transparent;
 
-        var dataColor = GetPaintbarColor(currentBar);
-        if (dataColor != null)
-            defaultBrush = dataColor.Value;
+        var paintbarColor = GetPaintbarColor(currentBar);
+        if (paintbarColor != null)
+            directionColor = paintbarColor.Value;
 
         #endregion
 
         #region  Куда рисуем
 
         //Левая X сторона ( для тела кластера )
-        var barBodyX = barBodyWord + xBorders;
+        var barBodyX = barX + markerWidth;
 
         //Где расположен центр кластера по горизонтали
-        var centerX = barBodyX + barW / 2;
+        var centerX = barBodyX + clusterWidth / 2;
 
         #endregion
 
@@ -51,15 +51,15 @@ public sealed partial class ChartRenderer
 
         // Prices are whole ticks, so the span runs from Close down to one tick below Open to cover
         // both end rows. For Open 100 and Close 103 that is Y(103) to Y(99), four rows.
-        var height = Math.Abs(CLUSTERS.GetYByPrice(candle.Close, true) -
-                              CLUSTERS.GetYByPrice(candle.Open - 1, true));
+        var height = Math.Abs(coordinates.GetYByPrice(candle.Close, true) -
+                              coordinates.GetYByPrice(candle.Open - 1, true));
 
-        var wickH = Math.Abs(CLUSTERS.GetYByPrice(candle.High, true) -
-                             CLUSTERS.GetYByPrice(candle.Low - 1, true));
+        var wickHeight = Math.Abs(coordinates.GetYByPrice(candle.High, true) -
+                             coordinates.GetYByPrice(candle.Low - 1, true));
 
         // A zero-height range means the candle has no drawable rows, so nothing at all is drawn
         // for it, not even the border.
-        if (wickH == 0)
+        if (wickHeight == 0)
             return;
 
         #endregion
@@ -71,36 +71,36 @@ public sealed partial class ChartRenderer
         // still includes both its end rows.
         if (candle.Open > candle.Close)
         {
-            height = Math.Abs(CLUSTERS.GetYByPrice(candle.Close - 1, true) -
-                              CLUSTERS.GetYByPrice(candle.Open, true));
+            height = Math.Abs(coordinates.GetYByPrice(candle.Close - 1, true) -
+                              coordinates.GetYByPrice(candle.Open, true));
         }
         
-        var wickRectangle = new Rectangle(new Point(barBodyX, CLUSTERS.GetYByPrice(candle.High, true)),
-            new Size(barW, wickH));
+        var wickRectangle = new Rectangle(new Point(barBodyX, coordinates.GetYByPrice(candle.High, true)),
+            new Size(clusterWidth, wickHeight));
 
         #endregion
 
 
         #region Сам бар
 
-        // The direction marker sits in the left border strip, xBorders wide, from the higher of
+        // The direction marker sits in the left border strip, markerWidth wide, from the higher of
         // Open and Close down.
-        var bodyRectangle = new Rectangle(new Point(barBodyWord, CLUSTERS.GetYByPrice(barBodyCloseOpenMaxVal, true)),
-            new Size( xBorders, height));
+        var bodyRectangle = new Rectangle(new Point(barX, coordinates.GetYByPrice(bodyTopPrice, true)),
+            new Size( markerWidth, height));
 
-        var navYCoord_M = bodyRectangle.Y + height;
+        var markerBottom = bodyRectangle.Y + height;
 
 
         // Clamp the marker so it never runs below the chart area; a negative height is raised to
         // zero.
-        if (navYCoord_M > GetCoordinates().ChartArea.Height)
+        if (markerBottom > GetCoordinates().ChartArea.Height)
         {
             bodyRectangle.Height = Math.Max(0, GetCoordinates().ChartArea.Height - bodyRectangle.Y);
         }
 
         // маркер направления
-        if (xBorders >= 1 && GetClusterSettings().ShowDirectionMarker && bodyRectangle.Height > 0)
-            FillRegion(context, defaultBrush, bodyRectangle);
+        if (markerWidth >= 1 && GetClusterSettings().ShowDirectionMarker && bodyRectangle.Height > 0)
+            FillRegion(context, directionColor, bodyRectangle);
 
         FillRegion(context, GetClusterSettings().ClusterBGCl, wickRectangle);
 
@@ -109,69 +109,69 @@ public sealed partial class ChartRenderer
         // one-pixel shadow fill below then use this body rectangle instead of the full High-Low
         // range.
         if (GetClusterSettings().BorderType == ClusterSettings.ClusterBorderType.Body)
-            wickRectangle = new Rectangle(new Point(barBodyX, CLUSTERS.GetYByPrice(Math.Max(candle.Open, candle.Close), true)),
-                new Size(barW, height));
+            wickRectangle = new Rectangle(new Point(barBodyX, coordinates.GetYByPrice(Math.Max(candle.Open, candle.Close), true)),
+                new Size(clusterWidth, height));
 
         #endregion
 
         // With a visual mode set, the value area is drawn before the cells so they paint over it;
         // with mode None it is drawn after them instead.
         if (GetClusterSettings().ClustersMode != ClustersVisualModes.None)
-            DrawValueArea(candle, CLUSTERS, barBodyX, barW, context);
+            DrawValueArea(candle, coordinates, barBodyX, clusterWidth, context);
 
-        var S_1_Shadows = barW == 1;
-        if (S_1_Shadows)
+        var onePixelWide = clusterWidth == 1;
+        if (onePixelWide)
             FillRegion(context, GetClusterSettings().VolumeBrush, wickRectangle);
 
 
         // Number of tick levels, inclusive of both ends: High 105 and Low 100 give 6.
-        var HL = candle.High - candle.Low + 1;
+        var levelCount = candle.High - candle.Low + 1;
 
-        var probabilityProfile_BuyPrice = Color.Black;
-        var probabilityProfile_BuyHighLigth = Color.Black;
-        var probabilityProfile_SellPrice = Color.Black;
-        var probabilityProfile_SellHighLigth = Color.Black;
+        var ejectionBackground = Color.Black;
+        var ejectionForeground = Color.Black;
+        var askEjectionColor = Color.Black;
+        var bidEjectionColor = Color.Black;
 
         var clusterSettings = GetClusterSettings();
 
-        // The shared histogram is only built for cluster bars 0 to 2 and only for the
+        // The shared histogram is only built for row heights 0 to 2 and only for the
         // profile-style modes; otherwise it stays null and is skipped.
-        var volumeProfileSizedHistogram = (currentClusterBar < 3 && (clusterSettings.ClustersMode == ClustersVisualModes.HistogramProfile || clusterSettings.ClustersMode == ClustersVisualModes.Quartiles ||
+        var volumeProfileSizedHistogram = (rowHeight < 3 && (clusterSettings.ClustersMode == ClustersVisualModes.HistogramProfile || clusterSettings.ClustersMode == ClustersVisualModes.Quartiles ||
              clusterSettings.ClustersMode == ClustersVisualModes.VolumeProfileSized || clusterSettings.ClustersMode ==  ClustersVisualModes.TPOSized)) ? new MultiColorsHistogramRender(clusterSettings.VolumeBrush, true) : null;
 
-        var distanceShapesRenders = new List<Action>();
+        var drawActions = new List<Action>();
 
-        var ihlc = new ClusterDrawState();
+        var drawState = new ClusterDrawState();
         
-        // The DOM path visits every tick from Low to High, even those without trades. The other
+        // The showText path visits every tick from Low to High, even those without trades. The other
         // path visits only the prices the candle holds.
-        if (isDOM)
+        if (showText)
         {
-            for (var ab1 = 0; ab1 < HL; ab1++)
+            for (var levelIndex = 0; levelIndex < levelCount; levelIndex++)
             {
-                var priceCurrent = candle.Low + ab1;
+                var priceCurrent = candle.Low + levelIndex;
 
 
                 // Levels more than 10 ticks outside the visible price range are skipped; the
                 // margin keeps partly visible cells at the edges.
-                if (priceCurrent < _minVisiblePrice - 10 || priceCurrent > _maxVisiblePrice + 10)
+                if (priceCurrent < minVisiblePrice - 10 || priceCurrent > maxVisiblePrice + 10)
                     continue;
                     
                 // Cells are not drawn here. Each call returns an action, which runs only after the
                 // histogram has been drawn.
-                var graph = CreateClusterDrawAction(context, priceCurrent, currentClusterBar, candle,
-                    probabilityProfile_SellPrice, probabilityProfile_SellHighLigth, probabilityProfile_BuyPrice,
-                    probabilityProfile_BuyHighLigth, renderFont, v, fontHeight, _distanceFromMin, _minPrice, _maxPrice, _minPriceStep, defaultColor,
-                    barBodyX, CLUSTERS, barW, isDOM, S_1_Shadows,
-                    allPriceSelectionValues, clusterSettings, volumeProfileSizedHistogram, ihlc);
+                var drawAction = CreateClusterDrawAction(context, priceCurrent, rowHeight, candle,
+                    askEjectionColor, bidEjectionColor, ejectionBackground,
+                    ejectionForeground, boldFont, font, maxTime, maxVolume, maxNegativeDelta, maxPositiveDelta, maxTicks, backgroundColor,
+                    barBodyX, coordinates, clusterWidth, showText, onePixelWide,
+                    allPriceSelectionValues, clusterSettings, volumeProfileSizedHistogram, drawState);
 
-                distanceShapesRenders.Add(graph);
+                drawActions.Add(drawAction);
             }
         }
         else
         {
             // Prices are sorted ascending so actions are queued in the same low-to-high order as
-            // the DOM path.
+            // the showText path.
             foreach (var (key, _) in from price in candle.AllPrices
                                      orderby price.Key
                                      select price)
@@ -179,16 +179,16 @@ public sealed partial class ChartRenderer
                 var priceCurrent = key;
 
 
-                if (priceCurrent < _minVisiblePrice - 10 || priceCurrent > _maxVisiblePrice + 10)
+                if (priceCurrent < minVisiblePrice - 10 || priceCurrent > maxVisiblePrice + 10)
                     continue;
 
-                var graph = CreateClusterDrawAction(context, priceCurrent, currentClusterBar, candle,
-                    probabilityProfile_SellPrice, probabilityProfile_SellHighLigth, probabilityProfile_BuyPrice,
-                    probabilityProfile_BuyHighLigth, renderFont, v, fontHeight, _distanceFromMin, _minPrice, _maxPrice, _minPriceStep, defaultColor,
-                    barBodyX, CLUSTERS, barW, isDOM, S_1_Shadows, allPriceSelectionValues, clusterSettings,
-                    volumeProfileSizedHistogram, ihlc);
+                var drawAction = CreateClusterDrawAction(context, priceCurrent, rowHeight, candle,
+                    askEjectionColor, bidEjectionColor, ejectionBackground,
+                    ejectionForeground, boldFont, font, maxTime, maxVolume, maxNegativeDelta, maxPositiveDelta, maxTicks, backgroundColor,
+                    barBodyX, coordinates, clusterWidth, showText, onePixelWide, allPriceSelectionValues, clusterSettings,
+                    volumeProfileSizedHistogram, drawState);
 
-                distanceShapesRenders.Add(graph);
+                drawActions.Add(drawAction);
             }
         }
 
@@ -196,18 +196,18 @@ public sealed partial class ChartRenderer
         if (volumeProfileSizedHistogram != null)
             volumeProfileSizedHistogram.Draw(context, true);
 
-        foreach (var action in distanceShapesRenders)
+        foreach (var action in drawActions)
             action();
 
         if (GetClusterSettings().ClustersMode == ClustersVisualModes.None)
-            DrawValueArea(candle, CLUSTERS, barBodyX, barW, context);
+            DrawValueArea(candle, coordinates, barBodyX, clusterWidth, context);
 
 
         #region cluster border
         if (GetClusterSettings().BorderType != ClusterSettings.ClusterBorderType.None)
         {
             var renderPen = GetClusterSettings().BorderColorByDirection
-                ? new RenderPen(defaultBrush, GetClusterSettings().ClusterBorderPenFilter.Value.Width)
+                ? new RenderPen(directionColor, GetClusterSettings().ClusterBorderPenFilter.Value.Width)
                 : GetClusterSettings().ClusterBorderPen.RenderObject;
             context.DrawRectangle(renderPen, wickRectangle);
             if (GetClusterSettings().BorderType == ClusterSettings.ClusterBorderType.Body)
@@ -216,13 +216,13 @@ public sealed partial class ChartRenderer
                 // and from the body bottom to below Low.
                 context.DrawLine(renderPen,
                     centerX,
-                    CLUSTERS.GetYByPrice(candle.High, true),
+                    coordinates.GetYByPrice(candle.High, true),
                     centerX,
-                    CLUSTERS.GetYByPrice(Math.Max(candle.Open, candle.Close), true));
+                    coordinates.GetYByPrice(Math.Max(candle.Open, candle.Close), true));
                 context.DrawLine(renderPen,
                     centerX,
-                    CLUSTERS.GetYByPrice(candle.Low - 1, true),
-                    centerX, CLUSTERS.GetYByPrice(Math.Min(candle.Open, candle.Close) - 1, true));
+                    coordinates.GetYByPrice(candle.Low - 1, true),
+                    centerX, coordinates.GetYByPrice(Math.Min(candle.Open, candle.Close) - 1, true));
             }
         }
 
@@ -230,22 +230,22 @@ public sealed partial class ChartRenderer
 
       
     }
-    private void DrawValueArea(Candle candle, IClustersCoordinate s, int barBodyX, int barW, RenderContext cl)
+    private void DrawValueArea(Candle candle, IClustersCoordinate coordinates, int barBodyX, int clusterWidth, RenderContext context)
     {
 
         // выводим  Value Area
         if (GetClusterSettings().ShowValueArea)
         {
-            var valeArea = candle.GetValueArea();
+            var valueArea = candle.GetValueArea();
             // A zero in either value-area bound is taken as no value area, and nothing is filled.
-            if (valeArea[0] != 0)
-                if (valeArea[1] != 0)
+            if (valueArea[0] != 0)
+                if (valueArea[1] != 0)
                 {
-                    var pointYpoc = s.GetYByPrice(valeArea[0], true);
-                    var pointYpam = s.GetYByPrice(valeArea[1], true);
+                    var pointYpoc = coordinates.GetYByPrice(valueArea[0], true);
+                    var pointYpam = coordinates.GetYByPrice(valueArea[1], true);
 
-                    var valueAreaRectangle = new Rectangle(barBodyX + 1, pointYpoc, barW, Math.Abs(pointYpoc - pointYpam));
-                    FillRegion(cl, GetClusterSettings().ValueAreaCl, valueAreaRectangle);
+                    var valueAreaRectangle = new Rectangle(barBodyX + 1, pointYpoc, clusterWidth, Math.Abs(pointYpoc - pointYpam));
+                    FillRegion(context, GetClusterSettings().ValueAreaCl, valueAreaRectangle);
                 }
         }
     }

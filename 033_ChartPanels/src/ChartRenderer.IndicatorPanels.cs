@@ -33,42 +33,42 @@ public sealed partial class ChartRenderer
 		return string.Format(GetColorSettings().VolumeValuesFormat, ChartRenderExtensions.RoundUpToStep(value, step, GetColorSettings().DigitsAfterComma));
 	}
 
-	private Color GetHeatmapColor(decimal colorFroDivide, decimal maxValue, decimal minValue, ClusterSettings settings)
+	private Color GetHeatmapColor(decimal minValue, decimal maxValue, decimal value, ClusterSettings settings)
 	{
-		// Example: divide 10, max 110, UpperCutOff 10, Contrast 20 gives range 100, upperCut 100,
+		// Example: min 10, max 110, UpperCutOff 10, Contrast 20 gives range 100, upperCut 100,
 		// minCut 30. A value of 65 then maps to 50.
-		var range = maxValue - colorFroDivide;
+		var range = maxValue - minValue;
 		var upperCut = maxValue - range * (decimal)settings.UpperCutOff.Value / 100;
-		decimal minCut = colorFroDivide + (range * (decimal)settings.Contrast.Value / 100);
+		decimal minCut = minValue + (range * (decimal)settings.Contrast.Value / 100);
 		// Clamping to 1 avoids division by zero and a reversed scale when the cut-offs overlap.
 		range = Math.Max(1, upperCut - minCut);
 		decimal colorValue = 0;
-		if (minValue > minCut)
-			colorValue = Math.Max(0, Math.Min(100, 100 / range * (minValue - minCut)));
+		if (value > minCut)
+			colorValue = Math.Max(0, Math.Min(100, 100 / range * (value - minCut)));
 
 		return settings.HeatmapType.Value.GetColor((int)colorValue);
 	}
 
-	private Color GetCombinedHeatmapColor(decimal colorFroDivide, decimal maxValue, decimal minValue, ClusterSettings settings)
+	private Color GetCombinedHeatmapColor(decimal minValue, decimal maxValue, decimal value, ClusterSettings settings)
 	{
 		if (settings.HeatmapType.Value.IsCombinedHeatmap())
 		{
 			// The scale is symmetric around 50. Negative values map below 50 and positive values
 			// above it, limited to 1..100.
-			var range = Math.Max(-colorFroDivide, maxValue) * (1 - (decimal)settings.UpperCutOff.Value / 100);
+			var range = Math.Max(-minValue, maxValue) * (1 - (decimal)settings.UpperCutOff.Value / 100);
 			var cut = range * (decimal)settings.Contrast.Value / 100;
 
 			decimal colorValue;
 			// Values inside the contrast band map to 0, below the 1 that any value outside the
 			// band can get.
-			if (cut > 0 && Math.Abs(minValue) < cut)
+			if (cut > 0 && Math.Abs(value) < cut)
 				colorValue = 0;
 			else
-				colorValue = range == 0 ? Math.Max(1, 50 + Math.Sign(minValue) * 50) : Math.Max(1, Math.Min(100, 50 + minValue * 50 / range));
+				colorValue = range == 0 ? Math.Max(1, 50 + Math.Sign(value) * 50) : Math.Max(1, Math.Min(100, 50 + value * 50 / range));
 
 			return settings.HeatmapType.Value.GetColor((int)colorValue);
 		}
-		return GetHeatmapColor(colorFroDivide, maxValue, minValue, settings);
+		return GetHeatmapColor(minValue, maxValue, value, settings);
 	}
 
 	private void DrawPriceLevel(Color brushColor, Rectangle rectangle, RenderContext context, bool isTopVolume, bool drawFrame, RenderPen borderPen, ClusterSettings settings)
