@@ -136,8 +136,8 @@ public sealed partial class ChartRenderer
 			{
 				Candle candle = this.GetChartModel().Candles[i];
 				int bar = this.GetCoordinates().GetXByBarNumber(barOffset);
-				// Candles for which IsWithinSession returns true are skipped.
-				if (!this.IsWithinSession(candle.BeginTime))
+				// Candles for which IsOutsideSession returns true are skipped.
+				if (!this.IsOutsideSession(candle.BeginTime))
 				{
 					int middleX = this.GetCoordinates().GetMiddleOfBody(bar);
 					RenderPen renderPen = this.GetColorSettings().DojiBarPen;
@@ -206,7 +206,7 @@ public sealed partial class ChartRenderer
 				int bar = this.GetCoordinates().GetXByBarNumber(barOffset);
 				int close = candle.Close;
 				int open = candle.Open;
-				if (!this.IsWithinSession(candle.BeginTime))
+				if (!this.IsOutsideSession(candle.BeginTime))
 				{
 					int middleX = this.GetCoordinates().GetMiddleOfBody(bar);
 					bool drawCandle = true;
@@ -323,7 +323,7 @@ public sealed partial class ChartRenderer
 			if (lastBarOnly || drawLastBar || barOffset >= 1)
 			{
 				Candle candle = this.GetChartModel().Candles[i];
-				if (!this.IsWithinSession(candle.BeginTime))
+				if (!this.IsOutsideSession(candle.BeginTime))
 				{
 					int xByBarNumber = this.GetCoordinates().GetXByBarNumber(barOffset);
 					int yByPrice = this.GetCoordinates().GetYByPrice(candle.Close, false, false);
@@ -364,7 +364,7 @@ public sealed partial class ChartRenderer
 		for (int i = this.Parameters.LastVisibleBar; i >= this.Parameters.FirstVisibleBar; i--)
 		{
 			Candle candle = this.GetChartModel().Candles[i];
-			if (!this.IsWithinSession(candle.BeginTime))
+			if (!this.IsOutsideSession(candle.BeginTime))
 			{
 				int xByBarNumber = this.GetCoordinates().GetXByBarNumber(barOffset);
 				int yByPrice = this.GetCoordinates().GetYByPrice(candle.Close, false, false);
@@ -642,7 +642,7 @@ public sealed partial class ChartRenderer
 				// Zoom coordinates place bars by candle index, and main-chart coordinates by
 				// offset from the right edge.
 				int barX = (absoluteBarNumbers ? coordinates.GetXByBarNumber(i) : coordinates.GetXByBarNumber(barOffset));
-				if (!this.IsWithinSession(candle.BeginTime))
+				if (!this.IsOutsideSession(candle.BeginTime))
 				{
 					if (this.GetClusterSettings().ProportionalMode == ClusterSettings.ProportionalModes.Bar)
 					{

@@ -21,7 +21,7 @@ public sealed partial class ChartRenderer
 
     #region DrawIndicatorLegends
 
-    private void DrawIndicatorLegends(RenderContext d)
+    private void DrawIndicatorLegends(RenderContext context)
     {
         //Рисуем список индикаторов
 
@@ -64,7 +64,7 @@ public sealed partial class ChartRenderer
             {
                 foreach (var panel in panels)
                 {
-                    var legend = d.MeasureString(panel.Legend, Parameters.TxtFont);
+                    var legend = context.MeasureString(panel.Legend, Parameters.TxtFont);
                     var isVertical = panel.IsVerticalPanel;
 
                     // Row width = text + three button widths and margins + 12 px for the wider eye
@@ -83,7 +83,7 @@ public sealed partial class ChartRenderer
 
                     if (isHovered)
                     {
-                        d.FillRectangle(color, rect);
+                        context.FillRectangle(color, rect);
                     }
                     else
                     {
@@ -92,10 +92,10 @@ public sealed partial class ChartRenderer
                         // row.
                         rect = new Rectangle(rect.X, rect.Y, textRect.Width + 6, textRect.Height);
 
-                        d.FillRectangle(transColor, rect);
+                        context.FillRectangle(transColor, rect);
                     }
 
-                    d.DrawString(panel.Legend, Parameters.TxtFont, GetColorSettings().TextHistogramBrush, textRect, ChartRenderExtensions.LeftMiddleEllipsisFormat);
+                    context.DrawString(panel.Legend, Parameters.TxtFont, GetColorSettings().TextHistogramBrush, textRect, ChartRenderExtensions.LeftMiddleEllipsisFormat);
 
                     if (isHovered)
                     {
@@ -107,21 +107,21 @@ public sealed partial class ChartRenderer
 
                         var btnRect = new Rectangle(x, textRect.Y, padding, padding);
                         panel.CloseRectangle = btnRect;
-                        DrawCloseButton(d, btnRect, toolCursorRender, resetPen, color);
+                        DrawCloseButton(context, btnRect, toolCursorRender, resetPen, color);
 
                         if (isVertical)
                         {
                             btnRect = new Rectangle(btnRect.X - margin - padding, btnRect.Y, padding, padding);
                             panel.CollapseRectangle = btnRect;
-                            DrawCollapseButton(d, btnRect, toolCursorRender, resetPen, color, panel.Collapsed);
+                            DrawCollapseButton(context, btnRect, toolCursorRender, resetPen, color, panel.Collapsed);
                         }
 
                         var visibilityRect = new Rectangle(btnRect.X - margin - padding - 6, btnRect.Y, padding + 6, padding);
-                        DrawVisibilityButton(d, visibilityRect, toolCursorRender, resetPen, !panel.Visible, color);
+                        DrawVisibilityButton(context, visibilityRect, toolCursorRender, resetPen, !panel.Visible, color);
                         panel.VisibilityRectangle = visibilityRect;
 
                         var settingsRect = new Rectangle(visibilityRect.X - margin - padding - 5, visibilityRect.Y, padding + 5, padding);
-                        DrawSettingsButton(d, settingsRect, toolCursorRender, resetPen, color);
+                        DrawSettingsButton(context, settingsRect, toolCursorRender, resetPen, color);
                         panel.SettingsRectangle = settingsRect;
                     }
                     else
@@ -141,19 +141,19 @@ public sealed partial class ChartRenderer
             // Отрисовка кнопоки сворачивания списка индикаторов
             GetCoordinates().CollapseIndicatorsButton = new Rectangle(2, top, 35, 25);
 
-            var color1 = transColor;
-            var settings = 4;
+            var buttonColor = transColor;
+            var chevronSize = 4;
             // On hover the button is filled with the opaque colour and its chevron grows from 4 to
             // 5 px.
             if (GetCoordinates().CollapseIndicatorsButton.IsPointInRectangle(Parameters.LastMousePosition))
             {
-                color1 = color;
-                settings = 5;
+                buttonColor = color;
+                chevronSize = 5;
             }
 
-            d.FillRectangle(color1, GetCoordinates().CollapseIndicatorsButton);
+            context.FillRectangle(buttonColor, GetCoordinates().CollapseIndicatorsButton);
 
-            d.DrawRectangle(resetPen, GetCoordinates().CollapseIndicatorsButton);
+            context.DrawRectangle(resetPen, GetCoordinates().CollapseIndicatorsButton);
             var x0 = GetCoordinates().CollapseIndicatorsButton.X + GetCoordinates().CollapseIndicatorsButton.Width / 2;
             var y = GetCoordinates().CollapseIndicatorsButton.Y + GetCoordinates().CollapseIndicatorsButton.Height / 2;
 
@@ -163,14 +163,14 @@ public sealed partial class ChartRenderer
                 // Collapsed mode replaces the list with a count of visible panels in the left 17
                 // px of the button; the chevron is shifted 3 px right and down to clear the digits
                 // and points upward, while the expanded chevron points downward.
-                d.DrawString(panels.Count().ToString(), Parameters.TxtFont, GetColorSettings().TextHistogramBrush, new Rectangle(GetCoordinates().CollapseIndicatorsButton.X, GetCoordinates().CollapseIndicatorsButton.Y, 17, GetCoordinates().CollapseIndicatorsButton.Height), ChartRenderExtensions.CenterMiddleFormat);
-                d.DrawLine(toolCursorRender, x0 + 3, y + 3, x0 - settings - 1 + 3, y + 3 - settings);
-                d.DrawLine(toolCursorRender, x0 + 3, y + 3, x0 + settings + 1 + 3, y + 3 - settings);
+                context.DrawString(panels.Count().ToString(), Parameters.TxtFont, GetColorSettings().TextHistogramBrush, new Rectangle(GetCoordinates().CollapseIndicatorsButton.X, GetCoordinates().CollapseIndicatorsButton.Y, 17, GetCoordinates().CollapseIndicatorsButton.Height), ChartRenderExtensions.CenterMiddleFormat);
+                context.DrawLine(toolCursorRender, x0 + 3, y + 3, x0 - chevronSize - 1 + 3, y + 3 - chevronSize);
+                context.DrawLine(toolCursorRender, x0 + 3, y + 3, x0 + chevronSize + 1 + 3, y + 3 - chevronSize);
             }
             else
             {
-                d.DrawLine(toolCursorRender, x0, y - 2, x0 - settings - 1, y - 2 + settings);
-                d.DrawLine(toolCursorRender, x0, y - 2, x0 + settings + 1, y - 2 + settings);
+                context.DrawLine(toolCursorRender, x0, y - 2, x0 - chevronSize - 1, y - 2 + chevronSize);
+                context.DrawLine(toolCursorRender, x0, y - 2, x0 + chevronSize + 1, y - 2 + chevronSize);
             }
         }
     }
@@ -179,31 +179,31 @@ public sealed partial class ChartRenderer
 
     #region DrawListItem
 
-    private void DrawCloseButton(RenderContext d, Rectangle btnRect, RenderPen pen, RenderPen resetPen, Color color)
+    private void DrawCloseButton(RenderContext context, Rectangle btnRect, RenderPen pen, RenderPen resetPen, Color color)
     {
         //Триггер наведения курсора
-        var value = 4;
+        var inset = 4;
 
         // On hover the cross is drawn with a 2 px inset instead of 4, so it looks bigger, and the
         // border switches from the faint pen to the icon pen.
         if (btnRect.IsPointInRectangle(Parameters.LastMousePosition))
         {
-            value = 2;
+            inset = 2;
             resetPen = pen;
         }
 
-        d.FillRectangle(color, btnRect);
-        d.DrawRectangle(resetPen, btnRect);
+        context.FillRectangle(color, btnRect);
+        context.DrawRectangle(resetPen, btnRect);
 
         // Рисуем "Х"
-        d.DrawLine(pen, btnRect.X + value, btnRect.Y + value, btnRect.X + btnRect.Width - value,
-                  btnRect.Y + btnRect.Height - value);
-        d.DrawLine(pen, btnRect.X + btnRect.Width - value, btnRect.Y + value, btnRect.X + value,
-                   btnRect.Y + btnRect.Height - value);
+        context.DrawLine(pen, btnRect.X + inset, btnRect.Y + inset, btnRect.X + btnRect.Width - inset,
+                  btnRect.Y + btnRect.Height - inset);
+        context.DrawLine(pen, btnRect.X + btnRect.Width - inset, btnRect.Y + inset, btnRect.X + inset,
+                   btnRect.Y + btnRect.Height - inset);
 
     }
 
-    private void DrawVisibilityButton(RenderContext d, Rectangle btnRect, RenderPen pen, RenderPen resetPen, bool color, Color tmpColor)
+    private void DrawVisibilityButton(RenderContext context, Rectangle btnRect, RenderPen pen, RenderPen resetPen, bool isHidden, Color color)
     {
         //Триггер наведения курсора
         if (btnRect.IsPointInRectangle(Parameters.LastMousePosition))
@@ -211,7 +211,7 @@ public sealed partial class ChartRenderer
             resetPen = pen;
         }
 
-        d.FillRectangle(tmpColor, btnRect);
+        context.FillRectangle(color, btnRect);
 
         // The eye height is 30% of the button height, using integer division; with a 20 px button
         // tmpSize = 6, so the white of the eye is 12 px tall and the pupil radius is 3.
@@ -221,23 +221,23 @@ public sealed partial class ChartRenderer
         //белок глаза
         var eyeSize = tmpSize - 3; // отступ для зрачка
         var tmpRect = new Rectangle(btnRect.X + 3, tmpY, (btnRect.Width - 6), tmpSize * 2);
-        d.DrawEllipse(pen, tmpRect);
+        context.DrawEllipse(pen, tmpRect);
 
         //зрачок
         var pupilRect =
             new Rectangle(btnRect.X + btnRect.Width / 2 - eyeSize, btnRect.Y + btnRect.Height / 2 - eyeSize,
                           2 * eyeSize, 2 * eyeSize);
-        d.DrawEllipse(pen, pupilRect);
+        context.DrawEllipse(pen, pupilRect);
 
         // в невидимом состоянии ставим черту у глаза
-        if (color)
-            d.DrawLine(pen, btnRect.X + 1, btnRect.Y + btnRect.Height - 2, btnRect.X + btnRect.Width - 2
+        if (isHidden)
+            context.DrawLine(pen, btnRect.X + 1, btnRect.Y + btnRect.Height - 2, btnRect.X + btnRect.Width - 2
                       , btnRect.Y + 2);
 
-        d.DrawRectangle(resetPen, btnRect);
+        context.DrawRectangle(resetPen, btnRect);
     }
 
-    private void DrawSettingsButton(RenderContext d, Rectangle btnRect, RenderPen pen, RenderPen resetPen, Color color)
+    private void DrawSettingsButton(RenderContext context, Rectangle btnRect, RenderPen pen, RenderPen resetPen, Color color)
     {
         //Триггер наведения курсора
         if (btnRect.IsPointInRectangle(Parameters.LastMousePosition))
@@ -245,62 +245,62 @@ public sealed partial class ChartRenderer
             resetPen = pen;
         }
 
-        d.FillRectangle(color, btnRect);
+        context.FillRectangle(color, btnRect);
 
-        d.DrawRectangle(resetPen, btnRect);
+        context.DrawRectangle(resetPen, btnRect);
 
         // точки шестеренки
         var r = 2;
         var pgrCenter = new Rectangle(btnRect.X + btnRect.Width / 2 - r, btnRect.Y + btnRect.Height / 2 - r, r * 2, r * 2);
-        d.DrawEllipse(pen, pgrCenter);
+        context.DrawEllipse(pen, pgrCenter);
 
         // Three dots spaced 3r = 6 px apart, centred on the button, form the settings icon.
         var pgr = new Rectangle(pgrCenter.X - r * 3, pgrCenter.Y, pgrCenter.Width, pgrCenter.Height);
-        d.DrawEllipse(pen, pgr);
+        context.DrawEllipse(pen, pgr);
 
         pgr = new Rectangle(pgrCenter.X + r * 3, pgrCenter.Y, pgrCenter.Width, pgrCenter.Height);
-        d.DrawEllipse(pen, pgr);
+        context.DrawEllipse(pen, pgr);
     }
 
-    private void DrawCollapseButton(RenderContext d, Rectangle btnRect, RenderPen pen, RenderPen resetPen, Color color, bool collaps)
+    private void DrawCollapseButton(RenderContext context, Rectangle btnRect, RenderPen pen, RenderPen resetPen, Color color, bool collapsed)
     {
         //Триггер наведения курсора
-        var s = 4;
+        var chevronSize = 4;
 
         if (btnRect.IsPointInRectangle(Parameters.LastMousePosition))
         {
-            s = 5;
+            chevronSize = 5;
             resetPen = pen;
         }
 
         // Закрытый индикатор отрисовывается синим цветом
-        if (collaps)
+        if (collapsed)
         {
             color = Color.FromArgb(24, 72, 204);
             pen = RenderPens.White;
         }
 
-        d.FillRectangle(color, btnRect);
-        d.DrawRectangle(resetPen, btnRect);
+        context.FillRectangle(color, btnRect);
+        context.DrawRectangle(resetPen, btnRect);
 
         // инвентированный рисунок треугольника
         var x = btnRect.X + btnRect.Width / 2;
         var y = btnRect.Y + btnRect.Height / 2;
-        if (collaps)
+        if (collapsed)
         {
-            d.DrawLine(pen, x, y - 2 - s, x - s - 1, y - 2);
-            d.DrawLine(pen, x, y - 2 - s, x + s + 1, y - 2);
-            d.DrawLine(pen, x, y + 2 + s, x - s - 1, y + 2);
-            d.DrawLine(pen, x, y + 2 + s, x + s + 1, y + 2);
+            context.DrawLine(pen, x, y - 2 - chevronSize, x - chevronSize - 1, y - 2);
+            context.DrawLine(pen, x, y - 2 - chevronSize, x + chevronSize + 1, y - 2);
+            context.DrawLine(pen, x, y + 2 + chevronSize, x - chevronSize - 1, y + 2);
+            context.DrawLine(pen, x, y + 2 + chevronSize, x + chevronSize + 1, y + 2);
         }
 
         // Стандартный рисунок треугольника
         else
         {
-            d.DrawLine(pen, x, y - 2, x - s - 1, y - 2 - s);
-            d.DrawLine(pen, x, y - 2, x + s + 1, y - 2 - s);
-            d.DrawLine(pen, x, y + 2, x - s - 1, y + 2 + s);
-            d.DrawLine(pen, x, y + 2, x + s + 1, y + 2 + s);
+            context.DrawLine(pen, x, y - 2, x - chevronSize - 1, y - 2 - chevronSize);
+            context.DrawLine(pen, x, y - 2, x + chevronSize + 1, y - 2 - chevronSize);
+            context.DrawLine(pen, x, y + 2, x - chevronSize - 1, y + 2 + chevronSize);
+            context.DrawLine(pen, x, y + 2, x + chevronSize + 1, y + 2 + chevronSize);
         }
     }
 
@@ -308,7 +308,7 @@ public sealed partial class ChartRenderer
 
     #region Utilities
 
-    private bool IsWithinSession(DateTime time)
+    private bool IsOutsideSession(DateTime time)
     {
         DateTime tmp;
 
@@ -320,7 +320,7 @@ public sealed partial class ChartRenderer
             {
                 // A session that does not cross midnight: times are shifted by the chart time zone
                 // before being compared. Returns true when the time is before the start or after
-                // the end, which means outside the session despite the method's name.
+                // the end, which means outside the session.
                 if (GetColorSettings().SessionStart < GetColorSettings().SessionEnd)
                 {
                     var sessionStartPoint = time.AddHours((double)GetChartModel().TimeZone);
@@ -420,9 +420,9 @@ public sealed partial class ChartRenderer
         // Рендер пути
         private readonly List<List<Point>> paths = new List<List<Point>>();
 
-        public ColorBucket(Rectangle recta)
+        public ColorBucket(Rectangle area)
         {
-            SetBounds(recta);
+            SetBounds(area);
         }
 
         public Rectangle GetBounds()
@@ -514,7 +514,7 @@ public sealed partial class ChartRenderer
         /// <summary>
         /// Шаг
         /// </summary>
-        private int step;
+        private int lastY;
 
         public int LastPrice
         {
@@ -524,12 +524,12 @@ public sealed partial class ChartRenderer
 
         public int GetStep()
         {
-            return step;
+            return lastY;
         }
 
         public void SetStep(int value)
         {
-            step = value;
+            lastY = value;
         }
     }
 
@@ -563,7 +563,7 @@ public sealed partial class ChartRenderer
             needsRebuild = true;
         }
 
-        private void RebuildGridLabels(RenderContext d, ChartParameters chartParameters, ChartColorSettings chartColorSettings, ChartModel chartModel, ChartCoordinates chartCoordinates)
+        private void RebuildGridLabels(RenderContext context, ChartParameters chartParameters, ChartColorSettings chartColorSettings, ChartModel chartModel, ChartCoordinates chartCoordinates)
         {
             try
             {
@@ -573,16 +573,16 @@ public sealed partial class ChartRenderer
                 var prevX = 0;
                 // Half a bar width: labels are centred on the bar's middle.
                 var frameWidth = (int)(chartParameters.BarsWidth / 2);
-                var GridStep = chartColorSettings.CustomVertGridStep;
+                var gridStep = chartColorSettings.CustomVertGridStep;
 
                 var startTime = default(DateTime);
 
                 var timeFormat = chartColorSettings.TimeFormat;
-                var hours2 = chartParameters.TimeFrame.Period == ChartPeriod.Minutes && (int)((BRARIVIA.Controls.Chart.MinuteTimeFrame)chartParameters.TimeFrame.PeriodParameters).TimeFrame == 1440;
+                var daily = chartParameters.TimeFrame.Period == ChartPeriod.Minutes && (int)((BRARIVIA.Controls.Chart.MinuteTimeFrame)chartParameters.TimeFrame.PeriodParameters).TimeFrame == 1440;
                 var intraday = chartParameters.TimeFrame.Period == ChartPeriod.Minutes;
-                var days = chartParameters.TimeFrame.Period == ChartPeriod.Minutes && (int)((BRARIVIA.Controls.Chart.MinuteTimeFrame)chartParameters.TimeFrame.PeriodParameters).TimeFrame == 10080;
-                var str = TimeAndSalesSetup.TimeVisualTypeConverter(timeFormat, hours2, intraday, days);
-                var sampleMinSize = d.MeasureString(default(DateTime).ToString(str), chartParameters.Settings.Axisfont);
+                var weekly = chartParameters.TimeFrame.Period == ChartPeriod.Minutes && (int)((BRARIVIA.Controls.Chart.MinuteTimeFrame)chartParameters.TimeFrame.PeriodParameters).TimeFrame == 10080;
+                var str = TimeAndSalesSetup.TimeVisualTypeConverter(timeFormat, daily, intraday, weekly);
+                var sampleMinSize = context.MeasureString(default(DateTime).ToString(str), chartParameters.Settings.Axisfont);
 
                 // labelSpacing is half the width of a sample formatted time plus 5 px; it sets the
                 // minimum gap between labels and the half-width of each label box.
@@ -602,24 +602,24 @@ public sealed partial class ChartRenderer
                 {
                     try
                     {
-                        if (GridStep == 0)
+                        if (gridStep == 0)
                         {
                             if (i % k != 0)
                                 continue;
                         }
                         else if (i > 0)
                         {
-                            var candle1 = chartModel.Candles[i];
-                            var candle2 = chartModel.Candles[i - 1];
+                            var candle = chartModel.Candles[i];
+                            var previousCandle = chartModel.Candles[i - 1];
 
-                            if (candle1.BeginTime.Minute == candle2.BeginTime.Minute && candle1.BeginTime.Hour == candle2.BeginTime.Hour)
+                            if (candle.BeginTime.Minute == previousCandle.BeginTime.Minute && candle.BeginTime.Hour == previousCandle.BeginTime.Hour)
                                 continue;
 
-                            // Minutes since DateTime.MinValue divided by GridStep bucket each bar
+                            // Minutes since DateTime.MinValue divided by gridStep bucket each bar
                             // into its step interval; a line is drawn only where two adjacent bars
                             // fall in different buckets, for example each hour with a step of 60.
-                            var coordsOld = (int)(candle1.BeginTime - startTime).TotalMinutes / GridStep;
-                            var coordsNew = (int)(candle2.BeginTime - startTime).TotalMinutes / GridStep;
+                            var coordsOld = (int)(candle.BeginTime - startTime).TotalMinutes / gridStep;
+                            var coordsNew = (int)(previousCandle.BeginTime - startTime).TotalMinutes / gridStep;
 
                             if ((coordsOld == coordsNew))
                                 continue;
@@ -627,28 +627,28 @@ public sealed partial class ChartRenderer
 
                         var x = chartCoordinates.GetXByBarNumber(j);
 
-                        var x1 = x + frameWidth;
-                        var x2 = x1;
+                        var labelX = x + frameWidth;
+                        var lineX = labelX;
 
                         if (chartParameters.BarsType == BarsType.Candles)
-                            x2 = x;
+                            lineX = x;
 
                         // Stops once the x goes past the right edge, except at the first bar,
                         // which is always placed.
-                        if ((x1 > chartCoordinates.RightTop.X) && (j != 0))
+                        if ((labelX > chartCoordinates.RightTop.X) && (j != 0))
                             break;
 
                         // Candidates closer than labelSpacing to the previous label are skipped,
                         // so labels do not overlap.
-                        if (Math.Abs(prevX - x1) < labelSpacing)
+                        if (Math.Abs(prevX - labelX) < labelSpacing)
                             continue;
 
-                        prevX = x1;
+                        prevX = labelX;
 
-                        verticalLines.Add(x2);
+                        verticalLines.Add(lineX);
                         // Dictionary.Add throws on a duplicate x; the inner catch logs the
                         // exception and moves on to the next bar.
-                        labels.Add(x1, chartModel.Candles[i].BeginTime.AddHours((double)chartModel.TimeZone).ToString(str));
+                        labels.Add(labelX, chartModel.Candles[i].BeginTime.AddHours((double)chartModel.TimeZone).ToString(str));
                     }
                     catch (Exception ex)
                     {
@@ -665,29 +665,29 @@ public sealed partial class ChartRenderer
         /// <summary>
         /// Отрисовывает вертикальную сетку графика
         /// </summary>
-        public void DrawVerticalGrid(RenderContext d, ChartParameters chartParameters, ChartColorSettings chartColorSettings, ChartModel chartModel, ChartCoordinates chartCoordinates)
+        public void DrawVerticalGrid(RenderContext context, ChartParameters chartParameters, ChartColorSettings chartColorSettings, ChartModel chartModel, ChartCoordinates chartCoordinates)
         {
             // The grid and labels are rebuilt lazily on the first draw after Invalidate, and the
             // labels are built here even when the vertical grid is hidden. DrawAxisLabels
             // therefore shows the labels from the last DrawVerticalGrid call.
-            if (needsRebuild) RebuildGridLabels(d, chartParameters, chartColorSettings, chartModel, chartCoordinates);
+            if (needsRebuild) RebuildGridLabels(context, chartParameters, chartColorSettings, chartModel, chartCoordinates);
 
             if (!chartColorSettings.ShowVericalGrid)
                 return;
 
             foreach (var l in verticalLines)
             {
-                d.DrawLine(chartColorSettings.GridPen.RenderObject, l, chartCoordinates.ChartArea.Y, l, chartCoordinates.RightBottom.Y);
+                context.DrawLine(chartColorSettings.GridPen.RenderObject, l, chartCoordinates.ChartArea.Y, l, chartCoordinates.RightBottom.Y);
             }
         }
 
         /// <summary>
         /// Рисуем подложку и точки времен осей
         /// </summary>
-        public void DrawAxisLabels(RenderContext d, ChartParameters chartParameters, ChartColorSettings chartColorSettings, ChartCoordinates chartCoordinates)
+        public void DrawAxisLabels(RenderContext context, ChartParameters chartParameters, ChartColorSettings chartColorSettings, ChartCoordinates chartCoordinates)
         {
             if (chartColorSettings.AxisColorFilter.Enabled)
-                d.FillRectangle(chartColorSettings.AxisColorFilter.Value.Convert(), new Rectangle(0,
+                context.FillRectangle(chartColorSettings.AxisColorFilter.Value.Convert(), new Rectangle(0,
                     chartCoordinates.Height - chartParameters.BottomAxisHeight,
                     chartCoordinates.ChartArea.Width,
                     chartParameters.BottomAxisHeight));
@@ -701,12 +701,12 @@ public sealed partial class ChartRenderer
                     continue;
 
                 if (chartColorSettings.DrawAxisBorders)
-                    d.DrawLine(chartColorSettings.AxisTextPen, timeValue.Key, chartCoordinates.RightBottom.Y, timeValue.Key, chartCoordinates.RightBottom.Y + 6);
+                    context.DrawLine(chartColorSettings.AxisTextPen, timeValue.Key, chartCoordinates.RightBottom.Y, timeValue.Key, chartCoordinates.RightBottom.Y + 6);
 
                 var x = timeValue.Key - labelSpacing;
                 var tmpRect = new Rectangle(x, chartCoordinates.RightBottom.Y + 6, labelSpacing * 2, chartParameters.BottomAxisHeight - 8);
                 beforeX = tmpRect.X;
-                d.DrawString(timeValue.Value, chartParameters.Settings.Axisfont, chartColorSettings.AxisTextBrush, tmpRect, chartParameters.ClusterSettings.StringAxisFormat);
+                context.DrawString(timeValue.Value, chartParameters.Settings.Axisfont, chartColorSettings.AxisTextBrush, tmpRect, chartParameters.ClusterSettings.StringAxisFormat);
             }
         }
 
