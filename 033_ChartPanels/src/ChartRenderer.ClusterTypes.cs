@@ -21,25 +21,25 @@ public sealed partial class ChartRenderer
 		private int firstVisibleBar;
 		private int lastVisibleBar;
 
-		public ClusterCoordinates(Rectangle area, Point center, int barWidth, int ticksHeight, int offset, int priceOffset, decimal startTime, decimal xOffset)
+		public ClusterCoordinates(Rectangle area, Point center, int barWidth, int ticksHeight, int offset, int priceOffset, decimal rowFraction, decimal xOffset)
 		{
 			tickOffset = priceOffset;
 			tickHeight = ticksHeight;
 			// Number of bar columns that fit in half the area width; shifting the offset back by
 			// it makes the requested bar sit near the horizontal middle. Example: width 800,
 			// barWidth 20 gives 20, so offset 100 starts at bar 80.
-			var barsHeight = area.Width / (2 * barWidth);
-			offset -= barsHeight;
+			var halfBarCount = area.Width / (2 * barWidth);
+			offset -= halfBarCount;
 			// xOffset is a fractional shift in bar widths, so the first column may start left of
 			// the area and be partly clipped.
-			decimal xD = area.X - xOffset * barWidth;
+			decimal columnX = area.X - xOffset * barWidth;
 			// Keys are consecutive bar numbers, so Add never meets a duplicate; if barWidth is
 			// zero the division above throws.
-			while (xD < area.X + area.Width)
+			while (columnX < area.X + area.Width)
 			{
-				barPositions.Add(offset, (int)xD);
+				barPositions.Add(offset, (int)columnX);
 
-				xD += barWidth;
+				columnX += barWidth;
 				offset++;
 			}
 
@@ -47,18 +47,18 @@ public sealed partial class ChartRenderer
 			SetFirstVisibleBarNumber(barPositions.FirstOrDefault().Key);
 			SetLastVisibleBarNumber(barPositions.LastOrDefault().Key);
 
-			// Y of the tick level at priceOffset; startTime shifts it by that many tick heights,
+			// Y of the tick level at priceOffset; rowFraction shifts it by that many tick heights,
 			// so fractional values scroll smoothly.
-			var middleY = center.Y - ticksHeight * startTime;
+			var middleY = center.Y - ticksHeight * rowFraction;
 
 			originY = middleY;
 
 			// The visible price range is padded by one tick on each side so partly shown rows are
 			// still drawn. Example: height 400, tick height 10, offset 500 gives levels 479 to
 			// 521.
-			var barTicks = area.Height / ticksHeight;
-			SetMaxPriceLevel(priceOffset + 1 + barTicks / 2);
-			SetMinPriceLevel(priceOffset - 1 - barTicks / 2);
+			var visibleRows = area.Height / ticksHeight;
+			SetMaxPriceLevel(priceOffset + 1 + visibleRows / 2);
+			SetMinPriceLevel(priceOffset - 1 - visibleRows / 2);
 		}
 
 		public int FirstVisibleBarNumber
@@ -107,9 +107,9 @@ public sealed partial class ChartRenderer
 		/// </summary>
 		public int GetYByPrice(int price, bool confirmed)
 		{
-			var val = price - tickOffset;
+			var ticksFromOffset = price - tickOffset;
 
-			return (int)(originY - val * tickHeight);
+			return (int)(originY - ticksFromOffset * tickHeight);
 		}
 
 		/// <summary>
