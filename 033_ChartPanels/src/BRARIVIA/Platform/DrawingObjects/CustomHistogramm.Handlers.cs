@@ -641,9 +641,9 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
 				}
 				else
 				{
-					int num = rect.X + rect.Width;
+					int right = rect.X + rect.Width;
 					// Widening to the new right edge assumes rects come in ascending X order.
-					pendingRect.Width = num - pendingRect.X;
+					pendingRect.Width = right - pendingRect.X;
 				}
 			}
 			else

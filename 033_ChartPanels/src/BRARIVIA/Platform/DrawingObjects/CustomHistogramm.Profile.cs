@@ -509,10 +509,10 @@ public sealed partial class CustomHistogramm : RectangleObj, IMarketProfilesElem
                     if (secondBarX > 0 && secondBarX < GetChartCoordinates().Width)
                     {
                         context.DrawLine(pen, secondBarX, 0, secondBarX, GetChartCoordinates().ChartArea.Height);
-                        Size size2 = context.MeasureString("L", GetChartParameters().Settings.Axisfont);
-                        Rectangle rect2 = new Rectangle(secondBarX, GetChartCoordinates().ChartArea.Height - size2.Height, size2.Width + 5, size2.Height);
-                        context.DrawRectangle(pen, rect2);
-                        context.DrawString("L", GetChartParameters().Settings.Axisfont, areaColorBlended, rect2);
+                        Size size = context.MeasureString("L", GetChartParameters().Settings.Axisfont);
+                        Rectangle rect = new Rectangle(secondBarX, GetChartCoordinates().ChartArea.Height - size.Height, size.Width + 5, size.Height);
+                        context.DrawRectangle(pen, rect);
+                        context.DrawString("L", GetChartParameters().Settings.Axisfont, areaColorBlended, rect);
                         periodRectangle = new Rectangle(secondBarX - 4, GetChartCoordinates().ChartArea.Height / 2 - 4, 8, 8);
                         context.FillRectangle(areaColorBlended, periodRectangle);
                     }

@@ -438,8 +438,8 @@ namespace BRARIVIA.Platform.DrawingObjects
             chart.renderFont = ChartRenderExtensions.ScaleFont(GetChartParameters().Settings.Axisfont, rowHeight - 1, GetChartParameters().DpiY);
 
             HistogramRender hR = new HistogramRender(drawToRight);
-            HistogramRender hRsp = new HistogramRender(drawToRight);
-            HistogramRender hRsp2 = new HistogramRender(!drawToRight);
+            HistogramRender askHistogram = new HistogramRender(drawToRight);
+            HistogramRender bidHistogram = new HistogramRender(!drawToRight);
             HistogramRender histogramVA = new HistogramRender(drawToRight);
 
             List<Rectangle> filtersRects = new List<Rectangle>();
@@ -525,12 +525,12 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                     if (Type == ProfileType.DeltaV2)
                     {
-                        lHr = deltaWidth > 0 ? hRsp : hRsp2;
+                        lHr = deltaWidth > 0 ? askHistogram : bidHistogram;
                         brush = deltaWidth > 0 ? askColor2 : bidColor2;
                     }
                     else if (Type == ProfileType.Delta)
                     {
-                        lHr = deltaWidth > 0 ? hRsp : hRsp2;
+                        lHr = deltaWidth > 0 ? askHistogram : bidHistogram;
                     }
 
                     Size boundsSize = new Size(Math.Abs(histogramWidth), candleTickHeight);
@@ -623,7 +623,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                     if (Type == ProfileType.BidAsk)
                     {
                         var bidX = Math.Min(startX + histogramWidth2 * (drawToRight ? 1 : -1), maxLineX);
-                        hRsp2.AddPrice(startXItem, bidX, prevYPrice, bottomLeftY);
+                        bidHistogram.AddPrice(startXItem, bidX, prevYPrice, bottomLeftY);
                         t = new Rectangle(startXItem - (drawToRight ? 0 : histogramWidth2), bottomLeftY, histogramWidth2, boundsSize.Height);
                     }
 
@@ -646,9 +646,9 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                                 if (chart.bounds.Width > 0)
                                 {
-                                    Rectangle r1 = new Rectangle(chart.bounds.X, bottomLeftY,
+                                    Rectangle filterRect = new Rectangle(chart.bounds.X, bottomLeftY,
                                         chart.bounds.Width, candleTickHeight);
-                                    filtersRects.Add(r1);
+                                    filtersRects.Add(filterRect);
                                 }
                             }
                             else
@@ -741,18 +741,18 @@ namespace BRARIVIA.Platform.DrawingObjects
                 bool isFrame = mode == MarketProfiliesSettings.VisualMode.Border;
                 if (Type == ProfileType.DeltaV2)
                 {
-                    hRsp2.Draw(drawingContext, bidColor2, isFrame);
-                    hRsp.Draw(drawingContext, askColor2, isFrame);
+                    bidHistogram.Draw(drawingContext, bidColor2, isFrame);
+                    askHistogram.Draw(drawingContext, askColor2, isFrame);
                 }
                 else if (Type == ProfileType.Delta)
                 {
-                    hRsp2.Draw(drawingContext, _color, isFrame);
-                    hRsp.Draw(drawingContext, _color, isFrame);
+                    bidHistogram.Draw(drawingContext, _color, isFrame);
+                    askHistogram.Draw(drawingContext, _color, isFrame);
                 }
                 else if (Type == ProfileType.BidAsk)
                 {
                     hR.Draw(drawingContext, askColor2, isFrame);
-                    hRsp2.Draw(drawingContext, bidColor2, isFrame);
+                    bidHistogram.Draw(drawingContext, bidColor2, isFrame);
                 }
                 else
                 {
@@ -782,7 +782,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         {
             bool isBar = GetChartParameters().BarsType == BarsType.Bars;
             int bottomY = clipRect.Y + clipRect.Height;
-            int maxX2 = clipRect.X + clipRect.Width;
+            int maxX = clipRect.X + clipRect.Width;
             if (ShowGrid)
             {
                 // Grid lines appear only when bars are wider than 4 and rows taller than 4 pixels,
@@ -793,15 +793,15 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                     // Bar charts start one price lower so the line under the lowest row is drawn
                     // too.
-                    for (int val2 = Convert.ToInt32(from) - (isBar ? 1 : 0); val2 <= to; val2++)
+                    for (int price = Convert.ToInt32(from) - (isBar ? 1 : 0); price <= to; price++)
                     {
-                        int y = GetChartCoordinates().GetYByPrice(val2, isBar, false) - yOffset;
+                        int y = GetChartCoordinates().GetYByPrice(price, isBar, false) - yOffset;
                         if (y > bottomY)
                         {
                             break;
                         }
 
-                        renderContext.DrawLine(pen, clipRect.X, y, maxX2, y);
+                        renderContext.DrawLine(pen, clipRect.X, y, maxX, y);
                     }
 
                     // Vertical lines run one bar past the right anchor to close the last column,
@@ -809,7 +809,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                     for (int i = Math.Min(FirstPos, SecondPos); i <= Math.Max(FirstPos, SecondPos) + 1; i++)
                     {
                         int x = GetChartCoordinates().GetXByBar(i, true) - offsetX;
-                        if (!(x > GetChartCoordinates().RightBottom.X || x > maxX2))
+                        if (!(x > GetChartCoordinates().RightBottom.X || x > maxX))
                         {
                             renderContext.DrawLine(pen, x, clipRect.Y, x, bottomY);
                             continue;

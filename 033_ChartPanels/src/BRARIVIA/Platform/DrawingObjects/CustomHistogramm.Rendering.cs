@@ -121,8 +121,8 @@ namespace BRARIVIA.Platform.DrawingObjects
 			bool isFirstOutsideBottomLimit = this.firstY <= maxChartHeight;
 			bool isSecondOutsideBottomLimit = this.secondY <= maxChartHeight;
 			int left = Math.Min(Math.Min(this.firstX, this.secondX), GetChartCoordinates().RightBottom.X);
-			int num3 = left + Math.Abs(this.secondX - this.firstX);
-			int right = Math.Min(num3, GetChartCoordinates().RightBottom.X);
+			int boxRight = left + Math.Abs(this.secondX - this.firstX);
+			int right = Math.Min(boxRight, GetChartCoordinates().RightBottom.X);
 			double high = Math.Max(FirstPrice, SecondPrice);
 			double low = Math.Min(FirstPrice, SecondPrice);
 			Rectangle rectangle = new Rectangle(left, Math.Min(this.firstY, this.secondY), Math.Abs(this.secondX - this.firstX), Math.Abs(this.secondY - this.firstY));
@@ -136,20 +136,20 @@ namespace BRARIVIA.Platform.DrawingObjects
 			this.DrawProfileLayout(d, rectangle, high, low);
 			// Offsets used to place overlay lines in chart space; zero when the contents were
 			// painted directly.
-			int num5 = this.isBusy ? rectangle.X : 0;
-			int num6 = this.isBusy ? rectangle.Y : 0;
+			int offsetX = this.isBusy ? rectangle.X : 0;
+			int offsetY = this.isBusy ? rectangle.Y : 0;
 			if (this.TPOMode != MarketProfiliesSettings.TPOModes.TPO)
 			{
 				if (this.ValueAreaVisualType != ValueAreaVisualizationTypes.None && this.ValueAreaVisualType != ValueAreaVisualizationTypes.Area)
 				{
 					int tpHigh = this.valueAreaLevels[0];
 					int tpLow = this.valueAreaLevels[1];
-					this.DrawPriceLevel(d, high, low, num5 + this.candleCount, this.profileBarWidth, tpHigh, this._valueAreaColor, this.GetLevel1().GetVolume(), this.ExtendLines, this.labelPrefix, this.highlightFillColor);
-					this.DrawPriceLevel(d, high, low, num5 + this.candleCount, this.profileBarWidth, tpLow, this._valueAreaColor, this.GetLevel2().GetVolume(), this.ExtendLines, this.labelSuffix, this.highlightFillColor);
+					this.DrawPriceLevel(d, high, low, offsetX + this.candleCount, this.profileBarWidth, tpHigh, this._valueAreaColor, this.GetLevel1().GetVolume(), this.ExtendLines, this.labelPrefix, this.highlightFillColor);
+					this.DrawPriceLevel(d, high, low, offsetX + this.candleCount, this.profileBarWidth, tpLow, this._valueAreaColor, this.GetLevel2().GetVolume(), this.ExtendLines, this.labelSuffix, this.highlightFillColor);
 					if (this.valueAreaHighLabel != null)
-						d.DrawString(this.valueAreaHighLabel.Text, this.valueAreaHighLabel.Font, this.valueAreaHighLabel.Color, new Rectangle(num5 + this.candleCount, this.valueAreaHighLabel.Rectangle.Y + num6, this.valueAreaHighLabel.Rectangle.Width, this.valueAreaHighLabel.Rectangle.Height), this.valueAreaHighLabel.GetStringFormat());
+						d.DrawString(this.valueAreaHighLabel.Text, this.valueAreaHighLabel.Font, this.valueAreaHighLabel.Color, new Rectangle(offsetX + this.candleCount, this.valueAreaHighLabel.Rectangle.Y + offsetY, this.valueAreaHighLabel.Rectangle.Width, this.valueAreaHighLabel.Rectangle.Height), this.valueAreaHighLabel.GetStringFormat());
 					if (this.valueAreaLowLabel != null)
-						d.DrawString(this.valueAreaLowLabel.Text, this.valueAreaLowLabel.Font, this.valueAreaLowLabel.Color, new Rectangle(num5 + this.candleCount, this.valueAreaLowLabel.Rectangle.Y + num6, this.valueAreaLowLabel.Rectangle.Width, this.valueAreaLowLabel.Rectangle.Height), this.valueAreaLowLabel.GetStringFormat());
+						d.DrawString(this.valueAreaLowLabel.Text, this.valueAreaLowLabel.Font, this.valueAreaLowLabel.Color, new Rectangle(offsetX + this.candleCount, this.valueAreaLowLabel.Rectangle.Y + offsetY, this.valueAreaLowLabel.Rectangle.Width, this.valueAreaLowLabel.Rectangle.Height), this.valueAreaLowLabel.GetStringFormat());
 				}
 				if (this.MaxLeveltype != MaxLevelType.None)
 				{
@@ -174,9 +174,9 @@ namespace BRARIVIA.Platform.DrawingObjects
 						time = time.Date;
 						text = time.ToString("yyyy-MM-dd") + " " + text;
 					}
-					this.DrawPriceLevel(d, high, low, num5 + this.candleCount, this.profileBarWidth, this.lastPriceInfo.Item2.Price, this._linesColor, this.GetLevel0().GetVolume(), this.ExtendLines, text, this._maxLevelColor);
+					this.DrawPriceLevel(d, high, low, offsetX + this.candleCount, this.profileBarWidth, this.lastPriceInfo.Item2.Price, this._linesColor, this.GetLevel0().GetVolume(), this.ExtendLines, text, this._maxLevelColor);
 					if (this.firstProfileLine != null)
-						d.DrawString(this.firstProfileLine.Text, this.firstProfileLine.Font, this.firstProfileLine.Color, new Rectangle(num5 + this.candleCount, this.firstProfileLine.Rectangle.Y + num6, this.firstProfileLine.Rectangle.Width, this.firstProfileLine.Rectangle.Height), this.firstProfileLine.GetStringFormat());
+						d.DrawString(this.firstProfileLine.Text, this.firstProfileLine.Font, this.firstProfileLine.Color, new Rectangle(offsetX + this.candleCount, this.firstProfileLine.Rectangle.Y + offsetY, this.firstProfileLine.Rectangle.Width, this.firstProfileLine.Rectangle.Height), this.firstProfileLine.GetStringFormat());
 				}
 			}
 			if (this.TPOMode != MarketProfiliesSettings.TPOModes.VolumeProfile)
@@ -185,17 +185,17 @@ namespace BRARIVIA.Platform.DrawingObjects
 				{
 					foreach (ProfileLevel level in this.levels.Where(PredicateCache.Instance.IsSinglePrintType))
 					{
-						this.DrawPriceLevel(d, high, low, num5 + level.GetProfileVolume(), this.barHeight, level.Price, this.singlePrintColor, level.GetVolume(), false, string.Empty, this.labelColor);
+						this.DrawPriceLevel(d, high, low, offsetX + level.GetProfileVolume(), this.barHeight, level.Price, this.singlePrintColor, level.GetVolume(), false, string.Empty, this.labelColor);
 					}
 				}
 				if (this.ValueAreaVisualMode != MarketProfiliesSettings.ValueAreaVisualModes.Hide && this.GetLevel4().GetSelected())
 				{
-					this.DrawPriceLevel(d, high, low, num5 + this.GetLevel4().GetProfileVolume(), this.barHeight, this.tpoProfile.GetTotalVolume(), this.extendColor, this.GetLevel4().GetVolume(), false, this.extendHighText, this.accentColor);
-					this.DrawPriceLevel(d, high, low, num5 + this.GetLevel5().GetProfileVolume(), this.barHeight, this.tpoProfile.GetMaxVolume(), this.extendColor, this.GetLevel5().GetVolume(), false, this.extendLowText, this.accentColor);
+					this.DrawPriceLevel(d, high, low, offsetX + this.GetLevel4().GetProfileVolume(), this.barHeight, this.tpoProfile.GetTotalVolume(), this.extendColor, this.GetLevel4().GetVolume(), false, this.extendHighText, this.accentColor);
+					this.DrawPriceLevel(d, high, low, offsetX + this.GetLevel5().GetProfileVolume(), this.barHeight, this.tpoProfile.GetMaxVolume(), this.extendColor, this.GetLevel5().GetVolume(), false, this.extendLowText, this.accentColor);
 				}
 				if (this.ShowTPOPoc && this.GetLevel3().GetSelected())
 				{
-					this.DrawPriceLevel(d, high, low, num5 + this.GetLevel3().GetProfileVolume(), this.barHeight, this.tpoProfile.GetValueAreaVolume(), this.pocColor, this.GetLevel3().GetVolume(), false, this.pocText, this.areaFillColor);
+					this.DrawPriceLevel(d, high, low, offsetX + this.GetLevel3().GetProfileVolume(), this.barHeight, this.tpoProfile.GetValueAreaVolume(), this.pocColor, this.GetLevel3().GetVolume(), false, this.pocText, this.areaFillColor);
 				}
 			}
 			this.DrawSelectionHandles(d, maxChartHeight, isFirstOutsideBottomLimit, isSecondOutsideBottomLimit, rectangle);
@@ -220,7 +220,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 					isSizeChanged = rectangle.Width != this.drawingLayout.Width || rectangle.Height != this.drawingLayout.Height;
 					isNeedToRedraw = this.drawingLayout.SetSizeAndCheckIsNeedToRedraw(d, Math.Min(10000, rectangle.Width), Math.Min(10000, rectangle.Height));
 				}
-				bool flag = false;
+				bool repainted = false;
 				Stopwatch measurementsStopwatch = new();
 				// The cached layout is repainted only when a redraw was requested, either price
 				// bound moved, the box size changed, the layout itself reports it must redraw, or
@@ -245,13 +245,13 @@ namespace BRARIVIA.Platform.DrawingObjects
 							renderContext.SetTextRenderingHint(RenderTextRenderingHint.ClearTypeGridFit);
 							renderContext.Clear(System.Drawing.Color.Transparent);
 							renderContext.SetSmoothingMode(RenderSmoothingModes.AntiAlias);
-							Rectangle rectangle2 = new(0, 0, rectangle.Width, rectangle.Height);
-							flag = true;
+							Rectangle layoutArea = new(0, 0, rectangle.Width, rectangle.Height);
+							repainted = true;
 							measurementsStopwatch.Start();
 							// Contents are painted at origin (0,0) inside the layout, while the
 							// real box position is passed as offsets so price-to-Y conversions can
 							// be shifted back into layout space.
-							this.DrawProfileContents(renderContext, rectangle2, low, high, rectangle.Y, rectangle.X);
+							this.DrawProfileContents(renderContext, layoutArea, low, high, rectangle.Y, rectangle.X);
 							measurementsStopwatch.Stop();
 							this.lastRenderMs = measurementsStopwatch.ElapsedMilliseconds;
 							measurementsStopwatch.Reset();
@@ -273,12 +273,12 @@ namespace BRARIVIA.Platform.DrawingObjects
 					}
 				}
 				// Layout blit time is recorded only on frames that actually repainted the layout.
-				if (flag)
+				if (repainted)
 				{
 					measurementsStopwatch.Start();
 				}
 				d.DrawLayout(this.drawingLayout, new Point(rectangle.X, rectangle.Y));
-				if (flag)
+				if (repainted)
 				{
 					measurementsStopwatch.Stop();
 					this.lastLayoutMs = measurementsStopwatch.ElapsedMilliseconds;
@@ -318,22 +318,22 @@ namespace BRARIVIA.Platform.DrawingObjects
 				int xEnd = chartArea.Width;
 				if (this.CandleMode != MarketProfiliesSettings.CandleModes.None)
 				{
-					int num = this.CandleWidthFilter.Value;
-					Rectangle boundingBox = new Rectangle(xStart, chartArea.Y, num, chartArea.Height);
+					int candleWidth = this.CandleWidthFilter.Value;
+					Rectangle candleBox = new Rectangle(xStart, chartArea.Y, candleWidth, chartArea.Height);
 					// Candle column takes its width plus pen width plus a 2 px gap from the space
 					// left for the profiles.
-					int num2 = num + this.drawOrder + 2;
-					xStart += num2;
-					xEnd -= num2;
-					this.DrawCandle(d, boundingBox, minVisiblePrice, maxVisiblePrice, verticalOffset);
+					int candleColumnWidth = candleWidth + this.drawOrder + 2;
+					xStart += candleColumnWidth;
+					xEnd -= candleColumnWidth;
+					this.DrawCandle(d, candleBox, minVisiblePrice, maxVisiblePrice, verticalOffset);
 				}
 				if (this.ShowInitialBalance)
 				{
-					int num4 = this.InitialBalanceWidthFilter.Value;
-					Rectangle boundingBox2 = new Rectangle(xStart, chartArea.Y, num4, chartArea.Height);
-					xStart += num4 + 2;
-					xEnd -= num4 + 2;
-					this.DrawInitialBalance(d, boundingBox2, minVisiblePrice, maxVisiblePrice, verticalOffset);
+					int balanceWidth = this.InitialBalanceWidthFilter.Value;
+					Rectangle balanceBox = new Rectangle(xStart, chartArea.Y, balanceWidth, chartArea.Height);
+					xStart += balanceWidth + 2;
+					xEnd -= balanceWidth + 2;
+					this.DrawInitialBalance(d, balanceBox, minVisiblePrice, maxVisiblePrice, verticalOffset);
 				}
 				// Cleared before the levels are drawn; anything DrawProfileLevels queues here runs
 				// after the volume profile, so it paints on top.
@@ -342,38 +342,38 @@ namespace BRARIVIA.Platform.DrawingObjects
 				{
 					// The TPO histogram gets the full width in ProfileOverTPO mode, else 80% of the
 					// box.
-					int num5 = (int)(chartArea.Width * ((this.TPOMode == MarketProfiliesSettings.TPOModes.ProfileOverTPO) ? 1.0 : 0.8));
-					Rectangle boundingBox3 = new Rectangle(xStart, chartArea.Y, num5, chartArea.Height);
+					int tpoWidth = (int)(chartArea.Width * ((this.TPOMode == MarketProfiliesSettings.TPOModes.ProfileOverTPO) ? 1.0 : 0.8));
+					Rectangle tpoBox = new Rectangle(xStart, chartArea.Y, tpoWidth, chartArea.Height);
 					// The returned X plus a 10 px gap marks where the volume profile may start.
-					int num6 = this.DrawProfileLevels(d, boundingBox3, minVisiblePrice, maxVisiblePrice, verticalOffset) + 10;
+					int tpoRight = this.DrawProfileLevels(d, tpoBox, minVisiblePrice, maxVisiblePrice, verticalOffset) + 10;
 					if (this.TPOMode == MarketProfiliesSettings.TPOModes.ProfileOverTPO)
-						xEnd = num6 - xStart;
+						xEnd = tpoRight - xStart;
 					else
 					{
-						xStart = num6;
+						xStart = tpoRight;
 						xEnd = chartArea.Width - (xStart - chartArea.X);
 					}
 				}
-				Rectangle boundingBox4 = new Rectangle(xStart, chartArea.Y, xEnd, chartArea.Height);
+				Rectangle profileBox = new Rectangle(xStart, chartArea.Y, xEnd, chartArea.Height);
 				if (this.WidthFactor != 100)
 				{
 					var isLeftToRight = IsFixedMode ? LeftToRight : secondX > firstX;
 					// WidthFactor is a percentage of the whole box width; e.g. 300 px at 50 gives
 					// 150 px, right-aligned when drawn right to left.
-					int num7 = chartArea.Width * this.WidthFactor / 100;
-					boundingBox4.Width = num7;
+					int profileWidth = chartArea.Width * this.WidthFactor / 100;
+					profileBox.Width = profileWidth;
 					if (!isLeftToRight)
 					{
-						boundingBox4.X += chartArea.Width - num7;
+						profileBox.X += chartArea.Width - profileWidth;
 					}
 				}
 				if (this.TPOMode != MarketProfiliesSettings.TPOModes.TPO)
 				{
-					this.DrawVolumeProfile(d, boundingBox4, minVisiblePrice, maxVisiblePrice, verticalOffset);
+					this.DrawVolumeProfile(d, profileBox, minVisiblePrice, maxVisiblePrice, verticalOffset);
 					// Saved so OnRender can place value-area and max-level lines over the volume
 					// profile column.
-					this.candleCount = boundingBox4.X;
-					this.profileBarWidth = boundingBox4.Width;
+					this.candleCount = profileBox.X;
+					this.profileBarWidth = profileBox.Width;
 				}
 				this.afterRender?.Invoke();
 				this.DrawGrid(d, chartArea, minVisiblePrice, maxVisiblePrice, verticalOffset, horizontalOffset);
@@ -393,63 +393,63 @@ namespace BRARIVIA.Platform.DrawingObjects
 			// Prices are clamped to the visible row range so the candle never draws outside the
 			// chart rows.
 			double baseMatchedPrice = Math.Max(minVisiblePrice, GetLowestRowPrice() - 1);
-			int num = Convert.ToInt32(Math.Min(Math.Min(maxVisiblePrice, GetLowestRowPrice() + GetChartParameters().PriceLevelsCount), (double)this.tpoProfile.GetLow()));
-			int num2 = Convert.ToInt32(Math.Max(baseMatchedPrice, (double)this.tpoProfile.GetClose()));
-			int num3 = GetChartCoordinates().GetYByPrice(num, false) + 1 - verticalOffset;
+			int topPrice = Convert.ToInt32(Math.Min(Math.Min(maxVisiblePrice, GetLowestRowPrice() + GetChartParameters().PriceLevelsCount), (double)this.tpoProfile.GetLow()));
+			int bottomPrice = Convert.ToInt32(Math.Max(baseMatchedPrice, (double)this.tpoProfile.GetClose()));
+			int topY = GetChartCoordinates().GetYByPrice(topPrice, false) + 1 - verticalOffset;
 			//boundingBox.Width / 2 代表蜡烛图的横坐标
-			int skWidth = boundingBox.X + boundingBox.Width / 2;
-			int num5 = GetChartCoordinates().GetYByPrice(num2, false) + 1 - verticalOffset;
+			int centerX = boundingBox.X + boundingBox.Width / 2;
+			int bottomY = GetChartCoordinates().GetYByPrice(bottomPrice, false) + 1 - verticalOffset;
 			RenderPen renderPen = new(this.borderColor, this.drawOrder);
 			// This mode draws a vertical line with an open tick on the left and a tick on the
 			// right, each only if its price is visible.
 			if (this.CandleMode == MarketProfiliesSettings.CandleModes.Bar)
 			{
-				d.DrawLine(renderPen, skWidth, num3, skWidth, num5);
+				d.DrawLine(renderPen, centerX, topY, centerX, bottomY);
 				if (this.tpoProfile.Open <= maxVisiblePrice && this.tpoProfile.Open >= minVisiblePrice)
 				{
-					int num6 = GetChartCoordinates().GetYByPrice(this.tpoProfile.Open, false) + 1 - verticalOffset;
-					d.DrawLine(renderPen, boundingBox.X, num6, skWidth, num6);
+					int openY = GetChartCoordinates().GetYByPrice(this.tpoProfile.Open, false) + 1 - verticalOffset;
+					d.DrawLine(renderPen, boundingBox.X, openY, centerX, openY);
 				}
 				if (this.tpoProfile.GetHigh() <= maxVisiblePrice && this.tpoProfile.GetHigh() >= minVisiblePrice)
 				{
-					int yByPrice = GetChartCoordinates().GetYByPrice(this.tpoProfile.GetHigh(), false) + 1 - verticalOffset;
-					d.DrawLine(renderPen, skWidth, yByPrice, boundingBox.X + boundingBox.Width, yByPrice);
+					int rightTickY = GetChartCoordinates().GetYByPrice(this.tpoProfile.GetHigh(), false) + 1 - verticalOffset;
+					d.DrawLine(renderPen, centerX, rightTickY, boundingBox.X + boundingBox.Width, rightTickY);
 				}
 			}
 			else
 			{
-				int val = Convert.ToInt32(Math.Min(maxVisiblePrice, (double)Math.Max(this.tpoProfile.Open, this.tpoProfile.GetHigh())));
-				int val2 = Convert.ToInt32(Math.Max(minVisiblePrice, (double)Math.Min(this.tpoProfile.Open, this.tpoProfile.GetHigh())));
-				int num8 = GetChartCoordinates().GetYByPrice(val, false) + 1 - verticalOffset;
-				int num9 = GetChartCoordinates().GetYByPrice(val2, false) + 1 - verticalOffset;
-				d.DrawLine(renderPen, skWidth, num3, skWidth, num8);
-				d.DrawLine(renderPen, skWidth, num9, skWidth, num5);
+				int bodyTopPrice = Convert.ToInt32(Math.Min(maxVisiblePrice, (double)Math.Max(this.tpoProfile.Open, this.tpoProfile.GetHigh())));
+				int bodyBottomPrice = Convert.ToInt32(Math.Max(minVisiblePrice, (double)Math.Min(this.tpoProfile.Open, this.tpoProfile.GetHigh())));
+				int bodyTopY = GetChartCoordinates().GetYByPrice(bodyTopPrice, false) + 1 - verticalOffset;
+				int bodyBottomY = GetChartCoordinates().GetYByPrice(bodyBottomPrice, false) + 1 - verticalOffset;
+				d.DrawLine(renderPen, centerX, topY, centerX, bodyTopY);
+				d.DrawLine(renderPen, centerX, bodyBottomY, centerX, bottomY);
 				// Equal values give a zero-height body, so a single horizontal line is drawn
 				// instead.
 				if (this.tpoProfile.Open != this.tpoProfile.GetHigh())
 				{
-					Rectangle rect = new Rectangle(boundingBox.X, num8, boundingBox.Width, num9 - num8);
+					Rectangle rect = new Rectangle(boundingBox.X, bodyTopY, boundingBox.Width, bodyBottomY - bodyTopY);
 					d.FillRectangle((this.tpoProfile.GetHigh() > this.tpoProfile.Open) ? this.bullishColor : this.bearishColor, rect);
 					d.DrawRectangle(renderPen, rect);
 				}
 				else
-					d.DrawLine(renderPen, boundingBox.X, num9, boundingBox.X + boundingBox.Width, num9);
+					d.DrawLine(renderPen, boundingBox.X, bodyBottomY, boundingBox.X + boundingBox.Width, bodyBottomY);
 			}
 		}
 
 		private void DrawInitialBalance(RenderContext d, Rectangle boundingBox, double minVisiblePrice, double maxVisiblePrice, int verticalOffset)
 		{
-			double num = Math.Max(minVisiblePrice, GetLowestRowPrice() - 1);
-			double num2 = Math.Min(maxVisiblePrice, GetLowestRowPrice() + GetChartParameters().PriceLevelsCount);
+			double minPrice = Math.Max(minVisiblePrice, GetLowestRowPrice() - 1);
+			double maxPrice = Math.Min(maxVisiblePrice, GetLowestRowPrice() + GetChartParameters().PriceLevelsCount);
 			// Skips the initial-balance bar when its range lies wholly outside the visible rows.
-			if (this.tpoProfile.GetTickCount() > num2 || this.tpoProfile.GetMaxPrice() < num)
+			if (this.tpoProfile.GetTickCount() > maxPrice || this.tpoProfile.GetMaxPrice() < minPrice)
 				return;
-			int num4;
-			int num3 = Convert.ToInt32(Math.Min(num2, (double)this.tpoProfile.GetMaxPrice()));
-			int num5 = Convert.ToInt32(Math.Max(num, (double)this.tpoProfile.GetTickCount()));
-			num4 = GetChartCoordinates().GetYByPrice(num3, false) + 1 - verticalOffset;
-			int num6 = GetChartCoordinates().GetYByPrice(num5, false) + 1 - verticalOffset;
-			Rectangle rect = new Rectangle(boundingBox.X, num4, boundingBox.Width, num6 - num4);
+			int topY;
+			int topPrice = Convert.ToInt32(Math.Min(maxPrice, (double)this.tpoProfile.GetMaxPrice()));
+			int bottomPrice = Convert.ToInt32(Math.Max(minPrice, (double)this.tpoProfile.GetTickCount()));
+			topY = GetChartCoordinates().GetYByPrice(topPrice, false) + 1 - verticalOffset;
+			int bottomY = GetChartCoordinates().GetYByPrice(bottomPrice, false) + 1 - verticalOffset;
+			Rectangle rect = new Rectangle(boundingBox.X, topY, boundingBox.Width, bottomY - topY);
 			d.FillRectangle(this.initialBalanceColor, rect);
 		}
 	}
