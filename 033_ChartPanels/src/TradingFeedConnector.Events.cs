@@ -33,17 +33,17 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
     /// </summary>
     public void AddConnectorConnectedHandler(Action<IDataFeedConnector> value)
     {
-        Action<IDataFeedConnector> action;
-        Action<IDataFeedConnector> action2 = this.connectorAddedHandlers;
+        Action<IDataFeedConnector> snapshot;
+        Action<IDataFeedConnector> current = this.connectorAddedHandlers;
         do
         {
-            action = action2;
-            Action<IDataFeedConnector> value2 = (Action<IDataFeedConnector>)Delegate.Combine(action, value);
+            snapshot = current;
+            Action<IDataFeedConnector> updated = (Action<IDataFeedConnector>)Delegate.Combine(snapshot, value);
             // CompareExchange returns the value the field held before the call; equality with the
             // snapshot means the swap took effect.
-            action2 = Interlocked.CompareExchange<Action<IDataFeedConnector>>(ref this.connectorAddedHandlers, value2, action);
+            current = Interlocked.CompareExchange<Action<IDataFeedConnector>>(ref this.connectorAddedHandlers, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
     
     /// <summary>
@@ -52,41 +52,41 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
     /// </summary>
     public void RemoveConnectorConnectedHandler(Action<IDataFeedConnector> value)
     {
-        Action<IDataFeedConnector> action;
-        Action<IDataFeedConnector> action2 = this.connectorAddedHandlers;
+        Action<IDataFeedConnector> snapshot;
+        Action<IDataFeedConnector> current = this.connectorAddedHandlers;
         do
         {
-            action = action2;
-            Action<IDataFeedConnector> value2 = (Action<IDataFeedConnector>)Delegate.Remove(action, value);
-            action2 = Interlocked.CompareExchange<Action<IDataFeedConnector>>(ref this.connectorAddedHandlers, value2, action);
+            snapshot = current;
+            Action<IDataFeedConnector> updated = (Action<IDataFeedConnector>)Delegate.Remove(snapshot, value);
+            current = Interlocked.CompareExchange<Action<IDataFeedConnector>>(ref this.connectorAddedHandlers, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
     
     public void AddConnectorDisconnectedHandler(Action<IDataFeedConnector> value)
     {
-        Action<IDataFeedConnector> action;
-        Action<IDataFeedConnector> action2 = this.connectorDisconnected;
+        Action<IDataFeedConnector> snapshot;
+        Action<IDataFeedConnector> current = this.connectorDisconnected;
         do
         {
-            action = action2;
-            Action<IDataFeedConnector> value2 = (Action<IDataFeedConnector>)Delegate.Combine(action, value);
-            action2 = Interlocked.CompareExchange<Action<IDataFeedConnector>>(ref this.connectorDisconnected, value2, action);
+            snapshot = current;
+            Action<IDataFeedConnector> updated = (Action<IDataFeedConnector>)Delegate.Combine(snapshot, value);
+            current = Interlocked.CompareExchange<Action<IDataFeedConnector>>(ref this.connectorDisconnected, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
     
     public void RemoveConnectorDisconnectedHandler(Action<IDataFeedConnector> value)
     {
-        Action<IDataFeedConnector> action;
-        Action<IDataFeedConnector> action2 = this.connectorDisconnected;
+        Action<IDataFeedConnector> snapshot;
+        Action<IDataFeedConnector> current = this.connectorDisconnected;
         do
         {
-            action = action2;
-            Action<IDataFeedConnector> value2 = (Action<IDataFeedConnector>)Delegate.Remove(action, value);
-            action2 = Interlocked.CompareExchange<Action<IDataFeedConnector>>(ref this.connectorDisconnected, value2, action);
+            snapshot = current;
+            Action<IDataFeedConnector> updated = (Action<IDataFeedConnector>)Delegate.Remove(snapshot, value);
+            current = Interlocked.CompareExchange<Action<IDataFeedConnector>>(ref this.connectorDisconnected, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
 
     public event Action<Security> SecurityChanged
@@ -97,54 +97,54 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
 
     public void AddConnectorErrorHandler(Action<IDataFeedConnector, string> value)
     {
-        Action<IDataFeedConnector, string> action;
-        Action<IDataFeedConnector, string> action2 = this.connectorError;
+        Action<IDataFeedConnector, string> snapshot;
+        Action<IDataFeedConnector, string> current = this.connectorError;
         do
         {
-            action = action2;
-            Action<IDataFeedConnector, string> value2 = (Action<IDataFeedConnector, string>)Delegate.Combine(action, value);
-            action2 = Interlocked.CompareExchange<Action<IDataFeedConnector, string>>(ref this.connectorError, value2, action);
+            snapshot = current;
+            Action<IDataFeedConnector, string> updated = (Action<IDataFeedConnector, string>)Delegate.Combine(snapshot, value);
+            current = Interlocked.CompareExchange<Action<IDataFeedConnector, string>>(ref this.connectorError, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
 
     public void RemoveConnectorErrorHandler(Action<IDataFeedConnector, string> value)
     {
-        Action<IDataFeedConnector, string> action;
-        Action<IDataFeedConnector, string> action2 = this.connectorError;
+        Action<IDataFeedConnector, string> snapshot;
+        Action<IDataFeedConnector, string> current = this.connectorError;
         do
         {
-            action = action2;
-            Action<IDataFeedConnector, string> value2 = (Action<IDataFeedConnector, string>)Delegate.Remove(action, value);
-            action2 = Interlocked.CompareExchange<Action<IDataFeedConnector, string>>(ref this.connectorError, value2, action);
+            snapshot = current;
+            Action<IDataFeedConnector, string> updated = (Action<IDataFeedConnector, string>)Delegate.Remove(snapshot, value);
+            current = Interlocked.CompareExchange<Action<IDataFeedConnector, string>>(ref this.connectorError, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
 
     public void AddConnectionStateListener(Action<TradingCoreConnectionState, string> value)
     {
-        Action<TradingCoreConnectionState, string> action;
-        Action<TradingCoreConnectionState, string> action2 = this.connectionStateChanged;
+        Action<TradingCoreConnectionState, string> snapshot;
+        Action<TradingCoreConnectionState, string> current = this.connectionStateChanged;
         do
         {
-            action = action2;
-            Action<TradingCoreConnectionState, string> value2 = (Action<TradingCoreConnectionState, string>)Delegate.Combine(action, value);
-            action2 = Interlocked.CompareExchange<Action<TradingCoreConnectionState, string>>(ref this.connectionStateChanged, value2, action);
+            snapshot = current;
+            Action<TradingCoreConnectionState, string> updated = (Action<TradingCoreConnectionState, string>)Delegate.Combine(snapshot, value);
+            current = Interlocked.CompareExchange<Action<TradingCoreConnectionState, string>>(ref this.connectionStateChanged, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
 
     public void RemoveConnectionStateListener(Action<TradingCoreConnectionState, string> value)
     {
-        Action<TradingCoreConnectionState, string> action;
-        Action<TradingCoreConnectionState, string> action2 = this.connectionStateChanged;
+        Action<TradingCoreConnectionState, string> snapshot;
+        Action<TradingCoreConnectionState, string> current = this.connectionStateChanged;
         do
         {
-            action = action2;
-            Action<TradingCoreConnectionState, string> value2 = (Action<TradingCoreConnectionState, string>)Delegate.Remove(action, value);
-            action2 = Interlocked.CompareExchange<Action<TradingCoreConnectionState, string>>(ref this.connectionStateChanged, value2, action);
+            snapshot = current;
+            Action<TradingCoreConnectionState, string> updated = (Action<TradingCoreConnectionState, string>)Delegate.Remove(snapshot, value);
+            current = Interlocked.CompareExchange<Action<TradingCoreConnectionState, string>>(ref this.connectionStateChanged, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
 
     public event Action<SecurityFilter, Exception, IEnumerable<Security>> SearchSecuritiesResult
@@ -189,28 +189,28 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
     /// </summary>
     public void SubscribePortfolios(Action<Portfolio> value)
     {
-        Action<Portfolio> action;
-        Action<Portfolio> action2 = this.portfolioAddedHandlers;
+        Action<Portfolio> snapshot;
+        Action<Portfolio> current = this.portfolioAddedHandlers;
         do
         {
-            action = action2;
-            Action<Portfolio> value2 = (Action<Portfolio>)Delegate.Combine(action, value);
-            action2 = Interlocked.CompareExchange<Action<Portfolio>>(ref this.portfolioAddedHandlers, value2, action);
+            snapshot = current;
+            Action<Portfolio> updated = (Action<Portfolio>)Delegate.Combine(snapshot, value);
+            current = Interlocked.CompareExchange<Action<Portfolio>>(ref this.portfolioAddedHandlers, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
     
     public void UnsubscribePortfolios(Action<Portfolio> value)
     {
-        Action<Portfolio> action;
-        Action<Portfolio> action2 = this.portfolioAddedHandlers;
+        Action<Portfolio> snapshot;
+        Action<Portfolio> current = this.portfolioAddedHandlers;
         do
         {
-            action = action2;
-            Action<Portfolio> value2 = (Action<Portfolio>)Delegate.Remove(action, value);
-            action2 = Interlocked.CompareExchange<Action<Portfolio>>(ref this.portfolioAddedHandlers, value2, action);
+            snapshot = current;
+            Action<Portfolio> updated = (Action<Portfolio>)Delegate.Remove(snapshot, value);
+            current = Interlocked.CompareExchange<Action<Portfolio>>(ref this.portfolioAddedHandlers, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
     
     /// <summary>
@@ -219,28 +219,28 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
     /// </summary>
     public void SubscribePortfolioUpdates(Action<Portfolio> value)
     {
-        Action<Portfolio> action;
-        Action<Portfolio> action2 = this.portfolioRemovedHandlers;
+        Action<Portfolio> snapshot;
+        Action<Portfolio> current = this.portfolioRemovedHandlers;
         do
         {
-            action = action2;
-            Action<Portfolio> value2 = (Action<Portfolio>)Delegate.Combine(action, value);
-            action2 = Interlocked.CompareExchange<Action<Portfolio>>(ref this.portfolioRemovedHandlers, value2, action);
+            snapshot = current;
+            Action<Portfolio> updated = (Action<Portfolio>)Delegate.Combine(snapshot, value);
+            current = Interlocked.CompareExchange<Action<Portfolio>>(ref this.portfolioRemovedHandlers, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
     
     public void UnsubscribePortfolioUpdates(Action<Portfolio> value)
     {
-        Action<Portfolio> action;
-        Action<Portfolio> action2 = this.portfolioRemovedHandlers;
+        Action<Portfolio> snapshot;
+        Action<Portfolio> current = this.portfolioRemovedHandlers;
         do
         {
-            action = action2;
-            Action<Portfolio> value2 = (Action<Portfolio>)Delegate.Remove(action, value);
-            action2 = Interlocked.CompareExchange<Action<Portfolio>>(ref this.portfolioRemovedHandlers, value2, action);
+            snapshot = current;
+            Action<Portfolio> updated = (Action<Portfolio>)Delegate.Remove(snapshot, value);
+            current = Interlocked.CompareExchange<Action<Portfolio>>(ref this.portfolioRemovedHandlers, updated, snapshot);
         }
-        while (!ReferenceEquals(action, action2));
+        while (!ReferenceEquals(snapshot, current));
     }
 
     /// <summary>

@@ -42,9 +42,9 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
                 // this instrument; what is left are accounts the child owns but cannot trade this
                 // instrument on.
                 List<string> allIds = child.Portfolios.Select(x => x.AccountID).ToList();
-                if (instrument.GetSecurityDictionary().TryGetValue(child, out Security security2) && security2 != null)
+                if (instrument.GetSecurityDictionary().TryGetValue(child, out Security security) && security != null)
                 {
-                    foreach (Portfolio p in child.GetPortfolios(security2))
+                    foreach (Portfolio p in child.GetPortfolios(security))
                     {
                         portfolios.Add(p);
                         allIds.Remove(p.AccountID);
@@ -299,9 +299,9 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
 
         // The per-security subscriber list acts as a cache: the first feed found is stored, and
         // later calls return it without scanning the instruments.
-        SyncList<InstrumentFeed> list = GetSubscribersBySecurity().GetOrAdd(security);
-        if (list.Count > 0)
-            return list.Cache.First();
+        SyncList<InstrumentFeed> subscribers = GetSubscribersBySecurity().GetOrAdd(security);
+        if (subscribers.Count > 0)
+            return subscribers.Cache.First();
 
         foreach (InstrumentFeed instrument in instrumentProvider.Instruments)
         {
@@ -311,7 +311,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
                     !s.Value.Equals(security) || s.Key.GetType() == GetConnectorBySecurity(security)?.GetType()) )
                 continue;
 
-            list.Add(instrument);
+            subscribers.Add(instrument);
             return instrument;
         }
 
