@@ -49,14 +49,14 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 		Func<Contract, ContractIdentifier> selector = contract => contract.Identifier;
 		// An empty array covers both a dialog that returned no contracts and a selection where
 		// CreateItems produced no items; either way the user gets a message instead of an add.
-		WatchlistItem[] array = CreateItems(result.Select(selector)).ToArray();
-		if (array.Length == 0)
+		WatchlistItem[] items = CreateItems(result.Select(selector)).ToArray();
+		if (items.Length == 0)
 		{
 			DialogExtensions3.ShowConfiguredMessageBox(this, Strings.InstrumentsNotSelected, Strings.Watchlist, MessageBoxButton.OK, MessageBoxImage.Information, EmbeddedStringLoader.Lookup(1805337803));
 		}
 		else
 		{
-			AddInstruments(array, false);
+			AddInstruments(items, false);
 		}
 	}
 
@@ -65,11 +65,10 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	private void RemoveSelectedInstruments()
 	{
 		// The selection is copied first because the loop removes the same items from the list.
-		WatchlistItem[] array = SelectedItems.Cast<WatchlistItem>().ToArray();
+		WatchlistItem[] selected = SelectedItems.Cast<WatchlistItem>().ToArray();
 		lock (syncLock)
 		{
-			WatchlistItem[] array2 = array;
-			foreach (WatchlistItem item in array2)
+			foreach (WatchlistItem item in selected)
 			{
 				ItemsSource.Remove(item);
 				// Each item is disposed right after it leaves the list and inside the lock, so no
@@ -239,14 +238,14 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 			// of width.
 			textLeft = arrowRight;
 			textWidth -= 10;
-			Point[] array = new Point[3];
+			Point[] arrow = new Point[3];
 			Point point = new Point(bounds.Left, baseY);
-			array[0] = point;
+			arrow[0] = point;
 			point = new Point(bounds.Left + 5, bounds.Top + bounds.Height / 2 - 5);
-			array[1] = point;
+			arrow[1] = point;
 			point = new Point(arrowRight, baseY);
-			array[2] = point;
-			context.FillPolygon(color, array);
+			arrow[2] = point;
+			context.FillPolygon(color, arrow);
 		}
 		else
 		{
@@ -259,14 +258,14 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 				int arrowRight = bounds.Left + 10;
 				textLeft = arrowRight;
 				textWidth -= 10;
-				Point[] array2 = new Point[3];
+				Point[] arrow = new Point[3];
 				Point point = new Point(bounds.Left, baseY);
-				array2[0] = point;
+				arrow[0] = point;
 				point = new Point(bounds.Left + 5, bounds.Top + bounds.Height / 2 + 5);
-				array2[1] = point;
+				arrow[1] = point;
 				point = new Point(arrowRight, baseY);
-				array2[2] = point;
-				context.FillPolygon(color, array2);
+				arrow[2] = point;
+				context.FillPolygon(color, arrow);
 			}
 		}
 		// Clamped so a cell narrower than the 10 px arrow never gets a negative text width.
