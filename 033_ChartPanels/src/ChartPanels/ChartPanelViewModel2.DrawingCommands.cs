@@ -341,19 +341,17 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 			decimal price = order?.Price ?? default(decimal);
 			decimal? stopPrice = null;
 			string stopOrderTitle = null;
-			object obj;
+			object portfolio;
 			if (order == null)
 			{
-				obj = null;
+				portfolio = null;
 			}
 			else
 			{
 				// The draft's tag is passed on as the portfolio argument, so whatever the caller
 				// stored there decides the account the order goes to.
-				object tag = order.GetTag();
-				obj = tag;
+				portfolio = order.GetTag();
 			}
-			object portfolio = obj;
 			// An absent draft or an unflagged one turns optimistic result handling off.
 			bool useOptimisticResultHandling = order?.GetFlagged() ?? false;
 			chartTrader.SubmitOrder(orderDirection, orderType, price, stopPrice, stopOrderTitle, null, null, portfolio, useOptimisticResultHandling, false);
@@ -376,17 +374,15 @@ internal sealed partial class ChartPanelViewModel2 : LazyContentPanelViewModelBa
 			decimal price = order?.Price ?? default(decimal);
 			decimal? stopPrice = null;
 			string stopOrderTitle = null;
-			object obj;
+			object portfolio;
 			if (order == null)
 			{
-				obj = null;
+				portfolio = null;
 			}
 			else
 			{
-				object tag = order.GetTag();
-				obj = tag;
+				portfolio = order.GetTag();
 			}
-			object portfolio = obj;
 			bool useOptimisticResultHandling = order?.GetFlagged() ?? false;
 			chartTrader.SubmitOrder(orderDirection, orderType, price, stopPrice, stopOrderTitle, null, null, portfolio, useOptimisticResultHandling, false);
 		}
