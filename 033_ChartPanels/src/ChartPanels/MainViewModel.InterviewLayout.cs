@@ -72,42 +72,42 @@ internal sealed partial class MainViewModel
 			var panelNumber = 0;
 
 			// Markets are keyed 1 to 5. A missing key skips that market and uses up no rectangle.
-			if (instruments.TryGetValue(1, out var value))
+			if (instruments.TryGetValue(1, out var market1Contracts))
 			{
 				modulesTypes.Add(
-					OpenContractPanels(workspaceViewModel, value,
+					OpenContractPanels(workspaceViewModel, market1Contracts,
 						"8ba521c8-e847-45cc-ac62-ced01ea1d6b9", modules, ref panelNumber,
 						panelsRects.MoveNext() ? panelsRects.Current : null));
 			}
 
-			if (instruments.TryGetValue(2, out var contracts))
+			if (instruments.TryGetValue(2, out var market2Contracts))
 			{
 				modulesTypes.Add(
-					OpenContractPanels(workspaceViewModel, contracts,
+					OpenContractPanels(workspaceViewModel, market2Contracts,
 						"e4061f15-46a0-4471-866a-80ac1a42fbab", modules, ref panelNumber,
 						panelsRects.MoveNext() ? panelsRects.Current : null));
 			}
 
-			if (instruments.TryGetValue(3, out var list))
+			if (instruments.TryGetValue(3, out var market3Contracts))
 			{
 				modulesTypes.Add(
-					OpenContractPanels(workspaceViewModel, list,
+					OpenContractPanels(workspaceViewModel, market3Contracts,
 						"e3a37429-fc1b-41d1-9e72-fa970aeb7f0f", modules, ref panelNumber,
 						panelsRects.MoveNext() ? panelsRects.Current : null));
 			}
 
-			if (instruments.TryGetValue(4, out var objects))
+			if (instruments.TryGetValue(4, out var market4Contracts))
 			{
 				modulesTypes.Add(
-					OpenContractPanels(workspaceViewModel, objects,
+					OpenContractPanels(workspaceViewModel, market4Contracts,
 						"8b036953-5bd3-409a-b195-88ee9fb7b915", modules, ref panelNumber,
 						panelsRects.MoveNext() ? panelsRects.Current : null));
 			}
 
-			if (instruments.TryGetValue(5, out var contractList))
+			if (instruments.TryGetValue(5, out var market5Contracts))
 			{
 				modulesTypes.Add(
-					OpenContractPanels(workspaceViewModel, contractList,
+					OpenContractPanels(workspaceViewModel, market5Contracts,
 						"635467f2-a96d-4393-8b3d-98414c3230a0", modules, ref panelNumber,
 						panelsRects.MoveNext() ? panelsRects.Current : null));
 			}

@@ -73,9 +73,7 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
         get => allowChangeTheme;
         set
         {
-            ref var backingField = ref allowChangeTheme;
-            ref var value2 = ref value;
-            SetValue(ref backingField, value2, EmbeddedStringLoader.Lookup(1805264354));
+            SetValue(ref allowChangeTheme, value, EmbeddedStringLoader.Lookup(1805264354));
         }
     }
 
@@ -160,17 +158,17 @@ internal sealed partial class MainViewModel : DockingViewModelBase<PlatformSetti
     {
         bool isMenuOpen = ApplicationMenu.IsOpen;
         ICurrentDockLayoutManagerService dockLayoutManagerService = this.GetService<ICurrentDockLayoutManagerService>();
-        var list = new List<PanelViewModelBase>();
+        var panels = new List<PanelViewModelBase>();
         LayoutGroup rootGroup = dockLayoutManagerService?.RootGroup;
         if (rootGroup != null)
         {
-            LayoutItemsHelper.GetItems(rootGroup).FindPanels(list, (PanelViewModelBase item) => item.Id == EmbeddedStringLoader.Lookup(1805263867));
+            LayoutItemsHelper.GetItems(rootGroup).FindPanels(panels, (PanelViewModelBase item) => item.Id == EmbeddedStringLoader.Lookup(1805263867));
         }
         // Every matched panel is cast to IContentVisibility, so a matching panel that does not
         // implement it throws here.
-        foreach (IContentVisibility item2 in list.Select((PanelViewModelBase item) => (IContentVisibility)item))
+        foreach (IContentVisibility panel in panels.Select((PanelViewModelBase item) => (IContentVisibility)item))
         {
-            item2.IsContentVisible = !isMenuOpen;
+            panel.IsContentVisible = !isMenuOpen;
         }
     }
 
