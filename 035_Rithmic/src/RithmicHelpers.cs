@@ -17,19 +17,17 @@ internal static partial class RithmicHelpers
 	/// A Tag that parses as an invariant integer is preferred, since order requests put ExtId
 	/// there. Otherwise OrderNum is parsed with the current culture. If both fail, the result is 0.
 	/// </summary>
-	public static long GetOrderId(this LineInfo r)
+	public static long GetOrderId(this LineInfo line)
 	{
-		bool flag = !r.Tag.IsNullOrWhiteSpace();
 		long result;
-		if (flag)
+		if (!line.Tag.IsNullOrWhiteSpace())
 		{
-			bool flag2 = Int64.TryParse(r.Tag, NumberStyles.Integer, CultureInfo.InvariantCulture, out result);
-			if (flag2)
+			if (Int64.TryParse(line.Tag, NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
 			{
 				return result;
 			}
 		}
-		Int64.TryParse(r.OrderNum, out result);
+		Int64.TryParse(line.OrderNum, out result);
 		return result;
 	}
 
@@ -37,110 +35,108 @@ internal static partial class RithmicHelpers
 	/// Same rule as the LineInfo overload. The two must stay identical so that reports and lines
 	/// resolve to the same id.
 	/// </summary>
-	public static long GetOrderId(this OrderReport r)
+	public static long GetOrderId(this OrderReport report)
 	{
-		bool flag = !r.Tag.IsNullOrWhiteSpace();
 		long result;
-		if (flag)
+		if (!report.Tag.IsNullOrWhiteSpace())
 		{
-			bool flag2 = Int64.TryParse(r.Tag, NumberStyles.Integer, CultureInfo.InvariantCulture, out result);
-			if (flag2)
+			if (Int64.TryParse(report.Tag, NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
 			{
 				return result;
 			}
 		}
-		Int64.TryParse(r.OrderNum, out result);
+		Int64.TryParse(report.OrderNum, out result);
 		return result;
 	}
 
-	public static string ToSecurityCode(this string r, string exchange)
+	public static string ToSecurityCode(this string code, string exchange)
 	{
 		return string.Concat(new string[]
 		{
-			r,
+			code,
 			"@",
 			exchange
 		});
 	}
 
-	public static string ToLocalSymbol(this string result, string rithmicExchange)
+	public static string ToLocalSymbol(this string symbol, string rithmicExchange)
 	{
 		if (IsPlainSymbolExchange(rithmicExchange))
 		{
-			return result;
+			return symbol;
 		}
 		if (IsNumericMonthExchange(rithmicExchange))
 		{
 			// These symbols end in a two-digit month and a two-digit year. For example, "XYZ0325"
 			// gives root "XYZ", month 03 becomes "H", and year char '5' yields "XYZH5". A month
 			// outside 1–12 throws KeyNotFoundException.
-			int month = Convert.ToInt32(result.Substring(result.Length - 4, 2));
-			string root = result.Substring(0, result.Length - 4);
+			int month = Convert.ToInt32(symbol.Substring(symbol.Length - 4, 2));
+			string root = symbol.Substring(0, symbol.Length - 4);
 			string monthCode = MonthCodes[month];
-			char year = result[result.Length - 1];
+			char year = symbol[symbol.Length - 1];
 			return string.Concat(root, monthCode, year.ToString());
 		}
 		// The prefix runs up to the first marker. If the marker is absent, IndexOf returns -1 and
 		// Substring throws. The month is the sixth character from the end and the year the second
 		// from the end.
-		string prefix = result.Substring(0, result.IndexOf(StringTable.nl(1408525567), StringComparison.Ordinal));
-		char monthChar = result[result.Length - 6];
-		char yearChar = result[result.Length - 2];
+		string prefix = symbol.Substring(0, symbol.IndexOf(StringTable.nl(1408525567), StringComparison.Ordinal));
+		char monthChar = symbol[symbol.Length - 6];
+		char yearChar = symbol[symbol.Length - 2];
 		return string.Concat(prefix, monthChar.ToString(), yearChar.ToString());
 	}
 
-	public static string GetMonthCode(this int result)
+	public static string GetMonthCode(this int month)
 	{
-		return MonthCodes[result];
+		return MonthCodes[month];
 	}
 
 	/// <summary>
 	/// This must stay the exact inverse of FromExchangeCode. Codes not listed pass through
 	/// unchanged.
 	/// </summary>
-	public static string ToExchangeCode(this string result)
+	public static string ToExchangeCode(this string exchange)
 	{
-		if (result == StringTable.nl(1408525951))
+		if (exchange == StringTable.nl(1408525951))
 		{
 			return StringTable.nl(1408525749);
 		}
-		if (result == StringTable.nl(1408525725))
+		if (exchange == StringTable.nl(1408525725))
 		{
 			return "CME";
 		}
-		if (result == StringTable.nl(1408525912))
+		if (exchange == StringTable.nl(1408525912))
 		{
 			return StringTable.nl(1408525705);
 		}
-		if (result == StringTable.nl(1408525859))
+		if (exchange == StringTable.nl(1408525859))
 		{
 			return StringTable.nl(1408525742);
 		}
-		return result;
+		return exchange;
 	}
 
 	/// <summary>
 	/// This is the inverse of ToExchangeCode. Any pair added there must be added here too.
 	/// </summary>
-	public static string FromExchangeCode(this string result)
+	public static string FromExchangeCode(this string exchange)
 	{
-		if (result == StringTable.nl(1408525749))
+		if (exchange == StringTable.nl(1408525749))
 		{
 			return StringTable.nl(1408525951);
 		}
-		if (result == "CME")
+		if (exchange == "CME")
 		{
 			return StringTable.nl(1408525725);
 		}
-		if (result == StringTable.nl(1408525705))
+		if (exchange == StringTable.nl(1408525705))
 		{
 			return StringTable.nl(1408525912);
 		}
-		if (result == StringTable.nl(1408525742))
+		if (exchange == StringTable.nl(1408525742))
 		{
 			return StringTable.nl(1408525859);
 		}
-		return result;
+		return exchange;
 	}
 
 	public static string ToRithmicSymbol(this SecurityFilter filter)
@@ -211,119 +207,116 @@ internal static partial class RithmicHelpers
 			|| exchange == StringTable.nl(1408526050);
 	}
 
-	public static SymbolSpec ToSymbolSpec(this Security result)
+	public static SymbolSpec ToSymbolSpec(this Security security)
 	{
-		return new SymbolSpec(result.SecurityId);
+		return new SymbolSpec(security.SecurityId);
 	}
 
 	/// <summary>
 	/// Any status not listed, including cancelled or rejected lines, maps to None rather than Done.
 	/// </summary>
-	public static OrderStates ToOrderState(this string result)
+	public static OrderStates ToOrderState(this string status)
 	{
-		OrderStates result2 = OrderStates.None;
-		if (result == Constants.LINE_STATUS_COMPLETE)
+		OrderStates state = OrderStates.None;
+		if (status == Constants.LINE_STATUS_COMPLETE)
 		{
-			result2 = OrderStates.Done;
+			state = OrderStates.Done;
 		}
-		else if (result == Constants.LINE_STATUS_PARTIAL || result == Constants.LINE_STATUS_OPEN || result == Constants.LINE_STATUS_TRIGGER_PENDING)
+		else if (status == Constants.LINE_STATUS_PARTIAL || status == Constants.LINE_STATUS_OPEN || status == Constants.LINE_STATUS_TRIGGER_PENDING)
 		{
-			result2 = OrderStates.Active;
+			state = OrderStates.Active;
 		}
-		return result2;
+		return state;
 	}
 
 	/// <summary>
 	/// Anything unrecognised becomes Limit. Market-if-touched is reported as a plain Market order.
 	/// </summary>
-	public static OrderTypes ToOrderType(this string result)
+	public static OrderTypes ToOrderType(this string orderType)
 	{
-		OrderTypes result2 = OrderTypes.Limit;
-		if (result == Constants.ORDER_TYPE_MARKET || result == Constants.ORDER_TYPE_MKT_IF_TOUCHED)
+		OrderTypes type = OrderTypes.Limit;
+		if (orderType == Constants.ORDER_TYPE_MARKET || orderType == Constants.ORDER_TYPE_MKT_IF_TOUCHED)
 		{
-			result2 = OrderTypes.Market;
+			type = OrderTypes.Market;
 		}
-		if (result == Constants.ORDER_TYPE_STOP_MARKET)
+		if (orderType == Constants.ORDER_TYPE_STOP_MARKET)
 		{
-			result2 = OrderTypes.Stop;
+			type = OrderTypes.Stop;
 		}
-		if (result == Constants.ORDER_TYPE_STOP_LIMIT)
+		if (orderType == Constants.ORDER_TYPE_STOP_LIMIT)
 		{
-			result2 = OrderTypes.StopLimit;
+			type = OrderTypes.StopLimit;
 		}
-		return result2;
+		return type;
 	}
 
 	/// <summary>
 	/// Only this one value yields an expiry, and it is always today. Every other value, including
 	/// null, means no expiry.
 	/// </summary>
-	public static DateTime? ToExpiryDate(this string result)
+	public static DateTime? ToExpiryDate(this string duration)
 	{
-		bool flag = result == StringTable.nl(1408526041);
-		DateTime? result2;
-		if (flag)
+		DateTime? expiry;
+		if (duration == StringTable.nl(1408526041))
 		{
-			result2 = new DateTime?(DateTime.Today);
+			expiry = new DateTime?(DateTime.Today);
 		}
 		else
 		{
-			result2 = null;
+			expiry = null;
 		}
-		return result2;
+		return expiry;
 	}
 
 	/// <summary>
 	/// Every direction other than Buy is sent as a sell.
 	/// </summary>
-	public static string ToBuySellType(this OrderDirections result)
+	public static string ToBuySellType(this OrderDirections direction)
 	{
-		string result2;
-		if (result != OrderDirections.Buy)
+		string buySellType;
+		if (direction != OrderDirections.Buy)
 		{
-			result2 = StringTable.nl(1408526035);
+			buySellType = StringTable.nl(1408526035);
 		}
 		else
 		{
-			result2 = StringTable.nl(1408525995);
+			buySellType = StringTable.nl(1408525995);
 		}
-		return result2;
+		return buySellType;
 	}
 
 	/// <summary>
 	/// Any string other than the sell value, including null, is read as Buy.
 	/// </summary>
-	public static OrderDirections ToOrderDirection(this string result)
+	public static OrderDirections ToOrderDirection(this string buySellType)
 	{
-		bool flag = result == StringTable.nl(1408526035);
-		OrderDirections result2;
-		if (flag)
+		OrderDirections direction;
+		if (buySellType == StringTable.nl(1408526035))
 		{
-			result2 = OrderDirections.Sell;
+			direction = OrderDirections.Sell;
 		}
 		else
 		{
-			result2 = OrderDirections.Buy;
+			direction = OrderDirections.Buy;
 		}
-		return result2;
+		return direction;
 	}
 
 	/// <summary>
 	/// Any non-null expiry becomes a DAY order whatever its date. Only null produces GTC.
 	/// </summary>
-	public static string ToDuration(this DateTime? result)
+	public static string ToDuration(this DateTime? expiryDate)
 	{
-		bool flag = result != null;
-		string result2;
-		if (flag)
+		string duration;
+		if (expiryDate != null)
 		{
-			result2 = Constants.ORDER_DURATION_DAY;
+			duration = Constants.ORDER_DURATION_DAY;
 		}
 		else
 		{
-			result2 = Constants.ORDER_DURATION_GTC;
+			duration = Constants.ORDER_DURATION_GTC;
 		}
-		return result2;
+		return duration;
 	}
 
 	/// <summary>
@@ -400,20 +393,20 @@ internal static partial class RithmicHelpers
 	/// No price is sent. Qty is truncated to an int and Portfolio.Data must be an AccountInfo, as
 	/// in the other requests.
 	/// </summary>
-	public static MarketOrderParams ToMarketOrderParams(this Order r, string tradeRoute)
+	public static MarketOrderParams ToMarketOrderParams(this Order order, string tradeRoute)
 	{
-		SymbolSpec security = r.Security.ToSymbolSpec();
+		SymbolSpec security = order.Security.ToSymbolSpec();
 		return new MarketOrderParams
 		{
 			Symbol = security.GetSymbol(),
 			Exchange = security.GetExchange(),
-			Qty = (int)r.QuantityToFill,
+			Qty = (int)order.QuantityToFill,
 			EntryType = Constants.ORDER_ENTRY_TYPE_MANUAL,
-			Tag = r.ExtId.ToInvariantString(),
-			UserMsg = r.Comment,
-			BuySellType = r.Direction.ToBuySellType(),
-			Duration = r.ExpiryDate.ToDuration(),
-			Account = (AccountInfo)r.Portfolio.Data,
+			Tag = order.ExtId.ToInvariantString(),
+			UserMsg = order.Comment,
+			BuySellType = order.Direction.ToBuySellType(),
+			Duration = order.ExpiryDate.ToDuration(),
+			Account = (AccountInfo)order.Portfolio.Data,
 			TradeRoute = tradeRoute
 		};
 	}
@@ -490,39 +483,36 @@ internal static partial class RithmicHelpers
 
 	private static string ReadConnectionMap(this ILoggerSource logger, RithmicServerType server, string appDataFolder, bool forceNewMap)
 	{
-		string text = server.GetMapName();
+		string mapName = server.GetMapName();
 		// The maps folder is created on first use so that the cache file can be written.
-		string text2 = Path.Combine(appDataFolder, "maps");
-		bool flag = !Directory.Exists(text2);
-		if (flag)
+		string mapsFolder = Path.Combine(appDataFolder, "maps");
+		if (!Directory.Exists(mapsFolder))
 		{
-			Directory.CreateDirectory(text2);
+			Directory.CreateDirectory(mapsFolder);
 		}
-		string text3 = Path.Combine(text2, text + ".json");
-		bool flag2 = File.Exists(text3);
+		string mapFilePath = Path.Combine(mapsFolder, mapName + ".json");
 		string result;
-		if (flag2)
+		if (File.Exists(mapFilePath))
 		{
-			FileInfo mapInfo = new FileInfo(text3);
+			FileInfo mapInfo = new FileInfo(mapFilePath);
 			LoggerHelper.LogDebug(logger, "Checking map {0}/{1}/{2}", new object[]
 			{
-				text3,
+				mapFilePath,
 				mapInfo.LastWriteTime,
 				forceNewMap
 			});
-			result = File.ReadAllText(text3);
+			result = File.ReadAllText(mapFilePath);
 			// The cached map is refreshed when its file is at least one day old or a refresh is
 			// forced. The cached text goes in as the fallback, so a failed download still yields a
 			// usable map.
-			bool flag3 = mapInfo.LastWriteTime <= DateTime.Now.AddDays(-1.0) || forceNewMap;
-			if (flag3)
+			if (mapInfo.LastWriteTime <= DateTime.Now.AddDays(-1.0) || forceNewMap)
 			{
-				result = logger.DownloadConnectionMap(text, text3, result);
+				result = logger.DownloadConnectionMap(mapName, mapFilePath, result);
 			}
 		}
 		else
 		{
-			result = logger.DownloadConnectionMap(text, text3, null);
+			result = logger.DownloadConnectionMap(mapName, mapFilePath, null);
 		}
 		return result;
 	}
@@ -542,8 +532,7 @@ internal static partial class RithmicHelpers
 		{
 			// With no cached copy there is nothing to fall back on, so the download error reaches
 			// the caller. With a cache, the error is only logged and the older text is returned.
-			bool flag2 = failbackResponse == null;
-			if (flag2)
+			if (failbackResponse == null)
 			{
 				throw;
 			}
@@ -555,19 +544,18 @@ internal static partial class RithmicHelpers
 	private static async Task<string> FetchConnectionMapAsync(this ILoggerSource logger, string nameOnMap)
 	{
 		// A non-success status throws, which lets DownloadConnectionMap fall back to the cache.
-		string text2 = "https://www.pelvaria.net/rithmic/" + nameOnMap + ".json";
+		string mapUrl = "https://www.pelvaria.net/rithmic/" + nameOnMap + ".json";
 		LoggerHelper.LogDebug(logger, StringTable.nl(1408525440), new object[]
 		{
-			text2
+			mapUrl
 		});
 		HttpClient gatewayMapHttpClient = new HttpClient();
-		HttpResponseMessage gatewayMapHttpResponse = await gatewayMapHttpClient.GetAsync(text2);
+		HttpResponseMessage gatewayMapHttpResponse = await gatewayMapHttpClient.GetAsync(mapUrl);
 		LoggerHelper.LogDebug(logger, "Got gateway address map HTTP response ({0})", new object[]
 		{
 			gatewayMapHttpResponse
 		});
-		bool flag = !gatewayMapHttpResponse.IsSuccessStatusCode;
-		if (flag)
+		if (!gatewayMapHttpResponse.IsSuccessStatusCode)
 		{
 			throw new InvalidOperationException("Response for Rithmic gateway address map failed: " + gatewayMapHttpResponse.StatusCode.ToString() + StringTable.nl(1408525630));
 		}
@@ -910,8 +898,7 @@ internal static partial class RithmicHelpers
 		}, StringSplitOptions.None);
 		foreach (string section in sectionsFromMap)
 		{
-			bool flag = section.Contains(StringTable.nl(1408528999));
-			if (flag)
+			if (section.Contains(StringTable.nl(1408528999)))
 			{
 				// The key is the text after the first marker and up to the first colon. The value
 				// is everything after the first occurrence of the second marker, trimmed.
@@ -920,11 +907,9 @@ internal static partial class RithmicHelpers
 				// A value carrying the "_demo" suffix under this key is moved to the aggregated
 				// market data key, with the suffix removed. The plain market data connect point
 				// then stays unset unless another entry supplies it.
-				bool flag2 = key == StringTable.nl(1408529015);
-				if (flag2)
+				if (key == StringTable.nl(1408529015))
 				{
-					bool flag3 = value.Contains("_demo");
-					if (flag3)
+					if (value.Contains("_demo"))
 					{
 						key = StringTable.nl(1408528931);
 						value = value.Replace("_demo", string.Empty).Trim();
@@ -985,38 +970,36 @@ internal static partial class RithmicHelpers
 	/// An Ignorable that is not in use counts as 0. A value outside the decimal range throws
 	/// OverflowException on the cast.
 	/// </summary>
-	public static decimal ToDecimal(this Ignorable<double> result)
+	public static decimal ToDecimal(this Ignorable<double> value)
 	{
-		bool use = result.Use;
-		decimal result2;
-		if (use)
+		decimal result;
+		if (value.Use)
 		{
-			result2 = (decimal)result.Value;
+			result = (decimal)value.Value;
 		}
 		else
 		{
-			result2 = 0m;
+			result = 0m;
 		}
-		return result2;
+		return result;
 	}
 
 	/// <summary>
 	/// NaN and infinities become 0 because decimal cannot hold them. Finite values beyond the
 	/// decimal range still throw.
 	/// </summary>
-	public static decimal ToDecimal(this double result)
+	public static decimal ToDecimal(this double value)
 	{
-		bool flag = result.IsNanOrInfinity();
-		decimal result2;
-		if (flag)
+		decimal result;
+		if (value.IsNanOrInfinity())
 		{
-			result2 = 0m;
+			result = 0m;
 		}
 		else
 		{
-			result2 = (decimal)result;
+			result = (decimal)value;
 		}
-		return result2;
+		return result;
 	}
 
 	/// <summary>
@@ -1027,8 +1010,8 @@ internal static partial class RithmicHelpers
 	public static DateTime ToDateTime(this int ssboe, int usecs)
 	{
 		DateTime result = new DateTime(1970, 1, 1);
-		result = result.AddSeconds((double)ssboe);
-		return result.AddMilliseconds((double)usecs / 1000.0);
+		result = result.AddSeconds(ssboe);
+		return result.AddMilliseconds(usecs / 1000.0);
 	}
 
 	/// <summary>
@@ -1039,8 +1022,7 @@ internal static partial class RithmicHelpers
 	{
 		foreach (T record in list)
 		{
-			bool flag = !predicate(record);
-			if (!flag)
+			if (predicate(record))
 			{
 				MarketDepth value = itemConverter(record);
 				value.Security = security;
@@ -1052,28 +1034,28 @@ internal static partial class RithmicHelpers
 	/// <summary>
 	/// Context must hold the Security that was passed when subscribing, or the cast throws.
 	/// </summary>
-	public static MarketDepth ToMarketDepth(this AskInfo result)
+	public static MarketDepth ToMarketDepth(this AskInfo ask)
 	{
 		return new MarketDepth
 		{
-			Security = (Security)result.Context,
-			OrdersCount = result.NumOrders,
-			Price = (decimal)result.Price,
-			Time = GetTime(result.CallbackType, result.Ssboe, result.Usecs),
-			Volume = (decimal)result.Size,
+			Security = (Security)ask.Context,
+			OrdersCount = ask.NumOrders,
+			Price = (decimal)ask.Price,
+			Time = GetTime(ask.CallbackType, ask.Ssboe, ask.Usecs),
+			Volume = (decimal)ask.Size,
 			Type = MarketDataType.Ask
 		};
 	}
 
-	public static MarketDepth ToMarketDepth(this BidInfo result)
+	public static MarketDepth ToMarketDepth(this BidInfo bid)
 	{
 		return new MarketDepth
 		{
-			Security = (Security)result.Context,
-			OrdersCount = result.NumOrders,
-			Price = (decimal)result.Price,
-			Time = GetTime(result.CallbackType, result.Ssboe, result.Usecs),
-			Volume = (decimal)result.Size,
+			Security = (Security)bid.Context,
+			OrdersCount = bid.NumOrders,
+			Price = (decimal)bid.Price,
+			Time = GetTime(bid.CallbackType, bid.Ssboe, bid.Usecs),
+			Volume = (decimal)bid.Size,
 			Type = MarketDataType.Bid
 		};
 	}
@@ -1091,18 +1073,12 @@ internal static partial class RithmicHelpers
 		}
 		else
 		{
-			DateTime utcNow = DateTime.UtcNow;
-			int year = utcNow.Year;
-			DateTime utcNow2 = DateTime.UtcNow;
-			int month = utcNow2.Month;
-			DateTime utcNow3 = DateTime.UtcNow;
-			int day = utcNow3.Day;
-			DateTime utcNow4 = DateTime.UtcNow;
-			int hour = utcNow4.Hour;
-			DateTime utcNow5 = DateTime.UtcNow;
-			int minute = utcNow5.Minute;
-			DateTime utcNow6 = DateTime.UtcNow;
-			result = new DateTime(year, month, day, hour, minute, utcNow6.Second);
+			int year = DateTime.UtcNow.Year;
+			int month = DateTime.UtcNow.Month;
+			int day = DateTime.UtcNow.Day;
+			int hour = DateTime.UtcNow.Hour;
+			int minute = DateTime.UtcNow.Minute;
+			result = new DateTime(year, month, day, hour, minute, DateTime.UtcNow.Second);
 		}
 		return result;
 	}

@@ -858,13 +858,13 @@ namespace BRARIVIA.Rithmic
 
             try
             {
-                var flag = default(SubscriptionFlags);
+                var subscriptionFlags = default(SubscriptionFlags);
                 if ((newSubscribedTypes & SubscriptionType.Ticks) == SubscriptionType.Ticks)
-                    flag |= SubscriptionFlags.Prints;
+                    subscriptionFlags |= SubscriptionFlags.Prints;
                 if ((newSubscribedTypes & SubscriptionType.Level1) == SubscriptionType.Level1)
-                    flag |= SubscriptionFlags.Best;
+                    subscriptionFlags |= SubscriptionFlags.Best;
                 if ((newSubscribedTypes & SubscriptionType.Depth) == SubscriptionType.Depth)
-                    flag |= SubscriptionFlags.Quotes;
+                    subscriptionFlags |= SubscriptionFlags.Quotes;
 
                 var symbolSpec = RithmicHelpers.GetSymbolSpec(security);
 
@@ -877,14 +877,14 @@ namespace BRARIVIA.Rithmic
                 }
 
                 // When no types remain, the symbol stays unsubscribed.
-                if (flag == default(SubscriptionFlags))
+                if (subscriptionFlags == default(SubscriptionFlags))
                     return;
 
-                _engine.Subscribe(symbolSpec.GetExchange(), symbolSpec.GetSymbol(), flag, security, error => Enqueue(new SubscribeFailure(message, error)));
+                _engine.Subscribe(symbolSpec.GetExchange(), symbolSpec.GetSymbol(), subscriptionFlags, security, error => Enqueue(new SubscribeFailure(message, error)));
 
                 // Depth needs a full book image, since the Quotes stream only carries updates
                 // after it.
-                if ((flag & SubscriptionFlags.Quotes) == SubscriptionFlags.Quotes)
+                if ((subscriptionFlags & SubscriptionFlags.Quotes) == SubscriptionFlags.Quotes)
                     _engine.RebuildBook(symbolSpec.GetExchange(), symbolSpec.GetSymbol(), security, error => Enqueue(new SubscribeFailure(message, error)));
 
             }
