@@ -47,12 +47,12 @@ namespace BRARIVIA.InteractiveBrokers2
         {
             try
             {
-                string[] strArray1 = allocString.Split(',');
+                string[] allocationTexts = allocString.Split(',');
                 int index = 0;
-                while (index < strArray1.Length)
+                while (index < allocationTexts.Length)
                 {
-                    string[] strArray2 = strArray1[index].Split('/');
-                    Allocations.Add(new Allocation(strArray2[0], double.Parse(strArray2[1], CultureInfo.InvariantCulture)));
+                    string[] accountAndAmount = allocationTexts[index].Split('/');
+                    Allocations.Add(new Allocation(accountAndAmount[0], double.Parse(accountAndAmount[1], CultureInfo.InvariantCulture)));
                     ++index;
                 }
                 return true;

@@ -286,8 +286,8 @@ namespace BRARIVIA.InteractiveBrokers2
 					break;
 				case IbMessage.MessageTypes.ErrorCode:
 					{
-						var obj = (ErrorCodeMessage)message;
-						ProcessError(obj.GetId(), obj.GetCode(), obj.GetMessage());
+						var error = (ErrorCodeMessage)message;
+						ProcessError(error.GetId(), error.GetCode(), error.GetMessage());
 
 						break;
 					}
@@ -323,8 +323,8 @@ namespace BRARIVIA.InteractiveBrokers2
 					break;
 				case IbMessage.MessageTypes.ContractDetails:
 					{
-						var obj = (ContractDetailsMessage)message;
-						ProcessContractDetailResult(obj.GetRequestId(), obj.GetDetails());
+						var detailsMessage = (ContractDetailsMessage)message;
+						ProcessContractDetailResult(detailsMessage.GetRequestId(), detailsMessage.GetDetails());
 						break;
 					}
 				case IbMessage.MessageTypes.ContractDetailsEnd:
