@@ -1083,10 +1083,10 @@ namespace BRARIVIA.NinjaTrader
             if (!letters.ContainsKey(instrument[instrument.Length - 2])) return instrument;
 
             var mes = letters[instrument[instrument.Length - 2]];
-            var num = Convert.ToInt32(instrument[instrument.Length - 1].ToString());
+            var yearDigit = Convert.ToInt32(instrument[instrument.Length - 1].ToString());
 
             // Only one year digit is used, so the year is always between 20 and 29.
-            var year = 20 + num;
+            var year = 20 + yearDigit;
             return $"{ID} {mes} {year}";
         }
 
