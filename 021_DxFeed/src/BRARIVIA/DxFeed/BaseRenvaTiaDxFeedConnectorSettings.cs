@@ -76,13 +76,13 @@ namespace BRARIVIA.DxFeed
 		/// </summary>
 		protected override IDxFeedAuthenticator CreateAuthenticator(DxFeedConnector connector)
 		{
-			HttpTokenAuthenticator obj = new HttpTokenAuthenticator(connector);
-			obj.SetEndpointUrl(StringLookup.GetString(1062881731));
-			obj.SetApiKey(token);
-			obj.SetEnvironment(environment);
-			obj.SetLogin(Login);
-			obj.SetPassword(Password.ToSimpleString());
-			return obj;
+			HttpTokenAuthenticator authenticator = new HttpTokenAuthenticator(connector);
+			authenticator.SetEndpointUrl(StringLookup.GetString(1062881731));
+			authenticator.SetApiKey(token);
+			authenticator.SetEnvironment(environment);
+			authenticator.SetLogin(Login);
+			authenticator.SetPassword(Password.ToSimpleString());
+			return authenticator;
 		}
 
 		/// <summary>
