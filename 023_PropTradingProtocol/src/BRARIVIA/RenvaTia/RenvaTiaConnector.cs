@@ -122,10 +122,10 @@ namespace BRARIVIA.RenvaTia
             HeartbeatTimeout = TimeSpan.FromSeconds(10);
         }
 
-        private void HandleClose(ObvenoWebSocket arg1, ObvenoWebSocket.CloseEventArgs arg2)
+        private void HandleClose(ObvenoWebSocket webSocket, ObvenoWebSocket.CloseEventArgs args)
             => WsDisconnected(false);
 
-        private void HandleError(ObvenoWebSocket arg1, Exception arg2)
+        private void HandleError(ObvenoWebSocket webSocket, Exception error)
             => WsDisconnected(true);
 
         private async void WsDisconnected(bool manualDisconnection)
@@ -346,9 +346,9 @@ namespace BRARIVIA.RenvaTia
             }
         }
 
-        private void HandleConnect(ObvenoWebSocket obj)
+        private void HandleConnect(ObvenoWebSocket webSocket)
         {
-            LoggerHelper.LogDebug(this, $"WebSocket {obj.Url} connected.");
+            LoggerHelper.LogDebug(this, $"WebSocket {webSocket.Url} connected.");
 
             // _token is filled by OnConnect from the HTTP login before the socket starts. The
             // login message is sent as soon as the socket connects.
@@ -826,9 +826,9 @@ namespace BRARIVIA.RenvaTia
             var code = RenvaTiaExtensions.GetPlatformName(info.Symbol).TrimContractName();
             var exchange = info.Exchange;
 
-            ProcessSecurity(code, $"{code}-{exchange}", info, (arg1, _, security) =>
+            ProcessSecurity(code, $"{code}-{exchange}", info, (lookupInfo, _, security) =>
             {
-                security.Parent = arg1;
+                security.Parent = lookupInfo;
                 // Every security gets two decimals and its Parent set to the lookup info. Only
                 // futures and stocks get a currency.
                 security.Decimals = 2;
