@@ -66,19 +66,19 @@ internal static class ResourceStrings
         /// </summary>
         private void Fill(int count)
         {
-            int num = 0;
-            int num2 = 0;
+            int offset = 0;
+            int read = 0;
 
             if (count == 1)
             {
-                num2 = this.stream.ReadByte();
+                read = this.stream.ReadByte();
 
-                if (num2 == -1)
+                if (read == -1)
                 {
                     ResourceStreamReader.ThrowEndOfStream();
                 }
 
-                this.buffer[0] = (byte)num2;
+                this.buffer[0] = (byte)read;
             }
             else
             {
@@ -86,18 +86,18 @@ internal static class ResourceStrings
                 {
                     // Stream.Read may return fewer bytes than asked for, so the loop keeps reading
                     // until count bytes have arrived.
-                    num2 = this.stream.Read(this.buffer, num, count - num);
+                    read = this.stream.Read(this.buffer, offset, count - offset);
 
-                    if (num2 == 0)
+                    if (read == 0)
                     {
                         ResourceStreamReader.ThrowEndOfStream();
                     }
 
-                    num += num2;
+                    offset += read;
 
                 }
 
-                while (num < count);
+                while (offset < count);
             }
 
         }
@@ -129,37 +129,37 @@ internal static class ResourceStrings
                 throw new ArgumentOutOfRangeException();
             }
 
-            byte[] array = new byte[count];
-            int num = 0;
+            byte[] bytes = new byte[count];
+            int offset = 0;
 
             do
             {
                 // count is lowered after each read, so this asks only for the bytes still missing.
-                int num2 = this.stream.Read(array, num, count);
+                int bytesRead = this.stream.Read(bytes, offset, count);
 
-                if (num2 == 0)
+                if (bytesRead == 0)
                 {
                     break;
                 }
 
                 else
                 {
-                    num += num2;
-                    count -= num2;
+                    offset += bytesRead;
+                    count -= bytesRead;
                 }
 
 
             }
             while (count > 0);
 
-            if (num != array.Length)
+            if (offset != bytes.Length)
             {
-                byte[] array2 = new byte[num];
-                Buffer.BlockCopy(array, 0, array2, 0, num);
-                array = array2;
+                byte[] trimmed = new byte[offset];
+                Buffer.BlockCopy(bytes, 0, trimmed, 0, offset);
+                bytes = trimmed;
             }
 
-            return array;
+            return bytes;
         }
     }
 

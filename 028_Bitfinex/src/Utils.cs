@@ -68,19 +68,19 @@ internal sealed class ResponseJsonConverter : JsonConverter, IEnumerable<Channel
 		{
 			return BitfinexExtensions.ToNotParsedResponse(ResourceStrings.LookupString(106669819), jArray);
 		}
-		int num = jArray.First.ToObject<int>();
+		int chanId = jArray.First.ToObject<int>();
 		// Id 0 is the authenticated channel, keyed by the string in the second element and not by
 		// a numeric subscription.
-		if (num == 0)
+		if (chanId == 0)
 		{
 			return ReadAuthenticatedChannel(jArray);
 		}
-		return ReadChannel(num, jArray);
+		return ReadChannel(chanId, jArray);
 	}
 
 	private object ReadChannel(int chanId, JArray jArray)
 	{
-		if (!_activeChannels.TryGetValue(chanId, out var value))
+		if (!_activeChannels.TryGetValue(chanId, out var handler))
 		{
 			return BitfinexExtensions.ToNotParsedResponse(ResourceStrings.LookupString(106669861) + chanId + ResourceStrings.LookupString(106669846), jArray);
 		}
@@ -97,11 +97,11 @@ internal sealed class ResponseJsonConverter : JsonConverter, IEnumerable<Channel
 		// never deserialized into the handler's data type.
 		if (last.Type != JTokenType.Array)
 		{
-			return BitfinexExtensions.ToChannelMessage(value.ChannelName, chanId, last.ToObject<string>());
+			return BitfinexExtensions.ToChannelMessage(handler.ChannelName, chanId, last.ToObject<string>());
 		}
 		// Fetched before the empty-array check, so an empty payload still needs the subscribe
 		// record stored for this channel id.
-		BaseResponseRaw baseResponseRaw = value.GetResponse(chanId);
+		BaseResponseRaw baseResponseRaw = handler.GetResponse(chanId);
 		if (last.First == null)
 		{
 			return BitfinexExtensions.ToNotParsedResponse(ResourceStrings.LookupString(106669861) + chanId + ResourceStrings.LookupString(106669839), jArray);
@@ -110,23 +110,23 @@ internal sealed class ResponseJsonConverter : JsonConverter, IEnumerable<Channel
 		// a flat array is one update and goes to the single-item factory.
 		if (last.First.Type == JTokenType.Array)
 		{
-			object arg = last.ToObject(value.GetDataType().MakeArrayType(), value.GetSerializer());
-			return value.GetArrayResponseFactory().Invoke(baseResponseRaw, arg);
+			object rows = last.ToObject(handler.GetDataType().MakeArrayType(), handler.GetSerializer());
+			return handler.GetArrayResponseFactory().Invoke(baseResponseRaw, rows);
 		}
-		object arg2 = last.ToObject(value.GetDataType(), value.GetSerializer());
-		return value.GetResponseFactory().Invoke(baseResponseRaw, arg2);
+		object row = last.ToObject(handler.GetDataType(), handler.GetSerializer());
+		return handler.GetResponseFactory().Invoke(baseResponseRaw, row);
 	}
 
 	private object ReadAuthenticatedChannel(JArray jArray)
 	{
-		string text = (string)jArray[1];
+		string channelKey = (string)jArray[1];
 		// These ids are answered with a fixed channel message before the handler lookup, so they
 		// need no registered handler.
-		if (_authenticatedChannelIds.Contains(text))
+		if (_authenticatedChannelIds.Contains(channelKey))
 		{
-			return BitfinexExtensions.ToChannelMessage(text, ResourceStrings.LookupString(106669922));
+			return BitfinexExtensions.ToChannelMessage(channelKey, ResourceStrings.LookupString(106669922));
 		}
-		if (!_authenticatedChannels.TryGetValue(text, out var value))
+		if (!_authenticatedChannels.TryGetValue(channelKey, out var handler))
 		{
 			return BitfinexExtensions.ToNotParsedResponse(ResourceStrings.LookupString(106669918), jArray);
 		}
@@ -135,15 +135,15 @@ internal sealed class ResponseJsonConverter : JsonConverter, IEnumerable<Channel
 		// One handler may be registered under several keys. Its own channel name takes the raw
 		// model and the main factory, and every other key takes the model type and the alternate
 		// factory.
-		if (value.GetChannelName() == text)
+		if (handler.GetChannelName() == channelKey)
 		{
-			object arg = last.ToObject(value.GetRawModelType(), value.GetSerializer());
-			response = value.GetMessageFactory().Invoke(text, arg);
+			object rawModel = last.ToObject(handler.GetRawModelType(), handler.GetSerializer());
+			response = handler.GetMessageFactory().Invoke(channelKey, rawModel);
 		}
 		else
 		{
-			object arg2 = last.ToObject(value.GetModelType(), value.GetSerializer());
-			response = value.GetAltMessageFactory().Invoke(text, arg2);
+			object model = last.ToObject(handler.GetModelType(), handler.GetSerializer());
+			response = handler.GetAltMessageFactory().Invoke(channelKey, model);
 		}
 		return response;
 	}
@@ -163,29 +163,29 @@ internal sealed class ResponseJsonConverter : JsonConverter, IEnumerable<Channel
 
 	private object ReadEvent(JObject jObject)
 	{
-		string text = (string)jObject[ResourceStrings.LookupString(106669994)];
-		if (text == ResourceStrings.LookupString(106668539))
+		string eventName = (string)jObject[ResourceStrings.LookupString(106669994)];
+		if (eventName == ResourceStrings.LookupString(106668539))
 		{
 			return jObject.ToObject<InfoWebResponse>();
 		}
-		if (text == ResourceStrings.LookupString(106669982))
+		if (eventName == ResourceStrings.LookupString(106669982))
 		{
 			return jObject.ToObject<PongResponse>();
 		}
-		if (text == ResourceStrings.LookupString(106669955))
+		if (eventName == ResourceStrings.LookupString(106669955))
 		{
 			ErrorResponse errorResponse = jObject.ToObject<ErrorResponse>();
 			errorResponse.RawResponse = jObject.ToString();
 			return errorResponse;
 		}
-		if (text == ResourceStrings.LookupString(106670071))
+		if (eventName == ResourceStrings.LookupString(106670071))
 		{
 			UnsubscribeResponse unsubscribeResponse = jObject.ToObject<UnsubscribeResponse>();
-			if (_activeChannels.TryGetValue(unsubscribeResponse.ChanId, out var value))
+			if (_activeChannels.TryGetValue(unsubscribeResponse.ChanId, out var handler))
 			{
 				// Both the handler's stored record and the routing entry are dropped, so later
 				// frames for this id are reported as not parsed.
-				value.Remove(unsubscribeResponse.ChanId);
+				handler.Remove(unsubscribeResponse.ChanId);
 				_activeChannels.Remove(unsubscribeResponse.ChanId);
 			}
 			else
@@ -196,7 +196,7 @@ internal sealed class ResponseJsonConverter : JsonConverter, IEnumerable<Channel
 			}
 			return unsubscribeResponse;
 		}
-		if (text == ResourceStrings.LookupString(106668757))
+		if (eventName == ResourceStrings.LookupString(106668757))
 		{
 			// The status string is compared invariantly to choose success or failure. A missing
 			// status gives null to CompareInvariant.
@@ -212,17 +212,17 @@ internal sealed class ResponseJsonConverter : JsonConverter, IEnumerable<Channel
 	private object ReadPublicChannel(JObject jObject, JToken channelIdToken)
 	{
 		string key = (string)channelIdToken;
-		if (!_channels.TryGetValue(key, out var value))
+		if (!_channels.TryGetValue(key, out var handler))
 		{
 			return BitfinexExtensions.ToNotParsedResponse(ResourceStrings.LookupString(106669861) + key + ResourceStrings.LookupString(106669846), jObject);
 		}
-		BaseResponseRaw obj = (BaseResponseRaw)((JToken)jObject).ToObject(value.GetResponseType());
+		BaseResponseRaw subscribeResponse = (BaseResponseRaw)jObject.ToObject(handler.GetResponseType());
 		// Maps the server-assigned numeric id to its handler. Later array frames carry only that
 		// number, so this entry is required before ReadChannel can route them. A repeated
 		// subscribe with the same id overwrites the mapping.
-		_activeChannels[obj.ChanId] = value;
-		value.Store(obj.ChanId, obj);
-		return obj;
+		_activeChannels[subscribeResponse.ChanId] = handler;
+		handler.Store(subscribeResponse.ChanId, subscribeResponse);
+		return subscribeResponse;
 	}
 
 	public override bool CanConvert(Type objectType)
@@ -251,11 +251,11 @@ internal sealed class ResponseJsonConverter : JsonConverter, IEnumerable<Channel
 		{
 			throw new ArgumentException(ResourceStrings.LookupString(106670008));
 		}
-		foreach (string t in message.GetKeys())
+		foreach (string key in message.GetKeys())
 		{
 			// Dictionary.Add throws on a key already registered, which includes a key shared with
 			// an earlier handler.
-			_authenticatedChannels.Add(t, message);
+			_authenticatedChannels.Add(key, message);
 		}
 	}
 
