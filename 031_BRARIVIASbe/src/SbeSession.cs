@@ -63,7 +63,7 @@ namespace BRARIVIA.Sbe
 
         protected override void SetSendBuffer(ConcurrentQueue<DirectBuffer> items, SocketAsyncEventArgs e)
         {
-            var num = 0;
+            var bufferedLength = 0;
             while (true)
             {
                 // Copying stops at the first message that would overflow the buffer, so queue
@@ -71,10 +71,10 @@ namespace BRARIVIA.Sbe
                 if (items.TryPeek(out DirectBuffer byteBuffer))
                 {
                     var length = byteBuffer.Buffer.Length;
-                    if (num + length <= tempSendBuffer.Length)
+                    if (bufferedLength + length <= tempSendBuffer.Length)
                     {
-                        Buffer.BlockCopy(byteBuffer.Buffer, 0, tempSendBuffer, num, length);
-                        num += length;
+                        Buffer.BlockCopy(byteBuffer.Buffer, 0, tempSendBuffer, bufferedLength, length);
+                        bufferedLength += length;
                         // A message is dequeued only after its bytes have been copied.
                         items.TryDequeue(out byteBuffer);
                         continue;
@@ -84,10 +84,10 @@ namespace BRARIVIA.Sbe
                 break;
             }
 
-            if (num == 0)
+            if (bufferedLength == 0)
                 LoggerHelper.LogError(this,
                     "Empty buffer send request. This throws excaption in socket.SendAsync method.");
-            e.SetBuffer(tempSendBuffer, 0, num);
+            e.SetBuffer(tempSendBuffer, 0, bufferedLength);
         }
 
         protected override void SetReceiveBuffer(SocketAsyncEventArgs e)
