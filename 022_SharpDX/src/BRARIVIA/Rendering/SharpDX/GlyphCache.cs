@@ -64,8 +64,7 @@ internal sealed partial class GlyphCache : IDisposable
 		{
 			if (!atlases.TryGetValue(key, out atlas))
 			{
-				GlyphAtlas created = new GlyphAtlas();
-				atlas = created;
+				atlas = new GlyphAtlas();
 				// The key is queued and the placeholder stored under the same lock, so each
 				// distinct key is queued at most once.
 				pendingKeys.Enqueue(key);
@@ -113,8 +112,7 @@ internal sealed partial class GlyphCache : IDisposable
 				{
 					if (lockTaken)
 					{
-						object toExit = lockObject;
-						Monitor.Exit(toExit);
+						Monitor.Exit(lockObject);
 					}
 				}
 				int width = 0;
@@ -131,7 +129,6 @@ internal sealed partial class GlyphCache : IDisposable
 					// then 5 give x = 0 and x = 7.
 					atlas.GlyphRects.Add(c, new System.Drawing.Rectangle(width - size.Width, 0, size.Width, size.Height));
 				}
-				GlyphAtlas target = atlas;
 				SharpDX.Direct3D11.Device d3dDevice = device;
 				Texture2DDescription desc = new Texture2DDescription
 				{
@@ -150,8 +147,8 @@ internal sealed partial class GlyphCache : IDisposable
 					BindFlags = (BindFlags.ShaderResource | BindFlags.RenderTarget),
 					CpuAccessFlags = CpuAccessFlags.None
 				};
-				target.SetAtlasTexture(new SharpDX.Direct3D11.Texture2D(d3dDevice, desc));
-				Surface surface = ((ComObject)atlas.AtlasTexture()).QueryInterface<Surface>();
+				atlas.SetAtlasTexture(new SharpDX.Direct3D11.Texture2D(d3dDevice, desc));
+				Surface surface = atlas.AtlasTexture().QueryInterface<Surface>();
 				Direct2DResourcesCache direct2DResourcesCache = resourcesCache;
 				SharpDX.Direct2D1.RenderTargetProperties renderTargetProperties = new SharpDX.Direct2D1.RenderTargetProperties
 				{
@@ -162,16 +159,13 @@ internal sealed partial class GlyphCache : IDisposable
 					Usage = SharpDX.Direct2D1.RenderTargetUsage.None,
 					MinLevel = SharpDX.Direct2D1.FeatureLevel.Level_DEFAULT
 				};
-				RenderTarget val = new RenderTarget(direct2DResourcesCache.D2DFactory, surface, renderTargetProperties);
-				using RenderTarget renderTarget = val;
+				using RenderTarget renderTarget = new RenderTarget(direct2DResourcesCache.D2DFactory, surface, renderTargetProperties);
 				GetRenderContext().UpdateRenderTarget(renderTarget);
 				foreach (var item in atlas.GlyphRects)
 				{
 					item.Deconstruct(out var glyph, out var bounds);
-					char ch = glyph;
-					Rectangle arg = bounds;
 					renderTarget.TextAntialiasMode = (key.IsAntialiased() ? SharpDX.Direct2D1.TextAntialiasMode.Grayscale : SharpDX.Direct2D1.TextAntialiasMode.Aliased);
-					GetRenderContext().DrawString(ch.ToString(), key.GetFont(), resourcesCache.GetBrush(System.Drawing.Color.Black), arg, null);
+					GetRenderContext().DrawString(glyph.ToString(), key.GetFont(), resourcesCache.GetBrush(System.Drawing.Color.Black), bounds, null);
 				}
 				lockObject = syncRoot;
 				lockTaken = false;
