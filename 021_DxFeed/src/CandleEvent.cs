@@ -74,14 +74,14 @@ internal sealed class CandleEvent : IDxCandle
                 return default;
             }
 
-            string text = fields[maxIndex + 1];
+            string flagsField = fields[maxIndex + 1];
             EventFlag eventFlags = default;
-            if (text.Contains(StringLookup.GetString(1062882248)))
+            if (flagsField.Contains(StringLookup.GetString(1062882248)))
             {
                 eventFlags |= EventFlag.SnapshotBegin;
             }
 
-            if (text.Contains(StringLookup.GetString(1062882237)))
+            if (flagsField.Contains(StringLookup.GetString(1062882237)))
             {
                 eventFlags |= EventFlag.SnapshotEnd;
             }

@@ -263,8 +263,7 @@ namespace BRARIVIA.DxFeed
 
 		public override string ToString()
 		{
-			string text = StringLookup.GetString(1062881782);
-			return text + NetworkExtensions.GetAddressWithPort(EndPoint) + StringLookup.GetString(1062881761);
+			return StringLookup.GetString(1062881782) + NetworkExtensions.GetAddressWithPort(EndPoint) + StringLookup.GetString(1062881761);
 		}
 	}
 }

@@ -1668,14 +1668,14 @@ public class DxFeedConnector : BaseConnector<IDxMarketEvent, string, string>, IC
 
 		string FormatAttributes(ICandleSymbolAttribute attribute, decimal priceLevel)
 		{
-			var text = attribute.ToString();
+			var attributeText = attribute.ToString();
 
-			if (text == StringLookup.GetString(1062885997))
+			if (attributeText == StringLookup.GetString(1062885997))
 			{
 				return StringLookup.GetString(1062885954) + alignment + StringLookup.GetString(1062885960);
 			}
 
-			if (text == StringLookup.GetString(1062885973))
+			if (attributeText == StringLookup.GetString(1062885973))
 			{
 				return StringLookup.GetString(1062885936) + alignment + StringLookup.GetString(1062885960);
 			}
