@@ -68,11 +68,9 @@ internal abstract class SymbolMapperBase : Utils.Common.Logging.BaseLoggerSource
 
 	private void ParseMappings(string text, bool logDuplicates)
 	{
-		string[] parts;
 		IEnumerable<string[]> lines = text.SplitByComma(Environment.NewLine, false).Select((string line) => line.SplitByComma((EmbeddedTextResolver.GetString(-1261791714)), false));
-		foreach (string[] array in lines)
+		foreach (string[] parts in lines)
 		{
-			parts = array;
 			// Each line needs three or four fields: type, source code, target code and an optional
 			// market. Blank lines give no fields and are skipped without a warning.
 			if (parts.Length != 3 && parts.Length != 4)
