@@ -343,7 +343,7 @@ namespace OBVENO.DataFeedsCore
 
         public void SubscribeToMarketData(IEnumerable<Security> securities, SubscriptionType subscriptionTypes)
         {
-            var list = securities.ToArray();
+            var requested = securities.ToArray();
 
             Post(() =>
             {
@@ -351,7 +351,7 @@ namespace OBVENO.DataFeedsCore
 
                 lock (_sync)
                 {
-                    foreach (var security in list)
+                    foreach (var security in requested)
                     {
                         _subscriptions.TryGetValue(security, out var current);
                         var types = subscriptionTypes & ~current;
@@ -392,7 +392,7 @@ namespace OBVENO.DataFeedsCore
 
         public void UnsubscribeFromMarketData(IEnumerable<Security> securities, SubscriptionType subscriptionTypes)
         {
-            var list = securities.ToArray();
+            var requested = securities.ToArray();
 
             Post(() =>
             {
@@ -400,7 +400,7 @@ namespace OBVENO.DataFeedsCore
 
                 lock (_sync)
                 {
-                    foreach (var security in list)
+                    foreach (var security in requested)
                     {
                         if (!_subscriptions.TryGetValue(security, out var current) || (current & subscriptionTypes) == SubscriptionType.None)
                             continue;
