@@ -306,19 +306,18 @@ internal sealed class OrderSimulator : BaseLoggerSource
 			// The pair's first order names the ExtId to cancel, and the second order is registered
 			// in its place. OCO peers of the cancelled order are cancelled only if the new order
 			// did not stay active.
-			Order order2 = this.activeOrders.TryGetValue(extId);
-			if (order2 == null)
+			Order existing = this.activeOrders.TryGetValue(extId);
+			if (existing == null)
 			{
-				order2 = this.stopOrders.TryGetValue(extId);
+				existing = this.stopOrders.TryGetValue(extId);
 			}
-			Order order3 = order2;
-			if (order3 != null)
+			if (existing != null)
 			{
-				this.CancelOrder(order3, false);
+				this.CancelOrder(existing, false);
 				this.RegisterOrder(order, true);
 				if (order.State != OrderStates.Active)
 				{
-					this.CancelOcoOrders(order3);
+					this.CancelOcoOrders(existing);
 				}
 			}
 			else
@@ -339,17 +338,16 @@ internal sealed class OrderSimulator : BaseLoggerSource
 				order.AccountID,
 				order
 			});
-			Order order2 = this.activeOrders.TryGetValue(order.ExtId);
-			if (order2 == null)
+			Order existing = this.activeOrders.TryGetValue(order.ExtId);
+			if (existing == null)
 			{
-				order2 = this.stopOrders.TryGetValue(order.ExtId);
+				existing = this.stopOrders.TryGetValue(order.ExtId);
 			}
-			Order order3 = order2;
-			if (order3 != null)
+			if (existing != null)
 			{
 				// Replace only cancels the found order and its OCO peers; the incoming order
 				// itself is not registered here.
-				this.CancelOrder(order3, true);
+				this.CancelOrder(existing, true);
 			}
 			else
 			{
@@ -366,7 +364,7 @@ internal sealed class OrderSimulator : BaseLoggerSource
 		{
 			this.Handle(depth.Time);
 			string key = depth.Ecn.ToEcn() ?? string.Empty;
-			Tuple<decimal, string> key2 = new Tuple<decimal, string>(depth.Price, key);
+			Tuple<decimal, string> levelKey = new Tuple<decimal, string>(depth.Price, key);
 			SortedDictionary<Tuple<decimal, string>, PriceLevel<MarketDepth, List<Order>>> dictionary = (depth.Type == MarketDataTypes.Bid) ? this.bids : this.asks;
 			if (depth.Type == MarketDataTypes.Bid)
 			{
@@ -385,9 +383,9 @@ internal sealed class OrderSimulator : BaseLoggerSource
 				this.lastAsk = depth;
 			}
 			PriceLevel<MarketDepth, List<Order>> level;
-			if (!dictionary.TryGetValue(key2, out level))
+			if (!dictionary.TryGetValue(levelKey, out level))
 			{
-				dictionary.Add(key2, level = new PriceLevel<MarketDepth, List<Order>>(null, new List<Order>()));
+				dictionary.Add(levelKey, level = new PriceLevel<MarketDepth, List<Order>>(null, new List<Order>()));
 			}
 			level.SetDepth(depth);
 		}
@@ -400,38 +398,38 @@ internal sealed class OrderSimulator : BaseLoggerSource
 				string key = marketDepth.Ecn.ToEcn() ?? string.Empty;
 				// A zero volume in a snapshot deletes the level. RemoveDepth keeps the level while
 				// our own orders still rest there.
-				bool flag = marketDepth.Volume == 0m;
-				Tuple<decimal, string> key2 = new Tuple<decimal, string>(marketDepth.Price, key);
+				bool removesLevel = marketDepth.Volume == 0m;
+				Tuple<decimal, string> levelKey = new Tuple<decimal, string>(marketDepth.Price, key);
 				SortedDictionary<Tuple<decimal, string>, PriceLevel<MarketDepth, List<Order>>> dictionary = (marketDepth.Type == MarketDataTypes.Bid) ? this.bids : this.asks;
-				if (!flag)
+				if (!removesLevel)
 				{
 					PriceLevel<MarketDepth, List<Order>> level;
-					if (!dictionary.TryGetValue(key2, out level))
+					if (!dictionary.TryGetValue(levelKey, out level))
 					{
-						dictionary.Add(key2, level = new PriceLevel<MarketDepth, List<Order>>(null, new List<Order>()));
+						dictionary.Add(levelKey, level = new PriceLevel<MarketDepth, List<Order>>(null, new List<Order>()));
 					}
 					// The queue ahead of our orders shrinks by the volume drop at this level. For
 					// example, a level going from 100 to 70 lowers every AmountBefore by 30. An
 					// order whose AmountBefore reaches 0 or below counts as first in the queue in
 					// MatchTrade.
-					decimal num = (level.GetDepth() ?? marketDepth).Volume - marketDepth.Volume;
+					decimal volumeDrop = (level.GetDepth() ?? marketDepth).Volume - marketDepth.Volume;
 					// A rise in volume adds to the back of the queue and leaves AmountBefore
 					// alone. An unchanged volume only seeds orders that have no queue estimate
 					// yet.
-					if (num > 0m)
+					if (volumeDrop > 0m)
 					{
 						foreach (Order order in level.GetOrders())
 						{
-							order.AmountBefore -= num;
+							order.AmountBefore -= volumeDrop;
 						}
 					}
-					else if (num == 0m)
+					else if (volumeDrop == 0m)
 					{
-						foreach (Order order2 in level.GetOrders())
+						foreach (Order levelOrder in level.GetOrders())
 						{
-							if (order2.AmountBefore == 0m)
+							if (levelOrder.AmountBefore == 0m)
 							{
-								order2.AmountBefore = marketDepth.Volume;
+								levelOrder.AmountBefore = marketDepth.Volume;
 							}
 						}
 					}
@@ -440,9 +438,9 @@ internal sealed class OrderSimulator : BaseLoggerSource
 				else
 				{
 					PriceLevel<MarketDepth, List<Order>> level;
-					if (dictionary.TryGetValue(key2, out level))
+					if (dictionary.TryGetValue(levelKey, out level))
 					{
-						InstrumentBook.RemoveDepth(dictionary, key2, level);
+						InstrumentBook.RemoveDepth(dictionary, levelKey, level);
 					}
 				}
 			}
@@ -709,7 +707,7 @@ internal sealed class OrderSimulator : BaseLoggerSource
 					// With fillAtLevelPrice false a limit order fills at its own price, otherwise
 					// at the level's price.
 					decimal price = fillAtLevelPrice ? marketDepth.Price : order.Price;
-					bool flag;
+					bool levelMatches;
 					// Market and Stop orders match any level. A limit buy matches while its price
 					// is at or above the ask, and a limit sell while its price is at or below the
 					// bid. Matching stops at the first level that fails.
@@ -719,34 +717,34 @@ internal sealed class OrderSimulator : BaseLoggerSource
 						{
 							if (order.Direction == OrderDirections.Sell)
 							{
-								flag = (order.Price <= marketDepth.Price);
+								levelMatches = (order.Price <= marketDepth.Price);
 							}
 							else
 							{
-								flag = false;
+								levelMatches = false;
 							}
 						}
 						else
 						{
-							flag = true;
+							levelMatches = true;
 						}
 					}
 					else
 					{
-						flag = true;
+						levelMatches = true;
 					}
-					if (!flag)
+					if (!levelMatches)
 					{
 						break;
 					}
-					decimal num = marketDepth.Volume;
+					decimal volume = marketDepth.Volume;
 					// When the opposite side holds fewer than two levels, a market order takes its
 					// whole remaining amount from that level regardless of the shown volume.
 					if (order.Type == OrderTypes.Market && dictionary.Count < 2)
 					{
-						num = order.Unfilled;
+						volume = order.Unfilled;
 					}
-					this.Fill(order, price, num);
+					this.Fill(order, price, volume);
 					if (order.State != OrderStates.Active)
 					{
 						break;
@@ -830,8 +828,8 @@ internal sealed class OrderSimulator : BaseLoggerSource
 			});
 			// The traded volume is capped at the remainder. For example, 3 unfilled against a
 			// level of 10 trades 3 and leaves 0, which marks the order Done.
-			decimal num = Math.Min(order.Unfilled, amount);
-			order.Unfilled -= num;
+			decimal tradedVolume = Math.Min(order.Unfilled, amount);
+			order.Unfilled -= tradedVolume;
 			order.Time = this.owner.GetLastUpdateTime();
 			if (order.Unfilled == 0m)
 			{
@@ -855,18 +853,17 @@ internal sealed class OrderSimulator : BaseLoggerSource
 			myTrade.Time = this.GetExchangeTime();
 			myTrade.OrderDirection = order.Direction;
 			myTrade.Price = price;
-			myTrade.Volume = num;
+			myTrade.Volume = tradedVolume;
 			myTrade.IsNew = true;
-			MyTrade myTrade2 = myTrade;
 			this.LogInfo("MyTradeMade {0} {1} {2} {3} {4}", new object[]
 			{
-				myTrade2.Id,
-				myTrade2.OrderDirection,
-				myTrade2.Price,
-				myTrade2.Volume,
+				myTrade.Id,
+				myTrade.OrderDirection,
+				myTrade.Price,
+				myTrade.Volume,
 				order.ExtId
 			});
-			this.RaiseTrade(myTrade2);
+			this.RaiseTrade(myTrade);
 		}
 
 		void RaiseOrder(Order order, string error)
@@ -1144,12 +1141,12 @@ internal sealed class OrderSimulator : BaseLoggerSource
 		/// </summary>
 		public int Compare(Tuple<decimal, string> x, Tuple<decimal, string> y)
 		{
-			int num = this.isAscending ? x.Item1.CompareTo(y.Item1) : y.Item1.CompareTo(x.Item1);
-			if (num == 0)
+			int priceOrder = this.isAscending ? x.Item1.CompareTo(y.Item1) : y.Item1.CompareTo(x.Item1);
+			if (priceOrder == 0)
 			{
 				return string.Compare(x.Item2, y.Item2, StringComparison.Ordinal);
 			}
-			return num;
+			return priceOrder;
 		}
 	}
 }
