@@ -208,11 +208,11 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
 
     public void Save()
     {
-        foreach (OrderRoutingContext item2 in this.Strategies)
+        foreach (OrderRoutingContext item in this.Strategies)
         {
-            if (item2.GetAtmStrategy().State == StrategyStates.Active)
+            if (item.GetAtmStrategy().State == StrategyStates.Active)
             {
-                this.StopStrategy(item2.GetAtmStrategy());
+                this.StopStrategy(item.GetAtmStrategy());
             }
         }
     }
@@ -321,16 +321,14 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
     /// </summary>
     private IATMStrategy? GetAtmStrategy(Portfolio? portfolio, Security? security, TPlusLimits? tPlusLimit)
     {
-        bool flag = portfolio == null;
         IATMStrategy? result;
-        if (flag)
+        if (portfolio == null)
         {
             result = null;
         }
         else
         {
-            bool flag2 = security == null;
-            if (flag2)
+            if (security == null)
             {
                 result = null;
             }
@@ -368,14 +366,12 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
         IATMStrategy? atmStrategy = this.GetAtmStrategy(itemForStrategy.AccountId, security, tPlusLimit);
         // The key may already point at a newer strategy, as when called from AtmChanged after
         // replacement; it is then left untouched.
-        bool flag = atmStrategy == strategy;
-        if (flag)
+        if (atmStrategy == strategy)
         {
             // With a portfolio or security present, AtmChanged clears the key with a null strategy
             // and raises the change event. With neither, the key cannot be rebuilt, so the entry
             // is found by value instead.
-            bool flag2 = portfolio != null || security != null;
-            if (flag2)
+            if (portfolio != null || security != null)
             {
                 this.AtmChanged(itemForStrategy, null, false, false);
             }
@@ -442,9 +438,8 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
             IATMStrategy strategy = item.GetAtmStrategy();
 
             this.LinkPortfolio(item, strategy);
-            bool flag = item.GetPortfolio() != null;
 
-            if (flag)
+            if (item.GetPortfolio() != null)
             {
                 Security security = item.Security;
                 if (security != null)
@@ -492,12 +487,10 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
         {
             item.Contract = contract;
             InstrumentFeed currentInstrument = this._currentInstrumentProvider.FindInstrument(contract);
-            bool flag2 = currentInstrument != null && atmStrategy.Portfolio != null;
-            if (flag2)
+            if (currentInstrument != null && atmStrategy.Portfolio != null)
             {
                 atmStrategy.Security = ((ISecurityResolver)this._connector).FindSecurity(currentInstrument, atmStrategy.Portfolio);
-                bool flag3 = atmStrategy.Security == null;
-                if (flag3)
+                if (atmStrategy.Security == null)
                 {
                     item.SetIsSubscribed(true);
                     currentInstrument.AddSecurityResultHandler(this.SecurityChanged);
@@ -551,9 +544,8 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
             this.LinkPortfolio(item, atmStrategy);
             // Only fully resolved strategies are bound now; the rest stay confirmed and wait for
             // OnNewPortfolios or SecurityChanged.
-            bool flag = item.GetPortfolio() != null && item.Security != null;
 
-            if (flag)
+            if (item.GetPortfolio() != null && item.Security != null)
             {
                 item.SetIsConfirmed(false);
                 this.AtmChanged(item, atmStrategy, false, false);
@@ -593,7 +585,7 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
     /// </summary>
     private bool TryGetStrategySettings(OrderRoutingContext item, out StrategySettings? result)
     {
-        bool result2;
+        bool succeeded;
         try
         {
             result = new StrategySettings
@@ -604,15 +596,15 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
                 TPlusLimit = item.TPlusLimit,
                 Strategy = this._serializer.SerializeAsString(item.GetAtmStrategy(), true)
             };
-            result2 = true;
+            succeeded = true;
         }
         catch (Exception ex)
         {
             this.LogError(EmbeddedStringLoader.Lookup(1805340286), ex, true);
             result = null;
-            result2 = false;
+            succeeded = false;
         }
-        return result2;
+        return succeeded;
     }
 
     private void AtmChanged(OrderRoutingContext item, IATMStrategy? atmStrategy, bool updateStrategy, bool needConnect)
@@ -628,11 +620,10 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
     private void AtmChanged(Portfolio portfolio, Security? security, Contract contract, TPlusLimits? tPlusLimit, IATMStrategy? atmStrategy, bool updateStrategy, bool needConnect)
     {
         ValueTuple<string, Security, TPlusLimits?> strategyKey = new ValueTuple<string, Security, TPlusLimits?>(portfolio.AccountID, security!, tPlusLimit);
-        IATMStrategy? atmStrategy2 = this._atmStrategies.TryGetValue(strategyKey);
+        IATMStrategy? previousStrategy = this._atmStrategies.TryGetValue(strategyKey);
         // Reference comparison: applying the same instance again, or null to an empty key, returns
         // at once and raises no change event.
-        bool flag = atmStrategy2 == atmStrategy;
-        if (flag)
+        if (previousStrategy == atmStrategy)
         {
             return;
         }
@@ -640,14 +631,12 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
         // A null strategy is stored as a null value rather than removing the key, so TryGetValue
         // on this key then yields null just like a missing key.
         this._atmStrategies[strategyKey] = atmStrategy!;
-        bool flag2 = atmStrategy2 != null;
-        if (flag2)
+        if (previousStrategy != null)
         {
-            this.Disconnect(atmStrategy2!);
+            this.Disconnect(previousStrategy!);
         }
 
-        bool flag3 = atmStrategy == null;
-        if (flag3)
+        if (atmStrategy == null)
         {
             // Clearing a key still notifies listeners, with a null strategy, so views bound to
             // this account and security can reset.
@@ -657,8 +646,7 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
 
         // Only a caller-supplied strategy gets a new routing context; callers passing false
         // already hold a context that is registered, or about to be.
-        bool flag4 = updateStrategy;
-        if (flag4)
+        if (updateStrategy)
         {
             OrderRoutingContext item = new OrderRoutingContext();
             item.SetAtmStrategy(atmStrategy!);
@@ -671,8 +659,7 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
             item.TPlusLimit = tPlusLimit;
             this.AddStrategy(item);
         }
-        bool flag5 = needConnect;
-        if (flag5)
+        if (needConnect)
         {
             // Started only after the context and connector exist, since starting needs the data
             // feed adapter set in AddStrategy.
