@@ -41,9 +41,8 @@ internal sealed partial class Chart:
     internal void RefreshPortfolios()
     {
       global::System.Collections.Generic.List<OBVENO.DataFeedsCore.Portfolio> list;
-      global::OBVENO.DataFeedsCore.Portfolio portfolio;
-      bool flag;
-      global::OBVENO.DataFeedsCore.Portfolio portfolio2;
+      global::OBVENO.DataFeedsCore.Portfolio portfolioToSelect;
+      bool ignoreRememberedAccount;
       try
       {
         // With no instrument-specific filter (lmr() true or no instrument), every account of the
@@ -56,54 +55,50 @@ internal sealed partial class Chart:
         {
           list = global::System.Linq.Enumerable.ToList(Owner.dataSource.GetPortfolios2(Owner.Core.Engine.Instrument));
         }
-        OBVENO.DataFeedsCore.Portfolio item = null;
-        portfolio = item;
-        bool flag2;
+        portfolioToSelect = null;
+        bool onlyReplayAccount;
         if (list.Count == 1)
         {
-          global::System.Collections.Generic.List<OBVENO.DataFeedsCore.Portfolio> obj2 = list;
-          Func<OBVENO.DataFeedsCore.Portfolio, bool> obj3 = PortfolioFilter2;
-          if (obj3 == null)
+          Func<OBVENO.DataFeedsCore.Portfolio, bool> replayFilter = PortfolioFilter2;
+          if (replayFilter == null)
           {
-            obj3 = (PortfolioFilter2 = MatchesPortfolio);
+            replayFilter = (PortfolioFilter2 = MatchesPortfolio);
           }
-          flag2 = global::System.Linq.Enumerable.All(obj2, obj3);
+          onlyReplayAccount = global::System.Linq.Enumerable.All(list, replayFilter);
         }
         else
         {
-          flag2 = false;
+          onlyReplayAccount = false;
         }
-        // flag is true when the only listed account belongs to a replay connector, or when replay
-        // is connected; in that case the remembered account id is neither stored nor used to pick
-        // a selection.
-        flag = flag2 || Owner.chartViewModel.ReplayStateListener.IsConnected;
+        // ignoreRememberedAccount is true when the only listed account belongs to a replay
+        // connector, or when replay is connected; in that case the remembered account id is
+        // neither stored nor used to pick a selection.
+        ignoreRememberedAccount = onlyReplayAccount || Owner.chartViewModel.ReplayStateListener.IsConnected;
         OBVENO.DataFeedsCore.Portfolio selectedPortfolio = Owner.chartViewModel.SelectedPortfolio;
-        global::OBVENO.DataFeedsCore.Portfolio item2 = selectedPortfolio;
-        portfolio2 = item2;
         // Remember the current selection's account id in tooltipText so it can be re-selected
         // after the list is rebuilt; KeepAccountId keeps whatever id is already stored.
-        if (item2 != null && !KeepAccountId && !flag)
+        if (selectedPortfolio != null && !KeepAccountId && !ignoreRememberedAccount)
         {
-          Owner.tooltipText = portfolio2.AccountID;
+          Owner.tooltipText = selectedPortfolio.AccountID;
         }
         ObservableCollection<PortfolioViewModel> portfoliosSource = Owner.chartViewModel.PortfoliosSource;
         // Set of accounts currently shown; every account still offered is removed from it below,
         // so whatever is left afterwards is stale.
         HashSet<OBVENO.DataFeedsCore.Portfolio> hashSet = global::System.Linq.Enumerable.Select(portfoliosSource, (PortfolioViewModel d) => d.Model).ToSet();
-        foreach (global::OBVENO.DataFeedsCore.Portfolio item3 in list)
+        foreach (global::OBVENO.DataFeedsCore.Portfolio listedPortfolio in list)
         {
           // Found the remembered account again: clear the stored id so it is used once, and select
           // this instance after the loop.
-          if (item3.AccountID == Owner.tooltipText && !flag)
+          if (listedPortfolio.AccountID == Owner.tooltipText && !ignoreRememberedAccount)
           {
             Owner.tooltipText = string.Empty;
-            portfolio = item3;
+            portfolioToSelect = listedPortfolio;
           }
           // Remove returns false for an account not shown yet, so only new accounts are added;
           // existing view models keep their position.
-          if (!hashSet.Remove(item3))
+          if (!hashSet.Remove(listedPortfolio))
           {
-            portfoliosSource.Add(new PortfolioViewModel(item3));
+            portfoliosSource.Add(new PortfolioViewModel(listedPortfolio));
           }
         }
         // Accounts no longer offered by the feed. If the remembered account is among them the
@@ -118,14 +113,14 @@ internal sealed partial class Chart:
         }
         // Applied after additions and removals so the selected account is already present in
         // PortfoliosSource.
-        if (portfolio != null)
+        if (portfolioToSelect != null)
         {
-          Owner.chartViewModel.SelectedPortfolio = portfolio;
+          Owner.chartViewModel.SelectedPortfolio = portfolioToSelect;
         }
-        // Fall back to the first listed account only when nothing is remembered or flag is set; a
-        // remembered id that is still pending leaves the selection empty. An empty list gives
-        // null.
-        if (Owner.chartViewModel.SelectedPortfolio == null && (global::System.String.IsNullOrWhiteSpace(Owner.tooltipText) || flag))
+        // Fall back to the first listed account only when nothing is remembered or
+        // ignoreRememberedAccount is set; a remembered id that is still pending leaves the
+        // selection empty. An empty list gives null.
+        if (Owner.chartViewModel.SelectedPortfolio == null && (global::System.String.IsNullOrWhiteSpace(Owner.tooltipText) || ignoreRememberedAccount))
         {
           Owner.chartViewModel.SelectedPortfolio = portfoliosSource.FirstOrDefault()?.Model;
         }
