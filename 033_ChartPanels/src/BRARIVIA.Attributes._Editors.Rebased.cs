@@ -175,11 +175,11 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
         IEntryKey key = this.GetKey(value);
         lock (this.syncRoot)
         {
-            bool flag = this.entries.Remove(key);
+            bool removed = this.entries.Remove(key);
             foreach (IndexMap map in this.indexes.Values)
                 map.RemoveItem(value);
             this.itemsCache = null;
-            return flag;
+            return removed;
         }
     }
 
@@ -209,9 +209,9 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
         }
     }
 
-    protected void SetMetadataName(string primaryIndey)
+    protected void SetMetadataName(string tableName)
     {
-        this.GetMetadata().SetTableName(primaryIndey);
+        this.GetMetadata().SetTableName(tableName);
     }
 
     protected T0 FindByIndex<TIndex>(TIndex idx) where TIndex : class
@@ -219,11 +219,11 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
         IndexMap map;
         if (!this.indexes.TryGetValue(typeof(TIndex), out map))
             return default(T0);
-        T0 obj;
-        if (!map.TryGetItem(idx, out obj))
+        T0 item;
+        if (!map.TryGetItem(idx, out item))
             return default(T0);
         else
-            return obj;
+            return item;
     }
 
     protected void RegisterIndex<TIndex>(Expression<Func<T0, TIndex>> keySelector)
@@ -349,7 +349,7 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
             string[] missingColumns = this.GetMetadata().GetNames().Where(name => !reader.GetNames().Contains(name)).ToArray();
             if (missingColumns != null && ArrayValidator.mfp(missingColumns))
                 LoggerHelper.LogWarn(this, EmbeddedStringLoader.Lookup(1805344423) + string.Join(EmbeddedStringLoader.Lookup(1805331792), missingColumns), Array.Empty<object>());
-            bool flag = false;
+            bool anyDropped = false;
             // Numbering restarts so that reloaded items get sequence 1, 2, 3 and so on in file
             // order. Items then lists them in the order they were stored.
             this.sequence = 0;
@@ -358,18 +358,18 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
                 ILookupTable record;
                 if (reader.TryGetStatus(out record))
                 {
-                    T0 obj = parser(record, reader.GetNames());
-                    this.GetMetadata().Populate(obj, this.resolver);
+                    T0 item = parser(record, reader.GetNames());
+                    this.GetMetadata().Populate(item, this.resolver);
                     // An item for which the filter returns true is dropped, not kept. Dropping at
                     // least one item makes the load notify the resolver, because the set in memory
                     // now differs from the file.
-                    if (this.itemFilter?.Invoke(obj) ?? false)
-                        flag = true;
+                    if (this.itemFilter?.Invoke(item) ?? false)
+                        anyDropped = true;
                     else
-                        this.AddEntry(obj);
+                        this.AddEntry(item);
                 }
             }
-            if (!flag)
+            if (!anyDropped)
                 return;
             this.resolver.RegisterEntity<T0>(this);
         }
@@ -403,14 +403,14 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
 
     private T0 ReadItem(ILookupTable reader, string[] keys)
     {
-        T0 obj = this.GetMetadata().CreateRecord();
+        T0 item = this.GetMetadata().CreateRecord();
         foreach (string key in keys)
         {
             string str;
             if (reader.TryGetByName(key, out str))
-                this.GetMetadata().TrySetString(obj, key, str);
+                this.GetMetadata().TrySetString(item, key, str);
         }
-        return obj;
+        return item;
     }
 
     private string CreateBackup(string path)
@@ -454,26 +454,25 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
         IndexMap map = new IndexMap();
         foreach (MemberBinding binding in memberInit.Bindings)
         {
-            ParameterExpression parameterExpression = Expression.Parameter(typeof(TIndex));
+            ParameterExpression lookupParameter = Expression.Parameter(typeof(TIndex));
             // For each binding, one delegate is added that reads the member from a lookup object,
             // and one that reads the source member from an item. Both lists grow in binding order,
             // so the key parts of a lookup and of an item line up by position.
-            map.AddLookupSelector<TIndex>(Expression.Lambda<Func<TIndex, object>>(Expression.Convert(Expression.MakeMemberAccess(parameterExpression, binding.Member), typeof(object)), new ParameterExpression[1]
+            map.AddLookupSelector<TIndex>(Expression.Lambda<Func<TIndex, object>>(Expression.Convert(Expression.MakeMemberAccess(lookupParameter, binding.Member), typeof(object)), new ParameterExpression[1]
             {
-                parameterExpression
+                lookupParameter
             }).Compile());
-            ParameterExpression parameterExpression2 = Expression.Parameter(typeof(T0));
-            Expression expression1;
+            ParameterExpression itemParameter = Expression.Parameter(typeof(T0));
+            Expression sourceMember;
             if (!(binding is MemberAssignment memberAssignment))
             {
                 throw new ArgumentException(EmbeddedStringLoader.Lookup(1805344595));
             }
             else
-                expression1 = Expression.MakeMemberAccess(parameterExpression2, ((MemberExpression)memberAssignment.Expression).Member);
-            Expression expression2 = expression1;
-            map.AddKeySelector(Expression.Lambda<Func<T0, object>>(Expression.Convert(expression2, typeof(object)), new ParameterExpression[1]
+                sourceMember = Expression.MakeMemberAccess(itemParameter, ((MemberExpression)memberAssignment.Expression).Member);
+            map.AddKeySelector(Expression.Lambda<Func<T0, object>>(Expression.Convert(sourceMember, typeof(object)), new ParameterExpression[1]
             {
-                parameterExpression2
+                itemParameter
             }).Compile());
         }
         return map;
@@ -631,13 +630,13 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
             // Part i is mixed in as i times its hash, so the part at position 0 never changes the
             // result. For example, parts with hashes 5 and 7 give 17 ^ 0 ^ 7 = 22. Null parts are
             // skipped in the hash, while Equals still compares them.
-            int num = 17;
+            int hash = 17;
             for (int index = 0; index < this.Parts().Length; ++index)
             {
                 if (this.Parts()[index] != null)
-                    num ^= index * this.Parts()[index].GetHashCode();
+                    hash ^= index * this.Parts()[index].GetHashCode();
             }
-            return num;
+            return hash;
         }
     }
 
