@@ -1631,11 +1631,11 @@ internal sealed class SmartDomViewModel :
     }
 
     private void DataFeedsConnector_SearchSecuritiesResult(
-        SecurityFilter arg1,
-        Exception arg2,
-        IEnumerable<Security> arg3) => this.OnNewPortfolios();
+        SecurityFilter filter,
+        Exception error,
+        IEnumerable<Security> securities) => this.OnNewPortfolios();
 
-    private void InstrumentManager_ConnectionStateChanged(TradingCoreConnectionState arg1, string arg2) =>
+    private void InstrumentManager_ConnectionStateChanged(TradingCoreConnectionState state, string message) =>
         this.LoadDataAsyncIfVisible();
 
     /// <summary>
@@ -1698,24 +1698,24 @@ internal sealed class SmartDomViewModel :
     /// Only Bid and Ask updates change the best prices. BestBidAsk always holds the last update
     /// whatever its type.
     /// </summary>
-    private void ScaleDomManager_BestBidAskUpdate(OBVENOMarketDepthEventArgs? obj)
+    private void ScaleDomManager_BestBidAskUpdate(OBVENOMarketDepthEventArgs? bestQuote)
     {
-        if (obj == null)
+        if (bestQuote == null)
         {
             return;
         }
 
-        if (obj.type == OBVENO.Types.MarketDataType.Bid)
+        if (bestQuote.type == OBVENO.Types.MarketDataType.Bid)
         {
-            this.BestBid = obj;
+            this.BestBid = bestQuote;
         }
 
-        if (obj.type == OBVENO.Types.MarketDataType.Ask)
+        if (bestQuote.type == OBVENO.Types.MarketDataType.Ask)
         {
-            this.BestAsk = obj;
+            this.BestAsk = bestQuote;
         }
 
-        this.BestBidAsk = obj;
+        this.BestBidAsk = bestQuote;
     }
 
     private void OnCandleUpdated() => this.RaiseMarketDataRefreshed();
@@ -1840,11 +1840,11 @@ internal sealed class SmartDomViewModel :
     /// With a scale of 1 the tick list passes through untouched. Any other scale maps each trade
     /// into scaled price levels, and the rounding direction depends on the trade side.
     /// </summary>
-    private void DepthDataChanged(List<Tick> obj)
+    private void DepthDataChanged(List<Tick> ticks)
     {
         var values = this.Scale == 1
-            ? obj
-            : obj
+            ? ticks
+            : ticks
                 .Select(d => d.ScaleIt(this.Scale, d.Direction == TradeDirection.Buy, true))
                 .ToList();
 
