@@ -22,27 +22,27 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 		{
 			// Lock-free add: retry until no other thread has replaced the delegate between the
 			// read and the swap.
-			var num = _visibilityChanged;
-			EventHandler<FlagPairEventArgs> eventHandler;
+			var current = _visibilityChanged;
+			EventHandler<FlagPairEventArgs> expected;
 			do
 			{
-				eventHandler = num;
-				EventHandler<FlagPairEventArgs> value2 = (EventHandler<FlagPairEventArgs>)Delegate.Combine(eventHandler, value);
-				num = Interlocked.CompareExchange(ref _visibilityChanged, value2, eventHandler);
+				expected = current;
+				EventHandler<FlagPairEventArgs> updated = (EventHandler<FlagPairEventArgs>)Delegate.Combine(expected, value);
+				current = Interlocked.CompareExchange(ref _visibilityChanged, updated, expected);
 			}
-			while (num != eventHandler);
+			while (current != expected);
 		}
 		remove
 		{
-			var num = _visibilityChanged;
-			EventHandler<FlagPairEventArgs> eventHandler;
+			var current = _visibilityChanged;
+			EventHandler<FlagPairEventArgs> expected;
 			do
 			{
-				eventHandler = num;
-				EventHandler<FlagPairEventArgs> value2 = (EventHandler<FlagPairEventArgs>)Delegate.Remove(eventHandler, value);
-				num = Interlocked.CompareExchange(ref _visibilityChanged, value2, eventHandler);
+				expected = current;
+				EventHandler<FlagPairEventArgs> updated = (EventHandler<FlagPairEventArgs>)Delegate.Remove(expected, value);
+				current = Interlocked.CompareExchange(ref _visibilityChanged, updated, expected);
 			}
-			while (num != eventHandler);
+			while (current != expected);
 		}
 	}
 
@@ -73,10 +73,10 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 		{
 			if (_isDataVisible != value)
 			{
-				var num = _isDataVisible;
+				var wasVisible = _isDataVisible;
 				_isDataVisible = value;
 				RaisePropertiesChanged(new string[1] { "IsDataVisible" });
-				OnDataVisibilityChanged(num, value);
+				OnDataVisibilityChanged(wasVisible, value);
 			}
 		}
 	}
@@ -111,7 +111,7 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 		}
 	}
 
-	protected void OnDataVisibilityChanged(bool d, bool s)
+	protected void OnDataVisibilityChanged(bool wasVisible, bool isVisible)
 	{
 		// Copy the delegate first so that a handler removed on another thread between the null
 		// check and the call cannot cause a null invoke.
@@ -119,16 +119,16 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 		if (eventHandler != null)
 		{
 			// The new value is passed first and the previous value second.
-			eventHandler(this, new FlagPairEventArgs(s, d));
+			eventHandler(this, new FlagPairEventArgs(isVisible, wasVisible));
 		}
 	}
 
-	private void OnConnectorRemoved(IDataFeedConnector d)
+	private void OnConnectorRemoved(IDataFeedConnector connector)
 	{
 		MarkRefreshPending();
 	}
 
-	private void OnConnectorAdded(IDataFeedConnector d)
+	private void OnConnectorAdded(IDataFeedConnector connector)
 	{
 		MarkRefreshPending();
 	}
@@ -141,7 +141,7 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 		Interlocked.Exchange(ref _refreshPending, 1);
 	}
 
-	private void OnSelectedInstrumentChanged(InstrumentFeed d)
+	private void OnSelectedInstrumentChanged(InstrumentFeed instrument)
 	{
 		_isStateFinal = false;
 		_isFirstShow = true;
@@ -149,7 +149,7 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 		// MarkRefreshPending has just set _lastChangeTicks to now, so this call finds under 500 ms
 		// elapsed and does not refresh. A later RefreshThrottled call picks up the pending flag.
 		RefreshThrottled();
-		LoggerHelper.LogInfo(this, "Selected instrument: {0}", d?.UniqueName);
+		LoggerHelper.LogInfo(this, "Selected instrument: {0}", instrument?.UniqueName);
 	}
 
 	private void UpdateDataVisibility()
@@ -160,7 +160,7 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 		{
 			return;
 		}
-		var step = false;
+		var isTransitional = false;
 		var instrumentStatus = _connectorRegistry.GetConnectorInfo(SelectedInstrument);
 		switch (instrumentStatus)
 		{
@@ -174,13 +174,13 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 			break;
 		case ConnectionState2.Connecting:
 			IsDataVisible = true;
-			// Connecting and Disconnecting are transitional, so they set step and Start is not
-			// called for them.
-			step = true;
+			// Connecting and Disconnecting are transitional, so they set isTransitional and Start is
+			// not called for them.
+			isTransitional = true;
 			break;
 		case ConnectionState2.Disconnecting:
 			IsDataVisible = false;
-			step = true;
+			isTransitional = true;
 			break;
 		}
 		if (IsDataVisible)
