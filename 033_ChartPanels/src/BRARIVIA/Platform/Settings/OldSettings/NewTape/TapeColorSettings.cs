@@ -771,55 +771,55 @@ namespace BRARIVIA.Platform.Settings.OldSettings.NewTape
 		/// </summary>
 		public int GetTruthTotalWidth()
 		{
-			int num = 0;
+			int totalWidth = 0;
 			if (AShowTimeColumn)
 			{
-				num += _timeWidth;
+				totalWidth += _timeWidth;
 			}
 			if (BShowPriceColumn)
 			{
-				num += _priceWidth;
+				totalWidth += _priceWidth;
 			}
 			if (_showVolume)
 			{
-				num += _volumeWidth;
+				totalWidth += _volumeWidth;
 			}
 			if (_showUpDown)
 			{
-				num += _upDownWidth;
+				totalWidth += _upDownWidth;
 			}
 			if (_showBidAskPrice)
 			{
 				// The bid and ask price columns together add two price-column widths; the bid/ask
 				// width is counted separately under the sizes flag below. With the defaults this
 				// step adds 60 + 60 = 120.
-				num = num + _priceWidth + _priceWidth;
+				totalWidth = totalWidth + _priceWidth + _priceWidth;
 			}
 			if (_showBidAskSizes)
 			{
-				num += EBidAskColumnWidth;
+				totalWidth += EBidAskColumnWidth;
 			}
 			if (_showIcebergs)
 			{
-				num += _icebergsWidth;
+				totalWidth += _icebergsWidth;
 			}
 			if (_showAverage)
 			{
-				num += _averageWidth;
+				totalWidth += _averageWidth;
 			}
 			if (_showSpeed)
 			{
-				num += _speedWidth;
+				totalWidth += _speedWidth;
 			}
 			if (_showBuySell)
 			{
-				num += _buySellWidth;
+				totalWidth += _buySellWidth;
 			}
 			if (_showMM)
 			{
-				num += _mmWidth;
+				totalWidth += _mmWidth;
 			}
-			return num;
+			return totalWidth;
 		}
 
 		/// <summary>
