@@ -27,8 +27,8 @@ internal sealed class StepPopupCalcEdit : PopupCalcEdit
 		{
 			// Math.Sign makes each wheel notch move exactly one Increment whatever the raw delta
 			// size, e.g. delta -120 with Increment 0.5 subtracts 0.5.
-			decimal num = owner.Increment * (decimal)Math.Sign(e.Delta);
-			owner.EditValue = owner.Value + num;
+			decimal step = owner.Increment * Math.Sign(e.Delta);
+			owner.EditValue = owner.Value + step;
 		}
 
 		public override object CoerceEditValue(object value)
@@ -38,11 +38,11 @@ internal sealed class StepPopupCalcEdit : PopupCalcEdit
 			decimal? minValue = owner.MinValue;
 			if (minValue.HasValue)
 			{
-				decimal valueOrDefault = minValue.GetValueOrDefault();
+				decimal minimum = minValue.GetValueOrDefault();
 				if (value is decimal)
 				{
-					decimal val = (decimal)value;
-					value = Math.Max(val, valueOrDefault);
+					decimal decimalValue = (decimal)value;
+					value = Math.Max(decimalValue, minimum);
 				}
 			}
 			return base.CoerceEditValue(value);
@@ -107,30 +107,24 @@ internal sealed class StepPopupCalcEdit : PopupCalcEdit
 	private void OnStep(object sender, ExecutedRoutedEventArgs e)
 	{
 		// A missing parameter steps by one Increment upward.
-		decimal? num = (decimal?)e.Parameter;
-		if (!num.HasValue)
+		decimal? step = (decimal?)e.Parameter;
+		if (!step.HasValue)
 		{
-			decimal increment = Increment;
-			num = increment;
+			step = Increment;
 		}
-		decimal? num2 = num;
 		// The most negative and most positive decimals act as markers meaning one step down or one
 		// step up.
-		decimal val = new decimal(-1, -1, -1, true, 0);
-		if (num2 == val)
+		if (step == decimal.MinValue)
 		{
-			num = -Increment;
+			step = -Increment;
 		}
-		num2 = num;
-		val = new decimal(-1, -1, -1, false, 0);
-		if (num2 == val)
+		if (step == decimal.MaxValue)
 		{
-			num = Increment;
+			step = Increment;
 		}
-		decimal d2 = base.Value + (num ?? default(decimal));
-		num2 = MinValue;
+		decimal steppedValue = base.Value + (step ?? default(decimal));
 		// When MinValue is null, the most negative decimal is used so the Max has no effect.
-		base.Value = Math.Max(d2, num2 ?? new decimal(-1, -1, -1, true, 0));
+		base.Value = Math.Max(steppedValue, MinValue ?? decimal.MinValue);
 	}
 
 	protected override EditStrategyBase CreateEditStrategy()
