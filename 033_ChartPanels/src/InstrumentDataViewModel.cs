@@ -190,7 +190,7 @@ internal sealed class InstrumentDataViewModel : ViewModelBase, IDisposable
 			var firstShow = _isFirstShow;
 			_isFirstShow = false;
 			_subscriber.Subscribe(SelectedInstrument);
-			if (!step && !firstShow)
+			if (!isTransitional && !firstShow)
 			{
 				_subscriber.Start();
 			}

@@ -71,10 +71,10 @@ internal sealed partial class RecordReader : IStatusSource, IDisposable
         // of stream.
         while (!dataSectionReached && TryReadLine(out csvRow) && !csvRow.IsNullOrWhiteSpace())
         {
-            int num = 0;
+            int offset = 0;
             // A line whose name is not letters or digits ending in a colon stops the header scan.
             // The checks below then decide whether enough was read.
-            if (!TryReadName(csvRow, out var token, ref num))
+            if (!TryReadName(csvRow, out var token, ref offset))
                 break;
             
             switch (token)
@@ -83,7 +83,7 @@ internal sealed partial class RecordReader : IStatusSource, IDisposable
                 {
                     // Key and Length each accept exactly one quoted value. Anything else is
                     // ignored, and the missing field is reported after the loop.
-                    if (Split(csvRow.Substring(num), out var values) && values.Length == 1)
+                    if (Split(csvRow.Substring(offset), out var values) && values.Length == 1)
                     {
                         keyName = values[0];
                         break;
@@ -92,7 +92,7 @@ internal sealed partial class RecordReader : IStatusSource, IDisposable
                 }
                 case "Length":
                 {
-                    if (Split(csvRow.Substring(num), out var values) && values.Length == 1)
+                    if (Split(csvRow.Substring(offset), out var values) && values.Length == 1)
                     {
                         int result;
                         // A non-numeric Length leaves the value null, which raises the Count error
@@ -104,7 +104,7 @@ internal sealed partial class RecordReader : IStatusSource, IDisposable
                 }
                 case "Headers":
                 {
-                    if (Split(csvRow.Substring(num), out var values) && values.Length != 0)
+                    if (Split(csvRow.Substring(offset), out var values) && values.Length != 0)
                     {
                         headerNames = values;
                         break;
@@ -457,9 +457,9 @@ internal sealed partial class RecordReader : IStatusSource, IDisposable
             return false;
         }
         
-        int num = 0;
+        int offset = 0;
         // A second "Data" line ends the data section.
-        if (TryReadName(csvRow!, out var name, ref num) && name == "Data")
+        if (TryReadName(csvRow!, out var name, ref offset) && name == "Data")
         {
             row = null;
             SetIsEndOfData(true);
@@ -468,7 +468,7 @@ internal sealed partial class RecordReader : IStatusSource, IDisposable
         
         // A quoted row fails TryReadName at the quote, leaving offset at 0, so the whole line is
         // split.
-        if (!Split(csvRow!.Substring(num), out var value))
+        if (!Split(csvRow!.Substring(offset), out var value))
         {
             row = null;
             return false;

@@ -645,7 +645,7 @@ internal sealed class ExpressOrderOptionsViewModel : ChartTraderViewModel
 		{
 			return null;
 		}
-		decimal value = ((IDataFeedConnector)_dataFeedConnector).ConvertCurrency(security, fromCurrency.Currency, toCurrency.Currency, volume, null);
+		decimal value = _dataFeedConnector.ConvertCurrency(security, fromCurrency.Currency, toCurrency.Currency, volume, null);
 		return new Money(toCurrency, value);
 	}
 
@@ -752,18 +752,18 @@ internal sealed class ExpressOrderOptionsViewModel : ChartTraderViewModel
 		}
 		Security security = position.Security;
 		decimal? orderPrice = GetOrderPrice();
-		decimal? num = ((IDataFeedConnector)_dataFeedConnector).CalcMaxOrderVolume(SelectedOrderType, position, orderDirection.GetValueOrDefault(), orderPrice);
-		string currency = SelectedCurrency.Currency;
-		string currency2 = security.BaseCurrency;
+		decimal? baseMaxVolume = _dataFeedConnector.CalcMaxOrderVolume(SelectedOrderType, position, orderDirection.GetValueOrDefault(), orderPrice);
+		string selectedCurrency = SelectedCurrency.Currency;
+		string baseCurrency = security.BaseCurrency;
 		// The connector returns the maximum in the base currency; it is converted only when a
 		// different currency is selected. A null maximum is converted as zero, so a non-null
 		// result may still come back from an unknown maximum.
-		decimal? num2 = (currency == currency2) ? num : ((IDataFeedConnector)_dataFeedConnector).ConvertCurrency(security, currency2, currency, num.GetValueOrDefault(), null);
-		if (!num2.HasValue)
+		decimal? maxVolume = (selectedCurrency == baseCurrency) ? baseMaxVolume : _dataFeedConnector.ConvertCurrency(security, baseCurrency, selectedCurrency, baseMaxVolume.GetValueOrDefault(), null);
+		if (!maxVolume.HasValue)
 		{
 			return null;
 		}
-		return new Money(SelectedCurrency, num2.Value);
+		return new Money(SelectedCurrency, maxVolume.Value);
 	}
 
 	private Money? GetMaxBuyVolume(Position position)
@@ -788,9 +788,9 @@ internal sealed class ExpressOrderOptionsViewModel : ChartTraderViewModel
 			return null;
 		}
 		Money money = volume.GetValueOrDefault();
-		string text = money.Currency?.Currency ?? security.BaseCurrency;
+		string volumeCurrency = money.Currency?.Currency ?? security.BaseCurrency;
 		string baseCurrency = security.BaseCurrency;
-		if (string.IsNullOrWhiteSpace(text) || string.IsNullOrWhiteSpace(baseCurrency))
+		if (string.IsNullOrWhiteSpace(volumeCurrency) || string.IsNullOrWhiteSpace(baseCurrency))
 		{
 			// When either currency name is blank, no cost can be computed and the volume itself is
 			// returned in place of a cost.
@@ -799,15 +799,15 @@ internal sealed class ExpressOrderOptionsViewModel : ChartTraderViewModel
 		decimal? orderPrice = GetOrderPrice();
 		// Conversion to the base currency happens only when the volume is in the quote currency; a
 		// volume in any other currency is passed on unchanged as if it were already in base units.
-		decimal orderVolume = ((baseCurrency == text || text != security.QuoteCurrency) ? money.Value : ((IDataFeedConnector)_dataFeedConnector).ConvertCurrency(security, text, baseCurrency, money.Value, null));
+		decimal orderVolume = ((baseCurrency == volumeCurrency || volumeCurrency != security.QuoteCurrency) ? money.Value : _dataFeedConnector.ConvertCurrency(security, volumeCurrency, baseCurrency, money.Value, null));
 		object orderDetails = null;
-		decimal? num2 = decimal.Zero;
+		decimal? orderCost = decimal.Zero;
 		// Volumes below the currency's minimum move are not sent to the connector, and the cost
 		// reported for them is zero. With a minimum move of 0.001, a volume of 0.0005 costs 0 and
 		// clears the order details.
 		if (money.Value >= (money.Currency?.GetMinMove() ?? decimal.Zero))
 		{
-			num2 = ((IDataFeedConnector)_dataFeedConnector).CalcOrderCost(SelectedOrderType, position, direction, orderPrice, orderVolume, out orderDetails, true);
+			orderCost = _dataFeedConnector.CalcOrderCost(SelectedOrderType, position, direction, orderPrice, orderVolume, out orderDetails, true);
 		}
 		if (direction == OrderDirections.Sell)
 		{
@@ -817,13 +817,13 @@ internal sealed class ExpressOrderOptionsViewModel : ChartTraderViewModel
 		{
 			BuyOrderDetails = orderDetails;
 		}
-		if (!num2.HasValue)
+		if (!orderCost.HasValue)
 		{
 			return null;
 		}
 		// The cost is always labelled with the quote currency, whatever the direction or the
 		// currency of the volume.
-		return new Money(QuoteCurrency, num2.Value);
+		return new Money(QuoteCurrency, orderCost.Value);
 	}
 
 	private void SetPercentVolume()
@@ -861,7 +861,7 @@ internal sealed class ExpressOrderOptionsViewModel : ChartTraderViewModel
 		// always shows the opposite side of the pair.
 		CurrencyInfo targetCurrency = (currency == BaseCurrency.Currency) ? QuoteCurrency : BaseCurrency;
 		decimal? orderPrice = GetOrderPrice();
-		decimal value = ((IDataFeedConnector)_dataFeedConnector).ConvertCurrency(security, currency, targetCurrency.Currency, volume.Value, orderPrice);
+		decimal value = _dataFeedConnector.ConvertCurrency(security, currency, targetCurrency.Currency, volume.Value, orderPrice);
 		return new Money(targetCurrency, value);
 	}
 
