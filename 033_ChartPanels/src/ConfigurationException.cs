@@ -1,12 +1,12 @@
 internal sealed class ConfigurationException : System.Exception
 {
     private readonly string details;
-    private readonly bool flag;
-    private bool secondaryFlag;
+    private readonly bool dumpCreated;
+    private bool needReinitialize;
 
-    public ConfigurationException(string message, bool flag, string details, System.Exception innerException) : base(message, innerException)
+    public ConfigurationException(string message, bool dumpCreated, string details, System.Exception innerException) : base(message, innerException)
     {
-        this.flag = flag;
+        this.dumpCreated = dumpCreated;
         this.details = details;
     }
 
@@ -15,7 +15,7 @@ internal sealed class ConfigurationException : System.Exception
     /// </summary>
     public ConfigurationException(string message, System.Exception innerException) : base(message, innerException)
     {
-        flag = false;
+        dumpCreated = false;
         details = null;
     }
 
@@ -26,12 +26,12 @@ internal sealed class ConfigurationException : System.Exception
 
     public bool GetFlag()
     {
-        return flag;
+        return dumpCreated;
     }
 
     public bool GetSecondaryFlag()
     {
-        return secondaryFlag;
+        return needReinitialize;
     }
 
     /// <summary>
@@ -39,6 +39,6 @@ internal sealed class ConfigurationException : System.Exception
     /// </summary>
     public void SetSecondaryFlag(bool value)
     {
-        secondaryFlag = value;
+        needReinitialize = value;
     }
 }

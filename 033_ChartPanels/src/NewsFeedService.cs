@@ -391,26 +391,26 @@ internal sealed class NewsFeedService : IServerSession, IDisposable, INewsFeedSe
     }
 
     private void OnNewSystemMessage(
-        SystemMessage obj)
+        SystemMessage message)
     {
-        var time = obj.Time;
+        var time = message.Time;
         // The id comes from the message time. Two system messages with the same tick get the same
         // id.
         var id = time.Ticks;
         var item = new Notification
         {
             Id = id.ToString(),
-            Time = obj.Time,
-            Title = obj.Header,
+            Time = message.Time,
+            Title = message.Header,
             Source = "SYS",
-            Message = obj.Message,
+            Message = message.Message,
             SourceType = IconState.System
         };
         item.SetUniqueId(SystemSourceGuid);
         // The notification is added before the message is queued, so handlers invoked afterwards
         // see both.
         ReceiveItems(item);
-        systemMessages.Enqueue(obj);
+        systemMessages.Enqueue(message);
 
         newSystemMessageDispatched?.Invoke();
     }

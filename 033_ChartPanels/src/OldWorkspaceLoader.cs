@@ -53,7 +53,7 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 
 	private EventHandler _loadFinished;
 
-	private readonly IDictionary<string, string> _supporetedInstrumentsDict = new Dictionary<string, string>
+	private readonly IDictionary<string, string> _supportedInstrumentsDict = new Dictionary<string, string>
 	{
 		{ "GLOBEX.E;MINI:ES", "SPX500$:C1_OBVENO" },
 		{ "GLOBEX.E;MINI:NQ", "NAS100$:C1_OBVENO" },
@@ -318,17 +318,17 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 	/// </summary>
 	private InstrumentFeed InstrumentToTradingInstrument(string instrument, bool isContinuous)
 	{
-		if (_supporetedInstrumentsDict.TryGetValue(instrument, out var value))
+		if (_supportedInstrumentsDict.TryGetValue(instrument, out var value))
 		{
 			instrument = value;
 		}
 		else if (instrument.Length >= 4)
 		{
-			string text = instrument.Substring(0, instrument.Length - 2);
-			string text2 = instrument.Substring(instrument.Length - 2, 2);
-			if (_supporetedInstrumentsDict.TryGetValue(text, out value))
+			string baseName = instrument.Substring(0, instrument.Length - 2);
+			string suffix = instrument.Substring(instrument.Length - 2, 2);
+			if (_supportedInstrumentsDict.TryGetValue(baseName, out value))
 			{
-				instrument = value + text2;
+				instrument = value + suffix;
 			}
 		}
 		InstrumentFeed instrumentFeed = ((IEnumerable<InstrumentFeed>)_historyMarketDataSource.Instruments).FirstOrDefault((InstrumentFeed x) => x.Name == instrument || x.ContractKey() == instrument);

@@ -248,18 +248,18 @@ public sealed class PriceLevelViewModel : ViewModelBase
     /// The display value is ticks times tick size times the multiplier, for example 4000 ticks at
     /// 0.25 with multiplier 1 gives 1000.
     /// </summary>
-    private string FormatPrice(double result)
+    private string FormatPrice(double ticks)
     {
-        double num = result * feed.TickSize * (double)priceMultiplier;
+        double price = ticks * feed.TickSize * priceMultiplier;
         if (!feed.IsDefaultMode())
         {
-            return string.Format(feed.DigitsFormat(), num);
+            return string.Format(feed.DigitsFormat(), price);
         }
         // In default mode the fraction is shown in 1/320ths: 100.5 gives whole part 100 and
         // fraction 160.
-        double num2 = Math.Truncate(num);
-        double num3 = Math.Truncate((num - num2) * 320.0);
-        return Math.Truncate(num).ToInvariantString() + EmbeddedStringLoader.Lookup(1805322054) + num3.ToString(EmbeddedStringLoader.Lookup(1805322062), System.Globalization.CultureInfo.InvariantCulture);
+        double wholePart = Math.Truncate(price);
+        double fraction = Math.Truncate((price - wholePart) * 320.0);
+        return Math.Truncate(price).ToInvariantString() + EmbeddedStringLoader.Lookup(1805322054) + fraction.ToString(EmbeddedStringLoader.Lookup(1805322062), System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public override string ToString()

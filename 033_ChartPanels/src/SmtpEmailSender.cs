@@ -80,20 +80,20 @@ public sealed class SmtpEmailSender : AsyncProcessorBase
 			}
 		};
 		// Materialised once because the markers are enumerated twice below.
-		ChartMarker[] array = notifications.CastToArray();
+		ChartMarker[] markers = notifications.CastToArray();
 		// The subject lists every instrument in the batch, joined with no separator.
-		string text = array.Select((ChartMarker notification) => "<p>" + notification.Instrument + "</p>").Join(string.Empty);
-		string text2 = array.Select((ChartMarker notification) => $"<p>{notification.Time} {notification.Instrument}: {notification.Message}").Join(Environment.NewLine);
+		string subject = markers.Select((ChartMarker notification) => "<p>" + notification.Instrument + "</p>").Join(string.Empty);
+		string body = markers.Select((ChartMarker notification) => $"<p>{notification.Time} {notification.Instrument}: {notification.Message}").Join(Environment.NewLine);
 		MailMessage message = new MailMessage(From, To)
 		{
-			Subject = "OBVENO Mail Notification: " + text,
-			Body = text2,
+			Subject = "OBVENO Mail Notification: " + subject,
+			Body = body,
 			IsBodyHtml = true
 		};
 		LoggerHelper.LogDebug(this, "Sending notifications on '{0}' using '{1}'...", To, GetEndPoint());
 		// The marker array is passed as the user state; the task is completed only by the handler
 		// above.
-		smtpClient.SendAsync(message, array);
+		smtpClient.SendAsync(message, markers);
 	}
 
 	private EndPoint endPoint;

@@ -37,18 +37,18 @@ public sealed class FontPickerBehavior : Behavior<ButtonEdit>
 
 	private void OnDefaultButtonClick(object sender, RoutedEventArgs e)
 	{
-		ButtonEdit obj = (ButtonEdit)sender;
-		Font font = (Font)obj.EditValue;
-		Window parentObject = LayoutHelper.FindParentObject<Window>(obj);
+		ButtonEdit editor = (ButtonEdit)sender;
+		Font font = (Font)editor.EditValue;
+		Window ownerWindow = LayoutHelper.FindParentObject<Window>(editor);
 		FontSettingsViewModel viewModel = new FontSettingsViewModel
 		{
 			Font = font
 		};
-		DXDialogWindow obj2 = new DXDialogWindow(Strings.Font)
+		DXDialogWindow dialog = new DXDialogWindow(Strings.Font)
 		{
 			DataContext = viewModel,
 			Content = new FontSizePicker(),
-			Owner = parentObject,
+			Owner = ownerWindow,
 			WindowStartupLocation = WindowStartupLocation.CenterOwner,
 			Width = 450.0,
 			Height = 400.0,
@@ -56,10 +56,10 @@ public sealed class FontPickerBehavior : Behavior<ButtonEdit>
 		};
 		// Cancel is the default result. The value changes only on OK, and closing the dialog keeps
 		// the old font.
-		if (obj2.ShowDialogWindow(MessageBoxButton.OKCancel, MessageBoxResult.Cancel, null) == MessageBoxResult.OK)
+		if (dialog.ShowDialogWindow(MessageBoxButton.OKCancel, MessageBoxResult.Cancel, null) == MessageBoxResult.OK)
 		{
 			// A new Font is built from the dialog's choices and replaces the edit value.
-			obj.EditValue = viewModel.ToDrawingFont();
+			editor.EditValue = viewModel.ToDrawingFont();
 		}
 	}
 }

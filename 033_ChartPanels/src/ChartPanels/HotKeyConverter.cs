@@ -12,8 +12,8 @@ namespace ChartPanels
 		/// </summary>
 		private object ConvertValue(object value)
 		{
-			HotKeyData hotKeyData;
-			string text2;
+			HotKeyData parsed;
+			string hotKeyText;
 			if (!(value is HotKeyData))
 			{
 				string text;
@@ -22,16 +22,15 @@ namespace ChartPanels
 					// Null passes through as null; any other type becomes its ToString text.
 					return (value == null) ? null : value.ToString();
 				}
-				text2 = text;
+				hotKeyText = text;
 			}
 			else
 			{
-				HotKeyData hotKeyData2 = (HotKeyData)value;
-				return hotKeyData2.ToString();
+				return ((HotKeyData)value).ToString();
 			}
 			// Unparsable text yields an empty HotKeyData rather than null, so the bound value
 			// never becomes null.
-			return HotKeyData.TryParse(text2, out hotKeyData) ? hotKeyData : new HotKeyData();
+			return HotKeyData.TryParse(hotKeyText, out parsed) ? parsed : new HotKeyData();
 		}
 
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

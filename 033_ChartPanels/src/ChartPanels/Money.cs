@@ -22,20 +22,20 @@ namespace ChartPanels
 
 		public override string ToString()
 		{
-			string text = this.Currency?.GetDisplayFormat();
+			string displayFormat = this.Currency?.GetDisplayFormat();
 			// With no currency or no display format, falls back to a three-place display format in
 			// the current UI culture.
-			return this.Value.ToString(text == null ? OBVENO.DataFeedsCore.Extensions.ToDisplayFormat(3) : text, CultureInfo.CurrentUICulture);
+			return this.Value.ToString(displayFormat == null ? OBVENO.DataFeedsCore.Extensions.ToDisplayFormat(3) : displayFormat, CultureInfo.CurrentUICulture);
 		}
 
 		public string ToString(string format, IFormatProvider formatProvider)
 		{
-			string text = this.Currency?.GetDisplayFormat();
-			string text2 = text ?? OBVENO.DataFeedsCore.Extensions.ToDisplayFormat(3);
+			string currencyFormat = this.Currency?.GetDisplayFormat();
+			string displayFormat = currencyFormat ?? OBVENO.DataFeedsCore.Extensions.ToDisplayFormat(3);
 			// The caller's format is merged with the currency display format; the result gets the
 			// value as argument 0 and the currency as argument 1.
-			string text3 = format.ToMoneyFormat(text2);
-			return string.Format(formatProvider, text3, this.Value, this.Currency);
+			string moneyFormat = format.ToMoneyFormat(displayFormat);
+			return string.Format(formatProvider, moneyFormat, this.Value, this.Currency);
 		}
 
 		private readonly CurrencyInfo currency;

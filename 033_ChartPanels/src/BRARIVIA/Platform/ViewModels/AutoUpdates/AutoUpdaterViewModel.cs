@@ -410,7 +410,7 @@ namespace BRARIVIA.Platform.ViewModels.AutoUpdates
             this.GuiAsync(() => this.State = newState);
         }
 
-        private void RecheckUpdates(object obj)
+        private void RecheckUpdates(object parameter)
         {
             this.autoUpdater.ForceCheckForUpdate(true);
         }
