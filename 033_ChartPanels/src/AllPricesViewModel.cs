@@ -752,8 +752,7 @@ internal sealed class AllPricesViewModel : LoggerSourceViewModelBase, IClosableV
     {
         if (proposedIndex >= 0)
         {
-            int num = proposedIndex;
-            if (num < dataCount)
+            if (proposedIndex < dataCount)
             {
                 return data![proposedIndex].Equals(copy);
             }

@@ -179,18 +179,18 @@ public sealed class BigTradeAggregator
 		}
 	}
 
-	void InvokeBigTradeWaiting(BigTrade obj)
+	void InvokeBigTradeWaiting(BigTrade bigTrade)
 	{
 		// Fills in the new quotes before listeners see the group, so they never receive a missing
 		// NewBid or NewAsk.
 		ProcessBigTrade();
-		bigTradeWaiting?.Invoke(obj);
+		bigTradeWaiting?.Invoke(bigTrade);
 	}
 
-	void InvokeBigTradeUpdated(BigTrade obj)
+	void InvokeBigTradeUpdated(BigTrade bigTrade)
 	{
 		ProcessBigTrade();
-		bigTradeUpdated?.Invoke(obj);
+		bigTradeUpdated?.Invoke(bigTrade);
 	}
 
 	void OnTickRecieved(Tick tick) => tickUpdate?.Invoke(tick);

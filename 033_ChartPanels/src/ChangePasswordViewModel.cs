@@ -96,8 +96,8 @@ public sealed class ChangePasswordViewModel : NotifyDataErrorInfoViewModel,
     /// Changer events may arrive off the UI thread, so the message box is marshalled through
     /// GuiAsync.
     /// </summary>
-    private void Changer_PasswordChangingFailed(Exception obj) => this.GuiAsync(() => this.GetService<IMessageBoxService>()
-        .Show(obj.Message, this.DisplayTitle, MessageBoxButton.OK, MessageBoxImage.Error));
+    private void Changer_PasswordChangingFailed(Exception error) => this.GuiAsync(() => this.GetService<IMessageBoxService>()
+        .Show(error.Message, this.DisplayTitle, MessageBoxButton.OK, MessageBoxImage.Error));
 
     /// <summary>
     /// Closing the window here is what ends the dialog on success; IsSuccessfull is set first so

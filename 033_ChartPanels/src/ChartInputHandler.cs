@@ -713,11 +713,11 @@ public sealed partial class ChartInputHandler
             {
                 // A copy of the list is iterated, because ProcessMouseUp may change
                 // TradingObjects.
-                foreach (DrawingObject obj in GetTrader().TradingObjects
+                foreach (DrawingObject tradingObject in GetTrader().TradingObjects
                              .ToArray()
                              .Where(z => z.AllowedInteraction))
                 {
-                    if (!obj.ProcessMouseUp(e))
+                    if (!tradingObject.ProcessMouseUp(e))
                         continue;
 
                     var cursor = viewModel.GetCursorAt(e);

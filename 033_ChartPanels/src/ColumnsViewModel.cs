@@ -271,15 +271,15 @@ internal sealed class ColumnsViewModel : ViewModelBase, ISupportInitializeAsync
         }
     }
 
-    private void ColumnsCollectionChanged(IEnumerable<IColumn>? obj)
+    private void ColumnsCollectionChanged(IEnumerable<IColumn>? columns)
     {
-        foreach (var item in obj ?? Enumerable.Empty<IColumn>())
+        foreach (var item in columns ?? Enumerable.Empty<IColumn>())
             item.NewAlert += OnNewAlert;
     }
 
-    private void ColumnsCollectionRemoved(IEnumerable<IColumn>? obj)
+    private void ColumnsCollectionRemoved(IEnumerable<IColumn>? columns)
     {
-        foreach (var item in obj ?? Enumerable.Empty<IColumn>())
+        foreach (var item in columns ?? Enumerable.Empty<IColumn>())
             item.NewAlert -= OnNewAlert;
     }
 

@@ -50,7 +50,7 @@ internal sealed class ConnectionErrorTracker : FeedSubscriberBase, IConnectorNam
 
     protected override void OnConnectorDetached(IDataFeedConnector connector)
     {
-        var flag = _errors.Remove(connector);
+        _errors.Remove(connector);
     }
 
     protected override void OnConnectorError(IDataFeedConnector connector, Exception error)

@@ -43,7 +43,7 @@ internal sealed partial class CustomPageGroupItemsPanel : DevExpress.Xpf.Ribbon.
             int it = 0;
             // The loop ends when every child is placed or after one pass per child, so it stops
             // even if a column takes no items.
-            for (int num = GetChildrenCount(); i < num && it < num; ++it)
+            for (int childCount = GetChildrenCount(); i < childCount && it < childCount; ++it)
             {
                 int totalIndex = FindLastColumnElementIndex(Children, i, constraint.Height);
 

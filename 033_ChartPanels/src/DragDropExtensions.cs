@@ -11,14 +11,14 @@ using DevExpress.Xpf.Grid.DragDrop;
 			}
 			d.AllowDrag = true;
 			d.AllowDrop = true;
-			d.StartDrag += delegate(object obj, TreeListStartDragEventArgs s) {
+			d.StartDrag += delegate(object sender, TreeListStartDragEventArgs s) {
 				// Only rows that are TreeListNode with IDropTargetValidator content reach the
 				// check; other dragged rows are dropped from the array, so the check may see fewer
 				// items than were selected.
 				IDropTargetValidator[] array = s.Manager.DraggingRows.OfType<TreeListNode>().Select((TreeListNode x) => x.Content).OfType<IDropTargetValidator>().ToArray();
 				s.CanDrag = ArrayValidator.CheckDragDrop(array);
 			};
-			d.DragOver += delegate(object obj, TreeListDragOverEventArgs s) {
+			d.DragOver += delegate(object sender, TreeListDragOverEventArgs s) {
 				IProblemTreeNode targetObject = s.TargetNode?.Content as IProblemTreeNode;
 				if (targetObject != null) {
 					// One accepting item is enough to allow the drop over the whole selection.
@@ -29,7 +29,7 @@ using DevExpress.Xpf.Grid.DragDrop;
 				// Marked handled in both branches, so a refused target stays refused.
 				s.Handled = true;
 			};
-			d.Drop += delegate(object obj, TreeListDropEventArgs s) {
+			d.Drop += delegate(object sender, TreeListDropEventArgs s) {
 				TreeListNode targetNode = s.TargetNode;
 				if (targetNode == null) {
 					return;

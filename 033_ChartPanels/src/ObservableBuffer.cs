@@ -65,18 +65,17 @@ internal sealed class ObservableBuffer<T>
     /// </summary>
     public int GetVisibleCount()
     {
-        int num = 0;
-        int a;
+        int visibleCount;
         if (isFollowing)
         {
-            a = Count - skipCount;
+            visibleCount = Count - skipCount;
         }
         else
         {
-            a = Math.Min(fixedCount, Count);
+            visibleCount = Math.Min(fixedCount, Count);
         }
-        int b = Math.Min(a, Count);
-        return Math.Max(num, b);
+        int cappedCount = Math.Min(visibleCount, Count);
+        return Math.Max(0, cappedCount);
     }
 
     public void Clear()

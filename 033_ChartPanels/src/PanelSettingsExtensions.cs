@@ -19,8 +19,7 @@ internal static class PanelSettingsExtensions
 	/// </summary>
 	public static bool HasEnoughWeight(this IEnumerable<PanelSettings> panelSettings)
 	{
-		IEnumerable<PanelSettings> obj = panelSettings;
-		return obj.Select(delegate(PanelSettings x)
+		return panelSettings.Select(delegate(PanelSettings x)
 		{
 			if (x.Parameter is BRARIVIA.Platform.Settings.Charting.ChartSettings)
 			{
@@ -58,8 +57,8 @@ internal static class PanelSettingsExtensions
 	{
 		return panelSettings.Any(delegate(PanelSettings x)
 		{
-			BRARIVIA.Platform.Settings.Charting.ChartSettings obj = x.Parameter as BRARIVIA.Platform.Settings.Charting.ChartSettings;
-			return obj != null && CheckIfChartOnEmptyWorkspace(x, obj, parser, doc);
+			BRARIVIA.Platform.Settings.Charting.ChartSettings chartSettings = x.Parameter as BRARIVIA.Platform.Settings.Charting.ChartSettings;
+			return chartSettings != null && CheckIfChartOnEmptyWorkspace(x, chartSettings, parser, doc);
 		});
 	}
 

@@ -699,14 +699,14 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 
 	private void UnsubscribeFromDataContexts(IEnumerable<IPanelViewModel> items)
 	{
-		foreach (var obj in items.Select(d => d.DataContext).OfType<INotifyPropertyChanged>())
-			obj.PropertyChanged -= OnPanelDataContextPropertyChanged;
+		foreach (var dataContext in items.Select(d => d.DataContext).OfType<INotifyPropertyChanged>())
+			dataContext.PropertyChanged -= OnPanelDataContextPropertyChanged;
 	}
 
 	private void SubscribeToDataContexts(IEnumerable<IPanelViewModel> items)
 	{
-		foreach (var obj in items.Select(d => d.DataContext).OfType<INotifyPropertyChanged>())
-			obj.PropertyChanged += OnPanelDataContextPropertyChanged;
+		foreach (var dataContext in items.Select(d => d.DataContext).OfType<INotifyPropertyChanged>())
+			dataContext.PropertyChanged += OnPanelDataContextPropertyChanged;
 	}
 
 	private void OnSpeedIndexChanged()

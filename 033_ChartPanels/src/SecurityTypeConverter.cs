@@ -25,15 +25,15 @@ internal sealed class SecurityTypeConverter : RunningMaxTracker<string, Security
 		_storage = storage;
 		GetPropertyMapping<SecType>(s => s.Type).ConvertTo(delegate(Security s, SecType v)
 		{
-			int num = (int)v;
+			int typeNumber = (int)v;
 			// Unknown values are still stored as their number, only logged, so the round trip
 			// keeps them.
-			if (num > MaxSecurityType)
+			if (typeNumber > MaxSecurityType)
 			{
 				this.LogInfo($"DataType name={s.SecurityId}, unhandled DataType=({v})");
 			}
 
-			return num.ToString();
+			return typeNumber.ToString();
 		}).ConvertFrom(delegate(Security s, string v)
 		{
 			int result;

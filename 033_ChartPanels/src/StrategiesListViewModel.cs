@@ -53,11 +53,11 @@ internal sealed class StrategiesListViewModel : DataSourceViewModel<StrategyView
 
     // Only started ATM strategies block a user close; null entries and other strategy types are
     // not counted, and a missing data source counts as zero.
-    int num = DataSource?.Count(vm => vm != null && vm.Type == BRARIVIA.Platform.Settings.Strategies.StrategyTypes.ATM && vm.IsStarted) ?? 0;
+    int activeAtmCount = DataSource?.Count(vm => vm != null && vm.Type == BRARIVIA.Platform.Settings.Strategies.StrategyTypes.ATM && vm.IsStarted) ?? 0;
     return new ClosingResponse
     {
-      Cancel = num > 0,
-      Message = BRARIVIA.Localization.Strings.YouHaveActiveATMStrategies.Put(num)
+      Cancel = activeAtmCount > 0,
+      Message = BRARIVIA.Localization.Strings.YouHaveActiveATMStrategies.Put(activeAtmCount)
     };
   }
 

@@ -106,10 +106,10 @@ internal abstract class TemplateLoader<T> : IChartTemplateReader where T : class
     // Old names are rewritten in the raw text before parsing, so the serializer only ever sees the
     // renamed type names.
     data = data.GetString().Replace("Advanced_Profiling_Profiling_Time_and_Sales", "Profiling_Profiling_Time_and_Sales").Replace("Profiling_Profiling_Time_and_Sales", "Advanced_Profiling_Profiling_Time_and_Sales").ToBytes();
-    T obj;
+    T template;
     try
     {
-      obj = this.serializer.Deserialize<T>(data, (DeserializeErrorEventHandler) null, (PrepareDataEventHandler) null);
+      template = this.serializer.Deserialize<T>(data, (DeserializeErrorEventHandler) null, (PrepareDataEventHandler) null);
     }
     catch (Exception ex)
     {
@@ -117,8 +117,8 @@ internal abstract class TemplateLoader<T> : IChartTemplateReader where T : class
     }
     // A null result is treated the same as a parse failure, so callers only ever get a non-null
     // template.
-    if (obj == null)
+    if (template == null)
       throw new InvalidOperationException(Strings.TemplateFileDemaged);
-    return obj;
+    return template;
   }
 }

@@ -75,9 +75,9 @@ internal sealed class TradingStatisticsProvider : ITradeStatisticsRecorder, ITra
         // The last argument is true when the order is not from the current UTC day, so the
         // repository may search beyond today's data. A known order only updates the statistics, so
         // a repeated order is never stored twice.
-        var flag = _order.FindOrder(order.AccountID, order.ExtId, order.Time.Date != DateTime.UtcNow.Date) == null;
+        var isNewOrder = _order.FindOrder(order.AccountID, order.ExtId, order.Time.Date != DateTime.UtcNow.Date) == null;
 
-        if (flag)
+        if (isNewOrder)
         {
             _order.AddItem(order);
             _collection.Add(order);

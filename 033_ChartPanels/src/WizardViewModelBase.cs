@@ -85,10 +85,10 @@ internal abstract class WizardViewModelBase : DevExpress.Mvvm.ViewModelBase, IAs
 			this.RemoveOldGeneratedPage(recycler);
 			if (recycler.TryGetOldPage(out WizardPageViewModel page))
 			{
-				int num = this.PagesSource.IndexOf(this.CurrentPage);
+				int currentIndex = this.PagesSource.IndexOf(this.CurrentPage);
 				recycler.OldGeneratedPage = page;
 				// The recycled page goes directly after the current page.
-				this.InsertPage(page, num + 1);
+				this.InsertPage(page, currentIndex + 1);
 			}
 		}
 		return true;
@@ -129,11 +129,10 @@ internal abstract class WizardViewModelBase : DevExpress.Mvvm.ViewModelBase, IAs
 	{
 		page.SetParentViewModel(this);
 		this.addedPages.Add(page);
-		DXObservableCollection<WizardPageViewModel> dXObservableCollection = this.PagesSource;
 		// A null index inserts before the last page, so 3 pages give index 2. The collection must
 		// already hold at least one page.
-		int num = index ?? (this.PagesSource.Count - 1);
-		dXObservableCollection.Insert(num, page);
+		int insertIndex = index ?? (this.PagesSource.Count - 1);
+		this.PagesSource.Insert(insertIndex, page);
 	}
 
 	protected void RemoveAddedPages()

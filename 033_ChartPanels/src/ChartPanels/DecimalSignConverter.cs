@@ -22,18 +22,18 @@ public sealed class DecimalSignConverter : IValueConverter
     public object? Convert(object value, Type targetType, object? parameter, CultureInfo culture)
     {
         // Throws for values that cannot be converted to decimal, and null converts to 0.
-        decimal num = System.Convert.ToDecimal(value);
+        decimal decimalValue = System.Convert.ToDecimal(value);
         // Positive values get an explicit plus, for example 12.5 becomes "+12.5".
-        if (num > 0m)
+        if (decimalValue > 0m)
         {
-            return $"+{num}";
+            return $"+{decimalValue}";
         }
 
-        if (num < 0m)
+        if (decimalValue < 0m)
         {
             // The sign is written by hand in front of the absolute value, for example -3.2 becomes
             // "-3.2".
-            return $"-{-num}";
+            return $"-{-decimalValue}";
         }
 
         // Zero has no sign and ignores trailing scale, so 0.00 shows as "0".

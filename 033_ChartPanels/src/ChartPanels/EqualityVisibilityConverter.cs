@@ -58,13 +58,13 @@ internal sealed class EqualityVisibilityConverter : IValueConverter
     {
         // Uses object.Equals, so the value and parameter must match in type too; a boxed int 1
         // does not equal a string "1" given from XAML.
-        bool flag = object.Equals(value, parameter);
+        bool isMatch = object.Equals(value, parameter);
         if (GetInvert())
         {
-            flag = !flag;
+            isMatch = !isMatch;
         }
 
-        if (!flag)
+        if (!isMatch)
         {
             return GetFallbackVisibility();
         }

@@ -12,10 +12,10 @@ public sealed class IntToStringConverter : IValueConverter
 		// unchanged.
 		if (value is int)
 		{
-			int num = (int)value;
+			int number = (int)value;
 			// The prefix and suffix are fixed strings, formatted with the current thread culture
 			// rather than the binding culture.
-			return EmbeddedStringLoader.Lookup(1805328958) + num.ToString() + EmbeddedStringLoader.Lookup(1805330435);
+			return EmbeddedStringLoader.Lookup(1805328958) + number.ToString() + EmbeddedStringLoader.Lookup(1805330435);
 		}
 		return value;
 	}

@@ -146,13 +146,13 @@ namespace ChartPanels
         {
             if (this.viewModel.AllowAutoScrolling && this.viewModel.LastAdded != this.viewModel.LastScrolled)
             {
-                LogEntry obj = entries != null ? entries.FirstOrDefault<LogEntry>() : null;
-                if (obj == null)
+                LogEntry latestEntry = entries != null ? entries.FirstOrDefault<LogEntry>() : null;
+                if (latestEntry == null)
                 {
                     return;
                 }
-                this.viewModel.LastScrolled = obj;
-                this.Grid.View.ScrollIntoView(obj);
+                this.viewModel.LastScrolled = latestEntry;
+                this.Grid.View.ScrollIntoView(latestEntry);
             }
         }
 

@@ -85,8 +85,6 @@ internal sealed class ReplayStateIndicator : Control
             // where it is.
             double angle = rotation.Angle;
             rotation.BeginAnimation(RotateTransform.AngleProperty, null);
-            RotateTransform rotateTransform = rotation;
-            DependencyProperty angleProperty = RotateTransform.AngleProperty;
             DoubleAnimation doubleAnimation = new DoubleAnimation
             {
                 To = angle - 360.0,
@@ -94,7 +92,7 @@ internal sealed class ReplayStateIndicator : Control
                 RepeatBehavior = RepeatBehavior.Forever,
                 Duration = new Duration(TimeSpan.FromSeconds(2.0))
             };
-            rotateTransform.BeginAnimation(angleProperty, doubleAnimation);
+            rotation.BeginAnimation(RotateTransform.AngleProperty, doubleAnimation);
         }
     }
 
@@ -121,23 +119,21 @@ internal sealed class ReplayStateIndicator : Control
             double angle = rotation.Angle;
             // Remaining rotation to reach the next full turn; for angle -100 that is 260, so it
             // ends at -360.
-            double num = 360.0 - Math.Abs(angle);
+            double remainingTurn = 360.0 - Math.Abs(angle);
             rotation.BeginAnimation(RotateTransform.AngleProperty, null);
             // Turns above 300 degrees are reversed instead, for example at -30 it goes back 30
             // degrees to 0 rather than on by 330.
-            if (num > 300.0)
+            if (remainingTurn > 300.0)
             {
-                num -= 360.0;
+                remainingTurn -= 360.0;
             }
 
-            RotateTransform rotateTransform = rotation;
-            DependencyProperty angleProperty = RotateTransform.AngleProperty;
             DoubleAnimation doubleAnimation = new DoubleAnimation
             {
-                To = angle - num,
+                To = angle - remainingTurn,
                 Duration = new Duration(TimeSpan.FromMilliseconds(500.0))
             };
-            rotateTransform.BeginAnimation(angleProperty, doubleAnimation);
+            rotation.BeginAnimation(RotateTransform.AngleProperty, doubleAnimation);
         }
     }
 

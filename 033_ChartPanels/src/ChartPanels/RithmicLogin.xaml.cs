@@ -23,10 +23,10 @@ public sealed partial class InstrumentSelectionView : UserControl
     /// <summary>
     /// Runs only when the view becomes visible; hiding it keeps the current selection.
     /// </summary>
-    private void OnIsVisibleChanged(object d, DependencyPropertyChangedEventArgs s)
+    private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
-        object? obj = s.NewValue;
-        if (!(obj is bool) || !(bool)obj)
+        object? newValue = e.NewValue;
+        if (!(newValue is bool) || !(bool)newValue)
         {
             return;
         }
@@ -49,33 +49,33 @@ public sealed partial class InstrumentSelectionView : UserControl
     /// Clearing first makes the next select always raise a change, even when row 0 was already
     /// selected.
     /// </summary>
-    private void SelectFirstRow(GridControl d)
+    private void SelectFirstRow(GridControl grid)
     {
-        d.SelectedItem = null;
-        int rowHandleByVisibleIndex = d.GetRowHandleByVisibleIndex(0);
-        d.SelectItem(rowHandleByVisibleIndex);
+        grid.SelectedItem = null;
+        int rowHandleByVisibleIndex = grid.GetRowHandleByVisibleIndex(0);
+        grid.SelectItem(rowHandleByVisibleIndex);
     }
 
     /// <summary>
     /// Both grids share this handler; changes in the grid on the hidden tab are ignored so the view
     /// model follows only the visible list.
     /// </summary>
-    private void OnGridSelectedItemChanged(object d, SelectedItemChangedEventArgs s)
+    private void OnGridSelectedItemChanged(object sender, SelectedItemChangedEventArgs e)
     {
-        if (d == activeGrid)
+        if (sender == activeGrid)
         {
             InstrumentSelectionViewModel? viewModel = base.DataContext as InstrumentSelectionViewModel;
             if (viewModel != null)
             {
-                viewModel.SelectedInstrument = s.NewItem as FilterNode;
+                viewModel.SelectedInstrument = e.NewItem as FilterNode;
             }
         }
     }
 
-    private void OnTabSelectionChanged(object d, SelectionChangedEventArgs s)
+    private void OnTabSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
         // Index 1 is the search tab; any other index falls back to the browse grid.
-        if (((TabControl)d).SelectedIndex == 1)
+        if (((TabControl)sender).SelectedIndex == 1)
         {
             activeGrid = searchResultsGrid;
         }

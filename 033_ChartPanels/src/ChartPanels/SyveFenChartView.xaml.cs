@@ -147,7 +147,7 @@ internal sealed partial class Chart : UserControl, IChartView, IChart, ILoggerSo
 
   public bool ReloadChart(bool loadDefault, ChartTemplate template)
   {
-    bool flag;
+    bool reloaded;
     try
     {
       // Returns false, leaving the chart as it is, when the server is offline or when any step
@@ -222,14 +222,14 @@ internal sealed partial class Chart : UserControl, IChartView, IChart, ILoggerSo
         // the 7th to the 10th, filtered by the period's minimum and maximum size.
         Core.Engine.Instrument.GetBigTrades(endDate.AddDays((double) -GetDaysToLoad()), endDate, historyReceiver.ID, (Decimal) periodParameters.Minimum, (Decimal) periodParameters.Maximum);
       }
-      flag = true;
+      reloaded = true;
     }
     catch (Exception ex)
     {
       LoggerHelper.LogError((ILoggerSource) chartViewModel, EmbeddedStringLoader.Lookup(1805282507), ex, true);
       return false;
     }
-    return flag;
+    return reloaded;
   }
 
   public Size GetRenderSize() => new Size(this.ActualWidth, this.ActualHeight);
