@@ -8,13 +8,13 @@ using System.ComponentModel;
 /// </summary>
 public interface IStoreCollection : INotifyPropertyChanged, IDisposable, INotifyCollectionChanged, IEnumerable
 {
-	void AddEmptyChangedHandler(EventHandler? p0);
+	void AddEmptyChangedHandler(EventHandler? handler);
 
-	void RemoveEmptyChangedHandler(EventHandler? p0);
+	void RemoveEmptyChangedHandler(EventHandler? handler);
 
-	void AddItemsChangedHandler(EventHandler? p0);
+	void AddItemsChangedHandler(EventHandler? handler);
 
-	void RemoveItemsChangedHandler(EventHandler? p0);
+	void RemoveItemsChangedHandler(EventHandler? handler);
 
 	bool Empty { get; }
 
