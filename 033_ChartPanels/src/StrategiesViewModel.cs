@@ -309,9 +309,9 @@ internal sealed partial class StrategiesViewModel : LoggerSourceViewModelBase, I
         {
             // A blank search restores every category and clears each category's own child filter.
             FilteredAvailableStrategiesSource = new ObservableCollection<TreeNodeViewModel>(AvailableStrategiesSource);
-            foreach (var indicatorWrapper2 in FilteredAvailableStrategiesSource)
+            foreach (var category in FilteredAvailableStrategiesSource)
             {
-                indicatorWrapper2.ResetFilter();
+                category.ResetFilter();
             }
         }
         else
@@ -454,11 +454,11 @@ internal sealed partial class StrategiesViewModel : LoggerSourceViewModelBase, I
             }
 
             // The loop iterates over a copy because entries are removed from the list it walks.
-            foreach (var panelNumber2 in dataProvider.ToList())
+            foreach (var listedPanel in dataProvider.ToList())
             {
-                if (panelNumber2 != PanelsDescription.Strategies && panelNumber2 != PanelsDescription.StrategiesChart && !panels.Contains(panelNumber2))
+                if (listedPanel != PanelsDescription.Strategies && listedPanel != PanelsDescription.StrategiesChart && !panels.Contains(listedPanel))
                 {
-                    dataProvider.Remove(panelNumber2);
+                    dataProvider.Remove(listedPanel);
                 }
             }
         }

@@ -95,18 +95,18 @@ internal static class WindowScreenshot
 						return FindMaximumSize(window);
 					}
 
-				var p1 = visual
+				var topLeft = visual
 						.PointToScreen(new System.Windows.Point(0,0));
 				
-				var p2 = visual
+				var bottomRight = visual
 								.PointToScreen(new System.Windows.Point(visual.ActualWidth,visual.ActualHeight));
 
 				// Points are in device pixels after PointToScreen; Abs keeps the size positive
 				// under mirrored layouts, and fractions are truncated.
-				var width 	= (Int32)Math.Abs((p2.X - p1.X));
-				var height 	= (Int32)Math.Abs((p2.Y - p1.Y));
+				var width 	= (Int32)Math.Abs((bottomRight.X - topLeft.X));
+				var height 	= (Int32)Math.Abs((bottomRight.Y - topLeft.Y));
 				
-				return new System.Drawing.Rectangle((Int32)Math.Min(p1.X,p2.X),(Int32)Math.Min(p1.Y,p2.Y),width,height);
+				return new System.Drawing.Rectangle((Int32)Math.Min(topLeft.X,bottomRight.X),(Int32)Math.Min(topLeft.Y,bottomRight.Y),width,height);
 			}
 
 		private static System.Drawing.Rectangle FindMaximumSize(Window window)

@@ -306,30 +306,30 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		add
 		{
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandlers;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler current = propertyChangedHandlers;
+			PropertyChangedEventHandler expected;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
+				expected = current;
 				// Delegates are immutable, so the combined list is published only if no other
 				// thread swapped the field meanwhile. Otherwise the loop retries with the newer
 				// value.
-				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChangedHandlers, value2, propertyChangedEventHandler2);
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(expected, value);
+				current = Interlocked.CompareExchange(ref propertyChangedHandlers, updated, expected);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)current != expected);
 		}
 		remove
 		{
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChangedHandlers;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler current = propertyChangedHandlers;
+			PropertyChangedEventHandler expected;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChangedHandlers, value2, propertyChangedEventHandler2);
+				expected = current;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(expected, value);
+				current = Interlocked.CompareExchange(ref propertyChangedHandlers, updated, expected);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)current != expected);
 		}
 	}
 
@@ -405,27 +405,27 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	{
 		add
 		{
-			Action action = updateAction;
-			Action action2;
+			Action current = updateAction;
+			Action expected;
 			do
 			{
-				action2 = action;
-				Action value2 = (Action)Delegate.Combine(action2, value);
-				action = Interlocked.CompareExchange(ref updateAction, value2, action2);
+				expected = current;
+				Action updated = (Action)Delegate.Combine(expected, value);
+				current = Interlocked.CompareExchange(ref updateAction, updated, expected);
 			}
-			while (action != action2);
+			while (current != expected);
 		}
 		remove
 		{
-			Action action = updateAction;
-			Action action2;
+			Action current = updateAction;
+			Action expected;
 			do
 			{
-				action2 = action;
-				Action value2 = (Action)Delegate.Remove(action2, value);
-				action = Interlocked.CompareExchange(ref updateAction, value2, action2);
+				expected = current;
+				Action updated = (Action)Delegate.Remove(expected, value);
+				current = Interlocked.CompareExchange(ref updateAction, updated, expected);
 			}
-			while (action != action2);
+			while (current != expected);
 		}
 	}
 
