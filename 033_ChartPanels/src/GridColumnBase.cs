@@ -38,30 +38,30 @@ internal abstract class GridColumnBase : ViewModelBase, ILayoutElement
 
 	public void AddChanged(EventHandler handler)
 	{
-		EventHandler? eventHandler = this.changed;
-		EventHandler? eventHandler2;
+		EventHandler? current = this.changed;
+		EventHandler? expected;
 		// Lock-free add: retries until no other thread swapped the handler list between the read
 		// and the compare-exchange.
 		do
 		{
-			eventHandler2 = eventHandler;
-			EventHandler eventHandler3 = (EventHandler)Delegate.Combine(eventHandler2, handler);
-			eventHandler = Interlocked.CompareExchange(ref this.changed, eventHandler3, eventHandler2);
+			expected = current;
+			EventHandler updated = (EventHandler)Delegate.Combine(expected, handler);
+			current = Interlocked.CompareExchange(ref this.changed, updated, expected);
 		}
-		while ((object?)eventHandler != eventHandler2);
+		while ((object?)current != expected);
 	}
 
 	public void RemoveChanged(EventHandler handler)
 	{
-		EventHandler? eventHandler = this.changed;
-		EventHandler? eventHandler2;
+		EventHandler? current = this.changed;
+		EventHandler? expected;
 		do
 		{
-			eventHandler2 = eventHandler;
-			EventHandler? eventHandler3 = (EventHandler?)Delegate.Remove(eventHandler2, handler);
-			eventHandler = Interlocked.CompareExchange(ref this.changed, eventHandler3, eventHandler2);
+			expected = current;
+			EventHandler? updated = (EventHandler?)Delegate.Remove(expected, handler);
+			current = Interlocked.CompareExchange(ref this.changed, updated, expected);
 		}
-		while ((object?)eventHandler != eventHandler2);
+		while ((object?)current != expected);
 	}
 
 	public GridColumnBase(string id)

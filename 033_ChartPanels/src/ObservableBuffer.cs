@@ -19,30 +19,30 @@ internal sealed class ObservableBuffer<T>
     /// Lock-free subscribe: it retries until no other thread replaced the delegate between reading
     /// it and writing the combined one.
     /// </summary>
-    public void AddCountChanged(Action<int> updated)
+    public void AddCountChanged(Action<int> handler)
     {
-        Action<int> action = countChanged;
-        Action<int> action2;
+        Action<int> current = countChanged;
+        Action<int> expected;
         do
         {
-            action2 = action;
-            Action<int> value = (Action<int>)Delegate.Combine(action2, updated);
-            action = Interlocked.CompareExchange(ref countChanged, value, action2);
+            expected = current;
+            Action<int> updated = (Action<int>)Delegate.Combine(expected, handler);
+            current = Interlocked.CompareExchange(ref countChanged, updated, expected);
         }
-        while (action != action2);
+        while (current != expected);
     }
 
-    public void RemoveCountChanged(Action<int> updated)
+    public void RemoveCountChanged(Action<int> handler)
     {
-        Action<int> action = countChanged;
-        Action<int> action2;
+        Action<int> current = countChanged;
+        Action<int> expected;
         do
         {
-            action2 = action;
-            Action<int> value = (Action<int>)Delegate.Remove(action2, updated);
-            action = Interlocked.CompareExchange(ref countChanged, value, action2);
+            expected = current;
+            Action<int> updated = (Action<int>)Delegate.Remove(expected, handler);
+            current = Interlocked.CompareExchange(ref countChanged, updated, expected);
         }
-        while (action != action2);
+        while (current != expected);
     }
 
     public int Count

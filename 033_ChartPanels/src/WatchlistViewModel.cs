@@ -385,15 +385,15 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	/// </summary>
 	public void AddChangedListener(Action handler)
 	{
-		Action action = changedCallback;
-		Action action2;
+		Action current = changedCallback;
+		Action expected;
 		do
 		{
-			action2 = action;
-			Action value = (Action)Delegate.Combine(action2, handler);
-			action = Interlocked.CompareExchange(ref changedCallback, value, action2);
+			expected = current;
+			Action updated = (Action)Delegate.Combine(expected, handler);
+			current = Interlocked.CompareExchange(ref changedCallback, updated, expected);
 		}
-		while (action != action2);
+		while (current != expected);
 	}
 
 	/// <summary>
@@ -402,15 +402,15 @@ internal sealed partial class WatchlistViewModel : LoggerSourceViewModelBase, IP
 	/// </summary>
 	public void RemoveChangedListener(Action handler)
 	{
-		Action action = changedCallback;
-		Action action2;
+		Action current = changedCallback;
+		Action expected;
 		do
 		{
-			action2 = action;
-			Action value = (Action)Delegate.Remove(action2, handler);
-			action = Interlocked.CompareExchange(ref changedCallback, value, action2);
+			expected = current;
+			Action updated = (Action)Delegate.Remove(expected, handler);
+			current = Interlocked.CompareExchange(ref changedCallback, updated, expected);
 		}
-		while (action != action2);
+		while (current != expected);
 	}
 
 	/// <summary>
