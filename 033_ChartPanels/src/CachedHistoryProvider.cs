@@ -201,13 +201,13 @@ internal sealed class CachedHistoryProvider : ProxyMarketDataProvider, ICachedCa
 			var priceInfos = item.PriceInfos;
 			foreach (PriceInfo priceInfo in priceInfos)
 			{
-				PriceInfo priceInfo2 = volumeCandle.TryGetPriceInfo(priceInfo.Price);
-				if (priceInfo2 != null)
+				PriceInfo existing = volumeCandle.TryGetPriceInfo(priceInfo.Price);
+				if (existing != null)
 				{
-					priceInfo2.BidVolume += priceInfo.BidVolume;
-					priceInfo2.AskVolume += priceInfo.AskVolume;
-					priceInfo2.BetweenVolume += priceInfo.BetweenVolume;
-					priceInfo2.Ticks += priceInfo.Ticks;
+					existing.BidVolume += priceInfo.BidVolume;
+					existing.AskVolume += priceInfo.AskVolume;
+					existing.BetweenVolume += priceInfo.BetweenVolume;
+					existing.Ticks += priceInfo.Ticks;
 				}
 				else
 				{

@@ -491,25 +491,25 @@ internal sealed class OrderSimulator : BaseLoggerSource
 			this.workingTime = currentWorkingTime;
 			// Both loops iterate over array copies because ExpireOrder removes entries from these
 			// dictionaries.
-			foreach (KeyValuePair<long, Order> keyValuePair in this.activeOrders.ToArray<KeyValuePair<long, Order>>())
+			foreach (KeyValuePair<long, Order> activeEntry in this.activeOrders.ToArray<KeyValuePair<long, Order>>())
 			{
-				this.ExpireOrder(keyValuePair.Value);
+				this.ExpireOrder(activeEntry.Value);
 			}
-			foreach (KeyValuePair<long, Order> keyValuePair2 in this.stopOrders.ToArray<KeyValuePair<long, Order>>())
+			foreach (KeyValuePair<long, Order> stopEntry in this.stopOrders.ToArray<KeyValuePair<long, Order>>())
 			{
-				this.ExpireOrder(keyValuePair2.Value);
+				this.ExpireOrder(stopEntry.Value);
 			}
 		}
 
 		public void CancelPortfolioOrders(Portfolio portfolio)
 		{
-			foreach (Order order in this.activeOrders.Values.Where((Order p) => p.Portfolio == portfolio).ToArray<Order>())
+			foreach (Order activeOrder in this.activeOrders.Values.Where((Order p) => p.Portfolio == portfolio).ToArray<Order>())
 			{
-				this.CancelOrder(order, false);
+				this.CancelOrder(activeOrder, false);
 			}
-			foreach (Order order2 in this.stopOrders.Values.Where((Order p) => p.Portfolio == portfolio).ToArray<Order>())
+			foreach (Order stopOrder in this.stopOrders.Values.Where((Order p) => p.Portfolio == portfolio).ToArray<Order>())
 			{
-				this.CancelOrder(order2, false);
+				this.CancelOrder(stopOrder, false);
 			}
 		}
 
@@ -609,26 +609,26 @@ internal sealed class OrderSimulator : BaseLoggerSource
 			}
 			List<Order> list = new List<Order>();
 			string key = trade.Ecn.ToEcn() ?? string.Empty;
-			foreach (KeyValuePair<Tuple<decimal, string>, PriceLevel<MarketDepth, List<Order>>> keyValuePair in this.bids)
+			foreach (KeyValuePair<Tuple<decimal, string>, PriceLevel<MarketDepth, List<Order>>> bidLevel in this.bids)
 			{
-				if (keyValuePair.Key.Item1 < trade.Price)
+				if (bidLevel.Key.Item1 < trade.Price)
 				{
 					break;
 				}
-				if (keyValuePair.Key.Item2 == key)
+				if (bidLevel.Key.Item2 == key)
 				{
-					list.AddRange((keyValuePair.Value.GetDepth() == null) ? keyValuePair.Value.GetOrders() : keyValuePair.Value.GetOrders().Where((Order p) => p.AmountBefore <= 0m));
+					list.AddRange((bidLevel.Value.GetDepth() == null) ? bidLevel.Value.GetOrders() : bidLevel.Value.GetOrders().Where((Order p) => p.AmountBefore <= 0m));
 				}
 			}
-			foreach (KeyValuePair<Tuple<decimal, string>, PriceLevel<MarketDepth, List<Order>>> keyValuePair2 in this.asks)
+			foreach (KeyValuePair<Tuple<decimal, string>, PriceLevel<MarketDepth, List<Order>>> askLevel in this.asks)
 			{
-				if (keyValuePair2.Key.Item1 > trade.Price)
+				if (askLevel.Key.Item1 > trade.Price)
 				{
 					break;
 				}
-				if (keyValuePair2.Key.Item2 == key)
+				if (askLevel.Key.Item2 == key)
 				{
-					list.AddRange((keyValuePair2.Value.GetDepth() == null) ? keyValuePair2.Value.GetOrders() : keyValuePair2.Value.GetOrders().Where((Order p) => p.AmountBefore <= 0m));
+					list.AddRange((askLevel.Value.GetDepth() == null) ? askLevel.Value.GetOrders() : askLevel.Value.GetOrders().Where((Order p) => p.AmountBefore <= 0m));
 				}
 			}
 			foreach (Order order in list)
