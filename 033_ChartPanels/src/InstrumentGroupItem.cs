@@ -105,8 +105,8 @@ internal sealed class InstrumentGroupItem : FilterNode, IEventSubscriber
 		// other is null, the invariant-culture name decides.
 		if (order.HasValue)
 		{
-			int? order2 = other.Model.Order;
-			if (order2.HasValue)
+			int? otherOrder = other.Model.Order;
+			if (otherOrder.HasValue)
 			{
 				return Nullable.Compare(Model?.Order, other.Model?.Order);
 			}

@@ -267,8 +267,8 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 	{
 		if (windowPlacement != null)
 		{
-			RECT normalPosition2 = windowPlacement.Placement.normalPosition;
-			return new Rect(_currentDockLayoutManagerService.PointFromScreen(GetWorkingAreaPoint(normalPosition2.Left, normalPosition2.Top)), _currentDockLayoutManagerService.PointFromScreen(GetWorkingAreaPoint(normalPosition2.Right, normalPosition2.Bottom)));
+			RECT normalPosition = windowPlacement.Placement.normalPosition;
+			return new Rect(_currentDockLayoutManagerService.PointFromScreen(GetWorkingAreaPoint(normalPosition.Left, normalPosition.Top)), _currentDockLayoutManagerService.PointFromScreen(GetWorkingAreaPoint(normalPosition.Right, normalPosition.Bottom)));
 		}
 		System.Windows.Point scale = _currentDockLayoutManagerService.GetScaleToScreen();
 		return new Rect(_currentDockLayoutManagerService.PointFromScreen(new System.Windows.Point(normalPosition.X * scale.X, normalPosition.Y * scale.Y)), lastSize);
@@ -401,15 +401,15 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 	/// The parameter is a file path, not XML. Returns null when the file does not exist or holds
 	/// only whitespace, and LoadToAsync treats that as a missing workspace.
 	/// </summary>
-	private WorkSpace DeserializeWorkspace(string xml)
+	private WorkSpace DeserializeWorkspace(string path)
 	{
-		string xml2 = LoadXmlFromFile(xml);
-		if (xml2.IsNullOrWhiteSpace())
+		string xml = LoadXmlFromFile(path);
+		if (xml.IsNullOrWhiteSpace())
 		{
 			return null;
 		}
-		xml2 = RenameSettings(xml2);
-		byte[] bytes = xml2.ToBytes();
+		xml = RenameSettings(xml);
+		byte[] bytes = xml.ToBytes();
 		return _xmlStrategySerializer.Deserialize<WorkSpace>(bytes);
 	}
 

@@ -190,20 +190,20 @@ internal sealed class ReplayMarketDataProvider : ProxyMarketDataProvider, IRepla
     {
         // These are grouped by contract, so each trade is fed only to the aggregators whose
         // request matches its contract.
-        var candleCreators2 = new Dictionary<Contract, Dictionary<CandlesMarketDataRequest, CandleAggregator>>();
+        var aggregatorsByContract = new Dictionary<Contract, Dictionary<CandlesMarketDataRequest, CandleAggregator>>();
         var lastCandleCreators = new Dictionary<Contract, ICandleCreator<Trade>>();
 
         foreach (var (request, candles) in _requestCandles)
         {
             var aggregator = new CandleAggregator(CandleExtensions.CreateCandleCreator(request), candles);
-            candleCreators2.GetOrAdd(request.Contract).Add(request, aggregator);
+            aggregatorsByContract.GetOrAdd(request.Contract).Add(request, aggregator);
         }
 
         foreach (var trade in _dataFeed.GetTrades(_cancellationToken))
         {
-            if (candleCreators2.TryGetValue(trade.Contract, out var candleCreators3))
+            if (aggregatorsByContract.TryGetValue(trade.Contract, out var aggregators))
             {
-                foreach (var (_, aggregator) in candleCreators3)
+                foreach (var (_, aggregator) in aggregators)
                 {
                     aggregator.ProcessTrade(trade);
                 }
@@ -220,7 +220,7 @@ internal sealed class ReplayMarketDataProvider : ProxyMarketDataProvider, IRepla
             candleCreator.Process(trade);
         }
 
-        foreach (var (_, dictionary) in candleCreators2)
+        foreach (var (_, dictionary) in aggregatorsByContract)
         {
             foreach (var (request, aggregator) in dictionary)
             {
@@ -235,7 +235,7 @@ internal sealed class ReplayMarketDataProvider : ProxyMarketDataProvider, IRepla
             _closeCandles[contract] = candleCreator.LastCandle!;
         }
 
-        candleCreators2.Clear();
+        aggregatorsByContract.Clear();
         lastCandleCreators.Clear();
         // The buffered history is consumed once. Candles that arrive after this point pass straight
         // through until a new run starts.

@@ -159,7 +159,7 @@ public sealed class OrderFillTracker
 
             // Every child with a nonzero fill must be Done and have trades summing to exactly its
             // filled quantity; children with zero fill are skipped here.
-            if (_orders.Where(_ => _.QuantityToFill - _.Unfilled != 0).Any(order2 => order2.State != OrderStates.Done || order2.QuantityToFill - order2.Unfilled != _fillMyTradesByOrder[order2].Sum(_ => _.Volume)))
+            if (_orders.Where(_ => _.QuantityToFill - _.Unfilled != 0).Any(order => order.State != OrderStates.Done || order.QuantityToFill - order.Unfilled != _fillMyTradesByOrder[order].Sum(_ => _.Volume)))
             {
                 return false;
             }

@@ -159,9 +159,9 @@ internal sealed class TradingStatisticsProvider : ITradeStatisticsRecorder, ITra
         }
         else
         {
-            foreach (var myTrade2 in _service.FindTradesInPeriod(from, to, accounts, instruments))
+            foreach (var trade in _service.FindTradesInPeriod(from, to, accounts, instruments))
             {
-                statistics.Add(myTrade2);
+                statistics.Add(trade);
             }
         }
     }

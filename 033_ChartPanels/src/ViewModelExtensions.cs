@@ -24,9 +24,9 @@ internal static class ViewModelExtensions
         }
         if (controller.ItemsSource != null)
         {
-            foreach (IActivatableItem item2 in (IEnumerable<IActivatableItem>)controller.ItemsSource)
+            foreach (IActivatableItem item in (IEnumerable<IActivatableItem>)controller.ItemsSource)
             {
-                item2.Activate();
+                item.Activate();
             }
         }
     }
