@@ -267,8 +267,8 @@ internal sealed partial class OldWorkspaceLoader : IOldWorkspaceLoader
 	{
 		if (windowPlacement != null)
 		{
-			RECT normalPosition = windowPlacement.Placement.normalPosition;
-			return new Rect(_currentDockLayoutManagerService.PointFromScreen(GetWorkingAreaPoint(normalPosition.Left, normalPosition.Top)), _currentDockLayoutManagerService.PointFromScreen(GetWorkingAreaPoint(normalPosition.Right, normalPosition.Bottom)));
+			RECT placementRect = windowPlacement.Placement.normalPosition;
+			return new Rect(_currentDockLayoutManagerService.PointFromScreen(GetWorkingAreaPoint(placementRect.Left, placementRect.Top)), _currentDockLayoutManagerService.PointFromScreen(GetWorkingAreaPoint(placementRect.Right, placementRect.Bottom)));
 		}
 		System.Windows.Point scale = _currentDockLayoutManagerService.GetScaleToScreen();
 		return new Rect(_currentDockLayoutManagerService.PointFromScreen(new System.Windows.Point(normalPosition.X * scale.X, normalPosition.Y * scale.Y)), lastSize);
