@@ -31,15 +31,15 @@ internal abstract class EditViewModelBase<T> : ItemFactoryBase<T>
     /// <summary>
     /// Closing is split by IsNew, so subclasses handle a new item and an existing one separately.
     /// </summary>
-    private void OnConfirm(CancelEventArgs obj)
+    private void OnConfirm(CancelEventArgs args)
     {
         if (IsNew)
         {
-            OnNewClosing(obj);
+            OnNewClosing(args);
             return;
         }
 
-        OnExistingClosing(obj);
+        OnExistingClosing(args);
     }
 
     protected abstract void OnNewClosing(CancelEventArgs obj);
