@@ -84,9 +84,9 @@ sealed class BitmexRestClient : BaseLoggerSource
             }
         } catch (Exception ex) {
             // Any other failure records the full exception text.
-            var text2 = ex.ToString();
-            ((ILoggerSource) this).LogError(StringTable.ls(-770917070),  text2);
-            baseRestResponse.ErrorMessage = text2;
+            var exceptionText = ex.ToString();
+            ((ILoggerSource) this).LogError(StringTable.ls(-770917070),  exceptionText);
+            baseRestResponse.ErrorMessage = exceptionText;
         } finally {
             // Runs on both success and failure, so callers always get their UserData back.
             baseRestResponse.UserData = command.UserData;
