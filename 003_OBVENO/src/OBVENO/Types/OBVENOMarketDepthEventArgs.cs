@@ -26,9 +26,9 @@ namespace OBVENO.Types
             }
 
             price = reader.ReadInt32();
-            var num = reader.ReadInt32();
+            var rawVolume = reader.ReadInt32();
             // Raw volume times multiplier, e.g. 25 with multiplier 0.1 gives Volume 2.5.
-            Volume = num * multiplier;
+            Volume = rawVolume * multiplier;
         }
 
         /// <summary>
