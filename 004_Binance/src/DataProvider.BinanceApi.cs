@@ -36,7 +36,7 @@ internal sealed class ApiSocketClient : BaseLoggerSource, IDisposable
 
 	public bool IsConnected() => m_onConnected;
 
-	private void SetConnectionMode(bool flag) => m_onConnected = flag;
+	private void SetConnectionMode(bool connected) => m_onConnected = connected;
 
 	public void AddConnectedListener(Action<ApiSocketClient> value)
 	{
@@ -172,14 +172,14 @@ internal sealed class ApiSocketClient : BaseLoggerSource, IDisposable
 		m_connected?.Invoke(this);
 	}
 
-	private void OnMessage(ObvenoWebSocket sender, string obj)
+	private void OnMessage(ObvenoWebSocket sender, string message)
 	{
-		LoggerHelper.LogDebug(this, "OnMessage {Message}", obj);
-		var response = GetEndpoint().Parse(obj);
+		LoggerHelper.LogDebug(this, "OnMessage {Message}", message);
+		var response = GetEndpoint().Parse(message);
 		// Unparsed text is passed on as an ErrorResponse so listeners always get a non-null
 		// response.
 		if (response == null)
-			response = new ErrorResponse(){ Message = "Undefined message from binance. Message " + obj + " not realized" };
+			response = new ErrorResponse(){ Message = "Undefined message from binance. Message " + message + " not realized" };
 		m_receivedMessage?.Invoke(this, response);
 	}
 

@@ -157,14 +157,13 @@ internal sealed class RateLimitManager
 			limiter.FillQueue();
 	}
 
-	private void OnLimiterThrottle(RateLimitTracker limiter, int obj)
+	private void OnLimiterThrottle(RateLimitTracker limiter, int count)
 	{
 		var action = Throttled;
 		if (action == null)
 			return;
 
-		var item = limiter;
-		action(item.GetRateLimit(), obj);
+		action(limiter.GetRateLimit(), count);
 	}
 
 	/// <summary>

@@ -656,9 +656,9 @@ public partial class BinanceConnector : BaseConnector<BaseResponse, string, stri
         Enqueue(e);
     }
 
-    private void CommandSenderOnError(string arg1, BaseCommand arg2)
+    private void CommandSenderOnError(string error, BaseCommand command)
     {
-        this.LogError("Command send. {CmdResponse}. {CmdParams}", arg1, arg2.GetParameters());
+        this.LogError("Command send. {CmdResponse}. {CmdParams}", error, command.GetParameters());
     }
 
     #region Connections
