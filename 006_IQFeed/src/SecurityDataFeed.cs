@@ -141,44 +141,44 @@ internal sealed class SecurityDataFeed
     {
         // Both sides share the date field but each has its own time field; if either fails to
         // parse, the whole snapshot is skipped.
-        var time1 = GetDateTime(data[8] + " " + data[7]);
-        var time2 = GetDateTime(data[8] + " " + data[10]);
+        var bidTime = GetDateTime(data[8] + " " + data[7]);
+        var askTime = GetDateTime(data[8] + " " + data[10]);
 
-        if (time1 == null || time2 == null)
+        if (bidTime == null || askTime == null)
             return;
 
-        var nullable = data[3].ToDecimalInvariant();
+        var parsedPrice = data[3].ToDecimalInvariant();
         // Unparsable prices and sizes become zero rather than rejecting the row.
-        var num1 = (decimal)(nullable ?? 0M);
-        nullable = data[4].ToDecimalInvariant();
-        var num2 = (decimal)(nullable ?? 0M);
-        var num3 = (int?)data[5].ToInt32Invariant();
+        var bidPrice = parsedPrice ?? 0M;
+        parsedPrice = data[4].ToDecimalInvariant();
+        var askPrice = parsedPrice ?? 0M;
+        var parsedBidVolume = data[5].ToInt32Invariant();
 
-        var num4 = num3.HasValue ? num3.GetValueOrDefault() : 0;
-        var num5 = (int?)data[6].ToInt32Invariant();
+        var bidVolume = parsedBidVolume.HasValue ? parsedBidVolume.GetValueOrDefault() : 0;
+        var parsedAskVolume = data[6].ToInt32Invariant();
 
-        var num6 = num5.HasValue ? num5.GetValueOrDefault() : 0;
+        var askVolume = parsedAskVolume.HasValue ? parsedAskVolume.GetValueOrDefault() : 0;
 
-        var marketDepth1 = new MarketDepth()
+        var bidDepth = new MarketDepth()
         {
 
             Type = MarketDataType.Bid,
             Security = _security,
-            Time = time1.Value,
-            Price = num1,
-            Volume = num4
+            Time = bidTime.Value,
+            Price = bidPrice,
+            Volume = bidVolume
         };
 
-        var marketDepth2 = new MarketDepth()
+        var askDepth = new MarketDepth()
         {
             Type = MarketDataType.Ask,
             Security = _security,
-            Time = time2.Value,
-            Price = num2,
-            Volume = num6
+            Time = askTime.Value,
+            Price = askPrice,
+            Volume = askVolume
         };
 
-        _marketDepth?.Invoke(_security, new MarketDepth[] { marketDepth1, marketDepth2 });
+        _marketDepth?.Invoke(_security, new MarketDepth[] { bidDepth, askDepth });
     }
 
     private void HandleBidAskUpdate(IReadOnlyList<string> data, IDictionary<string, (string text, string exchange)> exchanges, ICollection<UniversalMarketData> result)
@@ -189,32 +189,32 @@ internal sealed class SecurityDataFeed
             return;
 
         var text = GetText(exchanges, data[14]);
-        var nullable = data[2].ToDecimalInvariant();
-        var num1 = (decimal)(nullable ?? 0M);
-        var num2 = (int?)data[3].ToInt32Invariant();
-        var num3 = num2.HasValue ? (decimal)num2.GetValueOrDefault() : 0.0M;
+        var parsedPrice = data[2].ToDecimalInvariant();
+        var price = parsedPrice ?? 0M;
+        var parsedVolume = data[3].ToInt32Invariant();
+        var volume = parsedVolume.HasValue ? parsedVolume.GetValueOrDefault() : 0.0M;
 
         // Comparisons with a null _lastPrice are false, so the first price keeps the default
         // direction; an unchanged price keeps the previous direction.
-        if (num1 > _lastPrice)
+        if (price > _lastPrice)
             _direction = TradeDirection.Buy;
 
-        if (num1 < _lastPrice)
+        if (price < _lastPrice)
             _direction = TradeDirection.Sell;
 
-        _lastPrice = num1;
+        _lastPrice = price;
 
         // The price still updates _lastPrice when size is zero or unparsable, so later direction
         // checks use it even though no trade is emitted.
-        if (num3 <= 0)
+        if (volume <= 0)
             return;
 
         result.Add(new UniversalMarketData()
         {
             Type  = MarketDataType.Trade,
             Time = time.Value,
-            Price = num1,
-            Volume = num3,
+            Price = price,
+            Volume = volume,
             Direction = _direction,
             Ecn = text
         });
@@ -229,15 +229,15 @@ internal sealed class SecurityDataFeed
 
         var text = GetText(exchanges, data, 16, 15);
         var repository = GetRepository(text);
-        var nullable = data[6].ToDecimalInvariant();
-        var num1 = (decimal)(nullable ?? 0M);
-        var num2 = (int?)data[7].ToInt32Invariant();
-        var num3 = num2.HasValue ? (decimal)num2.GetValueOrDefault() : 0.0M;
+        var parsedPrice = data[6].ToDecimalInvariant();
+        var price = parsedPrice ?? 0M;
+        var parsedVolume = data[7].ToInt32Invariant();
+        var volume = parsedVolume.HasValue ? parsedVolume.GetValueOrDefault() : 0.0M;
 
         // An ask is emitted only when a prior ask exists for this exchange, is not older, and at
         // an equal time matches price and volume; otherwise the row is dropped and LastAsk stays
         // unchanged.
-        if (repository.LastAsk == null || repository.LastAsk.Time < time || repository.LastAsk.Time == time && (repository.LastAsk.Price != num1 || repository.LastAsk.Volume != num3))
+        if (repository.LastAsk == null || repository.LastAsk.Time < time || repository.LastAsk.Time == time && (repository.LastAsk.Price != price || repository.LastAsk.Volume != volume))
             return;
 
         var marketDepth = new UniversalMarketData()
@@ -245,8 +245,8 @@ internal sealed class SecurityDataFeed
 
             Type = MarketDataType.Ask,
             Time = time.Value,
-            Price = num1,
-            Volume = num3,
+            Price = price,
+            Volume = volume,
             Ecn = text
         };
 
@@ -263,22 +263,22 @@ internal sealed class SecurityDataFeed
 
         var text = GetText(exchanges, data, 15, 16);
         var repository = GetRepository(text);
-        var nullable = data[4].ToDecimalInvariant();
-        var num1 = (decimal)(nullable ?? 0M);
-        var num2 = (int?)data[5].ToInt32Invariant();
-        var num3 = num2.HasValue ? (decimal)num2.GetValueOrDefault() : 0.0M;
+        var parsedPrice = data[4].ToDecimalInvariant();
+        var price = parsedPrice ?? 0M;
+        var parsedVolume = data[5].ToInt32Invariant();
+        var volume = parsedVolume.HasValue ? parsedVolume.GetValueOrDefault() : 0.0M;
 
         // Same rule as the ask side: a bid passes only when LastBid exists, is not older, and at
         // an equal time has the same price and volume.
-        if (repository.LastBid == null || repository.LastBid.Time < time || repository.LastBid.Time == time && (repository.LastBid.Price != num1 || repository.LastBid.Volume != num3))
+        if (repository.LastBid == null || repository.LastBid.Time < time || repository.LastBid.Time == time && (repository.LastBid.Price != price || repository.LastBid.Volume != volume))
             return;
 
         var marketDepth = new UniversalMarketData()
         {
             Time = time.Value,
-            Price = num1,
+            Price = price,
             Type = MarketDataType.Bid,
-            Volume = num3,
+            Volume = volume,
             Ecn   = text
         };
 
