@@ -28,20 +28,20 @@ public static class PropertyDefinitionExtensions
 
 		var fullPath = rowData.FullPath;
 		string propertyName;
-		object obj;
+		object owner;
 		if (fullPath.Contains("."))
 		{
 			var indexOfLastDot = fullPath.LastIndexOf(".", StringComparison.Ordinal);
 			propertyName = fullPath.Substring(indexOfLastDot + 1);
-			obj = propertyGrid.GetRowValueByRowPath(fullPath.Substring(0, indexOfLastDot));
+			owner = propertyGrid.GetRowValueByRowPath(fullPath.Substring(0, indexOfLastDot));
 		}
 		else
 		{
 			propertyName = fullPath;
-			obj = propertyGrid.SelectedObject;
+			owner = propertyGrid.SelectedObject;
 		}
 
-		var members = TypeDescriptor.GetProperties(obj).Cast<PropertyDescriptor>().ToArray();
+		var members = TypeDescriptor.GetProperties(owner).Cast<PropertyDescriptor>().ToArray();
 		return members.FirstOrDefault(x => x.Name == propertyName);
 	}
 
@@ -249,9 +249,9 @@ public static class PropertyDefinitionExtensions
 	{
 		if (row == null) throw new ArgumentNullException(nameof(row));
 
-		var obj = row.GetParentObject();
+		var parentObject = row.GetParentObject();
 		var propertyName = row.GetPropertyName();
-		var propertyDescriptor = TypeDescriptor.GetProperties(obj)[propertyName];
+		var propertyDescriptor = TypeDescriptor.GetProperties(parentObject)[propertyName];
 
 		// A property name that cannot be resolved gives a null descriptor, which throws here.
 		row.TryExpandRow(propertyDescriptor);
