@@ -415,14 +415,14 @@ internal sealed class BittrexHubClient : BaseLoggerSource
 		_ = _hubProxy.Invoke<bool>("SubscribeToOrder", security.Code).ContinueWith(rr => OnSubscribeResponse(security, rr));
 	}
 
-	private void ConnectionOnStateChanged(StateChange obj)
+	private void ConnectionOnStateChanged(StateChange stateChange)
 	{
-		LoggerHelper.LogInfo(this, "Bittrex Connection.WebSocketClient {2}. State changed from {0} to {1}", obj.OldState, obj.NewState, _connection.GetHashCode());
+		LoggerHelper.LogInfo(this, "Bittrex Connection.WebSocketClient {2}. State changed from {0} to {1}", stateChange.OldState, stateChange.NewState, _connection.GetHashCode());
 	}
 
-	private void ConnectionOnReceived(string obj)
+	private void ConnectionOnReceived(string message)
 	{
-		LoggerHelper.LogDebug(this, "Bittrex Connection. Received: {0}", obj);
+		LoggerHelper.LogDebug(this, "Bittrex Connection. Received: {0}", message);
 	}
 
 	private void ConnectionOnError(Exception ex)
