@@ -1317,22 +1317,22 @@ namespace BRARIVIA.Controls.SmartDom
 
             DrawNow();
         }
-        public void ConnectorBestBidAskUpdates(OBVENO.Types.OBVENOMarketDepthEventArgs obj)
+        public void ConnectorBestBidAskUpdates(OBVENO.Types.OBVENOMarketDepthEventArgs bestQuote)
         {
             useConnectorBestBidAsk = true;
-            UpdateBestSideValue(obj);
+            UpdateBestSideValue(bestQuote);
         }
-        private void UpdateBestSideValue(OBVENO.Types.OBVENOMarketDepthEventArgs arg)
+        private void UpdateBestSideValue(OBVENO.Types.OBVENOMarketDepthEventArgs bestQuote)
         {
-            if (arg.type == OBVENO.Types.MarketDataType.Bid)
-                BestBid = arg;
-            else if (arg.type == OBVENO.Types.MarketDataType.Ask)
-                BestAsk = arg;
+            if (bestQuote.type == OBVENO.Types.MarketDataType.Bid)
+                BestBid = bestQuote;
+            else if (bestQuote.type == OBVENO.Types.MarketDataType.Ask)
+                BestAsk = bestQuote;
             
             try
             {
                 foreach (var column in Columns)
-                    column.BestBidAskUpdates(arg);
+                    column.BestBidAskUpdates(bestQuote);
             }
             catch (Exception e)
             {
@@ -1348,11 +1348,11 @@ namespace BRARIVIA.Controls.SmartDom
         /// lock is always taken before the bid lock, and other code must use the same order to
         /// avoid deadlock.
         /// </summary>
-        public void MarketDepthChanged(IEnumerable<OBVENO.Types.OBVENOMarketDepthEventArgs> obj)
+        public void MarketDepthChanged(IEnumerable<OBVENO.Types.OBVENOMarketDepthEventArgs> updates)
         {
             try
             {
-                if (!obj.Any())
+                if (!updates.Any())
                     return;
 
                 var actualBestSide = 0;
@@ -1360,16 +1360,16 @@ namespace BRARIVIA.Controls.SmartDom
                 {
                     lock (bidDepths)
                     {
-                        foreach (var arg in obj)
+                        foreach (var update in updates)
                         {
                             // Until the first centring has happened, the best price in the batch
                             // is tracked so the ladder can centre on the first data it receives.
-                            if (!firstCentering) actualBestSide = GetPriceProc(arg, actualBestSide);
+                            if (!firstCentering) actualBestSide = GetPriceProc(update, actualBestSide);
 
                             var clonedDepths = clonedAskDepths;
                             var depths = askDepths;
                             var defaultDepths = bidDepths;
-                            if (arg.type == OBVENO.Types.MarketDataType.Bid)
+                            if (update.type == OBVENO.Types.MarketDataType.Bid)
                             {
                                 depths = bidDepths;
                                 clonedDepths = clonedBidDepths;
@@ -1377,24 +1377,24 @@ namespace BRARIVIA.Controls.SmartDom
                             }
 
                             if (Security != null)
-                                ordersCache.SetMarketBid(arg);
+                                ordersCache.SetMarketBid(update);
 
                             // The cloned dictionaries record the last non-zero volume seen at each
                             // price. Zero updates are not applied to them. GetUnvailableRowByPrice
                             // reads them to show levels that are no longer in the live book.
                             lock (clonedDepths)
                             {
-                                if (arg.Volume != 0)
+                                if (update.Volume != 0)
                                 {
-                                    var cachedAsk = clonedDepths.TryGetValue(arg.price, out var cArg);
-                                    if (!cachedAsk)
+                                    var isCached = clonedDepths.TryGetValue(update.price, out var cachedUpdate);
+                                    if (!isCached)
                                     {
-                                        clonedDepths.Add(arg.price, arg);
+                                        clonedDepths.Add(update.price, update);
                                     }
                                     else
                                     {
-                                        cArg.Volume = arg.Volume;
-                                        cArg.OrdersCount = arg.OrdersCount;
+                                        cachedUpdate.Volume = update.Volume;
+                                        cachedUpdate.OrdersCount = update.OrdersCount;
                                     }
                                 }
                             }
@@ -1402,18 +1402,18 @@ namespace BRARIVIA.Controls.SmartDom
                             // An existing entry is updated in place rather than replaced. Its
                             // object identity stays the same, so references held elsewhere to this
                             // level still see the new volume.
-                            if (!depths.TryGetValue(arg.price, out var argFromDic))
-                                depths.Add(arg.price, arg);
+                            if (!depths.TryGetValue(update.price, out var storedUpdate))
+                                depths.Add(update.price, update);
                             else
                             {
-                                argFromDic.Volume = arg.Volume;
-                                argFromDic.OrdersCount = arg.OrdersCount;
+                                storedUpdate.Volume = update.Volume;
+                                storedUpdate.OrdersCount = update.OrdersCount;
                             }
 
-                            if (arg.Volume == 0)
-                                depths.Remove(arg.price);
+                            if (update.Volume == 0)
+                                depths.Remove(update.price);
 
-                            defaultDepths.Remove(arg.price);
+                            defaultDepths.Remove(update.price);
                         }
 
                         // Maximum and cumulative volumes are recomputed from scratch over each
@@ -1451,7 +1451,7 @@ namespace BRARIVIA.Controls.SmartDom
                 }
 
                 foreach (var column in Columns)
-                    column.MarketDepthChanged(obj);
+                    column.MarketDepthChanged(updates);
 
                 // Best bid and ask are derived from the book only while the connector has not
                 // supplied them through ConnectorBestBidAskUpdates. After the first connector
@@ -1461,8 +1461,8 @@ namespace BRARIVIA.Controls.SmartDom
                     lock (askDepths)
                     {
                         OBVENO.Types.OBVENOMarketDepthEventArgs? min = null;
-                        var arg = askDepths.Values.Where(static a => a.Volume != 0);
-                        foreach (var item in arg)
+                        var nonEmptyAsks = askDepths.Values.Where(static a => a.Volume != 0);
+                        foreach (var item in nonEmptyAsks)
                         {
                             if (min == null ||
                                 item.price < min.price)
@@ -1484,8 +1484,8 @@ namespace BRARIVIA.Controls.SmartDom
                     lock (bidDepths)
                     {
                         OBVENO.Types.OBVENOMarketDepthEventArgs? max = null;
-                        var arg = bidDepths.Values.Where(static a => a.Volume != 0);
-                        foreach (var item in arg)
+                        var nonEmptyBids = bidDepths.Values.Where(static a => a.Volume != 0);
+                        foreach (var item in nonEmptyBids)
                         {
                             if (max == null ||
                                 item.price > max.price)
@@ -1512,18 +1512,18 @@ namespace BRARIVIA.Controls.SmartDom
             }
         }
 
-        public void NewTrades(IEnumerable<OBVENO.Types.Tick> obj)
+        public void NewTrades(IEnumerable<OBVENO.Types.Tick> ticks)
         {
             try
             {
                 // Only the last tick of the batch is kept as LastTrade.
-                foreach (var arg in obj)
-                    LastTrade = arg;
+                foreach (var tick in ticks)
+                    LastTrade = tick;
 
                 try
                 {
                     foreach (var column in Columns)
-                        column.NewTrades(obj);
+                        column.NewTrades(ticks);
                 }
                 catch (Exception e)
                 {

@@ -393,11 +393,11 @@ public class BaseColumn : IColumn, INotifyPropertyChanged
 	{
 	}
 
-	public virtual void MarketDepthChanged(IEnumerable<OBVENOMarketDepthEventArgs> obj)
+	public virtual void MarketDepthChanged(IEnumerable<OBVENOMarketDepthEventArgs> updates)
 	{
 	}
 
-	public virtual void BestBidAskUpdates(OBVENOMarketDepthEventArgs obj)
+	public virtual void BestBidAskUpdates(OBVENOMarketDepthEventArgs bestQuote)
 	{
 	}
 

@@ -291,12 +291,12 @@ namespace SyveFen.TradingModule.Columns
         /// Whenever the watched side's best price moves, its old price is handed to UpdatePrice.
         /// The buy column watches the ask and the sell column watches the bid.
         /// </summary>
-        public override void BestBidAskUpdates(OBVENOMarketDepthEventArgs obj)
+        public override void BestBidAskUpdates(OBVENOMarketDepthEventArgs bestQuote)
         {
-            if (obj.type == MarketDataType.Bid)
-                _bestbid = obj;
-            if (obj.type == MarketDataType.Ask)
-                _bestask = obj;
+            if (bestQuote.type == MarketDataType.Bid)
+                _bestbid = bestQuote;
+            if (bestQuote.type == MarketDataType.Ask)
+                _bestask = bestQuote;
 
             // The handler runs only when the price actually changed, so repeated quotes at the
             // same level never reschedule a deletion.

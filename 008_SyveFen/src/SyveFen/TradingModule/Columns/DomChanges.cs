@@ -272,19 +272,19 @@ namespace SyveFen.TradingModule.Columns
             }
         }
 
-        public override void BestBidAskUpdates(OBVENOMarketDepthEventArgs obj)
+        public override void BestBidAskUpdates(OBVENOMarketDepthEventArgs bestQuote)
         {
         
             // Only the side named by Type is checked. When the best price on that side moves, the
             // stored depth for that side is dropped, so the next update at a level becomes a first
             // sighting instead of a diff.
-            if (obj.type == MarketDataType.Bid)
+            if (bestQuote.type == MarketDataType.Bid)
             {
                 if (_bestbid != null)
                 {
                     if (_type is ChangesType.BidChanges or ChangesType.Both)
                     {
-                        if (_bestbid.price != obj.price)
+                        if (_bestbid.price != bestQuote.price)
                         {
                             // With auto-clear, all accumulated changes are also reset, on either
                             // side's move. Unlike ClearValues, _maxValue is left alone.
@@ -300,16 +300,16 @@ namespace SyveFen.TradingModule.Columns
 
                 // The best quote is always stored, even when this side is not tracked, so the
                 // first move after switching Type compares against a current price.
-                _bestbid = obj;
+                _bestbid = bestQuote;
             }
 
-            if (obj.type == MarketDataType.Ask)
+            if (bestQuote.type == MarketDataType.Ask)
             {
                 if (_bestask != null)
                 {
                     if (_type == ChangesType.AskChanges || _type == ChangesType.Both)
                     {
-                        if (_bestask.price != obj.price)
+                        if (_bestask.price != bestQuote.price)
                         {
                             if (_autoclear)
                             {
@@ -321,7 +321,7 @@ namespace SyveFen.TradingModule.Columns
                     }
                 }
 
-                _bestask = obj;
+                _bestask = bestQuote;
             }
         }
 
@@ -332,9 +332,9 @@ namespace SyveFen.TradingModule.Columns
             _maxValue = 0;
         }
 
-        public override void MarketDepthChanged(IEnumerable<OBVENOMarketDepthEventArgs> obj)
+        public override void MarketDepthChanged(IEnumerable<OBVENOMarketDepthEventArgs> updates)
         {
-            foreach (OBVENOMarketDepthEventArgs d in obj)
+            foreach (OBVENOMarketDepthEventArgs d in updates)
             {
                 if (_type != ChangesType.Both)
                 {

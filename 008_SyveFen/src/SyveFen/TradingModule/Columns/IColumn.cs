@@ -55,9 +55,9 @@ namespace SyveFen.TradingModule.Columns
 
         void NewTrades(IEnumerable<Tick> ticks);
 
-        void MarketDepthChanged(IEnumerable<OBVENOMarketDepthEventArgs> obj);
+        void MarketDepthChanged(IEnumerable<OBVENOMarketDepthEventArgs> updates);
 
-        void BestBidAskUpdates(OBVENOMarketDepthEventArgs obj);
+        void BestBidAskUpdates(OBVENOMarketDepthEventArgs bestQuote);
 
         void OnChangeInstrument();
 

@@ -588,7 +588,7 @@ public class Limits : BaseColumn
         }
     }
 
-    public override void MarketDepthChanged(IEnumerable<OBVENOMarketDepthEventArgs> obj)
+    public override void MarketDepthChanged(IEnumerable<OBVENOMarketDepthEventArgs> updates)
     {
         // Cumulative totals in the header change with the book, so the header is flagged for
         // redraw as well.
@@ -597,7 +597,7 @@ public class Limits : BaseColumn
             IsWaitingForRedrawHeader = true;
         }
 
-        base.MarketDepthChanged(obj);
+        base.MarketDepthChanged(updates);
     }
 
     public override string ToString()
