@@ -88,17 +88,17 @@ namespace SyveFen.TradingModule.Columns
                     // Tick.Price holds a count of ticks, so it is scaled by the tick size to get
                     // the level's price. For example, 18250 × 0.25 gives 4562.5, which is what
                     // Draw compares against the row price.
-                    decimal num = (decimal)tick.Price * tickSize;
+                    decimal price = tick.Price * tickSize;
                     // A price move replaces the volume rather than adding to it, so cumulative
                     // totals only ever cover one run of trades at the same price.
-                    if (num > GetPrice())
+                    if (price > GetPrice())
                     {
-                        Update(num, tick.Volume, TickDirection.Up);
+                        Update(price, tick.Volume, TickDirection.Up);
                         continue;
                     }
-                    if (num < GetPrice())
+                    if (price < GetPrice())
                     {
-                        Update(num, tick.Volume, TickDirection.Down);
+                        Update(price, tick.Volume, TickDirection.Down);
                         continue;
                     }
 

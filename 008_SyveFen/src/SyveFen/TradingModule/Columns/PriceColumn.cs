@@ -224,7 +224,7 @@ namespace SyveFen.TradingModule.Columns
             }
 
             var priceString = Dombox.GetPriceString(price);
-            string str = string.Empty;
+            string lastTradeVolumeText = string.Empty;
             var avgPriceHighlighted = false;
             if (price != decimal.Zero)
             {
@@ -249,13 +249,13 @@ namespace SyveFen.TradingModule.Columns
                 // The last trade price is also in ticks. The price check above skips a zero row
                 // price, so a zero row is never marked as the last trade.
                 var priceLastTrade = Dombox.LastTrade.Price * Dombox.TickSize;
-                var flag = price == priceLastTrade;
-                if (flag)
+                var isLastTradeRow = price == priceLastTrade;
+                if (isLastTradeRow)
                 {
                     if (_currentPriceBrush.A != 0)
                         g.FillRectangle(_currentPriceBrush, rectangle);
                     if (_showLastTrade)
-                        str = "(" + Dombox.LastTrade.Volume.ToString(CultureInfo.InvariantCulture) + ")";
+                        lastTradeVolumeText = "(" + Dombox.LastTrade.Volume.ToString(CultureInfo.InvariantCulture) + ")";
                 }
 
                 if (Dombox.CurrentPosition.Volume != decimal.Zero)
@@ -283,7 +283,7 @@ namespace SyveFen.TradingModule.Columns
                         // one band.
                         DrawCellBorder(g, rectangle, (price >= priceLastTrade) ? bv.Upper : bv.Lower, pen);
                     }
-                    else if (flag)
+                    else if (isLastTradeRow)
                         DrawCellBorder(g, rectangle, (priceAvgPrice < priceLastTrade) ? bv.Upper : bv.Lower, pen);
                     else if (price > Min(priceAvgPrice, priceLastTrade) && price < Max(priceAvgPrice, priceLastTrade))
                         DrawCellBorder(g, rectangle, bv.Sides, pen);
@@ -292,7 +292,7 @@ namespace SyveFen.TradingModule.Columns
 
             // On a buy the volume goes before the price, otherwise after it, so the volume sits on
             // the side of the trade direction.
-            var text = Dombox.LastTrade.Direction == TradeDirection.Buy ? str + priceString : priceString + str;
+            var text = Dombox.LastTrade.Direction == TradeDirection.Buy ? lastTradeVolumeText + priceString : priceString + lastTradeVolumeText;
             if (avgPriceHighlighted && Dombox.CurrentPosition.AveragePriceValueType == PositionAveragePriceValueTypes.Gross)
                 text += "(gross)";
 
@@ -417,22 +417,22 @@ namespace SyveFen.TradingModule.Columns
         private void DrawCellBorder(BRARIVIA.Rendering.Context.RenderContext g, Rectangle rectangle, bv type, RenderPen pen)
         {
             // A 1-pixel inset keeps the 2-pixel pen inside the cell, away from its neighbours.
-            const int num = 1;
-            var point = new Point(rectangle.X + num, rectangle.Y + ((type == bv.Upper) ? num : 0));
-            var point2 = new Point(rectangle.X + num, rectangle.Y + rectangle.Height - ((type == bv.Lower) ? num : 0));
-            var point3 = new Point(rectangle.X + rectangle.Width - num, rectangle.Y + ((type == bv.Upper) ? num : 0));
-            var point4 = new Point(rectangle.X + rectangle.Width - num, rectangle.Y + rectangle.Height - ((type == bv.Lower) ? num : 0));
+            const int inset = 1;
+            var topLeft = new Point(rectangle.X + inset, rectangle.Y + ((type == bv.Upper) ? inset : 0));
+            var bottomLeft = new Point(rectangle.X + inset, rectangle.Y + rectangle.Height - ((type == bv.Lower) ? inset : 0));
+            var topRight = new Point(rectangle.X + rectangle.Width - inset, rectangle.Y + ((type == bv.Upper) ? inset : 0));
+            var bottomRight = new Point(rectangle.X + rectangle.Width - inset, rectangle.Y + rectangle.Height - ((type == bv.Lower) ? inset : 0));
             switch (type)
             {
                 case bv.Sides:
-                    g.DrawLine(pen, point.X, point.Y, point2.X, point2.Y);
-                    g.DrawLine(pen, point3.X, point3.Y, point4.X, point4.Y);
+                    g.DrawLine(pen, topLeft.X, topLeft.Y, bottomLeft.X, bottomLeft.Y);
+                    g.DrawLine(pen, topRight.X, topRight.Y, bottomRight.X, bottomRight.Y);
                     break;
                 case bv.Upper:
-                    g.DrawLines(pen, new[] { point2, point, point3, point4 });
+                    g.DrawLines(pen, new[] { bottomLeft, topLeft, topRight, bottomRight });
                     break;
                 case bv.Lower:
-                    g.DrawLines(pen, new[] { point, point2, point4, point3 });
+                    g.DrawLines(pen, new[] { topLeft, bottomLeft, bottomRight, topRight });
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(type), type, null);
