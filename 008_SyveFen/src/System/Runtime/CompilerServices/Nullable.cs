@@ -7,17 +7,17 @@ internal sealed partial class NullableAttribute : Attribute
     /// <summary>
     /// Nullability flags the compiler writes; a single byte is stored as a one-element array.
     /// </summary>
-    public NullableAttribute(byte A_1)
+    public NullableAttribute(byte flag)
     {
-        NullableFlags = new byte[]{A_1};
+        NullableFlags = new byte[]{flag};
     }
 
     /// <summary>
     /// The given array is stored as is, with no copy.
     /// </summary>
-    public NullableAttribute(byte[] A_1)
+    public NullableAttribute(byte[] flags)
     {
-        NullableFlags = A_1;
+        NullableFlags = flags;
     }
 }
 
@@ -27,8 +27,8 @@ internal sealed partial class NullableContextAttribute : Attribute
     /// <summary>
     /// Default nullability for a whole type or method.
     /// </summary>
-    public NullableContextAttribute(byte A_1)
+    public NullableContextAttribute(byte flag)
     {
-        Flag = A_1;
+        Flag = flag;
     }
 }
