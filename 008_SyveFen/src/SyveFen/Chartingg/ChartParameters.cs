@@ -813,8 +813,8 @@ namespace SyveFen.Chartingg
 				if (clusterSettings != null && clusterSettings.CustomRowHeight.Enabled)
 				{
 					ClusterSettings clusterSettings2 = this.ClusterSettings;
-					int? num = ((clusterSettings2 != null) ? new int?(clusterSettings2.CustomRowHeight.Value) : null);
-					return (double)num.Value;
+					int? customRowHeight = ((clusterSettings2 != null) ? new int?(clusterSettings2.CustomRowHeight.Value) : null);
+					return (double)customRowHeight.Value;
 				}
 				return this.rowsHeight;
 			}

@@ -273,13 +273,13 @@ namespace SyveFen.Indicators.Clusters
         /// The shared maximum only grows. When it rises, every profile is rescaled so all of them
         /// share the same proportion.
         /// </summary>
-        private void CalculateProfilesMaxVolume(IMarketProfilesElement obj)
+        private void CalculateProfilesMaxVolume(IMarketProfilesElement element)
         {
             var recalculate = false;
 
-            if (obj.MaxVolume > profilesExpectedMaxVolume)
+            if (element.MaxVolume > profilesExpectedMaxVolume)
             {
-                profilesExpectedMaxVolume = obj.MaxVolume;
+                profilesExpectedMaxVolume = element.MaxVolume;
                 recalculate = true;
             }
 

@@ -109,29 +109,29 @@ namespace SyveFen.Indicators.IndicatorsParameters
             // the loop retries with the newer value, so concurrent subscriptions are not lost.
             add
             {
-                var num = onDataChanged;
-                EventHandler eventHandler;
+                var current = onDataChanged;
+                EventHandler original;
                 do
                 {
-                    eventHandler = num;
-                    EventHandler eventHandler2 = (EventHandler)Delegate.Combine(eventHandler, value);
-                    num = System.Threading.Interlocked.CompareExchange(ref onDataChanged, eventHandler2, eventHandler);
+                    original = current;
+                    EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref onDataChanged, updated, original);
                 }
-                while ((object)num != eventHandler);
+                while ((object)current != original);
             }
             // Same retry loop as add. Removing a handler that was never added leaves the list
             // unchanged.
             remove
             {
-                var obj = onDataChanged;
-                EventHandler eventHandler;
+                var current = onDataChanged;
+                EventHandler original;
                 do
                 {
-                    eventHandler = obj;
-                    EventHandler eventHandler2 = (EventHandler)Delegate.Remove(eventHandler, value);
-                    obj = System.Threading.Interlocked.CompareExchange(ref onDataChanged, eventHandler2, eventHandler);
+                    original = current;
+                    EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref onDataChanged, updated, original);
                 }
-                while ((object)obj != eventHandler);
+                while ((object)current != original);
             }
         }
 
