@@ -59,7 +59,7 @@ namespace BRARIVIA.Controls.Chart
         /// current selection every time, so no state is kept between calls.
         /// </summary>
         public ICommand MoveUpTimeFrameCommand => new DelegateCommand<object>(MoveUpTimeFrame, CheckMoveUpTimeFrame);
-        private void MoveUpTimeFrame(object obj)
+        private void MoveUpTimeFrame(object parameter)
         {
             if (SelectedTimeFrameGroup == null)
                 return;
@@ -87,7 +87,7 @@ namespace BRARIVIA.Controls.Chart
         /// <summary>
         /// The command is enabled only when a group is selected and it is not already first.
         /// </summary>
-        private bool CheckMoveUpTimeFrame(object obj)
+        private bool CheckMoveUpTimeFrame(object parameter)
         {
             if (SelectedTimeFrameGroup == null)
                 return false;
@@ -99,7 +99,7 @@ namespace BRARIVIA.Controls.Chart
         }
 
         public ICommand MoveDnTimeFrameCommand => new DelegateCommand<object>(MoveDnTimeFrame, CheckMoveDnTimeFrame);
-        private void MoveDnTimeFrame(object obj)
+        private void MoveDnTimeFrame(object parameter)
         {
             if (SelectedTimeFrameGroup == null)
                 return;
@@ -123,7 +123,7 @@ namespace BRARIVIA.Controls.Chart
         /// <summary>
         /// The command is enabled only when a group is selected and it is not already last.
         /// </summary>
-        private bool CheckMoveDnTimeFrame(object obj)
+        private bool CheckMoveDnTimeFrame(object parameter)
         {
             if (SelectedTimeFrameGroup == null)
                 return false;
@@ -135,7 +135,7 @@ namespace BRARIVIA.Controls.Chart
         }
 
         public ICommand MoveUpPeriodCommand => new DelegateCommand<object>(MoveUpPeriod, CheckMoveUpPeriod);
-        private void MoveUpPeriod(object obj)
+        private void MoveUpPeriod(object parameter)
         {
             if (SelectedTimeFrameGroup == null || SelectedPeriod == null)
                 return;
@@ -160,7 +160,7 @@ namespace BRARIVIA.Controls.Chart
         /// The command needs both a selected group and a selected period that is not first in that
         /// group.
         /// </summary>
-        private bool CheckMoveUpPeriod(object obj)
+        private bool CheckMoveUpPeriod(object parameter)
         {
             if (SelectedTimeFrameGroup == null)
                 return false;
@@ -175,7 +175,7 @@ namespace BRARIVIA.Controls.Chart
         }
 
         public ICommand MoveDnPeriodCommand => new DelegateCommand<object>(MoveDnPeriod, CheckMoveDnPeriod);
-        private void MoveDnPeriod(object obj)
+        private void MoveDnPeriod(object parameter)
         {
             if (SelectedTimeFrameGroup == null || SelectedPeriod == null)
                 return;
@@ -196,7 +196,7 @@ namespace BRARIVIA.Controls.Chart
         /// The command needs both a selected group and a selected period that is not last in that
         /// group.
         /// </summary>
-        private bool CheckMoveDnPeriod(object obj)
+        private bool CheckMoveDnPeriod(object parameter)
         {
             if (SelectedTimeFrameGroup == null)
                 return false;
@@ -211,14 +211,14 @@ namespace BRARIVIA.Controls.Chart
         }
 
         public ICommand AddPeriodCommand => new DelegateCommand<object>(AddPeriod, CheckAddPeriodCommand);
-        private void AddPeriod(object obj)
+        private void AddPeriod(object parameter)
         {
         }
 
         /// <summary>
         /// Periods are added to the selected group, so the command needs a group to be selected.
         /// </summary>
-        private bool CheckAddPeriodCommand(object obj)
+        private bool CheckAddPeriodCommand(object parameter)
         {
             if (SelectedTimeFrameGroup == null)
                 return false;

@@ -208,8 +208,8 @@ public partial class TimeFrameSelector: INotifyPropertyChanged
     /// <summary>
     /// Релиза свойства типа графиков.
     /// </summary>
-    private static void SetChartPeriodsProperty(DependencyObject obj, DependencyPropertyChangedEventArgs e)
-        => ((TimeFrameSelector)obj).SetChartPeriodsPropertyImpl(e.NewValue as IEnumerable<SyveFen.ChartPeriod>);
+    private static void SetChartPeriodsProperty(DependencyObject selector, DependencyPropertyChangedEventArgs e)
+        => ((TimeFrameSelector)selector).SetChartPeriodsPropertyImpl(e.NewValue as IEnumerable<SyveFen.ChartPeriod>);
     #endregion
 
     #region Методы
