@@ -36,102 +36,100 @@ namespace System.Windows.Media.Imaging
             // Null, empty or whitespace-only text draws nothing and creates no cache entries.
             if (string.IsNullOrWhiteSpace(text))
                 return;
-            Dictionary<bool, Dictionary<FontFamily, Dictionary<char_brush, CachedItemIdentifiable>>> dictionary1;
-            if (!this.x_cachedText.TryGetValue(fontSize, out dictionary1))
+            Dictionary<bool, Dictionary<FontFamily, Dictionary<char_brush, CachedItemIdentifiable>>> byWeight;
+            if (!this.x_cachedText.TryGetValue(fontSize, out byWeight))
             {
-                dictionary1 = new Dictionary<bool, Dictionary<FontFamily, Dictionary<char_brush, CachedItemIdentifiable>>>();
-                this.x_cachedText.Add(fontSize, dictionary1);
+                byWeight = new Dictionary<bool, Dictionary<FontFamily, Dictionary<char_brush, CachedItemIdentifiable>>>();
+                this.x_cachedText.Add(fontSize, byWeight);
             }
-            Dictionary<FontFamily, Dictionary<char_brush, CachedItemIdentifiable>> dictionary2;
-            if (!dictionary1.TryGetValue(isBold, out dictionary2))
+            Dictionary<FontFamily, Dictionary<char_brush, CachedItemIdentifiable>> byFamily;
+            if (!byWeight.TryGetValue(isBold, out byFamily))
             {
-                dictionary2 = new Dictionary<FontFamily, Dictionary<char_brush, CachedItemIdentifiable>>();
-                dictionary1.Add(isBold, dictionary2);
+                byFamily = new Dictionary<FontFamily, Dictionary<char_brush, CachedItemIdentifiable>>();
+                byWeight.Add(isBold, byFamily);
             }
-            Dictionary<char_brush, CachedItemIdentifiable> dictionary1_1;
-            if (!dictionary2.TryGetValue(family, out dictionary1_1))
+            Dictionary<char_brush, CachedItemIdentifiable> glyphsByKey;
+            if (!byFamily.TryGetValue(family, out glyphsByKey))
             {
-                dictionary1_1 = new Dictionary<char_brush, CachedItemIdentifiable>();
-                dictionary2.Add(family, dictionary1_1);
+                glyphsByKey = new Dictionary<char_brush, CachedItemIdentifiable>();
+                byFamily.Add(family, glyphsByKey);
             }
             // Collects only the glyphs that fit within the box width; the first glyph that would
             // overflow stops the run, so text is truncated rather than wrapped.
-            List<CachedItemIdentifiable> cachedItemIdentifiableList = new List<CachedItemIdentifiable>();
-            float num1 = 0.0f;
-            foreach (char key1 in text)
+            List<CachedItemIdentifiable> fittingGlyphs = new List<CachedItemIdentifiable>();
+            float runningWidth = 0.0f;
+            foreach (char character in text)
             {
-                char_brush charBrush = new char_brush();
-                charBrush.set_char(key1);
-                charBrush.set_color(foreColor);
-                char_brush key2 = charBrush;
-                CachedItemIdentifiable cachedItemIdentifiable;
+                char_brush glyphKey = new char_brush();
+                glyphKey.set_char(character);
+                glyphKey.set_color(foreColor);
+                CachedItemIdentifiable glyph;
                 // A glyph is rendered only on first use for this size, weight, family, character
                 // and colour combination.
-                if (!dictionary1_1.TryGetValue(key2, out cachedItemIdentifiable))
+                if (!glyphsByKey.TryGetValue(glyphKey, out glyph))
                 {
                     TextBlock root = new TextBlock()
                     {
-                        Text = key1.ToString(),
+                        Text = character.ToString(),
                         FontFamily = family,
                         FontWeight = isBold ? FontWeights.Bold : FontWeights.Normal,
-                        Foreground = (Brush)new SolidColorBrush(foreColor),
-                        FontSize = (double)fontSize,
+                        Foreground = new SolidColorBrush(foreColor),
+                        FontSize = fontSize,
                         Margin = new Thickness(0.0)
                     };
                     // Display formatting with grayscale rendering keeps glyph bitmaps
                     // pixel-snapped and free of coloured subpixel fringes when blitted.
-                    TextOptions.SetTextFormattingMode((DependencyObject)root, TextFormattingMode.Display);
-                    TextOptions.SetTextRenderingMode((DependencyObject)root, TextRenderingMode.Grayscale);
-                    cachedItemIdentifiable = this.create_identifiable_from_visual((FrameworkElement)root);
-                    dictionary1_1.Add(key2, cachedItemIdentifiable);
+                    TextOptions.SetTextFormattingMode(root, TextFormattingMode.Display);
+                    TextOptions.SetTextRenderingMode(root, TextRenderingMode.Grayscale);
+                    glyph = this.create_identifiable_from_visual(root);
+                    glyphsByKey.Add(glyphKey, glyph);
                 }
                 // Clip on the running width: with a 50 wide box and 12 wide glyphs, four glyphs
                 // fit (48) and the fifth (60) stops the loop.
-                if (num1 + cachedItemIdentifiable.get_x() > dstBoundingRect.Width)
+                if (runningWidth + glyph.get_x() > dstBoundingRect.Width)
                     break;
-                cachedItemIdentifiableList.Add(cachedItemIdentifiable);
-                num1 += cachedItemIdentifiable.get_x();
+                fittingGlyphs.Add(glyph);
+                runningWidth += glyph.get_x();
             }
             // Nothing fits when even the first glyph is wider than the box.
-            if (cachedItemIdentifiableList.Count == 0)
+            if (fittingGlyphs.Count == 0)
                 return;
             // Total width and tallest glyph height drive the alignment offsets below.
-            float num2 = cachedItemIdentifiableList.Sum<CachedItemIdentifiable>((Func<CachedItemIdentifiable, float>)(a => a.get_x()));
-            float num3 = cachedItemIdentifiableList.Max<CachedItemIdentifiable>((Func<CachedItemIdentifiable, float>)(a => a.get_y()));
+            float textWidth = fittingGlyphs.Sum(a => a.get_x());
+            float tallestGlyphHeight = fittingGlyphs.Max(a => a.get_y());
             double x = dstBoundingRect.X;
             double y = dstBoundingRect.Y;
             // Near (or any other value) keeps the left edge; Far right-aligns; Center splits the
             // slack, e.g. width 100 and text 40 gives an offset of 30.
             if (stringFormat.Alignment == System.Drawing.StringAlignment.Far)
-                x = dstBoundingRect.X + dstBoundingRect.Width - (double)num2;
+                x = dstBoundingRect.X + dstBoundingRect.Width - textWidth;
             else if (stringFormat.Alignment == System.Drawing.StringAlignment.Center)
-                x += (dstBoundingRect.Width - (double)num2) / 2.0;
+                x += (dstBoundingRect.Width - textWidth) / 2.0;
             // Vertical alignment uses the tallest glyph, so the line is placed as one block of
             // that height.
             if (stringFormat.LineAlignment == System.Drawing.StringAlignment.Far)
-                y = dstBoundingRect.Y + dstBoundingRect.Height - (double)num3;
+                y = dstBoundingRect.Y + dstBoundingRect.Height - tallestGlyphHeight;
             else if (stringFormat.LineAlignment == System.Drawing.StringAlignment.Center)
-                y += (dstBoundingRect.Height - (double)num3) / 2.0;
-            foreach (CachedItemIdentifiable identifiable in cachedItemIdentifiableList)
+                y += (dstBoundingRect.Height - tallestGlyphHeight) / 2.0;
+            foreach (CachedItemIdentifiable fittingGlyph in fittingGlyphs)
             {
-                double num4 = x;
                 // Each glyph is shifted down by the difference from the tallest glyph so all
                 // glyphs share a bottom edge.
-                this.draw_cached_image_element(identifiable, new Rect(0.0, 0.0, (double)identifiable.get_x(), (double)identifiable.get_y()), new Point(num4, y - (double)identifiable.get_y() + (double)num3), wb);
-                x += (double)identifiable.get_x();
+                this.draw_cached_image_element(fittingGlyph, new Rect(0.0, 0.0, fittingGlyph.get_x(), fittingGlyph.get_y()), new Point(x, y - fittingGlyph.get_y() + tallestGlyphHeight), wb);
+                x += fittingGlyph.get_x();
             }
         }
 
-        private CachedItemIdentifiable create_identifiable_from_visual(FrameworkElement a)
+        private CachedItemIdentifiable create_identifiable_from_visual(FrameworkElement element)
         {
-            return new CachedItemIdentifiable(this.m_textElementCache.get_cached_visual_image(a));
+            return new CachedItemIdentifiable(this.m_textElementCache.get_cached_visual_image(element));
         }
 
-        private void draw_cached_image_element(CachedItemIdentifiable a, Rect b, Point e, WriteableBitmap g)
+        private void draw_cached_image_element(CachedItemIdentifiable glyph, Rect sourceRect, Point destination, WriteableBitmap bitmap)
         {
             // Copies the whole cached glyph to a rectangle of its own size at the target point, so
             // no scaling takes place.
-            WriteableBitmapExtensions.Blit(g, new Rect(e.X, e.Y, (double)a.get_x(), (double)a.get_y()), a.get_cached_bitmap_image(), b);
+            WriteableBitmapExtensions.Blit(bitmap, new Rect(destination.X, destination.Y, glyph.get_x(), glyph.get_y()), glyph.get_cached_bitmap_image(), sourceRect);
         }
 
         public void Duspose()
@@ -168,73 +166,72 @@ namespace System.Windows.Media.Imaging
                 if (this.m_framework_element != null)
                     return this.m_framework_element.GetHashCode();
                 Size size = this.m_size;
-                int num1 = size.Width.GetHashCode();
+                int widthHash = size.Width.GetHashCode();
                 size = this.m_size;
-                int num2 = size.Height.GetHashCode();
-                int num3 = num1 ^ num2;
+                int heightHash = size.Height.GetHashCode();
+                int hash = widthHash ^ heightHash;
                 // Linear gradients hash by their stops and end points so equal-looking brushes
                 // built separately map to the same key.
                 if (this.m_brush is LinearGradientBrush)
                 {
-                    foreach (GradientStop gradientStop in ((GradientBrush)((LinearGradientBrush)this.m_brush)).GradientStops)
+                    foreach (GradientStop gradientStop in ((LinearGradientBrush)this.m_brush).GradientStops)
                     {
-                        int num4 = num3 ^ gradientStop.Color.GetHashCode();
+                        int hashWithColor = hash ^ gradientStop.Color.GetHashCode();
                         double offset = gradientStop.Offset;
-                        int num5 = offset.GetHashCode();
-                        num3 = num4 ^ num5;
+                        int offsetHash = offset.GetHashCode();
+                        hash = hashWithColor ^ offsetHash;
                     }
-                    int num6 = num3;
                     Point point = ((LinearGradientBrush)this.m_brush).StartPoint;
-                    int hashCode = point.GetHashCode();
-                    int num7 = num6 ^ hashCode;
+                    int startPointHash = point.GetHashCode();
+                    int hashWithStartPoint = hash ^ startPointHash;
                     point = ((LinearGradientBrush)this.m_brush).EndPoint;
-                    int num8 = point.GetHashCode();
-                    num3 = num7 ^ num8;
+                    int endPointHash = point.GetHashCode();
+                    hash = hashWithStartPoint ^ endPointHash;
                 }
                 else
-                    num3 ^= this.m_brush.GetHashCode();
-                return num3;
+                    hash ^= this.m_brush.GetHashCode();
+                return hash;
             }
 
             public override bool Equals(object obj)
             {
-                TextDrawer.brush_or_framework_element framework_element1 = obj as TextDrawer.brush_or_framework_element;
-                if (framework_element1 == null)
+                TextDrawer.brush_or_framework_element other = obj as TextDrawer.brush_or_framework_element;
+                if (other == null)
                     return false;
                 // Element keys compare only the element; size and brush stay unset for them.
                 if (this.m_framework_element != null)
-                    return this.m_framework_element.Equals((object)framework_element1.m_framework_element);
-                Size size = framework_element1.m_size;
-                double width1 = size.Width;
+                    return this.m_framework_element.Equals(other.m_framework_element);
+                Size size = other.m_size;
+                double otherWidth = size.Width;
                 size = this.m_size;
-                double width2 = size.Width;
-                if (width1 != width2)
+                double width = size.Width;
+                if (otherWidth != width)
                     return false;
-                size = framework_element1.m_size;
-                double height1 = size.Height;
+                size = other.m_size;
+                double otherHeight = size.Height;
                 size = this.m_size;
-                double height2 = size.Height;
-                if (height1 != height2)
+                double height = size.Height;
+                if (otherHeight != height)
                     return false;
                 if (!(this.m_brush is LinearGradientBrush))
-                    return this.m_brush.Equals(framework_element1.m_brush);
+                    return this.m_brush.Equals(other.m_brush);
                 // A gradient brush matches only another linear gradient with the same start, end
                 // and stop sequence in order.
-                if (!(framework_element1.m_brush is LinearGradientBrush) || ((LinearGradientBrush)this.m_brush).StartPoint != ((LinearGradientBrush)framework_element1.m_brush).StartPoint || ((LinearGradientBrush)this.m_brush).EndPoint != ((LinearGradientBrush)framework_element1.m_brush).EndPoint)
+                if (!(other.m_brush is LinearGradientBrush) || ((LinearGradientBrush)this.m_brush).StartPoint != ((LinearGradientBrush)other.m_brush).StartPoint || ((LinearGradientBrush)this.m_brush).EndPoint != ((LinearGradientBrush)other.m_brush).EndPoint)
                     return false;
-                GradientStopCollection gradientStops1 = ((GradientBrush)((LinearGradientBrush)this.m_brush)).GradientStops;
-                GradientStopCollection gradientStops2 = ((GradientBrush)((LinearGradientBrush)framework_element1.m_brush)).GradientStops;
-                if (gradientStops1.Count != gradientStops2.Count)
+                GradientStopCollection stops = ((LinearGradientBrush)this.m_brush).GradientStops;
+                GradientStopCollection otherStops = ((LinearGradientBrush)other.m_brush).GradientStops;
+                if (stops.Count != otherStops.Count)
                     return false;
-                for (int index = 0; index < gradientStops1.Count; ++index)
+                for (int index = 0; index < stops.Count; ++index)
                 {
-                    GradientStop gradientStop1 = gradientStops1[index];
-                    GradientStop gradientStop2 = gradientStops2[index];
-                    if (gradientStop1.Color != gradientStop2.Color)
+                    GradientStop stop = stops[index];
+                    GradientStop otherStop = otherStops[index];
+                    if (stop.Color != otherStop.Color)
                         return false;
-                    double offset1 = gradientStop1.Offset;
-                    double offset2 = gradientStop2.Offset;
-                    if (offset1 != offset2)
+                    double offset = stop.Offset;
+                    double otherOffset = otherStop.Offset;
+                    if (offset != otherOffset)
                         return false;
                 }
                 return true;
@@ -250,11 +247,11 @@ namespace System.Windows.Media.Imaging
             private float m_x;
             private float m_y;
 
-            public CachedItemIdentifiable(WriteableBitmap a)
+            public CachedItemIdentifiable(WriteableBitmap bitmap)
             {
-                this.m_cached_bitmap_image = a;
-                this.set_x((float)this.m_cached_bitmap_image.PixelWidth);
-                this.set_y((float)this.m_cached_bitmap_image.PixelHeight);
+                this.m_cached_bitmap_image = bitmap;
+                this.set_x(this.m_cached_bitmap_image.PixelWidth);
+                this.set_y(this.m_cached_bitmap_image.PixelHeight);
             }
 
             public WriteableBitmap get_cached_bitmap_image()
@@ -323,10 +320,10 @@ namespace System.Windows.Media.Imaging
 
             public override bool Equals(object obj)
             {
-                TextDrawer.char_brush charBrush = obj as TextDrawer.char_brush;
-                if (charBrush == null)
+                TextDrawer.char_brush other = obj as TextDrawer.char_brush;
+                if (other == null)
                     return false;
-                return charBrush.get_char() == this.get_char() && charBrush.get_color() == this.get_color();
+                return other.get_char() == this.get_char() && other.get_color() == this.get_color();
             }
         }
 
@@ -370,22 +367,22 @@ namespace System.Windows.Media.Imaging
                 // hold again.
                 while (this.c_size > element_cache.MAX_CACHE_SIZE || this.m_lru_queue.Count > element_cache.MAX_CACHE_ITEMS_COUNT)
                 {
-                    Tuple<TextDrawer.brush_or_framework_element, TextDrawer.element_cache.cache_type> tuple = this.m_lru_queue.First.Value;
+                    Tuple<TextDrawer.brush_or_framework_element, TextDrawer.element_cache.cache_type> entry = this.m_lru_queue.First.Value;
                     this.m_lru_queue.RemoveFirst();
-                    switch (tuple.Item2)
+                    switch (entry.Item2)
                     {
                         case TextDrawer.element_cache.cache_type.cached_bitmap_image:
-                            this.c_size -= this.m_element_bitmap_cache[tuple.Item1].Length;
-                            this.m_element_bitmap_cache.Remove(tuple.Item1);
+                            this.c_size -= this.m_element_bitmap_cache[entry.Item1].Length;
+                            this.m_element_bitmap_cache.Remove(entry.Item1);
                             continue;
                         case TextDrawer.element_cache.cache_type.cached_rotated_bitmap_image:
-                            this.c_size -= this.m_element_rotated_bitmap_cache[tuple.Item1].Length * 4;
-                            this.m_element_rotated_bitmap_cache.Remove(tuple.Item1);
+                            this.c_size -= this.m_element_rotated_bitmap_cache[entry.Item1].Length * 4;
+                            this.m_element_rotated_bitmap_cache.Remove(entry.Item1);
                             continue;
                         case TextDrawer.element_cache.cache_type.cached_visual_image:
-                            WriteableBitmap writeableBitmap = this.m_element_visual_cache[tuple.Item1];
-                            this.c_size -= ((BitmapSource)writeableBitmap).PixelHeight * ((BitmapSource)writeableBitmap).PixelWidth * 4;
-                            this.m_element_visual_cache.Remove(tuple.Item1);
+                            WriteableBitmap bitmap = this.m_element_visual_cache[entry.Item1];
+                            this.c_size -= bitmap.PixelHeight * bitmap.PixelWidth * 4;
+                            this.m_element_visual_cache.Remove(entry.Item1);
                             continue;
                         default:
                             throw new Exception(global::al.hf(2067418175));
@@ -397,92 +394,92 @@ namespace System.Windows.Media.Imaging
             /// Replacing an existing key adjusts the size but keeps the queue position and skips
             /// eviction, so the size may exceed the limit until the next insertion.
             /// </summary>
-            public void add_cached_bitmap_image(Size a, Brush b, byte[] e)
+            public void add_cached_bitmap_image(Size size, Brush brush, byte[] bytes)
             {
-                TextDrawer.brush_or_framework_element key = new TextDrawer.brush_or_framework_element(a, b);
+                TextDrawer.brush_or_framework_element key = new TextDrawer.brush_or_framework_element(size, brush);
                 if (this.m_element_bitmap_cache.ContainsKey(key))
                 {
                     this.c_size -= this.m_element_bitmap_cache[key].Length;
-                    this.m_element_bitmap_cache[key] = e;
-                    this.c_size += e.Length;
+                    this.m_element_bitmap_cache[key] = bytes;
+                    this.c_size += bytes.Length;
                 }
                 else
                 {
-                    this.m_element_bitmap_cache.Add(key, e);
-                    this.c_size += e.Length;
+                    this.m_element_bitmap_cache.Add(key, bytes);
+                    this.c_size += bytes.Length;
                     this.m_lru_queue.AddLast(new Tuple<TextDrawer.brush_or_framework_element, TextDrawer.element_cache.cache_type>(key, TextDrawer.element_cache.cache_type.cached_bitmap_image));
                     this.remove_last();
                 }
             }
 
-            public byte[] try_get_cached_bitmap_image(Size a, Brush b)
+            public byte[] try_get_cached_bitmap_image(Size size, Brush brush)
             {
-                byte[] numArray;
-                return this.m_element_bitmap_cache.TryGetValue(new TextDrawer.brush_or_framework_element(a, b), out numArray) ? numArray : (byte[])null;
+                byte[] bytes;
+                return this.m_element_bitmap_cache.TryGetValue(new TextDrawer.brush_or_framework_element(size, brush), out bytes) ? bytes : null;
             }
 
             /// <summary>
             /// Each call builds a new key from the element instance, so a freshly created TextBlock
             /// never matches an earlier one; this level mainly tracks size and eviction.
             /// </summary>
-            public WriteableBitmap get_cached_visual_image(FrameworkElement a)
+            public WriteableBitmap get_cached_visual_image(FrameworkElement element)
             {
-                TextDrawer.brush_or_framework_element key = new TextDrawer.brush_or_framework_element(a);
+                TextDrawer.brush_or_framework_element key = new TextDrawer.brush_or_framework_element(element);
                 WriteableBitmap cachedVisualImage;
                 if (!this.m_element_visual_cache.TryGetValue(key, out cachedVisualImage))
                 {
                     // The returned bitmap stays referenced by the caller after eviction here, so
                     // eviction frees memory only once callers drop it.
-                    cachedVisualImage = element_cache.create_bitmap_visual(a);
+                    cachedVisualImage = element_cache.create_bitmap_visual(element);
                     this.m_element_visual_cache.Add(key, cachedVisualImage);
-                    this.c_size += ((BitmapSource)cachedVisualImage).PixelWidth * ((BitmapSource)cachedVisualImage).PixelHeight * 4;
+                    this.c_size += cachedVisualImage.PixelWidth * cachedVisualImage.PixelHeight * 4;
                     this.m_lru_queue.AddLast(new Tuple<TextDrawer.brush_or_framework_element, TextDrawer.element_cache.cache_type>(key, TextDrawer.element_cache.cache_type.cached_visual_image));
                 }
                 this.remove_last();
                 return cachedVisualImage;
             }
 
-            private static WriteableBitmap create_bitmap_visual(FrameworkElement a)
+            private static WriteableBitmap create_bitmap_visual(FrameworkElement element)
             {
                 // Measures with unbounded space so the element takes its natural size before being
                 // arranged at the origin.
-                a.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                a.Arrange(new Rect(new Point(0.0, 0.0), a.DesiredSize));
-                Size desiredSize = a.DesiredSize;
+                element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                element.Arrange(new Rect(new Point(0.0, 0.0), element.DesiredSize));
+                Size desiredSize = element.DesiredSize;
                 // Fractional desired sizes are truncated, which can trim up to one pixel from the
                 // right or bottom edge.
                 int width = Math.Max(1, (int)desiredSize.Width);
-                desiredSize = a.DesiredSize;
+                desiredSize = element.DesiredSize;
                 int height = Math.Max(1, (int)desiredSize.Height);
                 // Pbgra32 at 96 DPI makes one device-independent unit one pixel, matching the four
                 // bytes per pixel counted in the cache size.
                 RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap(width, height, 96.0, 96.0, PixelFormats.Pbgra32);
-                renderTargetBitmap.Render((Visual)a);
-                return new WriteableBitmap((BitmapSource)renderTargetBitmap);
+                renderTargetBitmap.Render(element);
+                return new WriteableBitmap(renderTargetBitmap);
             }
 
-            public void add_cached_rotated_bitmap_image(Size a, Brush b, int[] e)
+            public void add_cached_rotated_bitmap_image(Size size, Brush brush, int[] pixels)
             {
-                TextDrawer.brush_or_framework_element key = new TextDrawer.brush_or_framework_element(a, b);
+                TextDrawer.brush_or_framework_element key = new TextDrawer.brush_or_framework_element(size, brush);
                 if (this.m_element_rotated_bitmap_cache.ContainsKey(key))
                 {
                     this.c_size -= this.m_element_rotated_bitmap_cache[key].Length * 4;
-                    this.m_element_rotated_bitmap_cache[key] = e;
-                    this.c_size += e.Length * 4;
+                    this.m_element_rotated_bitmap_cache[key] = pixels;
+                    this.c_size += pixels.Length * 4;
                 }
                 else
                 {
-                    this.m_element_rotated_bitmap_cache.Add(key, e);
-                    this.c_size += e.Length * 4;
+                    this.m_element_rotated_bitmap_cache.Add(key, pixels);
+                    this.c_size += pixels.Length * 4;
                     this.m_lru_queue.AddLast(new Tuple<TextDrawer.brush_or_framework_element, TextDrawer.element_cache.cache_type>(key, TextDrawer.element_cache.cache_type.cached_rotated_bitmap_image));
                     this.remove_last();
                 }
             }
 
-            public int[] try_get_cached_rotated_bitmap_image(Size a, Brush b)
+            public int[] try_get_cached_rotated_bitmap_image(Size size, Brush brush)
             {
-                int[] numArray;
-                return this.m_element_rotated_bitmap_cache.TryGetValue(new TextDrawer.brush_or_framework_element(a, b), out numArray) ? numArray : (int[])null;
+                int[] pixels;
+                return this.m_element_rotated_bitmap_cache.TryGetValue(new TextDrawer.brush_or_framework_element(size, brush), out pixels) ? pixels : null;
             }
 
             public void clear()
