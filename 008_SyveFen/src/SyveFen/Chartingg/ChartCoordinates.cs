@@ -176,14 +176,14 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 
 	public string TryGetMinimizedVolumeString(decimal value)
 	{
-		decimal num = Math.Abs(value);
+		decimal magnitude = Math.Abs(value);
 		if (_parameters.Settings.MinimizeValues)
 		{
 			// The absolute value is used only to choose the scale, so negative volumes keep their
 			// sign. A value of exactly 1000 is not shortened.
-			if (num > 1000m)
+			if (magnitude > 1000m)
 			{
-				if (num < 1000000m)
+				if (magnitude < 1000000m)
 				{
 					return string.Format(_parameters.Settings.VolumeValuesFormat + al.hf(2067423386), value / 1000m);
 				}
@@ -212,21 +212,21 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 
 	public int GetXByBarInTheVisibleRegion(int bar, bool isStartOfBar = true)
 	{
-		int i = GetXByBarNumber(_parameters.CachedLastVisibleBarNumber - bar);
+		int x = GetXByBarNumber(_parameters.CachedLastVisibleBarNumber - bar);
 		// -1 means the bar lies outside the visible width.
-		if (i > 0 && i < RightTop.X)
+		if (x > 0 && x < RightTop.X)
 		{
 			if (isStartOfBar)
 			{
-				return i;
+				return x;
 			}
 			// This gives the bar centre: start + 1 + half the bar width, rounded.
-			return Convert.ToInt32(Math.Round(Convert.ToDouble((decimal)(i + 1) + _parameters.BarsWidth / 2m), 0));
+			return Convert.ToInt32(Math.Round(Convert.ToDouble((decimal)(x + 1) + _parameters.BarsWidth / 2m), 0));
 		}
 		return -1;
 	}
 
-	public int GetXByBarNumber(int i)
+	public int GetXByBarNumber(int barNumber)
 	{
 		int value;
 		// Access to the cache is locked because it may be read and cleared from different threads.
@@ -235,16 +235,16 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 			// The cache is keyed only by bar number, so ClearBarsCache must run whenever RightTop,
 			// the offset, the bar width or the spacing changes. Otherwise stale X values are
 			// returned.
-			if (!_cashedXByBars.TryGetValue(i, out value))
+			if (!_cashedXByBars.TryGetValue(barNumber, out value))
 			{
 				// X counts leftward from the right edge minus the cached offset, so bar number 0
 				// is the rightmost slot. With RightTop.X 800, offset 50, bar width 8 and spacing
 				// 2, bar 0 sits at 740 and bar 1 at 730. The result is clamped into int range
 				// before the cast.
-				decimal num = (decimal)(RightTop.X - _parameters.CachedOffsetX) - (decimal)(i + 1) * (_parameters.BarsWidth + _parameters.SpacingBetweenBars);
-				num = Math.Max(int.MinValue, num);
-				int num2 = (int)Math.Min(2147483647m, num);
-				_cashedXByBars.Add(i, value = num2);
+				decimal exactX = (decimal)(RightTop.X - _parameters.CachedOffsetX) - (decimal)(barNumber + 1) * (_parameters.BarsWidth + _parameters.SpacingBetweenBars);
+				exactX = Math.Max(int.MinValue, exactX);
+				int clampedX = (int)Math.Min(int.MaxValue, exactX);
+				_cashedXByBars.Add(barNumber, value = clampedX);
 			}
 		}
 		return value;
@@ -259,13 +259,13 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 	{
 		// The +0.5 puts the value at the centre of its row. With a height of 400, LowerPrice 100
 		// and 10-pixel rows, value 105 maps to 400 - 5.5*10 = 345.
-		double num = (double)ChartArea.Height - ((double)value - (double)_parameters.LowerPrice + 0.5) * (double)_parameters.RowsHeight + (double)AdditionalY;
-		int num2 = ((num < -2147483648.0) ? int.MinValue : ((!(num > 2147483647.0)) ? Convert.ToInt32(num) : int.MaxValue));
-		if (onlyInsideOfChartArea && num2 > ChartArea.Height)
+		double exactY = (double)ChartArea.Height - (value - (double)_parameters.LowerPrice + 0.5) * _parameters.RowsHeight + (double)AdditionalY;
+		int y = ((exactY < int.MinValue) ? int.MinValue : ((!(exactY > int.MaxValue)) ? Convert.ToInt32(exactY) : int.MaxValue));
+		if (onlyInsideOfChartArea && y > ChartArea.Height)
 		{
-			num2 = Height + 10;
+			y = Height + 10;
 		}
-		return num2;
+		return y;
 	}
 
 	public int GetYByPrice(decimal price, bool isStartOfPriceLevel)
@@ -288,21 +288,21 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 
 	public int GetYByPrice(int price, bool isStartOfPriceLevel, bool hideInvisibleElements)
 	{
-		int num = price - _parameters.LowerPrice;
+		int rowsAboveLowerPrice = price - _parameters.LowerPrice;
 		// A row's start is its top edge, one row above its lower boundary, because Y grows
 		// downward.
-		double num2 = (double)(ChartArea.Height - (num + 1) * _parameters.RowsHeight) + (double)AdditionalY;
+		double exactY = (double)(ChartArea.Height - (rowsAboveLowerPrice + 1) * _parameters.RowsHeight) + (double)AdditionalY;
 		if (!isStartOfPriceLevel)
 		{
-			num2 = (double)(ChartArea.Height - num * _parameters.RowsHeight) - _parameters.RowsHeight / 2.0 + (double)AdditionalY;
+			exactY = (double)(ChartArea.Height - rowsAboveLowerPrice * _parameters.RowsHeight) - _parameters.RowsHeight / 2.0 + (double)AdditionalY;
 		}
-		int num3 = (int)num2;
+		int y = (int)exactY;
 		// Points below the chart area are pushed past the bottom so callers draw them off-screen.
-		if (hideInvisibleElements && num3 > ChartArea.Height)
+		if (hideInvisibleElements && y > ChartArea.Height)
 		{
-			num3 = Height + 10;
+			y = Height + 10;
 		}
-		return num3;
+		return y;
 	}
 
 	public void ClearBarsCache()
@@ -315,12 +315,12 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 
 	public int GetXByBar(int bar, bool isStartOfBar)
 	{
-		int i = GetXByBarNumber(_parameters.CachedLastVisibleBarNumber - bar);
+		int x = GetXByBarNumber(_parameters.CachedLastVisibleBarNumber - bar);
 		if (!isStartOfBar)
 		{
-			return Convert.ToInt32(Math.Round(Convert.ToDouble((decimal)(i + 1) + _parameters.BarsWidth / 2m), 0));
+			return Convert.ToInt32(Math.Round(Convert.ToDouble((decimal)(x + 1) + _parameters.BarsWidth / 2m), 0));
 		}
-		return i;
+		return x;
 	}
 
 	/// <summary>
@@ -347,15 +347,15 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 
 	public void ChangeRowsHeight(decimal newHeight)
 	{
-		double num = (double)ChartArea.Height / _parameters.RowsHeight;
+		double visibleLevels = (double)ChartArea.Height / _parameters.RowsHeight;
 		_parameters.IsAutoScaleDisabled = true;
 		// Zooming keeps the visible centre in place. With a height of 400 and rows going from 10
-		// to 20 pixels, visible levels drop from 40 to 20, so num2 is -10 and LowerPrice rises by
+		// to 20 pixels, visible levels drop from 40 to 20, so levelShift is -10 and LowerPrice rises by
 		// 10. Half the lost rows come off each side.
-		int num2 = (int)(((double)ChartArea.Height / (double)newHeight - num) / 2.0);
+		int levelShift = (int)(((double)ChartArea.Height / (double)newHeight - visibleLevels) / 2.0);
 		_parameters.RowsHeight = (double)newHeight;
 		_parameters.IsAutoScaleDisabled = true;
-		_parameters.LowerPrice -= num2;
+		_parameters.LowerPrice -= levelShift;
 	}
 
 	public void MoveChartUpAndDown(int offset)
@@ -366,9 +366,9 @@ public class ChartCoordinates : IChart, IContainer, IMouseLocationInfo,
 		// stays in AdditionalY. With 10-pixel rows and an AdditionalY of 25, LowerPrice gains 2
 		// and AdditionalY becomes 5. The int cast truncates toward zero, so negative offsets
 		// behave the same way.
-		int num = (int)((double)AdditionalY / _parameters.RowsHeight);
-		_parameters.LowerPrice += num;
-		AdditionalY -= (int)((double)num * _parameters.RowsHeight);
+		int wholeRows = (int)((double)AdditionalY / _parameters.RowsHeight);
+		_parameters.LowerPrice += wholeRows;
+		AdditionalY -= (int)((double)wholeRows * _parameters.RowsHeight);
 	}
 
 	public void EnableAutoScale()

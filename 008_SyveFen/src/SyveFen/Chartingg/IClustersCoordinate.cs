@@ -9,7 +9,7 @@ namespace SyveFen.Chartingg
 
         int LastVisibleBarNumber { get; }
 
-        int GetXByBarNumber(int i);
+        int GetXByBarNumber(int barNumber);
 
         int GetYByPrice(int price, bool isStartOfPriceLevel);
     }
