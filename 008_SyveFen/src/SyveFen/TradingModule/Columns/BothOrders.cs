@@ -224,53 +224,53 @@ public class BothOrders : BaseColumn
 				color = _modifyBrush;
 			}
 		}
-		string text = string.Empty;
-		decimal num = 0m;
-		string text2 = string.Empty;
-		decimal num2 = 0m;
+		string buyLabel = string.Empty;
+		decimal buyVolume = 0m;
+		string sellLabel = string.Empty;
+		decimal sellVolume = 0m;
 		// Later orders overwrite the colour and label, so with mixed kinds the last order decides
 		// the suffix while the number stays the running total. For example, 2 limit and 3 stop
 		// buys at one price show "5S" when the stop comes last.
-		foreach (OBVENO.DataFeedsCore.Order item in Dombox.GetOrdersBytPrice(price))
+		foreach (OBVENO.DataFeedsCore.Order order in Dombox.GetOrdersBytPrice(price))
 		{
-			if (item.Direction == OBVENO.DataFeedsCore.OrderDirections.Buy)
+			if (order.Direction == OBVENO.DataFeedsCore.OrderDirections.Buy)
 			{
-				num += item.Unfilled;
-				if (item.Type == OBVENO.DataFeedsCore.OrderTypes.Limit)
+				buyVolume += order.Unfilled;
+				if (order.Type == OBVENO.DataFeedsCore.OrderTypes.Limit)
 				{
 					color = _buyOrderVolumeBrush;
-					text = num + "L";
+					buyLabel = buyVolume + "L";
 				}
 				else
 				{
 					color = _buyOrderVolumeBrush;
-					text = num + "S";
+					buyLabel = buyVolume + "S";
 				}
 			}
-			if (item.Direction == OBVENO.DataFeedsCore.OrderDirections.Sell)
+			if (order.Direction == OBVENO.DataFeedsCore.OrderDirections.Sell)
 			{
 				// Sell volume is subtracted so it shows as negative, for example two unfilled
 				// sells of 1 and 4 give "-5L".
-				num2 -= item.Unfilled;
-				if (item.Type == OBVENO.DataFeedsCore.OrderTypes.Limit)
+				sellVolume -= order.Unfilled;
+				if (order.Type == OBVENO.DataFeedsCore.OrderTypes.Limit)
 				{
-					text2 = $"{num2}L";
+					sellLabel = $"{sellVolume}L";
 					color = _sellOrderVolumeBrush;
 				}
 				else
 				{
-					text2 = $"{num2}S";
+					sellLabel = $"{sellVolume}S";
 					color = _sellOrderVolumeBrush;
 				}
 			}
 		}
 		// Linked orders replace the buy label with "O" and take the modify colour, but their
 		// volume is still added to the buy total.
-		foreach (OBVENO.DataFeedsCore.Order item2 in Dombox.GetOcoOrdersByPrice(price))
+		foreach (OBVENO.DataFeedsCore.Order ocoOrder in Dombox.GetOcoOrdersByPrice(price))
 		{
-			num += item2.Unfilled;
+			buyVolume += ocoOrder.Unfilled;
 			color = _modifyBrush;
-			text = "O";
+			buyLabel = "O";
 		}
 		// The row the move started from stays highlighted until the move ends.
 		if (price == _lastClickPrice)
@@ -278,19 +278,19 @@ public class BothOrders : BaseColumn
 			color = _modifyBrush;
 		}
 		g.FillRectangle(color, rectangle);
-		string text4 = string.Empty;
-		if (text != string.Empty)
+		string label = string.Empty;
+		if (buyLabel != string.Empty)
 		{
-			text4 = text;
+			label = buyLabel;
 		}
 		// Buy and sell labels at one price are joined with a slash, for example "3L/-2L".
-		if (text2 != string.Empty)
+		if (sellLabel != string.Empty)
 		{
-			text4 = ((!(text4 != string.Empty)) ? text2 : (text4 + "/" + text2));
+			label = ((!(label != string.Empty)) ? sellLabel : (label + "/" + sellLabel));
 		}
-		if (text4 != string.Empty)
+		if (label != string.Empty)
 		{
-			g.DrawString(text4, RenderFont, TextBrush, rectangle, ColorHelper.StringCenterFormat);
+			g.DrawString(label, RenderFont, TextBrush, rectangle, ColorHelper.StringCenterFormat);
 		}
 	}
 

@@ -278,22 +278,22 @@ namespace SyveFen.TradingModule.Columns
 
         #region Methods
 
-        public override void BestBidAskUpdates(OBVENOMarketDepthEventArgs obj)
+        public override void BestBidAskUpdates(OBVENOMarketDepthEventArgs bestQuote)
         {
-            if (obj.type == MarketDataType.Bid)
+            if (bestQuote.type == MarketDataType.Bid)
             {
-                _bestbid = obj;
+                _bestbid = bestQuote;
             }
 
-            if (obj.type == MarketDataType.Ask)
+            if (bestQuote.type == MarketDataType.Ask)
             {
-                _bestask = obj;
+                _bestask = bestQuote;
             }
         }
 
         public override void NewTrades(IEnumerable<Tick> ticks)
         {
-            foreach (var obj in ticks)
+            foreach (var tick in ticks)
             {
                 if (UseReset)
                 {
@@ -301,13 +301,13 @@ namespace SyveFen.TradingModule.Columns
                     // so the boundary follows trade time, not the wall clock. While _resetTime is
                     // default, as after UseReset is set, the first tick always clears and sets a
                     // new boundary.
-                    if (obj.Time > _resetTime)
+                    if (tick.Time > _resetTime)
                     {
                         _dictionary.Clear();
                         // The next boundary is the start of the current interval plus
                         // ResetInterval minutes. With a 5-minute interval, a tick at 10:07:42
                         // gives a start of 10:05 and a boundary of 10:10.
-                        _resetTime = GetBeginTime(obj.Time).AddMinutes(ResetInterval);
+                        _resetTime = GetBeginTime(tick.Time).AddMinutes(ResetInterval);
                     }
                 }
 
@@ -316,7 +316,7 @@ namespace SyveFen.TradingModule.Columns
                 // decimal price used as the dictionary key, the same scale Draw and DrawFlush use
                 // to look rows up. For example, a tick price of 4250 with TickSize 0.25 gives the
                 // key 1062.5.
-                var price = obj.Price * Dombox.TickSize;
+                var price = tick.Price * Dombox.TickSize;
 
                 // Every traded price gets an entry, even when the selected Type ignores the tick.
                 // Such entries keep a zero total and Draw skips them.
@@ -327,43 +327,43 @@ namespace SyveFen.TradingModule.Columns
                 {
                     case InformationType.Trades:
                     case InformationType.HistogramVolume:
-                        _dictionary[price].First += obj.Volume;
+                        _dictionary[price].First += tick.Volume;
                         updateFlag = true;
                         break;
                     case InformationType.Sells:
-                        if (obj.Direction != TradeDirection.Sell)
+                        if (tick.Direction != TradeDirection.Sell)
                             break;
 
-                        _dictionary[price].First += obj.Volume;
+                        _dictionary[price].First += tick.Volume;
                         updateFlag = true;
                         break;
                     case InformationType.Buys:
-                        if (obj.Direction != TradeDirection.Buy)
+                        if (tick.Direction != TradeDirection.Buy)
                             break;
 
-                        _dictionary[price].First += obj.Volume;
+                        _dictionary[price].First += tick.Volume;
                         updateFlag = true;
                         break;
                     case InformationType.Betweens:
-                        if (obj.Direction != TradeDirection.Between)
+                        if (tick.Direction != TradeDirection.Between)
                             break;
 
-                        _dictionary[price].First += obj.Volume;
+                        _dictionary[price].First += tick.Volume;
                         updateFlag = true;
                         break;
                     case InformationType.AboveAsks:
                         // A buy only counts above the ask once a best ask has been received.
                         // Before that, matching trades add nothing.
-                        if (obj.Direction == TradeDirection.Buy && _bestask != null && obj.Price > _bestask.price)
+                        if (tick.Direction == TradeDirection.Buy && _bestask != null && tick.Price > _bestask.price)
                         {
-                            _dictionary[price].First += obj.Volume;
+                            _dictionary[price].First += tick.Volume;
                             updateFlag = true;
                         }
                         break;
                     case InformationType.BelowBids:
-                        if (obj.Direction == TradeDirection.Sell && _bestbid != null && obj.Price < _bestbid.price)
+                        if (tick.Direction == TradeDirection.Sell && _bestbid != null && tick.Price < _bestbid.price)
                         {
-                            _dictionary[price].First += obj.Volume;
+                            _dictionary[price].First += tick.Volume;
                             updateFlag = true;
                         }
                         break;
@@ -371,9 +371,9 @@ namespace SyveFen.TradingModule.Columns
                         // The change in open interest is only counted when both this tick and the
                         // previous one carry a non-zero value, so the first tick, or one missing
                         // OI, adds nothing at its price.
-                        if (obj.OI != decimal.Zero && _latestOi != decimal.Zero)
+                        if (tick.OI != decimal.Zero && _latestOi != decimal.Zero)
                         {
-                            var diff = obj.OI - _latestOi;
+                            var diff = tick.OI - _latestOi;
                             _dictionary[price].First += diff;
                             updateFlag = true;
                         }
@@ -382,7 +382,7 @@ namespace SyveFen.TradingModule.Columns
 
                 // The last OI is stored for every tick, whatever Type is chosen, so a later switch
                 // to OpenInterest begins from the most recent value.
-                _latestOi = obj.OI;
+                _latestOi = tick.OI;
 
                 if (updateFlag)
                 {
