@@ -112,172 +112,172 @@ internal sealed class BittrexHubClient : BaseLoggerSource
 	/// so concurrent calls never lose a handler. Removing a handler that was never added leaves the
 	/// list unchanged.
 	/// </summary>
-	public void AddOnConnected(Action p)
+	public void AddOnConnected(Action handler)
 	{
-		Action action = _onConnected;
-		Action action2;
+		Action current = _onConnected;
+		Action original;
 		do
 		{
-			action2 = action;
-			Action value = (Action)Delegate.Combine(action2, p);
-			action = Interlocked.CompareExchange(ref _onConnected, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action updated = (Action)Delegate.Combine(original, handler);
+			current = Interlocked.CompareExchange(ref _onConnected, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void RemoveOnConnected(Action p)
+	public void RemoveOnConnected(Action handler)
 	{
-		Action action = _onConnected;
-		Action action2;
+		Action current = _onConnected;
+		Action original;
 		do
 		{
-			action2 = action;
-			Action value = (Action)Delegate.Remove(action2, p);
-			action = Interlocked.CompareExchange(ref _onConnected, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action updated = (Action)Delegate.Remove(original, handler);
+			current = Interlocked.CompareExchange(ref _onConnected, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void AddOnDisconnected(Action p)
+	public void AddOnDisconnected(Action handler)
 	{
-		Action action = _onClosed;
-		Action action2;
+		Action current = _onClosed;
+		Action original;
 		do
 		{
-			action2 = action;
-			Action value = (Action)Delegate.Combine(action2, p);
-			action = Interlocked.CompareExchange(ref _onClosed, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action updated = (Action)Delegate.Combine(original, handler);
+			current = Interlocked.CompareExchange(ref _onClosed, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void RemoveOnDisconnected(Action p)
+	public void RemoveOnDisconnected(Action handler)
 	{
-		Action action = _onClosed;
-		Action action2;
+		Action current = _onClosed;
+		Action original;
 		do
 		{
-			action2 = action;
-			Action value = (Action)Delegate.Remove(action2, p);
-			action = Interlocked.CompareExchange(ref _onClosed, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action updated = (Action)Delegate.Remove(original, handler);
+			current = Interlocked.CompareExchange(ref _onClosed, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void AddOnError(Action<Exception> p)
+	public void AddOnError(Action<Exception> handler)
 	{
-		Action<Exception> action = _onError;
-		Action<Exception> action2;
+		Action<Exception> current = _onError;
+		Action<Exception> original;
 		do
 		{
-			action2 = action;
-			Action<Exception> value = (Action<Exception>)Delegate.Combine(action2, p);
-			action = Interlocked.CompareExchange(ref _onError, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<Exception> updated = (Action<Exception>)Delegate.Combine(original, handler);
+			current = Interlocked.CompareExchange(ref _onError, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void RemoveOnError(Action<Exception> p)
+	public void RemoveOnError(Action<Exception> handler)
 	{
-		Action<Exception> action = _onError;
-		Action<Exception> action2;
+		Action<Exception> current = _onError;
+		Action<Exception> original;
 		do
 		{
-			action2 = action;
-			Action<Exception> value = (Action<Exception>)Delegate.Remove(action2, p);
-			action = Interlocked.CompareExchange(ref _onError, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<Exception> updated = (Action<Exception>)Delegate.Remove(original, handler);
+			current = Interlocked.CompareExchange(ref _onError, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void AddOnExchangeState(Action<ExchangeStateResponse> p)
+	public void AddOnExchangeState(Action<ExchangeStateResponse> handler)
 	{
-		Action<ExchangeStateResponse> action = _onExchangeStateUpdated;
-		Action<ExchangeStateResponse> action2;
+		Action<ExchangeStateResponse> current = _onExchangeStateUpdated;
+		Action<ExchangeStateResponse> original;
 		do
 		{
-			action2 = action;
-			Action<ExchangeStateResponse> value = (Action<ExchangeStateResponse>)Delegate.Combine(action2, p);
-			action = Interlocked.CompareExchange(ref _onExchangeStateUpdated, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<ExchangeStateResponse> updated = (Action<ExchangeStateResponse>)Delegate.Combine(original, handler);
+			current = Interlocked.CompareExchange(ref _onExchangeStateUpdated, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void RemoveOnExchangeState(Action<ExchangeStateResponse> p)
+	public void RemoveOnExchangeState(Action<ExchangeStateResponse> handler)
 	{
-		Action<ExchangeStateResponse> action = _onExchangeStateUpdated;
-		Action<ExchangeStateResponse> action2;
+		Action<ExchangeStateResponse> current = _onExchangeStateUpdated;
+		Action<ExchangeStateResponse> original;
 		do
 		{
-			action2 = action;
-			Action<ExchangeStateResponse> value = (Action<ExchangeStateResponse>)Delegate.Remove(action2, p);
-			action = Interlocked.CompareExchange(ref _onExchangeStateUpdated, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<ExchangeStateResponse> updated = (Action<ExchangeStateResponse>)Delegate.Remove(original, handler);
+			current = Interlocked.CompareExchange(ref _onExchangeStateUpdated, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void AddOnMarketSummaries(Action<AllMarketsSummariesResponse> p)
+	public void AddOnMarketSummaries(Action<AllMarketsSummariesResponse> handler)
 	{
-		Action<AllMarketsSummariesResponse> action = _onAllMarketsUpdated;
-		Action<AllMarketsSummariesResponse> action2;
+		Action<AllMarketsSummariesResponse> current = _onAllMarketsUpdated;
+		Action<AllMarketsSummariesResponse> original;
 		do
 		{
-			action2 = action;
-			Action<AllMarketsSummariesResponse> value = (Action<AllMarketsSummariesResponse>)Delegate.Combine(action2, p);
-			action = Interlocked.CompareExchange(ref _onAllMarketsUpdated, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<AllMarketsSummariesResponse> updated = (Action<AllMarketsSummariesResponse>)Delegate.Combine(original, handler);
+			current = Interlocked.CompareExchange(ref _onAllMarketsUpdated, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void RemoveOnMarketSummaries(Action<AllMarketsSummariesResponse> p)
+	public void RemoveOnMarketSummaries(Action<AllMarketsSummariesResponse> handler)
 	{
-		Action<AllMarketsSummariesResponse> action = _onAllMarketsUpdated;
-		Action<AllMarketsSummariesResponse> action2;
+		Action<AllMarketsSummariesResponse> current = _onAllMarketsUpdated;
+		Action<AllMarketsSummariesResponse> original;
 		do
 		{
-			action2 = action;
-			Action<AllMarketsSummariesResponse> value = (Action<AllMarketsSummariesResponse>)Delegate.Remove(action2, p);
-			action = Interlocked.CompareExchange(ref _onAllMarketsUpdated, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<AllMarketsSummariesResponse> updated = (Action<AllMarketsSummariesResponse>)Delegate.Remove(original, handler);
+			current = Interlocked.CompareExchange(ref _onAllMarketsUpdated, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void AddOnBalance(Action<BalanceModelResponse> p)
+	public void AddOnBalance(Action<BalanceModelResponse> handler)
 	{
-		Action<BalanceModelResponse> action = _onAccountBalanceUpdated;
-		Action<BalanceModelResponse> action2;
+		Action<BalanceModelResponse> current = _onAccountBalanceUpdated;
+		Action<BalanceModelResponse> original;
 		do
 		{
-			action2 = action;
-			Action<BalanceModelResponse> value = (Action<BalanceModelResponse>)Delegate.Combine(action2, p);
-			action = Interlocked.CompareExchange(ref _onAccountBalanceUpdated, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<BalanceModelResponse> updated = (Action<BalanceModelResponse>)Delegate.Combine(original, handler);
+			current = Interlocked.CompareExchange(ref _onAccountBalanceUpdated, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void RemoveOnBalance(Action<BalanceModelResponse> p)
+	public void RemoveOnBalance(Action<BalanceModelResponse> handler)
 	{
-		Action<BalanceModelResponse> action = _onAccountBalanceUpdated;
-		Action<BalanceModelResponse> action2;
+		Action<BalanceModelResponse> current = _onAccountBalanceUpdated;
+		Action<BalanceModelResponse> original;
 		do
 		{
-			action2 = action;
-			Action<BalanceModelResponse> value = (Action<BalanceModelResponse>)Delegate.Remove(action2, p);
-			action = Interlocked.CompareExchange(ref _onAccountBalanceUpdated, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<BalanceModelResponse> updated = (Action<BalanceModelResponse>)Delegate.Remove(original, handler);
+			current = Interlocked.CompareExchange(ref _onAccountBalanceUpdated, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void AddOnOrder(Action<OrderModelResponse> p)
+	public void AddOnOrder(Action<OrderModelResponse> handler)
 	{
-		Action<OrderModelResponse> action = _onAccountOrderUpdated;
-		Action<OrderModelResponse> action2;
+		Action<OrderModelResponse> current = _onAccountOrderUpdated;
+		Action<OrderModelResponse> original;
 		do
 		{
-			action2 = action;
-			Action<OrderModelResponse> value = (Action<OrderModelResponse>)Delegate.Combine(action2, p);
-			action = Interlocked.CompareExchange(ref _onAccountOrderUpdated, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<OrderModelResponse> updated = (Action<OrderModelResponse>)Delegate.Combine(original, handler);
+			current = Interlocked.CompareExchange(ref _onAccountOrderUpdated, updated, original);
+		} while ((object)current != original);
 	}
 
-	public void RemoveOnOrder(Action<OrderModelResponse> p)
+	public void RemoveOnOrder(Action<OrderModelResponse> handler)
 	{
-		Action<OrderModelResponse> action = _onAccountOrderUpdated;
-		Action<OrderModelResponse> action2;
+		Action<OrderModelResponse> current = _onAccountOrderUpdated;
+		Action<OrderModelResponse> original;
 		do
 		{
-			action2 = action;
-			Action<OrderModelResponse> value = (Action<OrderModelResponse>)Delegate.Remove(action2, p);
-			action = Interlocked.CompareExchange(ref _onAccountOrderUpdated, value, action2);
-		} while ((object)action != action2);
+			original = current;
+			Action<OrderModelResponse> updated = (Action<OrderModelResponse>)Delegate.Remove(original, handler);
+			current = Interlocked.CompareExchange(ref _onAccountOrderUpdated, updated, original);
+		} while ((object)current != original);
 	}
 
 	#endregion

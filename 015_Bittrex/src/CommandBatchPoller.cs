@@ -81,8 +81,8 @@ internal sealed class CommandBatchPoller : BaseLoggerSource, IDisposable
 		do
 		{
 			comparand = previous;
-			Action<BaseResponse> value2 = (Action<BaseResponse>)Delegate.Combine(comparand, handler);
-			previous = Interlocked.CompareExchange(ref m_onResponse, value2, comparand);
+			Action<BaseResponse> updated = (Action<BaseResponse>)Delegate.Combine(comparand, handler);
+			previous = Interlocked.CompareExchange(ref m_onResponse, updated, comparand);
 		}
 		while (previous != comparand);
 	}
@@ -94,8 +94,8 @@ internal sealed class CommandBatchPoller : BaseLoggerSource, IDisposable
 		do
 		{
 			comparand = previous;
-			Action<BaseResponse> value2 = (Action<BaseResponse>)Delegate.Remove(comparand, handler);
-			previous = Interlocked.CompareExchange(ref m_onResponse, value2, comparand);
+			Action<BaseResponse> updated = (Action<BaseResponse>)Delegate.Remove(comparand, handler);
+			previous = Interlocked.CompareExchange(ref m_onResponse, updated, comparand);
 		}
 		while (previous != comparand);
 	}
@@ -111,8 +111,8 @@ internal sealed class CommandBatchPoller : BaseLoggerSource, IDisposable
 		do
 		{
 			comparand = previous;
-			Func<bool> value2 = (Func<bool>)Delegate.Combine(comparand, condition);
-			previous = Interlocked.CompareExchange(ref m_onAccountInformationRequest, value2, comparand);
+			Func<bool> updated = (Func<bool>)Delegate.Combine(comparand, condition);
+			previous = Interlocked.CompareExchange(ref m_onAccountInformationRequest, updated, comparand);
 		}
 		while (previous != comparand);
 	}
@@ -124,8 +124,8 @@ internal sealed class CommandBatchPoller : BaseLoggerSource, IDisposable
 		do
 		{
 			comparand = previous;
-			Func<bool> value2 = (Func<bool>)Delegate.Remove(comparand, condition);
-			previous = Interlocked.CompareExchange(ref m_onAccountInformationRequest, value2, comparand);
+			Func<bool> updated = (Func<bool>)Delegate.Remove(comparand, condition);
+			previous = Interlocked.CompareExchange(ref m_onAccountInformationRequest, updated, comparand);
 		}
 		while (previous != comparand);
 	}
@@ -137,8 +137,8 @@ internal sealed class CommandBatchPoller : BaseLoggerSource, IDisposable
 		do
 		{
 			comparand = previous;
-			Action<string, CommandBase, BaseResponse> value2 = (Action<string, CommandBase, BaseResponse>)Delegate.Combine(comparand, handler);
-			previous = Interlocked.CompareExchange(ref m_fnProcessError, value2, comparand);
+			Action<string, CommandBase, BaseResponse> updated = (Action<string, CommandBase, BaseResponse>)Delegate.Combine(comparand, handler);
+			previous = Interlocked.CompareExchange(ref m_fnProcessError, updated, comparand);
 		}
 		while (previous != comparand);
 	}
@@ -150,8 +150,8 @@ internal sealed class CommandBatchPoller : BaseLoggerSource, IDisposable
 		do
 		{
 			comparand = previous;
-			Action<string, CommandBase, BaseResponse> value2 = (Action<string, CommandBase, BaseResponse>)Delegate.Remove(comparand, handler);
-			previous = Interlocked.CompareExchange(ref m_fnProcessError, value2, comparand);
+			Action<string, CommandBase, BaseResponse> updated = (Action<string, CommandBase, BaseResponse>)Delegate.Remove(comparand, handler);
+			previous = Interlocked.CompareExchange(ref m_fnProcessError, updated, comparand);
 		}
 		while (previous != comparand);
 	}
