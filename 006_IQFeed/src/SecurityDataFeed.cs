@@ -41,8 +41,8 @@ internal sealed class SecurityDataFeed
         do
         {
             comparand = original;
-            var value2 = (Action<Security, MarketDepth[]>)Delegate.Combine(comparand, value);
-            original = Interlocked.CompareExchange(ref _marketDepth, value2, comparand);
+            var updated = (Action<Security, MarketDepth[]>)Delegate.Combine(comparand, value);
+            original = Interlocked.CompareExchange(ref _marketDepth, updated, comparand);
         }
         while (original != comparand);
     }
@@ -55,8 +55,8 @@ internal sealed class SecurityDataFeed
         do
         {
             comparand = original;
-            var value2 = (Action<Security, MarketDepth[]>)Delegate.Remove(comparand, value);
-            original = Interlocked.CompareExchange(ref _marketDepth, value2, comparand);
+            var updated = (Action<Security, MarketDepth[]>)Delegate.Remove(comparand, value);
+            original = Interlocked.CompareExchange(ref _marketDepth, updated, comparand);
         }
         while (original != comparand);
     }
@@ -69,8 +69,8 @@ internal sealed class SecurityDataFeed
         do
         {
             comparand = original;
-            var value2 = (Action<Trade>)Delegate.Combine(comparand, value);
-            original = Interlocked.CompareExchange(ref _newTrade, value2, comparand);
+            var updated = (Action<Trade>)Delegate.Combine(comparand, value);
+            original = Interlocked.CompareExchange(ref _newTrade, updated, comparand);
         }
         while (original != comparand);
     }
@@ -83,8 +83,8 @@ internal sealed class SecurityDataFeed
         do
         {
             comparand = original;
-            var value2 = (Action<Trade>)Delegate.Remove(comparand, value);
-            original = Interlocked.CompareExchange(ref _newTrade, value2, comparand);
+            var updated = (Action<Trade>)Delegate.Remove(comparand, value);
+            original = Interlocked.CompareExchange(ref _newTrade, updated, comparand);
         }
         while (original != comparand);
     }
@@ -97,8 +97,8 @@ internal sealed class SecurityDataFeed
         do
         {
             comparand = original;
-            var value2 = (Action<MarketDepth>)Delegate.Combine(comparand, value);
-            original = Interlocked.CompareExchange(ref _newDoM, value2, comparand);
+            var updated = (Action<MarketDepth>)Delegate.Combine(comparand, value);
+            original = Interlocked.CompareExchange(ref _newDoM, updated, comparand);
         }
         while (original != comparand);
     }
@@ -111,8 +111,8 @@ internal sealed class SecurityDataFeed
         do
         {
             comparand = original;
-            var value2 = (Action<MarketDepth>)Delegate.Remove(comparand, value);
-            original = Interlocked.CompareExchange(ref _newDoM, value2, comparand);
+            var updated = (Action<MarketDepth>)Delegate.Remove(comparand, value);
+            original = Interlocked.CompareExchange(ref _newDoM, updated, comparand);
         }
         while (original != comparand);
     }
