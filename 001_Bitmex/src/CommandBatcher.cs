@@ -65,80 +65,80 @@ internal sealed class CommandBatcher : BaseLoggerSource, IDisposable
 	/// </summary>
 	public void AddResponseHandler(Action<BaseResponse> callback)
 	{
-		Action<BaseResponse> action;
-		Action<BaseResponse> action2 = ResponseAttached;
+		Action<BaseResponse> original;
+		Action<BaseResponse> current = ResponseAttached;
 		do
 		{
-			action = action2;
-			Action<BaseResponse> value = (Action<BaseResponse>)Delegate.Combine(action, callback);
-			action2 = System.Threading.Interlocked.CompareExchange(ref ResponseAttached, value, action);
+			original = current;
+			Action<BaseResponse> updated = (Action<BaseResponse>)Delegate.Combine(original, callback);
+			current = System.Threading.Interlocked.CompareExchange(ref ResponseAttached, updated, original);
 		}
-		while ((object)action2 != action);
+		while ((object)current != original);
 	}
 
 	public void RemoveResponseHandler(Action<BaseResponse> callback)
 	{
-		Action<BaseResponse> action;
-		Action<BaseResponse> action2 = ResponseAttached;
+		Action<BaseResponse> original;
+		Action<BaseResponse> current = ResponseAttached;
 		do
 		{
-			action = action2;
-			Action<BaseResponse> value = (Action<BaseResponse>)Delegate.Remove(action, callback);
-			action2 = System.Threading.Interlocked.CompareExchange(ref ResponseAttached, value, action);
+			original = current;
+			Action<BaseResponse> updated = (Action<BaseResponse>)Delegate.Remove(original, callback);
+			current = System.Threading.Interlocked.CompareExchange(ref ResponseAttached, updated, original);
 		}
-		while ((object)action2 != action);
+		while ((object)current != original);
 	}
 
 	public void AddReadyCheck(Func<bool> callback)
 	{
-		Func<bool> func;
-		Func<bool> func2 = ContinueAttached;
+		Func<bool> original;
+		Func<bool> current = ContinueAttached;
 		do
 		{
-			func = func2;
-			Func<bool> value = (Func<bool>)Delegate.Combine(func, callback);
-			func2 = System.Threading.Interlocked.CompareExchange(ref ContinueAttached, value, func);
+			original = current;
+			Func<bool> updated = (Func<bool>)Delegate.Combine(original, callback);
+			current = System.Threading.Interlocked.CompareExchange(ref ContinueAttached, updated, original);
 		}
-		while ((object)func2 != func);
+		while ((object)current != original);
 	}
 
 	public void RemoveReadyCheck(Func<bool> callback)
 	{
-		Func<bool> func;
-		Func<bool> func2 = ContinueAttached;
+		Func<bool> original;
+		Func<bool> current = ContinueAttached;
 		do
 		{
-			func = func2;
-			Func<bool> value = (Func<bool>)Delegate.Remove(func, callback);
-			func2 = System.Threading.Interlocked.CompareExchange(ref ContinueAttached, value, func);
+			original = current;
+			Func<bool> updated = (Func<bool>)Delegate.Remove(original, callback);
+			current = System.Threading.Interlocked.CompareExchange(ref ContinueAttached, updated, original);
 		}
-		while ((object)func2 != func);
+		while ((object)current != original);
 	}
 
 	public void AddErrorHandler(Action<string, BaseCommand, BaseResponse> callback)
 	{
-		Action<string, BaseCommand, BaseResponse> action;
-		Action<string, BaseCommand, BaseResponse> action2 = CommandFailed;
+		Action<string, BaseCommand, BaseResponse> original;
+		Action<string, BaseCommand, BaseResponse> current = CommandFailed;
 		do
 		{
-			action = action2;
-			Action<string, BaseCommand, BaseResponse> value = (Action<string, BaseCommand, BaseResponse>)Delegate.Combine(action, callback);
-			action2 = System.Threading.Interlocked.CompareExchange(ref CommandFailed, value, action);
+			original = current;
+			Action<string, BaseCommand, BaseResponse> updated = (Action<string, BaseCommand, BaseResponse>)Delegate.Combine(original, callback);
+			current = System.Threading.Interlocked.CompareExchange(ref CommandFailed, updated, original);
 		}
-		while ((object)action2 != action);
+		while ((object)current != original);
 	}
 
 	public void RemoveErrorHandler(Action<string, BaseCommand, BaseResponse> callback)
 	{
-		Action<string, BaseCommand, BaseResponse> action;
-		Action<string, BaseCommand, BaseResponse> action2 = CommandFailed;
+		Action<string, BaseCommand, BaseResponse> original;
+		Action<string, BaseCommand, BaseResponse> current = CommandFailed;
 		do
 		{
-			action = action2;
-			Action<string, BaseCommand, BaseResponse> value = (Action<string, BaseCommand, BaseResponse>)Delegate.Remove(action, callback);
-			action2 = System.Threading.Interlocked.CompareExchange(ref CommandFailed, value, action);
+			original = current;
+			Action<string, BaseCommand, BaseResponse> updated = (Action<string, BaseCommand, BaseResponse>)Delegate.Remove(original, callback);
+			current = System.Threading.Interlocked.CompareExchange(ref CommandFailed, updated, original);
 		}
-		while ((object)action2 != action);
+		while ((object)current != original);
 	}
 
 	public void Enqueue<TCommand>(Action<TCommand> configuration)
