@@ -224,9 +224,9 @@ internal static class BitmexConverters
         var signature = getSignature(apiSecret, nonce);
         return new object[] { apiKey, timestamp, signature };
 
-        static string getSignature(string apiSecret2, string nonce)
+        static string getSignature(string secret, string nonce)
         {
-            var keyBytes = Encoding.UTF8.GetBytes(apiSecret2);
+            var keyBytes = Encoding.UTF8.GetBytes(secret);
             var valueBytes = Encoding.UTF8.GetBytes(nonce);
 
             using var hmacsha256 = new HMACSHA256(keyBytes);

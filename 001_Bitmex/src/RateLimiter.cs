@@ -38,7 +38,7 @@ sealed class RateLimiter
         if (_requests.Count <= GetMaxRequests())
             return;
         // Drops timestamps from earlier seconds, leaving only the current second's entries.
-        for (var dateTime2 = _requests.Peek(); dateTime2 < dateTime; dateTime2 = _requests.Peek())
+        for (var oldestRequest = _requests.Peek(); oldestRequest < dateTime; oldestRequest = _requests.Peek())
             _requests.Dequeue();
         if (_requests.Count < GetMaxRequests())
             return;
