@@ -88,28 +88,28 @@ public class Panel : IPanel, IIndicatorContainer, IContainer
         // in between, so concurrent adds are not lost.
         add
         {
-            Action<Rectangle> action;
-            Action<Rectangle> source = _onChange;
+            Action<Rectangle> original;
+            Action<Rectangle> current = _onChange;
             do
             {
-                action = source;
-                Action<Rectangle> value2 = (Action<Rectangle>)Delegate.Combine(action, value);
-                source = Interlocked.CompareExchange(ref _onChange, value2, action);
+                original = current;
+                Action<Rectangle> updated = (Action<Rectangle>)Delegate.Combine(original, value);
+                current = Interlocked.CompareExchange(ref _onChange, updated, original);
             }
-            while (source != action);
+            while (current != original);
         }
         // Same compare-and-swap loop as add, for unsubscribing.
         remove
         {
-            Action<Rectangle> action;
-            Action<Rectangle> source = _onChange;
+            Action<Rectangle> original;
+            Action<Rectangle> current = _onChange;
             do
             {
-                action = source;
-                Action<Rectangle> value2 = (Action<Rectangle>)Delegate.Remove(action, value);
-                source = Interlocked.CompareExchange(ref _onChange, value2, action);
+                original = current;
+                Action<Rectangle> updated = (Action<Rectangle>)Delegate.Remove(original, value);
+                current = Interlocked.CompareExchange(ref _onChange, updated, original);
             }
-            while (source != action);
+            while (current != original);
         }
     }
     public decimal Maximum
