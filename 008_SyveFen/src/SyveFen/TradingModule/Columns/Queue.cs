@@ -56,26 +56,26 @@ namespace SyveFen.TradingModule.Columns
             var brush = ColumnBrush;
 
             // Both sides are always read, even when Side shows only one of them.
-            decimal volumeBefore = Dombox.GetVolumeBefore(price, OrderDirections.Buy);
-            decimal volumeBefore2 = Dombox.GetVolumeBefore(price, OrderDirections.Sell);
+            decimal buyVolumeBefore = Dombox.GetVolumeBefore(price, OrderDirections.Buy);
+            decimal sellVolumeBefore = Dombox.GetVolumeBefore(price, OrderDirections.Sell);
 
-            decimal str;
+            decimal shownVolume;
 
             switch (Side)
             {
-                case QueueVisualType.Bid: str = volumeBefore; break;
-                case QueueVisualType.Offer: str = volumeBefore2; break;
-                case QueueVisualType.Both: str = Math.Max(volumeBefore, volumeBefore2); break;
+                case QueueVisualType.Bid: shownVolume = buyVolumeBefore; break;
+                case QueueVisualType.Offer: shownVolume = sellVolumeBefore; break;
+                case QueueVisualType.Both: shownVolume = Math.Max(buyVolumeBefore, sellVolumeBefore); break;
                 // A Side value outside the enum shows nothing, because only positive values are
                 // drawn.
-                default: str = 0; break;
+                default: shownVolume = 0; break;
             }
 
 
             g.FillRectangle(brush, rect);
             // Zero or negative volume leaves the cell blank.
-            if (str > 0)
-                g.DrawString(str.ToString(), RenderFont, TextBrush, rect, ColorHelper.StringCenterFormat);
+            if (shownVolume > 0)
+                g.DrawString(shownVolume.ToString(), RenderFont, TextBrush, rect, ColorHelper.StringCenterFormat);
         }
 
         public override void DrawButton(BRARIVIA.Rendering.Context.RenderContext g, int x, int y, int height, int width)
