@@ -65,13 +65,13 @@ sealed class BitmexRestClient : BaseLoggerSource
             try {
                 var httpWebRequest = CreateRequest(command, out var json);
 
-                string s2;
+                string bodyLogText;
                 if (!json.IsNullOrWhiteSpace())
-                    s2 = StringTable.ls(-770917099) + json;
+                    bodyLogText = StringTable.ls(-770917099) + json;
                 else
-                    s2 = string.Empty;
+                    bodyLogText = string.Empty;
 
-                ((ILoggerSource) this).LogDebug(StringTable.ls(-770916884),  httpWebRequest.RequestUri,  s2);
+                ((ILoggerSource) this).LogDebug(StringTable.ls(-770916884),  httpWebRequest.RequestUri,  bodyLogText);
 
                 baseRestResponse.ResponseRaw = ReadResponse(httpWebRequest);
                 ((ILoggerSource) this).LogDebug(StringTable.ls(-770917114),  baseRestResponse.ResponseRaw);
