@@ -1699,8 +1699,8 @@ public partial class BinanceConnector : BaseConnector<BaseResponse, string, stri
 
         // The lower bound of the change range is the smaller of the free balance and the trading
         // balance, never below zero.
-        var t1 = Math.Min(freeBalance ?? 0, tradingBalance ?? 0);
-        t1 = Math.Max(0, t1);
+        var min = Math.Min(freeBalance ?? 0, tradingBalance ?? 0);
+        min = Math.Max(0, min);
 
         // Margin can be withdrawn down to the maintenance margin. It is further capped below by
         // what keeps the position at its initial margin at the current mark price.
@@ -1710,10 +1710,9 @@ public partial class BinanceConnector : BaseConnector<BaseResponse, string, stri
         // For example, a mark of 100, volume 2 and 10x leverage give 20.
         var initialMargin = position.Security.MarkPrice * Math.Abs(position.Volume) * (1 / risk.Leverage);
 
-        var t2 = positionMargin - initialMargin ?? 0;
+        var marginAboveInitial = positionMargin - initialMargin ?? 0;
 
-        var min = t1;
-        var max = Math.Max(0, Math.Min(marginRate, t2));
+        var max = Math.Max(0, Math.Min(marginRate, marginAboveInitial));
 
         return (min, max);
     }
