@@ -311,11 +311,11 @@ public partial class TimeFrameSelector: INotifyPropertyChanged
             // columnsCount starts at 0 although the two fixed columns remain. The first buttons at
             // index 2 and 3 therefore add columns before any index goes past the fixed ones.
             var columnsCount = 0;
-            foreach (var p in _timeFrames.TimeFrames)
+            foreach (var group in _timeFrames.TimeFrames)
             {
                 // Groups with no values or an unsupported type get no row at all. Disallowed types
                 // still get a row, but it is disabled.
-                if (!p.TimeFrameValues.Any() || _notSupportedPeriods.Contains(p.ChartType))
+                if (!group.TimeFrameValues.Any() || _notSupportedPeriods.Contains(group.ChartType))
                 {
                     continue;
                 }
@@ -325,12 +325,12 @@ public partial class TimeFrameSelector: INotifyPropertyChanged
                 MainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(2) });
                 MainGrid.RowDefinitions.Add(new RowDefinition());
                 row += 2;
-                var enabled = IsAllowed(types, p.ChartType);
+                var enabled = IsAllowed(types, group.ChartType);
                 var label = new System.Windows.Controls.TextBlock()
                 {
                     IsEnabled = enabled,
-                    Tag = p,
-                    Text = converter.GetDisplayName(p.ChartType),
+                    Tag = group,
+                    Text = converter.GetDisplayName(group.ChartType),
                 };
                 MainGrid.Children.Add(label);
                 label.SetValue(Grid.RowProperty, row);
@@ -338,7 +338,7 @@ public partial class TimeFrameSelector: INotifyPropertyChanged
                 // Button columns start at 2, to the right of the title column 0 and the separator
                 // column 1.
                 var columnIndex = 1;
-                var periods = p.TimeFrameValues.ToArray();
+                var periods = group.TimeFrameValues.ToArray();
                 foreach (var val in periods)
                 {
                     columnIndex++;
@@ -352,7 +352,7 @@ public partial class TimeFrameSelector: INotifyPropertyChanged
                     
                     // The tag holds both the group and the value. This lets
                     // SetChartPeriodsPropertyImpl re-enable buttons later without rebuilding them.
-                    var tag = new Tuple<TimeFrameGroup, BaseTimeFrameValue>(p, val);
+                    var tag = new Tuple<TimeFrameGroup, BaseTimeFrameValue>(group, val);
                     var btn = new Button()
                     {
                         IsEnabled = enabled,
@@ -360,7 +360,7 @@ public partial class TimeFrameSelector: INotifyPropertyChanged
                         Style = buttonStyle,
                         Tag = tag,
                     };
-                    void OnClick(object sender, RoutedEventArgs e1)
+                    void OnClick(object sender, RoutedEventArgs e)
                     {
                         var pair = ((Button)sender).Tag as Tuple<TimeFrameGroup, BaseTimeFrameValue>;
                         var parameters = CreateParameters(pair.Item1.ChartType, pair.Item2);
