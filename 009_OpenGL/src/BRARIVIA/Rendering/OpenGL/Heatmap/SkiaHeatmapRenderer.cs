@@ -180,9 +180,9 @@ public partial class SkiaHeatmapRenderer : Renderers.IRenderer, IDisposable
         GL.EnableVertexAttribArray(0);
 
         // Texture
-        var l_Texture = (uint)heatmapColorShaderProgram.GetAttribLocation("aTexture1");
-        GL.EnableVertexAttribArray(l_Texture);
-        GL.VertexAttribPointer(l_Texture, 2, VertexAttribPointerType.Float, false, 5 * sizeof(float),
+        var textureLocation = (uint)heatmapColorShaderProgram.GetAttribLocation("aTexture1");
+        GL.EnableVertexAttribArray(textureLocation);
+        GL.VertexAttribPointer(textureLocation, 2, VertexAttribPointerType.Float, false, 5 * sizeof(float),
             (3 * sizeof(float)));
 
         // Index element buffer pointer
@@ -690,9 +690,9 @@ public partial class SkiaHeatmapRenderer : Renderers.IRenderer, IDisposable
 
 
     #region MethodsHidden
-    private void SetAverageVolume(float? a0)
+    private void SetAverageVolume(float? value)
     {
-        AverageVolume = a0;
+        AverageVolume = value;
     }
 
     private VolumeTexture CreateVolume(Point key)
@@ -709,7 +709,7 @@ public partial class SkiaHeatmapRenderer : Renderers.IRenderer, IDisposable
     {
         var index1 = 0;
         var index2 = 0;
-        var index3 = 0;
+        var mergedCount = 0;
 
 
         HeatmapLevel[] mergedArray = new HeatmapLevel[levels1.Length + levels2.Length];
@@ -723,13 +723,13 @@ public partial class SkiaHeatmapRenderer : Renderers.IRenderer, IDisposable
                 {
                     if (levels1[index1].IsAsk != levels2[index2].IsAsk ||
                         levels1[index1].Volume >= levels2[index2].Volume)
-                        mergedLevels[index3++] = levels1[index1];
+                        mergedLevels[mergedCount++] = levels1[index1];
                     else
-                        mergedLevels[index3++] = levels2[index2];
+                        mergedLevels[mergedCount++] = levels2[index2];
                 }
                 else
                 {
-                    mergedLevels[index3++] = levels2[index2];
+                    mergedLevels[mergedCount++] = levels2[index2];
                 }
 
                 index1++;
@@ -737,24 +737,24 @@ public partial class SkiaHeatmapRenderer : Renderers.IRenderer, IDisposable
             }
             else if (levels1[index1].Price > levels2[index2].Price)
             {
-                mergedLevels[index3++] = levels1[index1++];
+                mergedLevels[mergedCount++] = levels1[index1++];
             }
             else
             {
-                mergedLevels[index3++] = levels2[index2++];
+                mergedLevels[mergedCount++] = levels2[index2++];
             }
         }
 
         Span<HeatmapLevel> arrayRemainingElements = levels1.Slice(index1);
-        arrayRemainingElements.CopyTo(mergedLevels.Slice(index3));
-        index3 += levels1.Length - index1;
+        arrayRemainingElements.CopyTo(mergedLevels.Slice(mergedCount));
+        mergedCount += levels1.Length - index1;
 
         arrayRemainingElements = levels2.Slice(index2);
-        arrayRemainingElements.CopyTo(mergedLevels.Slice(index3));
-        index3 += levels2.Length - index2;
+        arrayRemainingElements.CopyTo(mergedLevels.Slice(mergedCount));
+        mergedCount += levels2.Length - index2;
 
 
-        return new Memory<HeatmapLevel>(mergedArray, 0, index3);
+        return new Memory<HeatmapLevel>(mergedArray, 0, mergedCount);
     }
 
     #endregion
