@@ -33,7 +33,7 @@ namespace WatchDog.Common.Monitoring
                 if (value == (_Value == null))
                     _Value = value
                         ? this.Value
-                        : (string)null;
+                        : null;
             }
         }
 
