@@ -1,7 +1,7 @@
 namespace OBVENO.Indicators.Technical
 {
     // The built-in indicators whose types are named and nothing more: OnlineDataProvider always feeds
-    // the depth-of-market ones with market depth, and the chart view (ChartControl.xaml.cs) checks an
+    // the depth-of-market ones with market depth, and the chart view (Chart.Closures.cs) checks an
     // indicator's type against each. No part holds them, so an indicator of these kinds never matches.
 
     internal static class DOM
