@@ -297,19 +297,19 @@ internal sealed class Ruler : DrawingObject
         _y3 = GetChartCoordinates().GetYByPrice(Convert.ToInt32(ThirdPrice), false, false);
         int bottom = GetChartCoordinates().ChartArea.Height;
         string text = string.Empty;
-        string text2 = string.Empty;
+        string ticksAndChangeText = string.Empty;
         if (ShowTicks)
         {
-            text2 = EmbeddedStringLoader.Lookup(1805351022) + _ticksText;
+            ticksAndChangeText = EmbeddedStringLoader.Lookup(1805351022) + _ticksText;
             if (ShowPriceChange)
             {
-                text2 = text2 + EmbeddedStringLoader.Lookup(1805320608) + Math.Round(_priceChangePercent, 3) + EmbeddedStringLoader.Lookup(1805351035);
+                ticksAndChangeText = ticksAndChangeText + EmbeddedStringLoader.Lookup(1805320608) + Math.Round(_priceChangePercent, 3) + EmbeddedStringLoader.Lookup(1805351035);
             }
-            text2 += Environment.NewLine;
+            ticksAndChangeText += Environment.NewLine;
         }
         else if (ShowPriceChange)
         {
-            text2 = $"{EmbeddedStringLoader.Lookup(1805351022)}{Math.Round(_priceChangePercent, 3)}{EmbeddedStringLoader.Lookup(1805320734)}{Environment.NewLine}";
+            ticksAndChangeText = $"{EmbeddedStringLoader.Lookup(1805351022)}{Math.Round(_priceChangePercent, 3)}{EmbeddedStringLoader.Lookup(1805320734)}{Environment.NewLine}";
         }
         if (ShowBars)
         {
@@ -319,9 +319,9 @@ internal sealed class Ruler : DrawingObject
         {
             text += $"{EmbeddedStringLoader.Lookup(1805350988)}{_duration}{Environment.NewLine}";
         }
-        if (text2 != string.Empty)
+        if (ticksAndChangeText != string.Empty)
         {
-            text += text2;
+            text += ticksAndChangeText;
         }
         if (ShowTicksCount)
         {
@@ -629,10 +629,10 @@ internal sealed class Ruler : DrawingObject
         // one; e.g. saved scale 4 and current 2 doubles every price.
         if (Panel == null && _lastScale != GetChartParameters().ChartScale)
         {
-            double num = (double)_lastScale / GetChartParameters().ChartScale;
-            FirstPrice *= num;
-            SecondPrice *= num;
-            ThirdPrice *= num;
+            double scaleRatio = (double)_lastScale / GetChartParameters().ChartScale;
+            FirstPrice *= scaleRatio;
+            SecondPrice *= scaleRatio;
+            ThirdPrice *= scaleRatio;
             _lastScale = GetChartParameters().ChartScale;
         }
         UpdateStatistics();
@@ -686,14 +686,14 @@ internal sealed class Ruler : DrawingObject
                 return -1.0;
             case Selection.Line:
                 {
-                    double num = _lineSlope * p.X + _lineOffset;
+                    double lineY = _lineSlope * p.X + _lineOffset;
                     // A point within the default label height of the extended first line counts as
                     // a hit at its vertical distance; farther points fall back to the base rule.
-                    if (!(Math.Abs(num - p.Y) <= DrawingObject.DefaultLabelHeight))
+                    if (!(Math.Abs(lineY - p.Y) <= DrawingObject.DefaultLabelHeight))
                     {
                         return base.GetHitDistance(p);
                     }
-                    return Math.Abs(p.Y - num);
+                    return Math.Abs(p.Y - lineY);
                 }
         }
         throw new ArgumentOutOfRangeException();
@@ -762,14 +762,14 @@ internal sealed class Ruler : DrawingObject
             {
                 // Both ends are clamped into [0, Count-1] and ordered, so a reversed drag or a
                 // point off the loaded range still sums a valid span; e.g. FirstPos 120, SecondPos
-                // -5, Count 100 gives num 0, num2 99. With no candles both become 0.
-                int num = Math.Max(0, Math.Min(candles.Count - 1, Math.Min(FirstPos, SecondPos)));
-                int num2 = Math.Max(0, Math.Min(candles.Count - 1, Math.Max(FirstPos, SecondPos)));
+                // -5, Count 100 gives startIndex 0, endIndex 99. With no candles both become 0.
+                int startIndex = Math.Max(0, Math.Min(candles.Count - 1, Math.Min(FirstPos, SecondPos)));
+                int endIndex = Math.Max(0, Math.Min(candles.Count - 1, Math.Max(FirstPos, SecondPos)));
                 // Duration runs from the open of the earlier bar to the last trade of the later
                 // bar, so a single bar yields its own length rather than zero. With no candles it
                 // falls back to TimeSpan.MinValue.
-                _duration = (candles.HasCandles ? (candles[num2].LastTime - candles[num].BeginTime) : TimeSpan.MinValue);
-                for (int index = num; index <= num2; index++)
+                _duration = (candles.HasCandles ? (candles[endIndex].LastTime - candles[startIndex].BeginTime) : TimeSpan.MinValue);
+                for (int index = startIndex; index <= endIndex; index++)
                 {
                     if (index < candles.Count && index >= 0)
                     {
