@@ -44,8 +44,8 @@ namespace BRARIVIA.Platform.DrawingObjects
         private Dictionary<IDataSeries, double> prevValues;
         private double lstPrice;
         private double myPrice;
-        private Rectangle rect1;
-        private Rectangle rect2;
+        private Rectangle firstHandleRect;
+        private Rectangle secondHandleRect;
         [DataMember] private bool _isNew = true;
         [DataMember] public DateTime _secondTime;
         private DashStyle dashStyle;
@@ -768,12 +768,12 @@ namespace BRARIVIA.Platform.DrawingObjects
                 return Selection.NONE;
             }
 
-            if (p.Y >= rect1.Y && p.Y <= rect1.Y + rect1.Height && p.X >= rect1.X && p.X <= rect1.X + rect1.Width)
+            if (p.Y >= firstHandleRect.Y && p.Y <= firstHandleRect.Y + firstHandleRect.Height && p.X >= firstHandleRect.X && p.X <= firstHandleRect.X + firstHandleRect.Width)
             {
                 return Selection.FirstRect;
             }
 
-            if (p.Y >= rect2.Y && p.Y <= rect2.Y + rect2.Height && p.X >= rect2.X && p.X <= rect2.X + rect2.Width)
+            if (p.Y >= secondHandleRect.Y && p.Y <= secondHandleRect.Y + secondHandleRect.Height && p.X >= secondHandleRect.X && p.X <= secondHandleRect.X + secondHandleRect.Width)
             {
                 return Selection.SecondRect;
             }
@@ -936,13 +936,13 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                 if (point1X < rigth && point1Y >= top && point1Y <= chartAreaBottom)
                 {
-                    rect1 = GetHandleRect(point1X, point1Y);
-                    RenderSelectionMarker(context, rect1);
+                    firstHandleRect = GetHandleRect(point1X, point1Y);
+                    RenderSelectionMarker(context, firstHandleRect);
                 }
                 else
                 {
                     // An empty rectangle stops an off-screen handle from being hit.
-                    rect1 = new Rectangle();
+                    firstHandleRect = new Rectangle();
                 }
 
                 // During placement only the first handle exists.
@@ -953,19 +953,19 @@ namespace BRARIVIA.Platform.DrawingObjects
 
                 if (point2X < rigth && point2Y >= top && point2Y <= chartAreaBottom)
                 {
-                    rect2 = GetHandleRect(point2X, point2Y);
-                    RenderSelectionMarker(context, rect2);
+                    secondHandleRect = GetHandleRect(point2X, point2Y);
+                    RenderSelectionMarker(context, secondHandleRect);
                 }
                 else
                 {
-                    rect2 = new Rectangle();
+                    secondHandleRect = new Rectangle();
                 }
 
                 // The middle handle is only drawn. Hit testing treats it as part of the line.
                 if ((point1X + point2X)/2 < rigth && (point1Y + point2Y) / 2 >= top && (point1Y + point2Y) / 2 <= chartAreaBottom)
                 {
-                    var rect3 = GetHandleRect((point1X + point2X) / 2, (point1Y + point2Y) / 2);
-                    RenderSelectionMarker(context, rect3);
+                    var middleHandleRect = GetHandleRect((point1X + point2X) / 2, (point1Y + point2Y) / 2);
+                    RenderSelectionMarker(context, middleHandleRect);
                 }
             }
         }
