@@ -152,7 +152,7 @@ namespace BRARIVIA.Platform.DrawingObjects
 			folderPath = EmbeddedStringLoader.Lookup(1805320984);
 		}
 
-		protected override void OnRender(RenderContext etx)
+		protected override void OnRender(RenderContext context)
 		{
 			try
 			{
@@ -171,20 +171,20 @@ namespace BRARIVIA.Platform.DrawingObjects
 				// covers that whole bar. Placing both edges on one bar still shades a band one bar
 				// wide.
 				secondX = GetChartCoordinates().GetXByBar(SecondPos + 1, true);
-				var num = GetChartCoordinates().RightBottom.X;
-				var num2 = Math.Min(firstX, secondX);
-				int b;
-				var u3 = Math.Max(firstX, secondX);
+				var plotRight = GetChartCoordinates().RightBottom.X;
+				var leftX = Math.Min(firstX, secondX);
+				int handleY;
+				var rightX = Math.Max(firstX, secondX);
 				// When the left edge is off screen but the right edge is visible, the left edge is
 				// pinned to -1. The band is then drawn from just past the left border, and the
 				// first handle sits outside the view. When both edges are left of the view,
 				// nothing is drawn.
-				if (num2 < 0)
+				if (leftX < 0)
 				{
-					if (u3 >= 0)
+					if (rightX >= 0)
 					{
 						firstX = -1;
-						secondX = u3;
+						secondX = rightX;
 					}
 					else
 					{
@@ -194,22 +194,22 @@ namespace BRARIVIA.Platform.DrawingObjects
 
 				// Nothing is drawn when both edges lie right of the plot area. When only one edge
 				// does, DrawArea clamps it to the right border.
-				if (firstX > num && secondX > num)
+				if (firstX > plotRight && secondX > plotRight)
 				{
 					return;
 				}
 
 				// All three handles sit at half the chart height. The third handle sits at the
 				// midpoint of the two edges, for example between x 100 and x 300 it sits at 200.
-				b = GetChartCoordinates().ChartArea.Height / 2;
-				firstHandleRect = GetHandleRect(firstX, b);
-				secondHandleRect = GetHandleRect(secondX, b);
+				handleY = GetChartCoordinates().ChartArea.Height / 2;
+				firstHandleRect = GetHandleRect(firstX, handleY);
+				secondHandleRect = GetHandleRect(secondX, handleY);
 				// The handle rectangles are rebuilt only while rendering, and GetSelection reads
 				// them. Hit tests therefore use the geometry of the last frame that was drawn.
-				thirdHandleRect = GetHandleRect((firstX + secondX) / 2, b);
+				thirdHandleRect = GetHandleRect((firstX + secondX) / 2, handleY);
 
-				DrawArea(etx, num);
-				DrawHandles(etx, num);
+				DrawArea(context, plotRight);
+				DrawHandles(context, plotRight);
 			}
 			catch (Exception ex)
 			{
@@ -300,10 +300,10 @@ namespace BRARIVIA.Platform.DrawingObjects
 						var currentPriceBelowMouse = GetChartParameters().CurrentPriceBelowMouse;
 						// The band moves by the bar delta since the previous move, not since the
 						// press, so pressCandle is reset after each step. Example: press on bar 50
-						// and move to bar 53. num is -3, so both edges move 3 bars to the right.
-						var num = pressCandle - GetChartParameters().CurrentCandle;
-						FirstPos -= num;
-						SecondPos -= num;
+						// and move to bar 53. barShift is -3, so both edges move 3 bars to the right.
+						var barShift = pressCandle - GetChartParameters().CurrentCandle;
+						FirstPos -= barShift;
+						SecondPos -= barShift;
 						// The first edge keeps its time with false and the second with true, the
 						// same pairing used when each edge is set alone.
 						_secondTime = GetBarTime(SecondPos, true);
@@ -445,44 +445,44 @@ namespace BRARIVIA.Platform.DrawingObjects
 			return EmbeddedStringLoader.Lookup(1805321157);
 		}
 
-		private void DrawHandles(RenderContext d, int s)
+		private void DrawHandles(RenderContext context, int plotRight)
 		{
 			if (!Selected && !MouseOver && !_autoSetSecondPos)
 			{
 				return;
 			}
 
-			if (firstX < s)
+			if (firstX < plotRight)
 			{
-				RenderSelectionMarker(d, firstHandleRect);
+				RenderSelectionMarker(context, firstHandleRect);
 			}
 
 			// Edge handles right of the plot area are skipped. The middle handle is always drawn.
-			if (secondX < s)
+			if (secondX < plotRight)
 			{
-				RenderSelectionMarker(d, secondHandleRect);
+				RenderSelectionMarker(context, secondHandleRect);
 			}
 
-			RenderSelectionMarker(d, thirdHandleRect);
+			RenderSelectionMarker(context, thirdHandleRect);
 		}
 
-		private void DrawArea(RenderContext d, int s)
+		private void DrawArea(RenderContext context, int plotRight)
 		{
-			var num = Math.Min(Math.Min(firstX, secondX), s);
-			// Both the left and right edges are clamped to the right border s. When the band
+			var left = Math.Min(Math.Min(firstX, secondX), plotRight);
+			// Both the left and right edges are clamped to the right border plotRight. When the band
 			// starts right of it, the width becomes 0.
-			var num2 = Math.Min(num + Math.Abs(secondX - firstX), s);
-			var num3 = num - num2;
-			// Here num2 is never below num, so num3 is zero or negative and Math.Abs gives the
-			// width. Example: edges at 100 and 300 with s 250 give x 100 and width 150.
-			var rectangle = new Rectangle(num, 0, Math.Abs(num3), GetChartCoordinates().ChartArea.Height);
-			d.FillRectangle(areaColor, rectangle);
+			var right = Math.Min(left + Math.Abs(secondX - firstX), plotRight);
+			var leftMinusRight = left - right;
+			// Here right is never below left, so leftMinusRight is zero or negative and Math.Abs gives the
+			// width. Example: edges at 100 and 300 with plotRight 250 give x 100 and width 150.
+			var rectangle = new Rectangle(left, 0, Math.Abs(leftMinusRight), GetChartCoordinates().ChartArea.Height);
+			context.FillRectangle(areaColor, rectangle);
 			var renderPen = new RenderPen(lineColor, width)
 			{
 				DashStyle = Style
 			};
-			d.DrawLine(renderPen, rectangle.X, rectangle.Y, rectangle.X, rectangle.Y + rectangle.Height);
-			d.DrawLine(renderPen, rectangle.X + rectangle.Width, rectangle.Y, rectangle.X + rectangle.Width, rectangle.Y + rectangle.Height);
+			context.DrawLine(renderPen, rectangle.X, rectangle.Y, rectangle.X, rectangle.Y + rectangle.Height);
+			context.DrawLine(renderPen, rectangle.X + rectangle.Width, rectangle.Y, rectangle.X + rectangle.Width, rectangle.Y + rectangle.Height);
 		}
 
 		private Selection GetSelection(Point point)
