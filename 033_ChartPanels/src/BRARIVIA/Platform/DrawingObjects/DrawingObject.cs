@@ -276,15 +276,15 @@ namespace BRARIVIA.Platform.DrawingObjects
         /// Lock-free subscribe. If another thread swaps the delegate between the read and the
         /// CompareExchange, the loop retries with the newer value, so neither change is lost.
         /// </summary>
-        public static void AddInstrumentChangedHandler(Action<string> cd)
+        public static void AddInstrumentChangedHandler(Action<string> handler)
         {
             Action<string> action = CalculateValueChanged;
             Action<string> value;
             do
             {
                 value = action;
-                Action<string> value2 = (Action<string>)Delegate.Combine(value, cd);
-                action = Interlocked.CompareExchange(ref CalculateValueChanged, value2, value);
+                Action<string> combined = (Action<string>)Delegate.Combine(value, handler);
+                action = Interlocked.CompareExchange(ref CalculateValueChanged, combined, value);
             }
             while (action != value);
         }
@@ -293,15 +293,15 @@ namespace BRARIVIA.Platform.DrawingObjects
         /// Lock-free unsubscribe. It retries the same way as AddInstrumentChangedHandler. Removing
         /// a handler that was never added leaves the list unchanged.
         /// </summary>
-        public static void RemoveInstrumentChangedHandler(Action<string> cd)
+        public static void RemoveInstrumentChangedHandler(Action<string> handler)
         {
             Action<string> action = CalculateValueChanged;
             Action<string> value;
             do
             {
                 value = action;
-                Action<string> value2 = (Action<string>)Delegate.Remove(value, cd);
-                action = Interlocked.CompareExchange(ref CalculateValueChanged, value2, value);
+                Action<string> remaining = (Action<string>)Delegate.Remove(value, handler);
+                action = Interlocked.CompareExchange(ref CalculateValueChanged, remaining, value);
             }
             while (action != value);
         }
@@ -327,18 +327,18 @@ namespace BRARIVIA.Platform.DrawingObjects
             }
 
         }
-        public void RenderOnChart(RenderContext context, ChartViewModel s)
+        public void RenderOnChart(RenderContext context, ChartViewModel chart)
         {
             if (Visible)
             {
-                OnRender(context, s);
+                OnRender(context, chart);
             }
         }
         protected virtual void OnRender(RenderContext context)
         {
         }
 
-        protected virtual void OnRender(RenderContext context, ChartViewModel s)
+        protected virtual void OnRender(RenderContext context, ChartViewModel chart)
         {
         }
 
@@ -419,8 +419,8 @@ namespace BRARIVIA.Platform.DrawingObjects
         {
             try
             {
-                var obj = FileHelper.ReadTextFile(folderPath + "temp.dr", "");
-                var returnObject = obj.Deserialize<DrawingObject>(false);
+                var json = FileHelper.ReadTextFile(folderPath + "temp.dr", "");
+                var returnObject = json.Deserialize<DrawingObject>(false);
                 CopyPropertiesFrom(returnObject);
                 if (returnObject == null)
                 {
@@ -500,7 +500,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         {
         }
 
-        public virtual void OnTickUpdate(List<Tick> history, decimal maxSize, string pc, IAlertSink rm)
+        public virtual void OnTickUpdate(List<Tick> history, decimal tickSize, string portfolioName, IAlertSink alertSink)
         {
         }
 
@@ -512,9 +512,8 @@ namespace BRARIVIA.Platform.DrawingObjects
         /// </summary>
         protected virtual void CopyFrom(DrawingObject copyFrom)
         {
-            PropertyDescriptor[] array = TypeDescriptor.GetProperties(copyFrom, noCustomTypeDesc: true).OfType<PropertyDescriptor>().ToArray();
-            PropertyDescriptor[] array2 = array;
-            foreach (PropertyDescriptor propertyDescriptor in array2)
+            PropertyDescriptor[] properties = TypeDescriptor.GetProperties(copyFrom, noCustomTypeDesc: true).OfType<PropertyDescriptor>().ToArray();
+            foreach (PropertyDescriptor propertyDescriptor in properties)
             {
                 if (propertyDescriptor.IsReadOnly)
                 {
@@ -530,17 +529,16 @@ namespace BRARIVIA.Platform.DrawingObjects
                     propertyDescriptor.SetValue(this, value);
                 }
             }
-            FieldInfo[] array3 = this.GetType().GetFields(BindingFlags.Instance|BindingFlags.Public|BindingFlags.CreateInstance);
-            FieldInfo[] array4 = array3;
-            foreach (FieldInfo fieldInfo in array4)
+            FieldInfo[] fields = this.GetType().GetFields(BindingFlags.Instance|BindingFlags.Public|BindingFlags.CreateInstance);
+            foreach (FieldInfo fieldInfo in fields)
             {
-                object value2 = fieldInfo.GetValue(copyFrom);
-                ICloneable cloneable = value2 as ICloneable;
+                object fieldValue = fieldInfo.GetValue(copyFrom);
+                ICloneable cloneable = fieldValue as ICloneable;
                 if (cloneable != null)
                 {
-                    value2 = cloneable.Clone();
+                    fieldValue = cloneable.Clone();
                 }
-                fieldInfo.SetValue(this, value2);
+                fieldInfo.SetValue(this, fieldValue);
             }
         }
 
@@ -593,16 +591,16 @@ namespace BRARIVIA.Platform.DrawingObjects
                 }
                 // Average bar length in seconds, kept fractional so bars shorter than a second
                 // still give a nonzero length.
-                var num = totalTime.TotalSeconds / candles.Count;
+                var secondsPerBar = totalTime.TotalSeconds / candles.Count;
                 if (time > candles.LastCandle.BeginTime)
                 {
                     // The number of bars is rounded to the nearest integer. A time 150 s after the
                     // last candle's begin at 60 s per bar is 2.5, which Convert.ToInt32 rounds to
                     // even, giving 2 bars past the last index.
-                    var num2 = Convert.ToInt32((time - candles.LastCandle.BeginTime).TotalSeconds / (double)num);
-                    return candles.Count - 1 + num2;
+                    var barsPastLast = Convert.ToInt32((time - candles.LastCandle.BeginTime).TotalSeconds / secondsPerBar);
+                    return candles.Count - 1 + barsPastLast;
                 }
-                return -Convert.ToInt32((candles[0].BeginTime - time).TotalSeconds / (double)num);
+                return -Convert.ToInt32((candles[0].BeginTime - time).TotalSeconds / secondsPerBar);
             }
             // An exact match on the last candle is returned here. The scan below only finds bars
             // whose begin is at or before the time and whose successor begins after it.
@@ -672,8 +670,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 // ignored and the line starts at half the width.
                 if (!isFullWidth)
                 {
-                    var num = (width / 2);
-                    renderCoordinateStart = num;
+                    renderCoordinateStart = (width / 2);
                 }
 
                 if (drawLine)
@@ -688,19 +685,19 @@ namespace BRARIVIA.Platform.DrawingObjects
                 // With noLabel, only the line is drawn.
                 if (noLabel) return;
                 // The label box is TextHeightOnAxis tall and centred vertically on the coordinate.
-                // d is half that height, truncated to an int.
-                var d = Convert.ToInt32(GetChartParameters().TextHeightOnAxis / 2);
+                // halfHeight is half that height, truncated to an int.
+                var halfHeight = Convert.ToInt32(GetChartParameters().TextHeightOnAxis / 2);
                 // A non-null suffix draws a custom box as wide as the measured text, starting at x
                 // = width. The text is shifted 2 px right inside it. A null suffix uses the
                 // standard right-axis label.
                 if (suffix != null)
                 {
                     var labelText = text + suffix;
-                    var item = context.MeasureString(labelText, GetChartParameters().Settings.Axisfont);
-                    var item2 = new System.Drawing.Rectangle(width, coordinate - d, Convert.ToInt32(item.Width), d * 2);
-                    context.FillRectangle(backColor, item2);
-                    item2.X += 2;
-                    context.DrawString(labelText, GetChartParameters().Settings.Axisfont, textColor, item2, RenderRightNoWrapFormat);
+                    var textSize = context.MeasureString(labelText, GetChartParameters().Settings.Axisfont);
+                    var labelRect = new System.Drawing.Rectangle(width, coordinate - halfHeight, Convert.ToInt32(textSize.Width), halfHeight * 2);
+                    context.FillRectangle(backColor, labelRect);
+                    labelRect.X += 2;
+                    context.DrawString(labelText, GetChartParameters().Settings.Axisfont, textColor, labelRect, RenderRightNoWrapFormat);
                     return;
                 }
 
