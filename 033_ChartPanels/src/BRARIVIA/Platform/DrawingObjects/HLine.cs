@@ -337,13 +337,13 @@ public class HLine : DrawingObject
         this.folderPath = @"HorizontalLine";
         }
 
-    public override void OnTickUpdate(List<OBVENO.Types.Tick> d)
+    public override void OnTickUpdate(List<OBVENO.Types.Tick> ticks)
         {
         // The first tick only seeds lastPrice, because a crossing needs a previous price to
         // compare with. No alert can fire on that tick.
         if (this.lastPrice == 0m)
             {
-            this.lastPrice = (decimal) d.Last().Price;
+            this.lastPrice = (decimal) ticks.Last().Price;
             return;
             }
         if (!this.UseApproximationAlert)
@@ -357,24 +357,24 @@ public class HLine : DrawingObject
         if (this.Panel != null)
             {
             SyveFen.Indicators.other.IPanel panel = (SyveFen.Indicators.other.IPanel) this.Panel;
-            int num = this.ChartCore.Candles.Count - 1;
+            int lastBar = this.ChartCore.Candles.Count - 1;
             // The panel's series list is enumerated under its SyncRoot.
             lock (panel.SyncRoot)
                 {
-                foreach (IDataSeries current in from x in panel.DataSeries
+                foreach (IDataSeries series in from x in panel.DataSeries
                                                 where !(x.IgnoredByAlerts)
                                                 select x)
                     {
                     // TryAdd keeps any existing state, so a series keeps its LastValue and LastBar
                     // across ticks. The state is keyed by series Id.
-                    this.alertStates.TryAdd(current.Id, new HLine.AlertState());
-                    if (!(current is ValueDataSeries) && !(current is CandleDataSeries))
+                    this.alertStates.TryAdd(series.Id, new HLine.AlertState());
+                    if (!(series is ValueDataSeries) && !(series is CandleDataSeries))
                         {
                         continue;
                         }
-                    int id = current.Id;
-                    int index = current.Count - 1;
-                    if (current.ResetAlertsOnNewBar && this.lastAlertBar != num)
+                    int id = series.Id;
+                    int index = series.Count - 1;
+                    if (series.ResetAlertsOnNewBar && this.lastAlertBar != lastBar)
                         {
                         // A LastValue of zero counts as "below" any band whose lower edge is
                         // positive, so on a new bar the first value at or above that edge fires
@@ -383,12 +383,12 @@ public class HLine : DrawingObject
                         }
                     // A value series is read from its last value and a candle series from the
                     // close of its last candle.
-                    decimal value = (current is ValueDataSeries) ? ((decimal) current[index]) : ((CandleDataSeries) current)[index].Close;
-                    decimal num2 = (decimal) this.Price;
+                    decimal value = (series is ValueDataSeries) ? ((decimal) series[index]) : ((CandleDataSeries) series)[index].Close;
+                    decimal linePrice = (decimal) this.Price;
                     // Without repetitive alerts, a series alerts at most once per bar. LastValue
                     // still follows the data so the next bar starts from the current value rather
                     // than a stale one.
-                    if (!this.UseRepetitiveAlert && this.alertStates[id].LastBar == num)
+                    if (!this.UseRepetitiveAlert && this.alertStates[id].LastBar == lastBar)
                         {
                         this.alertStates[id].LastValue = value;
                         continue;
@@ -397,85 +397,85 @@ public class HLine : DrawingObject
                     // so only a true crossing of the line fires. Otherwise it is
                     // ApproximationFilter * ChartScale; for example, a filter of 3 at scale 1
                     // gives a band of Price-3 to Price+3.
-                    int num3 = this.UseCrossAlert ? 0 : (this.ApproximationFilter * this.GetChartParameters().ChartScale);
+                    int bandHalfWidth = this.UseCrossAlert ? 0 : (this.ApproximationFilter * this.GetChartParameters().ChartScale);
                     // An alert fires only when the value enters the band from outside: it was
                     // below the lower edge and is now at or above it, or it was above the upper
                     // edge and is now at or below it. With a line at 100 and a band of 3, going
                     // from 95 to 97 fires, but going from 97 to 99 does not.
-                    if ((this.alertStates[id].LastValue < num2 - (decimal) num3 && value >= num2 - (decimal) num3) || (this.alertStates[id].LastValue > num2 + (decimal) num3 && value <= num2 + (decimal) num3))
+                    if ((this.alertStates[id].LastValue < linePrice - (decimal) bandHalfWidth && value >= linePrice - (decimal) bandHalfWidth) || (this.alertStates[id].LastValue > linePrice + (decimal) bandHalfWidth && value <= linePrice + (decimal) bandHalfWidth))
                         {
-                        this.ChartCore.ShowAlert(this.AlertFile, this.GetChartSource().Instrument.Name, $"Price touching {num2} line towards {current.Name}", this.AlertBGColor, this.AlertForeColor, null, null);
-                        this.alertStates[id].LastBar = num;
+                        this.ChartCore.ShowAlert(this.AlertFile, this.GetChartSource().Instrument.Name, $"Price touching {linePrice} line towards {series.Name}", this.AlertBGColor, this.AlertForeColor, null, null);
+                        this.alertStates[id].LastBar = lastBar;
                         }
                     this.alertStates[id].LastValue = value;
                     }
                 // This records the bar just processed, so ResetAlertsOnNewBar only clears state
                 // when the bar index changes.
-                this.lastAlertBar = num;
+                this.lastAlertBar = lastBar;
                 return;
                 }
             }
         // On the main chart, Price is held in step units. Multiplying by ChartScale puts it on the
         // same scale as tick prices, and the message converts it back by multiplying by Step and
         // dividing by ChartScale, which equals Price * Step.
-        decimal num4 = (decimal) this.Price * (decimal) this.GetChartParameters().ChartScale;
+        decimal scaledLinePrice = (decimal) this.Price * (decimal) this.GetChartParameters().ChartScale;
         // Without repetitive alerts, nothing more is checked on the bar that already alerted. Only
         // lastPrice is advanced, to the last tick of the batch.
         if (!this.UseRepetitiveAlert && this.lastSeriesBar == this.GetChartCoordinates().TotalBars - 1)
             {
-            this.lastPrice = (decimal) d.Last().Price;
+            this.lastPrice = (decimal) ticks.Last().Price;
             return;
             }
-        int num5 = this.UseCrossAlert ? 0 : (this.ApproximationFilter * this.GetChartParameters().ChartScale);
+        int tickBandHalfWidth = this.UseCrossAlert ? 0 : (this.ApproximationFilter * this.GetChartParameters().ChartScale);
         // Every tick in the batch is compared with the one before it, so a crossing inside a batch
         // is still seen even if the batch ends back outside the band.
-        foreach (OBVENO.Types.Tick current2 in d)
+        foreach (OBVENO.Types.Tick tick in ticks)
             {
-            if ((this.lastPrice < num4 - (decimal) num5 && (decimal) current2.Price >= num4 - (decimal) num5) || (this.lastPrice > num4 + (decimal) num5 && (decimal) current2.Price <= num4 + (decimal) num5))
+            if ((this.lastPrice < scaledLinePrice - (decimal) tickBandHalfWidth && (decimal) tick.Price >= scaledLinePrice - (decimal) tickBandHalfWidth) || (this.lastPrice > scaledLinePrice + (decimal) tickBandHalfWidth && (decimal) tick.Price <= scaledLinePrice + (decimal) tickBandHalfWidth))
                 {
-                this.ChartCore.ShowAlert(this.AlertFile, this.GetChartSource().Instrument.Name, $"Price touching {num4 * (decimal) this.GetChartParameters().Step / (decimal) this.GetChartParameters().ChartScale}", this.AlertBGColor, this.AlertForeColor, null, null);
-                this.lastPrice = (decimal) current2.Price;
+                this.ChartCore.ShowAlert(this.AlertFile, this.GetChartSource().Instrument.Name, $"Price touching {scaledLinePrice * (decimal) this.GetChartParameters().Step / (decimal) this.GetChartParameters().ChartScale}", this.AlertBGColor, this.AlertForeColor, null, null);
+                this.lastPrice = (decimal) tick.Price;
                 // This remembers the bar of the alert for the once-per-bar rule above.
                 this.lastSeriesBar = this.GetChartCoordinates().TotalBars - 1;
                 }
-            this.lastPrice = (decimal) current2.Price;
+            this.lastPrice = (decimal) tick.Price;
             }
         }
 
-    protected override void OnRender(BRARIVIA.Rendering.Context.RenderContext d)
+    protected override void OnRender(BRARIVIA.Rendering.Context.RenderContext context)
         {
-        this.DrawLine(d, 0);
+        this.DrawLine(context, 0);
         }
 
-    public override bool ProcessMouseDoubleClick(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs d)
+    public override bool ProcessMouseDoubleClick(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs e)
         {
-        return this.HandleDoubleClick(d);
+        return this.HandleDoubleClick(e);
         }
 
-    public override bool IsDoubleClickHandled(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs d)
+    public override bool IsDoubleClickHandled(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs e)
         {
         if (!this.isVisible)
             {
             return false;
             }
-        if (d.Y < this.hitRect.Y)
+        if (e.Y < this.hitRect.Y)
             {
             return false;
             }
         // The hit area is the hitRect set by the last render, with its edges included. It is empty
         // until the line has been drawn visible.
-        return d.Y <= this.hitRect.Y + this.hitRect.Height && d.X >= this.hitRect.X && d.X <= this.hitRect.X + this.hitRect.Width;
+        return e.Y <= this.hitRect.Y + this.hitRect.Height && e.X >= this.hitRect.X && e.X <= this.hitRect.X + this.hitRect.Width;
         }
 
-    public override bool ProcessMouseClick(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs d)
+    public override bool ProcessMouseClick(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs e)
         {
         // The scale at placement is kept so OnChartAttached can rescale Price later.
         this._lastScale = this.GetChartParameters().ChartScale;
-        if (d.Button == MouseButtons.Left)
+        if (e.Button == MouseButtons.Left)
             {
             if (this.IsUnderCursor)
                 {
-                SyveFen.Indicators.other.IPanel panel = this.GetChartSource().FindPanel(d.Y, d.X, this.GetChartParameters().BarsType);
+                SyveFen.Indicators.other.IPanel panel = this.GetChartSource().FindPanel(e.Y, e.X, this.GetChartParameters().BarsType);
                 this.IsUnderCursor = false;
                 this.Color = HLine.DefaultLineColor;
                 this.Width = HLine.DefaultWidth;
@@ -484,18 +484,18 @@ public class HLine : DrawingObject
                 this.Panel = panel;
                 this.HidePrice = HLine.DefaultHidePrice;
                 this.TextPos = HLine.DefaultTextPos;
-                this.Price = this.GetValueAtMouse(d);
+                this.Price = this.GetValueAtMouse(e);
                 return true;
                 }
             }
-        else if (d.Button == MouseButtons.Right && this.HandleDoubleClick(d))
+        else if (e.Button == MouseButtons.Right && this.HandleDoubleClick(e))
             {
             return true;
             }
         return false;
         }
 
-    public override double GetHitDistance(Point d)
+    public override double GetHitDistance(Point e)
         {
         if (this.IsUnderCursor)
             {
@@ -506,10 +506,10 @@ public class HLine : DrawingObject
         // hitRect is centred on the line and is 2 * DefaultLabelHeight tall, so its top plus one
         // label height is the line's y.
         int lineY = this.hitRect.Y + DrawingObject.DefaultLabelHeight;
-        return (double) Math.Abs(d.Y - lineY);
+        return (double) Math.Abs(e.Y - lineY);
         }
 
-    public override BRARIVIA.Rendering.StdCursor GetCursor(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs d)
+    public override BRARIVIA.Rendering.StdCursor GetCursor(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs e)
         {
         if (this.IsUnderCursor)
             {
@@ -517,7 +517,7 @@ public class HLine : DrawingObject
             }
         if (base.Selected)
             {
-            if (this.IsDoubleClickHandled(d))
+            if (this.IsDoubleClickHandled(e))
                 {
                 return BRARIVIA.Rendering.StdCursor.Hand;
                 }
@@ -526,12 +526,12 @@ public class HLine : DrawingObject
             {
             return BRARIVIA.Rendering.StdCursor.SizeNS;
             }
-        return base.GetCursor(d);
+        return base.GetCursor(e);
         }
 
-    public override bool ProcessMouseDown(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs d)
+    public override bool ProcessMouseDown(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs e)
         {
-        if (d.Button != MouseButtons.Left)
+        if (e.Button != MouseButtons.Left)
             {
             return false;
             }
@@ -539,10 +539,10 @@ public class HLine : DrawingObject
             {
             return true;
             }
-        this.mouseDownArgs = d;
+        this.mouseDownArgs = e;
         // Pressing a selected line starts a drag. A press on an unselected line is only consumed
         // here; selection toggles on mouse up.
-        if (this.IsDoubleClickHandled(d) && this.Selected)
+        if (this.IsDoubleClickHandled(e) && this.Selected)
             {
             if (this.GetChartContext().GetPressedKey() != null && this.GetChartContext().GetIsKeyProcessing())
                 {
@@ -552,21 +552,21 @@ public class HLine : DrawingObject
             this.Pressed = true;
             return true;
             }
-        if (this.IsDoubleClickHandled(d))
+        if (this.IsDoubleClickHandled(e))
             {
             return true;
             }
-        return base.ProcessMouseDown(d);
+        return base.ProcessMouseDown(e);
         }
 
-    public override bool ProcessMouseUp(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs d)
+    public override bool ProcessMouseUp(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs e)
         {
         if (this.lastCreated != null)
             {
-            this.lastCreated.ProcessMouseUp(d);
+            this.lastCreated.ProcessMouseUp(e);
             }
         this.lastCreated = null;
-        if (d.Button == MouseButtons.Middle)
+        if (e.Button == MouseButtons.Middle)
             {
             return false;
             }
@@ -576,7 +576,7 @@ public class HLine : DrawingObject
         this.Pressed = false;
         // A press and release at the same point over the line counts as a click, and it toggles
         // selection.
-        if (d.Button == MouseButtons.Left && this.mouseDownArgs != null && this.mouseDownArgs.X == d.X && this.mouseDownArgs.Y == d.Y && this.IsDoubleClickHandled(d))
+        if (e.Button == MouseButtons.Left && this.mouseDownArgs != null && this.mouseDownArgs.X == e.X && this.mouseDownArgs.Y == e.Y && this.IsDoubleClickHandled(e))
             {
             this.Selected = !this.Selected;
             return true;
@@ -584,22 +584,22 @@ public class HLine : DrawingObject
         return pressed;
         }
 
-    public override bool ProcessMouseMove(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs d)
+    public override bool ProcessMouseMove(BRARIVIA.Rendering.Control.RenderControlMouseEventArgs e)
         {
         bool mouseOver = this.MouseOver;
-        this.MouseOver = this.IsDoubleClickHandled(d);
+        this.MouseOver = this.IsDoubleClickHandled(e);
         if (!this.Pressed)
             {
             // When not dragging, this only reports whether the hover state changed, so a redraw
             // happens only when needed.
             return mouseOver != this.MouseOver;
             }
-        if (this.TryFinishCreation(d))
+        if (this.TryFinishCreation(e))
             {
             return true;
             }
         int currentBar = this.GetChartParameters().CurrentBarBelowMouse;
-        double price = this.GetValueAtMouse(d);
+        double price = this.GetValueAtMouse(e);
         // While dragging, the price under the mouse may be snapped to a nearby point before it is
         // stored.
         this.FindNearestPoint(ref price, ref currentBar);
@@ -607,16 +607,16 @@ public class HLine : DrawingObject
         return true;
         }
 
-    public override void OnChartAttached(ChartViewModel p)
+    public override void OnChartAttached(ChartViewModel chart)
         {
-        base.OnChartAttached(p);
+        base.OnChartAttached(chart);
         // Price in step units is tied to ChartScale, so a scale change since the last click
         // rescales it by oldScale / newScale. For example, going from scale 1 to scale 2 halves
         // Price. Panel values do not depend on scale and are left alone.
         if (this.Panel == null && this._lastScale != this.GetChartParameters().ChartScale)
             {
-            double num = (double) this._lastScale / (double) this.GetChartParameters().ChartScale;
-            this.Price *= num;
+            double scaleRatio = (double) this._lastScale / (double) this.GetChartParameters().ChartScale;
+            this.Price *= scaleRatio;
             this._lastScale = this.GetChartParameters().ChartScale;
             }
         }
@@ -634,26 +634,26 @@ public class HLine : DrawingObject
             });
         }
 
-    protected void DrawLine(BRARIVIA.Rendering.Context.RenderContext d2d, int offSetRect)
+    protected void DrawLine(BRARIVIA.Rendering.Context.RenderContext context, int offSetRect)
         {
         if (this.IsUnderCursor)
             {
             return;
             }
-        int num = 0;
-        int num2 = 0;
+        int lineY = 0;
+        int textHeight = 0;
         int y = 0;
-        int num3 = 0;
+        int bottomY = 0;
         System.Drawing.Color color = this.lineColor;
-        string text = (this.UseApproximationAlert && this.ShowAlertIcon) ? "!" : null;
+        string alertSuffix = (this.UseApproximationAlert && this.ShowAlertIcon) ? "!" : null;
         this.isVisible = true;
         if (this.Panel == null)
             {
-            string text2 = this.FormatPrice(this.Price);
-            num = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(this.Price), false);
+            string priceText = this.FormatPrice(this.Price);
+            lineY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(this.Price), false);
             // If the line's y is below the chart area, nothing is drawn and the line is not
             // hit-testable until the next render.
-            if (num > this.GetChartCoordinates().ChartArea.Height)
+            if (lineY > this.GetChartCoordinates().ChartArea.Height)
                 {
                 this.isVisible = false;
                 return;
@@ -666,59 +666,58 @@ public class HLine : DrawingObject
                 int yByPrice2 = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(this.Price) + 1, true);
                 // The band is at least 1 pixel tall, even when a price step maps to less than a
                 // pixel.
-                int num4 = Math.Max(1, Math.Abs(yByPrice2 - yByPrice));
-                SizeF sizeF = d2d.MeasureString(text2, this.GetChartParameters().Settings.Axisfont);
-                int num5 = Convert.ToInt32(this.GetChartParameters().TextHeightOnAxis / 2);
-                Rectangle rectangle = new Rectangle(new Point(this.GetChartCoordinates().RightBottom.X + 7, num - num5), new Size(Convert.ToInt32(sizeF.Width) + 7, 2 * num5));
-                Rectangle rectangle2 = new Rectangle(new Point(this.GetChartCoordinates().RightBottom.X, num - num5), new Size(this.GetChartParameters().AxisWidth, 2 * num5));
-                Rectangle rectangle3 = new Rectangle(offSetRect, yByPrice, this.GetChartCoordinates().ChartArea.Width + this.GetChartParameters().AxisWidth, num4);
-                y = rectangle3.Y;
-                num3 = rectangle3.Y + num4;
+                int bandHeight = Math.Max(1, Math.Abs(yByPrice2 - yByPrice));
+                SizeF priceTextSize = context.MeasureString(priceText, this.GetChartParameters().Settings.Axisfont);
+                int halfLabelHeight = Convert.ToInt32(this.GetChartParameters().TextHeightOnAxis / 2);
+                Rectangle labelRect = new Rectangle(new Point(this.GetChartCoordinates().RightBottom.X + 7, lineY - halfLabelHeight), new Size(Convert.ToInt32(priceTextSize.Width) + 7, 2 * halfLabelHeight));
+                Rectangle axisCellRect = new Rectangle(new Point(this.GetChartCoordinates().RightBottom.X, lineY - halfLabelHeight), new Size(this.GetChartParameters().AxisWidth, 2 * halfLabelHeight));
+                Rectangle bandRect = new Rectangle(offSetRect, yByPrice, this.GetChartCoordinates().ChartArea.Width + this.GetChartParameters().AxisWidth, bandHeight);
+                y = bandRect.Y;
+                bottomY = bandRect.Y + bandHeight;
                 // When the axis label is taller than the band, the band stops at the chart area
                 // and the axis cell is filled separately behind the label.
-                if (rectangle.Height > rectangle3.Height)
+                if (labelRect.Height > bandRect.Height)
                     {
-                    rectangle3.Width = this.GetChartCoordinates().ChartArea.Width;
+                    bandRect.Width = this.GetChartCoordinates().ChartArea.Width;
                     }
-                System.Drawing.Color color2 = this.lineColor;
+                System.Drawing.Color bandColor = this.lineColor;
                 // A fully opaque colour is given alpha 150 so candles under the band stay visible.
                 // A colour that is already translucent is kept as it is.
-                if (color2.A == 255)
+                if (bandColor.A == 255)
                     {
-                    color2 = System.Drawing.Color.FromArgb(150, color2);
+                    bandColor = System.Drawing.Color.FromArgb(150, bandColor);
                     }
-                System.Drawing.Color brush = color2;
-                d2d.FillRectangle(brush, rectangle3);
+                context.FillRectangle(bandColor, bandRect);
                 if (!this.HidePrice)
                     {
-                    if (rectangle.Height > rectangle3.Height)
+                    if (labelRect.Height > bandRect.Height)
                         {
-                        d2d.FillRectangle(brush, rectangle2);
+                        context.FillRectangle(bandColor, axisCellRect);
                         }
-                    this.DrawAxisLabel(text2, num, this.GetChartParameters().Settings.AxisCurrentForeBrush, color, d2d, this.GetChartCoordinates().RightBottom.X, true, this.lineWidth, true, this.dashStyle, text, this.HidePrice, offSetRect);
+                    this.DrawAxisLabel(priceText, lineY, this.GetChartParameters().Settings.AxisCurrentForeBrush, color, context, this.GetChartCoordinates().RightBottom.X, true, this.lineWidth, true, this.dashStyle, alertSuffix, this.HidePrice, offSetRect);
                     }
                 }
             else
                 {
                 // Without the band, text placement uses a margin of lineWidth above and below the
                 // line.
-                y = num - this.lineWidth;
-                num3 = num + this.lineWidth;
-                this.DrawAxisLabel(text2, num, this.GetChartParameters().Settings.AxisCurrentForeBrush, color, d2d, this.GetChartCoordinates().RightBottom.X, true, this.lineWidth, true, this.dashStyle, text, this.HidePrice, offSetRect);
+                y = lineY - this.lineWidth;
+                bottomY = lineY + this.lineWidth;
+                this.DrawAxisLabel(priceText, lineY, this.GetChartParameters().Settings.AxisCurrentForeBrush, color, context, this.GetChartCoordinates().RightBottom.X, true, this.lineWidth, true, this.dashStyle, alertSuffix, this.HidePrice, offSetRect);
                 }
-            this.hitRect = new Rectangle(offSetRect, num - DrawingObject.DefaultLabelHeight, this.GetChartCoordinates().ChartArea.Width, 2 * DrawingObject.DefaultLabelHeight);
+            this.hitRect = new Rectangle(offSetRect, lineY - DrawingObject.DefaultLabelHeight, this.GetChartCoordinates().ChartArea.Width, 2 * DrawingObject.DefaultLabelHeight);
             if (base.Selected || base.MouseOver)
                 {
-                Rectangle tr = this.GetHandleRect(offSetRect, num);
-                Rectangle tr2 = this.GetHandleRect(this.GetChartCoordinates().ChartArea.Width, num);
-                Rectangle tr3 = this.GetHandleRect(this.GetChartCoordinates().ChartArea.Width / 2, num);
-                this.RenderSelectionMarker(d2d, tr);
+                Rectangle leftHandle = this.GetHandleRect(offSetRect, lineY);
+                Rectangle rightHandle = this.GetHandleRect(this.GetChartCoordinates().ChartArea.Width, lineY);
+                Rectangle middleHandle = this.GetHandleRect(this.GetChartCoordinates().ChartArea.Width / 2, lineY);
+                this.RenderSelectionMarker(context, leftHandle);
                 // The end and middle handles are drawn only when the drawing starts at the left
                 // edge (zero offset).
                 if (offSetRect == 0)
                     {
-                    this.RenderSelectionMarker(d2d, tr2);
-                    this.RenderSelectionMarker(d2d, tr3);
+                    this.RenderSelectionMarker(context, rightHandle);
+                    this.RenderSelectionMarker(context, middleHandle);
                     }
                 }
             }
@@ -732,21 +731,21 @@ public class HLine : DrawingObject
                 this.isVisible = false;
                 return;
                 }
-            string text3 = $"{this.Price:#,0.00}";
-            num = panel.GetYByValue(this.Price);
-            y = (num3 = num);
-            this.DrawAxisLabel(text3, num, this.GetChartParameters().Settings.AxisCurrentForeBrush, color, d2d, this.GetChartCoordinates().RightBottom.X, true, this.lineWidth, true, this.dashStyle, text, this.HidePrice, offSetRect);
-            this.hitRect = new Rectangle(offSetRect, num - DrawingObject.DefaultLabelHeight, this.GetChartCoordinates().ChartArea.Width, 2 * DrawingObject.DefaultLabelHeight);
+            string priceText = $"{this.Price:#,0.00}";
+            lineY = panel.GetYByValue(this.Price);
+            y = (bottomY = lineY);
+            this.DrawAxisLabel(priceText, lineY, this.GetChartParameters().Settings.AxisCurrentForeBrush, color, context, this.GetChartCoordinates().RightBottom.X, true, this.lineWidth, true, this.dashStyle, alertSuffix, this.HidePrice, offSetRect);
+            this.hitRect = new Rectangle(offSetRect, lineY - DrawingObject.DefaultLabelHeight, this.GetChartCoordinates().ChartArea.Width, 2 * DrawingObject.DefaultLabelHeight);
             if (base.Selected)
                 {
-                Rectangle rectangle4 = new Rectangle(new Point((offSetRect == 0) ? 10 : offSetRect, num - 4), new Size(8, 8));
-                d2d.FillRectangle(color, rectangle4);
+                Rectangle leftMarker = new Rectangle(new Point((offSetRect == 0) ? 10 : offSetRect, lineY - 4), new Size(8, 8));
+                context.FillRectangle(color, leftMarker);
                 if (offSetRect == 0)
                     {
-                    Rectangle rectangle5 = new Rectangle(new Point(this.GetChartCoordinates().ChartArea.Width - 10, num - 4), new Size(8, 8));
-                    Rectangle rectangle6 = new Rectangle(new Point((this.GetChartCoordinates().ChartArea.Width - offSetRect) / 2 - 4, num - 4), new Size(8, 8));
-                    d2d.FillRectangle(color, rectangle5);
-                    d2d.FillRectangle(color, rectangle6);
+                    Rectangle rightMarker = new Rectangle(new Point(this.GetChartCoordinates().ChartArea.Width - 10, lineY - 4), new Size(8, 8));
+                    Rectangle middleMarker = new Rectangle(new Point((this.GetChartCoordinates().ChartArea.Width - offSetRect) / 2 - 4, lineY - 4), new Size(8, 8));
+                    context.FillRectangle(color, rightMarker);
+                    context.FillRectangle(color, middleMarker);
                     }
                 }
             }
@@ -759,37 +758,37 @@ public class HLine : DrawingObject
                 this.TextSize = 9;
                 }
             RenderFont font = new RenderFont(this.GetChartParameters().Settings.Axisfont.FontFamily, (float)this.TextSize);
-            Size sizeF2 = d2d.MeasureString(this.Text, font);
-            num2 = sizeF2.Height + 3;
-            int width = sizeF2.Width + 3;
+            Size labelSize = context.MeasureString(this.Text, font);
+            textHeight = labelSize.Height + 3;
+            int width = labelSize.Width + 3;
             Rectangle layoutRectangle;
             // Top positions put the text just above y, and bottom positions put it just below
-            // num3. Any position not listed here is centred below the line.
+            // bottomY. Any position not listed here is centred below the line.
             if (this.TextPos == HLine.TextPosition.TopRight)
                 {
-                layoutRectangle = new Rectangle(this.GetChartCoordinates().ChartArea.Width - width, y - num2, width, num2);
+                layoutRectangle = new Rectangle(this.GetChartCoordinates().ChartArea.Width - width, y - textHeight, width, textHeight);
                 }
             else if (this.TextPos == HLine.TextPosition.TopLeft)
                 {
-                layoutRectangle = new Rectangle(offSetRect, y - num2, width, num2);
+                layoutRectangle = new Rectangle(offSetRect, y - textHeight, width, textHeight);
                 }
             else if (this.TextPos == HLine.TextPosition.TopCenter)
                 {
-                layoutRectangle = new Rectangle(offSetRect + (this.GetChartCoordinates().ChartArea.Width - offSetRect) / 2 - width / 2, y - num2, width, num2);
+                layoutRectangle = new Rectangle(offSetRect + (this.GetChartCoordinates().ChartArea.Width - offSetRect) / 2 - width / 2, y - textHeight, width, textHeight);
                 }
             else if (this.TextPos == HLine.TextPosition.BottomRight)
                 {
-                layoutRectangle = new Rectangle(this.GetChartCoordinates().ChartArea.Width - width, num3, width, num2);
+                layoutRectangle = new Rectangle(this.GetChartCoordinates().ChartArea.Width - width, bottomY, width, textHeight);
                 }
             else if (this.TextPos == HLine.TextPosition.BottomLeft)
                 {
-                layoutRectangle = new Rectangle(offSetRect, num3, width, num2);
+                layoutRectangle = new Rectangle(offSetRect, bottomY, width, textHeight);
                 }
             else
                 {
-                layoutRectangle = new Rectangle(offSetRect + (this.GetChartCoordinates().ChartArea.Width - offSetRect) / 2 - width / 2, num3, width, num2);
+                layoutRectangle = new Rectangle(offSetRect + (this.GetChartCoordinates().ChartArea.Width - offSetRect) / 2 - width / 2, bottomY, width, textHeight);
                 }
-            d2d.DrawString(this.Text, font, color, layoutRectangle);
+            context.DrawString(this.Text, font, color, layoutRectangle);
             }
         }
 
