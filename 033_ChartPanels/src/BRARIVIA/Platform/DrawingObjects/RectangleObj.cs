@@ -465,7 +465,7 @@ public class RectangleObj : DrawingObject
   /// under the panel lock. On the main chart, every tick is checked against the stored prices
   /// multiplied by ChartScale.
   /// </summary>
-  public override void OnTickUpdate(List<Tick> d)
+  public override void OnTickUpdate(List<Tick> ticks)
   {
     if (!this.UseApproximationAlert)
       return;
@@ -473,7 +473,7 @@ public class RectangleObj : DrawingObject
       this.lastAlertPrices = new Dictionary<IDataSeries, double>();
     if (this.lastSecondAlertPrices == null)
       this.lastSecondAlertPrices = new Dictionary<IDataSeries, double>();
-    int num1 = this.FilterApproximation.Value;
+    int tolerance = this.FilterApproximation.Value;
     if (this.Panel != null)
     {
       IPanel panel = (IPanel) this.Panel;
@@ -483,26 +483,26 @@ public class RectangleObj : DrawingObject
       {
         // The lockTaken pattern ensures Monitor.Exit runs only if the lock was actually acquired.
         Monitor.Enter(syncRoot, ref lockTaken);
-        foreach (IDataSeries index in panel.DataSeries)
+        foreach (IDataSeries series in panel.DataSeries)
         {
-          if (index is ValueDataSeries)
+          if (series is ValueDataSeries)
           {
             // The element is unboxed to decimal. Anything not boxed as a decimal throws here, and
             // an empty series has no index Count - 1.
-            double num2 = (double) (Decimal) (object) index[index.Count - 1];
-            double num3;
+            double seriesValue = (double) (Decimal) (object) series[series.Count - 1];
+            double storedFirstPrice;
             // A series not yet seen reads as 0, so its first proximity check always fires.
-            this.lastAlertPrices.TryGetValue(index, out num3);
+            this.lastAlertPrices.TryGetValue(series, out storedFirstPrice);
             // Each edge keeps its own stored price per series, so one edge never overwrites the
             // other.
-            if (Math.Abs(num3 - this.FirstPrice) > 0.0001)
+            if (Math.Abs(storedFirstPrice - this.FirstPrice) > 0.0001)
             {
               // The tolerance is in raw price units. For example, with FirstPrice 100 and a filter
               // of 3, a value of 102 alerts once. Only the repetitive option re-arms it, and only
               // after the price moves more than 3 away.
-              if (Math.Abs(num2 - this.FirstPrice) <= (double) num1)
+              if (Math.Abs(seriesValue - this.FirstPrice) <= (double) tolerance)
               {
-                this.lastAlertPrices[index] = this.FirstPrice;
+                this.lastAlertPrices[series] = this.FirstPrice;
                 ChartViewModel chartCore = this.ChartCore;
                 string name = this.AlertFileFilter.Value;
                 string instrument = this.GetChartSource().Instrument.Name;
@@ -510,15 +510,15 @@ public class RectangleObj : DrawingObject
                 chartCore.ShowAlert(name, instrument, message, this.AlertBGColorFilter.Value, this.AlertForeColorFilter.Value, new DateTime?(), null);
               }
             }
-            else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(num2 - this.FirstPrice) > (double) num1)
-              this.lastAlertPrices[index] = 0.0;
-            double num4;
-            this.lastSecondAlertPrices.TryGetValue(index, out num4);
-            if (Math.Abs(num4 - this.SecondPrice) > 0.0001)
+            else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(seriesValue - this.FirstPrice) > (double) tolerance)
+              this.lastAlertPrices[series] = 0.0;
+            double storedSecondPrice;
+            this.lastSecondAlertPrices.TryGetValue(series, out storedSecondPrice);
+            if (Math.Abs(storedSecondPrice - this.SecondPrice) > 0.0001)
             {
-              if (Math.Abs(num2 - this.SecondPrice) <= (double) num1)
+              if (Math.Abs(seriesValue - this.SecondPrice) <= (double) tolerance)
               {
-                this.lastSecondAlertPrices[index] = this.SecondPrice;
+                this.lastSecondAlertPrices[series] = this.SecondPrice;
                 ChartViewModel chartCore = this.ChartCore;
                 string name = this.AlertFileFilter.Value;
                 string instrument = this.GetChartSource().Instrument.Name;
@@ -526,8 +526,8 @@ public class RectangleObj : DrawingObject
                 chartCore.ShowAlert(name, instrument, message, this.AlertBGColorFilter.Value, this.AlertForeColorFilter.Value, new DateTime?(), null);
               }
             }
-            else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(num2 - this.SecondPrice) > (double) num1)
-              this.lastSecondAlertPrices[index] = 0.0;
+            else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(seriesValue - this.SecondPrice) > (double) tolerance)
+              this.lastSecondAlertPrices[series] = 0.0;
           }
         }
       }
@@ -541,30 +541,30 @@ public class RectangleObj : DrawingObject
     {
       // Prices and tolerance are scaled alike. With ChartScale 100 and a filter of 3, the price
       // must be within 300 scaled units.
-      double num6 = this.FirstPrice * this.GetChartParameters().ChartScale;
-      double num7 = this.SecondPrice * this.GetChartParameters().ChartScale;
-      foreach (Tick tick in d)
+      double scaledFirstPrice = this.FirstPrice * this.GetChartParameters().ChartScale;
+      double scaledSecondPrice = this.SecondPrice * this.GetChartParameters().ChartScale;
+      foreach (Tick tick in ticks)
       {
         // The main chart keeps one stored price per edge.
-        if (Math.Abs(this.lastAlertPrice - num6) > 0.0001)
+        if (Math.Abs(this.lastAlertPrice - scaledFirstPrice) > 0.0001)
         {
-          if (Math.Abs(tick.Price - num6) <= (double) num1 * this.GetChartParameters().ChartScale)
+          if (Math.Abs(tick.Price - scaledFirstPrice) <= (double) tolerance * this.GetChartParameters().ChartScale)
           {
-            this.lastAlertPrice = num6;
+            this.lastAlertPrice = scaledFirstPrice;
             this.ChartCore.ShowAlert(this.AlertFileFilter.Value, this.GetChartSource().Instrument.Name, "Прямоугольник: " + this.FormatPrice(this.FirstPrice), this.AlertBGColorFilter.Value, this.AlertForeColorFilter.Value, new DateTime?(), null);
           }
         }
-        else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(tick.Price - num6) > (double) num1 * this.GetChartParameters().ChartScale)
+        else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(tick.Price - scaledFirstPrice) > (double) tolerance * this.GetChartParameters().ChartScale)
           this.lastAlertPrice = 0.0;
-        if (Math.Abs(this.lastSecondAlertPrice - num7) > 0.0001)
+        if (Math.Abs(this.lastSecondAlertPrice - scaledSecondPrice) > 0.0001)
         {
-          if (Math.Abs(tick.Price - num7) <= (double) num1 * this.GetChartParameters().ChartScale)
+          if (Math.Abs(tick.Price - scaledSecondPrice) <= (double) tolerance * this.GetChartParameters().ChartScale)
           {
-            this.lastSecondAlertPrice = num7;
+            this.lastSecondAlertPrice = scaledSecondPrice;
             this.ChartCore.ShowAlert(this.AlertFileFilter.Value, this.GetChartSource().Instrument.Name, "Прямоугольник: " + this.FormatPrice(this.SecondPrice), this.AlertBGColorFilter.Value, this.AlertForeColorFilter.Value, new DateTime?(), null);
           }
         }
-        else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(tick.Price - num7) > (double) num1 * this.GetChartParameters().ChartScale)
+        else if (this.UseRepetitiveAlertFilter.Value && Math.Abs(tick.Price - scaledSecondPrice) > (double) tolerance * this.GetChartParameters().ChartScale)
           this.lastSecondAlertPrice = 0.0;
       }
     }
@@ -579,14 +579,14 @@ public class RectangleObj : DrawingObject
         return;
       if (this.FirstPos < 0 && this.SecondPos < 0)
         return;
-      int num1 = Math.Min(this.FirstPos, this.SecondPos);
-      int num2 = Math.Max(this.FirstPos, this.SecondPos);
+      int firstCandle = Math.Min(this.FirstPos, this.SecondPos);
+      int lastCandle = Math.Max(this.FirstPos, this.SecondPos);
       // Inside the loaded candle range, the body spans the first bar's Open to the last bar's
       // Close. Otherwise the stored corner prices are used.
-      double num3 = num1 >= 0 && num1 <= this.GetChartParameters().TotalCandles ? this.GetChartSource().Candles[Math.Max(num1, 0)].Open : this.FirstPrice;
-      double num4 = num1 >= 0 && num1 <= this.GetChartParameters().TotalCandles ? this.GetChartSource().Candles[Math.Min(num2, this.GetChartParameters().TotalCandles)].Close : this.SecondPrice;
-      double num5 = Math.Min(num3, num4);
-      double num6 = Math.Max(num3, num4);
+      double bodyOpen = firstCandle >= 0 && firstCandle <= this.GetChartParameters().TotalCandles ? this.GetChartSource().Candles[Math.Max(firstCandle, 0)].Open : this.FirstPrice;
+      double bodyClose = firstCandle >= 0 && firstCandle <= this.GetChartParameters().TotalCandles ? this.GetChartSource().Candles[Math.Min(lastCandle, this.GetChartParameters().TotalCandles)].Close : this.SecondPrice;
+      double bodyLow = Math.Min(bodyOpen, bodyClose);
+      double bodyHigh = Math.Max(bodyOpen, bodyClose);
       this.firstX = this.GetChartCoordinates().GetXByBar(this.FirstPos, true);
       // The bar index is advanced by one so the right edge covers the full width of the last bar.
       this.secondX = this.GetChartCoordinates().GetXByBar(this.SecondPos + 1, true);
@@ -594,43 +594,43 @@ public class RectangleObj : DrawingObject
       {
         // This stretches the width by 100 / PercentComplete. For example, 200 px at 50 becomes 400
         // px, and 100 leaves it unchanged.
-        int val1 = Convert.ToInt32((Decimal) ((this.secondX - this.firstX) * 100) / this.PercentComplete);
-        this.secondX = this.firstX + val1;
+        int stretchedWidth = Convert.ToInt32((Decimal) ((this.secondX - this.firstX) * 100) / this.PercentComplete);
+        this.secondX = this.firstX + stretchedWidth;
       }
       int x = this.GetChartCoordinates().RightBottom.X;
-      int num7 = 0;
+      int chartTop = 0;
       // Convert.ToInt32 rounds to nearest, with halves going to even. Corner prices therefore snap
       // to whole price levels before they become pixels.
-      int num9 = Convert.ToInt32(Math.Max(this.FirstPrice, this.SecondPrice));
-      int num10 = Convert.ToInt32(Math.Min(this.FirstPrice, this.SecondPrice));
-      int num11 = 0;
-      int num12 = 0;
+      int maxPrice = Convert.ToInt32(Math.Max(this.FirstPrice, this.SecondPrice));
+      int minPrice = Convert.ToInt32(Math.Min(this.FirstPrice, this.SecondPrice));
+      int bodyTopY = 0;
+      int bodyBottomY = 0;
       if (this.GetChartParameters().BarsType != BarsType.Footprint && this.GetChartParameters().BarsType != BarsType.Range)
       {
-        this.firstY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(num10), false, false);
-        this.secondY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(num9), false, false);
-        num11 = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(num6), false, false);
-        num12 = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(num5), false, false);
+        this.firstY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(minPrice), false, false);
+        this.secondY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(maxPrice), false, false);
+        bodyTopY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(bodyHigh), false, false);
+        bodyBottomY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(bodyLow), false, false);
       }
       else
       {
         // On footprint and range bars, the lower level is taken one step down. This makes the
         // bottom edge enclose the whole cell of the lowest price.
-        this.firstY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(num10 - 1), true, false);
-        this.secondY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(num9), true, false);
-        num11 = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(num6), true, false);
-        num12 = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(num5 - 1.0), true, false);
+        this.firstY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(minPrice - 1), true, false);
+        this.secondY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(maxPrice), true, false);
+        bodyTopY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(bodyHigh), true, false);
+        bodyBottomY = this.GetChartCoordinates().GetYByPrice(Convert.ToInt32(bodyLow - 1.0), true, false);
       }
-      int num8 = this.GetChartCoordinates().ChartArea.Height;
+      int chartHeight = this.GetChartCoordinates().ChartArea.Height;
       this.middleX = Math.Min(this.firstX, this.secondX) + Math.Abs(this.secondX - this.firstX) / 2;
       this.middleY = Math.Min(this.firstY, this.secondY) + Math.Abs(this.secondY - this.firstY) / 2;
       // When the object lies wholly right of the chart, or wholly above or below it, nothing is
       // drawn. The handle bounds then keep their previous values.
       if (this.firstX > x && this.secondX > x)
         return;
-      if (this.firstY > num8 && this.secondY > num8)
+      if (this.firstY > chartHeight && this.secondY > chartHeight)
         return;
-      if (this.firstY < num7 && this.secondY < num7)
+      if (this.firstY < chartTop && this.secondY < chartTop)
         return;
       // Handle bounds are rebuilt on every render, and hit testing uses the positions from the
       // last render.
@@ -642,8 +642,8 @@ public class RectangleObj : DrawingObject
       this.sixthRectBounds = this.GetHandleRect(this.middleX, this.secondY);
       this.seventhRectBounds = this.GetHandleRect(this.firstX, this.middleY);
       this.eighthRectBounds = this.GetHandleRect(this.secondX, this.middleY);
-      this.RenderRectangle(context, x, num8, num11, num12, num9, num10, num1, num2, num3, num4);
-      this.RenderMarkers(context, x, num8);
+      this.RenderRectangle(context, x, chartHeight, bodyTopY, bodyBottomY, maxPrice, minPrice, firstCandle, lastCandle, bodyOpen, bodyClose);
+      this.RenderMarkers(context, x, chartHeight);
     }
     catch (Exception ex)
     {
@@ -663,9 +663,9 @@ public class RectangleObj : DrawingObject
       if (this.IsUnderCursor)
       {
         this.IsUnderCursor = false;
-        int num = this.GetChartParameters().CurrentCandle;
-        this.SecondPos = num;
-        this.FirstPos = num;
+        int currentCandle = this.GetChartParameters().CurrentCandle;
+        this.SecondPos = currentCandle;
+        this.FirstPos = currentCandle;
         this._firstTime = this._secondTime = this.GetBarTime(this.FirstPos, false);
         this.FirstPrice = this.GetChartParameters().CurrentPriceBelowMouse;
         this.AutoSetSecondPos = true;
@@ -689,9 +689,9 @@ public class RectangleObj : DrawingObject
     // factor 10, so 1.5 becomes 15.
     if (this.Panel == null && this._lastScale != this.GetChartParameters().ChartScale)
     {
-      double num = (double) this._lastScale / (double) this.GetChartParameters().ChartScale;
-      this.FirstPrice *= num;
-      this.SecondPrice *= num;
+      double scaleRatio = (double) this._lastScale / (double) this.GetChartParameters().ChartScale;
+      this.FirstPrice *= scaleRatio;
+      this.SecondPrice *= scaleRatio;
       this._lastScale = this.GetChartParameters().ChartScale;
     }
     // Bar indices are recovered from the stored times, because indices shift when the chart
@@ -722,21 +722,21 @@ public class RectangleObj : DrawingObject
       }
       if (this._pressedElement == RectangleObj.Selection.FirstRect)
       {
-        int num = this.GetChartParameters().CurrentCandle;
-        double d = this.GetChartParameters().CurrentPriceBelowMouse;
-        this.FindNearestPoint(ref d, ref num);
-        this.FirstPos = num;
-        this.FirstPrice = d;
+        int bar = this.GetChartParameters().CurrentCandle;
+        double price = this.GetChartParameters().CurrentPriceBelowMouse;
+        this.FindNearestPoint(ref price, ref bar);
+        this.FirstPos = bar;
+        this.FirstPrice = price;
         this._firstTime = this.GetBarTime(this.FirstPos, false);
         return true;
       }
       if (this._pressedElement == RectangleObj.Selection.SecondRect)
       {
-        int num = this.GetChartParameters().CurrentCandle;
-        double d = this.GetChartParameters().CurrentPriceBelowMouse;
-        this.FindNearestPoint(ref d, ref num);
-        this.SecondPos = num;
-        this.SecondPrice = d;
+        int bar = this.GetChartParameters().CurrentCandle;
+        double price = this.GetChartParameters().CurrentPriceBelowMouse;
+        this.FindNearestPoint(ref price, ref bar);
+        this.SecondPos = bar;
+        this.SecondPrice = price;
         this._secondTime = this.GetBarTime(this.SecondPos, false);
         return true;
       }
@@ -744,40 +744,40 @@ public class RectangleObj : DrawingObject
       // values.
       if (this._pressedElement == RectangleObj.Selection.ThirdRect)
       {
-        int num = this.GetChartParameters().CurrentCandle;
-        double d = this.GetChartParameters().CurrentPriceBelowMouse;
-        this.FindNearestPoint(ref d, ref num);
-        this.FirstPos = num;
+        int bar = this.GetChartParameters().CurrentCandle;
+        double price = this.GetChartParameters().CurrentPriceBelowMouse;
+        this.FindNearestPoint(ref price, ref bar);
+        this.FirstPos = bar;
         this._firstTime = this.GetBarTime(this.FirstPos, false);
-        this.SecondPrice = d;
+        this.SecondPrice = price;
         return true;
       }
       // The fourth handle sits at the second bar and the first price.
       if (this._pressedElement == RectangleObj.Selection.FourthRect)
       {
-        int num = this.GetChartParameters().CurrentCandle;
-        double d = this.GetChartParameters().CurrentPriceBelowMouse;
-        this.FindNearestPoint(ref d, ref num);
-        this.SecondPos = num;
+        int bar = this.GetChartParameters().CurrentCandle;
+        double price = this.GetChartParameters().CurrentPriceBelowMouse;
+        this.FindNearestPoint(ref price, ref bar);
+        this.SecondPos = bar;
         this._secondTime = this.GetBarTime(this.SecondPos, false);
-        this.FirstPrice = d;
+        this.FirstPrice = price;
         return true;
       }
       // The fifth and sixth handles are mid-edge: they change only a price, never a bar.
       if (this._pressedElement == RectangleObj.Selection.FifthRect)
       {
-        int num = this.GetChartParameters().CurrentCandle;
-        double d = this.GetChartParameters().CurrentPriceBelowMouse;
-        this.FindNearestPoint(ref d, ref num);
-        this.FirstPrice = d;
+        int bar = this.GetChartParameters().CurrentCandle;
+        double price = this.GetChartParameters().CurrentPriceBelowMouse;
+        this.FindNearestPoint(ref price, ref bar);
+        this.FirstPrice = price;
         return true;
       }
       if (this._pressedElement == RectangleObj.Selection.SixthRect)
       {
-        int num = this.GetChartParameters().CurrentCandle;
-        double d = this.GetChartParameters().CurrentPriceBelowMouse;
-        this.FindNearestPoint(ref d, ref num);
-        this.SecondPrice = d;
+        int bar = this.GetChartParameters().CurrentCandle;
+        double price = this.GetChartParameters().CurrentPriceBelowMouse;
+        this.FindNearestPoint(ref price, ref bar);
+        this.SecondPrice = price;
         return true;
       }
       // The seventh and eighth handles are mid-side: they change only a bar, never a price.
@@ -797,16 +797,16 @@ public class RectangleObj : DrawingObject
       {
         // The body drag applies the change since the previous move, then resets the start point.
         // Each move is therefore incremental, not relative to the original press.
-        double num1 = this.GetChartParameters().CurrentPriceBelowMouse;
-        double num2 = this.dragStartPrice - num1;
-        int num3 = this.dragStartCandle - this.GetChartParameters().CurrentCandle;
-        this.FirstPos -= num3;
-        this.SecondPos -= num3;
-        this.FirstPrice -= num2;
-        this.SecondPrice -= num2;
+        double currentPrice = this.GetChartParameters().CurrentPriceBelowMouse;
+        double priceShift = this.dragStartPrice - currentPrice;
+        int barShift = this.dragStartCandle - this.GetChartParameters().CurrentCandle;
+        this.FirstPos -= barShift;
+        this.SecondPos -= barShift;
+        this.FirstPrice -= priceShift;
+        this.SecondPrice -= priceShift;
         this._secondTime = this.GetBarTime(this.SecondPos, false);
         this._firstTime = this.GetBarTime(this.FirstPos, false);
-        this.dragStartPrice = num1;
+        this.dragStartPrice = currentPrice;
         this.dragStartCandle = this.GetChartParameters().CurrentCandle;
         return true;
       }
@@ -853,10 +853,10 @@ public class RectangleObj : DrawingObject
     // handle-to-edge mapping relies on this after every release.
     if (!this.AutoSetSecondPos)
     {
-      double num1 = Math.Max(this.FirstPrice, this.SecondPrice);
-      double num2 = Math.Min(this.FirstPrice, this.SecondPrice);
-      this.FirstPrice = num2;
-      this.SecondPrice = num1;
+      double higherPrice = Math.Max(this.FirstPrice, this.SecondPrice);
+      double lowerPrice = Math.Min(this.FirstPrice, this.SecondPrice);
+      this.FirstPrice = lowerPrice;
+      this.SecondPrice = higherPrice;
     }
     else
       return true;
@@ -923,11 +923,11 @@ public class RectangleObj : DrawingObject
   {
     try
     {
-      RectangleObj obj = (RectangleObj) base.CreateCopy();
-      obj.UseApproximationAlert = this.UseApproximationAlert;
-      obj.AttachToChart(this.ChartCore);
-      obj.UseApproximationAlert = this.UseApproximationAlert;
-      return (DrawingObject) obj;
+      RectangleObj copy = (RectangleObj) base.CreateCopy();
+      copy.UseApproximationAlert = this.UseApproximationAlert;
+      copy.AttachToChart(this.ChartCore);
+      copy.UseApproximationAlert = this.UseApproximationAlert;
+      return (DrawingObject) copy;
     }
     catch (Exception ex)
     {
@@ -946,9 +946,9 @@ public class RectangleObj : DrawingObject
   protected virtual RectangleObj.Selection GetSelection(System.Drawing.Point mouse)
   {
     int x = this.GetChartCoordinates().RightBottom.X;
-    int num1 = 0;
+    int top = 0;
     int height = this.GetChartCoordinates().ChartArea.Height;
-    if (mouse.X > x || mouse.Y < num1 || mouse.Y > height)
+    if (mouse.X > x || mouse.Y < top || mouse.Y > height)
       return RectangleObj.Selection.NONE;
     if (this.ContainsPoint(this.firstRectBounds, mouse))
       return RectangleObj.Selection.FirstRect;
@@ -969,10 +969,10 @@ public class RectangleObj : DrawingObject
     return mouse.Y >= Math.Min(this.firstY, this.secondY) && mouse.Y <= Math.Max(this.firstY, this.secondY) && mouse.X >= Math.Min(this.firstX, this.secondX) && mouse.X <= Math.Max(this.firstX, this.secondX) ? RectangleObj.Selection.Line : RectangleObj.Selection.NONE;
   }
 
-  protected bool ContainsPoint(Rectangle rect, System.Drawing.Point point1)
+  protected bool ContainsPoint(Rectangle rect, System.Drawing.Point point)
   {
     // Both edges are inclusive, so a point on the border is inside.
-    return point1.Y >= rect.Y && point1.Y <= rect.Y + rect.Height && point1.X >= rect.X && point1.X <= rect.X + rect.Width;
+    return point.Y >= rect.Y && point.Y <= rect.Y + rect.Height && point.X >= rect.X && point.X <= rect.X + rect.Width;
   }
 
   private void RenderMarkers(RenderContext context, int width, int height)
@@ -1031,21 +1031,21 @@ public class RectangleObj : DrawingObject
         this.RenderSelectionMarker(context, this.eighthRectBounds);
     }
     // The horizontal span is clipped to the chart's right edge.
-    int num1 = Math.Min(Math.Min(this.firstX, this.secondX), width);
-    int b = Math.Min(num1 + Math.Abs(this.secondX - this.firstX), width);
-    int width1 = Math.Abs(num1 - b);
+    int left = Math.Min(Math.Min(this.firstX, this.secondX), width);
+    int right = Math.Min(left + Math.Abs(this.secondX - this.firstX), width);
+    int spanWidth = Math.Abs(left - right);
     // Whether each edge lay on screen is recorded before clamping. This stops a clamped edge from
     // being drawn as a real border.
-    bool flag1 = this.firstY <= height;
-    bool flag2 = this.secondY <= height;
+    bool firstYOnScreen = this.firstY <= height;
+    bool secondYOnScreen = this.secondY <= height;
     this.firstY = Math.Min(this.firstY, height);
     this.secondY = Math.Min(this.secondY, height);
     top = Math.Min(top, height);
     bottom = Math.Min(bottom, height);
     Rectangle rect = new Rectangle();
-    rect.X = num1;
+    rect.X = left;
     rect.Y = Math.Min(this.firstY, this.secondY);
-    rect.Width = Math.Abs(width1);
+    rect.Width = Math.Abs(spanWidth);
     rect.Height = Math.Abs(this.secondY - this.firstY);
     // A rectangle of zero height draws nothing: no fill, grid or frame.
     if (this.firstY == this.secondY)
@@ -1059,7 +1059,7 @@ public class RectangleObj : DrawingObject
       {
         int y = this.GetChartCoordinates().GetYByPrice(price, true, false);
         if (y <= height)
-          context.DrawLine(pen, num1, y, num1 + rect.Width, y);
+          context.DrawLine(pen, left, y, left + rect.Width, y);
       }
       for (int firstBar = firstCandle; firstBar <= lastCandle + 1; ++firstBar)
       {
@@ -1072,7 +1072,7 @@ public class RectangleObj : DrawingObject
     context.FillRectangle(this.areaColor, rect);
     // BorderColor2 is used only with UseDefaultLineColor and a body whose close is not above its
     // open. All other cases use lineColor.
-    RenderPen pen1 = new RenderPen(secondPrice > firstPrice || !this.UseDefaultLineColor ? this.lineColor : this.BorderColor2, (float) this.lineWidth)
+    RenderPen framePen = new RenderPen(secondPrice > firstPrice || !this.UseDefaultLineColor ? this.lineColor : this.BorderColor2, (float) this.lineWidth)
     {
       DashStyle = this.Style
     };
@@ -1080,38 +1080,38 @@ public class RectangleObj : DrawingObject
     {
       // The vertical sides are inset by half the pen width, at least 1 px, so thick lines stay
       // inside the area.
-      int val1 = Math.Max(Convert.ToInt32(this.lineWidth / 2), 1);
-      int x1 = rect.X + val1;
-      int num2 = rect.X + rect.Width - val1;
-      int x2 = rect.X + rect.Width / 2;
+      int inset = Math.Max(Convert.ToInt32(this.lineWidth / 2), 1);
+      int innerLeftX = rect.X + inset;
+      int innerRightX = rect.X + rect.Width - inset;
+      int centerX = rect.X + rect.Width / 2;
       // The full frame outlines the body's open–close range. It joins that range to the outer
       // edges with centre lines, drawn only where the two differ.
       if (top <= height)
       {
         if (top != this.secondY)
-          context.DrawLine(pen1, x2, this.secondY, x2, top);
-        context.DrawLine(pen1, x1, top, num2, top);
+          context.DrawLine(framePen, centerX, this.secondY, centerX, top);
+        context.DrawLine(framePen, innerLeftX, top, innerRightX, top);
       }
       if (top != bottom)
       {
-        context.DrawLine(pen1, num2, top, num2, bottom);
-        context.DrawLine(pen1, x1, top, x1, bottom);
+        context.DrawLine(framePen, innerRightX, top, innerRightX, bottom);
+        context.DrawLine(framePen, innerLeftX, top, innerLeftX, bottom);
       }
       if (bottom <= height)
       {
-        context.DrawLine(pen1, x1, bottom, num2, bottom);
+        context.DrawLine(framePen, innerLeftX, bottom, innerRightX, bottom);
         if (bottom != this.firstY)
-          context.DrawLine(pen1, x2, bottom, x2, this.firstY);
+          context.DrawLine(framePen, centerX, bottom, centerX, this.firstY);
       }
     }
     else
     {
-      if (flag2)
-        context.DrawLine(pen1, rect.X, rect.Y, rect.X + rect.Width, rect.Y);
-      context.DrawLine(pen1, rect.X, rect.Y, rect.X, rect.Y + rect.Height);
-      context.DrawLine(pen1, rect.X + rect.Width, rect.Y, rect.X + rect.Width, rect.Y + rect.Height);
-      if (flag1)
-        context.DrawLine(pen1, rect.X, rect.Y + rect.Height, rect.X + rect.Width, rect.Y + rect.Height);
+      if (secondYOnScreen)
+        context.DrawLine(framePen, rect.X, rect.Y, rect.X + rect.Width, rect.Y);
+      context.DrawLine(framePen, rect.X, rect.Y, rect.X, rect.Y + rect.Height);
+      context.DrawLine(framePen, rect.X + rect.Width, rect.Y, rect.X + rect.Width, rect.Y + rect.Height);
+      if (firstYOnScreen)
+        context.DrawLine(framePen, rect.X, rect.Y + rect.Height, rect.X + rect.Width, rect.Y + rect.Height);
     }
   }
 
