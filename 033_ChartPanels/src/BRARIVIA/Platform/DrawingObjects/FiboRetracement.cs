@@ -818,35 +818,35 @@ namespace BRARIVIA.Platform.DrawingObjects {
 				}
 				if (_pressedElement == Selection.FirstRect) {
 					int currentCandle = GetChartParameters().CurrentCandle;
-					double value2 = GetValueAtMouse(e);
-					FindNearestPoint(ref value2, ref currentCandle);
+					double price = GetValueAtMouse(e);
+					FindNearestPoint(ref price, ref currentCandle);
 					FirstPos = currentCandle;
 					_firstTime = GetBarTime(FirstPos, false);
-					FirstPrice = value2;
+					FirstPrice = price;
 					return true;
 				}
 				if (_pressedElement == Selection.SecondRect) {
-					int currentCandle2 = GetChartParameters().CurrentCandle;
-					double value3 = GetValueAtMouse(e);
-					FindNearestPoint(ref value3, ref currentCandle2);
-					SecondPos = currentCandle2;
+					int currentCandle = GetChartParameters().CurrentCandle;
+					double price = GetValueAtMouse(e);
+					FindNearestPoint(ref price, ref currentCandle);
+					SecondPos = currentCandle;
 					_secondTime = GetBarTime(SecondPos, false);
-					SecondPrice = value3;
+					SecondPrice = price;
 					return true;
 				}
 				if (_pressedElement == Selection.Line) {
-					double val = GetValueAtMouse(e);
+					double currentPrice = GetValueAtMouse(e);
 					// Dragging the middle moves both anchors by the change since the last move
 					// event, then resets the reference point, so deltas do not accumulate.
-					double price = dragPrice - val;
-					int num = dragBar - GetChartParameters().CurrentCandle;
-					FirstPos -= num;
-					SecondPos -= num;
-					FirstPrice -= price;
-					SecondPrice -= price;
+					double priceShift = dragPrice - currentPrice;
+					int barShift = dragBar - GetChartParameters().CurrentCandle;
+					FirstPos -= barShift;
+					SecondPos -= barShift;
+					FirstPrice -= priceShift;
+					SecondPrice -= priceShift;
 					_secondTime = GetBarTime(SecondPos, false);
 					_firstTime = GetBarTime(FirstPos, false);
-					dragPrice = val;
+					dragPrice = currentPrice;
 					dragBar = GetChartParameters().CurrentCandle;
 					return true;
 				}
@@ -919,11 +919,11 @@ namespace BRARIVIA.Platform.DrawingObjects {
 			if (selection == Selection.FirstRect || selection == Selection.SecondRect || selection == Selection.ThirdRect)
 				return -1d;
 			if (selection == Selection.Line) {
-				double num = lineSlope * point.X + lineIntercept;
+				double lineY = lineSlope * point.X + lineIntercept;
 				// The distance to the line is reported only when within DefaultLabelHeight pixels
 				// of it.
-				if (Math.Abs(num - point.Y) <= DefaultLabelHeight)
-					return Math.Abs(point.Y - num);
+				if (Math.Abs(lineY - point.Y) <= DefaultLabelHeight)
+					return Math.Abs(point.Y - lineY);
 			}
 
 			return base.GetHitDistance(point);
@@ -938,9 +938,9 @@ namespace BRARIVIA.Platform.DrawingObjects {
 			// Prices are rescaled by the ratio of the old to the new chart scale. Example: a saved
 			// scale of 4 on a chart with scale 2 doubles both prices.
 			if (_lastScale != GetChartParameters().ChartScale) {
-				double num = _lastScale / (double) GetChartParameters().ChartScale;
-				FirstPrice *= num;
-				SecondPrice *= num;
+				double scaleRatio = _lastScale / (double) GetChartParameters().ChartScale;
+				FirstPrice *= scaleRatio;
+				SecondPrice *= scaleRatio;
 				_lastScale = GetChartParameters().ChartScale;
 			}
 		}
@@ -1082,32 +1082,28 @@ namespace BRARIVIA.Platform.DrawingObjects {
 			pen = new RenderPen(color, width) {
 				DashStyle = style
 			};
-			int num;
 			// Without left extension the level starts at the leftmost anchor, but never past the
 			// chart's right edge.
 			if (!ExtendLinesLeft)
-				num =
+				lineStart =
 					Math.Min(GetChartCoordinates().RightBottom.X,
 						Math.Min(
 							startX,
 							endX
 						));
 			else
-				num = 0;
-			lineStart = num;
-			int num2;
+				lineStart = 0;
 			// Without right extension the level ends at the rightmost anchor, clamped to the right
 			// edge; with it, it runs to that edge.
 			if (!ExtendLinesRight)
-				num2 =
+				lineEnd =
 					Math.Min(GetChartCoordinates().RightBottom.X,
 						Math.Max(
 							startX,
 							endX
 						));
 			else
-				num2 = GetChartCoordinates().RightBottom.X;
-			lineEnd = num2;
+				lineEnd = GetChartCoordinates().RightBottom.X;
 			if (lineStart < 0)
 				lineStart = 0;
 
@@ -1128,12 +1124,10 @@ namespace BRARIVIA.Platform.DrawingObjects {
 			} else if (Textlocation == TextLocation.ExtremeLeft) {
 				textX = ExtendLinesLeft ? 0 : Math.Min(startX, endX);
 			} else if (Textlocation == TextLocation.ExtremeRight) {
-				int num3;
 				if (!ExtendLinesRight)
-					num3 = Math.Max(startX, endX) - textWidth;
+					textX = Math.Max(startX, endX) - textWidth;
 				else
-					num3 = GetChartCoordinates().RightBottom.X - textWidth;
-				textX = num3;
+					textX = GetChartCoordinates().RightBottom.X - textWidth;
 			}
 			// Keep the label from running past the right edge of the chart area, whatever location
 			// was chosen.
