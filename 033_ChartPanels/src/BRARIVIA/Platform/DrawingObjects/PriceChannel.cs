@@ -593,7 +593,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         
         private void fill(RenderContext context, LineSegment first, LineSegment second)
         {
-            Point f, f2, s, s2;
+            Point firstStart, firstEnd, secondStart, secondEnd;
             List<Point> points;
 
             // Both segments are normalised to run left to right, so the polygon can walk along one
@@ -601,17 +601,17 @@ namespace BRARIVIA.Platform.DrawingObjects
             // decides the direction.
             if (first.X2 > first.X1 || (first.X2 == first.X1 && second.X2 > second.X1))
             {
-                f = new Point(first.X1, first.Y1);
-                f2 = new Point(first.X2, first.Y2);
-                s = new Point(second.X1, second.Y1);
-                s2 = new Point(second.X2, second.Y2);
+                firstStart = new Point(first.X1, first.Y1);
+                firstEnd = new Point(first.X2, first.Y2);
+                secondStart = new Point(second.X1, second.Y1);
+                secondEnd = new Point(second.X2, second.Y2);
             }
             else
             {
-                f = new Point(first.X2, first.Y2);
-                f2 = new Point(first.X1, first.Y1);
-                s = new Point(second.X2, second.Y2);
-                s2 = new Point(second.X1, second.Y1);
+                firstStart = new Point(first.X2, first.Y2);
+                firstEnd = new Point(first.X1, first.Y1);
+                secondStart = new Point(second.X2, second.Y2);
+                secondEnd = new Point(second.X1, second.Y1);
             }
 
             
@@ -619,33 +619,33 @@ namespace BRARIVIA.Platform.DrawingObjects
             // Because the lines are parallel they share X bounds, but the outline still pins its
             // corners at the overall left and right extremes. Points that already lie on those
             // extremes are not added twice.
-            var minLeft = Math.Min(f.X, s.X);
-            var maxRight = Math.Max(f2.X, s2.X);
+            var minLeft = Math.Min(firstStart.X, secondStart.X);
+            var maxRight = Math.Max(firstEnd.X, secondEnd.X);
             
             points = new List<Point>
             {
-                new Point { X = minLeft, Y = f.Y }
+                new Point { X = minLeft, Y = firstStart.Y }
             };
             
-            if (f.X != minLeft)
-                points.Add(f);
+            if (firstStart.X != minLeft)
+                points.Add(firstStart);
 
-            if (f2.X != maxRight)
-                points.Add(f2);
+            if (firstEnd.X != maxRight)
+                points.Add(firstEnd);
 
             // Corner points at maxRight close the right side of the band. The points at minLeft,
             // at the start and end, close the left side.
-            points.Add(new Point { X = maxRight, Y = f2.Y });
+            points.Add(new Point { X = maxRight, Y = firstEnd.Y });
             
-            points.Add(new Point { X = maxRight, Y = s2.Y });
+            points.Add(new Point { X = maxRight, Y = secondEnd.Y });
             
-            if (s2.X != maxRight)
-                points.Add(s2);
+            if (secondEnd.X != maxRight)
+                points.Add(secondEnd);
             
-            if (s.X != minLeft)
-                points.Add(s);
+            if (secondStart.X != minLeft)
+                points.Add(secondStart);
             
-            points.Add(new Point { X = minLeft, Y = s.Y});
+            points.Add(new Point { X = minLeft, Y = secondStart.Y});
             
             context.FillPolygon(areaColor, points.ToArray());
         }
