@@ -19,13 +19,13 @@ using System;
 [MarketKind(0)]
 public sealed class EllipseObj : RectangleObj
 {
-    public EllipseObj(ChartViewModel d) : base(d) => folderPath = Strings.Ellipse2;
+    public EllipseObj(ChartViewModel chart) : base(chart) => folderPath = Strings.Ellipse2;
 
     /// <summary>
     /// A double click counts as handled only when it lands on a handle or inside the ellipse.
     /// </summary>
-    public override bool IsDoubleClickHandled(RenderControlMouseEventArgs d)
-    { return GetSelection(d.Location) != Selection.NONE; }
+    public override bool IsDoubleClickHandled(RenderControlMouseEventArgs e)
+    { return GetSelection(e.Location) != Selection.NONE; }
 
     protected override void OnRender(RenderContext context)
     {

@@ -71,7 +71,7 @@ sealed class FiboExtensions : FiboRetracement
 
     #endregion Fields
 
-    public FiboExtensions(ChartViewModel d) : base(d) => folderPath = Strings.FiboExpansions;
+    public FiboExtensions(ChartViewModel chart) : base(chart) => folderPath = Strings.FiboExpansions;
 
     #region Properties
 

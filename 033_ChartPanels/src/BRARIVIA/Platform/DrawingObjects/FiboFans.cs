@@ -102,8 +102,8 @@ namespace BRARIVIA.Platform.DrawingObjects
 
 		#region Constructors
 
-		public FiboFans(ChartViewModel set)
-			: base(set)
+		public FiboFans(ChartViewModel chart)
+			: base(chart)
 		{
 			folderPath = Strings.FibonacciFans;
 			DefaultLabelHeight = 4;

@@ -44,12 +44,12 @@ public sealed class RightPriceMetka : DrawingObject
 	[DataMember]
 	public int FirstPos = -1;
 
-	public RightPriceMetka(ChartViewModel asd) : base(asd)
+	public RightPriceMetka(ChartViewModel chart) : base(chart)
 	{
 		folderPath = EmbeddedStringLoader.Lookup(1805352875);
 	}
 
-	protected override void OnRender(RenderContext s)
+	protected override void OnRender(RenderContext context)
 	{
 		if (IsUnderCursor) return;
 
@@ -76,7 +76,7 @@ public sealed class RightPriceMetka : DrawingObject
 		if (minmetkalen < 5) minmetkalen = 5;
 
 		var font = new RenderFont(GetChartParameters().Settings.Axisfont.FontFamily, (float)TextSize);
-		var size = s.MeasureString(priceText, font);
+		var size = context.MeasureString(priceText, font);
 		// The text box is 3 pixels larger than the measured text in each direction.
 		int metkaHeight = size.Height + 3;
 		int metkaSize = size.Width + 3;
@@ -86,7 +86,7 @@ public sealed class RightPriceMetka : DrawingObject
 		// Drawing is skipped only when both the line and the text lie entirely left of the chart.
 		if (x + minmetkalen + metkaSize < 0) return;
 
-		s.DrawLine(pen, x, y, x + minmetkalen, y);
+		context.DrawLine(pen, x, y, x + minmetkalen, y);
 
 		// The handle rectangle is kept from the last drawn frame and used for hit testing and
 		// hover.
@@ -94,9 +94,9 @@ public sealed class RightPriceMetka : DrawingObject
 
 		// The text box is centred vertically on the price line.
 		var rectangle = new DrawingRectangle(x + minmetkalen, y - metkaHeight / 2, metkaSize, metkaHeight);
-		s.DrawString(priceText, font, color, rectangle);
+		context.DrawString(priceText, font, color, rectangle);
 
-		if (MouseOver || Selected) RenderSelectionMarker(s, _boundsRect);
+		if (MouseOver || Selected) RenderSelectionMarker(context, _boundsRect);
 	}
 
 	/// <summary>
@@ -265,9 +265,9 @@ public sealed class RightPriceMetka : DrawingObject
 		return false;
 	}
 
-	public override void OnChartAttached(ChartViewModel asd)
+	public override void OnChartAttached(ChartViewModel chart)
 	{
-		base.OnChartAttached(asd);
+		base.OnChartAttached(chart);
 		if (Panel == null)
 		{
 			//restore metka position

@@ -42,7 +42,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         private System.Drawing.Color _color = System.Drawing.Color.Gray;
         private int _sizee = 6;
 
-        public Square(ChartViewModel d) : base(d)
+        public Square(ChartViewModel chart) : base(chart)
         {
             folderPath = EmbeddedStringLoader.Lookup(1805350943);
         }
@@ -265,9 +265,9 @@ namespace BRARIVIA.Platform.DrawingObjects
             return old != MouseOver;
         }
 
-        public override void OnChartAttached(ChartViewModel d)
+        public override void OnChartAttached(ChartViewModel chart)
         {
-            base.OnChartAttached(d);
+            base.OnChartAttached(chart);
 
             if (Panel == null)
             {

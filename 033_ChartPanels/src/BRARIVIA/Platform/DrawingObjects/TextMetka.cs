@@ -41,7 +41,7 @@ namespace BRARIVIA.Platform.DrawingObjects
         private string _Text;
 
 
-        public TextMetka(ChartViewModel d) : base(d)
+        public TextMetka(ChartViewModel chart) : base(chart)
         {
             folderPath = EmbeddedStringLoader.Lookup(1805351164);
         }
@@ -291,9 +291,9 @@ namespace BRARIVIA.Platform.DrawingObjects
             return old != MouseOver;
         }
 
-        public override void OnChartAttached(ChartViewModel d)
+        public override void OnChartAttached(ChartViewModel chart)
         {
-            base.OnChartAttached(d);
+            base.OnChartAttached(chart);
 
             if (Panel == null)
             {
