@@ -361,7 +361,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             firstPointX = GetChartCoordinates().GetXByBar(FirstPos, false);
             secondPointX = GetChartCoordinates().GetXByBar(SecondPos, false);
 
-            int rigth = GetChartCoordinates().RightBottom.X;
+            int right = GetChartCoordinates().RightBottom.X;
 
             int top = 0, chartAreaBottom;
 
@@ -393,10 +393,10 @@ namespace BRARIVIA.Platform.DrawingObjects
             // A line still being placed has only one anchor, so only its handle is drawn.
             if (!_isNew)
             {
-                DrawLine(context, rigth, chartAreaBottom, top);
+                DrawLine(context, right, chartAreaBottom, top);
             }
 
-            DrawSelection(context, rigth,chartAreaBottom, top);
+            DrawSelection(context, right,chartAreaBottom, top);
         }
 
         /// <summary>
@@ -760,10 +760,10 @@ namespace BRARIVIA.Platform.DrawingObjects
                 mainPanelBottom = rectY + rect.Height;
             }
 
-            var rigth = GetChartCoordinates().RightBottom.X;
+            var right = GetChartCoordinates().RightBottom.X;
 
             // Points outside the panel or to the right of the price area never hit.
-            if (p.X > rigth || p.Y < top || p.Y > mainPanelBottom)
+            if (p.X > right || p.Y < top || p.Y > mainPanelBottom)
             {
                 return Selection.NONE;
             }
@@ -799,7 +799,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             return Selection.NONE;
         }
 
-        private void DrawLine(RenderContext context, int rigth, int chartAreaBottom, int top)
+        private void DrawLine(RenderContext context, int right, int chartAreaBottom, int top)
         {
             // This is the pixel line equation y = aCoef * x + bCoef. When both X values are equal
             // the slope is set to 0 so the division never happens.
@@ -812,7 +812,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             {
                 if (SecondPos > FirstPos)
                 {
-                    secondPointX = rigth;
+                    secondPointX = right;
                     linePoints = Convert.ToInt32(aCoef * secondPointX + bCoef);
                 }
                 else if (SecondPos < FirstPos)
@@ -833,7 +833,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             }
 
             // Nothing is drawn when both ends lie past the same edge.
-            if ((firstPointX > rigth && secondPointX > rigth) ||
+            if ((firstPointX > right && secondPointX > right) ||
                 (linePrices > chartAreaBottom && linePoints > chartAreaBottom) ||
                 (linePrices < top && linePoints < top))
             {
@@ -841,15 +841,15 @@ namespace BRARIVIA.Platform.DrawingObjects
             }
 
             // Ends past the right edge are pulled back onto the edge along the line.
-            if (firstPointX > rigth)
+            if (firstPointX > right)
             {
-                firstPointX = rigth;
+                firstPointX = right;
                 linePrices = Convert.ToInt32(aCoef * firstPointX + bCoef);
             }
 
-            if (secondPointX > rigth)
+            if (secondPointX > right)
             {
-                secondPointX = rigth;
+                secondPointX = right;
                 linePoints = Convert.ToInt32(aCoef * secondPointX + bCoef);
             }
 
@@ -911,7 +911,7 @@ namespace BRARIVIA.Platform.DrawingObjects
             context.DrawLine(pen, firstPointX, linePrices, secondPointX, linePoints);
         }
 
-        private void DrawSelection(RenderContext context, int rigth, int chartAreaBottom, int top)
+        private void DrawSelection(RenderContext context, int right, int chartAreaBottom, int top)
         {
             // Handles are shown only while the line is selected, hovered or being created.
             if (Selected || MouseOver || _autoSetSecondPos || _isNew)
@@ -934,7 +934,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                     point2Y = chartPanel.GetYByValue(SecondPrice);
                 }
 
-                if (point1X < rigth && point1Y >= top && point1Y <= chartAreaBottom)
+                if (point1X < right && point1Y >= top && point1Y <= chartAreaBottom)
                 {
                     firstHandleRect = GetHandleRect(point1X, point1Y);
                     RenderSelectionMarker(context, firstHandleRect);
@@ -951,7 +951,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                     return;
                 }
 
-                if (point2X < rigth && point2Y >= top && point2Y <= chartAreaBottom)
+                if (point2X < right && point2Y >= top && point2Y <= chartAreaBottom)
                 {
                     secondHandleRect = GetHandleRect(point2X, point2Y);
                     RenderSelectionMarker(context, secondHandleRect);
@@ -962,7 +962,7 @@ namespace BRARIVIA.Platform.DrawingObjects
                 }
 
                 // The middle handle is only drawn. Hit testing treats it as part of the line.
-                if ((point1X + point2X)/2 < rigth && (point1Y + point2Y) / 2 >= top && (point1Y + point2Y) / 2 <= chartAreaBottom)
+                if ((point1X + point2X)/2 < right && (point1Y + point2Y) / 2 >= top && (point1Y + point2Y) / 2 <= chartAreaBottom)
                 {
                     var middleHandleRect = GetHandleRect((point1X + point2X) / 2, (point1Y + point2Y) / 2);
                     RenderSelectionMarker(context, middleHandleRect);
