@@ -114,8 +114,8 @@ public sealed class Angle : DrawingObject
 
   public override bool ProcessMouseClick(RenderControlMouseEventArgs e)
   {
-    var p = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
-    if(p != null)
+    var panel = GetChartSource().FindPanel(e.Y, e.X, GetChartParameters().BarsType);
+    if(panel != null)
     {
       return false;
     }

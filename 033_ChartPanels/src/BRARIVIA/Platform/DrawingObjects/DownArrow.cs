@@ -217,7 +217,7 @@ public sealed class DownArrow : DrawingObject
 
     public override bool ProcessMouseMove(RenderControlMouseEventArgs e)
     {
-        var m = MouseOver;
+        var wasMouseOver = MouseOver;
         // The return value tells the caller to redraw only when the hover state changes.
         MouseOver = IsDoubleClickHandled(e);
 
@@ -235,7 +235,7 @@ public sealed class DownArrow : DrawingObject
             return true;
         }
         
-        return m != MouseOver;
+        return wasMouseOver != MouseOver;
     }
 
     public override void OnChartAttached(ChartViewModel storage)

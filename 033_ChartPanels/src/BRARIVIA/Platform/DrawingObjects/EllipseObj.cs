@@ -156,8 +156,8 @@ public sealed class EllipseObj : RectangleObj
             context.SetClip(fullBack);
         }
         context.FillEllipse(areaColor, bgRect);
-        var p = new RenderPen(lineColor, (float)Width) { DashStyle = Style };
-        context.DrawEllipse(p, bgRect);
+        var pen = new RenderPen(lineColor, (float)Width) { DashStyle = Style };
+        context.DrawEllipse(pen, bgRect);
         if (capped)
             context.SetClip(new Rectangle(0, 0, GetChartCoordinates().Width, GetChartCoordinates().Height));
         // Handle bounds are stored only while selected. Handles off-screen are reset to default so

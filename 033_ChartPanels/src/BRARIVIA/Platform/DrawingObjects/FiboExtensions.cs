@@ -279,11 +279,11 @@ sealed class FiboExtensions : FiboRetracement
             // click. For example, 12000 at scale 100 becomes 1200 at scale 1000.
             if (_lastScale != GetChartParameters().ChartScale)
             {
-                var p = (double)_lastScale / (double)GetChartParameters().ChartScale;
+                var scaleRatio = (double)_lastScale / (double)GetChartParameters().ChartScale;
 
-                FirstPrice *= p;
-                SecondPrice *= p;
-                ThirdPrice *= p;
+                FirstPrice *= scaleRatio;
+                SecondPrice *= scaleRatio;
+                ThirdPrice *= scaleRatio;
                 _lastScale = GetChartParameters().ChartScale;
             }
         }
@@ -295,10 +295,10 @@ sealed class FiboExtensions : FiboRetracement
             return StdCursor.Cross;
         if (Selected)
         {
-            var p = MouseOverSelection(e.Location);
-            if (p == Selection.Line)
+            var selection = MouseOverSelection(e.Location);
+            if (selection == Selection.Line)
                 return StdCursor.Hand;
-            else if (p == Selection.FirstRect || p == Selection.SecondRect || p == Selection.ThirdRect)
+            else if (selection == Selection.FirstRect || selection == Selection.SecondRect || selection == Selection.ThirdRect)
                 return StdCursor.SizeAll;
         }
         else if (MouseOver)

@@ -200,12 +200,12 @@ namespace BRARIVIA.Platform.DrawingObjects
 			}
 			else
 			{
-				var p = (IPanel)Panel;
-				_firstY = p.GetYByValue(FirstPrice);
-				_secondY = p.GetYByValue(SecondPrice);
-				top = p.Rectangle.Y;
-				int top1 = p.Rectangle.Y;
-				bottom = top1 + p.Rectangle.Height;
+				var panel = (IPanel)Panel;
+				_firstY = panel.GetYByValue(FirstPrice);
+				_secondY = panel.GetYByValue(SecondPrice);
+				top = panel.Rectangle.Y;
+				int top1 = panel.Rectangle.Y;
+				bottom = top1 + panel.Rectangle.Height;
 			}
 
 			// The handle rectangles are rebuilt before DrawLines runs because DrawLines may move
@@ -308,14 +308,14 @@ namespace BRARIVIA.Platform.DrawingObjects
 					// since mouse-down, because _pressedPrice and _barAB are reset to the current
 					// values further down. For example, moving from 105.0 to 103.5 lowers both
 					// prices by 1.5.
-					double p = _pressedPrice - price;
-					int dp = _barAB - GetChartParameters().CurrentCandle;
+					double priceShift = _pressedPrice - price;
+					int barShift = _barAB - GetChartParameters().CurrentCandle;
 
-					FirstPos = FirstPos - dp;
-					SecondPos = SecondPos - dp;
+					FirstPos = FirstPos - barShift;
+					SecondPos = SecondPos - barShift;
 
-					FirstPrice = FirstPrice - p;
-					SecondPrice = SecondPrice - p;
+					FirstPrice = FirstPrice - priceShift;
+					SecondPrice = SecondPrice - priceShift;
 
 					FirstTime = GetBarTime(FirstPos, false);
 					SecondTime = GetBarTime(SecondPos, false);
@@ -464,12 +464,12 @@ namespace BRARIVIA.Platform.DrawingObjects
 			}
 			else
 			{
-				var p = (IPanel) Panel;
-				var rect = p.Rectangle;
+				var panel = (IPanel) Panel;
+				var rect = panel.Rectangle;
 				top = rect.Y;
-				rect = p.Rectangle;
+				rect = panel.Rectangle;
 				int top1 = rect.Y;
-				rect = p.Rectangle;
+				rect = panel.Rectangle;
 				bottom = top1 + rect.Height;
 			}
 			// Points right of the price area or outside the pane's vertical span never hit. This

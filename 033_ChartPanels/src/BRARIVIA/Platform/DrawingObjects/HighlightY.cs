@@ -216,9 +216,9 @@ public sealed class HighlightY : DrawingObject
         {
             if (_lastScale != GetChartParameters().ChartScale)
             {
-                var dc = (double) _lastScale / GetChartParameters().ChartScale;
-                FirstPrice *= dc;
-                SecondPrice *= dc;
+                var scaleRatio = (double) _lastScale / GetChartParameters().ChartScale;
+                FirstPrice *= scaleRatio;
+                SecondPrice *= scaleRatio;
                 _lastScale = GetChartParameters().ChartScale;
             }
         }
@@ -373,11 +373,11 @@ public sealed class HighlightY : DrawingObject
 
         if (Selected)
         {
-            var h = HitDetection(e.Location);
-            if (h == Selection.ThirdRect)
+            var selection = HitDetection(e.Location);
+            if (selection == Selection.ThirdRect)
                 return StdCursor.SizeWE;
 
-            if (h is Selection.FirstRect or Selection.SecondRect or Selection.Line or Selection.FourthRect)
+            if (selection is Selection.FirstRect or Selection.SecondRect or Selection.Line or Selection.FourthRect)
                 return StdCursor.SizeNS;
         }
         else if (MouseOver)
