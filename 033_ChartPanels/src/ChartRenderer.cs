@@ -146,13 +146,13 @@ public sealed partial class ChartRenderer
 	/// only as far as needed, blits it, then paints the live overlays on top. Any exception is
 	/// logged at debug level so a failed frame never stops later frames.
 	/// </summary>
-	public void Render(RenderContext d)
+	public void Render(RenderContext context)
 	{
 		try
 		{
-			d.Clear(Color.Empty);
-			d.SetTextRenderingHint(RenderTextRenderingHint.Aliased);
-			ApplySmoothing(d);
+			context.Clear(Color.Empty);
+			context.SetTextRenderingHint(RenderTextRenderingHint.Aliased);
+			ApplySmoothing(context);
 			if (GetHost()?.Engine?.Instrument == null)
 			{
 				return;
@@ -174,40 +174,40 @@ public sealed partial class ChartRenderer
 				}
 				SetHistoryRedrawPending(false);
 			}
-			bool flag;
+			bool sizeChanged;
 			lock (mainLayout)
 			{
 				// A canvas size change also forces the full pass, even when no flag is set.
-				flag = mainLayout.SetSizeAndCheckIsNeedToRedraw(d, canvasWidth, canvasHeight);
+				sizeChanged = mainLayout.SetSizeAndCheckIsNeedToRedraw(context, canvasWidth, canvasHeight);
 			}
 			// Three levels: full rebuild of the main layer, a lighter layout pass over the cached
 			// layer, or no layer work and only the overlays redraw.
-			if (!flag && !GetFullRedrawPending())
+			if (!sizeChanged && !GetFullRedrawPending())
 			{
 				if (GetLayoutRedrawPending())
 				{
-					RenderSecondaryLayer(d);
+					RenderSecondaryLayer(context);
 					SetLayoutRedrawPending(false);
 				}
 			}
 			else
 			{
-				RenderMainLayer(d);
+				RenderMainLayer(context);
 				SetFullRedrawPending(false);
 			}
 			// The blit takes the same lock as the layer rebuild, so a layer that is half drawn is
 			// never copied to the screen.
 			lock (mainLayout)
 			{
-				d.DrawLayout(mainLayout, default(Point));
+				context.DrawLayout(mainLayout, default(Point));
 			}
 			// Panels, trading objects, headers, legends and overlays are drawn straight onto the
 			// frame after the cached layer, so they stay on top and repaint every frame.
-			DrawPanels(d, onTopOfPrice: true, DrawingLayouts.Final);
-			ChartRenderExtensions.DrawTradingObjects(GetHost().tradingContext, d);
-			DrawPanelHeaders(d);
-			DrawIndicatorLegends(d);
-			RenderOverlays(d);
+			DrawPanels(context, onTopOfPrice: true, DrawingLayouts.Final);
+			ChartRenderExtensions.DrawTradingObjects(GetHost().tradingContext, context);
+			DrawPanelHeaders(context);
+			DrawIndicatorLegends(context);
+			RenderOverlays(context);
 		}
 		catch (Exception ex)
 		{
@@ -220,7 +220,7 @@ public sealed partial class ChartRenderer
 	/// state, panel ranges and session starts are recomputed in that order before drawing, so the
 	/// drawing reads fresh coordinates.
 	/// </summary>
-	private void RenderMainLayer(RenderContext d)
+	private void RenderMainLayer(RenderContext context)
 	{
 		if (Parameters.IsReceivedHistoryCandles)
 		{
@@ -236,15 +236,15 @@ public sealed partial class ChartRenderer
 			// These sums are computed under the panel lock and are never read afterwards.
 			int horizontalHeight = 0;
 			int verticalHeight = 0;
-			foreach (IPanel current in GetChartModel().panels.Where((IPanel u) => !u.ShowLegend))
+			foreach (IPanel panel in GetChartModel().panels.Where((IPanel u) => !u.ShowLegend))
 			{
-				if (current.IsVerticalPanel)
+				if (panel.IsVerticalPanel)
 				{
-					verticalHeight += current.Height;
+					verticalHeight += panel.Height;
 				}
 				else
 				{
-					horizontalHeight += current.Height;
+					horizontalHeight += panel.Height;
 				}
 			}
 		}
@@ -256,7 +256,7 @@ public sealed partial class ChartRenderer
 			{
 				// BeginRender may return null. EndRender still runs in the finally block with that
 				// null, so every begun render is closed even when drawing throws.
-				renderContext = mainLayout.BeginRender(d);
+				renderContext = mainLayout.BeginRender(context);
 				if (renderContext != null)
 				{
 					renderContext.SetTextRenderingHint(RenderTextRenderingHint.Aliased);
@@ -275,14 +275,14 @@ public sealed partial class ChartRenderer
 	/// Layout pass: redraws the main layer like the full pass but does not force the bar cache to
 	/// be repainted.
 	/// </summary>
-	private void RenderSecondaryLayer(RenderContext d)
+	private void RenderSecondaryLayer(RenderContext context)
 	{
 		lock (mainLayout)
 		{
 			RenderContext renderContext = null;
 			try
 			{
-				renderContext = mainLayout.BeginRender(d);
+				renderContext = mainLayout.BeginRender(context);
 				if (renderContext != null)
 				{
 					renderContext.SetTextRenderingHint(RenderTextRenderingHint.Aliased);
@@ -302,28 +302,28 @@ public sealed partial class ChartRenderer
 	/// that is only repainted when its size changes or refreshValues is true. Before history
 	/// candles have arrived only the base chart is drawn.
 	/// </summary>
-	private void RenderHistoryLayer(RenderContext d, bool refreshValues)
+	private void RenderHistoryLayer(RenderContext context, bool refreshValues)
 	{
 		try
 		{
-			RenderChart(d);
+			RenderChart(context);
 			if (!Parameters.IsReceivedHistoryCandles)
 			{
 				return;
 			}
-			DrawDrawingObjects(d, false);
-			DrawPanelObjects(d, false);
-			bool flag;
+			DrawDrawingObjects(context, false);
+			DrawPanelObjects(context, false);
+			bool historySizeChanged;
 			lock (historyLayout)
 			{
-				flag = historyLayout.SetSizeAndCheckIsNeedToRedraw(d, canvasWidth, canvasHeight);
+				historySizeChanged = historyLayout.SetSizeAndCheckIsNeedToRedraw(context, canvasWidth, canvasHeight);
 			}
-			if (flag || refreshValues)
+			if (historySizeChanged || refreshValues)
 			{
 				RenderContext renderContext = null;
 				try
 				{
-					renderContext = historyLayout.BeginRender(d);
+					renderContext = historyLayout.BeginRender(context);
 					if (renderContext != null)
 					{
 						renderContext.SetTextRenderingHint(RenderTextRenderingHint.Aliased);
@@ -340,17 +340,17 @@ public sealed partial class ChartRenderer
 				}
 			}
 			GetCoordinates().HistLeftX = 0;
-			DrawPanels(d, onTopOfPrice: false, DrawingLayouts.LatestBar);
-			d.DrawLayout(historyLayout, default(Point));
+			DrawPanels(context, onTopOfPrice: false, DrawingLayouts.LatestBar);
+			context.DrawLayout(historyLayout, default(Point));
 			// The last bar is drawn live on top of the cached bars only when the view reaches the
 			// final candle.
 			if (Parameters.TotalCandles == Parameters.LastVisibleBar)
 			{
-				RenderBars(d, true);
+				RenderBars(context, true);
 			}
-			DrawDrawingObjects(d, true);
-			DrawPanelObjects(d, true);
-			RenderChartOverlay(d);
+			DrawDrawingObjects(context, true);
+			DrawPanelObjects(context, true);
+			RenderChartOverlay(context);
 		}
 		catch (Exception ex)
 		{
@@ -358,7 +358,7 @@ public sealed partial class ChartRenderer
 		}
 	}
 
-	private void RenderOverlays(RenderContext d)
+	private void RenderOverlays(RenderContext context)
 	{
 		try
 		{
@@ -372,7 +372,7 @@ public sealed partial class ChartRenderer
 				Rectangle chartArea = GetCoordinates().ChartArea;
 				if (mousePosition.X >= chartArea.X && mousePosition.X <= chartArea.X + chartArea.Width)
 				{
-					DrawSessionLine(mousePosition.X, GetColorSettings().CrosshairPen.RenderObject, crosshairLineWidth, d, true);
+					DrawSessionLine(mousePosition.X, GetColorSettings().CrosshairPen.RenderObject, crosshairLineWidth, context, true);
 				}
 				Point rightBottom = GetCoordinates().RightBottom;
 				// The Y position is clamped to the bottom of the chart, so the price line and
@@ -390,52 +390,52 @@ public sealed partial class ChartRenderer
 					// below it.
 					if (colorSettings.PriceBorder && Parameters.CurrentPriceBelowMouse > Parameters.LowerPrice)
 					{
-						int num2 = GetCoordinates().GetYByPrice(Parameters.CurrentPriceBelowMouse, true);
-						int num3 = GetCoordinates().GetYByPrice(Parameters.CurrentPriceBelowMouse - 1, true);
-						y = num2 + (num3 - num2) / 2;
-						d.DrawLine(GetColorSettings().CrosshairPen.RenderObject, 0, num2, GetCoordinates().RightBottom.X, num2);
-						d.DrawLine(GetColorSettings().CrosshairPen.RenderObject, 0, num3, GetCoordinates().RightBottom.X, num3);
+						int stepTopY = GetCoordinates().GetYByPrice(Parameters.CurrentPriceBelowMouse, true);
+						int stepBottomY = GetCoordinates().GetYByPrice(Parameters.CurrentPriceBelowMouse - 1, true);
+						y = stepTopY + (stepBottomY - stepTopY) / 2;
+						context.DrawLine(GetColorSettings().CrosshairPen.RenderObject, 0, stepTopY, GetCoordinates().RightBottom.X, stepTopY);
+						context.DrawLine(GetColorSettings().CrosshairPen.RenderObject, 0, stepBottomY, GetCoordinates().RightBottom.X, stepBottomY);
 					}
 					else
 					{
-						d.DrawLine(GetColorSettings().CrosshairPen.RenderObject, 0, mousePosition.Y, GetCoordinates().RightBottom.X, mousePosition.Y);
+						context.DrawLine(GetColorSettings().CrosshairPen.RenderObject, 0, mousePosition.Y, GetCoordinates().RightBottom.X, mousePosition.Y);
 					}
-					string text = GetChartModel().FormatPrice(Parameters.CurrentPriceBelowMouse);
+					string priceLabel = GetChartModel().FormatPrice(Parameters.CurrentPriceBelowMouse);
 					// Below the price chart area the label shows the value of the panel under the
 					// cursor instead of a price.
 					if (mousePosition.Y > GetCoordinates().ChartArea.Height)
 					{
-						text = FormatValueAtY(mousePosition.Y);
+						priceLabel = FormatValueAtY(mousePosition.Y);
 					}
 					if (!Parameters.Settings.HidePriceAxis)
 					{
-						DrawRightAxisLabel(text, y, GetColorSettings().CurrentPriceBgBrush, d);
+						DrawRightAxisLabel(priceLabel, y, GetColorSettings().CurrentPriceBgBrush, context);
 					}
 				}
 			}
-			string text2 = BuildTooltipText(d);
+			string tooltipText = BuildTooltipText(context);
 			// The tooltip text is built every frame even when tooltips are disabled, and is then
 			// discarded.
 			if (!GetHost().subscriptions.GetMouseOverChartBar())
 			{
-				text2 = string.Empty;
+				tooltipText = string.Empty;
 			}
-			if (GetChartModel().defaultTemplate.IsComplete || text2 != string.Empty)
+			if (GetChartModel().defaultTemplate.IsComplete || tooltipText != string.Empty)
 			{
 				string toolTip = GetChartModel().defaultTemplate.ToolTip;
-				d.SetTextRenderingHint(RenderTextRenderingHint.Default);
+				context.SetTextRenderingHint(RenderTextRenderingHint.Default);
 				// A hover tooltip on its own is drawn as a callout. When the template is visible,
 				// a boxed tooltip is drawn instead, with a leader line and a cross at the
 				// template's bar and price.
-				if (text2 != string.Empty && !GetChartModel().defaultTemplate.IsComplete)
+				if (tooltipText != string.Empty && !GetChartModel().defaultTemplate.IsComplete)
 				{
 					Color calloutColor = Color.FromArgb(255, 207, 162, 70);
-					toolTip = text2;
-					ChartRenderExtensions.DrawCallout(d, toolTip, mousePosition.X, mousePosition.Y, calloutColor, Parameters.Settings.Axisfont, Color.FromArgb(255, 12, 52, 52), toRight: true, 12, 20, calloutColor);
+					toolTip = tooltipText;
+					ChartRenderExtensions.DrawCallout(context, toolTip, mousePosition.X, mousePosition.Y, calloutColor, Parameters.Settings.Axisfont, Color.FromArgb(255, 12, 52, 52), toRight: true, 12, 20, calloutColor);
 				}
 				else
 				{
-					Size textSize = d.MeasureString(toolTip, Parameters.Settings.Axisfont);
+					Size textSize = context.MeasureString(toolTip, Parameters.Settings.Axisfont);
 					Rectangle toolTipRect = new Rectangle(mousePosition.X + 7, mousePosition.Y + 7, textSize.Width + 10, textSize.Height + 10);
 					// The box is moved up so it stays inside the chart area's bottom edge.
 					if (toolTipRect.Y + toolTipRect.Height > GetCoordinates().ChartArea.Height)
@@ -445,19 +445,19 @@ public sealed partial class ChartRenderer
 					int xByBarInTheVisibleRegion = GetCoordinates().GetXByBarInTheVisibleRegion(GetChartModel().defaultTemplate.StartBar, false);
 					int yByPrice = GetCoordinates().GetYByPrice(GetChartModel().defaultTemplate.StartTicks, false);
 					RenderPen axisTextPen = GetColorSettings().AxisTextPen;
-					if (text2 == string.Empty || GetChartModel().defaultTemplate.IsComplete)
+					if (tooltipText == string.Empty || GetChartModel().defaultTemplate.IsComplete)
 					{
-						d.DrawLine(axisTextPen, xByBarInTheVisibleRegion, yByPrice, mousePosition.X, mousePosition.Y);
-						d.DrawLine(axisTextPen, xByBarInTheVisibleRegion - 10, yByPrice, xByBarInTheVisibleRegion + 10, yByPrice);
-						d.DrawLine(axisTextPen, xByBarInTheVisibleRegion, yByPrice - 10, xByBarInTheVisibleRegion, yByPrice + 10);
+						context.DrawLine(axisTextPen, xByBarInTheVisibleRegion, yByPrice, mousePosition.X, mousePosition.Y);
+						context.DrawLine(axisTextPen, xByBarInTheVisibleRegion - 10, yByPrice, xByBarInTheVisibleRegion + 10, yByPrice);
+						context.DrawLine(axisTextPen, xByBarInTheVisibleRegion, yByPrice - 10, xByBarInTheVisibleRegion, yByPrice + 10);
 					}
-					FillRegion(d, Color.FromArgb(255, 12, 52, 52), toolTipRect);
+					FillRegion(context, Color.FromArgb(255, 12, 52, 52), toolTipRect);
 					toolTipRect.X += 5;
-					d.DrawString(toolTip, Parameters.Settings.Axisfont, Color.FromArgb(255, 207, 162, 70), toolTipRect, Parameters.ClusterSettings.StringAxisFormat);
+					context.DrawString(toolTip, Parameters.Settings.Axisfont, Color.FromArgb(255, 207, 162, 70), toolTipRect, Parameters.ClusterSettings.StringAxisFormat);
 				}
-				d.SetTextRenderingHint(RenderTextRenderingHint.Aliased);
+				context.SetTextRenderingHint(RenderTextRenderingHint.Aliased);
 			}
-			ChartRenderExtensions.DrawDiapasonSelection(GetChartModel().historyRange, d, GetCoordinates(), Parameters);
+			ChartRenderExtensions.DrawDiapasonSelection(GetChartModel().historyRange, context, GetCoordinates(), Parameters);
 			// logoX advances across each vendor mark, 307 px for the logo and then 5 + 150 px for
 			// the caption, so the marks sit side by side along the top edge.
 			int logoX = 0;
@@ -465,7 +465,7 @@ public sealed partial class ChartRenderer
 			{
 				int logoWidth = 307;
 				Image logo = BRARIVIA.Platform.Properties.Resources.Rithmic_OMNE_Grey_Logo;
-				d.DrawStaticImage(logo, new Rectangle(logoX, 0, logoWidth, 16));
+				context.DrawStaticImage(logo, new Rectangle(logoX, 0, logoWidth, 16));
 				logoX += logoWidth;
 			}
 			if (dxFeedLicense.IsEnabled() && GetChartModel().Instrument != null && !GetChartModel().Instrument.IsRussianInstrument)
@@ -474,36 +474,36 @@ public sealed partial class ChartRenderer
 				logoX += 5;
 				Color captionColor = ChartRenderExtensions.InvertColor(Parameters.Settings.BackgroundBrushSettings.StartColor.To());
 				string caption = GetChartModel().Instrument.GetContract().Identifier.IsOuter() ? BRARIVIA.Localization.Strings.PoweredByDxFeedCharts : BRARIVIA.Localization.Strings.PoweredByDxFeed;
-				d.DrawString(caption, new RenderFont(Parameters.TxtFont.FontFamily, 6f), captionColor, logoX, 0);
+				context.DrawString(caption, new RenderFont(Parameters.TxtFont.FontFamily, 6f), captionColor, logoX, 0);
 				logoX += captionWidth;
 			}
-			GetHost().tradingContext.OrderPlacer.Render(d);
-			DrawInfoPanel(d);
-			RenderClusterZoom(d);
+			GetHost().tradingContext.OrderPlacer.Render(context);
+			DrawInfoPanel(context);
+			RenderClusterZoom(context);
 			if (GetCoordinates().FButtonMode != ChartCoordinates.FButtonModes.None)
 			{
 				if (GetCoordinates().FButton.IsPointInRectangle(Parameters.LastMousePosition.X, Parameters.LastMousePosition.Y))
 				{
-					string text3 = string.Empty;
+					string buttonTooltip = string.Empty;
 					// None is already excluded above. Any other new mode throws, and the
 					// catch below logs it.
 					switch (GetCoordinates().FButtonMode)
 					{
 					case ChartCoordinates.FButtonModes.EnableAutoScale:
-						text3 = BRARIVIA.Localization.Strings.FButtonTooltip;
+						buttonTooltip = BRARIVIA.Localization.Strings.FButtonTooltip;
 						break;
 					case ChartCoordinates.FButtonModes.ResetChartOffset:
-						text3 = BRARIVIA.Localization.Strings.SButtonTooltip;
+						buttonTooltip = BRARIVIA.Localization.Strings.SButtonTooltip;
 						break;
 					case ChartCoordinates.FButtonModes.ResetCustomRowHeight:
-						text3 = BRARIVIA.Localization.Strings.CButtonTooltip;
+						buttonTooltip = BRARIVIA.Localization.Strings.CButtonTooltip;
 						break;
 					default:
 						throw new ArgumentOutOfRangeException();
 					case ChartCoordinates.FButtonModes.None:
 						break;
 					}
-					ChartRenderExtensions.DrawCallout(d, text3, mousePosition.X, mousePosition.Y, Color.FromArgb(255, 0, 122, 204), Parameters.Settings.Axisfont, Color.FromArgb(255, 0, 122, 204), toRight: false, -30, 30, Color.White);
+					ChartRenderExtensions.DrawCallout(context, buttonTooltip, mousePosition.X, mousePosition.Y, Color.FromArgb(255, 0, 122, 204), Parameters.Settings.Axisfont, Color.FromArgb(255, 0, 122, 204), toRight: false, -30, 30, Color.White);
 				}
 			}
 		}
