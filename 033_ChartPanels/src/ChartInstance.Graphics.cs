@@ -32,9 +32,8 @@ public sealed partial class ChartRenderer
         {
             // Only visible Panel instances reach the label loop; SeparatePanel and PriceTextLabels
             // are excluded, so their labels are never drawn here.
-            foreach (IPanel panel1 in (IEnumerable<IPanel>) this.GetChartModel().Panels.Where<IPanel>((Func<IPanel, bool>) (x => x.Visible && x is Panel panel && !(panel is SeparatePanel) && !(panel is PriceTextLabels))))
+            foreach (IPanel panel in (IEnumerable<IPanel>) this.GetChartModel().Panels.Where<IPanel>((Func<IPanel, bool>) (x => x.Visible && x is Panel panel && !(panel is SeparatePanel) && !(panel is PriceTextLabels))))
             {
-                IPanel panel = panel1;
                 // The clip is saved before it may be narrowed, so the finally block can put it
                 // back for the next panel.
                 Rectangle clipBounds = context.ClipBounds;
@@ -52,44 +51,44 @@ public sealed partial class ChartRenderer
                         // Auto-sized labels take the cluster font scaled to the row height and
                         // DPI, so they grow and shrink with the rows; others use their own font.
                         RenderFont font = drawingText.AutoSize ? ChartRenderExtensions.ScaleFont(this.GetClusterSettings().ClustersFont, (int) this.Parameters.RowsHeight, this.Parameters.DpiY) : drawingText.TextFont.ToRender();
-                        int width1 = context.MeasureString(drawingText.Text, font).Width;
+                        int textWidth = context.MeasureString(drawingText.Text, font).Width;
                         // The box is 5 px wider than the measured text to leave padding; height is
                         // the text height as measured.
                         Size size = new Size(context.MeasureString(drawingText.Text, font).Width + 5, context.MeasureString(drawingText.Text, font).Height);
-                        int x1 = this.GetCoordinates().GetXByBarInTheVisibleRegion(drawingText.Bar, true);
+                        int labelX = this.GetCoordinates().GetXByBarInTheVisibleRegion(drawingText.Bar, true);
                         // -1 means the label's bar is outside the visible region, so the label is
                         // not drawn.
-                        if (x1 != -1)
+                        if (labelX != -1)
                         {
                             // TextPrice is divided by TickSize to get the value in ticks that
                             // GetYByValue expects, then the label's own YOffset is added.
-                            int y1 = this.GetCoordinates().GetYByValue((double) (drawingText.TextPrice / drawingText.TickSize)) + drawingText.YOffset;
+                            int labelY = this.GetCoordinates().GetYByValue((double) (drawingText.TextPrice / drawingText.TickSize)) + drawingText.YOffset;
                             // Labels above the price are lifted by their full height, so the box's
                             // bottom edge sits on the price.
                             if (drawingText.IsAbovePrice)
-                                y1 -= size.Height;
+                                labelY -= size.Height;
                             switch (drawingText.Align)
                             {
                                 case DrawingText.TextAlign.Left:
-                                    x1 -= width1;
+                                    labelX -= textWidth;
                                     break;
                                 case DrawingText.TextAlign.Right:
-                                    x1 += (int) this.Parameters.BarsWidth;
+                                    labelX += (int) this.Parameters.BarsWidth;
                                     break;
                                 case DrawingText.TextAlign.Center:
-                                    // The text is centred on the bar. For example, x1 = 100,
-                                    // BarsWidth = 10 and width1 = 30 give 100 + 5 - 15 = 90. The
+                                    // The text is centred on the bar. For example, labelX = 100,
+                                    // BarsWidth = 10 and textWidth = 30 give 100 + 5 - 15 = 90. The
                                     // half width uses integer division, so an odd width drops half
                                     // a pixel.
-                                    x1 = Convert.ToInt32((decimal) x1 + this.Parameters.BarsWidth / 2.0M - (decimal) (width1 / 2));
+                                    labelX = Convert.ToInt32((decimal) labelX + this.Parameters.BarsWidth / 2.0M - (decimal) (textWidth / 2));
                                     break;
                             }
-                            int x2 = x1 + drawingText.XOffset;
+                            int boxX = labelX + drawingText.XOffset;
                             // Overlay labels whose top lies below the chart area are skipped,
                             // because they would fall under the price area.
-                            if (panel.OverlayOnPrice && y1 > this.GetCoordinates().ChartArea.Height)
+                            if (panel.OverlayOnPrice && labelY > this.GetCoordinates().ChartArea.Height)
                                 continue;
-                            Rectangle rect = new Rectangle(x2, y1, size.Width, size.Height);
+                            Rectangle rect = new Rectangle(boxX, labelY, size.Width, size.Height);
                             this.FillRegion(context, drawingText.FillColor, rect);
                             context.DrawRectangle(new RenderPen(drawingText.Outlinecolor), rect);
                             context.DrawString(drawingText.Text, font, drawingText.Textcolor, rect);
@@ -117,11 +116,11 @@ public sealed partial class ChartRenderer
         this.layerRenderer.DrawAxisLabels(context, this.Parameters, this.GetColorSettings(), this.GetCoordinates());
         if (this.GetColorSettings().DrawAxisBorders)
         {
-            Point point1 = this.GetCoordinates().RightTop;
-            Point point2 = this.GetCoordinates().RightBottom;
-            context.DrawLine(this.GetColorSettings().IndicatorsSeparator.RenderObject, point1.X, point1.Y, point2.X, point2.Y);
+            Point rightTop = this.GetCoordinates().RightTop;
+            Point rightBottom = this.GetCoordinates().RightBottom;
+            context.DrawLine(this.GetColorSettings().IndicatorsSeparator.RenderObject, rightTop.X, rightTop.Y, rightBottom.X, rightBottom.Y);
             // The second line runs along the bottom edge from the right corner back to x = 0.
-            context.DrawLine(this.GetColorSettings().IndicatorsSeparator.RenderObject, point2.X, point2.Y, 0, this.GetCoordinates().RightBottom.Y);
+            context.DrawLine(this.GetColorSettings().IndicatorsSeparator.RenderObject, rightBottom.X, rightBottom.Y, 0, this.GetCoordinates().RightBottom.Y);
         }
         // The axis button has four modes. ResetCustomRowHeight applies when a custom row height is enabled.
         // EnableAutoScale applies when autoscale is disabled. ResetChartOffset applies when
@@ -171,11 +170,11 @@ public sealed partial class ChartRenderer
         }
         RenderPen pen = this.GetColorSettings().BuyCandlePricePen;
         OBVENO.Types.Candle lastCandle = this.GetChartModel().Candles.LastCandle;
-        int num1 = 0;
+        int candleChange = 0;
         // The colour is chosen by the sign of Close - Open of the last candle. With no candle the
         // difference stays 0, which picks the buy pen for cluster types and the doji pen for OHLC.
         if (lastCandle != null)
-            num1 = lastCandle.Close - lastCandle.Open;
+            candleChange = lastCandle.Close - lastCandle.Open;
         // An enabled custom current-price colour overrides every per-bar-type pen.
         if (this.GetColorSettings().CurrentPriceColor.Enabled)
             pen = this.GetColorSettings().SolidCurrentPricePen;
@@ -186,7 +185,7 @@ public sealed partial class ChartRenderer
                 case SyveFen.BarsType.Volume:
                 case SyveFen.BarsType.Delta:
                 case SyveFen.BarsType.ClusterDelta:
-                    if (num1 < 0)
+                    if (candleChange < 0)
                     {
                         pen = this.GetColorSettings().SellCandlePricePen;
                         break;
@@ -196,12 +195,12 @@ public sealed partial class ChartRenderer
                     pen = this.GetColorSettings().LineChartPricePen;
                     break;
                 case SyveFen.BarsType.OHLC:
-                    if (num1 > 0)
+                    if (candleChange > 0)
                     {
                         pen = this.GetColorSettings().BuyBarPricePen;
                         break;
                     }
-                    if (num1 < 0)
+                    if (candleChange < 0)
                     {
                         pen = this.GetColorSettings().SellBarPricePen;
                         break;
@@ -218,30 +217,29 @@ public sealed partial class ChartRenderer
             }
         if (!this.GetColorSettings().HidePriceAxis)
         {
-            string str = this.GetChartModel().lastPriceText;
+            string lastPriceText = this.GetChartModel().lastPriceText;
             // An empty LastPriceText falls back to formatting LastPrice.
             if (this.GetChartModel().lastPriceText == string.Empty)
-                str = this.GetChartModel().FormatPrice((double) this.GetChartModel().LastPrice);
-            this.DrawPriceLabel(this.labelSize, pen.Color, context, this.GetChartModel().LastPrice, str);
+                lastPriceText = this.GetChartModel().FormatPrice((double) this.GetChartModel().LastPrice);
+            this.DrawPriceLabel(this.labelSize, pen.Color, context, this.GetChartModel().LastPrice, lastPriceText);
         }
         // The price line is drawn only when extension is on, or when the last visible bar is the
         // newest candle.
         if (this.GetColorSettings().ExtendPriceLine || this.Parameters.CachedLastVisibleBarNumber == this.Parameters.TotalCandles)
         {
-            int x1;
+            int lineStartX;
             if (!this.GetColorSettings().ExtendPriceLine)
             {
                 Point rightTop = this.GetCoordinates().RightTop;
                 // The line starts near the newest bar. For example, with RightTop.X = 900,
                 // BarsWidth = 6, Spacing = 2 and CachedOffsetX = 30, the start is 900 - 16 - 30 +
                 // 12 = 866.
-                x1 = (int) ((decimal) rightTop.X - 2M * (this.Parameters.BarsWidth + this.Parameters.SpacingBetweenBars) - (decimal) this.Parameters.CachedOffsetX + 2M * this.Parameters.BarsWidth);
+                lineStartX = (int) ((decimal) rightTop.X - 2M * (this.Parameters.BarsWidth + this.Parameters.SpacingBetweenBars) - (decimal) this.Parameters.CachedOffsetX + 2M * this.Parameters.BarsWidth);
             }
             else
-                x1 = 0;
-            int num2 = x1;
+                lineStartX = 0;
             int yByPrice = this.GetCoordinates().GetYByPrice(this.GetChartModel().LastPrice);
-            context.DrawLine(pen, num2, yByPrice, this.GetCoordinates().RightBottom.X, yByPrice);
+            context.DrawLine(pen, lineStartX, yByPrice, this.GetCoordinates().RightBottom.X, yByPrice);
         }
         // The scroll-to-start button appears whenever the view is scrolled away from the newest
         // bar or the horizontal offset differs from the default.
@@ -262,48 +260,42 @@ public sealed partial class ChartRenderer
             // Y+4), (X+5, Y+16) and the tip (X+13, Y+10). Width/3 and Height/5 are integer
             // divisions of 20.
             Point[] points = new Point[3];
-            int index1 = 0;
             Rectangle scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int x2 = scrollToTheStartButton.X;
+            int buttonX = scrollToTheStartButton.X;
             scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int num3 = scrollToTheStartButton.Width / 3;
-            int x3 = x2 + num3 - 1;
+            int thirdOfWidth = scrollToTheStartButton.Width / 3;
+            int baseX = buttonX + thirdOfWidth - 1;
             scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int y1 = scrollToTheStartButton.Y;
+            int buttonY = scrollToTheStartButton.Y;
             scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int num4 = scrollToTheStartButton.Height / 5;
-            int y2 = y1 + num4;
-            Point point = new Point(x3, y2);
-            points[index1] = point;
-            Point[] pointArray1 = points;
-            int index2 = 1;
-            int x4 = pointArray1[0].X;
+            int fifthOfHeight = scrollToTheStartButton.Height / 5;
+            int baseTopY = buttonY + fifthOfHeight;
+            Point baseTop = new Point(baseX, baseTopY);
+            points[0] = baseTop;
+            int bottomX = points[0].X;
             scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int y3 = scrollToTheStartButton.Y;
+            int buttonTopY = scrollToTheStartButton.Y;
             scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int num5 = scrollToTheStartButton.Height;
-            int num6 = y3 + num5;
+            int buttonHeight = scrollToTheStartButton.Height;
+            int buttonBottomY = buttonTopY + buttonHeight;
             scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int num7 = scrollToTheStartButton.Height / 5;
-            int y4 = num6 - num7;
-            Point point1 = new Point(x4, y4);
-            pointArray1[index2] = point1;
-            int num8 = points[1].Y - points[0].Y;
-            int num9 = points[0].Y + num8 / 2;
-            Point[] pointArray2 = points;
-            int index3 = 2;
+            int bottomInset = scrollToTheStartButton.Height / 5;
+            int baseBottomY = buttonBottomY - bottomInset;
+            Point baseBottom = new Point(bottomX, baseBottomY);
+            points[1] = baseBottom;
+            int baseHeight = points[1].Y - points[0].Y;
+            int tipY = points[0].Y + baseHeight / 2;
             scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int x5 = scrollToTheStartButton.X;
+            int buttonLeftX = scrollToTheStartButton.X;
             scrollToTheStartButton = this.GetCoordinates().ScrollToTheStartButton;
-            int num10 = 2 * scrollToTheStartButton.Width / 3;
-            int y5 = x5 + num10;
-            int num11 = num9;
-            Point point2 = new Point(y5, num11);
-            pointArray2[index3] = point2;
+            int twoThirdsOfWidth = 2 * scrollToTheStartButton.Width / 3;
+            int tipX = buttonLeftX + twoThirdsOfWidth;
+            Point tip = new Point(tipX, tipY);
+            points[2] = tip;
             context.FillPolygon(color, points);
             // A 2 px wide bar of the triangle's height (12) is drawn at the tip, which turns the
             // arrow into a "go to end" glyph.
-            this.FillRegion(context, color, new Rectangle(new Point(points[2].X, points[0].Y), new Size(2, num8)));
+            this.FillRegion(context, color, new Rectangle(new Point(points[2].X, points[0].Y), new Size(2, baseHeight)));
         }
         context.SetTextRenderingHint(RenderTextRenderingHint.AntiAlias);
     }
@@ -312,42 +304,42 @@ public sealed partial class ChartRenderer
     {
         // This is the number of rows in about 50 px. For example, RowsHeight = 8 gives 6, and
         // RowsHeight = 3 gives 17. Convert.ToInt32 rounds halves to even.
-        int num1 = Convert.ToInt32(50.0 / (double) this.Parameters.RowsHeight);
-        int num2;
+        int rowsPer50Px = Convert.ToInt32(50.0 / (double) this.Parameters.RowsHeight);
+        int gridStep;
         // The grid step is a custom positive value when set. Otherwise it is 1 when rows are over
         // 100 px tall, 5 below 5 rows, 10 below 10 rows, and above that rows/10 rounded, times 10
         // (17 gives 20).
         if (this.GetColorSettings().CustomGridStep > 0)
-            num2 = this.GetColorSettings().CustomGridStep;
-        else if (num1 == 0)
-            num2 = 1;
-        else if (num1 < 5)
+            gridStep = this.GetColorSettings().CustomGridStep;
+        else if (rowsPer50Px == 0)
+            gridStep = 1;
+        else if (rowsPer50Px < 5)
         {
-            num2 = 5;
+            gridStep = 5;
         }
         else
         {
-            num2 = num1 < 10 ? 10 : Convert.ToInt32((double) num1 / 10.0) * 10;
+            gridStep = rowsPer50Px < 10 ? 10 : Convert.ToInt32((double) rowsPer50Px / 10.0) * 10;
         }
         // The loop steps by 1 until it meets the first multiple of the grid step, then jumps by
-        // the whole step. This keeps labels aligned to multiples of num2.
-        int num3 = 1;
-        for (int priceAtPosition = this.Parameters.LowerPrice; priceAtPosition <= this.Parameters.LowerPrice + this.Parameters.PriceLevelsCount; priceAtPosition += num3)
+        // the whole step. This keeps labels aligned to multiples of gridStep.
+        int priceStep = 1;
+        for (int priceAtPosition = this.Parameters.LowerPrice; priceAtPosition <= this.Parameters.LowerPrice + this.Parameters.PriceLevelsCount; priceAtPosition += priceStep)
         {
-            if (priceAtPosition % num2 == 0)
+            if (priceAtPosition % gridStep == 0)
             {
-                num3 = num2;
-                string p2 = this.GetChartModel().FormatPrice((double) priceAtPosition);
-                int num4 = this.GetCoordinates().GetYByPrice(priceAtPosition);
+                priceStep = gridStep;
+                string priceText = this.GetChartModel().FormatPrice((double) priceAtPosition);
+                int textY = this.GetCoordinates().GetYByPrice(priceAtPosition);
                 // The tick mark and grid line use this Volume-aware Y, while the text is centred
                 // on the plain price Y.
                 int numJumpValue = this.GetCoordinates().GetYByPrice(priceAtPosition, this.Parameters.BarsType == SyveFen.BarsType.Volume);
                 Point rightBottom = this.GetCoordinates().RightBottom;
                 // The text box starts 8 px right of the axis edge and is vertically centred on the
                 // price.
-                Point point = new Point(rightBottom.X + 8, num4 - this.Parameters.PriceCellOnAxisSize.Height / 2);
+                Point point = new Point(rightBottom.X + 8, textY - this.Parameters.PriceCellOnAxisSize.Height / 2);
                 Rectangle layout = new Rectangle(point, this.Parameters.PriceCellOnAxisSize);
-                context.DrawString(p2, this.Parameters.Settings.Axisfont, this.GetColorSettings().AxisTextBrush, layout, this.Parameters.ClusterSettings.StringAxisFormat);
+                context.DrawString(priceText, this.Parameters.Settings.Axisfont, this.GetColorSettings().AxisTextBrush, layout, this.Parameters.ClusterSettings.StringAxisFormat);
                 if (this.GetColorSettings().DrawAxisBorders && this.Parameters.BarsType != SyveFen.BarsType.Volume)
                 {
                     RenderContext renderContext = context;
@@ -380,7 +372,7 @@ public sealed partial class ChartRenderer
       Decimal value,
       Color drawColor,
       RenderContext context,
-      string imaxnum,
+      string valueFormat,
       IDataSeries series)
     {
         if (panel.OverlayOnPrice)
@@ -401,16 +393,16 @@ public sealed partial class ChartRenderer
                 return false;
             // Minimized mode abbreviates large volumes. Otherwise imaxnum is used as a composite
             // format string.
-            string str = series.UseMinimizedModeIfEnabled ? this.GetCoordinates().TryGetMinimizedVolumeString(value) : string.Format(imaxnum, (object) value);
-            this.DrawRightAxisLabel(str, yByValue, drawColor, context);
+            string volumeText = series.UseMinimizedModeIfEnabled ? this.GetCoordinates().TryGetMinimizedVolumeString(value) : string.Format(valueFormat, (object) value);
+            this.DrawRightAxisLabel(volumeText, yByValue, drawColor, context);
         }
         return true;
     }
 
-    private void DrawRightAxisLabel(string str, int yCoord, Color drawColor, RenderContext context)
+    private void DrawRightAxisLabel(string text, int yCoord, Color drawColor, RenderContext context)
     {
         int right = this.GetCoordinates().RightBottom.X;
-        context.RenderRightAxisLabel(right, yCoord, str, drawColor, this.Parameters.Settings.AxisCurrentForeBrush, this.Parameters.Settings.Axisfont);
+        context.RenderRightAxisLabel(right, yCoord, text, drawColor, this.Parameters.Settings.AxisCurrentForeBrush, this.Parameters.Settings.Axisfont);
     }
 
     private void DrawPriceLabel(
@@ -422,35 +414,33 @@ public sealed partial class ChartRenderer
     {
         int top = this.GetCoordinates().GetYByPrice(price) - size.Height / 2;
         Point rightBottom = this.GetCoordinates().RightBottom;
-        Rectangle rectangle1 = new Rectangle(new Point(rightBottom.X, top), size);
+        Rectangle labelRect = new Rectangle(new Point(rightBottom.X, top), size);
         // A label whose top is below the chart area, or whose bottom is above 0, is not drawn.
-        if (rectangle1.Y > this.GetCoordinates().ChartArea.Height) return;
-        if (rectangle1.Y + rectangle1.Height < 0)
+        if (labelRect.Y > this.GetCoordinates().ChartArea.Height) return;
+        if (labelRect.Y + labelRect.Height < 0)
             return;
         // This recovers the label's centre Y, which equals the price Y up to integer rounding of
         // Height/2.
-        int num = Convert.ToInt32(Math.Round(Convert.ToDouble(rectangle1.Y + rectangle1.Size.Height / 2), 0));
-        this.DrawRightAxisLabel(lastPriceValue, num, color, context);
+        int centerY = Convert.ToInt32(Math.Round(Convert.ToDouble(labelRect.Y + labelRect.Size.Height / 2), 0));
+        this.DrawRightAxisLabel(lastPriceValue, centerY, color, context);
     }
 
     private void DrawTimeLabel(DateTime time, RenderContext context, int xCoord)
     {
-        string str1 = time.ToString((IFormatProvider) CultureInfo.CurrentCulture);
-        string text = str1;
+        string timeText = time.ToString((IFormatProvider) CultureInfo.CurrentCulture);
         RenderFont font = this.Parameters.Settings.Axisfont;
-        Size size = context.MeasureString(text, font);
+        Size size = context.MeasureString(timeText, font);
         // The box is centred on xCoord and is 3 px wider than the text. It starts 6 px below the
         // chart bottom and is 8 px shorter than the bottom axis.
         int x = Convert.ToInt32(size.Width / 2);
         Rectangle rectangle = new Rectangle(new Point(xCoord - x, this.GetCoordinates().RightBottom.Y + 6), new Size(2 * x + 3, this.Parameters.BottomAxisHeight - 8));
         context.FillRectangle(this.GetColorSettings().CurrentPriceBgBrush, rectangle);
-        string str2 = str1;
         RenderFont axisfont = this.Parameters.Settings.Axisfont;
         Color axisCurrentForeBrush = this.Parameters.Settings.AxisCurrentForeBrush;
         ClusterSettings clusterSettings = this.Parameters.ClusterSettings;
         Rectangle layout = rectangle;
         RenderStringFormat stringFormat = clusterSettings.StringFormat;
-        context.DrawString(str2, axisfont, axisCurrentForeBrush, layout, stringFormat);
+        context.DrawString(timeText, axisfont, axisCurrentForeBrush, layout, stringFormat);
     }
 
     public void Resize(int width, int height)
