@@ -81,9 +81,9 @@ public sealed class OrderLine : DrawingObject
 	/// Despite its name this is the hit test; it also updates _isHover and hitTolerance, so calling
 	/// it has side effects.
 	/// </summary>
-	public override bool IsDoubleClickHandled(RenderControlMouseEventArgs ec)
+	public override bool IsDoubleClickHandled(RenderControlMouseEventArgs e)
 	{
-		bool num = false;
+		bool hit = false;
 		try
 		{
 			if (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.Hidden || (_chartTrader.TradingSettings.ShowOrders == ChartTradingSettings.TradingObjectVisibility.VisibleWhenChartTraderIsEnabled && !GetChartParameters().ChartTraderIsEnabled) || _orders.All((Order x) => x.State != OrderStates.Active))
@@ -92,32 +92,32 @@ public sealed class OrderLine : DrawingObject
 			}
 			// Pointer over the cancel box; ProcessMouseClick reads this flag rather than
 			// hit-testing again.
-			_isHover = ec.Y >= _directionRect.Y && ec.Y <= _directionRect.Y + _directionRect.Height && ec.X >= _directionRect.X && ec.X <= _directionRect.X + _directionRect.Width;
+			_isHover = e.Y >= _directionRect.Y && e.Y <= _directionRect.Y + _directionRect.Height && e.X >= _directionRect.X && e.X <= _directionRect.X + _directionRect.Width;
 			if (_isHover)
 			{
-				num = true;
+				hit = true;
 			}
 			if (Pressed)
 			{
-				num = true;
+				hit = true;
 			}
-			if (ec.Y >= _textRect.Y && ec.Y <= _textRect.Y + _textRect.Height && ec.X >= _textRect.X && ec.X <= _textRect.X + _textRect.Width)
+			if (e.Y >= _textRect.Y && e.Y <= _textRect.Y + _textRect.Height && e.X >= _textRect.X && e.X <= _textRect.X + _textRect.Width)
 			{
-				num = true;
+				hit = true;
 			}
-			if (ec.Y >= _stopLossRect.Y && ec.Y <= _stopLossRect.Y + _stopLossRect.Height && ec.X >= _stopLossRect.X && ec.X <= _stopLossRect.X + _stopLossRect.Width)
+			if (e.Y >= _stopLossRect.Y && e.Y <= _stopLossRect.Y + _stopLossRect.Height && e.X >= _stopLossRect.X && e.X <= _stopLossRect.X + _stopLossRect.Width)
 			{
-				num = true;
+				hit = true;
 			}
 			// A hit while tolerance is already 2 widens it to 3, so the grab area grows on
 			// repeated hits; a miss drops it back to 1.
-			if (num && Math.Abs(hitTolerance - 2.0) < 0.1)
+			if (hit && Math.Abs(hitTolerance - 2.0) < 0.1)
 			{
 				hitTolerance = 3.0;
 			}
 			else
 			{
-				hitTolerance = ((!num) ? 1 : 2);
+				hitTolerance = ((!hit) ? 1 : 2);
 			}
 			// A selected line keeps the widest tolerance whatever the hit result.
 			if (Selected)
@@ -128,7 +128,7 @@ public sealed class OrderLine : DrawingObject
 		catch
 		{
 		}
-		return num;
+		return hit;
 	}
 
 	public override bool ProcessMouseClick(RenderControlMouseEventArgs e)
@@ -157,25 +157,25 @@ public sealed class OrderLine : DrawingObject
 		return false;
 	}
 
-	public override bool ProcessMouseDoubleClick(RenderControlMouseEventArgs ec)
+	public override bool ProcessMouseDoubleClick(RenderControlMouseEventArgs e)
 	{
 		return false;
 	}
 
-	public override StdCursor GetCursor(RenderControlMouseEventArgs ec)
+	public override StdCursor GetCursor(RenderControlMouseEventArgs e)
 	{
-		if (_isHover || IsDoubleClickHandled(ec))
+		if (_isHover || IsDoubleClickHandled(e))
 		{
 			return StdCursor.Hand;
 		}
-		if (Selected && IsDoubleClickHandled(ec))
+		if (Selected && IsDoubleClickHandled(e))
 		{
 			return StdCursor.SizeAll;
 		}
-		return base.GetCursor(ec);
+		return base.GetCursor(e);
 	}
 
-	public override bool ProcessMouseDown(RenderControlMouseEventArgs ec)
+	public override bool ProcessMouseDown(RenderControlMouseEventArgs e)
 	{
 		try
 		{
@@ -185,7 +185,7 @@ public sealed class OrderLine : DrawingObject
 			}
 			// The press is taken only when the pointer is over this line, so clicks elsewhere fall
 			// through to the base handler.
-			if (IsDoubleClickHandled(ec) && ec.Button == MouseButtons.Left)
+			if (IsDoubleClickHandled(e) && e.Button == MouseButtons.Left)
 			{
 				if (GetChartContext().GetPressedKey() != null && GetChartContext().GetIsKeyProcessing())
 				{
@@ -198,16 +198,16 @@ public sealed class OrderLine : DrawingObject
 		catch
 		{
 		}
-		return base.ProcessMouseDown(ec);
+		return base.ProcessMouseDown(e);
 	}
 
-	public override bool ProcessMouseUp(RenderControlMouseEventArgs ec)
+	public override bool ProcessMouseUp(RenderControlMouseEventArgs e)
 	{
 		try
 		{
 			// Sends a modify only when the drag ended on a different step; the new price is the
 			// step count times the chart step, e.g. 4512 × 0.25 = 1128.
-			if (Convert.ToInt32((double)_orders[0].Price / GetChartParameters().Step) != _newPrice && _newPrice != 0 && ec.Button == MouseButtons.Left && !_chartTrader.ModifyPendingOrders(_orders, (decimal)(_newPrice * GetChartParameters().Step)))
+			if (Convert.ToInt32((double)_orders[0].Price / GetChartParameters().Step) != _newPrice && _newPrice != 0 && e.Button == MouseButtons.Left && !_chartTrader.ModifyPendingOrders(_orders, (decimal)(_newPrice * GetChartParameters().Step)))
 			{
 				// When the modify is refused the drag state is reset here and the event is
 				// consumed instead of reaching the base handler.
@@ -221,15 +221,15 @@ public sealed class OrderLine : DrawingObject
 		}
 		_newPrice = 0;
 		Pressed = false;
-		return base.ProcessMouseUp(ec);
+		return base.ProcessMouseUp(e);
 	}
 
-	public override bool ProcessMouseMove(RenderControlMouseEventArgs ec)
+	public override bool ProcessMouseMove(RenderControlMouseEventArgs e)
 	{
 		try
 		{
 			// Called for its side effect of refreshing _isHover before the checks below.
-			IsDoubleClickHandled(ec);
+			IsDoubleClickHandled(e);
 			if (_isHover)
 			{
 				return true;
@@ -241,7 +241,7 @@ public sealed class OrderLine : DrawingObject
 				_newPrice = GetChartParameters().CurrentPriceBelowMouse;
 				return true;
 			}
-			if (IsDoubleClickHandled(ec))
+			if (IsDoubleClickHandled(e))
 			{
 				return true;
 			}
@@ -249,7 +249,7 @@ public sealed class OrderLine : DrawingObject
 		catch
 		{
 		}
-		return base.ProcessMouseMove(ec);
+		return base.ProcessMouseMove(e);
 	}
 
 	public override void OnChartAttached(ChartViewModel chart)
@@ -265,8 +265,8 @@ public sealed class OrderLine : DrawingObject
 			{
 				// Rescales the stored price when the chart scale changed while detached, e.g.
 				// scale 2 to 4 halves it.
-				double num = (double)_lastScale / (double)GetChartParameters().ChartScale;
-				_price *= num;
+				double scaleRatio = (double)_lastScale / (double)GetChartParameters().ChartScale;
+				_price *= scaleRatio;
 				_lastScale = GetChartParameters().ChartScale;
 			}
 		}
@@ -286,8 +286,8 @@ public sealed class OrderLine : DrawingObject
 		{
 			// Hit rectangles are reset off-screen first so an early return leaves nothing
 			// clickable.
-			Rectangle rectangle = (_directionRect = (_textRect = new Rectangle(-1, -1, 0, 0)));
-			Rectangle rectangle2 = (_stopLossRect = new Rectangle(-1, -1, 0, 0));
+			_directionRect = (_textRect = new Rectangle(-1, -1, 0, 0));
+			_stopLossRect = new Rectangle(-1, -1, 0, 0);
 			if (_drawFromCache)
 			{
 				_drawFromCache = false;
@@ -297,55 +297,55 @@ public sealed class OrderLine : DrawingObject
 			{
 				return;
 			}
-			Order val = _orders.FirstOrDefault((Order x) => x.State == OrderStates.Active);
+			Order order = _orders.FirstOrDefault((Order x) => x.State == OrderStates.Active);
 			// A virtual OCO group always shows its first order, active or not.
 			if (IsVirtualOCO)
 			{
-				val = _orders.First();
+				order = _orders.First();
 			}
-			if (val == null)
+			if (order == null)
 			{
 				return;
 			}
 			// Quantity is the unfilled total of all non-cancelled orders, or for a virtual OCO the
 			// single order's quantity to fill.
-			decimal num = (IsVirtualOCO ? val.QuantityToFill : _orders.Where((Order x) => x.State != OrderStates.Canceled).Sum((Order x) => x.Unfilled));
-			_price = (double)val.Price / GetChartParameters().Step;
-			if (val.Type == OrderTypes.Stop || val.Type == OrderTypes.StopLimit)
+			decimal quantity = (IsVirtualOCO ? order.QuantityToFill : _orders.Where((Order x) => x.State != OrderStates.Canceled).Sum((Order x) => x.Unfilled));
+			_price = (double)order.Price / GetChartParameters().Step;
+			if (order.Type == OrderTypes.Stop || order.Type == OrderTypes.StopLimit)
 			{
 				// Stop and stop-limit orders are placed at their trigger price, not the limit
 				// price.
-				_price = (double)val.TriggerPrice / GetChartParameters().Step;
+				_price = (double)order.TriggerPrice / GetChartParameters().Step;
 			}
 			// True while a drag points at a price more than a tenth of a step away from the
 			// current one.
-			bool num2 = Math.Abs(_newPrice - _price) > 0.1 && _newPrice != 0;
-			Color val2 = _color;
-			if (val.Direction != OrderDirections.Buy)
+			bool hasNewPrice = Math.Abs(_newPrice - _price) > 0.1 && _newPrice != 0;
+			Color lineColor = _color;
+			if (order.Direction != OrderDirections.Buy)
 			{
-				val2 = _pendingColor;
+				lineColor = _pendingColor;
 			}
-			string text = "BUY ";
-			if (val.Direction == OrderDirections.Sell)
+			string orderLabel = "BUY ";
+			if (order.Direction == OrderDirections.Sell)
 			{
-				text = "SELL ";
+				orderLabel = "SELL ";
 			}
 			// Every type other than Limit is labelled MARKET, stop types included.
-			text += (val.Type == OrderTypes.Limit) ? "LIMIT" : "MARKET";
+			orderLabel += (order.Type == OrderTypes.Limit) ? "LIMIT" : "MARKET";
 			if (IsVirtualOCO)
 			{
-				val2 = Color.Orange;
+				lineColor = Color.Orange;
 			}
-			Color val3 = val2;
-			Color val4 = _textColor;
-			RenderPen val5 = new RenderPen(_textColor);
+			Color fillColor = lineColor;
+			Color labelTextColor = _textColor;
+			RenderPen crossPen = new RenderPen(_textColor);
 			// During a drag the original line fades to alpha 100 so the preview at the new price
 			// stands out.
-			if (num2 || Pressed)
+			if (hasNewPrice || Pressed)
 			{
-				val3 = Color.FromArgb(100, val2);
-				val4 = Color.FromArgb(100, _textColor);
-				val5 = new RenderPen(val4);
+				fillColor = Color.FromArgb(100, lineColor);
+				labelTextColor = Color.FromArgb(100, _textColor);
+				crossPen = new RenderPen(labelTextColor);
 			}
 			string yAxisValue = FormatPrice(_price);
 			string yAxisValue2 = FormatPrice((double)_newPrice);
@@ -356,56 +356,56 @@ public sealed class OrderLine : DrawingObject
 			{
 				return;
 			}
-			int num3 = _chartTrader.TradingSettings.OrdersOffset;
+			int ordersOffset = _chartTrader.TradingSettings.OrdersOffset;
 			int indexOffset = _index * 120;
-			num3 += indexOffset;
-			context.RenderRightAxisLabel(GetChartCoordinates().RightBottom.X, yByPrice, yAxisValue, val3, val4, GetChartParameters().Settings.Axisfont);
-			context.DrawLine(new RenderPen(val2), GetChartCoordinates().RightBottom.X, yByPrice, GetChartCoordinates().RightBottom.X - num3 + indexOffset, yByPrice);
+			ordersOffset += indexOffset;
+			context.RenderRightAxisLabel(GetChartCoordinates().RightBottom.X, yByPrice, yAxisValue, fillColor, labelTextColor, GetChartParameters().Settings.Axisfont);
+			context.DrawLine(new RenderPen(lineColor), GetChartCoordinates().RightBottom.X, yByPrice, GetChartCoordinates().RightBottom.X - ordersOffset + indexOffset, yByPrice);
 			// Thin 4-pixel hit strip along the line itself.
-			_stopLossRect = new Rectangle(GetChartCoordinates().RightBottom.X - num3 + indexOffset, yByPrice - 2, num3 + indexOffset, 4);
-			Size val6 = context.MeasureString(text, GetChartParameters().Settings.Axisfont);
-			int num4 = (val6.Height + 2) / 2;
-			int num5 = num4 * 2;
+			_stopLossRect = new Rectangle(GetChartCoordinates().RightBottom.X - ordersOffset + indexOffset, yByPrice - 2, ordersOffset + indexOffset, 4);
+			Size labelSize = context.MeasureString(orderLabel, GetChartParameters().Settings.Axisfont);
+			int halfBoxHeight = (labelSize.Height + 2) / 2;
+			int boxHeight = halfBoxHeight * 2;
 			// Label box is at least 70 pixels wide, otherwise text width plus 20.
-			int num6 = Math.Max(70, val6.Width + 20);
-			int num7 = GetChartCoordinates().RightBottom.X - num3 - num6;
-			int num8 = yByPrice - num4;
-			Rectangle val7 = new Rectangle(num7 + 2, num8, num6, num5);
-			context.FillRectangle(val3, val7);
-			context.DrawString(text, GetChartParameters().Settings.Axisfont, val4, val7, _textStringFormat);
-			string text2 = num.ToString("0 ", CultureInfo.InvariantCulture);
-			int num9 = Math.Max(context.MeasureString(text2, GetChartParameters().Settings.Axisfont).Width + 5, 25);
-			int num10 = GetChartCoordinates().RightBottom.X - num3 - val7.Width - num9;
-			Rectangle val8 = new Rectangle(num10 + 1, num8, num9, num5);
-			context.FillRectangle(val3, val8);
-			context.DrawString(text2, GetChartParameters().Settings.Axisfont, val4, val8, _textStringFormat);
-			int num11 = GetChartCoordinates().RightBottom.X - num3 - val7.Width - num9 - num5;
-			_directionRect = new Rectangle(num11, num8, num5, num5);
-			context.FillRectangle(val3, _directionRect);
+			int labelWidth = Math.Max(70, labelSize.Width + 20);
+			int labelX = GetChartCoordinates().RightBottom.X - ordersOffset - labelWidth;
+			int boxY = yByPrice - halfBoxHeight;
+			Rectangle labelRect = new Rectangle(labelX + 2, boxY, labelWidth, boxHeight);
+			context.FillRectangle(fillColor, labelRect);
+			context.DrawString(orderLabel, GetChartParameters().Settings.Axisfont, labelTextColor, labelRect, _textStringFormat);
+			string quantityText = quantity.ToString("0 ", CultureInfo.InvariantCulture);
+			int quantityWidth = Math.Max(context.MeasureString(quantityText, GetChartParameters().Settings.Axisfont).Width + 5, 25);
+			int quantityX = GetChartCoordinates().RightBottom.X - ordersOffset - labelRect.Width - quantityWidth;
+			Rectangle quantityRect = new Rectangle(quantityX + 1, boxY, quantityWidth, boxHeight);
+			context.FillRectangle(fillColor, quantityRect);
+			context.DrawString(quantityText, GetChartParameters().Settings.Axisfont, labelTextColor, quantityRect, _textStringFormat);
+			int directionX = GetChartCoordinates().RightBottom.X - ordersOffset - labelRect.Width - quantityWidth - boxHeight;
+			_directionRect = new Rectangle(directionX, boxY, boxHeight, boxHeight);
+			context.FillRectangle(fillColor, _directionRect);
 			// On hover the cross is drawn larger, 2-pixel inset instead of 4.
 			if (_isHover)
 			{
-				context.DrawLine(val5, _directionRect.X + 2, _directionRect.Y + 2, _directionRect.X + _directionRect.Width - 2, _directionRect.Y + _directionRect.Height - 2);
-				context.DrawLine(val5, _directionRect.X + _directionRect.Width - 2, _directionRect.Y + 2, _directionRect.X + 2, _directionRect.Y + _directionRect.Height - 2);
+				context.DrawLine(crossPen, _directionRect.X + 2, _directionRect.Y + 2, _directionRect.X + _directionRect.Width - 2, _directionRect.Y + _directionRect.Height - 2);
+				context.DrawLine(crossPen, _directionRect.X + _directionRect.Width - 2, _directionRect.Y + 2, _directionRect.X + 2, _directionRect.Y + _directionRect.Height - 2);
 			}
 			else
 			{
-				context.DrawLine(val5, _directionRect.X + 4, _directionRect.Y + 4, _directionRect.X + _directionRect.Width - 4, _directionRect.Y + _directionRect.Height - 4);
-				context.DrawLine(val5, _directionRect.X + _directionRect.Width - 4, _directionRect.Y + 4, _directionRect.X + 4, _directionRect.Y + _directionRect.Height - 4);
+				context.DrawLine(crossPen, _directionRect.X + 4, _directionRect.Y + 4, _directionRect.X + _directionRect.Width - 4, _directionRect.Y + _directionRect.Height - 4);
+				context.DrawLine(crossPen, _directionRect.X + _directionRect.Width - 4, _directionRect.Y + 4, _directionRect.X + 4, _directionRect.Y + _directionRect.Height - 4);
 			}
 			// Text hit area spans from the cancel box to the right edge of the label, covering the
 			// quantity box too.
-			_textRect = new Rectangle(_directionRect.X, _directionRect.Y, val7.X + val7.Width - _directionRect.X, num5);
-			if (num2)
+			_textRect = new Rectangle(_directionRect.X, _directionRect.Y, labelRect.X + labelRect.Width - _directionRect.X, boxHeight);
+			if (hasNewPrice)
 			{
-				context.RenderRightAxisLabel(GetChartCoordinates().RightBottom.X, yByPrice2, yAxisValue2, val3, val4, GetChartParameters().Settings.Axisfont);
-				context.DrawLine(new RenderPen(val2), GetChartCoordinates().RightBottom.X, yByPrice2, GetChartCoordinates().RightBottom.X - 90, yByPrice2);
+				context.RenderRightAxisLabel(GetChartCoordinates().RightBottom.X, yByPrice2, yAxisValue2, fillColor, labelTextColor, GetChartParameters().Settings.Axisfont);
+				context.DrawLine(new RenderPen(lineColor), GetChartCoordinates().RightBottom.X, yByPrice2, GetChartCoordinates().RightBottom.X - 90, yByPrice2);
 				// The preview copies sit 7 pixels above the new price line.
-				val7.Y = (val8.Y = yByPrice2 - 7);
-				context.FillRectangle(val3, val7);
-				context.DrawString(text, GetChartParameters().Settings.Axisfont, val4, val7, _textStringFormat);
-				context.FillRectangle(val3, val8);
-				context.DrawString(text2, GetChartParameters().Settings.Axisfont, val4, val8, _textStringFormat);
+				labelRect.Y = (quantityRect.Y = yByPrice2 - 7);
+				context.FillRectangle(fillColor, labelRect);
+				context.DrawString(orderLabel, GetChartParameters().Settings.Axisfont, labelTextColor, labelRect, _textStringFormat);
+				context.FillRectangle(fillColor, quantityRect);
+				context.DrawString(quantityText, GetChartParameters().Settings.Axisfont, labelTextColor, quantityRect, _textStringFormat);
 			}
 		}
 		catch (Exception ex)
