@@ -291,59 +291,59 @@ public sealed partial class ChartRenderer
                     continue;
                 }
 
-                if (instrument is not ValueDataSeries instrument1 || instrument1.VisualType == VisualMode.Hide)
+                if (instrument is not ValueDataSeries valueSeries || valueSeries.VisualType == VisualMode.Hide)
                     continue;
 
                 if (
                     currentBarsDataVisualizationMode == 0 &&
-                    instrument1.ShowCurrentValue &&
-                    instrument1.VisualType != VisualMode.Hide)
+                    valueSeries.ShowCurrentValue &&
+                    valueSeries.VisualType != VisualMode.Hide)
                 {
-                    var currentValue = instrument1[bar];
+                    var currentValue = valueSeries[bar];
                     // A zero value gets a label only when ShowZeroValue is set. If DrawVolumeLabel
                     // returns false, nothing else is drawn for this series on this bar.
-                    if ((instrument1.ShowZeroValue || currentValue != 0M) &&
-                        !DrawVolumeLabel(blackPanel, currentValue, instrument1.Colors[bar], context,
-                            instrument1.StringFormat, instrument1))
+                    if ((valueSeries.ShowZeroValue || currentValue != 0M) &&
+                        !DrawVolumeLabel(blackPanel, currentValue, valueSeries.Colors[bar], context,
+                            valueSeries.StringFormat, valueSeries))
                         continue;
                 }
 
-                if (instrument1.VisualType == VisualMode.Line)
+                if (valueSeries.VisualType == VisualMode.Line)
                 {
-                    var lineValue = (double)instrument1[bar];
+                    var lineValue = (double)valueSeries[bar];
                     var lineY = GetYFromPrice(lineValue);
                     // At a start-of-segment bar the cached path is cleared, so the line does not
                     // join the previous segment.
-                    if (instrument1.IsThisPointOfStartBar(bar))
-                        valueCharts[instrument1].ClearAll();
+                    if (valueSeries.IsThisPointOfStartBar(bar))
+                        valueCharts[valueSeries].ClearAll();
 
-                    valueCharts[instrument1].AddPoint(new Point(halfW, lineY),
-                        instrument1.Colors[bar + 1]);
+                    valueCharts[valueSeries].AddPoint(new Point(halfW, lineY),
+                        valueSeries.Colors[bar + 1]);
                 }
 
-                if (instrument1.VisualType == VisualMode.Hash)
+                if (valueSeries.VisualType == VisualMode.Hash)
                 {
                     if (clipping && currentBarsDataVisualizationMode == 1)
                         continue;
 
-                    var hashValue = (double)instrument1[bar];
+                    var hashValue = (double)valueSeries[bar];
                     var hashY = GetYFromPrice(hashValue);
-                    context.DrawLine(new RenderPen(instrument1.Colors[bar], instrument1.Width), left,
+                    context.DrawLine(new RenderPen(valueSeries.Colors[bar], valueSeries.Width), left,
                         hashY, left + w, hashY);
                 }
 
-                if (instrument1.VisualType == VisualMode.Square)
+                if (valueSeries.VisualType == VisualMode.Square)
                 {
                     if (clipping && currentBarsDataVisualizationMode == 1)
                         continue;
 
-                    var squareValue = (double)instrument1[bar];
+                    var squareValue = (double)valueSeries[bar];
                     var squareY = GetYFromPrice(squareValue);
                     var x1 = left + w;
-                    var isStartBar = instrument1.IsThisPointOfStartBar(bar);
+                    var isStartBar = valueSeries.IsThisPointOfStartBar(bar);
                     // Square points are grouped per colour bucket. A start bar or a zero value
                     // begins a new path, so zeros leave gaps instead of drawing a step to zero.
-                    var colorBucket = valueCharts[instrument1].GetBucket(instrument1.Colors[bar]);
+                    var colorBucket = valueCharts[valueSeries].GetBucket(valueSeries.Colors[bar]);
                     if (isStartBar)
                         colorBucket.StartNewPath();
 
@@ -361,17 +361,17 @@ public sealed partial class ChartRenderer
                     }
                 }
 
-                if (instrument1.VisualType == VisualMode.Histogram)
+                if (valueSeries.VisualType == VisualMode.Histogram)
                 {
                     if (clipping && currentBarsDataVisualizationMode == 1)
                         continue;
 
-                    var histogramValue = (double)instrument1[bar];
+                    var histogramValue = (double)valueSeries[bar];
                     var histogramY = GetYFromPrice(histogramValue);
 
                     // At width 1 the histogram is a filled rectangle between the value and the
                     // baseline. Other widths use a centred line of that pen width.
-                    if (instrument1.Width == 1)
+                    if (valueSeries.Width == 1)
                     {
                         var histogramHeight = Math.Abs(histogramY - newBasedLimitBox);
 
@@ -380,86 +380,86 @@ public sealed partial class ChartRenderer
                         {
                             var bufObject = new FilledRectangleRenderer(
                                 new Rectangle(new Point(left, Math.Min(histogramY, newBasedLimitBox)), new Size(w, histogramHeight)),
-                                instrument1.Colors[bar]);
+                                valueSeries.Colors[bar]);
                             bufObject.Render(context, GetCoordinates().IsMovingChartUsingMouse);
                         }
                     }
                     else
-                        context.DrawLine(new RenderPen(instrument1.Colors[bar], instrument1.Width), halfW,
+                        context.DrawLine(new RenderPen(valueSeries.Colors[bar], valueSeries.Width), halfW,
                             histogramY, halfW, newBasedLimitBox);
                 }
 
-                if (instrument1.VisualType == VisualMode.Dots)
+                if (valueSeries.VisualType == VisualMode.Dots)
                 {
                     if (clipping && currentBarsDataVisualizationMode == 1)
                         continue;
 
-                    var dotValue = (double)instrument1[bar];
+                    var dotValue = (double)valueSeries[bar];
                     // A zero value means no marker for dots, circles, crosses and arrows. The
                     // marker box is twice Width on each side.
                     if (dotValue != 0.0)
                     {
                         var ySetting = GetYFromPrice(dotValue);
-                        var rectangle2 = new Rectangle(halfW - instrument1.Width, ySetting - instrument1.Width,
-                            instrument1.Width * 2, instrument1.Width * 2);
-                        FillRegion(context, instrument1.Colors[bar], rectangle2);
+                        var dotRect = new Rectangle(halfW - valueSeries.Width, ySetting - valueSeries.Width,
+                            valueSeries.Width * 2, valueSeries.Width * 2);
+                        FillRegion(context, valueSeries.Colors[bar], dotRect);
                     }
                 }
 
-                if (instrument1.VisualType == VisualMode.Circles)
+                if (valueSeries.VisualType == VisualMode.Circles)
                 {
                     if (clipping && currentBarsDataVisualizationMode == 1)
                         continue;
 
-                    var circleValue = (double)instrument1[bar];
+                    var circleValue = (double)valueSeries[bar];
                     if (circleValue != 0.0)
                     {
                         var ySetting = GetYFromPrice(circleValue);
-                        var rectangle1 = new Rectangle(halfW - instrument1.Width, ySetting - instrument1.Width,
-                            instrument1.Width * 2, instrument1.Width * 2);
-                        context.FillEllipse(instrument1.Colors[bar], rectangle1);
+                        var circleRect = new Rectangle(halfW - valueSeries.Width, ySetting - valueSeries.Width,
+                            valueSeries.Width * 2, valueSeries.Width * 2);
+                        context.FillEllipse(valueSeries.Colors[bar], circleRect);
                     }
                 }
 
-                if (instrument1.VisualType == VisualMode.Cross)
+                if (valueSeries.VisualType == VisualMode.Cross)
                 {
                     if (clipping && currentBarsDataVisualizationMode == 1)
                         continue;
 
-                    var crossValue = (double)instrument1[bar];
+                    var crossValue = (double)valueSeries[bar];
                     if (crossValue != 0.0)
                     {
                         var graph = GetYFromPrice(crossValue);
 
-                        context.DrawLine(new RenderPen(instrument1.Colors[bar], 1),
-                            halfW - instrument1.Width, graph, halfW + instrument1.Width, graph);
+                        context.DrawLine(new RenderPen(valueSeries.Colors[bar], 1),
+                            halfW - valueSeries.Width, graph, halfW + valueSeries.Width, graph);
 
-                        context.DrawLine(new RenderPen(instrument1.Colors[bar], 1),
-                            halfW, graph - instrument1.Width, halfW, graph + instrument1.Width);
+                        context.DrawLine(new RenderPen(valueSeries.Colors[bar], 1),
+                            halfW, graph - valueSeries.Width, halfW, graph + valueSeries.Width);
                     }
                 }
 
-                if (instrument1.VisualType == VisualMode.UpArrow)
+                if (valueSeries.VisualType == VisualMode.UpArrow)
                 {
                     if (clipping && currentBarsDataVisualizationMode == 1)
                         continue;
 
-                    var upValue = (double)instrument1[bar];
+                    var upValue = (double)valueSeries[bar];
                     if (upValue != 0.0)
                         ChartRenderExtensions.DrawFlagMarker(context, halfW, true, GetYFromPrice(upValue),
-                            instrument1.Colors[bar], instrument1.Width);
+                            valueSeries.Colors[bar], valueSeries.Width);
                 }
 
-                if (instrument1.VisualType == VisualMode.DownArrow)
+                if (valueSeries.VisualType == VisualMode.DownArrow)
                 {
                     // This uses the same skip rule as the other shapes, written as the negated
                     // condition.
                     if (!clipping || currentBarsDataVisualizationMode != 1)
                     {
-                        var downValue = (double)instrument1[bar];
+                        var downValue = (double)valueSeries[bar];
                         if (downValue != 0.0)
                             ChartRenderExtensions.DrawFlagMarker(context, halfW, false, GetYFromPrice(downValue),
-                                instrument1.Colors[bar], instrument1.Width);
+                                valueSeries.Colors[bar], valueSeries.Width);
                     }
                 }
             }
@@ -551,9 +551,9 @@ public sealed partial class ChartRenderer
     private void DrawPanelHeaders(RenderContext context)
     {
         var backgroundColor = GetColorSettings().BackgroundBrushSettings.StartColor.To();
-        var color2 = ChartRenderExtensions.InvertColor(backgroundColor);
-        var pen1 = new RenderPen(color2);
-        var pen2 = new RenderPen(color2.SetTransparency((byte)8));
+        var buttonColor = ChartRenderExtensions.InvertColor(backgroundColor);
+        var buttonPen = new RenderPen(buttonColor);
+        var faintButtonPen = new RenderPen(buttonColor.SetTransparency((byte)8));
         var panels = GetChartModel().Panels;
         lock (panels)
         {
@@ -574,14 +574,14 @@ public sealed partial class ChartRenderer
                     var x = point.X + 5;
                     point = blackPanel.ChartPoint;
                     var y = point.Y;
-                    var rectangle2 = blackPanel.Rectangle;
-                    var width = rectangle2.Width;
+                    var panelRect = blackPanel.Rectangle;
+                    var width = panelRect.Width;
                     // The legend box is fixed at 100 pixels high and offset 5 pixels right;
                     // overflow is cut off with an ellipsis.
-                    var rectangle1 = new Rectangle(x, y, width, 100);
+                    var legendRect = new Rectangle(x, y, width, 100);
                     if (!string.IsNullOrEmpty(blackPanel.Legend))
                         context.DrawString(blackPanel.Legend, this.Parameters.TxtFont,
-                            GetColorSettings().TextHistogramBrush, rectangle1,
+                            GetColorSettings().TextHistogramBrush, legendRect,
                             ChartRenderExtensions.LeftTopEllipsisFormat);
                 }
 
@@ -592,31 +592,31 @@ public sealed partial class ChartRenderer
                 // hit testing.
                 if (blackPanel.Rectangle.IsPointInRectangle(Parameters.LastMousePosition))
                 {
-                    var num1 = 20;
-                    var num2 = 4;
+                    var buttonSize = 20;
+                    var buttonGap = 4;
                     var point = blackPanel.Point;
                     // The buttons sit 5 pixels below the panel point when collapsed and 8 pixels
                     // below when expanded.
                     var y = blackPanel.Collapsed ? 5 : 8;
-                    var rectangle2 = blackPanel.Rectangle;
-                    var x = rectangle2.X;
-                    rectangle2 = blackPanel.Rectangle;
-                    var width = rectangle2.Width;
-                    var bounds = new Rectangle(x + width - num1 - 5, point.Y + y, num1, num1);
+                    var panelRect = blackPanel.Rectangle;
+                    var x = panelRect.X;
+                    panelRect = blackPanel.Rectangle;
+                    var width = panelRect.Width;
+                    var bounds = new Rectangle(x + width - buttonSize - 5, point.Y + y, buttonSize, buttonSize);
                     blackPanel.CloseRectangle = bounds;
-                    DrawCloseButton(context, bounds, pen1, pen2, backgroundColor);
-                    var rectangle1 = new Rectangle(bounds.X - num2 - num1, bounds.Y, num1, num1);
-                    blackPanel.CollapseRectangle = rectangle1;
-                    DrawCollapseButton(context, rectangle1, pen1, pen2, backgroundColor, blackPanel.Collapsed);
-                    var rectangle3 =
-                        new Rectangle(rectangle1.X - num2 - num1 - 6, rectangle1.Y,
-                            (num1 + 6), num1);
-                    DrawVisibilityButton(context, rectangle3, pen1, pen2, !blackPanel.Visible, backgroundColor);
-                    blackPanel.VisibilityRectangle = rectangle3;
-                    var rectangle4 = new Rectangle(rectangle3.X - num2 - num1 - 5, rectangle3.Y,
-                        (num1 + 5), num1);
-                    DrawSettingsButton(context, rectangle4, pen1, pen2, backgroundColor);
-                    blackPanel.SettingsRectangle = rectangle4;
+                    DrawCloseButton(context, bounds, buttonPen, faintButtonPen, backgroundColor);
+                    var collapseRect = new Rectangle(bounds.X - buttonGap - buttonSize, bounds.Y, buttonSize, buttonSize);
+                    blackPanel.CollapseRectangle = collapseRect;
+                    DrawCollapseButton(context, collapseRect, buttonPen, faintButtonPen, backgroundColor, blackPanel.Collapsed);
+                    var visibilityRect =
+                        new Rectangle(collapseRect.X - buttonGap - buttonSize - 6, collapseRect.Y,
+                            (buttonSize + 6), buttonSize);
+                    DrawVisibilityButton(context, visibilityRect, buttonPen, faintButtonPen, !blackPanel.Visible, backgroundColor);
+                    blackPanel.VisibilityRectangle = visibilityRect;
+                    var settingsRect = new Rectangle(visibilityRect.X - buttonGap - buttonSize - 5, visibilityRect.Y,
+                        (buttonSize + 5), buttonSize);
+                    DrawSettingsButton(context, settingsRect, buttonPen, faintButtonPen, backgroundColor);
+                    blackPanel.SettingsRectangle = settingsRect;
                 }
                 else
                     blackPanel.CloseRectangle = blackPanel.VisibilityRectangle = default;
