@@ -97,18 +97,16 @@ internal static class ChartRenderExtensions
         {
             // The apex sits radius above the centre. The base corners come from cos and sin of a
             // fixed angle in radians, below the centre.
-            var horizontal = Convert.ToInt32(radius * Math.Cos(0.5235833333333334));
-            var halfBase = horizontal;
-            var vertical = Math.Abs(Convert.ToInt32(radius * Math.Sin(0.5235833333333334)));
-            var offsetY = vertical;
-            var array = new Point[3]
+            var halfBase = Convert.ToInt32(radius * Math.Cos(0.5235833333333334));
+            var offsetY = Math.Abs(Convert.ToInt32(radius * Math.Sin(0.5235833333333334)));
+            var points = new Point[3]
             {
                 new Point(center.X, center.Y - radius),
                 new Point(center.X - halfBase, center.Y + offsetY),
                 new Point(center.X + halfBase, center.Y + offsetY)
             };
-            context.DrawPolygon(pen, array);
-            context.FillPolygon(fillColor, array);
+            context.DrawPolygon(pen, points);
+            context.FillPolygon(fillColor, points);
         }
         catch (Exception ex)
         {
@@ -126,15 +124,15 @@ internal static class ChartRenderExtensions
             var bottom = center.Y + radius;
             var rightY = center.Y;
             var right = center.X + radius;
-            var array = new Point[4]
+            var points = new Point[4]
             {
                 new Point(center.X, top),
                 new Point(left, leftY),
                 new Point(bottomX, bottom),
                 new Point(right, rightY)
             };
-            context.DrawPolygon(pen, array);
-            context.FillPolygon(fillColor, array);
+            context.DrawPolygon(pen, points);
+            context.FillPolygon(fillColor, points);
         }
         catch (Exception ex)
         {
@@ -169,28 +167,28 @@ internal static class ChartRenderExtensions
     {
         try
         {
-            Point[] array = new Point[7];
-            array[0] = new Point(x, y);
+            Point[] points = new Point[7];
+            points[0] = new Point(x, y);
             if (isDown)
             {
-                array[1] = new Point(x + 5 * scale, y + 5 * scale);
-                array[2] = new Point(array[1].X - 3 * scale, array[1].Y);
-                array[3] = new Point(array[2].X, array[2].Y + 10 * scale);
-                array[4] = new Point(array[3].X - 4 * scale, array[3].Y);
-                array[5] = new Point(array[3].X - 4 * scale, y + 5 * scale);
-                array[6] = new Point(array[5].X - 3 * scale, y + 5 * scale);
+                points[1] = new Point(x + 5 * scale, y + 5 * scale);
+                points[2] = new Point(points[1].X - 3 * scale, points[1].Y);
+                points[3] = new Point(points[2].X, points[2].Y + 10 * scale);
+                points[4] = new Point(points[3].X - 4 * scale, points[3].Y);
+                points[5] = new Point(points[3].X - 4 * scale, y + 5 * scale);
+                points[6] = new Point(points[5].X - 3 * scale, y + 5 * scale);
             }
             else
             {
-                array[1] = new Point(x + 5 * scale, y - 5 * scale);
-                array[2] = new Point(array[1].X - 3 * scale, y - 5 * scale);
-                array[3] = new Point(array[2].X, array[2].Y - 10 * scale);
-                array[4] = new Point(array[3].X - 4 * scale, array[3].Y);
-                array[5] = new Point(array[3].X - 4 * scale, y - 5 * scale);
-                array[6] = new Point(array[5].X - 3 * scale, y - 5 * scale);
+                points[1] = new Point(x + 5 * scale, y - 5 * scale);
+                points[2] = new Point(points[1].X - 3 * scale, y - 5 * scale);
+                points[3] = new Point(points[2].X, points[2].Y - 10 * scale);
+                points[4] = new Point(points[3].X - 4 * scale, points[3].Y);
+                points[5] = new Point(points[3].X - 4 * scale, y - 5 * scale);
+                points[6] = new Point(points[5].X - 3 * scale, y - 5 * scale);
             }
 
-            context.FillPolygon(color, array);
+            context.FillPolygon(color, points);
         }
         catch (Exception ex)
         {
@@ -263,8 +261,8 @@ internal static class ChartRenderExtensions
                 return;
             }
 
-            var rect2 = new Rectangle(rectangle.X + rectangle.Width + gap, bounds.Y, rightWidth, bounds.Height);
-            context.DrawString(rightText, rightFont, rightColor, rect2, LeftMiddleEllipsisFormat);
+            var rightRect = new Rectangle(rectangle.X + rectangle.Width + gap, bounds.Y, rightWidth, bounds.Height);
+            context.DrawString(rightText, rightFont, rightColor, rightRect, LeftMiddleEllipsisFormat);
         }
     }
 
@@ -706,23 +704,23 @@ internal static class ChartRenderExtensions
         if (toRight)
         {
             // The pointer's base is 60% of the box height, centred on the box's vertical middle.
-            var array = new Point[3]
+            var pointer = new Point[3]
             {
                 new Point(x, y),
                 new Point(x + offsetX, middleY - (int)(0.3 * boxHeight)),
                 new Point(x + offsetX, middleY + (int)(0.3 * boxHeight))
             };
-            context.FillPolygon(renderPen.Color, array);
+            context.FillPolygon(renderPen.Color, pointer);
         }
         else
         {
-            var array2 = new Point[3]
+            var pointer = new Point[3]
             {
                 new Point(x, y),
                 new Point(x - offsetX, middleY - (int)(0.3 * boxHeight)),
                 new Point(x - offsetX, middleY + (int)(0.3 * boxHeight))
             };
-            context.FillPolygon(renderPen.Color, array2);
+            context.FillPolygon(renderPen.Color, pointer);
         }
 
         context.DrawString(text, font, textColor, rect.X + 5, rect.Y + (rect.Height / 2), LeftMiddleFormat);
