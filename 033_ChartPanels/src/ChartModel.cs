@@ -436,7 +436,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 				}
 				else
 				{
-					int num = 0;
+					int maxId = 0;
 					lock (panels)
 					{
 						foreach (IPanel item in panels)
@@ -446,9 +446,9 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 								// Non-numeric ids are skipped. The new id is the largest numeric
 								// id plus 1, or 1 when there are none.
 								int id = Convert.ToInt32(item.Id);
-								if (id > num)
+								if (id > maxId)
 								{
-									num = id;
+									maxId = id;
 								}
 							}
 							catch (Exception ex)
@@ -457,9 +457,9 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 							}
 						}
 					}
-					num++;
+					maxId++;
 					newPanel = new IndicatorPanel(indicatorFactory, strategyManager, chartViewModel);
-					newPanel.Id = num.ToString();
+					newPanel.Id = maxId.ToString();
 				}
 				if (!indicator.DataProvider.Panels.Contains(newPanel.Id))
 				{
@@ -494,13 +494,13 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			// Ids are ordered as strings, so "10" sorts before "2". The panels are then renumbered
 			// 1, 2, 3 in that order, leaving the price panel "0" and empty ids alone.
 			List<IPanel> ordered = panels.Where(p => p.Id != string.Empty && p.Id != "0").OrderBy(p => p.Id).ToList();
-			int num = 0;
+			int nextId = 0;
 			foreach (IPanel item in ordered)
 			{
-				num++;
-				if (!(item.Id == num.ToString()))
+				nextId++;
+				if (!(item.Id == nextId.ToString()))
 				{
-					item.Id = num.ToString();
+					item.Id = nextId.ToString();
 				}
 			}
 		}
@@ -555,8 +555,8 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 
 	public Tuple<int, int> GetPanelsHeight(BarsType barsType)
 	{
-		int num = 0;
-		int num2 = 0;
+		int horizontalHeight = 0;
+		int verticalHeight = 0;
 		lock (panels)
 		{
 			foreach (IPanel item in panels)
@@ -567,16 +567,16 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 				{
 					if (item.IsVerticalPanel)
 					{
-						num2 += item.Height;
+						verticalHeight += item.Height;
 					}
 					else
 					{
-						num += item.Height;
+						horizontalHeight += item.Height;
 					}
 				}
 			}
 		}
-		return new Tuple<int, int>(num, num2);
+		return new Tuple<int, int>(horizontalHeight, verticalHeight);
 	}
 
 	public void SyncPanelsToDrawings()
@@ -627,8 +627,8 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			chartAccuracy = Math.Max(1, (int)totalSeconds / Candles.Count);
 			if (time > Candles.LastCandle.BeginTime)
 			{
-				int num = Convert.ToInt32((time - Candles.LastCandle.BeginTime).TotalSeconds / chartAccuracy);
-				return Candles.Count - 1 + num;
+				int barsPastLast = Convert.ToInt32((time - Candles.LastCandle.BeginTime).TotalSeconds / chartAccuracy);
+				return Candles.Count - 1 + barsPastLast;
 			}
 			// A time before the first candle gives a non-positive index, such as -3 for 180 s
 			// early at 60 s per bar.
@@ -642,11 +642,11 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		{
 			// Walks back from the next-to-last candle and returns the bar whose BeginTime is at or
 			// before the time while the next bar starts after it.
-			for (int num2 = Candles.Count - 2; num2 >= 0; num2--)
+			for (int bar = Candles.Count - 2; bar >= 0; bar--)
 			{
-				if (Candles[num2].BeginTime <= time && Candles[num2 + 1].BeginTime > time)
+				if (Candles[bar].BeginTime <= time && Candles[bar + 1].BeginTime > time)
 				{
-					return num2;
+					return bar;
 				}
 			}
 		}
@@ -675,11 +675,11 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			{
 				// Newest first: the first candle that began at or before the time is returned. A
 				// time before every candle gives -1.
-				for (int num = Candles.Count - 1; num >= 0; num--)
+				for (int bar = Candles.Count - 1; bar >= 0; bar--)
 				{
-					if (time >= Candles[num].BeginTime)
+					if (time >= Candles[bar].BeginTime)
 					{
-						return num;
+						return bar;
 					}
 				}
 			}
@@ -696,7 +696,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 	{
 		// Price step for the builders: the tick size times ChartScale. For example, a tick size of
 		// 0.25 with scale 4 gives 1.00. Without an instrument or feed it is 0.
-		decimal num = ((!HasMarketFeed()) ? ((decimal)(Instrument?.TickSize ?? 0.0) * (decimal)chartParameters.ChartScale) : ((decimal)(marketFeed?.TickSize ?? 0.0) * (decimal)chartParameters.ChartScale));
+		decimal tickSize = ((!HasMarketFeed()) ? ((decimal)(Instrument?.TickSize ?? 0.0) * (decimal)chartParameters.ChartScale) : ((decimal)(marketFeed?.TickSize ?? 0.0) * (decimal)chartParameters.ChartScale));
 		(Series as IDisposable)?.Dispose();
 		var timeFrame = chartParameters.TimeFrame;
 		ChartPeriod period = timeFrame.Period;
@@ -704,7 +704,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		// switch below is used only when none is available.
 		if (dataFeedSession.TryGetCandleProvider(Instrument, timeFrame, out ICandleProvider result))
 		{
-			Series = new CandleProviderAdapter(result, num, Instrument);
+			Series = new CandleProviderAdapter(result, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Time)
 		{
@@ -712,87 +712,87 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			// Standard minute frames and custom frames use different builders.
 			if (minuteTimeFrame.TimeFrame != TF.Custom)
 			{
-				Series = new TimeFrameCandleBuilder(minuteTimeFrame.TimeFrame, num, Instrument);
+				Series = new TimeFrameCandleBuilder(minuteTimeFrame.TimeFrame, tickSize, Instrument);
 			}
 			else
 			{
-				Series = new TickCandleBuilder7(minuteTimeFrame.CustomTimeFrame, num, Instrument);
+				Series = new TickCandleBuilder7(minuteTimeFrame.CustomTimeFrame, tickSize, Instrument);
 			}
 		}
 		else if (period == ChartPeriod.Tick)
 		{
 			PeriodTimeFrame periodTimeFrame = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder5(periodTimeFrame.Period, num, Instrument);
+			Series = new TickCandleBuilder5(periodTimeFrame.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Volume)
 		{
 			PeriodTimeFrame periodTimeFrame2 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new RenkoCandleBuilder(periodTimeFrame2.Period, num, Instrument);
+			Series = new RenkoCandleBuilder(periodTimeFrame2.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Point)
 		{
 			PeriodTimeFrame periodTimeFrame3 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder4(periodTimeFrame3.Period, num, Instrument);
+			Series = new TickCandleBuilder4(periodTimeFrame3.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Klinefx)
 		{
 			RangeUsTimeFrame rangeUsTimeFrame = (RangeUsTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder(rangeUsTimeFrame.OpenOffset, rangeUsTimeFrame.TickTrend, rangeUsTimeFrame.TickReversal, num, Instrument);
+			Series = new TickCandleBuilder(rangeUsTimeFrame.OpenOffset, rangeUsTimeFrame.TickTrend, rangeUsTimeFrame.TickReversal, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Footstamp)
 		{
 			PeriodTimeFrame periodTimeFrame4 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder8(periodTimeFrame4.Period, num, Instrument);
+			Series = new TickCandleBuilder8(periodTimeFrame4.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.VolumeDelta)
 		{
 			PeriodTimeFrame periodTimeFrame5 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new RangeBarBuilder(periodTimeFrame5.Period, num, Instrument);
+			Series = new RangeBarBuilder(periodTimeFrame5.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Range)
 		{
 			PeriodTimeFrame periodTimeFrame6 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleAggregator(periodTimeFrame6.Period, num, Instrument);
+			Series = new TickCandleAggregator(periodTimeFrame6.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.RangeBar)
 		{
 			PeriodTimeFrame periodTimeFrame7 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder9(periodTimeFrame7.Period, num, Instrument);
+			Series = new TickCandleBuilder9(periodTimeFrame7.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Renko)
 		{
 			PeriodTimeFrame periodTimeFrame8 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder3(periodTimeFrame8.Period, num, Instrument);
+			Series = new TickCandleBuilder3(periodTimeFrame8.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.PriceChange)
 		{
 			PeriodTimeFrame periodTimeFrame9 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder6(periodTimeFrame9.Period, num, Instrument);
+			Series = new TickCandleBuilder6(periodTimeFrame9.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Reversal)
 		{
 			ReversalTimeFrame reversalTimeFrame = (ReversalTimeFrame)timeFrame.PeriodParameters;
-			Series = new RangeCandleBuilder(reversalTimeFrame.Value, reversalTimeFrame.Probe, num, Instrument);
+			Series = new RangeCandleBuilder(reversalTimeFrame.Value, reversalTimeFrame.Probe, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Popcorn)
 		{
 			PeriodTimeFrame periodTimeFrame10 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder2(periodTimeFrame10.Period, num);
+			Series = new TickCandleBuilder2(periodTimeFrame10.Period, tickSize);
 		}
 		else if (period == ChartPeriod.CumulativeTrades)
 		{
 			CumulativeTradesTimeFrame cumulativeTradesTimeFrame = (CumulativeTradesTimeFrame)timeFrame.PeriodParameters;
-			Series = new BigTradeCandleBuilder(cumulativeTradesTimeFrame.Minimum, cumulativeTradesTimeFrame.Maximum, num);
+			Series = new BigTradeCandleBuilder(cumulativeTradesTimeFrame.Minimum, cumulativeTradesTimeFrame.Maximum, tickSize);
 		}
 		// A period not listed above leaves Series at the builder already assigned, which the call
 		// above has disposed.
-		CandleCreator obj = Series;
-		if (obj != null)
+		CandleCreator series = Series;
+		if (series != null)
 		{
 			// The name comes from the market feed when there is one, otherwise from the
 			// instrument. Null becomes an empty string.
 			string name = !HasMarketFeed() ? Instrument?.Name : marketFeed?.Name;
-			obj.Name = name ?? string.Empty;
+			series.Name = name ?? string.Empty;
 		}
 	}
 
@@ -836,9 +836,9 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		// Axis sizes are measured from the current price text in the axis font. The width is at
 		// least 55 pixels, otherwise the text width plus 15.
 		System.Drawing.Size size = MeasureStringInstance.MeasureString(FormatPrice((double)scaledPrice), chartParameters.Settings.Axisfont);
-		int num = Convert.ToInt32(size.Height);
-		chartParameters.TextHeightOnAxis = Convert.ToInt32(num + 1);
-		chartParameters.BottomAxisHeight = Convert.ToInt32(num + 7);
+		int textHeight = Convert.ToInt32(size.Height);
+		chartParameters.TextHeightOnAxis = Convert.ToInt32(textHeight + 1);
+		chartParameters.BottomAxisHeight = Convert.ToInt32(textHeight + 7);
 		chartParameters.AxisWidth = Math.Max(55, size.Width + 15);
 	}
 
@@ -982,17 +982,17 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 
 	public IndicatorDataProvider CreateDataProvider(Type indicatorType, bool isOnline)
 	{
-		string text = string.Empty;
+		string instrumentName = string.Empty;
 		IOnlineDataProvider onlineDataProvider;
 		string prop = string.Empty;
 		if (Instrument != null)
 		{
-			text = Instrument.Name;
+			instrumentName = Instrument.Name;
 			prop = Instrument.ExchangeCodeMapped();
 		}
 		else if (marketFeed != null)
 		{
-			text = marketFeed.Name;
+			instrumentName = marketFeed.Name;
 		}
 		CandleCreator candleCreator;
 		if (!isOnline)
@@ -1014,7 +1014,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			cumulativeTrades.Subscribe();
 		}
 		onlineDataProvider = (isOnline ? new OnlineDataProvider(indicatorType, Instrument, this, this, this, ResolveExtension.Resolve<MarketDepthGate>(this), cumulativeTrades) : ((IOnlineDataProvider)new OnlineDataProvider2()));
-		IInstrumentInfo instrumentInfo = new OBVENO.Indicators.InstrumentInfo(text, prop, (decimal)chartParameters.Step, TimeZone);
+		IInstrumentInfo instrumentInfo = new OBVENO.Indicators.InstrumentInfo(instrumentName, prop, (decimal)chartParameters.Step, TimeZone);
 		PlatformSettings2 platformSettings = new PlatformSettings2(((IAppDataPathProvider<PlatformPaths>)pathProvider).GetPath(PlatformPaths.RootSettings, true));
 		// Offline providers get the trading manager through a TradingManagerForwarder.
 		ITradingManager manager = ((!isOnline) ? (new TradingManagerForwarder(tradingManager) as ITradingManager) : tradingManager);
@@ -1082,8 +1082,8 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 				}
 				// The range counts as reaching the live edge when either end is the last bar. That
 				// end then uses the last bar's LastTime.
-				bool flag = historyRange.Firspos == Candles.Count - 1 || historyRange.Secondpos == Candles.Count - 1;
-				ObsoleteHelper.SafeInvoke(HistoryRangeChanged, historyRange.FistTime, historyRange.Secondpos == Candles.Count - 1 ? Candles[historyRange.Secondpos].LastTime : historyRange.SecondTime, flag);
+				bool reachesLastBar = historyRange.Firspos == Candles.Count - 1 || historyRange.Secondpos == Candles.Count - 1;
+				ObsoleteHelper.SafeInvoke(HistoryRangeChanged, historyRange.FistTime, historyRange.Secondpos == Candles.Count - 1 ? Candles[historyRange.Secondpos].LastTime : historyRange.SecondTime, reachesLastBar);
 			}
 		}
 		catch (Exception ex)
@@ -1109,12 +1109,12 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 
 	public void SubscribeCandles()
 	{
-		CandleCreator obj = Series;
-		if (obj != null)
+		CandleCreator series = Series;
+		if (series != null)
 		{
-			obj.OnNewOBVENOCandle += OnNewCandle;
-			obj.OnRemoveOBVENOCandle += OnCandleRemoved;
-			obj.OnCandleChanged += OnCandleChanged;
+			series.OnNewOBVENOCandle += OnNewCandle;
+			series.OnRemoveOBVENOCandle += OnCandleRemoved;
+			series.OnCandleChanged += OnCandleChanged;
 		}
 	}
 
@@ -1305,25 +1305,25 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 				{
 					// Margin in price rows kept between the last close and the visible edges. For
 					// example, a ChartOffset of 30 with a RowsHeight of 10 gives 3 + 1 = 4 rows.
-					int num = (int)(chartParameters.Settings.ChartOffset / chartParameters.RowsHeight) + 1;
+					int marginRows = (int)(chartParameters.Settings.ChartOffset / chartParameters.RowsHeight) + 1;
 					// The margin is applied only when both margins fit, with some room left, in
 					// the visible levels: 4 * 2.1 = 8.4 must be below PriceLevelsCount.
-					if (num * 2.1 < chartParameters.PriceLevelsCount)
+					if (marginRows * 2.1 < chartParameters.PriceLevelsCount)
 					{
-						if (Candles.LastCandle.Close < chartParameters.LowerPrice + num)
+						if (Candles.LastCandle.Close < chartParameters.LowerPrice + marginRows)
 						{
-							// Close too near the bottom: the window is moved so the close sits num
+							// Close too near the bottom: the window is moved so the close sits marginRows
 							// rows above LowerPrice.
-							chartParameters.LowerPrice = Candles.LastCandle.Close - num;
+							chartParameters.LowerPrice = Candles.LastCandle.Close - marginRows;
 							result = true;
 							ObsoleteHelper.SafeInvoke(ChartChanged, ChartChangedArgs.Scroll);
 						}
-						else if (Candles.LastCandle.Close > chartParameters.LowerPrice + chartParameters.PriceLevelsCount - num)
+						else if (Candles.LastCandle.Close > chartParameters.LowerPrice + chartParameters.PriceLevelsCount - marginRows)
 						{
 							result = true;
-							// Close too near the top: the window is moved so the close sits num
+							// Close too near the top: the window is moved so the close sits marginRows
 							// rows below the upper edge.
-							chartParameters.LowerPrice = Candles.LastCandle.Close - chartParameters.PriceLevelsCount + num;
+							chartParameters.LowerPrice = Candles.LastCandle.Close - chartParameters.PriceLevelsCount + marginRows;
 							ObsoleteHelper.SafeInvoke(ChartChanged, ChartChangedArgs.Scroll);
 						}
 					}
@@ -1516,15 +1516,15 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 				}
 				bool found = false;
 				// Scans one bar before the first visible bar as well, but stops at index 0.
-				for (int num = chartParameters.LastVisibleBar; num >= chartParameters.FirstVisibleBar - 1; num--)
+				for (int bar = chartParameters.LastVisibleBar; bar >= chartParameters.FirstVisibleBar - 1; bar--)
 				{
-					if (num < 0)
+					if (bar < 0)
 					{
 						break;
 					}
 					try
 					{
-						var maxMin = item.GetMaxMin(num, true);
+						var maxMin = item.GetMaxMin(bar, true);
 						if (maxMin == null)
 						{
 							continue;
@@ -1592,9 +1592,9 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		ResetLevels();
 		lock (Candles.SyncRoot)
 		{
-			for (int num = 0; num < Candles.Count; num++)
+			for (int index = 0; index < Candles.Count; index++)
 			{
-				UpdateCandleLevels(Candles[num]);
+				UpdateCandleLevels(Candles[index]);
 			}
 		}
 	}
@@ -1606,9 +1606,9 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			ResetLevels();
 			// Only the visible bars are rescanned, and only in cluster mode with VisibleArea
 			// proportions.
-			for (int num = chartParameters.LastVisibleBar; num >= chartParameters.FirstVisibleBar; num--)
+			for (int bar = chartParameters.LastVisibleBar; bar >= chartParameters.FirstVisibleBar; bar--)
 			{
-				UpdateCandleLevels(Candles[num]);
+				UpdateCandleLevels(Candles[bar]);
 			}
 		}
 	}
