@@ -587,11 +587,11 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 			id = value;
 			try
 			{
-				object obj = SyncRoot;
+				object syncRoot = SyncRoot;
 				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(obj, ref lockTaken);
+					Monitor.Enter(syncRoot, ref lockTaken);
 					// Every held indicator, strategies included, is reassigned to the new id. Its
 					// Panel change event then finds a matching id, so the indicator stays in this
 					// panel.
@@ -604,7 +604,7 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 				{
 					if (lockTaken)
 					{
-						Monitor.Exit(obj);
+						Monitor.Exit(syncRoot);
 					}
 				}
 			}
@@ -633,12 +633,12 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 		{
 			return RelativeRegion.Y;
 		}
-		double num = value - CashMinValue;
+		double valueAboveMin = value - CashMinValue;
 		System.Drawing.Rectangle relativeRegion = RelativeRegion;
 		// Maps a value into the plot area, leaving a 2-pixel margin. Example: min 0, max 100,
 		// Height 102, ChartPoint.Y 10 and value 50 give 10 + 100 - 50 = 60. The maximum lands on
 		// ChartPoint.Y and the minimum on ChartPoint.Y + Height - 2.
-		return Convert.ToInt32(ChartPoint.Y + relativeRegion.Height - 2 - num * (double)(relativeRegion.Height - 2) / (CashMaxValue - CashMinValue));
+		return Convert.ToInt32(ChartPoint.Y + relativeRegion.Height - 2 - valueAboveMin * (double)(relativeRegion.Height - 2) / (CashMaxValue - CashMinValue));
 	}
 
 	public event Action<System.Drawing.Rectangle> OnChange
@@ -698,9 +698,9 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 	{
 		// OnChange fires only when the region really changes. It passes the Rectangle property,
 		// not the new region.
-		bool num = region.X != rect.X || region.Y != rect.Y || region.Height != rect.Height || region.Width != rect.Width;
+		bool changed = region.X != rect.X || region.Y != rect.Y || region.Height != rect.Height || region.Width != rect.Width;
 		region = rect;
-		if (num)
+		if (changed)
 		{
 			onChange?.Invoke(Rectangle);
 		}
@@ -710,12 +710,12 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 	{
 		// A zero range returns 0 rather than dividing. Example: range 10, Height 200, max - min 50
 		// give 40 pixels.
-		double num = CashMaxValue - CashMinValue;
-		if (num == 0.0)
+		double valueRange = CashMaxValue - CashMinValue;
+		if (valueRange == 0.0)
 		{
 			return 0.0;
 		}
-		return range * (double)RelativeRegion.Height / num;
+		return range * (double)RelativeRegion.Height / valueRange;
 	}
 
 	public double GetValueByY(int y)
@@ -731,17 +731,17 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 		{
 			return CashMinValue;
 		}
-		double num = CashMaxValue - CashMinValue;
-		int num2 = -y;
+		double valueRange = CashMaxValue - CashMinValue;
+		int minusY = -y;
 		System.Drawing.Point chartPoint = ChartPoint;
-		int num3 = num2 + chartPoint.Y;
+		int topMinusY = minusY + chartPoint.Y;
 		System.Drawing.Rectangle relativeRegion = RelativeRegion;
-		double num4 = num3 + relativeRegion.Height;
+		double distanceFromBottom = topMinusY + relativeRegion.Height;
 		relativeRegion = RelativeRegion;
 		// This is the inverse of GetYByValue, but it uses the full height without the 2-pixel
 		// margin. Example: min 0, max 100, Height 100, ChartPoint.Y 10 and y 60 give (100 - 50) /
 		// (100 / 100) + 0 = 50. Points outside the region are clamped to max or min above.
-		return num4 / ((double)relativeRegion.Height / num) + CashMinValue;
+		return distanceFromBottom / ((double)relativeRegion.Height / valueRange) + CashMinValue;
 	}
 
 	public void ChangeVisibility()
@@ -831,11 +831,11 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 	{
 		try
 		{
-			object obj = SyncRoot;
+			object syncRoot = SyncRoot;
 			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(obj, ref lockTaken);
+				Monitor.Enter(syncRoot, ref lockTaken);
 				foreach (OBVENO.Indicators.Indicator item in indicators.Where((OBVENO.Indicators.Indicator el) => el.Visible))
 				{
 					foreach (TrendLine trendLine in ((ExtendedIndicator)item).TrendLines)
@@ -860,7 +860,7 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 			{
 				if (lockTaken)
 				{
-					Monitor.Exit(obj);
+					Monitor.Exit(syncRoot);
 				}
 			}
 		}
@@ -893,10 +893,10 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 
 	private MaxMin CalculateMaxMin(int bar)
 	{
-		decimal num = default(decimal);
-		decimal num2 = default(decimal);
-		bool flag = false;
-		bool flag2 = false;
+		decimal max = default(decimal);
+		decimal min = default(decimal);
+		bool hasMax = false;
+		bool hasMin = false;
 		object syncRoot = SyncRoot;
 		bool lockTaken = false;
 		try
@@ -914,100 +914,100 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 						{
 							continue;
 						}
-						decimal num3 = valueDataSeries[bar];
+						decimal seriesValue = valueDataSeries[bar];
 						// The flags make the first scaled value seed both extremes, so the zero
 						// defaults are never compared as real data.
-						if (num3 > num || !flag)
+						if (seriesValue > max || !hasMax)
 						{
-							num = num3;
-							flag = true;
+							max = seriesValue;
+							hasMax = true;
 						}
-						if (num3 < num2 || !flag2)
+						if (seriesValue < min || !hasMin)
 						{
-							num2 = num3;
-							flag2 = true;
+							min = seriesValue;
+							hasMin = true;
 						}
 					}
 					else if (dataSeries is CandleDataSeries { ScaleIt: not false, Visible: not false } candleDataSeries)
 					{
 						Candle candle = candleDataSeries[bar];
-						if (candleDataSeries[bar].High > num || !flag)
+						if (candleDataSeries[bar].High > max || !hasMax)
 						{
-							num = candle.High;
-							flag = true;
+							max = candle.High;
+							hasMax = true;
 						}
-						if (candle.High < num2 || !flag2)
+						if (candle.High < min || !hasMin)
 						{
-							num2 = candle.High;
-							flag2 = true;
+							min = candle.High;
+							hasMin = true;
 						}
 						// The flags were already set by High above, so Low, Open and Close only
 						// need plain comparisons.
-						if (candle.Low > num)
+						if (candle.Low > max)
 						{
-							num = candle.Low;
+							max = candle.Low;
 						}
-						if (candle.Low < num2)
+						if (candle.Low < min)
 						{
-							num2 = candle.Low;
+							min = candle.Low;
 						}
-						if (candle.Open > num)
+						if (candle.Open > max)
 						{
-							num = candle.Open;
+							max = candle.Open;
 						}
-						if (candle.Open < num2)
+						if (candle.Open < min)
 						{
-							num2 = candle.Open;
+							min = candle.Open;
 						}
-						if (candle.Close > num)
+						if (candle.Close > max)
 						{
-							num = candle.Close;
+							max = candle.Close;
 						}
-						if (candle.Close < num2)
+						if (candle.Close < min)
 						{
-							num2 = candle.Close;
+							min = candle.Close;
 						}
 					}
 					else if (dataSeries is RangeDataSeries { ScaleIt: not false, Visible: not false } rangeDataSeries)
 					{
 						RangeValue rangeValue = rangeDataSeries[bar];
-						if (rangeValue.Upper > num || !flag)
+						if (rangeValue.Upper > max || !hasMax)
 						{
-							num = rangeValue.Upper;
-							flag = true;
+							max = rangeValue.Upper;
+							hasMax = true;
 						}
-						if (rangeValue.Upper < num2 || !flag2)
+						if (rangeValue.Upper < min || !hasMin)
 						{
-							num2 = rangeValue.Upper;
-							flag2 = true;
+							min = rangeValue.Upper;
+							hasMin = true;
 						}
 						// The Lower checks also test the flags, but Upper has already set them, so
 						// those tests never change the outcome.
-						if (rangeValue.Lower > num || !flag)
+						if (rangeValue.Lower > max || !hasMax)
 						{
-							num = rangeValue.Lower;
+							max = rangeValue.Lower;
 						}
-						if (rangeValue.Lower < num2 || !flag2)
+						if (rangeValue.Lower < min || !hasMin)
 						{
-							num2 = rangeValue.Lower;
+							min = rangeValue.Lower;
 						}
 					}
 				}
 				// Line series take part in scaling only when UseScale is set, and they use one
 				// constant value for every bar.
-				foreach (LineSeries item2 in ((BaseIndicator)item).LineSeries)
+				foreach (LineSeries lineSeries in ((BaseIndicator)item).LineSeries)
 				{
-					if (item2.UseScale)
+					if (lineSeries.UseScale)
 					{
-						if (item2.Value > num || !flag)
+						if (lineSeries.Value > max || !hasMax)
 						{
-							num = item2.Value;
-							flag = true;
+							max = lineSeries.Value;
+							hasMax = true;
 						}
-						if (item2.Value < num2 || !flag2)
+						if (lineSeries.Value < min || !hasMin)
 						{
-							num2 = item2.Value;
-							flag2 = true;
+							min = lineSeries.Value;
+							hasMin = true;
 						}
 					}
 				}
@@ -1022,14 +1022,14 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 		}
 		// If both extremes are exactly 0, the result is null, whether nothing was scaled or every
 		// scaled value was 0. Callers must handle null.
-		if (num == 0m && num2 == 0m)
+		if (max == 0m && min == 0m)
 		{
 			return null;
 		}
 		return new MaxMin
 		{
-			Maximum = (double)num,
-			Minimum = (double)num2
+			Maximum = (double)max,
+			Minimum = (double)min
 		};
 	}
 
@@ -1124,11 +1124,11 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 		}
 		try
 		{
-			object obj = SyncRoot;
+			object syncRoot = SyncRoot;
 			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(obj, ref lockTaken);
+				Monitor.Enter(syncRoot, ref lockTaken);
 				foreach (OBVENO.Indicators.Indicator item in indicators)
 				{
 					// Each provider's Panels collection is locked by itself, because other code
@@ -1146,7 +1146,7 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 			{
 				if (lockTaken)
 				{
-					Monitor.Exit(obj);
+					Monitor.Exit(syncRoot);
 				}
 			}
 			lock (SyncRoot)
@@ -1170,23 +1170,23 @@ internal sealed class IndicatorPanel : IPanel, IIndicatorContainer, OBVENO.Indic
 			if (indicators.Contains(obj))
 			{
 				OBVENO.Indicators.Indicator indicator = (OBVENO.Indicators.Indicator)obj;
-				int num = indicators.IndexOf(indicator);
+				int index = indicators.IndexOf(indicator);
 				if (moveForward)
 				{
 					// A move at either end of the list returns false and leaves the order
 					// unchanged. The list order is also the drawing and hit-test order.
-					if (num < indicators.Count - 1)
+					if (index < indicators.Count - 1)
 					{
-						indicators.RemoveAt(num);
-						indicators.Insert(num + 1, indicator);
+						indicators.RemoveAt(index);
+						indicators.Insert(index + 1, indicator);
 						RefreshSeries();
 						return true;
 					}
 				}
-				else if (num > 0)
+				else if (index > 0)
 				{
-					indicators.RemoveAt(num);
-					indicators.Insert(num - 1, indicator);
+					indicators.RemoveAt(index);
+					indicators.Insert(index - 1, indicator);
 					RefreshSeries();
 					return true;
 				}
