@@ -9,71 +9,71 @@ namespace BRARIVIA.Platform.Settings.SmartTape;
 /// </summary>
 public class SmartTapeAlertSettings
 {
-	private SmartTapeAlertType znx;
+	private SmartTapeAlertType _filterType;
 
-	private decimal zny;
+	private decimal _minFilter;
 
-	private decimal znz;
+	private decimal _maxFilter;
 
-	private Color zoa;
+	private Color _cumTradesColor;
 
-	private bool zob;
+	private bool _highlightFullRow;
 
-	private bool zoc;
+	private bool _enableSoundCumTrades;
 
-	private string zod;
+	private string _soundFile;
 
-	private SmartTapeAlertType zoe;
+	private SmartTapeAlertType _filterType2;
 
-	private decimal zof;
+	private decimal _minFilter2;
 
-	private decimal zog;
+	private decimal _maxFilter2;
 
-	private Color zoh;
+	private Color _cumTradesColor2;
 
-	private bool zoi;
+	private bool _highlightFullRow2;
 
-	private bool zoj;
+	private bool _enableSoundCumTrades2;
 
-	private string zok;
+	private string _soundFile2;
 
-	private SmartTapeAlertType zol;
+	private SmartTapeAlertType _filterType3;
 
-	private decimal zom;
+	private decimal _minFilter3;
 
-	private decimal zon;
+	private decimal _maxFilter3;
 
-	private Color zoo;
+	private Color _cumTradesColor3;
 
-	private bool zop;
+	private bool _highlightFullRow3;
 
-	private bool zoq;
+	private bool _enableSoundCumTrades3;
 
-	private string zor;
+	private string _soundFile3;
 
-	private SmartTapeAlertType zos;
+	private SmartTapeAlertType _filterType4;
 
-	private decimal zot;
+	private decimal _minFilter4;
 
-	private decimal zou;
+	private decimal _maxFilter4;
 
-	private Color zov;
+	private Color _cumTradesColor4;
 
-	private bool zow;
+	private bool _highlightFullRow4;
 
-	private bool zox;
+	private bool _enableSoundCumTrades4;
 
-	private string zoy;
+	private string _soundFile4;
 
 	public SmartTapeAlertType AFilterType
 	{
 		get
 		{
-			return znx;
+			return _filterType;
 		}
 		set
 		{
-			znx = value;
+			_filterType = value;
 		}
 	}
 
@@ -85,11 +85,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zny;
+			return _minFilter;
 		}
 		set
 		{
-			zny = value;
+			_minFilter = value;
 		}
 	}
 
@@ -97,11 +97,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return znz;
+			return _maxFilter;
 		}
 		set
 		{
-			znz = value;
+			_maxFilter = value;
 		}
 	}
 
@@ -109,11 +109,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoa;
+			return _cumTradesColor;
 		}
 		set
 		{
-			zoa = value;
+			_cumTradesColor = value;
 		}
 	}
 
@@ -121,11 +121,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zob;
+			return _highlightFullRow;
 		}
 		set
 		{
-			zob = value;
+			_highlightFullRow = value;
 		}
 	}
 
@@ -133,11 +133,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoc;
+			return _enableSoundCumTrades;
 		}
 		set
 		{
-			zoc = value;
+			_enableSoundCumTrades = value;
 		}
 	}
 
@@ -149,11 +149,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zod;
+			return _soundFile;
 		}
 		set
 		{
-			zod = value;
+			_soundFile = value;
 		}
 	}
 
@@ -161,11 +161,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoe;
+			return _filterType2;
 		}
 		set
 		{
-			zoe = value;
+			_filterType2 = value;
 		}
 	}
 
@@ -173,11 +173,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zof;
+			return _minFilter2;
 		}
 		set
 		{
-			zof = value;
+			_minFilter2 = value;
 		}
 	}
 
@@ -185,11 +185,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zog;
+			return _maxFilter2;
 		}
 		set
 		{
-			zog = value;
+			_maxFilter2 = value;
 		}
 	}
 
@@ -197,11 +197,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoh;
+			return _cumTradesColor2;
 		}
 		set
 		{
-			zoh = value;
+			_cumTradesColor2 = value;
 		}
 	}
 
@@ -209,11 +209,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoi;
+			return _highlightFullRow2;
 		}
 		set
 		{
-			zoi = value;
+			_highlightFullRow2 = value;
 		}
 	}
 
@@ -221,11 +221,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoj;
+			return _enableSoundCumTrades2;
 		}
 		set
 		{
-			zoj = value;
+			_enableSoundCumTrades2 = value;
 		}
 	}
 
@@ -233,11 +233,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zok;
+			return _soundFile2;
 		}
 		set
 		{
-			zok = value;
+			_soundFile2 = value;
 		}
 	}
 
@@ -245,11 +245,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zol;
+			return _filterType3;
 		}
 		set
 		{
-			zol = value;
+			_filterType3 = value;
 		}
 	}
 
@@ -257,11 +257,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zom;
+			return _minFilter3;
 		}
 		set
 		{
-			zom = value;
+			_minFilter3 = value;
 		}
 	}
 
@@ -269,11 +269,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zon;
+			return _maxFilter3;
 		}
 		set
 		{
-			zon = value;
+			_maxFilter3 = value;
 		}
 	}
 
@@ -281,11 +281,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoo;
+			return _cumTradesColor3;
 		}
 		set
 		{
-			zoo = value;
+			_cumTradesColor3 = value;
 		}
 	}
 
@@ -293,11 +293,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zop;
+			return _highlightFullRow3;
 		}
 		set
 		{
-			zop = value;
+			_highlightFullRow3 = value;
 		}
 	}
 
@@ -305,11 +305,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoq;
+			return _enableSoundCumTrades3;
 		}
 		set
 		{
-			zoq = value;
+			_enableSoundCumTrades3 = value;
 		}
 	}
 
@@ -317,11 +317,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zor;
+			return _soundFile3;
 		}
 		set
 		{
-			zor = value;
+			_soundFile3 = value;
 		}
 	}
 
@@ -329,11 +329,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zos;
+			return _filterType4;
 		}
 		set
 		{
-			zos = value;
+			_filterType4 = value;
 		}
 	}
 
@@ -341,11 +341,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zot;
+			return _minFilter4;
 		}
 		set
 		{
-			zot = value;
+			_minFilter4 = value;
 		}
 	}
 
@@ -353,11 +353,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zou;
+			return _maxFilter4;
 		}
 		set
 		{
-			zou = value;
+			_maxFilter4 = value;
 		}
 	}
 
@@ -365,11 +365,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zov;
+			return _cumTradesColor4;
 		}
 		set
 		{
-			zov = value;
+			_cumTradesColor4 = value;
 		}
 	}
 
@@ -377,11 +377,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zow;
+			return _highlightFullRow4;
 		}
 		set
 		{
-			zow = value;
+			_highlightFullRow4 = value;
 		}
 	}
 
@@ -389,11 +389,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zox;
+			return _enableSoundCumTrades4;
 		}
 		set
 		{
-			zox = value;
+			_enableSoundCumTrades4 = value;
 		}
 	}
 
@@ -401,11 +401,11 @@ public class SmartTapeAlertSettings
 	{
 		get
 		{
-			return zoy;
+			return _soundFile4;
 		}
 		set
 		{
-			zoy = value;
+			_soundFile4 = value;
 		}
 	}
 

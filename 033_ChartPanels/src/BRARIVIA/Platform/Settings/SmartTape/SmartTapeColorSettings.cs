@@ -8,49 +8,49 @@ namespace BRARIVIA.Platform.Settings.SmartTape;
 /// </summary>
 public class SmartTapeColorSettings
 {
-	private bool? zoz;
+	private bool? _showDoi;
 
-	private bool? zpa;
+	private bool? _showBuySell;
 
-	private int? zpb;
+	private int? _buySellWidth;
 
-	private double zpc;
+	private double _fontSize;
 
-	private Color zpd;
+	private Color _speedColor;
 
-	private Color zpe;
+	private Color _headerColor;
 
-	private Color zpf;
+	private Color _headerTextColor;
 
-	private Color zpg;
+	private Color _aboveAskBelowBid;
 
-	private Color zph;
+	private Color _background;
 
-	private Color zpi;
+	private Color _background2;
 
-	private Color zpj;
+	private Color _buyColor;
 
-	private Color zpk;
+	private Color _sellColor;
 
-	private Color zpl;
+	private Color _betweenColor;
 
-	private int zpm;
+	private int _priceDigits;
 
-	private int zpn;
+	private int _digitsAfterComma;
 
-	private bool zpo;
+	private bool _showMilliseconds;
 
-	private double zpp;
+	private double _rowsHeight;
 
-	private bool zpq;
+	private bool _showLevel1;
 
-	private int zpr;
+	private int _speedInterval;
 
-	private int zps;
+	private int _buySellInterval;
 
-	private bool zpt;
+	private bool _showCurrentLevel1;
 
-	private Color zpu;
+	private Color _level1Color;
 
 	/// <summary>
 	/// Nullable so an unset value (null) can be told apart from an explicit false. This one is
@@ -60,11 +60,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zoz;
+			return _showDoi;
 		}
 		set
 		{
-			zoz = value;
+			_showDoi = value;
 		}
 	}
 
@@ -72,11 +72,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpa;
+			return _showBuySell;
 		}
 		set
 		{
-			zpa = value;
+			_showBuySell = value;
 		}
 	}
 
@@ -84,11 +84,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpb;
+			return _buySellWidth;
 		}
 		set
 		{
-			zpb = value;
+			_buySellWidth = value;
 		}
 	}
 
@@ -96,11 +96,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpc;
+			return _fontSize;
 		}
 		set
 		{
-			zpc = value;
+			_fontSize = value;
 		}
 	}
 
@@ -108,11 +108,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpd;
+			return _speedColor;
 		}
 		set
 		{
-			zpd = value;
+			_speedColor = value;
 		}
 	}
 
@@ -120,11 +120,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpe;
+			return _headerColor;
 		}
 		set
 		{
-			zpe = value;
+			_headerColor = value;
 		}
 	}
 
@@ -132,11 +132,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpf;
+			return _headerTextColor;
 		}
 		set
 		{
-			zpf = value;
+			_headerTextColor = value;
 		}
 	}
 
@@ -144,11 +144,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpg;
+			return _aboveAskBelowBid;
 		}
 		set
 		{
-			zpg = value;
+			_aboveAskBelowBid = value;
 		}
 	}
 
@@ -156,11 +156,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zph;
+			return _background;
 		}
 		set
 		{
-			zph = value;
+			_background = value;
 		}
 	}
 
@@ -168,11 +168,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpi;
+			return _background2;
 		}
 		set
 		{
-			zpi = value;
+			_background2 = value;
 		}
 	}
 
@@ -180,11 +180,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpj;
+			return _buyColor;
 		}
 		set
 		{
-			zpj = value;
+			_buyColor = value;
 		}
 	}
 
@@ -192,11 +192,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpk;
+			return _sellColor;
 		}
 		set
 		{
-			zpk = value;
+			_sellColor = value;
 		}
 	}
 
@@ -204,11 +204,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpl;
+			return _betweenColor;
 		}
 		set
 		{
-			zpl = value;
+			_betweenColor = value;
 		}
 	}
 
@@ -216,11 +216,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpm;
+			return _priceDigits;
 		}
 		set
 		{
-			zpm = value;
+			_priceDigits = value;
 		}
 	}
 
@@ -228,11 +228,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpn;
+			return _digitsAfterComma;
 		}
 		set
 		{
-			zpn = value;
+			_digitsAfterComma = value;
 		}
 	}
 
@@ -240,11 +240,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpo;
+			return _showMilliseconds;
 		}
 		set
 		{
-			zpo = value;
+			_showMilliseconds = value;
 		}
 	}
 
@@ -252,11 +252,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpp;
+			return _rowsHeight;
 		}
 		set
 		{
-			zpp = value;
+			_rowsHeight = value;
 		}
 	}
 
@@ -264,11 +264,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpq;
+			return _showLevel1;
 		}
 		set
 		{
-			zpq = value;
+			_showLevel1 = value;
 		}
 	}
 
@@ -276,11 +276,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpr;
+			return _speedInterval;
 		}
 		set
 		{
-			zpr = value;
+			_speedInterval = value;
 		}
 	}
 
@@ -288,11 +288,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zps;
+			return _buySellInterval;
 		}
 		set
 		{
-			zps = value;
+			_buySellInterval = value;
 		}
 	}
 
@@ -300,11 +300,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpt;
+			return _showCurrentLevel1;
 		}
 		set
 		{
-			zpt = value;
+			_showCurrentLevel1 = value;
 		}
 	}
 
@@ -312,11 +312,11 @@ public class SmartTapeColorSettings
 	{
 		get
 		{
-			return zpu;
+			return _level1Color;
 		}
 		set
 		{
-			zpu = value;
+			_level1Color = value;
 		}
 	}
 
