@@ -32,20 +32,20 @@ namespace SyveFen.Indicators.IndicatorsParameters
         public Color sellbg { get => BackGroundSell.To(); set { BackGroundSell = value.To(); CreateEvent(); } }
 
         [Display(ResourceType = typeof(Strings), Name = "Type", GroupName = "Settings")]
-        public ChangeType _changeType { get => xc; set { xc = value; CreateEvent(); } }
+        public ChangeType _changeType { get => changeType; set { changeType = value; CreateEvent(); } }
 
         [Display(ResourceType = typeof(Strings), Name = "CalculationType", GroupName = "Settings")]
-        public CalculationType СalculationType { get => xd; set { xd = value; CreateEvent(); } }
+        public CalculationType СalculationType { get => calculationType; set { calculationType = value; CreateEvent(); } }
 
         /// <summary>
         /// Values below 1 are raised to 1, so a zero or negative size never reaches the drawing
         /// code; 0 becomes 1, 15 stays 15.
         /// </summary>
         [Display(ResourceType = typeof(Strings), Name = "Size", GroupName = "Settings")]
-        public int Size { get => xe; set { xe = Math.Max(value, 1); CreateEvent(); } }
+        public int Size { get => size; set { size = Math.Max(value, 1); CreateEvent(); } }
 
         [Display(ResourceType = typeof(Strings), Name = "Location", GroupName = "Settings")]
-        public Location location { get => xf; set { xf = value; CreateEvent(); } }
+        public Location location { get => locationValue; set { locationValue = value; CreateEvent(); } }
 
 
 
@@ -95,17 +95,17 @@ namespace SyveFen.Indicators.IndicatorsParameters
         public System.Drawing.Color BackGroundBuy = System.Drawing.Color.Gainsboro;
         public System.Drawing.Color BackGroundSell = System.Drawing.Color.Gainsboro;
 
-        private ChangeType xc;
-        private CalculationType xd;
+        private ChangeType changeType;
+        private CalculationType calculationType;
         /// <summary>
         /// Default size 15, kept at 1 or more by the Size setter.
         /// </summary>
-        private int xe = 15;
+        private int size = 15;
         /// <summary>
         /// Defaults to the bottom-right corner; the other settings start at their enums' first
         /// members.
         /// </summary>
-        private Location xf = Location.BottomRight;
+        private Location locationValue = Location.BottomRight;
 
         #endregion
 

@@ -25,10 +25,10 @@ namespace SyveFen.Indicators.IndicatorsParameters
         public Color diapazonColor { get => DiapazonColor.To(); set { DiapazonColor = value.To(); CreateEvent(); } }
 
         [Display(ResourceType = typeof(Strings), Name = "VisualMode", GroupName = "Other")]
-        public DeltaVisualMode Mode { get => xh; set { xh = value; CreateEvent(); } }
+        public DeltaVisualMode Mode { get => mode; set { mode = value; CreateEvent(); } }
 
         [Display(ResourceType = typeof(Strings), Name = "MinimizedMode", GroupName = "Other")]
-        public bool MinimizedMode { get => xi; set { xi = value; CreateEvent(); } }
+        public bool MinimizedMode { get => minimizedMode; set { minimizedMode = value; CreateEvent(); } }
 
 
         /// <summary>
@@ -39,8 +39,8 @@ namespace SyveFen.Indicators.IndicatorsParameters
         /// <summary>
         /// Unset, this is Candles, the first member of DeltaVisualMode.
         /// </summary>
-        private DeltaVisualMode xh;
-        private bool xi;
+        private DeltaVisualMode mode;
+        private bool minimizedMode;
 
         /// <summary>
         /// Members carry Display attributes so the editor shows localized names.
