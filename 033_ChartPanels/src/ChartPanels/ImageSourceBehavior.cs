@@ -15,18 +15,18 @@ namespace ChartPanels
     /// </summary>
     internal sealed class ImageSourceBehavior : Behavior<Image>
     {
-        private static readonly HashSet<string> wim = new HashSet<string>(new[]
+        private static readonly HashSet<string> _gifExtensions = new HashSet<string>(new[]
             {
                 EmbeddedStringLoader.Lookup(1805285729),
             });
 
-		private static readonly ConcurrentDictionary<string, string> win = new ConcurrentDictionary<string, string>();
+		private static readonly ConcurrentDictionary<string, string> _downloadedFiles = new ConcurrentDictionary<string, string>();
 
-        private static readonly BitmapImage wio = new BitmapImage(new Uri(EmbeddedStringLoader.Lookup(1805328869) + typeof(PlatformApplication).Assembly.GetName().Name + EmbeddedStringLoader.Lookup(1805285671), UriKind.Absolute));
+        private static readonly BitmapImage _errorImage = new BitmapImage(new Uri(EmbeddedStringLoader.Lookup(1805328869) + typeof(PlatformApplication).Assembly.GetName().Name + EmbeddedStringLoader.Lookup(1805285671), UriKind.Absolute));
 
-        private static readonly BitmapImage wip = new BitmapImage(new Uri(EmbeddedStringLoader.Lookup(1805328869) + typeof(PlatformApplication).Assembly.GetName().Name + EmbeddedStringLoader.Lookup(1805285645), UriKind.Absolute));
+        private static readonly BitmapImage _loadingImage = new BitmapImage(new Uri(EmbeddedStringLoader.Lookup(1805328869) + typeof(PlatformApplication).Assembly.GetName().Name + EmbeddedStringLoader.Lookup(1805285645), UriKind.Absolute));
 
-        private static readonly ImageSource wiq = new BitmapImage(new Uri(EmbeddedStringLoader.Lookup(1805328869) + typeof(PlatformApplication).Assembly.GetName().Name + EmbeddedStringLoader.Lookup(1805285880), UriKind.Absolute));
+        private static readonly ImageSource _emptyImage = new BitmapImage(new Uri(EmbeddedStringLoader.Lookup(1805328869) + typeof(PlatformApplication).Assembly.GetName().Name + EmbeddedStringLoader.Lookup(1805285880), UriKind.Absolute));
 
         public static readonly DependencyProperty SourceUriProperty = DependencyProperty.RegisterAttached(EmbeddedStringLoader.Lookup(1805331932), typeof(string), typeof(ImageSourceBehavior), new PropertyMetadata(null));
 
@@ -37,101 +37,101 @@ namespace ChartPanels
 		protected override void OnAttached()
         {
             base.OnAttached();
-            base.AssociatedObject.Loaded += wit;
-            base.AssociatedObject.Unloaded += wis;
+            base.AssociatedObject.Loaded += OnImageLoaded;
+            base.AssociatedObject.Unloaded += OnImageUnloaded;
         }
 
 		protected override void OnDetaching()
         {
             base.OnDetaching();
-            base.AssociatedObject.Loaded -= wit;
-            base.AssociatedObject.Unloaded -= wis;
+            base.AssociatedObject.Loaded -= OnImageLoaded;
+            base.AssociatedObject.Unloaded -= OnImageUnloaded;
         }
 
 		/// <summary>
 		/// Clearing Source on Unloaded releases the bitmap while the control is off screen.
 		/// </summary>
-		private void wis(object d, RoutedEventArgs s)
+		private void OnImageUnloaded(object sender, RoutedEventArgs e)
         {
-            ((Image)d).Source = null;
+            ((Image)sender).Source = null;
         }
 
-		private void wit(object d, RoutedEventArgs s)
+		private void OnImageLoaded(object sender, RoutedEventArgs e)
         {
-            var aeh = (Image)d;
-            wiv(aeh);
+            var image = (Image)sender;
+            LoadSourceAsync(image);
         }
 
-		private ImageSource wiu(string d)
+		private ImageSource CreateImageSource(string uri)
         {
-            if (string.IsNullOrEmpty(d)) return wiq;
+            if (string.IsNullOrEmpty(uri)) return _emptyImage;
 
-            var ael = new BitmapImage(new Uri(d, UriKind.Absolute));
+            var bitmap = new BitmapImage(new Uri(uri, UriKind.Absolute));
             // With CacheOption None the bitmap is decoded on demand from the address rather than
             // read fully at creation.
-            ael.CacheOption = BitmapCacheOption.None;
-            return ael;
+            bitmap.CacheOption = BitmapCacheOption.None;
+            return bitmap;
         }
 
-        private async Task wiv(Image d)
+        private async Task LoadSourceAsync(Image image)
         {
             try
             {
 				// The placeholder is set first and stays visible while the download is awaited;
 				// the later assignments replace it.
-				d.Source = wip;
+				image.Source = _loadingImage;
 
-				string url = GetSource(d);
+				string url = GetSource(image);
 				// Only addresses whose ending is in the static set take the download path; a null
 				// or empty address always goes the direct way and shows the empty image.
-				bool isGif = !string.IsNullOrEmpty(url) && wim.Contains(url.GetLastStringAfter(EmbeddedStringLoader.Lookup(1805285844)));
+				bool isGif = !string.IsNullOrEmpty(url) && _gifExtensions.Contains(url.GetLastStringAfter(EmbeddedStringLoader.Lookup(1805285844)));
 
 				if (!isGif)
 				{
-					d.Source = wiu(url);
+					image.Source = CreateImageSource(url);
 					return;
 				}
 
 				// Cache is per address and static, so a downloaded animated image is fetched once
 				// per process; concurrent loads of the same address may each download before
 				// either stores its result.
-				if (!win.TryGetValue(url, out string finalUrl))
+				if (!_downloadedFiles.TryGetValue(url, out string finalUrl))
 				{
-					finalUrl = await wiw(url);
+					finalUrl = await DownloadToTempFileAsync(url);
 					if (finalUrl == null)
 					{
-						d.Source = wio;
+						image.Source = _errorImage;
 						return;
 					}
 
 					// A failed download is never cached, so the next load of that address tries
 					// again.
-					win[url] = finalUrl;
+					_downloadedFiles[url] = finalUrl;
 				}
 
-				d.Source = wiu(finalUrl);
+				image.Source = CreateImageSource(finalUrl);
 			}
-			catch (Exception aef)
+			catch (Exception ex)
             {
-                LoggerHelper.LogError(this, EmbeddedStringLoader.Lookup(1805285832), aef, false);
-                d.Source = wio;
+                LoggerHelper.LogError(this, EmbeddedStringLoader.Lookup(1805285832), ex, false);
+                image.Source = _errorImage;
             }
         }
 
-		private async Task<string> wiw(string d)
+		private async Task<string> DownloadToTempFileAsync(string url)
         {
             try
             {
-                using var aeh = new WebClient();
-                string aei = Path.Combine(Path.GetTempPath(), Path.GetTempFileName());
-                await aeh.DownloadFileTaskAsync(d, aei);
-                return aei;
+                using var client = new WebClient();
+                string tempFile = Path.Combine(Path.GetTempPath(), Path.GetTempFileName());
+                await client.DownloadFileTaskAsync(url, tempFile);
+                return tempFile;
             }
-            catch (Exception aej)
+            catch (Exception ex)
             {
                 // Download errors are logged here and turned into null, which the caller shows as
                 // the error image.
-                LoggerHelper.LogError(this, EmbeddedStringLoader.Lookup(1805285513), aej, true);
+                LoggerHelper.LogError(this, EmbeddedStringLoader.Lookup(1805285513), ex, true);
                 return null;
             }
         }
