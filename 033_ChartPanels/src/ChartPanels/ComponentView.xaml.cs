@@ -8,15 +8,15 @@ namespace ChartPanels;
 
 internal sealed class ComponentView : UserControl
 {
-	private bool wmw;
+	private bool _contentLoaded;
 
 	[GeneratedCode("PresentationBuildTasks", "7.0.0.0")]
 	[DebuggerNonUserCode]
 	public void InitializeComponent()
 	{
-		if (!wmw)
+		if (!_contentLoaded)
 		{
-			wmw = true;
+			_contentLoaded = true;
 			Uri resourceLocator = new Uri(EmbeddedStringLoader.Lookup(1805278396), UriKind.Relative);
 			Application.LoadComponent(this, resourceLocator);
 		}

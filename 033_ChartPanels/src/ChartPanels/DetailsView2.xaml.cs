@@ -8,15 +8,15 @@ namespace ChartPanels;
 
 internal sealed class DetailsView2 : UserControl
 {
-	private bool wng;
+	private bool _contentLoaded;
 
 	[GeneratedCode("PresentationBuildTasks", "7.0.0.0")]
 	[DebuggerNonUserCode]
 	public void InitializeComponent()
 	{
-		if (!wng)
+		if (!_contentLoaded)
 		{
-			wng = true;
+			_contentLoaded = true;
 			Uri resourceLocator = new Uri(EmbeddedStringLoader.Lookup(1805280187), UriKind.Relative);
 			Application.LoadComponent(this, resourceLocator);
 		}

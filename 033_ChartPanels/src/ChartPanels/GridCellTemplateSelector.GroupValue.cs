@@ -6,21 +6,21 @@ namespace ChartPanels;
 
 internal sealed class GridCellTemplateSelector : DataTemplateSelector
 {
-	private DataTemplate wnk;
+	private DataTemplate _itemTemplate;
 
-	private DataTemplate wnl;
+	private DataTemplate _groupValueTemplate;
 
-	private DataTemplate wnm;
+	private DataTemplate _defaultTemplate;
 
 	public DataTemplate ItemTemplate
 	{
 		get
 		{
-			return wnk;
+			return _itemTemplate;
 		}
 		set
 		{
-			wnk = value;
+			_itemTemplate = value;
 		}
 	}
 
@@ -28,11 +28,11 @@ internal sealed class GridCellTemplateSelector : DataTemplateSelector
 	{
 		get
 		{
-			return wnl;
+			return _groupValueTemplate;
 		}
 		set
 		{
-			wnl = value;
+			_groupValueTemplate = value;
 		}
 	}
 
@@ -40,11 +40,11 @@ internal sealed class GridCellTemplateSelector : DataTemplateSelector
 	{
 		get
 		{
-			return wnm;
+			return _defaultTemplate;
 		}
 		set
 		{
-			wnm = value;
+			_defaultTemplate = value;
 		}
 	}
 

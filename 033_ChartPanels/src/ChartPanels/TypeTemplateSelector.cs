@@ -9,19 +9,19 @@ namespace ChartPanels;
 /// </summary>
 internal sealed class TypeTemplateSelector : DataTemplateSelector
 {
-	private DataTemplate wmx;
+	private DataTemplate _defaultTemplate;
 
-	private DataTemplate wmy;
+	private DataTemplate _groupTemplate;
 
 	public DataTemplate DefaultTemplate
 	{
 		get
 		{
-			return wmx;
+			return _defaultTemplate;
 		}
 		set
 		{
-			wmx = value;
+			_defaultTemplate = value;
 		}
 	}
 
@@ -29,11 +29,11 @@ internal sealed class TypeTemplateSelector : DataTemplateSelector
 	{
 		get
 		{
-			return wmy;
+			return _groupTemplate;
 		}
 		set
 		{
-			wmy = value;
+			_groupTemplate = value;
 		}
 	}
 
