@@ -7,13 +7,13 @@ namespace BRARIVIA.Ftx {
   /// names.
   /// </summary>
   public class BaseFtxOrder {
-    private DateTime fg;
-    private long fh;
-    private string fi;
-    private string fj;
-    private string fk;
-    private Decimal fl;
-    private string fm;
+    private DateTime createdAt;
+    private long id;
+    private string market;
+    private string type;
+    private string side;
+    private Decimal size;
+    private string status;
 
     /// <summary>
     /// Deserialized by Newtonsoft.Json into a DateTime.
@@ -21,20 +21,20 @@ namespace BRARIVIA.Ftx {
     [JsonProperty("createdAt")]
     public DateTime CreatedAt {
       get {
-        return this.fg;
+        return this.createdAt;
       }
       set {
-        this.fg = value;
+        this.createdAt = value;
       }
     }
 
     [JsonProperty("id")]
     public long Id {
       get {
-        return this.fh;
+        return this.id;
       }
       set {
-        this.fh = value;
+        this.id = value;
       }
     }
 
@@ -44,30 +44,30 @@ namespace BRARIVIA.Ftx {
     [JsonProperty("market")]
     public string Market {
       get {
-        return this.fi;
+        return this.market;
       }
       set {
-        this.fi = value;
+        this.market = value;
       }
     }
 
     [JsonProperty("type")]
     public string Type {
       get {
-        return this.fj;
+        return this.type;
       }
       set {
-        this.fj = value;
+        this.type = value;
       }
     }
 
     [JsonProperty("side")]
     public string Side {
       get {
-        return this.fk;
+        return this.side;
       }
       set {
-        this.fk = value;
+        this.side = value;
       }
     }
 
@@ -77,20 +77,20 @@ namespace BRARIVIA.Ftx {
     [JsonProperty("size")]
     public Decimal Size {
       get {
-        return this.fl;
+        return this.size;
       }
       set {
-        this.fl = value;
+        this.size = value;
       }
     }
 
     [JsonProperty("status")]
     public string Status {
       get {
-        return this.fm;
+        return this.status;
       }
       set {
-        this.fm = value;
+        this.status = value;
       }
     }
   }

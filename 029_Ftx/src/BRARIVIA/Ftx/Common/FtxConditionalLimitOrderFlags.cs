@@ -6,15 +6,15 @@ namespace BRARIVIA.Ftx.Common {
   /// Flags object offered for conditional limit orders; it holds only reduce-only.
   /// </summary>
   public class FtxConditionalLimitOrderFlags {
-    private bool fn;
+    private bool reduceOnly;
 
     [Display(ResourceType = typeof (Strings), Name = "ReduceOnly", Description = "ReduceOnlyDescription")]
     public bool ReduceOnly {
       get {
-        return this.fn;
+        return this.reduceOnly;
       }
       set {
-        this.fn = value;
+        this.reduceOnly = value;
       }
     }
   }

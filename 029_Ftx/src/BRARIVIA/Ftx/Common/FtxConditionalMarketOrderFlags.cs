@@ -6,16 +6,16 @@ namespace BRARIVIA.Ftx.Common {
   /// Flags object for conditional market orders; it adds Retry beside reduce-only.
   /// </summary>
   public class FtxConditionalMarketOrderFlags {
-    private bool fo;
-    private bool fp;
+    private bool reduceOnly;
+    private bool retry;
 
     [Display(ResourceType = typeof (Strings), Name = "ReduceOnly", Description = "ReduceOnlyDescription")]
     public bool ReduceOnly {
       get {
-        return this.fo;
+        return this.reduceOnly;
       }
       set {
-        this.fo = value;
+        this.reduceOnly = value;
       }
     }
 
@@ -25,10 +25,10 @@ namespace BRARIVIA.Ftx.Common {
     [Display(ResourceType = typeof (Strings), Name = "Retry", Description = "RetryDesc")]
     public bool Retry {
       get {
-        return this.fp;
+        return this.retry;
       }
       set {
-        this.fp = value;
+        this.retry = value;
       }
     }
   }

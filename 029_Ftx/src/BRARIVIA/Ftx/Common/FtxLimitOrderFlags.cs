@@ -6,16 +6,16 @@ namespace BRARIVIA.Ftx.Common {
   /// Flags object for limit orders; post-only is offered only here.
   /// </summary>
   public class FtxLimitOrderFlags {
-    private bool fq;
-    private bool fr;
+    private bool postOnly;
+    private bool reduceOnly;
 
     [Display(ResourceType = typeof (Strings), Name = "PostOnly", Description = "PostOnlyDescription")]
     public bool PostOnly {
       get {
-        return this.fq;
+        return this.postOnly;
       }
       set {
-        this.fq = value;
+        this.postOnly = value;
       }
     }
 
@@ -25,10 +25,10 @@ namespace BRARIVIA.Ftx.Common {
     [Display(ResourceType = typeof (Strings), Name = "ReduceOnly", Description = "ReduceOnlyDescription")]
     public bool ReduceOnly {
       get {
-        return this.fr;
+        return this.reduceOnly;
       }
       set {
-        this.fr = value;
+        this.reduceOnly = value;
       }
     }
   }

@@ -6,15 +6,15 @@ namespace BRARIVIA.Ftx.Common {
   /// Flags object for plain market orders; it holds only reduce-only.
   /// </summary>
   public class FtxMarketOrderFlags {
-    private bool fs;
+    private bool reduceOnly;
 
     [Display(ResourceType = typeof (Strings), Name = "ReduceOnly", Description = "ReduceOnlyDescription")]
     public bool ReduceOnly {
       get {
-        return this.fs;
+        return this.reduceOnly;
       }
       set {
-        this.fs = value;
+        this.reduceOnly = value;
       }
     }
   }

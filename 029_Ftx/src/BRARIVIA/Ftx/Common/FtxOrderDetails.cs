@@ -7,7 +7,7 @@ namespace BRARIVIA.Ftx.Common {
   /// Extra order details shown to the user; holds the initial margin.
   /// </summary>
   public class FtxOrderDetails {
-    private Money ft;
+    private Money initialMargin;
 
     /// <summary>
     /// Shown under the InitialMarginColumn resource name.
@@ -15,10 +15,10 @@ namespace BRARIVIA.Ftx.Common {
     [Display(ResourceType = typeof (Strings), Name = "InitialMarginColumn")]
     public Money InitialMargin {
       get {
-        return this.ft;
+        return this.initialMargin;
       }
       set {
-        this.ft = value;
+        this.initialMargin = value;
       }
     }
   }
