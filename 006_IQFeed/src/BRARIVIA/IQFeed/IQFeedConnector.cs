@@ -456,7 +456,7 @@ namespace BRARIVIA.IQFeed
 			LoggerHelper.LogInfo(this, "Starting lookup session");
 			StartNetworkSession(ChannelKind.LookupData, OnLookupData, session =>
 			{
-				NetworkTextHelper.cu(session, "SLM\r\n");
+				NetworkTextHelper.SendText(session, "SLM\r\n");
 			});
 		}
 
@@ -465,7 +465,7 @@ namespace BRARIVIA.IQFeed
 			LoggerHelper.LogInfo(this, "Starting depth session");
 			StartNetworkSession(ChannelKind.Level2Data, OnLevel2Data, session =>
 			{
-				NetworkTextHelper.cu(session, "S,SET PROTOCOL,6.2\r\n");
+				NetworkTextHelper.SendText(session, "S,SET PROTOCOL,6.2\r\n");
 			});
 		}
 
@@ -474,8 +474,8 @@ namespace BRARIVIA.IQFeed
 			LoggerHelper.LogInfo(this, "Starting Level1 session");
 			StartNetworkSession(ChannelKind.Level1Data, OnLevel1Data, session =>
 			{
-				NetworkTextHelper.cu(session, "S,SET PROTOCOL,6.2\r\n");
-				NetworkTextHelper.cu(session, "S,SELECT UPDATE FIELDS\r\n");
+				NetworkTextHelper.SendText(session, "S,SET PROTOCOL,6.2\r\n");
+				NetworkTextHelper.SendText(session, "S,SELECT UPDATE FIELDS\r\n");
 			});
 		}
 
@@ -497,7 +497,7 @@ namespace BRARIVIA.IQFeed
 		private void Enqueue(IqFeedMessageTypes messageType, byte[] data)
 		{
 			// A null payload, as used for Disconnected, becomes an empty text message.
-			var text = data != null ? NetworkTextHelper.cs(data) : null;
+			var text = data != null ? NetworkTextHelper.ReadText(data) : null;
 
 			Enqueue(new RawIqFeedMessage(messageType, text ?? string.Empty));
 		}
@@ -552,8 +552,8 @@ namespace BRARIVIA.IQFeed
 			// either session has not been opened yet.
 			var command = "w" + security + "\r\n";
 
-			NetworkTextHelper.cu(CheckAndGetSession(ChannelKind.Level1Data), command);
-			NetworkTextHelper.cu(CheckAndGetSession(ChannelKind.Level2Data), command);
+			NetworkTextHelper.SendText(CheckAndGetSession(ChannelKind.Level1Data), command);
+			NetworkTextHelper.SendText(CheckAndGetSession(ChannelKind.Level2Data), command);
 		}
 
 		protected override void OnUnsubscribeMarketData(Security security, SubscriptionType subscriptionTypes)
