@@ -79,7 +79,7 @@ public partial class BitgetConnector
 			var bitgetMarket = (BitgetMarket)security.Parent;
 			foreach (var currency in bitgetMarket.SupportMarginCoins)
 			{
-				var instrument = await hs(security.Code, currency);
+				var instrument = await FetchAccountInstrument(security.Code, currency);
 
 				if (_disconnectToken.IsCancellationRequested)
 					return;
@@ -142,13 +142,13 @@ public partial class BitgetConnector
 		}
 	}
 
-	internal async Task<AccountInstrument> hs(string code, string instrumentId)
+	internal async Task<AccountInstrument> FetchAccountInstrument(string code, string marginCoin)
 	{
 		BitgetAccountResponse message = null!;
 
 		for (int i = 1; i <= 5; i++)
 		{
-			message = await GetAccountInstrument(instrumentId, code);
+			message = await GetAccountInstrument(marginCoin, code);
 
 			if (_disconnectToken.IsCancellationRequested)
 				return null;
@@ -159,11 +159,11 @@ public partial class BitgetConnector
 			{
 				if (message.Code == "40015")
 				{
-					LoggerHelper.LogWarn(this, $"{code} -> {instrumentId} | {App.ResString(BitgetKeys.NotExistAccount)} | {i}");
+					LoggerHelper.LogWarn(this, $"{code} -> {marginCoin} | {App.ResString(BitgetKeys.NotExistAccount)} | {i}");
 				}
 				else
 				{
-					LoggerHelper.LogWarn(this, $"{code} -> {instrumentId} | {App.ResString(BitgetKeys.GetAccountError)}{message.Msg}");
+					LoggerHelper.LogWarn(this, $"{code} -> {marginCoin} | {App.ResString(BitgetKeys.GetAccountError)}{message.Msg}");
 				}
 
 				return null;
