@@ -8,7 +8,7 @@ internal static partial class ArrayValidator
 	/// <summary>
 	/// Whether the array is there and holds at least one item.
 	/// </summary>
-	internal static bool mfp<T>(T[] array) => array != null && array.Length > 0;
+	internal static bool HasItems<T>(T[] array) => array != null && array.Length > 0;
 
 	/// <summary>
 	/// Whether the array is there and no item stands in it twice.

@@ -347,7 +347,7 @@ internal abstract partial class PersistentStore<T0> : BaseLoggerSource, IItemCol
             if (version != this.formatVersion && !this.parsers.TryGetValue(version, out parser))
                 throw new CodedException(version);
             string[] missingColumns = this.GetMetadata().GetNames().Where(name => !reader.GetNames().Contains(name)).ToArray();
-            if (missingColumns != null && ArrayValidator.mfp(missingColumns))
+            if (missingColumns != null && ArrayValidator.HasItems(missingColumns))
                 LoggerHelper.LogWarn(this, EmbeddedStringLoader.Lookup(1805344423) + string.Join(EmbeddedStringLoader.Lookup(1805331792), missingColumns), Array.Empty<object>());
             bool anyDropped = false;
             // Numbering restarts so that reloaded items get sequence 1, 2, 3 and so on in file

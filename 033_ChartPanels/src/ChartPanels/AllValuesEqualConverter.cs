@@ -10,7 +10,7 @@ namespace ChartPanels
         public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value.Length < 2)
-                return ArrayValidator.mfp<object>(value);
+                return ArrayValidator.HasItems<object>(value);
 
             // With two or more values, the first is the reference and each other value is compared
             // with object.Equals, so a boxed 1 and a boxed 1.0 count as different.

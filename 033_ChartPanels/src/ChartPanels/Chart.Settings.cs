@@ -459,7 +459,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	private void RestoreStrategies()
 	{
 		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(renderingHost.GetStrategiesFor(Core));
-		if (ArrayValidator.mfp(array))
+		if (ArrayValidator.HasItems(array))
 		{
 			foreach (ChartStrategy chartStrategy in array)
 			{
@@ -483,7 +483,7 @@ internal sealed partial class Chart : UserControl, IChartView, SyveFen.Chartingg
 	public void StopStrategies(string message)
 	{
 		ChartStrategy[] array = Utils.Common.Collections.CollectionExtensions.CastToArray<ChartStrategy>(renderingHost.GetStrategiesFor(Core));
-		if (!ArrayValidator.mfp(array))
+		if (!ArrayValidator.HasItems(array))
 		{
 			return;
 		}

@@ -61,7 +61,7 @@ internal sealed class NewsPage :
         // Materialized once so the check and AddRange work on the same blocks and the parse runs
         // only once.
         global::System.Windows.Documents.Block[] messageBlocks = global::System.Linq.Enumerable.ToArray(this.ParseMessage(notification.Message));
-        if (!ArrayValidator.mfp<global::System.Windows.Documents.Block>(messageBlocks)) {
+        if (!ArrayValidator.HasItems<global::System.Windows.Documents.Block>(messageBlocks)) {
             return;
         }
         this.contentBlocks.AddRange(messageBlocks);

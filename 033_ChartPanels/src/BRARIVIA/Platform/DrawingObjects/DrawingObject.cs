@@ -911,11 +911,11 @@ namespace BRARIVIA.Platform.DrawingObjects
                             continue;
                         }
                         object[] browsableAttributes = targetProperty.GetCustomAttributes(typeof(BrowsableAttribute), true);
-                        if (ArrayValidator.mfp<object>(browsableAttributes) && !((BrowsableAttribute)browsableAttributes[0]).Browsable)
+                        if (ArrayValidator.HasItems<object>(browsableAttributes) && !((BrowsableAttribute)browsableAttributes[0]).Browsable)
                         {
                             continue;
                         }
-                        if (ArrayValidator.mfp<object>(targetProperty.GetCustomAttributes(typeof(ChartPropertyAttribute), true)))
+                        if (ArrayValidator.HasItems<object>(targetProperty.GetCustomAttributes(typeof(ChartPropertyAttribute), true)))
                         {
                             continue;
                         }
