@@ -45,7 +45,7 @@ internal sealed partial class Chart:
       bool ignoreRememberedAccount;
       try
       {
-        // With no instrument-specific filter (lmr() true or no instrument), every account of the
+        // With no instrument-specific filter (HasMarketFeed() true or no instrument), every account of the
         // data feed is listed; otherwise only accounts the feed returns for the chart instrument.
         if (Owner.Core.Engine.HasMarketFeed() || Owner.Core.Engine.Instrument == null)
         {
