@@ -36,19 +36,19 @@ internal sealed class MessageChannelForwarder : BaseLoggerSource {
     }
 
     public int GetRetryCount() {
-        return this._throttle.df();
+        return this._throttle.GetCount();
     }
 
     public void SetRetryCount(int value) {
-        this._throttle.dg(value);
+        this._throttle.SetCount(value);
     }
 
     public TimeSpan GetTimeout() {
-        return this._throttle.dh();
+        return this._throttle.GetInterval();
     }
 
     public void SetTimeout(TimeSpan value) {
-        this._throttle.di(value);
+        this._throttle.SetInterval(value);
     }
 
     /// <summary>
@@ -141,7 +141,7 @@ internal sealed class MessageChannelForwarder : BaseLoggerSource {
         foreach (Message message in messages) {
             // One failing message is logged and skipped so the rest of the batch is still sent.
             try {
-                this._throttle.dj();
+                this._throttle.WaitForTurn();
                 this.LogDebug(EmbeddedTextResolver.GetString(-1261790273), message);
                 ((IMessageChannel)this._adapter).SendInMessage(message);
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 
 /// <summary>
-/// Lets at most a given count of requests go out per interval: dj() waits until the next one may go. A count of
+/// Lets at most a given count of requests go out per interval: WaitForTurn() waits until the next one may go. A count of
 /// zero or less lets every request go at once.
 /// </summary>
 internal sealed class ThrottleState {
@@ -11,15 +11,15 @@ internal sealed class ThrottleState {
     private int _count;
     private TimeSpan _interval;
 
-    public int df() => this._count;
+    public int GetCount() => this._count;
 
-    public void dg(int value) => this._count = value;
+    public void SetCount(int value) => this._count = value;
 
-    public TimeSpan dh() => this._interval;
+    public TimeSpan GetInterval() => this._interval;
 
-    public void di(TimeSpan value) => this._interval = value;
+    public void SetInterval(TimeSpan value) => this._interval = value;
 
-    public void dj() {
+    public void WaitForTurn() {
         if (this._count <= 0)
             return;
 
