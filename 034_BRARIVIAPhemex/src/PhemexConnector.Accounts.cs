@@ -21,24 +21,24 @@ namespace BRARIVIA.Phemex
         {
             // The new socket is appended and taken back as the last list item before connecting;
             // handlers are attached first so the Connected event is not missed.
-            this._publicWebSockets.Add(new PhemexPublicWebsocket(this, 100));
-            var webSocket = this._publicWebSockets[this._publicWebSockets.Count - 1];
+            this._publicSockets.Add(new PhemexPublicWebsocket(this, 100));
+            var webSocket = this._publicSockets[this._publicSockets.Count - 1];
 
             webSocket.Connected += this.OnWebSocketConnected;
-            webSocket.Message += this.OnWebSocketMessage;
-            webSocket.Disconnected += this.OnWebSocketDisconnected;
-            webSocket.Error += this.OnWebSocketError;
+            webSocket.Message += this.OnPrivateWebSocketMessage;
+            webSocket.Disconnected += this.PriceSocketOnStateChanged;
+            webSocket.Error += this.PriceSocketOnErrorReceived;
 
-            await this.ConnectWebSocketAsync(webSocket);
+            await this.ConnectWebsocketAsync(webSocket);
         }
 
         private async void OnWebSocketConnected(ObvenoWebSocket ws)
         {
-            this.LogWebSocket(ws, "Connected: " + ws.Url);
+            this.LogSocketInfo(ws, "Connected: " + ws.Url);
 
             // Completes the wait started by the connect call; only sockets still registered as
             // connecting are completed, so a reconnect does not touch an already finished task.
-            if (this._connectingWebSockets.TryRemove(ws, out TaskCompletionSource<ObvenoWebSocket>? connectTcs))
+            if (this._socketConnections.TryRemove(ws, out TaskCompletionSource<ObvenoWebSocket>? connectTcs))
             {
                 connectTcs.SetResult(ws);
             }
@@ -61,7 +61,7 @@ namespace BRARIVIA.Phemex
                             // Waits on the socket's request gate before each send, so replayed
                             // requests go out one at a time rather than in a burst.
                             await phemexPublicWs.WaitWsRequestAsync();
-                            this.OKxChangeSubscription(message, phemexPublicWs);
+                            this.SendRequest(message, phemexPublicWs);
                             break;
                         }
                         case OperationType.DepthSubscribe:
@@ -74,7 +74,7 @@ namespace BRARIVIA.Phemex
                             message.Parameters = new object[] { sub.SecurityId, true };
 
                             await phemexPublicWs.WaitWsRequestAsync();
-                            this.OKxChangeSubscription(message, phemexPublicWs);
+                            this.SendRequest(message, phemexPublicWs);
                             break;
                         }
                         default:
@@ -97,29 +97,29 @@ namespace BRARIVIA.Phemex
 
             foreach (var info in push.AccountsP)
             {
-                if (!_knownCurrencies.TryGetValue(info.Currency, out _))
+                if (!_currencyScales.TryGetValue(info.Currency, out _))
                 {
                     this.LogWarn($"Unknown currency {info.Currency}");
                     continue;
                 }
                 else
                 {
-                    // A currency missing from _knownCurrencies skips only its account; later
+                    // A currency missing from _currencyScales skips only its account; later
                     // accounts, orders and positions in this push are still processed.
-                    var id = this.PhemexInfoToPortfolioId(info.Currency, false);
+                    var id = this.GetPortfolioId(info.Currency, false);
                     this.ProcessPortfolio(id, id, port =>
                     {
                         // Ev amounts are scaled by the currency's factor, e.g. a balance of
                         // 150000000 with factor 0.00000001 gives 1.5.
-                        port.Balance = info.AccountBalanceEv * this._knownCurrencies[info.Currency];
+                        port.Balance = info.AccountBalanceEv * this._currencyScales[info.Currency];
                         // Available balance is total balance minus used balance, both scaled by
                         // the same factor.
-                        port.BalanceAvailable = (info.AccountBalanceEv - info.TotalUsedBalanceEv) * this._knownCurrencies[info.Currency];
+                        port.BalanceAvailable = (info.AccountBalanceEv - info.TotalUsedBalanceEv) * this._currencyScales[info.Currency];
                         port.BalancePower = port.BalanceAvailable ?? port.Balance;
                         port.Leverage = 1;
-                        port.BlockedMargin = info.TotalUsedBalanceEv * this._knownCurrencies[info.Currency];
+                        port.BlockedMargin = info.TotalUsedBalanceEv * this._currencyScales[info.Currency];
                         port.DepoName = info.Currency;
-                        port.Currency = this.CurrencyToApiCurrency(info.Currency);
+                        port.Currency = this.ParseCurrency(info.Currency);
                     });
                 }
             }
@@ -151,13 +151,13 @@ namespace BRARIVIA.Phemex
         private void ProcessPosition(PositionP position)
         {
             // A position may belong to either of two portfolios for its currency, picked by the
-            // flag passed to PhemexInfoToPortfolioId; absent ones are null and skipped.
+            // flag passed to GetPortfolioId; absent ones are null and skipped.
             var portfolios = new Portfolio?[] {
-                Portfolios?.FirstOrDefault(p => p.AccountID == this.PhemexInfoToPortfolioId(position.Currency, false)),
-                Portfolios?.FirstOrDefault(p => p.AccountID == this.PhemexInfoToPortfolioId(position.Currency, true))
+                Portfolios?.FirstOrDefault(p => p.AccountID == this.GetPortfolioId(position.Currency, false)),
+                Portfolios?.FirstOrDefault(p => p.AccountID == this.GetPortfolioId(position.Currency, true))
             };
 
-            if (!_knownCurrencies.TryGetValue(position.Currency, out _))
+            if (!_currencyScales.TryGetValue(position.Currency, out _))
             {
                 this.LogWarn($"Unknown currency {position.Currency}");
                 return;
@@ -195,7 +195,7 @@ namespace BRARIVIA.Phemex
 
         private void ProcessContractPush(ContractAccount contractPush)
         {
-            var portfolioId = PhemexInfoToPortfolioId(contractPush.Currency, false);
+            var portfolioId = GetPortfolioId(contractPush.Currency, false);
 
             var portfolio = Portfolios?.FirstOrDefault(p => p.AccountID == portfolioId);
 
@@ -211,7 +211,7 @@ namespace BRARIVIA.Phemex
                 port.Leverage = 1;
                 port.BlockedMargin = contractPush.TotalUsedBalanceEv * Resolution;
                 port.DepoName = contractPush.Currency;
-                port.Currency = CurrencyToApiCurrency(contractPush.Currency);
+                port.Currency = ParseCurrency(contractPush.Currency);
             });
         }
     }

@@ -39,26 +39,6 @@ public partial class PhemexConnector
     private Queue<MyTrade> _queuedTrades;
     private Action<Security> Subscribe;
 
-    // One value under the names the files read it by.
-    private ObvenoWebSocket _privateWebsocket => _privateSocket;
-    private SyncList<PhemexPublicWebsocket> _publicWebSockets => _publicSockets;
-    private SyncList<PhemexPublicWebsocket> _publicWebsockets => _publicSockets;
-    private SyncList<PhemexPublicWebsocket> _publicPhemexWebsocket => _publicSockets;
-    private SyncList<PhemexPublicWebsocket> _subscribers => _publicSockets;
-    private ConcurrentDictionary<ObvenoWebSocket, TaskCompletionSource<ObvenoWebSocket>> _connectingWebSockets => _socketConnections;
-    private PhemexJsonConverter _converter => _jsonConverter;
-    private Dictionary<string, InstrumentScales> _instrumentScales => _productsInfo;
-    private Dictionary<string, decimal> _knownCurrencies => _currencyScales;
-    private Dictionary<string, decimal> _balances => _currencyScales;
-    private PhemexConnector _restService => this;
-    private string user_id => _userId;
-    private string SpotAccountID => _accountId;
-    private HttpClient httpClient { get => _httpClient; set => _httpClient = value; }
-    private Exception lastError { get => _connectionError; set => _connectionError = value; }
-    private PhemexConnectionStatus Status { get => _connectionStatus; set => _connectionStatus = value; }
-    private PhemexConnectionStatus connection_status { get => _connectionStatus; set => _connectionStatus = value; }
-    private PhemexConnectionStatus _connectionState { get => _connectionStatus; set => _connectionStatus = value; }
-
     /// <summary>Value scale of the contract account's Ev amounts (8 decimals).</summary>
     private const decimal Resolution = 0.00000001m;
 
@@ -68,16 +48,6 @@ public partial class PhemexConnector
 
     private string GetPortfolioId(string currency, bool isSpot) => GetPortfolioName(currency, !isSpot);
 
-    private string PhemexInfoToPortfolioId(string currency, bool isSpot) => GetPortfolioId(currency, isSpot);
-
-    private string GetCurrency(string currency, bool isSpot) => GetPortfolioId(currency, isSpot);
-
-    private Currencies GetCurrency(string currency) => ParseCurrency(currency);
-
-    private Currencies CurrencyToApiCurrency(string currency) => ParseCurrency(currency);
-
-    private Currencies ToCurrencies(string currency) => ParseCurrency(currency);
-
     private InstrumentScales GetScales(string symbol) => _productsInfo[symbol];
 
     /// <summary>
@@ -86,8 +56,6 @@ public partial class PhemexConnector
     /// </summary>
     private (decimal, decimal) GetSecurityDecimals(string symbol) =>
         (_productsInfo[symbol].Ep, GetSecurity(symbol)?.Exchange == PhemexEnums.Exchanges.USDS ? _productsInfo[symbol].Er : 1m);
-
-    private bool HasNoCredentials() => IsDemo;
 
     /// <summary>The product's security, in the market ProcessProducts names for its type.</summary>
     private void FillSecurity(PhemexProductBase product, bool isNew, Security security, string exchange)
@@ -108,8 +76,6 @@ public partial class PhemexConnector
         return portfolio;
     }
 
-    private Portfolio GetOrUpdatePortfolio(Security security, bool useQuoteCurrency) => CreatePortfolio(security, useQuoteCurrency);
-
     private Portfolio ProcessPortfolio(string accountId, string name, Action<Portfolio> handler, out bool isNew)
     {
         isNew = !Portfolios.Any(p => p.AccountID == accountId);
@@ -127,13 +93,11 @@ public partial class PhemexConnector
         t.CommissionCurrency = made.CommissionCurrency;
     });
 
-    private void MyTradeReceived(MyTrade trade) => ProcessTrade(trade);
-
     /// <summary>
     /// Positions are made with the securities unless the temporary manager is on: a connector without an
     /// account (its demo mode, market data only) keeps no portfolios or positions.
     /// </summary>
-    private PositionManagerMode TemporaryManager => new PositionManagerMode(HasNoCredentials());
+    private PositionManagerMode TemporaryManager => new PositionManagerMode(IsDemo);
 
     private readonly record struct PositionManagerMode(bool Enabled);
 
@@ -142,16 +106,6 @@ public partial class PhemexConnector
     private void OnPortfolioReceived() => this.LogDebug("Portfolios received");
 
     private void OnPositionsReceived() => this.LogDebug("Positions received");
-
-    private void OnWsPrivateThrottle(RateLimiter limiter, int delay) => OnRateLimiterDelay(limiter, delay);
-
-    private void OnHttpPrivateGetThrottle(RateLimiter limiter, int delay) => OnRateLimiterDelay(limiter, delay);
-
-    private void OnHttpPrivatePostThrottle(RateLimiter limiter, int delay) => DownloadRestrictions(limiter, delay);
-
-    private void LogWebSocket(ObvenoWebSocket socket, string message) => LogSocketInfo(socket, message);
-
-    private void LogSocketWarning(ObvenoWebSocket socket, string message) => LogSocketWarn(socket, message);
 
     private void LogSocketMessage(ObvenoWebSocket socket, string message, string data) => LogSocketDebug(socket, message, new object[] { data });
 
@@ -195,18 +149,6 @@ public partial class PhemexConnector
         }
     }
 
-    private async Task CreatePublicWebsocketsAsync()
-    {
-        await CreateWsConnection();
-    }
-
-    private async Task RestartWebsocketOnFreeAsync()
-    {
-        await CreateWsConnection();
-    }
-
-    private Task ConnectWebSocketAsync(ObvenoWebSocket socket) => ConnectWebsocketAsync(socket);
-
     /// <summary>
     /// Opens the socket; the private one then logs in, and the task ends with the login's answer.
     /// </summary>
@@ -229,9 +171,6 @@ public partial class PhemexConnector
         _isLoggedIn = true;
     }
 
-    /// <summary>The account's channels: contract, hedged contract and spot orders, positions and balances.</summary>
-    private void SubscribePrivateChannels() => SendHearBeat();
-
     private void HandleConnectionFailed(bool forbidden)
     {
         _connectionStatus = PhemexConnectionStatus.Offline;
@@ -241,49 +180,21 @@ public partial class PhemexConnector
         OnDisconnected(!forbidden);
     }
 
-    private void OnAllWebsocketsClose() => StopSockets();
-
-    private void TriggerOnDisconnect(bool reconnect) => SetConnectionStatusAsync(reconnect);
-
     private void OnDisconnect(bool reconnect)
     {
         StopSockets();
         OnDisconnected(reconnect);
     }
 
-    private void OnPrivateSocketConnected(ObvenoWebSocket socket) => OnWebSocketConnected(socket);
-
-    private void OnPrivateSocketMessage(ObvenoWebSocket socket, string message) => OnPrivateWebSocketMessage(socket, message);
-
-    private void OnPrivateSocketError(ObvenoWebSocket socket, Exception error) => PriceSocketOnErrorReceived(socket, error);
-
     private void OnPrivateSocketDisconnected(ObvenoWebSocket socket, ObvenoWebSocket.CloseEventArgs args)
     {
         if (_connectionStatus == PhemexConnectionStatus.Working)
-            TriggerOnDisconnect(true);
+            SetConnectionStatusAsync(true);
     }
-
-    private void OnWebSocketMessage(ObvenoWebSocket socket, string message) => OnPrivateWebSocketMessage(socket, message);
-
-    private void OnWebSocketError(ObvenoWebSocket socket, Exception error) => PriceSocketOnErrorReceived(socket, error);
-
-    private void OnWebSocketDisconnected(ObvenoWebSocket socket, ObvenoWebSocket.CloseEventArgs args) => PriceSocketOnStateChanged(socket, args);
 
     #endregion
 
     #region Requests
-
-    private void SendMessage(WsRequest request, ObvenoWebSocket socket) => SendRequest(request, socket);
-
-    private void OKxChangeSubscription(WsRequest request, ObvenoWebSocket socket) => SendRequest(request, socket);
-
-    private void SendWsSubscriptionMessage(WsRequest request, ObvenoWebSocket socket) => SendRequest(request, socket);
-
-    private Task CheckRestManager(string symbol, string method) => TrySubscribeTickAsync(symbol, method);
-
-    private void UpdateSecuritySubscription(Security security, SubscriptionType subscriptionTypes, bool subscribe) => SendWsSubscribeAsync(security, subscriptionTypes, subscribe);
-
-    private HttpRequestMessage GenerateAuthRequest(HttpMethod method, string endpoint, string content) => CreateRequest(method, endpoint, content);
 
     /// <summary>
     /// Signs the request's path, its query, the expiry and its body with HMAC-SHA256 keyed by the secret.
@@ -379,21 +290,7 @@ public partial class PhemexConnector
 
     #region Pushes
 
-    private Task HandleMarket24(WsMarket24Push push) => HandleMarket24PushMessage(push);
-
-    private Task HandleMarket24Hedged(WsMarket24HedgedPush push) => HandleMarket24HedgedPushMessage(push);
-
-    private void HandleTrade(string symbol, (decimal, decimal) scales, object[] trade) => ProcessTrade(symbol, scales, trade);
-
-    private void HandleDepth(string symbol, (decimal, decimal) scales, WsDepthPush depth) => ProcessDepth(symbol, scales, depth);
-
-    private void OnDataReceived(WsSpotPush push) => ProcessSpotPush(push);
-
     private void UpdateOrder(ContractOrder order) => SendOrderStatus(order);
-
-    private void UpdatePosition(ContractOrder order) => ProcessContractTrade(order);
-
-    private void UpdatePosition(ContractPosition position) => ProcessContractPosition(position);
 
     /// <summary>The hedged push's orders and fills; returns the ids of the orders it could not take.</summary>
     private List<string> UpdateOrders(WsHedgedContractPush push)

@@ -63,7 +63,7 @@ namespace BRARIVIA.Phemex
 			var instrumentScales = _productIds[exec.Symbol];
 			TaskHelper.RunSafe(() =>
 			{
-				var accountId = user_id;
+				var accountId = _userId;
 				var trade = new MyTrade
 				{
 					Portfolio = Portfolios.FirstOrDefault(x => x.AccountID == accountId),
@@ -90,7 +90,7 @@ namespace BRARIVIA.Phemex
 						portfolio.Balance = 0;
 						portfolio.BalanceAvailable = 0;
 						portfolio.DepoName = exec.Currency;
-						portfolio.Currency = GetCurrency(exec.Currency);
+						portfolio.Currency = ParseCurrency(exec.Currency);
 						trade.Portfolio = portfolio;
 					}, out _);
 				}
@@ -106,7 +106,7 @@ namespace BRARIVIA.Phemex
 
 		async Task HandleUserAccountPosition()
 		{
-			var restResponse = await _restService.GetTradeAccountWalletsAsync();
+			var restResponse = await GetTradeAccountWalletsAsync();
 			if (restResponse.Data == null)
 				return;
 
@@ -114,7 +114,7 @@ namespace BRARIVIA.Phemex
 			await SwitchToConnectorThreadAsync();
 			foreach (var perpSubaccount in restResponse.Data)
 			{
-				ProcessPortfolio(user_id, _currency, portfolio =>
+				ProcessPortfolio(_userId, _currency, portfolio =>
 				{
 					portfolio.DepoName = _currency;
 					portfolio.Currency = ParseCurrency(_currency);
@@ -134,13 +134,13 @@ namespace BRARIVIA.Phemex
 		protected override async void OnConnect()
 		{
 			_connectionError = null;
-			connection_status = BRARIVIA.Phemex.Common.PhemexConnectionStatus.Connecting;
+			_connectionStatus = BRARIVIA.Phemex.Common.PhemexConnectionStatus.Connecting;
 			var http = new HttpClient
 			{
 				Timeout = TimeSpan.FromSeconds(30),
 			};
 			http.BaseAddress = new Uri(UseTestnet ? _config.TestnetApiUrl : _config.ApiUrl);
-			httpClient = http;
+			_httpClient = http;
 			prepare_websocket();
 
 			try
@@ -148,34 +148,34 @@ namespace BRARIVIA.Phemex
 				await LoadProductsAsync();
 				await SwitchToConnectorThreadAsync();
 
-				if (!HasNoCredentials())
+				if (!IsDemo)
 					await RequestAccountDataAsync();
 
 				// Websockets are only started when none is connected or connecting, so a repeated
 				// connect does not open duplicate connections.
-				if (_publicWebsockets.All(ws => !ws.IsConnected && !ws.IsConnecting)
-				    && !_privateWebsocket.IsConnected && !_privateWebsocket.IsConnecting)
+				if (_publicSockets.All(ws => !ws.IsConnected && !ws.IsConnecting)
+				    && !_privateSocket.IsConnected && !_privateSocket.IsConnecting)
 				{
 					// The first connect creates the public sockets; later connects reuse the
 					// existing ones.
-					if (_publicWebsockets.Count == 0)
+					if (_publicSockets.Count == 0)
 					{
-						await CreatePublicWebsocketsAsync();
+						await CreateWsConnection();
 					}
 					else
 					{
-						foreach (var websocket in _publicWebsockets)
+						foreach (var websocket in _publicSockets)
 							await ConnectWebsocketAsync(websocket);
 					}
 
-					if (!HasNoCredentials())
+					if (!IsDemo)
 					{
-						await ConnectWebsocketAsync(_privateWebsocket);
-						SubscribePrivateChannels();
+						await ConnectWebsocketAsync(_privateSocket);
+						SendHearBeat();
 					}
 				}
 
-				connection_status = BRARIVIA.Phemex.Common.PhemexConnectionStatus.Working;
+				_connectionStatus = BRARIVIA.Phemex.Common.PhemexConnectionStatus.Working;
 				OnConnected();
 			}
 			catch (HttpRequestException e)

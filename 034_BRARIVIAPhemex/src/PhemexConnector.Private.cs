@@ -35,10 +35,10 @@ public partial class PhemexConnector
         IConvertibleData? convertibleMessage;
         try
         {
-            convertibleMessage = JsonConvert.DeserializeObject<IConvertibleData>(message, _converter);
+            convertibleMessage = JsonConvert.DeserializeObject<IConvertibleData>(message, _jsonConverter);
             if (convertibleMessage is null)
             {
-                LogSocketWarning(connection, "OnWebSocketMessage: the message is null");
+                LogSocketWarn(connection, "OnWebSocketMessage: the message is null");
                 return;
             }
         }
@@ -98,13 +98,13 @@ public partial class PhemexConnector
 
                     break;
                 case WsMarket24Push market24:
-                    await HandleMarket24(market24);
+                    await HandleMarket24PushMessage(market24);
                     break;
                 case WsMarket24HedgedPush market24Hedged:
-                    await HandleMarket24Hedged(market24Hedged);
+                    await HandleMarket24HedgedPushMessage(market24Hedged);
                     break;
                 case WsPushBase push: {
-                    // Spot pushes go straight to OnDataReceived. Other pushes are contract, hedged
+                    // Spot pushes go straight to ProcessSpotPush. Other pushes are contract, hedged
                     // contract, trade or depth pushes, tested in that order.
                     var data = push as WsSpotPush;
                     if (data == null)
@@ -133,12 +133,12 @@ public partial class PhemexConnector
                                     // Trades and TradesP are alternative layouts of the same feed.
                                     // TradesP is used only when Trades is null.
                                     foreach (object[] trade in tickPush.Trades)
-                                        HandleTrade(symbol, decimals, trade);
+                                        ProcessTrade(symbol, decimals, trade);
                                 }
                                 else
                                 {
                                     foreach (object[] trade in tickPush.TradesP)
-                                        HandleTrade(symbol, decimals, trade);
+                                        ProcessTrade(symbol, decimals, trade);
                                 }
 
                                 break;
@@ -147,7 +147,7 @@ public partial class PhemexConnector
                             if (push is not WsDepthPush depthPush)
                                 throw new ArgumentOutOfRangeException($"{nameof(OnPrivateWebSocketMessage)}: {message}");
 
-                            HandleDepth(symbol, decimals, depthPush);
+                            ProcessDepth(symbol, decimals, depthPush);
                             break;
                         }
 
@@ -157,7 +157,7 @@ public partial class PhemexConnector
                         // state.
                         if (proceedOrderIds.Count != 0)
                         {
-                            _connectionState = PhemexConnectionStatus.Disconnecting;
+                            _connectionStatus = PhemexConnectionStatus.Disconnecting;
                             OnDisconnect(false);
 
                             this.LogError($"Order(s) ({string.Join(", ", proceedOrderIds)}) was proceed with an unknown message. " +
@@ -177,7 +177,7 @@ public partial class PhemexConnector
                     }
 
                     await this.SwitchToConnectorThreadAsync();
-                    OnDataReceived(data);
+                    ProcessSpotPush(data);
                     break;
                 }
                 default:
@@ -220,13 +220,13 @@ public partial class PhemexConnector
         {
             // An account with an unknown currency is skipped; the rest of the push is still
             // processed.
-            if (!_balances.TryGetValue(account.Currency, out var exch))
+            if (!_currencyScales.TryGetValue(account.Currency, out var exch))
             {
                 this.LogWarn($"Can't get exchange for currency {account.Currency}.");
                 continue;
             }
 
-            var name = GetCurrency(account.Currency, false);
+            var name = GetPortfolioId(account.Currency, false);
 
             ProcessPortfolio(name, name, portfolio => {
                 portfolio.Balance      = exch.RvToUsdAmount(portfolio, account.BalanceRv);
@@ -247,12 +247,12 @@ public partial class PhemexConnector
 
             // Positions are only touched when the order has filled quantity.
             if (order.ExecQty != decimal.Zero)
-                UpdatePosition(order);
+                ProcessContractTrade(order);
         }
 
         foreach (var position in push.Positions)
         {
-           UpdatePosition(position);
+           ProcessContractPosition(position);
         }
     }
 }

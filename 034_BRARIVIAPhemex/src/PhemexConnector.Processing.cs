@@ -69,7 +69,7 @@ namespace BRARIVIA.Phemex
 				}
 				// Scales turn exchange integers into real values. PriceScale 4 gives Ep 0.0001, so
 				// a raw price of 123450000 becomes 12345.
-				_instrumentScales[symbol] = new InstrumentScales
+				_productsInfo[symbol] = new InstrumentScales
 				{
 					Ep = (decimal)Math.Pow(10d, -product.PriceScale),
 					Er = (decimal)Math.Pow(10d, -product.RatioScale)
@@ -82,7 +82,7 @@ namespace BRARIVIA.Phemex
 					{
 						throw new KeyNotFoundException("Unknown settle currency: " + product.SettleCurrency);
 					}
-					_instrumentScales[symbol].Ev = valueScale;
+					_productsInfo[symbol].Ev = valueScale;
 				}
 				// The exchange name is captured per iteration, so each callback gets the market of
 				// its own product.
@@ -296,7 +296,7 @@ namespace BRARIVIA.Phemex
 			var scales = GetScales(trade.Symbol);
 			ProcessMyTrade(orderId, trade.ExecID, delegate(MyTrade v)
 			{
-				v.AccountID = SpotAccountID;
+				v.AccountID = _accountId;
 				v.Commission = 0m;
 				v.CommissionCurrency = "USDT";
 				// The spot quantity and price use the instrument scales. The value is taken as
@@ -304,7 +304,7 @@ namespace BRARIVIA.Phemex
 				decimal quantity = PhemexExtensions.ObjToDecimal(trade.ExecBaseQtyRq) * scales.Er;
 				v.Time = trade.TransactTimeNs.FromUnixNs();
 				v.OrderDirection = trade.Side == "Sell" ? OrderDirections.Sell : OrderDirections.Buy;
-				v.Portfolio = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == SpotAccountID);
+				v.Portfolio = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == _accountId);
 				v.Volume = quantity;
 				v.Price = PhemexExtensions.ObjToDecimal(trade.ExecPriceRp) * scales.Ep;
 				v.Value = PhemexExtensions.ObjToDecimal(trade.ExecValueRv);
@@ -315,7 +315,7 @@ namespace BRARIVIA.Phemex
 		{
 			long clientId = data.ClOrdID.All(char.IsDigit) ? data.ClOrdID.ToInt64(NumberStyles.Integer, null).GetValueOrDefault() : Math.Abs(data.ClOrdID.GetHashCode());
 			long orderId = string.IsNullOrEmpty(data.ClOrdID) ? GetHashOrderId(data.OrderID, data.Symbol) : clientId;
-			InstrumentScales scales = _instrumentScales[data.Symbol];
+			InstrumentScales scales = _productsInfo[data.Symbol];
 			ProcessMyTrade(orderId, data.ExecID, delegate(MyTrade v)
 			{
 				string portfolioId = GetPortfolioId(data.Currency, false);
@@ -366,7 +366,7 @@ namespace BRARIVIA.Phemex
 				// A missing security only logs, but a missing portfolio throws.
 				throw new NullReferenceException("Portfolio '" + position.Symbol + "' does not existed");
 			}
-			InstrumentScales scales = _instrumentScales[position.Symbol];
+			InstrumentScales scales = _productsInfo[position.Symbol];
 			string accountId = portfolio.AccountID;
 			// Short positions are stored as negative sizes.
 			decimal linear = position.Side == "Sell" ? -position.Size : position.Size;

@@ -63,7 +63,7 @@ namespace BRARIVIA.Phemex
             if (error is TaskCanceledException)
                 return;
 
-            TriggerOnDisconnect(reconnect: true);
+            SetConnectionStatusAsync(isUp: true);
         }
 
         private void PriceSocketOnStateChanged(ObvenoWebSocket sender, ObvenoWebSocket.CloseEventArgs e)

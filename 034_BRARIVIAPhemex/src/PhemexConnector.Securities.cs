@@ -117,7 +117,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
             security.QuoteCurrency = product.Type == SymbolTypes.Contract
                                         ? product.SettleCurrency
                                         : product.QuoteCurrency;
-            _knownCurrencies.TryGetValue(security.QuoteCurrency, out var ccy);
+            _currencyScales.TryGetValue(security.QuoteCurrency, out var ccy);
             security.QuoteCurrencyPrecision = ccy;
 
             security.Parent = product;
@@ -156,7 +156,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 				t.Leverage = 1;
 				t.BlockedMargin = acc.TotalUsedBalanceRv.StrToDecimal();
 				t.DepoName = acc.Currency;
-				t.Currency = ToCurrencies(acc.Currency);
+				t.Currency = ParseCurrency(acc.Currency);
 			});
 
 			return Task.CompletedTask;
@@ -173,7 +173,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 		{
 			// Throws if the symbol has no scales registered; prices are scaled by Ep and fees by
 			// Ev.
-			var instrumentScales = _instrumentScales[v.Symbol];
+			var instrumentScales = _productsInfo[v.Symbol];
 			this.LogDebug(MessageTemplates.USDContractActiveOrdersFrom, v.Symbol, v.OrderID, v.PriceEp * instrumentScales.Ep, v.ActionBy, v.Side);
 
 			// Every push type except Trade becomes an order update, and Trade pushes become fills.
@@ -229,7 +229,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 				{
 					trade.Portfolio = portfolio;
 
-					MyTradeReceived(trade);
+					ProcessTrade(trade);
 
 					return Task.CompletedTask;
 				}
@@ -238,7 +238,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 				{
 					trade.Portfolio = p;
 
-					MyTradeReceived(trade);
+					ProcessTrade(trade);
 				});
 				return Task.CompletedTask;
 			}
@@ -252,7 +252,7 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 			bool auth = true)
 		{
 			var request = auth
-							? GenerateAuthRequest(method, endpoint, jsonContent)
+							? CreateRequest(method, endpoint, jsonContent)
 							: new HttpRequestMessage(method, endpoint);
 			// The body is attached after signing, so the signature is built from jsonContent
 			// rather than from the request content.
@@ -349,17 +349,17 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 
 				if (subUnsub)
 				{
-					await CheckRestManager(smb, request.Method);
+					await TrySubscribeTickAsync(smb, request.Method);
 				}
 
 				// Requests always go through the most recently added subscriber; an empty list
 				// would throw here.
-				var restWs = _subscribers[_subscribers.Count - 1];
+				var restWs = _publicSockets[_publicSockets.Count - 1];
 
 				// Each request waits until that subscriber's socket is ready, so messages are sent
 				// one at a time in flag order.
 				await restWs.WaitWsRequestAsync();
-				SendWsSubscriptionMessage(request, restWs);
+				SendRequest(request, restWs);
 			}
 		}
 		#endregion

@@ -12,22 +12,22 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 	/// </summary>
 	public async void SetConnectionStatusAsync(bool isUp)
 	{
-		if (Status == PhemexConnectionStatus.Offline)
+		if (_connectionStatus == PhemexConnectionStatus.Offline)
 		{
 			return;
 		}
 
-		bool disconnected = Status == PhemexConnectionStatus.Working | isUp;
-		Status = PhemexConnectionStatus.Offline;
+		bool disconnected = _connectionStatus == PhemexConnectionStatus.Working | isUp;
+		_connectionStatus = PhemexConnectionStatus.Offline;
 		await SwitchToConnectorThreadAsync();
-		if (lastError != null)
+		if (_connectionError != null)
 		{
-			Status = PhemexConnectionStatus.Offline;
-			RaiseError(lastError);
-			lastError = null;
+			_connectionStatus = PhemexConnectionStatus.Offline;
+			RaiseError(_connectionError);
+			_connectionError = null;
 		}
 
-		OnAllWebsocketsClose();
+		StopSockets();
 		OnDisconnected(disconnected);
 	}
 
@@ -37,10 +37,10 @@ public partial class PhemexConnector : AsyncConnector<string, string>
 	/// </summary>
 	private async Task TrySubscribeTickAsync(string instId, string productType)
 	{
-		if (!_publicPhemexWebsocket[_publicPhemexWebsocket.Count -1].TryAddSubscription(instId, productType))
+		if (!_publicSockets[_publicSockets.Count -1].TryAddSubscription(instId, productType))
 		{
-			await RestartWebsocketOnFreeAsync();
-			_publicPhemexWebsocket[_publicPhemexWebsocket.Count -1].TryAddSubscription(instId, productType);
+			await CreateWsConnection();
+			_publicSockets[_publicSockets.Count -1].TryAddSubscription(instId, productType);
 		}
 	}
 }

@@ -51,13 +51,13 @@ public partial class PhemexConnector : Connector
     public PhemexConnector()
     {
         _privateSocket = new ObvenoWebSocket(_logger);
-        _privateSocket.Connected += OnPrivateSocketConnected;
-        _privateSocket.Message += OnPrivateSocketMessage;
-        _privateSocket.Error += OnPrivateSocketError;
+        _privateSocket.Connected += OnWebSocketConnected;
+        _privateSocket.Message += OnPrivateWebSocketMessage;
+        _privateSocket.Error += PriceSocketOnErrorReceived;
         _privateSocket.Disconnected += OnPrivateSocketDisconnected;
-        _wsPrivateLimiter.Throttle += OnWsPrivateThrottle;
-        _httpPrivateGetLimiter.Throttle += OnHttpPrivateGetThrottle;
-        _httpPrivatePostLimiter.Throttle += OnHttpPrivatePostThrottle;
+        _wsPrivateLimiter.Throttle += OnRateLimiterDelay;
+        _httpPrivateGetLimiter.Throttle += OnRateLimiterDelay;
+        _httpPrivatePostLimiter.Throttle += DownloadRestrictions;
         HeartbeatTimeout = TimeSpan.FromSeconds(5);
     }
 
@@ -168,17 +168,17 @@ public partial class PhemexConnector : Connector
                     // The slot is replaced in place so the list count stays the same.
                     _publicSockets[i] = new OWS(_logger, 100);
                     _publicSockets[i].Connected += OnWebSocketConnected;
-                    _publicSockets[i].Message += OnWebSocketMessage;
-                    _publicSockets[i].Disconnected += OnWebSocketDisconnected;
-                    _publicSockets[i].Error += OnWebSocketError;
+                    _publicSockets[i].Message += OnPrivateWebSocketMessage;
+                    _publicSockets[i].Disconnected += PriceSocketOnStateChanged;
+                    _publicSockets[i].Error += PriceSocketOnErrorReceived;
                 }
 
                 _privateSocket.Dispose();
                 // The replacement private socket gets the same event handlers as the original.
                 _privateSocket = new ObvenoWebSocket(_logger);
-                _privateSocket.Connected += OnPrivateSocketConnected;
-                _privateSocket.Message += OnPrivateSocketMessage;
-                _privateSocket.Error += OnPrivateSocketError;
+                _privateSocket.Connected += OnWebSocketConnected;
+                _privateSocket.Message += OnPrivateWebSocketMessage;
+                _privateSocket.Error += PriceSocketOnErrorReceived;
                 _privateSocket.Disconnected += OnPrivateSocketDisconnected;
             }
         }
@@ -232,13 +232,13 @@ public partial class PhemexConnector : Connector
         foreach (var socket in _publicSockets)
         {
             publicSocket = socket;
-            this.SendMessage(ping, publicSocket);
+            this.SendRequest(ping, publicSocket);
         }
 
         // The private socket gets a ping only when an API key is set.
         if (!this.IsDemo)
         {
-            this.SendMessage(ping, _privateSocket);
+            this.SendRequest(ping, _privateSocket);
         }
     }
     /// <summary>
@@ -288,7 +288,7 @@ public partial class PhemexConnector : Connector
             if (direction == OrderDirections.Sell)
             {
                 var available = (Portfolios.FirstOrDefault(p => p.Security == null)
-                           ?? GetOrUpdatePortfolio(security, false))
+                           ?? CreatePortfolio(security, false))
                            .BalanceAvailable;
 
                 // Rounds the free balance down to a whole number of lots. Example: 10.37 available
@@ -399,7 +399,7 @@ public partial class PhemexConnector : Connector
         if (!IsDemo)
             return Task.CompletedTask;
 
-        this.UpdateSecuritySubscription(security, subscriptionTypes, true);
+        this.SendWsSubscribeAsync(security, subscriptionTypes, true);
 
         return Task.CompletedTask;
     }
@@ -409,7 +409,7 @@ public partial class PhemexConnector : Connector
         if (!IsDemo)
             return Task.CompletedTask;
 
-        this.UpdateSecuritySubscription(security, subscriptionTypes, false);
+        this.SendWsSubscribeAsync(security, subscriptionTypes, false);
 
         return Task.CompletedTask;
     }
