@@ -18,9 +18,9 @@ using Utils.Common.Logging;
 using Utils.Common.Network;
 
 /// <summary>
-/// What the connector's files call and none of them holds: the names one file gives the state another
-/// keeps, the connection (products, account, sockets, login, channels), the REST requests and the
-/// dispatch of the stream's pushes to the handlers the files hold.
+/// What the connector's files call and none of them holds: the connection (products, account, sockets,
+/// login, channels), the REST requests and the dispatch of the stream's pushes to the handlers the files
+/// hold.
 /// </summary>
 public partial class PhemexConnector
 {
