@@ -59,7 +59,7 @@ public partial class BitgetConnector
             var sw = Stopwatch.StartNew();
             // The disconnect token cancels an in-flight request; that cancellation lands in the
             // TaskCanceledException handler below, which returns null.
-            var response = await _httpClient.SendAsync(requestMessage, _disconnectToken.Token).ConfigureAwait(false);
+            var response = await http.SendAsync(requestMessage, _disconnectToken.Token).ConfigureAwait(false);
             sw.Stop();
 
             var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);

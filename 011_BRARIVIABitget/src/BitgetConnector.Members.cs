@@ -41,11 +41,6 @@ public partial class BitgetConnector
 
     private CancellationTokenSource _tokenSource = new();
 
-    private HttpClient _httpClient => http;
-
-    /// <summary>The connection's state (<see cref="BitgetStatus"/>).</summary>
-    private BitgetConnectionStatus _status { get => BitgetStatus; set => BitgetStatus = value; }
-
     /// <summary>The error that ended the connection, raised when it is out.</summary>
     private Exception _err;
 
@@ -54,8 +49,6 @@ public partial class BitgetConnector
 
     /// <summary>The securities whose details were asked for.</summary>
     private HashSet<string> _requestedSecurities = new();
-
-    private ObvenoWebSocket Socket => _ws;
 
     public BitgetConnector()
     {

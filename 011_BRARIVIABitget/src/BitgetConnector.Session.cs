@@ -52,15 +52,15 @@ namespace BRARIVIA.Bitget
         {
             _ws?.Dispose();
 
-            if (_status == BitgetConnectionStatus.Offline)
+            if (BitgetStatus == BitgetConnectionStatus.Offline)
             {
                 return;
             }
 
             // Reconnect is reported if the connector was working or the caller asked for it; the
             // status is then set to Disconnecting.
-            var raiseReconnect = _status == BitgetConnectionStatus.Working | reconnect;
-            _status = BitgetConnectionStatus.Disconnecting;
+            var raiseReconnect = BitgetStatus == BitgetConnectionStatus.Working | reconnect;
+            BitgetStatus = BitgetConnectionStatus.Disconnecting;
 
             await SwitchToConnectorThreadAsync();
 
@@ -68,7 +68,7 @@ namespace BRARIVIA.Bitget
             // again.
             if (_err != null)
             {
-                _status = BitgetConnectionStatus.Offline;
+                BitgetStatus = BitgetConnectionStatus.Offline;
                 RaiseError(_err);
                 _err = null;
             }
@@ -111,7 +111,7 @@ namespace BRARIVIA.Bitget
                             (x) => x.HoldMode != y.eo(-2069443746)))
                     {
                         _err = new(y.eo(-2069445080));
-                        _status = BitgetConnectionStatus.Disconnecting;
+                        BitgetStatus = BitgetConnectionStatus.Disconnecting;
                         Disconnect(false);
                         break;
                     }

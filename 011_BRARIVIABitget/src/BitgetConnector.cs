@@ -169,7 +169,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
         await _ws.ConnectAsync(_disconnectToken.Token); //тут уже коннект серверный.
         await LogIn();
         await GetSymbols();
-        if (Socket.IsOpen() && BitgetStatus != BitgetConnectionStatus.Disconnected)
+        if (_ws.IsOpen() && BitgetStatus != BitgetConnectionStatus.Disconnected)
             ProcessConnectSuccess();
         // The close handler is attached only after connecting, so a close that happens during the
         // connect sequence does not trigger Disconnect.
@@ -384,7 +384,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             Sign = sign
         };
 
-        await Socket.SendAsync(request);
+        await _ws.SendAsync(request);
     }
 
     private string GetSecurityId(string instrumentName)
