@@ -319,10 +319,6 @@ public partial class BitgetConnector
         ProcessMyTrade(extId, tradeId, order, UpdateTrade);
     }
 
-    private void ProcessPosition(BitgetPosition position) => ProcessMyPosition(position);
-
-    private Task InitPositions() => UpdatePositions();
-
     private async Task<AllPositionsResponse> GetProductPositions(string symbol, string marginCoin)
         => await SendWsAccountRequest<AllPositionsResponse>(HttpMethod.Get,
             $"{BitgetConstants.HttpSinglePosition}?symbol={symbol}&marginCoin={marginCoin}&productType={BitgetConstants.ProductType}",
@@ -446,9 +442,6 @@ public partial class BitgetConnector
     {
         await UpdatePositions(await GetOrders());
     }
-
-    /// <summary>The platform's order id from a client order id (the text after its last '#').</summary>
-    private long ParseClientOid(string clientOid) => GetExtensedOrderId(clientOid);
 
     private HttpRequestMessage CreateRequestMessage(HttpMethod method, string requestUrl, string message)
         => CreateWsRequest(method, requestUrl, message);

@@ -100,7 +100,7 @@ namespace BRARIVIA.Bitget
             // then.
             if (isStopOrder && ApiSettings.DemoAccount)
             {
-                ProcessOrder(order.Portfolio.AccountID, order.Security.Instrument, ParseClientOid(response.Data.ClientOid), (isNew, o) =>
+                ProcessOrder(order.Portfolio.AccountID, order.Security.Instrument, GetExtensedOrderId(response.Data.ClientOid), (isNew, o) =>
                 {
                     if (isNew)
                     {

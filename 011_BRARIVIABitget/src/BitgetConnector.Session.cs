@@ -99,7 +99,7 @@ namespace BRARIVIA.Bitget
 
         private async Task OnChangePosition(WsSubPositionResponse message)
         {
-            // An empty position update triggers a full reload through InitPositions instead of
+            // An empty position update triggers a full reload through UpdatePositions instead of
             // per-instrument updates.
             switch (message.Positions.Length == 0)
             {
@@ -129,12 +129,12 @@ namespace BRARIVIA.Bitget
                         // The REST call may resume off the connector thread, so execution returns
                         // to it before the position is applied.
                         await SwitchToConnectorThreadAsync();
-                        ProcessPosition(p);
+                        ProcessMyPosition(p);
                     }
 
                     break;
                 case true:
-                    await InitPositions();
+                    await UpdatePositions();
                     break;
             }
         }

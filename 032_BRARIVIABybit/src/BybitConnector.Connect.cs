@@ -122,7 +122,7 @@ namespace BRARIVIA.Bybit
 			{
 				foreach (Security sec in Securities)
 				{
-					updatesTasks.Add(RequestOpenOrdersAsync(sec.Code).ContinueWith(HandleOrdersAsync));
+					updatesTasks.Add(FetchOrdersAsync(sec.Code).ContinueWith(HandleOrdersAsync));
 					updatesTasks.Add(RequestStopOrdersAsync(sec.Code).ContinueWith(HandleOrdersAsync));
 					// Requests are spaced per security, 300 ms in test mode and 150 ms otherwise;
 					// cancelling the connection token throws here and ends the loop through the

@@ -18,7 +18,7 @@ public partial class BybitConnector : AsyncConnector<string, string>, ILiquidati
         // Returns control to the caller before both REST requests start.
         await Task.Yield();
         var tasks = new List<Task<BybitPositionInfo[]>>
-            { GetPositionsAsync(), GetPositionsRawAsync() };
+            { RequestPositionStatusAsync(), GetPositionsRawAsync() };
         await Task.WhenAll(tasks);
         await SwitchToConnectorThreadAsync();
         // Both queries must finish before results are applied; empty or null arrays are skipped so

@@ -127,8 +127,6 @@ public partial class BybitConnector
         => RequestAsync<BybitCursorResponse<BybitOrder[]>>(HttpMethod.Get, BybitWsApi.OrderList,
             new Dictionary<string, object> { ["symbol"] = symbol, ["order_status"] = "New,PartiallyFilled", ["cursor"] = cursor }, true);
 
-    private Task<BybitOrder[]> RequestOpenOrdersAsync(string symbol) => FetchOrdersAsync(symbol);
-
     private async Task<BybitOrder[]> RequestStopOrdersAsync(string symbol)
         => (await RequestAsync<BybitCursorResponse<BybitOrder[]>>(HttpMethod.Get, BybitWsApi.StopOrderList,
             new Dictionary<string, object> { ["symbol"] = symbol, ["stop_order_status"] = "Untriggered" }, true)).Data;
@@ -138,8 +136,6 @@ public partial class BybitConnector
         var positions = await RequestAsync<BybitValidWrap<BybitPositionInfo>[]>(HttpMethod.Get, BybitWsApi.PositionList, null, true);
         return positions.Where(p => p.IsValid && p.Data != null).GroupBy(p => p.Data.Symbol).ToDictionary(g => g.Key, g => g.Last().Data);
     }
-
-    private Task<BybitPositionInfo[]> GetPositionsAsync() => RequestPositionStatusAsync();
 
     private Task<BybitPositionInfo[]> GetPositionsRawAsync()
         => RequestAsync<BybitPositionInfo[]>(HttpMethod.Get, BybitWsApi.LinearPositionList, null, true);

@@ -363,15 +363,11 @@ public partial class OkxConnector
     private Task<OrderReqResponse> OkxPlaceOrder(string body)
         => PostAsync<OrderReqResponse>("/api/v5/trade/order", body, order20);
 
-    private Task<OrderReqResponse> RequestCreateOrder(string body) => PlaceOrder(body);
-
     private Task<OrderReqResponse> RequestCreateStopOrder(string body)
         => PostAsync<OrderReqResponse>("/api/v5/trade/order-algo", body, order20);
 
     private Task<OrderReqResponse> OkxCancelOrder(string body)
         => PostAsync<OrderReqResponse>("/api/v5/trade/cancel-order", body, cancelOrder20);
-
-    private Task<OrderReqResponse> SendCancelOrder(string body) => CancelOrder(body);
 
     private Task<OrderReqResponse> SendCancelAlgoOrders(string body)
         => PostAsync<OrderReqResponse>("/api/v5/trade/cancel-algos", body, cancelOrder20);

@@ -121,7 +121,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
         // the plain order endpoint.
         OrderReqResponse? res = order.IsStopOrder() ?
             await RequestCreateStopOrder(body) :
-            await RequestCreateOrder(body);
+            await PlaceOrder(body);
 
         // Continue on the connector thread before reading the response and logging, because the
         // awaited HTTP call may resume elsewhere.

@@ -234,7 +234,7 @@ namespace BRARIVIA.Okx
             // go to the plain cancel call as a single object.
             OrderReqResponse orderReqResponse = isStop
                 ? await SendCancelAlgoOrders(JsonConvert.SerializeObject(new object[] { cancelRequestObject }))
-                : await SendCancelOrder(JsonConvert.SerializeObject(cancelRequestObject));
+                : await CancelOrder(JsonConvert.SerializeObject(cancelRequestObject));
 
             // The cancel counts as failed for every response code but success and "50117"; any other
             // code throws with the exchange message and the order.
