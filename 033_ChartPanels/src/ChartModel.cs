@@ -716,13 +716,13 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 			}
 			else
 			{
-				Series = new TickCandleBuilder7(minuteTimeFrame.CustomTimeFrame, tickSize, Instrument);
+				Series = new CustomTimeFrameCandleBuilder(minuteTimeFrame.CustomTimeFrame, tickSize, Instrument);
 			}
 		}
 		else if (period == ChartPeriod.Tick)
 		{
 			PeriodTimeFrame periodTimeFrame = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder5(periodTimeFrame.Period, tickSize, Instrument);
+			Series = new TickCountCandleBuilder(periodTimeFrame.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Volume)
 		{
@@ -732,7 +732,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		else if (period == ChartPeriod.Point)
 		{
 			PeriodTimeFrame periodTimeFrame3 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder4(periodTimeFrame3.Period, tickSize, Instrument);
+			Series = new RenkoStepCandleBuilder(periodTimeFrame3.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Klinefx)
 		{
@@ -742,7 +742,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		else if (period == ChartPeriod.Footstamp)
 		{
 			PeriodTimeFrame periodTimeFrame4 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder8(periodTimeFrame4.Period, tickSize, Instrument);
+			Series = new HighLowRangeCandleBuilder(periodTimeFrame4.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.VolumeDelta)
 		{
@@ -757,17 +757,17 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		else if (period == ChartPeriod.RangeBar)
 		{
 			PeriodTimeFrame periodTimeFrame7 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder9(periodTimeFrame7.Period, tickSize, Instrument);
+			Series = new VolumeCandleBuilder(periodTimeFrame7.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Renko)
 		{
 			PeriodTimeFrame periodTimeFrame8 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder3(periodTimeFrame8.Period, tickSize, Instrument);
+			Series = new DeltaCandleBuilder(periodTimeFrame8.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.PriceChange)
 		{
 			PeriodTimeFrame periodTimeFrame9 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder6(periodTimeFrame9.Period, tickSize, Instrument);
+			Series = new SecondsCandleBuilder(periodTimeFrame9.Period, tickSize, Instrument);
 		}
 		else if (period == ChartPeriod.Reversal)
 		{
@@ -777,7 +777,7 @@ public sealed class ChartModel : BaseLoggerSource, AlertSink, IPriceScaler, IRed
 		else if (period == ChartPeriod.Popcorn)
 		{
 			PeriodTimeFrame periodTimeFrame10 = (PeriodTimeFrame)timeFrame.PeriodParameters;
-			Series = new TickCandleBuilder2(periodTimeFrame10.Period, tickSize);
+			Series = new PriceLevelBarBuilder(periodTimeFrame10.Period, tickSize);
 		}
 		else if (period == ChartPeriod.CumulativeTrades)
 		{

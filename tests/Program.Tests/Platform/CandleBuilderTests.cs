@@ -17,7 +17,7 @@ public class CandleBuilderTests
     [Fact]
     public void DeltaBuilderSplitsOnDeltaAndDayAndKeepsBothListsAligned()
     {
-        var builder = new TickCandleBuilder3(10, 1m, null);
+        var builder = new DeltaCandleBuilder(10, 1m, null);
         var day = new DateTime(2024, 3, 4, 10, 0, 0);
         var created = 0;
         builder.OnNewOBVENOCandle += _ => created++;
@@ -80,7 +80,7 @@ public class CandleBuilderTests
     [Fact]
     public void SecondsBuilderFloorsATickWithSubMillisecondPartsToItsPeriod()
     {
-        var builder = new TickCandleBuilder6(5, 1m, null);
+        var builder = new SecondsCandleBuilder(5, 1m, null);
         var time = new DateTime(2024, 3, 4, 10, 0, 7, 350).AddTicks(4000);
 
         // The floor looped for ever on the part below a millisecond, holding the builder's lock.

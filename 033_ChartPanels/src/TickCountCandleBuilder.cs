@@ -4,13 +4,13 @@ using OBVENO.Types;
 /// Builds candles that hold a fixed number of ticks, and starts a new candle at a day change as
 /// well.
 /// </summary>
-public sealed class TickCandleBuilder5 : CandleCreator
+public sealed class TickCountCandleBuilder : CandleCreator
 {
     public int TicksPerCandle = 144;
 
     private readonly object locker = new object();
 
-    public TickCandleBuilder5(int range, decimal d, InstrumentFeed datas)
+    public TickCountCandleBuilder(int range, decimal d, InstrumentFeed datas)
         : base(d,datas)
     {
         TicksPerCandle = range;

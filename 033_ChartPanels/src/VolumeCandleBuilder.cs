@@ -5,9 +5,9 @@ using OBVENO.Types;
 /// <summary>
 /// Builds candles that close on a day change or once volume reaches MaxVolume.
 /// </summary>
-public sealed class TickCandleBuilder9 : CandleCreator
+public sealed class VolumeCandleBuilder : CandleCreator
 {
-	public TickCandleBuilder9(int maxVolume, decimal vol, InstrumentFeed feed) : base(vol, feed)
+	public VolumeCandleBuilder(int maxVolume, decimal vol, InstrumentFeed feed) : base(vol, feed)
 	{
 		MaxVolume = maxVolume;
 	}

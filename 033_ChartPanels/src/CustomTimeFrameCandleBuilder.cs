@@ -8,19 +8,19 @@ using Candle = OBVENO.Types.Candle;
 /// <summary>
 /// Builds candles of a fixed period from incoming ticks.
 /// </summary>
-public sealed class TickCandleBuilder7 : CandleCreator
+public sealed class CustomTimeFrameCandleBuilder : CandleCreator
 {
     private readonly TimeSpan _timeFrame;
     private readonly object _locker = new object();
     public int PeriodMinutes = 5;
 
     /// <summary>
-    /// Initializes a new instance of the <see cref="TickCandleBuilder7" /> class.
+    /// Initializes a new instance of the <see cref="CustomTimeFrameCandleBuilder" /> class.
     /// </summary>
     /// <param name="minutes">The candle period in minutes.</param>
     /// <param name="open">The open value.</param>
     /// <param name="feed">The instrument feed.</param>
-    public TickCandleBuilder7(int minutes, decimal open, InstrumentFeed feed)
+    public CustomTimeFrameCandleBuilder(int minutes, decimal open, InstrumentFeed feed)
         : base(open, feed)
     {
         // Daily and weekly periods are matched by exact minute counts in OnTick, so 1440 and 10080

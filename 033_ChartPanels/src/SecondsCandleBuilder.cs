@@ -3,7 +3,7 @@ using OBVENO.Types;
 /// <summary>
 /// Тиковый таймфрейм который строится по секунднам.
 /// </summary>
-public sealed class TickCandleBuilder6 : CandleCreator
+public sealed class SecondsCandleBuilder : CandleCreator
 {
     /// <summary>
     /// Length of each candle in seconds; a value of zero or less leaves no valid grid for
@@ -12,7 +12,7 @@ public sealed class TickCandleBuilder6 : CandleCreator
     public int PeriodSeconds = 5;
     private readonly object locker = new object();
 
-    public TickCandleBuilder6(int seconds, decimal tickSize, InstrumentFeed parent)
+    public SecondsCandleBuilder(int seconds, decimal tickSize, InstrumentFeed parent)
         : base(tickSize, parent)
     {
         this.PeriodSeconds = seconds;

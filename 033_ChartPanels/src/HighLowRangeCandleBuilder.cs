@@ -1,11 +1,11 @@
 using OBVENO.Types;
 
-public sealed class TickCandleBuilder8 : CandleCreator
+public sealed class HighLowRangeCandleBuilder : CandleCreator
 {
 	public int PriceOffset = 4;
 	private readonly object _sync = new();
 
-	public TickCandleBuilder8(int priceOffset, decimal tickSize, InstrumentFeed feed) : base(tickSize, feed) => PriceOffset = priceOffset;
+	public HighLowRangeCandleBuilder(int priceOffset, decimal tickSize, InstrumentFeed feed) : base(tickSize, feed) => PriceOffset = priceOffset;
 
 	/// <inheritdoc />
 	public override void OnTick(Tick tick)

@@ -7,12 +7,12 @@ using OBVENO.Types;
 /// <remarks>
 /// 功能：在新交易日或买卖量差值达到上限时开始新K线
 /// </remarks>
-public sealed class TickCandleBuilder3 : CandleCreator
+public sealed class DeltaCandleBuilder : CandleCreator
 {
     public int maxCandleRange = 144;
     private readonly object _syncRoot = new object();
 
-    public TickCandleBuilder3(int maxCandleRange, decimal tickSize, InstrumentFeed feed)
+    public DeltaCandleBuilder(int maxCandleRange, decimal tickSize, InstrumentFeed feed)
         : base(tickSize, feed)
     {
         this.maxCandleRange = maxCandleRange;

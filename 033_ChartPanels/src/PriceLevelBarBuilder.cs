@@ -5,7 +5,7 @@ using OBVENO.Types;
 /// Builds bars from ticks; a new bar starts when price returns to a tracked level or volume at one
 /// price reaches the minimum traded limit.
 /// </summary>
-public sealed class TickCandleBuilder2 : CandleCreator
+public sealed class PriceLevelBarBuilder : CandleCreator
 {
 	private int _nLow;
 	private int _nHigh;
@@ -13,7 +13,7 @@ public sealed class TickCandleBuilder2 : CandleCreator
 	private bool _isNAN;
 	private readonly object _sync = new object();
 
-	public TickCandleBuilder2(int minTraded, decimal barSize)
+	public PriceLevelBarBuilder(int minTraded, decimal barSize)
 		: base(barSize, null)
 	{
 		_minTraded = minTraded;

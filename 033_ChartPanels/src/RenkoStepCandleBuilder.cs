@@ -3,7 +3,7 @@ using OBVENO.Types;
 /// <summary>
 /// 砖形图K线构建器
 /// </summary>
-public sealed class TickCandleBuilder4 : CandleCreator
+public sealed class RenkoStepCandleBuilder : CandleCreator
 {
 	/// <summary>
 	/// Candle count right after the day's opening candle was added, which keeps earlier days out of
@@ -18,7 +18,7 @@ public sealed class TickCandleBuilder4 : CandleCreator
 
 	private readonly object _synRoot = new object();
 
-	public TickCandleBuilder4(int tick, decimal s, InstrumentFeed instrumentFeed)
+	public RenkoStepCandleBuilder(int tick, decimal s, InstrumentFeed instrumentFeed)
 		: base(s, instrumentFeed)
 	{
 		// The constructor value replaces the default step of 4.
