@@ -559,7 +559,7 @@ sealed class CachedInstrumentsProvider : ISecurityProvider, IInstrumentsProvider
     {
         // Each source contract is paired with every favourite carrying its Id and then sorted by
         // Order. Favourites with no matching contract produce nothing.
-        return source.SelectMany(x => favorites.Where(f => f.ContractId == x.Id), (x, y) => new Pair3<Contract, FavoriteContract>(x, y))
+        return source.SelectMany(x => favorites.Where(f => f.ContractId == x.Id), (x, y) => new ContractFavoritePair<Contract, FavoriteContract>(x, y))
                         .OrderBy(o => o.GetSecond().Order)
                         .Select(o => o.GetFirst());
     }

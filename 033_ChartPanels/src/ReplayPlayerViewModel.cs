@@ -1646,14 +1646,14 @@ internal sealed class ReplayPlayerViewModel : NotifyDataErrorInfoViewModel, IClo
 		SpeedIndex = Math.Max(SpeedIndex - 1, 0);
 	}
 
-	private Pair5<int, bool?> GetContractState(IGrouping<Contract, ContractPanelItem> group)
+	private WindowCountCheckPair<int, bool?> GetContractState(IGrouping<Contract, ContractPanelItem> group)
 	{
 		var windowsCount = group.Count();
 		var selectedContractIds = this.selectedContractIds;
 		// Null means no saved selection is waiting; RefreshContracts then keeps each row's current
 		// check.
 		bool? isChecked = selectedContractIds != null ? selectedContractIds.Contains(group.Key.Identifier) : null;
-		return new Pair5<int, bool?>(windowsCount, isChecked);
+		return new WindowCountCheckPair<int, bool?>(windowsCount, isChecked);
 	}
 
 	private ReplayPlayerSettings CreateSettings(string gridLayout)

@@ -79,7 +79,7 @@ namespace ChartPanels
             // come first; a trade with no prints yields null and no popup.
             var groups = trade.Prints?
                 .GroupBy(tick => tick.Volume)
-                .Select(group => new Pair2<decimal, int>(group.Key, group.Count()))
+                .Select(group => new VolumeCountPair<decimal, int>(group.Key, group.Count()))
                 .OrderBy(pair => pair.Count);
 
             if (groups == null)

@@ -5,14 +5,14 @@ using System.Collections.Generic;
 /// Immutable pair with value equality. Two instances are equal when both components are equal under
 /// the default comparers of their types.
 /// </summary>
-internal sealed class Pair2<TKey, TValue>
+internal sealed class VolumeCountPair<TKey, TValue>
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private readonly TKey key;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private readonly TValue value;
 
     [System.Diagnostics.DebuggerHidden]
-    public Pair2(TKey key, TValue value)
+    public VolumeCountPair(TKey key, TValue value)
     {
         this.key = key;
         this.value = value;
@@ -25,7 +25,7 @@ internal sealed class Pair2<TKey, TValue>
     [System.Diagnostics.DebuggerHidden]
     public override bool Equals(object? obj)
     {
-        var other = obj as Pair2<TKey, TValue>;
+        var other = obj as VolumeCountPair<TKey, TValue>;
 
         if (ReferenceEquals(this, other))
             return true;

@@ -4,7 +4,7 @@ using System.Diagnostics;
 /// <summary>
 /// Immutable pair of a window count and a check state, with value equality over both members.
 /// </summary>
-internal sealed class Pair5<T0, T1>
+internal sealed class WindowCountCheckPair<T0, T1>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly T0 _first;
@@ -13,7 +13,7 @@ internal sealed class Pair5<T0, T1>
     private readonly T1 _isChecked;
 
     [DebuggerHidden]
-    public Pair5(T0 first, T1 isChecked)
+    public WindowCountCheckPair(T0 first, T1 isChecked)
     {
         _first = first;
         _isChecked = isChecked;
@@ -22,8 +22,8 @@ internal sealed class Pair5<T0, T1>
     [DebuggerHidden]
     public override bool Equals(object obj)
     {
-        Pair5<T0, T1> other;
-        if ((object)this == (object)(other = obj as Pair5<T0, T1>))
+        WindowCountCheckPair<T0, T1> other;
+        if ((object)this == (object)(other = obj as WindowCountCheckPair<T0, T1>))
         {
             return true;
         }
