@@ -3,17 +3,17 @@ using OBVENO.DataFeedsCore;
 namespace BRARIVIA.Ftx.Common {
   public class FtxSecurityTradingOptions : ISecurityTradingOptions {
     /// <summary>
-    /// Returns fixed numeric casts of the platform enums, the same for every security.
+    /// The same for every security.
     /// </summary>
     public TimeInForce TimeInForce {
       get {
-        return (TimeInForce) 5;
+        return TimeInForce.Day | TimeInForce.IOC;
       }
     }
 
     public TriggerPriceType TriggerPriceTypes {
       get {
-        return (TriggerPriceType) 1;
+        return TriggerPriceType.Last;
       }
     }
 
@@ -22,19 +22,19 @@ namespace BRARIVIA.Ftx.Common {
     /// between orders.
     /// </summary>
     public object CreateMarketOrderFlagsObject() {
-      return (object) new FtxMarketOrderFlags();
+      return new FtxMarketOrderFlags();
     }
 
     public object CreateLimitOrderFlagsObject() {
-      return (object) new FtxLimitOrderFlags();
+      return new FtxLimitOrderFlags();
     }
 
     public object CreateConditionalMarketOrderFlagsObject() {
-      return (object) new FtxConditionalMarketOrderFlags();
+      return new FtxConditionalMarketOrderFlags();
     }
 
     public object CreateConditionalLimitOrderFlagsObject() {
-      return (object) new FtxConditionalLimitOrderFlags();
+      return new FtxConditionalLimitOrderFlags();
     }
   }
 }
