@@ -47,9 +47,9 @@ namespace BRARIVIA.Whitebit
         public string WebSocketAddress { get; set; } = "wss://api.whitebit.com/ws";
 
         /// <summary>
-        /// This value is a flag combination cast from an integer.
+        /// The connector offers connection, portfolio and history.
         /// </summary>
-        public override ConnectorFeatures Features => (ConnectorFeatures)7;
+        public override ConnectorFeatures Features => ConnectorFeatures.Connection | ConnectorFeatures.Portfolio | ConnectorFeatures.History;
 
         protected override void OnApplySettings(WhitebitConnector connector)
         {

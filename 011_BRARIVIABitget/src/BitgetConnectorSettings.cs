@@ -45,7 +45,7 @@ public class BitgetConnectorSettings : BaseConnectorSettings<BitgetConnector>
     /// The feature flags are fixed here and are the same for every instance, whatever the other
     /// settings hold.
     /// </summary>
-    public override ConnectorFeatures Features => (ConnectorFeatures)7;
+    public override ConnectorFeatures Features => ConnectorFeatures.Connection | ConnectorFeatures.Portfolio | ConnectorFeatures.History;
 
     /// <summary>Key</summary>
     [Display(

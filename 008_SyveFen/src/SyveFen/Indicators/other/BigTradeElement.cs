@@ -14,9 +14,9 @@ namespace SyveFen.Indicators.other
         public bool FixedSize;
         public int DefaultSize = 10;
         /// <summary>
-        /// The default visual type is the enum value 2, cast directly.
+        /// The default visual type is a rectangle.
         /// </summary>
-        public ObjectType VisualType = (ObjectType)2;
+        public ObjectType VisualType = ObjectType.Rectangle;
         public int MaximumSize = 100; 
         public int MinimumSize = 3; 
         public SelectionType ClusterSelectionType;
