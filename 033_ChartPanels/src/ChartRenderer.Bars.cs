@@ -22,8 +22,8 @@ public sealed partial class ChartRenderer
 	/// </summary>
 	private void RenderBars(RenderContext context, bool lastBarOnly)
 	{
-		const DrawingLayouts historicalLayout = (DrawingLayouts)2;
-		const DrawingLayouts finalLayout = (DrawingLayouts)4;
+		const DrawingLayouts historicalLayout = DrawingLayouts.Historical;
+		const DrawingLayouts finalLayout = DrawingLayouts.Final;
 		try
 		{
 			// True when the chart is scrolled back and the last candle is off screen. It is passed
@@ -72,7 +72,7 @@ public sealed partial class ChartRenderer
 	/// </summary>
 	private void RenderSeries(RenderContext context, bool lastBarOnly, bool drawLastBar)
 	{
-		const SymbolType nonClusterSymbolType = (SymbolType)10;
+		const SymbolType nonClusterSymbolType = SymbolType.Indexes;
 		foreach (SyveFen.Indicators.other.IPanel ipanel in this.GetChartModel().Panels)
 		{
 			if (ipanel.Id == "chart_panel")

@@ -48,7 +48,7 @@ internal sealed class IndicatorGroupViewModel : TreeNodeViewModel3
 		_accountInfoProvider = accountInfoProvider;
 
 		Name = Strings.Indicators;
-		IsExpanded = _dataSeries.Type == (DataSeriesType)10;
+		IsExpanded = _dataSeries.Type == DataSeriesType.Indicator;
 	}
 
 	/// <summary>

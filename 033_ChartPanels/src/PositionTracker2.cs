@@ -23,7 +23,7 @@ internal sealed class PositionTracker2
         _session = session;
         _idGenerator = idGenerator;
         _position = position;
-        GetPosition().AveragePriceValueType = (PositionAveragePriceValueTypes)2;
+        GetPosition().AveragePriceValueType = PositionAveragePriceValueTypes.CalculatedByTrades;
         _portfolio = position.Portfolio;
         _security = position.Security;
         _accountSecurityKeys = new HashSet<string>();

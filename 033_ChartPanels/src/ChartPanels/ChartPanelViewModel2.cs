@@ -412,18 +412,19 @@ namespace ChartPanels
             // OnDataVisibleBehaviorChanged is subscribed after dataVisibleBehavior is assigned
             // above. Visibility changes from that point on reach this panel.
             DataVisibleBehavior.VisibilityChanged += OnDataVisibleBehaviorChanged;
-            // The histogram interval options are listed in the order shown (4, 5, 3, 6, 2, 7, 1),
-            // not in enum order. This list order is the order the collection holds them in. Each
-            // value is paired with a caption read through EmbeddedStringLoader.
+            // The histogram interval options are listed in the order shown (current day, last day,
+            // current week, last week, current month, last month, contract), not in enum order. This
+            // list order is the order the collection holds them in. Each value is paired with a
+            // caption read through EmbeddedStringLoader.
             HistogramIntervalsSource = new ObservableCollection<ValueViewModel<AllPriceInterval>>(new[]
             {
-                new ValueViewModel<AllPriceInterval>((AllPriceInterval)4, EmbeddedStringLoader.Lookup(1805368396)),
-                new ValueViewModel<AllPriceInterval>((AllPriceInterval)5, EmbeddedStringLoader.Lookup(1805368354)),
-                new ValueViewModel<AllPriceInterval>((AllPriceInterval)3, EmbeddedStringLoader.Lookup(1805368365)),
-                new ValueViewModel<AllPriceInterval>((AllPriceInterval)6, EmbeddedStringLoader.Lookup(1805368320)),
-                new ValueViewModel<AllPriceInterval>((AllPriceInterval)2, EmbeddedStringLoader.Lookup(1805368336)),
-                new ValueViewModel<AllPriceInterval>((AllPriceInterval)7, EmbeddedStringLoader.Lookup(1805368548)),
-                new ValueViewModel<AllPriceInterval>((AllPriceInterval)1, EmbeddedStringLoader.Lookup(1805328655))
+                new ValueViewModel<AllPriceInterval>(AllPriceInterval.CurrentDay, EmbeddedStringLoader.Lookup(1805368396)),
+                new ValueViewModel<AllPriceInterval>(AllPriceInterval.LastDay, EmbeddedStringLoader.Lookup(1805368354)),
+                new ValueViewModel<AllPriceInterval>(AllPriceInterval.CurrentWeek, EmbeddedStringLoader.Lookup(1805368365)),
+                new ValueViewModel<AllPriceInterval>(AllPriceInterval.LastWeek, EmbeddedStringLoader.Lookup(1805368320)),
+                new ValueViewModel<AllPriceInterval>(AllPriceInterval.CurrentMonth, EmbeddedStringLoader.Lookup(1805368336)),
+                new ValueViewModel<AllPriceInterval>(AllPriceInterval.LastMonth, EmbeddedStringLoader.Lookup(1805368548)),
+                new ValueViewModel<AllPriceInterval>(AllPriceInterval.Contract, EmbeddedStringLoader.Lookup(1805328655))
             });
             chartViewSettings = favoriteTemplates;
             this.panelViewModel = panelViewModel;
