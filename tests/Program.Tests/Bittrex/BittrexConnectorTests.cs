@@ -50,7 +50,8 @@ public sealed class BittrexConnectorTests
 	/// <summary>
 	/// Connects, once more where the hub's transport never started: WebSocket4Net now and then opens the TCP
 	/// connection and sends no handshake (about one connect in forty here), and the connector then reports the
-	/// hub's "stopped before it could be started" once the negotiated transport timeout has passed.
+	/// hub's "stopped before it could be started" once the negotiated transport timeout has passed, or the
+	/// transport's error and the long polling fallback's 404 (the stand-in serves the hub over WebSockets only).
 	/// </summary>
 	private static ConcurrentQueue<Exception> Connect(BittrexConnector connector)
 	{
@@ -58,7 +59,7 @@ public sealed class BittrexConnectorTests
 		connector.Error += errors.Enqueue;
 		connector.Connect();
 		WaitUntil(() => connector.IsConnected || !connector.IsConnecting && errors.Any());
-		if (!connector.IsConnected && errors.All(e => e is OperationCanceledException))
+		if (!connector.IsConnected && errors.All(e => e is null or OperationCanceledException or Microsoft.AspNet.SignalR.Client.HttpClientException))
 		{
 			// the failed attempt stops its hub client right after reporting the error
 			Thread.Sleep(500);
