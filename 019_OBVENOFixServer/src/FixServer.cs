@@ -323,6 +323,10 @@ public class FixServer : BaseLoggerSource
 	/// <param name="msgType">Message id</param>
 	protected void Process(FixSession client, string msgType, Message fixMessage)
 	{
+		// Until its logon is accepted a session has no id, and only a logon is taken from it.
+		if (client.Id is null && msgType != QuickFix.FIX44.Logon.MsgType)
+			return;
+
 		switch (msgType)
 		{
 			case QuickFix.FIX44.Logon.MsgType:

@@ -86,6 +86,36 @@ public sealed class FixServerTests : IDisposable
     }
 
     [Fact]
+    public void AnOrderBeforeTheLogon_ReachesNoOrderHandler_AndOneAfterItCarriesTheClient()
+    {
+        var orders = new BlockingCollection<OrderRegisterReq>();
+        _server.OrderRegisterRequest += orders.Add;
+        using var tcp = new System.Net.Sockets.TcpClient("127.0.0.1", _port1);
+        var seq = 0UL;
+        void Send(Message message)
+        {
+            message.Header.SetField(new QuickFix.Fields.SenderCompID("fund1"));
+            message.Header.SetField(new QuickFix.Fields.TargetCompID("SERVER"));
+            message.Header.SetField(new QuickFix.Fields.MsgSeqNum(++seq));
+            message.Header.SetField(new QuickFix.Fields.SendingTime(DateTime.UtcNow));
+            tcp.GetStream().Write(System.Text.Encoding.ASCII.GetBytes(message.ConstructString()));
+        }
+        var order = new QuickFix.FIX44.NewOrderSingle(new("7"), new("AAPL"), new(QuickFix.Fields.Side.BUY), new(DateTime.UtcNow), new(QuickFix.Fields.OrdType.LIMIT))
+        {
+            Account = new("fund1"), SecurityExchange = new("NASDAQ"), Price = new(150m), OrderQty = new(1m),
+        };
+
+        Send(order);
+        Assert.False(orders.TryTake(out _, TimeSpan.FromSeconds(3)));
+
+        Send(new QuickFix.FIX44.Logon(new(0), new(30)) { Username = new("fund1"), Password = new("run-pass") });
+        Assert.True(_logins.TryTake(out _, Wait));
+        Send(order);
+        Assert.True(orders.TryTake(out var request, Wait));
+        Assert.Equal(("fund1", 7L), (request.Client?.SenderId, request.Order.UserExtId));
+    }
+
+    [Fact]
     public void TheFixConnectorInObvenoMode_LogsOnAndGetsTheSecurityListAndItsTrades()
     {
         var security = new Security { Code = "AAPL", Exchange = "NASDAQ", Type = SecType.Stock, TickSize = 0.01m, LotSize = 1 };
