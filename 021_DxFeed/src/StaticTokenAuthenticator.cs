@@ -28,8 +28,8 @@ sealed class StaticTokenAuthenticator : IDxFeedAuthenticator
     }
     public (string, System.Collections.Generic.ICollection<string>) GetToken()
     {
-        // Logs the token itself in the user field, unlike the HTTP variant, which logs the login.
-        LoggerHelper.LogInfo(logger, "DxFeed auth token request, user={0}", GetStaticToken());
+        // There is no login to log here, and the token itself is a secret, so neither goes to the log.
+        LoggerHelper.LogInfo(logger, "DxFeed auth token request, static token");
         return (GetStaticToken(), Array.Empty<string>());
     }
 }
