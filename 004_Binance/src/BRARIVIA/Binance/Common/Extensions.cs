@@ -165,15 +165,16 @@ namespace BRARIVIA.Binance.Common
         /// <exception cref="ArgumentOutOfRangeException">If <paramref name="source"/> is unknown</exception>
         public static OrderStates ToOrderState(this ExecutionTypes source)
         {
-            // A trade execution maps to done even on a partial fill, and an expiry maps to failed
-            // here while the status mapping treats it as done.
+            // A trade execution keeps the order active, as a partial fill leaves it working; the
+            // order status tells when it is filled. An expiry maps to failed here while the status
+            // mapping treats it as done.
             return source switch
             {
                 ExecutionTypes.New => OrderStates.Active,
                 ExecutionTypes.Canceled => OrderStates.Done,
                 ExecutionTypes.Replaced => OrderStates.Done,
                 ExecutionTypes.Rejected => OrderStates.Failed,
-                ExecutionTypes.Trade => OrderStates.Done,
+                ExecutionTypes.Trade => OrderStates.Active,
                 ExecutionTypes.Expired => OrderStates.Failed,
                 _ => throw new ArgumentOutOfRangeException(nameof(source), source, "Unknown execution type")
             };
