@@ -166,8 +166,7 @@ namespace BRARIVIA.Binance.Common
         public static OrderStates ToOrderState(this ExecutionTypes source)
         {
             // A trade execution keeps the order active, as a partial fill leaves it working; the
-            // order status tells when it is filled. An expiry maps to failed here while the status
-            // mapping treats it as done.
+            // order status tells when it is filled. An expiry maps to done, as in the status mapping.
             return source switch
             {
                 ExecutionTypes.New => OrderStates.Active,
@@ -175,7 +174,7 @@ namespace BRARIVIA.Binance.Common
                 ExecutionTypes.Replaced => OrderStates.Done,
                 ExecutionTypes.Rejected => OrderStates.Failed,
                 ExecutionTypes.Trade => OrderStates.Active,
-                ExecutionTypes.Expired => OrderStates.Failed,
+                ExecutionTypes.Expired => OrderStates.Done,
                 _ => throw new ArgumentOutOfRangeException(nameof(source), source, "Unknown execution type")
             };
         }
