@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 namespace BRARIVIA.Binance.Rest.Commands
 {
     /// <summary>
-    /// Recent rebate records for margin and futures, which share one sapi path.
+    /// Referral rebate overview for margin and futures, which share one fapi path.
     /// </summary>
     internal class GetRebateOverviewCommand : BaseCommand<GetRebateOverviewResponse>
     {
@@ -32,7 +32,7 @@ namespace BRARIVIA.Binance.Rest.Commands
         public override string GetCommand(ApiTypes apiType)
         {
             if (apiType == ApiTypes.Margin || apiType == ApiTypes.Futures)
-                return "/sapi/v1/apiReferral/rebate/recentRecord";
+                return "/fapi/v1/apiReferral/overview";
 
             throw new ArgumentOutOfRangeException(nameof(apiType), apiType, null);
         }
