@@ -7,9 +7,9 @@ using Utils.Common.Serialization;
 namespace BRARIVIA.Binance.WebSocket.Model
 {
     /// <summary>
-    /// Streamed futures event in which the "ac" and "ai" objects are both read as
-    /// FuturesTradePairConfiguration. Any property whose key is missing or null keeps its default
-    /// value.
+    /// Streamed futures event in which the "ac" object is read as FuturesTradePairConfiguration
+    /// and the "ai" object as FuturesAccountConfiguration. Any property whose key is missing or
+    /// null keeps its default value.
     /// </summary>
     internal class FuturesAccountConfigurationUpdateResponse : WebSocketResponse
     {
@@ -19,7 +19,7 @@ namespace BRARIVIA.Binance.WebSocket.Model
         private DateTime _eventTime;
         private DateTime _timeStamp;
         private FuturesTradePairConfiguration _tradePair;
-        private FuturesTradePairConfiguration _accountConfiguration;
+        private FuturesAccountConfiguration _accountConfiguration;
 
         [DataMember(Order = 1)]
         [JsonProperty(PropertyName = "e", NullValueHandling = NullValueHandling.Ignore)]
@@ -67,7 +67,7 @@ namespace BRARIVIA.Binance.WebSocket.Model
         /// </summary>
         [DataMember(Order = 5)]
         [JsonProperty(PropertyName = "ai", NullValueHandling = NullValueHandling.Ignore)]
-        public FuturesTradePairConfiguration AccountConfiguration 
+        public FuturesAccountConfiguration AccountConfiguration 
         {
             get { return _accountConfiguration; } 
             set { _accountConfiguration = value; }
