@@ -234,10 +234,9 @@ internal sealed class SecurityDataFeed
         var parsedVolume = data[7].ToInt32Invariant();
         var volume = parsedVolume.HasValue ? parsedVolume.GetValueOrDefault() : 0.0M;
 
-        // An ask is emitted only when a prior ask exists for this exchange, is not older, and at
-        // an equal time matches price and volume; otherwise the row is dropped and LastAsk stays
-        // unchanged.
-        if (repository.LastAsk == null || repository.LastAsk.Time < time || repository.LastAsk.Time == time && (repository.LastAsk.Price != price || repository.LastAsk.Volume != volume))
+        // An ask is dropped when the last ask for this exchange is newer, or at an equal time has
+        // the same price and volume; otherwise it is emitted and becomes LastAsk.
+        if (repository.LastAsk != null && (repository.LastAsk.Time > time || repository.LastAsk.Time == time && repository.LastAsk.Price == price && repository.LastAsk.Volume == volume))
             return;
 
         var marketDepth = new UniversalMarketData()
@@ -268,9 +267,9 @@ internal sealed class SecurityDataFeed
         var parsedVolume = data[5].ToInt32Invariant();
         var volume = parsedVolume.HasValue ? parsedVolume.GetValueOrDefault() : 0.0M;
 
-        // Same rule as the ask side: a bid passes only when LastBid exists, is not older, and at
-        // an equal time has the same price and volume.
-        if (repository.LastBid == null || repository.LastBid.Time < time || repository.LastBid.Time == time && (repository.LastBid.Price != price || repository.LastBid.Volume != volume))
+        // Same rule as the ask side: a bid is dropped when LastBid is newer, or at an equal time
+        // has the same price and volume.
+        if (repository.LastBid != null && (repository.LastBid.Time > time || repository.LastBid.Time == time && repository.LastBid.Price == price && repository.LastBid.Volume == volume))
             return;
 
         var marketDepth = new UniversalMarketData()
