@@ -455,6 +455,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
         if (validMarginCoinRequests?.Any() is true)
         {
             var validMarginCoinResponses = await Task.WhenAll(validMarginCoinRequests);
+            accs.Msg = accounts.Msg;
             var validMarginCoins =
                 supportedMarginCoins.Where(m => validMarginCoinResponses.Any(v => v.Data.MarginCoin == m));
             // The same balance filter is applied again, now restricted to coins confirmed by the
