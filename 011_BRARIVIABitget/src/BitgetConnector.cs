@@ -457,7 +457,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             var validMarginCoinResponses = await Task.WhenAll(validMarginCoinRequests);
             accs.Msg = accounts.Msg;
             var validMarginCoins =
-                supportedMarginCoins.Where(m => validMarginCoinResponses.Any(v => v.Data.MarginCoin == m));
+                supportedMarginCoins.Where(m => validMarginCoinResponses.Any(v => v.Data?.MarginCoin == m));
             // The same balance filter is applied again, now restricted to coins confirmed by the
             // account requests. If no coin qualifies, accs.Data stays unset and ProcessAccount
             // receives an empty response.
