@@ -30,10 +30,10 @@ internal sealed class SymbolRequest : TypedMessage<ResponseParser>
     protected internal override void AddParameters(Dictionary<string, string> parameters)
     {
         base.AddParameters(parameters);
-        // Each symbol is upper-cased and prefixed with a double quote, then joined with commas, so
-        // ["btcusd","ethusd"] becomes "BTCUSD,"ETHUSD. Throws if no symbols were set, because
-        // _symbols is then null.
-        parameters.Add("cid_or_gid", string.Join(",", _symbols.Select(o => "\"" + o.ToUpper())));
+        // Each symbol is upper-cased and prefixed with the trading pair's "t", then joined with
+        // commas, so ["btcusd","ethusd"] becomes tBTCUSD,tETHUSD. Throws if no symbols were set,
+        // because _symbols is then null.
+        parameters.Add("symbols", string.Join(",", _symbols.Select(o => "t" + o.ToUpper())));
     }
 }
 
