@@ -250,23 +250,23 @@ namespace SyveFen.Indicators.Clusters
                     }
 
                 foreach (var el in itemToRemove) _listOfProfilesWithExtendedLines.Remove(el);
+
+                if (_element == null)
+                    return;
+
+                var newticks = new List<Tick>();
+                foreach (var tick in ticks)
+                {
+                    var scale = Chart.Parameters.ChartScale;
+                    // Ticks are rescaled only when the chart scale is above 1, so they match the price
+                    // grid of the candles.
+                    var newTick = scale > 1 ? tick.ScaleIt(scale, Chart.Parameters.ScaleByLowerValue, false) : tick;
+                    newticks.Add(newTick);
+                }
+
+                _element.AddTick(newticks);
+                CalculateProfilesMaxVolume(_element);
             }
-
-            if (_element == null)
-                return;
-
-            var newticks = new List<Tick>();
-            foreach (var tick in ticks)
-            {
-                var scale = Chart.Parameters.ChartScale;
-                // Ticks are rescaled only when the chart scale is above 1, so they match the price
-                // grid of the candles.
-                var newTick = scale > 1 ? tick.ScaleIt(scale, Chart.Parameters.ScaleByLowerValue, false) : tick;
-                newticks.Add(newTick);
-            }
-
-            _element.AddTick(newticks);
-            CalculateProfilesMaxVolume(_element);
         }
 
         /// <summary>
