@@ -40,18 +40,18 @@ namespace OBVENO.Indicators.Technical
 
         protected override void OnCalculate(int bar, decimal value)
         {
-			// The indicator computes once per bar index, so later calls for the same bar are
-			// ignored and that bar's values stay as first computed.
-			if (_lastbar == bar)
-				return;
-			_lastbar = bar;
-
 			var candle = GetCandle(bar);
 			value = candle.Close;
 			
 			_ema.Calculate(bar, value);
 			_longema.Calculate(bar, value);
 			
+			// The averages follow every call, so each bar keeps its latest close; the signals
+			// are computed once per bar index, and later calls for the same bar are ignored.
+			if (_lastbar == bar)
+				return;
+			_lastbar = bar;
+
             // The lookback reads bar-3, so at least three earlier bars must exist; five are
             // required.
             if (bar < 5)
