@@ -73,6 +73,13 @@ namespace OBVENO.Indicators.Technical
 
 			var cCalc = CreateColorCalculator(0, max);
 
+			if (CalbeVanVisualType == CalbeVanVisualTypes.FullMode)
+			{
+				// In full mode every row's bar is scaled to the heatmap's maximum; the colour
+				// calculator keeps the scale it was built with.
+				max = _maxHeatmapVolume;
+			}
+
 			for (var price = highPrice; price >= lowPrice; price -= this.ChartInfo.PriceChartContainer.Step)
 			{
 				// A jump of more than one step breaks the chain of cached row edges, so the next
@@ -120,13 +127,6 @@ namespace OBVENO.Indicators.Technical
 						var lineH = (int)Math.Min(width, t.Volume * width / max);
 
 						var lineRectangle = new Rectangle(left, yy, lineH, hh);
-
-						if (CalbeVanVisualType == CalbeVanVisualTypes.FullMode)
-						{
-							// This change to max only affects later rows; the colour calculator
-							// already holds the scale it was built with.
-							max = _maxHeatmapVolume;
-						}
 
 						var c = CustomDomColorScheme ? histogramColor : cCalc.GetColorAndHeight(heatmapSampler, t.IsAsk, t.Volume, 0).Item1;
 
