@@ -110,11 +110,11 @@ public class BigTrade : IEntity
 		// ask, the ask check wins, and if neither quote matches it stays Between.
 		if (PrevAsk != null && trade.Price >= PrevAsk.Price)
 		{
-			m_direction = TradeDirections.Sell;
+			m_direction = TradeDirections.Buy;
 		}
 		else if (PrevBid != null && trade.Price <= PrevBid.Price)
 		{
-			m_direction = TradeDirections.Buy;
+			m_direction = TradeDirections.Sell;
 		}
 
 		// A locked book, with ask equal to bid, always resolves to Between.

@@ -77,5 +77,20 @@ namespace Program.Tests.Core
             var error = Assert.Throws<OverflowException>(() => storage.Save(Day.Date, At(contract, 0, 6000m, 5_000_000_000m)));
             Assert.Contains("ESZ6", error.Message);
         }
+
+        [Fact]
+        public void A_big_trade_of_a_between_trade_at_the_ask_is_a_buy_and_at_the_bid_a_sell()
+        {
+            var contract = CreateContract();
+            BigTrade Of(decimal price)
+            {
+                var big = new BigTrade { PrevAsk = new MarketDepth { Type = MarketDataTypes.Ask, Price = 6000.25m }, PrevBid = new MarketDepth { Type = MarketDataTypes.Bid, Price = 6000m } };
+                big.AddTrade(At(contract, 0, price, 1, TradeDirections.Between));
+                return big;
+            }
+
+            Assert.Equal(TradeDirections.Buy, Of(6000.25m).Direction);
+            Assert.Equal(TradeDirections.Sell, Of(6000m).Direction);
+        }
     }
 }
