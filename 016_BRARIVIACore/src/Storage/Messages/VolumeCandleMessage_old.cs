@@ -33,8 +33,9 @@ namespace BRARIVIA.Core.Storage.Messages
 
 			public VolumeCandleMessage_old(int headerSize) : this()
 			{
-				// The buffer holds only the header and the root block.
-				this.WrapForEncode(new DirectBuffer(headerSize + Block_Length), headerSize);
+				// The buffer holds the header, the root block and the price group's header, so an
+				// empty group can be encoded; entries need a buffer sized by their count.
+				this.WrapForEncode(new DirectBuffer(headerSize + Block_Length + PriceInfosGroup.SbeHeaderSize), headerSize);
 			}
 
 			public ushort BlockLength
