@@ -107,8 +107,8 @@ namespace BRARIVIA.Docking.Factories {
             }
             panel.CaptionTemplate = config.CaptionTemplate;
             panel.TargetName = ToTargetName(config.Region);
-            // This makes every initialized panel visible, which overrides the DefaultVisible value
-            // set by CreateSinglePanel before this call.
+            // This makes every initialized panel visible; CreateSinglePanel applies the config's
+            // DefaultVisible value afterwards.
             panel.SetIsVisible(true);
             // Every panel gets a fresh GUID id and a name built from it, for example "panel"
             // followed by the GUID text; CreateSinglePanel overwrites both afterwards with values
@@ -194,8 +194,8 @@ namespace BRARIVIA.Docking.Factories {
             // identity across runs, unlike the GUID ids of ordinary panels. A null key fails when
             // Replace is called.
             var panel = new SinglePanelViewModel(config.Key);
-            panel.SetIsVisible(config.DefaultVisible);
             this.InitializePanel(panel, config, parentViewModel);
+            panel.SetIsVisible(config.DefaultVisible);
             panel.Id = config.Key;
             panel.Name = "panel" + config.Key.Replace('.', '_');
             this.InitializeView(config, panel);
