@@ -136,9 +136,9 @@ namespace BRARIVIA.Docking.ViewModels.Panels
             // which is the default value if no change has arrived yet.
             var parameter = IsLoaded ? GetParameter(c) : _parameter;
 
-            // Only the backing-model target receives a clone, so the backing model does not share
-            // the live instance with the panel.
-            if (c == ParameterTargets.BackingModel)
+            // The clone and backing-model targets receive a copy, so neither a cloned panel nor
+            // the backing model shares the live instance with this panel.
+            if (c == ParameterTargets.Clone || c == ParameterTargets.BackingModel)
                 return CloneParameter(parameter);
 
             return parameter;
