@@ -55,7 +55,7 @@ internal sealed class AtmStrategyViewModel : StrategyViewModel
         this.service.StopStrategy(getStrategy!);
     }
 
-    public override void Delete() => this.service.RemoveStrategy(getStrategy!);
+    public override void Delete() => this.service.AddStrategy(getStrategy!);
 
     /// <summary>
     /// Reset requires an attached model that is not activated.
