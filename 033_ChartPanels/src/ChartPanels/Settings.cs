@@ -24,16 +24,15 @@ namespace ChartPanels
             if (defaultViewInfo is not EditorColumn column)
                 return editor;
 
-            // Any editor the base already returned as a ComboBoxEdit is used unchanged.
-            if (editor is ComboBoxEdit)
+            // Only a ComboBoxEdit from the base call takes the enum's values; any other editor is
+            // used unchanged.
+            if (editor is not ComboBoxEdit)
                 return editor;
 
             var valueType = column.Owner.ValueType;
             // Nullable enums list the underlying enum's values; a null entry is not added.
             var enumType = Nullable.GetUnderlyingType(valueType) ?? valueType;
-            // Uses the settings' Editor instead of the editor from the base call; this cast fails
-            // if it is not a ComboBoxEdit.
-            var comboBox = (ComboBoxEdit)Editor;
+            var comboBox = (ComboBoxEdit)editor;
             comboBox.ItemsSource = Enum.GetValues(enumType);
             return comboBox;
         }
