@@ -178,9 +178,10 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 
 	    ReportState(ReplayStates.Initializing);
 
+	    var workTask = m_workCompletionSource.Task;
 	    StartWorkerThread();
 
-	    await m_workCompletionSource.Task;
+	    await workTask;
 	}
 	catch
 	{
@@ -245,8 +246,9 @@ internal sealed class ReplayDataFeed : BaseLoggerSource
 		From, To, MarketDataType);
 	    m_loadingCompletionSource = new TaskCompletionSource<ItemSet>();
 	    m_loadingCancellationToken = cancellationToken;
+	    var loadingTask = m_loadingCompletionSource.Task;
 	    DataSubscribe(subscriptions, cancellationToken);
-	    return m_loadingCompletionSource.Task;
+	    return loadingTask;
 	}
 	catch
 	{
