@@ -88,22 +88,22 @@ internal sealed class StrategyManager : BaseLoggerSource, IStrategyCollection, I
 
     public void AddStrategyAddedHandler(Action<OrderRoutingContext> handler)
     {
-        this.StrategyRemoved += handler;
+        this.StrategyAdded += handler;
     }
 
     public void RemoveStrategyAddedHandler(Action<OrderRoutingContext> handler)
     {
-        this.StrategyRemoved -= handler;
+        this.StrategyAdded -= handler;
     }
 
     public void AddStrategyRemovedHandler(Action<OrderRoutingContext> handler)
     {
-        this.StrategyAdded += handler;
+        this.StrategyRemoved += handler;
     }
 
     public void RemoveStrategyRemovedHandler(Action<OrderRoutingContext> handler)
     {
-        this.StrategyAdded -= handler;
+        this.StrategyRemoved -= handler;
     }
 
     public void AddPositionOpenedHandler(Action<Portfolio, Security, TPlusLimits?, IATMStrategy?> handler)
