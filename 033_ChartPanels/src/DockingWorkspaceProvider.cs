@@ -33,9 +33,9 @@ internal sealed class DockingWorkspaceProvider : WorkspaceProvider
 
     /// <summary>
     /// Reports true when the panels pass either check, and CheckWorkspace then flags
-    /// EmptyLayoutString.
+    /// MayBeLongLoad.
     /// </summary>
-    private bool HasEmptyLayout(WorkspaceSettings workspace, XtraDocument document)
+    private bool MayBeLongLoad(WorkspaceSettings workspace, XtraDocument document)
     {
         if (workspace.Panels.HasEnoughWeight())
         {
@@ -109,9 +109,9 @@ internal sealed class DockingWorkspaceProvider : WorkspaceProvider
         // A blank layout string is checked as an empty document instead of being parsed.
         var document = layoutString.IsNullOrWhiteSpace() ? new XtraDocument() : documentParser.FromString(layoutString);
 
-        if (HasEmptyLayout(workspace, document))
+        if (MayBeLongLoad(workspace, document))
         {
-            problems |= WorkspaceProblems.EmptyLayoutString;
+            problems |= WorkspaceProblems.MayBeLongLoad;
         }
 
         if (HasMissedLayouts(workspace))
