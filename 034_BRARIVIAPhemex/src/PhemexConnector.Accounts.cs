@@ -126,13 +126,6 @@ namespace BRARIVIA.Phemex
 
             foreach (var orderPush in push.OrdersP)
             {
-                // Order pushes with side "Sell" are skipped, so only other sides reach order and
-                // trade processing.
-                if (orderPush.Side == "Sell")
-                {
-                    continue;
-                }
-
                 this.ProcessHedgedOrder(orderPush);
 
                 // A trade is reported only when executed quantity is not the string "0".
