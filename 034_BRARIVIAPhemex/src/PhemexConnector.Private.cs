@@ -238,11 +238,6 @@ public partial class PhemexConnector
 
         foreach (var order in push.Orders)
         {
-            // Sell-side orders in contract pushes are skipped entirely; neither orders nor
-            // positions are updated from them.
-            if (order.Side == WS_CONST.RPL_SIDE_SELL)
-                continue;
-
             UpdateOrder(order);
 
             // Positions are only touched when the order has filled quantity.

@@ -15,7 +15,7 @@ namespace BRARIVIA.Phemex.WsMessages
     public static class WS_CONST
     {
         public const string PUSH_ACTION_SNAPSHOT = "snapshot";
-        /// <summary>The side of an order entry the account push skips: a sell one.</summary>
+        /// <summary>The side a sell order entry carries.</summary>
         public const string RPL_SIDE_SELL = "Sell";
     }
 

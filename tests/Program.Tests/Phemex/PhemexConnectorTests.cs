@@ -179,11 +179,13 @@ public sealed class PhemexConnectorTests
 		Assert.Equal((1m, 0.02m, 0.009m), (contract.Balance, contract.BlockedMargin, contract.ClosedPnL));
 		var spot = connector.Portfolios.Single(p => p.AccountID == "USDT-S");
 		Assert.Equal((1520m, 20m), (spot.Balance, spot.BlockedMargin));
-		// the push's buy order, placed outside the platform, by its exchange id: its state from the push's
-		// status, its side, price, quantity and what is left of it (the push's sell entry is skipped)
-		WaitUntil(() => connector.Orders.Any());
+		// the push's orders, placed outside the platform, by their exchange ids: their state from the push's
+		// status, their side, price, quantity and what is left of them; a sell entry as well as a buy one
+		WaitUntil(() => connector.Orders.Count() == 2);
 		var order = connector.Orders.Single(o => o.Id == "ord-77");
 		Assert.Equal((OrderStates.Active, OrderDirections.Buy, 34000m, 20m, 15m), (order.State, order.Direction, order.Price, order.QuantityToFill, order.Unfilled));
+		var sell = connector.Orders.Single(o => o.Id == "ord-78");
+		Assert.Equal((OrderStates.Done, OrderDirections.Sell, 30m), (sell.State, sell.Direction, sell.QuantityToFill));
 		connector.Disconnect();
 	}
 
