@@ -39,6 +39,15 @@ public sealed class PhemexMessageRulesTests
 	}
 
 	[Fact]
+	public void Contract_order_values_beyond_the_int_range_are_read()
+	{
+		// 25 BTC filled and 30 BTC left, in the push's 1e-8 units
+		var push = Assert.IsType<WsContractPush>(Read("""{"accounts":[],"orders":[{"orderID":"ord-1","symbol":"BTCUSD","side":"Buy","execValueEv":2500000000,"leavesValueEv":3000000000}],"positions":[],"sequence":1,"type":"incremental"}"""));
+
+		Assert.Equal((2500000000L, 3000000000L), (push.Orders[0].ExecValueEv, push.Orders[0].LeavesValueEv));
+	}
+
+	[Fact]
 	public void Answer_with_no_error_is_a_subscription_result()
 	{
 		var answer = Assert.IsType<WsResponse<SubscriptionResult>>(Read("""{"error":null,"id":1000,"result":{"status":"success"}}"""));

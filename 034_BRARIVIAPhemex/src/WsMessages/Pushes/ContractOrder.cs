@@ -113,8 +113,8 @@ public class ContractOrder
     public decimal DisplayQty { get; set; }
 
     /// <summary>
-    /// Also int, like ExecValueEv and LeavesValueEv, so the same range limit applies to fees and
-    /// values that fit in the decimal fields.
+    /// Int, unlike ExecValueEv and LeavesValueEv, so a fee outside the int range makes
+    /// deserialization throw.
     /// </summary>
     [JsonProperty("execFeeEv")]
     public int ExecFeeEv { get; set; }
@@ -139,7 +139,7 @@ public class ContractOrder
     public string ExecStatus { get; set; }
 
     [JsonProperty("execValueEv")]
-    public int ExecValueEv { get; set; }
+    public long ExecValueEv { get; set; }
 
     [JsonProperty("feeRateEr")]
     public int FeeRateEr { get; set; }
@@ -148,7 +148,7 @@ public class ContractOrder
     public decimal? LeavesQty { get; set; }
 
     [JsonProperty("leavesValueEv")]
-    public int LeavesValueEv { get; set; }
+    public long LeavesValueEv { get; set; }
 
     [JsonProperty("message")]
     public string Message { get; set; }
