@@ -384,12 +384,12 @@ public sealed class SpreadSeries : BaseLoggerSource
         {
           var replace = EmbeddedStringLoader.Lookup(1805383597) + inst.InstrumentId.ToString(CultureInfo.InvariantCulture);
           replace = replace.Replace('-', '~');
-          // A duplicate key is not re-added, and in that case the text at pos is left as it is.
+          // A duplicate key is not re-added, but the text at pos is still replaced.
           if (!_symbols.ContainsKey(replace))
           {
             _symbols.Add(replace, inst);
-            SetLowerFormula(GetLowerFormula().Remove(pos, fl).Insert(pos, replace));
           }
+          SetLowerFormula(GetLowerFormula().Remove(pos, fl).Insert(pos, replace));
         }
       }
     }
