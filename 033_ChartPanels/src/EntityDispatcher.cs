@@ -126,11 +126,12 @@ sealed class EntityDispatcher : BaseLoggerSource, IMessageQueue<IEntity>
 			}
 			catch (Exception e) { this.LogError("SyncThr", e, true); }
 		}
-		// Queues are cleared after the loop, so anything still pending at stop is discarded.
-		thr = null;
+		// Queues are cleared after the loop, so anything still pending at stop is discarded. thr is
+		// cleared last, so a new Start cannot begin before this run has let go of cts and the queues.
 		cts = null;
 		priorityBc.Clear();
 		bc.Clear();
+		thr = null;
 		this.LogInfo("Queuer stopped");
 	}
 

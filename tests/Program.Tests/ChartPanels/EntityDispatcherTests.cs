@@ -39,5 +39,35 @@ namespace Program.Tests.ChartPanels
             dispatcher.EnqueueEntity(entity);
             Assert.False(seen.TryTake(out _, 200));
         }
+
+        [Fact]
+        public void A_restart_once_the_old_run_has_let_go_keeps_what_is_queued_for_the_new_run()
+        {
+            var connector = DispatchProxy.Create<IDataFeedConnector, Nothing>();
+            var old = DispatchProxy.Create<IEntity, Nothing>();
+            var fresh = DispatchProxy.Create<IEntity, Nothing>();
+            var busy = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var seen = new BlockingCollection<IEntity>();
+            var dispatcher = new EntityDispatcher();
+
+            dispatcher.Start(connector, e => { busy.Set(); release.Wait(); });
+            dispatcher.EnqueueEntity(old);
+            Assert.True(busy.Wait(5000));
+            // a long backlog keeps the stopping run busy discarding it
+            for (int i = 0; i < 1_000_000; i++) dispatcher.EnqueueEntity(old);
+            dispatcher.Stop(connector);
+            release.Set();
+
+            while (true)
+            {
+                try { dispatcher.Start(connector, seen.Add); break; }
+                catch (InvalidOperationException) { }
+            }
+            dispatcher.EnqueueEntity(fresh);
+
+            Assert.True(seen.TryTake(out var first, 5000));
+            Assert.Same(fresh, first);
+        }
     }
 }
