@@ -156,7 +156,7 @@ internal abstract class EntityRegistryBase<TItem> : BaseLoggerSource, IItemSourc
     {
       this.items[key] = item;
       if (notify)
-        this.itemRemoved?.Invoke(item);
+        this.itemChanged?.Invoke(item);
     }
   }
 
@@ -166,14 +166,14 @@ internal abstract class EntityRegistryBase<TItem> : BaseLoggerSource, IItemSourc
     this.items.Remove(key);
     if (!notify)
       return;
-    this.itemChanged?.Invoke(item);
+    this.itemRemoved?.Invoke(item);
   }
 
   protected void NotifyUpdated(TItem item, bool notify)
   {
     if (!notify)
       return;
-    this.itemRemoved?.Invoke(item);
+    this.itemChanged?.Invoke(item);
   }
 
   private static string GetKey(TItem item)
