@@ -26,7 +26,7 @@ sealed class MarketDepthSnapshot : IEntity
 		_depths = depths;
 	}
 
-	public EntityTypes EntityType => EntityTypes.MarketDepth;
+	public EntityTypes EntityType => EntityTypes.MarketDepthSnapshot;
 
 	public Contract Contract => _contract;
 
