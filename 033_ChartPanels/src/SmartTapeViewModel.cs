@@ -2095,13 +2095,16 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
 
     private readonly struct TradeKey : IEquatable<TradeKey>, IComparable<TradeKey>
     {
+        private static long lastOrder;
         private readonly BigTrade trade;
         private readonly DateTime time;
+        private readonly long order;
 
         public TradeKey(BigTrade trade)
         {
             this.trade = trade;
             time = DateTime.Now;
+            order = Interlocked.Increment(ref lastOrder);
         }
 
         public BigTrade Trade() => trade;
@@ -2124,10 +2127,9 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
         /// <summary>
         /// Keys order by the moment the key was created, not by trade time, so the sorted volume
         /// maps keep insertion order and the first key is always the oldest. Two keys made in the
-        /// same clock tick compare equal, and a SortedDictionary then treats them as one key, so
-        /// the later write replaces the earlier entry.
+        /// same clock tick are ordered by creation, so each stays a separate entry.
         /// </summary>
-        public int CompareTo(TradeKey other) => Time().CompareTo(other.Time());
+        public int CompareTo(TradeKey other) => Time() != other.Time() ? Time().CompareTo(other.Time()) : order.CompareTo(other.order);
     }
 
     private sealed class PendingTrade
