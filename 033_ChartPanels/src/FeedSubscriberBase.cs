@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using OBVENO.DataFeedsCore;
+using Utils.Common.Collections.Synchronized;
 
 /// <summary>
 /// Tracks connectors chosen by ShouldTrack and reports through EnabledChanged whether any tracked
@@ -9,6 +10,7 @@ using OBVENO.DataFeedsCore;
 internal abstract class FeedSubscriberBase : IToggleable
 {
     private readonly IConnectorManager _connectorManager;
+    private readonly SyncDictionary<IDataFeedConnector, Action<Exception>> _errorHandlers = new();
     private bool _isActive;
 
     private event Action<bool>? EnabledChanged;
@@ -56,11 +58,13 @@ internal abstract class FeedSubscriberBase : IToggleable
     }
 
     /// <summary>
-    /// Subscribes to manager events before attaching existing connectors; each call subscribes
-    /// again, so calling Reset twice attaches handlers twice.
+    /// Subscribes to manager events before attaching existing connectors; each call replaces the
+    /// earlier subscription, so calling Reset twice does not attach handlers twice.
     /// </summary>
     public void Reset()
     {
+        _connectorManager.RemoveConnectorConnected(OnConnectorAdded);
+        _connectorManager.RemoveConnectorDisconnected(OnConnectorRemoved);
         _connectorManager.AddConnectorConnected(OnConnectorAdded);
         _connectorManager.AddConnectorDisconnected(OnConnectorRemoved);
         AttachExisting(_connectorManager);
@@ -87,12 +91,15 @@ internal abstract class FeedSubscriberBase : IToggleable
             return;
 
         // Attaching alone does not refresh the state; it changes only on the next Connected or
-        // Disconnected event or an explicit refresh.
+        // Disconnected event or an explicit refresh. A connector reported again keeps one set of
+        // handlers; the error handler is kept per connector so OnConnectorRemoved can remove it.
+        connector.Connected -= RefreshConnectionState;
         connector.Connected += RefreshConnectionState;
+        connector.Disconnected -= RefreshConnectionState;
         connector.Disconnected += RefreshConnectionState;
-        // This lambda is never removed in OnConnectorRemoved, so errors from a removed connector
-        // still reach OnConnectorError.
-        connector.Error += exception => OnConnectorError(connector, exception);
+        var errorHandler = _errorHandlers.GetOrAdd(connector, c => exception => OnConnectorError(c, exception));
+        connector.Error -= errorHandler;
+        connector.Error += errorHandler;
         OnConnectorAttached(connector);
     }
 
@@ -103,6 +110,7 @@ internal abstract class FeedSubscriberBase : IToggleable
 
         connector.Connected -= RefreshConnectionState;
         connector.Disconnected -= RefreshConnectionState;
+        connector.Error -= _errorHandlers.TryGetAndRemove(connector);
         OnConnectorDetached(connector);
     }
 
