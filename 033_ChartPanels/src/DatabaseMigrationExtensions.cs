@@ -20,7 +20,7 @@ internal static class DatabaseMigrationExtensions {
             return true;
 
         var dbPath = oldPath;
-        if (oldPath.StartsWith("\\\\?\\"))
+        if (!oldPath.StartsWith("\\\\?\\"))
             oldPath = "\\\\?\\" + oldPath;
 
         using IDatabaseManager db = new DatabaseManager(LinqToDB.Data.DataConnection.GetDataProvider("SQLite.MS"), "Data Source=" + oldPath);
