@@ -111,6 +111,7 @@ internal sealed class PositionViewModel : EditableViewModel<OBVENO.DataFeedsCore
 
         // All risk values stay null when the model or its Risk is null. A bound view can treat
         // null as "not reported" rather than as zero.
+        HasRiskInfo  = model?.Risk != null;
         Leverage     = model?.Risk?.Leverage;
         IsIsolated   = model?.Risk?.IsIsolated;
         Margin           = model?.Risk?.Margin;
