@@ -928,12 +928,14 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
     {
         lock (volumes)
         {
-            // When an entry already sits under an equal key, its old volume is taken off the total
-            // before the new one is added, so the total never counts one key twice. For example,
-            // an old value of 5 followed by a new value of 8 gives total − 5 + 8.
-            if (volumes.TryGetValue(key, out var previous))
+            // When the trade already has an entry (an update), its old volume is taken off the
+            // total and its own entry is rewritten, so the total never counts one trade twice. For
+            // example, an old value of 5 followed by a new value of 8 gives total − 5 + 8.
+            var existing = volumes.Keys.FirstOrDefault(k => k.Equals(key));
+            if (existing.Trade() != null)
             {
-                total -= previous;
+                total -= volumes[existing];
+                key = existing;
             }
 
             volumes[key] = key.Volume;
