@@ -25,7 +25,7 @@ public class SetLeverageRequest : RequestBody
 	public SetLeverageRequest(int leverage)
 	{
 		// The path must match what is signed and sent, or the exchange rejects the request.
-		base.RequestUrl = "/api/v4/collateral-trading/adjust_leverage";
+		base.RequestUrl = "/" + RestUrls.UrlSetLeverage;
 		Leverage = leverage;
 	}
 }

@@ -139,7 +139,9 @@ public sealed class WhitebitConnectorTests
 
 		Assert.True(connector.ChangeMarginParametersAsync(connector.Positions.Single(), null, 5).Wait(Wait));
 
-		Assert.Equal(5, (int)Payload(server, "POST /api/v4/collateral-trading/adjust_leverage")["leverage"]);
+		// it goes to the exchange's leverage endpoint (RestUrls.UrlSetLeverage), the path its signed body names
+		var payload = Payload(server, "POST /api/v4/collateral-account/leverage");
+		Assert.Equal((5, "/api/v4/collateral-account/leverage"), ((int)payload["leverage"], (string)payload["request"]));
 		connector.Disconnect();
 	}
 
