@@ -145,11 +145,11 @@ namespace BRARIVIA.Phemex
 		{
 			try
 			{
-				// A snapshot clears the entire builder, not only this security, before the new
-				// levels are tracked.
+				// A snapshot clears this security's book, and only it, before the new levels are
+				// tracked.
 				if (depth.Type == "snapshot")
 				{
-					_domBuilder.Clear();
+					_domBuilder.Clear(securityId);
 				}
 				DateTime time = PhemexExtensions.FromUnixNs(depth.Timestamp);
 				DomBuilder.DomChangesTracker tracker = _domBuilder.BeginChanges(securityId);

@@ -40,6 +40,13 @@ namespace OBVENO.DataFeedsCore.Dom
                 _books.Clear();
         }
 
+        /// <summary>Forgets the book of <paramref name="securityId"/>.</summary>
+        public void Clear(string securityId)
+        {
+            lock (_books)
+                _books.Remove(securityId);
+        }
+
         internal sealed class Book
         {
             public readonly SortedDictionary<decimal, MarketDepth> Bids = new SortedDictionary<decimal, MarketDepth>(DescendingComparer.Instance);

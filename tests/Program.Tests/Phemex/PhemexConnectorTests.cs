@@ -166,6 +166,27 @@ public sealed class PhemexConnectorTests
 		connector.Disconnect();
 	}
 
+	private static void Depth(PhemexConnector connector, string symbol, string type, long[][] asks)
+		=> typeof(PhemexConnector).GetMethod("ProcessDepth", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(connector,
+			new object[] { symbol, (1m, 1m), new BRARIVIA.Phemex.WsMessages.Pushes.WsDepthPush { Symbol = symbol, Type = type, Book = new() { Asks = asks } } });
+
+	[Fact]
+	public void A_book_snapshot_of_one_security_keeps_the_book_of_another()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Connected(server, null);
+		var depths = new ConcurrentQueue<string>();
+		connector.MarketDepthsUpdate += d => depths.Enqueue(string.Join(", ", d.Select(x => $"{x.Security.Code} {x.Type} {x.Volume}@{x.Price}")));
+
+		Depth(connector, "BTCUSD", "snapshot", new[] { new[] { 35001L, 100L } });
+		Depth(connector, "BTCUSDT", "snapshot", new[] { new[] { 35002L, 3L } });
+		// BTCUSD's level leaves its book, which BTCUSDT's snapshot left as it was
+		Depth(connector, "BTCUSD", "incremental", new[] { new[] { 35001L, 0L } });
+
+		Assert.Equal(new[] { "BTCUSD Ask 100@35001", "BTCUSDT Ask 3@35002", "BTCUSD Ask 0@35001" }, depths);
+		connector.Disconnect();
+	}
+
 	[Fact]
 	public void The_account_push_gives_the_portfolios_the_position_and_the_orders_states()
 	{
