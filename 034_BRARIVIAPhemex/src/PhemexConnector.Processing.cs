@@ -325,8 +325,8 @@ namespace BRARIVIA.Phemex
 				v.Time = data.TransactTimeNs.FromUnixNs();
 				v.OrderDirection = data.Side == "Sell" ? OrderDirections.Sell : OrderDirections.Buy;
 				v.Portfolio = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == portfolioId);
-				v.Volume = PhemexExtensions.ObjToDecimal(data.CumQty);
-				v.Price = data.PriceEp * scales.Ep;
+				v.Volume = PhemexExtensions.ObjToDecimal(data.ExecQty);
+				v.Price = data.ExecPriceEp * scales.Ep;
 				// The value is derived as position times price, for example 2 × 30000 = 60000.
 				v.Value = v.Volume * v.Price;
 			});
@@ -345,9 +345,9 @@ namespace BRARIVIA.Phemex
 				v.Time = data.ActionTimeNs.FromUnixNs();
 				v.OrderDirection = data.Side == "Sell" ? OrderDirections.Sell : OrderDirections.Buy;
 				v.Portfolio = Portfolios.FirstOrDefault((Portfolio p) => p.AccountID == portfolioId);
-				v.Volume = PhemexExtensions.ObjToDecimal(data.CumQty);
+				v.Volume = PhemexExtensions.ObjToDecimal(data.ExecQty);
 				// Hedged prices already arrive as real values, so no scale is applied.
-				v.Price = PhemexExtensions.ObjToDecimal(data.PriceRp);
+				v.Price = PhemexExtensions.ObjToDecimal(data.ExecPriceRp);
 				v.Value = v.Volume * v.Price;
 			});
 		}

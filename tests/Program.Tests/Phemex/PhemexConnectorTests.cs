@@ -233,6 +233,30 @@ public sealed class PhemexConnectorTests
 	}
 
 	[Fact]
+	public void A_later_fill_of_an_order_reaches_its_trades_with_the_fills_own_quantity_and_price()
+	{
+		using var server = new StandIn(Folder);
+		var connector = Create(server, "test-key");
+		var order = new Order { ExtId = 77, Direction = OrderDirections.Buy, Type = OrderTypes.Limit, QuantityToFill = 20m, Price = 34000m };
+		connector.Connected += () =>
+		{
+			order.Security = connector.Securities.Single(s => s.Code == "BTCUSD");
+			order.Portfolio = connector.GetPortfolios(order.Security).Single();
+			connector.RegisterOrder(order);
+		};
+		connector.Connect();
+		WaitUntil(() => connector.MyTrades.Any());
+
+		// after the push's fill (5 at 34000) the order fills 3 at 33999.5 (8 in all), then 2 at 33999 (10 in all)
+		void Fill(string method, object data) => typeof(PhemexConnector).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(connector, new[] { data });
+		Fill("ProcessContractTrade", new BRARIVIA.Phemex.WsMessages.Pushes.ContractOrder { ClOrdID = "77", Symbol = "BTCUSD", Currency = "BTC", Side = "Buy", ExecID = "exec-2", ExecQty = 3, CumQty = 8, ExecPriceEp = 339995000, PriceEp = 340000000 });
+		Fill("ProcessHedgedTrade", new BRARIVIA.Phemex.WsMessages.Pushes.OrderP { ClOrdID = "77", Symbol = "BTCUSD", Currency = "BTC", Side = "Buy", ExecID = "exec-3", ExecQty = "2", CumQty = "10", ExecPriceRp = "33999", PriceRp = "34000" });
+
+		Assert.Equal(new[] { (5m, 34000m), (3m, 33999.5m), (2m, 33999m) }, connector.MyTrades.OrderBy(t => t.Id).Select(t => (t.Volume, t.Price)));
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void A_limit_order_is_placed_under_its_ext_id_and_cancelled_by_the_exchanges_id()
 	{
 		using var server = new StandIn(Folder);
