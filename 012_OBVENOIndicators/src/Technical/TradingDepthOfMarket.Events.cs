@@ -723,12 +723,12 @@ namespace OBVENO.Indicators.Technical
             if (e.Button is not RenderControlMouseButtons.Left and not RenderControlMouseButtons.Right)
                 return false;
 
-            // A left click in the area above the high places no order, and neither does any click
-            // in the area below the low.
+            // A left click in the area above the high places no order, and neither does a right
+            // click in the area below the low.
             if (e.Button is RenderControlMouseButtons.Left && IsPointInsideRectangle(ChartInfo.MouseLocationInfo.LastPosition, _aboveHighOrdersRectangle))
                 return false;
 
-            if (IsPointInsideRectangle(ChartInfo.MouseLocationInfo.LastPosition, _belowLowOrdersRectangle))
+            if (e.Button is RenderControlMouseButtons.Right && IsPointInsideRectangle(ChartInfo.MouseLocationInfo.LastPosition, _belowLowOrdersRectangle))
                 return false;
 
             var price = ChartInfo.MouseLocationInfo.PriceBelowMouse;
