@@ -628,7 +628,7 @@ namespace BRARIVIA.InteractiveBrokers2
 					(_, p) =>
 						{
 							p.AccountID = message.GetCurrency();
-							p.Balance = Convert.ToDecimal(
+							p.OpenPnL = Convert.ToDecimal(
 								message.GetValue(),
 								CultureInfo.InvariantCulture);
 						});
@@ -643,7 +643,7 @@ namespace BRARIVIA.InteractiveBrokers2
 					(_, p) =>
 						{
 							p.AccountID = message.GetCurrency();
-							p.OpenPnL = Convert.ToDecimal(
+							p.Balance = Convert.ToDecimal(
 								message.GetValue(),
 								CultureInfo.InvariantCulture);
 						});
