@@ -141,6 +141,23 @@ public sealed class SmartCOMConnectorTests
 	}
 
 	[Fact]
+	public void A_stock_position_reported_in_pieces_comes_in_lots()
+	{
+		var connector = Connected();
+		var volumes = new ConcurrentQueue<decimal>();
+		connector.NewPositions += ps => { foreach (var p in ps) volumes.Enqueue(p.Volume); };
+		connector.PositionsChanged += ps => { foreach (var p in ps) volumes.Enqueue(p.Volume); };
+
+		// the two orders cross; the stand-in's position records carry 20 and then 0, counted as pieces of SBER (lot 10)
+		connector.RegisterOrder(NewOrder(connector, "SBER", OrderDirections.Buy, 20, 300));
+		connector.RegisterOrder(NewOrder(connector, "SBER", OrderDirections.Sell, 20, 300));
+
+		WaitUntil(() => volumes.Count == 2);
+		Assert.Equal(new[] { 2m, 0m }, volumes);
+		connector.Disconnect();
+	}
+
+	[Fact]
 	public void An_order_outside_the_price_limits_fails_and_a_refused_login_is_an_error()
 	{
 		var connector = Connected();

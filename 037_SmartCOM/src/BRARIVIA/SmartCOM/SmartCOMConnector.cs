@@ -670,7 +670,7 @@ namespace BRARIVIA.SmartCOM
 				// Stocks and bonds are reported in pieces and converted to lots, for example 100
 				// with lot size 10 gives 10. A lot size of 0 would throw here.
 				if (sec.Type == SecType.Stock || sec.Type == SecType.Bond)
-					message.Volume = message.Volume / sec.LotSize;
+					openedVolume = message.Volume / sec.LotSize;
 
 				var result = state.Update(
 						openedVolume,
