@@ -104,6 +104,21 @@ public sealed class IQFeedConnectorTests
 	}
 
 	[Fact]
+	public void A_futures_code_without_the_tables_prefix_is_watched_under_its_mapped_symbol()
+	{
+		var connector = Create("127.0.0.1", "", "run-login", "run-pass");
+		var trades = new List<Trade>();
+		connector.NewTrades += trades.AddRange;
+		Process(connector, IqFeedMessageTypes.LookupData, "33,CME,Chicago Mercantile Exchange,34,FUTURE\r\n");
+		// The table holds the root ACC only as "L:ACC"; the watch is made (and throws for want of a Level1 session).
+		Assert.Throws<TargetInvocationException>(() => Subscribe.Invoke(connector, new object[] { new Security { Code = "ACCZ4", Type = SecType.Future }, SubscriptionType.TimeAndSales }));
+
+		Process(connector, IqFeedMessageTypes.Level1, "Q,ZAM.CHAZ24,4512.25,3,4512.00,7,4512.50,5,12/11/2026,14:30:01,a,14:30:01,14:30:01,0,33,33,33");
+
+		Assert.Equal((3m, 4512.25m), (Assert.Single(trades).Volume, trades[0].Price));
+	}
+
+	[Fact]
 	public void A_quote_on_a_market_the_client_did_not_list_gives_no_trade()
 	{
 		var connector = Create("127.0.0.1", "", "run-login", "run-pass");

@@ -780,10 +780,12 @@ namespace BRARIVIA.IQFeed
 			if (currnetInstrument == "NC")
 				currnetInstrument = "N2K";
 
-			var instrument = _ibContracts.TryGetValue(currnetInstrument);
+			// Most roots are held only with their "L:" prefix, so a bare root such as "ACC" is
+			// looked up again as "L:ACC".
+			var instrument = _ibContracts.TryGetValue(currnetInstrument) ?? _ibContracts.TryGetValue("L:" + currnetInstrument);
 
-			// A root that is absent from _ibContracts yields null. The caller then skips the
-			// subscription without raising an error.
+			// A root that is absent from _ibContracts, bare and prefixed, yields null. The caller
+			// then skips the subscription without raising an error.
 			if (instrument.IsNullOrEmpty())
 				return null;
 
