@@ -247,11 +247,11 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             return;
         }
 
-        // An empty Text matches every instrument, so a search that has only Code set returns the
-        // full list instead of filtering by code.
+        // A search that has only Code set (as the single-id overload makes) is filtered by the
+        // code in place of the text.
         var bitInstruments = BitgetConstants.Instruments.Where(q =>
-            q.Key.Contains(filter?.Text ?? string.Empty, StringComparison.OrdinalIgnoreCase) ||
-            q.Value.DisplayName.Contains(filter?.Text ?? string.Empty, StringComparison.OrdinalIgnoreCase)).ToList();
+            q.Key.Contains(filter?.Text ?? filter?.Code ?? string.Empty, StringComparison.OrdinalIgnoreCase) ||
+            q.Value.DisplayName.Contains(filter?.Text ?? filter?.Code ?? string.Empty, StringComparison.OrdinalIgnoreCase)).ToList();
 
         var secCount = bitInstruments.Count;
         var securities = new List<Security>(30);

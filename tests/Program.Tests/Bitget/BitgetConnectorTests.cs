@@ -62,19 +62,19 @@ public sealed class BitgetConnectorTests
 	}
 
 	[Fact]
-	public void A_search_by_code_alone_answers_every_contract_under_the_connectors_names()
+	public void A_search_by_code_alone_answers_the_contract_of_that_code_under_the_connectors_name()
 	{
 		using var server = new StandIn(Folder);
 		var connector = Connected(server);
 		var results = new BlockingCollection<Security[]>();
 		connector.SearchSecuritiesResult += (f, e, s) => results.Add(s.ToArray());
 
-		connector.SearchSecurities(new SecurityFilter { Code = "XYZUSDT" });
+		connector.SearchSecurities(new SecurityFilter { Code = "BTCUSDT" });
 
 		Assert.True(results.TryTake(out var found, Wait));
-		Assert.Equal(new[] { "BTC_USDTUSDT", "ETH_USDTUSDT" }, found.Select(s => s.Code).OrderBy(c => c));
-		// each is described as the connector describes a contract: its exchange, board and lot, no type
-		var btc = found.Single(s => s.Code == "BTC_USDTUSDT");
+		// it is described as the connector describes a contract: its exchange, board and lot, no type
+		var btc = Assert.Single(found);
+		Assert.Equal("BTC_USDTUSDT", btc.Code);
 		Assert.Equal(("BITGET", Board.MOEX, default(SecType), 0.1m, 0.001m, "USDT"), (btc.Exchange, btc.Board, btc.Type, btc.TickSize, btc.LotSize, btc.QuoteCurrency));
 		connector.Disconnect();
 	}
