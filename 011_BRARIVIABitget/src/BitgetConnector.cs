@@ -577,10 +577,17 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             if (_rateGatePortfolio.TryDo(out var limitException))
             {
                 // The semaphore serialises position requests with other portfolio requests. It is
-                // released only if GetPositions does not throw.
+                // released even if GetPositions throws, so a later update does not wait forever.
                 PortfolioRequestSemaphore.Wait();
-                var pos = await GetPositions(portfolio.AccountID, portfolio.AccountID);
-                PortfolioRequestSemaphore.Release();
+                AllPositionsResponse pos;
+                try
+                {
+                    pos = await GetPositions(portfolio.AccountID, portfolio.AccountID);
+                }
+                finally
+                {
+                    PortfolioRequestSemaphore.Release();
+                }
                 positions.AddRange(pos?.Data ?? Array.Empty<SymbolPosition>());
             }
             else
