@@ -186,7 +186,7 @@ public sealed class BittrexConnectorTests
 		connector.RegisterOrder(order);
 		WaitUntil(() => order.State == OrderStates.Active);
 		Assert.Equal(("order-run-1", 0.5m), (order.Id, order.Unfilled));
-		Assert.Contains(server.HttpRequests, r => r.StartsWith("GET /api/v2.0/market/buylimit?apikey=run-key&nonce=") && r.EndsWith("&market=BTC-ETH&quantity=0.5&rate=0.0295"));
+		Assert.Contains(server.HttpRequests, r => r.StartsWith("GET /api/v1.1/market/buylimit?apikey=run-key&nonce=") && r.EndsWith("&market=BTC-ETH&quantity=0.5&rate=0.0295"));
 
 		connector.CancelOrder(order);
 		WaitUntil(() => order.State == OrderStates.Done);

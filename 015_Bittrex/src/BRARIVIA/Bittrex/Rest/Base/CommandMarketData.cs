@@ -13,17 +13,17 @@ internal class CommandMarketData<TResult> : CommandBase<TResult>
     private readonly bool _isRequired;
 
     /// <summary>
-    /// Every market command targets API version 2; isRequired defaults to true so a blank market
-    /// throws unless the caller opts out.
+    /// Every market command targets API version 1.1, whose market parameters it sends; isRequired
+    /// defaults to true so a blank market throws unless the caller opts out.
     /// </summary>
     public CommandMarketData(string commandName, ApiSection section, bool isRequired = true)
-        : base(commandName, ApiVersionKind.Version2, section)
+        : base(commandName, ApiVersionKind.Version1_1, section)
     {
         _isRequired = isRequired;
     }
 
     public CommandMarketData(bool useApiKey, string commandName, ApiSection section, bool isRequired = true)
-        : base(useApiKey, commandName, ApiVersionKind.Version2, section)
+        : base(useApiKey, commandName, ApiVersionKind.Version1_1, section)
     {
         _isRequired = isRequired;
     }
