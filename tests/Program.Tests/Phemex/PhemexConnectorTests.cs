@@ -229,23 +229,6 @@ public sealed class PhemexConnectorTests
 		var trade = connector.MyTrades.Single();
 		Assert.Same(order, trade.Order);
 		Assert.Equal((OrderDirections.Buy, 5m, 34000m, "BTC-C"), (trade.OrderDirection, trade.Volume, trade.Price, trade.Portfolio.AccountID));
-		connector.Disconnect();
-	}
-
-	[Fact]
-	public void A_later_fill_of_an_order_reaches_its_trades_with_the_fills_own_quantity_and_price()
-	{
-		using var server = new StandIn(Folder);
-		var connector = Create(server, "test-key");
-		var order = new Order { ExtId = 77, Direction = OrderDirections.Buy, Type = OrderTypes.Limit, QuantityToFill = 20m, Price = 34000m };
-		connector.Connected += () =>
-		{
-			order.Security = connector.Securities.Single(s => s.Code == "BTCUSD");
-			order.Portfolio = connector.GetPortfolios(order.Security).Single();
-			connector.RegisterOrder(order);
-		};
-		connector.Connect();
-		WaitUntil(() => connector.MyTrades.Any());
 
 		// after the push's fill (5 at 34000) the order fills 3 at 33999.5 (8 in all), then 2 at 33999 (10 in all)
 		void Fill(string method, object data) => typeof(PhemexConnector).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(connector, new[] { data });
