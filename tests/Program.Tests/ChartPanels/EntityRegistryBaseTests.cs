@@ -11,11 +11,6 @@ namespace Program.Tests.ChartPanels
     // keyed by their type, and subscribers hear when an item comes, is replaced or updated, or goes.
     public class EntityRegistryBaseTests
     {
-        public class Nothing : DispatchProxy
-        {
-            protected override object Invoke(MethodInfo targetMethod, object[] args) => null;
-        }
-
         private sealed class Item : IDescribedItem
         {
             public Item(Type type) => Type = type;
@@ -28,7 +23,7 @@ namespace Program.Tests.ChartPanels
 
         private sealed class Registry : EntityRegistryBase<Item>
         {
-            public Registry() : base(DispatchProxy.Create<IAccountInfoProvider, Nothing>()) { }
+            public Registry() : base(DispatchProxy.Create<IAccountInfoProvider, EntityDispatcherTests.Nothing>()) { }
             public void Add(Item item) => Register(item, true);
             public void Drop(Item item) => Unregister(item, true);
             public void Touch(Item item) => NotifyUpdated(item, true);
