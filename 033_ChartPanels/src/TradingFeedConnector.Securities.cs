@@ -205,10 +205,12 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
             }
 
             // The wrapper reports against the caller's filter rather than the one passed back by
-            // the feed. It is added on every call and never removed here, so repeated searches on
-            // one feed pile up handlers.
-            Action<SecurityFilter, Exception, IEnumerable<Security>> actionSecurity = (sec, exception, securities) =>
+            // the feed. It removes itself on the feed's first answer, so repeated searches on one
+            // feed do not pile up handlers.
+            Action<SecurityFilter, Exception, IEnumerable<Security>> actionSecurity = null;
+            actionSecurity = (sec, exception, securities) =>
             {
+                feed.SearchSecuritiesResult -= actionSecurity;
                 searchSecuritiesResult?.Invoke(filter, exception, securities);
             };
             feed.SearchSecuritiesResult += actionSecurity;
