@@ -350,9 +350,10 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
             position.Risk?.Leverage == leverage)
             return Task.CompletedTask;
 
-        // Returns null rather than a Task when no connector owns the portfolio, so callers that
-        // await the result must handle null.
-        return GetConnectorForPortfolio(position.Portfolio)?.ChangeMarginParametersAsync(position, isolated, leverage);
+        // When no connector owns the portfolio the returned Task fails, so an awaiting caller
+        // reports the change as failed.
+        return GetConnectorForPortfolio(position.Portfolio)?.ChangeMarginParametersAsync(position, isolated, leverage)
+               ?? Task.FromException(new Exception("GatewayServerNotFoundError"));
     }
 
     public Task ChangeIsolatedMarginAsync(Position position, decimal amount)
@@ -368,10 +369,10 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
             return Task.CompletedTask;
         }
 
-        // Gives null rather than a completed Task when the portfolio has no connector.
+        // Gives a failed Task when the portfolio has no connector.
         if (GetConnectorForPortfolio(position.Portfolio) is not IDataFeedConnector connector)
         {
-            return null;
+            return Task.FromException(new Exception("GatewayServerNotFoundError"));
         }
 
         return connector.ChangeIsolatedMarginAsync(position, amount);

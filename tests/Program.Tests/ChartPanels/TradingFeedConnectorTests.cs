@@ -79,5 +79,17 @@ namespace Program.Tests.ChartPanels
 
             Assert.Single(answered, filter => ReferenceEquals(filter, first));
         }
+
+        [Fact]
+        public void Changing_the_isolated_margin_of_a_position_no_connector_holds_gives_a_failed_task()
+        {
+            var core = Core(out _);
+            var position = new Position { Portfolio = new Portfolio { AccountID = "A9" } };
+
+            var change = core.ChangeIsolatedMarginAsync(position, 5m);
+
+            Assert.NotNull(change);
+            Assert.True(change.IsFaulted);
+        }
     }
 }
