@@ -129,6 +129,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
 
         lock (connectors)
             connectors.Add(dataFeedConnector);
+        connectorRelays[dataFeedConnector] = relay;
 
         dataFeedConnector.Connected += relay.OnConnect;
         dataFeedConnector.Disconnected += relay.RaiseConnected;
@@ -154,8 +155,7 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
 
         dataFeedConnector.MarketDepthsUpdate += DispatchMarketDepths;
 
-        dataFeedConnector.RegisterSecurityResult += (sender, exception) => 
-            registerSecurityResult?.Invoke(sender, exception);
+        dataFeedConnector.RegisterSecurityResult += OnRegisterSecurityResult;
 
         dataFeedConnector.NewNews += relay.OnNews;
 
@@ -189,6 +189,52 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
 
     private void ReleaseConnector(IDataFeedConnector dataFeedConnector)
     {
+        // The registry reports a removal with null when no connector was registered; a connector
+        // never subscribed has no relay and nothing to detach.
+        var relay = dataFeedConnector == null ? null : connectorRelays.TryGetAndRemove(dataFeedConnector);
+        if (relay != null)
+        {
+            lock (connectors)
+                connectors.Remove(dataFeedConnector);
+
+            dataFeedConnector.Connected -= relay.OnConnect;
+            dataFeedConnector.Disconnected -= relay.RaiseConnected;
+            dataFeedConnector.OrdersRegisterFailed -= RejectOrder;
+            dataFeedConnector.OrdersCancelFailed -= CancelOrder2;
+            dataFeedConnector.OrderModifyFailed -= RejectReplacedOrder;
+
+            dataFeedConnector.NewMyTrades -= relay.OnTradesLoaded;
+            dataFeedConnector.NewOrders -= UpdateOrders;
+            dataFeedConnector.OrderChanged -= UpdateOrder;
+
+            dataFeedConnector.NewPortfolios -= relay.OnPortfoliosLoaded;
+            dataFeedConnector.PortfoliosChanged -= relay.OnPortfoliosUpdated;
+
+            dataFeedConnector.NewPositions -= relay.OnPositionsLoaded;
+            dataFeedConnector.PositionsChanged -= relay.OnPositionsUpdated;
+
+            dataFeedConnector.NewSecurities -= relay.OnSecuritiesUpdated;
+
+            dataFeedConnector.NewTrades -= DispatchTrades;
+
+            dataFeedConnector.BestBidAskUpdates -= DispatchMarketDepth;
+
+            dataFeedConnector.MarketDepthsUpdate -= DispatchMarketDepths;
+
+            dataFeedConnector.RegisterSecurityResult -= OnRegisterSecurityResult;
+
+            dataFeedConnector.NewNews -= relay.OnNews;
+
+            dataFeedConnector.SearchSecuritiesResult -= OnSecuritySearchResult;
+
+            dataFeedConnector.SecurityChanged -= relay.OnSecurityUpdated;
+
+            dataFeedConnector.Error -= relay.OnError;
+
+            if (dataFeedConnector is ISupportResetPortfolio iSupportResetPortfolio)
+                iSupportResetPortfolio.PortfolioReseted -= relay.OnPortfolioUpdated;
+        }
+
         Disconnect3();
     }
 
@@ -206,6 +252,11 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource,
     private void OnSecuritySearchResult(SecurityFilter request, Exception exception, IEnumerable<Security> securities)
     {
         searchSecuritiesResult?.Invoke(request, exception, securities);
+    }
+
+    private void OnRegisterSecurityResult(Security security, Exception exception)
+    {
+        registerSecurityResult?.Invoke(security, exception);
     }
 
     public string GetPortfolioAccount(Portfolio portfolio)

@@ -94,6 +94,11 @@ internal sealed partial class TradingFeedConnector : BaseLoggerSource, IDataFeed
     private readonly List<HedgeFlattener> instrumentRecords = new();
     private readonly object syncLock = new();
     private readonly List<IDataFeedConnector> connectors = new();
+    /// <summary>
+    /// The relay each subscribed connector's handlers were attached through, so ReleaseConnector
+    /// can detach the same handlers.
+    /// </summary>
+    private readonly SyncDictionary<IDataFeedConnector, ConnectorEventRelay> connectorRelays = new();
     private readonly SyncDictionary<string, PositionTracker> accountStates = new();
     private readonly List<Order> ocoOrders = new();
     private readonly List<Pair<Order, Order>> ocoPairs = new();

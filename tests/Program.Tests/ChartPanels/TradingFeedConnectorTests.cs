@@ -91,5 +91,23 @@ namespace Program.Tests.ChartPanels
             Assert.NotNull(change);
             Assert.True(change.IsFaulted);
         }
+
+        [Fact]
+        public void A_connector_the_registry_removes_keeps_none_of_the_cores_handlers()
+        {
+            var core = Core(out var registry);
+            core.Connect2();
+            var connector = Stand<IDataFeedConnector>();
+            Raise(registry, "ConnectorConnected", connector);
+            var news = new List<News>();
+            core.NewNews += news.Add;
+            Raise(connector, "NewNews", new News());
+
+            Raise(registry, "ConnectorDisconnected", connector);
+            Raise(connector, "NewNews", new News());
+
+            Assert.Single(news);
+            Assert.All(((Hub)(object)connector).Handlers, handler => Assert.Null(handler.Value));
+        }
     }
 }
