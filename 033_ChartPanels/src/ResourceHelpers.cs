@@ -260,9 +260,9 @@ internal static partial class ResourceHelpers
 
         AssemblyName name = assembly.GetName();
         // The manifest resource name is built from the assembly's simple name, ".g.resources" and
-        // the path with '/' turned into '.'. When no resource matches, the stream is null and the
-        // method returns null instead of throwing.
-        using var stream = assembly.GetManifestResourceStream(name.Name + ".g.resources" + resourceName);
+        // the path with '/' turned into '.', each part separated by '.'. When no resource matches,
+        // the stream is null and the method returns null instead of throwing.
+        using var stream = assembly.GetManifestResourceStream(name.Name + ".g.resources." + resourceName);
         try
         {
             if (stream is null) { return default; }
