@@ -855,31 +855,34 @@ internal sealed class SmartTapeViewModel : LoggerSourceViewModelBase, IParameter
         var added = new HashSet<BigTradeItem>(itemComparer);
         var list = new LinkedList<BigTradeItem>();
 
-        foreach (var pending in trades)
+        lock (syncRoot)
         {
-            var trade = pending.Trade();
-
-            foreach (var item in ProduceData(disabledMarkets, pending, isRealtime, isUpdate))
+            foreach (var pending in trades)
             {
-                added.Add(item);
-                list.AddLast(item);
-            }
+                var trade = pending.Trade();
 
-            var key = new TradeKey(trade);
+                foreach (var item in ProduceData(disabledMarkets, pending, isRealtime, isUpdate))
+                {
+                    added.Add(item);
+                    list.AddLast(item);
+                }
 
-            if (trade.Direction == TradeDirection.Buy)
-            {
-                AddVolume(buyVolumes, key, ref totalBuyVolume);
-            }
+                var key = new TradeKey(trade);
 
-            if (trade.Direction == TradeDirection.Sell)
-            {
-                AddVolume(sellVolumes, key, ref totalSellVolume);
-            }
+                if (trade.Direction == TradeDirection.Buy)
+                {
+                    AddVolume(buyVolumes, key, ref totalBuyVolume);
+                }
 
-            if (!isUpdate)
-            {
-                pendingTrades.Add(pending);
+                if (trade.Direction == TradeDirection.Sell)
+                {
+                    AddVolume(sellVolumes, key, ref totalSellVolume);
+                }
+
+                if (!isUpdate)
+                {
+                    pendingTrades.Add(pending);
+                }
             }
         }
 
