@@ -82,7 +82,8 @@ internal sealed class StrategyTemplateManager : ITemplateStore
             _settings.Save(fileName, storage);
         }
 
-        // Loaded templates are appended to whatever the list already holds.
+        // Loaded templates replace whatever the list already holds.
+        _templates.Clear();
         _templates.AddRange(storage.Templates);
     }
 
