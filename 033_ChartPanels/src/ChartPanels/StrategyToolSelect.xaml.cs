@@ -573,7 +573,7 @@ namespace ChartPanels
 			if (e.Parameter is not StrategyItemViewModel model || model.Strategy is null)
 				return;
 
-			var result = TemplateValidationExtensions.PromptNewTemplate(GetDialogServiceService(MessageBoxServiceName), _settingsService, model.Strategy, this.DataContext);
+			var result = TemplateValidationExtensions.PromptNewTemplate(GetDialogServiceService(DialogServiceName), _settingsService, model.Strategy, this.DataContext);
 
 			if (!result.IsOk || result.Result == null)
 				return;
