@@ -228,10 +228,10 @@ public partial class BitgetConnector : AsyncConnector<string, string>
     private static (long sign, string hmacBase64) GetSign(string secret)
     {
         var timestamp = DateTime.UtcNow.ToUnixTimestamp();
-        // The string signed is the timestamp plus a fixed GET request path. The login payload must
-        // carry the same timestamp, which is why the tuple returns it next to the signature. An
-        // example string is "1700000000000GET/api/v2/mix/account/accounts".
-        string dataToSign = $"{timestamp}GET/api/v2/mix/account/accounts";
+        // The string signed is the socket login's: the timestamp plus "GET/user/verify". The login
+        // payload must carry the same timestamp, which is why the tuple returns it next to the
+        // signature. An example string is "1700000000GET/user/verify".
+        string dataToSign = $"{timestamp}GET/user/verify";
 
         byte[] messageBytes = Encoding.UTF8.GetBytes(dataToSign);
         HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(secret));
