@@ -342,7 +342,7 @@ public partial class BitgetConnector : AsyncConnector<string, string>
         {
             var setMarginModeRes = 
                 await SetMarginMode(name, position.Portfolio.AccountID, (bool)isIsolated);
-            if (setMarginModeRes.Code != BitgetConstants.Ok)
+            if (setMarginModeRes.Msg != BitgetConstants.Ok)
             {
                 var rejectReason =
                     $"{setMarginModeRes.Msg}, Code={setMarginModeRes.Code}";
