@@ -360,13 +360,13 @@ public partial class BitgetConnector : AsyncConnector<string, string>
             : TradeDirection.Long;
         var setMarginRes = await SetInstrumentLeverage(name, position.Portfolio.AccountID, (decimal)leverage, direction);
         var maxLeverage = market?.MaxLeverage;
-        // A failed leverage change is reported only when the requested value exceeds the market
-        // maximum. Failures for other reasons pass silently, and a null maxLeverage never triggers
-        // the exception.
-        if (setMarginRes.Code != BitgetConstants.Ok && leverage > maxLeverage)
+        // A failed leverage change throws: with the market maximum when the requested value exceeds
+        // it, otherwise with the exchange's message.
+        if (setMarginRes.Msg != BitgetConstants.Ok)
         {
-            var rejectReason =
-                $"New leverage must be lower then or equal maxLeverage. Code={setMarginRes.Code}, maxLeverage={maxLeverage}";
+            var rejectReason = leverage > maxLeverage
+                ? $"New leverage must be lower then or equal maxLeverage. Code={setMarginRes.Code}, maxLeverage={maxLeverage}"
+                : $"{setMarginRes.Msg}, Code={setMarginRes.Code}";
             this.LogError(rejectReason);
             throw new Exception(rejectReason);
         }
