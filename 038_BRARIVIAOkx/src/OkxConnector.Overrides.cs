@@ -45,7 +45,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
     {
         this.LogInfo("Connecting...");
         // Set inside the try block so the catch block can wait for any margin change already
-        // started before it rethrows.
+        // started before it reports the failure.
         Task<ICollection<OkxBaseResponse<BalanceResponse>>> onChangeMarginParametersTask = null; ;
         bool success = false;
         try
@@ -94,7 +94,7 @@ public partial class OkxConnector : AsyncConnector<string, string>
             this.LogWarn("Failed to connect", ex);
             Disconnect();
             onChangeMarginParametersTask?.WaitAsyncTask();
-            throw;
+            RaiseError(ex);
         }
         finally
         {
