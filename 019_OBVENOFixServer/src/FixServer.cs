@@ -250,6 +250,9 @@ public class FixServer : BaseLoggerSource
 		{
 			this.LogError("Client accepting error", error, true);
 			_error?.SafeInvoke(error);
+
+			if (_state is ServerStates.Starting or ServerStates.Running)
+				_listenSocket!.BeginAccept(OnConnectionAccepted, ar.AsyncState);
 		}
 	}
 
