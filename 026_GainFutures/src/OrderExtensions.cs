@@ -90,10 +90,12 @@ internal static class OrderExtensions
             case OrderState.Placed:
             case OrderState.Modifying:
             case OrderState.Cancelling:
-            // Rejected, and also Cancelling, are reported as None rather than as a final state,
-            // and Unfilled is left as it was.
-            case OrderState.Rejected:
+            // These are reported as None rather than as a final state, and Unfilled is left as it was.
                 order.State = OrderStates.None;
+                return false;
+
+            case OrderState.Rejected:
+                order.State = OrderStates.Failed;
                 return false;
 
             case OrderState.PartlyFilled:

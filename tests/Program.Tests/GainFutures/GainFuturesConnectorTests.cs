@@ -187,6 +187,22 @@ public sealed class GainFuturesConnectorTests : IDisposable
 	}
 
 	[Fact]
+	public void A_market_order_larger_than_the_book_is_rejected_and_fails()
+	{
+		var connector = Connect();
+		var security = Search(connector, "ESZ6").Found.Single();
+		var changes = new BlockingCollection<OrderStates>();
+		connector.OrderChanged += o => changes.Add(o.State);
+		var order = Order(connector, security, 20, 0m);
+		order.Type = OrderTypes.Market;
+
+		connector.RegisterOrder(order);
+
+		// Placed (reported as None), then rejected: the asks hold 12.
+		Assert.Equal(new[] { OrderStates.None, OrderStates.Failed }, new[] { Take(changes), Take(changes) });
+	}
+
+	[Fact]
 	public void A_resting_order_shows_in_the_book_and_a_cancel_takes_it_out()
 	{
 		var connector = Connect();
