@@ -176,38 +176,45 @@ namespace BRARIVIA.NinjaTrader
                 // This runs once, before polling starts. Its argument is 0.
                 _client.ConfirmOrders(0);
 
-                // The loop polls every 100 ms until Disconnect cancels the token. Any exception
-                // ends the thread silently, and after that positions and realized P&L stop
-                // updating until a later Connect starts a new thread.
+                // The loop polls every 100 ms until Disconnect cancels the token. An exception in
+                // a cycle is logged and the next cycle polls again.
                 while (false == stop.IsCancellationRequested)
                 {
                     Thread.Sleep(100);
 
-                    List<string> ports;
-                    List<OBVENO.DataFeedsCore.Portfolio> orderPorts;
-
-                    // Both lists are copied under their locks so the platform calls below run
-                    // without holding those locks.
-                    lock (_ordersPortfolios)
-                        ports = _ordersPortfolios.ToList();
-
-                    lock (_portfolios)
-                        orderPorts = _portfolios.ToList();
-
-                    // Обновление ClosedPL для всех портфелей
-                    foreach (var _portfolio in orderPorts)
+                    try
                     {
-                        // RealizedPnL returns a double, which is converted to decimal on every
-                        // cycle.
-                        _portfolio.ClosedPnL = Convert.ToDecimal(_client.RealizedPnL(_portfolio.AccountID));
-                    }
+                        List<string> ports;
+                        List<OBVENO.DataFeedsCore.Portfolio> orderPorts;
 
-                    //Обновление позиций на портфелях
-                    PortfolioManagment(ports, orderPorts);
+                        // Both lists are copied under their locks so the platform calls below run
+                        // without holding those locks.
+                        lock (_ordersPortfolios)
+                            ports = _ordersPortfolios.ToList();
+
+                        lock (_portfolios)
+                            orderPorts = _portfolios.ToList();
+
+                        // Обновление ClosedPL для всех портфелей
+                        foreach (var _portfolio in orderPorts)
+                        {
+                            // RealizedPnL returns a double, which is converted to decimal on every
+                            // cycle.
+                            _portfolio.ClosedPnL = Convert.ToDecimal(_client.RealizedPnL(_portfolio.AccountID));
+                        }
+
+                        //Обновление позиций на портфелях
+                        PortfolioManagment(ports, orderPorts);
+                    }
+                    catch (Exception ex)
+                    {
+                        this.LogError(string.Empty, ex);
+                    }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                this.LogError(string.Empty, ex);
             }
         }
 
