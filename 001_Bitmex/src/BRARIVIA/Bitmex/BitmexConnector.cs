@@ -672,6 +672,12 @@ public partial class BitmexConnector : BaseConnector<BaseResponse, long, string>
             command.OrigClOrdId = order.ExtId.ToInvariantString();
             command.ClOrdId = newOrder.ExtId.ToInvariantString();
             command.UserData = userData;
+            // The new order's QuantityToFill is what it has left to fill (the old order's Unfilled
+            // when only the price moves), so a changed quantity is sent as the leaves quantity.
+            if (newOrder.QuantityToFill != order.Unfilled)
+            {
+                command.LeavesQty = newOrder.QuantityToFill;
+            }
 
             InitRestCommand(newOrder, command, order.Price);
         });
