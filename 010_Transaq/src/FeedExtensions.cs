@@ -356,10 +356,6 @@ static class FeedExtensions
 
 		var result = expiryDate.ToDateTimeInvariant( "dd.MM.yyyy" );
 
-		// An expiry more than 90 days past today is reported as null, the same as a missing date.
-		if (result != null && result.Value > (DateTime.Today + new TimeSpan( 90, 0, 0, 0 )))
-			return null;
-
 		return result;
 	}
 

@@ -43,6 +43,19 @@ public sealed class TransaqConnectorTests
 	}
 
 	[Fact]
+	public void A_futures_expiry_months_ahead_becomes_the_securitys_expiration()
+	{
+		var connector = new FedConnector();
+		var securities = new List<Security>();
+		connector.NewSecurities += s => securities.AddRange(s);
+		var expiry = System.DateTime.Today.AddDays(180);
+
+		connector.Feed($"<securities><security secid=\"9\"><seccode>SiU7</seccode><board>FUT</board><expdate>{expiry:dd.MM.yyyy}</expdate></security></securities>");
+
+		Assert.Equal(expiry, Assert.Single(securities).Expiration);
+	}
+
+	[Fact]
 	public void A_refused_transaction_fails_its_order()
 	{
 		var connector = new FedConnector();
