@@ -172,7 +172,7 @@ namespace BRARIVIA.Whitebit
     {
       var name = instrument.Name;
       var exchange = instrument.Market;
-      var type = instrument.Stock;
+      var type = instrument.Type;
       TryAddSecurity(name, name, exchange, IDLE, (_, isNew, security) =>
       {
         if (isNew)
@@ -180,12 +180,12 @@ namespace BRARIVIA.Whitebit
           security.Code = instrument.Name;
           security.Instrument = instrument.Name;
           security.Exchange = exchange;
-          // The security type is chosen by the base currency and is set only when the security is
-          // new; any other currency throws.
+          // The security type is chosen by the market's board (spot or futures) and is set only
+          // when the security is new; any other board throws.
           security.Type = type switch
           {
-            BTC or USDP => SecType.Spot,
-            USDT => SecType.Future,
+            WhitebitConstants.Boards.Spot => SecType.Spot,
+            WhitebitConstants.Boards.Futures => SecType.Future,
             _ => throw new ArgumentException("Unknown instrument type " + type)
           };
         }

@@ -17,9 +17,6 @@ using Utils.Common.Logging;
 /// </summary>
 public partial class WhitebitConnector
 {
-    /// <summary>The base currencies that tell a spot market from a futures market.</summary>
-    private const string BTC = "BTC";
-    private const string USDP = "USDP";
     private const string USDT = "USDT";
     /// <summary>A perpetual market's quote currency.</summary>
     private const string PERP = USDT;

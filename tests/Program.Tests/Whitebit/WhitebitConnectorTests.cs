@@ -83,15 +83,15 @@ public sealed class WhitebitConnectorTests
 	}
 
 	[Fact]
-	public void A_market_whose_base_the_connector_does_not_type_is_left_out_and_the_connect_goes_on()
+	public void Every_market_of_the_list_becomes_a_security_typed_by_its_board()
 	{
 		using var server = new StandIn(Folder);
 
-		// the list holds ETH_USDT besides BTC_USDT and BTC_PERP: its base is none the connector types
+		// the list holds ETH_USDT, an ordinary spot pair whose base is neither BTC nor USDT, besides BTC_USDT and BTC_PERP
 		var connector = Connected(server);
 
-		Assert.True(connector.IsConnected);
-		Assert.Equal(new[] { "BTC_PERP", "BTC_USDT" }, connector.Securities.Select(s => s.Code).OrderBy(c => c, StringComparer.Ordinal));
+		Assert.Equal(new[] { ("BTC_PERP", SecType.Future), ("BTC_USDT", SecType.Spot), ("ETH_USDT", SecType.Spot) },
+			connector.Securities.Select(s => (s.Code, s.Type)).OrderBy(s => s.Code, StringComparer.Ordinal));
 		connector.Disconnect();
 	}
 
