@@ -31,6 +31,8 @@ namespace Program.Tests.Platform
 
                 var reloaded = new StrategyTemplateManager(new SettingsGroup(folder, ".json", serializer), serializer);
                 reloaded.Reload();
+                // Each login loads the stored templates again; the list still holds each once.
+                reloaded.Reload();
                 var made = Assert.IsType<Bracket>(reloaded.InstantiateTemplate(Assert.Single(reloaded.Templates)));
                 Assert.Equal(("Scalp", 12), (made.Name, made.StopLoss));
             }
