@@ -10,32 +10,6 @@ namespace Program.Tests.ChartPanels
     // market depth gate): the errors of the connectors it tracks reach it, once each, while tracked.
     public class FeedSubscriberBaseTests
     {
-        // Keeps the handlers added to each event (add_Error, AddConnectorConnected...) by name.
-        public class Hub : DispatchProxy
-        {
-            public readonly Dictionary<string, Delegate> Handlers = new();
-            public IEnumerable<IDataFeedConnector> Connectors = Array.Empty<IDataFeedConnector>();
-
-            protected override object Invoke(MethodInfo targetMethod, object[] args)
-            {
-                var name = targetMethod.Name;
-                if (name == "GetConnectors")
-                    return Connectors;
-                if (name.StartsWith("add_") || name.StartsWith("Add") || name.StartsWith("remove_") || name.StartsWith("Remove"))
-                {
-                    var key = name.Replace("add_", "").Replace("remove_", "").Replace("Add", "").Replace("Remove", "");
-                    Handlers.TryGetValue(key, out var current);
-                    Handlers[key] = name.StartsWith("add_") || name.StartsWith("Add")
-                        ? Delegate.Combine(current, (Delegate)args[0])
-                        : Delegate.Remove(current, (Delegate)args[0]);
-                    return null;
-                }
-                return targetMethod.ReturnType.IsValueType && targetMethod.ReturnType != typeof(void)
-                    ? Activator.CreateInstance(targetMethod.ReturnType)
-                    : null;
-            }
-        }
-
         private sealed class Subscriber : FeedSubscriberBase
         {
             public readonly List<Exception> Errors = new();
@@ -51,14 +25,14 @@ namespace Program.Tests.ChartPanels
             protected override bool ShouldTrack(IDataFeedConnector connector) => true;
         }
 
-        private static void Raise(object proxy, string name, object argument) => ((Hub)proxy).Handlers[name]?.DynamicInvoke(argument);
+        private static void Raise(object proxy, string name, object argument) => ((TradingFeedConnectorTests.Hub)proxy).Handlers[name]?.DynamicInvoke(argument);
 
         [Fact]
         public void A_connectors_error_arrives_once_after_a_second_reset_and_not_once_the_connector_is_removed()
         {
-            var connector = DispatchProxy.Create<IDataFeedConnector, Hub>();
-            var manager = DispatchProxy.Create<IConnectorManager, Hub>();
-            ((Hub)(object)manager).Connectors = new[] { connector };
+            var connector = DispatchProxy.Create<IDataFeedConnector, TradingFeedConnectorTests.Hub>();
+            var manager = DispatchProxy.Create<IConnectorManager, TradingFeedConnectorTests.Hub>();
+            ((TradingFeedConnectorTests.Hub)(object)manager).Answers["GetConnectors"] = new[] { connector };
             var subscriber = new Subscriber(manager);
             var error = new Exception("feed lost");
 

@@ -18,17 +18,17 @@ namespace Program.Tests.ChartPanels
     public class TradingFeedConnectorTests
     {
         // Keeps the handlers added to each event (add_Error, AddConnectorConnected...) by name,
-        // answers every list empty and a connector's portfolios with its own.
+        // answers a call from Answers by its name (get_Portfolios, GetConnectors...) and every other list empty.
         public class Hub : DispatchProxy
         {
             public readonly Dictionary<string, Delegate> Handlers = new();
-            public Portfolio[] Portfolios = Array.Empty<Portfolio>();
+            public readonly Dictionary<string, object> Answers = new();
 
             protected override object Invoke(MethodInfo targetMethod, object[] args)
             {
                 var name = targetMethod.Name;
-                if (name == "get_Portfolios")
-                    return Portfolios;
+                if (Answers.TryGetValue(name, out var answer))
+                    return answer;
                 if (args?.Length == 1 && args[0] is Delegate handler && (name.StartsWith("add_") || name.StartsWith("Add") || name.StartsWith("remove_") || name.StartsWith("Remove")))
                 {
                     var key = name.Replace("add_", "").Replace("remove_", "").Replace("Add", "").Replace("Remove", "");
@@ -66,7 +66,7 @@ namespace Program.Tests.ChartPanels
             core.Connect2();
             var portfolio = new Portfolio { AccountID = "A1" };
             var connector = Stand<IDataFeedConnector>();
-            ((Hub)(object)connector).Portfolios = new[] { portfolio };
+            ((Hub)(object)connector).Answers["get_Portfolios"] = new[] { portfolio };
             Raise(registry, "ConnectorConnected", connector);
             var answered = new List<SecurityFilter>();
             core.SearchSecuritiesResult += (filter, error, found) => answered.Add(filter);
